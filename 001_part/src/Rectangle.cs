@@ -1,0 +1,264 @@
+using System;
+using System.Linq;
+
+public struct Rectangle
+{
+	public double Left;
+	public double Top;
+	public double Width;
+	public double Height;
+
+	public static Rectangle Empty = new Rectangle();
+
+	public Rectangle(double x, double y, double width, double height)
+	{
+		Left = x;
+		Top = y;
+		Width = width;
+		Height = height;
+	}
+
+	public Rectangle(Point pos, Size size)
+	{
+		Left = pos.X;
+		Top = pos.Y;
+		Width = size.Width;
+		Height = size.Height;
+	}
+
+	public double Bottom()
+	{
+		return Top + Height;
+	}
+
+	/// <summary>
+	/// Top stays fixed; only Height changes, so a value above Top gives a negative height.
+	/// </summary>
+	public void Bottom(double value)
+	{
+		Height = value - Top;
+	}
+
+	public double Right()
+	{
+		return Left + Width;
+	}
+
+	/// <summary>
+	/// Left stays fixed; only Width changes to reach the new right edge.
+	/// </summary>
+	public void Right(double value)
+	{
+		Width = value - Left;
+	}
+
+	public Point GetCenter()
+	{
+		return new Point((Left + Right()) / 2, (Top + Bottom()) / 2);
+	}
+
+	public Rectangle Inset(Thickness border)
+	{
+		return new Rectangle(Left + border.Left, Top + border.Top, Width - border.GetHorizontal(), Height - border.GetVertical());
+	}
+
+	public Rectangle OffsetBy(Size offset)
+	{
+		return new Rectangle(Left + offset.Width, Top + offset.Height, Width, Height);
+	}
+
+	public Rectangle Offset(double x, double y)
+	{
+		return new Rectangle(Left + x, Top + y, Width, Height);
+	}
+
+	/// <summary>
+	/// Each side moves out by x and y, so (10,10,20,20) inflated by (5,5) becomes (5,5,30,30).
+	/// </summary>
+	public Rectangle Inflate(double x, double y)
+	{
+		return new Rectangle(Left - x, Top - y, Width + x * 2, Height + y * 2);
+	}
+
+	/// <summary>
+	/// Only the position comes from the gravity; the result always takes the given size, even if
+	/// larger than this rectangle.
+	/// </summary>
+	public Rectangle Align(Size size, Cantabile.GuiKit.Gravity gravity)
+	{
+		double x;
+		switch (gravity & Cantabile.GuiKit.Gravity.HorizontalMask)
+		{
+			case Cantabile.GuiKit.Gravity.Right:
+				x = Right() - size.Width;
+				break;
+
+			case Cantabile.GuiKit.Gravity.CenterHorizontal:
+				// Centered within the span: with Left 0, Width 100 and size width 40, x is
+				// (0+100-40)/2 = 30.
+				x = ((Left + Right()) - size.Width) / 2;
+				break;
+
+			// Any other horizontal gravity, including none, aligns to the left edge.
+			default:
+				x = this.Left;
+				break;
+		}
+
+		double y;
+		switch (gravity & Cantabile.GuiKit.Gravity.VerticalMask)
+		{
+			case Cantabile.GuiKit.Gravity.Bottom:
+				y = Bottom() - size.Height;
+				break;
+
+			case Cantabile.GuiKit.Gravity.CenterVertical:
+				y = ((Top + Bottom()) - size.Height) / 2;
+				break;
+
+			// Any other vertical gravity, including none, aligns to the top edge.
+			default:
+				y = this.Top;
+				break;
+		}
+
+		return new Rectangle(x, y, size.Width, size.Height);
+	}
+
+	public Rectangle Scale(double scale)
+	{
+		return new Rectangle(Left * scale, Top * scale, Width * scale, Height * scale);
+	}
+
+	/// <summary>
+	/// Half-open test: a point on the right or bottom edge is outside.
+	/// </summary>
+	public bool Contains(Point pt)
+	{
+		return pt.X >= Left && pt.X < Right() && pt.Y >= Top && pt.Y < Bottom();
+	}
+
+	public Point GetLocation()
+	{
+		return new Point(Left, Top);
+	}
+
+	public Size GetSize()
+	{
+		return new Size(Width, Height);
+	}
+
+	public static Rectangle operator +(Rectangle a, Point b)
+	{
+		return new Rectangle(a.GetLocation() + b, a.GetSize());
+	}
+
+	public static Rectangle operator -(Rectangle a, Point b)
+	{
+		return new Rectangle(a.GetLocation() - b, a.GetSize());
+	}
+
+	public override string ToString()
+	{
+		return string.Format("({0},{1})-({2},{3}) {4} x {5}", Left, Top, Right(), Bottom(), Width, Height);
+	}
+
+	/// <summary>
+	/// Edges that only touch count as intersecting, unlike the point Contains test.
+	/// </summary>
+	public bool IntersectsWith(Rectangle rect)
+	{
+		if (rect.Right() < Left)
+			return false;
+		if (rect.Left > Right())
+			return false;
+		if (rect.Top > Bottom())
+			return false;
+		if (rect.Bottom() < Top)
+			return false;
+		return true;
+	}
+
+	/// <summary>
+	/// Clips this rectangle in place and leaves it unchanged when there is no overlap.
+	/// </summary>
+	public bool Intersect(Rectangle rect)
+	{
+		if (!IntersectsWith(rect))
+			return false;
+
+		// The edges are saved first because Left and Top change before Width and Height are
+		// recomputed.
+		double right = Right();
+		double bottom = Bottom();
+
+		Left = Math.Max(Left, rect.Left);
+		Width = Math.Min(right, rect.Right()) - Left;
+
+		Top = Math.Max(Top, rect.Top);
+		Height = Math.Min(bottom, rect.Bottom()) - Top;
+
+		return true;
+	}
+
+	/// <summary>
+	/// An empty rectangle at (0,0) still counts, so it stretches the union to the origin.
+	/// </summary>
+	public static Rectangle Union(Rectangle rc1, Rectangle rc2)
+	{
+		double x1 = Math.Min(rc1.Left, rc2.Left);
+		double y1 = Math.Min(rc1.Top, rc2.Top);
+		double x2 = Math.Max(rc1.Right(), rc2.Right());
+		double y2 = Math.Max(rc1.Bottom(), rc2.Bottom());
+		return new Rectangle(x1, y1, x2 - x1, y2 - y1);
+	}
+
+	public bool Contains(Rectangle rect)
+	{
+		return rect.Left >= Left && rect.Top >= Top && rect.Left + rect.Width <= Left + Width && rect.Top + rect.Height <= Top + Height;
+	}
+
+	public override bool Equals(object obj)
+	{
+		if (obj == null)
+			return false;
+
+		if (!(obj is Rectangle))
+			return false;
+
+		return this == (Rectangle)obj;
+	}
+
+	public override int GetHashCode()
+	{
+		return Left.GetHashCode() ^ Top.GetHashCode() ^ Width.GetHashCode() ^ Height.GetHashCode();
+	}
+
+	public static bool operator ==(Rectangle a, Rectangle b)
+	{
+		return a.Left == b.Left && a.Top == b.Top && a.Width == b.Width && a.Height == b.Height;
+	}
+
+	public static bool operator !=(Rectangle a, Rectangle b)
+	{
+		return !(a == b);
+	}
+
+	public void Round(double unitlen)
+	{
+		Left = Left.MathRound(unitlen);
+		Top = Top.MathRound(unitlen);
+		Width = Width.MathRound(unitlen);
+		Height = Height.MathRound(unitlen);
+	}
+
+	/// <summary>
+	/// The struct is copied, so this instance stays unrounded.
+	/// </summary>
+	public Rectangle Rounded(double unitlen)
+	{
+		Rectangle rc = this;
+		rc.Round(unitlen);
+		return rc;
+	}
+}

@@ -1,0 +1,111 @@
+using System;
+using System.Collections.Generic;
+using Topten.JsonKit;
+using Cantabile.Core;
+
+[DualName("commandToSwitch", "Command to Switch")]
+internal sealed partial class Action_CommandToSwitch : BindingPointBase, IValueLookup
+{
+	public Action_CommandToSwitch()
+	{
+		this.ParameterList = new ViewHandle(_parameters);
+	}
+
+	protected override void ResetCore()
+	{
+		if (this.LatchMode == LatchMode.Toggle && !GetSink().GetTarget().IsCommand())
+			throw new ValidationException(Localizer.Translate(StringDecoder.GetString(1410068202), null));
+
+		base.ResetCore();
+	}
+
+	protected override void OnConnected()
+	{
+		this.ParameterList.Terminate(_parameters);
+		base.OnConnected();
+	}
+
+	/// <summary>
+	/// Provide access to the action parameters.
+	/// </summary>
+	protected override NativeValueControl CreateHandle()
+	{
+		return this.ParameterList;
+	}
+
+	object IValueLookup.LookupValue(string parameterName)
+	{
+		if (parameterName == StringDecoder.GetString(1410071091))
+			return new LatchModeValueSource(this);
+
+		throw new ArgumentOutOfRangeException(nameof(parameterName));
+	}
+
+	[Json("mode")]
+	[SourceLine("Action", 59, Scope = ParameterEditorKind.Popup)]
+	public LatchMode LatchMode
+	{
+		get
+		{
+			return this._parameters.Mode;
+		}
+		set
+		{
+			this._parameters.Mode = value;
+			Complete();
+		}
+	}
+
+	public override string FriendlyName
+	{
+		get
+		{
+			return Action_CommandToSwitch.GetFriendlyName(this.LatchMode);
+		}
+	}
+
+	private static string GetFriendlyName(LatchMode value)
+	{
+		switch (value)
+		{
+			case LatchMode.Off:
+			{
+				return Localizer.Translate(StringDecoder.GetString(1410064683), null);
+			}
+			case LatchMode.On:
+			{
+				return Localizer.Translate(StringDecoder.GetString(1410064692), null);
+			}
+			case LatchMode.Toggle:
+			{
+				return Localizer.Translate(StringDecoder.GetString(1410064710), null);
+			}
+			default:
+			{
+				return Localizer.Translate(StringDecoder.GetString(1410071859), null);
+			}
+		}
+	}
+
+	private sealed class LatchModeValueSource : IKeyedItems
+	{
+		private Action_CommandToSwitch macroParentAction;
+
+		public LatchModeValueSource(Action_CommandToSwitch inner)
+		{
+			this.macroParentAction = inner;
+		}
+
+		IEnumerable<object> IKeyedItems.GetItems()
+		{
+			yield return LatchMode.Off;
+			yield return LatchMode.On;
+			yield return LatchMode.Toggle;
+		}
+
+		string IKeyedItems.GetItemKey(object value)
+		{
+			return Action_CommandToSwitch.GetFriendlyName((LatchMode)value);
+		}
+	}
+}

@@ -1,0 +1,14 @@
+using Topten.GuiKit;
+
+public sealed class AutoSizedTextView : TextView
+{
+    public AutoSizedTextView(string Text)
+        : base(Text)
+    {
+        // Sizes to fit the text height while filling the parent's width.
+        Gravity = (Gravity)36;
+        Width = -1;
+        Height = -2;
+        MarginTop = 20;
+    }
+}

@@ -1,0 +1,31 @@
+using System;
+using System.Linq;
+
+using Topten.GuiKit;
+
+public sealed class CollapsiblePanel : StatePanel
+{
+	public CollapsiblePanel()
+	{
+		this.Id = "LogPanelLayout";
+		this.Height = 220;
+		this.MinHeight = 20;
+		this.MaxHeight = 400;
+		// Drops the first LinkPanel of the base layout and throws if there is none.
+		AllSubViews(false).OfType<LinkPanel>().First().RemoveFromSuperview();
+		// Each song change re-syncs the panel with the host's log-panel visibility.
+		AppHost.GetInstance().SongManager.Subscribe(OnSongChanged, 0);
+		headerBar.SetChecked(false);
+		headerBar.StateAlternate = true;
+	}
+
+	protected override string GetThemeClassName()
+	{
+		return "LogPanelLayout";
+	}
+
+	void OnSongChanged(Song song)
+	{
+		UpdateLayout(AppHost.GetInstance().IsLogPanelVisible());
+	}
+}

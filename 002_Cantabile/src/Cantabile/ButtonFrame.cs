@@ -1,0 +1,58 @@
+using System.Linq;
+using Topten.RichTextKit;
+using Topten.GuiKit;
+using Topten.GuiKit.Platform;
+
+namespace Cantabile
+{
+    /// <summary>
+    /// Vertical panel that frames a caption label above a control and paints a themed background
+    /// behind them.
+    /// </summary>
+    public class ButtonFrame : LinearLayout
+    {
+        ThemeData _themeData;
+
+        public ButtonFrame() : base(Orientation.Vertical)
+        {
+            ThemeClass = ".ButtonFrame";
+            RenderMode = RenderMode.DrawToBitmap;
+            Height = -1;
+            Padding = new EdgeInsets(3);
+            Spacing = 3;
+        }
+
+        public override string OnGetClassName()
+        {
+            return "ButtonFrame";
+        }
+
+        public override string OnGetName()
+        {
+            // The accessible name is built from every text sub-view, so a frame holding a title
+            // label reports that label's text.
+            return string.Join(" - ", SubViews.OfType<TextView>().Select(x => x.Text));
+        }
+
+        protected override void OnDraw(DrawingContext ctx)
+        {
+            base.OnDraw(ctx);
+
+            // Draw the background
+            if (_themeData.Background != null)
+            {
+                ctx.DrawDrawable(_themeData.Background, VisibleBounds, ControlState);
+            }
+        }
+
+        protected override void OnLoadTheme()
+        {
+            _themeData = GetThemeClass<ThemeData>();
+        }
+
+        class ThemeData
+        {
+            public IDrawable Background;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Cantabile.Core;
+
+internal enum TimeSyncMode
+{
+    /// <summary>
+    /// Values are implicit, so Realtime is 0 and Musical is 1.
+    /// </summary>
+    Realtime,
+    Musical,
+}

@@ -1,0 +1,43 @@
+public sealed class ChannelItem : INamedNode
+{
+    private string name;
+    private string text;
+
+    public ChannelItem()
+    {
+    }
+
+    /// <summary>
+    /// Changing this JSON key stops previously saved names from loading.
+    /// </summary>
+    [Topten.JsonKit.Json("name")]
+    public string Name
+    {
+        get
+        {
+            return name;
+        }
+        set
+        {
+            name = value;
+        }
+    }
+
+    public string GetText()
+    {
+        return text;
+    }
+
+    public void SetText(string value)
+    {
+        text = value;
+    }
+
+    /// <summary>
+    /// Always yields an empty sequence, never null; context is ignored.
+    /// </summary>
+    public System.Collections.Generic.IEnumerable<AssignmentRecord> GetChildren(object context)
+    {
+        yield break;
+    }
+}

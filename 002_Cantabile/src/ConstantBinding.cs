@@ -1,0 +1,22 @@
+using Cantabile;
+
+sealed class ConstantBinding : MatchRuleBase
+{
+    public object constValue;
+
+    public ConstantBinding(LocationLabel owner, object constValue) : base(owner)
+    {
+        this.constValue = constValue;
+    }
+
+    public override object Evaluate(ScopeStack value)
+    {
+        return constValue;
+    }
+
+    internal override void Dump(int jo)
+    {
+        // A null constant would throw here on ToString.
+        TreeDumper.WriteIndented(jo, Strings.Binding_Const, new object[] { constValue.ToString() });
+    }
+}

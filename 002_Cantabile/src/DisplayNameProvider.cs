@@ -1,0 +1,31 @@
+/// <summary>
+/// Undo group whose description falls back to its first child's, or a default text when empty.
+/// </summary>
+internal sealed class DisplayNameProvider : UndoableGroup<RackDocument>
+{
+    public DisplayNameProvider()
+        : base(null)
+    {
+    }
+
+    public DisplayNameProvider(string description)
+        : base(description)
+    {
+    }
+
+    public override string Description
+    {
+        get
+        {
+            if (base.Description == null)
+            {
+                if (GetChildren().Count > 0)
+                {
+                    return GetChildren()[0].Description;
+                }
+                return Localizer.Translate(StringDecoder.GetString(1409916059), null);
+            }
+            return base.Description;
+        }
+    }
+}

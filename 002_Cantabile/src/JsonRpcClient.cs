@@ -1,0 +1,102 @@
+using System.Collections.Generic;
+using Topten.JsonKit;
+
+/// <summary>
+/// Resolves through the base host first, and falls back to the filter only when that yields null.
+/// Field 0 maps to the filter's input source, and any other field maps to the filter itself.
+/// </summary>
+internal sealed class FallbackLookup : ValueSubscriptionHost
+{
+	MidiFilter _filter;
+
+	public FallbackLookup(MidiFilter filter)
+	{
+		_filter = filter;
+	}
+
+	public IEnumerable<string> GetStatusLines()
+	{
+		// Both lines are translated with no format arguments, always in this order.
+		yield return Localizer.Translate("enableJsonMessages", null);
+		yield return Localizer.Translate("enableTextMessages", null);
+	}
+
+	public int GetPriority()
+	{
+		return 1;
+	}
+
+	protected override IHandleSource ResolveSource(int field)
+	{
+		var r = base.ResolveSource(field);
+		if (r != null)
+			return r;
+		if (field == 0)
+			return _filter.GetInputSource();
+		return _filter;
+	}
+}
+
+[DualName("switchToValue", "Switch to Value")]
+internal sealed partial class SwitchToValueAction : BindingPointBase
+{
+    public SwitchToValueAction()
+    {
+        // The handle is created once from valueData and is returned by every CreateHandle call.
+        valueBinding = new TimerHandle(valueData);
+    }
+
+    protected override void OnConnected()
+    {
+        // valueData is applied to the handle before the base connect step runs.
+        valueBinding.SetValue(valueData);
+        base.OnConnected();
+    }
+
+    protected override NativeValueControl CreateHandle()
+    {
+        return valueBinding;
+    }
+
+    [Json("offValue")]
+    [SourceLine("Off Value", 47, Scope = ParameterEditorKind.Numeric)]
+    public double OffValue
+    {
+        get
+        {
+            return valueData.OffValue;
+        }
+        set
+        {
+            valueData.OffValue = value;
+            Complete();
+        }
+    }
+
+    [Json("onValue")]
+    [SourceLine("On Value", 61, Scope = ParameterEditorKind.Numeric)]
+    public double OnValue
+    {
+        get
+        {
+            return valueData.OnValue;
+        }
+        set
+        {
+            valueData.OnValue = value;
+            Complete();
+        }
+    }
+
+    public override string GetDescription()
+    {
+        ParameterValueType? valueType = GetSink()?.GetParameter()?.GetValueType();
+        // With no sink or parameter, the type falls back to its default value and the text
+        // property is null.
+        ParameterValueType type = valueType.GetValueOrDefault();
+        ITextProperty textProperty = GetSink()?.GetParameter() as ITextProperty;
+        return string.Format(Localizer.Translate(StringDecoder.GetString(1410064571), null),
+            ParameterValueConverter.FormatValueWithBank(OffValue, type, textProperty),
+            ParameterValueConverter.FormatValueWithBank(OnValue, type, textProperty));
+    }
+}

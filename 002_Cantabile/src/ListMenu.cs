@@ -1,0 +1,92 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Topten.GuiKit;
+
+/// <summary>
+/// Menu that rebuilds its leading items from an enumeration each time it opens. Items added after
+/// the list are kept, below a separator.
+/// </summary>
+internal sealed class ListMenu<T0> : Menu where T0 : class, INamedItem
+{
+    private int _itemCount;
+    private string _emptyText;
+    public bool PreferText;
+    public Action<T0> ItemSelected;
+    public Func<object> ArgumentProvider;
+
+    public ListMenu(string title, string emptyText, object argument = null) : base(title)
+    {
+        this._emptyText = emptyText;
+        this.ArgumentProvider = () => argument;
+    }
+
+    private void Populate(object argument)
+    {
+        // Removes the items this menu inserted last time, which always sit at the front.
+        for (int i = 0; i < this._itemCount; i++)
+        {
+            base.Items.RemoveAt(0);
+        }
+
+        // Also drops the separator that followed those items, so separators do not pile up.
+        if (base.Items.Count > 0 && base.Items[0] is MenuSeparator)
+        {
+            base.Items.RemoveAt(0);
+        }
+
+        this._itemCount = 0;
+        List<T0> list = GenericPickerDialog<T0>.Enumerate(argument).ToList<T0>();
+
+        if (list.Count == 0)
+        {
+            // An empty list shows the disabled empty text, or nothing when the text is null.
+            if (this._emptyText != null)
+            {
+                ObservableList<MenuBase> items = base.Items;
+                int index;
+                this._itemCount = (index = this._itemCount) + 1;
+                items.Insert(index, new MenuItem(this._emptyText, null)
+                {
+                    Enabled = false
+                });
+            }
+        }
+        else
+        {
+            foreach (T0 t0 in list)
+            {
+                string text = t0.GetDisplayName();
+                if (this.PreferText && t0 is INamedText)
+                {
+                    text = ((INamedText) t0).GetText();
+                }
+
+                ObservableList<MenuBase> items2 = base.Items;
+                int index;
+                this._itemCount = (index = this._itemCount) + 1;
+                items2.Insert(index, new MenuItem(text, null)
+                {
+                    Clicked = (MenuItem menuItem) => this.ItemSelected(t0)
+                });
+            }
+        }
+
+        // A separator is added only when other items follow the inserted ones.
+        if (this._itemCount >= 0 && base.Items.Count > this._itemCount)
+        {
+            base.Items.Insert(this._itemCount, new MenuSeparator());
+        }
+    }
+
+    protected override void OnMenuOpening()
+    {
+        // Clearing ArgumentProvider stops the menu from repopulating.
+        if (this.ArgumentProvider != null)
+        {
+            this.Populate(this.ArgumentProvider());
+        }
+
+        base.OnMenuOpening();
+    }
+}

@@ -1,0 +1,46 @@
+/// <summary>
+/// Keeps the current rack attached while routing and pushes an event with the state list whenever
+/// the song changes.
+/// </summary>
+internal sealed class LiveStateObserver : StateController
+{
+    public LiveStateObserver()
+    {
+    }
+
+    public override void OnEnter()
+    {
+        // Subscribe before attaching so a song change in between is not missed; OnLeave undoes
+        // both in reverse order.
+        AppHost.GetInstance().SongEvents.AddHandler(OnSongChanged, 0);
+        Attach(AppHost.GetInstance().GetCurrentRack(), true);
+        base.OnEnter();
+    }
+
+    public override void OnLeave()
+    {
+        Attach(null, false);
+        AppHost.GetInstance().SongEvents.RemoveHandler(OnSongChanged);
+        base.OnLeave();
+    }
+
+    private void OnSongChanged(Song song)
+    {
+        Attach(AppHost.GetInstance().GetCurrentRack(), true);
+        SendEvent(StringDecoder.GetString(1409969152), GetStateList());
+    }
+
+    /// <summary>
+    /// Each request attaches the current rack only for the length of the route and detaches
+    /// afterwards.
+    /// </summary>
+    protected override void BeforeRoute()
+    {
+        Attach(AppHost.GetInstance().GetCurrentRack(), false);
+    }
+
+    protected override void AfterRoute()
+    {
+        Attach(null, false);
+    }
+}

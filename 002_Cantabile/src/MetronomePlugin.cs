@@ -1,0 +1,21 @@
+// <nodoc>
+
+public sealed class MetronomePlugin : NodeBase
+{
+	public MetronomePlugin()
+	{
+		// int.MaxValue as the maximum external script rank puts no limit on it.
+		SetMaxExternalScriptRank(int.MaxValue);
+	}
+
+	public override string GetDisplayName()
+	{
+		return Localizer.Translate(StringDecoder.GetString(1410066051), null);
+	}
+
+	public override PluginOrder CreateSessionHandle()
+	{
+		// The session handle is always the metronome order.
+		return PluginOrder.Metronome;
+	}
+}

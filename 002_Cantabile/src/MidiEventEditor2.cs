@@ -1,0 +1,159 @@
+using Cantabile.Bindings;
+using Cantabile.Core;
+using System.Reflection;
+using Topten.GuiKit;
+
+// Simple control to edit MIDI data
+public sealed class MidiEventEditor2 : LinearLayout, IOptionBound
+{
+	// Constructor
+	public MidiEventEditor2(object target, PropertyInfo prop)
+		: base(Orientation.Horizontal)
+	{
+		Width = -1;
+		Height = -2;
+		Spacing = 5;
+		Gravity = Gravity.CenterVertical;
+
+		textField = new SelectorView()
+		{
+			TextChanged = OnEditorChanged,
+			Width = -1
+		};
+		dataTypeLabel = new Label("Type:");
+		dataType = new ChannelComboBox()
+		{
+			SelectionChanged = OnEditorChanged,
+			Width = 80
+		};
+		dataType.SetIncludeNone(true);
+		sysEx = new TextField()
+		{
+			Width = -1,
+			Gone = true,
+			ReadOnly = true
+		};
+		sysExBtn = new Button("...")
+		{
+			MinHeight = 22,
+			Height = -1,
+			Gone = true,
+			Click = OnEditSysEx
+		};
+
+		InitSubViews =
+		[
+			textField,
+			dataTypeLabel,
+			dataType,
+			sysEx,
+			sysExBtn,
+		];
+
+		// Save state
+		this.target = target;
+		this.prop = prop;
+
+		// Initial update
+		UpdateFromProperty();
+	}
+
+	// Update from property
+	public void UpdateFromProperty()
+	{
+		// Guards against re-entry: setting control values fires change handlers that would write
+		// the property back mid-update.
+		if (updating)
+			return;
+		updating = true;
+
+		var composite = (MidiCompositeEvent)prop.GetValue(target);
+		// SysEx events show only the read-only text and the edit button; other kinds show the
+		// value field and data type.
+		bool gonify_sysEx = composite.Kind == MidiCompositeEventKind.SysEx;
+		if (gonify_sysEx)
+		{
+			sysEx.Text = composite.SysExData;
+			value = composite.SysExData;
+		}
+		else
+		{
+			// Update value
+			textField.SetText(composite.Text);
+			textField.SetKind(composite.Kind);
+			textField.SetValue(composite.FirstData);
+			dataType.SetIncludeNone(composite.IsFlagged);
+			dataType.SelectedItem = composite.SecondData;
+			// The data type is enabled only for kinds that take a unit suffix.
+			dataType.Enabled = MidiCompositeEvent2.HasUnitSuffix(composite.Kind);
+		}
+
+		// Update visibility
+		textField.Gone = gonify_sysEx;
+		dataTypeLabel.Gone = gonify_sysEx;
+		dataType.Gone = gonify_sysEx;
+
+		sysEx.Gone = !gonify_sysEx;
+		sysExBtn.Gone = !gonify_sysEx;
+
+		updating = false;
+	}
+
+
+	// Message handler
+	protected void OnEditorChanged()
+	{
+		if (updating)
+			return;
+		updating = true;
+
+		// Which constructor is used depends on visibility, which UpdateFromProperty keeps in step
+		// with the event kind.
+		if (sysEx.Gone)
+		{
+			prop.SetValue(target, new MidiCompositeEvent(textField.GetValue(), dataType.SelectedItem));
+		}
+		else
+		{
+			// Uses the cached value, since the sysEx field is read-only and is updated only
+			// through the hex dialog.
+			prop.SetValue(target, new MidiCompositeEvent(value));
+		}
+
+		updating = false;
+	}
+
+	// Sysex button handler
+	private void OnEditSysEx()
+	{
+		var relayArgs = new DebugLog();
+
+		// Context for the dialog is added only when the target exposes a binding slot editor.
+		var slot = (target as IEditorHost)?.GetEditor() as BindingSlot;
+		if (slot != null)
+		{
+			relayArgs.Add("destination", slot.ReadSourceValue());
+			relayArgs.Add(StringDecoder.GetString(1410064828), slot.GetTitle());
+			relayArgs.Add("defaults", new MidiGenerator());
+		}
+
+		var dlg = new HexEditDialog(value, relayArgs);
+		if (dlg.DoModal())
+		{
+			value = dlg.GetText();
+			sysEx.Text = dlg.GetText();
+			// Writes the edited data back to the property through the normal change path.
+			OnEditorChanged();
+		}
+	}
+
+	private readonly SelectorView textField;
+	private readonly ChannelComboBox dataType;
+	private readonly TextField sysEx;
+	private readonly Button sysExBtn;
+	private readonly Label dataTypeLabel;
+	private object target;
+	private PropertyInfo prop;
+	private bool updating;
+	private string value;
+}

@@ -1,0 +1,86 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Text;
+using Topten.GuiKit;
+
+public sealed class NewRackDialog : Dialog
+{
+    ListBox<string> templateList;
+    TextView descriptionText;
+    TextField nameField;
+    string m_TemplateName;
+    public static string PlacementKey;
+
+    protected override void OnWillClose()
+    {
+        PlacementKey = Placement;
+        base.OnWillClose();
+    }
+
+    public string GetSelectedItem()
+    {
+        return m_TemplateName;
+    }
+
+    public string GetFullPath()
+    {
+        return Path.Combine(AppHost.GetCurrent().GetRacksFolder(), nameField.Text + StringDecoder.GetString(1409970168));
+    }
+
+    protected override void OnOK()
+    {
+        // With no template selected, OK does nothing and the dialog stays open, with no message.
+        if (templateList.SelectedIndex < 0)
+            return;
+
+        // Recorded before the name checks, so the selection is kept even when validation rejects
+        // the name.
+        m_TemplateName = templateList.SelectedItem;
+
+        if (string.IsNullOrWhiteSpace(nameField.Text))
+        {
+            MessageBox.Information(Localizer.Translate(StringDecoder.GetString(1409969683), null));
+            return;
+        }
+
+        if (!Directory.Exists(AppHost.GetCurrent().GetRacksFolder()))
+            Directory.CreateDirectory(AppHost.GetCurrent().GetRacksFolder());
+
+        // The name must be a bare file name, since it is joined onto the racks folder.
+        if (nameField.Text.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || nameField.Text.Contains(Path.DirectorySeparatorChar))
+        {
+            MessageBox.Information(Localizer.Translate(StringDecoder.GetString(1409969715), null));
+            return;
+        }
+
+        // Checked before the overwrite prompt, so a path the session is using is refused outright
+        // rather than offered for overwrite.
+        if (AppHost.GetCurrent().GetSession().CheckPathInUse(GetFullPath()))
+        {
+            MessageBox.Information(Localizer.Translate(StringDecoder.GetString(1409969791), null));
+            return;
+        }
+
+        if (File.Exists(GetFullPath()))
+        {
+            // Answering no keeps the dialog open.
+            if (!MessageBox.PromptYesNo(Localizer.Translate(StringDecoder.GetString(1409969832), null)))
+                return;
+        }
+
+        base.OnOK();
+    }
+
+    static string GetBaseName(string item, int index)
+    {
+        if (item == null)
+            return Localizer.Translate(StringDecoder.GetString(1410052098), null);
+        return Path.GetFileNameWithoutExtension(item);
+    }
+
+    static void OpenFolder()
+    {
+        Platform.OpenFolderInShell(AppHost.GetCurrent().GetTemplatesFolder());
+    }
+}

@@ -1,0 +1,102 @@
+using System;
+
+#pragma warning disable 1591, 108, 114
+
+/// <summary>
+/// Managed mirror of a native list entry; every setter caches the value here and pushes it to
+/// native code, so getters read the cache rather than querying native state.
+/// </summary>
+public sealed class ObservedNode : RegisteredListItem, IHandleSource
+{
+    private readonly FlagStore scope;
+    private readonly string label;
+    private readonly bool isActive;
+    private string currentTag;
+    private IHandleSource parent;
+    private bool isLocked;
+    
+    public ObservedNode(FlagStore flags, string name) : base(NativeInterop.Interop_Construct(NativeFunction.ObservedNode_Create, 0))
+    {
+        // The assignments inside the calls store each field before it is sent, so the cache and
+        // native copy start equal.
+        InvokeNative(0, (scope = flags).GetHandle3());
+        InvokeNative(1, label = name);
+        // isActive is read once here and never refreshed, so later flag changes are not reflected.
+        InvokeNative(2, isActive = flags.IsFlagSet(true, name));
+    }
+    
+    public FlagStore GetScope()
+    {
+        return scope;
+    }
+
+    public string GetLabel()
+    {
+        return label;
+    }
+
+    public bool IsActive()
+    {
+        return isActive;
+    }
+
+    public string GetCurrentTag()
+    {
+        return currentTag;
+    }
+
+    public void SetCurrentTag(string tag)
+    {
+        InvokeNative(3, currentTag = tag);
+    }
+
+    public bool HasPendingUpdates()
+    {
+        return InvokeNative(4) != IntPtr.Zero;
+    }
+
+    public void Subscribe(Action<MidiMessage> handler)
+    {
+        // The delegate wraps each packet into a MidiMessage before calling the handler.
+        var __callback__ = new PackedHeaderCallback(Forward);
+        Subscribe(__callback__);
+        // KeepAlive only spans this call; the native side may still hold the delegate afterwards.
+        GC.KeepAlive(__callback__);
+
+        #region void Forward(MidiEventPacket packet)
+        void Forward(MidiEventPacket packet)
+        {
+            handler(new MidiMessage(ref packet));
+        }
+        #endregion
+    }
+    public void Subscribe(PackedHeaderCallback callback)
+    {
+        InvokeNative(5, callback);
+    }
+
+    public IHandleSource GetParent()
+    {
+        return parent;
+    }
+
+    public void SetParent(IHandleSource value)
+    {
+        InvokeNative(7, HandleExtensions.ToHandle(parent = value));
+    }
+
+    public bool IsLocked()
+    {
+        return isLocked;
+    }
+
+    public void SetLocked(bool value)
+    {
+        InvokeNative(8, isLocked = value);
+    }
+
+    IntPtr IHandleSource.GetHandle2()
+    {
+        return InvokeNative(6);
+    }
+}

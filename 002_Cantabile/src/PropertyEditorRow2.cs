@@ -1,0 +1,70 @@
+using System.Reflection;
+using Topten.GuiKit;
+
+public sealed class PropertyEditorRow2 : LinearLayout, IOptionBound
+{
+	private bool updating;
+
+	private object target;
+
+	private PropertyInfo property;
+
+	private SourceLineAttribute attribute;
+
+	private ParsedTextField valueField;
+
+	private Button editButton;
+
+	public PropertyEditorRow2(object obj, PropertyInfo prop, SourceLineAttribute project)
+		: base(Orientation.Horizontal)
+	{
+		target = obj;
+		property = prop;
+		attribute = project;
+		base.Spacing = 5.0;
+		ParsedTextField textField = new ParsedTextField();
+		textField.TextChanged = delegate
+		{
+			// The updating flag keeps programmatic text changes from writing back to the property.
+			if (!updating)
+			{
+				updating = true;
+				property.SetValue(target, valueField.GetParsedValue());
+				updating = false;
+			}
+		};
+		textField.Width = -1.0;
+		valueField = textField;
+		Button button = new Button(StringDecoder.GetString(1409939918));
+		button.MinHeight = 22.0;
+		button.Height = -1.0;
+		button.Click = delegate
+		{
+			ValueEntryDialog dialog = new ValueEntryDialog(valueField.GetParsedValue());
+			if (dialog.DoModal())
+			{
+				valueField.SetParsedValue(dialog.GetValue());
+			}
+		};
+		editButton = button;
+		base.InitSubViews = new View[2]
+		{
+			textField,
+			button
+		};
+		__na036eb62465f43cbecd4c884();
+	}
+
+	/// <summary>
+	/// Loads the property value into the field without triggering a write-back.
+	/// </summary>
+	public void __na036eb62465f43cbecd4c884()
+	{
+		if (!updating)
+		{
+			updating = true;
+			valueField.SetParsedValue((ObjectOrNumber)property.GetValue(target));
+			updating = false;
+		}
+	}
+}

@@ -1,0 +1,127 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Topten.JsonKit;
+
+internal sealed partial class RackIndexModule : MessageBase, IValueLookup
+{
+    private IPluginEditor _rackHeadController;
+    /// <summary>
+    /// Holds either an int index or a string view name; null is also kept as is.
+    /// </summary>
+    private object _rackIndex = 0;
+
+    public RackIndexModule() : base("rackView", Localizer.Translate("CantabileRackView", null))
+    {
+    }
+
+    public RackIndexModule(IPluginEditor rackHeadController) : this()
+    {
+        _rackHeadController = rackHeadController;
+        // Only the editor-bound instance listens for rack index changes; Detach removes the
+        // handler.
+        AppHost.GetCurrent().RackIndexChanged.Notifying(InvalidateIndex, 0);
+        InvalidateIndex();
+    }
+
+    public override IAliasable CreateCopy(IPluginEditor editor, bool forLayout)
+    {
+        return new RackIndexModule(editor);
+    }
+
+    public override void Detach()
+    {
+        AppHost.GetCurrent().RackIndexChanged.RemoveNotifying(InvalidateIndex);
+        base.Detach();
+    }
+    
+    [Json("rackIndex")]
+    [SourceLine("Rack", 52, Scope = ParameterEditorKind.SpecialString)]
+    public object RackIndex
+    {
+        get => _rackIndex;
+        set
+        {
+            // Numeric values from JSON or editors are normalised to int; strings stay as view
+            // names.
+            if (value != null && !(value is string))
+            {
+                value = Convert.ChangeType(value, typeof(int));
+            }
+            _rackIndex = value;
+            InvalidateIndex();
+        }
+    }
+
+    public override string DisplayName
+    {
+        get
+        {
+            if (_rackHeadController != null)
+            {
+                // Format and parse use a base of 1, so index 0 is shown as the first rack.
+                return LabelFormatter.Format(Localizer.Translate("RackViewFiedls", null), _rackIndex, 1, false);
+            }
+
+            return base.DisplayName;
+        }
+    }
+
+    class RackIndexAccessor : IKeyValueStore
+    {
+        private RackIndexModule _self;
+
+        public RackIndexAccessor(RackIndexModule self)
+        {
+            _self = self;
+        }
+
+        public string GetKeyName()
+        {
+            return LabelFormatter.Format(Localizer.Translate("RackViewFiedls", null), _self.RackIndex, 1, true);
+        }
+
+        public void SetKeyName(string value)
+        {
+            _self.RackIndex = LabelFormatter.Parse(value, 1);
+        }
+
+        /// <summary>
+        /// Named rack views come first, then a separator if any exist, then the 16 numbered racks.
+        /// </summary>
+        public IEnumerable<(string, string)> GetEntries()
+        {
+            var layout = AppHost.GetCurrent().GetCurrentLayout();
+            if (layout != null)
+            {
+                bool any = false;
+                foreach (var rack in layout.GetAllViews().OfType<RackHost2>())
+                {
+                    yield return (rack.GetName(), rack.GetName());
+                    any = true;
+                }
+
+                if (any)
+                {
+                    yield return ("-", "-");
+                }
+            }
+
+            for (int i = 0; i < 16; i++)
+            {
+                yield return (LabelFormatter.Format(Localizer.Translate("RackViewFiedls", null), i, 1, true), LabelFormatter.Format(Localizer.Translate("RackViewFiedls", null), i, 1, false));
+            }
+        }
+    }
+
+    object IValueLookup.LookupValue(string fieldName)
+    {
+        if (fieldName == "RackIndex")
+        {
+            return new RackIndexAccessor(this);
+        }
+
+        // Only the RackIndex field offers a lookup.
+        throw new NotSupportedException();
+    }
+}

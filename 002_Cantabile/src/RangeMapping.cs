@@ -1,0 +1,403 @@
+using System;
+using Cantabile.Core;
+using Topten.JsonKit;
+
+[DualName("valueToValue", "Range")]
+internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, FilterHost
+{
+    private ParameterValueType sourceValueType;
+    private ParameterValueType targetValueType;
+    private Range2 sourceRange;
+    private Range2 sourceRangeFull;
+    private Range2 targetRange;
+    private Range2 targetRangeFull;
+    public RangeMapping()
+    {
+        this.processor = new DeviceHandle(this.adav);
+    }
+    [JsonAttribute("jumpPrevention")]
+    [SourceLine("Prevent Jumps", 172, Scope = ParameterEditorKind.Boolean)]
+    public bool JumpPrevention
+    {
+        get
+        {
+            return this.adav.syb;
+        }
+        set
+        {
+            this.adav.syb = value;
+            this.Complete();
+        }
+    }
+    [JsonAttribute("sourceRange")]
+    [SourceLine("Source Range", 187, Scope = ParameterEditorKind.NumericRange)]
+    public Range2 SourceRange
+    {
+        get
+        {
+            return this.sourceRange;
+        }
+        set
+        {
+            this.sourceRange = value;
+            this.Complete();
+        }
+    }
+    /// <summary>
+    /// The Full ranges do not call Complete. They are set while the sink is attached, and
+    /// OnSinkAttached then calls OnConnected itself.
+    /// </summary>
+    [JsonAttribute("sourceRangeFull")]
+    public Range2 SourceRangeFull
+    {
+        get
+        {
+            return this.sourceRangeFull;
+        }
+        set
+        {
+            this.sourceRangeFull = value;
+        }
+    }
+    [JsonAttribute("targetRange")]
+    [SourceLine("Target Range", 209, Scope = ParameterEditorKind.NumericRange)]
+    public Range2 TargetRange
+    {
+        get
+        {
+            return this.targetRange;
+        }
+        set
+        {
+            this.targetRange = value;
+            this.Complete();
+        }
+    }
+    [JsonAttribute("targetRangeFull")]
+    public Range2 TargetRangeFull
+    {
+        get
+        {
+            return this.targetRangeFull;
+        }
+        set
+        {
+            this.targetRangeFull = value;
+        }
+    }
+    [JsonAttribute("outOfRangeMode")]
+    [SourceLine("Out of Range", 231, Scope = ParameterEditorKind.Popup)]
+    public OutOfRangeMode OutOfRangeMode
+    {
+        get
+        {
+            return this.adav.sxu;
+        }
+        set
+        {
+            this.adav.sxu = value;
+            this.Complete();
+        }
+    }
+    [JsonAttribute("curveKind")]
+    [SourceLine("Curve Kind", 246, Scope = ParameterEditorKind.Popup)]
+    public CurveKind CurveKind
+    {
+        get
+        {
+            return this.adav.sxv;
+        }
+        set
+        {
+            this.adav.sxv = value;
+            this.Complete();
+        }
+    }
+    [JsonAttribute("curveAmount")]
+    public double CurveAmount
+    {
+        get
+        {
+            return this.adav.sxw;
+        }
+        set
+        {
+            this.adav.sxw = value;
+            this.Complete();
+        }
+    }
+    [SourceLine("Curve", 271, Scope = ParameterEditorKind.CurveShape, Hint = "curve")]
+    public CurveSetting Curve
+    {
+        get
+        {
+            return new CurveSetting(this.adav.sxv, this.adav.sxw);
+        }
+        set
+        {
+            this.adav.sxv = value.Kind;
+            this.adav.sxw = value.Value;
+            this.Complete();
+        }
+    }
+    /// <summary>
+    /// Returns false for Slide out-of-range mode and for the Select and InverseSelect curves. Every
+    /// other combination returns true.
+    /// </summary>
+    public override bool IsOpen()
+    {
+        if (this.OutOfRangeMode == Cantabile.Core.OutOfRangeMode.Slide)
+        {
+            return false;
+        }
+        if (this.CurveKind == CurveKind.InverseSelect)
+        {
+            return false;
+        }
+        if (this.CurveKind == CurveKind.Select)
+        {
+            return false;
+        }
+        return true;
+    }
+    /// <summary>
+    /// Builds the reverse mapping: source and target ranges are swapped and the curve kind is
+    /// inverted. Jump prevention is off and out-of-range values are discarded.
+    /// </summary>
+    public override IPluginSlot GetParent()
+    {
+        return new RangeMapping() { JumpPrevention = false, SourceRange = this.TargetRange, SourceRangeFull = this.TargetRangeFull, TargetRange = this.SourceRange, TargetRangeFull = this.SourceRangeFull, OutOfRangeMode = Cantabile.Core.OutOfRangeMode.Discard, CurveKind = CurveMapping.GetInverseCurveKind(this.CurveKind), CurveAmount = this.CurveAmount, };
+    }
+    /// <summary>
+    /// Recognises four keys. The first two return null when there is no sink. Any other key throws
+    /// NotImplementedException.
+    /// </summary>
+    object IValueLookup.LookupValue(string a)
+    {
+        if (a == StringDecoder.GetString(1410072198))
+        {
+            return this.GetSink()?.GetHost();
+        }
+        if (a == StringDecoder.GetString(1410072238))
+        {
+            return this.GetSink()?.__n51e568dceccab63a5672015c();
+        }
+        if (a == StringDecoder.GetString(1410072278))
+        {
+            return new RangeMapping.CurveKindOption(this);
+        }
+        if (a == StringDecoder.GetString(1410068751))
+        {
+            return new RangeMapping.OutOfRangeModeOption(this);
+        }
+        throw new NotImplementedException();
+    }
+    /// <summary>
+    /// Every key passes except one, which passes only while the curve kind is not None.
+    /// </summary>
+    bool FilterHost.__n330f8827158b905968505bcf(string a)
+    {
+        return !(a == StringDecoder.GetString(1410064999)) || this.adav.sxv != CurveKind.None;
+    }
+    /// <summary>
+    /// Works on copies of the ranges, so the stored user values stay unconverted.
+    /// </summary>
+    protected override void OnConnected()
+    {
+        var sourceRange = this.sourceRange;
+        var targetRange = this.targetRange;
+        if (sourceValueType == ParameterValueType.GainLevel)
+        {
+            // On gain-level values, a float.MaxValue end is replaced by Engine.rly(1d) before
+            // conversion.
+            if (sourceRange.aedr == float.MaxValue)
+            {
+                sourceRange.aedr = (float)Engine.rly(1d);
+            }
+            if (sourceRange.aeds == float.MaxValue)
+            {
+                sourceRange.aeds = (float)Engine.rly(1d);
+            }
+        }
+        if (targetValueType == ParameterValueType.GainLevel)
+        {
+            if (targetRange.aedr == float.MaxValue)
+            {
+                targetRange.aedr = (float)Engine.rly(1d);
+            }
+            if (targetRange.aeds == float.MaxValue)
+            {
+                targetRange.aeds = (float)Engine.rly(1d);
+            }
+        }
+        // Conversion must come after the substitution above, so the replaced ends are converted
+        // too.
+        sourceRange.aedr = SourceToInternal(sourceRange.aedr);
+        sourceRange.aeds = SourceToInternal(sourceRange.aeds);
+        targetRange.aedr = TargetToInternal(targetRange.aedr);
+        targetRange.aeds = TargetToInternal(targetRange.aeds);
+        this.adav.sxx = sourceRange.aedr;
+        this.adav.sxy = sourceRange.aeds;
+        this.adav.sxz = targetRange.aedr;
+        this.adav.sya = targetRange.aeds;
+        this.adav.syc = ReadGainPointer(this.sourceValueType);
+        this.adav.syd = ReadGainPointer(this.targetValueType);
+        // Pushes the full state to the processor before the base connect runs.
+        this.processor.SetValue(this.adav);
+        base.OnConnected();
+    }
+    protected override NativeValueControl CreateHandle()
+    {
+        return this.processor;
+    }
+    protected override void OnSinkAttached()
+    {
+        // Types are reset first. A missing host or target then leaves its conversion as a
+        // pass-through.
+        this.sourceValueType = ParameterValueType.None;
+        this.targetValueType = ParameterValueType.None;
+        var source = this.GetSink().GetHost();
+        if (source != null)
+        {
+            var range = source.GetRoute();
+            // When the route differs from the stored full range, the working range resets to the
+            // whole route. When it matches, the user's sub-range is kept. The field is written
+            // directly, so Complete is not called.
+            if (range != this.SourceRangeFull)
+            {
+                this.SourceRangeFull = range;
+                this.sourceRange = range;
+            }
+            this.sourceValueType = source.__n5ffd59783d3ddfa600275d0f();
+        }
+        var target = this.GetSink().__n51e568dceccab63a5672015c();
+        if (target != null)
+        {
+            var range = target.GetRoute();
+            if (range != this.TargetRangeFull)
+            {
+                this.TargetRangeFull = range;
+                this.targetRange = range;
+            }
+            this.targetValueType = target.__n5ffd59783d3ddfa600275d0f();
+        }
+        // Re-runs OnConnected so the processor picks up the new ranges and value types.
+        this.OnConnected();
+        base.OnSinkAttached();
+    }
+    protected override void ResetCore()
+    {
+        // Jump prevention requires a readable target. Without one, this throws
+        // ValidationException. The sink and its target must be non-null here.
+        if ((this.adav.syb && !this.GetSink().__n51e568dceccab63a5672015c().CanRead()))
+        {
+            throw new ValidationException(Localizer.Translate(StringDecoder.GetString(1410065106), null));
+        }
+        base.ResetCore();
+    }
+    /// <summary>
+    /// Only GainLevel values are converted. All other types pass through unchanged.
+    /// </summary>
+    private double SourceToInternal(double a)
+    {
+        if (this.sourceValueType == ParameterValueType.GainLevel)
+        {
+            return Engine.rlx(a);
+        }
+        return a;
+    }
+    private double TargetToInternal(double a)
+    {
+        if (this.targetValueType == ParameterValueType.GainLevel)
+        {
+            return Engine.rlx(a);
+        }
+        return a;
+    }
+    private double TargetFromInternal(double a)
+    {
+        if (this.targetValueType == ParameterValueType.GainLevel)
+        {
+            return Engine.rly(a);
+        }
+        return a;
+    }
+    /// <summary>
+    /// Writes go through the owner's property, so Complete runs on every change.
+    /// </summary>
+    private sealed class OutOfRangeModeOption : IKeyedItems
+    {
+        private RangeMapping owner;
+        public OutOfRangeModeOption(RangeMapping a)
+        {
+            this.owner = a;
+        }
+        public object GetMode()
+        {
+            return this.owner.OutOfRangeMode;
+        }
+        public void SetMode(object a)
+        {
+            this.owner.OutOfRangeMode = (Cantabile.Core.OutOfRangeMode)a;
+        }
+        public System.Collections.Generic.IEnumerable<object> GetItems()
+        {
+            yield return Cantabile.Core.OutOfRangeMode.Clamp;
+            yield return Cantabile.Core.OutOfRangeMode.Discard;
+            yield return Cantabile.Core.OutOfRangeMode.Slide;
+        }
+        public string GetItemKey(object a)
+        {
+            switch ((Cantabile.Core.OutOfRangeMode)a)
+            {
+                case Cantabile.Core.OutOfRangeMode.Clamp:
+                    {
+                        return Localizer.Translate(StringDecoder.GetString(1410065064), null);
+                    }
+                case Cantabile.Core.OutOfRangeMode.Discard:
+                    {
+                        return Localizer.Translate(StringDecoder.GetString(1410065076), null);
+                    }
+                case Cantabile.Core.OutOfRangeMode.Slide:
+                    {
+                        return Localizer.Translate(StringDecoder.GetString(1410065094), null);
+                    }
+                // A mode not in GetItems throws.
+                default:
+                    {
+                        throw new NotImplementedException();
+                    }
+            }
+        }
+    }
+    private sealed class CurveKindOption : IKeyedItems
+    {
+        private RangeMapping owner;
+        public CurveKindOption(RangeMapping a)
+        {
+            this.owner = a;
+        }
+        public object GetMode()
+        {
+            return this.owner.CurveKind;
+        }
+        public void SetMode(object a)
+        {
+            this.owner.CurveKind = (Cantabile.Core.CurveKind)a;
+        }
+        public System.Collections.Generic.IEnumerable<object> GetItems()
+        {
+            yield return Cantabile.Core.CurveKind.None;
+            yield return Cantabile.Core.CurveKind.ExpandCompress;
+            yield return Cantabile.Core.CurveKind.Enhance;
+            yield return Cantabile.Core.CurveKind.InverseExpandCompress;
+            yield return Cantabile.Core.CurveKind.InverseEnhance;
+            yield return Cantabile.Core.CurveKind.Select;
+            yield return Cantabile.Core.CurveKind.InverseSelect;
+        }
+        public string GetItemKey(object a)
+        {
+            return CurveMapping.GetDisplayName((Cantabile.Core.CurveKind)a);
+        }
+    }
+}

@@ -1,0 +1,61 @@
+/// <summary>
+/// Web routes that report the engine state and start, stop or restart it.
+/// </summary>
+sealed class ServiceController : HttpRouter
+{
+    public ServiceController()
+    {
+    }
+
+    public override void OnEnter()
+    {
+        base.OnEnter();
+    }
+
+    public override void OnLeave()
+    {
+        base.OnLeave();
+    }
+
+    [PlaylistLabel]
+    [Name("/")]
+    private object GetStatus()
+    {
+        return new ValueHolder<bool>(AppHost.GetEngine().IsRunning());
+    }
+
+    [SwitchToCommandDescriptor]
+    [Name("/start")]
+    private void Start()
+    {
+        AppHost.GetEngine().Start();
+    }
+
+    [SwitchToCommandDescriptor]
+    [Name("/stop")]
+    private void Stop()
+    {
+        AppHost.GetEngine().Stop();
+    }
+
+    [SwitchToCommandDescriptor]
+    [Name("/restart")]
+    private void Restart()
+    {
+        AppHost.GetEngine().Restart();
+    }
+
+    [SwitchToCommandDescriptor]
+    [Name("/startStop")]
+    private void StartStop()
+    {
+        // Acts on the state at the moment of the request; if the state changes between the check
+        // and the call, the opposite action still runs.
+        if (AppHost.GetEngine().IsRunning())
+        {
+            AppHost.GetEngine().Stop();
+            return;
+        }
+        AppHost.GetEngine().Start();
+    }
+}

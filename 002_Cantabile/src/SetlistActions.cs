@@ -1,0 +1,179 @@
+using System.IO;
+
+internal sealed partial class ControlHandle : HandleBase<ControlHandle.ControlArgs>
+{
+    /// <summary>
+    /// Each handle creates its native object first, passing a zero pointer, and only then applies
+    /// its arguments through Initialize, so the arguments always reach an object that already
+    /// exists.
+    /// </summary>
+    public ControlHandle(ControlHandle.ControlArgs a) : base(NativeObjects.Create(NativeObjectType.Control, System.IntPtr.Zero))
+
+    {
+        base.Initialize(a);
+    }
+}
+
+internal sealed partial class ClipHandle : HandleBase<ClipHandle.ClipArgs>
+{
+    public ClipHandle(ClipHandle.ClipArgs a) : base(NativeObjects.Create(NativeObjectType.Clip, System.IntPtr.Zero))
+    {
+        base.Initialize(a);
+    }
+}
+
+internal sealed partial class FilterHandle : HandleBase<FilterHandle.FilterArgs>
+{
+    public FilterHandle(FilterHandle.FilterArgs a) : base(NativeObjects.Create(NativeObjectType.Filter, System.IntPtr.Zero))
+    {
+        base.Initialize(a);
+    }
+}
+
+internal sealed partial class TrackHandle : HandleBase<TrackHandle.TrackArgs>
+{
+    public TrackHandle(TrackHandle.TrackArgs a) : base(NativeObjects.Create(NativeObjectType.Track, System.IntPtr.Zero))
+    {
+        base.Initialize(a);
+    }
+}
+
+internal sealed partial class ModuleHandle : HandleBase<ModuleHandle.ModuleArgs>
+{
+    public ModuleHandle(ModuleHandle.ModuleArgs a) : base(NativeObjects.Create(NativeObjectType.Module, System.IntPtr.Zero))
+
+    {
+        base.Initialize(a);
+    }
+}
+
+internal sealed partial class PluginHandle : HandleBase<PluginHandle.PluginArgs>
+{
+    public PluginHandle(PluginHandle.PluginArgs a) : base(NativeObjects.Create(NativeObjectType.Plugin, System.IntPtr.Zero))
+    {
+        base.Initialize(a);
+    }
+}
+
+/// <summary>
+/// Shared base for the handles that take a raw native pointer; it only forwards that pointer to
+/// NativeHandleBase.
+/// </summary>
+internal class HandleBase<T0>: NativeHandleBase<T0> where T0 : struct
+{
+	public
+	HandleBase(nint a) : base(a)
+	{
+	}
+}
+
+internal sealed partial class MixerHandle : NativeHandleBase<MixerHandle.MixerArgs>
+{
+    /// <summary>
+    /// Derives from NativeHandleBase directly rather than HandleBase, yet follows the same
+    /// create-then-initialize order as the other handles.
+    /// </summary>
+    public MixerHandle(MixerHandle.MixerArgs a) : base(NativeObjects.Create(NativeObjectType.Mixer, System.IntPtr.Zero))
+
+    {
+        base.Initialize(a);
+    }
+}
+
+internal sealed partial class ScriptHandle : HandleBase<ScriptHandle.ScriptArgs>
+{
+    public ScriptHandle(ScriptHandle.ScriptArgs a) : base(NativeObjects.Create(NativeObjectType.Script, System.IntPtr.Zero))
+    {
+        base.Initialize(a);
+    }
+}
+
+internal sealed partial class SurfaceHandle : HandleBase<SurfaceHandle.SurfaceArgs>
+{
+    public SurfaceHandle(SurfaceHandle.SurfaceArgs a) : base(NativeObjects.Create(NativeObjectType.Surface, System.IntPtr.Zero))
+    {
+        base.Initialize(a);
+    }
+}
+
+internal sealed partial class TimerHandle : HandleBase<TimerHandle.TimerArgs>
+{
+    public TimerHandle(TimerHandle.TimerArgs a) : base(NativeObjects.Create(NativeObjectType.Timer, System.IntPtr.Zero))
+    {
+        base.Initialize(a);
+    }
+}
+
+internal sealed partial class WindowHandle : HandleBase<WindowHandle.WindowArgs>
+{
+    public WindowHandle(WindowHandle.WindowArgs a) : base(NativeObjects.Create(NativeObjectType.Window, System.IntPtr.Zero))
+    {
+        base.Initialize(a);
+    }
+}
+
+internal sealed partial class CommandHandle : HandleBase<CommandHandle.CommandArgs>
+{
+    public CommandHandle(CommandHandle.CommandArgs a) : base(NativeObjects.Create(NativeObjectType.Command, System.IntPtr.Zero))
+    {
+        base.Initialize(a);
+    }
+	
+	/// <summary>
+	/// Maps each switch-to-command mode to its localized label; any value not listed, including an
+	/// undefined cast, falls through to the shared fallback string.
+	/// </summary>
+	public static string GetModeDisplayName(Cantabile.Core.SwitchToCommandMode a)
+	{
+		switch (a)
+		{
+			case Cantabile.Core.SwitchToCommandMode.IfTrue:
+				// The null-forgiving operator asserts Translate returns a string here; a null
+				// result would reach callers unchecked.
+				return Localizer.Translate(StringTable.Get(983844662), null)!;
+			case Cantabile.Core.SwitchToCommandMode.IfFalse:
+				return Localizer.Translate(StringTable.Get(983844676), null)!;
+			case Cantabile.Core.SwitchToCommandMode.OnTrueEdge:
+				return Localizer.Translate(StringTable.Get(983844693), null)!;
+			case Cantabile.Core.SwitchToCommandMode.OnFalseEdge:
+				return Localizer.Translate(StringTable.Get(983844710), null)!;
+			case Cantabile.Core.SwitchToCommandMode.OnEdge:
+				return Localizer.Translate(StringTable.Get(983844722), null)!;
+			case Cantabile.Core.SwitchToCommandMode.RepeatWhileTrue:
+				return Localizer.Translate(StringTable.Get(983842969), null)!;
+			case Cantabile.Core.SwitchToCommandMode.RepeatWhileFalse:
+				return Localizer.Translate(StringTable.Get(983842977), null)!;
+		}
+
+		// Same fallback entry as GetModeDescription, so an unknown mode gets one identical text
+		// for both label and description.
+		return Localizer.Translate(StringTable.Get(983881452), null)!;
+	}
+
+	/// <summary>
+	/// Gives the longer localized explanation for each mode; keep its cases in step with
+	/// GetModeDisplayName when a mode is added.
+	/// </summary>
+	public static string GetModeDescription(Cantabile.Core.SwitchToCommandMode a)
+	{
+		switch (a)
+		{
+			case Cantabile.Core.SwitchToCommandMode.IfTrue:
+				return Localizer.Translate(StringTable.Get(983843016), null)!;
+			case Cantabile.Core.SwitchToCommandMode.IfFalse:
+				return Localizer.Translate(StringTable.Get(983843011), null)!;
+			case Cantabile.Core.SwitchToCommandMode.OnTrueEdge:
+				return Localizer.Translate(StringTable.Get(983843028), null)!;
+			case Cantabile.Core.SwitchToCommandMode.OnFalseEdge:
+				return Localizer.Translate(StringTable.Get(983843055), null)!;
+			case Cantabile.Core.SwitchToCommandMode.OnEdge:
+				return Localizer.Translate(StringTable.Get(983843040), null)!;
+			case Cantabile.Core.SwitchToCommandMode.RepeatWhileTrue:
+				return Localizer.Translate(StringTable.Get(983843056), null)!;	
+			case Cantabile.Core.SwitchToCommandMode.RepeatWhileFalse:
+				return Localizer.Translate(StringTable.Get(983842845), null)!;
+		}
+
+		return Localizer.Translate(StringTable.Get(983881452), null)!;
+	}
+}

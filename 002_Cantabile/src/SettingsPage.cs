@@ -1,0 +1,20 @@
+/// <summary>
+/// Settings page that re-binds its model to the host's current settings whenever they change.
+/// </summary>
+internal sealed class SettingsPage : BindingPanelBase
+{
+	private AppHost host;
+
+	public SettingsPage(AppHost a) : base(StringDecoder.GetString(1410066024), StringDecoder.GetString(1410066051))
+	{
+		host = a;
+		// The listener is added and never removed here, so the host keeps this page alive.
+		host.Events.AddListener(OnSettingsChanged, 0);
+		SetModel(host.GetCurrentSettings());
+	}
+
+	private void OnSettingsChanged()
+	{
+		SetModel(host.GetCurrentSettings());
+	}
+}

@@ -1,0 +1,55 @@
+using System;
+using Cantabile;
+using Cantabile.Core;
+using Topten.JsonKit;
+
+[DualName("valueToSwitch", "Value to Switch")]
+internal sealed partial class SettingsPanel : ComparisonConditionBase
+{
+    public SettingsPanel() 
+    {
+        appProcessor = new ControlHandle(Settings);
+    }
+
+    protected override void OnConnected()
+    {
+        // Copies the connected condition's mode and three parameters into Settings before the
+        // handle is refreshed, so the handle never shows values from a different condition.
+        Settings.Mode = GetCondition().Parameter;
+        Settings.Parameter1 = GetCondition().Param1;
+        Settings.Parameter2 = GetCondition().Param2;
+        Settings.Parameter3 = GetCondition().Param3;
+        appProcessor.SetValue(Settings);
+        base.OnConnected();
+    }
+
+    protected override NativeValueControl CreateHandle()
+    {
+        return appProcessor;
+    }
+
+    public override string StatusText
+    {
+        get
+        {
+            if (Inverted)
+                return string.Format(Resources.BindingTypes.SuggDescription_ToggleInverted, GetDisplayText());
+            else
+                return GetDisplayText();
+        }
+    }
+
+    [Json("inverted")]
+    [SourceLine("Inverted", 47, Scope = ParameterEditorKind.Boolean)]
+    public bool Inverted
+    {
+        get { return Settings.Inverted; }
+        set 
+        { 
+            Settings.Inverted = value;
+            // Every change to Inverted goes through Complete(), so the flag and the shown text
+            // stay in step.
+            Complete();
+        }
+    }
+}

@@ -1,0 +1,54 @@
+using System.Collections.Generic;
+using Topten.GuiKit;
+
+partial class StartupOptionsPage
+{
+    public override View CreateLayout()
+    {
+        return new LinearLayout(Orientation.Vertical)
+        {
+            Padding = new EdgeInsets(20, -5, 10, 10),
+            InitSubViews = new View[] {
+                new OffsetLabel(Localizer.Translate("Startup", null)),
+                new Label(Localizer.Translate("At Startup:", null)) { MarginBottom = 10 },
+                new LinearLayout(Orientation.Horizontal)
+                {
+                    Height = -2,
+                    MarginBottom = 15,
+                    InitSubViews = new View[] {
+                        new LinearLayout(Orientation.Vertical) { Width = -2, Height = -2 , IsRadioGroup = true, InitSubViews = new View[] {
+                            StartupSong = new RadioButton(Localizer.Translate("_Do Nothing", null)) { Click = () => { PromptReloadSetList.Enabled = ReloadSetListOnEmpty.Enabled = StartupSong.SelectedIndex<4; if (ReloadSetListOnEmpty.Enabled) ReloadSetListOnEmpty.Checked=true;  } },
+                            new RadioButton(Localizer.Translate("_Reload Set List", null)) { Click = () => { PromptReloadSetList.Enabled = ReloadSetListOnEmpty.Enabled = StartupSong.SelectedIndex<4; if (ReloadSetListOnEmpty.Enabled) ReloadSetListOnEmpty.Checked = true; } },
+                            new RadioButton(Localizer.Translate("Play First _Song in Set List", null)) { Click = () => { PromptReloadSetList.Enabled = ReloadSetListOnEmpty.Enabled = StartupSong.SelectedIndex<4; if (ReloadSetListOnEmpty.Enabled) ReloadSetListOnEmpty.Checked = true; } },
+                            new RadioButton(Localizer.Translate("Play _Last Played Song", null)) { Click = () => { PromptReloadSetList.Enabled = ReloadSetListOnEmpty.Enabled = StartupSong.SelectedIndex<4; if (ReloadSetListOnEmpty.Enabled) ReloadSetListOnEmpty.Checked = true; } },
+                            new RadioButton(Localizer.Translate("Play _This File:", null)) { Gone = !AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists), Click = () => { PromptReloadSetList.Enabled = ReloadSetListOnEmpty.Enabled = StartupSong.SelectedIndex<4; if (ReloadSetListOnEmpty.Enabled) ReloadSetListOnEmpty.Checked = true; } },
+                            new RadioButton(Localizer.Translate("Continue Playing _Without Stopping", null)) { Gone = !AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists), Click = () => { PromptReloadSetList.Enabled = ReloadSetListOnEmpty.Enabled = StartupSong.SelectedIndex<4; if (ReloadSetListOnEmpty.Enabled) ReloadSetListOnEmpty.Checked = true; } },
+                            ReloadSetListOnEmpty = new CheckBox(Localizer.Translate("Load Set List, do not start playback", null)) { Gone = !AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists) },
+                            PromptReloadSetList = new CheckBox(Localizer.Translate("Prompt if Set List contains unsaved modifications", null)) { Gone = !AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists), MarginLeft=20 }
+                            } },
+                        new LinearLayout(Orientation.Vertical) { Width = -1, Spacing = 5, InitSubViews = new View[] {
+                            StartupSongFilePath = new TextField { Width = -1, MarginLeft=-50, TextChanged = () => { StartupSong.SelectedIndex = 0; } },
+                            new LinearLayout(Orientation.Horizontal) { Width = -2, Height = -2, Spacing = 5, GravityOverride = Gravity.Right, InitSubViews = new View[] {
+                                new Button(Localizer.Translate("Set to _Current Song", null)) { Click = () => { StartupSongFilePath.Text = AppHost.GetSongDatabase().GetCurrentSong().GetAbsoluteFilePath(); StartupSong.SelectedIndex = 0; }, Enabled = AppHost.GetSongDatabase().GetCurrentSong() != null && !string.IsNullOrEmpty(AppHost.GetSongDatabase().GetCurrentSong().GetAbsoluteFilePath()) },
+                                new Button(Localizer.Translate("_Browse", null)) { 
+                                    Click = () => {
+                                        var dlg = new FileDialog() { 
+                                            Directory = AppHost.GetSongDatabase().GetCurrentSongSetsPath(), 
+                                            LoadFileTypes = new[] { Localizer.Translate("Song Files", null), "*" + AppEnvironment.GetDefaultExtension() }
+                                        };
+                                        if (!DialogHelpers.PromptForFile(dlg))
+                                            return;
+                                        StartupSongFilePath.Text = dlg.FileName;
+                                        StartupSong.SelectedIndex = 0;
+                                    }
+                                }
+                                } }
+                            } }
+                        }
+                },
+                new OffsetLabel(Localizer.Translate("Shutdown", null)),
+                PromptBeforeExit = new CheckBox(Localizer.Translate("Prompt before shutting down", null))
+                }
+        };
+    }
+}

@@ -1,0 +1,211 @@
+using System;
+using Cantabile.Core;
+
+/// <summary>
+/// Trigger settings backed by a native object
+/// </summary>
+internal sealed class TriggerSettings : RegisteredListItem, IHandleSource
+{
+    /// <summary>
+    /// Creates the native object. Managed fields mirror the values sent to it, and the getters
+    /// return those copies without asking the native side.
+    /// </summary>
+    public TriggerSettings()
+        : base(NativeInterop.Interop_Construct(NativeFunction.CreateTriggerSettings, IntPtr.Zero))
+    {
+    }
+
+    IHandleSource _target;
+    bool _enabled = true;
+    bool _active = true;
+    /// <summary>
+    /// These initial values are not sent in the constructor; only the setters pass values across.
+    /// </summary>
+    uint _minValue = 65535u;
+    uint _maxValue = 16777215u;
+    int _channelFilter = -1;
+    int _noteFilter = -1;
+    int _velocityFilter;
+    CurveMapping _action;
+    int _lowerThreshold = -1;
+    int _upperThreshold = -1;
+    ComparisonOperator _comparison = ComparisonOperator.GreaterThanOrEqual;
+    int _sensitivity = 64;
+    bool _isInverted;
+    uint _cachedRevision;
+    IndicatorState _cachedValue;
+    uint _otherCachedRevision;
+    IndicatorState _otherCachedValue;
+
+    public IHandleSource GetTarget()
+    {
+        return _target;
+    }
+
+    public void SetTarget(IHandleSource value)
+    {
+        // The field is assigned before the native call, so the getter returns the new value even
+        // if the call fails. Each property uses its own fixed slot number; 7, 12, 13 and 17 are
+        // taken by the handle, the two reads and Reset.
+        CallNative(16, HandleExtensions.ToHandle(_target = value));
+    }
+
+    public bool GetEnabled()
+    {
+        return _enabled;
+    }
+
+    public void SetEnabled(bool value)
+    {
+        CallNative(0, _enabled = value);
+    }
+
+    public bool GetActive()
+    {
+        return _active;
+    }
+
+    public void SetActive(bool value)
+    {
+        CallNative(1, _active = value);
+    }
+
+    public uint GetMinValue()
+    {
+        return _minValue;
+    }
+
+    public void SetMinValue(uint value)
+    {
+        CallNative(2, (long)(_minValue = value));
+    }
+
+    public uint GetMaxValue()
+    {
+        return _maxValue;
+    }
+
+    public void SetMaxValue(uint value)
+    {
+        CallNative(3, (long)(_maxValue = value));
+    }
+
+    public int GetChannelFilter()
+    {
+        return _channelFilter;
+    }
+
+    public void SetChannelFilter(int value)
+    {
+        CallNative(4, _channelFilter = value);
+    }
+
+    public int GetNoteFilter()
+    {
+        return _noteFilter;
+    }
+
+    public void SetNoteFilter(int value)
+    {
+        CallNative(5, _noteFilter = value);
+    }
+
+    public int GetVelocityFilter()
+    {
+        return _velocityFilter;
+    }
+
+    public void SetVelocityFilter(int value)
+    {
+        CallNative(6, _velocityFilter = value);
+    }
+
+    public CurveMapping GetAction()
+    {
+        return _action;
+    }
+
+    public void SetAction(CurveMapping value)
+    {
+        CallNative(14, HandleExtensions2.GetNativeHandle(_action = value));
+    }
+
+    public int GetLowerThreshold()
+    {
+        return _lowerThreshold;
+    }
+
+    public void SetLowerThreshold(int value)
+    {
+        CallNative(8, _lowerThreshold = value);
+    }
+
+    public int GetUpperThreshold()
+    {
+        return _upperThreshold;
+    }
+
+    public void SetUpperThreshold(int value)
+    {
+        CallNative(9, _upperThreshold = value);
+    }
+
+    public ComparisonOperator GetComparison()
+    {
+        return _comparison;
+    }
+
+    public void SetComparison(ComparisonOperator value)
+    {
+        CallNative(10, (int)(_comparison = value));
+    }
+
+    public int GetSensitivity()
+    {
+        return _sensitivity;
+    }
+
+    public void SetSensitivity(int value)
+    {
+        CallNative(11, _sensitivity = value);
+    }
+
+    public bool GetIsInverted()
+    {
+        return _isInverted;
+    }
+
+    public void SetIsInverted(bool value)
+    {
+        CallNative(15, _isInverted = value);
+    }
+
+    public IndicatorState GetCachedValue()
+    {
+        // Reads from native only when TryGetRevision reports a new revision. Each value keeps its
+        // own revision, so reading one doesn't make the other look current.
+        if (NativeHost.Current.TryGetRevision(ref _cachedRevision))
+            _cachedValue = (IndicatorState)(int)CallNative(12);
+        return _cachedValue;
+    }
+
+    public IndicatorState GetOtherCachedValue()
+    {
+        if (NativeHost.Current.TryGetRevision(ref _otherCachedRevision))
+            _otherCachedValue = (IndicatorState)(int)CallNative(13);
+        return _otherCachedValue;
+    }
+
+    public void Reset()
+    {
+        CallNative(17);
+    }
+
+    /// <summary>
+    /// Fetched from the native object on every call instead of being cached.
+    /// </summary>
+    nint IHandleSource.GetHandle2()
+    {
+        return CallNative(7);
+    }
+}

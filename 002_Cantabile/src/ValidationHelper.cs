@@ -1,0 +1,24 @@
+internal static class ValidationHelper
+{
+    public static bool Validate( string t )
+    {
+        return NativeInterop.Testing_installFaultHandler( t );
+    }
+
+    public static void ValidateNull()
+    {
+        // Passes null as the value given to the native fault handler.
+        Validate( null );
+    }
+
+    public static Session GetSession()
+    {
+        // The cast throws if the native state is not a Session.
+        return (Session)NativeInterop.Testing_getFaultHandlerState();
+    }
+
+    public static void Reset()
+    {
+        NativeInterop.Testing_nativeAssert();
+    }
+}

@@ -1,0 +1,153 @@
+using Cantabile.Core;
+using Topten.JsonKit;
+
+/// <summary>
+/// Turns a value comparison into a user command, with a trigger mode and optional repeat delays
+/// held on the command button.
+/// </summary>
+[DualName("valueToCommand", "Value to Command")]
+internal sealed class ValueToCommandItem : ComparisonConditionBase, ISwitchModeHolder, IJsonLoading, IJsonLoaded
+{
+    /// <summary>
+    /// Set while JSON loading is in progress so OnConnected does not copy the condition over values
+    /// still being read.
+    /// </summary>
+    private bool __guard__;
+
+    public ValueToCommandItem()
+    {
+        _cmdSwitch = new FileHandle(button);
+    }
+
+    protected override void OnConnected()
+    {
+        if (__guard__) return;
+        // With no command type yet, the mode defaults to IfTrue so a newly chosen command fires on
+        // a true comparison.
+        if (GetCondition().type == UserCommandButtonType.None)
+        {
+            button.mode = SwitchToCommandMode.IfTrue;
+        }
+
+        button.type = GetCondition().type;
+        button.args = GetCondition().args;
+        button.icon = GetCondition().icon;
+        button.title = GetCondition().title;
+
+        // Pushes the updated button into the native handle after every field has been copied, so
+        // it never sees a half-filled button.
+        _cmdSwitch.SetValue(button);
+
+        base.OnConnected();
+    }
+
+    protected override NativeValueControl CreateHandle()
+    {
+        return _cmdSwitch;
+    }
+
+    public override bool IsEnabled(string name)
+    {
+        if (name == nameof(Mode))
+        {
+            return button.type != UserCommandButtonType.None;
+        }
+        // Repeat delays are only editable for the two repeat modes, and only once a command type
+        // is set.
+        if (name == nameof(RepeatTimeA) || name == nameof(RepeatTimeB))
+        {
+            if (button.type != UserCommandButtonType.None)
+            {
+                return Mode == SwitchToCommandMode.RepeatWhileFalse || Mode == SwitchToCommandMode.RepeatWhileTrue;
+            }
+            return false;
+        }
+        return base.IsEnabled(name);
+    }
+
+    public override object LookupValue(string name)
+    {
+        if (name == nameof(Mode))
+            return new SwitchToCommandSettings.SwitchModeProvider(this);
+
+        if (name == nameof(RepeatTimeA) || name == nameof(RepeatTimeB))
+            return new DelayValueRange();
+
+        return base.LookupValue(name);
+    }
+
+    void IJsonLoading.OnJsonLoading(IJsonReader reader)
+    {
+        __guard__ = true;
+    }
+
+    /// <summary>
+    /// Clears the guard and reruns OnConnected so the loaded values reach the native handle once,
+    /// after reading ends.
+    /// </summary>
+    void IJsonLoaded.OnJsonLoaded(IJsonReader reader)
+    {
+        __guard__ = false;
+        OnConnected();
+    }
+
+    [Json("mode")]
+    [SourceLine("Invoke", 105, Scope = ParameterEditorKind.Popup)]
+    public SwitchToCommandMode Mode
+    {
+        get { return button.mode; }
+        set { button.mode = value; Complete(); }
+    }
+
+    [Json("repeatTimeA")]
+    [SourceLine("Initial Delay (ms)", 117, Scope = ParameterEditorKind.Numeric)]
+    public double RepeatTimeA
+    {
+        get { return button.delay1; }
+        // Fractional milliseconds are truncated by the int cast, so 250.9 is stored as 250.
+        set { button.delay1 = (int)value; Complete(); }
+    }
+
+    [Json("repeatTimeB")]
+    [SourceLine("Repeat Delay (ms)", 129, Scope = ParameterEditorKind.Numeric)]
+    public double RepeatTimeB
+    {
+        get { return button.delay2; }
+        set { button.delay2 = (int)value; Complete(); }
+    }
+
+    public override string Description
+    {
+        get
+        {
+            if (GetCondition().type == UserCommandButtonType.None)
+                return Localizer.Translate(StringDecoder.GetString(1410064892), null);
+
+            return string.Concat(
+                SwitchCommandModeText.GetSwitchModeHint(Mode),
+                StringDecoder.GetString(1410057319),
+                GetDisplayText(),
+                StringDecoder.GetString(1410061852));
+        }
+    }
+
+    /// <summary>
+    /// Bounds the delay editors to whole numbers from 10 to 60000 ms.
+    /// </summary>
+    private sealed class DelayValueRange : IAudioHost
+    {
+        public DelayValueRange()
+        {
+        }
+
+        ParameterValueType IAudioHost.GetValueType()
+        {
+            return ParameterValueType.Integer;
+        }
+
+        Range2 IAudioHost.GetRoute()
+        {
+            return new Range2(10, 60000);
+        }
+    }
+}

@@ -1,0 +1,52 @@
+using System;
+
+/// <summary>
+/// Each setter caches its value and then pushes it to native slot 1 (source), 2 (volume) or 3
+/// (balance).
+/// </summary>
+sealed class VolumeNode : RegisteredListItem, IIndexedHandle
+{
+    IIndexedHandle _Source;
+    float _Volume = 1f;
+    float _Balance = 0.8f;
+
+    public VolumeNode() : base(NativeInterop.Interop_Construct(NativeFunction.CreateVolumeNode, IntPtr.Zero))
+    {
+    }
+
+    public IIndexedHandle GetSource()
+    {
+        return _Source;
+    }
+
+    public void SetSource(IIndexedHandle value)
+    {
+        Set(1, NativeHandleExtensions2.ToNativeHandle(_Source = value));
+    }
+
+    public float GetVolume()
+    {
+        return _Volume;
+    }
+
+    public void SetVolume(float value)
+    {
+        Set(2, _Volume = value);
+    }
+
+    public float GetBalance()
+    {
+        return _Balance;
+    }
+
+    public void SetBalance(float value)
+    {
+        Set(3, _Balance = value);
+    }
+
+    nint IIndexedHandle.GetHandle2() => Get(0);
+    /// <summary>
+    /// The index follows the source, and is 0 when no source is set.
+    /// </summary>
+    int IIndexedHandle.GetIndex() => GetSource()?.GetIndex() ?? 0;
+}

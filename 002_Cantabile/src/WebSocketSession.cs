@@ -1,0 +1,207 @@
+#nullable enable
+using System;
+using System.Threading.Tasks;
+using System.Net.WebSockets;
+using System.Runtime.ExceptionServices;
+using System.Text;
+using System.Threading;
+using System.Collections.Concurrent;
+
+/// <summary>
+/// WebSocket session: a dedicated thread drains queued text messages while RunAsync receives and
+/// dispatches incoming ones.
+/// </summary>
+public class WebSocketSession
+{
+	private ConcurrentQueue<string> sendQueue = new ConcurrentQueue<string>();
+
+	private HttpListenerWebSocketContext? socketContext;
+	private WebSocket? socket;
+
+	public WebSocket? GetSocket() => socket;
+	public HttpListenerWebSocketContext? GetSocketContext() => socketContext;
+
+	public void Send(string a)
+	{
+		// The queue is nulled at shutdown, so sends after the session ends are dropped.
+		if (sendQueue != null)
+		{
+			sendQueue.Enqueue(a);
+			sendSignal!.Set();
+		}
+	}
+
+	private async void SendLoop()
+	{
+		try
+		{
+			while (true)
+			{
+				// One signal may stand for several Send calls, so the inner loop drains the whole
+				// queue each wake.
+				sendSignal!.WaitOne();
+				// The stop flag is checked before draining, so messages still queued at shutdown
+				// are discarded.
+				if (stopping)
+					break;
+
+				while (sendQueue.TryDequeue(out var m))
+				{
+					byte[] buffer = Encoding.UTF8.GetBytes(m);
+					await socket!.SendAsync(
+						new ArraySegment<byte>(buffer),
+						WebSocketMessageType.Text,
+						true,
+						linkedCancelSource!.Token);
+				}
+			}
+		}
+		catch (OperationCanceledException)
+		{
+		}
+		catch (WebSocketException)
+		{
+		}
+	}
+
+	private AutoResetEvent? sendSignal;
+	private Thread? sendThread;
+	private bool stopping;
+
+	private CancellationTokenSource? cancelSource;
+	private CancellationTokenSource? linkedCancelSource;
+	private ObjectFactoryBase? owner;
+	public ObjectFactoryBase? GetOwner() => owner;
+	private HttpExchange? context;
+	public HttpExchange? GetContext() => context;
+	private ManualResetEventSlim? stoppedEvent;
+	/// <summary>
+	/// Initialize must run first; it creates the signals and token sources used below.
+	/// </summary>
+	public async Task RunAsync()
+	{
+		// accept the WebSocket request from HttpListenerContext
+		socketContext = await GetContext()!.GetContext().AcceptWebSocketAsync(subProtocol: null);
+		socket = GetSocketContext()!.WebSocket;
+
+		Exception? error = null;
+		try
+		{
+			sendThread = new Thread(SendLoop);
+			sendThread.Start();
+
+			await OnStartedAsync();
+
+			GetOwner()!.RegisterSession(this);
+
+			// Loop while receiving WebSocket requests
+			var sendChunk = new byte[GetOwner()!.GetReceiveBufferSize()];
+			while (socket!.State == WebSocketState.Open)
+			{
+				var incoming = await socket.ReceiveAsync(
+					new ArraySegment<byte>(sendChunk), linkedCancelSource!.Token);
+
+				// Process the request
+				switch (incoming.MessageType)
+				{
+					case WebSocketMessageType.Close: 
+						// Answering the peer's close moves the state off Open, which ends the
+						// loop.
+						await socket.CloseAsync(
+							WebSocketCloseStatus.NormalClosure,
+							string.Empty, 
+							CancellationToken.None);
+						break;
+					case WebSocketMessageType.Binary: 
+						await OnBinaryReceivedAsync(new ArraySegment<byte>(sendChunk, 0, incoming.Count));
+						break;
+
+					case WebSocketMessageType.Text:
+						var incomingString = Encoding.UTF8.GetString(sendChunk, 0, incoming.Count);
+						await OnTextReceivedAsync(incomingString);
+						break;
+				}
+			}
+		}
+		catch (OperationCanceledException)
+		{
+		}
+		catch (Exception err)
+		{
+			error = err;
+		}
+
+		GetOwner()!.UnregisterSession(this);
+
+		// End write thread
+		stopping = true;
+		sendSignal!.Set();
+		sendThread!.Join();
+
+		await OnStoppedAsync();
+
+		// Cleanup
+		socket?.Dispose();
+
+		linkedCancelSource!.Dispose();
+		linkedCancelSource = null;
+
+		cancelSource!.Dispose();
+		cancelSource = null;
+
+		socket!.Dispose();
+		socket = null;
+
+		socketContext = null;
+
+		context = null;
+		owner = null;
+
+		sendThread = null;
+		sendSignal = null;
+		sendQueue = null!;
+
+		// Waiters are released only after all cleanup is done.
+		stoppedEvent!.Set();
+
+		if (error != null)
+			ExceptionDispatchInfo.Capture(error).Throw();
+	}
+
+	internal void Initialize(ObjectFactoryBase a, HttpExchange b)
+	{
+		owner = a;
+		context = b;
+
+		cancelSource = new CancellationTokenSource();
+		// Either Close or the owner's shutdown token cancels pending sends and receives.
+		linkedCancelSource = CancellationTokenSource.CreateLinkedTokenSource(cancelSource.Token, b.GetOwner().GetShutdownToken());
+
+		stoppedEvent = new ManualResetEventSlim();
+		sendSignal = new AutoResetEvent(false);
+	}
+
+	public void Close()
+	{
+		// The close is started without awaiting; cancelling then unblocks the receive loop.
+		GetSocket()?.CloseAsync(WebSocketCloseStatus.NormalClosure, string.Empty, CancellationToken.None);
+		cancelSource?.Cancel();
+	}
+
+	protected virtual Task OnStartedAsync()
+	{
+		return Task.CompletedTask;
+	}
+	protected virtual Task OnStoppedAsync()
+	{
+		return Task.CompletedTask;
+	}
+	protected virtual Task OnBinaryReceivedAsync(ArraySegment<byte> a)
+	{
+		return Task.CompletedTask;
+	}
+	protected virtual Task OnTextReceivedAsync(string a)
+	{
+		return Task.CompletedTask;
+	}
+}

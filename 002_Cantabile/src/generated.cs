@@ -1,0 +1,952 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using System.Reflection;
+using System.Runtime.InteropServices;
+using System.Security.Cryptography;
+using System.Text;
+using Topten.GuiKit;
+using Topten.JsonKit;
+
+public sealed partial class TextPropertyBinding : SpinnerNumberField, IOptionBound
+{
+    private object target;
+    private PropertyInfo property;
+    private SourceLineAttribute sourceLine;
+    private bool updating;
+
+    public TextPropertyBinding(object target, PropertyInfo property, SourceLineAttribute sourceLine)
+    {
+        this.target = target;
+        this.property = property;
+        this.sourceLine = sourceLine;
+        LoadFromProperty();
+    }
+
+    protected override void OnTextChanged()
+    {
+        // The updating flag keeps a text change caused by writing the property from writing it
+        // again.
+        if (!updating)
+        {
+            updating = true;
+            property.SetValue(target, ParseValue());
+            updating = false;
+        }
+    }
+}
+
+internal class RouteListSync : UndoableAction<RackDocument>
+{
+    /// <summary>
+    /// When true, Redo inserts and Undo removes. When false, the roles are swapped, so one class
+    /// covers both add and remove commands.
+    /// </summary>
+    private bool insertOnRedo;
+    private bool sorted;
+    protected List<KeyValuePair<int, RoutableObject>> routeEntries;
+    protected List<RouteInfo> pendingRoutes;
+
+    public RouteListSync(bool insertOnRedo)
+    {
+        this.insertOnRedo = insertOnRedo;
+        SetName(insertOnRedo
+            ? Localizer.Translate(StringDecoder.GetString(1410059963), null)
+            : Localizer.Translate(StringDecoder.GetString(1410044919), null));
+    }
+
+    public IEnumerable<RoutableObject> GetRoutes()
+    {
+        return routeEntries.Select(entry => entry.Value);
+    }
+
+    private void EnsureSorted()
+    {
+        if (sorted)
+            return;
+        sorted = true;
+
+        if (routeEntries != null)
+        {
+            routeEntries = routeEntries.OrderBy(entry => entry.Key).ToList();
+        }
+
+        if (pendingRoutes != null)
+        {
+            // The ThenBy keeps entries with equal indexes in their original order. IndexOf runs
+            // against the list before sorting, since the new list is assigned only after ToList
+            // completes.
+            pendingRoutes = pendingRoutes
+                .OrderBy(info => info.GetRouteIndex())
+                .ThenBy(info => pendingRoutes.IndexOf(info))
+                .ToList();
+        }
+    }
+
+    private void InsertRoutes(RackDocument document)
+    {
+        // Both lists are sorted by ascending index before inserting, so each insert at its
+        // recorded index lands where it was. Removing walks the same lists in reverse, so higher
+        // indexes go first and the lower indexes stay valid.
+        EnsureSorted();
+
+        if (routeEntries != null)
+        {
+            routeEntries.ForEach(entry =>
+            {
+                document.GetObjects().Insert(entry.Key, entry.Value);
+                document.SetStateLockFlag(entry.Key, true);
+                document.AddStateBindings(entry.Value);
+                EnumerableExtensions2.ForEachItem(entry.Value.GetRoutes(), route => document.AddStateBindings(route));
+            });
+        }
+
+        if (pendingRoutes != null)
+        {
+            foreach (RouteInfo info in pendingRoutes)
+            {
+                RoutableObject source = document.FindObject(info.SourceKind, info.SourceName);
+                if (source != null)
+                {
+                    // A route index of -1 means the route goes at the end. The resolved index is
+                    // written back so a later RemoveRoutes removes the same slot.
+                    if (info.GetRouteIndex() == -1)
+                    {
+                        info.SetRouteIndex(source.GetRoutes().Count);
+                    }
+                    source.GetRoutes().Insert(info.GetRouteIndex(), info.Route);
+                    document.AddStateBindings(info.Route);
+                }
+            }
+        }
+    }
+
+    private void RemoveRoutes(RackDocument document)
+    {
+        EnsureSorted();
+
+        // Routes are removed before objects, the reverse of the insert order, so each route's
+        // source object is still in the document when its route is taken out.
+        if (pendingRoutes != null)
+        {
+            foreach (RouteInfo info in Enumerable.Reverse(pendingRoutes))
+            {
+                // Removal finds the source through the route itself rather than by name, so it
+                // works even if the source can no longer be found by kind and name.
+                RoutableObject source = info.Route.GetRoute();
+                if (source != null)
+                {
+                    source.GetRoutes().RemoveAt(info.GetRouteIndex());
+                }
+            }
+        }
+
+        if (routeEntries != null)
+        {
+            EnumerableExtensions2.ForEachItem(Enumerable.Reverse(routeEntries), entry =>
+            {
+                // The lock flag is cleared before RemoveAt, while the key still refers to this
+                // object's position.
+                document.SetStateLockFlag(entry.Key, false);
+                document.GetObjects().RemoveAt(entry.Key);
+            });
+        }
+    }
+
+    public override void Redo(RackDocument document)
+    {
+        if (insertOnRedo)
+        {
+            InsertRoutes(document);
+            return;
+        }
+        RemoveRoutes(document);
+    }
+
+    public override void Undo(RackDocument document)
+    {
+        if (insertOnRedo)
+        {
+            RemoveRoutes(document);
+            return;
+        }
+        InsertRoutes(document);
+    }
+}
+
+public sealed class CounterHost : NativeHandleObject
+{
+    private delegate void NotifyCallback(int kind);
+
+    private enum Notification
+    {
+        Primary = 0,
+        Secondary = 1,
+    }
+
+    private NotifyCallback callback;
+    public Action OnPrimary;
+    public Action OnSecondary;
+    private Clock source;
+    private int index;
+
+    [DllImport("CantabileCore", EntryPoint = "GetMemoryCounters")]
+    [return: MarshalAs(UnmanagedType.I1)]
+    public static extern bool GetMemoryCounters(out MemoryCounterSnapshot counters);
+
+    [DllImport("CantabileCore", EntryPoint = "GetCpuTimes")]
+    [return: MarshalAs(UnmanagedType.I1)]
+    public static extern bool GetCpuTimes(out PerfCounterRange times);
+
+    public CounterHost() : base(NativeInterop.Interop_Construct(NativeFunction.CounterHost, 0))
+    {
+        // The delegate is held in a field so it stays alive while native code may call it. A
+        // delegate that is only passed to InvokeNative could be collected.
+        callback = new NotifyCallback(OnNotify);
+        InvokeNative(0, callback);
+    }
+
+    private void OnNotify(int kind)
+    {
+        switch ((Notification)kind)
+        {
+            case Notification.Primary:
+                OnPrimary?.Invoke();
+                return;
+            case Notification.Secondary:
+                OnSecondary?.Invoke();
+                return;
+        }
+    }
+
+    public Clock GetSource()
+    {
+        return source;
+    }
+
+    public void SetSource(Clock value)
+    {
+        // The field is assigned first, and the native call then gets the handle of the new value.
+        InvokeNative(1, HandleExtensions2.GetNativeHandle(source = value));
+    }
+
+    public int GetIndex()
+    {
+        return index;
+    }
+
+    public void SetIndex(int value)
+    {
+        InvokeNative(2, index = value);
+    }
+
+    public long ReadCounterA()
+    {
+        return InvokeNative(3);
+    }
+
+    public long ReadCounterB()
+    {
+        return InvokeNative(4);
+    }
+
+    public int ReadCounterC()
+    {
+        return (int)InvokeNative(6);
+    }
+}
+
+public sealed class PlaybackTrackBuilder : AudioPort
+{
+    private VolumeGroup mainGroup;
+    private VolumeGroup loopbackGroup;
+    private ForwardingWrapper loopbackWrapper;
+    private LinkedSourceNode loopbackSource;
+    private MainSink sink = new MainSink();
+
+    public PlaybackTrackBuilder()
+    {
+    }
+
+    internal void ActivateChannels(AudioDevice device, string key)
+    {
+        if (!Enabled)
+            return;
+
+        int groupIndex = 0;
+        foreach (AssignmentGroup group in GetAssignmentGroups())
+        {
+            foreach (ChannelSettings3 assignment in group.GetOrCreateAssignments(key))
+            {
+                int channelIndex = IndexParser.ParseIndex(assignment.AssignedChannel);
+                // An unparsable or out-of-range channel returns from the whole method, so any
+                // assignments and groups after it are skipped, not just this one.
+                if (channelIndex < 0 || channelIndex >= device.GetChannels().Length)
+                    return;
+
+                device.GetChannels()[channelIndex].SetActive(true);
+
+                AppLogger.Log(StringDecoder.GetString(1410006872) + GetName()
+                    + StringDecoder.GetString(1410006901) + groupIndex
+                    + StringDecoder.GetString(1410071983) + group.Name
+                    + StringDecoder.GetString(1410006923) + channelIndex
+                    + StringDecoder.GetString(1410071983) + device.GetChannels()[channelIndex].GetName()
+                    + StringDecoder.GetString(1410061592));
+            }
+            groupIndex++;
+        }
+    }
+
+    public override void Build(PerformanceSession session)
+    {
+        var group = new VolumeGroup();
+        group.SetName(GetName());
+        group.SetVolume(GetGain());
+        group.SetFaderLevel(session.GetMasterLevel());
+        group.SetMasterLevel(session.GetSongLevel());
+        mainGroup = group;
+
+        if (EnableLoopback)
+        {
+            var loopGroup = new VolumeGroup();
+            loopGroup.SetName(GetName() + StringDecoder.GetString(1410006952));
+            loopbackGroup = loopGroup;
+
+            var wrapper = new ForwardingWrapper();
+            wrapper.SetName(GetName() + StringDecoder.GetString(1410006952));
+            wrapper.SetInner(loopbackGroup);
+            loopbackWrapper = wrapper;
+
+            var linkedSource = new LinkedSourceNode();
+            linkedSource.SetName(GetName() + StringDecoder.GetString(1410006952));
+            linkedSource.SetLinkedTarget(loopbackWrapper);
+            loopbackSource = linkedSource;
+        }
+
+        sink.SetSource(mainGroup);
+        sink.SetName(GetName());
+
+        var channels = session.GetAudioDevice().GetChannels();
+        int loopbackIndex = 0;
+        int groupIndex = 0;
+        foreach (AssignmentGroup assignmentGroup in GetAssignmentGroups())
+        {
+            var owner = new ItemListOwner();
+            owner.SetName(mainGroup.GetName());
+
+            foreach (ChannelSettings3 assignment in assignmentGroup.GetOrCreateAssignments(session.GetActiveConfiguration().GetKey()))
+            {
+                int channelIndex = IndexParser.ParseIndex(assignment.AssignedChannel);
+                // As in ActivateChannels, a bad channel index returns early. The sink and loopback
+                // wrapper are then never registered for this build.
+                if (channelIndex < 0 || channelIndex >= channels.Length)
+                    return;
+
+                int mixerIndex = session.GetAudioDevice().GetChannels()[channelIndex].GetMixerIndex();
+                if (mixerIndex >= 0)
+                {
+                    AppLogger.Log(StringDecoder.GetString(1410006968) + GetName()
+                        + StringDecoder.GetString(1410006901) + groupIndex
+                        + StringDecoder.GetString(1410071983) + assignmentGroup.Name
+                        + StringDecoder.GetString(1410006998) + mixerIndex);
+
+                    var items = owner.GetItems();
+                    var fader = new ChannelFader(session.GetInputHandle(), mixerIndex, assignment.MixLevel);
+                    fader.SetTrim(1f);
+                    fader.SetSoloed(RespondsToMasterGain);
+                    fader.SetMonitored(RespondsToSongGain);
+                    items.Add(fader);
+                }
+            }
+
+            if (ConnectToMetronome)
+            {
+                var items = owner.GetItems();
+                var fader = new ChannelFader(session.GetMetronome(), 0, 1f);
+                fader.SetTrim(1f);
+                items.Add(fader);
+            }
+
+            if (EnableLoopback)
+            {
+                var items = owner.GetItems();
+                // Each assignment group gets its own loopback channel, numbered 0, 1, 2 in group
+                // order. A matching empty owner is added to the loopback group so its item count
+                // matches that index.
+                var fader = new ChannelFader(loopbackSource, loopbackIndex++, 1f);
+                fader.SetTrim(1f);
+                items.Add(fader);
+                loopbackGroup.GetItems().Add(new ItemListOwner());
+            }
+
+            mainGroup.GetItems().Add(owner);
+            groupIndex++;
+        }
+
+        // Registration comes last, after every group and fader is attached.
+        sink.Register();
+        loopbackWrapper?.Register();
+    }
+
+    public override void Release()
+    {
+        // Unregistering comes before the graph references are cleared, the reverse of Build.
+        sink.Unregister();
+        loopbackWrapper?.Unregister();
+        sink.SetSource(null);
+        mainGroup = null;
+        loopbackWrapper = null;
+        loopbackGroup = null;
+        loopbackSource = null;
+    }
+
+    public void SetTrackGains(float faderLevel, float masterLevel)
+    {
+        if (mainGroup != null)
+        {
+            mainGroup.SetFaderLevel(faderLevel);
+            mainGroup.SetMasterLevel(masterLevel);
+        }
+    }
+
+    protected override void OnGainChanged()
+    {
+        if (mainGroup != null)
+        {
+            mainGroup.SetVolume(GetGain());
+        }
+        base.OnGainChanged();
+    }
+
+    public VolumeGroup GetLoopbackTrack()
+    {
+        if (!EnableLoopback)
+            return null;
+        return loopbackGroup;
+    }
+
+    public IIndexedHandle GetTrack()
+    {
+        return mainGroup;
+    }
+
+    public override IAudioBuffer GetMixer()
+    {
+        return sink;
+    }
+
+    public override void SetGain(float masterGain, float songGain)
+    {
+        // Each gain is replaced with 1 when the port doesn't respond to it. For example, master
+        // 0.5 and song 0.8 with only master response gives 0.5.
+        sink.SetGain((RespondsToMasterGain ? masterGain : 1f) * (RespondsToSongGain ? songGain : 1f));
+    }
+
+    public override IIndexedHandle GetMainTrack()
+    {
+        return mainGroup;
+    }
+}
+
+public sealed class FlashController : IAnimationTimerListener, FlashSource
+{
+    public enum FlashState
+    {
+        None = 0,
+        Downbeat = 1,
+        Beat = 2,
+    }
+
+    [Json("flashTempoWhenStopped")]
+    private bool flashTempoWhenStopped;
+    private FlashState state;
+    private Action stateChanged;
+    private bool flashing;
+    private int lastBeat;
+    private uint lastBeatTime;
+    private double lastTempo;
+    private uint tempoStartTime;
+    [Json("enableFlashing")]
+    private bool flashEnabled = true;
+    private bool resetTempoTiming = true;
+
+    public FlashController()
+    {
+        AnimationTimer.Register(this);
+    }
+
+    public event Action SettingsChanged;
+
+    public bool GetFlashEnabled()
+    {
+        return flashEnabled;
+    }
+
+    public void SetFlashEnabled(bool value)
+    {
+        if (flashEnabled != value)
+        {
+            flashEnabled = value;
+            if (!flashEnabled)
+            {
+                SetState(FlashState.None);
+            }
+            SettingsChanged?.Invoke();
+        }
+    }
+
+    public bool GetFlashTempoWhenStopped()
+    {
+        return flashTempoWhenStopped;
+    }
+
+    public void SetFlashTempoWhenStopped(bool value)
+    {
+        if (flashTempoWhenStopped != value)
+        {
+            flashTempoWhenStopped = value;
+            SetState(FlashState.None);
+            SettingsChanged?.Invoke();
+        }
+    }
+
+    public void SyncMetronome()
+    {
+        Song song = AppHost.GetInstance().GetCurrentSong();
+        if (song != null)
+        {
+            TempoDetector detector = AppHost.GetInstance().TapTempo;
+            detector.AddBeat(Clock.GetTickCount() / 1000d);
+            if (detector.HasMultipleBeats())
+            {
+                song.Metronome.SetTempo(detector.GetRoundedTempo());
+            }
+        }
+        SetState(FlashState.None);
+    }
+
+    public FlashState GetState()
+    {
+        return state;
+    }
+
+    public void SetState(FlashState value)
+    {
+        // While flashing is disabled, every requested state becomes None, so listeners never see a
+        // flash.
+        if (!flashEnabled)
+        {
+            value = FlashState.None;
+        }
+
+        if (state != value)
+        {
+            state = value;
+            stateChanged?.Invoke();
+        }
+    }
+
+    public void AddStateChanged(Action handler)
+    {
+        stateChanged += handler;
+    }
+
+    public void RemoveStateChanged(Action handler)
+    {
+        stateChanged -= handler;
+    }
+
+    private void UpdateStoppedFlash()
+    {
+        TransportController transport = AppHost.GetInstance().GetTransport();
+        if (transport.GetCurrentItem() == null)
+        {
+            SetState(FlashState.None);
+            resetTempoTiming = true;
+            return;
+        }
+
+        double tempo = transport.GetSongPosition().Tempo;
+        if (lastTempo != tempo)
+        {
+            resetTempoTiming = true;
+        }
+
+        if (resetTempoTiming)
+        {
+            resetTempoTiming = false;
+            tempoStartTime = Clock.GetTickCount();
+            lastTempo = tempo;
+            SetState(FlashState.None);
+            return;
+        }
+
+        // A zero tempo would mean dividing by zero for the beat length, so nothing is updated.
+        if (tempo == 0d)
+            return;
+
+        // Tick values are unsigned, so this subtraction still gives the right elapsed time when
+        // the tick counter wraps around.
+        uint elapsed = Clock.GetTickCount() - tempoStartTime;
+        // No flash is shown during the first full beat after the tempo changes. At 120 BPM, a beat
+        // is 500 ms, so flashing starts after 500 ms.
+        if (elapsed / (60000d / tempo) < 1d)
+        {
+            SetState(FlashState.None);
+            return;
+        }
+
+        // The flash stays lit for the first 120 ms of each beat period. At 120 BPM that is ticks 0
+        // to 119 of every 500 ms.
+        double phase = elapsed % (60000d / tempo);
+        SetState(phase < 120d ? FlashState.Beat : FlashState.None);
+    }
+
+    void IAnimationTimerListener.OnAnimationTimer()
+    {
+        TransportController transport = AppHost.GetInstance().GetTransport();
+        if (transport.GetTransportState() != Cantabile.Core.TransportState.Playing)
+        {
+            if (flashTempoWhenStopped)
+            {
+                UpdateStoppedFlash();
+                return;
+            }
+            resetTempoTiming = true;
+            lastBeat = -1;
+            SetState(FlashState.None);
+            flashing = false;
+            return;
+        }
+
+        // This is set during playback so stopped-mode timing starts fresh the next time the
+        // transport stops.
+        resetTempoTiming = true;
+        int beat = (int)transport.GetSongPosition().TimePosition.Beat;
+        bool withinTapWindow = AppHost.GetInstance().TapTempo.IsWithinBeatWindow(Clock.GetTickCount() / 1000d);
+        if (lastBeat != beat)
+        {
+            if (!flashing)
+            {
+                flashing = true;
+                // Inside the tap-tempo window the flash is held back, but the beat is still
+                // recorded, so taps are not visually doubled.
+                if (!withinTapWindow)
+                {
+                    if (beat == 0)
+                    {
+                        SetState(FlashState.Downbeat);
+                    }
+                    else
+                    {
+                        SetState(FlashState.Beat);
+                    }
+                }
+            }
+            lastBeatTime = Clock.GetTickCount();
+            lastBeat = beat;
+            return;
+        }
+
+        // A beat flash is cleared 120 ms after the beat changed, the same width used in stopped
+        // mode.
+        if (Clock.GetTickCount() - lastBeatTime > 120u && flashing)
+        {
+            SetState(FlashState.None);
+            flashing = false;
+        }
+    }
+}
+
+public sealed partial class BoundTextView : TextView
+{
+    private string expressionText;
+    private object compiledExpression;
+    private Expression2 expression;
+    private bool attached;
+    private Action textChanged;
+
+    public string GetText()
+    {
+        return expressionText;
+    }
+
+    public void SetText(string value)
+    {
+        if (expressionText == value)
+            return;
+
+        expressionText = value;
+
+        // While attached, the subscription is moved from the old compiled expression to the new
+        // one, so updates follow the current text only.
+        if (attached)
+        {
+            expression.Unsubscribe(compiledExpression, null);
+        }
+
+        compiledExpression = expression.Parse(value);
+
+        if (attached)
+        {
+            expression.Subscribe(compiledExpression, UpdateText);
+        }
+
+        UpdateText();
+    }
+
+    private void UpdateText()
+    {
+        Text = expression.Evaluate(compiledExpression, null);
+    }
+
+    protected override void OnTextChanged()
+    {
+        base.OnTextChanged();
+        textChanged?.Invoke();
+    }
+
+    public void AddTextChanged(Action handler)
+    {
+        textChanged += handler;
+    }
+
+    public void RemoveTextChanged(Action handler)
+    {
+        textChanged -= handler;
+    }
+
+    protected override void OnSuperVisibilityChanged()
+    {
+        base.OnSuperVisibilityChanged();
+
+        // The view listens for changes only while it is both visible and attached to a host, and
+        // catches up with one UpdateText when attaching.
+        bool shouldAttach = IsSuperVisible && IsHostAttached;
+        if (shouldAttach == attached)
+            return;
+
+        if (shouldAttach)
+        {
+            expression.Subscribe(compiledExpression, UpdateText);
+            UpdateText();
+        }
+        else
+        {
+            expression.Unsubscribe(compiledExpression, null);
+        }
+
+        attached = shouldAttach;
+    }
+}
+
+internal sealed class CommandPanel : ToolbarPanel
+{
+    private Menu contextMenu;
+    private Button actionButton;
+
+    public CommandPanel()
+    {
+        Gone = true;
+        MinWidth = 70;
+        Width = 100d;
+        TooltipInfo = new ValueTooltipInfo(
+            Localizer.Translate(StringDecoder.GetString(1409989106), null),
+            Localizer.Translate(StringDecoder.GetString(1409989117), null));
+
+        var label = new BoundTextView(null)
+        {
+            ThemeClass = StringDecoder.GetString(1410052082),
+            Width = -1d,
+        };
+        label.SetText(StringDecoder.GetString(1410068699));
+
+        actionButton = new Button(string.Empty)
+        {
+            ThemeClass = StringDecoder.GetString(1409989065),
+            Width = -1d,
+            Height = -1d,
+            TakesFocus = false,
+        };
+        actionButton.Click = () => MainWindow2.Instance.GetMainCommandTarget().ExecuteCommand(StringDecoder.GetString(1410054799), null);
+
+        InitSubViews = new View[] { label, actionButton };
+        Tag = new KeyedValues(StringDecoder.GetString(1410047985), new string[]
+        {
+            StringDecoder.GetString(1409989244),
+            StringDecoder.GetString(1409989270),
+        });
+
+        AppHost.GetInstance().GetRecorder().StateChanged.Subscribe(UpdateButtonState, 0);
+    }
+
+    protected override void OnContextMenu(PointerKind kind, View view, Vector? position)
+    {
+        if (contextMenu == null)
+        {
+            contextMenu = new Menu((string)null)
+            {
+                InitItems = new MenuBase[]
+                {
+                    new MenuItem(Localizer.Translate(StringDecoder.GetString(1409974373), null), StringDecoder.GetString(1410054766)),
+                    new MenuSeparator(),
+                    new BindingMenuItem(),
+                },
+            };
+            // The menu is built and filtered only once, so hidden items are fixed when the menu
+            // first opens.
+            contextMenu.FilterItems(item => !item.Hidden);
+            contextMenu.RemoveUnnecessarySeparators();
+        }
+
+        TrackPopupMenu(contextMenu, position ?? VisibleBounds.Center, kind);
+    }
+
+    public Button GetActionButton()
+    {
+        return actionButton;
+    }
+
+    private void UpdateButtonState()
+    {
+        actionButton.StateSelected = AppHost.GetInstance().GetRecorder().IsRecording();
+    }
+}
+
+internal sealed class BlobStore
+{
+    private Dictionary<string, BlobEntry> entries = new Dictionary<string, BlobEntry>();
+
+    /// <summary>
+    /// Identical byte blocks share one entry keyed by their hash. Storing the same bytes twice
+    /// returns the same key and raises the count to 2. Null input returns null and stores nothing.
+    /// </summary>
+    public string Store(byte[] data)
+    {
+        if (data == null)
+            return null;
+
+        string hash = ComputeHash(data);
+        BlobEntry entry;
+        // A duplicate keeps the first array stored; the newly passed array is not kept.
+        if (entries.TryGetValue(hash, out entry))
+        {
+            entry.refCount++;
+            return hash;
+        }
+
+        entry = new BlobEntry
+        {
+            hash = hash,
+            refCount = 1,
+            data = data,
+        };
+        entries.Add(entry.hash, entry);
+        return hash;
+    }
+
+    /// <summary>
+    /// A null hash is ignored, matching Store, which returns null for null data, so callers can
+    /// pass a stored key through without checking it.
+    /// </summary>
+    public void AddReference(string hash)
+    {
+        if (hash == null)
+            return;
+
+        BlobEntry entry;
+        if (!entries.TryGetValue(hash, out entry))
+            throw new InvalidOperationException(StringDecoder.GetString(1409902104));
+
+        entry.refCount++;
+    }
+
+    public void ReleaseReference(string hash)
+    {
+        if (hash == null)
+            return;
+
+        BlobEntry entry;
+        if (!entries.TryGetValue(hash, out entry))
+            throw new InvalidOperationException(StringDecoder.GetString(1409902167));
+
+        // The entry is removed as soon as the count reaches zero. A later Release of the same hash
+        // then throws, because the entry is gone.
+        entry.refCount--;
+        if (entry.refCount == 0)
+        {
+            entries.Remove(entry.hash);
+        }
+    }
+
+    public byte[] GetBytes(string hash)
+    {
+        if (hash == null)
+            return null;
+
+        BlobEntry entry;
+        if (!entries.TryGetValue(hash, out entry))
+            return null;
+
+        return entry.data;
+    }
+
+    public void PurgeUnreferenced()
+    {
+        // Restore leaves every entry at a reference count of zero, so callers must re-add
+        // references with AddReference after a restore, or this purge drops every restored block.
+        foreach (string key in entries.Where(x => x.Value.refCount == 0).Select(x => x.Key).ToList())
+        {
+            entries.Remove(key);
+        }
+    }
+
+    private string ComputeHash(byte[] data)
+    {
+        // The hash is built one byte at a time with a format string, so the key's text form
+        // depends on that format. Keys written earlier only match if the format stays the same.
+        byte[] hashBytes = SHA256.Create().ComputeHash(data);
+        var sb = new StringBuilder();
+        foreach (byte b in hashBytes)
+        {
+            sb.Append(b.ToString(StringDecoder.GetString(1409902220)));
+        }
+        return sb.ToString();
+    }
+
+    /// <summary>
+    /// Only entries with a positive reference count are included, so blocks restored but never
+    /// referenced again are left out of a snapshot.
+    /// </summary>
+    public Dictionary<string, byte[]> Snapshot()
+    {
+        return entries
+            .Where(x => x.Value.refCount > 0)
+            .ToDictionary(x => x.Key, x => x.Value.data);
+    }
+
+    /// <summary>
+    /// Replaces the whole store. Entries start with a reference count of zero and are kept only
+    /// until the next PurgeUnreferenced, unless references are re-added first.
+    /// </summary>
+    public void Restore(Dictionary<string, byte[]> data)
+    {
+        entries.Clear();
+        foreach (KeyValuePair<string, byte[]> pair in data)
+        {
+            entries.Add(pair.Key, new BlobEntry
+            {
+                hash = pair.Key,
+                data = pair.Value,
+                refCount = 0,
+            });
+        }
+    }
+
+    private sealed class BlobEntry
+    {
+        public string hash;
+        public int refCount;
+        public byte[] data;
+    }
+}

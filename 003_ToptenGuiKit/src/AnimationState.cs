@@ -1,0 +1,13 @@
+namespace Topten.GuiKit
+{
+    /// <summary>
+    /// Lifecycle of an animation; Cancelled and Finished are separate end states.
+    /// </summary>
+    public enum AnimationState
+    {
+        Paused,
+        Running,
+        Cancelled,
+        Finished,
+    }
+}

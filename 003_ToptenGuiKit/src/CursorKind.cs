@@ -1,0 +1,28 @@
+namespace Topten.GuiKit
+{
+    /// <summary>
+    /// Pointer shapes a view can request; None hides the cursor.
+    /// </summary>
+    public enum CursorKind
+    {
+        Arrow,
+        ResizeLeftRight,
+        ResizeUpDown,
+        Wait,
+        Move,
+        None,
+        IBeam,
+        ResizeAll,
+        Hand,
+        NoSmoking,
+        CrossHair,
+        ResizeColumn,
+        ResizeRow,
+        ResizeHiddenColumn,
+        ResizeHiddenRow,
+        FakeTouch,
+        ResizeNWSE,
+        ResizeNESW,
+        Rotate,
+    }
+}

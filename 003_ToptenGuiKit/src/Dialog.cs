@@ -1,0 +1,15 @@
+namespace Topten.GuiKit
+{
+    /// <summary>
+    /// A window type for modal dialogs
+    /// </summary>
+    public class Dialog : Window
+    {
+        public Dialog()
+        {
+            // Dialogs cannot be minimised or resized.
+            CanMinimize = false;
+            Resizeable = false;
+        }
+    }
+}

@@ -1,0 +1,10 @@
+namespace Topten.GuiKit
+{
+    /// <summary>
+    /// Returns a context name that scopes command lookup.
+    /// </summary>
+    public interface IProvideCommandContext
+    {
+        string GetCommandContext();
+    }
+}

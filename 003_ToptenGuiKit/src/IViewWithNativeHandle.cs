@@ -1,0 +1,7 @@
+namespace Topten.GuiKit
+{
+    interface IViewWithNativeHandle
+    {
+        bool DoesHaveFocus();
+    }
+}

@@ -1,0 +1,13 @@
+namespace Topten.GuiKit
+{
+    /// <summary>
+    /// Characters carries typed text; Cancelled aborts a key sequence.
+    /// </summary>
+    public enum KeyEventKind
+    {
+        Press,
+        Release,
+        Characters,
+        Cancelled,
+    }
+}

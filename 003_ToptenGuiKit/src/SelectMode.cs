@@ -1,0 +1,15 @@
+namespace Topten.GuiKit
+{
+    /// <summary>
+    /// How a click or key changes the current selection.
+    /// </summary>
+    public enum SelectMode
+    {
+        Default,
+        MoveOnly,
+        Select,
+        Extend, 
+        MoveAndToggle,
+        ExtendAndToggle
+    }
+}

@@ -1,0 +1,12 @@
+namespace Topten.GuiKit
+{
+    /// <summary>
+    /// Sort direction arrow shown in a column header.
+    /// </summary>
+    public enum SortIndicator
+    {
+        None,
+        Ascending,
+        Descending,
+    }
+}
