@@ -104,7 +104,7 @@ internal sealed class Inflater {
 		literalTree=null;
 		distanceTree=null;
 		isLastBlock=false;
-		adler.cga();
+		adler.Reset();
 	}
 
 	/// <summary>
@@ -391,7 +391,7 @@ internal sealed class Inflater {
 		if((int)adler.cga()!=readAdler) {
 			throw new InflateException(StringTable.cud(-695677748));
 		}
-		adler.cga();
+		adler.Reset();
 		// The dictionary goes into the window so that the first back-references in the stream can
 		// reach into it.
 		outputWindow.awy(b, off, len);

@@ -6,7 +6,7 @@ using System.Reflection;
 
 static class Localization
 {
-    static Dictionary<string, Translation> localCache;
+    static Dictionary<string, TranslationEntry> localCache;
     public static string FindLocalizationFile()
     {
         var assemblyPath = Path.GetDirectoryName( Assembly.GetEntryAssembly().Location );
@@ -52,7 +52,7 @@ static class Localization
             {
                 if( path != null )
                 {
-                    localCache = FileSerializer.aqn<Dictionary<string, Translation>>( path, default( LoadMode ) );
+                    localCache = FileSerializer.aqn<Dictionary<string, TranslationEntry>>( path, default( LoadMode ) );
                 }
             }
             catch( Exception ex )
@@ -66,14 +66,14 @@ static class Localization
 
         if( localCache == null )
         {
-            localCache = new Dictionary<string, Translation>();
+            localCache = new Dictionary<string, TranslationEntry>();
         }
 
 
-        Translation val;
+        TranslationEntry val;
         if( localCache.TryGetValue( key, out val ) )
         {
-            return val.abq;
+            return val.Translation;
         }
 
         // Unknown keys come back unchanged, so untranslated text still shows.

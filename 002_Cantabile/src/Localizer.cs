@@ -126,7 +126,7 @@ internal static class Localizer
                     {
                         // A duplicate source text makes Add throw; the catch below then leaves the
                         // entries added so far in place, and they are never reloaded.
-                        translations.Add(i.thi, i);
+                        translations.Add(i.Phrase, i);
                     }
                     Log.WriteLine($"Loaded {translations.Count} translations");
                 }
@@ -147,7 +147,7 @@ internal static class Localizer
 
         // Find translation
         if (translations.TryGetValue(text, out var entry))
-            return entry.thj;
+            return entry.Translation;
         else
             return text;
     }
@@ -158,7 +158,7 @@ internal static class Localizer
         var old = translations;
         // The current map is replaced, not merged, so text missing from the overrides comes back
         // untranslated until the scope is disposed.
-        translations = overrides.ToDictionary(o => o.Key, o => new TranslationEntry() { thi = o.Key, thj = o.Value });
+        translations = overrides.ToDictionary(o => o.Key, o => new TranslationEntry() { Phrase = o.Key, Translation = o.Value });
         return new TranslationScope(old);
     }
 

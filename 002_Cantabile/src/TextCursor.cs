@@ -471,4 +471,42 @@ internal sealed class TextCursor
             _lineStarts.Add(pos);
         }
     }
+
+    // The older form of the cursor that the parsers of part 001 use: cursor[0], cursor++,
+    // SkipWhitespace, ReadInt and Substring(start, end).
+    public char this[int offset]
+    {
+        get { return PeekAhead(offset); }
+    }
+
+    public static TextCursor operator ++(TextCursor cursor)
+    {
+        cursor.Advance(1);
+        return cursor;
+    }
+
+    public void SkipWhitespace()
+    {
+        TrySkipWhitespace();
+    }
+
+    /// <summary>
+    /// Reads the digits at the cursor as an int; false, and 0, when there are none.
+    /// </summary>
+    public bool ReadInt(out int value)
+    {
+        value = 0;
+        int start = _tokenStart;
+        while (PeekChar() >= '0' && PeekChar() <= '9')
+        {
+            value = value * 10 + (PeekChar() - '0');
+            Advance(1);
+        }
+        return _tokenStart > start;
+    }
+
+    public string Substring(int start, int end)
+    {
+        return _text.Substring(start, end - start);
+    }
 }

@@ -9,7 +9,7 @@ namespace Tests.Part001
         public void Crc32OfTheCheckStringIsTheStandardValue()
         {
             byte[] data = Encoding.ASCII.GetBytes("123456789");
-            Assert.Equal(0xCBF43926u, Crc32Algorithm.ComputeCrc(data));
+            Assert.Equal(0xCBF43926u, Crc32Algorithm.Compute(data));
             using (var crc = new Crc32Algorithm())
             {
                 // The hash algorithm form gives the same value, big-endian.
