@@ -152,6 +152,14 @@ internal static class Localizer
             return text;
     }
 
+    /// <summary>
+    /// Looks up a text by its key, in the key-based table that Localization reads.
+    /// </summary>
+    public static string Localize(this string key, string context)
+    {
+        return Localization.Localize(key);
+    }
+
     // Overrides the get translation function to use the specified translation dictionary
     internal static IDisposable OverrideTranslations(IReadOnlyDictionary<string, string> overrides)
     {

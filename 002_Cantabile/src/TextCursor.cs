@@ -473,7 +473,7 @@ internal sealed class TextCursor
     }
 
     // The older form of the cursor that the parsers of part 001 use: cursor[0], cursor++,
-    // SkipWhitespace, ReadInt and Substring(start, end).
+    // SkipWhitespace and Substring(start, end).
     public char this[int offset]
     {
         get { return PeekAhead(offset); }
@@ -488,21 +488,6 @@ internal sealed class TextCursor
     public void SkipWhitespace()
     {
         TrySkipWhitespace();
-    }
-
-    /// <summary>
-    /// Reads the digits at the cursor as an int; false, and 0, when there are none.
-    /// </summary>
-    public bool ReadInt(out int value)
-    {
-        value = 0;
-        int start = _tokenStart;
-        while (PeekChar() >= '0' && PeekChar() <= '9')
-        {
-            value = value * 10 + (PeekChar() - '0');
-            Advance(1);
-        }
-        return _tokenStart > start;
     }
 
     public string Substring(int start, int end)

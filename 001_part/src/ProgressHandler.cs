@@ -1,0 +1,4 @@
+/// <summary>
+/// Receives the progress reports of StreamUtilities.CopyStreamWithProgress.
+/// </summary>
+internal delegate void ProgressHandler(object sender, ProgressEventArgs e);
