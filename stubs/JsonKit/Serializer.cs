@@ -501,15 +501,16 @@ namespace Topten.JsonKit
                 return n.Kind == '"' || n.Kind == '0' ? n.Text : n.Literal.ToString();
             if (type.IsEnum)
             {
-                if (n.Kind == '0')
-                    return Enum.ToObject(type, n.Literal);
+                // A name or number the enum does not define reads as its [JsonUnknown] value, if any
                 object value;
-                if (Enum.TryParse(type, n.Text, false, out value))
-                    return value;
                 var unknown = type.GetCustomAttribute<JsonUnknownAttribute>();
-                if (unknown != null)
+                if (n.Kind == '0')
+                    value = Enum.ToObject(type, n.Literal);
+                else if (!Enum.TryParse(type, n.Text, false, out value) && unknown == null)
+                    throw n.Error(string.Format("Unknown value '{0}' for {1}", n.Text, type.Name));
+                if (unknown != null && (value == null || !Enum.IsDefined(type, value)))
                     return Enum.ToObject(type, unknown.UnknownValue);
-                throw n.Error(string.Format("Unknown value '{0}' for {1}", n.Text, type.Name));
+                return value;
             }
             if (type == typeof(DateTime))
                 return DateTime.Parse(n.Text, CultureInfo.InvariantCulture, DateTimeStyles.RoundtripKind);

@@ -1,5 +1,5 @@
 using GuiKit;
-using PetaJson;
+using Topten.JsonKit;
 using System;
 using System.Collections.Generic;
 using System.ComponentModel;

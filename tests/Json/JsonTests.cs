@@ -1,0 +1,110 @@
+using System;
+using System.Collections.Generic;
+using System.IO;
+using Topten.JsonKit;
+using Xunit;
+
+namespace Tests.JsonFiles
+{
+    public class JsonTests : IDisposable
+    {
+        readonly string _folder = Path.Combine(Path.GetTempPath(), "json-tests-" + Guid.NewGuid().ToString("N"));
+
+        public JsonTests()
+        {
+            Directory.CreateDirectory(_folder);
+        }
+
+        public void Dispose()
+        {
+            Directory.Delete(_folder, true);
+        }
+
+        [Fact]
+        public void LayoutSettingsKeptInAValueDictionarySaveToAFileAndLoadBackEqual()
+        {
+            var settings = new LayoutSettings
+            {
+                SortMode = LayoutSettings.SortModes.AudioThenMidi,
+                Spacing = LayoutSettings.Spacings.Loose,
+                GroupGaps = false,
+                ArrangeSharedPorts = false,
+            };
+            var values = new ValueDictionary();
+            values.SetSerialized("layout", settings);
+            values.SetValue("zoom", 1.25);
+
+            var path = Path.Combine(_folder, "values.json");
+            Json.WriteFileAtomic(path, values);
+            var loaded = Json.ParseFile<ValueDictionary>(path);
+
+            var back = loaded.GetValueAs<LayoutSettings>("layout");
+            Assert.Equal(settings.SortMode, back.SortMode);
+            Assert.Equal(settings.Spacing, back.Spacing);
+            Assert.Equal(settings.GroupGaps, back.GroupGaps);
+            Assert.Equal(settings.ArrangeInputsAndOutput, back.ArrangeInputsAndOutput);
+            Assert.Equal(settings.ArrangeSharedPorts, back.ArrangeSharedPorts);
+            Assert.Equal(settings.ArrangeRackPorts, back.ArrangeRackPorts);
+            Assert.Equal(1.25, loaded.GetValueAs<double>("zoom"));
+            // The converted value is stored back in place of the plain dictionary.
+            Assert.Same(back, loaded["layout"]);
+        }
+
+        [Fact]
+        public void ObjectOrNumberIsSavedAsTextAndRefusesAJsonNumber()
+        {
+            // Its static constructor registers the parser and formatter; nothing else touches it first.
+            var duration = Json.Reparse<ObjectOrNumber>(new ObjectOrNumber(3723));
+            Assert.True(duration.IsNumber);
+            Assert.Equal(3723, duration.Number);
+            Assert.Equal("\"01:02:03\"", Json.Format(new ObjectOrNumber(3723)));
+
+            Assert.ThrowsAny<Exception>(() => Json.Parse<ObjectOrNumber>("12"));
+        }
+
+        [Fact]
+        public void ARemovedSidePanelTabLoadsAsTheSetList()
+        {
+            Assert.Equal(Cantabile.SidePanelTab.States, Json.Parse<Cantabile.SidePanelTab>("\"States\""));
+            Assert.Equal(Cantabile.SidePanelTab.SetList, Json.Parse<Cantabile.SidePanelTab>("\"Playlists\""));
+            Assert.Equal(Cantabile.SidePanelTab.SetList, Json.Parse<Cantabile.SidePanelTab>("7"));
+        }
+
+        [Fact]
+        public void AProductFileWithAFaultSaysWhereAndLeavesUnmarkedMembersAlone()
+        {
+            var info = Json.Parse<ProductInfo>("{\"applicationName\": \"App\", \"Ports\": \"x\"}");
+            Assert.Equal("App", info.ApplicationName);
+            Assert.Equal("Performer", info.EditionName);
+            Assert.Null(info.Ports);
+
+            var x = Assert.Throws<JsonParseException>(() => Json.Parse<ProductInfo>("{\n  \"helpLinks\": [\n    {\"url\": }\n  ]\n}"));
+            Assert.Equal(3, x.Line);
+            Assert.Equal(13, x.Column);
+        }
+
+        [Fact]
+        public void AnAtomicWriteKeepsThePreviousVersionOnlyWhenAskedTo()
+        {
+            var path = Path.Combine(_folder, "layout.json");
+            var first = new LayoutSettings { Spacing = LayoutSettings.Spacings.Medium };
+            Json.WriteFileAtomic(path, first, JsonOptions.AutoSavePreviousVersion, null);
+            Json.SavePreviousVersions = true;
+            try
+            {
+                Json.WriteFileAtomic(path, new LayoutSettings { Spacing = LayoutSettings.Spacings.Loose }, JsonOptions.AutoSavePreviousVersion, null);
+                Json.WriteFileAtomic(path, new LayoutSettings { Spacing = LayoutSettings.Spacings.Tight }, JsonOptions.None, null);
+            }
+            finally
+            {
+                Json.SavePreviousVersions = false;
+            }
+
+            Assert.Equal(LayoutSettings.Spacings.Tight, Json.ParseFile<LayoutSettings>(path).Spacing);
+            Assert.Equal(LayoutSettings.Spacings.Medium, Json.ParseFile<LayoutSettings>(path + ".bak").Spacing);
+            var files = Array.ConvertAll(Directory.GetFiles(_folder), Path.GetFileName);
+            Array.Sort(files, StringComparer.Ordinal);
+            Assert.Equal(new[] { "layout.json", "layout.json.bak" }, files);
+        }
+    }
+}
