@@ -45,4 +45,14 @@ public sealed class ValueDictionary : Dictionary<string, object>
     {
         SetValue(name, Json.Reparse<Dictionary<string, object>>(val));
     }
+
+    /// <summary>
+    /// Loads the value stored under the name into the given object; does nothing when there is none.
+    /// </summary>
+    public void UpdateSerialized<T>(string name, T into)
+    {
+        object value;
+        if (TryGetValue(name, out value))
+            Json.ReparseInto(into, value);
+    }
 }

@@ -1,5 +1,4 @@
 using System;
-using System.Collections.Generic;
 using System.IO;
 using Topten.JsonKit;
 using Xunit;
@@ -21,7 +20,7 @@ namespace Tests.JsonFiles
         }
 
         [Fact]
-        public void LayoutSettingsKeptInAValueDictionarySaveToAFileAndLoadBackEqual()
+        public void ASongsLayoutSettingsSaveToAFileAndLoadBackEqual()
         {
             var settings = new LayoutSettings
             {
@@ -30,24 +29,32 @@ namespace Tests.JsonFiles
                 GroupGaps = false,
                 ArrangeSharedPorts = false,
             };
-            var values = new ValueDictionary();
-            values.SetSerialized("layout", settings);
-            values.SetValue("zoom", 1.25);
+            var map = new JsonObjectMap();
+            map.SetCurrentName("Song 1");
+            map.SetTypedValue("layout", settings);
+            map.SetValue("zoom", 1.25);
 
-            var path = Path.Combine(_folder, "values.json");
-            Json.WriteFileAtomic(path, values);
-            var loaded = Json.ParseFile<ValueDictionary>(path);
+            var path = Path.Combine(_folder, "viewstate.json");
+            Json.WriteFileAtomic(path, map);
+            var loaded = Json.ParseFile<JsonObjectMap>(path);
 
-            var back = loaded.GetValueAs<LayoutSettings>("layout");
+            // Restoring writes the saved values into the live object.
+            loaded.SetCurrentName("Song 1");
+            var back = new LayoutSettings();
+            loaded.UpdateTypedValue("layout", back);
             Assert.Equal(settings.SortMode, back.SortMode);
             Assert.Equal(settings.Spacing, back.Spacing);
             Assert.Equal(settings.GroupGaps, back.GroupGaps);
             Assert.Equal(settings.ArrangeInputsAndOutput, back.ArrangeInputsAndOutput);
             Assert.Equal(settings.ArrangeSharedPorts, back.ArrangeSharedPorts);
             Assert.Equal(settings.ArrangeRackPorts, back.ArrangeRackPorts);
-            Assert.Equal(1.25, loaded.GetValueAs<double>("zoom"));
-            // The converted value is stored back in place of the plain dictionary.
-            Assert.Same(back, loaded["layout"]);
+            Assert.Equal(1.25, loaded["Song 1"].GetValueAs<double>("zoom"));
+
+            // A song with nothing saved leaves the live object as it was.
+            loaded.SetCurrentName("Song 2");
+            var untouched = new LayoutSettings { Spacing = LayoutSettings.Spacings.Medium };
+            loaded.UpdateTypedValue("layout", untouched);
+            Assert.Equal(LayoutSettings.Spacings.Medium, untouched.Spacing);
         }
 
         [Fact]
