@@ -19,7 +19,7 @@ namespace Topten.JsonKit
 
         public string Key { get; private set; }
 
-        /// <summary>Load into the instance the member already holds instead of a new one.</summary>
+        /// <summary>Load into the instance the member already holds instead of a new one; the setter is then not called.</summary>
         public bool KeepInstance { get; set; }
 
         /// <summary>Read when present, never written.</summary>

@@ -442,8 +442,9 @@ namespace Topten.JsonKit
                 var current = m.KeepInstance && m.CanRead ? m.GetValue(obj) : null;
                 if (!m.CanWrite && current == null)
                     continue;
+                // A kept instance filled in place is not set again
                 var value = Read(kvp.Value, m.Type, current);
-                if (m.CanWrite)
+                if (m.CanWrite && (value == null || !ReferenceEquals(value, current) || value.GetType().IsValueType))
                     m.SetValue(obj, value);
             }
             (obj as IJsonLoaded)?.OnJsonLoaded(reader);
