@@ -1,4 +1,4 @@
-using GuiKit;
+using Topten.GuiKit;
 using System.Linq;
 internal sealed class CurvePoint {
     public double LowerBound = -2;

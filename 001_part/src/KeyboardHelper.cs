@@ -1,4 +1,4 @@
-using GuiKit;
+using Topten.GuiKit;
 
 /// <summary>
 /// Helper methods for Keyboard related tasks
@@ -11,32 +11,32 @@ static class KeyboardHelper
     private const uint SpiGetKeyboardSpeed = 10;
     private const uint SpiGetKeyboardDelay = 22;
 
-    /// <summary>Converts GuiKit.Keyboard.KeyModifier to a string and returns it.</summary>
+    /// <summary>Converts KeyModifier to a string and returns it.</summary>
     /// <param name="mod">The key modifier.</param>
     /// <returns>Returns the string form of mod if it exists; otherwise, returns empty string.</returns>
-    public static string ModifierToText(GuiKit.Keyboard.KeyModifier mod)
+    public static string ModifierToText(KeyModifier mod)
     {
         switch (mod)
         {
-        case GuiKit.Keyboard.KeyModifier.Alt:
+        case KeyModifier.Alt:
             return "Alt";
 
-        case GuiKit.Keyboard.KeyModifier.AltShift:
+        case KeyModifier.AltShift:
             return "AltShift";
 
-        case GuiKit.Keyboard.KeyModifier.Control:
+        case KeyModifier.Control:
             return "Control";
 
-        case GuiKit.Keyboard.KeyModifier.ControlAlt:
+        case KeyModifier.ControlAlt:
             return "ControlAlt";
 
-        case GuiKit.Keyboard.KeyModifier.ControlAltShift:
+        case KeyModifier.ControlAltShift:
             return "ControlAltShift";
 
-        case GuiKit.Keyboard.KeyModifier.ControlShift:
+        case KeyModifier.ControlShift:
             return "ControlShift";
 
-        case GuiKit.Keyboard.KeyModifier.Shift:
+        case KeyModifier.Shift:
             return "Shift";
 
         default:
@@ -44,36 +44,36 @@ static class KeyboardHelper
         }
     }
 
-    /// <summary>Converts the given string into GuiKit.Keyboard.KeyModifier.</summary>
-    public static GuiKit.Keyboard.KeyModifier TextToModifier(string mod)
+    /// <summary>Converts the given string into KeyModifier.</summary>
+    public static KeyModifier TextToModifier(string mod)
     {
         // Matching is case-sensitive, so "alt" gives None. Null also falls to the default case and
         // gives None.
         switch (mod)
         {
         case "Alt":
-            return GuiKit.Keyboard.KeyModifier.Alt;
+            return KeyModifier.Alt;
 
         case "AltShift":
-            return GuiKit.Keyboard.KeyModifier.AltShift;
+            return KeyModifier.AltShift;
 
         case "Control":
-            return GuiKit.Keyboard.KeyModifier.Control;
+            return KeyModifier.Control;
 
         case "ControlAlt":
-            return GuiKit.Keyboard.KeyModifier.ControlAlt;
+            return KeyModifier.ControlAlt;
 
         case "ControlAltShift":
-            return GuiKit.Keyboard.KeyModifier.ControlAltShift;
+            return KeyModifier.ControlAltShift;
 
         case "ControlShift":
-            return GuiKit.Keyboard.KeyModifier.ControlShift;
+            return KeyModifier.ControlShift;
 
         case "Shift":
-            return GuiKit.Keyboard.KeyModifier.Shift;
+            return KeyModifier.Shift;
 
         default:
-            return GuiKit.Keyboard.KeyModifier.None;
+            return KeyModifier.None;
         }
     }
 
@@ -85,7 +85,7 @@ static class KeyboardHelper
         int delay = 0;
         // If the call fails, delay stays 0 and 250 ms is returned. For example, setting 2 gives
         // 250 + 1500 / 3 = 750 ms.
-        IdHasher.SystemParametersInfo(SpiGetKeyboardDelay, 0u, ref delay, 0u);
+        Topten.GuiKit.Interop.WinApi.SystemParametersInfo(SpiGetKeyboardDelay, 0u, ref delay, 0u);
 
         // The delay setting (0-3) maps linearly to 250-1000 ms.
         return 250 + delay * 750 / 3;
@@ -97,7 +97,7 @@ static class KeyboardHelper
     public static int KeyboardRepeatRate()
     {
         int speed = 0;
-        IdHasher.SystemParametersInfo(SpiGetKeyboardSpeed, 0u, ref speed, 0u);
+        Topten.GuiKit.Interop.WinApi.SystemParametersInfo(SpiGetKeyboardSpeed, 0u, ref speed, 0u);
 
         // Speed 0-31 maps to 400-30 ms with integer division. For example, 15 gives 400 - 5550 /
         // 31 = 400 - 179 = 221 ms, and 31 gives 30 ms.

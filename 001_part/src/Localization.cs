@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Reflection;
+using Topten.JsonKit;
 
 static class Localization
 {
@@ -52,7 +53,7 @@ static class Localization
             {
                 if( path != null )
                 {
-                    localCache = FileSerializer.aqn<Dictionary<string, TranslationEntry>>( path, default( LoadMode ) );
+                    localCache = Json.ParseFile<Dictionary<string, TranslationEntry>>( path, default( JsonOptions ) );
                 }
             }
             catch( Exception ex )
