@@ -41,7 +41,7 @@ internal sealed class MemoryStreamBuffer : StreamProviderBase
         // Rewinds so the whole source is copied even if it was read before; the source must be
         // seekable.
         source.Position = 0L;
-        StreamUtilities.cpn(source, this.writeStream, new byte[4096]);
+        StreamUtilities.CopyStream(source, this.writeStream, new byte[4096]);
         return this.writeStream;
     }
     public override Stream EnsureWritable(Stream stream)
@@ -55,7 +55,7 @@ internal sealed class MemoryStreamBuffer : StreamProviderBase
             if (stream != null)
             {
                 stream.Position = 0L;
-                StreamUtilities.cpn(stream, result, new byte[4096]);
+                StreamUtilities.CopyStream(stream, result, new byte[4096]);
                 stream.Close();
             }
         }
