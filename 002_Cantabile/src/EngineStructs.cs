@@ -148,7 +148,7 @@ public struct SongLocation
     public override string ToString()
     {
         // Uses the current culture, so the decimal separator can differ from the invariant form.
-        return string.Format(StringCipher.Decode(-1674936790), Bar + 1, Beat + 1.0);
+        return string.Format(StringDecoder.GetString(-1674936790), Bar + 1, Beat + 1.0);
     }
 
     public string ToInvariantString()
@@ -163,14 +163,14 @@ public struct SongLocation
 
     public static string FormatInvariant(int bar, double beat)
     {
-        return string.Format(CultureInfo.InvariantCulture, StringCipher.Decode(-1674936790), bar + 1, beat + 1.0);
+        return string.Format(CultureInfo.InvariantCulture, StringDecoder.GetString(-1674936790), bar + 1, beat + 1.0);
     }
 
     public static string FormatCompact(int bar, double beat)
     {
         // The beat is truncated to a whole number. For example, bar 2, beat 1.75 formats with 3
         // and 2.
-        return string.Format(CultureInfo.InvariantCulture, StringCipher.Decode(-1674838644), bar + 1, (int)(beat + 1.0));
+        return string.Format(CultureInfo.InvariantCulture, StringDecoder.GetString(-1674838644), bar + 1, (int)(beat + 1.0));
     }
 
     /// <summary>
@@ -217,7 +217,7 @@ public struct SongLocation
 
     private string FormatJson()
     {
-        return string.Format(StringCipher.Decode(-1674936803), Bar + 1, Beat + 1.0);
+        return string.Format(StringDecoder.GetString(-1674936803), Bar + 1, Beat + 1.0);
     }
 
     public static BarBeatLocation ParseJson(string literal)
@@ -231,7 +231,7 @@ public struct SongLocation
         }
         catch
         {
-            throw new InvalidDataException(StringCipher.Decode(-1674936821));
+            throw new InvalidDataException(StringDecoder.GetString(-1674936821));
         }
     }
 }

@@ -59,21 +59,21 @@ internal sealed partial class SwitchModeLabels : NativeHandle<SwitchModeLabels.I
         switch (mode)
         {
             case SwitchToCommandMode.IfTrue:
-                return Localization.Translate(StringCipher.Decode(-1674880744), null);
+                return Localizer.Translate(StringDecoder.GetString(-1674880744), null);
             case SwitchToCommandMode.IfFalse:
-                return Localization.Translate(StringCipher.Decode(-1674880762), null);
+                return Localizer.Translate(StringDecoder.GetString(-1674880762), null);
             case SwitchToCommandMode.OnTrueEdge:
-                return Localization.Translate(StringCipher.Decode(-1674880649), null);
+                return Localizer.Translate(StringDecoder.GetString(-1674880649), null);
             case SwitchToCommandMode.OnFalseEdge:
-                return Localization.Translate(StringCipher.Decode(-1674880664), null);
+                return Localizer.Translate(StringDecoder.GetString(-1674880664), null);
             case SwitchToCommandMode.OnEdge:
-                return Localization.Translate(StringCipher.Decode(-1674880676), null);
+                return Localizer.Translate(StringDecoder.GetString(-1674880676), null);
             case SwitchToCommandMode.RepeatWhileTrue:
-                return Localization.Translate(StringCipher.Decode(-1674880589), null);
+                return Localizer.Translate(StringDecoder.GetString(-1674880589), null);
             case SwitchToCommandMode.RepeatWhileFalse:
-                return Localization.Translate(StringCipher.Decode(-1674880597), null);
+                return Localizer.Translate(StringDecoder.GetString(-1674880597), null);
             default:
-                return Localization.Translate(StringCipher.Decode(-1674850480), null);
+                return Localizer.Translate(StringDecoder.GetString(-1674850480), null);
         }
     }
 
@@ -85,21 +85,21 @@ internal sealed partial class SwitchModeLabels : NativeHandle<SwitchModeLabels.I
         switch (mode)
         {
             case SwitchToCommandMode.IfTrue:
-                return Localization.Translate(StringCipher.Decode(-1674880638), null);
+                return Localizer.Translate(StringDecoder.GetString(-1674880638), null);
             case SwitchToCommandMode.IfFalse:
-                return Localization.Translate(StringCipher.Decode(-1674880627), null);
+                return Localizer.Translate(StringDecoder.GetString(-1674880627), null);
             case SwitchToCommandMode.OnTrueEdge:
-                return Localization.Translate(StringCipher.Decode(-1674880522), null);
+                return Localizer.Translate(StringDecoder.GetString(-1674880522), null);
             case SwitchToCommandMode.OnFalseEdge:
-                return Localization.Translate(StringCipher.Decode(-1674880543), null);
+                return Localizer.Translate(StringDecoder.GetString(-1674880543), null);
             case SwitchToCommandMode.OnEdge:
-                return Localization.Translate(StringCipher.Decode(-1674880534), null);
+                return Localizer.Translate(StringDecoder.GetString(-1674880534), null);
             case SwitchToCommandMode.RepeatWhileTrue:
-                return Localization.Translate(StringCipher.Decode(-1674880550), null);
+                return Localizer.Translate(StringDecoder.GetString(-1674880550), null);
             case SwitchToCommandMode.RepeatWhileFalse:
-                return Localization.Translate(StringCipher.Decode(-1674880561), null);
+                return Localizer.Translate(StringDecoder.GetString(-1674880561), null);
             default:
-                return Localization.Translate(StringCipher.Decode(-1674850480), null);
+                return Localizer.Translate(StringDecoder.GetString(-1674850480), null);
         }
     }
 }
