@@ -10,17 +10,6 @@ internal static class Translation
     }
 }
 
-/// <summary>
-/// The same as "text".T().
-/// </summary>
-internal static class TranslationExtensions
-{
-    public static string T(this string text)
-    {
-        return Translation.T(text);
-    }
-}
-
 namespace Cantabile
 {
     /// <summary>
@@ -29,6 +18,17 @@ namespace Cantabile
     internal static class Translation
     {
         public static string T(string text)
+        {
+            return global::Translation.T(text);
+        }
+    }
+
+    /// <summary>
+    /// The same as "text".T().
+    /// </summary>
+    internal static class TranslationExtensions
+    {
+        public static string T(this string text)
         {
             return global::Translation.T(text);
         }
