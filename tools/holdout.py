@@ -57,7 +57,7 @@ def save(lists):
                 o.write('%s # %s\n' % (path, d[path]))
 
 def build():
-    r = subprocess.run(['dotnet', 'build', os.path.join(ROOT, 'App'), '-nologo', '-v', 'q', '-clp:ErrorsOnly'],
+    r = subprocess.run(['dotnet', 'build', os.path.join(ROOT, 'App'), '--no-incremental', '-nologo', '-v', 'q', '-clp:ErrorsOnly'],
                        capture_output=True, text=True)
     errs = OrderedDict()
     for line in r.stdout.splitlines():
