@@ -620,9 +620,9 @@ namespace Topten.GuiKit
         {
             get
             {
-                // A Horizontal layout direction is reported as row-major; every other orientation
-                // is reported as column-major.
-                if (((IAutomationPatternTable)this).GetLayoutDirection() == Orientation.Horizontal)
+                // An across-then-down layout is reported as row-major; down-then-across is reported
+                // as column-major.
+                if (((IAutomationPatternTable)this).GetLayoutDirection() == GridLayoutDirection.AcrossThenDown)
                     return RowOrColumnMajor.RowMajor;
                 else
                     return RowOrColumnMajor.ColumnMajor;
