@@ -1,6 +1,8 @@
 using System;
 using System.Linq;
 
+namespace Topten.GuiKit;
+
 public struct Rectangle
 {
 	public double Left;
@@ -18,7 +20,7 @@ public struct Rectangle
 		Height = height;
 	}
 
-	public Rectangle(Point pos, Size size)
+	public Rectangle(Vector pos, Size size)
 	{
 		Left = pos.X;
 		Top = pos.Y;
@@ -26,40 +28,61 @@ public struct Rectangle
 		Height = size.Height;
 	}
 
-	public double Bottom()
+	/// <summary>
+	/// Where Gravity.GoldenMean puts an item: this fraction of the spare height above it, the rest
+	/// below.
+	/// </summary>
+	internal const double GoldenSection = 0.381966;
+
+	public static Rectangle FromCoords(double left, double top, double right, double bottom)
 	{
-		return Top + Height;
+		return new Rectangle(left, top, right - left, bottom - top);
+	}
+
+	public static Rectangle FromCoords(Vector topLeft, Vector bottomRight)
+	{
+		return FromCoords(topLeft.X, topLeft.Y, bottomRight.X, bottomRight.Y);
+	}
+
+	public bool IsEmpty => Width <= 0 || Height <= 0;
+
+	/// <summary>
+	/// Moves the left edge and keeps the right edge where it is.
+	/// </summary>
+	public void SetLeft(double value)
+	{
+		Width = Right - value;
+		Left = value;
+	}
+
+	public Rectangle ApplyInsets(double left, double top, double right, double bottom)
+	{
+		return new Rectangle(Left + left, Top + top, Width - left - right, Height - top - bottom);
 	}
 
 	/// <summary>
 	/// Top stays fixed; only Height changes, so a value above Top gives a negative height.
 	/// </summary>
-	public void Bottom(double value)
+	public double Bottom
 	{
-		Height = value - Top;
-	}
-
-	public double Right()
-	{
-		return Left + Width;
+		get => Top + Height;
+		set => Height = value - Top;
 	}
 
 	/// <summary>
 	/// Left stays fixed; only Width changes to reach the new right edge.
 	/// </summary>
-	public void Right(double value)
+	public double Right
 	{
-		Width = value - Left;
+		get => Left + Width;
+		set => Width = value - Left;
 	}
 
-	public Point GetCenter()
-	{
-		return new Point((Left + Right()) / 2, (Top + Bottom()) / 2);
-	}
+	public Vector Center => new Vector((Left + Right) / 2, (Top + Bottom) / 2);
 
-	public Rectangle Inset(Thickness border)
+	public Rectangle ApplyInsets(EdgeInsets border)
 	{
-		return new Rectangle(Left + border.Left, Top + border.Top, Width - border.GetHorizontal(), Height - border.GetVertical());
+		return new Rectangle(Left + border.Left, Top + border.Top, Width - border.Width, Height - border.Height);
 	}
 
 	public Rectangle OffsetBy(Size offset)
@@ -81,22 +104,27 @@ public struct Rectangle
 	}
 
 	/// <summary>
-	/// Only the position comes from the gravity; the result always takes the given size, even if
-	/// larger than this rectangle.
+	/// Only the position comes from the gravity; the result takes the given size, even if
+	/// larger than this rectangle, except along an axis the gravity fills.
 	/// </summary>
-	public Rectangle Align(Size size, Cantabile.GuiKit.Gravity gravity)
+	public Rectangle ApplyGravity(Size size, Gravity gravity)
 	{
 		double x;
-		switch (gravity & Cantabile.GuiKit.Gravity.HorizontalMask)
+		switch (gravity & Gravity.MaskH)
 		{
-			case Cantabile.GuiKit.Gravity.Right:
-				x = Right() - size.Width;
+			case Gravity.Right:
+				x = Right - size.Width;
 				break;
 
-			case Cantabile.GuiKit.Gravity.CenterHorizontal:
+			case Gravity.CenterHorizontal:
 				// Centered within the span: with Left 0, Width 100 and size width 40, x is
 				// (0+100-40)/2 = 30.
-				x = ((Left + Right()) - size.Width) / 2;
+				x = ((Left + Right) - size.Width) / 2;
+				break;
+
+			case Gravity.FillHorizontal:
+				x = this.Left;
+				size.Width = Width;
 				break;
 
 			// Any other horizontal gravity, including none, aligns to the left edge.
@@ -106,14 +134,23 @@ public struct Rectangle
 		}
 
 		double y;
-		switch (gravity & Cantabile.GuiKit.Gravity.VerticalMask)
+		switch ((gravity & Gravity.GoldenMean) != 0 ? Gravity.GoldenMean : gravity & Gravity.VerticalMask)
 		{
-			case Cantabile.GuiKit.Gravity.Bottom:
-				y = Bottom() - size.Height;
+			case Gravity.Bottom:
+				y = Bottom - size.Height;
 				break;
 
-			case Cantabile.GuiKit.Gravity.CenterVertical:
-				y = ((Top + Bottom()) - size.Height) / 2;
+			case Gravity.CenterVertical:
+				y = ((Top + Bottom) - size.Height) / 2;
+				break;
+
+			case Gravity.GoldenMean:
+				y = Top + (Height - size.Height) * GoldenSection;
+				break;
+
+			case Gravity.FillVertical:
+				y = this.Top;
+				size.Height = Height;
 				break;
 
 			// Any other vertical gravity, including none, aligns to the top edge.
@@ -133,34 +170,30 @@ public struct Rectangle
 	/// <summary>
 	/// Half-open test: a point on the right or bottom edge is outside.
 	/// </summary>
-	public bool Contains(Point pt)
+	public bool Contains(Vector pt)
 	{
-		return pt.X >= Left && pt.X < Right() && pt.Y >= Top && pt.Y < Bottom();
+		return pt.X >= Left && pt.X < Right && pt.Y >= Top && pt.Y < Bottom;
 	}
 
-	public Point GetLocation()
+	public Vector TopLeft => new Vector(Left, Top);
+
+	public Vector BottomRight => new Vector(Right, Bottom);
+
+	public Size Size => new Size(Width, Height);
+
+	public static Rectangle operator +(Rectangle a, Vector b)
 	{
-		return new Point(Left, Top);
+		return new Rectangle(a.TopLeft + b, a.Size);
 	}
 
-	public Size GetSize()
+	public static Rectangle operator -(Rectangle a, Vector b)
 	{
-		return new Size(Width, Height);
-	}
-
-	public static Rectangle operator +(Rectangle a, Point b)
-	{
-		return new Rectangle(a.GetLocation() + b, a.GetSize());
-	}
-
-	public static Rectangle operator -(Rectangle a, Point b)
-	{
-		return new Rectangle(a.GetLocation() - b, a.GetSize());
+		return new Rectangle(a.TopLeft - b, a.Size);
 	}
 
 	public override string ToString()
 	{
-		return string.Format("({0},{1})-({2},{3}) {4} x {5}", Left, Top, Right(), Bottom(), Width, Height);
+		return string.Format("({0},{1})-({2},{3}) {4} x {5}", Left, Top, Right, Bottom, Width, Height);
 	}
 
 	/// <summary>
@@ -168,13 +201,13 @@ public struct Rectangle
 	/// </summary>
 	public bool IntersectsWith(Rectangle rect)
 	{
-		if (rect.Right() < Left)
+		if (rect.Right < Left)
 			return false;
-		if (rect.Left > Right())
+		if (rect.Left > Right)
 			return false;
-		if (rect.Top > Bottom())
+		if (rect.Top > Bottom)
 			return false;
-		if (rect.Bottom() < Top)
+		if (rect.Bottom < Top)
 			return false;
 		return true;
 	}
@@ -189,14 +222,14 @@ public struct Rectangle
 
 		// The edges are saved first because Left and Top change before Width and Height are
 		// recomputed.
-		double right = Right();
-		double bottom = Bottom();
+		double right = Right;
+		double bottom = Bottom;
 
 		Left = Math.Max(Left, rect.Left);
-		Width = Math.Min(right, rect.Right()) - Left;
+		Width = Math.Min(right, rect.Right) - Left;
 
 		Top = Math.Max(Top, rect.Top);
-		Height = Math.Min(bottom, rect.Bottom()) - Top;
+		Height = Math.Min(bottom, rect.Bottom) - Top;
 
 		return true;
 	}
@@ -208,8 +241,8 @@ public struct Rectangle
 	{
 		double x1 = Math.Min(rc1.Left, rc2.Left);
 		double y1 = Math.Min(rc1.Top, rc2.Top);
-		double x2 = Math.Max(rc1.Right(), rc2.Right());
-		double y2 = Math.Max(rc1.Bottom(), rc2.Bottom());
+		double x2 = Math.Max(rc1.Right, rc2.Right);
+		double y2 = Math.Max(rc1.Bottom, rc2.Bottom);
 		return new Rectangle(x1, y1, x2 - x1, y2 - y1);
 	}
 

@@ -1,3 +1,5 @@
+namespace Topten.GuiKit;
+
 public struct Size
 {
 	public double Width;
@@ -15,9 +17,17 @@ public struct Size
 		return new Size(a.Width + b.Width, a.Height + b.Height);
 	}
 
-	public Size Scaled(double scale)
+	public Size Scale(double scale)
 	{
 		return new Size(Width * scale, Height * scale);
+	}
+
+	/// <summary>
+	/// Rounds each dimension up to a whole number.
+	/// </summary>
+	public Size Ceiling()
+	{
+		return new Size(System.Math.Ceiling(Width), System.Math.Ceiling(Height));
 	}
 
 	public override string ToString()
