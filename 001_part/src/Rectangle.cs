@@ -179,6 +179,10 @@ public struct Rectangle
 
 	public Vector BottomRight => new Vector(Right, Bottom);
 
+	public Vector TopRight => new Vector(Right, Top);
+
+	public Vector BottomLeft => new Vector(Left, Bottom);
+
 	public Size Size => new Size(Width, Height);
 
 	public static Rectangle operator +(Rectangle a, Vector b)

@@ -69,6 +69,11 @@ public struct Size
 		return new Size(a.Width * b, a.Height * b);
 	}
 
+	public static Size operator /(Size a, double b)
+	{
+		return new Size(a.Width / b, a.Height / b);
+	}
+
 	/// <summary>
 	/// Rounds down to a multiple of the unit, unlike Round, which goes to the nearest.
 	/// </summary>

@@ -8,6 +8,21 @@ namespace Topten.GuiKit;
 public static class DimMath
 {
     /// <summary>
+    /// Size marker: as large as the content needs (a view's Width or Height of -2)
+    /// </summary>
+    public const double WrapContent = -2;
+
+    /// <summary>
+    /// Size marker: all the space the parent gives (a view's Width or Height of -1)
+    /// </summary>
+    public const double FillWidth = -1;
+
+    /// <summary>
+    /// An unbounded size in points
+    /// </summary>
+    public const double Max = double.MaxValue;
+
+    /// <summary>
     /// Adds two dimension values, treating int.MaxValue as infinity.
     /// </summary>
     public static int Add(int a, int b)

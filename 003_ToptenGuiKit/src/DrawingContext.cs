@@ -1,4 +1,6 @@
+using System;
 using System.Drawing;
+using Topten.GuiKit.Primitives;
 
 namespace Topten.GuiKit;
 

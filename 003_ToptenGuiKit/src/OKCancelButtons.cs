@@ -1,3 +1,4 @@
+using System.Collections.Generic;
 using Topten.GuiKit.Translation;
 
 namespace Topten.GuiKit

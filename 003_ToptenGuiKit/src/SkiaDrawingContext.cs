@@ -2,6 +2,7 @@ using System;
 using System.Linq;
 
 using SkiaSharp;
+using Topten.GuiKit.Primitives;
 using Topten.RichTextKit;
 
 

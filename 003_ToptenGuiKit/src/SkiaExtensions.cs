@@ -1,4 +1,5 @@
 using SkiaSharp;
+using Topten.GuiKit.Primitives;
 using System;
 using Topten.RichTextKit;
 

@@ -135,6 +135,8 @@ namespace Topten.GuiKit
             return FromCoords(Math.Min(a.Left, b.Left), Math.Min(a.Top, b.Top), Math.Max(a.Right, b.Right), Math.Max(a.Bottom, b.Bottom));
         }
 
+        public RectangleI Offset(VectorI offset) => this + offset;
+
         public static RectangleI operator +(RectangleI a, VectorI b) => new RectangleI(a.Left + b.X, a.Top + b.Y, a.Width, a.Height);
         public static RectangleI operator -(RectangleI a, VectorI b) => new RectangleI(a.Left - b.X, a.Top - b.Y, a.Width, a.Height);
         public static bool operator ==(RectangleI a, RectangleI b) => a.Left == b.Left && a.Top == b.Top && a.Width == b.Width && a.Height == b.Height;

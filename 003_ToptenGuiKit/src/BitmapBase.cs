@@ -1,0 +1,52 @@
+using System;
+
+namespace Topten.GuiKit
+{
+    /// <summary>
+    /// A pixel surface with a scale: its size in points is its size in pixels over the scale
+    /// </summary>
+    public abstract class BitmapBase : IBitmap, IDisposable
+    {
+        public abstract int PixelWidth { get; }
+        public abstract int PixelHeight { get; }
+        public abstract Size PointSize { get; }
+
+        /// <summary>
+        /// Pixels per point
+        /// </summary>
+        public abstract double Scale { get; }
+
+        Size? IDrawable.PointSize => PointSize;
+
+        /// <summary>
+        /// A drawing context that draws into this bitmap in points
+        /// </summary>
+        public abstract SkiaDrawingContext CreateDrawingContext();
+
+        public abstract Bitmap GetBitmap(double dpiScale);
+
+        /// <summary>
+        /// The number of the frame that last drew this bitmap (kept by the renderer to drop
+        /// bitmaps no longer drawn)
+        /// </summary>
+        public int LastUsedFrame { get; set; }
+
+        internal abstract bool IsDisposed { get; }
+
+        /// <summary>
+        /// The whole pixels a length in points covers at a scale (rounded to the nearest)
+        /// </summary>
+        public static int RoundPointsToPixels(double points, double scale)
+        {
+            return (int)Math.Round(points * scale);
+        }
+
+        private protected abstract void Dispose(bool disposing);
+
+        public void Dispose()
+        {
+            Dispose(true);
+            GC.SuppressFinalize(this);
+        }
+    }
+}
