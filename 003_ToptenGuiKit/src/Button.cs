@@ -1,7 +1,6 @@
 using System;
 using Topten.GuiKit.Primitives;
 using static Topten.GuiKit.Interop.WinApi;
-using Topten.GuiKit.Utility;
 using SkiaSharp;
 
 namespace Topten.GuiKit

@@ -191,14 +191,14 @@ namespace Topten.GuiKit
                 // does not also move focus.
                 if (key.Modifiers == KeyModifier.Alt)
                 {
-                    if (key.KeyCode == KeyboardScanCode.Left)
+                    if (key.KeyCode == KeyCode.Left)
                     {
                         Collapsed = true;
                         UpdateFocus();
                         key.Cancel();
                         return;
                     }
-                    if (key.KeyCode == KeyboardScanCode.Right)
+                    if (key.KeyCode == KeyCode.Right)
                     {
                         Collapsed = false;
                         UpdateFocus();

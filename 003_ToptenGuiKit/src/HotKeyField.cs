@@ -93,9 +93,9 @@ namespace Topten.GuiKit
                 case KeyEventKind.Press:
                     {
                         // Ignore modifier keys
-                        if (key.KeyCode == KeyboardScanCode.Shift || key.KeyCode == KeyboardScanCode.Ctrl ||
-                            key.KeyCode == KeyboardScanCode.Alt ||
-                            key.KeyCode == KeyboardScanCode.LeftWin || key.KeyCode == KeyboardScanCode.RightWin)
+                        if (key.KeyCode == KeyCode.Shift || key.KeyCode == KeyCode.Control ||
+                            key.KeyCode == KeyCode.Alt ||
+                            key.KeyCode == KeyCode.LWin || key.KeyCode == KeyCode.RWin)
                         {
                             // Start a new key thing if this one is complete or it
                             // previously had modifiers.  Can't reuse existing entry
@@ -151,9 +151,9 @@ namespace Topten.GuiKit
                 case KeyEventKind.Release:
                     {
                         // Handle releasing of modifier key
-                        if (key.KeyCode == KeyboardScanCode.Shift || key.KeyCode == KeyboardScanCode.Ctrl ||
-                            key.KeyCode == KeyboardScanCode.Alt ||
-                            key.KeyCode == KeyboardScanCode.LeftWin || key.KeyCode == KeyboardScanCode.RightWin)
+                        if (key.KeyCode == KeyCode.Shift || key.KeyCode == KeyCode.Control ||
+                            key.KeyCode == KeyCode.Alt ||
+                            key.KeyCode == KeyCode.LWin || key.KeyCode == KeyCode.RWin)
                         {
                             if (_sequence.Count > 0 && _sequence[_sequence.Count - 1].Item2 == '\0')
                             {

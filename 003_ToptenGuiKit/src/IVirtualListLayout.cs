@@ -182,4 +182,18 @@ public interface IVirtualListLayout
     /// </summary>
     /// <param name="item">The current item.</param>
     void OnCurrentItemChanged(int item);
+
+    /// <summary>
+    /// The rectangles to draw the selection as, within the bounds: by default one per selected
+    /// item
+    /// </summary>
+    IEnumerable<RectangleI> GetCombinedSelectionRects(RectangleI Bounds, HashSet<int> Selection)
+    {
+        foreach (var item in Selection)
+        {
+            var rc = GetItemRect(item);
+            if (rc.Intersect(Bounds, out var _))
+                yield return rc;
+        }
+    }
 }

@@ -115,7 +115,7 @@ namespace Topten.GuiKit
 		/// </summary>
 		private void OnKeyFilter(Key key)
 		{
-			if (key.IsPress && key.KeyCode == Key.VKEY_MENU)
+			if (key.IsPress && key.KeyCode == KeyCode.Alt)
 			{
 				// Alt is only armed when no Control, Shift or Command modifier is held.
 				if ((Keyboard.CurrentModifiers & (KeyModifier.Control | KeyModifier.Shift | KeyModifier.Command)) == 0)
@@ -128,7 +128,7 @@ namespace Topten.GuiKit
 			if (_altKeyPressed && key.IsPress)
 			{
 				// Another modifier key press cancels menu enter
-				if (key.KeyCode == Key.VKEY_CONTROL || key.KeyCode == Key.VKEY_SHIFT || key.KeyCode== Key.VKEY_LWIN || key.KeyCode== Key.VKEY_RWIN)
+				if (key.KeyCode == KeyCode.Control || key.KeyCode == KeyCode.Shift || key.KeyCode== KeyCode.LWin || key.KeyCode== KeyCode.RWin)
 				{
 					_altKeyPressed = false;
 					return;
@@ -137,7 +137,7 @@ namespace Topten.GuiKit
 			
 			// On release of an armed Alt, start tracking, select the first item and swallow the
 			// key so it goes no further.
-			if (key.IsRelease && key.KeyCode == Key.VKEY_MENU && _altKeyPressed)
+			if (key.IsRelease && key.KeyCode == KeyCode.Alt && _altKeyPressed)
 			{
 				_altKeyPressed = false;
 				StartTracking();
@@ -165,7 +165,7 @@ namespace Topten.GuiKit
 				// then we're opening as a result of a single alt key press
 				// which means we should hide mnemonics initially.
 				// Set this latter as the host state so it can be used by internal menu bar
-				Host.SetSharedControlState((Host.GetSharedControlState() & ~ControlState.Custom2) | (Keyboard.IsKeyPressed(Key.VKEY_MENU) ? ControlState.Custom2 : 0));
+				Host.SetSharedControlState((Host.GetSharedControlState() & ~ControlState.Custom2) | (Keyboard.IsKeyPressed(KeyCode.Alt) ? ControlState.Custom2 : 0));
 			}
 
 			return this;
@@ -376,7 +376,7 @@ namespace Topten.GuiKit
         void ITrackablePopupWindow.OnKey(Key key)
         {
 			// Alt key press?
-            if (key.IsPress && key.KeyCode == Key.VKEY_MENU)
+            if (key.IsPress && key.KeyCode == KeyCode.Alt)
             {
                 // A second Alt press leaves menu mode.
                 EndTracking();
@@ -390,20 +390,20 @@ namespace Topten.GuiKit
             {
                 switch (key.KeyCode)
                 {
-                    case Key.VKEY_LEFT:
+                    case KeyCode.Left:
                         Navigate(-1);
                         break;
 
-                    case Key.VKEY_RIGHT:
+                    case KeyCode.Right:
                         Navigate(1);
                         break;
 
-                    case Key.VKEY_TAB:
+                    case KeyCode.Tab:
                         Navigate(key.Modifiers.HasFlag(KeyModifier.Shift) ? -1 : 1);
                         break;
 
-                    case Key.VKEY_UP:
-                    case Key.VKEY_DOWN:
+                    case KeyCode.Up:
+                    case KeyCode.Down:
                         // Navigating "down" show the popup menu
                         if (_isActive && SelectedItem?.View is MenuItemView miv)
                         {
@@ -411,7 +411,7 @@ namespace Topten.GuiKit
                         }
                         break;
 
-                    case Key.VKEY_RETURN:
+                    case KeyCode.Return:
                         // Navigating "down" show the popup menu
                         if (_isActive && SelectedItem?.View is MenuItemView miv2)
                         {

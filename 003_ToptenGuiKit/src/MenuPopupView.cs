@@ -72,23 +72,23 @@ namespace Topten.GuiKit
             {
                 switch (key.KeyCode)
                 {
-                    case Key.VKEY_MENU:
+                    case KeyCode.Alt:
                         PopupWindow.EndTrackAll();
                         return;
 
-                    case Key.VKEY_UP:
+                    case KeyCode.Up:
                         Navigate(-1);
                         return;
 
-                    case Key.VKEY_DOWN:
+                    case KeyCode.Down:
                         Navigate(1);
                         return;
 
-                    case Key.VKEY_TAB:
+                    case KeyCode.Tab:
                         Navigate(key.Modifiers.HasFlag(KeyModifier.Shift) ? -1 : 1);
                         return;
 
-                    case Key.VKEY_RIGHT:
+                    case KeyCode.Right:
                         // Navigating right into a submenu
                         if (SelectedItem is Menu)
                         {
@@ -107,7 +107,7 @@ namespace Topten.GuiKit
 						}
 						return;
 
-					case Key.VKEY_LEFT:
+					case KeyCode.Left:
                         // Navigating out of a sub-menu
                         var parent = ParentPopup;
                         if (parent != null)
@@ -121,7 +121,7 @@ namespace Topten.GuiKit
 						}
 						return;
 
-					case Key.VKEY_RETURN:
+					case KeyCode.Return:
 						// Invoke the selected item
 						SelectedItemView?.Invoke();
 						return;

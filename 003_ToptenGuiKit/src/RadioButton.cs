@@ -1,7 +1,6 @@
 using System;
 using System.Linq;
 using System.Collections.Generic;
-using Topten.GuiKit.Linq;
 
 namespace Topten.GuiKit
 {
@@ -365,7 +364,7 @@ namespace Topten.GuiKit
 
 
 
-        private protected override AutomationPeerView OnCreateAutomationPeer()
+        protected override AutomationPeerView OnCreateAutomationPeer()
         {
             return new AutomationRadioButton(this);
         }

@@ -61,7 +61,7 @@ namespace Topten.GuiKit
             }
         }
 
-        private protected override AutomationPeerView OnCreateAutomationPeer()
+        protected override AutomationPeerView OnCreateAutomationPeer()
         {
             return new AutomationScrollCorner(this);
         }

@@ -760,7 +760,7 @@ namespace Topten.GuiKit
             }
         }
 
-        private protected override AutomationPeerView OnCreateAutomationPeer()
+        protected override AutomationPeerView OnCreateAutomationPeer()
         {
             return new AutomationScrollBar(this);
         }

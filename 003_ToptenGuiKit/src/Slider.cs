@@ -360,7 +360,7 @@ namespace Topten.GuiKit
 					return;
 
 				case MouseWheelModes.OnlyWithKey:
-					if (!Keyboard.IsKeyPressed(Keyboard.KeyCode.Control))
+					if (!Keyboard.IsKeyPressed(KeyCode.Control))
 					{
 						base.OnWheel(pt, delta);
 						return;
@@ -372,11 +372,11 @@ namespace Topten.GuiKit
 			// otherwise 1.5 times.
 			if (delta.X == 0)
 			{
-				MoveByPoints(Keyboard.IsKeyPressed(Keyboard.KeyCode.Shift) ? delta.Y / 2 : delta.Y * 1.5);
+				MoveByPoints(Keyboard.IsKeyPressed(KeyCode.Shift) ? delta.Y / 2 : delta.Y * 1.5);
 			}
 			else
 			{
-				MoveByPoints(Keyboard.IsKeyPressed(Keyboard.KeyCode.Shift) ? delta.X / 2 : delta.X * 1.5);
+				MoveByPoints(Keyboard.IsKeyPressed(KeyCode.Shift) ? delta.X / 2 : delta.X * 1.5);
 			}
 		}
 
@@ -386,40 +386,40 @@ namespace Topten.GuiKit
 			{
 				switch (key.KeyCode)
 				{
-					case Keyboard.KeyCode.Return:					// Return key (in case default button)
-					case Keyboard.KeyCode.Space:					// Space key
+					case KeyCode.Return:					// Return key (in case default button)
+					case KeyCode.Space:					// Space key
 						if (TrackInPopup)
 							TrackPopup();
 						else
 							OnReturnKey();
 						return;
 
-					case Keyboard.KeyCode.Left:
-					case Keyboard.KeyCode.Down:
-						MoveByPoints(Keyboard.IsKeyPressed(Keyboard.KeyCode.Control) ? -PageSize : -1);
+					case KeyCode.Left:
+					case KeyCode.Down:
+						MoveByPoints(Keyboard.IsKeyPressed(KeyCode.Control) ? -PageSize : -1);
 						return;
 
-					case Keyboard.KeyCode.Up:
-					case Keyboard.KeyCode.Right:
-						MoveByPoints(Keyboard.IsKeyPressed(Keyboard.KeyCode.Control) ? PageSize : 1);
+					case KeyCode.Up:
+					case KeyCode.Right:
+						MoveByPoints(Keyboard.IsKeyPressed(KeyCode.Control) ? PageSize : 1);
 						return;
 
-					case Keyboard.KeyCode.PageUp:
+					case KeyCode.PageUp:
 						if (PageToTicks)
 							MoveToTick(+1);
 						else
 							MoveByPoints(PageSize);
 						return;
 
-					case Keyboard.KeyCode.PageDown:
+					case KeyCode.PageDown:
 						if (PageToTicks)
 							MoveToTick(-1);
 						else
 							MoveByPoints(-PageSize);
 						return;
 
-					case Keyboard.KeyCode.Home:
-						if (Keyboard.IsKeyPressed(Keyboard.KeyCode.Control))
+					case KeyCode.Home:
+						if (Keyboard.IsKeyPressed(KeyCode.Control))
 						{
 							SetValue(HomeValue, true, false);
 						}
@@ -429,7 +429,7 @@ namespace Topten.GuiKit
 						}
 						return;
 
-					case Keyboard.KeyCode.End:
+					case KeyCode.End:
 						SetPosition(1, true);
 						return;
 				}
@@ -457,7 +457,7 @@ namespace Topten.GuiKit
 						}
 					}
 
-					if (Keyboard.IsKeyPressed(Keyboard.KeyCode.Control))
+					if (Keyboard.IsKeyPressed(KeyCode.Control))
 					{
 						SetValue(HomeValue, true, false);
 						touch.Update(TouchState.Cancelled);
@@ -560,7 +560,7 @@ namespace Topten.GuiKit
 				return;
 
 			// Ctrl to snap 
-			if (Keyboard.IsKeyPressed(Keyboard.KeyCode.Control))
+			if (Keyboard.IsKeyPressed(KeyCode.Control))
 			{
 				for (int i = 0; i < InplaceTicks.Count; i++)
 				{
@@ -577,7 +577,7 @@ namespace Topten.GuiKit
 			}
 			
 			// Shift to fine tune
-			if (Keyboard.IsKeyPressed(Keyboard.KeyCode.Shift))
+			if (Keyboard.IsKeyPressed(KeyCode.Shift))
 			{
 				// The anchor is taken only when Shift first goes down, so fine tuning measures
 				// movement from where the pointer was at that moment rather than jumping.

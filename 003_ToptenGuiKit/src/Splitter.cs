@@ -1,5 +1,4 @@
 using System.Linq;
-using Topten.GuiKit.Automation;
 
 namespace Topten.GuiKit;
 

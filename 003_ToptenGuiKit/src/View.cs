@@ -3779,7 +3779,7 @@ namespace Topten.GuiKit
                 }
 
                 // Handle enter key -> "Default" action
-                if (key.KeyCode == KeyCode.Enter && key.Modifiers == KeyModifier.None)
+                if (key.KeyCode == KeyCode.Return && key.Modifiers == KeyModifier.None)
                 {
                     // Find a default button
                     if (GetInteractiveSubViews().

@@ -1182,12 +1182,12 @@ namespace Topten.GuiKit
 				var didDrag = false;
 				SelectMode selectMode = SelectMode.Default;
 				SelectMode extendMode = SelectMode.Extend;
-				if (Keyboard.IsKeyPressed(Key.Codes.Control))
+				if (Keyboard.IsKeyPressed(KeyCode.Control))
 				{
 					selectMode = SelectMode.MoveAndToggle;
 					extendMode=SelectMode.ExtendAndToggle;
 				}
-				else if (Keyboard.IsKeyPressed(Key.Codes.Shift))
+				else if (Keyboard.IsKeyPressed(KeyCode.Shift))
 				{
 					selectMode = SelectMode.Extend;
 				}
@@ -1923,7 +1923,7 @@ namespace Topten.GuiKit
 
 				switch (key.KeyCode)
 				{
-					case Key.Codes.Up:
+					case KeyCode.Up:
 						if (_listLayout.WantsVerticalNavigation)
 						{
 							if (reorder)
@@ -1935,7 +1935,7 @@ namespace Topten.GuiKit
 
 						break;
 
-					case Key.Codes.Down:
+					case KeyCode.Down:
 						if (_listLayout.WantsVerticalNavigation)
 						{
 							if (reorder)
@@ -1947,7 +1947,7 @@ namespace Topten.GuiKit
 
 						break;
 
-					case Key.Codes.Left:
+					case KeyCode.Left:
 						if (_listLayout.WantsHorizontalNavigation)
 						{
 							MoveOrExtendSelection(_listLayout.NavigateStep(_currentItem, -1, 0), true);
@@ -1956,7 +1956,7 @@ namespace Topten.GuiKit
 
 						break;
 
-					case Key.Codes.Right:
+					case KeyCode.Right:
 						if (_listLayout.WantsHorizontalNavigation)
 						{
 							MoveOrExtendSelection(_listLayout.NavigateStep(_currentItem, 1, 0), true);
@@ -1965,7 +1965,7 @@ namespace Topten.GuiKit
 
 						break;
 
-					case Key.Codes.PageDown:
+					case KeyCode.PageDown:
 						if (_listLayout.WantsVerticalNavigation)
 						{
 							MoveOrExtendSelection(_listLayout.NavigatePage(_currentItem, 1, FramePixels.Height), true);
@@ -1976,7 +1976,7 @@ namespace Topten.GuiKit
 						}
 						return;
 
-					case Key.Codes.PageUp:
+					case KeyCode.PageUp:
 						if (_listLayout.WantsVerticalNavigation)
 						{
 							MoveOrExtendSelection(_listLayout.NavigatePage(_currentItem, -1, FramePixels.Height), true);
@@ -1987,11 +1987,11 @@ namespace Topten.GuiKit
 						}
 						return;
 
-					case Key.Codes.Home:
+					case KeyCode.Home:
 						MoveOrExtendSelection(FindFirstItem(), true);
 						return;
 
-					case Key.Codes.End:
+					case KeyCode.End:
 						MoveOrExtendSelection(FindLastItem(), true);
 						return;
 				}
@@ -2007,7 +2007,7 @@ namespace Topten.GuiKit
 			{
 				switch (key.KeyCode)
 				{
-					case Key.Codes.Escape:
+					case KeyCode.Escape:
 						// Cancel multi-selection state
 						if (_selectedItems.Count>1)
 						{
@@ -2015,7 +2015,7 @@ namespace Topten.GuiKit
 						}
 						break;
 
-					case Key.Codes.Space:
+					case KeyCode.Space:
 						if (_multiSelect && _currentItem!=-1)
 						{
 							MoveCurrentItem(_currentItem, SelectMode.MoveAndToggle);
@@ -2415,11 +2415,11 @@ namespace Topten.GuiKit
 
 			// From the keyboard, Ctrl moves the current item without changing the selection. Space
 			// then toggles it.
-			if (_multiSelect && Keyboard.IsKeyPressed(Key.Codes.Control))
+			if (_multiSelect && Keyboard.IsKeyPressed(KeyCode.Control))
 			{
 				MoveCurrentItem(item, fromKeyboard ? SelectMode.MoveOnly : SelectMode.MoveAndToggle);
 			}
-			else if (_multiSelect && Keyboard.IsKeyPressed(Key.Codes.Shift))
+			else if (_multiSelect && Keyboard.IsKeyPressed(KeyCode.Shift))
 			{
 				MoveCurrentItem(item, SelectMode.Extend);
 			}

@@ -124,6 +124,17 @@ namespace Topten.GuiKit
         }
 
         /// <summary>
+        /// Clips this rectangle to another in place; false (leaving it unchanged) when they don't overlap
+        /// </summary>
+        public bool Intersect(RectangleI other)
+        {
+            if (!Intersect(other, out var result))
+                return false;
+            this = result;
+            return true;
+        }
+
+        /// <summary>
         /// The smallest rectangle holding both; an empty rectangle adds nothing
         /// </summary>
         public static RectangleI Union(RectangleI a, RectangleI b)
