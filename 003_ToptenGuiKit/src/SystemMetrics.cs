@@ -263,7 +263,7 @@ namespace Topten.GuiKit
 			{
 				// The window is created with zero size and never shown; it exists only to have a
 				// handle that can receive timer and power broadcast messages.
-				Attach(Interop.WinApi.CreateWindowEx(0, Interop.GenericWindow.ClassName, null, Interop.WinApi.WS_OVERLAPPEDWINDOW, 0, 0, 0, 0, Interop.WinApi.GetDesktopWindow(), (System.IntPtr)0, (System.IntPtr)0, (System.IntPtr)0));
+				Attach(Interop.WinApi.CreateWindowEx(0, Interop.GenericWindow.ClassName, null, WindowStyles.WS_OVERLAPPEDWINDOW, 0, 0, 0, 0, Interop.WinApi.GetDesktopWindow(), (System.IntPtr)0, (System.IntPtr)0, (System.IntPtr)0));
 
 				// Create a periodic timer to pick up battery state changes (ie: battery levels change)
 				Interop.WinApi.SetTimer(Handle, (System.IntPtr)0, 1000, null);
@@ -287,21 +287,21 @@ namespace Topten.GuiKit
 				{
 					// The notification registration is released here, while the handle is still
 					// valid.
-					case Interop.WinApi.WM_DESTROY:
+					case WinMsgs.WM_DESTROY:
 						Interop.WinApi.UnregisterPowerSettingNotification(Handle);
 						break;
 
-					case Interop.WinApi.WM_TIMER:
+					case WinMsgs.WM_TIMER:
 						// When the timer ticks, check if the battery charging state has changed, 
 						// and if so send a battery settings changed event.
 						if (_lastWasCharging != IsBatteryCharging)
 							FirePowerSettingsChanged();
 						break;
 
-					case Interop.WinApi.WM_POWERBROADCAST:
+					case WinMsgs.WM_POWERBROADCAST:
 						// Only power-setting changes fire the event; other power broadcasts such
 						// as suspend or resume are ignored.
-						if (wParam.ToInt32() == Interop.WinApi.PBT_POWERSETTINGCHANGE)
+						if (wParam.ToInt32() == WinMsgs.PBT_POWERSETTINGCHANGE)
 							FirePowerSettingsChanged();
 						break;
 				}
