@@ -78,7 +78,18 @@ public struct Rectangle
 		set => Width = value - Left;
 	}
 
-	public Vector Center => new Vector((Left + Right) / 2, (Top + Bottom) / 2);
+	/// <summary>
+	/// Setting the centre moves the rectangle and keeps its size.
+	/// </summary>
+	public Vector Center
+	{
+		get => new Vector((Left + Right) / 2, (Top + Bottom) / 2);
+		set
+		{
+			Left = value.X - Width / 2;
+			Top = value.Y - Height / 2;
+		}
+	}
 
 	public Rectangle ApplyInsets(EdgeInsets border)
 	{
@@ -95,12 +106,56 @@ public struct Rectangle
 		return new Rectangle(Left + x, Top + y, Width, Height);
 	}
 
+	public Rectangle Offset(Vector offset)
+	{
+		return Offset(offset.X, offset.Y);
+	}
+
 	/// <summary>
 	/// Each side moves out by x and y, so (10,10,20,20) inflated by (5,5) becomes (5,5,30,30).
 	/// </summary>
 	public Rectangle Inflate(double x, double y)
 	{
 		return new Rectangle(Left - x, Top - y, Width + x * 2, Height + y * 2);
+	}
+
+	public Rectangle Inflate(double amount)
+	{
+		return Inflate(amount, amount);
+	}
+
+	/// <summary>
+	/// Moves the top edge and keeps the bottom edge where it is.
+	/// </summary>
+	public void SetTop(double value)
+	{
+		Height = Bottom - value;
+		Top = value;
+	}
+
+	// The band of a given thickness just inside one edge
+	public Rectangle IntrudeLeft(double thickness) => new Rectangle(Left, Top, thickness, Height);
+	public Rectangle IntrudeTop(double thickness) => new Rectangle(Left, Top, Width, thickness);
+	public Rectangle IntrudeRight(double thickness) => new Rectangle(Right - thickness, Top, thickness, Height);
+	public Rectangle IntrudeBottom(double thickness) => new Rectangle(Left, Bottom - thickness, Width, thickness);
+
+	/// <summary>
+	/// The overlap of two rectangles (empty if they don't overlap).
+	/// </summary>
+	public Rectangle Intersection(Rectangle rect)
+	{
+		var left = Math.Max(Left, rect.Left);
+		var top = Math.Max(Top, rect.Top);
+		var right = Math.Min(Right, rect.Right);
+		var bottom = Math.Min(Bottom, rect.Bottom);
+		if (right <= left || bottom <= top)
+			return Empty;
+		return FromCoords(left, top, right, bottom);
+	}
+
+	public static Rectangle operator *(Rectangle a, double scale)
+	{
+		return a.Scale(scale);
 	}
 
 	/// <summary>
@@ -183,7 +238,18 @@ public struct Rectangle
 
 	public Vector BottomLeft => new Vector(Left, Bottom);
 
-	public Size Size => new Size(Width, Height);
+	/// <summary>
+	/// Setting the size keeps the top-left corner.
+	/// </summary>
+	public Size Size
+	{
+		get => new Size(Width, Height);
+		set
+		{
+			Width = value.Width;
+			Height = value.Height;
+		}
+	}
 
 	public static Rectangle operator +(Rectangle a, Vector b)
 	{

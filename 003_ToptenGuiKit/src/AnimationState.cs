@@ -5,6 +5,7 @@ namespace Topten.GuiKit
     /// </summary>
     public enum AnimationState
     {
+        Invalid,
         Paused,
         Running,
         Cancelled,

@@ -521,7 +521,7 @@ namespace Topten.GuiKit
                 if (_defaultResourceProvider == null)
                 {
                     // By default, load resources from the application entry assembly
-                    _defaultResourceProvider = new AssemblyResourceProvider(Assembly.GetEntryAssembly(), null);
+                    _defaultResourceProvider = new AssemblyResourceProvider(Assembly.GetEntryAssembly(), (string)null);
                 }
                 return _defaultResourceProvider;
             }

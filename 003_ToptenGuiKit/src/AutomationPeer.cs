@@ -31,7 +31,7 @@ namespace Topten.GuiKit
         protected abstract bool GetIsContent();
         protected abstract string GetFrameworkId();
         protected abstract AutomationControlType GetControlType();
-        public abstract Rectangle BoundingRectangle { get; }
+        public abstract Topten.GuiKit.Interop.UIAutomation.Rectangle BoundingRectangle { get; }
 
         public abstract IRawElementProviderFragmentRoot FragmentRoot { get; }
         public abstract IRawElementProviderSimple HostRawElementProvider { get; }

@@ -111,6 +111,57 @@ namespace Topten.GuiKit
 
         public override Bitmap GetBitmap(double dpiScale) => this;
 
+        /// <summary>
+        /// Clears every pixel to transparent
+        /// </summary>
+        public void Clear()
+        {
+            _bitmap.Erase(SKColors.Transparent);
+        }
+
+        /// <summary>
+        /// A Windows icon (HICON) of these pixels; the caller destroys it
+        /// </summary>
+        public IntPtr AsHIcon()
+        {
+            // Icons take premultiplied BGRA; the mask is unused with 32 bit colour but must exist
+            using (var bgra = new SKBitmap(new SKImageInfo(PixelWidth, PixelHeight, SKColorType.Bgra8888, SKAlphaType.Premul)))
+            {
+                _bitmap.CopyTo(bgra, SKColorType.Bgra8888);
+                var hColor = CreateBitmap(PixelWidth, PixelHeight, 1, 32, bgra.GetPixels());
+                var hMask = CreateBitmap(PixelWidth, PixelHeight, 1, 1, IntPtr.Zero);
+                try
+                {
+                    var info = new ICONINFO() { fIcon = true, hbmMask = hMask, hbmColor = hColor };
+                    return CreateIconIndirect(ref info);
+                }
+                finally
+                {
+                    DeleteObject(hColor);
+                    DeleteObject(hMask);
+                }
+            }
+        }
+
+        [System.Runtime.InteropServices.StructLayout(System.Runtime.InteropServices.LayoutKind.Sequential)]
+        struct ICONINFO
+        {
+            public bool fIcon;
+            public int xHotspot;
+            public int yHotspot;
+            public IntPtr hbmMask;
+            public IntPtr hbmColor;
+        }
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        static extern IntPtr CreateBitmap(int nWidth, int nHeight, uint nPlanes, uint nBitCount, IntPtr lpBits);
+
+        [System.Runtime.InteropServices.DllImport("gdi32.dll")]
+        static extern bool DeleteObject(IntPtr hObject);
+
+        [System.Runtime.InteropServices.DllImport("user32.dll")]
+        static extern IntPtr CreateIconIndirect(ref ICONINFO piconinfo);
+
         public IntPtr GetPixels(out IntPtr length)
         {
             length = (IntPtr)_bitmap.ByteCount;

@@ -34,6 +34,11 @@ namespace Topten.GuiKit
         internal abstract bool IsDisposed { get; }
 
         /// <summary>
+        /// Counts changes to the pixels, so that copies of them (eg: a texture) can tell they're stale
+        /// </summary>
+        internal int revision;
+
+        /// <summary>
         /// The whole pixels a length in points covers at a scale (rounded to the nearest)
         /// </summary>
         public static int RoundPointsToPixels(double points, double scale)

@@ -87,7 +87,7 @@ namespace Topten.GuiKit
 				// The click is posted instead of run inline, so it happens after the automation
 				// call returns. Non-interactive buttons ignore the request.
 				if (Owner.IsInteractive)
-					PostedCallback(Owner.OnClick);
+					PostedCallback.Invoke(Owner.OnClick);
 			}
 
 			void IAutomationPatternExpandCollapse.Expand()

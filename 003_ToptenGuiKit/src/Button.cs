@@ -470,7 +470,7 @@ namespace Topten.GuiKit
                             // For real touch input, the button is scrolled into view after the
                             // current event completes.
                             if (t.Kind == TouchKind.Touch)
-                                PostedCallback(EnsureVisible);
+                                PostedCallback.Invoke(EnsureVisible);
                             OnClick();
                         }
                     };
@@ -489,7 +489,7 @@ namespace Topten.GuiKit
 		{
 			if (key.IsPress)
 			{
-				if (key.KeyCode == Keys.Space || key.KeyCode == Keys.Enter)
+				if (key.KeyCode == KeyCode.Space || key.KeyCode == KeyCode.Return)
 				{
 					// A key press only shows the pressed state, or opens a popup. The click comes
 					// on release.
@@ -500,7 +500,7 @@ namespace Topten.GuiKit
 			} 
 			else if (key.IsRelease)
 			{
-				if (key.KeyCode == Keys.Space || key.KeyCode == Keys.Enter)
+				if (key.KeyCode == KeyCode.Space || key.KeyCode == KeyCode.Return)
 				{
                     // Release clicks only if the button is still pressed, so a release with no
                     // matching press does nothing.

@@ -150,7 +150,7 @@ namespace Topten.GuiKit
 							// discomfortingly whenever the mouse moves.
 							if (t.Kind == TouchKind.Touch)
 							{
-								PostedCallback(delegate ()
+								PostedCallback.Invoke(delegate ()
 								{
 									EnsureVisible();
 								});

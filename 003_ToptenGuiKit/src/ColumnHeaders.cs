@@ -291,7 +291,7 @@ namespace Topten.GuiKit
 			base.OnDraw(ctx);
 
 			// Start with the current bg and font colors
-			var cs = ControlState & ~ControlState.PressedAndHoverMask;
+			var cs = ControlState & ~(ControlState.Pressed | ControlState.Hover);
 			var rcColumn = VisibleBounds;
 			rcColumn.Left = 0;
 			for (int i = 0; i < _columns.Count; i++)
@@ -484,7 +484,7 @@ namespace Topten.GuiKit
 
 		protected override void OnMousePresenceChanged()
 		{
-			if (MousePresence == MousePresence.Outside)
+			if (MousePresence == Presence.Absent)
 				SetHoverItem(-1);
 
 			base.OnMousePresenceChanged();

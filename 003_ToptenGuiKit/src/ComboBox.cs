@@ -119,10 +119,10 @@ namespace Topten.GuiKit
 			// Handle up/down arrow while combo is active to select next item
 			switch (key.KeyCode)
 			{
-				case Keys.End:
-				case Keys.Home:
-				case Keys.Up:
-				case Keys.Down:
+				case KeyCode.End:
+				case KeyCode.Home:
+				case KeyCode.Up:
+				case KeyCode.Down:
 				{
 					if (key.Modifiers == KeyModifier.None)
 					{
@@ -331,7 +331,7 @@ namespace Topten.GuiKit
 				{
 					if (key.Modifiers == KeyModifier.Alt)
 					{
-						if (key.KeyCode==Keys.Up || key.KeyCode==Keys.Down)
+						if (key.KeyCode==KeyCode.Up || key.KeyCode==KeyCode.Down)
 						{
 							// Alt+Up/Down and Enter close the popup from inside the list. The key
 							// is cancelled so the combo does not toggle the popup open again.
@@ -340,7 +340,7 @@ namespace Topten.GuiKit
 							return;
 						}
 					}
-					if (key.KeyCode == Keys.Enter)
+					if (key.KeyCode == KeyCode.Return)
 					{
 						key.Cancel();
 						_owner.OnClosePopup();
@@ -652,11 +652,11 @@ namespace Topten.GuiKit
 					// Detached or collected owners report the element as unavailable instead of
 					// returning null.
 					if (_owner == null)
-						AutomationPeer.ThrowElementNotAvailable();
+						Topten.GuiKit.AutomationPeer.ThrowElementNotAvailable();
 
 					ComboBox<T> ret;
 					if (!_owner.TryGetTarget(out ret))
-						AutomationPeer.ThrowElementNotAvailable();
+						Topten.GuiKit.AutomationPeer.ThrowElementNotAvailable();
 
 					return ret;
 				}

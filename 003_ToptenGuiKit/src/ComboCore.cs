@@ -199,7 +199,7 @@ namespace Topten.GuiKit
 			popup.Transparent = true;
 			// The popup is anchored below-left and flips above the combo when it does not fit
 			// below.
-			popup.PlacementStrategy = PopupPlacementStrategy.FlipTopBelow;
+			popup.PlacementStrategy = PopupPlacementStrategy.FlipTopBottom;
 			(popup.Client as ViewHost).AutomationParent = AutomationPeer;
 
 			// Clean up when popup closing
@@ -327,7 +327,7 @@ namespace Topten.GuiKit
 		protected override void OnMousePresenceChanged()
 		{
 			// Clear hover flag
-			if (MousePresence == Presence.Inactive)
+			if (MousePresence == Presence.Absent)
 			{
 				SetDropButtonState(_dropButtonState & ~ControlState.Hover);
 			}
@@ -341,7 +341,7 @@ namespace Topten.GuiKit
 			// Check for alt+up or alt+down to open popup
 			if (key.IsPress && key.Modifiers == KeyModifier.Alt)
 			{
-				if (key.KeyCode == Keys.Up || key.KeyCode == Keys.Down)
+				if (key.KeyCode == KeyCode.Up || key.KeyCode == KeyCode.Down)
 				{
 					TogglePopup();
 					return;

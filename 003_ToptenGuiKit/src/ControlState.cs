@@ -66,6 +66,8 @@ namespace Topten.GuiKit
 
         ShowMnemonics=(1u<<29),
 
+        Custom2=(1u<<30),
+
         /// <summary>
         /// A mask of bits reserved for use at the shared drawing level
         /// </summary>

@@ -1,3 +1,5 @@
+using System;
+using System.IO;
 using System.IO.Compression;
 using System.Net;
 using Topten.GuiKit.Interop;

@@ -5,6 +5,7 @@ namespace Topten.GuiKit
     /// </summary>
     public enum CursorKind
     {
+        Invalid = -1,
         Arrow,
         ResizeLeftRight,
         ResizeUpDown,

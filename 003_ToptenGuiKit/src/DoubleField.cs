@@ -112,7 +112,7 @@ namespace Topten.GuiKit
 
 		protected override void OnFocusPresenceChanged()
 		{
-			if (ActiveFocusPresence == Presence.Inactive)
+			if (ActiveFocusPresence == Presence.Absent)
 			{
 				// This resets formating and clamps value
 				Value = Value;

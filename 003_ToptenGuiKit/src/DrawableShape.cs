@@ -1,6 +1,7 @@
+using System;
+using System.Linq;
 using System.Collections.Generic;
 using System.Drawing;
-using Topten.RichTextKit.Utils;
 
 namespace Topten.GuiKit;
 

@@ -283,7 +283,7 @@ public abstract class DrawingContext : IDisposable
     {
         // Unlike the other overloads there is no null check, so a null bitmap throws here when
         // PointSize is read.
-        DrawBitmap(bitmapOrImage, new(pointDest, bitmapOrImage.PointSize), new(Vector.Zero, bitmapOrImage.PointSize), alpha);
+        DrawBitmap(bitmapOrImage, new Rectangle(pointDest, bitmapOrImage.PointSize), new Rectangle(Vector.Zero, bitmapOrImage.PointSize), alpha);
     }
 
     /// <summary>

@@ -1,3 +1,4 @@
+using System;
 using System.Diagnostics;
 using System.Drawing;
 
@@ -113,7 +114,7 @@ public static class FontExtensions
     internal static System.Threading.ThreadLocal<RichTextKit.Style> SharedStyle = new(() => new RichTextKit.Style());
     internal static System.Threading.ThreadLocal<RichTextKit.Style> SharedStyleUnderline = new(() => new RichTextKit.Style());
 
-    internal static void SetupSharedTextBlock(Font This, string text, Size bounds, int maxLines, MnemonicTextStyle mnemonicStyle)
+    internal static void SetupSharedTextBlock(this Font This, string text, Size bounds, int maxLines, MnemonicTextStyle mnemonicStyle)
     {
         try
         {

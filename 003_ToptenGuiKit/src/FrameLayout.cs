@@ -1,3 +1,4 @@
+using System.Linq;
 namespace Topten.GuiKit;
 
 /// <summary>

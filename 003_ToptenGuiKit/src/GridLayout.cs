@@ -20,8 +20,8 @@ namespace Topten.GuiKit
 		/// </summary>
 		public GridLayout()
 		{
-			Width = View.FillWidth;
-			Height = View.WrapContent;
+			Width = DimMath.FillWidth;
+			Height = DimMath.WrapContent;
 		}
 
 		/// <summary>

@@ -24,8 +24,8 @@ namespace Topten.GuiKit
         /// </param>
         public ImageView(string resourceName = null, Gravity contentGravity = Gravity.Centre)
         {
-            Width = DimSpec.WrapContent;
-            Height = DimSpec.WrapContent;
+            Width = DimMath.WrapContent;
+            Height = DimMath.WrapContent;
             // An Image is built even when resourceName is null, so _image starts out non-null.
             _image = new Image(resourceName);
             _imageGravity = contentGravity;

@@ -121,7 +121,7 @@ namespace Topten.GuiKit
         protected override void OnFocusPresenceChanged()
         {
             // Clamp to min/max
-            if (ActiveFocusPresence == Presence.None)
+            if (ActiveFocusPresence == Presence.Absent)
             {
                 // Reassigning the value when focus leaves rewrites the text as a clamped,
                 // formatted number. Text that did not parse is replaced with DefaultValue.

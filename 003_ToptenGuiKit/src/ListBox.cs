@@ -516,7 +516,7 @@ namespace Topten.GuiKit
             set
             {
                 StartSelectionChange();
-                _vlist.MoveCurrentItem(value, MultiSelect ? SelectMode.QuietSingleItem : SelectMode.Default);
+                _vlist.MoveCurrentItem(value, MultiSelect ? SelectMode.Select : SelectMode.Default);
                 EndSelectionChange();
             }
         }
@@ -1199,7 +1199,7 @@ namespace Topten.GuiKit
                 base.OnDraw(ctx);
 
                 // Draw the check mark
-                ControlState state = ControlState | (_isChecked ? ControlState.On : 0);
+                ControlState state = ControlState | (_isChecked ? ControlState.Checked : 0);
                 if (_hasCheck)
                 {
                     var padding = _owner._themeData.ItemPadding;

@@ -174,7 +174,7 @@ namespace Topten.GuiKit
 		/// <summary>
 		/// Gets/sets an item to be rendered when the menu is popped up
 		/// </summary>
-		public object View { get; set; }
+		public View View { get; set; }
 	}
 
 	/// <summary>

@@ -357,7 +357,7 @@ namespace Topten.GuiKit
 			var color =_themeData.TextColor.Resolve(ControlState);
 			// Mnemonic underlines appear only when the shared state asks for them; otherwise the
 			// marker is removed from the text.
-			var mnemonicStyle = StateShowMnemonics ? MnemonicTextStyle.Indicate : MnemonicTextStyle.Remove;
+			var mnemonicStyle = StateShowMnemonics ? MnemonicTextStyle.Shown : MnemonicTextStyle.Hidden;
 			var inner = visibleBounds.ApplyInsets(_themeData.Padding);
             ctx.DrawText(LHSText, inner, _themeData.Font, color, _themeData.Gravity, 1, mnemonicStyle);
 

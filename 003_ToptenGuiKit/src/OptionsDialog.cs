@@ -1,3 +1,5 @@
+using System.Linq;
+using System;
 using Topten.GuiKit.Translation;
 
 namespace Topten.GuiKit

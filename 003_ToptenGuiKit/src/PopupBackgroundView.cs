@@ -17,8 +17,8 @@ namespace Topten.GuiKit
         /// </summary>
         public PopupBackgroundView()
         {
-            Width = LayoutLength.WrapContent;
-            Height = LayoutLength.WrapContent;
+            Width = DimMath.WrapContent;
+            Height = DimMath.WrapContent;
             ThemeClass = "PopupBackground";
         }
 

@@ -154,7 +154,7 @@ namespace Topten.GuiKit
                         // Only a real touch scrolls the button into view, and the call is posted
                         // so it runs after the click has been handled.
                         if (t.Kind==TouchKind.Touch)
-                            PostedCallback(EnsureVisible);
+                            PostedCallback.Invoke(EnsureVisible);
                         OnClick();
                     }
                 };
@@ -169,26 +169,26 @@ namespace Topten.GuiKit
             {
                 switch (key.KeyCode)
                 {
-                    case Keys.Space:
+                    case KeyCode.Space:
                         // Space only marks the button pressed; the click happens on release so the
                         // pressed look shows in between.
                         StatePressed = true;
                         return;
 
-                    case Keys.Left:
-                    case Keys.Up:
+                    case KeyCode.Left:
+                    case KeyCode.Up:
                         MoveBy(-1);
                         return;
 
-                    case Keys.Right:
-                    case Keys.Down:
+                    case KeyCode.Right:
+                    case KeyCode.Down:
                         MoveBy(1);
                         return;
                 }
             }
 
             // Release key
-            if (key.IsRelease && key.KeyCode == Keys.Space)
+            if (key.IsRelease && key.KeyCode == KeyCode.Space)
             {
                 // A release without a matching press, for example focus arriving while the key was
                 // held, falls through to the base handler.

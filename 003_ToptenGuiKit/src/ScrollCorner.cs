@@ -14,8 +14,8 @@ namespace Topten.GuiKit
             // This background is replaced by the theme once it loads.
             Background = Color.Yellow;
             RenderMode = RenderMode.Direct;
-            Width = UILength.Content;
-            Height = UILength.Content;
+            Width = DimMath.WrapContent;
+            Height = DimMath.WrapContent;
             // The corner is decorative, so it is kept out of the accessibility tree; the peer
             // reports it as neither content nor control.
             AutomationVisibility = AutomationVisibility.Hidden;

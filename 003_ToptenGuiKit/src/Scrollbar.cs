@@ -25,8 +25,8 @@ namespace Topten.GuiKit
         {
             ThemeClass = "ScrollBar";
             RenderMode = RenderMode.Direct;
-            Width = UILength.Fill;
-            Height = UILength.Fill;
+            Width = DimMath.FillWidth;
+            Height = DimMath.FillWidth;
 
             _orientation = orientation;
             _range = 0;

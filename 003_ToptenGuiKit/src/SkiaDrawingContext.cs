@@ -271,7 +271,7 @@ namespace Topten.GuiKit
 		{
 			Canvas.Save();
 			// Clipping is not antialiased, so text is cut on whole pixel edges.
-			Canvas.ClipRect(rect.ToSK(), clipOperation: SKClipOperation.Intersect, antialias: false);
+			Canvas.ClipRect(rect.ToSK(), operation: SKClipOperation.Intersect, antialias: false);
 
 			// Set up the text
 			font.SetupSharedTextBlock(text, rect.Size, maxLines, mnemonicStyle);

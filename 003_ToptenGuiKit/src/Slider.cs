@@ -332,7 +332,7 @@ namespace Topten.GuiKit
 					rcValue.Height = szValue.Height + 5;
 				}
 				ctx.DrawDrawable(_themeData.ValueTipBackground, rcValue, ControlState);
-				ctx.DrawText(txtValue, rcValue, _themeData.ValueTipFont, _themeData.ValueTipTextColor.Resolve(ControlState), alignment:Gravity.Center|Gravity.Middle);
+				ctx.DrawText(txtValue, rcValue, _themeData.ValueTipFont, _themeData.ValueTipTextColor.Resolve(ControlState), align:Gravity.Center|Gravity.Middle);
 			}
 		}
 
@@ -822,7 +822,7 @@ namespace Topten.GuiKit
 				}
 
 				this.Transparent = true;
-				this.PlacementStrategy = PopupPlacementStrategy.PreferAll;
+				this.PlacementStrategy = PopupPlacementStrategy.All;
 
 				// The popup slider shows the popup ticks when there are any, otherwise the inplace
 				// ticks.

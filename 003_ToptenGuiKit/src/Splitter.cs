@@ -1,3 +1,4 @@
+using System;
 using System.Linq;
 
 namespace Topten.GuiKit;
@@ -180,11 +181,11 @@ public class Splitter : View
 
         if (_orientation == Orientation.Vertical)
         {
-            SetCursor((v.Height == 0 || v.Gone) ? CursorKind.DownArrow : CursorKind.SizeNS);
+            SetCursor((v.Height == 0 || v.Gone) ? CursorKind.ResizeHiddenRow : CursorKind.ResizeRow);
         }
         else
         {
-            SetCursor((v.Width == 0 || v.Gone) ?  CursorKind.RightArrow : CursorKind.SizeWE);
+            SetCursor((v.Width == 0 || v.Gone) ?  CursorKind.ResizeHiddenColumn : CursorKind.ResizeColumn);
         }
     }
 

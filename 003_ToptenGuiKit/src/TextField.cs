@@ -343,7 +343,7 @@ namespace Topten.GuiKit
                 {
                     // Focus moves to the inner editor before the first step so the pressed state
                     // draws, since OnDraw only shows pressed buttons while focus is in a subview.
-                    _editorView.TakeFocus();
+                    _editorView.TakeFocus(true);
                     // IsInBounds only accepts the button the press began on, so dragging onto the
                     // other button releases rather than switching direction.
                     _currentGesture = new GestureTap(this)
@@ -371,19 +371,19 @@ namespace Topten.GuiKit
         {
             // Arrow keys only drive the spinner with no modifiers held; any modified arrow falls
             // through to the editor for caret and selection handling.
-            if (_hasSpinner && key.Modifiers == KeyModifiers.None)
+            if (_hasSpinner && key.Modifiers == KeyModifier.None)
             {
                 // Spinner keys
                 if (key.IsPress)
                 {
-                    if (key.KeyCode == Keys.Up)
+                    if (key.KeyCode == KeyCode.Up)
                     {
                         SetSpinnerState(SpinnerState.Up);
                         // Returning without calling base swallows the key so the editor never
                         // moves the caret on the same press.
                         return;
                     }
-                    if (key.KeyCode == Keys.Down)
+                    if (key.KeyCode == KeyCode.Down)
                     {
                         SetSpinnerState(SpinnerState.Down);
                         return;
@@ -394,8 +394,8 @@ namespace Topten.GuiKit
                 // currently down, so releasing Up while Down is held leaves Down repeating.
                 if (key.IsRelease)
                 {
-                    if ((key.KeyCode == Keys.Up && _spinnerState == SpinnerState.Up) ||
-                        (key.KeyCode == Keys.Down && _spinnerState == SpinnerState.Down))
+                    if ((key.KeyCode == KeyCode.Up && _spinnerState == SpinnerState.Up) ||
+                        (key.KeyCode == KeyCode.Down && _spinnerState == SpinnerState.Down))
                     {
                         SetSpinnerState(SpinnerState.None);
                         return;
@@ -410,7 +410,7 @@ namespace Topten.GuiKit
         {
             // Losing focus entirely stops any running spinner; focus landing in the editor selects
             // all the text.
-            if (InactiveFocusPresence == Presence.NotPresent)
+            if (InactiveFocusPresence == Presence.Absent)
             {
                 SetSpinnerState(SpinnerState.None);
             }

@@ -144,7 +144,7 @@ namespace Topten.GuiKit
             {
                 // Measurement is redone only when size follows content: wrapped width, or wrapped
                 // height with a line limit.
-                if (Width == WrapContent || (Height == WrapContent && MaxLines != 0))
+                if (Width == DimMath.WrapContent || (Height == DimMath.WrapContent && MaxLines != 0))
                     InvalidateMeasure();
                 InvalidateLayout();
             }

@@ -20,14 +20,14 @@ namespace Topten.GuiKit
                {
                     ContentView = new LinearLayout(Orientation.Vertical)
                     {
-                         Width = Layout.HugContent,
-                         Height = Layout.HugContent,
+                         Width = DimMath.WrapContent,
+                         Height = DimMath.WrapContent,
                          Spacing = 5,
                          Padding = new EdgeInsets(5),
                          InitSubViews = new View[]
                          {
-                              (_title = new TextView { ThemeClass="TextViewBold", Width = Layout.HugContent, MaxWidth=200 }),
-                              (_description = new TextView { MaxWidth=200, Width = Layout.HugContent }),
+                              (_title = new TextView { ThemeClass="TextViewBold", Width = DimMath.WrapContent, MaxWidth=200 }),
+                              (_description = new TextView { MaxWidth=200, Width = DimMath.WrapContent }),
                          }
                     }
                };

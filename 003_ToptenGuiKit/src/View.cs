@@ -1794,17 +1794,17 @@ namespace Topten.GuiKit
             {
                 // Setting ControlState must keep the shared bits it read. Code that cleared or
                 // added shared bits would throw here; only the host changes them.
-                if ((this.ControlState & ControlState.SharedStateMask) != (_host == null ? ControlState.None : _host.GetSharedControlState()))
+                if ((this.ControlState & ControlState.SharedMask) != (_host == null ? ControlState.None : _host.GetSharedControlState()))
                 {
                     throw new InvalidOperationException("The host control state can't be modified by setting the ControlState property");
                 }
 
                 if (this.ControlState != value)
                 {
-                    var oldState = _controlState & ControlState.NormalStateMask;
+                    var oldState = _controlState & ~ControlState.SharedMask;
                     // Only normal bits are stored. The old state passed to the handler is rebuilt
                     // with the host's current shared bits.
-                    _controlState = value & ControlState.NormalStateMask;
+                    _controlState = value & ~ControlState.SharedMask;
                     OnControlStateChanged(oldState | (_host == null ? ControlState.None : _host.GetSharedControlState()));
                 }
             }
@@ -4743,7 +4743,7 @@ namespace Topten.GuiKit
 
             // Host-dependent and interaction bits are dropped, so a re-attached view starts with
             // no focus, hover or press state.
-            ControlState &= ~(ControlState.SharedStateMask | ControlState.Focused | ControlState.CurrentItem | ControlState.Selected | ControlState.Pressed
+            ControlState &= ~(ControlState.SharedMask | ControlState.Focused | ControlState.CurrentItem | ControlState.Selected | ControlState.Pressed
                             | ControlState.InactiveFocused | ControlState.ContainsInactiveFocus | ControlState.ContainerFocused | ControlState.LocalFocus
                             | ControlState.Hover | ControlState.ContainsHover);
 

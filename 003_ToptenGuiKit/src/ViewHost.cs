@@ -211,7 +211,7 @@ namespace Topten.GuiKit
 
         public void SetSharedControlState(ControlState state)
         {
-            state &= ControlState.SharedStateMask;
+            state &= ControlState.SharedMask;
             if (state == _sharedControlState)
                 return;
             var old = _sharedControlState;

@@ -1151,7 +1151,7 @@ namespace Topten.GuiKit
 			// Touch down?
 			if (_currentGesture == null && touch.State == TouchState.Down)
 			{
-				if (InactiveFocusPresence == Presence.None)
+				if (InactiveFocusPresence == Presence.Absent)
 				{
 					using (new DisableAutoScroll(this))
 					{
@@ -1525,7 +1525,7 @@ namespace Topten.GuiKit
 			// Set list's focus presence down to selected items so that highlight shows
 			foreach (var subview in SubViews)
 			{
-				subview.SetControlStateRecursive(ControlState.ContainerFocused, (ActiveFocusPresence==Presence.None)? 0: ControlState.ContainerFocused);
+				subview.SetControlStateRecursive(ControlState.ContainerFocused, (ActiveFocusPresence==Presence.Absent)? 0: ControlState.ContainerFocused);
 			}
 		}
 
@@ -1742,7 +1742,7 @@ namespace Topten.GuiKit
 
 				// Update state of item
 				var isHighlighted = ShouldItemAppearSelected(viewInfo.Index);
-				var hasFocus = (ActiveFocusPresence != Presence.None);
+				var hasFocus = (ActiveFocusPresence != Presence.Absent);
 				viewInfo.View.SetControlStateRecursive(ControlState.CurrentItem | ControlState.Selected | ControlState.ContainerFocused,
 					(hasFocus ? ControlState.ContainerFocused : 0) |
 					(isHighlighted ? ControlState.Selected : 0) |

@@ -314,7 +314,7 @@ namespace Topten.GuiKit
 
 			Interop.WinApi.POINT pt = Interop.WinApi.PointFromLParam(msg.lParam);
 			Interop.WinApi.ScreenToClient(msg.hWnd, ref pt);
-			return _target.OnPointerEvent(pointerEvent, pointerId, new ScreenCoord(msg.hWnd, pt));
+			return _target.OnPointerEvent(pointerEvent, (int)pointerId, new ScreenCoord(msg.hWnd, pt));
 		}
 
 		/// <summary>

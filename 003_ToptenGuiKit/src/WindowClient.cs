@@ -256,7 +256,7 @@ namespace Topten.GuiKit
 				int now = Environment.TickCount;
 
 				// Convert moves to unthrottled + throttled so that the user can see some intermediate state
-				if (pev == PointerEvent.Move || pev==PointerEvent.Drag)
+				if (pev == PointerEvent.Over || pev==PointerEvent.Drag)
 				{
 					bool found = _throttledPointerEvents.TryGetValue(pointerId, out ThrottledPointerEvent tpev);
 					if (found)

@@ -11,5 +11,10 @@ namespace Topten.GuiKit.Logging
         {
             System.Diagnostics.Trace.WriteLine($"{DateTime.Now:HH:mm:ss.fff} {line}");
         }
+
+        public static void WriteLine(string format, params object[] args)
+        {
+            WriteLine(string.Format(format, args));
+        }
     }
 }

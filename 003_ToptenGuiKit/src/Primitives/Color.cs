@@ -38,6 +38,11 @@ namespace Topten.GuiKit
 
         public static Color FromARGB(uint argb) => new Color(argb);
 
+        /// <summary>
+        /// The packed ARGB value
+        /// </summary>
+        public uint Value => ARGB;
+
         public byte A => (byte)(ARGB >> 24);
         public byte R => (byte)(ARGB >> 16);
         public byte G => (byte)(ARGB >> 8);

@@ -46,6 +46,8 @@ namespace Topten.GuiKit
 
         public Vector TopLeft => new Vector(Left, Top);
 
+        public static EdgeInsets operator +(EdgeInsets a, EdgeInsets b) => new EdgeInsets(a.Left + b.Left, a.Top + b.Top, a.Right + b.Right, a.Bottom + b.Bottom);
+        public static EdgeInsets operator *(EdgeInsets a, double b) => new EdgeInsets(a.Left * b, a.Top * b, a.Right * b, a.Bottom * b);
         public static bool operator ==(EdgeInsets a, EdgeInsets b) => a.Left == b.Left && a.Top == b.Top && a.Right == b.Right && a.Bottom == b.Bottom;
         public static bool operator !=(EdgeInsets a, EdgeInsets b) => !(a == b);
 

@@ -66,9 +66,22 @@ namespace Topten.GuiKit
         public bool IsEmpty => Width <= 0 || Height <= 0;
 
         /// <summary>
+        /// Each side moves out by x and y (in by a negative amount)
+        /// </summary>
+        public RectangleI Inflate(int x, int y) => new RectangleI(Left - x, Top - y, Width + x * 2, Height + y * 2);
+
+        // The band of a given thickness just inside one edge
+        public RectangleI IntrudeLeft(int thickness) => new RectangleI(Left, Top, thickness, Height);
+        public RectangleI IntrudeTop(int thickness) => new RectangleI(Left, Top, Width, thickness);
+        public RectangleI IntrudeRight(int thickness) => new RectangleI(Right - thickness, Top, thickness, Height);
+        public RectangleI IntrudeBottom(int thickness) => new RectangleI(Left, Bottom - thickness, Width, thickness);
+
+        /// <summary>
         /// Half-open test: a point on the right or bottom edge is outside
         /// </summary>
         public bool Contains(VectorI pt) => pt.X >= Left && pt.X < Right && pt.Y >= Top && pt.Y < Bottom;
+
+        public RectangleI ApplyInsets(EdgeInsetsI insets) => ApplyInsets(insets.Left, insets.Top, insets.Right, insets.Bottom);
 
         public RectangleI ApplyInsets(int left, int top, int right, int bottom) => new RectangleI(Left + left, Top + top, Width - left - right, Height - top - bottom);
 

@@ -78,6 +78,11 @@ namespace Topten.GuiKit
 
         public Rectangle ToPoints(RectangleI pixels) => Rectangle.FromCoords(ToPoints(pixels.TopLeft), ToPoints(pixels.BottomRight));
 
+        /// <summary>
+        /// Each edge rounded on its own
+        /// </summary>
+        public EdgeInsetsI ToPixels(EdgeInsets points) => new EdgeInsetsI(ToPixels(points.Left), ToPixels(points.Top), ToPixels(points.Right), ToPixels(points.Bottom));
+
         // Total size of insets in pixels, each edge rounded on its own
         public int TotalWidth(EdgeInsets insets) => ToPixels(insets.Left) + ToPixels(insets.Right);
 

@@ -14,6 +14,8 @@ namespace Topten.GuiKit
 
         public static EdgeInsets Snap(this EdgeInsets value, ScaleFactor scale) => new EdgeInsets(value.Left.Snap(scale), value.Top.Snap(scale), value.Right.Snap(scale), value.Bottom.Snap(scale));
 
+        public static Size Snap(this Size value, ScaleFactor scale) => new Size(value.Width.Snap(scale), value.Height.Snap(scale));
+
         public static Rectangle Snap(this Rectangle value, ScaleFactor scale) => Rectangle.FromCoords(value.Left.Snap(scale), value.Top.Snap(scale), value.Right.Snap(scale), value.Bottom.Snap(scale));
 
         /// <summary>

@@ -38,6 +38,8 @@ namespace Topten.GuiKit
         public static Vector operator +(Vector a, Vector b) => new Vector(a.X + b.X, a.Y + b.Y);
         public static Vector operator -(Vector a, Vector b) => new Vector(a.X - b.X, a.Y - b.Y);
         public static Vector operator -(Vector a) => new Vector(-a.X, -a.Y);
+        public static Vector operator +(Vector a, Size b) => new Vector(a.X + b.Width, a.Y + b.Height);
+        public static Vector operator -(Vector a, Size b) => new Vector(a.X - b.Width, a.Y - b.Height);
         public static Vector operator *(Vector a, double b) => new Vector(a.X * b, a.Y * b);
         public static Vector operator /(Vector a, double b) => new Vector(a.X / b, a.Y / b);
         public static bool operator ==(Vector a, Vector b) => a.X == b.X && a.Y == b.Y;

@@ -18,7 +18,7 @@ namespace Topten.GuiKit
             Y = y;
         }
 
-        public Vector AsVector => new Vector(X, Y);
+        public Vector AsVector() => new Vector(X, Y);
 
         public static VectorI operator +(VectorI a, VectorI b) => new VectorI(a.X + b.X, a.Y + b.Y);
         public static VectorI operator -(VectorI a, VectorI b) => new VectorI(a.X - b.X, a.Y - b.Y);

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Topten.GuiKit.Gtl;
+using Topten.GuiKit.Primitives;
 
 namespace Topten.GuiKit.Themes
 {

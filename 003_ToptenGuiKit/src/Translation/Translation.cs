@@ -6,9 +6,20 @@ namespace Topten.GuiKit.Translation
     /// </summary>
     public static class Translation
     {
-        public static string T(this string text)
+        public static string T(string text)
         {
             return text;
+        }
+    }
+
+    public static class TranslationExtensions
+    {
+        /// <summary>
+        /// The text translated (see <see cref="Translation.T"/>)
+        /// </summary>
+        public static string T(this string text)
+        {
+            return Translation.T(text);
         }
     }
 }
