@@ -18,7 +18,8 @@ namespace Topten.GuiKit.Gtl
         public string DefaultExtensions { get; set; }
 
         /// <summary>
-        /// Adds the resources of an assembly whose names start with a prefix, looked up without it
+        /// Serves the packages and resources whose names start with a prefix (eg: "GuiKit.") from
+        /// the embedded resources of an assembly, under the same names
         /// </summary>
         public void AddAssembly(Assembly assembly, string prefix)
         {
@@ -32,7 +33,9 @@ namespace Topten.GuiKit.Gtl
         {
             foreach (var (assembly, prefix) in _assemblies)
             {
-                var stream = assembly.GetManifestResourceStream(prefix + name);
+                if (!name.StartsWith(prefix))
+                    continue;
+                var stream = assembly.GetManifestResourceStream(name);
                 if (stream != null)
                     return stream;
             }
