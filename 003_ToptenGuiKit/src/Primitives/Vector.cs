@@ -35,6 +35,11 @@ namespace Topten.GuiKit
 
         public static double Distance(Vector a, Vector b) => (b - a).Magnitude;
 
+        /// <summary>
+        /// The vector as a size (X as the width, Y as the height)
+        /// </summary>
+        public Size ToSize() => new Size(X, Y);
+
         public static Vector operator +(Vector a, Vector b) => new Vector(a.X + b.X, a.Y + b.Y);
         public static Vector operator -(Vector a, Vector b) => new Vector(a.X - b.X, a.Y - b.Y);
         public static Vector operator -(Vector a) => new Vector(-a.X, -a.Y);
