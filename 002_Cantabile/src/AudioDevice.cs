@@ -132,7 +132,7 @@ public partial class AudioDevice : NativeHandleObject
     {
         // Always asks the driver again and replaces the cached array.
         var list = new List<int>();
-        NativeInterop.AudioDriver_EnumIds(GetHandle3(), new IntCallback(value => list.Add(value)));
+        NativeInterop.AudioDriver_EnumBufferSizes(GetHandle3(), new IntCallback(value => list.Add(value)));
         _fetchedIds = list.ToArray();
         return _fetchedIds;
     }

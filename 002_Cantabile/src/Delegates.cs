@@ -42,3 +42,13 @@ internal delegate void TextCallback([MarshalAs(UnmanagedType.LPUTF8Str)] string 
 /// The backend kind comes first so the three strings can be read according to that kind.
 /// </summary>
 internal delegate void BackendConfigCallback(AudioBackendKind kind, [MarshalAs(UnmanagedType.LPUTF8Str)] string first, [MarshalAs(UnmanagedType.LPUTF8Str)] string second, [MarshalAs(UnmanagedType.LPUTF8Str)] string third);
+
+/// <summary>
+/// The native side lends the buffer only for the duration of the call.
+/// </summary>
+internal delegate void ByteArrayCallback(int length, nint buffer);
+
+/// <summary>
+/// Receives the bytes a SysEx macro string expands to.
+/// </summary>
+internal delegate void ExpandCallback(int length, nint buffer);

@@ -60,7 +60,7 @@ public struct MidiMessage
         Timestamp = packet.Length;
         if (packet.Payload != IntPtr.Zero)
         {
-            uint size = NativeInterop.BlobLength(packet.Payload);
+            uint size = NativeInterop.BlobSize(packet.Payload);
             // Copies the SysEx bytes into managed memory. The native blob is not released here;
             // FromNative releases it.
             SysExData = new byte[(int)size];

@@ -31,7 +31,7 @@ public class NativeHandleObject : IDisposable
     protected void RegisterCallback()
     {
         _dispose_callback = NativeObjDispose;
-        NativeInterop.Interop_RegisterDisposeCallback(GetHandle3(), _dispose_callback);
+        NativeInterop.Interop_setKeepAliveCallback(GetHandle3(), _dispose_callback);
     }
 
     /// <summary>
@@ -250,7 +250,7 @@ public class NativeHandleObject : IDisposable
     }
     protected void SetPointerRef(int slot, IntPtr p)
     {
-        NativeInterop.Interop_SetPointerRef(GetHandle3(), slot, p);
+        NativeInterop.Interop_RemoveItem(GetHandle3(), slot, p);
     }
 
     protected void SetIntValue(int slot, int n)
@@ -295,7 +295,7 @@ public class NativeHandleObject : IDisposable
 
     internal long GetLongValue(int slot, long n)
     {
-        return NativeInterop.Interop_GetLong(GetHandle3(), slot, n);
+        return NativeInterop.Interop_GetInt64(GetHandle3(), slot, n);
     }
 
     /// <summary>

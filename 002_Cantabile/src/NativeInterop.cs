@@ -146,6 +146,10 @@ internal static class NativeInterop
 	[DllImport("CantabileCore")]
 	public static extern IntPtr Interop_SetDebugFlag(IntPtr item, bool value);
 
+	// Set the host window's title
+	[DllImport("CantabileCore")]
+	public static extern void Interop_SetTitle([MarshalAs(UnmanagedType.LPUTF8Str)] string title);
+
 
 
 	// Constructor
@@ -166,11 +170,11 @@ internal static class NativeInterop
 
 	// Enumerate sample rates
 	[DllImport("CantabileCore")]
-	public static extern void AudioDriver_EnumSampleRates(IntPtr driver, ValueCallback callback);
+	public static extern void AudioDriver_EnumSampleRates(IntPtr driver, IntCallback callback);
 
 	// Enumerate buffer sizes
 	[DllImport("CantabileCore")]
-	public static extern void AudioDriver_EnumBufferSizes(IntPtr driver, ValueCallback callback);
+	public static extern void AudioDriver_EnumBufferSizes(IntPtr driver, IntCallback callback);
 
 
 	// Enumerate available audio drivers

@@ -1,0 +1,883 @@
+/*
+ * Stand-in for the native audio engine ("CantabileCore"): it makes no sound and opens no device.
+ *
+ * The program drives its engine through the entry points below. This stand-in keeps the objects
+ * it is asked to make and their values (a value set on a property reads back from it, lists hold
+ * what is inserted), calls back at once where the caller waits for a callback, lists one
+ * stand-in audio driver with its channels, sample rates and buffer sizes, keeps blobs and the
+ * real-time heap, and evaluates the expressions and curves the program compiles for it.
+ * No plugin loads here: the plugin constructors fail with an error code.
+ *
+ * Built with gcc as libCantabileCore.so (tests on Linux) and with x86_64-w64-mingw32-gcc as
+ * CantabileCore.dll (the program under Wine); see build.sh.
+ */
+#include <stdint.h>
+#include <stdio.h>
+#include <stdlib.h>
+#include <string.h>
+#include <math.h>
+#include <time.h>
+
+#ifdef _WIN32
+#include <windows.h>
+#define API __declspec(dllexport)
+#else
+#include <unistd.h>
+#define API __attribute__((visibility("default")))
+#endif
+
+typedef int BOOL32;            /* a C# bool parameter: four bytes */
+typedef unsigned char BOOL8;   /* a C# bool returned as [MarshalAs(UnmanagedType.I1)] */
+
+/* ---------------------------------------------------------------- objects and their values */
+
+enum { V_NONE, V_INT, V_DOUBLE, V_STRING, V_PTR, V_BYTES };
+
+typedef struct {
+    int prop;
+    intptr_t key;              /* index or object id of keyed properties, else 0 */
+    int kind;
+    int64_t i;
+    double d;
+    char *s;
+    unsigned char *bytes;
+    int nbytes;
+} Value;
+
+typedef struct {
+    int function;              /* the NativeFunction it was made as; -1 for a driver */
+    intptr_t instanceId;
+    int refs;
+    Value *values;
+    int nvalues, capvalues;
+    void **items;              /* the object's list */
+    int nitems, capitems;
+    void (*keepAlive)(BOOL32);
+    char *name;
+    int flag;
+    int driverKind;            /* stand-in driver only */
+    int channelEnabled[2][8];
+} Object;
+
+static char *dupstr(const char *s)
+{
+    if (!s)
+        return NULL;
+    size_t n = strlen(s) + 1;
+    char *r = malloc(n);
+    memcpy(r, s, n);
+    return r;
+}
+
+static Value *findValue(Object *o, int prop, intptr_t key)
+{
+    for (int i = 0; i < o->nvalues; i++)
+        if (o->values[i].prop == prop && o->values[i].key == key)
+            return &o->values[i];
+    return NULL;
+}
+
+/* A keyed read falls back to the plain value of the property. */
+static Value *readValue(Object *o, int prop, intptr_t key)
+{
+    Value *v = o ? findValue(o, prop, key) : NULL;
+    if (!v && o && key != 0)
+        v = findValue(o, prop, 0);
+    return v;
+}
+
+static Value *writeValue(Object *o, int prop, intptr_t key, int kind)
+{
+    Value *v = findValue(o, prop, key);
+    if (!v) {
+        if (o->nvalues == o->capvalues) {
+            o->capvalues = o->capvalues ? o->capvalues * 2 : 8;
+            o->values = realloc(o->values, sizeof(Value) * o->capvalues);
+        }
+        v = &o->values[o->nvalues++];
+        memset(v, 0, sizeof(*v));
+        v->prop = prop;
+        v->key = key;
+    }
+    free(v->s);
+    free(v->bytes);
+    v->s = NULL;
+    v->bytes = NULL;
+    v->nbytes = 0;
+    v->kind = kind;
+    return v;
+}
+
+static intptr_t setInt(Object *o, int prop, intptr_t key, int64_t n)
+{
+    if (!o)
+        return 0;
+    Value *v = writeValue(o, prop, key, V_INT);
+    v->i = n;
+    v->d = (double)n;
+    return (intptr_t)n;
+}
+
+static intptr_t setDouble(Object *o, int prop, double d)
+{
+    if (!o)
+        return 0;
+    Value *v = writeValue(o, prop, 0, V_DOUBLE);
+    v->d = d;
+    v->i = (int64_t)d;
+    return (intptr_t)v->i;
+}
+
+static Object *newObject(int function, intptr_t instanceId)
+{
+    Object *o = calloc(1, sizeof(Object));
+    o->function = function;
+    o->instanceId = instanceId;
+    o->refs = 1;
+    return o;
+}
+
+static void freeObject(Object *o)
+{
+    for (int i = 0; i < o->nvalues; i++) {
+        free(o->values[i].s);
+        free(o->values[i].bytes);
+    }
+    free(o->values);
+    free(o->items);
+    free(o->name);
+    free(o);
+}
+
+API intptr_t Interop_Construct(int function, intptr_t instanceId)
+{
+    return (intptr_t)newObject(function, instanceId);
+}
+
+API void Interop_release(Object *o)
+{
+    if (o && --o->refs <= 0)
+        freeObject(o);
+}
+
+API void Interop_dispose(Object *o)
+{
+    if (o)
+        o->keepAlive = NULL;
+}
+
+API void Interop_setKeepAliveCallback(Object *o, void (*cb)(BOOL32))
+{
+    if (o)
+        o->keepAlive = cb;
+}
+
+API intptr_t Interop_invoke(Object *o, int prop)
+{
+    Value *v = readValue(o, prop, 0);
+    if (!v)
+        return 0;
+    return (intptr_t)v->i;
+}
+
+API intptr_t Interop_InvokeBool(Object *o, int prop, BOOL32 value) { return setInt(o, prop, 0, value ? 1 : 0); }
+API intptr_t Interop_InvokeInt(Object *o, int prop, int value) { return setInt(o, prop, 0, value); }
+API intptr_t Interop_InvokeInt64(Object *o, int prop, int64_t value) { return setInt(o, prop, 0, value); }
+API intptr_t Interop_InvokeFloat(Object *o, int prop, float value) { return setDouble(o, prop, value); }
+API intptr_t Interop_InvokeDouble(Object *o, int prop, double value) { return setDouble(o, prop, value); }
+
+API intptr_t Interop_InvokeString(Object *o, int prop, const char *value)
+{
+    if (!o)
+        return 0;
+    Value *v = writeValue(o, prop, 0, V_STRING);
+    v->s = dupstr(value);
+    return 0;
+}
+
+static intptr_t setPtr(Object *o, int prop, intptr_t key, intptr_t p)
+{
+    if (!o)
+        return 0;
+    Value *v = writeValue(o, prop, key, V_PTR);
+    v->i = p;
+    return p;
+}
+
+API intptr_t Interop_InvokeObject(Object *o, int prop, intptr_t value) { return setPtr(o, prop, 0, value); }
+API intptr_t Interop_InvokePtr(Object *o, int prop, intptr_t value) { return setPtr(o, prop, 0, value); }
+API intptr_t Interop_InvokeIntPtr(Object *o, int prop, int index, intptr_t value) { return setPtr(o, prop, index, value); }
+API intptr_t Interop_InvokePtrPtr(Object *o, int prop, intptr_t objectId, intptr_t value) { return setPtr(o, prop, objectId, value); }
+
+API void Interop_GetString(Object *o, int prop, int index, void (*cb)(const char *))
+{
+    Value *v = readValue(o, prop, index);
+    if (cb)
+        cb(v && v->s ? v->s : "");
+}
+
+API float Interop_GetFloat(Object *o, int prop, int index)
+{
+    Value *v = readValue(o, prop, index);
+    return v ? (float)v->d : 0.0f;
+}
+
+API double Interop_GetDouble(Object *o, int prop, int index)
+{
+    Value *v = readValue(o, prop, index);
+    return v ? v->d : 0.0;
+}
+
+API double Interop_GetDoublePtr(Object *o, int prop, intptr_t extra)
+{
+    Value *v = readValue(o, prop, extra);
+    return v ? v->d : 0.0;
+}
+
+/* No level conversion is held here: a value passes through unchanged. */
+API double Interop_ConvertDouble(Object *o, int prop, double value)
+{
+    (void)o; (void)prop;
+    return value;
+}
+
+API int64_t Interop_GetInt64(Object *o, int prop, int64_t key)
+{
+    Value *v = readValue(o, prop, (intptr_t)key);
+    return v ? v->i : 0;
+}
+
+API int Interop_GetByteArray(Object *o, int prop, void (*cb)(int, const void *))
+{
+    static unsigned char empty;
+    Value *v = readValue(o, prop, 0);
+    if (cb) {
+        if (v && v->kind == V_BYTES && v->nbytes > 0)
+            cb(v->nbytes, v->bytes);
+        else
+            cb(0, &empty);
+    }
+    return 0;
+}
+
+API int Interop_SetByteArray(Object *o, int prop, int len, const void *buffer)
+{
+    if (!o)
+        return 1;
+    Value *v = writeValue(o, prop, 0, V_BYTES);
+    if (len > 0 && buffer) {
+        v->bytes = malloc(len);
+        memcpy(v->bytes, buffer, len);
+        v->nbytes = len;
+    }
+    return 0;
+}
+
+static void growItems(Object *o, int n)
+{
+    if (n > o->capitems) {
+        while (o->capitems < n)
+            o->capitems = o->capitems ? o->capitems * 2 : 8;
+        o->items = realloc(o->items, sizeof(void *) * o->capitems);
+    }
+}
+
+API void Interop_InsertItem(Object *o, int index, void *item)
+{
+    if (!o)
+        return;
+    if (index < 0 || index > o->nitems)
+        index = o->nitems;
+    growItems(o, o->nitems + 1);
+    memmove(&o->items[index + 1], &o->items[index], sizeof(void *) * (o->nitems - index));
+    o->items[index] = item;
+    o->nitems++;
+}
+
+API void Interop_UpdateItem(Object *o, int index, void *item)
+{
+    if (o && index >= 0 && index < o->nitems)
+        o->items[index] = item;
+}
+
+API void Interop_RemoveItem(Object *o, int index, void *item)
+{
+    if (!o)
+        return;
+    if (index < 0 || index >= o->nitems || (item && o->items[index] != item)) {
+        for (index = 0; index < o->nitems && o->items[index] != item; index++)
+            ;
+        if (index == o->nitems)
+            return;
+    }
+    memmove(&o->items[index], &o->items[index + 1], sizeof(void *) * (o->nitems - index - 1));
+    o->nitems--;
+}
+
+API void Interop_MoveItem(Object *o, int from, int to)
+{
+    if (!o || from < 0 || from >= o->nitems || to < 0 || to >= o->nitems)
+        return;
+    void *item = o->items[from];
+    Interop_RemoveItem(o, from, item);
+    Interop_InsertItem(o, to, item);
+}
+
+API intptr_t Interop_SetDebugName(Object *o, const char *value)
+{
+    if (o) {
+        free(o->name);
+        o->name = dupstr(value);
+    }
+    return 0;
+}
+
+API intptr_t Interop_SetDebugFlag(Object *o, BOOL32 value)
+{
+    if (o)
+        o->flag = value ? 1 : 0;
+    return 0;
+}
+
+/* Window titles belong to the host window; the stand-in keeps the last one. */
+static char *g_title;
+API void Interop_SetTitle(const char *title)
+{
+    free(g_title);
+    g_title = dupstr(title);
+}
+
+/* Error codes: 0 none; 1 the stand-in loads no plugins; 2 unknown driver. */
+API void Interop_GetErrorString(int code, void (*cb)(const char *))
+{
+    if (!cb)
+        return;
+    switch (code) {
+    case 0: cb("No error"); break;
+    case 1: cb("The stand-in engine loads no plugins"); break;
+    case 2: cb("Unknown audio driver"); break;
+    default: cb("Error"); break;
+    }
+}
+
+/* ---------------------------------------------------------------- the stand-in audio driver */
+
+enum { KIND_MOCK = 5 };
+static const char *g_inputs[] = { "Input 1", "Input 2" };
+static const char *g_outputs[] = { "Output 1", "Output 2" };
+static const int g_sampleRates[] = { 44100, 48000, 96000 };
+static const int g_bufferSizes[] = { 64, 128, 256, 512, 1024 };
+#define COUNT(a) ((int)(sizeof(a) / sizeof((a)[0])))
+
+API void EnumerateAudioDrivers(void (*cb)(int kind, const char *id, const char *name, const char *instanceId))
+{
+    if (cb)
+        cb(KIND_MOCK, "standin", "Stand-in driver (no sound)", "0");
+}
+
+API intptr_t AudioDriver_construct(intptr_t host, int kind, const char *id, const char *name, const char *instanceId)
+{
+    (void)name; (void)instanceId;
+    /* The multi-driver (kind 2) and the stand-in itself are served; any other driver is unknown. */
+    if (kind != KIND_MOCK && kind != 2)
+        return 0;
+    if (kind == KIND_MOCK && id && strcmp(id, "standin") != 0)
+        return 0;
+    Object *o = newObject(-1, host);
+    o->driverKind = kind;
+    return (intptr_t)o;
+}
+
+API void AudioDriver_EnumInputChannels(Object *driver, void (*cb)(int, const char *))
+{
+    for (int i = 0; cb && driver && i < COUNT(g_inputs); i++)
+        cb(i, g_inputs[i]);
+}
+
+API void AudioDriver_EnumOutputChannels(Object *driver, void (*cb)(int, const char *))
+{
+    for (int i = 0; cb && driver && i < COUNT(g_outputs); i++)
+        cb(i, g_outputs[i]);
+}
+
+API void AudioDriver_EnableChannel(Object *driver, BOOL32 isInput, int channel, BOOL32 enabled)
+{
+    if (driver && channel >= 0 && channel < 8)
+        driver->channelEnabled[isInput ? 0 : 1][channel] = enabled ? 1 : 0;
+}
+
+API void AudioDriver_EnumSampleRates(Object *driver, void (*cb)(int))
+{
+    for (int i = 0; cb && driver && i < COUNT(g_sampleRates); i++)
+        cb(g_sampleRates[i]);
+}
+
+API void AudioDriver_EnumBufferSizes(Object *driver, void (*cb)(int))
+{
+    for (int i = 0; cb && driver && i < COUNT(g_bufferSizes); i++)
+        cb(g_bufferSizes[i]);
+}
+
+/* ---------------------------------------------------------------- real-time heap and blobs */
+
+API void *RtHeapAlloc(int cb) { return calloc(1, cb > 0 ? cb : 1); }
+API void RtHeapFree(void *p) { free(p); }
+
+typedef struct { int refs; uint32_t size; int64_t pad; } BlobHeader;   /* the data follows */
+#define BLOB(p) (((BlobHeader *)(p)) - 1)
+
+API void *BlobAlloc(const void *transfer, int size)
+{
+    if (size < 0)
+        size = 0;
+    BlobHeader *h = malloc(sizeof(BlobHeader) + size + 1);
+    h->refs = 0;
+    h->size = (uint32_t)size;
+    if (transfer && size)
+        memcpy(h + 1, transfer, size);
+    return h + 1;
+}
+
+API uint32_t BlobSize(void *blob) { return blob ? BLOB(blob)->size : 0; }
+API void BlobRetain(void *blob) { if (blob) BLOB(blob)->refs++; }
+API void *BlobCopy(void *blob) { return blob ? BlobAlloc(blob, (int)BLOB(blob)->size) : NULL; }
+
+API void BlobRelease(void *blob)
+{
+    if (blob && --BLOB(blob)->refs <= 0)
+        free(BLOB(blob));
+}
+
+API void *BlobTransferOut(void *blob)
+{
+    if (blob)
+        BLOB(blob)->refs--;
+    return blob;
+}
+
+/* ---------------------------------------------------------------- expressions and curves */
+
+/* The node types, in the order of the program's ExprNodeType. */
+enum {
+    N_ADD, N_SUB, N_MUL, N_DIV,
+    N_EQ, N_NE, N_LT, N_LE, N_GT, N_GE,
+    N_AND, N_OR, N_TERNARY, N_NEGATE, N_NOT,
+    N_ABS, N_ACOS, N_ASIN, N_ATAN, N_ATAN2, N_CEIL, N_CLAMP, N_COS, N_COSH, N_EXP, N_FLOOR,
+    N_LOG, N_LOG10, N_MIN, N_MAX, N_POW, N_ROUND, N_SIN, N_SINH, N_SQRT, N_TAN, N_TANH,
+    N_TRUNCATE, N_ISNAN, N_ISINF, N_TODB, N_FROMDB,
+    N_LITERAL = 1000, N_ARG, N_CALL
+};
+
+typedef struct Node {
+    int type;
+    double value;              /* literal */
+    int index;                 /* argument or function id */
+    struct Node *a[3];
+    struct Node **args;        /* call arguments */
+    int nargs;
+} Node;
+
+#define MAX_FUNCS 256
+#define MAX_FRAMES 64
+#define MAX_ARGS 16
+
+typedef struct {
+    Node *funcs[MAX_FUNCS];
+    double frames[MAX_FRAMES][MAX_ARGS];
+    int counts[MAX_FRAMES];
+    int depth;
+} Context;
+
+typedef struct { Context *context; } Curve;
+
+static Node *newNode(int type)
+{
+    Node *n = calloc(1, sizeof(Node));
+    n->type = type;
+    return n;
+}
+
+API Context *ExprCreateContext(void) { return calloc(1, sizeof(Context)); }
+API void ExprDelete(Context *c) { free(c); }
+
+API void ExprRegisterFunction(Context *c, int id, Node *func)
+{
+    if (c && id >= 0 && id < MAX_FUNCS)
+        c->funcs[id] = func;
+}
+
+API void ExprPushArgs(Context *c, const double *args, int count)
+{
+    if (!c || c->depth >= MAX_FRAMES)
+        return;
+    if (count > MAX_ARGS)
+        count = MAX_ARGS;
+    for (int i = 0; i < count; i++)
+        c->frames[c->depth][i] = args[i];
+    c->counts[c->depth] = count;
+    c->depth++;
+}
+
+API void ExprPopArgs(Context *c)
+{
+    if (c && c->depth > 0)
+        c->depth--;
+}
+
+API Node *ExprCreateLiteralNode(double value)
+{
+    Node *n = newNode(N_LITERAL);
+    n->value = value;
+    return n;
+}
+
+API Node *ExprCreateArgNode(int arg)
+{
+    Node *n = newNode(N_ARG);
+    n->index = arg;
+    return n;
+}
+
+API Node *ExprCreateNode(int type, Node *a1, Node *a2, Node *a3)
+{
+    Node *n = newNode(type);
+    n->a[0] = a1;
+    n->a[1] = a2;
+    n->a[2] = a3;
+    return n;
+}
+
+API Node *ExprCreateCallNode(int func, Node **args, int count)
+{
+    Node *n = newNode(N_CALL);
+    n->index = func;
+    n->nargs = count;
+    if (count > 0) {
+        n->args = malloc(sizeof(Node *) * count);
+        memcpy(n->args, args, sizeof(Node *) * count);
+    }
+    return n;
+}
+
+static int truth(double d) { return d != 0 && !isnan(d); }
+
+static double eval(Node *n, Context *c)
+{
+    if (!n)
+        return 0;
+    double x = 0, y = 0;
+    switch (n->type) {
+    case N_LITERAL:
+        return n->value;
+    case N_ARG:
+        if (c && c->depth > 0 && n->index >= 0 && n->index < c->counts[c->depth - 1])
+            return c->frames[c->depth - 1][n->index];
+        return NAN;
+    case N_CALL: {
+        if (!c || n->index < 0 || n->index >= MAX_FUNCS || !c->funcs[n->index])
+            return NAN;
+        double args[MAX_ARGS];
+        int count = n->nargs < MAX_ARGS ? n->nargs : MAX_ARGS;
+        for (int i = 0; i < count; i++)
+            args[i] = eval(n->args[i], c);
+        ExprPushArgs(c, args, count);
+        double r = eval(c->funcs[n->index], c);
+        ExprPopArgs(c);
+        return r;
+    }
+    case N_AND:
+        return truth(eval(n->a[0], c)) && truth(eval(n->a[1], c)) ? 1 : 0;
+    case N_OR:
+        return truth(eval(n->a[0], c)) || truth(eval(n->a[1], c)) ? 1 : 0;
+    case N_TERNARY:
+        return truth(eval(n->a[0], c)) ? eval(n->a[1], c) : eval(n->a[2], c);
+    }
+    x = eval(n->a[0], c);
+    if (n->a[1])
+        y = eval(n->a[1], c);
+    switch (n->type) {
+    case N_ADD: return x + y;
+    case N_SUB: return x - y;
+    case N_MUL: return x * y;
+    case N_DIV: return x / y;
+    case N_EQ: return x == y ? 1 : 0;
+    case N_NE: return x != y ? 1 : 0;
+    case N_LT: return x < y ? 1 : 0;
+    case N_LE: return x <= y ? 1 : 0;
+    case N_GT: return x > y ? 1 : 0;
+    case N_GE: return x >= y ? 1 : 0;
+    case N_NEGATE: return -x;
+    case N_NOT: return truth(x) ? 0 : 1;
+    case N_ABS: return fabs(x);
+    case N_ACOS: return acos(x);
+    case N_ASIN: return asin(x);
+    case N_ATAN: return atan(x);
+    case N_ATAN2: return atan2(x, y);
+    case N_CEIL: return ceil(x);
+    case N_CLAMP: {
+        double hi = eval(n->a[2], c);
+        return x < y ? y : (x > hi ? hi : x);
+    }
+    case N_COS: return cos(x);
+    case N_COSH: return cosh(x);
+    case N_EXP: return exp(x);
+    case N_FLOOR: return floor(x);
+    case N_LOG: return n->a[1] ? log(x) / log(y) : log(x);
+    case N_LOG10: return log10(x);
+    case N_MIN: return x < y ? x : y;
+    case N_MAX: return x > y ? x : y;
+    case N_POW: return pow(x, y);
+    case N_ROUND: return nearbyint(x);
+    case N_SIN: return sin(x);
+    case N_SINH: return sinh(x);
+    case N_SQRT: return sqrt(x);
+    case N_TAN: return tan(x);
+    case N_TANH: return tanh(x);
+    case N_TRUNCATE: return trunc(x);
+    case N_ISNAN: return isnan(x) ? 1 : 0;
+    case N_ISINF: return isinf(x) ? 1 : 0;
+    case N_TODB: {
+        double db = 20 * log10(x);
+        return n->a[1] && db <= y ? -INFINITY : db;
+    }
+    case N_FROMDB:
+        return n->a[1] && x <= y ? 0 : pow(10, x / 20);
+    }
+    return NAN;
+}
+
+API double ExprEvaluate(Node *expr, Context *c) { return eval(expr, c); }
+
+/* A curve maps through the context's function 0 (scalar to position) and 1 (position to scalar). */
+API Curve *ExprCreateCurve(Context *c)
+{
+    Curve *curve = calloc(1, sizeof(Curve));
+    curve->context = c;
+    return curve;
+}
+
+static double callFunc(Curve *curve, int id, double x)
+{
+    if (!curve || !curve->context || !curve->context->funcs[id])
+        return x;
+    ExprPushArgs(curve->context, &x, 1);
+    double r = eval(curve->context->funcs[id], curve->context);
+    ExprPopArgs(curve->context);
+    return r;
+}
+
+API double ExprScalarToPosition(Curve *curve, double x) { return callFunc(curve, 0, x); }
+API double ExprPositionToScalar(Curve *curve, double x) { return callFunc(curve, 1, x); }
+
+/* ---------------------------------------------------------------- SysEx macros */
+
+#define MAX_MACROS 64
+static char *g_macroNames[MAX_MACROS], *g_macroValues[MAX_MACROS];
+static int g_nmacros;
+
+API void SysExMacros_AddMacro(const char *macro, const char *value)
+{
+    if (!macro)
+        return;
+    for (int i = 0; i < g_nmacros; i++)
+        if (strcmp(g_macroNames[i], macro) == 0) {
+            free(g_macroValues[i]);
+            g_macroValues[i] = dupstr(value ? value : "");
+            return;
+        }
+    if (g_nmacros < MAX_MACROS) {
+        g_macroNames[g_nmacros] = dupstr(macro);
+        g_macroValues[g_nmacros++] = dupstr(value ? value : "");
+    }
+}
+
+static const char *macroValue(const char *name, size_t len)
+{
+    for (int i = 0; i < g_nmacros; i++)
+        if (strlen(g_macroNames[i]) == len && strncmp(g_macroNames[i], name, len) == 0)
+            return g_macroValues[i];
+    return NULL;
+}
+
+/* Expands the macro names in the text (repeatedly, to a depth of 8), then reads it as hex bytes. */
+static int expandBytes(const char *input, unsigned char *out, int cap, int depth)
+{
+    int n = 0;
+    const char *p = input;
+    while (*p) {
+        if (*p == ' ' || *p == '\t' || *p == ',') { p++; continue; }
+        const char *start = p;
+        while (*p && *p != ' ' && *p != '\t' && *p != ',')
+            p++;
+        size_t len = (size_t)(p - start);
+        const char *value = macroValue(start, len);
+        if (value) {
+            if (depth >= 8)
+                return -1;
+            int m = expandBytes(value, out ? out + n : NULL, cap - n, depth + 1);
+            if (m < 0)
+                return -1;
+            n += m;
+            continue;
+        }
+        if (len > 2 || len == 0)
+            return -1;
+        char hex[3] = { 0 };
+        memcpy(hex, start, len);
+        char *end;
+        long b = strtol(hex, &end, 16);
+        if (*end || n >= cap)
+            return -1;
+        if (out)
+            out[n] = (unsigned char)b;
+        n++;
+    }
+    return n;
+}
+
+API BOOL8 SysExMacros_Expand(const char *input, void (*cb)(int, const void *))
+{
+    unsigned char buf[4096];
+    int n = input ? expandBytes(input, buf, sizeof(buf), 0) : -1;
+    if (n < 0)
+        return 0;
+    if (cb)
+        cb(n, buf);
+    return 1;
+}
+
+/* Calls back once for each macro name found in the input, with its place in the text. */
+API BOOL8 SysExMacros_Parse(const char *input, void (*cb)(int, intptr_t, const char *))
+{
+    if (!input)
+        return 0;
+    unsigned char buf[4096];
+    if (expandBytes(input, buf, sizeof(buf), 0) < 0)
+        return 0;
+    const char *p = input;
+    int index = 0;
+    while (*p) {
+        if (*p == ' ' || *p == '\t' || *p == ',') { p++; continue; }
+        const char *start = p;
+        while (*p && *p != ' ' && *p != '\t' && *p != ',')
+            p++;
+        if (macroValue(start, (size_t)(p - start)) && cb) {
+            char name[256];
+            size_t len = (size_t)(p - start) < sizeof(name) - 1 ? (size_t)(p - start) : sizeof(name) - 1;
+            memcpy(name, start, len);
+            name[len] = 0;
+            cb(index, (intptr_t)(start - input), name);
+        }
+        index++;
+    }
+    return 1;
+}
+
+API void DeleteReapeaksFile(const char *path)
+{
+    if (!path)
+        return;
+    size_t n = strlen(path);
+    char *peaks = malloc(n + 8);
+    memcpy(peaks, path, n);
+    strcpy(peaks + n, ".reapeaks");
+    remove(peaks);
+    free(peaks);
+}
+
+/* ---------------------------------------------------------------- plugins: none load here */
+
+API intptr_t Vst2Plugin_construct(const char *path, int *error) { (void)path; if (error) *error = 1; return 0; }
+API intptr_t Vst3Plugin_construct(const char *path, const void *classId, int *error) { (void)path; (void)classId; if (error) *error = 1; return 0; }
+API BOOL8 Plugin_GetMidiPortInfo(void *plugin, BOOL32 direction, int index, void *cb) { return 0; }
+API BOOL8 Plugin_GetAudioPortInfo(void *plugin, BOOL32 direction, int index, void *cb) { return 0; }
+API BOOL8 Plugin_GetAudioBusInfo(void *plugin, int portIndex, void *cb) { return 0; }
+API void Plugin_GetAllParametersForProgram(void *plugin, int program, int count, void *values) { }
+API BOOL8 Vst2Plugin_GetPluginInfo(void *plugin, void *cb) { return 0; }
+API BOOL8 Vst2Plugin_EnumShellPlugins(void *plugin, void *cb) { return 0; }
+API int Testing_pluginSaveBankToFailingStream(void *plugin, int failAfter) { return 1; }
+
+/* Reads the machine type of a PE file: 0 unknown, 1 x86, 2 x64, 3 arm64. */
+API int GetModulePlatform(const char *path)
+{
+    FILE *f = path ? fopen(path, "rb") : NULL;
+    if (!f)
+        return 0;
+    unsigned char h[64];
+    int platform = 0;
+    if (fread(h, 1, 64, f) == 64 && h[0] == 'M' && h[1] == 'Z') {
+        long pe = h[60] | (h[61] << 8) | (h[62] << 16) | ((long)h[63] << 24);
+        unsigned char sig[6];
+        if (fseek(f, pe, SEEK_SET) == 0 && fread(sig, 1, 6, f) == 6 && sig[0] == 'P' && sig[1] == 'E') {
+            int machine = sig[4] | (sig[5] << 8);
+            platform = machine == 0x14c ? 1 : machine == 0x8664 ? 2 : machine == 0xaa64 ? 3 : 0;
+        }
+    }
+    fclose(f);
+    return platform;
+}
+
+/* ---------------------------------------------------------------- time, processors, counters */
+
+API uint32_t SystemTimeMS(void)
+{
+#ifdef _WIN32
+    return GetTickCount();
+#else
+    struct timespec t;
+    clock_gettime(CLOCK_MONOTONIC, &t);
+    return (uint32_t)(t.tv_sec * 1000 + t.tv_nsec / 1000000);
+#endif
+}
+
+API int64_t SystemTimeUS(void)
+{
+#ifdef _WIN32
+    LARGE_INTEGER f, c;
+    QueryPerformanceFrequency(&f);
+    QueryPerformanceCounter(&c);
+    return (int64_t)(c.QuadPart * 1000000.0 / f.QuadPart);
+#else
+    struct timespec t;
+    clock_gettime(CLOCK_MONOTONIC, &t);
+    return (int64_t)t.tv_sec * 1000000 + t.tv_nsec / 1000;
+#endif
+}
+
+static int processorCount(void)
+{
+#ifdef _WIN32
+    SYSTEM_INFO si;
+    GetSystemInfo(&si);
+    return (int)si.dwNumberOfProcessors;
+#else
+    long n = sysconf(_SC_NPROCESSORS_ONLN);
+    return n > 0 ? (int)n : 1;
+#endif
+}
+
+API uint64_t GetProcessorCoreMask(void)
+{
+    int n = processorCount();
+    return n >= 64 ? ~(uint64_t)0 : (((uint64_t)1 << n) - 1);
+}
+
+/* The stand-in tells no efficiency cores apart. */
+API uint64_t GetProcessorEcoCoreMask(void) { return 0; }
+
+/* No counters are read here: the caller is told they are not available. */
+API BOOL8 GetMemoryCounters(void *counters) { return 0; }
+API BOOL8 GetCpuTimes(void *times) { return 0; }
+
+/* ---------------------------------------------------------------- crash reporting and testing */
+
+static intptr_t g_crashHandler;
+static int g_faultHandlerState;
+
+API void CrashReporting_init(intptr_t handler) { g_crashHandler = handler; }
+API void CrashReporting_close(void) { g_crashHandler = 0; }
+API void CrashReporting_throwNativeException(void) { abort(); }
+API BOOL8 CrashReporting_writeMiniDump(uint32_t processId, void *cb) { return 0; }
+API BOOL8 Testing_installFaultHandler(const char *path) { g_faultHandlerState = path ? 1 : 0; return path ? 1 : 0; }
+API int Testing_getFaultHandlerState(void) { return g_faultHandlerState; }
+API void Testing_nativeAssert(void) { abort(); }
