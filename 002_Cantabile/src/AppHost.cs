@@ -1,3 +1,5 @@
+// The readable copy calls this class CantabileApp (CantabileApp.Instance): one class under two names.
+global using CantabileApp = AppHost;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -194,10 +196,12 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         this.AddService<Registry2>(new Registry2(), null);
     }
 
-    public static AppHost GetCurrent()
+    public static AppHost GetInstance()
     {
         return current;
     }
+
+    public static AppHost Instance => current;
 
     public static void SetCurrent(AppHost host)
     {

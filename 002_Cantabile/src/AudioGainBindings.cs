@@ -214,15 +214,15 @@ sealed class AudioGainBindings : ValueBinding
 			// Cleared before registering so a level left from an earlier subscription is not
 			// reported.
 			_holdValue = 0;
-			AppHost.GetCurrent().tempoTapState.Register(
-				_isOutput ? AppHost.GetCurrent().GetOutputMeter() : AppHost.GetCurrent().GetInputMeter(), this
+			AppHost.GetInstance().tempoTapState.Register(
+				_isOutput ? AppHost.GetInstance().GetOutputMeter() : AppHost.GetInstance().GetInputMeter(), this
 			);
 			base.RaiseIndexChanged(indexParam);
 		}
 
 		public override void RaiseReset()
 		{
-			AppHost.GetCurrent().tempoTapState.Unregister(this);
+			AppHost.GetInstance().tempoTapState.Unregister(this);
 			_holdValue = 0;
 			base.RaiseReset();
 		}
@@ -253,7 +253,7 @@ sealed class AudioGainBindings : ValueBinding
 
 		public override double GetValue()
 		{
-			var song = AppHost.GetCurrent().GetCurrentSong();
+			var song = AppHost.GetInstance().GetCurrentSong();
 			// With no current song, the value reads as 1 and SetValue drops writes.
 			if (song == null)
 				return 1;
@@ -262,7 +262,7 @@ sealed class AudioGainBindings : ValueBinding
 
 		public override void SetValue(double value)
 		{
-			var song = AppHost.GetCurrent().GetCurrentSong();
+			var song = AppHost.GetInstance().GetCurrentSong();
 			if (song != null)
 				GainSetter(song, value);
 		}
@@ -277,7 +277,7 @@ sealed class AudioGainBindings : ValueBinding
 
 		void Attach()
 		{
-			var song = AppHost.GetCurrent().GetCurrentSong();
+			var song = AppHost.GetInstance().GetCurrentSong();
 			if (song == null)
 				return;
 
@@ -299,14 +299,14 @@ sealed class AudioGainBindings : ValueBinding
 		public override void RaiseIndexChanged(int indexParam)
 		{
 			_index = indexParam;
-			AppHost.GetCurrent().songChangedHandler.AddHandler(OnSongChanged, 0);
+			AppHost.GetInstance().songChangedHandler.AddHandler(OnSongChanged, 0);
 			Attach();
 		}
 
 		public override void RaiseReset()
 		{
 			// Song changes are unsubscribed before detaching so a switch can no longer reattach.
-			AppHost.GetCurrent().songChangedHandler.RemoveHandler(OnSongChanged);
+			AppHost.GetInstance().songChangedHandler.RemoveHandler(OnSongChanged);
 			Detach();
 			base.RaiseReset();
 		}

@@ -59,7 +59,7 @@ sealed partial class AudioOptionsPage : OptionsPage
                      MarginTop = 15,
                      Click = () =>
                      {
-                         Platform.OpenFolderInShell(AppHost.GetCurrent().GetPluginSettingsFolder());
+                         Platform.OpenFolderInShell(AppHost.GetInstance().GetPluginSettingsFolder());
                      }
                 },
 
@@ -93,7 +93,7 @@ sealed partial class AudioOptionsPage : OptionsPage
                                 }
                             },
                             LoadItems = new int[] { 0, 1, 2, 3 },
-                            SelectedItem = AppHost.GetCurrent().GetMaxPluginRetries(),
+                            SelectedItem = AppHost.GetInstance().GetMaxPluginRetries(),
                         },
                         new Label(Localizer.Translate("options.audio_plugin_tabs.retry_delay", null)),
                         cboRetryDelay = new ComboBox<int>()
@@ -113,7 +113,7 @@ sealed partial class AudioOptionsPage : OptionsPage
                                 }
                             },
                             LoadItems = new int[] { 300, 900, 1800, 3600, 7200 },
-                            SelectedItem = AppHost.GetCurrent().GetPluginRetryDelay(),
+                            SelectedItem = AppHost.GetInstance().GetPluginRetryDelay(),
                         }
                     }
                 },

@@ -121,7 +121,7 @@ sealed class DialogResult : ThemedLinearLayout
         _list.LoadItems = LicenseManager.Instance.Licenses;
         // Reselects the licence whose Id matches the current one. If none matches, the selection
         // is null and the open button stays disabled.
-        _list.SelectedItem = LicenseManager.Instance.Licenses.FirstOrDefault(x => x.Id == AppHost.GetCurrent().GetLicenseId());
+        _list.SelectedItem = LicenseManager.Instance.Licenses.FirstOrDefault(x => x.Id == AppHost.GetInstance().GetLicenseId());
         OnSelectionChanged();
     }
 

@@ -109,21 +109,21 @@ sealed class DocumentCacheView : HttpRouter
 
     public override void OnEnter()
     {
-        AppHost.GetCurrent().songChangedHandler.Add(OnSongChanged, 0);
-        SetSong(AppHost.GetCurrent().GetCurrentSong(), true);
+        AppHost.GetInstance().songChangedHandler.Add(OnSongChanged, 0);
+        SetSong(AppHost.GetInstance().GetCurrentSong(), true);
         base.OnEnter();
     }
 
     public override void OnLeave()
     {
         SetSong(null, false);
-        AppHost.GetCurrent().songChangedHandler.Remove(OnSongChanged);
+        AppHost.GetInstance().songChangedHandler.Remove(OnSongChanged);
         base.OnLeave();
     }
 
     void OnSongChanged(Song song)
     {
-        SetSong(AppHost.GetCurrent().GetCurrentSong(), true);
+        SetSong(AppHost.GetInstance().GetCurrentSong(), true);
 
         // Notify client
         SendEvent(StringDecoder.GetString(1409968970), BuildSnapshot());
@@ -133,7 +133,7 @@ sealed class DocumentCacheView : HttpRouter
     {
         // Routing a request only reads the notes. Passing false means no handlers or watchers are
         // attached for the request.
-        SetSong(AppHost.GetCurrent().GetCurrentSong(), false);
+        SetSong(AppHost.GetInstance().GetCurrentSong(), false);
     }
 
     protected override void AfterRoute()
@@ -184,7 +184,7 @@ sealed class DocumentCacheView : HttpRouter
     [Name("/v1raw")]
     object GetRaw()
     {
-        var current = AppHost.GetCurrent().GetCurrentSong();
+        var current = AppHost.GetInstance().GetCurrentSong();
         if (current == null)
             return null;
 

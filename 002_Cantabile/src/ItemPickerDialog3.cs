@@ -38,7 +38,7 @@ public sealed class ItemPickerDialog3 : Dialog
 		HasCloseButton = true;
 		
 		// Initial folder name
-		folder = AppHost.GetCurrent().GetSongsFolder();
+		folder = AppHost.GetInstance().GetSongsFolder();
 		
 		// Configure dialog
 		Title = Localizer.Translate(StringDecoder.GetString(1410003492), null);
@@ -255,7 +255,7 @@ public sealed class ItemPickerDialog3 : Dialog
 		if (showAllCheckBox.Checked)
 			return a;
 		
-		var b = AppHost.GetCurrent().GetCurrentPlaylist();
+		var b = AppHost.GetInstance().GetCurrentPlaylist();
 		// With no current playlist, nothing is hidden.
 		if (b == null)
 			return a;
@@ -362,7 +362,7 @@ public sealed class ItemPickerDialog3 : Dialog
 	
 	void ResetFolder()
 	{
-		folder = AppHost.GetCurrent().GetSongsFolder();
+		folder = AppHost.GetInstance().GetSongsFolder();
 		// The filter text is cleared before the folder is switched. The resulting TextChanged
 		// reload then uses the old folder, and ReloadFiles loads the new one.
 		filterField.Text = string.Empty;

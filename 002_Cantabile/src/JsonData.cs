@@ -22,7 +22,7 @@ internal sealed partial class SlotSelection : ParameterHostBase, IValueLookup
 		_editor = editor;
 		// UpdateState runs on every event, so it must tolerate being called before any selection
 		// is made.
-		AppHost.GetCurrent().Events.Subscribe(UpdateState, 0);
+		AppHost.GetInstance().Events.Subscribe(UpdateState, 0);
 		UpdateState();
 	}
 
@@ -35,7 +35,7 @@ internal sealed partial class SlotSelection : ParameterHostBase, IValueLookup
 	{
 		// Unsubscribe comes before base.Refresh so no event can reach UpdateState while the base
 		// is being reset.
-		AppHost.GetCurrent().Events.Unsubscribe(UpdateState);
+		AppHost.GetInstance().Events.Unsubscribe(UpdateState);
 		base.Refresh();
 	}
 
@@ -148,10 +148,10 @@ internal sealed partial class SlotSelection : ParameterHostBase, IValueLookup
 
 			// Named racks appear only when a document is open; the separator after them is emitted
 			// only if at least one rack was listed.
-			if (AppHost.GetCurrent().GetActiveDocument() != null)
+			if (AppHost.GetInstance().GetActiveDocument() != null)
 			{
 				bool any = false;
-				foreach (var rack in AppHost.GetCurrent().GetActiveDocument().GetObjects().OfType<RackHost2>())
+				foreach (var rack in AppHost.GetInstance().GetActiveDocument().GetObjects().OfType<RackHost2>())
 				{
 					yield return (rack.GetDisplayName(), rack.GetDisplayName());
 					any = true;

@@ -177,7 +177,7 @@ public sealed class MediaPlayerRack :
 
         base.InitialActivate();
 
-        AppHost.GetCurrent().ObjectReferencesChanged();
+        AppHost.GetInstance().ObjectReferencesChanged();
     }
 
     public override void InitialDeactivate()
@@ -189,7 +189,7 @@ public sealed class MediaPlayerRack :
             j.SetDevice(null);
         }
 
-        AppHost.GetCurrent().ObjectReferencesChanged();
+        AppHost.GetInstance().ObjectReferencesChanged();
     }
 
     #region Channel Properties
@@ -273,7 +273,7 @@ public sealed class MediaPlayerRack :
             OnSelectedFileChanged();
             QueueModified(true, ModifySource.MediaPlayerSelectedFile);
 
-            AppHost.GetCurrent().ObjectReferencesChanged();
+            AppHost.GetInstance().ObjectReferencesChanged();
         }
     }
 
@@ -423,15 +423,15 @@ public sealed class MediaPlayerRack :
         // master transport. Any other mode is attached to the host's master transport.
         if (_syncMode == MediaPlayerSyncMode.Normal)
         {
-            if (editor.GetTransport() == null || editor.GetTransport() == AppHost.GetCurrent().GetMasterTransport())
+            if (editor.GetTransport() == null || editor.GetTransport() == AppHost.GetInstance().GetMasterTransport())
             {
                 editor.SetTransport(new TransportController(), true);
                 return;
             }
         }
-        else if (editor.GetTransport() != AppHost.GetCurrent().GetMasterTransport())
+        else if (editor.GetTransport() != AppHost.GetInstance().GetMasterTransport())
         {
-            editor.SetTransport(AppHost.GetCurrent().GetMasterTransport(), false);
+            editor.SetTransport(AppHost.GetInstance().GetMasterTransport(), false);
         }
     }
 
@@ -1493,7 +1493,7 @@ public sealed class MediaPlayerRack :
     /// The initial value comes from the host's default when the player is constructed.
     /// </summary>
     [Json("soloControl")]
-    bool _soloControl = AppHost.GetCurrent().DefaultSoloControlOn;
+    bool _soloControl = AppHost.GetInstance().DefaultSoloControlOn;
 
     public bool IsSelected()
     {

@@ -21,7 +21,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
     {
         Id = "MetronomeToolBar";
         // The toolbar is persisted under this key, together with its Json-attributed preset lists.
-        AppHost.GetCurrent().AddPersistedValue("MetronomeToolBar", this);
+        AppHost.GetInstance().AddPersistedValue("MetronomeToolBar", this);
         // The toolbar starts hidden.
         Gone = true;
 
@@ -185,8 +185,8 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
 
         // These delegates read the fields each time they are called, so the host sees a list that
         // the _tempoPresets setter has replaced.
-        AppHost.GetCurrent().TempoPresetsFunc = () => tempoPresets;
-        AppHost.GetCurrent().GetSetListSongs = () => timeSignaturePresets;
+        AppHost.GetInstance().TempoPresetsFunc = () => tempoPresets;
+        AppHost.GetInstance().GetSetListSongs = () => timeSignaturePresets;
     }
 
     protected override void OnContextMenu(PointerKind deviceKind, View viewHit, Vector? pos)
@@ -198,7 +198,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
                 new MenuItem(Localizer.Localize("Toggle Metronome Pane", null), (string)null)
                     {
                         Enabled = _metronome!=null,
-                        Checked = AppHost.GetCurrent().IsMetronomeVisible(),
+                        Checked = AppHost.GetInstance().IsMetronomeVisible(),
                         Clicked = (MenuItem x) =>
                         {
                             // The menu item is disabled without a metronome, but the click handler
@@ -250,10 +250,10 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
     {
         // One output port or playback track flagged ConnectToMetronome is enough. Otherwise the
         // user is told how to route it.
-        if (AppHost.GetCurrent().GetOutputPorts().FirstOrDefault(x => x.ConnectToMetronome)!=null)
+        if (AppHost.GetInstance().GetOutputPorts().FirstOrDefault(x => x.ConnectToMetronome)!=null)
             return true;
 
-        if (AppHost.GetCurrent().GetPlaybackTracks().FirstOrDefault(x => x.ConnectToMetronome) != null)
+        if (AppHost.GetInstance().GetPlaybackTracks().FirstOrDefault(x => x.ConnectToMetronome) != null)
             return true;
 
         MessageBox.Information(Localizer.Localize("The metronome needs to be sent to a plugin that includes a visual metronome.\nPlease go to the Configuration page and check the 'Receive Metronome' box on the visual metronome plugin you want to use.", null));

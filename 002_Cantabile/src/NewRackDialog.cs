@@ -25,7 +25,7 @@ public sealed class NewRackDialog : Dialog
 
     public string GetFullPath()
     {
-        return Path.Combine(AppHost.GetCurrent().GetRacksFolder(), nameField.Text + StringDecoder.GetString(1409970168));
+        return Path.Combine(AppHost.GetInstance().GetRacksFolder(), nameField.Text + StringDecoder.GetString(1409970168));
     }
 
     protected override void OnOK()
@@ -44,8 +44,8 @@ public sealed class NewRackDialog : Dialog
             return;
         }
 
-        if (!Directory.Exists(AppHost.GetCurrent().GetRacksFolder()))
-            Directory.CreateDirectory(AppHost.GetCurrent().GetRacksFolder());
+        if (!Directory.Exists(AppHost.GetInstance().GetRacksFolder()))
+            Directory.CreateDirectory(AppHost.GetInstance().GetRacksFolder());
 
         // The name must be a bare file name, since it is joined onto the racks folder.
         if (nameField.Text.IndexOfAny(Path.GetInvalidFileNameChars()) >= 0 || nameField.Text.Contains(Path.DirectorySeparatorChar))
@@ -56,7 +56,7 @@ public sealed class NewRackDialog : Dialog
 
         // Checked before the overwrite prompt, so a path the session is using is refused outright
         // rather than offered for overwrite.
-        if (AppHost.GetCurrent().GetSession().CheckPathInUse(GetFullPath()))
+        if (AppHost.GetInstance().GetSession().CheckPathInUse(GetFullPath()))
         {
             MessageBox.Information(Localizer.Translate(StringDecoder.GetString(1409969791), null));
             return;
@@ -81,6 +81,6 @@ public sealed class NewRackDialog : Dialog
 
     static void OpenFolder()
     {
-        Platform.OpenFolderInShell(AppHost.GetCurrent().GetTemplatesFolder());
+        Platform.OpenFolderInShell(AppHost.GetInstance().GetTemplatesFolder());
     }
 }

@@ -12,11 +12,11 @@ public sealed partial class OfflineRenderDialog : Dialog
     {
         Title = Localizer.Translate(StringDecoder.GetString(1410029671), null);
 
-        selectedPorts = new HashSet<AudioOutputPort>(AppHost.GetCurrent().GetOutputPorts().Where(a => a.Enabled));
+        selectedPorts = new HashSet<AudioOutputPort>(AppHost.GetInstance().GetOutputPorts().Where(a => a.Enabled));
 
         durationField = new NumericTextField();
         durationField.WriteValue(0);
-        durationField.Enabled = !(AppHost.GetCurrent().GetSongManager().GetCurrentSong().GetTimelineSource() is MediaPlayerRack);
+        durationField.Enabled = !(AppHost.GetInstance().GetSongManager().GetCurrentSong().GetTimelineSource() is MediaPlayerRack);
 
         normalizeLevel = new ChannelSelector();
         normalizeLevel.SetStepSize(1);
@@ -103,7 +103,7 @@ public sealed partial class OfflineRenderDialog : Dialog
                             InitSubViews = new View[]
                             {
                                 new Label(Localizer.Translate(StringDecoder.GetString(1410016966), null)),
-                                portList=new ListBox<AudioOutputPort>() {Width=Fill,Height=Fill, GetItemCheck = IsPortChecked, SetItemCheck=SetPortChecked, FormatItem = a => a.GetName(), LoadItems = AppHost.GetCurrent().GetOutputPorts(), },
+                                portList=new ListBox<AudioOutputPort>() {Width=Fill,Height=Fill, GetItemCheck = IsPortChecked, SetItemCheck=SetPortChecked, FormatItem = a => a.GetName(), LoadItems = AppHost.GetInstance().GetOutputPorts(), },
                                 channelCountView = new TextView(StringDecoder.GetString(1410016985))
                             }
                         },
@@ -151,7 +151,7 @@ public sealed partial class OfflineRenderDialog : Dialog
 
     void SetEnabledPorts(HashSet<AudioOutputPort> channels)
     {
-        foreach (var channel in AppHost.GetCurrent().GetOutputPorts())
+        foreach (var channel in AppHost.GetInstance().GetOutputPorts())
         {
             channel.Enabled = channels.Contains(channel);
         }
@@ -160,7 +160,7 @@ public sealed partial class OfflineRenderDialog : Dialog
     void StartRender()
     {
         {
-            var host = AppHost.GetCurrent();
+            var host = AppHost.GetInstance();
 
             // Hold back callbacks while rendering
             CallbackDeferral.Suspend();
@@ -383,7 +383,7 @@ public sealed partial class OfflineRenderDialog : Dialog
 
     void ClearAssignments(string folder)
     {
-        foreach (var channel in AppHost.GetCurrent().GetOutputPorts())
+        foreach (var channel in AppHost.GetInstance().GetOutputPorts())
         {
             foreach (var port in channel.GetAssignments())
             {
@@ -659,7 +659,7 @@ public sealed partial class OfflineRenderDialog : Dialog
         disableLoopRangesCheckBox.Checked = scp.DisableLoopRanges;
         // Ports are matched by name, so saved ports that no longer exist are dropped, and ports
         // sharing a name would all be selected.
-        selectedPorts = new HashSet<AudioOutputPort>(AppHost.GetCurrent().GetOutputPorts().Where(a => scp.Ports.Contains(a.GetName())));
+        selectedPorts = new HashSet<AudioOutputPort>(AppHost.GetInstance().GetOutputPorts().Where(a => scp.Ports.Contains(a.GetName())));
         // Refreshes the list's checkboxes, because selectedPorts has been replaced with a new set.
         portList.UpdateAllItems();
     }

@@ -13,15 +13,15 @@ sealed class OptionsWindow : OptionsDialog
         MainWindow2.Instance.SetReloading(false);
         // Audio and services are stopped while the dialog is open so settings can change
         // underneath them; both are restarted at the end.
-        AppHost.GetCurrent().GetAudioEngine().Stop();
+        AppHost.GetInstance().GetAudioEngine().Stop();
 
         // Recorded before StopServices, since that call would otherwise change the answer.
-        bool wasRunning = AppHost.GetCurrent().IsServerRunning() || AppHost.GetCurrent().GetNotifier() != null;
+        bool wasRunning = AppHost.GetInstance().IsServerRunning() || AppHost.GetInstance().GetNotifier() != null;
 
-        AppHost.GetCurrent().StopServices();
+        AppHost.GetInstance().StopServices();
 
         // Remember the plugin search paths
-        var catalog = AppHost.GetCurrent().GetPluginCatalog();
+        var catalog = AppHost.GetInstance().GetPluginCatalog();
         // Saved so the plugin rescan below runs only when the search paths really changed.
         string searchPaths = catalog.GetSearchPaths();
 
@@ -33,11 +33,11 @@ sealed class OptionsWindow : OptionsDialog
         };
         if (dlg.DoModal())
         {
-            AppHost.GetCurrent().ReloadSettings();
+            AppHost.GetInstance().ReloadSettings();
             // Settings are reloaded before they are applied, so the reporter and host see the
             // values just saved.
             CrashReporting.Configure(false);
-            AppHost.GetCurrent().ApplySettings();
+            AppHost.GetInstance().ApplySettings();
 
             if (catalog.GetSearchPaths() != searchPaths)
             {
@@ -55,10 +55,10 @@ sealed class OptionsWindow : OptionsDialog
 
         if (wasRunning)
         {
-            AppHost.GetCurrent().StartServices();
+            AppHost.GetInstance().StartServices();
         }
 
-        AppHost.GetCurrent().GetAudioEngine().Start();
+        AppHost.GetInstance().GetAudioEngine().Start();
         MainWindow2.Instance.NotifyMidiRouteChanged();
     }
 

@@ -97,7 +97,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 	BlobStore _blobs = new BlobStore();
 	public PrioritizedEvent ProgramChangedSignal = new PrioritizedEvent();
 	[Json("soloControl")]
-	bool _soloControl = AppHost.GetCurrent().DefaultSoloControlOn;
+	bool _soloControl = AppHost.GetInstance().DefaultSoloControlOn;
 	[Json("morphSets")]
 	Dictionary<int, MorphSet2> _morphSets = new Dictionary<int, MorphSet2>();
 	public PrioritizedEvent MorphChangedSignal = new PrioritizedEvent();
@@ -173,7 +173,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		{
 			if (value)
 			{
-				AppHost.GetCurrent()?.OpenPluginEditor(this, false, null, true);
+				AppHost.GetInstance()?.OpenPluginEditor(this, false, null, true);
 				return;
 			}
 
@@ -195,7 +195,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		{
 			if (value)
 			{
-				AppHost.GetCurrent()?.OpenPluginEditor(this, true, null, true);
+				AppHost.GetInstance()?.OpenPluginEditor(this, true, null, true);
 				return;
 			}
 
@@ -351,7 +351,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 
 			_plugin = new PluginInstance(path);
 			_plugin.SetResizable(_flushTailSounds);
-			_plugin.SetTransport(AppHost.GetCurrent()?.GetTransport());
+			_plugin.SetTransport(AppHost.GetInstance()?.GetTransport());
 			ProfilerReader.RegisterSession(_plugin.GetHandle3(), this);
 			UpdatePluginName();
 			_pluginPath = path;
@@ -634,7 +634,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 	{
 		if (_pluginInfo == null)
 		{
-			_pluginInfo = AppHost.GetCurrent().GetPluginLibrary().FindPlugin(PluginId, _pluginPath);
+			_pluginInfo = AppHost.GetInstance().GetPluginLibrary().FindPlugin(PluginId, _pluginPath);
 			if (_pluginInfo == null && _plugin != null)
 				_pluginInfo = PluginScanner.CreatePluginInfo(_plugin);
 		}
@@ -1731,7 +1731,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 			{
 				byte[] data = File.ReadAllBytes(path);
 				uint pluginNumber = ChannelNaming.ReadPluginId(data);
-				PluginInfo2 info = AppHost.GetCurrent().GetPluginLibrary().GetPlugins().FirstOrDefault(x => string.Compare(x.Id, string.Format(StringDecoder.GetString(1409939308), pluginNumber), true) == 0);
+				PluginInfo2 info = AppHost.GetInstance().GetPluginLibrary().GetPlugins().FirstOrDefault(x => string.Compare(x.Id, string.Format(StringDecoder.GetString(1409939308), pluginNumber), true) == 0);
 				if (info == null)
 					throw new InvalidOperationException(string.Format(Localizer.Translate(StringDecoder.GetString(1409939406), null), pluginNumber));
 
@@ -1744,7 +1744,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 			}
 			else if (extension == StringDecoder.GetString(1409953068) || extension == StringDecoder.GetString(1409953063) || extension == StringDecoder.GetString(1410033839))
 			{
-				PluginInfo2 info = AppHost.GetCurrent().GetPluginLibrary().GetPlugins().FirstOrDefault(x => x.GetStoredPath() == path);
+				PluginInfo2 info = AppHost.GetInstance().GetPluginLibrary().GetPlugins().FirstOrDefault(x => x.GetStoredPath() == path);
 				string name = info != null ? info.Name : Path.GetFileNameWithoutExtension(path);
 				newName = document.MakeUniquePluginName(name, info == null ? string.Empty : info.Id);
 				SetRunMode(RunMode.Unloaded);
@@ -1756,7 +1756,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 			else if (extension == StringDecoder.GetString(1409938973))
 			{
 				var programState = Json.ParseFile<PluginProgramState>(path);
-				PluginInfo2 info = AppHost.GetCurrent().GetPluginLibrary().GetPlugins().FirstOrDefault(x => string.Compare(x.Id, programState.PluginId, true) == 0);
+				PluginInfo2 info = AppHost.GetInstance().GetPluginLibrary().GetPlugins().FirstOrDefault(x => string.Compare(x.Id, programState.PluginId, true) == 0);
 				if (info == null)
 					throw new InvalidOperationException(string.Format(Localizer.Translate(StringDecoder.GetString(1409938997), null), programState.PluginId));
 
@@ -1771,7 +1771,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 			else if (extension == StringDecoder.GetString(1409939073))
 			{
 				var bankState = Json.ParseFile<BankState>(path);
-				PluginInfo2 info = AppHost.GetCurrent().GetPluginLibrary().GetPlugins().FirstOrDefault(x => string.Compare(x.Id, bankState.PluginId, true) == 0);
+				PluginInfo2 info = AppHost.GetInstance().GetPluginLibrary().GetPlugins().FirstOrDefault(x => string.Compare(x.Id, bankState.PluginId, true) == 0);
 				if (info == null)
 					throw new InvalidOperationException(string.Format(Localizer.Translate(StringDecoder.GetString(1409938997), null), bankState.PluginId));
 

@@ -20,7 +20,7 @@ internal sealed partial class RackIndexModule : MessageBase, IValueLookup
         _rackHeadController = rackHeadController;
         // Only the editor-bound instance listens for rack index changes; Detach removes the
         // handler.
-        AppHost.GetCurrent().RackIndexChanged.Notifying(InvalidateIndex, 0);
+        AppHost.GetInstance().RackIndexChanged.Notifying(InvalidateIndex, 0);
         InvalidateIndex();
     }
 
@@ -31,7 +31,7 @@ internal sealed partial class RackIndexModule : MessageBase, IValueLookup
 
     public override void Detach()
     {
-        AppHost.GetCurrent().RackIndexChanged.RemoveNotifying(InvalidateIndex);
+        AppHost.GetInstance().RackIndexChanged.RemoveNotifying(InvalidateIndex);
         base.Detach();
     }
     
@@ -91,7 +91,7 @@ internal sealed partial class RackIndexModule : MessageBase, IValueLookup
         /// </summary>
         public IEnumerable<(string, string)> GetEntries()
         {
-            var layout = AppHost.GetCurrent().GetCurrentLayout();
+            var layout = AppHost.GetInstance().GetCurrentLayout();
             if (layout != null)
             {
                 bool any = false;

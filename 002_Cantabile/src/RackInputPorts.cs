@@ -47,7 +47,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         if (this.GetDocument() is BoundedList)
             return null;
 
-        BoundedList master = AppHost.GetCurrent().GetMasterRack();
+        BoundedList master = AppHost.GetInstance().GetMasterRack();
         if (master != null)
         {
             // In the master rack the wanted ports are outputs (!IsInput), while in the rack they
@@ -81,7 +81,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         if (this.GetDocument() is BoundedList)
             return null;
 
-        BoundedList master = AppHost.GetCurrent().GetMasterRack();
+        BoundedList master = AppHost.GetInstance().GetMasterRack();
         if (master != null)
         {
             ChannelRouting2 x = master.GetAudioPorts().FirstOrDefault(p => !p.IsInput && p.GetDisplayName() == a);
@@ -119,7 +119,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         ChannelStrip port = FindMidiPort(a);
         if (port != null)
             return port.GetDisplayName();
-        MidiRoute route = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetCurrent().GetGlobalInputs(), a);
+        MidiRoute route = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalInputs(), a);
         if (route != null)
             return route.GetName();
         return null;
@@ -130,7 +130,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         ChannelRouting2 b = this.FindAudioPort(a);
         if (b != null)
             return b.GetDisplayName();
-        PlaybackTrackBuilder track = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetCurrent().GetGlobalOutputs(), a);
+        PlaybackTrackBuilder track = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalOutputs(), a);
         if (track != null)
             return track.GetName();
         return null;
@@ -145,13 +145,13 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         if (this.GetDocument().CanUndoChanges() || !a)
         {
             // Global input ports
-            result.AddRange(AppHost.GetCurrent().GetGlobalInputs().Where(x => x.Enabled).Select(x => x.GetName()));
+            result.AddRange(AppHost.GetInstance().GetGlobalInputs().Where(x => x.Enabled).Select(x => x.GetName()));
 
             // Master rack ports
             if (!(this.GetDocument() is BoundedList))
             {
-                if (AppHost.GetCurrent().GetMasterRack() != null)
-                    result.AddRange(AppHost.GetCurrent().GetMasterRack().GetMidiPorts().Where(x => !x.IsInput).Select(x => x.GetDisplayName()));
+                if (AppHost.GetInstance().GetMasterRack() != null)
+                    result.AddRange(AppHost.GetInstance().GetMasterRack().GetMidiPorts().Where(x => !x.IsInput).Select(x => x.GetDisplayName()));
             }
         }
 
@@ -170,13 +170,13 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         if (this.GetDocument().CanUndoChanges() || !a)
         {
             // Global group ports
-            result.AddRange(AppHost.GetCurrent().GetGlobalOutputs().Where(x => x.Enabled).Select(x => x.GetName()));
+            result.AddRange(AppHost.GetInstance().GetGlobalOutputs().Where(x => x.Enabled).Select(x => x.GetName()));
 
             // Master rack ports
             if (!(this.GetDocument() is BoundedList))
             {
-                if (AppHost.GetCurrent().GetMasterRack() != null)
-                    result.AddRange(AppHost.GetCurrent().GetMasterRack().GetAudioPorts().Where(x => !x.IsInput).Select(x => x.GetDisplayName()));
+                if (AppHost.GetInstance().GetMasterRack() != null)
+                    result.AddRange(AppHost.GetInstance().GetMasterRack().GetAudioPorts().Where(x => !x.IsInput).Select(x => x.GetDisplayName()));
             }
         }
 
@@ -451,11 +451,11 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         else
         {
             // Global outputs
-            foreach (var i in AppHost.GetCurrent().GetGlobalOutputs())
+            foreach (var i in AppHost.GetInstance().GetGlobalOutputs())
                 yield return i;
 
             // Global inputs
-            foreach (var i in AppHost.GetCurrent().GetGlobalInputs())
+            foreach (var i in AppHost.GetInstance().GetGlobalInputs())
                 yield return i;
         }
     }
@@ -477,7 +477,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                 return result;
 
             // Find a global input
-            var resulta = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetCurrent().GetGlobalInputs(), name);
+            var resulta = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalInputs(), name);
             if (resulta != null)
                 return resulta;
         }
@@ -489,7 +489,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                 return result;
 
             // Find a global output
-            var resulta = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetCurrent().GetGlobalOutputs(), name);
+            var resulta = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalOutputs(), name);
             if (resulta != null)
                 return resulta;
         }
@@ -520,15 +520,15 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         public override void Reset()
         {
             // Create global ouput monitors
-            foreach (var i in AppHost.GetCurrent().GetGlobalOutputs().Where(x => x.Enabled))
+            foreach (var i in AppHost.GetInstance().GetGlobalOutputs().Where(x => x.Enabled))
             {
-                PluginPortGroup omm = new PluginPortGroup(AppHost.GetCurrent(), i);
+                PluginPortGroup omm = new PluginPortGroup(AppHost.GetInstance(), i);
                 this.pluginGroups[i] = omm;
             }
 
             // Create master rack output monitors
             {
-                var master = AppHost.GetCurrent().GetMasterRack();
+                var master = AppHost.GetInstance().GetMasterRack();
                 if (master != null)
                 {
                     foreach (var i in master.GetAudioPorts().Where(x => !x.IsInput))
@@ -579,7 +579,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                 var port = this.owner.FindMidiPort(name);
                 if (port != null)
                     return port.GetState().GetOutputNode();
-                var route = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetCurrent().GetGlobalInputs(), name);
+                var route = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalInputs(), name);
                 if (route != null)
                     return route.GetOutputChain();
                 return null;
@@ -589,7 +589,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                 var port = this.owner.FindMidiPort(name);
                 if (port != null)
                     return port.GetState().GetRootNode();
-                var route = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetCurrent().GetGlobalInputs(), name);
+                var route = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalInputs(), name);
                 if (route != null)
                     return route.GetRootChain();
                 return null;
@@ -608,7 +608,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                         return this.channelGroups[channel].GetPortGroup();
                     return channel.GetRouter().GetHandle();
                 }
-                var track = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetCurrent().GetGlobalOutputs(), name);
+                var track = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalOutputs(), name);
                 // The pluginGroups indexer throws if this global output was not enabled when Reset
                 // ran, because only enabled outputs get a group.
                 if (track != null)

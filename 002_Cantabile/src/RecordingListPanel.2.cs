@@ -22,7 +22,7 @@ public sealed partial class RecordingListPanel
 		var m = createFilePopupMenu();
 
 		// Add media player racks
-		var racks = AppHost.GetCurrent().GetCurrentSong().GetRacks().OfType<MediaPlayerRack>().ToList();
+		var racks = AppHost.GetInstance().GetCurrentSong().GetRacks().OfType<MediaPlayerRack>().ToList();
 		if (racks.Count > 0)
 		{
 			// Get list of selected recording files
@@ -76,7 +76,7 @@ public sealed partial class RecordingListPanel
 	CommandState commandState_CreateDefaultSetup()
 	{
 		// Not available while recording settings are busy
-		if (AppHost.GetCurrent().GetRecordingSettings().IsBusy())
+		if (AppHost.GetInstance().GetRecordingSettings().IsBusy())
 			return CommandState.IsDisabled;
 
 		return CommandState.Enabled;
@@ -103,7 +103,7 @@ public sealed partial class RecordingListPanel
 	CommandState commandState_NotLocked()
 	{
 		// Not available while recording settings are busy
-		if (AppHost.GetCurrent().GetRecordingSettings().IsBusy())
+		if (AppHost.GetInstance().GetRecordingSettings().IsBusy())
 			return CommandState.IsDisabled;
 
 		// Not available when no recording set is loaded
@@ -122,7 +122,7 @@ public sealed partial class RecordingListPanel
 		try
 		{
 			// Create new recording settings dialog
-			var settings = Json.Clone(AppHost.GetCurrent().DefaultRecordingSet);
+			var settings = Json.Clone(AppHost.GetInstance().DefaultRecordingSet);
 			var dlg = new RecordingSettingsDialog(settings);
 			if (!dlg.DoModal())
 				return;
@@ -140,7 +140,7 @@ public sealed partial class RecordingListPanel
 			settings.Save(fd.FileName);
 
 			// Switch to this recording set
-			AppHost.GetCurrent().SetRecordingSet(settings);
+			AppHost.GetInstance().SetRecordingSet(settings);
 		}
 		catch (Exception x)
 		{
@@ -162,7 +162,7 @@ public sealed partial class RecordingListPanel
 			return;
 		try
 		{
-			AppHost.GetCurrent().LoadRecordingSet(fd.FileName, false);
+			AppHost.GetInstance().LoadRecordingSet(fd.FileName, false);
 		}
 		catch (Exception x)
 		{
@@ -226,9 +226,9 @@ public sealed partial class RecordingListPanel
 	{
 		// With no set, the user is told why and the add-current-song command runs, so the host can
 		// create a set for that song.
-		if (AppHost.GetCurrent().GetCurrentRecordingSet() == null)
+		if (AppHost.GetInstance().GetCurrentRecordingSet() == null)
 		{
-			if (AppHost.GetCurrent().IsRecordingSetLoading())
+			if (AppHost.GetInstance().IsRecordingSetLoading())
 			{
 				MessageBox.Information(Localizer.Translate("AUTOADDINFORMATION_RECORDINGSET", null));
 			}
@@ -242,7 +242,7 @@ public sealed partial class RecordingListPanel
 
 		// A set with no track items blocks recording too; the user is sent on to add the mini-show
 		// songs.
-		if (!AppHost.GetCurrent().GetRecordingSettings().HasTrackItems())
+		if (!AppHost.GetInstance().GetRecordingSettings().HasTrackItems())
 		{
 			MessageBox.Information(Localizer.Translate("FILEREADONLY_NOTCHANGE_INMINISHOW", null));
 			MainWindow2.Instance.GetMainCommandTarget().ExecuteCommand("file.addMiniShowSongs", null);

@@ -22,7 +22,7 @@ public sealed partial class RecordingListPanel : LinearLayout, IVirtualListProvi
 
         dispatcher = new CommandDispatcher(this);
 
-        recordingSettings = AppHost.GetCurrent().GetRecordingSettings();
+        recordingSettings = AppHost.GetInstance().GetRecordingSettings();
 
         var link = new LinkPanel();
         link.SetMessage(Localizer.Translate("HELP_RECORDINGSONG", null));
@@ -56,8 +56,8 @@ public sealed partial class RecordingListPanel : LinearLayout, IVirtualListProvi
 
         list.Provider = this;
 
-        AppHost.GetCurrent().CurrentRecordingSetChanged.Add(recordingSet_Changed, 0);
-        AppHost.GetCurrent().CurrentSongChanged.Add(updateHeaderText, 0);
+        AppHost.GetInstance().CurrentRecordingSetChanged.Add(recordingSet_Changed, 0);
+        AppHost.GetInstance().CurrentSongChanged.Add(updateHeaderText, 0);
         MainWindow2.Instance.MidiRouteChanged.Add(updateHeaderText, 0);
 
         recordingSet_Changed(null);
@@ -95,7 +95,7 @@ public sealed partial class RecordingListPanel : LinearLayout, IVirtualListProvi
         }
 
         // Update current recording set
-        recordingSet = AppHost.GetCurrent().GetCurrentRecordingSet();
+        recordingSet = AppHost.GetInstance().GetCurrentRecordingSet();
 
         // A null current set leaves the list empty, since GetItemCount returns 0 for it.
         if (recordingSet != null)
@@ -120,7 +120,7 @@ public sealed partial class RecordingListPanel : LinearLayout, IVirtualListProvi
         // Update header text
         if (recordingSet != null)
             headerRow.SetLabelText(recordingSet.GetFileStem());
-        else if (AppHost.GetCurrent().IsRecordingSetLoading() && AppHost.GetCurrent().GetCurrentSong() != null && String.IsNullOrEmpty(AppHost.GetCurrent().GetCurrentSong().GetName()))
+        else if (AppHost.GetInstance().IsRecordingSetLoading() && AppHost.GetInstance().GetCurrentSong() != null && String.IsNullOrEmpty(AppHost.GetInstance().GetCurrentSong().GetName()))
             headerRow.SetLabelText(Localizer.Translate("NOSONGERROR_RECORDINGSET", null));
         else
             headerRow.SetLabelText(Localizer.Translate("NORECORDINGSETWARNING", null));
@@ -178,7 +178,7 @@ public sealed partial class RecordingListPanel : LinearLayout, IVirtualListProvi
                     MenuExtensions.AddRecentFileItems(MainWindow2.Instance.GetRecentRecordingSets(), menu, null, x => MainWindow2.Instance.OpenFile(x, null));
                     // Recent-file items are added fresh on each opening and greyed out while
                     // recording settings are busy, so no set switch can start during that time.
-                    if (AppHost.GetCurrent().GetRecordingSettings().IsBusy())
+                    if (AppHost.GetInstance().GetRecordingSettings().IsBusy())
                     {
                         foreach (var item in menu.Items)
                         {

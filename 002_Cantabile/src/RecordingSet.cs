@@ -88,8 +88,8 @@ public sealed partial class RecordingSet
         if (filename != null)
         {
             _filename = filename;
-            if (AppHost.GetCurrent().GetRecordingSet() == this)
-                AppHost.GetCurrent().UpdateApplicationTitle();
+            if (AppHost.GetInstance().GetRecordingSet() == this)
+                AppHost.GetInstance().UpdateApplicationTitle();
         }
     }
 
@@ -137,7 +137,7 @@ public sealed partial class RecordingSet
 
     private void PurgeExpiredRecordings()
     {
-        var settings = AppHost.GetCurrent().GetSettings();
+        var settings = AppHost.GetInstance().GetSettings();
 
         if (settings.AutoPurgePinnedJamTracks > 0)
         {
@@ -213,7 +213,7 @@ public sealed partial class RecordingSet
         if (!IsEnabled()) return false;
         if (Counter != 1) return false;
         if (_recordings.Count > 0) return false;
-        var defSet = AppHost.GetCurrent().DefaultRecordingSet;
+        var defSet = AppHost.GetInstance().DefaultRecordingSet;
         if (GetRecordingFolder() != defSet.GetRecordingFolder()) return false;
         if (RecordingFileNameFormat != defSet.RecordingFileNameFormat) return false;
         if (EnableAutoRecord != false) return false;
@@ -346,7 +346,7 @@ public sealed partial class RecordingSet
         item.SetFullPath(fullpath);
         item.TimeStamp = DateTime.UtcNow;
         // The time stamp is UTC and the pin state follows the global auto-pin setting.
-        item.Pinned = AppHost.GetCurrent().GetSettings().AutoPinNew;
+        item.Pinned = AppHost.GetInstance().GetSettings().AutoPinNew;
         _pendingRecording = item;
     }
 
@@ -377,7 +377,7 @@ public sealed partial class RecordingSet
             if (!string.IsNullOrEmpty(problem))
             {
                 AppLogger.LogErrorMessage("Recording completed with problems: " + problem, Array.Empty<object>());
-                AppHost.GetCurrent().ShowErrorMessage(string.Format(Localizer.Translate("{0}", null), problem));
+                AppHost.GetInstance().ShowErrorMessage(string.Format(Localizer.Translate("{0}", null), problem));
                 // With reported problems, the take is kept only if its source or output file
                 // exists.
                 if (!FileIsOK(recorder.GetSourceName()) && !FileIsOK(recorder.GetFileName()))
@@ -411,7 +411,7 @@ public sealed partial class RecordingSet
                 AppLogger.LogError("RecordingItemExceptionXX", ex2);
             }
 
-            AppHost.GetCurrent().ShowErrorMessage(string.Format(Localizer.Translate("{0}", null), ex.Message));
+            AppHost.GetInstance().ShowErrorMessage(string.Format(Localizer.Translate("{0}", null), ex.Message));
         }
         finally
         {

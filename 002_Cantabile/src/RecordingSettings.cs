@@ -381,7 +381,7 @@ public sealed partial class RecordingSettings
         if (IsBusy())
             return;
 
-        if (!AppHost.GetCurrent().IsEngineRunning())
+        if (!AppHost.GetInstance().IsEngineRunning())
             return;
 
         UpdateRecordTracks();
@@ -393,7 +393,7 @@ public sealed partial class RecordingSettings
 
         // A port gets a track only if enabled and selected for recording; the auto-record flag
         // just sets the track's enabled state.
-        foreach (var port in AppHost.GetCurrent().GetAudioPorts().Where(x => x.Enabled && IsRecordPortEnabled(x)))
+        foreach (var port in AppHost.GetInstance().GetAudioPorts().Where(x => x.Enabled && IsRecordPortEnabled(x)))
         {
             var track = new MidiBindingFilter();
             track.SetBinding(port.CreateRoute());
@@ -402,7 +402,7 @@ public sealed partial class RecordingSettings
             tracks.Add(track);
         }
 
-        foreach (var device in AppHost.GetCurrent().GetMidiDevices().Where(x => x.Enabled && IsRecordPortEnabled(x)))
+        foreach (var device in AppHost.GetInstance().GetMidiDevices().Where(x => x.Enabled && IsRecordPortEnabled(x)))
         {
             var track = new MidiBindingFilter();
             track.SetTarget(device.CreateRoute());
@@ -453,25 +453,25 @@ public sealed partial class RecordingSettings
             // the old port map, whatever their true or false value.
             if ((m_oldAutoRecordPorts & AutoRecordPortFlags.MidiInput) == AutoRecordPortFlags.MidiInput)
             {
-                foreach (var route in AppHost.GetCurrent().GetMidiInputRoutes().Where(x => m_oldRecordPorts.ContainsKey(x.Describe())))
+                foreach (var route in AppHost.GetInstance().GetMidiInputRoutes().Where(x => m_oldRecordPorts.ContainsKey(x.Describe())))
                     autoRecordPorts.Add(route.Describe());
             }
 
             if ((m_oldAutoRecordPorts & AutoRecordPortFlags.MidiOutput) == AutoRecordPortFlags.MidiOutput)
             {
-                foreach (var route in AppHost.GetCurrent().GetMidiOutputRoutes().Where(x => m_oldRecordPorts.ContainsKey(x.Describe())))
+                foreach (var route in AppHost.GetInstance().GetMidiOutputRoutes().Where(x => m_oldRecordPorts.ContainsKey(x.Describe())))
                     autoRecordPorts.Add(route.Describe());
             }
 
             if ((m_oldAutoRecordPorts & AutoRecordPortFlags.AudioInput) == AutoRecordPortFlags.AudioInput)
             {
-                foreach (var track in AppHost.GetCurrent().GetAudioInputTracks().Where(x => m_oldRecordPorts.ContainsKey(x.Describe())))
+                foreach (var track in AppHost.GetInstance().GetAudioInputTracks().Where(x => m_oldRecordPorts.ContainsKey(x.Describe())))
                     autoRecordPorts.Add(track.Describe());
             }
 
             if ((m_oldAutoRecordPorts & AutoRecordPortFlags.AudioOutput) == AutoRecordPortFlags.AudioOutput)
             {
-                foreach (var port in AppHost.GetCurrent().GetAudioOutputPorts().Where(x => m_oldRecordPorts.ContainsKey(x.Describe())))
+                foreach (var port in AppHost.GetInstance().GetAudioOutputPorts().Where(x => m_oldRecordPorts.ContainsKey(x.Describe())))
                     autoRecordPorts.Add(port.Describe());
             }
 

@@ -14,9 +14,9 @@ internal sealed class RemoteControlHandler : HttpRouter
     /// </summary>
     public override void OnEnter()
     {
-        AppHost.GetCurrent().currentRackChangedEvent.Add(OnCurrentRackChanged, 0);
-        AppHost.GetCurrent().rackStateEvent.Add(OnRackStateChanged, 0);
-        AttachPlaylist(AppHost.GetCurrent().GetCurrentRack());
+        AppHost.GetInstance().currentRackChangedEvent.Add(OnCurrentRackChanged, 0);
+        AppHost.GetInstance().rackStateEvent.Add(OnRackStateChanged, 0);
+        AttachPlaylist(AppHost.GetInstance().GetCurrentRack());
         base.OnEnter();
     }
 
@@ -26,8 +26,8 @@ internal sealed class RemoteControlHandler : HttpRouter
     public override void Terminate()
     {
         DetachPlaylist();
-        AppHost.GetCurrent().currentRackChangedEvent.Remove(OnCurrentRackChanged);
-        AppHost.GetCurrent().rackStateEvent.Remove(OnRackStateChanged);
+        AppHost.GetInstance().currentRackChangedEvent.Remove(OnCurrentRackChanged);
+        AppHost.GetInstance().rackStateEvent.Remove(OnRackStateChanged);
         base.Terminate();
     }
 
@@ -75,7 +75,7 @@ internal sealed class RemoteControlHandler : HttpRouter
     void OnCurrentRackChanged(Playlist playlist)
     {
         DetachPlaylist();
-        AttachPlaylist(AppHost.GetCurrent().GetCurrentRack());
+        AttachPlaylist(AppHost.GetInstance().GetCurrentRack());
         SendEvent(StringDecoder.GetString(1409968349), MakePlaylistInfo(_playlist));
     }
 
@@ -145,7 +145,7 @@ internal sealed class RemoteControlHandler : HttpRouter
     /// </summary>
     void OnItemsRefreshed()
     {
-        var song = AppHost.GetCurrent().GetCurrentSong();
+        var song = AppHost.GetInstance().GetCurrentSong();
         if (song == null)
         {
             SendEvent(StringDecoder.GetString(1409969015), new
@@ -228,7 +228,7 @@ internal sealed class RemoteControlHandler : HttpRouter
     [Name("/")]
     object CurrentSongDetail()
     {
-        return MakePlaylistInfo(AppHost.GetCurrent().GetCurrentRack());
+        return MakePlaylistInfo(AppHost.GetInstance().GetCurrentRack());
     }
 
     /// <summary>
@@ -240,7 +240,7 @@ internal sealed class RemoteControlHandler : HttpRouter
     [Name("/loadSongByIndex")]
     void LoadSongByIndex(int index, bool delayed = false)
     {
-        var playlist = AppHost.GetCurrent().GetCurrentRack();
+        var playlist = AppHost.GetInstance().GetCurrentRack();
         // With no set list open, the request returns without error.
         if (playlist == null)
             return;
@@ -270,7 +270,7 @@ internal sealed class RemoteControlHandler : HttpRouter
     [Name("/loadSongByProgram")]
     void LoadSongByProgram(int pr, bool delayed = false)
     {
-        var playlist = AppHost.GetCurrent().GetCurrentRack();
+        var playlist = AppHost.GetInstance().GetCurrentRack();
         if (playlist == null)
             return;
         var performance = playlist.FindTrackByNumber(pr);
@@ -289,7 +289,7 @@ internal sealed class RemoteControlHandler : HttpRouter
     [Name("/loadFirstSong")]
     void LoadFirstSong(bool delayed = false)
     {
-        var playlist = AppHost.GetCurrent().GetCurrentRack();
+        var playlist = AppHost.GetInstance().GetCurrentRack();
         if (playlist == null)
             return;
         playlist.LoadFirstTrack(LoadTarget.Api, delayed ? Cantabile.LoadMode.Smooth : Cantabile.LoadMode.Instant, null);
@@ -303,7 +303,7 @@ internal sealed class RemoteControlHandler : HttpRouter
     [Name("/loadLastSong")]
     void LoadLastSong(bool delayed = false)
     {
-        var playlist = AppHost.GetCurrent().GetCurrentRack();
+        var playlist = AppHost.GetInstance().GetCurrentRack();
         if (playlist == null)
             return;
         playlist.LoadLastTrack(LoadTarget.Api, delayed ? Cantabile.LoadMode.Smooth : Cantabile.LoadMode.Instant, null);
@@ -317,7 +317,7 @@ internal sealed class RemoteControlHandler : HttpRouter
     [Name("/loadNextSong")]
     void LoadNextSong(int direction = 1, bool delayed = false, bool wrap = false)
     {
-        var playlist = AppHost.GetCurrent().GetCurrentRack();
+        var playlist = AppHost.GetInstance().GetCurrentRack();
         if (playlist == null)
             return;
         // direction is passed through as-is, with 1 as the default. wrap decides whether stepping
@@ -331,7 +331,7 @@ internal sealed class RemoteControlHandler : HttpRouter
     [Name("/currentSong")]
     object GetCurrentSongInfo()
     {
-        var playlist = AppHost.GetCurrent().GetCurrentRack();
+        var playlist = AppHost.GetInstance().GetCurrentRack();
         if (playlist == null || playlist.GetCurrentTrack() == null)
         {
             // The cast gives info a type. An anonymous type member cannot be initialized with a
@@ -377,7 +377,7 @@ internal sealed class RemoteControlHandler : HttpRouter
     /// </summary>
     static string GetRelativePath(string filepath)
     {
-        filepath = PathUtil.GetRelativePath(AppHost.GetCurrent().GetSetListsFolder(), filepath);
+        filepath = PathUtil.GetRelativePath(AppHost.GetInstance().GetSetListsFolder(), filepath);
         filepath = Path.Combine(Path.GetDirectoryName(filepath), Path.GetFileNameWithoutExtension(filepath));
         filepath = filepath.Replace('\\', '/');
         return filepath;
@@ -392,7 +392,7 @@ internal sealed class RemoteControlHandler : HttpRouter
     {
         return new
         {
-            filenames = SafeIo.SafeEnumerateFiles(AppHost.GetCurrent().GetSetListsFolder(), $"*{AppEnvironment.transcodeExtension}", SearchOption.AllDirectories)
+            filenames = SafeIo.SafeEnumerateFiles(AppHost.GetInstance().GetSetListsFolder(), $"*{AppEnvironment.transcodeExtension}", SearchOption.AllDirectories)
                 .Select(x => GetRelativePath(x))
                 .OrderBy(x => x, StringComparer.OrdinalIgnoreCase)
         };
@@ -407,7 +407,7 @@ internal sealed class RemoteControlHandler : HttpRouter
     [Name("/loadSetList")]
     void LoadSetList(string name, bool loadFirst=true)
     {
-        var folder = AppHost.GetCurrent().GetSetListsFolder();
+        var folder = AppHost.GetInstance().GetSetListsFolder();
         // Path.Join concatenates even when name looks rooted, unlike Path.Combine, so the
         // containment check below always sees the result under the folder. Forward slashes from
         // /available names become backslashes.
@@ -416,11 +416,11 @@ internal sealed class RemoteControlHandler : HttpRouter
         // set lists folder and gets a 400 even if that file exists.
         if (IsInsideFolder(folder, filename) && SafeIo.FileExists(filename))
         {
-            AppHost.GetCurrent().OpenRack(filename);
+            AppHost.GetInstance().OpenRack(filename);
             // After opening, the first song loads with LoadTarget.Default and Instant mode, not
             // the Api target used by the other endpoints.
             if (loadFirst)
-                AppHost.GetCurrent().GetCurrentRack().LoadFirstTrack(LoadTarget.Default, Cantabile.LoadMode.Instant, null);
+                AppHost.GetInstance().GetCurrentRack().LoadFirstTrack(LoadTarget.Default, Cantabile.LoadMode.Instant, null);
         }
         else
         {

@@ -34,15 +34,15 @@ public sealed class SaveTemplateWindow : Dialog
 		if (string.IsNullOrEmpty(textField.Text))
 			throw new ValidationError("Please enter a set name".Translate(), textField);
 
-		if (!SafeIo.DirectoryExists(AppHost.GetCurrent().GetTemplatesFolder()))
+		if (!SafeIo.DirectoryExists(AppHost.GetInstance().GetTemplatesFolder()))
 		{
 			try
 			{
-				System.IO.Directory.CreateDirectory(AppHost.GetCurrent().GetTemplatesFolder());
+				System.IO.Directory.CreateDirectory(AppHost.GetInstance().GetTemplatesFolder());
 			}
 			catch (Exception x)
 			{
-				MessageBox.Error(string.Format("Failed to create directory:\n\n{0}".Translate(), AppHost.GetCurrent().GetTemplatesFolder()), x);
+				MessageBox.Error(string.Format("Failed to create directory:\n\n{0}".Translate(), AppHost.GetInstance().GetTemplatesFolder()), x);
 				// Returning before base.OnOK keeps the dialog from being accepted.
 				return;
 			}
@@ -62,6 +62,6 @@ public sealed class SaveTemplateWindow : Dialog
 	{
 		// The extension is appended as given, so it must carry its own dot: name "Drums" with
 		// ".set" gives "Drums.set" inside the templates folder.
-		return System.IO.Path.Combine(AppHost.GetCurrent().GetTemplatesFolder(), textField.Text + ext);
+		return System.IO.Path.Combine(AppHost.GetInstance().GetTemplatesFolder(), textField.Text + ext);
 	}
 }

@@ -19,7 +19,7 @@ internal sealed class SessionHandler : UndoableGroup<RackDocument>
     /// </summary>
     public override void OnBeforeTraversal(RackDocument document, bool isUndo)
     {
-        AppHost.GetCurrent().GetEngine().BeginUpdate();
+        AppHost.GetInstance().GetEngine().BeginUpdate();
     }
 
     /// <summary>
@@ -27,7 +27,7 @@ internal sealed class SessionHandler : UndoableGroup<RackDocument>
     /// </summary>
     public override void OnAfterTraversal(RackDocument document, bool isUndo)
     {
-        AppHost.GetCurrent().GetEngine().EndUpdate();
+        AppHost.GetInstance().GetEngine().EndUpdate();
     }
 
     // Use own description, else the first child's, else a default

@@ -70,8 +70,8 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
         _songList.Provider = this;
 
         // Register to load new set lists when changed
-        AppHost.GetCurrent().CurrentSetListChanged.Register(OnSetListChanged, 0);
-        AppHost.GetCurrent().SetListFileChanged.Register(OnSetListFileChanged, 0);
+        AppHost.GetInstance().CurrentSetListChanged.Register(OnSetListChanged, 0);
+        AppHost.GetInstance().SetListFileChanged.Register(OnSetListFileChanged, 0);
 
         Tag = new KeyedValues(StringDecoder.GetString(1410067877), new string[]
             {
@@ -81,7 +81,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
                 StringDecoder.GetString(1410048658)
             });
 
-        AppHost.GetCurrent().SetListLoadFilter = ResolveMissingFiles;
+        AppHost.GetInstance().SetListLoadFilter = ResolveMissingFiles;
     }
 
     protected override void OnLoadTheme()
@@ -397,7 +397,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
 
         var song = new SongPerformance();
 
-        var currentSong = AppHost.GetCurrent().GetCurrentSong();
+        var currentSong = AppHost.GetInstance().GetCurrentSong();
         if (currentSong != null)
         {
             song.SetSongFile(currentSong.GetFilePath());
@@ -691,7 +691,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
                 // is not opened.
                 if (!GetSelectionState().ConfirmCloseSetList())
                     return;
-                AppHost.GetCurrent().LoadSetList(path);
+                AppHost.GetInstance().LoadSetList(path);
             }
             catch (Exception ex)
             {
@@ -727,7 +727,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
             else
             {
                 // Folder listings are sorted by name ignoring case.
-                picker.AddItems(SafeIo.SafeEnumerateFiles(AppHost.GetCurrent().GetSetListsFolder(), StringDecoder.GetString(1410021846) + AppEnvironment.transcodeExtension)
+                picker.AddItems(SafeIo.SafeEnumerateFiles(AppHost.GetInstance().GetSetListsFolder(), StringDecoder.GetString(1410021846) + AppEnvironment.transcodeExtension)
                     .OrderBy(x => x, StringComparer.OrdinalIgnoreCase));
             }
             recentButton.StateChecked = !MainWindow2.Instance.SetListPickerRecentMode;
@@ -849,7 +849,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
 
     RackDocument IStreamProvider.GetStream()
     {
-        return AppHost.GetCurrent().GetCurrentRack();
+        return AppHost.GetInstance().GetCurrentRack();
     }
 
     void OnSetListChanged(Playlist oldSetList)
@@ -869,7 +869,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
             oldSetList.GetCommandHistory().UpdateFinished.Unregister(OnSetListEndUpdate);
         }
 
-        _setList = AppHost.GetCurrent().GetCurrentSetList();
+        _setList = AppHost.GetInstance().GetCurrentSetList();
 
         if (_setList != null)
         {
@@ -897,7 +897,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
 
     private void OnSetListFileChanged()
     {
-        var sl = AppHost.GetCurrent().GetCurrentSetList();
+        var sl = AppHost.GetInstance().GetCurrentSetList();
         // A set list loaded from a file shows its name; an unsaved one gets the default label.
         if (sl != null && sl.GetSourcePath() != null)
         {

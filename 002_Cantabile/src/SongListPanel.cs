@@ -90,11 +90,11 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
 
         // Subscribe to changes of the current song list
 
-        AppHost.GetCurrent().PlaylistChanged.Subscribe(OnCurrentSongChanged, 0);
+        AppHost.GetInstance().PlaylistChanged.Subscribe(OnCurrentSongChanged, 0);
 
         // And changes to sets and programs
 
-        OnSongChanged(AppHost.GetCurrent().GetPlaylist());
+        OnSongChanged(AppHost.GetInstance().GetPlaylist());
     }
 
     void OnSongChanged(Playlist newSong)
@@ -113,7 +113,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
 
         // The playlist is read again from the host instead of taking the argument, so the panel
         // always tracks the host's current playlist.
-        _song = AppHost.GetCurrent().GetPlaylist();
+        _song = AppHost.GetInstance().GetPlaylist();
 
         if (_song != null)
         {
@@ -408,7 +408,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
 
     void OnCurrentSongChanged(Playlist song)
     {
-        OnSongChanged(AppHost.GetCurrent().GetPlaylist());
+        OnSongChanged(AppHost.GetInstance().GetPlaylist());
     }
 
     void IVirtualListProvider.SetList(VirtualList list)

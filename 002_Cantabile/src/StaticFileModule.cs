@@ -66,7 +66,7 @@ public sealed class StaticFileModule : HttpPageHost
             var sessionFactory = CreateSessionFactory();
             // Sessions start enabled only if the engine is already running. PollSessions enables
             // them later.
-            sessionFactory.SetEnabled(AppHost.GetCurrent().IsEngineRunning());
+            sessionFactory.SetEnabled(AppHost.GetInstance().IsEngineRunning());
             _server.AddRoute("get/song/name", sessionFactory);
             _server.AddRoute("post/autosizer", new ImageSizeCache());
 
@@ -114,11 +114,11 @@ public sealed class StaticFileModule : HttpPageHost
                     strPrefixes = string.Format(Localizer.Translate("  ({0})", null), string.Join(", ", Prefixes));
 
                 AppLogger.LogError("Failed to start onboard api server" + strPrefixes, x);
-                AppHost.GetCurrent().ErrorReported.Invoke(string.Format(Localizer.Translate("Failed to start onboard api server:\n{0}{1}", null), x.Message, strPrefixes));
+                AppHost.GetInstance().ErrorReported.Invoke(string.Format(Localizer.Translate("Failed to start onboard api server:\n{0}{1}", null), x.Message, strPrefixes));
             }
 
-            AppHost.GetCurrent().ManagedScheduler.Enqueue(new Action(PollSessions), 0);
-            AppHost.GetCurrent().UnmanagedScheduler.Enqueue(new Action(PollConnections), 0);
+            AppHost.GetInstance().ManagedScheduler.Enqueue(new Action(PollSessions), 0);
+            AppHost.GetInstance().UnmanagedScheduler.Enqueue(new Action(PollConnections), 0);
         }
     }
 
@@ -131,8 +131,8 @@ public sealed class StaticFileModule : HttpPageHost
 
         // A fresh delegate compares equal to the one enqueued in Start, because both wrap the same
         // method on this instance.
-        AppHost.GetCurrent().ManagedScheduler.Dequeue(new Action(PollSessions));
-        AppHost.GetCurrent().UnmanagedScheduler.Dequeue(new Action(PollConnections));
+        AppHost.GetInstance().ManagedScheduler.Dequeue(new Action(PollSessions));
+        AppHost.GetInstance().UnmanagedScheduler.Dequeue(new Action(PollConnections));
 
         Stop();
     }
@@ -150,7 +150,7 @@ public sealed class StaticFileModule : HttpPageHost
     internal override void OnRouteMatched(RouteEntry p)
     {
         // Prefix routes return 503 while the engine is not running.
-        if (p.IsPrefix && !AppHost.GetCurrent().IsEngineRunning())
+        if (p.IsPrefix && !AppHost.GetInstance().IsEngineRunning())
         {
             throw new HttpException(HttpStatusCode.ServiceUnavailable, "PE not running");
         }

@@ -310,18 +310,18 @@ public sealed class TrackCollection
 
         // Offline rendering never puts clips into the Running state; a request for Running becomes
         // Suspended.
-        if (runMode == RunMode.Running && AppHost.GetCurrent().GetAudioEngine().GetBackendKind() == AudioBackendKind.OfflineRender)
+        if (runMode == RunMode.Running && AppHost.GetInstance().GetAudioEngine().GetBackendKind() == AudioBackendKind.OfflineRender)
             runMode = RunMode.Suspended;
 
         // Pushes StartAllClips as a foreground operation only on leaving Unloaded and pops it only
         // on entering Unloaded, keeping each push paired with one pop.
         if (_runMode != RunMode.Unloaded && runMode == RunMode.Unloaded)
         {
-            AppHost.GetCurrent().ForegroundTracker.PopForegroundOperation(StartAllClips);
+            AppHost.GetInstance().ForegroundTracker.PopForegroundOperation(StartAllClips);
         }
         else if (_runMode == RunMode.Unloaded && runMode != RunMode.Unloaded)
         {
-            AppHost.GetCurrent().ForegroundTracker.PushForegroundOperation(StartAllClips, 0);
+            AppHost.GetInstance().ForegroundTracker.PushForegroundOperation(StartAllClips, 0);
         }
 
         _runMode = runMode;

@@ -79,7 +79,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 						{
 							// Reads the loop mode when the tooltip is shown, so the tooltip needs
 							// no update on each loop mode change.
-							GetPlaceholder = text => LoopStateInfo.GetLoopModeLabel(AppHost.GetCurrent().GetTransport().GetLoopMode())
+							GetPlaceholder = text => LoopStateInfo.GetLoopModeLabel(AppHost.GetInstance().GetTransport().GetLoopMode())
 						},
 						Gone = !AppEnvironment.IsFormatEnabled(FeatureFlag.SongSelection),
 						Tag = new KeyedValues(StringDecoder.GetString(1410067150), new string[]
@@ -218,11 +218,11 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 								{
 									m_UpperIndicator = new TriStateIndicatorView() {
 										Id = StringDecoder.GetString(1409990317),
-										StateProvider = () => AppHost.GetCurrent().GetUpperIndicatorState()
+										StateProvider = () => AppHost.GetInstance().GetUpperIndicatorState()
 									},
 									m_LowerIndicator = new TriStateIndicatorView() {
 										Id = StringDecoder.GetString(1409990350),
-										StateProvider = AppHost.GetCurrent().GetLowerIndicatorState
+										StateProvider = AppHost.GetInstance().GetLowerIndicatorState
 									},
 								}
 							},
@@ -251,34 +251,34 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 		};
 
 		// Meter sources are bound once, at construction.
-		m_UpperMeter.SetSource(AppHost.GetCurrent().GetUpperMeterSource());
-		m_LowerMeter.SetSource(AppHost.GetCurrent().GetLowerMeterSource());
+		m_UpperMeter.SetSource(AppHost.GetInstance().GetUpperMeterSource());
+		m_LowerMeter.SetSource(AppHost.GetInstance().GetLowerMeterSource());
 
 		m_LowerSlider.SetActivationMode(ActivationMode2.Focused);
 		m_UpperSlider.SetActivationMode(ActivationMode2.Focused);
 
-		AppHost.GetCurrent().LowerGainChanged.Subscribe(OnLowerGainChanged, 0);
-		AppHost.GetCurrent().UpperGainChanged.Subscribe(OnUpperGainChanged, 0);
-		AppHost.GetCurrent().AudioEngineStateChanged.Subscribe(OnAudioEngineStateChanged, 0);
-		AppHost.GetCurrent().CountdownTimer.AddStateChanged(UpdateCountdownState);
-		AppHost.GetCurrent().AudioEngineErrorChanged.Subscribe(OnAudioEngineError, 0);
-		AppHost.GetCurrent().GetTransport().itemChanged.Subscribe(OnTransportItemChanged, 0);
-		AppHost.GetCurrent().GetTransport().stateChanged.Subscribe(OnTransportStateChanged, 0);
-		AppHost.GetCurrent().GetTransport().loopModeChanged.Subscribe(OnLoopModeChanged, 0);
+		AppHost.GetInstance().LowerGainChanged.Subscribe(OnLowerGainChanged, 0);
+		AppHost.GetInstance().UpperGainChanged.Subscribe(OnUpperGainChanged, 0);
+		AppHost.GetInstance().AudioEngineStateChanged.Subscribe(OnAudioEngineStateChanged, 0);
+		AppHost.GetInstance().CountdownTimer.AddStateChanged(UpdateCountdownState);
+		AppHost.GetInstance().AudioEngineErrorChanged.Subscribe(OnAudioEngineError, 0);
+		AppHost.GetInstance().GetTransport().itemChanged.Subscribe(OnTransportItemChanged, 0);
+		AppHost.GetInstance().GetTransport().stateChanged.Subscribe(OnTransportStateChanged, 0);
+		AppHost.GetInstance().GetTransport().loopModeChanged.Subscribe(OnLoopModeChanged, 0);
 		BusyIndicator.AddBusyListener(OnBusyChanged);
 
 		// Holds the song whose router currently has UpdateSongName attached. The handler can then
 		// be detached from the old router before attaching to the new one, so node changes in a
 		// previous song no longer rewrite the button.
 		Song currentSong = null;
-		AppHost.GetCurrent().songChangedHandler.Subscribe(song =>
+		AppHost.GetInstance().songChangedHandler.Subscribe(song =>
 		{
 			if (currentSong != null)
 			{
 				currentSong.GetRouter().RemoveActiveNodeChanged(UpdateSongName);
 			}
 			// Reads the host's current song rather than the event argument.
-			currentSong = AppHost.GetCurrent().GetCurrentSong();
+			currentSong = AppHost.GetInstance().GetCurrentSong();
 			if (currentSong != null)
 			{
 				currentSong.GetRouter().AddActiveNodeChanged(UpdateSongName);
@@ -287,7 +287,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 		}, 0);
 		UpdateSongName();
 
-		AppHost.GetCurrent().GetControlCurveHost().EnabledChanged.Subscribe(OnMetronomeEnabledChanged, 0);
+		AppHost.GetInstance().GetControlCurveHost().EnabledChanged.Subscribe(OnMetronomeEnabledChanged, 0);
 		MainWindow2.Instance.LiveModeChanged.Subscribe(SetFirstToggleChecked, 0);
 		MainWindow2.Instance.PointerLockChanged.Subscribe(SetSecondToggleState, 0);
 		MainWindow2.Instance.PointerLockDirty.Subscribe(StartBlink, 0);
@@ -296,8 +296,8 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 		UpdateTransportState();
 		UpdateLoopMode();
 
-		m_LowerSlider.Value = AppHost.GetCurrent().GetLowerGain();
-		m_UpperSlider.Value = AppHost.GetCurrent().GetUpperGain();
+		m_LowerSlider.Value = AppHost.GetInstance().GetLowerGain();
+		m_UpperSlider.Value = AppHost.GetInstance().GetUpperGain();
 	}
 
 	/// <summary>
@@ -518,7 +518,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 	private void UpdateSongName()
 	{
 		// Falls back to the default label when there is no current song or no active node.
-		m_SongButton.Text = AppHost.GetCurrent().GetCurrentSong()?.GetRouter().GetActiveNode()?.GetDescription() ?? StringDecoder.GetString(1410057326);
+		m_SongButton.Text = AppHost.GetInstance().GetCurrentSong()?.GetRouter().GetActiveNode()?.GetDescription() ?? StringDecoder.GetString(1410057326);
 	}
 
 	/// <summary>
@@ -527,7 +527,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 	/// </summary>
 	private void UpdateTransportState()
 	{
-		TransportController transport = AppHost.GetCurrent().GetTransport();
+		TransportController transport = AppHost.GetInstance().GetTransport();
 		bool enabled = transport.IsPlaying();
 		m_PlayButton.StateChecked = transport != null && transport.GetTransportState() == TransportState.Playing;
 		m_PauseButton.StateChecked = transport != null && transport.GetTransportState() == TransportState.Paused;
@@ -539,7 +539,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 
 	private void UpdateLoopMode()
 	{
-		ButtonExtensions.SetLoopModeState(m_LoopButton, AppHost.GetCurrent().GetTransport().GetLoopMode());
+		ButtonExtensions.SetLoopModeState(m_LoopButton, AppHost.GetInstance().GetTransport().GetLoopMode());
 	}
 
 	/// <summary>
@@ -548,7 +548,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 	/// </summary>
 	public void ShowSongMenu()
 	{
-		Song song = AppHost.GetCurrent().GetCurrentSong();
+		Song song = AppHost.GetInstance().GetCurrentSong();
 		if (song == null)
 			return;
 
@@ -591,7 +591,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 	/// </summary>
 	void UpdateCountdownState()
 	{
-		CountdownState state = AppHost.GetCurrent().CountdownTimer.GetState();
+		CountdownState state = AppHost.GetInstance().CountdownTimer.GetState();
 		switch (state)
 		{
 			case CountdownState.Disabled:
@@ -645,22 +645,22 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 	/// </summary>
 	private void OnUpperSliderChanged()
 	{
-		AppHost.GetCurrent().SetUpperGain((float)m_UpperSlider.Value);
+		AppHost.GetInstance().SetUpperGain((float)m_UpperSlider.Value);
 	}
 
 	private void OnLowerSliderChanged()
 	{
-		AppHost.GetCurrent().SetLowerGain((float)m_LowerSlider.Value);
+		AppHost.GetInstance().SetLowerGain((float)m_LowerSlider.Value);
 	}
 
 	private void OnLowerGainChanged()
 	{
-		m_LowerSlider.Value = AppHost.GetCurrent().GetLowerGain();
+		m_LowerSlider.Value = AppHost.GetInstance().GetLowerGain();
 	}
 
 	private void OnUpperGainChanged()
 	{
-		m_UpperSlider.Value = AppHost.GetCurrent().GetUpperGain();
+		m_UpperSlider.Value = AppHost.GetInstance().GetUpperGain();
 	}
 
 	/// <summary>
@@ -668,8 +668,8 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 	/// </summary>
 	private void OnAudioEngineStateChanged()
 	{
-		m_EngineButton.StateChecked = AppHost.GetCurrent().IsAudioEngineActive();
-		m_EngineButton.StateIndeterminate = AppHost.GetCurrent().IsAudioEngineActive() && AppHost.GetCurrent().GetAudioEngine().GetBackendKind() == AudioBackendKind.Null;
+		m_EngineButton.StateChecked = AppHost.GetInstance().IsAudioEngineActive();
+		m_EngineButton.StateIndeterminate = AppHost.GetInstance().IsAudioEngineActive() && AppHost.GetInstance().GetAudioEngine().GetBackendKind() == AudioBackendKind.Null;
 	}
 
 	/// <summary>
@@ -735,7 +735,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 
 	private void OnMetronomeEnabledChanged()
 	{
-		m_MetronomeButton.StateChecked = AppHost.GetCurrent().GetControlCurveHost().IsEnabled();
+		m_MetronomeButton.StateChecked = AppHost.GetInstance().GetControlCurveHost().IsEnabled();
 	}
 
 	/// <summary>
@@ -804,7 +804,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 		{
 			Id = StringDecoder.GetString(1409989085);
 			MarginRight = 3;
-			AppHost.GetCurrent().GetControlCurveHost().SelectedChanged.Subscribe(OnSelectedChanged, 0);
+			AppHost.GetInstance().GetControlCurveHost().SelectedChanged.Subscribe(OnSelectedChanged, 0);
 			TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409989106), null), Localizer.Translate(StringDecoder.GetString(1409989117), null));
 		}
 
@@ -829,7 +829,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 
 		private void OnSelectedChanged()
 		{
-			StateSelected = AppHost.GetCurrent().GetControlCurveHost().IsSelected();
+			StateSelected = AppHost.GetInstance().GetControlCurveHost().IsSelected();
 		}
 	}
 

@@ -41,9 +41,9 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
             },
         };
         list.Provider = this;
-        indicators = AppHost.GetCurrent().GetIndicators().Where(a => a.Enabled).ToList();
-        AppHost.GetCurrent().IndicatorsChanged.AddHandler(OnIndicatorsChanged, 0);
-        AppHost.GetCurrent().GetControlCurveHost().RecordStateChanged.AddHandler(OnRecordStateChanged, 0);
+        indicators = AppHost.GetInstance().GetIndicators().Where(a => a.Enabled).ToList();
+        AppHost.GetInstance().IndicatorsChanged.AddHandler(OnIndicatorsChanged, 0);
+        AppHost.GetInstance().GetControlCurveHost().RecordStateChanged.AddHandler(OnRecordStateChanged, 0);
         commandDispatcher = new Topten.GuiKit.CommandDispatcher(this);
     }
     protected override void OnLoadTheme()
@@ -68,8 +68,8 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
             var combo = MainWindow2.Instance.GetRecorderPortSets()[tag];
             if (combo != null)
             {
-                AppHost.GetCurrent().GetControlCurveHost().SetRecordPorts(combo.RecordPorts);
-                AppHost.GetCurrent().GetControlCurveHost().SetAutoRecordPorts(combo.AutoRecordPorts);
+                AppHost.GetInstance().GetControlCurveHost().SetRecordPorts(combo.RecordPorts);
+                AppHost.GetInstance().GetControlCurveHost().SetAutoRecordPorts(combo.AutoRecordPorts);
             }
             // The name is remembered even when the lookup gives null. SaveAsPreset then offers it
             // as the starting text.
@@ -83,13 +83,13 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
     private void SaveAsDefault()
     {
         // ToArray copies the ports here too, so the default set stays as it was when saved.
-        AppHost.GetCurrent().DefaultRecordingSet.RecordPorts = AppHost.GetCurrent().GetControlCurveHost().GetRecordPorts().ToArray();
-        AppHost.GetCurrent().DefaultRecordingSet.AutoRecordPorts = AppHost.GetCurrent().GetControlCurveHost().GetAutoRecordPorts().ToArray();
+        AppHost.GetInstance().DefaultRecordingSet.RecordPorts = AppHost.GetInstance().GetControlCurveHost().GetRecordPorts().ToArray();
+        AppHost.GetInstance().DefaultRecordingSet.AutoRecordPorts = AppHost.GetInstance().GetControlCurveHost().GetAutoRecordPorts().ToArray();
     }
     private void LoadDefault()
     {
-        AppHost.GetCurrent().GetControlCurveHost().SetRecordPorts(AppHost.GetCurrent().DefaultRecordingSet.RecordPorts);
-        AppHost.GetCurrent().GetControlCurveHost().SetAutoRecordPorts(AppHost.GetCurrent().DefaultRecordingSet.AutoRecordPorts);
+        AppHost.GetInstance().GetControlCurveHost().SetRecordPorts(AppHost.GetInstance().DefaultRecordingSet.RecordPorts);
+        AppHost.GetInstance().GetControlCurveHost().SetAutoRecordPorts(AppHost.GetInstance().DefaultRecordingSet.AutoRecordPorts);
     }
     private void SaveAsPreset()
     {
@@ -113,8 +113,8 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
             // saved set.
             MainWindow2.Instance.GetRecorderPortSets()[dlg.GetResultText()] = new PortRecordingOptions
             {
-                RecordPorts = AppHost.GetCurrent().GetControlCurveHost().GetRecordPorts().ToArray(),
-                AutoRecordPorts = AppHost.GetCurrent().GetControlCurveHost().GetAutoRecordPorts().ToArray(),
+                RecordPorts = AppHost.GetInstance().GetControlCurveHost().GetRecordPorts().ToArray(),
+                AutoRecordPorts = AppHost.GetInstance().GetControlCurveHost().GetAutoRecordPorts().ToArray(),
             };
             currentPresetName = dlg.GetResultText();
         }
@@ -190,13 +190,13 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
     /// </summary>
     public static bool CanEditPorts()
     {
-        if (AppHost.GetCurrent().GetActiveRecordingSet() == null)
+        if (AppHost.GetInstance().GetActiveRecordingSet() == null)
         {
             Topten.GuiKit.MessageBox.Show(StringDecoder.GetString(1409913171), Topten.GuiKit.MessageBox.Button.Ok, Topten.GuiKit.MessageBox.Icon.Information);
             return false;
         }
 
-        if (AppHost.GetCurrent().GetControlCurveHost().IsRecordingInProgress())
+        if (AppHost.GetInstance().GetControlCurveHost().IsRecordingInProgress())
             return false;
 
         return true;
@@ -232,34 +232,34 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
                             // Selection indices map straight into indicators, so this list must
                             // match the rows the VirtualList shows.
                             var port=this.indicators[SelectedItems[i]];
-                            if (AppHost.GetCurrent().GetControlCurveHost().IsRecordEnabled(port))
+                            if (AppHost.GetInstance().GetControlCurveHost().IsRecordEnabled(port))
                             {
                                 if (!first.HasValue)
                                 {
-                                    first=!AppHost.GetCurrent().GetControlCurveHost().IsAutoRecordEnabled(port);
+                                    first=!AppHost.GetInstance().GetControlCurveHost().IsAutoRecordEnabled(port);
                                 }
-                                AppHost.GetCurrent().GetControlCurveHost().SetAutoRecordEnabled(port, first.Value);
+                                AppHost.GetInstance().GetControlCurveHost().SetAutoRecordEnabled(port, first.Value);
                             }
                         }
                     }
                     else
                     {
                         // Enter - toggles ports to default record
-                        bool bRecord=!AppHost.GetCurrent().GetControlCurveHost().IsRecordEnabled(this.indicators[SelectedItems[0]]);
+                        bool bRecord=!AppHost.GetInstance().GetControlCurveHost().IsRecordEnabled(this.indicators[SelectedItems[0]]);
                         // The first selected item decides whether all selected items are switched
                         // on or off. Switching off also clears auto-record. Switching on sets each
                         // indicator back to its own auto-record default rather than keeping its
                         // previous auto state.
                         for (int i=0; i<SelectedItems.Count; i++)
                         {
-                            AppHost.GetCurrent().GetControlCurveHost().SetRecordEnabled(this.indicators[SelectedItems[i]], bRecord);
+                            AppHost.GetInstance().GetControlCurveHost().SetRecordEnabled(this.indicators[SelectedItems[i]], bRecord);
                             if (!bRecord)
                             {
-                                AppHost.GetCurrent().GetControlCurveHost().SetAutoRecordEnabled(this.indicators[SelectedItems[i]], false);
+                                AppHost.GetInstance().GetControlCurveHost().SetAutoRecordEnabled(this.indicators[SelectedItems[i]], false);
                             }
                             else
                             {
-                                AppHost.GetCurrent().GetControlCurveHost().SetAutoRecordEnabled(this.indicators[SelectedItems[i]],
+                                AppHost.GetInstance().GetControlCurveHost().SetAutoRecordEnabled(this.indicators[SelectedItems[i]],
                                     this.indicators[SelectedItems[i]].GetAutoRecordDefault());
                             }
                         }
@@ -342,7 +342,7 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
                         if(!CanEditPorts())
                             return;
                         autoRecordButton.StateChecked=!autoRecordButton.StateChecked;
-                        AppHost.GetCurrent().GetControlCurveHost().SetAutoRecordEnabled(indicator,autoRecordButton.StateChecked);
+                        AppHost.GetInstance().GetControlCurveHost().SetAutoRecordEnabled(indicator,autoRecordButton.StateChecked);
                     },
                     TooltipInfo=new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409916776), null), Localizer.Translate(StringDecoder.GetString(1409916806), null)),
                 },
@@ -376,15 +376,15 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
             autoRecordButton.StateChecked=auto;
             autoRecordButton.Visible=enableButton.StateChecked;
             // Recording is set before auto-record, the same order the Enter key uses.
-            AppHost.GetCurrent().GetControlCurveHost().SetRecordEnabled(indicator, enableButton.StateChecked);
-            AppHost.GetCurrent().GetControlCurveHost().SetAutoRecordEnabled(indicator, auto);
+            AppHost.GetInstance().GetControlCurveHost().SetRecordEnabled(indicator, enableButton.StateChecked);
+            AppHost.GetInstance().GetControlCurveHost().SetAutoRecordEnabled(indicator, auto);
         }
         public void OnAutoRecordClicked()
         {
             if (!CanEditPorts())
                 return;
             autoRecordButton.StateChecked=!autoRecordButton.StateChecked;
-            AppHost.GetCurrent().GetControlCurveHost().SetAutoRecordEnabled(indicator, autoRecordButton.StateChecked);
+            AppHost.GetInstance().GetControlCurveHost().SetAutoRecordEnabled(indicator, autoRecordButton.StateChecked);
         }
         public void Bind(IndicatorDefinition a)
         {
@@ -395,9 +395,9 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
             captionText.Text=caption;
             // The auto-record button is disabled and hidden whenever the indicator is not set to
             // record.
-            enableButton.StateChecked=AppHost.GetCurrent().GetControlCurveHost().IsRecordEnabled(indicator);
+            enableButton.StateChecked=AppHost.GetInstance().GetControlCurveHost().IsRecordEnabled(indicator);
             autoRecordButton.StateDisabled=!enableButton.StateChecked;
-            autoRecordButton.StateChecked=AppHost.GetCurrent().GetControlCurveHost().IsAutoRecordEnabled(indicator);
+            autoRecordButton.StateChecked=AppHost.GetInstance().GetControlCurveHost().IsAutoRecordEnabled(indicator);
             autoRecordButton.Visible=enableButton.StateChecked;
         }
     }
@@ -409,7 +409,7 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
     {
         // Only enabled indicators are listed. The list is replaced and then reloaded together, so
         // indices stay in step.
-        this.indicators=AppHost.GetCurrent().GetIndicators().Where(a => a.Enabled).ToList();
+        this.indicators=AppHost.GetInstance().GetIndicators().Where(a => a.Enabled).ToList();
         this.list.ReloadData();
     }
     private void OnRecordStateChanged()

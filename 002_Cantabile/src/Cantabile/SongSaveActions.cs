@@ -5,7 +5,7 @@ using Topten.GuiKit.Primitives;
 using Cantabile.Racks;
 using Cantabile.Core;
 using Cantabile.Cantabilities;
-using static Cantabile.CantabileApp;
+using static AppHost;
 using static Cantabile.Translation;
 using Cantabile.SongRunner;
 using Cantabile.Cantabilities.Services;
