@@ -57,6 +57,10 @@ typedef struct {
     int flag;
     int driverKind;            /* stand-in driver only */
     int channelEnabled[2][8];
+    int state;                 /* host: open; clock: open; transport: playing */
+    int running;               /* host: running; clock: started */
+    void (**posted)(void);     /* host: actions posted to its loop */
+    int nposted, capposted;
 } Object;
 
 static char *dupstr(const char *s)
@@ -108,10 +112,15 @@ static Value *writeValue(Object *o, int prop, intptr_t key, int kind)
     return v;
 }
 
+static int behaviour(Object *o, int prop, int hasValue, intptr_t value, intptr_t *result);
+
 static intptr_t setInt(Object *o, int prop, intptr_t key, int64_t n)
 {
+    intptr_t r;
     if (!o)
         return 0;
+    if (key == 0 && behaviour(o, prop, 1, (intptr_t)n, &r))
+        return r;
     Value *v = writeValue(o, prop, key, V_INT);
     v->i = n;
     v->d = (double)n;
@@ -146,7 +155,147 @@ static void freeObject(Object *o)
     free(o->values);
     free(o->items);
     free(o->name);
+    free(o->posted);
     free(o);
+}
+
+/* ---------------------------------------------------------------- kinds with a behaviour of their own */
+
+/* Numbers of NativeFunction (002_Cantabile/src/NativeFunction.cs) and the transport's bare 54. */
+enum { F_CLOCK = 1, F_CURVEMAPPING = 7, F_HOST = 9, F_TRANSPORT = 54 };
+
+/* Host callback reasons (CallbackReason.cs). */
+enum { R_ACTIVATE, R_OPENED, R_TICK, R_CLOSED, R_REGISTER, R_RELEASE };
+
+typedef void (*HostCallback)(int reason, intptr_t data);
+typedef BOOL32 (*Condition)(void);
+
+static void sleepMs(int ms)
+{
+#ifdef _WIN32
+    Sleep(ms);
+#else
+    struct timespec t = { 0, ms * 1000000L };
+    nanosleep(&t, NULL);
+#endif
+}
+
+static intptr_t storedPtr(Object *o, int prop)
+{
+    Value *v = findValue(o, prop, 0);
+    return v ? (intptr_t)v->i : 0;
+}
+
+static double storedDouble(Object *o, int prop, double fallback)
+{
+    Value *v = findValue(o, prop, 0);
+    return v ? v->d : fallback;
+}
+
+static void hostNotify(Object *host, int reason)
+{
+    HostCallback cb = (HostCallback)storedPtr(host, 0);
+    if (cb)
+        cb(reason, 0);
+}
+
+/* Runs the actions posted so far (an action may post more; those run on the next pass). */
+static int hostDrain(Object *host)
+{
+    int n = host->nposted;
+    if (n == 0)
+        return 0;
+    void (**actions)(void) = malloc(sizeof(void *) * n);
+    memcpy(actions, host->posted, sizeof(void *) * n);
+    memmove(host->posted, host->posted + n, sizeof(void *) * (host->nposted - n));
+    host->nposted -= n;
+    for (int i = 0; i < n; i++)
+        actions[i]();
+    free(actions);
+    return n;
+}
+
+static void hostPost(Object *host, intptr_t action)
+{
+    if (host->nposted == host->capposted) {
+        host->capposted = host->capposted ? host->capposted * 2 : 16;
+        host->posted = realloc(host->posted, sizeof(void *) * host->capposted);
+    }
+    host->posted[host->nposted++] = (void (*)(void))action;
+}
+
+/*
+ * The calls of the kinds that do more than keep a value. Returns 1 and the result when the call
+ * is handled here; otherwise the value is kept as for any object.
+ */
+static int behaviour(Object *o, int prop, int hasValue, intptr_t value, intptr_t *result)
+{
+    *result = 0;
+    switch (o->function) {
+    case F_HOST:
+        switch (prop) {
+        case 2: o->running = 0; return 1;                                   /* suspend */
+        case 3: o->running = o->state; return 1;                            /* resume */
+        case 4: *result = o->running; return 1;                             /* is running */
+        case 5: if (value) hostPost(o, value); return 1;                    /* post */
+        case 6: return 1;                                                   /* activate */
+        case 8: o->state = o->running = 1; hostNotify(o, R_OPENED); return 1;   /* open */
+        case 9:                                                             /* close */
+            if (o->state) {
+                o->state = o->running = 0;
+                hostNotify(o, R_CLOSED);
+            }
+            return 1;
+        case 11: if (!value) return 1; hostPost(o, value); *result = 1; return 1;   /* try post */
+        case 12: *result = o->nposted; return 1;                            /* pending */
+        case 13: {                                                          /* run until */
+            Condition cond = (Condition)value;
+            int ticks = 0;
+            while (cond && !cond()) {
+                if (hostDrain(o) == 0) {
+                    if (++ticks % 10 == 0)
+                        hostNotify(o, R_TICK);
+                    sleepMs(1);
+                }
+            }
+            return 1;
+        }
+        }
+        return 0;
+    case F_CLOCK:
+        switch (prop) {
+        case 7: o->state = storedPtr(o, 2) != 0; *result = o->state; return 1;  /* open: needs a device */
+        case 8: o->state = o->running = 0; return 1;                        /* close */
+        case 9: o->running = o->state; return 1;                            /* start */
+        case 16: *result = o->state; return 1;                              /* connected */
+        case 17: o->running = 0; return 1;                                  /* stop */
+        }
+        return 0;
+    case F_TRANSPORT:
+        switch (prop) {
+        case 1: *result = o->state; return 1;                               /* is playing */
+        case 2: o->state = 1; return 1;                                     /* play */
+        case 3: case 6: o->state = 0; return 1;                             /* pause, stop */
+        }
+        return 0;
+    }
+    (void)hasValue;
+    return 0;
+}
+
+/*
+ * A curve mapping maps its input range (0, 1) onto its output range (2, 3), clamped to the input
+ * range; the stand-in draws every curve kind (4, 5) as a straight line.
+ */
+static double curveMap(Object *o, double value)
+{
+    double inMin = storedDouble(o, 0, 0), inMax = storedDouble(o, 1, 127);
+    double outMin = storedDouble(o, 2, 0), outMax = storedDouble(o, 3, 127);
+    if (inMax == inMin)
+        return outMin;
+    double t = (value - inMin) / (inMax - inMin);
+    t = t < 0 ? 0 : (t > 1 ? 1 : t);
+    return outMin + t * (outMax - outMin);
 }
 
 API intptr_t Interop_Construct(int function, intptr_t instanceId)
@@ -174,6 +323,9 @@ API void Interop_setKeepAliveCallback(Object *o, void (*cb)(BOOL32))
 
 API intptr_t Interop_invoke(Object *o, int prop)
 {
+    intptr_t r;
+    if (o && behaviour(o, prop, 0, 0, &r))
+        return r;
     Value *v = readValue(o, prop, 0);
     if (!v)
         return 0;
@@ -197,8 +349,11 @@ API intptr_t Interop_InvokeString(Object *o, int prop, const char *value)
 
 static intptr_t setPtr(Object *o, int prop, intptr_t key, intptr_t p)
 {
+    intptr_t r;
     if (!o)
         return 0;
+    if (key == 0 && behaviour(o, prop, 1, p, &r))
+        return r;
     Value *v = writeValue(o, prop, key, V_PTR);
     v->i = p;
     return p;
@@ -234,10 +389,11 @@ API double Interop_GetDoublePtr(Object *o, int prop, intptr_t extra)
     return v ? v->d : 0.0;
 }
 
-/* No level conversion is held here: a value passes through unchanged. */
+/* A curve mapping maps the value (see curveMap); other objects pass it through unchanged. */
 API double Interop_ConvertDouble(Object *o, int prop, double value)
 {
-    (void)o; (void)prop;
+    if (o && o->function == F_CURVEMAPPING && prop == 6)
+        return curveMap(o, value);
     return value;
 }
 
