@@ -67,8 +67,8 @@ public sealed class UiScaleConfig : IJsonLoaded, Expression3.IFunctionResolver
 
         // TryGetFunction's result is used directly, so the JSON must define one-parameter
         // functions "input0~1" and "out0~1".
-        _unitInput = _animatorParams.TryGetFunction("input0~1",1).Curve;
-        _unitOutput = _animatorParams.TryGetFunction("out0~1",1).Curve;
+        _unitInput = _animatorParams.TryGetFunction("input0~1",1).Owner;
+        _unitOutput = _animatorParams.TryGetFunction("out0~1",1).Owner;
 
         foreach (var kind in UiKinds)
         {

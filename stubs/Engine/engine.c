@@ -162,7 +162,11 @@ static void freeObject(Object *o)
 /* ---------------------------------------------------------------- kinds with a behaviour of their own */
 
 /* Numbers of NativeFunction (002_Cantabile/src/NativeFunction.cs) and the transport's bare 54. */
-enum { F_CLOCK = 1, F_CURVEMAPPING = 7, F_HOST = 9, F_TRANSPORT = 54 };
+enum { F_DRIVER = -1, F_CLOCK = 1, F_CURVEMAPPING = 7, F_HOST = 9, F_PROXY = 52, F_TRANSPORT = 54 };
+
+/* The stand-in driver reports itself active and selectable (DeviceFlags). */
+#define DRIVER_FLAGS (1 | 4)
+#define DRIVER_BUFFER_SIZE 256
 
 /* Host callback reasons (CallbackReason.cs). */
 enum { R_ACTIVATE, R_OPENED, R_TICK, R_CLOSED, R_REGISTER, R_RELEASE };
@@ -269,6 +273,22 @@ static int behaviour(Object *o, int prop, int hasValue, intptr_t value, intptr_t
         case 9: o->running = o->state; return 1;                            /* start */
         case 16: *result = o->state; return 1;                              /* connected */
         case 17: o->running = 0; return 1;                                  /* stop */
+        }
+        return 0;
+    case F_DRIVER:
+        switch (prop) {
+        case 0: *result = DRIVER_FLAGS; return 1;                               /* flags */
+        case 4: *result = o->state; return 1;                                   /* state */
+        case 5: *result = findValue(o, 3, 0) ? storedPtr(o, 3) : DRIVER_BUFFER_SIZE; return 1;  /* capacity set at 3 */
+        case 8: *result = storedPtr(o, 6); return 1;                            /* minimum set at 6 */
+        case 9: return 1;                                                       /* refresh */
+        }
+        return 0;
+    case F_PROXY:
+        switch (prop) {
+        case 7: o->running = 1; return 1;                                       /* start */
+        case 8: o->running = 0; return 1;                                       /* stop */
+        case 9: if (!value) return 1; ((void (*)(void))value)(); *result = 1; return 1;  /* post: runs at once */
         }
         return 0;
     case F_TRANSPORT:
@@ -534,12 +554,10 @@ API void EnumerateAudioDrivers(void (*cb)(int kind, const char *id, const char *
 API intptr_t AudioDriver_construct(intptr_t host, int kind, const char *id, const char *name, const char *instanceId)
 {
     (void)name; (void)instanceId;
-    /* The multi-driver (kind 2) and the stand-in itself are served; any other driver is unknown. */
-    if (kind != KIND_MOCK && kind != 2)
+    /* No ASIO (3) or WASAPI (4) device is here; the other kinds open on the stand-in. */
+    if (kind == 3 || kind == 4)
         return 0;
-    if (kind == KIND_MOCK && id && strcmp(id, "standin") != 0)
-        return 0;
-    Object *o = newObject(-1, host);
+    Object *o = newObject(F_DRIVER, host);
     o->driverKind = kind;
     return (intptr_t)o;
 }
