@@ -1,0 +1,53 @@
+using System;
+using Xunit;
+
+namespace Tests.Engine
+{
+    // The engine layer on the engine stand-in (stubs/Engine).
+    public class EngineHostTests
+    {
+        sealed class Listener : NativeHost.INativeListener
+        {
+            public bool Opened, Closed;
+            public void OnActivateRequested() { }
+            public void OnTickRequested() { }
+            public void OnNativeOpened() { Opened = true; }
+            public void OnNativeClosed() { Closed = true; }
+            public nint RegisterNativeCallback(int count, bool enabled, Action<nint> callback) => 0;
+            public void ReleaseNativeHandle(nint handle) { }
+        }
+
+        [Fact]
+        public void HostOpensRunsPostedWorkAndCloses()
+        {
+            var listener = new Listener();
+            using (var host = new NativeHost(listener))
+            {
+                Assert.Same(host, NativeHost.Current);
+                host.Open();
+                Assert.True(listener.Opened);
+                Assert.True(host.IsRunning());
+
+                // Posted work runs on the host's loop, which Run pumps until the condition holds.
+                int ran = 0;
+                host.Post(() => ran++);
+                host.Run(() => ran == 1);
+                Assert.Equal(1, ran);
+
+                host.Close();
+                Assert.True(listener.Closed);
+                Assert.False(host.IsRunning());
+            }
+            Assert.Null(NativeHost.Current);
+        }
+
+        [Fact]
+        public void SecondHostOnOneThreadIsRefused()
+        {
+            using (var host = new NativeHost(new Listener()))
+            {
+                Assert.Throws<InvalidOperationException>(() => new NativeHost(new Listener()));
+            }
+        }
+    }
+}
