@@ -94,6 +94,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     private RecordingSet activeRecordingSet;
     private bool autoOpenPlugins;
     private CountdownTimerService countdownTimer;
+    private Exception engineStartupException;
 
     /// <summary>
     /// Runs once before the first use of AppHost, so these registrations are in place before any
@@ -402,6 +403,53 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         }
         AppLogger.Log(StringDecoder.GetString(1410043713));
         Dispose();
+    }
+
+    /// <summary>
+    /// A start that fails leaves the engine stopped and keeps the error for
+    /// GetEngineStartupException, so the caller can show it; stopping clears it.
+    /// </summary>
+    public void StartEngine()
+    {
+        engineStartupException = null;
+        try
+        {
+            Start();
+        }
+        catch (Exception x)
+        {
+            engineStartupException = x;
+        }
+    }
+
+    public void StopEngine()
+    {
+        engineStartupException = null;
+        Stop();
+    }
+
+    /// <summary>
+    /// At the main window's close: the engine stops and the host is torn down (StopSession).
+    /// </summary>
+    public void ShutdownEngine()
+    {
+        StopEngine();
+        StopSession();
+    }
+
+    public bool IsEngineStarted()
+    {
+        return GetClock() != null;
+    }
+
+    public bool IsEngineRunning()
+    {
+        return IsRunning();
+    }
+
+    public Exception GetEngineStartupException()
+    {
+        return engineStartupException;
     }
 
     public StaticFileModule GetNetworkServer()

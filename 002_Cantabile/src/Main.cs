@@ -20,7 +20,7 @@ internal sealed class WasapiLoopbackRecorder : ConsoleLoop, IDisposable, Perform
 	public WasapiLoopbackRecorder([CallerFilePath] string pathThisFile = null) : base(pathThisFile)
 	{
 		// Create audio engine
-		_AudioEngine = new PerformanceSession(this);
+		_AudioEngine = new PerformanceSession(new SessionOptions { DeviceHandle = this });
 
 		// Start with the first shared mode WASAPI output device
 		var driver = AudioDevice.GetInstalledDevices().First(d => d.GetDeviceType() == AudioBackendKind.WASAPIOut && d.GetName().Contains("WASAPI Shared Mode"));

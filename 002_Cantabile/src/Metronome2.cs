@@ -298,7 +298,7 @@ public sealed class Metronome2 : ISourceBundle, IObjectState<Metronome2.SavedSta
     /// </summary>
     void UpdateAudioProcessors()
     {
-        PluginSettings setup = AppHost.GetInstance().GetMetronomePluginSettings();
+        PluginSettings setup = AppHost.GetInstance().GetMetronome();
         AppHost svc = AppHost.GetInstance();
         if (IsEngineOverride())
         {

@@ -28,6 +28,56 @@ public partial class PerformanceSession : IDisposable
 
     private static PerformanceSession _instance;
 
+    /// <summary>
+    /// Makes the native host for the options' device handle and the engine objects that live as
+    /// long as the session (counters, transport, metronome, midi clock and timecode); the audio
+    /// device, clock and ports are made by Start. The session becomes the Instance.
+    /// </summary>
+    public PerformanceSession(SessionOptions options)
+    {
+        PortsActivated = new PrioritizedEvent();
+        PortsDeactivated = new PrioritizedEvent();
+        RunningChanged = new PrioritizedEvent();
+        DuplicatePortsDisabled = new PrioritizedEvent();
+        AudioDeviceCreated = new PriorityEvent<AudioDevice>();
+        MasterOutputGainChanged = new PrioritizedEvent();
+        MasterInputGainChanged = new PrioritizedEvent();
+        MasterOutputBalanceChanged = new PrioritizedEvent();
+        MasterInputGainFallbackChanged = new PrioritizedEvent();
+
+        _deviceHandle = options.DeviceHandle;
+        _extensionObjects = new Dictionary<string, object>();
+        _pendingCallbacks = new List<PendingRoute>();
+        _audioInputDevices = new List<ObservedNode>();
+        _audioOutputDevices = new List<SlotBinding>();
+        _audioInputPorts = new List<PlaybackTrackBuilder>();
+        audioOutputPorts = new List<AudioOutputPort>();
+        _midiInputPorts = new List<MidiRoute>();
+        midiOutputPorts = new List<ChannelRouter>();
+        midiInputClockDevices = new List<string>();
+        midiOutputClockDevices = new List<string>();
+        midiOutputMtcDevices = new List<string>();
+        midiNoPanicDevices = new List<string>();
+        _masterOutputGain = 1f;
+        _masterInputGain = 1f;
+        _masterInputGainFallback = 1f;
+        _metronomeSoundsGain = 1f;
+
+        _nativeHost = new NativeHost(_deviceHandle);
+        _counterHost = new CounterHost();
+        _profiler = new ProfilerReader(_counterHost);
+        SetTransport(new TransportController());
+        _metronome = new PluginSettings();
+        _midiClockSender = new RoutedConnector();
+        _midiClockReceiver = new MidiRouter();
+        _midiClockSources = new ChildPanel();
+        _mtcSender = new ParameterItem();
+        _masterIndicatorInputPortIds = new LevelMeterGroup();
+        _masterIndicatorOutputPortIds = new LevelMeterGroup();
+
+        SetInstance(this);
+    }
+
     public PrioritizedEvent PortsActivated;
     public PrioritizedEvent PortsDeactivated;
     public PrioritizedEvent RunningChanged;
@@ -1754,4 +1804,13 @@ public partial class PerformanceSession : IDisposable
     bool _doublePrecisionAudio;
     DeviceInfo _audioDriver;
     Dictionary<string, AudioSettings> _audioDriverSpecSettings = new Dictionary<string, AudioSettings>();
+}
+
+/// <summary>
+/// What a PerformanceSession is made with: the handle that gives the audio device its window and
+/// hears the native host and the clock.
+/// </summary>
+public sealed class SessionOptions
+{
+    public PerformanceSession.IAudioDeviceHandle DeviceHandle;
 }
