@@ -1035,7 +1035,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 		{
 			// Below half, the controller goes back to Normal, whichever special mode was active
 			// before.
-			GetController().SetTransportPlayMode(ValueBinding.IsAboveHalf(value) ? GetTransportPlayMode() : TransportPlayMode.Normal);
+			GetController().SetTransportPlayMode(ValueBinding.IsAboveHalf(value) ? GetTransportPlayMode() : TransportPlayMode.Stop);
 		}
 
 		public override double GetValue()
