@@ -52,3 +52,13 @@ internal delegate void ByteArrayCallback(int length, nint buffer);
 /// Receives the bytes a SysEx macro string expands to.
 /// </summary>
 internal delegate void ExpandCallback(int length, nint buffer);
+
+/// <summary>
+/// The native transport reports what changed as a bit mask (TransportController.UpdateFlags).
+/// </summary>
+internal delegate void NativeUpdateCallback(int flags);
+
+/// <summary>
+/// A native event: a sample time and a value.
+/// </summary>
+internal delegate void NativeCallback2(long time, double value);
