@@ -392,7 +392,7 @@ public partial class PerformanceSession : IDisposable
             // This runs after the pending callbacks are cancelled. If the clock still holds
             // pending items at this point, Stop throws before it disposes the clock, the device or
             // the proxy.
-            if (_clock != null && _clock.GetPendingItems().Count > 0)
+            if (_clock != null && _clock.GetItems().Count > 0)
                 throw new InvalidOperationException(StringDecoder.GetString2(1410005564));
 
             _clock?.Dispose();

@@ -95,12 +95,12 @@ public sealed class Clock : NativeHandleObject
         return GetStringValue(19, 0);
     }
 
-    public NativeProxy GetSource()
+    public NativeProxy GetProxy()
     {
         return _source;
     }
 
-    public void SetSource(NativeProxy source)
+    public void SetProxy(NativeProxy source)
     {
         InvokeNative(1, _source = source);
     }
@@ -111,36 +111,36 @@ public sealed class Clock : NativeHandleObject
             throw new InvalidOperationException(StringDecoder.GetString(1410031526));
     }
 
-    public AudioDevice GetTarget()
+    public AudioDevice GetAudioDevice()
     {
         return _target;
     }
 
-    public void SetTarget(AudioDevice target)
+    public void SetAudioDevice(AudioDevice target)
     {
-        // Target, enabled and quality can only change while closed. Source, buffer size and format
+        // The audio device, double precision and quality can only change while closed. Proxy, buffer size and output node
         // have no such check.
         ThrowIfOpen();
         InvokeNative(2, _target = target);
     }
 
-    public bool GetEnabled()
+    public bool GetDoublePrecision()
     {
         return _enabled;
     }
 
-    public void SetEnabled(bool enabled)
+    public void SetDoublePrecision(bool enabled)
     {
         ThrowIfOpen();
         InvokeNative(3, _enabled = enabled);
     }
 
-    public Cantabile.Core.SrcQuality GetQuality()
+    public Cantabile.Core.SrcQuality GetSrcQuality()
     {
         return _quality;
     }
 
-    public void SetQuality(Cantabile.Core.SrcQuality quality)
+    public void SetSrcQuality(Cantabile.Core.SrcQuality quality)
     {
         ThrowIfOpen();
         InvokeNative(4, (int)(_quality = quality));
@@ -156,12 +156,12 @@ public sealed class Clock : NativeHandleObject
         InvokeNative(5, _bufferSize = bufferSize);
     }
 
-    public IIndexedHandle GetFormat()
+    public IIndexedHandle GetOutputNode()
     {
         return _format;
     }
 
-    public void SetFormat(IIndexedHandle format)
+    public void SetOutputNode(IIndexedHandle format)
     {
         InvokeNative(6, NativeHandleExtensions2.ToNativeHandle(_format = format));
     }
@@ -179,7 +179,7 @@ public sealed class Clock : NativeHandleObject
             if (!_isOpen)
                 throw new ProgramException(NativeHost.Current.GetStatus());
             // Buffer length in seconds. For example, 512 samples at 48000 Hz is about 0.0107 s.
-            _bufferDuration = (double)GetTarget().GetBufferSize() / (double)GetTarget().GetSampleRate();
+            _bufferDuration = (double)GetAudioDevice().GetBufferSize() / (double)GetAudioDevice().GetSampleRate();
         }
     }
 
@@ -229,7 +229,7 @@ public sealed class Clock : NativeHandleObject
         return GetStringValue(13, 0);
     }
 
-    public void SetPaused(bool paused)
+    public void SetSuspended(bool paused)
     {
         InvokeNative(14, paused);
     }
@@ -239,7 +239,7 @@ public sealed class Clock : NativeHandleObject
         InvokeNative(15, muted);
     }
 
-    public bool IsConnected()
+    public bool IsActive()
     {
         return InvokeNative(16) != IntPtr.Zero;
     }
@@ -249,7 +249,7 @@ public sealed class Clock : NativeHandleObject
         InvokeNative(17);
     }
 
-    public unsafe SongPosition ReadSnapshot()
+    public unsafe SongPosition GetPosition()
     {
         // Native code fills the struct through its address, so SongPosition's layout must match
         // what native code writes.
