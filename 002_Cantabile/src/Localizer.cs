@@ -126,7 +126,7 @@ internal static class Localizer
                     {
                         // A duplicate source text makes Add throw; the catch below then leaves the
                         // entries added so far in place, and they are never reloaded.
-                        translations.Add(i.thi, i);
+                        translations.Add(i.Phrase, i);
                     }
                     Log.WriteLine($"Loaded {translations.Count} translations");
                 }
@@ -147,9 +147,17 @@ internal static class Localizer
 
         // Find translation
         if (translations.TryGetValue(text, out var entry))
-            return entry.thj;
+            return entry.Translation;
         else
             return text;
+    }
+
+    /// <summary>
+    /// Looks up a text by its key, in the key-based table that Localization reads.
+    /// </summary>
+    public static string Localize(this string key, string context)
+    {
+        return Localization.Localize(key);
     }
 
     // Overrides the get translation function to use the specified translation dictionary
@@ -158,7 +166,7 @@ internal static class Localizer
         var old = translations;
         // The current map is replaced, not merged, so text missing from the overrides comes back
         // untranslated until the scope is disposed.
-        translations = overrides.ToDictionary(o => o.Key, o => new TranslationEntry() { thi = o.Key, thj = o.Value });
+        translations = overrides.ToDictionary(o => o.Key, o => new TranslationEntry() { Phrase = o.Key, Translation = o.Value });
         return new TranslationScope(old);
     }
 
