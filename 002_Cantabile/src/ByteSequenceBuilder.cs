@@ -21,9 +21,9 @@ class ByteSequenceBuilder
             }
 
             var currentPayload = new ExpressionEvaluator((string)null);
-            currentPayload.EncloseValues = true;
-            // ParseFile moves l past the parsed expression, which ends the loop.
-            currentPayload.ParseFile(csv, ref l);
+            currentPayload.SetAllowVariables(true);
+            // TryParse moves l past the parsed expression, which ends the loop.
+            currentPayload.TryParse(csv, ref l);
 
             this._fragments.Add(currentPayload);
         }
@@ -42,7 +42,7 @@ class ByteSequenceBuilder
         foreach (var currentPayload in this._fragments)
         {
 
-            var o = currentPayload.GetObject(_context);
+            var o = currentPayload.Evaluate(_context);
 
             // A key/value result defines a variable for later fragments and adds no bytes, so the
             // order of fragments matters.

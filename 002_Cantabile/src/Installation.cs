@@ -198,24 +198,6 @@ public sealed class LoopMarker
 }
 
 /// <summary>
-/// Wraps a string so it displays as itself
-/// </summary>
-sealed class DisplayText
-{
-    private string text;
-
-    public DisplayText(string text)
-    {
-        this.text = text;
-    }
-
-    public override string ToString()
-    {
-        return text;
-    }
-}
-
-/// <summary>
 /// A text field for entering a number with a spinner
 /// </summary>
 public class SpinnerNumberField : TextField

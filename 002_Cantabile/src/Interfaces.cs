@@ -14,12 +14,6 @@ public interface IStringResolver
     string ResolveText(string text);
 }
 
-internal interface IScriptHost
-{
-    bool TryInvoke(string name, object[] args, out object result);
-    bool TryGetValue(string name, out object value);
-}
-
 public interface INamedItem
 {
     string GetName();
@@ -340,13 +334,6 @@ public interface IHandleSource
     nint GetHandle2();
 }
 
-internal interface IObservableValue
-{
-    object Value { get; }
-    void Attach(IValueVisitor visitor);
-    void Detach(IValueVisitor visitor);
-}
-
 internal interface IDrawSession : IDisposable
 {
     void Draw(DrawingContext context, IColor color, Rectangle rect, long start, long end, bool flag);
@@ -469,12 +456,6 @@ internal interface IAsyncErrorHandler : IEventSource
     Task HandleErrorAsync(HttpExchange exchange, Exception exception);
 }
 
-public interface IScriptRunner
-{
-    bool TryInvoke(string name, object[] args, out object result);
-    bool TryGetValue(string name, out object value);
-}
-
 /// <summary>
 /// Retain and Release are meant to be called in pairs for the same state object.
 /// </summary>
@@ -516,11 +497,6 @@ public interface IAudioHost
 {
     ParameterValueType GetValueType();
     Range2 GetRoute();
-}
-
-internal interface IValueVisitor
-{
-    void Visit(IObservableValue value);
 }
 
 /// <summary>

@@ -349,27 +349,3 @@ public sealed class AppMenu : EditorMenu
 	}
 }
 
-/// <summary>
-/// An immutable pair of a string key and an untyped value.
-/// </summary>
-internal sealed class KeyValue
-{
-	string _Key;
-	object _Value;
-
-	public KeyValue(string key, object value)
-	{
-		_Key = key;
-		_Value = value;
-	}
-
-	public string GetKey()
-	{
-		return _Key;
-	}
-
-	public object GetValue()
-	{
-		return _Value;
-	}
-}

@@ -1,0 +1,36 @@
+using System;
+using System.IO;
+using Xunit;
+
+namespace Tests.Logic
+{
+    public class ExpressionTests
+    {
+        [Fact]
+        public void AnExpressionEvaluatesAgainstItsVariables()
+        {
+            var variables = new DebugLog();
+            variables.SetVariable("x", 5);
+            var expression = new ExpressionEvaluator("x * 2 + (7 - 1) % 4 == 12 ? 0x10 | 1 : -1");
+            Assert.Equal(17, expression.Evaluate(variables));
+        }
+
+        [Fact]
+        public void ASyntaxErrorIsReportedWithTheTokenFound()
+        {
+            var ex = Assert.Throws<InvalidDataException>(() => new ExpressionEvaluator("1 + * 2"));
+            Assert.Equal("Unexpected token 'Multiply'", ex.Message);
+
+            ex = Assert.Throws<InvalidDataException>(() => new ExpressionEvaluator("(1 + 2"));
+            Assert.Equal("A token of type 'CloseRound' was expected, but found 'EOF'", ex.Message);
+        }
+
+        [Fact]
+        public void AnUnknownNameFailsWhenEvaluated()
+        {
+            var expression = new ExpressionEvaluator("y + 1");
+            var ex = Assert.Throws<InvalidOperationException>(() => expression.Evaluate(new DebugLog()));
+            Assert.Equal("Unknown function y()", ex.Message);
+        }
+    }
+}
