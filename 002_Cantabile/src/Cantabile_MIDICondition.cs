@@ -86,24 +86,6 @@ static class StaticFileExtensions
     }
 }
 
-sealed class LocationLabel
-{
-    public SlotGrid Grid;
-    public int Index;
-    public LabelOwner Owner;
-
-    /// <summary>
-    /// GetPosition returns the row and gives the column through the out argument. Both are 0-based
-    /// and are shown plus one, so index position (0,2) reads "column 3, row 1".
-    /// </summary>
-    public override string ToString()
-    {
-        int col;
-        int row = Grid.GetPosition(Index, out col);
-        return string.Format("Round-robin-test - column {0}, row {1} - {2}", Grid.GetName(), row + 1, col + 1);        // 1-based sounds more user friendly
-    }
-}
-
 public struct LoopStateInfo
 {
     public TransportClip.Segment Segment;
