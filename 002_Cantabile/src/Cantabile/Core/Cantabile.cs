@@ -143,11 +143,12 @@ public enum DebugFlags
     PerformanceWarnings = LogVerbose | LogToConsole | LogVstTimeInfo | LogVstMidiEvents | LogMidiInEvents | LogMidiOutEvents | LogMidiDeviceManager | LogBindings | MidiInPortRecorder,
 }
 
-public enum MidiControllerEventKind
+public enum MidiCompositeEventKind
 {
     /// <summary>
-    /// Values are given explicitly, so the gap at 33 to 35 is kept and new kinds must take unused
-    /// numbers.
+    /// Values are given explicitly, so the gap at 34 to 35 is kept and new kinds must take unused
+    /// numbers. The master device controls from 19 and the MMC commands from 23 count in the order
+    /// of their sysex sub-ids and command numbers.
     /// </summary>
     None = 0,
     Note = 1,
@@ -179,21 +180,23 @@ public enum MidiControllerEventKind
     MasterVolume = 19,
     MasterBalance = 20,
 
-    MmcBase = 21,
-    MmcStop = 22,
-    MmcPlay = 23,
-    MmcDeferredPlay = 24,
-    MmcFastForward = 25,
-    MmcRewind = 26,
-    MmcRecordPunchIn = 27,
-    MmcRecordPunchOut = 28,
-    MmcRecordReady = 29,
-    MmcPause = 30,
-    MmcEject = 31,
-    MmcChase = 32,
+    MasterFineTuning = 21,
+    MasterCoarseTuning = 22,
+
+    MmcStop = 23,
+    MmcPlay = 24,
+    MmcDeferredPlay = 25,
+    MmcFastForward = 26,
+    MmcRewind = 27,
+    MmcRecordPunchIn = 28,
+    MmcRecordPunchOut = 29,
+    MmcRecordReady = 30,
+    MmcPause = 31,
+    MmcEject = 32,
+    MmcChase = 33,
 
     /// <summary>
-    /// Numbered 36 rather than 33, so it does not follow on from MmcChase.
+    /// Numbered 36 rather than 34, so it does not follow on from MmcChase.
     /// </summary>
     MmcReset = 36,
 
