@@ -74,5 +74,5 @@ public struct BeatGrid
     public SongSegment LoopIn;
     public SongSegment LoopOut;
 
-    public TransportLoopMode LoopMode;
+    public LoopMode LoopMode;
 }

@@ -23,7 +23,7 @@ public struct TransportPosition
     public BeatPosition LoopStart;
     public BeatPosition LoopEnd;
 
-    public Cantabile.Core.TransportLoopMode LoopMode;
+    public Cantabile.Core.LoopMode LoopMode;
 
     public int GetBarIndex()
     {

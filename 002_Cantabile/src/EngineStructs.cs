@@ -26,7 +26,7 @@ public struct SongPosition
     public long SampleLength;
     public StateSnapshot LoopStart;
     public StateSnapshot LoopEnd;
-    public TransportLoopMode LoopMode;
+    public LoopMode LoopMode;
 
     /// <summary>
     /// Truncates toward zero. For example, QuarterNotes 10, StartBeat 2 and BeatsPerBar 4 give (8 *

@@ -34,7 +34,7 @@ public struct BeatPosition
     public long SampleLength;
     public LoopState CurrentLoop;
     public LoopState NextLoop;
-    public TransportLoopMode LoopMode;
+    public LoopMode LoopMode;
 
     public int GetBeatInBar()
     {

@@ -16,7 +16,7 @@ public struct LoopState
 	public long EndTicks;
 	public Marker StartMarker;
 	public Marker EndMarker;
-	public Cantabile.Core.TransportLoopMode LoopMode;
+	public Cantabile.Core.LoopMode LoopMode;
 	public int ComputeBarCount()
 	{
 		// Truncates toward zero. For example, position 10, start 2 and resolution 4 give (8 * 4) /

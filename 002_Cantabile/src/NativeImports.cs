@@ -39,7 +39,7 @@ public struct TransportInfo
     public long Marker;
     public PlaybackPosition LoopStartPoint;
     public PlaybackPosition LoopEndPoint;
-    public TransportLoopMode Mode;
+    public LoopMode Mode;
 
     public int ComputeBeatIndex()
     {

@@ -44,7 +44,7 @@ public struct SongPosition {
 
 	public dje_zJGHCVN9TC4BRJKV8KRXUYYXZEZLDLTTYB3_ejd LoopEndPosition;
 
-	public Cantabile.Core.TransportLoopMode LoopMode;
+	public Cantabile.Core.LoopMode LoopMode;
 
 	[MethodImpl(MethodImplOptions.AggressiveInlining)]
 public int GetBeat()

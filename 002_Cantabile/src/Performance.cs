@@ -20,7 +20,7 @@ public struct TransportState
 	public long Offset;
 	public SongPosition PunchIn;
 	public SongPosition PunchOut;
-	public TransportLoopMode LoopMode;
+	public LoopMode LoopMode;
 
 	public int GetBeatCount()
 	{

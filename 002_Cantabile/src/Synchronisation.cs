@@ -20,7 +20,7 @@ public struct StreamTiming
 
 	public LoopMarker InLoopMarker;
 	public LoopMarker OutLoopMarker;
-	public Cantabile.Core.TransportLoopMode LoopMode;
+	public Cantabile.Core.LoopMode LoopMode;
 
 	public int GetFrameCount()
 	{

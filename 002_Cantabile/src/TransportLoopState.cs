@@ -36,7 +36,7 @@ public struct TransportLoopState
 
     public LoopPoint LoopEnd;
 
-    public TransportLoopMode LoopMode;
+    public LoopMode LoopMode;
 
     public int ComputeBarLength()
     {

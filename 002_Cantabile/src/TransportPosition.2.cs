@@ -18,7 +18,7 @@ public unsafe struct TransportPosition
     public long SampleEnd;
     public SongPosition LoopStart;
     public SongPosition LoopEnd;
-    public Cantabile.Core.TransportLoopMode LoopMode;
+    public Cantabile.Core.LoopMode LoopMode;
 
     public int GetBarOffset()
     {

@@ -85,7 +85,7 @@ public struct TransportPosition
 	/// <summary>
 	/// Transport loop mode
 	/// </summary>
-	public TransportLoopMode LoopMode;
+	public LoopMode LoopMode;
 
 	/// <summary>
 	/// The offset of the current beat within the bar

@@ -21,7 +21,7 @@ public struct TransportState
     public LoopPoint LoopStart;
     public LoopPoint LoopEnd;
 
-    public Cantabile.Core.TransportLoopMode LoopMode;
+    public Cantabile.Core.LoopMode LoopMode;
 
     public int GetBarCount()
     {

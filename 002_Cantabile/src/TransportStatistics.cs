@@ -48,7 +48,7 @@ public struct TransportState
     public long PreRoll;
     public SessionState LoopIn;
     public SessionState LoopOut;
-    public Cantabile.Core.TransportLoopMode LoopMode;
+    public Cantabile.Core.LoopMode LoopMode;
 
     public int ComputeTicks()
     {

@@ -84,7 +84,7 @@ public struct TransportState
 
     public MusicalPosition LoopEnd;
 
-    public Cantabile.Core.TransportLoopMode LoopMode;
+    public Cantabile.Core.LoopMode LoopMode;
 
     public System.Int32 BeatCount()
     {

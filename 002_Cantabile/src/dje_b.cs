@@ -30,7 +30,7 @@ public struct BarTiming
     public long LoopEndSample;
     public LoopSegment LoopRange;
     public LoopSegment PlayRange;
-    public Cantabile.Core.TransportLoopMode LoopMode;
+    public Cantabile.Core.LoopMode LoopMode;
     public int CountBars()
     {
         // Beat span times Numerator over 4, truncated toward zero; beats 0 to 8 in 3/x give 6.

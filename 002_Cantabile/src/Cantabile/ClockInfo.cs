@@ -23,7 +23,7 @@ namespace Cantabile
         public long EngineSampleCount;                                      // Number of host/engine samples in this clock cycle
         public AudioTimestamp HostTimestamp;                       // Host timestamp
         public AudioTimestamp DeviceTimestamp;                       // Playback device timestamp
-        public TransportLoopMode LoopMode;                                    // Loop mode
+        public LoopMode LoopMode;                                    // Loop mode
 
         /// <summary>
         /// Counts denominator-sized beats from the loop start; e.g. position 6, loop start 2,

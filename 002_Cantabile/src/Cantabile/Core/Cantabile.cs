@@ -5,7 +5,7 @@ namespace Cantabile.Core;
 /// <summary>
 /// Determines how transport loops behave (ie: whether or not the transport loop locator will jump playback when the transport time reaches an end loop marker)
 /// </summary>
-public enum TransportLoopMode
+public enum LoopMode
 {
     /// <summary>
     /// Values are implicit and follow declaration order, so inserting or reordering members changes

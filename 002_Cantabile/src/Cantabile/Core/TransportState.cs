@@ -69,7 +69,7 @@ namespace Cantabile.Core
         /// <summary>
         /// Gets the Arrangement's current loop mode
         /// </summary>
-        public TransportLoopMode LoopMode;
+        public LoopMode LoopMode;
 
         /// <summary>
         /// Gets the tick position as a sixteenth note
