@@ -56,7 +56,7 @@ internal sealed partial class SwitchToCommandSettings : BindingPointBase, IValue
     /// The repeat delays only connect in the two repeat modes, and every other property always
     /// connects.
     /// </summary>
-    bool FilterHost.ConnectToObjectModel(string name)
+    bool FilterHost.DisplayProperty(string name)
     {
         return name != Cantabile.Strings.CoreModel.References.RepeatTimeA && name != Cantabile.Strings.CoreModel.References.RepeatTimeB
             || Mode == SwitchToCommandMode.RepeatWhileTrue

@@ -92,7 +92,7 @@ abstract class ComparisonConditionBase : BindingPointBase, IValueLookup, FilterH
         }
     }
 
-    public virtual bool IsEnabled(string name)
+    public virtual bool DisplayProperty(string name)
     {
         // The second operator can be picked only once a first exists.
         if (name == "StartTestItems2")

@@ -370,7 +370,7 @@ sealed class MidiEventTrigger : BindingPoint, IValueLookup, INameHolder, IString
         return null;
     }
 
-    bool FilterHost.IsVisible(string format)
+    bool FilterHost.DisplayProperty(string format)
     {
         // The description field is shown only for note and note-switch events; every other field
         // always shows.

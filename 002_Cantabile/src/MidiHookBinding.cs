@@ -485,7 +485,7 @@ internal sealed class MidiHookBinding : BindingPoint, IValueLookup, INameHolder,
         }
     }
 
-    bool FilterHost.IsPropertyEnabled(string name)
+    bool FilterHost.DisplayProperty(string name)
     {
         // The bi-di property is enabled only when the editor supports bi-di. All other properties
         // are always enabled.

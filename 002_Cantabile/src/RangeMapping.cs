@@ -195,7 +195,7 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     /// <summary>
     /// Every key passes except one, which passes only while the curve kind is not None.
     /// </summary>
-    bool FilterHost.__n330f8827158b905968505bcf(string a)
+    bool FilterHost.DisplayProperty(string a)
     {
         return !(a == StringDecoder.GetString(1410064999)) || this.adav.sxv != CurveKind.None;
     }

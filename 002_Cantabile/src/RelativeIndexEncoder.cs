@@ -122,7 +122,7 @@ internal sealed partial class RelativeIndexEncoder : BindingPointBase, IValueLoo
         throw new NotImplementedException();
     }
 
-    bool FilterHost.IsPropertyVisible(string propertyName)
+    bool FilterHost.DisplayProperty(string propertyName)
     {
         return true;
     }

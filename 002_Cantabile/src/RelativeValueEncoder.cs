@@ -252,7 +252,7 @@ sealed partial class RelativeValueEncoder : BindingPointBase, IValueLookup, Filt
         }
     }
 
-    bool FilterHost.GetEnabled(string propertyName)
+    bool FilterHost.DisplayProperty(string propertyName)
     {
         // The source range and the curve can be edited only while a source exists. The curve
         // amount also needs a curve kind other than None.

@@ -46,7 +46,7 @@ internal sealed class ValueToCommandItem : ComparisonConditionBase, ISwitchModeH
         return _cmdSwitch;
     }
 
-    public override bool IsEnabled(string name)
+    public override bool DisplayProperty(string name)
     {
         if (name == nameof(Mode))
         {
@@ -62,7 +62,7 @@ internal sealed class ValueToCommandItem : ComparisonConditionBase, ISwitchModeH
             }
             return false;
         }
-        return base.IsEnabled(name);
+        return base.DisplayProperty(name);
     }
 
     public override object LookupValue(string name)

@@ -1,0 +1,6 @@
+/// <summary>
+/// The base of the binding points the binding factories ([Action] methods) create and return.
+/// </summary>
+abstract class BindingHandle
+{
+}
