@@ -15,8 +15,8 @@ internal sealed class CountdownBindings : ValueBinding
         : base(StringDecoder.GetString(1410065484), Localizer.Translate(StringDecoder.GetString(1410065511), null))
     {
         _app = app;
-        _app.CountdownTimer.SubscribeStateChanged(OnStateChanged);
-        _app.CountdownTimer.SubscribeTick(OnTick);
+        _app.CountdownTimer.AddStateChangedHandler(OnStateChanged);
+        _app.CountdownTimer.AddPeriodChangedHandler(OnTick);
     }
 
     private CountdownTimerService GetTimer()

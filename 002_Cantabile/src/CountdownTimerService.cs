@@ -5,6 +5,26 @@ using Topten.JsonKit;
 
 public sealed partial class CountdownTimerService
 {
+    public CountdownTimerService()
+    {
+        // While running, the remaining time is read again every tenth of a second, so tick
+        // listeners hear of each whole second that passes.
+        _remainingTimer = new Topten.GuiKit.Timer(0.1, _resetRemaining, false);
+    }
+
+    /// <summary>
+    /// Reads the remaining time again and tells the tick listeners when the whole seconds changed.
+    /// </summary>
+    void _resetRemaining()
+    {
+        int remaining = GetRemainingSeconds();
+        if (remaining != _remainingSeconds)
+        {
+            _remainingSeconds = remaining;
+            _changed?.Invoke();
+        }
+    }
+
     public void AddPeriodChangedHandler(Action a)
     {
         var oldValue = _changed;
@@ -192,5 +212,5 @@ public sealed partial class CountdownTimerService
     int _remainingSeconds;
     CountdownState _state;
     Stopwatch _swRemaining = new();
-    Topten.GuiKit.Timer _remainingTimer = new();
+    Topten.GuiKit.Timer _remainingTimer;
 }
