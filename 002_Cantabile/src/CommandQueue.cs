@@ -91,15 +91,15 @@ sealed class CommandQueue
                         // the next pass.
                         pending = new List<IPlaybackTarget>();
 
-                        items.ForEach(x => x.BeginUpdate());
+                        items.ForEach(x => x.BeginCycle());
                         beforeFlush?.Invoke();
                         // Waits until the engine is not busy before starting the updates.
                         NativeHost.Current.Run(() => !AppHost.GetInstance().GetEngine().IsBusy());
-                        await Task.WhenAll(items.Select(x => x.UpdateAsync()));
-                        items.ForEach(x => x.EndUpdate());
+                        await Task.WhenAll(items.Select(x => x.ProcessAsync()));
+                        items.ForEach(x => x.EndCycle());
                         AppHost.GetInstance().OnQueueFlushed();
                         afterFlush?.Invoke();
-                        items.ForEach(x => x.AfterUpdate());
+                        items.ForEach(x => x.CompleteCycle());
                     }
 
                     // Deferred actions run only after pending is empty, which is what lets
