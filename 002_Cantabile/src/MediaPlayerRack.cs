@@ -159,7 +159,7 @@ public sealed class MediaPlayerRack :
         }
     }
 
-    IEnumerable<object> IChildProvider.GetChildObjects()
+    IEnumerable<object> IChildProvider.GetChildren()
     {
         return _midiPorts;
     }
@@ -1034,7 +1034,7 @@ public sealed class MediaPlayerRack :
         return AppEnvironment.IsFormatEnabled(FeatureFlag.MediaPlayer);
     }
 
-    internal override ModuleBase CreateLocalInstance()
+    internal override ModuleBase CreateWiringPath()
     {
         return new PlaybackHost(this);
     }

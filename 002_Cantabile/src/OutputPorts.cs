@@ -38,12 +38,12 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
 
     static string LoopbackPrefix => StringDecoder.GetString(1410069721);
 
-    protected override void __nadac3aad94be9acd55655033()
+    protected override void OnColorChanged()
     {
         __n2340ca48efe71da175f43804(stateManager.IsHidden(4L), Cantabile.Racks.ModifySource.SlotColor);
     }
 
-    public override Cantabile.Racks.RoutableObjectKind RoutableKind()
+    public override Cantabile.Racks.RoutableObjectKind GetObjectKind()
     {
         return Cantabile.Racks.RoutableObjectKind.OutputPortProvider;
     }
@@ -172,7 +172,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
 
     internal override bool SupportsRouting() => true;
 
-    internal override ModuleBase __n26b293f4d5bedb90582331ee()
+    internal override ModuleBase CreateWiringPath()
     {
         return new RoutingSession(this);
     }
@@ -478,7 +478,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         return rack != null && rack.GetParentRack() != null && rack.GetParentRack().lta() == aho.Detect;
     }
 
-    IEnumerable<object> IChildProvider.EnumerateRoutes()
+    IEnumerable<object> IChildProvider.GetChildren()
     {
         if (lsq().IsRackDocument())
         {

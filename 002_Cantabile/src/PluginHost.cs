@@ -218,7 +218,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		SaveEditorStates();
 	}
 
-	public override RoutableObjectKind GetRoutableObjectKind()
+	public override RoutableObjectKind GetObjectKind()
 	{
 		return RoutableObjectKind.Plugin;
 	}
@@ -243,7 +243,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		return _runMode == RunMode.Running && _plugin != null && !HasLoadError();
 	}
 
-	internal override ModuleBase CreateModule()
+	internal override ModuleBase CreateWiringPath()
 	{
 		return new ProcessorSession(this);
 	}

@@ -109,7 +109,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         return true;
     }
 
-    internal override ModuleBase CreateInstance()
+    internal override ModuleBase CreateWiringPath()
     {
         return new InputPortInstance(this);
     }

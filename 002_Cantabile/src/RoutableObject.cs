@@ -1,0 +1,183 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
+using Cantabile;
+using Cantabile.Racks;
+using Topten.GuiKit;
+using Topten.JsonKit;
+
+/// <summary>
+/// Base class of the objects in a rack (plugins, media players, the input and output ports):
+/// a name, a kind, a position in the routing diagram and the routes leaving it. The document
+/// that holds it is its host; while the document runs, the object has a running module (its
+/// wiring path).
+/// </summary>
+public abstract class RoutableObject
+{
+    [Json("name")]
+    string _name;
+
+    [Json("color")]
+    BasicColor _color;
+
+    [Json("wiringPositionX")]
+    public double WiringPositionX = double.NaN;
+
+    [Json("wiringPositionY")]
+    public double WiringPositionY = double.NaN;
+
+    /// <summary>
+    /// KeepInstance so the handlers below stay on the list when a file is loaded into it.
+    /// </summary>
+    [Json("routes", KeepInstance = true)]
+    ObservableList<RoutableObject2> _wires = new ObservableList<RoutableObject2>();
+
+    RackDocument _host;
+    ModuleBase _wiringPath;
+    bool _running;
+    int _updateDepth;
+    ObjectActivity _activity;
+
+    public PrioritizedEvent Changed = new PrioritizedEvent();
+
+    protected RoutableObject()
+    {
+        _wires.onItemAdded = (index, wire) => { wire.SetRoute(this); _host?.MarkObjectChanged(this); };
+        _wires.onItemRemoved = (index, wire) => { wire.SetRoute(null); _host?.MarkObjectChanged(this); };
+    }
+
+    public abstract RoutableObjectKind GetObjectKind();
+
+    public string GetName() => _name;
+
+    public void SetName(string value)
+    {
+        if (_name == value)
+            return;
+        _name = value;
+        OnNameChanged();
+        Notify();
+    }
+
+    protected virtual void OnNameChanged() { }
+
+    public BasicColor GetColor() => _color;
+
+    public void SetColor(BasicColor value)
+    {
+        if (_color == value)
+            return;
+        _color = value;
+        OnColorChanged();
+        Notify();
+    }
+
+    protected virtual void OnColorChanged() { }
+
+    /// <summary>
+    /// Tells listeners that something shown of this object changed.
+    /// </summary>
+    protected void Notify()
+    {
+        Changed.Invoke();
+    }
+
+    public bool HasWiringPosition() => !double.IsNaN(WiringPositionX) && !double.IsNaN(WiringPositionY);
+
+    public virtual bool IsResizable() => true;
+
+    /// <summary>
+    /// The routes that leave this object.
+    /// </summary>
+    public ObservableList<RoutableObject2> GetWires() => _wires;
+
+    public ObservableList<RoutableObject2> GetRoutes() => _wires;
+
+    /// <summary>
+    /// The routes of the host's objects that end at this object, and this object's own.
+    /// </summary>
+    public IEnumerable<RoutableObject2> GetConnectedWires()
+    {
+        if (_host == null)
+            return _wires;
+        return _wires.Concat(GetDependentWires());
+    }
+
+    public IEnumerable<RoutableObject2> GetDependentWires()
+    {
+        if (_host == null)
+            return Enumerable.Empty<RoutableObject2>();
+        return _host.GetObjects().Where(x => x != this).SelectMany(x => x.GetWires())
+            .Where(x => x.GetTargetKind() == GetObjectKind() && x.GetTargetName() == GetName());
+    }
+
+    public RackDocument GetHost() => _host;
+
+    public RackDocument GetDocument() => _host;
+
+    internal void SetHost(RackDocument value)
+    {
+        _host = value;
+    }
+
+    public ModuleBase GetWiringPath() => _wiringPath;
+
+    internal void SetWiringPath(ModuleBase value)
+    {
+        _wiringPath = value;
+    }
+
+    internal virtual ModuleBase CreateWiringPath() => null;
+
+    internal virtual bool IsActivelyProcessing() => true;
+
+    public void SetActivity(ObjectActivity value)
+    {
+        _activity = value;
+    }
+
+    public ObjectActivity GetActivity() => _activity;
+
+    public void StartRunning()
+    {
+        _running = true;
+        _host?.MarkObjectChanged(this);
+    }
+
+    public void StopRunning()
+    {
+        _running = false;
+        _host?.MarkObjectChanged(this);
+    }
+
+    public bool IsRunning() => _running;
+
+    public virtual void BeginUpdate()
+    {
+        _updateDepth++;
+    }
+
+    public virtual void EndUpdate()
+    {
+        _updateDepth--;
+    }
+
+    public virtual void MarkModified(bool significant, ModifySource source)
+    {
+        _host?.MarkModified(significant, source);
+    }
+
+    public virtual IEnumerable<string> GetMidiPortNames(bool includePending) => Enumerable.Empty<string>();
+    public virtual IEnumerable<string> GetAudioPortNames(bool includePending) => Enumerable.Empty<string>();
+    public virtual IEnumerable<string> GetMidiFolderNames(bool includePending) => Enumerable.Empty<string>();
+    public virtual IEnumerable<string> GetAudioFolderNames(bool includePending) => Enumerable.Empty<string>();
+
+    // The object's part in the document's life: load, save, states, reset and removal
+    public virtual void OnLoad() { }
+    public virtual void OnAfterLoad() { }
+    public virtual void OnSaving() { }
+    public virtual void OnReset() { }
+    public virtual void OnRemoved() { }
+    public virtual void OnPreparingState() { }
+    public virtual void OnRestoreUiState() { }
+}
