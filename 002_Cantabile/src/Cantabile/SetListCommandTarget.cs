@@ -171,7 +171,7 @@ namespace Cantabile
             var saveSetList = MainWindow.Instance.AutoSaveSetLists;
             // In headless mode no dialog can be shown, so an unset preference counts as "don't
             // save" rather than blocking on a prompt.
-            if (!saveSetList.HasValue && CommandLine.Instance.HeadlessMode)
+            if (!saveSetList.HasValue && CommandLineOptions.Instance.GetDump())
                 saveSetList = false;
 
             // Automatically save?

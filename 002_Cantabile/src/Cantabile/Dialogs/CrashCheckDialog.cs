@@ -35,7 +35,7 @@ namespace Cantabile.Dialogs
         public static bool Start()
         {
             // Headless mode we don't do any checking
-            if (CommandLine.Instance.HeadlessMode)
+            if (CommandLineOptions.Instance.GetDump())
                 return true;
 
             // Debug flags
@@ -77,7 +77,7 @@ namespace Cantabile.Dialogs
                 return;     
 
             // Headless mode we don't do any crash checking
-            if (CommandLine.Instance.HeadlessMode)
+            if (CommandLineOptions.Instance.GetDump())
                 return;
 
             // Debug flags
