@@ -2,6 +2,7 @@
 // with style changes, laid out and painted through a TextBlock. Written from its callers here.
 using System.Collections.Generic;
 using SkiaSharp;
+using Topten.RichTextKit.Utils;
 
 namespace Topten.RichTextKit
 {
@@ -70,7 +71,7 @@ namespace Topten.RichTextKit
                         IStyle s = style;
                         if (piece.Underline.HasValue)
                         {
-                            var u = Style.CopyOf(style);
+                            var u = StyleUtils.CopyOf(style);
                             u.Underline = piece.Underline.Value;
                             s = u;
                         }

@@ -4,6 +4,7 @@ using System;
 using System.Collections.Generic;
 using System.Threading;
 using SkiaSharp;
+using Topten.RichTextKit.Utils;
 
 namespace Topten.RichTextKit
 {
@@ -49,16 +50,6 @@ namespace Topten.RichTextKit
         public UnderlineStyle Underline { get; set; }
         public float LetterSpacing { get; set; }
         public char ReplacementCharacter { get; set; }
-
-        internal static Style CopyOf(IStyle s) => new Style
-        {
-            FontFamily = s.FontFamily, FontSize = s.FontSize, FontWeight = s.FontWeight, FontItalic = s.FontItalic,
-            TextColor = s.TextColor, Underline = s.Underline, LetterSpacing = s.LetterSpacing,
-            ReplacementCharacter = s.ReplacementCharacter,
-        };
-
-        internal static string Key(IStyle s) =>
-            $"{s.FontFamily}|{s.FontSize}|{s.FontWeight}|{s.FontItalic}|{(uint)s.TextColor}|{s.Underline}|{s.LetterSpacing}|{(int)s.ReplacementCharacter}";
     }
 
     /// <summary>Hands out one shared instance for each distinct style</summary>
@@ -71,9 +62,9 @@ namespace Topten.RichTextKit
         /// <summary>Returns the shared style equal to the one given (a copy, so later changes to it do not leak in)</summary>
         public IStyle FromStyle(IStyle style)
         {
-            var key = Style.Key(style);
+            var key = StyleUtils.Key(style);
             if (!_styles.TryGetValue(key, out var shared))
-                _styles[key] = shared = Style.CopyOf(style);
+                _styles[key] = shared = StyleUtils.CopyOf(style);
             return shared;
         }
     }
