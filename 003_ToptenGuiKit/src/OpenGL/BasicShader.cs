@@ -1,5 +1,6 @@
 using System;
 using System.Runtime.InteropServices;
+using Topten.GuiKit.Primitives;
 
 namespace Topten.GuiKit.OpenGL
 {

@@ -2,10 +2,10 @@ using System;
 using SkiaSharp;
 using System.Linq;
 using System.Collections.Generic;
-using Size = Topten.GuiKit.Primitives.Size;
+using Size = Topten.GuiKit.Size;
 using Matrix = Topten.GuiKit.Primitives.Matrix4;
-using Rectangle = Topten.GuiKit.Primitives.Rectangle;
-using Point = Topten.GuiKit.Primitives.Vector;
+using Rectangle = Topten.GuiKit.Rectangle;
+using Point = Topten.GuiKit.Vector;
 using Polygon = Topten.GuiKit.Primitives.Polygon;
 using Affine = Topten.GuiKit.Primitives.Affine;
 using Topten.GuiKit.Primitives;
@@ -424,7 +424,7 @@ namespace Topten.GuiKit.OpenGL
 
 			ClipToDepthBuffer();
 
-			var transformed_coords = screen_coords.Select(x=>x* _currentState.transform).ToArray();
+			var transformed_coords = screen_coords.Select(x=>_currentState.transform.Transform(x)).ToArray();
 
 			var verts = _vertexBuffer.Append(vertCount);
 			for (int i = 0; i < vertCount; i++)

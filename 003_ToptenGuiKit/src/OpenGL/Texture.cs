@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.ConstrainedExecution;
 using System.Runtime.InteropServices;
@@ -182,6 +183,29 @@ namespace Topten.GuiKit.OpenGL
 				UpdateTexture(x, y, w, h, 0, Gl.PlatformPixelFormat, (nint)p);
 			}
 		}
+
+		/// <summary>
+		/// Fills a region of the texture with a solid colour
+		/// </summary>
+		/// <param name="x">The destination X coordinate</param>
+		/// <param name="y">The destination Y coordinate</param>
+		/// <param name="w">The width to fill</param>
+		/// <param name="h">The height to fill</param>
+		/// <param name="color">The colour, in the platform pixel format</param>
+		public unsafe void Fill(int x, int y, int w, int h, uint color)
+		{
+			var buf = new uint[w * h];
+			ArrayFill(buf, 0, buf.Length, color);
+			fixed (uint* p = buf)
+			{
+				UpdateTexture(x, y, w, h, 0, Gl.PlatformPixelFormat, (nint)p);
+			}
+		}
+
+		/// <summary>
+		/// A name for the texture shown when debugging (eg: the resource it was loaded from)
+		/// </summary>
+		public string DebugName { get; set; }
 
 		/// <summary>
 		/// Allocates a new texture

@@ -1,3 +1,4 @@
+using System;
 using System.Runtime.CompilerServices;
 using System.Runtime.InteropServices;
 
@@ -126,7 +127,7 @@ namespace Topten.GuiKit.OpenGL
 		/// </summary>
 		/// <param name="verticies">An array of vertex data</param>
 		/// <exception cref="System.InvalidOperationException">If there isn't enough space remaining</exception>
-		public void Append(T[] verticies)
+		public void Append(params T[] verticies)
 		{
 			if (verticies.Length == 0)
 			{
