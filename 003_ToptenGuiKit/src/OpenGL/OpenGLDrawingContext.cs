@@ -189,8 +189,8 @@ namespace Topten.GuiKit.OpenGL
 
 			// Clip
 			var rcClip = rect.Transform(_currentState.transform);
-			var rcFinal = new Rectangle();
-			if (!rcClip.Intersect(_currentState.rcClip, ref rcFinal))
+			var rcFinal = rcClip;
+			if (!rcFinal.Intersect(_currentState.rcClip))
 				return;
 
 			// Flush vertex buffer?
@@ -257,8 +257,8 @@ namespace Topten.GuiKit.OpenGL
 
 			// Clip
 			var rcClip = rect.Transform(_currentState.transform);
-			var rcFinal = new Rectangle();
-			if (!rcClip.Intersect(_currentState.rcClip, ref rcFinal))
+			var rcFinal = rcClip;
+			if (!rcFinal.Intersect(_currentState.rcClip))
 				return;
 
 			// Flush vertex buffer?
@@ -357,8 +357,8 @@ namespace Topten.GuiKit.OpenGL
 
 			// Clip
 			var rcClip = rcDest.Transform(_currentState.transform);
-			var rcFinal = new Rectangle();
-			if (!rcClip.Intersect(_currentState.rcClip, ref rcFinal))
+			var rcFinal = rcClip;
+			if (!rcFinal.Intersect(_currentState.rcClip))
 				return;
 
 			// What scale is the bitmap being drawn at
@@ -458,8 +458,8 @@ namespace Topten.GuiKit.OpenGL
 
 			// Clip
 			var rcClip = rcDest.Transform(_currentState.transform);
-			var rcFinal = new Rectangle();
-			if (!rcClip.Intersect(_currentState.rcClip, ref rcFinal))
+			var rcFinal = rcClip;
+			if (!rcFinal.Intersect(_currentState.rcClip))
 				return;
 
 			// Nine slices of GpuBitmaps aren't supported
