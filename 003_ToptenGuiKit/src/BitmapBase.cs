@@ -29,14 +29,20 @@ namespace Topten.GuiKit
         /// The number of the frame that last drew this bitmap (kept by the renderer to drop
         /// bitmaps no longer drawn)
         /// </summary>
-        public int LastUsedFrame { get; set; }
+        public uint LastUsedFrame { get; set; }
 
         internal abstract bool IsDisposed { get; }
 
         /// <summary>
         /// Counts changes to the pixels, so that copies of them (eg: a texture) can tell they're stale
         /// </summary>
-        internal int revision;
+        internal uint revision;
+
+        /// <summary>
+        /// Tells bitmaps apart (eg: as the key of their copies in a texture atlas)
+        /// </summary>
+        internal readonly uint uniqueId = (uint)System.Threading.Interlocked.Increment(ref _nextUniqueId);
+        static int _nextUniqueId;
 
         /// <summary>
         /// The whole pixels a length in points covers at a scale (rounded to the nearest)
