@@ -5,22 +5,26 @@ using System.Collections.Generic;
 namespace Topten.GuiKit
 {
     /// <summary>
-    /// A list that tells its owner of each change through callbacks
+    /// A list that tells its owner of every change through callbacks: items added, removed,
+    /// replaced and moved, a new order set as a whole, and batches of changes
     /// </summary>
     /// <remarks>
     /// Every item leaves through onItemRemoving then onItemRemoved (Clear removes them one by one,
-    /// last first), so an owner can undo whatever onItemAdded did.
+    /// last first), so an owner can undo whatever onItemAdded did. AddRange, InsertRange and Clear
+    /// are batches; batches nest, and only the outermost raises onEnterBatch and onLeaveBatch.
     /// </remarks>
-    public class ObservableList<T> : IListEx<T>
+    public class ObservableList<T> : IListEx<T>, IReadOnlyList<T>
     {
         List<T> _list = new List<T>();
         int _batchDepth;
 
+        public Action<int, T> onItemAdding;
         public Action<int, T> onItemAdded;
         public Action<int, T> onItemRemoving;
         public Action<int, T> onItemRemoved;
         public Action<int, T> onItemReplaced;
         public Action<int, int> onItemMoved;
+        public Action onOrderChanged;
         public Action onEnterBatch;
         public Action onLeaveBatch;
 
@@ -52,6 +56,7 @@ namespace Topten.GuiKit
 
         public void Insert(int index, T item)
         {
+            onItemAdding?.Invoke(index, item);
             _list.Insert(index, item);
             onItemAdded?.Invoke(index, item);
         }
@@ -63,9 +68,17 @@ namespace Topten.GuiKit
 
         public void InsertRange(int index, IEnumerable<T> items)
         {
-            foreach (var item in items)
+            StartUpdate();
+            try
             {
-                Insert(index++, item);
+                foreach (var item in items)
+                {
+                    Insert(index++, item);
+                }
+            }
+            finally
+            {
+                EndUpdate();
             }
         }
 
@@ -88,9 +101,17 @@ namespace Topten.GuiKit
 
         public void Clear()
         {
-            for (int i = _list.Count - 1; i >= 0; i--)
+            StartUpdate();
+            try
             {
-                RemoveAt(i);
+                for (int i = _list.Count - 1; i >= 0; i--)
+                {
+                    RemoveAt(i);
+                }
+            }
+            finally
+            {
+                EndUpdate();
             }
         }
 
@@ -102,6 +123,23 @@ namespace Topten.GuiKit
             _list.RemoveAt(from);
             _list.Insert(to, item);
             onItemMoved?.Invoke(from, to);
+        }
+
+        public void Sort(Comparison<T> comparison)
+        {
+            _list.Sort(comparison);
+            onOrderChanged?.Invoke();
+        }
+
+        /// <summary>
+        /// Puts the same items in a new order, raising only onOrderChanged
+        /// </summary>
+        public void SetOrder(IEnumerable<T> items)
+        {
+            var list = new List<T>(items);
+            _list.Clear();
+            _list.AddRange(list);
+            onOrderChanged?.Invoke();
         }
 
         public void StartUpdate()
