@@ -226,22 +226,22 @@ public class TextEditorView : View
 
         void MoveTo(int pos) => Selection = shift ? new TextRange(_selection.Start, pos) : new TextRange(pos);
 
-        if (key.KeyCode == Keys.Left)
+        if (key.KeyCode == KeyCode.Left)
             MoveTo(!shift && _selection.Start != _selection.End ? _selection.Minimum : Math.Max(0, caret - 1));
-        else if (key.KeyCode == Keys.Right)
+        else if (key.KeyCode == KeyCode.Right)
             MoveTo(!shift && _selection.Start != _selection.End ? _selection.Maximum : Math.Min(len, caret + 1));
-        else if (key.KeyCode == Keys.Home || key.KeyCode == Keys.End)
+        else if (key.KeyCode == KeyCode.Home || key.KeyCode == KeyCode.End)
         {
             var rc = layout.GetCaretInfo(caret).CaretRectangle;
-            bool home = key.KeyCode == Keys.Home;
+            bool home = key.KeyCode == KeyCode.Home;
             MoveTo(ctrl ? (home ? 0 : len) : layout.HitTest(home ? float.MinValue : float.MaxValue, rc.MidY).ClosestCodePointIndex);
         }
-        else if ((key.KeyCode == Keys.Up || key.KeyCode == Keys.Down) && !Document.SingleLineMode)
+        else if ((key.KeyCode == KeyCode.Up || key.KeyCode == KeyCode.Down) && !Document.SingleLineMode)
         {
             var rc = layout.GetCaretInfo(caret).CaretRectangle;
-            MoveTo(layout.HitTest(rc.Left, key.KeyCode == Keys.Up ? rc.Top - 1 : rc.Bottom + 1).ClosestCodePointIndex);
+            MoveTo(layout.HitTest(rc.Left, key.KeyCode == KeyCode.Up ? rc.Top - 1 : rc.Bottom + 1).ClosestCodePointIndex);
         }
-        else if ((key.KeyCode == '\b' || key.KeyCode == Keys.Delete) && !ReadOnly)
+        else if ((key.KeyCode == '\b' || key.KeyCode == KeyCode.Delete) && !ReadOnly)
         {
             // Deletes the selection, or the character before (backspace) or after the caret
             var range = _selection;
