@@ -27,3 +27,11 @@ internal enum QueryKind
     Handles = 4,
     AuxHandles = 5,
 }
+
+/// <summary>
+/// The processor a plugin module is built for, as the engine reads it from the module's file
+/// (Plugin.GetModulePlatform).
+/// </summary>
+public enum ModulePlatform
+{
+}
