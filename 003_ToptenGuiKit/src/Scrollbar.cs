@@ -25,8 +25,8 @@ namespace Topten.GuiKit
         {
             ThemeClass = "ScrollBar";
             RenderMode = RenderMode.Direct;
-            Width = UILength.Fill;
-            Height = UILength.Fill;
+            Width = DimMath.FillWidth;
+            Height = DimMath.FillWidth;
 
             _orientation = orientation;
             _range = 0;
@@ -760,7 +760,7 @@ namespace Topten.GuiKit
             }
         }
 
-        private protected override AutomationPeerView OnCreateAutomationPeer()
+        protected override AutomationPeerView OnCreateAutomationPeer()
         {
             return new AutomationScrollBar(this);
         }

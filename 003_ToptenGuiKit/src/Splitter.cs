@@ -1,5 +1,5 @@
+using System;
 using System.Linq;
-using Topten.GuiKit.Automation;
 
 namespace Topten.GuiKit;
 
@@ -181,11 +181,11 @@ public class Splitter : View
 
         if (_orientation == Orientation.Vertical)
         {
-            SetCursor((v.Height == 0 || v.Gone) ? CursorKind.DownArrow : CursorKind.SizeNS);
+            SetCursor((v.Height == 0 || v.Gone) ? CursorKind.ResizeHiddenRow : CursorKind.ResizeRow);
         }
         else
         {
-            SetCursor((v.Width == 0 || v.Gone) ?  CursorKind.RightArrow : CursorKind.SizeWE);
+            SetCursor((v.Width == 0 || v.Gone) ?  CursorKind.ResizeHiddenColumn : CursorKind.ResizeColumn);
         }
     }
 
