@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Xunit;
 
 namespace Tests.Engine
@@ -47,6 +48,39 @@ namespace Tests.Engine
             using (var host = new NativeHost(new Listener()))
             {
                 Assert.Throws<InvalidOperationException>(() => new NativeHost(new Listener()));
+            }
+        }
+
+        [Fact]
+        public void AudioDeviceOpensOnTheListedDriver()
+        {
+            using (var host = new NativeHost(new Listener()))
+            {
+                // The list starts with the Null entry, then the drivers the engine reports.
+                var infos = AudioDevice.LoadAllInfos();
+                Assert.Equal(AudioBackendKind.Null, infos[0].GetDeviceType());
+                var info = infos.Single(i => i.GetDeviceType() == AudioBackendKind.Mock);
+
+                var device = new AudioDevice(0, info);
+                Assert.True(device.IsActive());
+                Assert.Equal(new[] { 44100, 48000, 96000 }, device.GetIds());
+                Assert.Equal(new[] { 64, 128, 256, 512, 1024 }, device.FetchIds());
+                Assert.Equal(2, device.GetItems().Length);
+                Assert.All(device.GetItems(), c => Assert.True(c.IsInput()));
+                Assert.Equal(2, device.GetNodes().Length);
+
+                device.SetCapacity(128);
+                Assert.Equal(128, device.ReadCapacity());
+                device.Dispose();
+            }
+        }
+
+        [Fact]
+        public void AudioDeviceThatCannotOpenThrows()
+        {
+            using (var host = new NativeHost(new Listener()))
+            {
+                Assert.Throws<ProgramException>(() => new AudioDevice(0, new DeviceInfo(AudioBackendKind.Asio, "none", "none", null)));
             }
         }
     }
