@@ -1290,7 +1290,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         OnRackSelectionChanged();
     }
 
-    public PluginCatalog GetStateBehaviourHost()
+    public PluginCatalog GetPluginCache()
     {
         return pluginCatalog;
     }

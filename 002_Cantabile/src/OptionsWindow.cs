@@ -21,7 +21,7 @@ sealed class OptionsWindow : OptionsDialog
         AppHost.GetInstance().StopServices();
 
         // Remember the plugin search paths
-        var catalog = AppHost.GetInstance().GetPluginCatalog();
+        var catalog = AppHost.GetInstance().GetPluginCache();
         // Saved so the plugin rescan below runs only when the search paths really changed.
         string searchPaths = catalog.GetSearchPaths();
 
