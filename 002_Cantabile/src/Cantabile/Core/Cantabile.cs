@@ -1,6 +1,5 @@
 using System;
 using System.Linq;
-using Topten.RichTextKit.Utils;
 namespace Cantabile.Core;
 /// <summary>
 /// Determines how transport loops behave (ie: whether or not the transport loop locator will jump playback when the transport time reaches an end loop marker)
