@@ -1,7 +1,7 @@
 /// <summary>
-/// The kind of a MIDI message as its status byte gives it: for channel messages the high nibble
-/// (the channel in the low nibble dropped), for system messages the whole byte. Some kinds are
-/// known under two or three names.
+/// The status byte of a MIDI message: the channel messages with the channel in the low four bits
+/// cleared, and the system messages. Some files name the same status differently (Controller,
+/// PolyPressure or PolyAftertouch, PitchWheel); those names are kept as the same values.
 /// </summary>
 public enum MidiStatus : byte
 {
@@ -16,7 +16,6 @@ public enum MidiStatus : byte
     ChannelPressure = 0xD0,
     PitchBend = 0xE0,
     PitchWheel = PitchBend,
-
     SysEx = 0xF0,
     MtcQuarterFrame = 0xF1,
     SongPosition = 0xF2,

@@ -1,3 +1,6 @@
+using System.Linq;
+using System;
+using System.Collections.Generic;
 using Topten.GuiKit.Translation;
 
 namespace Topten.GuiKit
