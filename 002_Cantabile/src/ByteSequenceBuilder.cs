@@ -106,7 +106,7 @@ class ByteSequenceBuilder
             // Variable slots start at 1 and each resolved name takes the next one.
             byte index = 1;
             var evaluator = new BitPatternMatcher();
-            evaluator.VarLenBuffer = new uint[256];
+            evaluator.VariableValues = new uint[256];
 
             // Called for each variable encountered in the pattern
             void ResolveParameter(string _varName)
@@ -114,14 +114,14 @@ class ByteSequenceBuilder
                 // Names the resolver does not know are left undefined and take no slot.
                 if (resolver != null && resolver.TryGetValue(_varName, out object value))
                 {
-                    evaluator.VarLenBuffer[index] = (uint)Convert.ChangeType(value, typeof(uint));
+                    evaluator.VariableValues[index] = (uint)Convert.ChangeType(value, typeof(uint));
                     evaluator.DefineVariable(_varName, index);
 
                     index++;
                 }
             }
 
-            evaluator.VisitSubLoader = ResolveParameter;
+            evaluator.VariableNotFoundHandler = ResolveParameter;
 
             evaluator.SetPattern(binaryFile.GetName());
 

@@ -32,5 +32,63 @@ namespace Topten.GuiKit
             p.Position++;
             return p;
         }
+
+        /// <summary>
+        /// True once the position is at or past the end of the string
+        /// </summary>
+        public bool EOF => Position >= _str.Length;
+
+        /// <summary>
+        /// Moves past the text if it is at the position; false and no move otherwise
+        /// </summary>
+        public bool Skip(string text)
+        {
+            if (Position + text.Length > _str.Length || string.CompareOrdinal(_str, Position, text, 0, text.Length) != 0)
+                return false;
+            Position += text.Length;
+            return true;
+        }
+
+        public void SkipWhiteSpace()
+        {
+            while (char.IsWhiteSpace(this[0]))
+                Position++;
+        }
+
+        /// <summary>
+        /// Reads the decimal digits at the position (no sign); false and no move when there are none
+        /// </summary>
+        public bool ParseInt(out int value)
+        {
+            int start = Position;
+            while (char.IsAsciiDigit(this[0]))
+                Position++;
+            if (int.TryParse(_str.Substring(start, Position - start), out value))
+                return true;
+            Position = start;
+            return false;
+        }
+
+        /// <summary>
+        /// Reads an identifier (a letter or underscore, then letters, digits or underscores) at the
+        /// position; null and no move when there is none
+        /// </summary>
+        public string SkipIdentifier()
+        {
+            if (!char.IsLetter(this[0]) && this[0] != '_')
+                return null;
+            int start = Position;
+            while (char.IsLetterOrDigit(this[0]) || this[0] == '_')
+                Position++;
+            return _str.Substring(start, Position - start);
+        }
+
+        /// <summary>
+        /// The text from one position up to (not including) another
+        /// </summary>
+        public string Extract(int from, int to)
+        {
+            return _str.Substring(from, to - from);
+        }
     }
 }
