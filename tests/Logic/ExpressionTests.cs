@@ -16,6 +16,13 @@ namespace Tests.Logic
         }
 
         [Fact]
+        public void TheFunctionLibraryIsCalledFromAnExpression()
+        {
+            var expression = new ExpressionEvaluator("hi7(1000) * 1000 + lo7(1000)");
+            Assert.Equal(7104, expression.Evaluate(new BusyTracker()));
+        }
+
+        [Fact]
         public void ASyntaxErrorIsReportedWithTheTokenFound()
         {
             var ex = Assert.Throws<InvalidDataException>(() => new ExpressionEvaluator("1 + * 2"));
