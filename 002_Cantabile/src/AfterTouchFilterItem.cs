@@ -39,7 +39,7 @@ internal sealed class AfterTouchFilterItem : FilterItemBase
 		{
 			// The field is updated before the native parameter is set, so the getter reflects the
 			// value even if the native call throws.
-			SetParameter(2, _channelMask = value);
+			SetAndNotify(2, _channelMask = value);
 		}
 	}
 	private uint _channelMask;
@@ -64,7 +64,7 @@ internal sealed class AfterTouchFilterItem : FilterItemBase
 
 		set
 		{
-			SetParameter(69, (int)(_sourceKind = value));
+			SetAndNotify(69, (int)(_sourceKind = value));
 		}
 	}
 	private SourceKindType _sourceKind;
@@ -82,7 +82,7 @@ internal sealed class AfterTouchFilterItem : FilterItemBase
 
 		set
 		{
-			SetParameter(70, _sourceNote = value);
+			SetAndNotify(70, _sourceNote = value);
 		}
 	}
 	private int _sourceNote;
@@ -100,7 +100,7 @@ internal sealed class AfterTouchFilterItem : FilterItemBase
 
 		set
 		{
-			SetParameter(4, _targetController = value);
+			SetAndNotify(4, _targetController = value);
 		}
 	}
 	private int _targetController;
@@ -118,13 +118,13 @@ internal sealed class AfterTouchFilterItem : FilterItemBase
 
 		set
 		{
-			SetParameter(53, _targetChannel = value);
+			SetAndNotify(53, _targetChannel = value);
 		}
 	}
 
 	private int _targetChannel;
 
-	public override string GetDescription()
+	public override string UIText()
 	{
 		// An empty channel mask or a negative controller is described as disabled, matching the
 		// note that zero bits disable the rule.
@@ -155,7 +155,7 @@ internal sealed class AfterTouchFilterItem : FilterItemBase
 
 		StringBuilder sb = new StringBuilder();
 
-		sb.AppendFormat(Localizer.Translate(StringDecoder.GetString(1410024983), null), sourceName, FilterItemBase.DescribeChannels(_channelMask), _targetController);
+		sb.AppendFormat(Localizer.Translate(StringDecoder.GetString(1410024983), null), sourceName, FilterItemBase.FormatUnits(_channelMask), _targetController);
 
 		// The target channel is shown only when it differs from the single-channel source mask,
 		// e.g. channel 3 with mask 0x8 is not shown; it is displayed one-based.

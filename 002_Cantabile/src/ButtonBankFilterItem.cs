@@ -25,7 +25,7 @@ internal sealed class ButtonBankFilterItem : FilterItemBase
 	public uint ChannelMask
 	{
 		get { return _channelMask; }
-		set { SetProperty(2, _channelMask = value); }
+		set { SetAndNotify(2, _channelMask = value); }
 	}
 
 	[Topten.JsonKit.Json("bankAControllers")]
@@ -34,7 +34,7 @@ internal sealed class ButtonBankFilterItem : FilterItemBase
 		// The controller lists are not cached here; they are read back through the base class,
 		// using a different id from the one the setter writes.
 		get { return GetStringValue(60, 0); }
-		set { SetProperty(59, value); }
+		set { SetAndNotify(59, value); }
 	}
 
 	int _bankABase;
@@ -42,7 +42,7 @@ internal sealed class ButtonBankFilterItem : FilterItemBase
 	public int BankABase
 	{
 		get { return _bankABase; }
-		set { SetProperty(61, _bankABase = value); }
+		set { SetAndNotify(61, _bankABase = value); }
 	}
 
 	int _bankAMultiplier;
@@ -50,14 +50,14 @@ internal sealed class ButtonBankFilterItem : FilterItemBase
 	public int BankAMultiplier
 	{
 		get { return _bankAMultiplier; }
-		set { SetProperty(62, _bankAMultiplier = value); }
+		set { SetAndNotify(62, _bankAMultiplier = value); }
 	}
 
 	[Topten.JsonKit.Json("bankBControllers")]
 	public string BankBControllers
 	{
 		get { return GetStringValue(64, 0); }
-		set { SetProperty(63, value); }
+		set { SetAndNotify(63, value); }
 	}
 
 	int _bankBBase;
@@ -65,7 +65,7 @@ internal sealed class ButtonBankFilterItem : FilterItemBase
 	public int BankBBase
 	{
 		get { return _bankBBase; }
-		set { SetProperty(65, _bankBBase = value); }
+		set { SetAndNotify(65, _bankBBase = value); }
 	}
 
 	int _bankBMultiplier;
@@ -73,7 +73,7 @@ internal sealed class ButtonBankFilterItem : FilterItemBase
 	public int BankBMultiplier
 	{
 		get { return _bankBMultiplier; }
-		set { SetProperty(66, _bankBMultiplier = value); }
+		set { SetAndNotify(66, _bankBMultiplier = value); }
 	}
 
 	public enum MidiEventType
@@ -93,7 +93,7 @@ internal sealed class ButtonBankFilterItem : FilterItemBase
 	public MidiEventType EventType
 	{
 		get { return _eventType; }
-		set { SetProperty(67, (int)(_eventType = value)); }
+		set { SetAndNotify(67, (int)(_eventType = value)); }
 	}
 
 	public static string DescribeEventType(MidiEventType ev)
@@ -142,10 +142,10 @@ internal sealed class ButtonBankFilterItem : FilterItemBase
 	public int EventController
 	{
 		get { return _eventController; }
-		set { SetProperty(68, _eventController = value); }
+		set { SetAndNotify(68, _eventController = value); }
 	}
 
-	public override string GetTitle()
+	public override string UIText()
 	{
 		// Is the message valid?
 		if (ChannelMask == 0 || (string.IsNullOrEmpty(BankAControllers) && string.IsNullOrEmpty(BankBControllers)))
@@ -196,7 +196,7 @@ internal sealed class ButtonBankFilterItem : FilterItemBase
 			
 		// The translated text is used as a format string, with the channel mask rendered as text
 		// filling its first placeholder.
-		sb.AppendFormat(Localizer.Translate("gen.channels", null), FilterItemBase.ChannelMaskAsString(ChannelMask));
+		sb.AppendFormat(Localizer.Translate("gen.channels", null), FilterItemBase.FormatUnits(ChannelMask));
 
 		return sb.ToString();
 	}

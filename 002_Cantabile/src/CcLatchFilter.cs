@@ -23,40 +23,39 @@ sealed class CcLatchFilter : FilterItemBase
     public uint ChannelMask
     {
         get { return channelMask; }
-        set { OnPropertyChanged(2, channelMask = value); }
+        set { SetAndNotify(2, channelMask = value); }
     }
 
     [Json("sourceController")]
     public int SourceController
     {
         get { return sourceController; }
-        set { OnPropertyChanged(3, sourceController = value); }
+        set { SetAndNotify(3, sourceController = value); }
     }
 
     [Json("targetController")]
     public int TargetController
     {
         get { return targetController; }
-        set { OnPropertyChanged(4, targetController = value); }
+        set { SetAndNotify(4, targetController = value); }
     }
 
     [Json("targetValues")]
     public string TargetValues
     {
         get { return targetValues; }
-        set { OnPropertyChanged(11, targetValues = value); }
+        set { SetAndNotify(11, targetValues = value); }
     }
 
     [Json("edgeTriggered")]
     public bool EdgeTriggered
     {
         get { return edgeTriggered; }
-        set { OnPropertyChanged(12, edgeTriggered = value); }
+        set { SetAndNotify(12, edgeTriggered = value); }
     }
 
-    public override string Description
+    public override string UIText()
     {
-        get
         {
             // A zero channel mask or negative source gives only the generic name.
             if (channelMask == 0 || sourceController < 0)
@@ -70,7 +69,7 @@ sealed class CcLatchFilter : FilterItemBase
                 sb.AppendFormat(Localizer.Translate("→ #{0} ", null), targetController);
             }
 
-            sb.AppendFormat(Localizer.Translate("→ {{{0}}} {1}", null), targetValues, ChannelRangeDescription(channelMask));
+            sb.AppendFormat(Localizer.Translate("→ {{{0}}} {1}", null), targetValues, FormatUnits(channelMask));
 
             if (EdgeTriggered)
             {

@@ -92,7 +92,7 @@ sealed class CcToNoteFilter : FilterItemBase
         ChannelMask = 0xffff;
     }
 
-    public override string ToDisplayString()
+    public override string UIText()
     {
         var notes = new NumberRangeSet();
         notes.Parse(Notes, true);
@@ -113,7 +113,7 @@ sealed class CcToNoteFilter : FilterItemBase
         }
 
         var sb = new System.Text.StringBuilder();
-        sb.AppendFormat(Localizer.Translate(Strings.PreferencesPage_MidiFilterEditor_CCToNote_DisplayString, null), cc.FormatRanges(false), notes.FormatRanges(true), ChannelRangeToDisplayString(ChannelMask));
+        sb.AppendFormat(Localizer.Translate(Strings.PreferencesPage_MidiFilterEditor_CCToNote_DisplayString, null), cc.FormatRanges(false), notes.FormatRanges(true), FormatUnits(ChannelMask));
 
         return sb.ToString();
     }

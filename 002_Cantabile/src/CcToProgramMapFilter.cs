@@ -28,42 +28,42 @@ sealed class CcToProgramMapFilter : FilterItemBase
         get => field;
         // The field is assigned before SetChange runs, so change listeners already see the new
         // value.
-        set => SetChange(ChangeType.ChannelMask, field = value);
+        set => SetAndNotify(PropertyIdentifier.ChannelMask, field = value);
     }
 
     [Json("selectProgramCC")]
     public int SelectProgramCC
     {
         get => field;
-        set => SetChange(ChangeType.SelectProgramCC, field = value);
+        set => SetAndNotify(PropertyIdentifier.SelectProgramCC, field = value);
     }
 
     [Json("nextProgramCC")]
     public int NextProgramCC
     {
         get => field;
-        set => SetChange(ChangeType.NextProgramCC, field = value);
+        set => SetAndNotify(PropertyIdentifier.NextProgramCC, field = value);
     }
 
     [Json("previousProgramCC")]
     public int PreviousProgramCC
     {
         get => field;
-        set => SetChange(ChangeType.PreviousProgramCC, field = value);
+        set => SetAndNotify(PropertyIdentifier.PreviousProgramCC, field = value);
     }
 
     [Json("newChannel")]
     public int NewChannel
     {
         get => field;
-        set => SetChange(ChangeType.NewChannel, field = value);
+        set => SetAndNotify(PropertyIdentifier.NewChannel, field = value);
     }
 
     [Json("duplicate")]
     public bool Duplicate
     {
         get => field;
-        set => SetChange(ChangeType.Duplicate, field = value);
+        set => SetAndNotify(PropertyIdentifier.Duplicate, field = value);
     }
 
     /// <summary>
@@ -85,9 +85,8 @@ sealed class CcToProgramMapFilter : FilterItemBase
         }
     }
 
-    public override string Summary
+    public override string UIText()
     {
-        get
         {
             if (!CCs.Any())
                 return Localizer.Translate("*no CC's set*", null);
@@ -105,7 +104,7 @@ sealed class CcToProgramMapFilter : FilterItemBase
             if (hasNewChannel)
             {
                 sb.Append(Localizer.Translate(" from channels ", null));
-                sb.Append(FilterItemBase.ChannelMaskToString(ChannelMask));
+                sb.Append(FilterItemBase.FormatUnits(ChannelMask));
             }
             sb.Append(Localizer.Translate(" to ", null));
 
@@ -117,7 +116,7 @@ sealed class CcToProgramMapFilter : FilterItemBase
             }
             else
             {
-                sb.Append(FilterItemBase.ChannelMaskToString(ChannelMask));
+                sb.Append(FilterItemBase.FormatUnits(ChannelMask));
             }
 
             return sb.ToString();

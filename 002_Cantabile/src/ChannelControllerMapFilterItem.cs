@@ -129,21 +129,21 @@ sealed class ChannelControllerMapFilterItem : FilterItemBase, IJsonLoaded
     public uint ChannelMask
     {
         get { return _channelMask; }
-        set { NotifyChanged(2, _channelMask = value); }
+        set { SetAndNotify(2, _channelMask = value); }
     }
 
     [Json("sourceControllerKind")]
     public ControllerKind SourceControllerKind
     {
         get { return _sourceControllerKind; }
-        set { NotifyChanged(71, (int)(_sourceControllerKind = value)); }
+        set { SetAndNotify(71, (int)(_sourceControllerKind = value)); }
     }
 
     [Json("sourceController")]
     public int SourceController
     {
         get { return _sourceController; }
-        set { NotifyChanged(3, _sourceController = value); }
+        set { SetAndNotify(3, _sourceController = value); }
     }
 
     /// <summary>
@@ -154,28 +154,28 @@ sealed class ChannelControllerMapFilterItem : FilterItemBase, IJsonLoaded
     public ControllerKind TargetControllerKind
     {
         get { return _targetControllerKind; }
-        set { NotifyChanged(72, (int)(_targetControllerKind = value)); }
+        set { SetAndNotify(72, (int)(_targetControllerKind = value)); }
     }
 
     [Json("targetController")]
     public int TargetController
     {
         get { return _targetController; }
-        set { NotifyChanged(4, _targetController = value); }
+        set { SetAndNotify(4, _targetController = value); }
     }
 
     [Json("newChannel")]
     public int NewChannel
     {
         get { return _newChannel; }
-        set { NotifyChanged(5, _newChannel = value); }
+        set { SetAndNotify(5, _newChannel = value); }
     }
 
     [Json("duplicate")]
     public bool Duplicate
     {
         get { return _duplicate; }
-        set { NotifyChanged(6, _duplicate = value); }
+        set { SetAndNotify(6, _duplicate = value); }
     }
 
     /// <summary>
@@ -199,35 +199,35 @@ sealed class ChannelControllerMapFilterItem : FilterItemBase, IJsonLoaded
     public int SourceValueMin
     {
         get { return _sourceValueMin; }
-        set { NotifyChanged(7, _sourceValueMin = value); }
+        set { SetAndNotify(7, _sourceValueMin = value); }
     }
 
     [Json("sourceMaxValue")]
     public int SourceValueMax
     {
         get { return _sourceValueMax; }
-        set { NotifyChanged(8, _sourceValueMax = value); }
+        set { SetAndNotify(8, _sourceValueMax = value); }
     }
 
     [Json("targetMinValue")]
     public int TargetValueMin
     {
         get { return _targetValueMin; }
-        set { NotifyChanged(9, _targetValueMin = value); }
+        set { SetAndNotify(9, _targetValueMin = value); }
     }
 
     [Json("targetMaxValue")]
     public int TargetValueMax
     {
         get { return _targetValueMax; }
-        set { NotifyChanged(10, _targetValueMax = value); }
+        set { SetAndNotify(10, _targetValueMax = value); }
     }
 
     [Json("outOfRangeMode")]
     public OutOfRangeMode OutOfRangeMode
     {
         get { return _outOfRangeMode; }
-        set { NotifyChanged(84, (int)(_outOfRangeMode = value)); }
+        set { SetAndNotify(84, (int)(_outOfRangeMode = value)); }
     }
 
     /// <summary>

@@ -17,27 +17,27 @@ sealed class ChannelMapFilterItem : FilterItemBase
     public uint SourceChannels
     {
         get { return _sourceChannels; }
-        set { NotifyChanged(28, _sourceChannels = value); }
+        set { SetAndNotify(28, _sourceChannels = value); }
     }
 
     [Json("targetChannels")]
     public uint TargetChannels
     {
         get { return _targetChannels; }
-        set { NotifyChanged(29, _targetChannels = value); }
+        set { SetAndNotify(29, _targetChannels = value); }
     }
 
     /// <summary>
     /// A source mask of zero gets its own description, checked first; a zero target mask otherwise
     /// gets a one-mask form.
     /// </summary>
-    public override string FormatDescription()
+    public override string UIText()
     {
         if (_sourceChannels == 0)
             return Localizer.Translate(StringDecoder.GetString(1410038591), null);
         else if (_targetChannels == 0)
-            return string.Format(Localizer.Translate(StringDecoder.GetString(1410038623), null), FilterItemBase.GetChannelDescription(_sourceChannels));
+            return string.Format(Localizer.Translate(StringDecoder.GetString(1410038623), null), FilterItemBase.FormatUnits(_sourceChannels));
         else
-            return string.Format(Localizer.Translate(StringDecoder.GetString(1410038636), null), FilterItemBase.GetChannelDescription(_sourceChannels), FilterItemBase.GetChannelDescription(_targetChannels));
+            return string.Format(Localizer.Translate(StringDecoder.GetString(1410038636), null), FilterItemBase.FormatUnits(_sourceChannels), FilterItemBase.FormatUnits(_targetChannels));
     }
 }

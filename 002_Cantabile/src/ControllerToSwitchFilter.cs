@@ -37,9 +37,8 @@ internal sealed class ControllerToSwitchFilter : FilterItemBase
         OffValue = 0;
     }
 
-    public override string Description
+    public override string UIText()
     {
-        get
         {
             // An empty mask or no source controller leads to the plain text with no details.
             if (_channelMask == 0u || _sourceControllerKind == ControllerKind.None)
@@ -47,7 +46,7 @@ internal sealed class ControllerToSwitchFilter : FilterItemBase
 
             // With no target kind, only the source and channels are described.
             if (_targetControllerKind == ControllerKind.None)
-                return string.Format(Localizer.Translate(StringDecoder.GetString(1410038204), null), ChannelControllerMapFilterItem.FormatControllerName(_sourceControllerKind, _sourceController), FormatChannelMask(_channelMask));
+                return string.Format(Localizer.Translate(StringDecoder.GetString(1410038204), null), ChannelControllerMapFilterItem.FormatControllerName(_sourceControllerKind, _sourceController), FormatUnits(_channelMask));
 
             var sb = new StringBuilder();
             sb.Append(_duplicate ? Localizer.Translate(StringDecoder.GetString(1410038780), null) : Localizer.Translate(StringDecoder.GetString(1410038757), null));
@@ -60,7 +59,7 @@ internal sealed class ControllerToSwitchFilter : FilterItemBase
             if (changesChannel)
             {
                 sb.Append(Localizer.Translate(StringDecoder.GetString(1410038262), null));
-                sb.Append(FormatChannelMask(_channelMask));
+                sb.Append(FormatUnits(_channelMask));
                 sb.Append(' ');
             }
 
@@ -70,9 +69,9 @@ internal sealed class ControllerToSwitchFilter : FilterItemBase
             sb.Append(Localizer.Translate(StringDecoder.GetString(1410037770), null));
 
             if (changesChannel)
-                sb.Append(FormatChannelMask(1u << NewChannel));
+                sb.Append(FormatUnits(1u << NewChannel));
             else
-                sb.Append(FormatChannelMask(_channelMask));
+                sb.Append(FormatUnits(_channelMask));
 
             sb.AppendFormat(Localizer.Translate(StringDecoder.GetString(1410038293), null), Threshold, OffValue, OnValue);
             return sb.ToString();
@@ -87,69 +86,69 @@ internal sealed class ControllerToSwitchFilter : FilterItemBase
     public uint ChannelMask
     {
         get { return _channelMask; }
-        set { NotifySettingChanged(2, _channelMask = value); }
+        set { SetAndNotify(2, _channelMask = value); }
     }
 
     [Json("sourceControllerKind")]
     public ControllerKind SourceControllerKind
     {
         get { return _sourceControllerKind; }
-        set { NotifySettingChanged(71, (int)(_sourceControllerKind = value)); }
+        set { SetAndNotify(71, (int)(_sourceControllerKind = value)); }
     }
 
     [Json("sourceController")]
     public int SourceController
     {
         get { return _sourceController; }
-        set { NotifySettingChanged(3, _sourceController = value); }
+        set { SetAndNotify(3, _sourceController = value); }
     }
 
     [Json("TargetControllerKind")]
     public ControllerKind TargetControllerKind
     {
         get { return _targetControllerKind; }
-        set { NotifySettingChanged(72, (int)(_targetControllerKind = value)); }
+        set { SetAndNotify(72, (int)(_targetControllerKind = value)); }
     }
 
     [Json("targetController")]
     public int TargetController
     {
         get { return _targetController; }
-        set { NotifySettingChanged(4, _targetController = value); }
+        set { SetAndNotify(4, _targetController = value); }
     }
 
     [Json("newChannel")]
     public int NewChannel
     {
         get { return _newChannel; }
-        set { NotifySettingChanged(5, _newChannel = value); }
+        set { SetAndNotify(5, _newChannel = value); }
     }
 
     [Json("duplicate")]
     public bool Duplicate
     {
         get { return _duplicate; }
-        set { NotifySettingChanged(6, _duplicate = value); }
+        set { SetAndNotify(6, _duplicate = value); }
     }
 
     [Json("threshold")]
     public int Threshold
     {
         get { return _threshold; }
-        set { NotifySettingChanged(97, _threshold = value); }
+        set { SetAndNotify(97, _threshold = value); }
     }
 
     [Json("onValue")]
     public int OnValue
     {
         get { return _onValue; }
-        set { NotifySettingChanged(98, _onValue = value); }
+        set { SetAndNotify(98, _onValue = value); }
     }
 
     [Json("offValue")]
     public int OffValue
     {
         get { return _offValue; }
-        set { NotifySettingChanged(99, _offValue = value); }
+        set { SetAndNotify(99, _offValue = value); }
     }
 }

@@ -101,7 +101,7 @@ public abstract class FilterItemBase : NativeHandleObject, IJsonWriting
             case MidiFilterItemType.SuppressEvents:        return typeof(MidiSuppressEventsFilter);
             case MidiFilterItemType.ButtonBank:            return typeof(ButtonBankFilterItem);
             case MidiFilterItemType.KeyRange:              return typeof(KeyRangeFilter);
-            case MidiFilterItemType.VelocityGate:          return typeof(VelocityGateItem);
+            case MidiFilterItemType.VelocityGate:          return typeof(VelocityGateFilterItem);
             case MidiFilterItemType.PitchedVelocityRamp:   return typeof(PitchedVelocityRampFilter);
             case MidiFilterItemType.CCLatch:               return typeof(CcLatchFilter);
             case MidiFilterItemType.CCToProgramMap:        return typeof(CcToProgramMapFilter);

@@ -24,21 +24,21 @@ sealed class KeyRangeFilter : FilterItemBase
         PassthroughOriginalEvent = false;
     }
 
-    protected override void Activate()
+    protected override void OnInitialize()
     {
         // Subscribe first, then push the combined transpose once, so the filter starts with the
         // current global value and not only after the next change.
         ChangeNotifier.Instance.AddChangedHandler(OnUbiquitousSettingsConductorPropertyChanged);
         OnUbiquitousSettingsConductorPropertyChanged();
-        base.Activate();
+        base.OnInitialize();
     }
 
-    protected override void Deactivate()
+    protected override void OnUninitialize()
     {
-        // Must stay paired with Activate, or the notifier keeps this filter alive and keeps
+        // Must stay paired with OnInitialize, or the notifier keeps this filter alive and keeps
         // calling it after deactivation.
         ChangeNotifier.Instance.RemoveChangedHandler(OnUbiquitousSettingsConductorPropertyChanged);
-        base.Deactivate();
+        base.OnUninitialize();
     }
 
     private void OnUbiquitousSettingsConductorPropertyChanged()
@@ -46,7 +46,7 @@ sealed class KeyRangeFilter : FilterItemBase
         // Parameter 32 carries the effective transpose. UseGlobalTranspose works as a multiplier:
         // 1 adds the global value, -1 subtracts it, 0 ignores it. For example, Transpose 2 with a
         // global value of 5 and -1 sends -3.
-        SetParameter(
+        InvokeNative(
             32,
             Transpose + ChangeNotifier.Instance.GetCurrentValue() * UseGlobalTranspose
         );
@@ -60,7 +60,7 @@ sealed class KeyRangeFilter : FilterItemBase
     public uint ChannelMask
     {
         get { return _ChannelMask; }
-        set { SetProperty(2, _ChannelMask = value); }
+        set { SetAndNotify(2, _ChannelMask = value); }
     }
 
     int _KeyRangeLow;
@@ -71,7 +71,7 @@ sealed class KeyRangeFilter : FilterItemBase
     public int KeyRangeLow
     {
         get { return _KeyRangeLow; }
-        set { SetProperty(39, _KeyRangeLow = value); }
+        set { SetAndNotify(39, _KeyRangeLow = value); }
     }
 
     int _KeyRangeHigh;
@@ -82,7 +82,7 @@ sealed class KeyRangeFilter : FilterItemBase
     public int KeyRangeHigh
     {
         get { return _KeyRangeHigh; }
-        set { SetProperty(40, _KeyRangeHigh = value); }
+        set { SetAndNotify(40, _KeyRangeHigh = value); }
     }
 
     int _NewChannel;
@@ -93,7 +93,7 @@ sealed class KeyRangeFilter : FilterItemBase
     public int NewChannel
     {
         get { return _NewChannel; }
-        set { SetProperty(5, _NewChannel = value); }
+        set { SetAndNotify(5, _NewChannel = value); }
     }
 
     int _Transpose;
@@ -110,7 +110,7 @@ sealed class KeyRangeFilter : FilterItemBase
             // transpose and not the raw field.
             _Transpose = value;
             OnUbiquitousSettingsConductorPropertyChanged();
-            OnPropertyChanged();
+            NotifyChanged();
         }
     }
 
@@ -125,7 +125,7 @@ sealed class KeyRangeFilter : FilterItemBase
             // does.
             _UseGlobalTranspose = value;
             OnUbiquitousSettingsConductorPropertyChanged();
-            OnPropertyChanged();
+            NotifyChanged();
         }
     }
 
@@ -137,7 +137,7 @@ sealed class KeyRangeFilter : FilterItemBase
     public bool NotesOnly
     {
         get { return _NotesOnly; }
-        set { SetProperty(38, _NotesOnly = value); }
+        set { SetAndNotify(38, _NotesOnly = value); }
     }
 
     bool _SuppressOutOfRangeNotes;
@@ -149,7 +149,7 @@ sealed class KeyRangeFilter : FilterItemBase
     public bool SuppressOutOfRangeNotes
     {
         get { return _SuppressOutOfRangeNotes; }
-        set { SetProperty(41, _SuppressOutOfRangeNotes = value); }
+        set { SetAndNotify(41, _SuppressOutOfRangeNotes = value); }
     }
 
     bool _PassthroughOriginalEvent;
@@ -162,19 +162,18 @@ sealed class KeyRangeFilter : FilterItemBase
     public bool PassthroughOriginalEvent
     {
         get { return _PassthroughOriginalEvent; }
-        set { SetProperty(42, _PassthroughOriginalEvent = value); }
+        set { SetAndNotify(42, _PassthroughOriginalEvent = value); }
     }
 
-    public override string Summary
+    public override string UIText()
     {
-        get
         {
             // A zero mask matches no channel, so only the bare title is shown.
             if (ChannelMask == 0)
                 return R._keyRange;
 
             var sb = new System.Text.StringBuilder();
-            sb.AppendFormat(R._keyRangeN2n3nc4, NoteNumbers.FormatNote(KeyRangeLow), NoteNumbers.FormatNote(KeyRangeHigh), ChannelNumbersToString(ChannelMask));
+            sb.AppendFormat(R._keyRangeN2n3nc4, NoteNumbers.FormatNote(KeyRangeLow), NoteNumbers.FormatNote(KeyRangeHigh), FormatUnits(ChannelMask));
 
             if (Transpose != 0)
                 sb.AppendFormat(R.__transposeByN1, IntervalFormat.FormatSignedInterval(Transpose, string.Empty));

@@ -25,31 +25,30 @@ internal sealed class KeyRangeToNoteFilter : FilterItemBase
 
     private uint _channelMask;
     [Json("channelMask")]
-    public uint ChannelMask { get => _channelMask; set => NotifyChanged(FilterItemProperty.ChannelMask, _channelMask = value); }
+    public uint ChannelMask { get => _channelMask; set => SetAndNotify(PropertyIdentifier.ChannelMask, _channelMask = value); }
 
     private int _keyRangeLow;
     [Json("keyRangeLow")]
-    public int KeyRangeLow { get => _keyRangeLow; set => NotifyChanged(FilterItemProperty.KeyRangeLow, _keyRangeLow = value); }
+    public int KeyRangeLow { get => _keyRangeLow; set => SetAndNotify(PropertyIdentifier.KeyRangeLow, _keyRangeLow = value); }
 
     private int _keyRangeHigh;
     [Json("keyRangeHigh")]
-    public int KeyRangeHigh { get => _keyRangeHigh; set => NotifyChanged(FilterItemProperty.KeyRangeHigh, _keyRangeHigh = value); }
+    public int KeyRangeHigh { get => _keyRangeHigh; set => SetAndNotify(PropertyIdentifier.KeyRangeHigh, _keyRangeHigh = value); }
 
     private int _targetNote;
     [Json("targetNote")]
-    public int TargetNote { get => _targetNote; set => NotifyChanged(FilterItemProperty.TargetNote, _targetNote = value); }
+    public int TargetNote { get => _targetNote; set => SetAndNotify(PropertyIdentifier.TargetNote, _targetNote = value); }
 
     private bool _retriggerable;
     [Json("retriggerable")]
-    public bool Retriggerable { get => _retriggerable; set => NotifyChanged(FilterItemProperty.Retriggerable, _retriggerable = value); }
+    public bool Retriggerable { get => _retriggerable; set => SetAndNotify(PropertyIdentifier.Retriggerable, _retriggerable = value); }
 
     private bool _suppressOutOfRangeNotes;
     [Json("suppressOutOfRangeNotes")]
-    public bool SuppressOutOfRangeNotes { get => _suppressOutOfRangeNotes; set => NotifyChanged(FilterItemProperty.SuppressOutOfRangeNotes, _suppressOutOfRangeNotes = value); }
+    public bool SuppressOutOfRangeNotes { get => _suppressOutOfRangeNotes; set => SetAndNotify(PropertyIdentifier.SuppressOutOfRangeNotes, _suppressOutOfRangeNotes = value); }
 
-    public override string QuickDescription
+    public override string UIText()
     {
-        get
         {
             // With no channel selected the filter cannot match anything, so a warning replaces the
             // normal description.
@@ -59,7 +58,7 @@ internal sealed class KeyRangeToNoteFilter : FilterItemBase
             var sb = new StringBuilder();
             // The description is built from localized fragments; Description3 and Description4 are
             // only appended when their flags are set.
-            sb.AppendFormat(Localizer.Translate("KeyRangeToNoteFilter_Description", null), NoteNumbers.FormatNote(KeyRangeLow), NoteNumbers.FormatNote(KeyRangeHigh), FilterItemBase.DescribeHardwareMidiChannelMask(ChannelMask));
+            sb.AppendFormat(Localizer.Translate("KeyRangeToNoteFilter_Description", null), NoteNumbers.FormatNote(KeyRangeLow), NoteNumbers.FormatNote(KeyRangeHigh), FilterItemBase.FormatUnits(ChannelMask));
             sb.AppendFormat(Localizer.Translate("KeyRangeToNoteFilter_Description2", null), NoteNumbers.FormatNote(TargetNote));
             if (Retriggerable)
             {

@@ -75,9 +75,8 @@ sealed class MidiMapping : FilterItemBase
         set { _suppress = value; SetAndNotify(6, !value); }
     }
 
-    public override string Summary
+    public override string UIText()
     {
-        get
         {
             // A zero channel mask also shows the warning, even when a pattern is set.
             if (_mask==0 || SysexPattern == null)

@@ -136,9 +136,8 @@ sealed class MidiSuppressEventsFilter : FilterItemBase
     }
     string _notes;
 
-    public override string Description
+    public override string UIText()
     {
-        get
         {
             var parts = new List<string>();
 

@@ -15,14 +15,13 @@ internal sealed class NoteDeduperFilter : FilterItemBase
         ChannelMask = 0xFFFF;
     }
 
-    public override string Summary
+    public override string UIText()
     {
-        get
         {
             if (_channelMask == 0)
                 return Localizer.Translate("NoteOnDeduperChannelAnyMessage", null);
             else
-                return string.Format(Localizer.Translate("NoteOnDeduperChannelAnyMessage2", null), FilterItemBase.RenderChannels(_channelMask));
+                return string.Format(Localizer.Translate("NoteOnDeduperChannelAnyMessage2", null), FilterItemBase.FormatUnits(_channelMask));
         }
     }
 
@@ -35,7 +34,7 @@ internal sealed class NoteDeduperFilter : FilterItemBase
         get { return _channelMask; }
         // Each setter pushes its value under a fixed property id, 2 for the mask and 26 for the
         // mode, as the value-side filter expects.
-        set { SetProperty(2, _channelMask = value); }
+        set { SetAndNotify(2, _channelMask = value); }
     }
 
     uint _channelMask;
@@ -48,7 +47,7 @@ internal sealed class NoteDeduperFilter : FilterItemBase
     public DedupMode Mode
     {
         get { return _mode; }
-        set { SetProperty(26, (int)(_mode = value)); }
+        set { SetAndNotify(26, (int)(_mode = value)); }
     }
 
     DedupMode _mode;

@@ -19,7 +19,7 @@ sealed class NoteMapFilter : FilterItemBase
     public uint ChannelMask
     {
         get { return _channelMask; }
-        set { NotifyChanged(2, _channelMask = value); }
+        set { SetAndNotify(2, _channelMask = value); }
     }
 
     [Json("noteMap", Deprecated = true)]
@@ -63,27 +63,26 @@ sealed class NoteMapFilter : FilterItemBase
     public void SetNoteTargets(byte note, int[] targets)
     {
         _noteMap[note] = targets;
-        Track(70, note);
+        InvokeNative(70, note);
         for (int i = 0; i < targets.Length; i++)
         {
             // Values below 128 are absolute notes; larger values are offsets biased by 1000 from
             // the source note, e.g. note 60 with target 1002 tracks note 62.
             if (targets[i] < 128)
-                Track(82, targets[i]);
+                InvokeNative(82, targets[i]);
             else
-                Track(82, note + targets[i] - 1000);
+                InvokeNative(82, note + targets[i] - 1000);
         }
-        NotifyMapChanged();
+        NotifyChanged();
     }
 
-    public override string Description
+    public override string UIText()
     {
-        get
         {
             // A zero mask gets its own description instead of a formatted empty channel list.
             if (_channelMask == 0)
                 return Localizer.Translate(StringDecoder.GetString(1410038982), null);
-            return string.Format(Localizer.Translate(StringDecoder.GetString(1410039009), null), FormatChannelMask(_channelMask));
+            return string.Format(Localizer.Translate(StringDecoder.GetString(1410039009), null), FormatUnits(_channelMask));
         }
     }
 }

@@ -12,9 +12,9 @@ internal sealed class NoteMapFilter2 : FilterItemBase
     {
     }
 
-    public override string Description
+    public override string UIText()
     {
-        get { return Localizer.Translate(StringDecoder.GetString(1410025240), null); }
+        { return Localizer.Translate(StringDecoder.GetString(1410025240), null); }
     }
 
     [Json("entries")]
@@ -51,14 +51,14 @@ internal sealed class NoteMapFilter2 : FilterItemBase
     {
         get { return _suppressMappedNotes; }
         // The field is assigned first, and the new value is what goes to native flag 105.
-        set { SetNativeFlag(105, _suppressMappedNotes = value); }
+        set { SetAndNotify(105, _suppressMappedNotes = value); }
     }
 
     [Json("suppressUnmappedNotes")]
     public bool SuppressUnmappedNotes
     {
         get { return _suppressUnmappedNotes; }
-        set { SetNativeFlag(106, _suppressUnmappedNotes = value); }
+        set { SetAndNotify(106, _suppressUnmappedNotes = value); }
     }
 
     public sealed class NoteMapEntry

@@ -36,63 +36,63 @@ internal sealed class NoteToControllerFilter : FilterItemBase
     public uint ChannelMask
     {
         get { return _channelMask; }
-        set { SetParameter(2, _channelMask = value); }
+        set { SetAndNotify(2, _channelMask = value); }
     }
 
     [Json("mode")]
     public NoteMode Mode
     {
         get { return _mode; }
-        set { SetParameter(26, (int)(_mode = value)); }
+        set { SetAndNotify(26, (int)(_mode = value)); }
     }
 
     [Json("modifierController")]
     public int ModifierController
     {
         get { return _modifierController; }
-        set { SetParameter(50, _modifierController = value); }
+        set { SetAndNotify(50, _modifierController = value); }
     }
 
     [Json("noteMin")]
     public int NoteMin
     {
         get { return _noteMin; }
-        set { SetParameter(51, _noteMin = value); }
+        set { SetAndNotify(51, _noteMin = value); }
     }
 
     [Json("noteMax")]
     public int NoteMax
     {
         get { return _noteMax; }
-        set { SetParameter(52, _noteMax = value); }
+        set { SetAndNotify(52, _noteMax = value); }
     }
 
     [Json("targetController")]
     public int TargetController
     {
         get { return _targetController; }
-        set { SetParameter(4, _targetController = value); }
+        set { SetAndNotify(4, _targetController = value); }
     }
 
     [Json("targetChannel")]
     public int TargetChannel
     {
         get { return _targetChannel; }
-        set { SetParameter(53, _targetChannel = value); }
+        set { SetAndNotify(53, _targetChannel = value); }
     }
 
     [Json("minValue")]
     public int MinValue
     {
         get { return _minValue; }
-        set { SetParameter(54, _minValue = value); }
+        set { SetAndNotify(54, _minValue = value); }
     }
 
     [Json("maxValue")]
     public int MaxValue
     {
         get { return _maxValue; }
-        set { SetParameter(55, _maxValue = value); }
+        set { SetAndNotify(55, _maxValue = value); }
     }
 
     public enum NoteMode

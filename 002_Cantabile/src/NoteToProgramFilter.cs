@@ -1,5 +1,5 @@
 using Cantabile.Core;
-using Cantabile.Util;
+using Cantabile.Utils;
 using Topten.JsonKit;
 
 internal sealed class NoteToProgramFilter : FilterItemBase
@@ -15,7 +15,7 @@ internal sealed class NoteToProgramFilter : FilterItemBase
     {
         get => _channelMask;
         // Each property reports a fixed numeric identifier along with its new value.
-        set => OnPropertyChanged(2, _channelMask = value);
+        set => SetAndNotify(2, _channelMask = value);
     }
     uint _channelMask;
 
@@ -23,7 +23,7 @@ internal sealed class NoteToProgramFilter : FilterItemBase
     public int MinNote
     {
         get => _minNote;
-        set => OnPropertyChanged(51, _minNote = value);
+        set => SetAndNotify(51, _minNote = value);
     }
     int _minNote;
 
@@ -31,7 +31,7 @@ internal sealed class NoteToProgramFilter : FilterItemBase
     public int MaxNote
     {
         get => _maxNote;
-        set => OnPropertyChanged(52, _maxNote = value);
+        set => SetAndNotify(52, _maxNote = value);
     }
     /// <summary>
     /// The default note range covers the whole MIDI range, 0 to 127.
@@ -42,7 +42,7 @@ internal sealed class NoteToProgramFilter : FilterItemBase
     public NoteKinds NoteKind
     {
         get => _noteKinds;
-        set => OnPropertyChanged(101, (int)(_noteKinds = value));
+        set => SetAndNotify(101, (int)(_noteKinds = value));
     }
     NoteKinds _noteKinds;
 
@@ -50,7 +50,7 @@ internal sealed class NoteToProgramFilter : FilterItemBase
     public int BaseProgram
     {
         get => _baseProgram;
-        set => OnPropertyChanged(79, _baseProgram = value);
+        set => SetAndNotify(79, _baseProgram = value);
     }
     int _baseProgram;
 
@@ -59,7 +59,7 @@ internal sealed class NoteToProgramFilter : FilterItemBase
     public bool BankedProgramChange
     {
         get => _bankedProgramChange;
-        set => OnPropertyChanged(100, _bankedProgramChange = value);
+        set => SetAndNotify(100, _bankedProgramChange = value);
     }
     bool _bankedProgramChange;
 

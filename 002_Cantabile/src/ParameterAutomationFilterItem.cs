@@ -39,7 +39,7 @@ internal sealed class ParameterAutomationFilterItem : FilterItemBase
         {
             // The field is assigned before NotifyChanged runs, so the notification always carries
             // the new value.
-            NotifyChanged(2, m_channelMask = value);
+            SetAndNotify(2, m_channelMask = value);
         }
     }
 
@@ -52,7 +52,7 @@ internal sealed class ParameterAutomationFilterItem : FilterItemBase
         get { return m_controller; }
         set
         {
-            NotifyChanged(3, m_controller = value);
+            SetAndNotify(3, m_controller = value);
         }
     }
 
@@ -67,7 +67,7 @@ internal sealed class ParameterAutomationFilterItem : FilterItemBase
         {
             // The change codes are not contiguous: source range and parameter fields use 16 to 20,
             // while mask and controller use 2 and 3.
-            NotifyChanged(16, m_sourceMin = value);
+            SetAndNotify(16, m_sourceMin = value);
         }
     }
 
@@ -80,7 +80,7 @@ internal sealed class ParameterAutomationFilterItem : FilterItemBase
         get { return m_sourceMax; }
         set
         {
-            NotifyChanged(17, m_sourceMax = value);
+            SetAndNotify(17, m_sourceMax = value);
         }
     }
 
@@ -93,7 +93,7 @@ internal sealed class ParameterAutomationFilterItem : FilterItemBase
         get { return m_param; }
         set
         {
-            NotifyChanged(18, m_param = value);
+            SetAndNotify(18, m_param = value);
         }
     }
 
@@ -106,7 +106,7 @@ internal sealed class ParameterAutomationFilterItem : FilterItemBase
         get { return m_paramMin; }
         set
         {
-            NotifyChanged(19, m_paramMin = value);
+            SetAndNotify(19, m_paramMin = value);
         }
     }
 
@@ -119,7 +119,7 @@ internal sealed class ParameterAutomationFilterItem : FilterItemBase
         get { return m_paramMax; }
         set
         {
-            NotifyChanged(20, m_paramMax = value);
+            SetAndNotify(20, m_paramMax = value);
         }
     }
 }

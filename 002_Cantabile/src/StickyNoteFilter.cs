@@ -76,14 +76,14 @@ sealed class StickyNoteFilter : FilterItemBase
         ChannelMask = 0xffff;
     }
 
-    public override string ToDisplayString()
+    public override string UIText()
     {
         // An empty mask short-circuits to the "no channels" text before any formatting.
         if (ChannelMask == 0)
             return Localizer.Translate(Strings.PreferencesPage_MidiFilterEditor_NoChannelsSelected, null);
 
         var sb = new System.Text.StringBuilder();
-        sb.AppendFormat(Localizer.Translate(Strings.PreferencesPage_MidiFilterEditor_StickyNote_DisplayString_Channels, null), ChannelRangeToDisplayString(ChannelMask));
+        sb.AppendFormat(Localizer.Translate(Strings.PreferencesPage_MidiFilterEditor_StickyNote_DisplayString_Channels, null), FormatUnits(ChannelMask));
         // Polyphony 0 or below adds no polyphony text to the display.
         if (MaxPolyphony > 0)
         {

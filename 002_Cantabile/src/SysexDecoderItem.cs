@@ -37,7 +37,7 @@ internal sealed class SysexDecoderItem : FilterItemBase
 			_matcher.DefineVariable(StringDecoder.GetString2(1410037038), 3);
 			_matcher.SetPattern(value);
 			_loader = new InitialLoader(_matcher);
-			SetParameter(80, _loader.GetHandle3());
+			SetAndNotify(80, _loader.GetHandle3());
 		}
 	}
 
@@ -53,28 +53,28 @@ internal sealed class SysexDecoderItem : FilterItemBase
 	public int Channel
 	{
 		get { return _channel; }
-		set { SetParameter(53, _channel = value); }
+		set { SetAndNotify(53, _channel = value); }
 	}
 
 	[Json("controllerKind")]
 	public Cantabile.ControllerKind ControllerKind
 	{
 		get { return _controllerKind; }
-		set { SetParameter(72, (int)(_controllerKind = value)); }
+		set { SetAndNotify(72, (int)(_controllerKind = value)); }
 	}
 
 	[Json("controller")]
 	public int Controller
 	{
 		get { return _controller; }
-		set { SetParameter(3, _controller = value); }
+		set { SetAndNotify(3, _controller = value); }
 	}
 
 	[Json("value")]
 	public int Value
 	{
 		get { return _value; }
-		set { SetParameter(81, _value = value); }
+		set { SetAndNotify(81, _value = value); }
 	}
 
 	[Json("suppress")]
@@ -85,13 +85,12 @@ internal sealed class SysexDecoderItem : FilterItemBase
 		{
 			_suppress = value;
 			// The parameter is sent as the inverse of Suppress, so true here means "pass through".
-			SetParameter(6, !value);
+			SetAndNotify(6, !value);
 		}
 	}
 
-	public override string Description
+	public override string UIText()
 	{
-		get
 		{
 			if (SysexPattern == null)
 				return Localizer.Translate(StringDecoder.GetString2(1410037045), null);

@@ -23,7 +23,7 @@ internal sealed class SysexPatcherItem : FilterItemBase
         byte variableIndex = 1;
         _decodeMatcher = new BitPatternMatcher();
         _encodeMatcher = new BitPatternMatcher();
-        _decodeMatcher.VariableHandler = (name) =>
+        _decodeMatcher.VariableNotFoundHandler = (name) =>
         {
             _decodeMatcher.DefineVariable(name, variableIndex);
             _encodeMatcher.DefineVariable(name, variableIndex);
@@ -33,14 +33,14 @@ internal sealed class SysexPatcherItem : FilterItemBase
         // in the encode pattern get no number.
         _decodeMatcher.SetPattern(decodePattern);
         _decodeLoader = new InitialLoader(_decodeMatcher);
-        SetParameter(88, _decodeLoader.GetHandle3());
+        SetAndNotify(88, _decodeLoader.GetHandle3());
         _encodeMatcher.SetPattern(encodePattern);
         _encodeLoader = new InitialLoader(_encodeMatcher);
-        SetParameter(89, _encodeLoader.GetHandle3());
+        SetAndNotify(89, _encodeLoader.GetHandle3());
         // One more than the number of variables defined, for example 4 after three names.
-        SetParameter(90, variableIndex);
+        SetAndNotify(90, variableIndex);
         // Removed so later parsing does not keep adding to the shared numbering.
-        _decodeMatcher.VariableHandler = null;
+        _decodeMatcher.VariableNotFoundHandler = null;
     }
 
     [Json("decodePattern")]
@@ -100,7 +100,7 @@ internal sealed class SysexPatcherItem : FilterItemBase
         return null;
     }
 
-    public override string GetDisplayName()
+    public override string UIText()
     {
         if (DecodePattern == null && EncodePattern == null)
             return Localizer.Translate(StringDecoder.GetString(1410037240), null);

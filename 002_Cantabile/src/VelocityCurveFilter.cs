@@ -23,35 +23,35 @@ sealed class VelocityCurveFilter : FilterItemBase
     public uint ChannelMask
 	{
         get { return _channelMask; }
-        set { SCH(2, _channelMask = value); }
+        set { SetAndNotify(2, _channelMask = value); }
     }
 
 	[Json("inputMin")]
 	public int InputMin
 	{
 		get { return _inMin; }
-		set { SCH(21, _inMin = value); }
+		set { SetAndNotify(21, _inMin = value); }
 	}
 
 	[Json("inputMax")]
 	public int InputMax
 	{
 		get { return _inMax; }
-		set { SCH(22, _inMax = value); }
+		set { SetAndNotify(22, _inMax = value); }
 	}
 
 	[Json("outputMin")]
 	public int OutputMin
 	{
 		get { return _outMin; }
-		set { SCH(23, _outMin = value); }
+		set { SetAndNotify(23, _outMin = value); }
 	}
 
 	[Json("outputMax")]
 	public int OutputMax
 	{
 		get { return _outMax; }
-		set { SCH(24, _outMax = value); }
+		set { SetAndNotify(24, _outMax = value); }
 	}
 
 	// Horrible backward compatibility fix
@@ -59,7 +59,7 @@ sealed class VelocityCurveFilter : FilterItemBase
 	public float CurveWrong
 	{
 		get { return -_curve; }
-		set { if (!_gotCurve2) SCH(25, _curve = -value); }
+		set { if (!_gotCurve2) SetAndNotify(25, _curve = -value); }
 	}
 
 	[Json("curve2")]
@@ -67,19 +67,19 @@ sealed class VelocityCurveFilter : FilterItemBase
 	{
 		get { return _curve; }
 		// Shares change id 25 with CurveWrong because both set the same field.
-		set { SCH(25, _curve = value); _gotCurve2 = true; }
+		set { SetAndNotify(25, _curve = value); _gotCurve2 = true; }
 	}
 
 	[Json("mode")]
 	public int Mode
 	{
 		get { return _mode; }
-		set { SCH(26, _mode = value); }
+		set { SetAndNotify(26, _mode = value); }
 	}
 
 	public double ApplyCurve(double value)
 	{
-		return EvaluateCurve(27, value);
+		return TransformDouble(27, value);
 	}
 
 	/// <summary>
@@ -150,14 +150,14 @@ sealed class VelocityCurveFilter : FilterItemBase
 	public EventKinds EventKind
 	{
 		get { return _eventKind; }
-		set { OCH(75, (int)(_eventKind = value)); }
+		set { SetAndNotify(75, (int)(_eventKind = value)); }
 	}
 
 	[Json("eventController")]
 	public int EventController
 	{
 		get { return _eventController; }
-		set { OCH(76, (_eventController = value)); }
+		set { SetAndNotify(76, (_eventController = value)); }
 	}
 
 	/// <summary>

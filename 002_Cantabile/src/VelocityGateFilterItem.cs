@@ -34,59 +34,59 @@ internal sealed class VelocityGateFilterItem : FilterItemBase
     public uint ChannelMask
     {
         get { return _channelMask; }
-        set { NotifyChanged(2, _channelMask = value); }
+        set { SetAndNotify(2, _channelMask = value); }
     }
 
     [Json("velocityMin")]
     public int VelocityMin
     {
         get { return _velocityMin; }
-        set { NotifyChanged(43, _velocityMin = value); }
+        set { SetAndNotify(43, _velocityMin = value); }
     }
 
     [Json("velocityMax")]
     public int VelocityMax
     {
         get { return _velocityMax; }
-        set { NotifyChanged(44, _velocityMax = value); }
+        set { SetAndNotify(44, _velocityMax = value); }
     }
 
     [Json("newChannel")]
     public int NewChannel
     {
         get { return _newChannel; }
-        set { NotifyChanged(5, _newChannel = value); }
+        set { SetAndNotify(5, _newChannel = value); }
     }
 
     [Json("velocityDelta")]
     public int VelocityDelta
     {
         get { return _velocityDelta; }
-        set { NotifyChanged(45, _velocityDelta = value); }
+        set { SetAndNotify(45, _velocityDelta = value); }
     }
 
     [Json("notesOnly")]
     public bool NotesOnly
     {
         get { return _notesOnly; }
-        set { NotifyChanged(38, _notesOnly = value); }
+        set { SetAndNotify(38, _notesOnly = value); }
     }
 
     [Json("suppressOutOfRangeNotes")]
     public bool SuppressOutOfRangeNotes
     {
         get { return _suppressOutOfRangeNotes; }
-        set { NotifyChanged(41, _suppressOutOfRangeNotes = value); }
+        set { SetAndNotify(41, _suppressOutOfRangeNotes = value); }
     }
 
     [Json("passthroughOriginalEvent")]
     public bool PassthroughOriginalEvent
     {
         get { return _passthroughOriginalEvent; }
-        set { NotifyChanged(42, _passthroughOriginalEvent = value); }
+        set { SetAndNotify(42, _passthroughOriginalEvent = value); }
     }
 
-    public override string GetDescription()
+    public override string UIText()
     {
         // An empty channel mask matches nothing, so a fixed description is returned.
         if (_channelMask == 0)
@@ -100,7 +100,7 @@ internal sealed class VelocityGateFilterItem : FilterItemBase
         else if (_velocityDelta < 0)
             sb.AppendFormat(StringDecoder.GetString(1410025198), _velocityDelta);
 
-        sb.AppendFormat(Localizer.Translate(StringDecoder.GetString(1410025211), null), FormatChannelMask(_channelMask));
+        sb.AppendFormat(Localizer.Translate(StringDecoder.GetString(1410025211), null), FormatUnits(_channelMask));
 
         if (_notesOnly)
             sb.Append(Localizer.Translate(StringDecoder.GetString(1410039076), null));

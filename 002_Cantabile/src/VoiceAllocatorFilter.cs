@@ -29,7 +29,7 @@ internal sealed class VoiceAllocatorFilter : FilterItemBase
 		set
 		{
 			// The stored value is also passed as the change notification's argument.
-			RaisePropertyChanged(2, channelMask = value);
+			SetAndNotify(2, channelMask = value);
 		}
 	}
 
@@ -42,17 +42,17 @@ internal sealed class VoiceAllocatorFilter : FilterItemBase
 		}
 		set
 		{
-			RaisePropertyChanged(53, targetChannelMask = value);
+			SetAndNotify(53, targetChannelMask = value);
 		}
 	}
 
-	public override string GetDescription()
+	public override string UIText()
 	{
 		// A zero mask means no source channel, and gets its own description.
 		if (channelMask == 0)
 		{
-			return Localizer.Translate(StringDecoder.GetString(1410037380));
+			return Localizer.Translate(StringDecoder.GetString(1410037380), null);
 		}
-		return string.Format(Localizer.Translate(StringDecoder.GetString(1410037416)), FilterItemBase.FormatChannelMask(channelMask), FilterItemBase.FormatChannelMask(targetChannelMask));
+		return string.Format(Localizer.Translate(StringDecoder.GetString(1410037416), null), FilterItemBase.FormatUnits(channelMask), FilterItemBase.FormatUnits(targetChannelMask));
 	}
 }
