@@ -12,6 +12,13 @@ public sealed class MidiFilter : NativeHandleObject
 {
     const NativeFunction FilterFunction = (NativeFunction)51;
 
+    static MidiFilter()
+    {
+        // Items are read back by their "type" key, so the factory is in place before any filter
+        // loads.
+        FilterItemBase.RegisterJsonType();
+    }
+
     public MidiFilter() : base(NativeInterop.Interop_Construct(FilterFunction, 0))
     {
         _items.onItemAdded = OnItemAdded;
