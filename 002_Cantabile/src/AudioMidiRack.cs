@@ -537,7 +537,7 @@ public class AudioMidiRack : RackDocument
 		return newRack;
 	}
 
-	protected internal override void OnPlayStarting()
+	protected internal override void OnStartProcessing()
 	{
 		portBinder = new PortBinder(this);
 		portBinder.Connect();
@@ -545,7 +545,7 @@ public class AudioMidiRack : RackDocument
 
 	protected internal override void OnPlayStopping()
 	{
-		// Assumes OnPlayStarting ran first; portBinder is null otherwise.
+		// Assumes OnStartProcessing ran first; portBinder is null otherwise.
 		portBinder.Disconnect();
 		portBinder = null;
 	}

@@ -1536,7 +1536,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
         yield return new IdNamePair(8L, Localizer.Translate(StringDecoder.GetString(1410057555), null));
     }
 
-    ISequence ISourceBundle.GetStateSequence()
+    ISequence ISourceBundle.GetSequence()
     {
         return _stateManager;
     }

@@ -32,7 +32,7 @@ public class ColoredItem : IJsonWriting
     {
     }
 
-    internal virtual void OnImportComplete()
+    internal virtual void OnDetached()
     {
     }
 

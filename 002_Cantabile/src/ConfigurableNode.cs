@@ -264,7 +264,7 @@ public sealed class ConfigurableNode : ISourceBundle, IObjectState<ConfigurableN
 
     string ISourceBundle.GetName4() => Localizer.Translate(StringDecoder.GetString(1410068032), null);
 
-    ISequence ISourceBundle.GetStateCache() => _stateManager;
+    ISequence ISourceBundle.GetSequence() => _stateManager;
 
     RackDocument? ISourceBundle.GetStream() => GetOwner()?.GetSession();
 

@@ -1,3 +1,5 @@
+using System.Threading.Tasks;
+
 internal abstract class DocumentChild
 {
 	public DocumentChild()

@@ -1093,7 +1093,7 @@ public sealed class MediaPlayerRack :
         set { stateManager.SetStates(value); }
     }
 
-    protected override bool HasPendingStateChanges()
+    protected override bool HasUnsavedState()
     {
         return stateManager.HasFlag(1024);
     }
@@ -1248,7 +1248,7 @@ public sealed class MediaPlayerRack :
         yield return new IdNamePair(32, Localizer.Translate(StringDecoder.GetString(1410071096), null));
     }
 
-    ISequence ISourceBundle.GetStateSequence()
+    ISequence ISourceBundle.GetSequence()
     {
         return stateManager;
     }
@@ -1428,11 +1428,11 @@ public sealed class MediaPlayerRack :
         return mode == MediaPlayerSyncMode.SlaveRealtime || mode == MediaPlayerSyncMode.SlaveMusicalTime;
     }
 
-    string IGainControl.GetTitle() => GetDisplayName();
+    string IGainControl.GetName() => GetDisplayName();
 
     string IGainControl.GetUnit() => GetUserNotes();
 
-    string IGainControl.GetSubtitle() => GetSelectedFileLabel();
+    string IGainControl.GetLabel() => GetSelectedFileLabel();
 
     float IGainControl.GetMinGain() => 0;
 
@@ -1530,12 +1530,12 @@ public sealed class MediaPlayerRack :
         return _processDescriptor;
     }
 
-    public override bool IsSilent()
+    public override bool IsSuspended()
     {
         return GetRunState() == RunState.Suspended;
     }
 
-    public override IAudioDevice FindChildObject(bool pst, bool midi, string id)
+    public override IAudioDevice FindPort(bool pst, bool midi, string id)
     {
         if (pst)
             return null;

@@ -462,7 +462,7 @@ public sealed class MidiBinding
         BindingSlot copy = Json.Reparse<BindingSlot>(slot);
         // The owner is set on the copy explicitly before its state sequence is read.
         copy.SetOwner(slot.GetOwner());
-        ISequence sequence = ((ISourceBundle)copy).GetStateSequence();
+        ISequence sequence = ((ISourceBundle)copy).GetSequence();
 
         var saved = Json.Reparse<BindingSnapshot>(state);
         _ApplySavedBinding(saved);
@@ -490,7 +490,7 @@ public sealed class MidiBinding
         // Snapshot of the base configuration, taken before any state is applied. It is written
         // back at the end.
         var doc = Json.Reparse<Dictionary<string, object>>(saved);
-        ISequence sequence = ((ISourceBundle)saved).GetStateSequence();
+        ISequence sequence = ((ISourceBundle)saved).GetSequence();
 
         // When the curve bit is set in the stored behaviour, that bit is replaced by the target
         // bit in the behaviour handed to the sequence. For example, curve 32 with target 8 unset

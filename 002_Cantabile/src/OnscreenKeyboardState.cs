@@ -160,7 +160,7 @@ public sealed class OnscreenKeyboardState : ISourceBundle, IObjectState<Onscreen
         };
     }
 
-    ISequence ISourceBundle.GetStateManager()
+    ISequence ISourceBundle.GetSequence()
     {
         return this.stateCache;
     }

@@ -170,7 +170,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         return ((RoutingSession)__n22ba3a29e643d64d1bac63e6()).GetMaxLevel();
     }
 
-    internal override bool SupportsRouting() => true;
+    public override bool CanRoute() => true;
 
     internal override ModuleBase CreateWiringPath()
     {
@@ -183,7 +183,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
     /// are always listed. Loopback entries appear only while the host reports loopback support, and
     /// names are not de-duplicated.
     /// </summary>
-    public override IEnumerable<string> GetOutputPortNames(bool omit_source_hostslot_bidi)
+    public override IEnumerable<string> GetMidiFolderNames(bool omit_source_hostslot_bidi)
     {
         List<string> names = new List<string>();
 
@@ -225,7 +225,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         return names;
     }
 
-    public override IEnumerable<string> GetOutputChannelNames(bool omit_source_hostslot_bidi)
+    public override IEnumerable<string> GetAudioFolderNames(bool omit_source_hostslot_bidi)
     {
         List<string> names = new List<string>();
 
@@ -272,7 +272,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
     /// (returned unchanged), then a loopback device or a hardware port. Returns null when nothing
     /// matches.
     /// </summary>
-    public override string ResolveOutputPortName(string source_port_name)
+    public override string ResolveMidiFolderName(string source_port_name)
     {
         ChannelStrip channel = FindSourceChannel(source_port_name);
         if (channel != null)
@@ -307,7 +307,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         return null;
     }
 
-    public override string ResolveOutputChannelName(string dest_port_name)
+    public override string ResolveAudioPortName(string dest_port_name)
     {
         ChannelRouting2 ep = FindDestinationChannel(dest_port_name);
         if (ep != null)
@@ -370,7 +370,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
     /// <summary>
     /// State is held by stateManager instead of the base class mechanism.
     /// </summary>
-    protected override bool ShouldSaveStates()
+    protected override bool HasUnsavedState()
     {
         return false;
     }
@@ -465,7 +465,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         new IdNamePair(2L, Localizer.Translate(StringDecoder.GetString(1410057224), null)),
         new IdNamePair(4L, Localizer.Translate(StringDecoder.GetString(1410071096), null)),
     };
-    ISequence ISourceBundle.__n24890ef65fd67709cede0591() => stateManager;
+    ISequence ISourceBundle.GetSequence() => stateManager;
     string ISourceBundle.GetName4() => Localizer.Translate(StringDecoder.GetString(1409955350), null);
     RackDocument ISourceBundle.GetStream() => lsq();
 
@@ -503,7 +503,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
     /// chooses between the source lookups and the destination lookups, each in the same order as
     /// the name resolvers.
     /// </summary>
-    public override IAudioDevice FindRoutableTarget(bool input_side, bool wave_device, string name)
+    public override IAudioDevice FindPort(bool input_side, bool wave_device, string name)
     {
         if (!input_side)
             return null;
@@ -562,7 +562,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         return null;
     }
 
-    public override string __nc4e1a74734d2e0bfce305d64() => Localizer.Translate(StringDecoder.GetString(1409955350), null);
+    public override string GetTitle() => Localizer.Translate(StringDecoder.GetString(1409955350), null);
 
     private sealed class RoutingSession : ModuleBase
     {

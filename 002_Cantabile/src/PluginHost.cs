@@ -233,7 +233,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		return true;
 	}
 
-	public override bool AcceptsMidiInput()
+	public override bool AcceptsInput()
 	{
 		return true;
 	}
@@ -1074,7 +1074,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		return (MidiOutputPage)GetMidiPorts().FirstOrDefault(x => x.IsInput() && x.GetName() == name);
 	}
 
-	public override string ResolvePortName(string name)
+	public override string FindMidiPortName(string name)
 	{
 		if (GetMidiPorts() == null)
 			return null;
@@ -1099,7 +1099,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		return null;
 	}
 
-	public override string ResolveAudioFolderName(string name)
+	public override string FindAudioPortName(string name)
 	{
 		if (GetAudioPorts() != null && GetAudioPorts().Any(x => !x.IsInput() && x.GetName() == name))
 			return name;
@@ -1571,7 +1571,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		return x;
 	}
 
-	ISequence ISourceBundle.GetStateManager()
+	ISequence ISourceBundle.GetSequence()
 	{
 		return _stateManager;
 	}
@@ -1640,7 +1640,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		_plugin.SetCurrentProgram(index);
 	}
 
-	string IGainControl.GetTitle()
+	string IGainControl.GetName()
 	{
 		return GetName();
 	}
@@ -1650,7 +1650,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		return GetUserNotes();
 	}
 
-	string IGainControl.GetStatusText()
+	string IGainControl.GetLabel()
 	{
 		if (_plugin != null)
 			return _plugin.GetLastErrorMessage();

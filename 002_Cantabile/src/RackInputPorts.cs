@@ -104,7 +104,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
     }
 
     [System.Runtime.CompilerServices.SpecialName]
-    internal override bool AcceptsInputRouting()
+    public override bool CanRoute()
     {
         return true;
     }
@@ -114,7 +114,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         return new InputPortInstance(this);
     }
 
-    public override string GetInputLabel(string a)
+    public override string FindMidiPortName(string a)
     {
         ChannelStrip port = FindMidiPort(a);
         if (port != null)
@@ -125,7 +125,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         return null;
     }
 
-    public override string GetChannelLabel(string a)
+    public override string FindAudioPortName(string a)
     {
         ChannelRouting2 b = this.FindAudioPort(a);
         if (b != null)
@@ -136,7 +136,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         return null;
     }
 
-    public override IEnumerable<string> GetInputNames(bool a)
+    public override IEnumerable<string> GetMidiPortNames(bool a)
     {
         var result = new List<string>();
 
@@ -163,7 +163,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         return result;
     }
 
-    public override IEnumerable<string> GetOutputNames(bool a)
+    public override IEnumerable<string> GetAudioPortNames(bool a)
     {
         var result = new List<string>();
 
@@ -307,7 +307,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
     /// Field 16 in the state cache holds send balance, matching the entries and the Load and Merge
     /// steps.
     /// </summary>
-    protected override bool HasSendBalanceState()
+    protected override bool HasUnsavedState()
     {
         return this.stateCache.HasFlag(16);
     }
@@ -428,7 +428,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         };
     }
 
-    ISequence ISourceBundle.GetStateCache() => this.stateCache;
+    ISequence ISourceBundle.GetSequence() => this.stateCache;
 
     string ISourceBundle.GetName4() => Localizer.Translate(StringDecoder.GetString(1409999622), null);
 

@@ -20,6 +20,10 @@ public abstract class RoutableObject
     [Json("color")]
     BasicColor _color;
 
+    readonly PrioritizedEvent _primaryImage = new PrioritizedEvent();
+    readonly PrioritizedEvent _secondaryImage = new PrioritizedEvent();
+    readonly PrioritizedEvent _icon = new PrioritizedEvent();
+
     [Json("wiringPositionX")]
     public double WiringPositionX = double.NaN;
 
@@ -56,29 +60,49 @@ public abstract class RoutableObject
             return;
         _name = value;
         OnNameChanged();
+        _primaryImage.Invoke();
         Notify();
     }
 
     protected virtual void OnNameChanged() { }
 
-    public BasicColor GetColor() => _color;
+    public virtual string GetDisplayName() => _name;
 
-    public void SetColor(BasicColor value)
+    public virtual string GetTitle() => GetDisplayName();
+
+    /// <summary>
+    /// Whether a port name is listed to the user.
+    /// </summary>
+    public virtual bool IsNameVisible(string name) => true;
+
+    public BasicColor Color
     {
-        if (_color == value)
-            return;
-        _color = value;
-        OnColorChanged();
-        Notify();
+        get => _color;
+        set
+        {
+            if (_color == value)
+                return;
+            _color = value;
+            OnColorChanged();
+            _icon.Invoke();
+            Notify();
+        }
     }
 
     protected virtual void OnColorChanged() { }
+
+    // Raised when the name (primary), the object's other shown text (secondary) or its colour
+    // (icon) change
+    public PrioritizedEvent GetPrimaryImage() => _primaryImage;
+    public PrioritizedEvent GetSecondaryImage() => _secondaryImage;
+    public PrioritizedEvent GetIcon() => _icon;
 
     /// <summary>
     /// Tells listeners that something shown of this object changed.
     /// </summary>
     protected void Notify()
     {
+        _secondaryImage.Invoke();
         Changed.Invoke();
     }
 
@@ -120,7 +144,7 @@ public abstract class RoutableObject
         _host = value;
     }
 
-    public ModuleBase GetWiringPath() => _wiringPath;
+    internal ModuleBase GetWiringPath() => _wiringPath;
 
     internal void SetWiringPath(ModuleBase value)
     {
@@ -130,6 +154,25 @@ public abstract class RoutableObject
     internal virtual ModuleBase CreateWiringPath() => null;
 
     internal virtual bool IsActivelyProcessing() => true;
+
+    public virtual RunMode GetRunMode() => RunMode.Running;
+
+    public virtual bool IsSuspended() => false;
+
+    /// <summary>
+    /// Whether routes can leave this object, and whether routes can end at it.
+    /// </summary>
+    public virtual bool CanRoute() => false;
+    public virtual bool AcceptsInput() => false;
+
+    public virtual bool IsMediaPlayer() => false;
+
+    internal virtual bool CheckFeatureAllowed() => true;
+
+    public virtual string GetPrefix() => null;
+    public virtual bool HasInputPort(string name) => false;
+    public virtual bool IsRoutingBound() => false;
+    public virtual void SyncPluginData() { }
 
     public void SetActivity(ObjectActivity value)
     {
@@ -167,10 +210,17 @@ public abstract class RoutableObject
         _host?.MarkModified(significant, source);
     }
 
+    // Ports: routes leave from the MIDI and audio port names (outputs) and end at the folder
+    // names (inputs); Find*PortName and Resolve*Name give the name a route uses, or null.
     public virtual IEnumerable<string> GetMidiPortNames(bool includePending) => Enumerable.Empty<string>();
     public virtual IEnumerable<string> GetAudioPortNames(bool includePending) => Enumerable.Empty<string>();
     public virtual IEnumerable<string> GetMidiFolderNames(bool includePending) => Enumerable.Empty<string>();
     public virtual IEnumerable<string> GetAudioFolderNames(bool includePending) => Enumerable.Empty<string>();
+    public virtual string FindMidiPortName(string name) => null;
+    public virtual string FindAudioPortName(string name) => null;
+    public virtual string ResolveMidiFolderName(string name) => null;
+    public virtual string ResolveAudioPortName(string name) => null;
+    public virtual IAudioDevice FindPort(bool isInput, bool midi, string name) => null;
 
     // The object's part in the document's life: load, save, states, reset and removal
     public virtual void OnLoad() { }
@@ -180,4 +230,10 @@ public abstract class RoutableObject
     public virtual void OnRemoved() { }
     public virtual void OnPreparingState() { }
     public virtual void OnRestoreUiState() { }
+    public virtual void OnEnabled() { }
+    public virtual void OnDisabled() { }
+    public virtual void InitialActivate() { }
+    public virtual void InitialDeactivate() { }
+    protected virtual void OnDisposing() { }
+    protected virtual bool HasUnsavedState() => false;
 }

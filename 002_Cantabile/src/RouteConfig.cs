@@ -763,7 +763,7 @@ public sealed class RouteConfig : RoutableObject2,
         };
     }
 
-    ISequence ISourceBundle.GetStateSequence()
+    ISequence ISourceBundle.GetSequence()
     {
         return _stateManager;
     }

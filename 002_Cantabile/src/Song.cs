@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+using System.Linq;
 using Cantabile.Racks;
 using Topten.JsonKit;
 
@@ -321,7 +324,7 @@ public sealed class Song : RackDocument
 		base.RefreshAfterStateChange();
 	}
 
-	protected internal override void OnPlayStarting()
+	protected internal override void OnStartProcessing()
 	{
 		_router.AttachAll();
 		_metronome.RefreshEngineSettings();

@@ -269,7 +269,7 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
     {
         // UpdateState reads _rack without a null check. It runs only from BindTrack and from rack
         // signals, and OnRetireView unsubscribes those signals before clearing _rack.
-        SetHighlighted(_rack.IsSilent());
+        SetHighlighted(_rack.IsSuspended());
 
         string label = _rack.GetSelectedFileLabel();
         // A marker suffix is added only while the transport is not playing. The marker is the one
