@@ -43,9 +43,9 @@ internal sealed class AudioRouteObject : RoutableObject2, ISourceBundle, IObject
 
     public IAudioBuffer GetActiveMixer() => ((RouteRuntime)GetWiringPath())?.GetMixer();
 
-    internal override bool IsActive => GetStatus() == ActivationState.Active;
+    internal override bool IsActive() => GetStatus() == ActivationState.Active;
 
-    internal override DocumentChild CreateRuntime() => new RouteRuntime(this);
+    internal override DocumentChild CreateWiringPath() => new RouteRuntime(this);
 
     public float GetGainLevel()
     {
@@ -215,7 +215,7 @@ internal sealed class AudioRouteObject : RoutableObject2, ISourceBundle, IObject
         GetRoute().GetDocument().MarkModified(value, ModifySource.AudioRouteStateManager);
     }
 
-    public string GetId => $"{((ISourceBundle)GetRoute()).GetId} {Index}";
+    public string GetId() => $"{((ISourceBundle)GetRoute()).GetId()} {UniqueID}";
 
     IEnumerable<IdNamePair> ISourceBundle.GetEntries()
     {
@@ -242,35 +242,32 @@ internal sealed class AudioRouteObject : RoutableObject2, ISourceBundle, IObject
     /// True only when the feature is on, some state saves the target (bit 4), and that state's
     /// target differs from the current one.
     /// </summary>
-    public override bool HasPendingTargetChange
+    public override bool HasPendingTargetChange()
     {
-        get
+        if (!AppEnvironment.IsFormatEnabled(FeatureFlag.TargetStates))
         {
-            if (!AppEnvironment.IsFormatEnabled(FeatureFlag.TargetStates))
-            {
-                return false;
-            }
-
-            if (!_stateManager.HasFlag(4))
-            {
-                return false;
-            }
-
-            foreach (var state in _stateManager.GetStateValues())
-            {
-                if ((state.SavedBehaviour & 4) != 0)
-                {
-                    if (state.targetKind != TargetObjectKind ||
-                        state.targetName != TargetObjectName ||
-                        state.TargetPort != TargetPort)
-                    {
-                        return true;
-                    }
-                }
-            }
-
             return false;
         }
+
+        if (!_stateManager.HasFlag(4))
+        {
+            return false;
+        }
+
+        foreach (var state in _stateManager.GetStateValues())
+        {
+            if ((state.SavedBehaviour & 4) != 0)
+            {
+                if (state.targetKind != GetTargetKind() ||
+                    state.targetName != GetTargetName() ||
+                    state.TargetPort != GetTargetPort())
+                {
+                    return true;
+                }
+            }
+        }
+
+        return false;
     }
 
     /// <summary>
@@ -300,7 +297,7 @@ internal sealed class AudioRouteObject : RoutableObject2, ISourceBundle, IObject
         /// <summary>
         /// Reports enabled while the owner's current resolution differs from the captured one.
         /// </summary>
-        public override bool IsEnabled => !_owner.resolution.SameAs(_resolved);
+        public override bool IsEnabled() => !_owner.resolution.SameAs(_resolved);
 
         /// <summary>
         /// The sink and every fader share the owner's gain; faders are created muted and spread
@@ -387,12 +384,12 @@ internal sealed class AudioRouteObject : RoutableObject2, ISourceBundle, IObject
             return _pendingTask ?? Task.CompletedTask;
         }
 
-        protected override void OnReleased()
+        protected override void OnClose()
         {
             Teardown();
         }
 
-        public override bool CanClose => false;
+        public override bool CanClose() => false;
 
         /// <summary>
         /// Faders are unhooked from their destinations before the sink loses its source; the
@@ -416,11 +413,11 @@ internal sealed class AudioRouteObject : RoutableObject2, ISourceBundle, IObject
             _targetGroup = null;
         }
 
-        public override RoutableObject2 GetState => _owner;
+        public override RoutableObject2 GetState() => _owner;
 
-        public override ModuleBase GetPrimaryView => _sourceModule;
+        public override ModuleBase GetPrimaryView() => _sourceModule;
 
-        public override ModuleBase GetSecondaryView => _targetModule;
+        public override ModuleBase GetSecondaryView() => _targetModule;
 
         public override void Refresh()
         {

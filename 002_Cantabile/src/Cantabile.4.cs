@@ -119,7 +119,7 @@ class MoveTrackAction : UndoableAction<RackDocument>
         // the old id was never touched.
         foreach (ISourceBundle i in patch.EnumerateBindables())
         {
-            i.GetStates().RemoveState(newId);
+            i.GetSequence().Remove(newId);
         }
     }
 

@@ -20,7 +20,7 @@ internal sealed class GainParameter : RoutableObjectViewModel
 
     public override string Title
     {
-        get { return StringDecoder.GetString(1410072489) + Item.GetName2(); }
+        get { return StringDecoder.GetString(1410072489) + Item.GetName(); }
     }
 
     [Action("gain", "Gain")]

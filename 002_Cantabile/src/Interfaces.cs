@@ -167,7 +167,7 @@ public interface ISequence
     /// without the compiler noticing.
     /// </summary>
     void Insert(long id, long position, SettingsDictionary settings, bool flag);
-    void Restore(long id);
+    void SaveState(long id);
     void MoveItem(long id, long position);
     void CopyItem(long id, long position);
     void SwapItems(long first, long second);

@@ -194,10 +194,10 @@ internal sealed class SessionInfo
 
 	public static string BuildSessionKey(RoutableObject2 session)
 	{
-		// The name is used when GetName2 is not null. Otherwise the key is built from route, ports
+		// The name is used when GetName is not null. Otherwise the key is built from route, ports
 		// and target, for example route "Main", source port 2, target "Synth", port 0 gives
 		// "Main:2:Synth:0". Null parts become empty segments.
-		return session?.GetName2() ?? $"{session?.GetRoute()?.GetDisplayName()}:{session?.GetSourcePort()}:{session?.GetTargetName()}:{session?.GetTargetPort()}";
+		return session?.GetName() ?? $"{session?.GetRoute()?.GetDisplayName()}:{session?.GetSourcePort()}:{session?.GetTargetName()}:{session?.GetTargetPort()}";
 	}
 }
 

@@ -1460,7 +1460,7 @@ public sealed class MediaPlayerRack :
 
     string IEditableItem.GetDescription() => GetDisplayName();
 
-    string IEditableItem.GetTooltip() => StringDecoder.GetString(1410072417) + GetDisplayName();
+    string IEditableItem.GetName() => StringDecoder.GetString(1410072417) + GetDisplayName();
 
     bool IEditableItem.IsDirty() => GetSyncMode() != MediaPlayerSyncMode.Normal;
 

@@ -469,7 +469,7 @@ public sealed class Metronome2 : ISourceBundle, IObjectState<Metronome2.SavedSta
         return Localizer.Translate(StringDecoder.GetString(1410046849), null);
     }
 
-    string IEditableItem.GetId()
+    string IEditableItem.GetName()
     {
         return StringDecoder.GetString(1410046833);
     }

@@ -47,7 +47,7 @@ internal sealed class MidiRouteCommands : MenuCommandDispatcher
     [Topten.GuiKit.Command("edit.rename")]
     private void Rename()
     {
-        var dlg = new TextInputDialog4(StringDecoder.GetString(1409934587), _current.GetName2(), ValidateName);
+        var dlg = new TextInputDialog4(StringDecoder.GetString(1409934587), _current.GetName(), ValidateName);
         dlg.SetConfirmed(true);
         if (!dlg.DoModal())
             return;
@@ -151,7 +151,7 @@ internal sealed class MidiRouteCommands : MenuCommandDispatcher
     {
         // A binding needs a named item, so an unnamed one is offered a rename first and the
         // command stops if it stays unnamed.
-        if (string.IsNullOrEmpty(_current.GetName2()))
+        if (string.IsNullOrEmpty(_current.GetName()))
         {
             // The rename dialog can change the last clicked view, so it is saved here and restored
             // after the dialog.
@@ -161,7 +161,7 @@ internal sealed class MidiRouteCommands : MenuCommandDispatcher
                 return;
             }
             Rename();
-            if (string.IsNullOrEmpty(_current.GetName2()))
+            if (string.IsNullOrEmpty(_current.GetName()))
                 return;
             Topten.GuiKit.View.LastClickedView = view;
         }
@@ -306,7 +306,7 @@ internal sealed class MidiRouteCommands : MenuCommandDispatcher
 
         // Names must be unique among every item of every child of the route's owner, the item
         // being renamed excepted.
-        if (_current.GetRoute().lsq().jki().SelectMany(x => x.lsh()).Any(x => x != _current && x.GetName2() == value))
+        if (_current.GetRoute().lsq().jki().SelectMany(x => x.lsh()).Any(x => x != _current && x.GetName() == value))
         {
             throw new Topten.GuiKit.ValidationError(string.Format(StringDecoder.GetString(1409910832), value), null);
         }

@@ -262,7 +262,7 @@ internal sealed class ObjectStateCache<T> : LongValueRegistry, ISequence where T
         }
     }
 
-    public void RemoveState(long objectId)
+    public void Remove(long objectId)
     {
         // Remove any old state
         if (states.ContainsKey(objectId))

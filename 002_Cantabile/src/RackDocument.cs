@@ -1906,7 +1906,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 		if (removeClips)
 		{
 			EnumerableExtensions2.ForEachItem2(indices.Select(i => GetObjects()[i]).OfType<IBlockProvider>(), x => GetBindingManager().RemoveClipsByName(x.GetBlock().Title()));
-			EnumerableExtensions2.ForEachItem2(indices.SelectMany(i => GetObjects()[i].GetWires()).Where(x => !string.IsNullOrEmpty(x.GetName2())).OfType<IBlockProvider>(), x =>
+			EnumerableExtensions2.ForEachItem2(indices.SelectMany(i => GetObjects()[i].GetWires()).Where(x => !string.IsNullOrEmpty(x.GetName())).OfType<IBlockProvider>(), x =>
 			{
 				GetBindingManager().RemoveClipsByName(x.GetBlock().Title());
 			});
@@ -1932,7 +1932,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 
 	public void RenameWire(RoutableObject2 wire, string newName)
 	{
-		if (wire.GetName2() == newName)
+		if (wire.GetName() == newName)
 			return;
 
 		using (ObservableExtensions.Subscribe(_undoManager, Localizer.Localize(StringDecoder.GetString2(1409934587), null)))

@@ -56,7 +56,7 @@ public abstract class RoutableObject2 : IJsonWriting, INamedItem, IBlockProvider
 
     RoutableObjectViewModel _presenter;
 
-    internal abstract DocumentChild GetDocumentChild();
+    internal abstract DocumentChild CreateWiringPath();
     public abstract bool HasPendingTargetChange();
     private protected abstract RoutableObjectViewModel CreatePresenter();
 
@@ -117,6 +117,10 @@ public abstract class RoutableObject2 : IJsonWriting, INamedItem, IBlockProvider
     }
 
     public virtual void OnDelete()
+    {
+    }
+
+    public virtual void Reset()
     {
     }
 
@@ -206,7 +210,7 @@ public abstract class RoutableObject2 : IJsonWriting, INamedItem, IBlockProvider
             resolution.Source = GetRoute();
             // The two subclasses resolve ports through different lookups on the route; the
             // subclass chooses the lookup, not the port name.
-            resolution.SourceName = this is RouteConfig ? GetRoute().ResolveSourcePort(GetSourcePort()) : GetRoute().ResolveAudioSourcePort(GetSourcePort());
+            resolution.SourceName = this is RouteConfig ? GetRoute().FindMidiPortName(GetSourcePort()) : GetRoute().FindAudioPortName(GetSourcePort());
             // Null when there is no document or no object with this kind and name, which sets
             // MissingTarget below.
             resolution.Target = GetRack()?.FindObject(GetTargetKind(), GetTargetName());
@@ -214,7 +218,7 @@ public abstract class RoutableObject2 : IJsonWriting, INamedItem, IBlockProvider
             {
                 // TargetName stays null when no target was found, so a missing target also raises
                 // MissingTargetPort.
-                resolution.TargetName = this is RouteConfig ? resolution.Target.ResolveTargetPort(GetTargetPort()) : resolution.Target.ResolveAudioTargetPort(GetTargetPort());
+                resolution.TargetName = this is RouteConfig ? resolution.Target.ResolveMidiFolderName(GetTargetPort()) : resolution.Target.ResolveAudioPortName(GetTargetPort());
             }
         }
 
@@ -408,7 +412,7 @@ public abstract class RoutableObject2 : IJsonWriting, INamedItem, IBlockProvider
         return StringDecoder.GetString(1409935838);
     }
 
-    public string GetName2()
+    public string GetName()
     {
         return _name;
     }
@@ -567,7 +571,7 @@ public abstract class RoutableObject2 : IJsonWriting, INamedItem, IBlockProvider
     {
         // A cable with no name has no presenter; dropping the cached one means a new one is made
         // if a name is set later.
-        if (string.IsNullOrEmpty(GetName2()))
+        if (string.IsNullOrEmpty(GetName()))
         {
             _presenter = null;
             return null;

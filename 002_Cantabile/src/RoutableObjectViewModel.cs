@@ -15,7 +15,7 @@ internal class RoutableObjectViewModel : ValueBinding
         Item = item;
     }
 
-    public override string DisplayName => string.Format(StringDecoder.GetString(1409916363), Item.GetName2());
+    public override string DisplayName => string.Format(StringDecoder.GetString(1409916363), Item.GetName());
 
     [ActionAttribute("enabled", "Enabled")]
     BindingHandle CreateEnabledBinding()
@@ -48,7 +48,7 @@ internal class RoutableObjectViewModel : ValueBinding
     {
         var point = new BindingPoint();
         point.SetPointKind(BindingPointKind.Object);
-        point.ObjectGetter = () => Item.GetName2();
+        point.ObjectGetter = () => Item.GetName();
         point.IndexSetter = priority => Item.Changed.AddAction(point.PublishObjectIfChanged, priority);
         point.ResetHandler = () => Item.Changed.RemoveAction(point.PublishObjectIfChanged);
         return point;

@@ -116,7 +116,7 @@ public sealed class RouteConfig : RoutableObject2,
         return GetStatus() == ActivationState.Active;
     }
 
-    internal override DocumentChild CreateRuntimeSession()
+    internal override DocumentChild CreateWiringPath()
     {
         return new RuntimeSession(this);
     }
@@ -126,7 +126,7 @@ public sealed class RouteConfig : RoutableObject2,
     /// </summary>
     public override void Reset()
     {
-        ((RuntimeSession)GetWiringPath())?.Reset();
+        ((RuntimeSession)GetWiringPath())?.Refresh();
         base.Reset();
     }
 
@@ -216,7 +216,7 @@ public sealed class RouteConfig : RoutableObject2,
         InvalidatePanels();
     }
 
-    protected override void DisplayHasChanged()
+    protected override void OnEnabledChanged()
     {
         InvalidatePanels();
     }
@@ -466,6 +466,8 @@ public sealed class RouteConfig : RoutableObject2,
     ObjectStateCache<SavedState> _stateManager;
 
     public MidiFilter MidiFilter => _filter;
+
+    MidiFilter IRootedCommandSource.GetFilter() => _filter;
 
     public IndicatorState GetRouteTarget()
     {
@@ -738,7 +740,7 @@ public sealed class RouteConfig : RoutableObject2,
 
     public string GetId()
     {
-        return string.Format(StringDecoder.GetString(1409936635), ((ISourceBundle)GetRoute()).GetId(), InstanceId);
+        return string.Format(StringDecoder.GetString(1409936635), ((ISourceBundle)GetRoute()).GetId(), UniqueID);
     }
 
     #endregion
@@ -843,9 +845,9 @@ public sealed class RouteConfig : RoutableObject2,
         {
             if ((v.SavedBehaviour & StateParams.Target) != 0)
             {
-                if (v.targetKind != targetKind ||
-                    v.targetName != targetName ||
-                    v.targetPort != targetPort
+                if (v.targetKind != GetTargetKind() ||
+                    v.targetName != GetTargetName() ||
+                    v.targetPort != GetTargetPort()
                     )
                     return true;
             }
@@ -903,7 +905,7 @@ public sealed class RouteConfig : RoutableObject2,
             _targetModule = _resolved.Target.GetWiringPath();
         }
 
-        public override void Reset()
+        public override void Refresh()
         {
             _routeState.Reset();
             _watchdog.Resume();
@@ -939,9 +941,9 @@ public sealed class RouteConfig : RoutableObject2,
             _filter = _owner.MidiFilter;
             _filter.SetOutput(_watchdog);
             _outputNode.GetChildren().Add(_filter);
-            _routeState.SetName(StringDecoder.GetString(1409936503) + GetState().GetName2() + StringDecoder.GetString(1410061592));
-            _watchdog.SetName(StringDecoder.GetString(1409936525) + GetState().GetName2() + StringDecoder.GetString(1410061592));
-            _filter.SetName(StringDecoder.GetString(1409936552) + GetState().GetName2() + StringDecoder.GetString(1410061592));
+            _routeState.SetName(StringDecoder.GetString(1409936503) + GetState().GetName() + StringDecoder.GetString(1410061592));
+            _watchdog.SetName(StringDecoder.GetString(1409936525) + GetState().GetName() + StringDecoder.GetString(1410061592));
+            _filter.SetName(StringDecoder.GetString(1409936552) + GetState().GetName() + StringDecoder.GetString(1410061592));
             _owner._lookup.Refresh(2);
         }
 
@@ -993,7 +995,7 @@ public sealed class RouteConfig : RoutableObject2,
             return _watchdog.WaitForSignal();
         }
 
-        protected override void OnRemoved()
+        protected override void OnClose()
         {
             Disconnect();
         }

@@ -8,7 +8,7 @@ sealed class ScopedBinding : UndoableAction<RackDocument>
 	public ScopedBinding(RoutableObject2 target, string newName)
 	{
 		_target = target;
-		_oldName = target.GetName2();
+		_oldName = target.GetName();
 		_newName = newName;
 	}
 	/// <summary>
@@ -23,7 +23,7 @@ sealed class ScopedBinding : UndoableAction<RackDocument>
 		_target.SetName(_newName);
 		// Bindings are renamed only when the new name is not empty. The returned state is what
 		// Undo restores.
-		if (!string.IsNullOrEmpty(_target.GetName2()))
+		if (!string.IsNullOrEmpty(_target.GetName()))
 		{
 			_bindingState = document.GetBindingManager().RenameBindings(v, GetBlockName());
 		}

@@ -340,7 +340,7 @@ public sealed class FindRoutableDialog : Dialog
             );
 
         coll.AddRange(root.EnumerateAllWires()
-            .Where(o => !string.IsNullOrEmpty(o.GetName2()))
+            .Where(o => !string.IsNullOrEmpty(o.GetName()))
             .Select(o => new PluginParameterResultItem(o)));
 
         coll.AddRange(root.GetStateList().Select(x => new PresetResultItem(x)));
@@ -625,7 +625,7 @@ public sealed class FindRoutableDialog : Dialog
 
         public override string GetFullPath()
         {
-            return GetPathFrom(GetPath(_conn.GetRoute().GetOwnerDocument()), _conn.GetName2());
+            return GetPathFrom(GetPath(_conn.GetRoute().GetOwnerDocument()), _conn.GetName());
         }
 
         public override string GetKind()
@@ -639,7 +639,7 @@ public sealed class FindRoutableDialog : Dialog
 
         public override string GetName()
         {
-            return _conn.GetName2();
+            return _conn.GetName();
         }
 
         public override void Reveal()

@@ -21,7 +21,7 @@ public sealed class TimeSignatureSync : IEditableItem
         return AppHost.GetInstance().GetTimeSignatureTarget();
     }
 
-    string IEditableItem.GetId()
+    string IEditableItem.GetName()
     {
         return StringDecoder.GetString(1409936457);
     }

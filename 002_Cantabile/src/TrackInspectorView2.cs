@@ -282,9 +282,9 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 	public void RefreshDisplay()
 	{
 		string text;
-		if (!string.IsNullOrEmpty(_route.GetName2()))
+		if (!string.IsNullOrEmpty(_route.GetName()))
 		{
-			text = _route.GetName2() + StringDecoder.GetString(1410055928) + _route.GetSourcePort();
+			text = _route.GetName() + StringDecoder.GetString(1410055928) + _route.GetSourcePort();
 		}
 		else
 		{

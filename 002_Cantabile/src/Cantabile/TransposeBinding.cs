@@ -15,7 +15,7 @@ internal sealed class TransposeBinding : RoutableObjectViewModel, IIntegerValue
     /// </summary>
     private RouteConfig GetRouteConfig() => (RouteConfig)(object)Item;
 
-    public override string Title() => "\n                    " + Item.GetName2();
+    public override string Title() => "\n                    " + Item.GetName();
 
     [ActionAttribute("transpose", "Transpose")]
     private BindingHandle CreateTransposePoint()
