@@ -305,8 +305,8 @@ internal sealed class AudioRouteObject : RoutableObject2, ISourceBundle, IObject
         /// </summary>
         public override void Start()
         {
-            _sourceHandle = (IIndexedHandle)_sourceModule.ResolveValue(NodeKind.OutputPort, _resolved.SourceName);
-            _targetGroup = (VolumeGroup)_targetModule.ResolveValue(NodeKind.InputPort, _resolved.TargetName);
+            _sourceHandle = (IIndexedHandle)_sourceModule.ResolveValue(NodeKind.AudioOutput, _resolved.SourceName);
+            _targetGroup = (VolumeGroup)_targetModule.ResolveValue(NodeKind.AudioInput, _resolved.TargetName);
             // Multiplier is read once, so every fader built in this pass gets the same balance
             // scaling.
             float multiplier = _owner.GetVolumeLevelMultiplier();

@@ -6,7 +6,7 @@ using System.Linq;
 /// Counts documents, objects and plugins while racks load, and cancels loading once its progress
 /// entry is removed.
 /// </summary>
-internal sealed class ChannelTracker : ValueContext, ILoadListener, FrameArgs
+internal sealed class ChannelTracker : ValueContext, IRunObserver, FrameArgs
 {
     private AppHost _app;
     private IItemCollection _progress;
@@ -43,7 +43,7 @@ internal sealed class ChannelTracker : ValueContext, ILoadListener, FrameArgs
         }
     }
 
-    void ILoadListener.OnObjectLoading(RoutableObject obj)
+    void IRunObserver.OnObjectStarting(RoutableObject obj)
     {
         if (obj is PluginHost)
         {
@@ -60,7 +60,7 @@ internal sealed class ChannelTracker : ValueContext, ILoadListener, FrameArgs
         }
     }
 
-    void ILoadListener.OnObjectLoaded(RoutableObject obj)
+    void IRunObserver.OnObjectStarted(RoutableObject obj)
     {
         _loadedObjectCount++;
         if (obj is PluginHost)

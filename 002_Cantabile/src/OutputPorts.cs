@@ -709,7 +709,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                 return null;
             }
 
-            if (slot_kind == NodeKind.OutputNativeWave)
+            if (slot_kind == NodeKind.MidiInput)
             {
                 object wavein = _owner.FindSourceChannel(name);
                 if (wavein == null)
@@ -742,7 +742,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                 return connection.Meter;
             }
 
-            if (slot_kind == NodeKind.InputNativeWave)
+            if (slot_kind == NodeKind.AudioInput)
             {
                 object waveout = _owner.FindDestinationChannel(name);
                 if (waveout == null)

@@ -594,7 +594,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                     return route.GetRootChain();
                 return null;
             }
-            if (type == NodeKind.AudioGain)
+            if (type == NodeKind.AudioOutput)
             {
                 var channel = this.owner.FindAudioPort(name);
                 if (channel != null)

@@ -931,8 +931,8 @@ public sealed class RouteConfig : RoutableObject2,
         /// </summary>
         public override void Start()
         {
-            _sourceHandle = (IHandleSource)_sourceModule.ResolveValue(NodeKind.Input, _resolved.SourceName);
-            _outputNode = (MidiOutputNode)_targetModule.ResolveValue(NodeKind.Output, _resolved.TargetName);
+            _sourceHandle = (IHandleSource)_sourceModule.ResolveValue(NodeKind.MidiOutput, _resolved.SourceName);
+            _outputNode = (MidiOutputNode)_targetModule.ResolveValue(NodeKind.MidiInput, _resolved.TargetName);
             _routeState = _owner.CreateRoutingState();
             _routeState.SetTarget(_sourceHandle);
             var watchdog = new RetryWatchdog();

@@ -1,0 +1,9 @@
+/// <summary>
+/// A session that documents are loaded into together (a set list's preload): each document is
+/// added as it is set up, and told to the session once it has loaded.
+/// </summary>
+public interface ValueContext
+{
+    void AddDocument(RackDocument document);
+    void OnDocumentLoaded(RackDocument document);
+}
