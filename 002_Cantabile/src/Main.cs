@@ -20,7 +20,7 @@ internal sealed class WasapiLoopbackRecorder : ConsoleLoop, IDisposable, Perform
 	public WasapiLoopbackRecorder([CallerFilePath] string pathThisFile = null) : base(pathThisFile)
 	{
 		// Create audio engine
-		_AudioEngine = new PerformanceSession(this);
+		_AudioEngine = new PerformanceSession(new SessionOptions { DeviceHandle = this });
 
 		// Start with the first shared mode WASAPI output device
 		var driver = AudioDevice.GetInstalledDevices().First(d => d.GetDeviceType() == AudioBackendKind.WASAPIOut && d.GetName().Contains("WASAPI Shared Mode"));
@@ -349,27 +349,3 @@ public sealed class AppMenu : EditorMenu
 	}
 }
 
-/// <summary>
-/// An immutable pair of a string key and an untyped value.
-/// </summary>
-internal sealed class KeyValue
-{
-	string _Key;
-	object _Value;
-
-	public KeyValue(string key, object value)
-	{
-		_Key = key;
-		_Value = value;
-	}
-
-	public string GetKey()
-	{
-		return _Key;
-	}
-
-	public object GetValue()
-	{
-		return _Value;
-	}
-}

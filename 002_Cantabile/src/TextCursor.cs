@@ -471,4 +471,27 @@ internal sealed class TextCursor
             _lineStarts.Add(pos);
         }
     }
+
+    // The older form of the cursor that the parsers of part 001 use: cursor[0], cursor++,
+    // SkipWhitespace and Substring(start, end).
+    public char this[int offset]
+    {
+        get { return PeekAhead(offset); }
+    }
+
+    public static TextCursor operator ++(TextCursor cursor)
+    {
+        cursor.Advance(1);
+        return cursor;
+    }
+
+    public void SkipWhitespace()
+    {
+        TrySkipWhitespace();
+    }
+
+    public string Substring(int start, int end)
+    {
+        return _text.Substring(start, end - start);
+    }
 }
