@@ -12,8 +12,41 @@ using Topten.JsonKit;
 /// that holds it is its host; while the document runs, the object has a running module (its
 /// wiring path).
 /// </summary>
-public abstract class RoutableObject
+public abstract class RoutableObject : IJsonWriting
 {
+    /// <summary>
+    /// A document's objects are saved with their kind first, so the factory can make the right
+    /// class from the first key it reads.
+    /// </summary>
+    static RoutableObject()
+    {
+        Json.RegisterTypeFactory(typeof(RoutableObject), (reader, key) =>
+        {
+            if (key != "kind")
+                return null;
+
+            // An unknown kind name throws from Enum.Parse
+            return reader.ReadLiteral(literal =>
+            {
+                switch (Enum.Parse<RoutableObjectKind>((string)literal))
+                {
+                    case RoutableObjectKind.Plugin: return new PluginHost();
+                    case RoutableObjectKind.MediaPlayer: return new MediaPlayerRack();
+                    case RoutableObjectKind.InputPortProvider: return new RackInputPorts();
+                    case RoutableObjectKind.OutputPortProvider: return new OutputPorts();
+                    case RoutableObjectKind.RackHost: return new RackHost2();
+                }
+                return null;
+            });
+        });
+    }
+
+    void IJsonWriting.OnJsonWriting(IJsonWriter writer)
+    {
+        writer.WriteKey("kind");
+        writer.WriteStringLiteral(GetObjectKind().ToString());
+    }
+
     [Json("name")]
     string _name;
 
