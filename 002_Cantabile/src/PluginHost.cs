@@ -243,6 +243,8 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		return _runMode == RunMode.Running && _plugin != null && !HasLoadError();
 	}
 
+	public override LoadState GetLoadState() => HasLoadError() ? LoadState.Failed : LoadState.Loaded;
+
 	internal override ModuleBase CreateWiringPath()
 	{
 		return new ProcessorSession(this);

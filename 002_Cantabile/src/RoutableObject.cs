@@ -214,6 +214,13 @@ public abstract class RoutableObject : IJsonWriting
 
     public ObjectActivity GetActivity() => _activity;
 
+    /// <summary>
+    /// An object the current state switches off is inactive; routes from or to it carry nothing.
+    /// </summary>
+    public bool IsActive() => _activity != ObjectActivity.Inactive;
+
+    public virtual LoadState GetLoadState() => LoadState.Loaded;
+
     public void StartRunning()
     {
         _running = true;
