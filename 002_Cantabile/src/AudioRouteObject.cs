@@ -419,7 +419,7 @@ internal sealed class AudioRouteObject : RoutableObject2, ISourceBundle, IObject
 
         public override ModuleBase GetSecondaryView() => _targetModule;
 
-        public override void Refresh()
+        public override void ResetRouting()
         {
         }
 

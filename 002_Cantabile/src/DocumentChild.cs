@@ -24,7 +24,7 @@ internal abstract class DocumentChild
 
 	protected abstract void OnClose();
 
-	public abstract void Refresh();
+	public abstract void ResetRouting();
 
 	protected void AttachTo(RackDocument owner)
 	{

@@ -270,6 +270,7 @@ public abstract class RoutableObject : IJsonWriting
     public virtual void OnRemoved() { }
     public virtual void OnPreparingState() { }
     public virtual void OnRestoreUiState() { }
+    public virtual void ResetRouting() { }
     public virtual void OnEnabled() { }
     public virtual void OnDisabled() { }
     public virtual void InitialActivate() { }

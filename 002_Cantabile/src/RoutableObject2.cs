@@ -120,7 +120,10 @@ public abstract class RoutableObject2 : IJsonWriting, INamedItem, IBlockProvider
     {
     }
 
-    public virtual void Reset()
+    /// <summary>
+    /// Called on every route when the document resets its routing.
+    /// </summary>
+    public virtual void ResetRouting()
     {
     }
 

@@ -124,10 +124,10 @@ public sealed class RouteConfig : RoutableObject2,
     /// <summary>
     /// The runtime session is reset before the base, and only when one exists.
     /// </summary>
-    public override void Reset()
+    public override void ResetRouting()
     {
-        ((RuntimeSession)GetWiringPath())?.Refresh();
-        base.Reset();
+        ((RuntimeSession)GetWiringPath())?.ResetRouting();
+        base.ResetRouting();
     }
 
     /// <summary>
@@ -905,7 +905,7 @@ public sealed class RouteConfig : RoutableObject2,
             _targetModule = _resolved.Target.GetWiringPath();
         }
 
-        public override void Refresh()
+        public override void ResetRouting()
         {
             _routeState.Reset();
             _watchdog.Resume();
