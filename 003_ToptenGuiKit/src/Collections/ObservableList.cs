@@ -16,11 +16,13 @@ namespace Topten.GuiKit
         List<T> _list = new List<T>();
         int _batchDepth;
 
+        public Action<int, T> onItemAdding;
         public Action<int, T> onItemAdded;
         public Action<int, T> onItemRemoving;
         public Action<int, T> onItemRemoved;
         public Action<int, T> onItemReplaced;
         public Action<int, int> onItemMoved;
+        public Action onOrderChanged;
         public Action onEnterBatch;
         public Action onLeaveBatch;
 
@@ -52,6 +54,7 @@ namespace Topten.GuiKit
 
         public void Insert(int index, T item)
         {
+            onItemAdding?.Invoke(index, item);
             _list.Insert(index, item);
             onItemAdded?.Invoke(index, item);
         }
@@ -102,6 +105,23 @@ namespace Topten.GuiKit
             _list.RemoveAt(from);
             _list.Insert(to, item);
             onItemMoved?.Invoke(from, to);
+        }
+
+        public void Sort(Comparison<T> comparison)
+        {
+            _list.Sort(comparison);
+            onOrderChanged?.Invoke();
+        }
+
+        /// <summary>
+        /// Puts the same items in a new order, raising only onOrderChanged
+        /// </summary>
+        public void SetOrder(IEnumerable<T> items)
+        {
+            var list = new List<T>(items);
+            _list.Clear();
+            _list.AddRange(list);
+            onOrderChanged?.Invoke();
         }
 
         public void StartUpdate()
