@@ -116,9 +116,9 @@ internal static class AppEnvironment
 
     public static string GetDataPath(string suffix)
     {
-        if (Settings?.ExtensionPrefix == null)
+        if (Settings?.BaseExtension == null)
             return StringDecoder.GetString(1410005231) + suffix;
-        return Settings.ExtensionPrefix + suffix;
+        return Settings.BaseExtension + suffix;
     }
 
     public static string GetVersionedFolder()
