@@ -1,0 +1,28 @@
+using System;
+using System.Threading.Tasks;
+using Xunit;
+
+namespace Tests.Ui
+{
+    public class LicensingTests
+    {
+        // The licence server stand-in refuses: activating a licence fails with the server's status,
+        // and no licence becomes current, so the edition's features stay off.
+        [Fact]
+        public async Task RefusedActivationLeavesNoLicence()
+        {
+            using (new LicenseServer.RefusingServer("http://127.0.0.1:47111/"))
+            {
+                LicenseManager.Instance.ServerUrl = "http://127.0.0.1:47111/";
+                var record = new LicenseRecord { Id = 7, Name = "Band" };
+
+                var x = await Assert.ThrowsAsync<InvalidOperationException>(() => LicenseManager.Instance.NotifyLicenseAsync(record));
+
+                Assert.Contains("403", x.Message);
+                Assert.Null(record.Activation);
+                Assert.Null(AppEnvironment.GetCurrentDocument());
+                Assert.False(AppEnvironment.IsFormatEnabled(FeatureFlag.Basic));
+            }
+        }
+    }
+}
