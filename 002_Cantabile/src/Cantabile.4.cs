@@ -434,10 +434,10 @@ public sealed class ProgressDialog2 : Dialog
 
     public void ShowProgress(FrameArgs operation)
     {
-        detailText.Text = string.Format(StringDecoder.GetString(1409921120), operation.GetCurrentNumber(), operation.GetTotalCount(), operation.GetCurrentItem() == null ? StringDecoder.GetString(1410057326) : operation.GetCurrentItem().GetDisplayName());
+        detailText.Text = string.Format(StringDecoder.GetString(1409921120), operation.GetStartedPluginCount(), operation.GetPluginCount(), operation.GetCurrentPlugin() == null ? StringDecoder.GetString(1410057326) : operation.GetCurrentPlugin().GetDisplayName());
         // With a total count of zero, this float division gives NaN or infinity instead of
         // throwing.
-        progressBar.Position = (float)operation.GetCompletedCount() / operation.GetTotalCount();
+        progressBar.Position = (float)operation.GetCompletedCount() / operation.GetPluginCount();
     }
 
     /// <summary>

@@ -40,7 +40,7 @@ public sealed class ModalDialogController : IItemCollection
     {
         // Opens only if none is open and there are targets; TimeLastTouched starts at its default,
         // so without AddItem the first call opens at once.
-        if (missionKeysOverlay == null && args.GetTargetCount() > 0)
+        if (missionKeysOverlay == null && args.GetPluginCount() > 0)
         {
             if (DateTime.UtcNow.Subtract(TimeLastTouched) > TimeSpan.FromSeconds(1))
             {
