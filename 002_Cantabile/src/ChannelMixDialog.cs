@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Cantabile;
 using Topten.GuiKit;
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 using Topten.JsonKit;
 
 #nullable enable

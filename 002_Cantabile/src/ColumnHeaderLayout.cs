@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Topten.GuiKit;
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 
 /// <summary>
 /// Header row whose columns are either fixed-width (Weight 0) or share the leftover width in

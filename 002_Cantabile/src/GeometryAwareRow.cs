@@ -1,7 +1,7 @@
 using System;
 using System.Text;
 using Topten.GuiKit;
-using Topten.GuiKit.View;
+using static Topten.GuiKit.View;
 
 internal sealed class GeometryAwareRow : LinearLayout
 {

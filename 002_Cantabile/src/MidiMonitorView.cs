@@ -2,7 +2,7 @@ using System.IO;
 using System.Linq;
 using Cantabile;
 using Topten.GuiKit;
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 using Topten.GuiKit.DataTransfer;
 
 /// <summary>

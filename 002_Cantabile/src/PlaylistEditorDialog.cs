@@ -4,7 +4,7 @@ using System.Linq;
 using System.IO;
 using Cantabile.Core;
 using Topten.GuiKit;
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 using Topten.JsonKit;
 using Topten.GuiKit.DataTransfer;
 

@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using Cantabile;
 using Topten.GuiKit;
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 
 /// <summary>
 /// Plugin picker. The list mixes real plugins with folder, tag and vendor rows, which open in place

@@ -3,7 +3,7 @@ using System.Linq;
 
 using Topten.RichTextKit;
 using Topten.GuiKit;
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 using Topten.JsonKit;
 
 internal sealed class PaletteOptionsPage : OptionsPage

@@ -6,7 +6,7 @@ using System.Linq;
 
 using Topten.GuiKit;
 
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 
 
 

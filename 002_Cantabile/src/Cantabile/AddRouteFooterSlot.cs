@@ -2,7 +2,7 @@ using Cantabile.Racks;
 using System;
 using System.Linq;
 using Topten.GuiKit;
-using Topten.GuiKit.Platform;
+using static Topten.GuiKit.Platform;
 
 namespace Cantabile
 {

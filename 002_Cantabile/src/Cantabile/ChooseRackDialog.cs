@@ -1,6 +1,6 @@
 using System.Collections.Generic;
 using Topten.GuiKit;
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 
 namespace Cantabile
 {

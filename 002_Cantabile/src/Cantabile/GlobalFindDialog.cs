@@ -6,7 +6,7 @@ using Cantabile.Core;
 using Cantabile.SetLists;
 using Cantabile.Racks;
 using Cantabile.Utils;
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 using Cantabile.Dialogs;
 
 namespace Cantabile

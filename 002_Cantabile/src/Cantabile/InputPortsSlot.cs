@@ -1,7 +1,7 @@
 using System.Linq;
 using Topten.GuiKit;
 using Cantabile.Racks;
-using Topten.GuiKit.Platform;
+using static Topten.GuiKit.Platform;
 using Cantabile.Utils;
 using Cantabile.Gui.Binding;
 using Cantabile.Bindable;

@@ -7,7 +7,7 @@ using Cantabile.Core;
 using Cantabile.Dialogs;
 using Cantabile.Utils;
 using Topten.GuiKit;
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 using Topten.GuiKit.DataTransfer;
 using static Cantabile.Translation;
 

@@ -2,7 +2,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Topten.GuiKit;
 using Topten.GuiKit.Layouts;
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 using Topten.JsonKit;
 using Cantabile.Drivers;
 using Cantabile.Core;

@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using System.Collections.Generic;
 using Topten.GuiKit;
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 using Topten.GuiKit.VirtualList;
 using Topten.GuiKit.Primitives;
 using Cantabile.Gui;

@@ -4,7 +4,7 @@ using System.Linq;
 using Cantabile.Ports;
 using Cantabile.Utils;
 using Topten.GuiKit;
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 using Topten.GuiKit.DataTransfer;
 using Topten.JsonKit;
 

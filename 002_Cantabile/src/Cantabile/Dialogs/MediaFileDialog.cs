@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Topten.GuiKit;
 using Topten.GuiKit.Controls;
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 using Cantabile.Racks;
 using Topten.JsonKit;
 using Cantabile.Core;

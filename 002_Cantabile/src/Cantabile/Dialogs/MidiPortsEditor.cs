@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using DarkView;
 using Topten.GuiKit;
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 using Topten.JsonKit;
 using Cantabile.Ports;
 using Cantabile.Core;

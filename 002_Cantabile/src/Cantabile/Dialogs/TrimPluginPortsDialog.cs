@@ -3,7 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Cantabile.Racks;
 using Topten.GuiKit;
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 
 namespace Cantabile.Dialogs
 {

@@ -1,5 +1,5 @@
 using Topten.GuiKit;
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 using Cantabile.Tools;
 using System.Linq;
 

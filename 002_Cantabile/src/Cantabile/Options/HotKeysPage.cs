@@ -2,7 +2,7 @@ using Cantabile.Core;
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 using Topten.GuiKit;
 
 namespace Cantabile.Options

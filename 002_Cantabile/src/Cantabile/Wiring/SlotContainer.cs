@@ -1,7 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Topten.GuiKit;
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 
 namespace Cantabile.Wiring
 {
