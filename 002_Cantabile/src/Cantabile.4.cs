@@ -119,7 +119,7 @@ class MoveTrackAction : UndoableAction<RackDocument>
         // the old id was never touched.
         foreach (ISourceBundle i in patch.EnumerateBindables())
         {
-            i.GetSequence().Remove(newId);
+            i.GetStates().RemoveState(newId);
         }
     }
 
@@ -435,9 +435,9 @@ public sealed class ProgressDialog2 : Dialog
     public void ShowProgress(FrameArgs operation)
     {
         detailText.Text = string.Format(StringDecoder.GetString(1409921120), operation.GetStartedPluginCount(), operation.GetPluginCount(), operation.GetCurrentPlugin() == null ? StringDecoder.GetString(1410057326) : operation.GetCurrentPlugin().GetDisplayName());
-        // With a plugin count of zero, this float division gives NaN or infinity instead of
+        // With a total count of zero, this float division gives NaN or infinity instead of
         // throwing.
-        progressBar.Position = (float)operation.GetLoadedPluginCount() / operation.GetPluginCount();
+        progressBar.Position = (float)operation.GetCompletedCount() / operation.GetPluginCount();
     }
 
     /// <summary>
