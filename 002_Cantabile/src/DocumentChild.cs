@@ -1,3 +1,5 @@
+using System.Threading.Tasks;
+
 internal abstract class DocumentChild
 {
 	public DocumentChild()
@@ -22,7 +24,7 @@ internal abstract class DocumentChild
 
 	protected abstract void OnClose();
 
-	public abstract void Refresh();
+	public abstract void ResetRouting();
 
 	protected void AttachTo(RackDocument owner)
 	{
