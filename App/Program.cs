@@ -19,8 +19,21 @@ namespace Cantabile
             return s_initializing;
         }
 
+        [STAThread]
         static int Main(string[] args)
         {
+            // The command line: every argument is parsed before the first fault is reported
+            CommandLineOptions.Instance = new CommandLineOptions();
+            try
+            {
+                CommandLineOptions.Instance.ParseArguments(args);
+            }
+            catch (Exception x)
+            {
+                SharedSettingsChannel.Report(x.Message, null);
+                return 1;
+            }
+
             Console.Error.WriteLine("The start is not there yet: the main window's parts are still held out of the build.");
             return 1;
         }
