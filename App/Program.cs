@@ -19,6 +19,12 @@ namespace Cantabile
             return s_initializing;
         }
 
+        /// <summary>
+        /// The licence holder the main window's title names: that of the current licence (the one
+        /// the licence code has set as the current document); null while there is none.
+        /// </summary>
+        public static string LicenseeSecuredCheck => AppEnvironment.GetCurrentDocument()?.LicenseHolder;
+
         [STAThread]
         static int Main(string[] args)
         {
