@@ -201,14 +201,11 @@ public class TextEditorView : View
     {
         if (key.IsCharacters)
         {
-            // Typed text; control characters come as key presses below
-            var typed = key.Characters?.Replace("\r", Document.SingleLineMode ? "" : "\n");
-            if (!ReadOnly && !string.IsNullOrEmpty(typed) && (typed[0] >= ' ' || typed[0] == '\n'))
-            {
-                Document.ReplaceText(this, _selection, typed, EditSemantics.Typing);
-                return;
-            }
-            key.Handled = false;
+            // Typed text (control characters come as key presses below)
+            if (!ReadOnly && !string.IsNullOrEmpty(key.Characters))
+                Document.ReplaceText(this, _selection, key.Characters, EditSemantics.Typing);
+            else
+                key.Handled = false;
             return;
         }
 
@@ -241,15 +238,17 @@ public class TextEditorView : View
             var rc = layout.GetCaretInfo(caret).CaretRectangle;
             MoveTo(layout.HitTest(rc.Left, key.KeyCode == KeyCode.Up ? rc.Top - 1 : rc.Bottom + 1).ClosestCodePointIndex);
         }
-        else if ((key.KeyCode == '\b' || key.KeyCode == KeyCode.Delete) && !ReadOnly)
+        else if ((key.KeyCode == KeyCode.Backspace || key.KeyCode == KeyCode.Delete) && !ReadOnly)
         {
             // Deletes the selection, or the character before (backspace) or after the caret
             var range = _selection;
             if (range.Start == range.End)
-                range = key.KeyCode == '\b' ? new TextRange(Math.Max(0, caret - 1), caret) : new TextRange(caret, Math.Min(len, caret + 1));
+                range = key.KeyCode == KeyCode.Backspace ? new TextRange(Math.Max(0, caret - 1), caret) : new TextRange(caret, Math.Min(len, caret + 1));
             if (range.Start != range.End)
                 Document.ReplaceText(this, range, "", EditSemantics.None);
         }
+        else if (key.KeyCode == KeyCode.Return && !Document.SingleLineMode && !ReadOnly)
+            Document.ReplaceText(this, _selection, "\n", EditSemantics.None);
         else if (ctrl && key.KeyCode == 'A')
             SelectAll();
         else if (ctrl && key.KeyCode == 'Z' && !ReadOnly)
