@@ -1,18 +1,6 @@
 namespace Cantabile.Core
 {
     /// <summary>
-    /// What a transport clip does at the end of its loop region.
-    /// </summary>
-    public enum LoopMode
-    {
-        None,
-        Auto,
-        Loop,
-        LoopOnce,
-        Break,
-    }
-
-    /// <summary>
     /// The transport's stepped fast-forward and rewind modes (TransportController), speed 1 the
     /// smaller step. The musical modes step by measures and come first, ending with
     /// MusicalRewindSpeed1; the realtime modes step by milliseconds.
