@@ -113,9 +113,9 @@ sealed class AboutPage : OptionsPage
         // A settings image is loaded relative to Settings.Location; otherwise the built-in
         // "Cantabile" image is used.
         Image editionLogoImage = null;
-        if (AppEnvironment.Settings?.AboutImage != null)
+        if (AppEnvironment.Settings?.IconImage != null)
         {
-            editionLogoImage = Image.FromFile(Path.Combine(AppEnvironment.Settings.Location, AppEnvironment.Settings.AboutImagePath));
+            editionLogoImage = Image.FromFile(Path.Combine(AppEnvironment.Settings.Location, AppEnvironment.Settings.IconFile));
         }
         else
         {
@@ -322,17 +322,17 @@ sealed class AboutPage : OptionsPage
         };
 
         // Module details
-        if (AppEnvironment.Settings?.ModuleName != null)
+        if (AppEnvironment.Settings?.VersionTitle != null)
         {
             // Any failure to read the module's version or timestamp is swallowed. Rows added
             // before the failure remain, so the details may be partial.
             try
             {
-                string modulePath = Path.Combine(AppEnvironment.Settings.Location, AppEnvironment.Settings.ModulePath);
+                string modulePath = Path.Combine(AppEnvironment.Settings.Location, AppEnvironment.Settings.VersionFile);
                 var versionInfo = FileVersionInfo.GetVersionInfo(modulePath);
                 var modified = File.GetLastWriteTimeUtc(modulePath);
                 // These rows are appended after the standard edition rows in _editionDetails.
-                _editionDetails.SubViews.Add(new TextView(string.Format(StringDecoder.GetString(1410056976), AppEnvironment.Settings.ModuleName))
+                _editionDetails.SubViews.Add(new TextView(string.Format(StringDecoder.GetString(1410056976), AppEnvironment.Settings.VersionTitle))
                 {
                     ThemeClass = StringDecoder.GetString(1409994707),
                     MarginTop = 10,
@@ -346,14 +346,14 @@ sealed class AboutPage : OptionsPage
         }
 
         // A null Settings makes the lifted comparison false, so the whole block is skipped.
-        if (AppEnvironment.Settings?.AboutButtons.Length>0)
+        if (AppEnvironment.Settings?.AboutLinks.Length>0)
         {
             // Inserting at the support caption's index, with a post-increment each time, puts the
             // edition caption and its buttons directly above Support, in that order.
             int index = view.SubViews.IndexOf(supportCaption);
 
             // Edition caption
-            view.SubViews.Insert(index++, new OffsetLabel(AppEnvironment.Settings.Name));
+            view.SubViews.Insert(index++, new OffsetLabel(AppEnvironment.Settings.AboutLinksTitle));
 
             // Edition buttons
             view.SubViews.Insert(index++, new LinearLayout(Orientation.Horizontal)
@@ -363,8 +363,8 @@ sealed class AboutPage : OptionsPage
                 MarginBottom = 5,
                 Spacing = 10,
                 Gravity = Gravity.Center,
-                InitSubViews = AppEnvironment.Settings.AboutButtons.Select(x =>
-                    new Button(x.Caption)
+                InitSubViews = AppEnvironment.Settings.AboutLinks.Select(x =>
+                    new Button(x.Title)
                     {
                         Width = 140,
                         Click = () => Platform.OpenURL(x.Target)

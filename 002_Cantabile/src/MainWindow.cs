@@ -466,7 +466,7 @@ static class MainWindow
         if (AppEnvironment.Settings != null && AppEnvironment.Settings.HelpLinks.Length != 0)
         {
             // Custom help links from the settings
-            yield return new Topten.GuiKit.Menu(AppEnvironment.Settings.HelpMenuTitle)
+            yield return new Topten.GuiKit.Menu(AppEnvironment.Settings.HelpLinksTitle)
             {
                 InitItems = AppEnvironment.Settings.HelpLinks.Select(link => new MenuItem(link.Title ?? Command(1410057326), (string)null)
                 {

@@ -35,13 +35,13 @@ internal abstract class ThemedLinearLayout : LinearLayout
             var theme = Application.DefaultTheme.GetClass<ThemeClass>(StringDecoder.GetString(1409981861));
             if (theme.Background.R * 0.299 + theme.Background.G * 0.587 + theme.Background.B * 0.114 < 127d)
             {
-                if (AppEnvironment.Settings?.DarkThemeLogo != null)
-                    return Image.FromFile(System.IO.Path.Combine(AppEnvironment.Settings.LogoFolder, AppEnvironment.Settings.DarkThemeLogo));
+                if (AppEnvironment.Settings?.WelcomeGraphicDark != null)
+                    return Image.FromFile(System.IO.Path.Combine(AppEnvironment.Settings.LogoFolder, AppEnvironment.Settings.WelcomeGraphicDark));
                 return new Image(StringDecoder.GetString(1409981874));
             }
 
-            if (AppEnvironment.Settings?.LightThemeLogo != null)
-                return Image.FromFile(System.IO.Path.Combine(AppEnvironment.Settings.LogoFolder, AppEnvironment.Settings.LightThemeLogo));
+            if (AppEnvironment.Settings?.WelcomeGraphicLight != null)
+                return Image.FromFile(System.IO.Path.Combine(AppEnvironment.Settings.LogoFolder, AppEnvironment.Settings.WelcomeGraphicLight));
             return new Image(StringDecoder.GetString(1409981900));
         }
 
