@@ -94,7 +94,7 @@ public class EditorMenu2 : EditorMenu
                 // Same order as the file picker: save the selection, run the dialog, restore the
                 // selection, then replace.
                 var saved = menu.GetEditor().Selection;
-                var dlg = new FolderDialog();
+                var dlg = new FileDialog();
                 if (DialogHelpers.PromptFolderDialog(dlg))
                 {
                     // Cancelling the dialog skips all of this, so the editor's selection and text

@@ -372,7 +372,7 @@ public sealed class ItemPickerDialog3 : Dialog
 	
 	void BrowseFolder()
 	{
-		var dlg = new FolderDialog()
+		var dlg = new FileDialog()
 		{
 			Title = Localizer.Translate(StringDecoder.GetString(1409912482), null),
 			Folder = folder,

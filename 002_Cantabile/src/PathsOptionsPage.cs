@@ -60,7 +60,7 @@ sealed class PathsOptionsPage : OptionsPage
                         {
                             Click = () =>
                             {
-                                var dlg = new FolderDialog();
+                                var dlg = new FileDialog();
                                 // The dialog starts at whatever is currently typed in the field,
                                 // even if that text was never applied.
                                 dlg.Folder = resourcePathField.Text;
@@ -99,7 +99,7 @@ sealed class PathsOptionsPage : OptionsPage
                         {
                             Click = () =>
                             {
-                                var dlg = new FolderDialog();
+                                var dlg = new FileDialog();
                                 dlg.Folder = wpfResourcePathField.Text;
                                 dlg.Title = Localizer.Translate(StringDecoder.GetString(1409947091), null);
                                 if (DialogHelpers.PromptFolderDialog(dlg))
@@ -134,7 +134,7 @@ sealed class PathsOptionsPage : OptionsPage
                         {
                             Click = () =>
                             {
-                                var dlg = new FolderDialog();
+                                var dlg = new FileDialog();
                                 dlg.Folder = winFormsResourcePathField.Text;
                                 dlg.Title = Localizer.Translate(StringDecoder.GetString(1409947124), null);
                                 if (DialogHelpers.PromptFolderDialog(dlg))
@@ -159,7 +159,7 @@ sealed class PathsOptionsPage : OptionsPage
                         {
                             Click = () =>
                             {
-                                var dlg = new FolderDialog();
+                                var dlg = new FileDialog();
                                 dlg.Folder = defaultResourcePathField.Text;
                                 dlg.Title = Localizer.Translate(StringDecoder.GetString(1409946657), null);
                                 if (DialogHelpers.PromptFolderDialog(dlg))
@@ -184,7 +184,7 @@ sealed class PathsOptionsPage : OptionsPage
                         {
                             Click = () =>
                             {
-                                var dlg = new FolderDialog();
+                                var dlg = new FileDialog();
                                 dlg.Folder = libraryPathField.Text;
                                 dlg.Title = Localizer.Translate(StringDecoder.GetString(1409946706), null);
                                 if (DialogHelpers.PromptFolderDialog(dlg))

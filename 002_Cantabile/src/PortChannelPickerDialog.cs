@@ -91,7 +91,7 @@ public sealed class FolderChooserDialog : Dialog
 
 	void HandleChooseFolder()
 	{
-		var dlg = new FolderDialog
+		var dlg = new FileDialog
 		{
 			Title = Cantabile.Locale.DiskFilePickerDlgChooseFolder,
 			Folder = _folder,

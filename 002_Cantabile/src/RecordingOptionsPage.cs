@@ -71,7 +71,7 @@ internal sealed class RecordingOptionsPage : OptionsPage
                                 {
                                     // The dialog opens with no starting folder, so it does not
                                     // begin at the folder that is currently typed in.
-                                    var dlg = new FolderDialog
+                                    var dlg = new FileDialog
                                     {
                                         Title = Localizer.Translate("Select Recording Folder", null)
                                     };

@@ -59,7 +59,7 @@ public sealed class RecordingSettingsDialog : Dialog
     /// </summary>
     void OnBrowse()
     {
-        var dlg = new FolderDialog();
+        var dlg = new FileDialog();
         dlg.Title = Localizer.Localize(StringDecoder.GetString2(1409996260), null);
         if (DialogHelpers.PromptFolderDialog(dlg))
         {

@@ -187,7 +187,7 @@ internal sealed class SystemOptionsPage : OptionsPage
 
 	void ChangeNewExtensionFolder()
 	{
-		var dlg = new FolderDialog()
+		var dlg = new FileDialog()
 		{
 			Title = Localizer.Localize("Select Extensions Folder", null)
 		};

@@ -114,7 +114,7 @@ public sealed class UpdateDialog
         var license = AppEnvironment.GetCurrentDocument();
         // Without a licence, an updates expiry or a release, the dialog stays in the up-to-date
         // state.
-        if (license == null || license.UpdatesExpiry == null || latest == null)
+        if (license == null || license.SubscriptionExpiry == null || latest == null)
             return;
 
         var publishTime = latest.ParseReleaseDate();
@@ -123,7 +123,7 @@ public sealed class UpdateDialog
 
         // A release published on or before the date the licence's updates expire is covered, so no
         // licence check is needed.
-        if (publishTime.Value <= TimeConverter.FromUnixMilliseconds(license.UpdatesExpiry.Value))
+        if (publishTime.Value <= TimeConverter.FromUnixMilliseconds(license.SubscriptionExpiry.Value))
             return;
 
         _updateAvailable = true;
