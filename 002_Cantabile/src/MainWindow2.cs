@@ -221,7 +221,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
 
     private void OnHotKeysChanged()
     {
-        m_hkTrigger.Enabled = AppHost.GetInstance().GetAppWideKeys().IsHotKeyTriggerEnabled();
+        m_hkTrigger.Enabled = AppHost.GetInstance().GetPluginEntryProvider().HasSystemWideBindings();
     }
 
     private void OnRackStateChanged(RackState state)
@@ -246,7 +246,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     protected override bool OnPreviewGlobalKeyEvent(Key e)
     {
         // Try app-wide keys (if there's a matching system-wide key then stop it from propogating to other apps)
-        if (e.Token != 0 && e.EventKind != KeyEventKind.Text && AppHost.GetInstance().GetAppWideKeys().ProcessAppWideKeys(e.EventKind == KeyEventKind.KeyDown, WindowScope.AnyWindow, e.Token))
+        if (e.Token != 0 && e.EventKind != KeyEventKind.Text && AppHost.GetInstance().GetPluginEntryProvider().DispatchKey(e.EventKind == KeyEventKind.KeyDown, WindowScope.AnyWindow, e.Token))
             return true;
 
         return base.OnPreviewGlobalKeyEvent(e);
@@ -260,7 +260,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     protected override bool OnPreviewKeyEvent(Key e)
     {
         // Try app-wide keys first
-        if (e.Token != 0 && e.EventKind != KeyEventKind.Text && AppHost.GetInstance().GetAppWideKeys().ProcessAppWideKeys(e.EventKind == KeyEventKind.KeyDown, WindowScope.MainWindow, e.Token))
+        if (e.Token != 0 && e.EventKind != KeyEventKind.Text && AppHost.GetInstance().GetPluginEntryProvider().DispatchKey(e.EventKind == KeyEventKind.KeyDown, WindowScope.MainWindow, e.Token))
             return true;
 
         // In main-window capture mode the on-screen keyboard sees the key before the quick
@@ -342,7 +342,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             return false;
 
         // Try app-wide keys
-        if (e.Token != 0 && e.EventKind != KeyEventKind.Text && AppHost.GetInstance().GetAppWideKeys().ProcessAppWideKeys(e.EventKind == KeyEventKind.KeyDown, WindowScope.SystemWide, e.Token))
+        if (e.Token != 0 && e.EventKind != KeyEventKind.Text && AppHost.GetInstance().GetPluginEntryProvider().DispatchKey(e.EventKind == KeyEventKind.KeyDown, WindowScope.SystemWide, e.Token))
             return true;
 
         return false;
@@ -409,10 +409,10 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             switch (m_KeyboardCaptureMode)
             {
                 case KeyboardCaptureMode.MainWindow:
-                    m_kbCapture.Kind = KeyboardHookKind.Main;
+                    m_kbCapture.Kind = KeyboardHookKind.None;
                     break;
                 case KeyboardCaptureMode.Application:
-                    m_kbCapture.Kind = KeyboardHookKind.Process;
+                    m_kbCapture.Kind = KeyboardHookKind.Application;
                     m_kbCapture.Enabled = true;
                     break;
                 case KeyboardCaptureMode.System:
