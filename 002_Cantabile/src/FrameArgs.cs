@@ -1,8 +1,8 @@
 /// <summary>
-/// A load in progress as the progress display sees it: documents, objects and plugins to load,
-/// how many are done, and the plugin being started.
+/// The progress of loading a set of documents: documents, objects and plugins counted, loaded
+/// and started, and the plugin loading now; shown by the progress overlay.
 /// </summary>
-internal interface FrameArgs
+public interface FrameArgs
 {
     int GetDocumentCount();
     int GetObjectCount();

@@ -12,13 +12,50 @@ using Topten.JsonKit;
 /// that holds it is its host; while the document runs, the object has a running module (its
 /// wiring path).
 /// </summary>
-public abstract class RoutableObject
+public abstract class RoutableObject : IJsonWriting
 {
+    /// <summary>
+    /// A document's objects are saved with their kind first, so the factory can make the right
+    /// class from the first key it reads.
+    /// </summary>
+    static RoutableObject()
+    {
+        Json.RegisterTypeFactory(typeof(RoutableObject), (reader, key) =>
+        {
+            if (key != "kind")
+                return null;
+
+            // An unknown kind name throws from Enum.Parse
+            return reader.ReadLiteral(literal =>
+            {
+                switch (Enum.Parse<RoutableObjectKind>((string)literal))
+                {
+                    case RoutableObjectKind.Plugin: return new PluginHost();
+                    case RoutableObjectKind.MediaPlayer: return new MediaPlayerRack();
+                    case RoutableObjectKind.InputPortProvider: return new RackInputPorts();
+                    case RoutableObjectKind.OutputPortProvider: return new OutputPorts();
+                    case RoutableObjectKind.RackHost: return new RackHost2();
+                }
+                return null;
+            });
+        });
+    }
+
+    void IJsonWriting.OnJsonWriting(IJsonWriter writer)
+    {
+        writer.WriteKey("kind");
+        writer.WriteStringLiteral(GetObjectKind().ToString());
+    }
+
     [Json("name")]
     string _name;
 
     [Json("color")]
     BasicColor _color;
+
+    readonly PrioritizedEvent _primaryImage = new PrioritizedEvent();
+    readonly PrioritizedEvent _secondaryImage = new PrioritizedEvent();
+    readonly PrioritizedEvent _icon = new PrioritizedEvent();
 
     [Json("wiringPositionX")]
     public double WiringPositionX = double.NaN;
@@ -56,29 +93,49 @@ public abstract class RoutableObject
             return;
         _name = value;
         OnNameChanged();
+        _primaryImage.Invoke();
         Notify();
     }
 
     protected virtual void OnNameChanged() { }
 
-    public BasicColor GetColor() => _color;
+    public virtual string GetDisplayName() => _name;
 
-    public void SetColor(BasicColor value)
+    public virtual string GetTitle() => GetDisplayName();
+
+    /// <summary>
+    /// Whether a port name is listed to the user.
+    /// </summary>
+    public virtual bool IsNameVisible(string name) => true;
+
+    public BasicColor Color
     {
-        if (_color == value)
-            return;
-        _color = value;
-        OnColorChanged();
-        Notify();
+        get => _color;
+        set
+        {
+            if (_color == value)
+                return;
+            _color = value;
+            OnColorChanged();
+            _icon.Invoke();
+            Notify();
+        }
     }
 
     protected virtual void OnColorChanged() { }
+
+    // Raised when the name (primary), the object's other shown text (secondary) or its colour
+    // (icon) change
+    public PrioritizedEvent GetPrimaryImage() => _primaryImage;
+    public PrioritizedEvent GetSecondaryImage() => _secondaryImage;
+    public PrioritizedEvent GetIcon() => _icon;
 
     /// <summary>
     /// Tells listeners that something shown of this object changed.
     /// </summary>
     protected void Notify()
     {
+        _secondaryImage.Invoke();
         Changed.Invoke();
     }
 
@@ -120,7 +177,7 @@ public abstract class RoutableObject
         _host = value;
     }
 
-    public ModuleBase GetWiringPath() => _wiringPath;
+    internal ModuleBase GetWiringPath() => _wiringPath;
 
     internal void SetWiringPath(ModuleBase value)
     {
@@ -131,12 +188,38 @@ public abstract class RoutableObject
 
     internal virtual bool IsActivelyProcessing() => true;
 
+    public virtual RunMode GetRunMode() => RunMode.Running;
+
+    public virtual bool IsSuspended() => false;
+
+    /// <summary>
+    /// Whether routes can leave this object, and whether routes can end at it.
+    /// </summary>
+    public virtual bool CanRoute() => false;
+    public virtual bool AcceptsInput() => false;
+
+    public virtual bool IsMediaPlayer() => false;
+
+    internal virtual bool CheckFeatureAllowed() => true;
+
+    public virtual string GetPrefix() => null;
+    public virtual bool HasInputPort(string name) => false;
+    public virtual bool IsRoutingBound() => false;
+    public virtual void SyncPluginData() { }
+
     public void SetActivity(ObjectActivity value)
     {
         _activity = value;
     }
 
     public ObjectActivity GetActivity() => _activity;
+
+    /// <summary>
+    /// An object the current state switches off is inactive; routes from or to it carry nothing.
+    /// </summary>
+    public bool IsActive() => _activity != ObjectActivity.Inactive;
+
+    public virtual LoadState GetLoadState() => LoadState.Loaded;
 
     public void StartRunning()
     {
@@ -167,10 +250,17 @@ public abstract class RoutableObject
         _host?.MarkModified(significant, source);
     }
 
+    // Ports: routes leave from the MIDI and audio port names (outputs) and end at the folder
+    // names (inputs); Find*PortName and Resolve*Name give the name a route uses, or null.
     public virtual IEnumerable<string> GetMidiPortNames(bool includePending) => Enumerable.Empty<string>();
     public virtual IEnumerable<string> GetAudioPortNames(bool includePending) => Enumerable.Empty<string>();
     public virtual IEnumerable<string> GetMidiFolderNames(bool includePending) => Enumerable.Empty<string>();
     public virtual IEnumerable<string> GetAudioFolderNames(bool includePending) => Enumerable.Empty<string>();
+    public virtual string FindMidiPortName(string name) => null;
+    public virtual string FindAudioPortName(string name) => null;
+    public virtual string ResolveMidiFolderName(string name) => null;
+    public virtual string ResolveAudioPortName(string name) => null;
+    public virtual IAudioDevice FindPort(bool isInput, bool midi, string name) => null;
 
     // The object's part in the document's life: load, save, states, reset and removal
     public virtual void OnLoad() { }
@@ -180,4 +270,11 @@ public abstract class RoutableObject
     public virtual void OnRemoved() { }
     public virtual void OnPreparingState() { }
     public virtual void OnRestoreUiState() { }
+    public virtual void ResetRouting() { }
+    public virtual void OnEnabled() { }
+    public virtual void OnDisabled() { }
+    public virtual void InitialActivate() { }
+    public virtual void InitialDeactivate() { }
+    protected virtual void OnDisposing() { }
+    protected virtual bool HasUnsavedState() => false;
 }
