@@ -19,8 +19,27 @@ namespace Cantabile
             return s_initializing;
         }
 
+        /// <summary>
+        /// The licence holder the main window's title names: that of the current licence (the one
+        /// the licence code has set as the current document); null while there is none.
+        /// </summary>
+        public static string LicenseeSecuredCheck => AppEnvironment.GetCurrentDocument()?.LicenseHolder;
+
+        [STAThread]
         static int Main(string[] args)
         {
+            // The command line: every argument is parsed before the first fault is reported
+            CommandLineOptions.Instance = new CommandLineOptions();
+            try
+            {
+                CommandLineOptions.Instance.ParseArguments(args);
+            }
+            catch (Exception x)
+            {
+                SharedSettingsChannel.Report(x.Message, null);
+                return 1;
+            }
+
             Console.Error.WriteLine("The start is not there yet: the main window's parts are still held out of the build.");
             return 1;
         }
