@@ -914,7 +914,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
 
         _Binding.GetStream().CommitPending();
 
-        // The list holds counts 0 to 17. Entry 17 is not a count: it opens LoopCountDialog so any
+        // The list holds counts 0 to 17. Entry 17 is not a count: it opens AmountDialog so any
         // count can be entered. If the dialog is cancelled, the loop count is left unchanged.
         var cmd = new ListPopup<int>(null);
 
@@ -933,10 +933,10 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         {
             if (newMode == 17)
             {
-                var dlg = new LoopCountDialog(_Binding.GetStream().GetLoopCount());
+                var dlg = new AmountDialog(_Binding.GetStream().GetLoopCount());
                 if (dlg.DoModal())
                 {
-                    _Binding.GetStream().SetLoopCount(dlg.GetLoopCount());
+                    _Binding.GetStream().SetLoopCount(dlg.GetAmount());
                     return;
                 }
             }
