@@ -1,7 +1,7 @@
 using System;
 using Topten.RichTextKit;
 using Topten.GuiKit;
-using Topten.GuiKit.Platform;
+using static Topten.GuiKit.Platform;
 
 /// <summary>
 /// Button with an optional popup arrow on its right edge, shown while the pointer rests on it or
@@ -156,12 +156,12 @@ public class DropDownButton : Topten.GuiKit.Button, IPathChecker
         }
 
         // Notify popup button
-        _popupButton.SetControlStateRecursive(ControlState.Activated, ActiveFocusPresence == Presence.None ? ControlState.None : ControlState.Activated);
+        _popupButton.SetControlStateRecursive(ControlState.Activated, ActiveFocusPresence == Presence.Absent ? ControlState.None : ControlState.Activated);
 
         // Update visibility
         SetPopupButtonVisible(
-            (MousePresence != Presence.None && _popupButtonIdleTimer == null) ||
-            ActiveFocusPresence != Presence.None
+            (MousePresence != Presence.Absent && _popupButtonIdleTimer == null) ||
+            ActiveFocusPresence != Presence.Absent
             );
     }
 
@@ -221,7 +221,7 @@ public class DropDownButton : Topten.GuiKit.Button, IPathChecker
     /// </summary>
     protected override void OnMousePresenceChanged()
     {
-        if (MousePresence != Presence.None)
+        if (MousePresence != Presence.Absent)
         {
             if (_popupButtonIdleTimer==null)
             {

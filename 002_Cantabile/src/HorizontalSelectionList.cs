@@ -201,7 +201,7 @@ internal class HorizontalSelectionList : Topten.GuiKit.ScrollView
 	protected override void OnFocusPresenceChanged()
 	{
 		base.OnFocusPresenceChanged();
-		if (ActiveFocusPresence == Topten.GuiKit.Presence.None)
+		if (ActiveFocusPresence == Topten.GuiKit.Presence.Absent)
 			ScrollCurrentIntoView();
 	}
 

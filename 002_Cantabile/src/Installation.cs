@@ -279,7 +279,7 @@ public class SpinnerNumberField : TextField
     {
         // Leaving the field rewrites the text in its normal form, e.g. "abc" with no tag becomes
         // "0" and "300" becomes "127".
-        if (ActiveFocusPresence == Presence.None)
+        if (ActiveFocusPresence == Presence.Absent)
         {
             SetValue(ParseValue());
         }

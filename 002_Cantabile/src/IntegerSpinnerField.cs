@@ -112,7 +112,7 @@ public class IntegerSpinnerField : TextField
     /// </summary>
     protected override void OnFocusPresenceChanged()
     {
-        if (ActiveFocusPresence == Presence.None)
+        if (ActiveFocusPresence == Presence.Absent)
         {
             SetIntValue(GetIntValue());
         }

@@ -71,7 +71,7 @@ internal sealed class IntegerSpinnerField2 : TextField
 
     protected override void OnFocusPresenceChanged()
     {
-        if (ActiveFocusPresence == Presence.None)
+        if (ActiveFocusPresence == Presence.Absent)
         {
             // When focus leaves, the text is rewritten in its standard form, and bad input is
             // replaced by the fallback value.

@@ -26,7 +26,7 @@ internal sealed class IntegerTextField : TextField
 
 	protected override void OnFocusPresenceChanged()
 	{
-		if (ActiveFocusPresence == Presence.Hidden)
+		if (ActiveFocusPresence == Presence.Absent)
 		{
 			// When focus leaves, the text is rewritten in the formatted form of its parsed value.
 			SetNumber(GetNumber());

@@ -137,7 +137,7 @@ public sealed class ItemSelectorPanel : BarLayout
     public void SelectItem(PageSelectorItem entry)
     {
         // Scrolls into view only while the panel's superview has focus presence.
-        SetSelected(entry, Superview.ActiveFocusPresence != Presence.None);
+        SetSelected(entry, Superview.ActiveFocusPresence != Presence.Absent);
     }
 
     public class TabButtonBase : Button

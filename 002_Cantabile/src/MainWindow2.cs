@@ -275,7 +275,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             return true;
 
         // Let onscreenkeyboard check for playing notes
-        if (GetKeyboardPanel().GetKeyboard().ActiveFocusPresence != Presence.None && m_View.GetEditView().GetKeyboard().HandleKeyEvent(e, false))
+        if (GetKeyboardPanel().GetKeyboard().ActiveFocusPresence != Presence.Absent && m_View.GetEditView().GetKeyboard().HandleKeyEvent(e, false))
             return true;
 
         return base.OnPreviewKeyEvent(e);

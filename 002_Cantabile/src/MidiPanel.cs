@@ -533,7 +533,7 @@ internal sealed class ChannelSelector : TextField
     {
         // When focus is lost, the text is parsed and written back. This turns free-form entry into
         // the standard format, or into the default value if it cannot be read.
-        if (ActiveFocusPresence == Presence.Off)
+        if (ActiveFocusPresence == Presence.Absent)
         {
             WriteValue(ReadValue());
         }

@@ -84,7 +84,7 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
     {
         // Re-asserts focus on the panel when the selection changes while it holds focus, so
         // command state queries see the new selection.
-        if (ActiveFocusPresence != Presence.None)
+        if (ActiveFocusPresence != Presence.Absent)
             OnChildFocus(this);
     }
 

@@ -323,7 +323,7 @@ public sealed class NumericSpinTextField : Topten.GuiKit.TextField
 	{
 		// On losing focus the text is reparsed and reformatted so what stays shown is clamped and
 		// in canonical form.
-		if (ActiveFocusPresence == Presence.Off)
+		if (ActiveFocusPresence == Presence.Absent)
 		{
 			if (IsMultiValued())
 				SetValues(GetValues());

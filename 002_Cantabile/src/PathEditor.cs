@@ -93,7 +93,7 @@ internal sealed class PathEditor : Topten.GuiKit.TextField
 
     protected override void OnFocusPresenceChanged()
     {
-        if (ActiveFocusPresence == Presence.None)
+        if (ActiveFocusPresence == Presence.Absent)
         {
             // The round trip tidies the typed text and clamps it to range when focus leaves.
             WriteValue(ReadValue());

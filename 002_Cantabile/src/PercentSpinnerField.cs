@@ -87,7 +87,7 @@ internal sealed class PercentSpinnerField : TextField
     /// </summary>
     protected override void OnFocusPresenceChanged()
     {
-        if (ActiveFocusPresence == Presence.None)
+        if (ActiveFocusPresence == Presence.Absent)
         {
             SetValue(GetValue());
         }

@@ -807,7 +807,7 @@ public sealed class PianoRollView : View
     {
         // Once focus is lost, no key-up will arrive, so every keyboard-played note is released
         // now, along with the sustain and length mode.
-        if (ActiveFocusPresence == Presence.None)
+        if (ActiveFocusPresence == Presence.Absent)
         {
             for (int i = 0; i < _keyFlags.Length; i++)
             {

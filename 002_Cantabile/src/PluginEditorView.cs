@@ -323,7 +323,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 		// Keys are forwarded only while this view is visible and focus is inside it.
 		if (!IsSuperVisibleAndEnabled)
 			return;
-		if (ActiveFocusPresence == Presence.NotPresent)
+		if (ActiveFocusPresence == Presence.Absent)
 			return;
 
 		if (!key.IsCancelled && nativeHandle is not null)
@@ -1141,7 +1141,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 	{
 		// Focus is moved into the plugin view or the list first so command state and dispatch see
 		// this panel as the target.
-		if (nativeView is not null && nativeView.ActiveFocusPresence == Presence.NotPresent)
+		if (nativeView is not null && nativeView.ActiveFocusPresence == Presence.Absent)
 		{
 			nativeView.TakeFocus(true);
 		}
@@ -1509,7 +1509,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 
 	protected override void OnFocusPresenceChanged()
 	{
-		bool focused = ActiveFocusPresence != Presence.NotPresent;
+		bool focused = ActiveFocusPresence != Presence.Absent;
 		if (focused != hasFocus)
 		{
 			hasFocus = focused;

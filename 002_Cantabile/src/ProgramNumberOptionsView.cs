@@ -213,7 +213,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
         // the focused one.
         if (listView != null)
         {
-            if (listView.ActiveFocusPresence == Presence.NoFocus)
+            if (listView.ActiveFocusPresence == Presence.Absent)
             {
                 listView.TakeFocus(true);
             }

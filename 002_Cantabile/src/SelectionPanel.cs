@@ -217,7 +217,7 @@ public class SelectionPanel : LinearLayout
             // Make sure panel is in the right state
             _DetailsView.TakeFocus(false);
             // With focus presence hidden the panel takes focus itself after the details view.
-            if (InactiveFocusPresence == Presence.Hide)
+            if (InactiveFocusPresence == Presence.Absent)
                 TakeFocus(false);
 
             new_pill.EnsureVisible();
@@ -412,7 +412,7 @@ public class SelectionPanel : LinearLayout
         {
             // The icon is shown only while the mouse is over the pill.
             if (_ArrowsPanel != null)
-                _ArrowsPanel.Visible = MousePresence != Presence.Hide;
+                _ArrowsPanel.Visible = MousePresence != Presence.Absent;
             base.OnMousePresenceChanged();
         }
 

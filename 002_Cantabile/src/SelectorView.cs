@@ -95,7 +95,7 @@ public sealed class SelectorView : TextField
 
     protected override void OnFocusPresenceChanged()
     {
-        if (ActiveFocusPresence == Topten.GuiKit.Presence.None)
+        if (ActiveFocusPresence == Topten.GuiKit.Presence.Absent)
         {
             // On losing focus, the text is normalized by parsing it and writing back the clamped
             // label.

@@ -301,7 +301,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
         _songList.EndUpdates();
         // The selection follows the last edit only when the list has focus, so a batch from
         // elsewhere does not move the cursor.
-        if (_songList.ActiveFocusPresence != Presence.None)
+        if (_songList.ActiveFocusPresence != Presence.Absent)
             _songList.UpdateSelectionToLastUpdate();
         ItemPickerDialog3.RefreshIfOpen();
     }

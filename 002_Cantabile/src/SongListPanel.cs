@@ -330,7 +330,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
         // Selection follows the last change only while the list has focus, so undo and redo
         // elsewhere do not move the selection.
         _virtualList.EndUpdates();
-        if (_virtualList.ActiveFocusPresence != Presence.None)
+        if (_virtualList.ActiveFocusPresence != Presence.Absent)
         {
             _virtualList.UpdateSelectionToLastUpdate();
         }

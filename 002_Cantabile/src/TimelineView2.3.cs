@@ -985,7 +985,7 @@ internal sealed partial class TimelineView2 : LinearLayout, IViewWithCustomZoom
     {
         // The caret hides while a handle has focus, with no tempo map, when the mouse is away, or
         // when the view has no active focus.
-        _caret.Gone = LocalFocus is TimelineHandle || _tempoMap == null || MousePresence == Presence.None || ActiveFocusPresence == Presence.None;
+        _caret.Gone = LocalFocus is TimelineHandle || _tempoMap == null || MousePresence == Presence.Absent || ActiveFocusPresence == Presence.Absent;
     }
 
     // Targeted invalidation

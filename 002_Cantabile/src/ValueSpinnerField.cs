@@ -129,7 +129,7 @@ sealed class ValueSpinnerField : TextField
 	/// </summary>
 	protected override void OnFocusPresenceChanged()
 	{
-		if (ActiveFocusPresence == Presence.None)
+		if (ActiveFocusPresence == Presence.Absent)
 			WriteValue(ReadValue());
 		base.OnFocusPresenceChanged();
 	}

@@ -4,7 +4,7 @@ using System;
 using System.Collections.Generic;
 using Cantabile.Gui.Binding;
 using Topten.GuiKit;
-using Topten.GuiKit.Platform;
+using static Topten.GuiKit.Platform;
 
 namespace Cantabile
 {

@@ -7,7 +7,7 @@ using Cantabile.Bindable;
 using Cantabile.Bindable.Live;
 using Cantabile.Dialogs;
 using Cantabile.Utils;
-using Topten.GuiKit.Platform;
+using static Topten.GuiKit.Platform;
 
 namespace Cantabile
 {

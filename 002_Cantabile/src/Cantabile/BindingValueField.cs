@@ -436,7 +436,7 @@ namespace Cantabile
 
 		protected override void OnFocusPresenceChanged()
 		{
-			if (ActiveFocusPresence == Presence.NotPresent)
+			if (ActiveFocusPresence == Presence.Absent)
 			{
 				// Reformats on focus loss so typed text is shown normalised and clamped.
 				if (AllowMultipleValues)

@@ -1,7 +1,7 @@
 using System.Linq;
 using Topten.RichTextKit;
 using Topten.GuiKit;
-using Topten.GuiKit.Platform;
+using static Topten.GuiKit.Platform;
 
 namespace Cantabile
 {

@@ -220,7 +220,7 @@ namespace Cantabile
 
                 // Content is focused only when neither content view already has inactive focus;
                 // otherwise the key reaches the base handler.
-                if (_setListGrid.InactiveFocusPresence == Presence.None && _racksContainer.InactiveFocusPresence == Presence.None)
+                if (_setListGrid.InactiveFocusPresence == Presence.Absent && _racksContainer.InactiveFocusPresence == Presence.Absent)
                 {
                     ContentTakeFocus(true);
                     return;

@@ -1134,7 +1134,7 @@ namespace Cantabile
         {
             // Moves focus into this editor before the menu opens. Command state and dispatch
             // follow the focused view, so the menu acts on this plugin.
-            if (_pluginNativeView != null && _pluginNativeView.ActiveFocusPresence == Presence.None)
+            if (_pluginNativeView != null && _pluginNativeView.ActiveFocusPresence == Presence.Absent)
                 _pluginNativeView.TakeFocus(true);
             else
                 _list?.TakeFocus(true);
@@ -2027,7 +2027,7 @@ namespace Cantabile
         // Track focus
         protected override void OnFocusPresenceChanged()
         {
-            var newHasFocus = ActiveFocusPresence != Presence.None;
+            var newHasFocus = ActiveFocusPresence != Presence.Absent;
             // The plugin is told about focus only on a real transition between having focus and
             // not having it.
             if (newHasFocus != _hasFocus)

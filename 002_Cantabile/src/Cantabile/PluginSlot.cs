@@ -2,7 +2,7 @@ using System;
 using System.Linq;
 using Topten.GuiKit;
 using Topten.GuiKit.Primitives;
-using Topten.GuiKit.Platform;
+using static Topten.GuiKit.Platform;
 using Cantabile.Core;
 using Cantabile.Racks;
 

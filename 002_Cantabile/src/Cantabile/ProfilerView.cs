@@ -4,7 +4,7 @@ using System.Linq;
 using Topten.GuiKit;
 using static Topten.GuiKit.ColumnHeaders;
 using Cantabile.Core;
-using Topten.GuiKit.VirtualList;
+using static Topten.GuiKit.VirtualList;
 
 namespace Cantabile
 {

@@ -274,7 +274,7 @@ namespace Cantabile
                 if ((ch >= '0' && ch <= '9') || ch == '-' || ch == '.')
                 {
                     // Bail if there's something in the on-screen keyboard
-                    if (MainWindow.Instance.KeyboardPanel.Keyboard.ActiveFocusPresence != Presence.None)
+                    if (MainWindow.Instance.KeyboardPanel.Keyboard.ActiveFocusPresence != Presence.Absent)
                         return false;
 
                     if (Text == "0")

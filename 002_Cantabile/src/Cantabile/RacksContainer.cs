@@ -314,7 +314,7 @@ namespace Cantabile
             if (_racksPanel.Gone || _songPanel.Gone)
                 return;
 
-            if (_songPanel.InactiveFocusPresence == Presence.Hidden)
+            if (_songPanel.InactiveFocusPresence == Presence.Absent)
             {
                 _songPanel.TakeFocus();
             }
@@ -346,7 +346,7 @@ namespace Cantabile
 
                 // With the rack panel visible but unfocused, the song panel counts as active
                 // unless the rack panel was the last one used.
-                if (_racksPanel.InactiveFocusPresence == Presence.Hidden && _lastActivePanel != _racksPanel)
+                if (_racksPanel.InactiveFocusPresence == Presence.Absent && _lastActivePanel != _racksPanel)
                     return _songPanel;
 
                 return _racksPanel;

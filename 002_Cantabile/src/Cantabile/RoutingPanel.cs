@@ -93,7 +93,7 @@ namespace Cantabile
         {
             // Focus is captured before the content swap because replacing the content view can
             // drop it.
-            bool CurrentlyFocused = InactiveFocusPresence != Presence.Hidden;
+            bool CurrentlyFocused = InactiveFocusPresence != Presence.Absent;
             this.ContentView = (_rackBase == null || !_rackBase.ViewAsRoutingDiagram) ? (View)_tablePanel : (View)_wiringPanel;
             if (CurrentlyFocused)
                 this.ContentView.TakeFocus();

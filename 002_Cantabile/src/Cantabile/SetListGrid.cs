@@ -347,7 +347,7 @@ namespace Cantabile
             _gridView.EndUpdates();
             // The selection follows the last change only when the grid has focus, so a change made
             // from elsewhere does not move the selection.
-            if (_gridView.ActiveFocusPresence != Topten.GuiKit.Presence.None)
+            if (_gridView.ActiveFocusPresence != Topten.GuiKit.Presence.Absent)
             {
                 _gridView.UpdateSelectionToLastUpdate();
             }

@@ -368,7 +368,7 @@ namespace Cantabile
             // The selection is restored only when the list has focus, so undo elsewhere does not
             // move it.
             _list.EndUpdates();
-            if (_list.ActiveFocusPresence != Presence.None)
+            if (_list.ActiveFocusPresence != Presence.Absent)
                 _list.UpdateSelectionToLastUpdate();
             SetListBuilderDialog.SetListChanged();
         }

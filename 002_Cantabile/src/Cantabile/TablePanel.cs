@@ -3,7 +3,7 @@ using System.Linq;
 using System.Collections.Generic;
 using Topten.GuiKit;
 using static Topten.GuiKit.ColumnHeaders;
-using Topten.GuiKit.VirtualList;
+using static Topten.GuiKit.VirtualList;
 using Topten.GuiKit.Primitives;
 using Cantabile.Gui;
 using Cantabile.Racks;

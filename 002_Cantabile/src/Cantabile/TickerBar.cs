@@ -241,7 +241,7 @@ namespace Cantabile
 
             // Focusing the clicked ticker first makes the Page Up/Page Down shortcuts shown in the
             // menu apply to it.
-            if (picker != null && picker.ActiveFocusPresence == Presence.None)
+            if (picker != null && picker.ActiveFocusPresence == Presence.Absent)
             {
                 picker.TakeFocus(true);
             }

@@ -571,7 +571,7 @@ namespace Obvolio
 				return true;
 
 			// Has the on-screen keyboard got focus?
-			if (KeyboardPanel.Keyboard.ActiveFocusPresence!=Presence.None && _mainWindowView.KeyboardPanel.Keyboard.HandleKeyEvent(key, false))
+			if (KeyboardPanel.Keyboard.ActiveFocusPresence!=Presence.Absent && _mainWindowView.KeyboardPanel.Keyboard.HandleKeyEvent(key, false))
 			{
 				return true;
 			}

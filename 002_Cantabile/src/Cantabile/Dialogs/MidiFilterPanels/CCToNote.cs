@@ -163,7 +163,7 @@ namespace Cantabile.Dialogs.MidiFilterPanels
             {
                 // Applying the value to itself when focus leaves rewrites the text in its
                 // normalized form. For example, "300" becomes "127" and "abc" becomes the label.
-                if (ActiveFocusPresence == Presence.None)
+                if (ActiveFocusPresence == Presence.Absent)
                     Value = Value;
 
                 base.OnFocusPresenceChanged();
