@@ -5,7 +5,7 @@ using static Topten.GuiKit.ColumnHeaders;
 
 /// <summary>
 /// Header row whose columns are either fixed-width (Weight 0) or share the leftover width in
-/// proportion to Weight. Listeners added through AddLayoutListener are told after every relayout.
+/// proportion to Weight. Listeners added through OnColumnLayoutChanged are told after every relayout.
 /// </summary>
 sealed class ColumnHeaderLayout : FrameLayout, ICounterSource, IColumnIndexed
 {
@@ -79,12 +79,12 @@ sealed class ColumnHeaderLayout : FrameLayout, ICounterSource, IColumnIndexed
 		_count = value;
 	}
 
-	public IList<Column> Columns() => _columns;
-	public void AddLayoutListener(Action handler)
+	public IList<Column> GetColumns() => _columns;
+	public void OnColumnLayoutChanged(Action handler)
 	{
 		_columnChanged += handler;
 	}
-	public void RemoveLayoutListener(Action handler)
+	public void RemoveOnColumnLayoutChanged(Action handler)
 	{
 		_columnChanged -= handler;
 	}

@@ -120,7 +120,7 @@ sealed class EditCommands2 : MenuCommandDispatcher
         var savedLayout = MainWindow2.Instance.GetViewLayout().SaveState(string.Empty, false);
         // The layout is saved before the swap and restored after it, because changing the edited
         // rack can rebuild the view layout.
-        m_Dock.ChangeEditRack(false, () =>
+        m_Dock.ReplaceRack(false, () =>
         {
             // The rack file is cleared first so the host holds the embedded clone instead of a
             // file reference.
@@ -176,7 +176,7 @@ sealed class EditCommands2 : MenuCommandDispatcher
 
 
         // Exactly one of rack file and embedded rack is set in the swap; the other is cleared.
-        m_Dock.ChangeEditRack(true, () =>
+        m_Dock.ReplaceRack(true, () =>
         {
             if (newRack != null)
             {

@@ -53,6 +53,12 @@ public abstract class RoutableObject : IJsonWriting
     [Json("color")]
     BasicColor _color;
 
+    /// <summary>
+    /// Unique among the objects of one document (given when the object is added).
+    /// </summary>
+    [Json("uniqueId")]
+    public int UniqueId;
+
     readonly PrioritizedEvent _primaryImage = new PrioritizedEvent();
     readonly PrioritizedEvent _secondaryImage = new PrioritizedEvent();
     readonly PrioritizedEvent _icon = new PrioritizedEvent();

@@ -393,7 +393,7 @@ public class ColumnLayoutView : View
             // Unregister from the old timer
             if (_countdownTimer != null)
             {
-                _countdownTimer.UnregisterStateChanged(CountdownTimerStateChanged);
+                _countdownTimer.RemoveOnColumnLayoutChanged(CountdownTimerStateChanged);
             }
 
             // Remember new timer
@@ -402,7 +402,7 @@ public class ColumnLayoutView : View
             // Register change handler with the new timer
             if (_countdownTimer != null)
             {
-                _countdownTimer.RegisterStateChanged(CountdownTimerStateChanged);
+                _countdownTimer.OnColumnLayoutChanged(CountdownTimerStateChanged);
                 InvalidateLayout();
             }
         }
@@ -427,14 +427,14 @@ public class ColumnLayoutView : View
             var colspan = t.ColumnSpan;
 
             // Too many columns?
-            if (col + colspan > _countdownTimer.GetTimingColumns().Count)
+            if (col + colspan > _countdownTimer.GetColumns().Count)
                 continue;
 
             // Work out column size
             int cx = 0;
             for (int j = 0; j < colspan; j++)
             {
-                cx += DpiContent.ToPixels(_countdownTimer.GetTimingColumns()[col++].Width);
+                cx += DpiContent.ToPixels(_countdownTimer.GetColumns()[col++].Width);
             }
 
             var bounds = new RectangleI(x, 0, cx, cyVisible).ApplyInsets(DpiContent.ToPixels(t.Margins));

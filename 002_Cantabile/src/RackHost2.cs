@@ -1,0 +1,396 @@
+using System;
+using System.Collections.Generic;
+using Cantabile;
+using Cantabile.Racks;
+using Topten.JsonKit;
+
+/// <summary>
+/// The object in a song or rack that hosts a rack: embedded (the rack is saved inside the
+/// document) or linked (the document names the rack's file and the rack is loaded from it). For
+/// each state of the document it keeps a RackRef: the rack state to load, and the host's run mode,
+/// solo and gain.
+/// </summary>
+public sealed class RackHost2 : RoutableObject, ISourceBundle, IObjectState<RackHost2.RackRef>, IJsonLoaded
+{
+    const long StateRackState = 1;
+    const long StateRunMode = 2;
+    const long StateSolo = 4;
+    const long StateSoloControl = 8;
+    const long StateGain = 16;
+    const long AllStates = 31;
+
+    [Json("rackFile")]
+    string _rackFile;
+
+    [Json("embeddedRack")]
+    AudioMidiRack _embeddedRack;
+
+    AudioMidiRack _linkedRack;
+
+    [Json("runMode")]
+    RunMode _runMode = RunMode.Running;
+
+    [Json("solo")]
+    bool _solo;
+
+    [Json("soloControl")]
+    bool _soloControl;
+
+    [Json("gain")]
+    float _gain = 1f;
+
+    [Json("sendBalance")]
+    float _sendBalance = 1f;
+
+    [Json("userNotes")]
+    string _notes;
+
+    [Json("stateManager", KeepInstance = true)]
+    ObjectStateCache<RackRef> _stateManager;
+
+    bool _rackActive;
+    bool _enabled = true;
+    int _songIndex = -1;
+    string _loadError;
+
+    public PrioritizedEvent TargetAttached = new PrioritizedEvent();
+    public PrioritizedEvent TargetDetached = new PrioritizedEvent();
+
+    public RackHost2()
+    {
+        _stateManager = new ObjectStateCache<RackRef>(this, StateRackState | StateRunMode, AllStates);
+    }
+
+    public override RoutableObjectKind GetObjectKind() => RoutableObjectKind.RackHost;
+
+    void IJsonLoaded.OnJsonLoaded(IJsonReader r)
+    {
+        Attach(_embeddedRack);
+    }
+
+    /// <summary>
+    /// The rack saved inside the document; null for a linked rack.
+    /// </summary>
+    public AudioMidiRack EmbeddedRack
+    {
+        get => _embeddedRack;
+        set
+        {
+            Detach(_embeddedRack);
+            _embeddedRack = value;
+            Attach(value);
+            Notify();
+        }
+    }
+
+    public bool HasEmbeddedRack() => _embeddedRack != null;
+
+    /// <summary>
+    /// The hosted rack: the embedded one, or the linked one once loaded.
+    /// </summary>
+    public AudioMidiRack GetRack() => _embeddedRack ?? _linkedRack;
+    public AudioMidiRack GetHostedRack() => GetRack();
+    public AudioMidiRack GetEditableRack() => GetRack();
+
+    void Attach(AudioMidiRack rack)
+    {
+        if (rack == null)
+            return;
+        rack.SetOwner(this);
+        rack.SetParentRack(this);
+        TargetAttached.Invoke();
+    }
+
+    void Detach(AudioMidiRack rack)
+    {
+        if (rack == null)
+            return;
+        if (rack.IsActive())
+            rack.Deactivate();
+        rack.SetParentRack(null);
+        rack.SetOwner(null);
+        TargetDetached.Invoke();
+    }
+
+    public string GetRackFile() => _rackFile;
+
+    /// <summary>
+    /// Links the host to a rack file (null for none); the rack is loaded when the host is active.
+    /// </summary>
+    public void SetRackFile(string path)
+    {
+        if (_rackFile == path)
+            return;
+        Detach(_linkedRack);
+        _linkedRack = null;
+        _rackFile = path;
+        if (path != null && _rackActive)
+            LoadRack(path);
+        Notify();
+    }
+
+    /// <summary>
+    /// Loads the linked rack from its file; a failure is kept as the host's load error.
+    /// </summary>
+    public void LoadRack(string path)
+    {
+        Detach(_linkedRack);
+        _linkedRack = null;
+        _rackFile = path;
+        _loadError = null;
+        try
+        {
+            var rack = new AudioMidiRack();
+            rack.LoadFile(path, null);
+            rack.SetFilePath(path);
+            _linkedRack = rack;
+            Attach(rack);
+        }
+        catch (Exception x)
+        {
+            _loadError = x.Message;
+        }
+        Notify();
+    }
+
+    /// <summary>
+    /// Swaps the hosted rack: the old one is made inactive, the change runs, and the new one takes
+    /// the old one's activity.
+    /// </summary>
+    public void ReplaceRack(bool significant, Action change)
+    {
+        bool active = _rackActive;
+        SetRackActive(false);
+        change();
+        SetRackActive(active);
+        MarkModified(significant, ModifySource.RackParentNotify);
+    }
+
+    public bool HasLoadError() => _loadError != null;
+    public string GetLoadError() => _loadError;
+
+    public bool IsRackLoaded() => GetRack() != null;
+    public bool IsRackActive() => _rackActive && GetRack() != null;
+
+    /// <summary>
+    /// A linked rack is loaded when its host first becomes active.
+    /// </summary>
+    public void SetRackActive(bool active)
+    {
+        if (active && GetRack() == null && _rackFile != null)
+            LoadRack(_rackFile);
+        _rackActive = active;
+        var rack = GetRack();
+        if (rack == null || rack.IsActive() == active)
+            return;
+        if (active)
+            rack.Activate();
+        else
+            rack.Deactivate();
+    }
+
+    /// <summary>
+    /// Lets go of a linked rack that is loaded but not active.
+    /// </summary>
+    public void Flush()
+    {
+        if (_rackActive || _linkedRack == null)
+            return;
+        Detach(_linkedRack);
+        _linkedRack = null;
+    }
+
+    public bool ContainsRack(RackHost2 host) => host == this || (GetRack() != null && GetRack().ContainsRack(host));
+    public bool ContainsRack(AudioMidiRack rack) => GetRack() == rack || (GetRack() != null && GetRack().ContainsRack(rack));
+
+    /// <summary>
+    /// The position in the routing diagram the host is put at when inserted.
+    /// </summary>
+    public void SetKeyRange(ValueRange position)
+    {
+        WiringPositionX = position.X;
+        WiringPositionY = position.Y;
+    }
+
+    // A song numbers its rack hosts by their place among its objects
+    public void SetSongIndex(int index) => _songIndex = index;
+    public int GetSongIndex() => _songIndex;
+
+    public void InitializeDefaults()
+    {
+        _runMode = RunMode.Running;
+        _soloControl = AppHost.GetInstance().DefaultSoloControlOn;
+    }
+
+    public void SetEnabled(bool enabled)
+    {
+        _enabled = enabled;
+        if (!enabled)
+            SetRackActive(false);
+    }
+
+    public bool IsEnabled() => _enabled;
+
+    public override RunMode GetRunMode() => _runMode;
+    public RunMode GetCurrentRunMode() => _runMode;
+
+    public void SetRunMode(RunMode mode)
+    {
+        if (_runMode == mode)
+            return;
+        _runMode = mode;
+        MarkModified(_stateManager.IsHidden(StateRunMode), ModifySource.RackParentNotify);
+        Notify();
+    }
+
+    public bool GetSolo() => _solo;
+
+    public void SetSolo(bool solo)
+    {
+        if (_solo == solo)
+            return;
+        _solo = solo;
+        MarkModified(_stateManager.IsHidden(StateSolo), ModifySource.RackParentNotify);
+        Notify();
+    }
+
+    public bool GetSoloControl() => _soloControl;
+
+    public void SetSoloControl(bool value)
+    {
+        if (_soloControl == value)
+            return;
+        _soloControl = value;
+        MarkModified(_stateManager.IsHidden(StateSoloControl), ModifySource.RackParentNotify);
+        Notify();
+    }
+
+    /// <summary>
+    /// The rack's gain: the hosted rack reads it from here (AudioMidiRack.GetGain).
+    /// </summary>
+    public float Gain
+    {
+        get => _gain;
+        set
+        {
+            if (_gain == value)
+                return;
+            _gain = value;
+            GetRack()?.SetGainValue(value);
+            MarkModified(_stateManager.IsHidden(StateGain), ModifySource.RackParentNotify);
+            Notify();
+        }
+    }
+
+    public float GetSendBalance() => _sendBalance;
+
+    public void SetSendBalance(float value)
+    {
+        _sendBalance = value;
+        Notify();
+    }
+
+    public string GetNotes() => _notes;
+
+    public PrioritizedEvent GetChangedEvent() => Changed;
+
+    /// <summary>
+    /// An embedded rack is saved with the document, so its changes modify the document.
+    /// </summary>
+    public bool HandlesChildModifications() => _embeddedRack != null;
+
+    public void NotifyStructureChanged()
+    {
+        GetDocument()?.MarkObjectChanged(this);
+    }
+
+    public override bool CanRoute() => true;
+    public override bool AcceptsInput() => true;
+
+    // States
+    public string GetId() => _rackFile ?? string.Format("rackHost{0}", UniqueId);
+
+    ISequence ISourceBundle.GetSequence() => _stateManager;
+
+    string ISourceBundle.GetName4() => GetName();
+
+    RackDocument ISourceBundle.GetStream() => GetDocument();
+
+    IEnumerable<IdNamePair> ISourceBundle.GetEntries()
+    {
+        yield return new IdNamePair(StateRackState, Localizer.Translate("Rack State", null));
+        yield return new IdNamePair(StateRunMode, Localizer.Translate("Run Mode", null));
+        yield return new IdNamePair(StateSolo, Localizer.Translate("Solo", null));
+        yield return new IdNamePair(StateSoloControl, Localizer.Translate("Solo Control", null));
+        yield return new IdNamePair(StateGain, Localizer.Translate("Gain", null));
+    }
+
+    string IObjectState<RackRef>.ObjectKindName => "RackHost";
+
+    RackRef IObjectState<RackRef>.SaveState(StateFlags flags)
+    {
+        return new RackRef
+        {
+            StateName = GetRack()?.GetCurrentState()?.GetName(),
+            runMode = _runMode,
+            solo = _solo,
+            soloControl = _soloControl,
+            gain = _gain,
+        };
+    }
+
+    void IObjectState<RackRef>.LoadState(RackRef state, StateFlags flags)
+    {
+        if (flags.Contains(StateRunMode))
+            _runMode = state.runMode;
+        if (flags.Contains(StateSolo))
+            _solo = state.solo;
+        if (flags.Contains(StateSoloControl))
+            _soloControl = state.soloControl;
+        if (flags.Contains(StateGain))
+            Gain = state.gain;
+        if (flags.Contains(StateRackState) && !string.IsNullOrEmpty(state.StateName) && GetRack() != null)
+        {
+            var rackState = GetRack().FindState(state.StateName);
+            if (rackState != null)
+                GetRack().LoadState(rackState, LoadMode.Instant, null);
+        }
+        Notify();
+    }
+
+    void IObjectState<RackRef>.MergeStates(RackRef dest, RackRef src, StateFlags flags)
+    {
+        if (flags.Contains(StateRackState))
+            dest.StateName = src.StateName;
+        if (flags.Contains(StateRunMode))
+            dest.runMode = src.runMode;
+        if (flags.Contains(StateSolo))
+            dest.solo = src.solo;
+        if (flags.Contains(StateSoloControl))
+            dest.soloControl = src.soloControl;
+        if (flags.Contains(StateGain))
+            dest.gain = src.gain;
+    }
+
+    void IObjectState<RackRef>.SetModified(bool flag)
+    {
+        GetDocument()?.MarkModified(flag, ModifySource.RackParentNotify);
+    }
+
+    /// <summary>
+    /// What a host restores when a state of its document loads.
+    /// </summary>
+    public sealed class RackRef : BehaviourSettings
+    {
+        [Json("stateName")]
+        public string StateName;
+        [Json("runMode")]
+        public RunMode runMode;
+        [Json("solo")]
+        public bool solo;
+        [Json("soloControl")]
+        public bool soloControl;
+        [Json("gain")]
+        public float gain;
+    }
+}
