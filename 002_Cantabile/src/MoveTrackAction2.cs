@@ -17,12 +17,12 @@ internal sealed class MoveTrackAction2 : UndoableAction<RackDocument>
 
     public override void Redo(RackDocument document)
     {
-        _target.GetOwnerList().Move(_fromIndex, _toIndex);
+        _target.GetWires().Move(_fromIndex, _toIndex);
     }
 
     public override void Undo(RackDocument document)
     {
         // For example, if Redo moved 2 to 5, Undo moves the item at 5 back to 2.
-        _target.GetOwnerList().Move(_toIndex, _fromIndex);
+        _target.GetWires().Move(_toIndex, _fromIndex);
     }
 }

@@ -117,7 +117,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 		_allObjects.onItemMoved = (source, dest) => OnObjectMoved(source, dest);
 		_guid = Guid.NewGuid().ToString();
 		_undoManager = new UndoManager<RackDocument>(this);
-		_undoManager.wja.AddAction(() => MarkModified(false, ModifySource.RackUndoManager), 0);
+		_undoManager.ChangedModified.AddAction(() => MarkModified(false, ModifySource.RackUndoManager), 0);
 		_allStates.onItemAdded = OnStateAdded;
 		_allStates.onItemRemoved = OnStateRemoved;
 		_allStates.onItemMoved = OnStateMoved;
@@ -196,7 +196,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 	{
 		PromptSaveCurrentState();
 
-		EnumerableExtensions2.ForEachItem2(GetObjects(), x => x.OnSaving());
+		EnumerableExtensions2.ForEachItem(GetObjects(), x => x.OnSaving());
 		_tracks.Initialize();
 
 		OnBeforeWrite();
@@ -229,7 +229,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 	void IJsonLoaded.OnJsonLoaded(IJsonReader reader)
 	{
 		// Resolve states
-		EnumerableExtensions2.ForEachItem2(_allStates, x => x.SetOwner(this));
+		EnumerableExtensions2.ForEachItem(_allStates, x => x.SetOwner(this));
 
 		// Get remembered state
 		string rememberedState = null;
@@ -243,13 +243,13 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 		// Without auto save, all states are locked
 		if (!_autoSaveStates)
 		{
-			EnumerableExtensions2.ForEachItem2(_allStates, x => x.SetLocked(true));
+			EnumerableExtensions2.ForEachItem(_allStates, x => x.SetLocked(true));
 		}
 
 		OnStatesReordered();
 
 		// Resolve all objects
-		EnumerableExtensions2.ForEachItem2(GetObjects(), x => x.OnAfterLoad());
+		EnumerableExtensions2.ForEachItem(GetObjects(), x => x.OnAfterLoad());
 		_tracks.MigrateLegacyData();
 		OnAfterLoad();
 
@@ -307,7 +307,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 			throw;
 		}
 
-		UpdateRouting();
+		RequestAudioUpdate();
 		OnAfterRun();
 	}
 
@@ -387,14 +387,14 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 	{
 		OnBeforeActivate();
 		_active = true;
-		EnumerableExtensions2.ForEachItem2(GetObjects(), x => x.OnRestoreUiState());
+		EnumerableExtensions2.ForEachItem(GetObjects(), x => x.OnRestoreUiState());
 		OnAfterActivate();
 	}
 
 	internal void Deactivate()
 	{
 		OnBeforeDeactivate();
-		EnumerableExtensions2.ForEachItem2(GetObjects(), x => x.OnPreparingState());
+		EnumerableExtensions2.ForEachItem(GetObjects(), x => x.OnPreparingState());
 		_active = false;
 		OnAfterDeactivate();
 		deactivated.Invoke();
@@ -416,7 +416,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 
 	internal void BeginProcessing()
 	{
-		UpdateRouting();
+		RequestAudioUpdate();
 		_processing = true;
 		CollectChanges();
 	}
@@ -480,15 +480,15 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 	/// </summary>
 	protected void CollectChanges()
 	{
-		EnumerableExtensions2.ForEachItem2(GetObjects(), x => { _changedObjects.Add(x); });
-		EnumerableExtensions2.ForEachItem2(EnumerateAllWires(), x => _changedWires.Add(x));
+		EnumerableExtensions2.ForEachItem(GetObjects(), x => { _changedObjects.Add(x); });
+		EnumerableExtensions2.ForEachItem(EnumerateAllWires(), x => _changedWires.Add(x));
 		QueueProcessing();
 	}
 
 	internal void MarkObjectChanged(RoutableObject ro)
 	{
 		UpdateObjectModes();
-		UpdateRouting();
+		RequestAudioUpdate();
 		_changedObjects.Add(ro);
 		QueueProcessing();
 	}
@@ -508,7 +508,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 
 	internal void MarkWireChanged(RoutableObject2 wire)
 	{
-		UpdateRouting();
+		RequestAudioUpdate();
 		_changedWires.Add(wire);
 		QueueProcessing();
 	}
@@ -553,7 +553,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 		{
 			if (ShouldRun(ro) != (ro.GetWiringPath() != null))
 			{
-				EnumerableExtensions2.ForEachItem2(ro.GetDependentWires(), x => changedWires.Add(x));
+				EnumerableExtensions2.ForEachItem(ro.GetDependentWires(), x => changedWires.Add(x));
 			}
 		}
 
@@ -663,7 +663,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 					var child = deferred[i];
 					if (_changedWires.Contains(child.GetState()) || _changedObjects.Contains(child.GetState().GetRoute()))
 					{
-						child.Discard();
+						child.Close();
 						child.GetState().SetWiringPath(null);
 						deferred.RemoveAt(i);
 						i--;
@@ -706,7 +706,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 		// Whatever is still deferred would loop, so it is discarded and never started.
 		foreach (var child in deferred)
 		{
-			child.Discard();
+			child.Close();
 			child.GetState().SetWiringPath(null);
 		}
 	}
@@ -974,7 +974,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 			var sequence = bundle.GetSequence();
 			foreach (RackState state in _allStates)
 			{
-				sequence.Add(state.GetId());
+				sequence.SaveState(state.GetId());
 			}
 		}
 	}
@@ -987,7 +987,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 			foreach (RackState state in _allStates)
 			{
 				if (!sequence.Contains(state.GetId()))
-					sequence.Add(state.GetId());
+					sequence.SaveState(state.GetId());
 			}
 		}
 	}
@@ -1026,7 +1026,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 
 	public RackState FindStateById(int programNumber)
 	{
-		return GetStateList().FirstOrDefault(x => x.GetProgramNumber() == programNumber);
+		return GetStateList().FirstOrDefault(x => x.GetBankedProgramNumber() == programNumber);
 	}
 
 	public IEnumerable<ISourceBundle> EnumerateBindables()
@@ -1139,7 +1139,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 			return;
 		}
 
-		string prefix = ProgramNumbers.Format(state.GetProgramNumber());
+		string prefix = ProgramNumbers.Format(state.GetBankedProgramNumber());
 		if (!string.IsNullOrWhiteSpace(prefix))
 			prefix = string.Format(StringDecoder.GetString2(1409934470), prefix);
 
@@ -1213,7 +1213,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 			return;
 
 		bool force = (flags & StateChangeFlags.Reload) == StateChangeFlags.Reload;
-		if (state != null && state.GetAlwaysReload())
+		if (state != null && state.IsResetOnLoad())
 			force = true;
 		if (_reapplyingState)
 			force = true;
@@ -1252,7 +1252,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 				using (AppLogger.VerboseScope(StringDecoder.GetString2(1409934530) + DescribeBindable(bindable) + StringDecoder.GetString2(1410061592)))
 				{
 					// A null state applies id zero for both ids.
-					bindable.GetSequence().Insert(_currentState == null ? 0L : _currentState.GetId(), _currentState == null ? 0L : _currentState.GetSecondaryId(), values, force);
+					bindable.GetSequence().Insert(_currentState == null ? 0L : _currentState.GetId(), _currentState == null ? 0L : _currentState.GetIdNonLinked(), values, force);
 				}
 			}
 
@@ -1294,7 +1294,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 		var state = GetStateForMode(LoadMode.Delayed);
 		if (state == null)
 			return null;
-		return ProgramNumbers.Format(state.GetProgramNumber());
+		return ProgramNumbers.Format(state.GetBankedProgramNumber());
 	}
 
 	public string GetCurrentStateVersion()
@@ -1382,7 +1382,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 
 	public int CountStatesWithId(long id)
 	{
-		return _allStates.Count(x => x.GetId() == id || x.GetSecondaryId() == id);
+		return _allStates.Count(x => x.GetId() == id || x.GetIdNonLinked() == id);
 	}
 
 	private void OnStateAdded(int index, RackState state)
@@ -1402,9 +1402,9 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 	private void OnStateRemoved(int index, RackState state)
 	{
 		if (CountStatesWithId(state.GetId()) == 0)
-			EnumerableExtensions2.ForEachItem2(EnumerateBindables(), x => x.GetSequence().Remove(state.GetId()));
-		if (state.GetSecondaryId() != 0L && CountStatesWithId(state.GetSecondaryId()) == 0)
-			EnumerableExtensions2.ForEachItem2(EnumerateBindables(), x => x.GetSequence().Remove(state.GetSecondaryId()));
+			EnumerableExtensions2.ForEachItem(EnumerateBindables(), x => x.GetSequence().Remove(state.GetId()));
+		if (state.GetIdNonLinked() != 0L && CountStatesWithId(state.GetIdNonLinked()) == 0)
+			EnumerableExtensions2.ForEachItem(EnumerateBindables(), x => x.GetSequence().Remove(state.GetIdNonLinked()));
 
 		if (!IsLoading())
 		{
@@ -1447,7 +1447,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 	{
 		if (_nextStateId < 0)
 		{
-			_nextStateId = _allStates.Count == 0 ? 1L : _allStates.Max(x => Math.Max(x.GetId(), x.GetSecondaryId())) + 1L;
+			_nextStateId = _allStates.Count == 0 ? 1L : _allStates.Max(x => Math.Max(x.GetId(), x.GetIdNonLinked())) + 1L;
 		}
 	}
 
@@ -1463,19 +1463,19 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 	/// </summary>
 	internal void AssignNewStateIds(RackState state)
 	{
-		state.SetSecondaryId(AllocateStateId());
-		EnumerableExtensions2.ForEachItem2(EnumerateBindables(), x => x.GetSequence().MoveItem(state.GetId(), state.GetSecondaryId()));
+		state.SetIdNonLinked(AllocateStateId());
+		EnumerableExtensions2.ForEachItem(EnumerateBindables(), x => x.GetSequence().MoveItem(state.GetId(), state.GetIdNonLinked()));
 	}
 
 	internal void ClearStateIds(RackState state)
 	{
-		EnumerableExtensions2.ForEachItem2(EnumerateBindables(), x => x.GetSequence().SwapItems(state.GetId(), state.GetSecondaryId()));
-		state.SetSecondaryId(0L);
+		EnumerableExtensions2.ForEachItem(EnumerateBindables(), x => x.GetSequence().SwapItems(state.GetId(), state.GetIdNonLinked()));
+		state.SetIdNonLinked(0L);
 	}
 
 	private void CopyStateValues(long from, long to)
 	{
-		EnumerableExtensions2.ForEachItem2(EnumerateBindables(), x => x.GetSequence().CopyItem(from, to));
+		EnumerableExtensions2.ForEachItem(EnumerateBindables(), x => x.GetSequence().CopyItem(from, to));
 	}
 
 	/// <summary>
@@ -1487,7 +1487,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 	{
 		bool shared = CountStatesWithId(state.GetId()) > 1;
 		var copy = Json.Clone(state);
-		copy.SetProgramNumber(programNumber);
+		copy.SetBankedProgramNumber(programNumber);
 
 		var regex = new Regex(StringDecoder.GetString2(1409934555), RegexOptions.IgnoreCase);
 		var match = regex.Match(copy.GetName());
@@ -1522,10 +1522,10 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 		// primary id.
 		if (shared)
 		{
-			if (copy.GetSecondaryId() != 0L)
+			if (copy.GetIdNonLinked() != 0L)
 			{
-				copy.SetSecondaryId(AllocateStateId());
-				CopyStateValues(state.GetSecondaryId(), copy.GetSecondaryId());
+				copy.SetIdNonLinked(AllocateStateId());
+				CopyStateValues(state.GetIdNonLinked(), copy.GetIdNonLinked());
 			}
 		}
 		else
@@ -1549,14 +1549,14 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 
 		var state = new RackState(copy==null ? AllocateStateId() : copy.GetId(), strName, programNumber);
 		state.SetLocked(locked);
-		state.SetAlwaysReload(alwaysReload);
+		state.SetResetOnLoad(alwaysReload);
 
 		_undoManager.Execute(new IndexedItemCommand(false, _allStates.Count, state));
 
 		if (copy==null)
 		{
 			// No copy, start from the current values
-			state.Initialize();
+			state.Capture();
 			SetCurrentState(state);
 			SetEmbeddedRacksActive(false);
 		}
@@ -1571,7 +1571,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 
 	public void DeleteState(RackState state)
 	{
-		if (!state.CanDelete())
+		if (!state.IsReferenced())
 			return;
 		_undoManager.Execute(new MoveTrackAction(state));
 	}
@@ -1618,7 +1618,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 
 	public void ChangeStateAppearance(RackState state, string name, int programNumber, bool alwaysReload, BasicColor color)
 	{
-		if (state.GetName() == name && state.GetProgramNumber() == programNumber && state.GetAlwaysReload() == alwaysReload && state.GetColor() == color)
+		if (state.GetName() == name && state.GetBankedProgramNumber() == programNumber && state.IsResetOnLoad() == alwaysReload && state.GetColor() == color)
 			return;
 		_undoManager.Execute(new ItemPropertyAction(state, name, programNumber, alwaysReload, color));
 	}
@@ -1639,7 +1639,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 		// Save the current state before it becomes locked
 		if (locked && GetCurrentState() != null)
 		{
-			if (GetCurrentState().GetId() == id || GetCurrentState().GetSecondaryId() == id)
+			if (GetCurrentState().GetId() == id || GetCurrentState().GetIdNonLinked() == id)
 				PromptSaveCurrentState();
 		}
 
@@ -1656,7 +1656,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 
 	public void SetStateOrder(RackState state, int order)
 	{
-		_undoManager.Execute(new ValueRestoreAction(state, order));
+		_undoManager.Execute(new ItemPropertyAction(state, state.GetName(), order, state.IsResetOnLoad(), state.GetColor()));
 	}
 
 	public void SetStateColor(RackState state, BasicColor color)
@@ -1683,8 +1683,8 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 		foreach (RackState state in _allStates)
 		{
 			ret.Add(state.GetId());
-			if (state.GetSecondaryId() != 0L)
-				ret.Add(state.GetSecondaryId());
+			if (state.GetIdNonLinked() != 0L)
+				ret.Add(state.GetIdNonLinked());
 		}
 		return ret;
 	}
@@ -1905,8 +1905,8 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 	{
 		if (removeClips)
 		{
-			EnumerableExtensions2.ForEachItem2(indices.Select(i => GetObjects()[i]).OfType<IBlockProvider>(), x => GetBindingManager().RemoveClipsByName(x.GetBlock().Title()));
-			EnumerableExtensions2.ForEachItem2(indices.SelectMany(i => GetObjects()[i].GetWires()).Where(x => !string.IsNullOrEmpty(x.GetName())).OfType<IBlockProvider>(), x =>
+			EnumerableExtensions2.ForEachItem(indices.Select(i => GetObjects()[i]).OfType<IBlockProvider>(), x => GetBindingManager().RemoveClipsByName(x.GetBlock().Title()));
+			EnumerableExtensions2.ForEachItem(indices.SelectMany(i => GetObjects()[i].GetWires()).Where(x => !string.IsNullOrEmpty(x.GetName())).OfType<IBlockProvider>(), x =>
 			{
 				GetBindingManager().RemoveClipsByName(x.GetBlock().Title());
 			});
@@ -1956,7 +1956,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 
 	public void MoveWire(RoutableObject ro, int from, int to)
 	{
-		_undoManager.Execute(new MoveWireAction(ro, from, to));
+		_undoManager.Execute(new MoveTrackAction2(ro, from, to));
 	}
 
 	/// <summary>
@@ -2010,7 +2010,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 	{
 		foreach (var host in GetObjects().OfType<RackHost2>())
 		{
-			if (NameMatcher.Matches(GetFilePath(), rack.GetRackFile()))
+			if (NameMatcher.NameEquals(GetFilePath(), rack.GetRackFile()))
 				return true;
 			if (host.ContainsRack(rack))
 				return true;
@@ -2030,7 +2030,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 
 	public RackHost2 FindEmbeddedRack(string name)
 	{
-		return GetEmbeddedRacks().FirstOrDefault(x => NameMatcher.Matches(x.GetRackFile(), name));
+		return GetEmbeddedRacks().FirstOrDefault(x => NameMatcher.NameEquals(x.GetRackFile(), name));
 	}
 
 	public IEnumerable<RackHost2> GetActiveEmbeddedRacks()
@@ -2121,7 +2121,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 		void Collect(RackDocument rack)
 		{
 			plugins.AddRange(rack.GetObjects().OfType<PluginHost>());
-			EnumerableExtensions2.ForEachItem2(rack.GetObjects().OfType<RackHost2>().Where(x => x.GetRack() != null), x => Collect(x.GetRack()));
+			EnumerableExtensions2.ForEachItem(rack.GetObjects().OfType<RackHost2>().Where(x => x.GetRack() != null), x => Collect(x.GetRack()));
 		}
 	}
 
@@ -2612,7 +2612,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 
 	public void SetSelectionForObject(IToggleable target, bool selected)
 	{
-		EnumerableExtensions2.ForEachItem2(GetObjects().OfType<IToggleable>(), x => x.SetSelected(x == target && selected));
+		EnumerableExtensions2.ForEachItem(GetObjects().OfType<IToggleable>(), x => x.SetSelected(x == target && selected));
 	}
 
 	/// <summary>

@@ -105,14 +105,15 @@ public sealed class RackState
     }
 
     /// <summary>
-    /// Unmaps this id in every bundle first. If the id is shared, it is then mapped to this state's
-    /// own unlinked id, which is allocated once and reused on later calls.
+    /// Drops this state's own unlinked values in every bundle first. If the id is shared, the
+    /// shared values are then copied to this state's own unlinked id, which is allocated once and
+    /// reused on later calls.
     /// </summary>
     internal void Detach()
     {
         EnumerableExtensions2.ForEachItem<ISourceBundle>(GetOwner().EnumerateBindables(), (bundle) =>
         {
-            bundle.GetStateIdMap().Unmap(m_Id);
+            bundle.GetSequence().Remove(m_IdNonLinked);
         });
         if (IsReferenced())
         {
@@ -143,6 +144,20 @@ public sealed class RackState
 
     void MapNonLinkedId(ISourceBundle bundle)
     {
-        bundle.GetStateIdMap().Map(m_Id, m_IdNonLinked);
+        bundle.GetSequence().CopyItem(m_Id, m_IdNonLinked);
+    }
+
+    /// <summary>
+    /// Saves the live values of the owner's objects into this state, under its shared id and its
+    /// own unlinked id.
+    /// </summary>
+    public void Capture()
+    {
+        EnumerableExtensions2.ForEachItem<ISourceBundle>(GetOwner().EnumerateBindables(), (bundle) =>
+        {
+            bundle.GetSequence().SaveState(m_Id);
+            if (m_IdNonLinked != 0)
+                bundle.GetSequence().SaveState(m_IdNonLinked);
+        });
     }
 }

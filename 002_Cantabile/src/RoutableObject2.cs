@@ -303,7 +303,7 @@ public abstract class RoutableObject2 : IJsonWriting, INamedItem, IBlockProvider
     internal void NotifyChanged()
     {
         Changed.Invoke();
-        GetRoute()?.GetDocument()?.OnObjectChanged(this);
+        GetRoute()?.GetDocument()?.MarkWireChanged(this);
     }
 
     void MarkWireChanged()
@@ -370,7 +370,7 @@ public abstract class RoutableObject2 : IJsonWriting, INamedItem, IBlockProvider
         {
             sb.Append(Localizer.Translate("Rack:", null));
             first = false;
-            string rackName = GetRoute().ProcessName;
+            string rackName = GetRoute().GetName();
             if (!string.IsNullOrEmpty(rackName))
             {
                 sb.AppendFormat("({0})", rackName);
@@ -588,7 +588,7 @@ public abstract class RoutableObject2 : IJsonWriting, INamedItem, IBlockProvider
 
     bool MatchesTarget(RoutableObject obj)
     {
-        return obj.GetKind() == GetTargetKind() && obj.GetName() == GetTargetName();
+        return obj.GetObjectKind() == GetTargetKind() && obj.GetName() == GetTargetName();
     }
 
     public sealed class ResolvedState
