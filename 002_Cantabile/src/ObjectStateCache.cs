@@ -274,7 +274,7 @@ internal sealed class ObjectStateCache<T> : LongValueRegistry, ISequence where T
 
     public void MoveItem(long objectId, long destWithNoData)
     {
-        RemoveState(destWithNoData);
+        Remove(destWithNoData);
 
         // With no non-linked flags, the move only clears the destination and copies nothing.
         if (nonLinkedBehaviours.HasNoBehaviour())
@@ -308,7 +308,7 @@ internal sealed class ObjectStateCache<T> : LongValueRegistry, ISequence where T
         target.MergeStates(dest, src, nonLinkedBehaviours);
 
         // Cleanup
-        RemoveState(sourceId);
+        Remove(sourceId);
     }
 
     public void ReplaceAll(HashSet<long> oldObjectIds)
@@ -356,7 +356,7 @@ internal sealed class ObjectStateCache<T> : LongValueRegistry, ISequence where T
         }
         // The new copy is built before the old state is released. When the same object is passed
         // back in, it is read before it is removed.
-        RemoveState(objectId);
+        Remove(objectId);
         states[objectId] = s;
     }
 

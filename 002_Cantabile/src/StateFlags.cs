@@ -11,6 +11,58 @@ public sealed class StateFlags
     long _mask;
     HashSet<long> _indexed = new HashSet<long>();
 
+    public StateFlags()
+    {
+    }
+
+    public StateFlags(IEnumerable<long> behaviours)
+    {
+        SetBehaviourStates(behaviours);
+    }
+
+    // A single bit goes in the mask; any other id is an indexed behaviour
+    static bool IsBit(long behaviour) => behaviour != 0 && (behaviour & (behaviour - 1)) == 0;
+
+    public void SetBehaviourState(long behaviour, bool set)
+    {
+        if (IsBit(behaviour))
+            _mask = set ? _mask | behaviour : _mask & ~behaviour;
+        else if (set)
+            _indexed.Add(behaviour);
+        else
+            _indexed.Remove(behaviour);
+    }
+
+    public bool GetBehaviourState(long behaviour) => Contains(behaviour);
+
+    public void SetBehaviourStates(IEnumerable<long> behaviours)
+    {
+        foreach (var b in behaviours)
+            SetBehaviourState(b, true);
+    }
+
+    public void ClearBehaviourStates(IEnumerable<long> behaviours)
+    {
+        foreach (var b in behaviours)
+            SetBehaviourState(b, false);
+    }
+
+    public bool HasNoBehaviour() => _mask == 0 && _indexed.Count == 0;
+
+    /// <summary>
+    /// A copy limited to the plain behaviours a snapshot saved (its SavedBehaviour mask).
+    /// </summary>
+    public StateFlags Clone(long savedBehaviour)
+    {
+        return new StateFlags { _mask = _mask & savedBehaviour, _indexed = new HashSet<long>(_indexed) };
+    }
+
+    public void Merge(StateFlags other)
+    {
+        _mask |= other._mask;
+        _indexed.UnionWith(other._indexed);
+    }
+
     public void Add(long behaviour)
     {
         _mask |= behaviour;
