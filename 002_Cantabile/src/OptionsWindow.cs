@@ -83,7 +83,7 @@ sealed class OptionsWindow : OptionsDialog
                 new AudioSettingsPage(),
                 new ListOptionsPage(),
                 new MidiOptionsPage(),
-                new IvOptionsPage(),
+                new Cantabile.Options.PluginsPage(),
             };
             Title = string.Format(Localizer.Translate(StringDecoder.GetString(1409956258), null), AppEnvironment.documentsFolderName);
             return;
@@ -96,7 +96,7 @@ sealed class OptionsWindow : OptionsDialog
             new AudioSettingsPage(),
             new ListOptionsPage(),
             new MidiOptionsPage(),
-            new IvOptionsPage(),
+            new Cantabile.Options.PluginsPage(),
             new StartupOptionsPage(),
             new PathsOptionsPage(),
             new PlaybackOptionsPage(),
@@ -111,7 +111,7 @@ sealed class OptionsWindow : OptionsDialog
         {
             // Feature pages are inserted in front of an existing page so they keep their place in
             // the order whichever features are on.
-            pages.Insert(EnumerableExtensions.FindIndex(pages, x => x is IvOptionsPage), new MidiClockOptionsPage());
+            pages.Insert(EnumerableExtensions.FindIndex(pages, x => x is Cantabile.Options.PluginsPage), new MidiClockOptionsPage());
         }
 
         if (AppEnvironment.IsFormatEnabled(FeatureFlag.Recording))

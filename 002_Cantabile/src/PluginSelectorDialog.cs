@@ -1027,7 +1027,7 @@ public sealed class PluginSelectorDialog : Dialog
 
     void OnClickShowOptions(MenuItem item)
     {
-        OptionsWindow.ShowOptions(typeof(IvOptionsPage), null, false);
+        OptionsWindow.ShowOptions(typeof(Cantabile.Options.PluginsPage), null, false);
         // Options may change the search or presets paths, so the folder tree is rebuilt.
         _folderList = null;
         UpdateSelections();
