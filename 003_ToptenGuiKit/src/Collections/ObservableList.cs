@@ -99,6 +99,32 @@ namespace Topten.GuiKit
             return true;
         }
 
+        /// <summary>
+        /// Removes the items that match, each with its events, as one batch
+        /// </summary>
+        /// <returns>The number removed</returns>
+        public int RemoveAll(Predicate<T> match)
+        {
+            int count = 0;
+            StartUpdate();
+            try
+            {
+                for (int i = _list.Count - 1; i >= 0; i--)
+                {
+                    if (match(_list[i]))
+                    {
+                        RemoveAt(i);
+                        count++;
+                    }
+                }
+            }
+            finally
+            {
+                EndUpdate();
+            }
+            return count;
+        }
+
         public void Clear()
         {
             StartUpdate();

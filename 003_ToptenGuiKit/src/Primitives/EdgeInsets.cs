@@ -46,6 +46,11 @@ namespace Topten.GuiKit
 
         public Vector TopLeft => new Vector(Left, Top);
 
+        /// <summary>
+        /// The same inset on every edge
+        /// </summary>
+        public static implicit operator EdgeInsets(double all) => new EdgeInsets(all);
+
         public static EdgeInsets operator +(EdgeInsets a, EdgeInsets b) => new EdgeInsets(a.Left + b.Left, a.Top + b.Top, a.Right + b.Right, a.Bottom + b.Bottom);
         public static EdgeInsets operator *(EdgeInsets a, double b) => new EdgeInsets(a.Left * b, a.Top * b, a.Right * b, a.Bottom * b);
         public static bool operator ==(EdgeInsets a, EdgeInsets b) => a.Left == b.Left && a.Top == b.Top && a.Right == b.Right && a.Bottom == b.Bottom;
