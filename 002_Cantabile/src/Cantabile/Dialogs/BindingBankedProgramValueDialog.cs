@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Linq;
 using Topten.GuiKit;
 using Cantabile.Core;
+using static Cantabile.Translation;
 
 namespace Cantabile.Dialogs
 {

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using Topten.GuiKit;
 using Cantabile.Core;
+using static Cantabile.Translation;
 
 namespace Cantabile.Dialogs
 {

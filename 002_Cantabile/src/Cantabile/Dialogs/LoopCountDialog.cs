@@ -1,4 +1,5 @@
 using Topten.GuiKit;
+using static Cantabile.Translation;
 
 namespace Cantabile.Dialogs
 {

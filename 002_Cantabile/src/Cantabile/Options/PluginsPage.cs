@@ -6,6 +6,7 @@ using Cantabile.Dialogs;
 using Cantabile.Utils;
 using Cantabile.Core;
 using Topten.GuiKit.DataTransfer;
+using static Cantabile.Translation;
 
 namespace Cantabile.Options
 {

@@ -3,6 +3,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Topten.GuiKit;
+using static Cantabile.Translation;
 
 namespace Cantabile.Dialogs.MidiFilterPanels
 {

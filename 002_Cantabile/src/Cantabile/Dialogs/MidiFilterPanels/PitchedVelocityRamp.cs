@@ -1,6 +1,7 @@
 using System;
 using Cantabile.Core;
 using Topten.GuiKit;
+using static Cantabile.Translation;
 
 namespace Cantabile.Dialogs.MidiFilterPanels
 {
