@@ -398,8 +398,9 @@ namespace Topten.GuiKit
         /// <summary>
         /// List of subviews
         /// </summary>
-        public IEnumerable<View> InitSubViews
+        public IList<View> InitSubViews
         {
+            get => _subViews;
             set
             {
                 // Each view is removed through the list events first, so onItemRemoved detaches it
