@@ -116,14 +116,14 @@ internal sealed class GridSettingsDialog : Dialog
                             ColumnSpan = 2,
                             FormatItem = (GridLayoutDirection g) =>
                             {
-                                // Any value other than Horizontal is labelled vertical.
-                                if (g != GridLayoutDirection.Horizontal)
+                                // Any value other than across then down is labelled vertical.
+                                if (g != GridLayoutDirection.AcrossThenDown)
                                 {
                                     return Localizer.Translate("vertical", null);
                                 }
                                 return Localizer.Translate("horizontal", null);
                             },
-                            LoadItems = new GridLayoutDirection[] { GridLayoutDirection.Vertical, GridLayoutDirection.Horizontal },
+                            LoadItems = new GridLayoutDirection[] { GridLayoutDirection.DownThenAcross, GridLayoutDirection.AcrossThenDown },
                             SelectionChanged = UpdateSong
                         },
                     }

@@ -144,7 +144,7 @@ public sealed class HexEditDialog : Dialog
         catch (Exception x)
         {
             AppLogger.LogError("Failed to read file", x);
-            MessageBox.Show(x.Message, MessageBox.Button.OK, MessageBox.Icon.Information);
+            MessageBox.Show(x.Message, MessageBox.Button.Ok, MessageBox.Icon.Information);
         }
     }
 
