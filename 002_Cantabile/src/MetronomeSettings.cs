@@ -20,7 +20,7 @@ sealed class MetronomeSettings : ActivatableHandle
     {
         // Property ids 0, 1 and 2 are enabled, time signature and tempo; the cached field is
         // updated before the native call.
-        SetProperty(0, _enabled = value);
+        InvokeNative(0, _enabled = value);
     }
 
     public TileSize GetTimeSignature()
@@ -32,7 +32,7 @@ sealed class MetronomeSettings : ActivatableHandle
     {
         _timeSignature = value;
         // Time signature is sent in packed form.
-        SetProperty(1, value.Pack());
+        InvokeNative(1, value.Pack());
     }
 
     public double GetTempo()
@@ -42,6 +42,6 @@ sealed class MetronomeSettings : ActivatableHandle
 
     public void SetTempo(double value)
     {
-        SetProperty(2, _tempo = value);
+        InvokeNative(2, _tempo = value);
     }
 }

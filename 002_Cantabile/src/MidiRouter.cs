@@ -21,7 +21,7 @@ public sealed class MidiRouter : ActivatableHandle, IHandleSource
     {
         // The field is assigned before the native call runs, so GetTarget returns the new value
         // even if that call throws.
-        oap(1, HandleExtensions.ToHandle(m_target = value));
+        InvokeNative(1, HandleExtensions.ToHandle(m_target = value));
     }
 
     public bool GetEnabled()
@@ -31,7 +31,7 @@ public sealed class MidiRouter : ActivatableHandle, IHandleSource
 
     public void SetEnabled(bool value)
     {
-        oap(2, m_enabled = value);
+        InvokeNative(2, m_enabled = value);
     }
 
     public TileSize GetClockSettings()
@@ -44,7 +44,7 @@ public sealed class MidiRouter : ActivatableHandle, IHandleSource
         m_clockSettings = value;
         // Level goes in the high 16 bits and Stride in the low 16, so bits above 16 in either are
         // dropped. Level 3, Stride 4 sends 0x00030004.
-        oap(3, (int)((m_clockSettings.Level << 16) & 0xFFFF0000L) | (m_clockSettings.Stride & 0xFFFF));
+        InvokeNative(3, (int)((m_clockSettings.Level << 16) & 0xFFFF0000L) | (m_clockSettings.Stride & 0xFFFF));
     }
 
     public MidiClockSensitivity GetSensitivity()
@@ -54,7 +54,7 @@ public sealed class MidiRouter : ActivatableHandle, IHandleSource
 
     public void SetSensitivity(MidiClockSensitivity value)
     {
-        oap(4, (int)(m_sensitivity = value));
+        InvokeNative(4, (int)(m_sensitivity = value));
     }
 
     public bool GetSendClock()
@@ -64,11 +64,11 @@ public sealed class MidiRouter : ActivatableHandle, IHandleSource
 
     public void SetSendClock(bool value)
     {
-        oap(5, m_sendClock = value);
+        InvokeNative(5, m_sendClock = value);
     }
 
     nint IHandleSource.GetHandle2()
     {
-        return oap(0);
+        return InvokeNative(0);
     }
 }

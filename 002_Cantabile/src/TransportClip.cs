@@ -218,16 +218,16 @@ public abstract class TransportClip : ActivatableHandle, IWindowHandleSource
             return;
 
         InvokeNative(2015, (int)value);
-        fkg(ActivatableHandle.ItemChange.Transport);
+        NotifyItemChanged(ActivatableHandle.ItemChange.Transport);
     }
 
-    SyncMode syncMode;
-    public Cantabile.Core.SyncMode GetSyncMode()
+    Cantabile.Core.TimeSyncMode syncMode;
+    public Cantabile.Core.TimeSyncMode GetSyncMode()
     {
         return syncMode;
     }
 
-    public void SetSyncMode(Cantabile.Core.SyncMode value)
+    public void SetSyncMode(Cantabile.Core.TimeSyncMode value)
     {
         InvokeNative(2017, (int)(syncMode = value));
     }
@@ -244,7 +244,7 @@ public abstract class TransportClip : ActivatableHandle, IWindowHandleSource
 
         long time = 0;
         long tm = GetLoopStart();
-        long te = GetLoopEnd() < 0 ? __n52c8c861ced530b67cd1cfe3() : GetLoopEnd();
+        long te = GetLoopEnd() < 0 ? GetTotalLength() : GetLoopEnd();
         long prevx = tm;
         foreach (var t in GetSegments())
         {
@@ -254,15 +254,15 @@ public abstract class TransportClip : ActivatableHandle, IWindowHandleSource
                 if (t.Rate == 0)
                     return double.PositiveInfinity;
 
-                time += __ncf8fcc81a1e7aa7dd69533b0(t.Start) - __ncf8fcc81a1e7aa7dd69533b0(prevx);
-                time += (__ncf8fcc81a1e7aa7dd69533b0(t.End) - __ncf8fcc81a1e7aa7dd69533b0(t.Start)) * (long)t.Rate;
+                time += PositionToMicroseconds(t.Start) - PositionToMicroseconds(prevx);
+                time += (PositionToMicroseconds(t.End) - PositionToMicroseconds(t.Start)) * (long)t.Rate;
                 prevx = t.End;
             }
         }
         // Adds the tail after the last counted segment up to the loop end.
         if (prevx < te)
         {
-            time += __ncf8fcc81a1e7aa7dd69533b0(te) - __ncf8fcc81a1e7aa7dd69533b0(prevx);
+            time += PositionToMicroseconds(te) - PositionToMicroseconds(prevx);
         }
         return time * GetSpeed() / 1e6;
     }

@@ -1,6 +1,6 @@
 namespace Cantabile.Core;
 
-internal enum TimeSyncMode
+public enum TimeSyncMode
 {
     /// <summary>
     /// Values are implicit, so Realtime is 0 and Musical is 1.
