@@ -1,0 +1,98 @@
+using System;
+using Cantabile.Core;
+
+/// <summary>
+/// A native item a transport can play (media clips, the metronome, the MIDI clock router): the
+/// TransportController lists it, owns it and makes one of them active at a time. The item tells its
+/// owner what changed so the transport raises the matching events, and converts between its own
+/// positions, musical time and microseconds. Its own native slots start at 1000; the item kinds
+/// use theirs below (the router, the metronome) or from 2000 (clips).
+/// </summary>
+public class ActivatableHandle : NativeHandleObject
+{
+    /// <summary>
+    /// What changed on an item (TransportController.NotifyItemChanged raises one event per flag).
+    /// </summary>
+    [Flags]
+    public enum ItemChange
+    {
+        Duration = 1,
+        Cue = 2,
+        Loop = 4,
+        Markers = 8,
+        State = 16,
+        /// <summary>
+        /// The item's loop mode: what the transport does at the loop's end.
+        /// </summary>
+        Transport = Loop,
+    }
+
+    TransportController owner;
+    bool active;
+
+    protected ActivatableHandle(nint handle) : base(handle)
+    {
+    }
+
+    public TransportController GetOwner()
+    {
+        return owner;
+    }
+
+    /// <summary>
+    /// Set by the owning transport as the item is added to or removed from its list.
+    /// </summary>
+    internal void SetOwner(TransportController value)
+    {
+        owner = value;
+    }
+
+    public bool IsActive()
+    {
+        return active;
+    }
+
+    public void SetActive(bool value)
+    {
+        InvokeNative(1000, active = value);
+    }
+
+    public TransportState GetTransportState()
+    {
+        return (TransportState)(int)InvokeNative(1001);
+    }
+
+    /// <summary>
+    /// Tells the owning transport (if any) what changed, so it raises its events.
+    /// </summary>
+    protected void NotifyItemChanged(ItemChange change)
+    {
+        owner?.NotifyItemChanged(change);
+    }
+
+    public long GetPosition()
+    {
+        return (long)InvokeNative(1002);
+    }
+
+    public long GetTotalLength()
+    {
+        return (long)InvokeNative(1003);
+    }
+
+    public long PositionToMicroseconds(long position)
+    {
+        return GetLongValue(1004, position);
+    }
+
+    public long MicrosecondsToPosition(long microseconds)
+    {
+        return GetLongValue(1005, microseconds);
+    }
+
+    public unsafe long MusicalTimeToPosition(CellPosition position)
+    {
+        // The native side reads the position through its address during the call.
+        return (long)InvokeNative(1006, (IntPtr)(&position));
+    }
+}
