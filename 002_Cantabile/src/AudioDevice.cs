@@ -180,12 +180,12 @@ public partial class AudioDevice : NativeHandleObject
         return (_flags & DeviceFlags.Selectable) != 0;
     }
 
-    public int GetCapacity()
+    public int GetBufferSize()
     {
         return _capacity;
     }
 
-    public void SetCapacity(int value)
+    public void SetBufferSize(int value)
     {
         // The field is updated before the native call, so the getter returns the requested value
         // whatever the driver does with it.
@@ -202,12 +202,12 @@ public partial class AudioDevice : NativeHandleObject
         return InvokeNative(5).ToInt32();
     }
 
-    public int GetMinimum()
+    public int GetSampleRate()
     {
         return _minimum;
     }
 
-    public void SetMinimum(int value)
+    public void SetSampleRate(int value)
     {
         InvokeNative(6, _minimum = value);
     }
@@ -227,12 +227,12 @@ public partial class AudioDevice : NativeHandleObject
         InvokeNative(9);
     }
 
-    public bool IsEnabled()
+    public bool IsSharedMode()
     {
         return _enabled;
     }
 
-    public void SetEnabled(bool value)
+    public void SetSharedMode(bool value)
     {
         InvokeNative(7, _enabled = value);
     }

@@ -1,11 +1,11 @@
 public struct EventFrame
 {
-    public double X;
+    public double Tempo;
     public double Y;
     public double Width;
     public double Height;
-    public TileSize Size;
-    public CellPosition Cell;
+    public TileSize BarsBeatsTicks;
+    public CellPosition position;
     public long Timestamp;
     public double ScaleX;
     public double ScaleY;
@@ -19,6 +19,6 @@ public struct EventFrame
     /// </summary>
     public int GetCellIndex()
     {
-        return (Size.Level - 2) << 4 | (int)Cell.Column;
+        return (BarsBeatsTicks.Level - 2) << 4 | (int)position.Column;
     }
 }

@@ -104,6 +104,11 @@ namespace Topten.GuiKit
         List<Action> _postLayoutCallbacks = new List<Action>();
 
         /// <summary>
+        /// Whether a layout pass has been asked for and not yet run
+        /// </summary>
+        public bool IsLayoutPending => _layoutRequested;
+
+        /// <summary>
         /// Asks for a layout pass before the next draw
         /// </summary>
         internal void RequestLayout(View view)

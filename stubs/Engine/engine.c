@@ -167,6 +167,7 @@ enum { F_DRIVER = -1, F_CLOCK = 1, F_CURVEMAPPING = 7, F_HOST = 9, F_PROXY = 52,
 /* The stand-in driver reports itself active and selectable (DeviceFlags). */
 #define DRIVER_FLAGS (1 | 4)
 #define DRIVER_BUFFER_SIZE 256
+#define DRIVER_SAMPLE_RATE 44100
 
 /* Host callback reasons (CallbackReason.cs). */
 enum { R_ACTIVATE, R_OPENED, R_TICK, R_CLOSED, R_REGISTER, R_RELEASE };
@@ -279,8 +280,8 @@ static int behaviour(Object *o, int prop, int hasValue, intptr_t value, intptr_t
         switch (prop) {
         case 0: *result = DRIVER_FLAGS; return 1;                               /* flags */
         case 4: *result = o->state; return 1;                                   /* state */
-        case 5: *result = findValue(o, 3, 0) ? storedPtr(o, 3) : DRIVER_BUFFER_SIZE; return 1;  /* capacity set at 3 */
-        case 8: *result = storedPtr(o, 6); return 1;                            /* minimum set at 6 */
+        case 5: *result = findValue(o, 3, 0) ? storedPtr(o, 3) : DRIVER_BUFFER_SIZE; return 1;  /* buffer size set at 3 */
+        case 8: *result = findValue(o, 6, 0) ? storedPtr(o, 6) : DRIVER_SAMPLE_RATE; return 1;  /* sample rate set at 6 */
         case 9: return 1;                                                       /* refresh */
         }
         return 0;
