@@ -69,7 +69,7 @@ namespace Tests.Engine
                 Assert.All(device.GetItems(), c => Assert.True(c.IsInput()));
                 Assert.Equal(2, device.GetNodes().Length);
 
-                device.SetCapacity(128);
+                device.SetBufferSize(128);
                 Assert.Equal(128, device.ReadCapacity());
                 device.Dispose();
             }
