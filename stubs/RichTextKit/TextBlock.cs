@@ -133,12 +133,7 @@ namespace Topten.RichTextKit
                     int cp = char.IsHighSurrogate(c) && at + 1 < n ? char.ConvertToUtf32(c, _display[at + 1]) : c;
                     var face = tf;
                     if (face.GetGlyph(cp) == 0 && !char.IsControl(c))
-                    {
-                        var fb = SKFontManager.Default.MatchCharacter(style.FontFamily, style.FontWeight, (int)SKFontStyleWidth.Normal,
-                            style.FontItalic ? SKFontStyleSlant.Italic : SKFontStyleSlant.Upright, null, cp);
-                        if (fb != null)
-                            face = fb;
-                    }
+                        face = Fallback(style, cp) ?? tf;
                     _face[at] = face;
                     using var f = face == tf ? null : new SKFont(face, style.FontSize);
                     _adv[at] = Advance(f ?? font, cp) + style.LetterSpacing;
@@ -191,6 +186,21 @@ namespace Topten.RichTextKit
                     TextAlignment.Center => (box - l.Width) / 2,
                     _ => 0,
                 };
+            }
+        }
+
+        static Dictionary<(string, int, bool, int), SKTypeface> _fallbacks = new Dictionary<(string, int, bool, int), SKTypeface>();
+
+        /// <summary>A typeface near the style's that has the character (the same one each time, so runs stay whole)</summary>
+        static SKTypeface Fallback(IStyle style, int cp)
+        {
+            var key = (style.FontFamily, style.FontWeight, style.FontItalic, cp);
+            lock (_fallbacks)
+            {
+                if (!_fallbacks.TryGetValue(key, out var tf))
+                    _fallbacks[key] = tf = SKFontManager.Default.MatchCharacter(style.FontFamily, style.FontWeight, (int)SKFontStyleWidth.Normal,
+                        style.FontItalic ? SKFontStyleSlant.Italic : SKFontStyleSlant.Upright, null, cp);
+                return tf;
             }
         }
 
