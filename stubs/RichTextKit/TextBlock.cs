@@ -18,7 +18,6 @@ namespace Topten.RichTextKit
     /// <summary>The result of hit testing a point against the layout</summary>
     public struct HitTestResult
     {
-        public int LineIndex;
         /// <summary>The caret position nearest to the point</summary>
         public int ClosestCodePointIndex;
     }
@@ -372,7 +371,7 @@ namespace Topten.RichTextKit
                 pos--;
             if (pos < _text.Length && char.IsLowSurrogate(_text[pos]) && pos > line.Start)
                 pos--;
-            return new HitTestResult { LineIndex = li, ClosestCodePointIndex = pos };
+            return new HitTestResult { ClosestCodePointIndex = pos };
         }
 
         int LineOf(int position)

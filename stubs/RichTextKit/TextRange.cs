@@ -25,6 +25,5 @@ namespace Topten.RichTextKit
 
         public int Minimum => Math.Min(Start, End);
         public int Maximum => Math.Max(Start, End);
-        public int Length => Maximum - Minimum;
     }
 }

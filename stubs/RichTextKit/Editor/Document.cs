@@ -104,9 +104,6 @@ namespace Topten.RichTextKit.Editor
         List<Edit> _undo = new List<Edit>();
         List<Edit> _redo = new List<Edit>();
 
-        public bool CanUndo => _undo.Count > 0;
-        public bool CanRedo => _redo.Count > 0;
-
         public void Clear()
         {
             _undo.Clear();
@@ -129,7 +126,7 @@ namespace Topten.RichTextKit.Editor
 
         public void Undo()
         {
-            if (!CanUndo)
+            if (_undo.Count == 0)
                 return;
             var e = _undo[_undo.Count - 1];
             _undo.RemoveAt(_undo.Count - 1);
@@ -139,7 +136,7 @@ namespace Topten.RichTextKit.Editor
 
         public void Redo()
         {
-            if (!CanRedo)
+            if (_redo.Count == 0)
                 return;
             var e = _redo[_redo.Count - 1];
             _redo.RemoveAt(_redo.Count - 1);
