@@ -94,6 +94,9 @@ namespace Topten.GuiKit.Interop
                     return IntPtr.Zero;
                 }
 
+                // The station is the notify icons' callback window
+                NotifyIcon.OnMessage(message, wParam, lParam);
+
                 return base.WndProc(message, wParam, lParam);
             }
         }
