@@ -99,7 +99,8 @@ public class TextEditorView : View
     protected override void OnDraw(DrawingContext ctx)
     {
         base.OnDraw(ctx);
-        var canvas = ctx.Canvas;
+        using var drawing = ctx.GetCanvas(VisibleBounds);
+        var canvas = drawing.Canvas;
         var layout = GetLayout();
         var origin = TextOrigin;
 
