@@ -44,7 +44,7 @@ typedef struct {
     int nbytes;
 } Value;
 
-typedef struct {
+typedef struct Object {
     int function;              /* the NativeFunction it was made as; -1 for a driver */
     intptr_t instanceId;
     int refs;
@@ -58,6 +58,7 @@ typedef struct {
     int driverKind;            /* stand-in driver only */
     int channelEnabled[2][8];
     int state;                 /* host: open; clock: open; transport: playing */
+    struct Object *owner;      /* transport item: the transport it is current on */
     int running;               /* host: running; clock: started */
     void (**posted)(void);     /* host: actions posted to its loop */
     int nposted, capposted;
@@ -162,7 +163,7 @@ static void freeObject(Object *o)
 /* ---------------------------------------------------------------- kinds with a behaviour of their own */
 
 /* Numbers of NativeFunction (002_Cantabile/src/NativeFunction.cs) and the transport's bare 54. */
-enum { F_DRIVER = -1, F_CLOCK = 1, F_CURVEMAPPING = 7, F_HOST = 9, F_PROXY = 52, F_TRANSPORT = 54 };
+enum { F_DRIVER = -1, F_CLOCK = 1, F_CURVEMAPPING = 7, F_HOST = 9, F_METRONOME = 29, F_CLIP = 38, F_PROXY = 52, F_TRANSPORT = 54 };
 
 /* The stand-in driver reports itself active and selectable (DeviceFlags). */
 #define DRIVER_FLAGS (1 | 4)
@@ -233,9 +234,28 @@ static void hostPost(Object *host, intptr_t action)
  * The calls of the kinds that do more than keep a value. Returns 1 and the result when the call
  * is handled here; otherwise the value is kept as for any object.
  */
+/* The tempo of a transport item: the metronome's at 2, a clip's at 2003 (ActivatableHandle kinds). */
+static double itemTempo(Object *item)
+{
+    if (!item)
+        return 0;
+    if (item->function == F_METRONOME)
+        return storedDouble(item, 2, 120);
+    if (item->function == F_CLIP)
+        return storedDouble(item, 2003, 120);
+    return 0;
+}
+
+/* The transport's song position (EventFrame): its tempo comes first. */
+typedef struct { double tempo; } SongPositionHead;
+
 static int behaviour(Object *o, int prop, int hasValue, intptr_t value, intptr_t *result)
 {
     *result = 0;
+    if (prop == 1001 && !hasValue) {                                        /* item: transport state */
+        *result = o->owner && o->owner->state ? 1 : 0;                       /* Playing, else Stopped */
+        return 1;
+    }
     switch (o->function) {
     case F_HOST:
         switch (prop) {
@@ -297,6 +317,18 @@ static int behaviour(Object *o, int prop, int hasValue, intptr_t value, intptr_t
         case 1: *result = o->state; return 1;                               /* is playing */
         case 2: o->state = 1; return 1;                                     /* play */
         case 3: case 6: o->state = 0; return 1;                             /* pause, stop */
+        case 0: {                                                           /* current item: stored too */
+            Object *old = (Object *)storedPtr(o, 0);
+            if (old && old->owner == o)
+                old->owner = NULL;
+            if (value)
+                ((Object *)value)->owner = o;
+            return 0;
+        }
+        case 10:                                                            /* song position */
+            if (value)
+                ((SongPositionHead *)value)->tempo = itemTempo((Object *)storedPtr(o, 0));
+            return 1;
         }
         return 0;
     }
