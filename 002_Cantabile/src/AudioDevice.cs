@@ -13,8 +13,8 @@ public partial class AudioDevice : NativeHandleObject
     private DeviceFlags _flags;
     private int[] _ids;
     private int[] _fetchedIds;
-    private ListItem[] _items;
-    private ListItem[] _nodes;
+    private Channel[] _items;
+    private Channel[] _nodes;
     private int _capacity;
     private int _minimum;
     private int _maximum;
@@ -137,24 +137,24 @@ public partial class AudioDevice : NativeHandleObject
         return _fetchedIds;
     }
 
-    public ListItem[] GetItems()
+    public Channel[] GetInputChannels()
     {
         if (_items == null)
         {
-            var list = new List<ListItem>();
+            var list = new List<Channel>();
             // The true flag marks input channels; output channels below pass false.
-            NativeInterop.AudioDriver_EnumInputChannels(GetHandle3(), new NamedCallback((index, label) => list.Add(new ListItem(this, true, index, label))));
+            NativeInterop.AudioDriver_EnumInputChannels(GetHandle3(), new NamedCallback((index, label) => list.Add(new Channel(this, true, index, label))));
             _items = list.ToArray();
         }
         return _items;
     }
 
-    public ListItem[] GetNodes()
+    public Channel[] GetOutputChannels()
     {
         if (_nodes == null)
         {
-            var list = new List<ListItem>();
-            NativeInterop.AudioDriver_EnumOutputChannels(GetHandle3(), new NamedCallback((index, label) => list.Add(new ListItem(this, false, index, label))));
+            var list = new List<Channel>();
+            NativeInterop.AudioDriver_EnumOutputChannels(GetHandle3(), new NamedCallback((index, label) => list.Add(new Channel(this, false, index, label))));
             _nodes = list.ToArray();
         }
         return _nodes;
@@ -248,7 +248,7 @@ public partial class AudioDevice : NativeHandleObject
         return null;
     }
 
-    public static bool GetLogEnabled()
+    public static bool IsTestDriverAvailable()
     {
         return s_logEnabled;
     }
@@ -258,11 +258,11 @@ public partial class AudioDevice : NativeHandleObject
         s_logEnabled = value;
     }
 
-    public static List<DeviceInfo> LoadAllInfos()
+    public static List<DeviceInfo> GetAvailableDrivers()
     {
         var infos = new List<DeviceInfo>();
         NativeInterop.EnumerateAudioDrivers(new BackendConfigCallback((kind, id, name, instanceId) => infos.Add(new DeviceInfo(kind, id, name, instanceId))));
-        return BuildList(infos, GetLogEnabled());
+        return BuildList(infos, IsTestDriverAvailable());
     }
 
     public static List<DeviceInfo> BuildList(IEnumerable<DeviceInfo> infos, bool includeTest)
@@ -277,7 +277,7 @@ public partial class AudioDevice : NativeHandleObject
         return list;
     }
 
-    public sealed class ListItem
+    public sealed class Channel
     {
         private AudioDevice _owner;
         private bool _isInput;
@@ -286,13 +286,13 @@ public partial class AudioDevice : NativeHandleObject
         private bool _selected;
         private int _tag;
 
-        public ListItem(AudioDevice owner, bool isInput, int index, string label)
+        public Channel(AudioDevice owner, bool isInput, int index, string label)
         {
             _owner = owner;
             _isInput = isInput;
             _index = index;
             _label = label;
-            // Items start selected, so SetSelected(true) on a fresh item never reaches the driver.
+            // Items start selected, so SetActive(true) on a fresh item never reaches the driver.
             _selected = true;
         }
 
@@ -306,17 +306,17 @@ public partial class AudioDevice : NativeHandleObject
             return _index;
         }
 
-        public string GetLabel()
+        public string GetName()
         {
             return _label;
         }
 
-        public bool IsSelected()
+        public bool IsActive()
         {
             return _selected;
         }
 
-        public void SetSelected(bool value)
+        public void SetActive(bool value)
         {
             // The driver is only called when the selection actually changes.
             if (_selected == value)
@@ -325,7 +325,7 @@ public partial class AudioDevice : NativeHandleObject
             NativeInterop.AudioDriver_EnableChannel(_owner.GetHandle3(), _isInput, _index, value);
         }
 
-        public int GetTag()
+        public int GetMixerIndex()
         {
             return _tag;
         }
@@ -333,7 +333,7 @@ public partial class AudioDevice : NativeHandleObject
         /// <summary>
         /// The tag is held for the caller and never sent to the driver.
         /// </summary>
-        public void SetTag(int value)
+        public void SetIndex(int value)
         {
             _tag = value;
         }

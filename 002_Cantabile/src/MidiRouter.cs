@@ -12,14 +12,14 @@ public sealed class MidiRouter : ActivatableHandle, IHandleSource
     {
     }
 
-    public IHandleSource GetTarget()
+    public IHandleSource GetSource()
     {
         return m_target;
     }
 
-    public void SetTarget(IHandleSource value)
+    public void SetSource(IHandleSource value)
     {
-        // The field is assigned before the native call runs, so GetTarget returns the new value
+        // The field is assigned before the native call runs, so GetSource returns the new value
         // even if that call throws.
         InvokeNative(1, HandleExtensions.ToHandle(m_target = value));
     }

@@ -480,7 +480,7 @@ public partial class PerformanceSession : IDisposable
         // The subtraction is unsigned and the result is cast to int, so a time already in the past
         // becomes zero or negative and is clamped to 1. The callback then fires as soon as
         // possible.
-        int delay = (int)(time - Clock.GetCurrentTime());
+        int delay = (int)(time - Clock.GetTickCount());
         if (delay < 1)
             delay = 1;
 

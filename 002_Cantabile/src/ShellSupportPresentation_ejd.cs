@@ -38,7 +38,7 @@ public sealed class Clock : NativeHandleObject
     double _bufferDuration;
 
     [DllImport("CantabileCore", EntryPoint = "SystemTimeMS")]
-    public static extern uint SystemTimeMS();
+    public static extern uint GetTickCount();
 
     [DllImport("CantabileCore", EntryPoint = "SystemTimeUS")]
     public static extern long SystemTimeUS();
@@ -62,7 +62,7 @@ public sealed class Clock : NativeHandleObject
     /// <summary>
     /// Captured once, when the type initializes.
     /// </summary>
-    public static uint startTimeMs = SystemTimeMS();
+    public static uint startTimeMs = GetTickCount();
 
     public override void Dispose()
     {
@@ -203,6 +203,14 @@ public sealed class Clock : NativeHandleObject
         InvokeNative(9);
     }
 
+    /// <summary>
+    /// Runs the processing the engine asked for, on the caller's thread.
+    /// </summary>
+    public void Process()
+    {
+        InvokeNative(11);
+    }
+
     public double GetPercent()
     {
         return ToPercent(GetDoubleValue(10, 0));
@@ -273,7 +281,7 @@ public sealed class Clock : NativeHandleObject
         psi.RedirectStandardOutput = true;
         psi.RedirectStandardError = true;
 
-        using (var process = Process.Start(psi))
+        using (var process = System.Diagnostics.Process.Start(psi))
         {
             process.StandardOutput.ReadToEnd();
             string error = process.StandardError.ReadToEnd();
@@ -285,7 +293,7 @@ public sealed class Clock : NativeHandleObject
             }
         }
 
-        Process.Start(new ProcessStartInfo()
+        System.Diagnostics.Process.Start(new ProcessStartInfo()
         {
             FileName = StringDecoder.GetString(1410031225),
             Arguments = StringDecoder.GetString(1410066290) + outputFile + StringDecoder.GetString(1410066290),

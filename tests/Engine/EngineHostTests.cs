@@ -57,7 +57,7 @@ namespace Tests.Engine
             using (var host = new NativeHost(new Listener()))
             {
                 // The list starts with the Null entry, then the drivers the engine reports.
-                var infos = AudioDevice.LoadAllInfos();
+                var infos = AudioDevice.GetAvailableDrivers();
                 Assert.Equal(AudioBackendKind.Null, infos[0].GetDeviceType());
                 var info = infos.Single(i => i.GetDeviceType() == AudioBackendKind.Mock);
 
@@ -65,9 +65,9 @@ namespace Tests.Engine
                 Assert.True(device.IsActive());
                 Assert.Equal(new[] { 44100, 48000, 96000 }, device.GetIds());
                 Assert.Equal(new[] { 64, 128, 256, 512, 1024 }, device.FetchIds());
-                Assert.Equal(2, device.GetItems().Length);
-                Assert.All(device.GetItems(), c => Assert.True(c.IsInput()));
-                Assert.Equal(2, device.GetNodes().Length);
+                Assert.Equal(2, device.GetInputChannels().Length);
+                Assert.All(device.GetInputChannels(), c => Assert.True(c.IsInput()));
+                Assert.Equal(2, device.GetOutputChannels().Length);
 
                 device.SetBufferSize(128);
                 Assert.Equal(128, device.ReadCapacity());
