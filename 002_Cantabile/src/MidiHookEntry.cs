@@ -1,6 +1,6 @@
 using System;
 using Cantabile.Core;
-using Cantabile.Util;
+using Cantabile.Utils;
 using Topten.JsonKit;
 
 internal sealed class MidiHookEntry
