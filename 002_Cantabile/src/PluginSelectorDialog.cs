@@ -4,7 +4,7 @@ using System.IO;
 using System.Linq;
 using Cantabile;
 using Topten.GuiKit;
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 
 /// <summary>
 /// Plugin picker. The list mixes real plugins with folder, tag and vendor rows, which open in place
@@ -1027,7 +1027,7 @@ public sealed class PluginSelectorDialog : Dialog
 
     void OnClickShowOptions(MenuItem item)
     {
-        OptionsWindow.ShowOptions(typeof(IvOptionsPage), null, false);
+        OptionsWindow.ShowOptions(typeof(Cantabile.Options.PluginsPage), null, false);
         // Options may change the search or presets paths, so the folder tree is rebuilt.
         _folderList = null;
         UpdateSelections();

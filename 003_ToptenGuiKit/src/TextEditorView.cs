@@ -99,7 +99,8 @@ public class TextEditorView : View
     protected override void OnDraw(DrawingContext ctx)
     {
         base.OnDraw(ctx);
-        var canvas = ctx.Canvas;
+        using var drawing = ctx.GetCanvas(VisibleBounds);
+        var canvas = drawing.Canvas;
         var layout = GetLayout();
         var origin = TextOrigin;
 
@@ -201,14 +202,11 @@ public class TextEditorView : View
     {
         if (key.IsCharacters)
         {
-            // Typed text; control characters come as key presses below
-            var typed = key.Characters?.Replace("\r", Document.SingleLineMode ? "" : "\n");
-            if (!ReadOnly && !string.IsNullOrEmpty(typed) && (typed[0] >= ' ' || typed[0] == '\n'))
-            {
-                Document.ReplaceText(this, _selection, typed, EditSemantics.Typing);
-                return;
-            }
-            key.Handled = false;
+            // Typed text (control characters come as key presses below)
+            if (!ReadOnly && !string.IsNullOrEmpty(key.Characters))
+                Document.ReplaceText(this, _selection, key.Characters, EditSemantics.Typing);
+            else
+                key.Handled = false;
             return;
         }
 
@@ -226,30 +224,32 @@ public class TextEditorView : View
 
         void MoveTo(int pos) => Selection = shift ? new TextRange(_selection.Start, pos) : new TextRange(pos);
 
-        if (key.KeyCode == Keys.Left)
+        if (key.KeyCode == KeyCode.Left)
             MoveTo(!shift && _selection.Start != _selection.End ? _selection.Minimum : Math.Max(0, caret - 1));
-        else if (key.KeyCode == Keys.Right)
+        else if (key.KeyCode == KeyCode.Right)
             MoveTo(!shift && _selection.Start != _selection.End ? _selection.Maximum : Math.Min(len, caret + 1));
-        else if (key.KeyCode == Keys.Home || key.KeyCode == Keys.End)
+        else if (key.KeyCode == KeyCode.Home || key.KeyCode == KeyCode.End)
         {
             var rc = layout.GetCaretInfo(caret).CaretRectangle;
-            bool home = key.KeyCode == Keys.Home;
+            bool home = key.KeyCode == KeyCode.Home;
             MoveTo(ctrl ? (home ? 0 : len) : layout.HitTest(home ? float.MinValue : float.MaxValue, rc.MidY).ClosestCodePointIndex);
         }
-        else if ((key.KeyCode == Keys.Up || key.KeyCode == Keys.Down) && !Document.SingleLineMode)
+        else if ((key.KeyCode == KeyCode.Up || key.KeyCode == KeyCode.Down) && !Document.SingleLineMode)
         {
             var rc = layout.GetCaretInfo(caret).CaretRectangle;
-            MoveTo(layout.HitTest(rc.Left, key.KeyCode == Keys.Up ? rc.Top - 1 : rc.Bottom + 1).ClosestCodePointIndex);
+            MoveTo(layout.HitTest(rc.Left, key.KeyCode == KeyCode.Up ? rc.Top - 1 : rc.Bottom + 1).ClosestCodePointIndex);
         }
-        else if ((key.KeyCode == '\b' || key.KeyCode == Keys.Delete) && !ReadOnly)
+        else if ((key.KeyCode == KeyCode.Backspace || key.KeyCode == KeyCode.Delete) && !ReadOnly)
         {
             // Deletes the selection, or the character before (backspace) or after the caret
             var range = _selection;
             if (range.Start == range.End)
-                range = key.KeyCode == '\b' ? new TextRange(Math.Max(0, caret - 1), caret) : new TextRange(caret, Math.Min(len, caret + 1));
+                range = key.KeyCode == KeyCode.Backspace ? new TextRange(Math.Max(0, caret - 1), caret) : new TextRange(caret, Math.Min(len, caret + 1));
             if (range.Start != range.End)
                 Document.ReplaceText(this, range, "", EditSemantics.None);
         }
+        else if (key.KeyCode == KeyCode.Return && !Document.SingleLineMode && !ReadOnly)
+            Document.ReplaceText(this, _selection, "\n", EditSemantics.None);
         else if (ctrl && key.KeyCode == 'A')
             SelectAll();
         else if (ctrl && key.KeyCode == 'Z' && !ReadOnly)

@@ -2,9 +2,9 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Topten.GuiKit;
-using Topten.GuiKit.ColumnHeaders;
+using static Topten.GuiKit.ColumnHeaders;
 using Cantabile.Core;
-using Topten.GuiKit.VirtualList;
+using static Topten.GuiKit.VirtualList;
 
 namespace Cantabile
 {
