@@ -33,28 +33,28 @@ namespace Cantabile
         [Json("includeControllers")]
         public string IncludeControllers
         {
-            get { return _includeControllers.Format(false); }
+            get { return _includeControllers.FormatRanges(false); }
             set { _includeControllers.Parse(value, false); }
         }
 
         [Json("excludeControllers")]
         public string ExcludeControllers
         {
-            get { return _excludeControllers.Format(false); }
+            get { return _excludeControllers.FormatRanges(false); }
             set { _excludeControllers.Parse(value, false); }
         }
 
         [Json("includeFineControllers")]
         public string IncludeFineControllers
         {
-            get { return _includeFineControllers.Format(false); }
+            get { return _includeFineControllers.FormatRanges(false); }
             set { _includeFineControllers.Parse(value, false); }
         }
 
         [Json("excludeFineControllers")]
         public string ExcludeFineControllers
         {
-            get { return _excludeFineControllers.Format(false); }
+            get { return _excludeFineControllers.FormatRanges(false); }
             set { _excludeFineControllers.Parse(value, false); }
         }
 
@@ -103,11 +103,11 @@ namespace Cantabile
                     // every CC is hidden.
                     if ((Flags & MidiMonitorFlags.IncludeControllers) != 0)
                     {
-                        return _includeControllers.DoesMatch(me.ControllerNumber);
+                        return _includeControllers.Contains(me.ControllerNumber);
                     }
                     else if ((Flags & MidiMonitorFlags.ExcludeControllers) != 0)
                     {
-                        return !_excludeControllers.DoesMatch(me.ControllerNumber);
+                        return !_excludeControllers.Contains(me.ControllerNumber);
                     }
                     return false;
 
@@ -140,11 +140,11 @@ namespace Cantabile
                     // fine controller is hidden.
                     if ((Flags & MidiMonitorFlags.IncludeFineControllers) != 0)
                     {
-                        return _includeFineControllers.DoesMatch(ce.Controller);
+                        return _includeFineControllers.Contains(ce.Controller);
                     }
                     else if ((Flags & MidiMonitorFlags.ExcludeFineControllers) != 0)
                     {
-                        return !_excludeFineControllers.DoesMatch(ce.Controller);
+                        return !_excludeFineControllers.Contains(ce.Controller);
                     }
                     return false;
 
@@ -187,9 +187,9 @@ namespace Cantabile
             return true;
         }
 
-        IntRanges _includeControllers = new IntRanges();
-        IntRanges _excludeControllers = new IntRanges();
-        IntRanges _includeFineControllers = new IntRanges();
-        IntRanges _excludeFineControllers = new IntRanges();
+        NumberRangeSet _includeControllers = new NumberRangeSet();
+        NumberRangeSet _excludeControllers = new NumberRangeSet();
+        NumberRangeSet _includeFineControllers = new NumberRangeSet();
+        NumberRangeSet _excludeFineControllers = new NumberRangeSet();
     }
 }
