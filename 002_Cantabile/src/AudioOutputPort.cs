@@ -42,7 +42,7 @@ public sealed class AudioOutputPort : AudioPort {
         int groupIndex;
         ItemListOwner owner;
         int channelIndex, inputIndex;
-        AudioDevice.ListItem[] nodes = session.GetInputDevice().GetNodes();
+        AudioDevice.Channel[] nodes = session.GetInputDevice().GetOutputChannels();
         groupIndex = 0;
         ChannelFader fader;
         foreach (AssignmentGroup group in GetChannels()) {
@@ -58,7 +58,7 @@ public sealed class AudioOutputPort : AudioPort {
                 // Assignments outside the input device's node list are skipped here rather than
                 // ending the build.
                 if (channelIndex >= 0 && channelIndex < nodes.Length) {
-                    inputIndex = session.GetInputDevice().GetNodes()[channelIndex].GetTag();
+                    inputIndex = session.GetInputDevice().GetOutputChannels()[channelIndex].GetMixerIndex();
                     // A negative tag means the node has no mixer input, so no send is made.
                     if (inputIndex >= 0) {
                         string message = $"{StringDecoder.GetString(1410007029)}{GetName()}{StringDecoder.GetString(1410006901)}{groupIndex}{StringDecoder.GetString(1410071983)}{group.Name}{StringDecoder.GetString(1410006998)}{inputIndex}";
