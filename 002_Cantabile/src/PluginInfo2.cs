@@ -76,7 +76,7 @@ public class PluginInfo2
 	/// Write-only setter for the single-category key, which becomes a one-element list.
 	/// </summary>
 	[Topten.JsonKit.JsonAttribute("category")]
-	public ams _category
+	public PluginCategory _category
 	{
 		set
 		{
@@ -93,10 +93,10 @@ public class PluginInfo2
 		}
 		set
 		{
-			var l = new List<ams>();
+			var l = new List<PluginCategory>();
 			foreach (var i in value.Split("-"))
 			{
-				if (Enum.TryParse(i, true, out ams cat))
+				if (Enum.TryParse(i, true, out PluginCategory cat))
 				{
 					l.Add(cat);
 				}
@@ -105,13 +105,13 @@ public class PluginInfo2
 		}
 	}
 
-	ams[] m_categories = [];
-	public ams[] GetCategories()
+	PluginCategory[] m_categories = [];
+	public PluginCategory[] GetCategories()
 	{
 		return m_categories;
 	}
 
-	public void SetCategories(ams[] value)
+	public void SetCategories(PluginCategory[] value)
 	{
 		m_categories = value;
 	}
