@@ -194,7 +194,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         // Constructor defaults; persisted settings loaded later override them.
         DefaultSoloControlOn = true;
         MouseWheelMode = MouseWheelMode.OnlyWithKey;
-        this.AddService<Registry2>(new Registry2(), null);
+        this.RegisterExtension<Registry2>(new Registry2(), null);
     }
 
     public static AppHost GetInstance()
