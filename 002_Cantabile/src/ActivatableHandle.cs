@@ -24,7 +24,7 @@ public class ActivatableHandle : NativeHandleObject
         /// <summary>
         /// The item's loop mode: what the transport does at the loop's end.
         /// </summary>
-        Transport = Loop,
+        Transport = 32,
     }
 
     TransportController owner;

@@ -420,6 +420,11 @@ public sealed partial class TransportController : RegisteredListItem
         {
             this.stateChanged.Invoke();
         }
+
+        if ((change & ActivatableHandle.ItemChange.Transport) == ActivatableHandle.ItemChange.Transport)
+        {
+            this.loopModeChanged.Invoke();
+        }
     }
 
     public global::Cantabile.Core.TransportState GetTransportState()
@@ -432,6 +437,7 @@ public sealed partial class TransportController : RegisteredListItem
     public PrioritizedEvent loopChanged = new PrioritizedEvent();
     public PrioritizedEvent markersChanged = new PrioritizedEvent();
     public PrioritizedEvent stateChanged = new PrioritizedEvent();
+    public PrioritizedEvent loopModeChanged = new PrioritizedEvent();
     public PrioritizedEvent beatChanged = new PrioritizedEvent();
     public PrioritizedEvent tempoChanged = new PrioritizedEvent();
 
