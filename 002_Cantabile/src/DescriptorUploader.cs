@@ -22,7 +22,7 @@ internal sealed class DescriptorUploader : AudioDevice
         };
         // The descriptor lives on the stack, so its address is only valid for the duration of this
         // call.
-        oap(1000, (nint)(&args));
+        InvokeNative(1000, (nint)(&args));
     }
 
     /// <summary>

@@ -63,6 +63,26 @@ internal sealed partial class NativeProcessor : AudioDevice
         SubmitBlock(channels, samples, long.MinValue);
     }
 
+    // Queue one buffer of samples for each of the given input channels; the native side
+    // reads the buffers during the call
+    unsafe void SubmitBlock(int[] channels, float[] samples, long timestamp)
+    {
+        ValidateChannels(channels, GetInputChannels().Length);
+        fixed (int* pChannels = channels)
+        fixed (float* pSamples = samples)
+        {
+            var buffers = new BlockBuffers()
+            {
+                Timestamp = timestamp,
+                Samples = pSamples,
+                Channels = pChannels,
+                ChannelCount = channels.Length,
+                FrameCount = samples.Length,
+            };
+            CheckError((ErrorCode)(int)InvokeNative(1003, (nint)(&buffers)));
+        }
+    }
+
     // Read the current status from the native side
     public unsafe ViewportState GetStatus()
     {

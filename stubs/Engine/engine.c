@@ -303,6 +303,7 @@ static int behaviour(Object *o, int prop, int hasValue, intptr_t value, intptr_t
         case 5: *result = findValue(o, 3, 0) ? storedPtr(o, 3) : DRIVER_BUFFER_SIZE; return 1;  /* buffer size set at 3 */
         case 8: *result = findValue(o, 6, 0) ? storedPtr(o, 6) : DRIVER_SAMPLE_RATE; return 1;  /* sample rate set at 6 */
         case 9: return 1;                                                       /* refresh */
+        case 1003: return 1;                                                    /* test driver: block queued (Ok) */
         }
         return 0;
     case F_PROXY:
