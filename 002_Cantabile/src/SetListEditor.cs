@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Cantabile;
-using Cantabile.ReportingShims;
 using Topten.GuiKit;
 using Topten.GuiKit.DataTransfer;
 using Topten.JsonKit;
@@ -36,7 +35,7 @@ public sealed class SetListEditor : IColored
     /// Read through the host on every access, so each handler sees whichever set list is current at
     /// that moment rather than one captured at construction.
     /// </summary>
-    private Playlist CurrentSetList => _host.GetCurrentSetList();
+    private Playlist CurrentSetList => _host.GetSetList();
 
     /// <summary>
     /// Selected indices at or beyond the song count are dropped, so a selection left over from a
@@ -536,7 +535,7 @@ public sealed class SetListEditor : IColored
     /// </summary>
     private void InsertItems(List<ColoredItem> objects, bool after)
     {
-        int insertPos = after ? _host.GetInsertPositionAfter() : _host.GetInsertPositionBefore();
+        int insertPos = after ? _host.GetInsertAfterIndex() : _host.GetInsertIndex();
         var programNumber = ProgramNumbers.NextIndex(CurrentSetList.GetTracks().Select(x => x.GetBankedProgramNumber()));
         foreach (var item in objects)
         {
@@ -654,7 +653,7 @@ public sealed class SetListEditor : IColored
                 var copy = Json.Clone(sep);
                 copy.Title = win.GetResultText();
                 CurrentSetList.GetCommandHistory().StartTransaction(Localizer.Translate(Localizer.Translate(StringDecoder.GetString(1409908966), null), null));
-                CurrentSetList.InsertSong(_host.GetInsertPositionAfter(), copy);
+                CurrentSetList.InsertSong(_host.GetInsertAfterIndex(), copy);
                 CurrentSetList.GetCommandHistory().CompleteTransaction();
             }
         }
@@ -1024,7 +1023,7 @@ public sealed class SetListEditor : IColored
     [Command("file.addCurrentSongToSetList")]
     public void AddCurrentSongToSetList()
     {
-        _host.ActivateSetList();
+        _host.InvokeSetListCommand();
 
         var song = AppHost.GetInstance().GetCurrentSong();
         if (song == null)
@@ -1044,7 +1043,7 @@ public sealed class SetListEditor : IColored
     [Command("file.addSongsToSetList")]
     public void AddSongsToSetListFromLibrary()
     {
-        _host.ActivateSetList();
+        _host.InvokeSetListCommand();
         MainWindow2.Instance.GetMainCommandTarget().ExecuteCommand(StringDecoder.GetString(1410041058), null);
         ItemPickerDialog3.Show();
     }
@@ -1052,7 +1051,7 @@ public sealed class SetListEditor : IColored
     [Command("file.addSongsToSetListBrowse")]
     public void AddSongsFromFiles()
     {
-        _host.ActivateSetList();
+        _host.InvokeSetListCommand();
 
         var dlg = new FileDialog()
         {
@@ -1073,7 +1072,7 @@ public sealed class SetListEditor : IColored
     [Command("file.addBreakToEndOfSetList")]
     public void AddBreak(string command)
     {
-        _host.ActivateSetList();
+        _host.InvokeSetListCommand();
 
         var win = new TextInputDialog4(Localizer.Translate(StringDecoder.GetString(1409908878), null), string.Empty, newName => { });
         if (!win.DoModal())
@@ -1293,7 +1292,7 @@ public sealed class SetListEditor : IColored
     [Command("file.importSongsFromSetList")]
     private void OnImportSongsFromSetList()
     {
-        _host.ActivateSetList();
+        _host.InvokeSetListCommand();
 
         var dlg = new FileDialog()
         {
@@ -1372,7 +1371,7 @@ public sealed class SetListEditor : IColored
         }
 
         CurrentSetList.SetPreloadEnabled(!CurrentSetList.IsPreloadEnabled());
-        _host.OnPreloadChanged();
+        _host.ResetFilter();
     }
 
     [CommandState("tools.preloadSetList")]

@@ -660,7 +660,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
         ApplyLayoutSettings();
     }
 
-    Playlist ISetListHost.GetPlaylist()
+    Playlist ISetListHost.GetSetList()
     {
         return _song;
     }
@@ -670,7 +670,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
         return _virtualList.SelectedItems;
     }
 
-    int ISetListHost.GetInsertBeforeIndex()
+    int ISetListHost.GetInsertIndex()
     {
         // With no selection, inserting before or after both mean appending at the end.
         if (!_virtualList.SelectedItems.Any())
@@ -687,12 +687,12 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
         return _virtualList.SelectedItems.Last() + 1;
     }
 
-    void ISetListHost.ReloadItems()
+    void ISetListHost.ResetFilter()
     {
         _virtualList.ReloadData();
     }
 
-    void ISetListHost.ExecuteDefaultCommand()
+    void ISetListHost.InvokeSetListCommand()
     {
         MainWindow2.Instance.GetMainCommandTarget().ExecuteCommand(StringDecoder.GetString(1410041079), null);
     }
