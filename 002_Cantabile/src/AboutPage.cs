@@ -56,16 +56,16 @@ sealed class AboutPage : OptionsPage
 
         // Trial expiry
         string trialTime = string.Empty;
-        // The remaining time is added only when TrialExpiry has no value and ValidUntilString has
+        // The remaining time is added only when TrialExpiry has no value and SubscriptionExpiry has
         // one. Otherwise the suffix stays empty.
-        if (!pl.TrialExpiry.HasValue && pl.ValidUntilString.HasValue)
+        if (!pl.TrialExpiry.HasValue && pl.SubscriptionExpiry.HasValue)
         {
-            trialTime = string.Format(Localizer.Translate(" | Trial remaining: {0}", null), TimeConverter.FromUnixMilliseconds(pl.ValidUntilString.Value));
+            trialTime = string.Format(Localizer.Translate(" | Trial remaining: {0}", null), UnixTime.FromUnixMilliseconds(pl.SubscriptionExpiry.Value));
         }
 
         // Set the text
         _aboutText.Text = string.Format("Licence: {0} ({1}){2}", 
-            pl.RegisteredTo, 
+            pl.LicenseHolder, 
             licenceType, 
             trialTime);
     }
@@ -110,12 +110,12 @@ sealed class AboutPage : OptionsPage
 
     public override View CreateLayout()
     {
-        // A settings image is loaded relative to Settings.Location; otherwise the built-in
+        // A settings image is loaded relative to Settings.BaseDir; otherwise the built-in
         // "Cantabile" image is used.
         Image editionLogoImage = null;
         if (AppEnvironment.Settings?.IconImage != null)
         {
-            editionLogoImage = Image.FromFile(Path.Combine(AppEnvironment.Settings.Location, AppEnvironment.Settings.IconFile));
+            editionLogoImage = Image.FromFile(Path.Combine(AppEnvironment.Settings.BaseDir, AppEnvironment.Settings.IconFile));
         }
         else
         {
@@ -328,7 +328,7 @@ sealed class AboutPage : OptionsPage
             // before the failure remain, so the details may be partial.
             try
             {
-                string modulePath = Path.Combine(AppEnvironment.Settings.Location, AppEnvironment.Settings.VersionFile);
+                string modulePath = Path.Combine(AppEnvironment.Settings.BaseDir, AppEnvironment.Settings.VersionFile);
                 var versionInfo = FileVersionInfo.GetVersionInfo(modulePath);
                 var modified = File.GetLastWriteTimeUtc(modulePath);
                 // These rows are appended after the standard edition rows in _editionDetails.

@@ -34,7 +34,7 @@ sealed class DialogResult : ThemedLinearLayout
             {
                 MarginTop=10,
                 Spacing=10,
-                Width=WidthMode.Wrap,
+                Width=DimMath.WrapContent,
                 InitSubViews = new View[] {
                     _openButton = new Button(Localizer.Translate("Open Selected Portal", null))
                     {
@@ -57,7 +57,7 @@ sealed class DialogResult : ThemedLinearLayout
             },
             new FrameLayout()
             {
-                Height=ExpandMode.Fill,
+                Height=DimMath.FillWidth,
             },
             new ThemedTextView(Localizer.Translate("settings", null)),
             new LinearLayout(Orientation.Horizontal)
@@ -65,7 +65,7 @@ sealed class DialogResult : ThemedLinearLayout
                 Padding =  new EdgeInsets(10),
                 Height=48,
                 Spacing=10,
-                Width=WidthMode.Wrap,
+                Width=DimMath.WrapContent,
                 InitSubViews = new View[] {
                     new Button(Localizer.Translate("Manage Portals...", null)) {
                         Width=160,
@@ -74,7 +74,7 @@ sealed class DialogResult : ThemedLinearLayout
                     new Button(Localizer.Translate("Participant List...", null)) {
                         Click = ()=>
                         {
-                            content.Navigate(new PasswordChangeScreen());
+                            content.SetPanel(new PasswordChangeScreen());
                         },
                         Width=160,
                     },
@@ -104,7 +104,7 @@ sealed class DialogResult : ThemedLinearLayout
 
         if (info.SubscriptionExpiry.HasValue)
         {
-            var dt = TimeConverter.FromUnixMilliseconds(info.SubscriptionExpiry.Value);
+            var dt = UnixTime.FromUnixMilliseconds(info.SubscriptionExpiry.Value);
             // An expiry before the build timestamp gets a two-line entry. For example,
             // "Band.cpxml" becomes "Band" followed by the date on its own line.
             if (BuildInfo3.Timestamp > dt)
@@ -154,7 +154,7 @@ sealed class DialogResult : ThemedLinearLayout
             // Otherwise the modal closes.
             if (docPortal != null && docPortal.TrialExpiry.HasValue && LicenseManager.Instance.IsLoaded())
             {
-                content.Navigate(new UpdateNoticeView(docPortal));
+                content.SetPanel(new UpdateNoticeView(docPortal));
             }
             else
             {
@@ -202,7 +202,7 @@ sealed class DialogResult : ThemedLinearLayout
     {
         // The welcome page gets a factory so that it can build a fresh panel that does not sync on
         // open.
-        content.Navigate(new WelcomePage(() => new DialogResult(false)));
+        content.SetPanel(new WelcomePage(() => new DialogResult(false)));
     }
 
     static void OnHelp()

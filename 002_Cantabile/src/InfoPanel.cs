@@ -44,14 +44,14 @@ sealed class InfoPanel : ThemedLinearLayout
 						Width = 160,
 						Click = delegate()
 						{
-							content.StackPushModal(new DialogResult(true));
+							content.SetPanel(new DialogResult(true));
 						}
 					},
 					new Button(Localizer.Translate(StringDecoder.GetString(1410000529), null))
 					{
 						Click = delegate()
 						{
-							content.StackPushModal(new PasswordChangeScreen());
+							content.SetPanel(new PasswordChangeScreen());
 						},
 						Width = 160
 					},

@@ -13,7 +13,7 @@ sealed class UpdateNoticeView : ThemedLinearLayout
         license = info;
         // TrialExpiry is read with .Value, so a license without an expiry throws here before any
         // view is built.
-        DateTime expiry = TimeConverter.FromUnixMilliseconds(info.TrialExpiry.Value).ToLocalTime();
+        DateTime expiry = UnixTime.FromUnixMilliseconds(info.TrialExpiry.Value).ToLocalTime();
         string name = AppEnvironment.documentsFolderName;
         // Only the Trial and Demo formats add a suffix to the name; any other format shows the
         // plain documents folder name.
@@ -124,9 +124,7 @@ sealed class UpdateNoticeView : ThemedLinearLayout
 
     void OnGotIt()
     {
-        // Queued rather than run directly, so the result is handled after the current click
-        // finishes.
-        content.EnqueueAction(new DialogResult(true));
+        content.SetPanel(new DialogResult(true));
     }
 }
 

@@ -123,7 +123,7 @@ internal sealed class LoginPage : ThemedLinearLayout
             await LicenseManager.Instance.SaveLicenseAsync(TextFieldUrl.Text, TextFieldVersion.Text, CheckBoxShowSplashScreen.Checked);
             // Navigation happens only after the save succeeds; any exception leaves the user on
             // this page with the fields enabled again.
-            content.Navigate(new HelpView());
+            content.SetPanel(new HelpView());
         }
         catch (Exception x)
         {
@@ -138,11 +138,11 @@ internal sealed class LoginPage : ThemedLinearLayout
     {
         // The factory passed in lets the welcome page build a fresh LoginPage for returning here,
         // rather than keeping this instance.
-        content.Navigate(new WelcomePage(() => new LoginPage()));
+        content.SetPanel(new WelcomePage(() => new LoginPage()));
     }
 
     void ShowPasswordChange()
     {
-        content.Navigate(new PasswordChangeScreen());
+        content.SetPanel(new PasswordChangeScreen());
     }
 }

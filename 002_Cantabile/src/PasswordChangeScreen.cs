@@ -13,7 +13,7 @@ sealed class PasswordChangeScreen : ThemedLinearLayout
 
     public PasswordChangeScreen()
     {
-        this.Gravity = Gravity.Centered;
+        this.Gravity = Gravity.Center;
         this.Padding = new EdgeInsets(10);
 
         InitSubViews = new View[]
@@ -21,7 +21,7 @@ sealed class PasswordChangeScreen : ThemedLinearLayout
             new ThemedLinearLayout.ThemedImageView(),
             new TextView(Localizer.Translate("We38sBQDjkaZ42QXQ_6-sw", null))
             {
-                ThemeClass = StyleClasses.PrimaryTitle,
+                ThemeClass = StringDecoder.GetString(1410014517),
             },
             new TextView()
             {
@@ -109,7 +109,7 @@ sealed class PasswordChangeScreen : ThemedLinearLayout
                     new Button(Localizer.Translate("b8kPZlWXwk6mCz28zXHzYA", null))
                     {
                         Width = 160,
-                        Click = () => content.Navigate(new LoginPage()),
+                        Click = () => content.SetPanel(new LoginPage()),
                     },
                     new Button(Localizer.Translate("u71ikyxwvEaSChvU0j-XCg", null))
                     {
@@ -141,7 +141,7 @@ sealed class PasswordChangeScreen : ThemedLinearLayout
         try
         {
             await LicenseManager.Instance.SendAsync(name, key);
-            content.Navigate(new DialogResult(false));
+            content.SetPanel(new DialogResult(false));
         }
         catch (Exception ex)
         {
@@ -189,7 +189,7 @@ sealed class PasswordChangeScreen : ThemedLinearLayout
     {
         // The factory lets WelcomePage build a fresh instance of this screen, rather than reusing
         // this one with its disabled or half-filled state.
-        content.Navigate(new WelcomePage(() => new PasswordChangeScreen()));
+        content.SetPanel(new WelcomePage(() => new PasswordChangeScreen()));
     }
 
     /// <summary>

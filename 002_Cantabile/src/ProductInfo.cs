@@ -83,7 +83,8 @@ internal sealed class ProductInfo
     }
 
     /// <summary>
-    /// Has no Json attribute, so it is not read from the configuration file.
+    /// The folder the product file was loaded from, which its file names are relative to. Has no
+    /// Json attribute, so it is not read from the configuration file.
     /// </summary>
-    public string Ports;
+    public string BaseDir;
 }

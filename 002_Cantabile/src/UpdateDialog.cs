@@ -123,7 +123,7 @@ public sealed class UpdateDialog
 
         // A release published on or before the date the licence's updates expire is covered, so no
         // licence check is needed.
-        if (publishTime.Value <= TimeConverter.FromUnixMilliseconds(license.SubscriptionExpiry.Value))
+        if (publishTime.Value <= UnixTime.FromUnixMilliseconds(license.SubscriptionExpiry.Value))
             return;
 
         _updateAvailable = true;
