@@ -110,12 +110,12 @@ sealed class AboutPage : OptionsPage
 
     public override View CreateLayout()
     {
-        // A settings image is loaded relative to Settings.BaseDir; otherwise the built-in
+        // A settings image is loaded relative to Settings.Ports; otherwise the built-in
         // "Cantabile" image is used.
         Image editionLogoImage = null;
         if (AppEnvironment.Settings?.IconImage != null)
         {
-            editionLogoImage = Image.FromFile(Path.Combine(AppEnvironment.Settings.BaseDir, AppEnvironment.Settings.IconFile));
+            editionLogoImage = Image.FromFile(Path.Combine(AppEnvironment.Settings.Ports, AppEnvironment.Settings.IconFile));
         }
         else
         {
@@ -328,7 +328,7 @@ sealed class AboutPage : OptionsPage
             // before the failure remain, so the details may be partial.
             try
             {
-                string modulePath = Path.Combine(AppEnvironment.Settings.BaseDir, AppEnvironment.Settings.VersionFile);
+                string modulePath = Path.Combine(AppEnvironment.Settings.Ports, AppEnvironment.Settings.VersionFile);
                 var versionInfo = FileVersionInfo.GetVersionInfo(modulePath);
                 var modified = File.GetLastWriteTimeUtc(modulePath);
                 // These rows are appended after the standard edition rows in _editionDetails.

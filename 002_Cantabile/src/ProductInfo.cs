@@ -83,8 +83,7 @@ internal sealed class ProductInfo
     }
 
     /// <summary>
-    /// The folder the product file was loaded from, which its file names are relative to. Has no
-    /// Json attribute, so it is not read from the configuration file.
+    /// Has no Json attribute, so it is not read from the configuration file.
     /// </summary>
-    public string BaseDir;
+    public string Ports;
 }
