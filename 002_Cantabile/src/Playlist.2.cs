@@ -83,8 +83,8 @@ public partial class Playlist
                 return;
             }
 
-            song.Metronome.Bind(null);
-            song.GetMainInput().Bind(null);
+            song.Metronome.SetTempoSource(null);
+            song.GetMainInput().SetTransposeSource(null);
         };
 
         AppHost.GetInstance().SongLoaded.AddAction(onSongLoaded, 0);

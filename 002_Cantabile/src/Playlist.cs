@@ -64,7 +64,7 @@ public sealed partial class Playlist : IJsonLoading, IJsonLoaded
 
         _undos = new UndoManager<Playlist>(this);
         // Any change made through the undo manager marks the set list as modified.
-        _undos.Update.AddAction(HandleAutoModified, 0);
+        _undos.ChangedModified.AddAction(HandleAutoModified, 0);
     }
 
     // For the JsonKit serializer, give us a chance to get into the correct
@@ -214,8 +214,35 @@ public sealed partial class Playlist : IJsonLoading, IJsonLoaded
         _songs = _all.OfType<SongPerformance>().ToList();
     }
 
+    void onItemAdded(int index, ColoredItem song)
+    {
+        song.SetOwner(this);
+        UpdateSongsList();
+        AddedItems.Raise(index, song);
+        ListChanged.Invoke();
+    }
+
     void onItemRemoving(int index, ColoredItem song)
     {
+    }
+
+    /// <summary>
+    /// A removed song lets go of its loaded song and its owner.
+    /// </summary>
+    void onItemRemoved(int index, ColoredItem song)
+    {
+        song.OnDetached();
+        song.SetOwner(null);
+        UpdateSongsList();
+        RemovedItems.Raise(index, song);
+        ListChanged.Invoke();
+    }
+
+    void onItemMoved(int from, int to)
+    {
+        UpdateSongsList();
+        MovedIndices.Raise(from, to);
+        ListChanged.Invoke();
     }
 
     void onOrderChanged()

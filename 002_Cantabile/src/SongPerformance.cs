@@ -33,7 +33,7 @@ public sealed class SongPerformance : ColoredItem, IDoubleValue, IIntegerHolder
         {
             // Resolved relative to the owner's file so a set list moved together with its songs
             // still finds them.
-            string fullpath = PathUtil.ResolveFromFile(GetOwner().GetFilePath(), m_selectionStringToSortOut);
+            string fullpath = PathUtil.ResolveFromFile(GetOwner().GetCurrentFilePath(), m_selectionStringToSortOut);
             if (System.IO.File.Exists(fullpath))
             {
                 // Store song...
@@ -78,7 +78,7 @@ public sealed class SongPerformance : ColoredItem, IDoubleValue, IIntegerHolder
         // a loaded song back to the cache.
         if (m_preload)
         {
-            if (m_activeSong == null && GetOwner().IsPerforming())
+            if (m_activeSong == null && GetOwner().IsPreloadEnabled())
             {
                 OnAttached(null);
             }
@@ -101,7 +101,7 @@ public sealed class SongPerformance : ColoredItem, IDoubleValue, IIntegerHolder
         {
             m_selected = value;
             if (GetOwner() != null)
-                GetOwner().OnItemSelectionChanged(this);
+                GetOwner().NotifySongChanged(this);
         }
     }
 
@@ -122,7 +122,7 @@ public sealed class SongPerformance : ColoredItem, IDoubleValue, IIntegerHolder
     {
         if (m_activeSong != null)
         {
-            m_activeSong.modifiedChanged.Unsubscribe(OnSongModifiedChanged);
+            m_activeSong.modifiedChanged.RemoveAction(OnSongModifiedChanged);
             m_activeSong = null;
             SetSelected(false);
         }
@@ -132,7 +132,7 @@ public sealed class SongPerformance : ColoredItem, IDoubleValue, IIntegerHolder
     {
         if (m_activeSong != null)
         {
-            m_activeSong.modifiedChanged.Unsubscribe(OnSongModifiedChanged);
+            m_activeSong.modifiedChanged.RemoveAction(OnSongModifiedChanged);
             AppHost.GetInstance().GetSongCache().Release(m_activeSong, null);
             m_activeSong = null;
             SetSelected(false);
@@ -148,7 +148,7 @@ public sealed class SongPerformance : ColoredItem, IDoubleValue, IIntegerHolder
         if (m_activeSong != null)
         {
             Song oldSong = m_activeSong;
-            m_activeSong.modifiedChanged.Unsubscribe(OnSongModifiedChanged);
+            m_activeSong.modifiedChanged.RemoveAction(OnSongModifiedChanged);
             m_activeSong = null;
             OnAttached(null);
             AppHost.GetInstance().GetSongCache().Release(oldSong, null);
@@ -184,7 +184,7 @@ public sealed class SongPerformance : ColoredItem, IDoubleValue, IIntegerHolder
             m_songFile = relative;
 
             // If loaded and performing, reload the song
-            if (GetOwner() != null && GetOwner().IsPerforming())
+            if (GetOwner() != null && GetOwner().IsPreloadEnabled())
             {
                 ReloadSong();
             }
@@ -199,10 +199,10 @@ public sealed class SongPerformance : ColoredItem, IDoubleValue, IIntegerHolder
         {
             // Without a saved owner file there is no directory to be relative to, so the full path
             // is written.
-            if (GetOwner() == null || string.IsNullOrEmpty(GetOwner().GetFilePath()))
+            if (GetOwner() == null || string.IsNullOrEmpty(GetOwner().GetCurrentFilePath()))
                 return GetSongFilePath();
             else
-                return PathUtil.GetRelativePathOrDefault(Path.GetDirectoryName(GetOwner().GetFilePath()), GetSongFilePath(), m_selectionStringToSortOut);
+                return PathUtil.GetRelativePathOrDefault(Path.GetDirectoryName(GetOwner().GetCurrentFilePath()), GetSongFilePath(), m_selectionStringToSortOut);
         }
         // Only parked here; the path is resolved later in OnReset once the owner's file path is
         // known.
@@ -313,7 +313,7 @@ public sealed class SongPerformance : ColoredItem, IDoubleValue, IIntegerHolder
 
     bool IsCurrentItem()
     {
-        return (object)AppHost.GetInstance().GetCurrentSetList()?.GetSelectedItem() == (object)this;
+        return (object)AppHost.GetInstance().GetActivePlaylist()?.GetCurrentTrack() == (object)this;
     }
 
     public void ClearBinding()
@@ -364,7 +364,7 @@ public sealed class SongPerformance : ColoredItem, IDoubleValue, IIntegerHolder
     void IDoubleValue.SetValue(double value)
     {
         m_tempoOverride = value;
-        GetOwner()?.Invalidate(LoadTarget.None, this);
+        GetOwner()?.OnSongChanged(LoadTarget.None, this);
     }
 
     /// <summary>
@@ -379,6 +379,6 @@ public sealed class SongPerformance : ColoredItem, IDoubleValue, IIntegerHolder
     void IIntegerHolder.SetValue(int value)
     {
         m_transposeOverride = value;
-        GetOwner()?.Invalidate(LoadTarget.None, this);
+        GetOwner()?.OnSongChanged(LoadTarget.None, this);
     }
 }
