@@ -58,7 +58,7 @@ public sealed class Song : RackDocument
 			_onscreenKeyboardState = new OnscreenKeyboardState(this);
 
 			_showNotes = new INoteList(this);
-			_showNotes.SetUndoStack(GetUndoStack());
+			_showNotes.SetCommandHistory(GetUndoStack());
 
 			SetViewIndex(0);
 		}
@@ -197,7 +197,7 @@ public sealed class Song : RackDocument
 	protected internal override void OnBeforeWrite()
 	{
 		base.OnBeforeWrite();
-		_showNotes.UpdateJsonState();
+		_showNotes.ShowAllItems();
 	}
 
 	protected internal override void OnBeforeLoad()
@@ -210,13 +210,13 @@ public sealed class Song : RackDocument
 	protected internal override void OnAfterLoad()
 	{
 		_router.SetNameOverrideEnabled(false);
-		_showNotes.ApplyScriptAliases();
+		_showNotes.HideAllItems();
 		// A NaN gain on the main input or output means none was loaded, so the stored value is
 		// kept.
-		if (!float.IsNaN(GetMainInput().Gain))
-			_inputGain = GetMainInput().Gain;
-		if (!float.IsNaN(GetMainOutput().Gain))
-			_outputGain = GetMainOutput().Gain;
+		if (!float.IsNaN(GetMainInput().InputGain))
+			_inputGain = GetMainInput().InputGain;
+		if (!float.IsNaN(GetMainOutput().outputGain))
+			_outputGain = GetMainOutput().outputGain;
 		base.OnAfterLoad();
 	}
 
@@ -225,9 +225,9 @@ public sealed class Song : RackDocument
 		foreach (var rack in GetObjects().OfType<RackHost2>().Where(x => x.GetRack() != null))
 		{
 			if (running)
-				rack.GetRack().Resume();
+				rack.GetRack().BeginProcessing();
 			else
-				rack.GetRack().Suspend();
+				rack.GetRack().EndProcessing();
 		}
 	}
 
