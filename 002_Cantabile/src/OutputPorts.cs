@@ -60,7 +60,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         if (portName != null && portName.StartsWith(LoopbackPrefix))
             return null;
 
-        if (lsq() is AudioMidiRack rack)
+        if (GetDocument() is AudioMidiRack rack)
         {
             ChannelStrip found = rack.GetMidiPorts()
                 .FirstOrDefault(x => !x.IsInput && x.GetDisplayName() == portName);
@@ -72,10 +72,10 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
             if (found != null) return found;
         }
 
-        if (lsq() is MetronomePlugin)
+        if (GetDocument() is MetronomePlugin)
             return null;
 
-        MetronomePlugin host = AppHost.aeuq().aeyd();
+        MetronomePlugin host = AppHost.GetInstance().aeyd();
         if (host != null)
         {
             ChannelStrip found = host.GetMidiPorts()
@@ -96,7 +96,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         if (portName == null || !portName.StartsWith(LoopbackPrefix))
             return null;
 
-        if (lsq() is AudioMidiRack rack)
+        if (GetDocument() is AudioMidiRack rack)
         {
             return rack.GetMidiPorts()
                 .FirstOrDefault(x => x.IsInput && x.EnableLoopback && x.GetDisplayName() == portName.Substring(9));
@@ -114,7 +114,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         if (channelName.StartsWith(LoopbackPrefix))
             return null;
 
-        if (lsq() is AudioMidiRack rack)
+        if (GetDocument() is AudioMidiRack rack)
         {
             ChannelRouting2 found = rack.GetAudioPorts()
                 .FirstOrDefault(x => !x.IsInput && x.GetDisplayName() == channelName);
@@ -126,10 +126,10 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
             if (found != null) return found;
         }
 
-        if (lsq() is MetronomePlugin)
+        if (GetDocument() is MetronomePlugin)
             return null;
 
-        MetronomePlugin host = AppHost.aeuq().aeyd();
+        MetronomePlugin host = AppHost.GetInstance().aeyd();
         if (host != null)
         {
             ChannelRouting2 found = host.GetAudioPorts()
@@ -150,7 +150,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         if (!channelName.StartsWith(LoopbackPrefix))
             return null;
 
-        if (lsq() is AudioMidiRack rack)
+        if (GetDocument() is AudioMidiRack rack)
         {
             return rack.GetAudioPorts()
                 .FirstOrDefault(x => x.IsInput && x.EnableLoopback && x.GetDisplayName() == channelName.Substring(9));
@@ -187,34 +187,34 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
     {
         List<string> names = new List<string>();
 
-        if (lsq().CanUndoChanges() || !omit_source_hostslot_bidi)
+        if (GetDocument().CanUndoChanges() || !omit_source_hostslot_bidi)
         {
             names.AddRange(
-                AppHost.aeuq().ybi().Where(x => x.Enabled).Select(x => x.GetName())
+                AppHost.GetInstance().ybi().Where(x => x.Enabled).Select(x => x.GetName())
             );
 
-            if (AppHost.aeuq().aexm())
+            if (AppHost.GetInstance().aexm())
             {
                 names.AddRange(
-                    AppHost.aeuq().ybg().Where(x => x.Enabled && x.EnableLoopback).Select(x => LoopbackPrefix + x.GetName())
+                    AppHost.GetInstance().ybg().Where(x => x.Enabled && x.EnableLoopback).Select(x => LoopbackPrefix + x.GetName())
                 );
             }
 
-            if (!(lsq() is MetronomePlugin) && AppHost.aeuq().aeyd() != null)
+            if (!(GetDocument() is MetronomePlugin) && AppHost.GetInstance().aeyd() != null)
             {
                 names.AddRange(
-                    AppHost.aeuq().aeyd().GetMidiPorts().Where(x => x.IsInput).Select(cc => cc.GetDisplayName())
+                    AppHost.GetInstance().aeyd().GetMidiPorts().Where(x => x.IsInput).Select(cc => cc.GetDisplayName())
                 );
             }
         }
 
-        if (lsq() is AudioMidiRack rack)
+        if (GetDocument() is AudioMidiRack rack)
         {
             names.AddRange(
                 rack.GetMidiPorts().Where(x => !x.IsInput).Select(ch => ch.GetDisplayName())
             );
 
-            if (AppHost.aeuq().aexm())
+            if (AppHost.GetInstance().aexm())
             {
                 names.AddRange(
                     rack.GetMidiPorts().Where(x => x.IsInput && x.EnableLoopback).Select(x => LoopbackPrefix + x.GetDisplayName())
@@ -229,34 +229,34 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
     {
         List<string> names = new List<string>();
 
-        if (lsq().CanUndoChanges() || !omit_source_hostslot_bidi)
+        if (GetDocument().CanUndoChanges() || !omit_source_hostslot_bidi)
         {
             names.AddRange(
-                AppHost.aeuq().ybe().Where(x => x.Enabled).Select(x => x.GetName())
+                AppHost.GetInstance().ybe().Where(x => x.Enabled).Select(x => x.GetName())
             );
 
-            if (AppHost.aeuq().aexm())
+            if (AppHost.GetInstance().aexm())
             {
                 names.AddRange(
-                    AppHost.aeuq().ybc().Where(x => x.Enabled && x.EnableLoopback).Select(x => LoopbackPrefix + x.GetName())
+                    AppHost.GetInstance().ybc().Where(x => x.Enabled && x.EnableLoopback).Select(x => LoopbackPrefix + x.GetName())
                 );
             }
 
-            if (!(lsq() is MetronomePlugin) && AppHost.aeuq().aeyd() != null)
+            if (!(GetDocument() is MetronomePlugin) && AppHost.GetInstance().aeyd() != null)
             {
                 names.AddRange(
-                    AppHost.aeuq().aeyd().GetAudioPorts().Where(x => x.IsInput).Select(x => x.GetDisplayName())
+                    AppHost.GetInstance().aeyd().GetAudioPorts().Where(x => x.IsInput).Select(x => x.GetDisplayName())
                 );
             }
         }
 
-        if (lsq() is AudioMidiRack rack)
+        if (GetDocument() is AudioMidiRack rack)
         {
             names.AddRange(
                 rack.GetAudioPorts().Where(x => !x.IsInput).Select(x => x.GetDisplayName())
             );
 
-            if (AppHost.aeuq().aexm())
+            if (AppHost.GetInstance().aexm())
             {
                 names.AddRange(
                     rack.GetAudioPorts().Where(x => x.IsInput && x.EnableLoopback).Select(x => LoopbackPrefix + x.GetDisplayName())
@@ -288,7 +288,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
             // Same nine-character offset as the loopback lookups: the remainder after the prefix
             // is the device name, and a device is only accepted while its loopback flag is still
             // set.
-            MidiRoute devMon = IndicatorDefinition.FindByName(AppHost.aeuq().ybg(), source_port_name.Substring(9));
+            MidiRoute devMon = IndicatorDefinition.FindByName(AppHost.GetInstance().ybg(), source_port_name.Substring(9));
             if (devMon != null && devMon.EnableLoopback)
             {
                 return LoopbackPrefix + devMon.GetName();
@@ -296,7 +296,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         }
         else
         {
-            ChannelRouter devWav = IndicatorDefinition.FindByName(AppHost.aeuq().ybi(), source_port_name);
+            ChannelRouter devWav = IndicatorDefinition.FindByName(AppHost.GetInstance().ybi(), source_port_name);
             if (devWav != null)
             {
                 return devWav.GetName();
@@ -320,7 +320,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         // Is it a loopback device?
         if (dest_port_name.StartsWith(LoopbackPrefix))
         {
-            PlaybackTrackBuilder devMon = IndicatorDefinition.FindByName(AppHost.aeuq().ybc(), dest_port_name.Substring(9));
+            PlaybackTrackBuilder devMon = IndicatorDefinition.FindByName(AppHost.GetInstance().ybc(), dest_port_name.Substring(9));
             if (devMon != null && devMon.EnableLoopback)
             {
                 return LoopbackPrefix + devMon.GetName();
@@ -328,7 +328,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         }
         else
         {
-            AudioOutputPort devWav = IndicatorDefinition.FindByName(AppHost.aeuq().ybe(), dest_port_name);
+            AudioOutputPort devWav = IndicatorDefinition.FindByName(AppHost.GetInstance().ybe(), dest_port_name);
             if (devWav != null)
             {
                 return devWav.GetName();
@@ -454,7 +454,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
 
     void IObjectState<OutputPortsState>.SetModified(bool modified)
     {
-        lsq().MarkModified(modified, Cantabile.Racks.ModifySource.OutputPortsStateManager);
+        GetDocument().MarkModified(modified, Cantabile.Racks.ModifySource.OutputPortsStateManager);
     }
 
     public string GetId() => string.Format(StringDecoder.GetString(1409935908), lrh);
@@ -467,34 +467,34 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
     };
     ISequence ISourceBundle.GetSequence() => stateManager;
     string ISourceBundle.GetName4() => Localizer.Translate(StringDecoder.GetString(1409955350), null);
-    RackDocument ISourceBundle.GetStream() => lsq();
+    RackDocument ISourceBundle.GetStream() => GetDocument();
 
     /// <summary>
     /// Bound only when this object lives in a rack whose parent rack reports the detect mode.
     /// </summary>
     public override bool IsRoutingBound()
     {
-        AudioMidiRack rack = lsq() as AudioMidiRack;
+        AudioMidiRack rack = GetDocument() as AudioMidiRack;
         return rack != null && rack.GetParentRack() != null && rack.GetParentRack().lta() == aho.Detect;
     }
 
     IEnumerable<object> IChildProvider.GetChildren()
     {
-        if (lsq().IsRackDocument())
+        if (GetDocument().IsRackDocument())
         {
-            foreach (var x in ((AudioMidiRack)lsq()).GetAudioPorts().Where(x => !x.IsInput))
+            foreach (var x in ((AudioMidiRack)GetDocument()).GetAudioPorts().Where(x => !x.IsInput))
             {
                 yield return x;
             }
-            foreach (var x in ((AudioMidiRack)lsq()).GetMidiPorts().Where(x => !x.IsInput))
+            foreach (var x in ((AudioMidiRack)GetDocument()).GetMidiPorts().Where(x => !x.IsInput))
             {
                 yield return x;
             }
         }
         else
         {
-            foreach (var x in AppHost.aeuq().ybe()) yield return x;
-            foreach (var x in AppHost.aeuq().ybi()) yield return x;
+            foreach (var x in AppHost.GetInstance().ybe()) yield return x;
+            foreach (var x in AppHost.GetInstance().ybi()) yield return x;
         }
     }
 
@@ -518,7 +518,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
 
             if (name.StartsWith(LoopbackPrefix))
             {
-                MidiRoute dev = IndicatorDefinition.FindByName(AppHost.aeuq().ybg(), name.Substring(9));
+                MidiRoute dev = IndicatorDefinition.FindByName(AppHost.GetInstance().ybg(), name.Substring(9));
                 if (dev != null)
                 {
                     return dev;
@@ -526,7 +526,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
             }
             else
             {
-                ChannelRouter dev = IndicatorDefinition.FindByName(AppHost.aeuq().ybi(), name);
+                ChannelRouter dev = IndicatorDefinition.FindByName(AppHost.GetInstance().ybi(), name);
                 if (dev != null)
                 {
                     return dev;
@@ -543,7 +543,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
 
             if (name.StartsWith(LoopbackPrefix))
             {
-                PlaybackTrackBuilder dev = IndicatorDefinition.FindByName(AppHost.aeuq().ybc(), name.Substring(9));
+                PlaybackTrackBuilder dev = IndicatorDefinition.FindByName(AppHost.GetInstance().ybc(), name.Substring(9));
                 if (dev != null)
                 {
                     return dev;
@@ -551,7 +551,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
             }
             else
             {
-                AudioOutputPort dev = IndicatorDefinition.FindByName(AppHost.aeuq().ybe(), name);
+                AudioOutputPort dev = IndicatorDefinition.FindByName(AppHost.GetInstance().ybe(), name);
                 if (dev != null)
                 {
                     return dev;
@@ -583,16 +583,16 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
 
         public override void Reset()
         {
-            AppHost host = AppHost.aeuq();
+            AppHost host = AppHost.GetInstance();
 
             foreach (var ch in host.ybi().Where(x => x.Enabled))
             {
-                connections[ch] = new RoutablePortBinding(_owner.lsq(), ch);
+                connections[ch] = new RoutablePortBinding(_owner.GetDocument(), ch);
             }
 
             foreach (var ch in host.ybg().Where(x => x.Enabled && x.EnableLoopback))
             {
-                connections[ch] = new LoopbackBinding(_owner.lsq(), ch);
+                connections[ch] = new LoopbackBinding(_owner.GetDocument(), ch);
             }
 
             foreach (var ch in host.ybe().Where(x => x.Enabled))
@@ -605,12 +605,12 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                 routes[ch] = new LoopbackRoute(ch);
             }
 
-            MetronomePlugin provider = AppHost.aeuq().aeyd();
+            MetronomePlugin provider = AppHost.GetInstance().aeyd();
             if (provider != null)
             {
                 foreach (var ch in provider.GetMidiPorts().Where(x => x.IsInput))
                 {
-                    connections[ch] = new ProviderPortBinding(_owner.lsq(), ch);
+                    connections[ch] = new ProviderPortBinding(_owner.GetDocument(), ch);
                 }
 
                 foreach (var ch in provider.GetAudioPorts().Where(x => x.IsInput))
@@ -619,11 +619,11 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                 }
             }
 
-            if (_owner.lsq() is AudioMidiRack rack)
+            if (_owner.GetDocument() is AudioMidiRack rack)
             {
                 foreach (var ch in rack.GetMidiPorts().Where(x => !x.IsInput))
                 {
-                    connections[ch] = new OutputPortBinding(_owner.lsq(), ch);
+                    connections[ch] = new OutputPortBinding(_owner.GetDocument(), ch);
                 }
 
                 foreach (var ch in rack.GetAudioPorts().Where(x => !x.IsInput))
@@ -688,7 +688,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
             float level = _owner.gain * _owner.gainTrim;
 
             EnumerableExtensions2.ForEachItem(routes.Values, x => x.Volume.SetVolume(level));
-            if (_owner.lsq() is AudioMidiRack rack)
+            if (_owner.GetDocument() is AudioMidiRack rack)
             {
                 // Rack audio outputs are set directly here as well as through their route volumes,
                 // because BusRoute hands out the channel's own volume group rather than a private
@@ -704,7 +704,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         /// </summary>
         public override object ResolveValue(NodeKind slot_kind, string name)
         {
-            if (AppHost.aeuq() == null)
+            if (AppHost.GetInstance() == null)
             {
                 return null;
             }
@@ -727,11 +727,11 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                 {
                     if (name.StartsWith(LoopbackPrefix))
                     {
-                        wavein = IndicatorDefinition.FindByName(AppHost.aeuq().ybg(), name.Substring(9));
+                        wavein = IndicatorDefinition.FindByName(AppHost.GetInstance().ybg(), name.Substring(9));
                     }
                     else
                     {
-                        wavein = IndicatorDefinition.FindByName(AppHost.aeuq().ybi(), name);
+                        wavein = IndicatorDefinition.FindByName(AppHost.GetInstance().ybi(), name);
                     }
                 }
 
@@ -758,11 +758,11 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                 {
                     if (name.StartsWith(LoopbackPrefix))
                     {
-                        waveout = IndicatorDefinition.FindByName(AppHost.aeuq().ybc(), name.Substring(9));
+                        waveout = IndicatorDefinition.FindByName(AppHost.GetInstance().ybc(), name.Substring(9));
                     }
                     else
                     {
-                        waveout = IndicatorDefinition.FindByName(AppHost.aeuq().ybe(), name);
+                        waveout = IndicatorDefinition.FindByName(AppHost.GetInstance().ybe(), name);
                     }
                 }
 
