@@ -82,7 +82,7 @@ public sealed class MediaPlayerRack :
 
     string ProfilerReader.ICallsiteSource.GetName()
     {
-        return FormatTitle(Localizer.Translate(StringDecoder.GetString(1409936790), null));
+        return FormatDisplayName(Localizer.Translate(StringDecoder.GetString(1409936790), null));
     }
 
     int ProfilerReader.ICallsiteSource.GetLine()
@@ -92,7 +92,7 @@ public sealed class MediaPlayerRack :
 
     protected override void OnColorChanged()
     {
-        QueueModified(stateManager.IsHidden(32), ModifySource.SlotColor);
+        MarkModified(stateManager.IsHidden(32), ModifySource.SlotColor);
     }
 
     public override void OnRemoved()
@@ -123,7 +123,7 @@ public sealed class MediaPlayerRack :
     public void SetDefaultMidiPreset(string name)
     {
         _defaultMidiPresetName = name;
-        QueueModified(false, ModifySource.MediaPlayer);
+        MarkModified(false, ModifySource.MediaPlayer);
     }
 
     public string GetDefaultAudioPreset()
@@ -134,7 +134,7 @@ public sealed class MediaPlayerRack :
     public void SetDefaultAudioPreset(string name)
     {
         _defaultAudioPresetName = name;
-        QueueModified(false, ModifySource.MediaPlayer);
+        MarkModified(false, ModifySource.MediaPlayer);
     }
 
     /// <summary>
@@ -231,7 +231,7 @@ public sealed class MediaPlayerRack :
     public void SetLoadError(string value)
     {
         _loadError = value;
-        QueueModified();
+        Notify();
     }
 
     #endregion
@@ -271,7 +271,7 @@ public sealed class MediaPlayerRack :
         {
             _selectedFileIndex = index;
             OnSelectedFileChanged();
-            QueueModified(true, ModifySource.MediaPlayerSelectedFile);
+            MarkModified(true, ModifySource.MediaPlayerSelectedFile);
 
             AppHost.GetInstance().ObjectReferencesChanged();
         }
@@ -399,10 +399,10 @@ public sealed class MediaPlayerRack :
     void OnSelectedFileChanged()
     {
         _loadError = null;
-        QueueModified();
-        if (GetInstance() == null)
+        Notify();
+        if (GetWiringPath() == null)
             return;
-        ((PlaybackHost)GetInstance())?.RebindIfChanged();
+        ((PlaybackHost)GetWiringPath())?.RebindIfChanged();
     }
 
     void UpdateTransport()
@@ -548,7 +548,7 @@ public sealed class MediaPlayerRack :
     void OnPositionChanged()
     {
         positionSignal.Invoke();
-        QueueModified();
+        Notify();
     }
 
     void OnLevelChanged()
@@ -630,7 +630,7 @@ public sealed class MediaPlayerRack :
         if (_files.Count > i)
         {
             SetSelectedFileIndex(i);
-            QueueModified(stateManager.IsHidden(1), ModifySource.MediaPlayerAddFiles);
+            MarkModified(stateManager.IsHidden(1), ModifySource.MediaPlayerAddFiles);
         }
     }
 
@@ -777,7 +777,7 @@ public sealed class MediaPlayerRack :
             // The new ports are pointed back at this player before the modification and
             // port-change notifications run.
             _midiPorts.ForEach(x => x.SetDevice(this));
-            QueueModified(false, ModifySource.MediaPlayerCommitMidiPorts);
+            MarkModified(false, ModifySource.MediaPlayerCommitMidiPorts);
             OnPortsChanged();
         });
     }
@@ -845,7 +845,7 @@ public sealed class MediaPlayerRack :
             _previousAudioPorts = _audioPorts;
             _audioPorts = newPorts;
             _audioPorts.ForEach(x => x.SetSource(this));
-            QueueModified(false, ModifySource.MediaPlayerAudioPorts);
+            MarkModified(false, ModifySource.MediaPlayerAudioPorts);
             OnPortsChanged();
         });
     }
@@ -916,11 +916,11 @@ public sealed class MediaPlayerRack :
                 return;
             _gain = value;
             GetActiveInstance()?.SetGain(_gain);
-            ((PlaybackHost)GetInstance())?.ApplyGain(value);
-            QueueModified();
+            ((PlaybackHost)GetWiringPath())?.ApplyGain(value);
+            Notify();
             // The second call passes whether flag 2 is hidden in the state cache, so gain changes
             // are reported against the saved-state tracking.
-            QueueModified(stateManager.IsHidden(2), ModifySource.MediaPlayerGain);
+            MarkModified(stateManager.IsHidden(2), ModifySource.MediaPlayerGain);
         }
     }
 
@@ -936,8 +936,8 @@ public sealed class MediaPlayerRack :
     {
         _speed = value;
         GetActiveInstance()?.SetPan(_speed);
-        QueueModified();
-        QueueModified(stateManager.IsHidden(4), ModifySource.MediaPlayerSpeed);
+        Notify();
+        MarkModified(stateManager.IsHidden(4), ModifySource.MediaPlayerSpeed);
     }
 
     [Json("panPosition")]
@@ -951,9 +951,9 @@ public sealed class MediaPlayerRack :
     public void SetMaxGain(float value)
     {
         _panPosition = value;
-        ((PlaybackHost)GetInstance())?.ApplyPan(_panPosition);
-        QueueModified();
-        QueueModified(stateManager.IsHidden(8), ModifySource.MediaPlayerPan);
+        ((PlaybackHost)GetWiringPath())?.ApplyPan(_panPosition);
+        Notify();
+        MarkModified(stateManager.IsHidden(8), ModifySource.MediaPlayerPan);
     }
 
     [Json("fadePosition")]
@@ -967,9 +967,9 @@ public sealed class MediaPlayerRack :
     public void SetDefaultGain(float value)
     {
         _fadePosition = value;
-        ((PlaybackHost)GetInstance())?.ApplyFade(_fadePosition);
-        QueueModified();
-        QueueModified(stateManager.IsHidden(8), ModifySource.MediaPlayerFade);
+        ((PlaybackHost)GetWiringPath())?.ApplyFade(_fadePosition);
+        Notify();
+        MarkModified(stateManager.IsHidden(8), ModifySource.MediaPlayerFade);
     }
 
     #endregion
@@ -993,8 +993,8 @@ public sealed class MediaPlayerRack :
     public void SetUserNotes(string value)
     {
         _userNotes = value;
-        QueueModified(false, ModifySource.MediaPlayerUserNotes);
-        QueueModified();
+        MarkModified(false, ModifySource.MediaPlayerUserNotes);
+        Notify();
     }
 
     #endregion
@@ -1044,7 +1044,7 @@ public sealed class MediaPlayerRack :
     /// </summary>
     public MediaBinding GetActiveInstance()
     {
-        return ((PlaybackHost)GetInstance())?.GetSession();
+        return ((PlaybackHost)GetWiringPath())?.GetSession();
     }
 
     public override IEnumerable<string> GetMidiPortNames(bool includeTransient)
@@ -1351,7 +1351,7 @@ public sealed class MediaPlayerRack :
     {
         _resendControllers = value;
         GetActiveInstance()?.SetResendControllers(value);
-        QueueModified(false, ModifySource.MediaPlayerResendControllers);
+        MarkModified(false, ModifySource.MediaPlayerResendControllers);
     }
 
     #endregion
@@ -1415,8 +1415,8 @@ public sealed class MediaPlayerRack :
             UpdateTransport();
             ApplySyncMode();
         }
-        QueueModified();
-        QueueModified(false, ModifySource.MediaPlayerSyncMode);
+        Notify();
+        MarkModified(false, ModifySource.MediaPlayerSyncMode);
     }
 
     /// <summary>
@@ -1476,12 +1476,12 @@ public sealed class MediaPlayerRack :
 
     void IEditableItem.Save()
     {
-        QueueModified();
+        Notify();
     }
 
     void IEditableItem.Revert()
     {
-        QueueModified();
+        Notify();
     }
 
     #region Solo
@@ -1504,7 +1504,7 @@ public sealed class MediaPlayerRack :
     {
         _solo = value;
         GetDocument().UpdateObjectModes();
-        QueueModified(stateManager.IsHidden(512), ModifySource.PluginSolo);
+        MarkModified(stateManager.IsHidden(512), ModifySource.PluginSolo);
     }
 
     public bool IsEnabled()
@@ -1516,7 +1516,7 @@ public sealed class MediaPlayerRack :
     {
         _soloControl = value;
         GetDocument().UpdateObjectModes();
-        QueueModified(stateManager.IsHidden(256), ModifySource.PluginSoloControl);
+        MarkModified(stateManager.IsHidden(256), ModifySource.PluginSoloControl);
     }
 
     #endregion
@@ -1959,7 +1959,7 @@ public sealed class MediaPlayerRack :
             // OnSelectedFileChanged is called after the swap because the selected index may be
             // unchanged while the file behind it changed.
             owner6.OnSelectedFileChanged();
-            owner6.QueueModified(false, ModifySource.MediaPlayerFiles);
+            owner6.MarkModified(false, ModifySource.MediaPlayerFiles);
         }
 
         public override void Undo(RackDocument document)
@@ -1989,7 +1989,7 @@ public sealed class MediaPlayerRack :
             replacement = o;
             // Called directly, because the index stays the same but the track at it changes.
             owner8.OnSelectedFileChanged();
-            owner8.QueueModified(owner8.stateManager.IsHidden(1), ModifySource.MediaPlayerReplaceFile);
+            owner8.MarkModified(owner8.stateManager.IsHidden(1), ModifySource.MediaPlayerReplaceFile);
         }
 
         public override void Undo(RackDocument document)

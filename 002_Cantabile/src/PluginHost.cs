@@ -393,11 +393,11 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 
 			_plugin.AddProcessed(OnPluginProgramChange);
 			_plugin.AddParameterChanged(OnParameterChanged);
-			_plugin.AddFlushed(NotifyStateChanged);
+			_plugin.AddFlushed(Notify);
 			_plugin.AddActivated(OnPluginActiveChanged);
 			_plugin.AddBypassed(OnPluginCrashed);
 			GetMidiPorts().ForEach(p => p.OnInitialize());
-			GetRackDocument()?.RegisterBindable(_routingSession);
+			GetDocument()?.RegisterBindable(_routingSession);
 		}
 		catch (Exception x)
 		{
@@ -422,7 +422,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 			_savedSelectedProgram = _plugin.GetCurrentProgram();
 		}
 
-		_plugin.RemoveFlushed(NotifyStateChanged);
+		_plugin.RemoveFlushed(Notify);
 		_plugin.RemoveProcessed(OnPluginProgramChange);
 		_plugin.RemoveParameterChanged(OnParameterChanged);
 		_plugin.RemoveActivated(OnPluginActiveChanged);
@@ -430,7 +430,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		ProfilerReader.UnregisterSession(_plugin.GetHandle3());
 		_plugin.Dispose();
 		_plugin = null;
-		GetRackDocument()?.RegisterBindable(_routingSession);
+		GetDocument()?.RegisterBindable(_routingSession);
 	}
 
 	private void OnPluginCrashed(bool isHostFault)
@@ -450,7 +450,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		bool isHostFault = _pendingHostFault;
 		_pendingHostFault = false;
 
-		if (plugin == null || !ReferenceEquals(_plugin, plugin) || GetRackDocument() == null || _runMode == RunMode.Unloaded)
+		if (plugin == null || !ReferenceEquals(_plugin, plugin) || GetDocument() == null || _runMode == RunMode.Unloaded)
 			return;
 
 		if (CallbackDeferral.IsSuspended())
@@ -519,7 +519,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 						OnPortsChanged();
 				}
 
-				NotifyStateChanged();
+				Notify();
 			}
 			finally
 			{
@@ -593,7 +593,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		using (BusyIndicator.BeginBusy())
 		{
 			ApplyRunMode(value);
-			NotifyStateChanged();
+			Notify();
 			MarkModified(_stateManager.IsHidden(StateRunMode), ModifySource.PluginProcessingMode);
 		}
 	}
@@ -839,12 +839,12 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		if (Json.Format(GetAudioPorts()) == Json.Format(ports))
 			return;
 
-		ObservableExtensions.SubscribeObserver(GetRackDocument().GetUndoStack(), new PortListChange(this, ports));
+		ObservableExtensions.SubscribeObserver(GetDocument().GetUndoStack(), new PortListChange(this, ports));
 	}
 
 	private void ApplyAudioPorts(List<ChannelGroup> ports)
 	{
-		ChangeRouting(() =>
+		PerformChange(() =>
 		{
 			if (_audioPorts != null)
 				_audioPorts.ForEach(p => p.SetOwner(null));
@@ -871,7 +871,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 
 		_gain = value;
 		(GetWiringPath() as ProcessorSession)?.RefreshFadeGain();
-		NotifyStateChanged();
+		Notify();
 		MarkModified(_stateManager.IsHidden(StateGain), ModifySource.PluginGain);
 	}
 
@@ -892,7 +892,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 
 		_audioBypass = value;
 		(GetWiringPath() as ProcessorSession)?.RefreshFadeGain();
-		NotifyStateChanged();
+		Notify();
 		MarkModified(_stateManager.IsHidden(StateRunMode), ModifySource.PluginAudioBypass);
 	}
 
@@ -908,7 +908,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 
 		_wetDryBalance = value;
 		(GetWiringPath() as ProcessorSession)?.RefreshFadeGain();
-		NotifyStateChanged();
+		Notify();
 		MarkModified(_stateManager.IsHidden(StateWetDry), ModifySource.PluginWetDry);
 	}
 
@@ -921,7 +921,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 	{
 		_pan = value;
 		(GetWiringPath() as ProcessorSession)?.SetPanOnRoutes(value);
-		NotifyStateChanged();
+		Notify();
 		MarkModified(_stateManager.IsHidden(StatePanFade), ModifySource.PluginPan);
 	}
 
@@ -934,7 +934,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 	{
 		_fade = value;
 		(GetWiringPath() as ProcessorSession)?.SetFadeOnRoutes(value);
-		NotifyStateChanged();
+		Notify();
 		MarkModified(_stateManager.HasFlag(StatePanFade), ModifySource.PluginFade);
 	}
 
@@ -1200,7 +1200,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 	{
 		_userNotes = userNotes;
 		MarkModified(false, ModifySource.PluginUserNotes);
-		NotifyStateChanged();
+		Notify();
 	}
 
 	void IJsonLoading.OnJsonLoading(IJsonReader reader)
@@ -1374,7 +1374,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 					}
 					catch (Exception x)
 					{
-						AppLogger.LogError(StringDecoder.GetString(1409934200) + GetName() + StringDecoder.GetString(1409934246) + GetRackDocument().GetWindowTitle() + StringDecoder.GetString(1410061592), x);
+						AppLogger.LogError(StringDecoder.GetString(1409934200) + GetName() + StringDecoder.GetString(1409934246) + GetDocument().GetWindowTitle() + StringDecoder.GetString(1410061592), x);
 					}
 				}
 			}
@@ -1549,7 +1549,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 
 	void IObjectState<HostState>.SetModified(bool flag)
 	{
-		GetRackDocument().MarkModified(flag, ModifySource.PluginStateManager);
+		GetDocument().MarkModified(flag, ModifySource.PluginStateManager);
 	}
 
 	// Called when copying states
@@ -1580,7 +1580,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 
 	public string GetId()
 	{
-		return string.Format(StringDecoder.GetString(1409934257), SlotNumber);
+		return string.Format(StringDecoder.GetString(1409934257), UniqueId);
 	}
 
 	IEnumerable<IdNamePair> ISourceBundle.GetEntries()
@@ -1615,7 +1615,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 
 	RackDocument ISourceBundle.GetStream()
 	{
-		return GetRackDocument();
+		return GetDocument();
 	}
 
 	int IIndexedList.GetCurrentIndex()
@@ -1725,7 +1725,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		using (BusyIndicator.BeginBusy())
 		{
 			string extension = Path.GetExtension(ChannelNaming.GetFilePath(path)).ToLower();
-			RackDocument document = GetRackDocument();
+			RackDocument document = GetDocument();
 			string newName = null;
 			Action afterLoad = null;
 
@@ -1822,7 +1822,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 	public void ReplacePlugin(string pluginId)
 	{
 		var change = new PluginReloadChange(this, pluginId);
-		ObservableExtensions.SubscribeObserver(GetRackDocument().GetUndoStack(), change);
+		ObservableExtensions.SubscribeObserver(GetDocument().GetUndoStack(), change);
 	}
 
 	public bool IsSelected()
@@ -1833,7 +1833,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 	public void SetSelected(bool value)
 	{
 		_solo = value;
-		GetRackDocument().UpdateObjectModes();
+		GetDocument().UpdateObjectModes();
 		MarkModified(_stateManager.IsHidden(StateSolo), ModifySource.PluginSolo);
 	}
 
@@ -1845,7 +1845,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 	public void SetSoloControlOn(bool value)
 	{
 		_soloControl = value;
-		GetRackDocument().UpdateObjectModes();
+		GetDocument().UpdateObjectModes();
 		MarkModified(_stateManager.IsHidden(StateSoloControl), ModifySource.PluginSoloControl);
 	}
 
@@ -1865,7 +1865,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 	public bool GetMidiPassthrough()
 	{
 		if (!_midiPassthrough.HasValue)
-			_midiPassthrough = GetConnections().Any(x => x.GetSourcePort().EndsWith(StringDecoder.GetString(1409937344)));
+			_midiPassthrough = GetWires().Any(x => x.GetSourcePort().EndsWith(StringDecoder.GetString(1409937344)));
 
 		return _midiPassthrough.Value;
 	}
@@ -1875,7 +1875,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		if (_midiPassthrough == value)
 			return;
 
-		ChangeRouting(() =>
+		PerformChange(() =>
 		{
 			_midiPassthrough = value;
 			MarkModified(false, ModifySource.PluginMidiPassthrough);

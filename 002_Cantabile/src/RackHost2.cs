@@ -39,9 +39,6 @@ public sealed class RackHost2 : RoutableObject, ISourceBundle, IObjectState<Rack
     [Json("gain")]
     float _gain = 1f;
 
-    [Json("sendBalance")]
-    float _sendBalance = 1f;
-
     [Json("userNotes")]
     string _notes;
 
@@ -280,14 +277,6 @@ public sealed class RackHost2 : RoutableObject, ISourceBundle, IObjectState<Rack
             MarkModified(_stateManager.IsHidden(StateGain), ModifySource.RackParentNotify);
             Notify();
         }
-    }
-
-    public float GetSendBalance() => _sendBalance;
-
-    public void SetSendBalance(float value)
-    {
-        _sendBalance = value;
-        Notify();
     }
 
     public string GetNotes() => _notes;

@@ -63,6 +63,9 @@ public abstract class RoutableObject : IJsonWriting
     readonly PrioritizedEvent _secondaryImage = new PrioritizedEvent();
     readonly PrioritizedEvent _icon = new PrioritizedEvent();
 
+    [Json("sendBalance")]
+    float _sendBalance = 1f;
+
     [Json("wiringPositionX")]
     public double WiringPositionX = double.NaN;
 
@@ -143,6 +146,52 @@ public abstract class RoutableObject : IJsonWriting
     {
         _secondaryImage.Invoke();
         Changed.Invoke();
+    }
+
+    /// <summary>
+    /// A kind of object ("plugin", "media player"...) with this object's name, as shown to the user.
+    /// </summary>
+    protected string FormatDisplayName(string kind) => string.Format("{0} \"{1}\"", kind, GetName());
+
+    /// <summary>
+    /// Changes to the object's ports wait until its document is not processing.
+    /// </summary>
+    protected void PerformChange(Action change)
+    {
+        if (_host != null)
+            _host.RunWhenIdle(change);
+        else
+            change();
+    }
+
+    /// <summary>
+    /// The ports changed: the document routes the object anew.
+    /// </summary>
+    protected void OnPortsChanged()
+    {
+        _host?.MarkObjectChanged(this);
+        Notify();
+    }
+
+    /// <summary>
+    /// Whether the object runs changed (run mode, suspension): the document starts or stops it.
+    /// </summary>
+    protected void RefreshState()
+    {
+        _host?.MarkObjectChanged(this);
+    }
+
+    /// <summary>
+    /// How much of the object's output goes to its sends (1 = all to the main routes).
+    /// </summary>
+    public float GetSendBalance() => _sendBalance;
+
+    public void SetSendBalance(float value)
+    {
+        if (_sendBalance == value)
+            return;
+        _sendBalance = value;
+        Notify();
     }
 
     public bool HasWiringPosition() => !double.IsNaN(WiringPositionX) && !double.IsNaN(WiringPositionY);
