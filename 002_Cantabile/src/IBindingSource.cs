@@ -21,5 +21,5 @@ public interface IBindingSource : IBindingPoint, IAudioHost
     /// Finds the target's first resource entry whose name matches this source and whose kind has
     /// every Bindable flag set, or null when none does.
     /// </summary>
-    public ResourceEntry BindingPointInfo => GetTarget().GetResourceEntries().FirstOrDefault(a => a.name == GetName() && (a.data & ItemKind.Bindable) == ItemKind.Bindable);
+    public ResourceEntry BindingPointInfo => GetTarget().GetChildren().FirstOrDefault(a => a.name == GetName() && (a.data & ItemKind.Bindable) == ItemKind.Bindable);
 }

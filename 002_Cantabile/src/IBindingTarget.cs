@@ -12,7 +12,7 @@ public interface IBindingTarget : IBindingPoint, IVolumeControl, IAudioHost
         {
             // Matches by name and requires the Input flag among the entry's flags; null when no
             // entry matches.
-            return GetTarget().GetBindingPoints().FirstOrDefault(x => x.name == GetName() && (x.data & ItemKind.Input) == ItemKind.Input);
+            return GetTarget().GetChildren().FirstOrDefault(x => x.name == GetName() && (x.data & ItemKind.Input) == ItemKind.Input);
         }
     }
 }

@@ -39,13 +39,6 @@ internal interface IEditorHost
     bool IsReady();
 }
 
-public interface IItemCollection
-{
-    void AddItem(FrameArgs item);
-    void RemoveItem(FrameArgs item);
-    bool ContainsItem(FrameArgs item);
-}
-
 internal interface IWindowHandleSource
 {
     nint GetHandle2();
@@ -189,65 +182,15 @@ public interface ISequence
     void Commit();
 }
 
-internal interface IStreamProvider
-{
-    RackDocument GetStream();
-}
-
-public interface IPluginSlot : IVolumeControl
-{
-    void SetEditor(IPluginEditor editor);
-    IBindingTarget GetPreset();
-    void SetPreset(IBindingTarget preset);
-    void Activate();
-    NativeValueControl GetSettings();
-    void Deactivate();
-    void Open();
-    void Send(object message);
-    bool IsOpen();
-    IPluginSlot GetParent();
-    IPluginSlot GetChild();
-    void SetParent(IPluginSlot parent);
-    void Close();
-    void Refresh();
-}
-
 internal interface IFlagged
 {
     bool GetFlag();
     void SetFlag(bool value);
 }
 
-public interface IEventSequence : IDisposable
-{
-    IReadOnlyList<ItemTree> GetItems();
-    void Subscribe(Action<ItemTree> callback);
-    void Unsubscribe(Action<ItemTree> callback);
-    long GetStartTicks();
-    long GetEndTicks();
-    int GetCount();
-}
-
 internal interface INameSource
 {
     string GetLabel();
-}
-
-internal interface IPluginDescriptor
-{
-    int GetVersion();
-    IReadOnlyList<string> GetTags();
-    string GetVendor();
-    long GetFileSize();
-    bool IsInstrument();
-    bool IsEffect();
-    bool IsBridged();
-    bool IsSandboxed();
-    bool IsMultiOutput();
-    bool IsFavourite();
-    bool IsHiddenPlugin();
-    bool IsLoaded();
-    IReadOnlyList<Declaration> GetParameters();
 }
 
 internal interface IHandleHolder
@@ -311,13 +254,6 @@ internal interface IBlockProvider
     IAliasable GetBlock();
 }
 
-public interface INodeTree : IAudioDevice
-{
-    IEnumerable<INamedNode> GetNodes();
-    void SetNodes(IEnumerable<INamedNode> nodes);
-    INamedNode GetRootNode();
-}
-
 internal interface IBooleanState
 {
     bool IsReady();
@@ -346,24 +282,9 @@ internal interface IHandleHost
     nint GetHandle();
 }
 
-public interface IDocumentOpener
-{
-    void OpenWith(PluginHost host, string path);
-    void Dismiss(PluginHost host);
-}
-
 internal interface INamedText
 {
     string GetText();
-}
-
-public interface ISourceBundle
-{
-    string GetId();
-    string GetName4();
-    ISequence GetSequence();
-    IEnumerable<IdNamePair> GetEntries();
-    RackDocument GetStream();
 }
 
 internal interface ISessionDocument : IDisposable
@@ -416,16 +337,6 @@ internal interface ICounterRange
     int GetMaximum();
 }
 
-public interface IEditableItem
-{
-    ActivatableHandle GetEditor();
-    bool IsDirty();
-    string GetName();
-    string GetDescription();
-    void Save();
-    void Revert();
-}
-
 /// <summary>
 /// Both methods take a state and return one, so an implementation may return the same instance or a
 /// new one; callers should use the value returned.
@@ -445,15 +356,6 @@ public interface IWindowHost
 {
     IWindowHandleHolder GetHandleSource();
     void SetHandleSource(IWindowHandleHolder source);
-}
-
-/// <summary>
-/// The exception handed in is the one raised while the given exchange was being handled; the
-/// returned task completes once handling is finished.
-/// </summary>
-internal interface IAsyncErrorHandler : IEventSource
-{
-    Task HandleErrorAsync(HttpExchange exchange, Exception exception);
 }
 
 /// <summary>
@@ -499,23 +401,6 @@ public interface IAudioHost
     Range2 GetRoute();
 }
 
-/// <summary>
-/// IDisposable is listed again even though IEventSequence already includes it; this has no effect
-/// on what implementers must provide.
-/// </summary>
-internal interface IEventStream : IEventSequence, IDisposable
-{
-    void Start();
-    void Stop();
-    bool IsRunning();
-    /// <summary>
-    /// These register callbacks for start and stop; they do not start or stop the stream
-    /// themselves.
-    /// </summary>
-    void OnStarted(Action callback);
-    void OnStopped(Action callback);
-}
-
 internal interface IItemEnumerable<T> : IEnumerableSource
 {
     ICurrentItemSource<T> GetEnumerator();
@@ -529,30 +414,6 @@ internal interface ITransportControl
     void Seek(long position);
     void StepForward();
     void StepBack();
-}
-
-public interface ISurfaceController
-{
-    void BeginPaint();
-    void EndPaint();
-    void Invalidate();
-    /// <summary>
-    /// Intersects and Translate each take two references, with the first argument acting as the
-    /// source.
-    /// </summary>
-    bool Intersects(ItemReference first, ItemReference second);
-    void Translate(ItemReference from, ItemReference to);
-    bool HitTest(LinkConfig config, ItemReference item);
-    bool Contains(LinkConfig config, ItemReference item);
-    void Clip(Rectangle rect);
-}
-
-public interface IDocumentRef
-{
-    PluginHost GetDocument();
-    string GetName();
-    bool IsModified();
-    bool IsActive();
 }
 
 public interface IPluginEditor
