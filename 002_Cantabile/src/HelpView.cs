@@ -68,11 +68,11 @@ internal sealed class HelpView : ThemedLinearLayout
     /// </summary>
     private void OnMainButtonClick()
     {
-        Navigator.aacp(new PasswordChangeScreen());
+        content.Navigate(new PasswordChangeScreen());
     }
 
     private void OnSideButtonClick()
     {
-        Navigator.aacp(new PasswordChangeScreen());
+        content.Navigate(new PasswordChangeScreen());
     }
 }

@@ -1,3 +1,4 @@
+using System;
 using Topten.GuiKit;
 using Topten.GuiKit.Extensions;
 

@@ -88,11 +88,11 @@ internal sealed class WelcomePage : ThemedLinearLayout
 	private void OnClose()
 	{
 		// Closing through a false dialog result ends the page without taking the next page.
-		Navigator.Navigate(new DialogResult(false));
+		content.Navigate(new DialogResult(false));
 	}
 
 	private void OnShowNextPage()
 	{
-		Navigator.Navigate(_nextPageFactory());
+		content.Navigate(_nextPageFactory());
 	}
 }
