@@ -7,6 +7,9 @@ namespace Topten.GuiKit
     {
         Absent,
         Present,
-        PresentInSubview
+        PresentInSubview,
+
+        // Another name used for the same
+        None = Absent,
     }
 }
