@@ -7,9 +7,6 @@ namespace Topten.GuiKit
     {
         Absent,
         Present,
-        PresentInSubview,
-
-        // Another name used for the same
-        None = Absent,
+        PresentInSubview
     }
 }
