@@ -156,7 +156,7 @@ sealed class AboutPage : OptionsPage
                                 {
                                     ThemeClass = StringDecoder.GetString(1409994707),
                                 },
-                                new TextView(string.Format("{0} {1}{2}", AppEnvironment.GetMajorMinorVersion(), AppEnvironment.GetBuildNumber(), BuildInfo5.BuildDate)),
+                                new TextView(string.Format("{0} {1}{2}", AppEnvironment.GetMajorMinorVersion(), AppEnvironment.GetBuildNumber(), BuildInfo3.Timestamp)),
                                 new TextView(AppEnvironment.GetCopyright()),
                                 new TextView(string.Format(Localizer.Translate(StringDecoder.GetString(1409979577), null), DataDirectory.GetDataRoot()))
                                 {

@@ -26,7 +26,7 @@ sealed class ActivationDialog : Dialog
         {
             try
             {
-                bool ok = await LicenseManager.Instance.IsExpiredAsync(activation, BuildInfo5.BuildDate);
+                bool ok = await LicenseManager.Instance.IsExpiredAsync(activation, BuildInfo3.Timestamp);
                 // The dialog may already be closed by Cancel, so EndModal runs only while still
                 // modal.
                 if (IsModal)

@@ -34,7 +34,7 @@ sealed class DialogResult : ThemedLinearLayout
             {
                 MarginTop=10,
                 Spacing=10,
-                Width=-2,
+                Width=WidthMode.Wrap,
                 InitSubViews = new View[] {
                     _openButton = new Button(Localizer.Translate("Open Selected Portal", null))
                     {
@@ -57,7 +57,7 @@ sealed class DialogResult : ThemedLinearLayout
             },
             new FrameLayout()
             {
-                Height=-1,
+                Height=ExpandMode.Fill,
             },
             new ThemedTextView(Localizer.Translate("settings", null)),
             new LinearLayout(Orientation.Horizontal)
@@ -65,7 +65,7 @@ sealed class DialogResult : ThemedLinearLayout
                 Padding =  new EdgeInsets(10),
                 Height=48,
                 Spacing=10,
-                Width=-2,
+                Width=WidthMode.Wrap,
                 InitSubViews = new View[] {
                     new Button(Localizer.Translate("Manage Portals...", null)) {
                         Width=160,
@@ -104,10 +104,10 @@ sealed class DialogResult : ThemedLinearLayout
 
         if (info.SubscriptionExpiry.HasValue)
         {
-            var dt = UnixTime.FromUnixMilliseconds(info.SubscriptionExpiry.Value);
+            var dt = TimeConverter.FromUnixMilliseconds(info.SubscriptionExpiry.Value);
             // An expiry before the build timestamp gets a two-line entry. For example,
             // "Band.cpxml" becomes "Band" followed by the date on its own line.
-            if (BuildInfo5.BuildDate > dt)
+            if (BuildInfo3.Timestamp > dt)
                 return string.Format("{0}\n(last used {1})", strName, dt.ToShortDateString());
             else
                 return string.Format("{0} (today at {1})", strName, dt.ToShortDateString());

@@ -68,11 +68,11 @@ internal sealed class HelpView : ThemedLinearLayout
     /// </summary>
     private void OnMainButtonClick()
     {
-        content.Navigate(new PasswordChangeScreen());
+        Navigator.aacp(new PasswordChangeScreen());
     }
 
     private void OnSideButtonClick()
     {
-        content.Navigate(new PasswordChangeScreen());
+        Navigator.aacp(new PasswordChangeScreen());
     }
 }

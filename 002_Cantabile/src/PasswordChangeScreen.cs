@@ -13,7 +13,7 @@ sealed class PasswordChangeScreen : ThemedLinearLayout
 
     public PasswordChangeScreen()
     {
-        this.Gravity = Gravity.Center;
+        this.Gravity = Gravity.Centered;
         this.Padding = new EdgeInsets(10);
 
         InitSubViews = new View[]
@@ -21,7 +21,7 @@ sealed class PasswordChangeScreen : ThemedLinearLayout
             new ThemedLinearLayout.ThemedImageView(),
             new TextView(Localizer.Translate("We38sBQDjkaZ42QXQ_6-sw", null))
             {
-                ThemeClass = StringDecoder.GetString(1410014517),
+                ThemeClass = StyleClasses.PrimaryTitle,
             },
             new TextView()
             {

@@ -7,13 +7,6 @@ using Topten.JsonKit;
 /// </summary>
 internal sealed class ProductInfo
 {
-    /// <summary>
-    /// The folder the product file was read from; the icon, version and welcome graphic files it
-    /// names are found there.
-    /// </summary>
-    [JsonExclude]
-    public string Location;
-
     [Json("iconFile")]
     public string IconFile;
 

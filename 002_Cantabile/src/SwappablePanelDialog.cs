@@ -28,7 +28,7 @@ internal sealed class SwappablePanelDialog : Dialog
             }
         };
 
-        Navigate(panel);
+        SetPanel(panel);
     }
 
     FrameLayout _wrap;
@@ -47,7 +47,7 @@ internal sealed class SwappablePanelDialog : Dialog
     /// The old panel is detached from both the view tree and the dialog before the new one is
     /// hooked up, so only one panel at a time refers to this dialog. The panel must not be null.
     /// </summary>
-    public void Navigate(ThemedLinearLayout panel)
+    public void SetPanel(ThemedLinearLayout panel)
     {
         if (_panel != null)
         {

@@ -36,12 +36,12 @@ internal abstract class ThemedLinearLayout : LinearLayout
             if (theme.Background.R * 0.299 + theme.Background.G * 0.587 + theme.Background.B * 0.114 < 127d)
             {
                 if (AppEnvironment.Settings?.WelcomeGraphicDark != null)
-                    return Image.FromFile(System.IO.Path.Combine(AppEnvironment.Settings.Location, AppEnvironment.Settings.WelcomeGraphicDark));
+                    return Image.FromFile(System.IO.Path.Combine(AppEnvironment.Settings.LogoFolder, AppEnvironment.Settings.WelcomeGraphicDark));
                 return new Image(StringDecoder.GetString(1409981874));
             }
 
             if (AppEnvironment.Settings?.WelcomeGraphicLight != null)
-                return Image.FromFile(System.IO.Path.Combine(AppEnvironment.Settings.Location, AppEnvironment.Settings.WelcomeGraphicLight));
+                return Image.FromFile(System.IO.Path.Combine(AppEnvironment.Settings.LogoFolder, AppEnvironment.Settings.WelcomeGraphicLight));
             return new Image(StringDecoder.GetString(1409981900));
         }
 

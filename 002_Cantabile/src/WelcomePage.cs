@@ -88,11 +88,11 @@ internal sealed class WelcomePage : ThemedLinearLayout
 	private void OnClose()
 	{
 		// Closing through a false dialog result ends the page without taking the next page.
-		content.Navigate(new DialogResult(false));
+		Navigator.Navigate(new DialogResult(false));
 	}
 
 	private void OnShowNextPage()
 	{
-		content.Navigate(_nextPageFactory());
+		Navigator.Navigate(_nextPageFactory());
 	}
 }
