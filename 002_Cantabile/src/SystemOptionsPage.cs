@@ -1,3 +1,4 @@
+using System;
 using Topten.GuiKit;
 
 internal sealed class SystemOptionsPage : OptionsPage
