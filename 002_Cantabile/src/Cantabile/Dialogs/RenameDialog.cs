@@ -1,7 +1,5 @@
 using System;
 using Cantabile.Core;
-using Cantabile.Environment;
-using Cantabile.Gui;
 using Topten.GuiKit;
 
 namespace Cantabile.Dialogs
@@ -27,12 +25,12 @@ namespace Cantabile.Dialogs
                 InitSubViews =
                 {
                     new Label(Translation.T("New &name:")),
-                    _textField = new TextField()
+                    (_textField = new TextField()
                     {
                         Text = oldName,
                         Width = 300,
                         MarginTop = -3,
-                    },
+                    }),
                     new OKCancelButtons()
                 }
 			};
