@@ -1,5 +1,4 @@
 using Topten.GuiKit;
-using Cantabile.Gui;
 
 namespace Cantabile.Dialogs
 {
