@@ -13,7 +13,7 @@ namespace Cantabile
 		}
 
 
-		protected override void OnContainedItemClicked(MenuItem item)
+		protected internal override void OnContainedItemClicked(MenuItem item)
 		{
 			if (_getTargetFieldCallback != null)
 			{
