@@ -1,4 +1,5 @@
 using System;
+using Topten.GuiKit;
 
 [assembly: System.Runtime.CompilerServices.InternalsVisibleTo("Tests")]
 
@@ -40,8 +41,32 @@ namespace Cantabile
                 return 1;
             }
 
-            Console.Error.WriteLine("The start is not there yet: the main window's parts are still held out of the build.");
-            return 1;
+            Application.Id = AppEnvironment.installFolderName;
+
+            // Started as the crash reporter of an instance that crashed: show its report only
+            if (CommandLineOptions.Instance.GetTimeoutTicks() != 0)
+                return Application.Run(() => { CrashReporting.ShowCrashReport(); return 0; });
+
+            // From here an unhandled exception starts the crash reporter
+            CrashReporting.Install();
+
+            // The DPI mode is fixed once, before the first window: the toolkit's own choice
+            SystemMetrics.DpiMode = SystemMetrics.DpiMode;
+
+            return Application.Run(() =>
+            {
+                Console.Error.WriteLine("The start is not there yet: the main window's parts are still held out of the build.");
+                Shutdown();
+                return 1;
+            });
+        }
+
+        /// <summary>
+        /// Undoes what the start set going, on the main window's close.
+        /// </summary>
+        public static void Shutdown()
+        {
+            CrashReporting.Uninstall();
         }
     }
 }

@@ -44,6 +44,45 @@ internal sealed partial class CrashReporting
         return true;
     }
 
+    /// <summary>
+    /// An unhandled exception starts the crash reporter (which captures this process and ends it);
+    /// when the reporter can't be started, the toolkit's own fatal path follows.
+    /// </summary>
+    private static bool? OnUnhandledException(Exception ex)
+    {
+        crashDump.StartCapture(ex);
+        return null;
+    }
+
+    /// <summary>
+    /// Puts what the report needs from the settings just loaded into the crash data: the licence
+    /// holder and serial (the report's registration name and tag). The flag makes a crash show
+    /// how to start the reporter instead of starting it.
+    /// </summary>
+    public static void Configure(bool debugReporter)
+    {
+        if (crashDump == null)
+        {
+            return;
+        }
+
+        crashDump.DebugCrashReporter = debugReporter;
+        var license = AppEnvironment.GetCurrentDocument();
+        if (license != null)
+        {
+            crashDump.SetData("registrationName", license.LicenseHolder);
+            crashDump.SetData("registrationTag", license.Serial);
+        }
+    }
+
+    /// <summary>
+    /// Raises an exception in native code, to try the crash reporting.
+    /// </summary>
+    public static void ThrowNativeException()
+    {
+        NativeBridge.StopAudio();
+    }
+
     public static void ShowCrashReport()
     {
         Application.DefaultTheme.LoadPackage("App");
