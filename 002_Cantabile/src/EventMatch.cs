@@ -73,7 +73,7 @@ internal sealed class EventMatch : TimeRangeItem
 		return string.Format(StringDecoder.GetString(1410058243), MidiCompositeEvent2.GetDisplayName(_event.Kind), value);
 	}
 
-	public override string GetValueText()
+	public override string GetLongDescription()
 	{
 		return MidiCompositeEvent2.ToValueString(_event.Kind, _event.Parameter);
 	}

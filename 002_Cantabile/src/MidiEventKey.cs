@@ -144,4 +144,33 @@ sealed class MidiEventKey : TimeRangeItem
         // This fallback formats the raw resource string without translating it.
         return string.Format(Strings.MidiEventKey_UnknownStatus, _message.Status);
     }
+
+    /// <summary>
+    /// Notes show number, name and velocity; other kinds show their value, or the raw bytes.
+    /// </summary>
+    public override string GetLongDescription()
+    {
+        switch (_message.GetStatusKind())
+        {
+            case MidiStatus.NoteOff:
+            case MidiStatus.NoteOn:
+            case MidiStatus.PolyPressure:
+                return string.Format("{0} ({1}) @ {2}", _message.GetData1Value(), NoteNumbers.FormatNote(_message.GetData1Value()), _message.GetData2Value());
+            case MidiStatus.Controller:
+                return string.Format("{0}", _message.GetControllerValue());
+            case MidiStatus.ProgramChange:
+                return ProgramNumbers.Format(_message.GetProgramNumber());
+            case MidiStatus.ChannelPressure:
+            case MidiStatus.SongSelect:
+                return string.Format("{0}", _message.Data1);
+            case MidiStatus.PitchBend:
+                return string.Format("{0}", _message.GetPitchBendValue());
+            case MidiStatus.SysEx:
+                if (_message.SysExData != null)
+                    return string.Format("sysex[{0}] {1}", _message.SysExData.Length, MidiMessage.FormatBytes(_message.SysExData));
+                return "null";
+        }
+
+        return string.Format("{0} {1} {2} {3}", _message.Status, _message.Data1, _message.Data2, _message.Data3);
+    }
 }

@@ -6,9 +6,9 @@ public abstract class TimeRangeItem
 
     public abstract string GetLabel();
 
-    public abstract string GetErrorMessage();
+    public abstract string GetDescription();
 
-    public abstract string GetLatencyColor();
+    public abstract string GetLongDescription();
 
     public virtual bool Accepts(MidiMessage message)
     {
