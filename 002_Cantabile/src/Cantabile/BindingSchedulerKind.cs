@@ -1,6 +1,6 @@
 namespace Cantabile
 {
-    public enum BindingSchedulerKind
+    public enum BindingSchedulerKinds
     {
         /// <summary>
         /// Set to -1 so None stays zero and an unset scheduler differs from an explicit None.
