@@ -14,7 +14,7 @@ public sealed class ItemTree : TimingStatistics
     public int Level;
     public int Index2;
     public int Sequence;
-    public NativeValue Primary;
+    public MemoryCounters Primary;
     public PerfCounterRange Range;
     public uint Checksum;
 
@@ -36,14 +36,14 @@ public sealed class ItemTree : TimingStatistics
     /// </summary>
     public void SortRecursively()
     {
-        // Orders children by Index, then by Label, before each child accumulates its own
+        // Orders children by Index, then by Name, before each child accumulates its own
         // statistics.
         Children.Sort((a, b) =>
         {
             if (a.Index != b.Index)
                 return a.Index - b.Index;
 
-            return string.Compare(a.Label, b.Label);
+            return string.Compare(a.Name, b.Name);
         });
 
         foreach (var i in Children)
@@ -80,7 +80,7 @@ public sealed class ItemTree : TimingStatistics
                 {
                     foreach (var h in i.Children)
                     {
-                        if (h.Label != StringDecoder.GetString(1410034341))
+                        if (h.Name != StringDecoder.GetString(1410034341))
                         {
                             MergeItem(h, ref clone, ref merged);
                         }
@@ -95,7 +95,7 @@ public sealed class ItemTree : TimingStatistics
             // Sorts by descending MaxTime, then by label, so the slowest entry comes first.
             var result = b.MaxTime.CompareTo(a.MaxTime);
             if (result == 0)
-                return string.Compare(a.Label, b.Label);
+                return string.Compare(a.Name, b.Name);
             return result;
         });
 
@@ -105,16 +105,16 @@ public sealed class ItemTree : TimingStatistics
     static void MergeItem(TimingStatistics item, ref ItemTree parent, ref Dictionary<string, TimingStatistics> merged)
     {
         // A null label is keyed as an empty string, so null and empty labels merge into one entry.
-        // The first entry keeps the original null Label.
-        var label = item.Label ?? string.Empty;
+        // The first entry keeps the original null Name.
+        var label = item.Name ?? string.Empty;
         TimingStatistics agg;
         if (!merged.TryGetValue(label, out agg))
         {
             agg = new TimingStatistics()
             {
-                Label = item.Label,
+                Name = item.Name,
                 TotalTime = item.TotalTime,
-                Count = item.Count,
+                CallCount = item.CallCount,
                 MinTime = item.MinTime,
                 MaxTime = item.MaxTime,
             };
@@ -129,7 +129,7 @@ public sealed class ItemTree : TimingStatistics
         // Example: counts 3 and 5 with totals 30 and 50 merge to count 8, total 80, the lower of
         // the two minimums and the higher of the two maximums.
         agg.TotalTime += item.TotalTime;
-        agg.Count += item.Count;
+        agg.CallCount += item.CallCount;
         agg.MinTime = Math.Min(agg.MinTime, item.MinTime);
         agg.MaxTime = Math.Max(agg.MaxTime, item.MaxTime);
     }

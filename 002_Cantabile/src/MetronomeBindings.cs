@@ -8,8 +8,8 @@ sealed class MetronomeBindings : ValueBinding
 	{
 		this._host = arrangement;
 		_host.CurrentSongChanged.AddHandler(OnSongChanged, 0);
-		if (_host.Lightbar != null)
-			_host.Lightbar.AddSettingsChangedHandler(OnFlashChanged);
+		if (_host.flashSource != null)
+			_host.flashSource.SettingsChanged += OnFlashChanged;
 		// Runs the song-change handler once at construction so a song that is already current gets
 		// its metronome events hooked and its bound controls refreshed.
 		OnSongChanged(null);
@@ -445,9 +445,9 @@ sealed class MetronomeBindings : ValueBinding
 	{
 		// Flash bindings need the lightbar; the constructor hooks its settings events only when it
 		// exists.
-		if (_host.Lightbar == null)
+		if (_host.flashSource == null)
 			throw new ConfigurationException2();
-		return _host.Lightbar;
+		return _host.flashSource;
 	}
 
 	[Action("enableTempoFlash", "Flash Tempo On/Off")]
@@ -455,8 +455,8 @@ sealed class MetronomeBindings : ValueBinding
 	{
 		var point = new BindingPoint();
 		point.SetPointKind(BindingPointKind.Switch);
-		point.ValueSetter = (value) => GetLightbar().SetFlashTempo(IsAboveHalf(value));
-		point.ValueGetter = () => GetLightbar().GetFlashTempo() ? 1 : 0;
+		point.ValueSetter = (value) => GetLightbar().SetFlashEnabled(IsAboveHalf(value));
+		point.ValueGetter = () => GetLightbar().GetFlashEnabled() ? 1 : 0;
 		point.IndexSetter = (priority) => _flashChanged.AddAction(point.PublishIfChanged, priority);
 		point.ResetHandler = () => _flashChanged.RemoveAction(point.PublishIfChanged);
 		return point;

@@ -207,7 +207,7 @@ public sealed class SystemVariableStore : IScriptRunner
             // always changes and is always notified.
             var prevTimes = _cpuTimes;
             CounterHost.GetCpuTimes(out _cpuTimes);
-            _projectAudioLoad = PerfCounterRange.Subtract(prevTimes, _cpuTimes);
+            _projectAudioLoad = PerfCounterRange.Difference(prevTimes, _cpuTimes);
             NotifyChanged("cantabile.projectAudioCpuLoad");
             NotifyChanged("cantabile.projectAudioCpuLoadPeak");
 

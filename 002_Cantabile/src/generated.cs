@@ -192,7 +192,7 @@ public sealed class CounterHost : NativeHandleObject
 
     [DllImport("CantabileCore", EntryPoint = "GetMemoryCounters")]
     [return: MarshalAs(UnmanagedType.I1)]
-    public static extern bool GetMemoryCounters(out MemoryCounterSnapshot counters);
+    public static extern bool GetMemoryCounters(out MemoryCounters counters);
 
     [DllImport("CantabileCore", EntryPoint = "GetCpuTimes")]
     [return: MarshalAs(UnmanagedType.I1)]
