@@ -7,10 +7,10 @@ public sealed class BoundedList : NodeBase
         SetViewIndex(int.MaxValue - 1);
     }
 
-    public override string DisplayName => Localizer.Translate("Bounded List", null);
+    public override string GetDisplayName() => Localizer.Translate("Bounded List", null);
 
     /// <summary>
     /// Returns PluginOrder.Last.
     /// </summary>
-    public override PluginOrder CreateSessionHandle => PluginOrder.Last;
+    public override PluginOrder CreateSessionHandle() => PluginOrder.Last;
 }

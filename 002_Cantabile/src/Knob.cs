@@ -177,7 +177,7 @@ class KnobControl : View, IPathChecker
         }
     }
 
-    bool IPathChecker.ApplyText(string text)
+    bool IPathChecker.IsValidPath(string text)
     {
         double value;
         try
@@ -563,6 +563,8 @@ public class ValueBinding : IAliasable
 
     public virtual string Title => _label;
     public virtual string DisplayValue => _value;
+    string IAliasable.Title() => Title;
+    string IAliasable.Description() => DisplayValue;
 
     public virtual IAliasable WithOptions(IPluginEditor editor, bool multipleValues)
     {
@@ -709,7 +711,7 @@ public class ValueBinding : IAliasable
         }
 
         string IPluginEditor.GetTitle() => string.Empty;
-        bool IPluginEditor.IsValueTruncated() => false;
+        bool IPluginEditor.IsOpen() => false;
         IBindingSource IPluginEditor.GetHost() => null;
         IBindingTarget IPluginEditor.GetTarget() => null;
 
@@ -741,7 +743,7 @@ public class ValueBinding : IAliasable
             return 0;
         }
 
-        void IVolumeControl.SetValue(bool commit, double value)
+        void IVolumeControl.SetVolume(bool commit, double value)
         {
             if (commit)
                 OnModified();

@@ -183,11 +183,11 @@ public sealed class ShortcutCommands : ValueBinding
 			base.RaiseIndexChanged(channel);
 		}
 
-		public override void OnUnbind()
+		public override void RaiseReset()
 		{
 			m_Owner.m_Messages.Remove(this);
 			m_Owner.NotifyBindingsChanged();
-			base.OnUnbind();
+			base.RaiseReset();
 		}
 
 		object IValueLookup.LookupValue(string key)
@@ -205,7 +205,7 @@ public sealed class ShortcutCommands : ValueBinding
 		bool m_ignoreInTextFields;
 		bool m_IsKeyPress;
 
-		string INameHolder.ToCaptionOverride()
+		string INameHolder.GetName()
 		{
 			return $"Key: '{ ShortcutKey.FormatDisplay(Key) ?? Localizer.Translate("*", null) }'";
 		}
@@ -236,7 +236,7 @@ public sealed class ShortcutCommands : ValueBinding
 
 		string m_KeyString;
 
-		string INameHolder.ToCaptionOverride()
+		string INameHolder.GetName()
 		{
 			return $"Key: '{ ShortcutKey.FormatDisplay(Key) ?? Localizer.Translate("*", null) }'";
 		}

@@ -4,8 +4,8 @@ public sealed class MetronomePlugin : NodeBase
 {
 	public MetronomePlugin()
 	{
-		// int.MaxValue as the maximum external script rank puts no limit on it.
-		SetMaxExternalScriptRank(int.MaxValue);
+		// int.MaxValue as the view index places it after every other document in the view order.
+		SetViewIndex(int.MaxValue);
 	}
 
 	public override string GetDisplayName()
