@@ -39,7 +39,7 @@ public sealed class SystemVariableStore : IScriptRunner
         _dispatcher = new BusyTracker();
         // Registers this store as a command listener on its own dispatcher so lookups of built-in
         // names reach TryGetValue.
-        GetDispatcher().ListenForCommands("", this, true);
+        GetDispatcher().RegisterScriptObject("", this, true);
         // Every date and time variable reads _date, which is only captured here when progress
         // begins, so all parts read within one pass agree with each other.
         GetDispatcher().AddProgressBegan(() => _date = DateTime.Now);
