@@ -34,16 +34,6 @@ public interface IPluginSlot : IVolumeControl
     void Refresh();
 }
 
-public interface IEventSequence : IDisposable
-{
-    IReadOnlyList<ItemTree> GetItems();
-    void Subscribe(Action<ItemTree> callback);
-    void Unsubscribe(Action<ItemTree> callback);
-    long GetStartTicks();
-    long GetEndTicks();
-    int GetCount();
-}
-
 internal interface IPluginDescriptor
 {
     int GetVersion();

@@ -444,3 +444,13 @@ internal interface IHandleSource4
 {
     nint GetHandle3();
 }
+
+public interface IEventSequence : IDisposable
+{
+    IReadOnlyList<ItemTree> GetItems();
+    void Subscribe(Action<ItemTree> callback);
+    void Unsubscribe(Action<ItemTree> callback);
+    long GetStartTicks();
+    long GetEndTicks();
+    int GetCount();
+}
