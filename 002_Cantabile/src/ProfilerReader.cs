@@ -23,8 +23,8 @@ public sealed class ProfilerReader : IEventSequence, IDisposable
             _trackers.Clear();
             CounterHost.GetCpuTimes(out _lastCpuTimes);
             CounterHost.GetMemoryCounters(out _lastMemory);
-            _level = _driver.GetSource().GetSettings().GetSampleRate();
-            _index = _driver.GetSource().GetSettings().GetBufferSize();
+            _level = _driver.GetSource().GetAudioDevice().GetSampleRate();
+            _index = _driver.GetSource().GetAudioDevice().GetBufferSize();
             // Captured on the starting thread; Post below fails with a null reference if it was
             // started where SynchronizationContext.Current is null.
             _context = SynchronizationContext.Current;
