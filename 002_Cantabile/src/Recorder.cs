@@ -28,6 +28,14 @@ internal sealed partial class Recorder : RegisteredListItem
 	
 	private NativeIndexCallback _notifyCallback;
 
+	private enum Notification
+	{
+		FileStarted = 0,
+		FileCompleted = 1,
+		CaptureStarted = 2,
+		CaptureStopped = 3,
+	}
+
 	/// <summary>
 	/// Native notifications arrive here; a file start always clears the capturing flag before the
 	/// new file is announced, and a completion clears the current file after handlers run.
