@@ -6,7 +6,7 @@ using System.Globalization;
 /// </summary>
 static class RpnHelper
 {
-    public static Cantabile.Core.RpnFormat format;
+    public static Cantabile.RpnFormat format;
 
     /// <summary>
     /// Combined gives the whole number (123), Separate the coarse and fine parts (0.123),
@@ -16,9 +16,9 @@ static class RpnHelper
     {
         switch (format)
         {
-            case Cantabile.Core.RpnFormat.Separate:
+            case Cantabile.RpnFormat.Separate:
                 return string.Format(CultureInfo.InvariantCulture, "{0}.{1}", value >> 7, value & 0x7f);
-            case Cantabile.Core.RpnFormat.ZeroPadded:
+            case Cantabile.RpnFormat.ZeroPadded:
                 return value.ToString("D3", CultureInfo.InvariantCulture);
         }
         return value.ToString(CultureInfo.InvariantCulture);

@@ -34,33 +34,6 @@ public enum TransportSlaveMode
 };
 
 
-/// <summary>
-/// Enumerates the different program number formats
-/// </summary>
-public enum ProgramNumberFormat
-{
-    /// <summary>
-    /// Each comment shows how bank MSB 42, bank LSB 116 and program 1 are displayed in that format.
-    /// </summary>
-    SeparateBanks,          // [42] [116] [1]
-    CombinedBanks,          // 42.116.1
-    Plain,                  // 42
-    ZeroPadded,             // 042
-};
-
-/// <summary>
-/// Enumerates the different RPN formats
-/// </summary>
-public enum RpnFormat
-{
-    /// <summary>
-    /// The comments show a parameter of 123, with a zero value where the format has one.
-    /// </summary>
-    Combined,               // RPN.123
-    Separate,               // RPN.Coarse.123:0
-    ZeroPadded,             // RPN.123:000
-};
-
 public enum PagingThreadMode
 {
     Off,
