@@ -177,6 +177,266 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         return ids.Select(id => StringDecoder.GetString(id)).ToArray();
     }
 
+    public MainWindow2()
+    {
+        var app = AppHost.GetInstance();
+
+        // Window state from shell?
+        if (Topten.GuiKit.Application.ShellRequestedWindowsState != null)
+            WindowState = Topten.GuiKit.Application.ShellRequestedWindowsState.Value;
+
+        // Global instance
+        Instance = this;
+
+        // Events raised by this window
+        SettingsDirty = new PrioritizedEvent();
+        LiveModeChanged = new PriorityEvent<bool>();
+        PointerLockChanged = new PriorityEvent<PointerLockState>();
+        PointerLockDirty = new PrioritizedEvent();
+        SaveRequested = new PrioritizedEvent();
+        MidiRouteChanged = new PrioritizedEvent();
+        SelectionChanged = new PrioritizedEvent();
+        PortWiringDirty = new PrioritizedEvent();
+
+        // Settings filled in place when loaded
+        normalViewState = new WindowLayoutSettings(false);
+        liveModeViewState = new WindowLayoutSettings(true);
+        savedViewStates = new List<WindowLayoutSettings>();
+        Formatting = new FormattingSettings();
+        TempoIndicator = new FlashController();
+        m_RecorderPortSets2 = new Dictionary<string, RecorderPortSet>();
+        m_recentSongs = new List<string>();
+        m_recentSetLists = new List<string>();
+        m_recentRecordingSets = new List<string>();
+        m_PortPositions = new Dictionary<string, double>();
+
+        // Register for settings
+        app.AddPersistedValue("mainWindow", this);
+
+        // Quick Controller
+        QuickController = new QuickController(app.GetVariableStore());
+
+        // Capture keyboard initially just for bindings
+        m_hkTrigger = new KeyboardHook();
+        m_hkTrigger.Filter = ProcessGlobalKeys;
+        m_hkTrigger.Kind = KeyboardHookKind.System;
+        m_hkTrigger.DisableInTextFields = false;
+        m_hkTrigger.Enabled = false;
+        app.GetPluginEntryProvider().AddChangedHandler(OnHotKeysChanged);
+
+        // Capture keyboard for mouse input
+        m_kbCapture = new KeyboardHook();
+        m_kbCapture.Filter = ProcessSystemKeys;
+        m_kbCapture.Kind = KeyboardHookKind.Application;
+        m_kbCapture.DisableInTextFields = true;
+
+        // Resizeable
+        Resizeable = true;
+        CanMinimize = true;
+        MinimumSize = new Size(200, 150);
+        Size = new Size(1000, 600);
+
+        // Create the view
+        Content = m_View = new SplitRackView();
+
+        // Main menu
+        m_MenuBar = new MenuBarView
+        {
+            Menu = MainWindow.CreateMenu(),
+        };
+        ((ViewHost)Client).MenuBarView = m_MenuBar;
+
+        // Global shortcut keys
+        ShortcutKeys = new CantabileShortcutKeys(GetShortcutScheme());
+
+        // Init stuff
+        ExternalTools = new List<ToolMenuEntry>();
+        StartupSong = StartupSongKind.LastSong;
+
+        // Update title
+        UpdateTitle();
+
+        // Setup the renderer
+        UpdateRenderer();
+
+        // Shortcut keys are detached while the quick controller takes multi-key input
+        ShortcutKeys saveShortcutKeys = null;
+        QuickController.ModeChanged.AddAction(() =>
+        {
+            if (QuickController.GetMode() != QuickController.InputMode.None)
+            {
+                if (saveShortcutKeys == null)
+                {
+                    saveShortcutKeys = ShortcutKeys;
+                    ShortcutKeys = null;
+                }
+            }
+            else if (saveShortcutKeys != null)
+            {
+                ShortcutKeys = saveShortcutKeys;
+                saveShortcutKeys = null;
+            }
+        }, 0);
+
+        // Setup drop handler
+        m_View.DropHandler = this;
+        m_View.DropFormats = new string[] { DataFormats.FileList };
+
+        // Command routing
+        m_CommandDispatcher = new CommandDispatcher(this);
+        m_RackCommandRouter = new RackCommandRouter();
+        m_CommandTarget = new BubblingCommandTarget<object>
+        {
+            GetContext = GetInactiveFocusedObject,
+            GetOuterContext = GetObjectFocusParent,
+        };
+
+        // Document changes
+        app.rackStateEvent.AddAction(OnSetListChanged, 0);
+        app.songLoadedEvent.AddAction(OnSongChanged, 0);
+        app.recordingSetChanged.AddHandler(previous => OnRecordingSetChanged(), 0);
+        app.songChangedHandler.AddHandler(OnCurrentSongChanged, 0);
+        app.currentRackChanged.AddHandler(OnCurrentSetListChanged, 0);
+
+        // Show plugin editor handler
+        app.trackSelectionHandler = OnEditorPanelVisibilitySet;
+
+        // Update time based variables once a second
+        m_ServicesTimer = new Timer(1, t => app.GetVariableStore().Refresh());
+        m_ServicesTimer.Start();
+
+        // Default tooltips mode
+        TooltipsMode = TooltipsMode.Full;
+
+        // Power control
+        m_PowerManager = new PowerControl(Title);
+        m_PowerManager.OnPowerResume += ResumeEngineAfterSleep;
+        m_PowerManager.OnPowerSuspend += SuspendEngineForSleep;
+
+        // Update the notify icon when busy
+        BusyIndicator.AddBusyListener(busy => UpdateNotifyIcon());
+    }
+
+    /// <summary>
+    /// Startup order matters. Settings load first, then the options dialog shows if no audio driver
+    /// is configured, then the window opens, which must happen before plugin editors. After that
+    /// the engine starts, followed by the set list, the song and the recording set.
+    /// </summary>
+    public void OnStart()
+    {
+        var app = AppHost.GetInstance();
+
+        // Load settings from previous session (the crash check's fourth option skips them)
+        if (!OptionsDialog2.FourthOptionChecked)
+        {
+            app.LoadPersistedState();
+
+            // Was live mode set on the command line
+            if (CommandLineOptions.Instance.GetTrace())
+                _liveMode = true;
+
+            // Restore view state
+            UpdateViewFromSettings();
+
+            // Let the toolbar know about live mode and pointer lock state
+            LiveModeChanged.Raise(_liveMode);
+            PointerLockChanged.Raise(GetPointerLockState());
+
+            // Knob settings
+            Knob.MouseWheelMode = app.MouseWheelMode;
+        }
+
+        // First run, or no audio driver set: show the options
+        if (app.GetLastRunVersion() == null || app.GetAudioDriver() == null || app.GetAudioDriver().Key() == null)
+        {
+            // Initialize some defaults
+            app.CreateDefaultPorts();
+
+            // Show the options dialog
+            OptionsWindow.ShowOptions(null, null, true);
+        }
+
+        // Rename and drop old shortcut ids
+        ResolveShortcutKeys();
+
+        // Need to open before showing plugin editors
+        Open();
+
+        // Calculate delay before starting engine (none after the crash check's first option)
+        int delay = CommandLineOptions.Instance.GetThreadCount();
+        if (OptionsDialog2.FirstOptionChecked)
+            delay = -1;
+
+        // Start the audio engine now or after a delay
+        if (delay == 0)
+        {
+            app.StartEngine();
+        }
+        else if (delay > 0)
+        {
+            m_EngineStartTimer = new Timer(delay / 1000.0, OnEngineStartTimer);
+            m_EngineStartTimer.Start();
+        }
+
+        // Open the set list
+        string setList = ResolveStartupSetList();
+        if (!string.IsNullOrEmpty(setList))
+        {
+            try
+            {
+                app.LoadSetList(setList);
+            }
+            catch (Exception x)
+            {
+                MessageBox.Error(x.Message);
+            }
+        }
+
+        // A set list from the command line without a song starts at its first song
+        if (!string.IsNullOrEmpty(CommandLineOptions.Instance.GetServerName()) && string.IsNullOrEmpty(CommandLineOptions.Instance.GetInputPath()) && GetCurrentSetList() != null)
+        {
+            GetCurrentSetList().LoadFirstTrack(LoadTarget.User, LoadMode.Instant, null);
+        }
+        else
+        {
+            string state;
+            string song = ResolveStartupSong(out state);
+            if (!string.IsNullOrEmpty(song))
+            {
+                OpenFile(song, state);
+            }
+            else if (GetCurrentSetList() != null)
+            {
+                switch (StartupSong)
+                {
+                    case StartupSongKind.FirstInSetList:
+                        GetCurrentSetList().LoadFirstTrack(LoadTarget.User, LoadMode.Instant, null);
+                        break;
+
+                    case StartupSongKind.CurrentInSetList:
+                        var performance = GetCurrentSetList().GetTracks().FirstOrDefault(IsLastSetListSong);
+                        if (performance != null)
+                            GetCurrentSetList().PlayTrack(LoadTarget.User, performance, StringDecoder.GetString(1410044173));
+                        break;
+                }
+            }
+        }
+
+        // Must have a song
+        if (app.GetCurrentSong() == null)
+            app.CreateNewSong(null);
+
+        // Open last used recording set
+        if (!UsePerSongRecordingSet && app.GetActiveRecordingSet() == null && m_recentRecordingSets.Count > 0)
+            app.CreateRecordingSet(m_recentRecordingSets[0], false);
+
+        // Run startup tools
+        ExternalTools.Where(x => x.RunOnStartup).ToList().ForEach(x => x.Execute());
+
+        // Check for updates
+        UpdateChecker.Instance.CheckForUpdatesIfDue();
+    }
+
     protected override void OnPendingKeySequenceChanged()
     {
         var statusPanel = m_View.GetMasterGainLevelsView().GetStatusPanel();
