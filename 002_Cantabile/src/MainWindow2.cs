@@ -294,7 +294,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         // Document changes
         app.rackStateEvent.AddAction(OnSetListChanged, 0);
         app.songLoadedEvent.AddAction(OnSongChanged, 0);
-        app.recordingSetChanged.AddHandler(previous => OnRecordingSetChanged(), 0);
+        app.recordingSetEvent.AddAction(OnRecordingSetChanged, 0);
         app.songChangedHandler.AddHandler(OnCurrentSongChanged, 0);
         app.currentRackChanged.AddHandler(OnCurrentSetListChanged, 0);
 
@@ -315,6 +315,9 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
 
         // Update the notify icon when busy
         BusyIndicator.AddBusyListener(busy => UpdateNotifyIcon());
+
+        // Update the notify icon when the engine starts/stops
+        app.RunningChanged.AddAction(UpdateNotifyIcon, 0);
     }
 
     /// <summary>
