@@ -1122,7 +1122,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         // Clears the global app host only if it is still the one seen at the start, so a
         // replacement made meanwhile is kept.
         if (AppHost.GetInstance() == app)
-            AppHost.SetInstance(null);
+            AppHost.SetCurrent(null);
     }
 
     protected override void OnLoadTheme()
