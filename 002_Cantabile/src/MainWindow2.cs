@@ -345,8 +345,9 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             LiveModeChanged.Raise(_liveMode);
             PointerLockChanged.Raise(GetPointerLockState());
 
-            // Knob settings
-            Knob.MouseWheelMode = app.MouseWheelMode;
+            // Slider and knob settings
+            Slider.MouseWheelMode = (Slider.MouseWheelModes)app.MouseWheelMode;
+            KnobControl.MouseWheelMode = app.MouseWheelMode;
         }
 
         // First run, or no audio driver set: show the options
