@@ -295,11 +295,15 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         app.rackStateEvent.AddAction(OnSetListChanged, 0);
         app.songLoadedEvent.AddAction(OnSongChanged, 0);
         app.recordingSetEvent.AddAction(OnRecordingSetChanged, 0);
+        app.songUnloadedHandler.AddHandler(song => OnSongChangedStoreLiveModeState(), 0);
         app.songChangedHandler.AddHandler(OnCurrentSongChanged, 0);
         app.currentRackChanged.AddHandler(OnCurrentSetListChanged, 0);
 
         // Show plugin editor handler
         app.trackSelectionHandler = OnEditorPanelVisibilitySet;
+
+        // Errors the host reports
+        app.ErrorReported = message => MessageBox.Error(message);
 
         // Update time based variables once a second
         m_ServicesTimer = new Timer(1, t => app.GetVariableStore().Refresh());
@@ -388,12 +392,19 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         {
             try
             {
-                app.LoadSetList(setList);
+                app.OpenRack(setList);
             }
             catch (Exception x)
             {
+                // Failed to open set list so create a new one
+                app.LoadRackFromName(null);
+
                 MessageBox.Error(x.Message);
             }
+        }
+        else
+        {
+            app.LoadRackFromName(null);
         }
 
         // A set list from the command line without a song starts at its first song
@@ -1257,9 +1268,9 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             // After a set list loads, its first track loads at once.
             if (AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists) && kind == SetListFileKind)
             {
-                app.LoadSetList(filename);
-                if (app.GetCurrentSetList() != null)
-                    app.GetCurrentSetList().LoadFirstTrack(LoadTarget.User, LoadMode.Instant, null);
+                app.OpenRack(filename);
+                if (app.GetCurrentRack() != null)
+                    app.GetCurrentRack().LoadFirstTrack(LoadTarget.User, LoadMode.Instant, null);
                 return true;
             }
 
@@ -1362,7 +1373,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
                 return;
 
             // Save set list
-            var sl = app.GetCurrentSetList();
+            var sl = app.GetCurrentRack();
             if (sl != null && sl.GetSongs().Count > 0 && !m_View.GetBrowserView().GetMonitorPanel().GetEditor().SaveIfNeeded())
                 return;
 
@@ -1900,8 +1911,8 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     {
         get
         {
-            if (AppHost.GetInstance().GetCurrentSetList() != null)
-                return DataDirectory.ToRootRelativePath(AppHost.GetInstance().GetCurrentSetList().GetSourcePath());
+            if (AppHost.GetInstance().GetCurrentRack() != null)
+                return DataDirectory.ToRootRelativePath(AppHost.GetInstance().GetCurrentRack().GetSourcePath());
             else
                 return null;
         }
@@ -1920,9 +1931,9 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     {
         get
         {
-            if (AppHost.GetInstance().GetCurrentSetList() != null)
+            if (AppHost.GetInstance().GetCurrentRack() != null)
             {
-                var sli = AppHost.GetInstance().GetCurrentSetList().GetCurrentTrack();
+                var sli = AppHost.GetInstance().GetCurrentRack().GetCurrentTrack();
                 if (sli != null)
                     return sli.GetSongName();
             }
@@ -3097,7 +3108,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
 
     public Playlist GetCurrentSetList()
     {
-        return AppHost.GetInstance().GetCurrentSetList();
+        return AppHost.GetInstance().GetCurrentRack();
     }
 
     public object GetSelection()
@@ -4474,8 +4485,8 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     private void OnSetListChanged()
     {
         UpdateTitle();
-        if (AppHost.GetInstance().GetCurrentSetList() != null)
-            StringListExtensions.PushRecentPath(m_recentSetLists, AppHost.GetInstance().GetCurrentSetList().GetSourcePath());
+        if (AppHost.GetInstance().GetCurrentRack() != null)
+            StringListExtensions.PushRecentPath(m_recentSetLists, AppHost.GetInstance().GetCurrentRack().GetSourcePath());
     }
 
     private void OnSongChanged()
@@ -4488,7 +4499,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     private void OnRecordingSetChanged()
     {
         UpdateTitle();
-        var recordingSet = AppHost.GetInstance().GetRecordingSet();
+        var recordingSet = AppHost.GetInstance().GetActiveRecordingSet();
         if (!UsePerSongRecordingSet && recordingSet != null && !recordingSet.IsNewUntitled())
             StringListExtensions.PushRecentPath(m_recentRecordingSets, recordingSet.GetFilePath());
     }
@@ -4566,7 +4577,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             previous.DirtyChanged.RemoveAction(UpdateTitle);
         }
 
-        var setList = AppHost.GetInstance().GetCurrentSetList();
+        var setList = AppHost.GetInstance().GetCurrentRack();
         if (setList != null)
         {
             setList.ReorderedItems.AddHandler(OnSetListItemChanged, 0);
