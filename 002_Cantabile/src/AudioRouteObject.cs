@@ -77,9 +77,9 @@ internal sealed class AudioRouteObject : RoutableObject2, ISourceBundle, IObject
         switch (_sendBalanceKind)
         {
             case 0:
-                return 1.0f - GetRoute().GetBalance();
+                return 1.0f - GetRoute().GetSendBalance();
             case 1:
-                return GetRoute().GetBalance();
+                return GetRoute().GetSendBalance();
             default:
                 return 1;
         }

@@ -64,7 +64,7 @@ sealed class EditCommands2 : MenuCommandDispatcher
     {
         // A rack with compile errors never shows as checked in either mode, even if the host
         // reports that mode.
-        if (m_Dock.GetRunMode() != RunMode.Running || m_Dock.HasCompileError())
+        if (m_Dock.GetRunMode() != RunMode.Running || m_Dock.HasLoadError())
             return CommandState.Normal;
         return CommandState.Checked;
     }
@@ -72,19 +72,19 @@ sealed class EditCommands2 : MenuCommandDispatcher
     [CommandState("edit.runModeSuspended")]
     private CommandState RunModeSuspendedCommandState()
     {
-        if (m_Dock.GetRunMode() != RunMode.Suspended || m_Dock.HasCompileError())
+        if (m_Dock.GetRunMode() != RunMode.Suspended || m_Dock.HasLoadError())
             return CommandState.Normal;
         return CommandState.Checked;
     }
 
     public void SetRunMode(RunMode mode)
     {
-        m_Dock.ChangeRunMode(mode);
+        m_Dock.SetRunMode(mode);
         // Changing the mode is what triggers compilation, so errors can only be checked after it.
-        if (m_Dock.HasCompileError())
+        if (m_Dock.HasLoadError())
         {
             // The mode change is not rolled back on error; the user is only told.
-            MessageBox.Error(m_Dock.GetCompileErrors());
+            MessageBox.Error(m_Dock.GetLoadError());
         }
     }
 
@@ -103,9 +103,9 @@ sealed class EditCommands2 : MenuCommandDispatcher
     [CommandState("edit.embed")]
     private CommandState EmbedCommandState()
     {
-        // Embedding is unavailable on the perform page and when there is no editable rack, because
-        // it clones that rack.
-        if (m_Dock.IsInPerformPage() || m_Dock.GetEditableRack() == null)
+        // Embedding is unavailable when the rack is embedded already and when there is no
+        // editable rack, because it clones that rack.
+        if (m_Dock.HasEmbeddedRack() || m_Dock.GetEditableRack() == null)
             return CommandState.Disabled;
         return CommandState.Enabled;
     }

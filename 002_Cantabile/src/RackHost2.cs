@@ -10,7 +10,7 @@ using Topten.JsonKit;
 /// each state of the document it keeps a RackRef: the rack state to load, and the host's run mode,
 /// solo and gain.
 /// </summary>
-public sealed class RackHost2 : RoutableObject, ISourceBundle, IObjectState<RackHost2.RackRef>, IJsonLoaded
+public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObjectState<RackHost2.RackRef>, IJsonLoaded
 {
     const long StateRackState = 1;
     const long StateRunMode = 2;
@@ -46,7 +46,6 @@ public sealed class RackHost2 : RoutableObject, ISourceBundle, IObjectState<Rack
     ObjectStateCache<RackRef> _stateManager;
 
     bool _rackActive;
-    bool _enabled = true;
     int _songIndex = -1;
     string _loadError;
 
@@ -219,14 +218,23 @@ public sealed class RackHost2 : RoutableObject, ISourceBundle, IObjectState<Rack
         _soloControl = AppHost.GetInstance().DefaultSoloControlOn;
     }
 
-    public void SetEnabled(bool enabled)
-    {
-        _enabled = enabled;
-        if (!enabled)
-            SetRackActive(false);
-    }
+    // Solo: the host's solo and solo control are its selection and enabled state (IToggleable)
+    public bool IsSelected() => _solo;
+    public void SetSelected(bool value) => SetSolo(value);
+    public bool IsEnabled() => _soloControl;
+    public void SetEnabled(bool value) => SetSoloControl(value);
 
-    public bool IsEnabled() => _enabled;
+    /// <summary>
+    /// The path FindObjectByPath takes: the unique ids of the rack hosts from the outermost
+    /// document down to this one.
+    /// </summary>
+    public string GetObjectPath()
+    {
+        var outer = (GetDocument() as AudioMidiRack)?.GetParentRack();
+        if (outer == null)
+            return StringDecoder.GetString2(1410057067) + UniqueId;
+        return outer.GetObjectPath() + "." + UniqueId;
+    }
 
     public override RunMode GetRunMode() => _runMode;
     public RunMode GetCurrentRunMode() => _runMode;
@@ -247,6 +255,7 @@ public sealed class RackHost2 : RoutableObject, ISourceBundle, IObjectState<Rack
         if (_solo == solo)
             return;
         _solo = solo;
+        GetDocument()?.UpdateObjectModes();
         MarkModified(_stateManager.IsHidden(StateSolo), ModifySource.RackParentNotify);
         Notify();
     }
@@ -258,6 +267,7 @@ public sealed class RackHost2 : RoutableObject, ISourceBundle, IObjectState<Rack
         if (_soloControl == value)
             return;
         _soloControl = value;
+        GetDocument()?.UpdateObjectModes();
         MarkModified(_stateManager.IsHidden(StateSoloControl), ModifySource.RackParentNotify);
         Notify();
     }

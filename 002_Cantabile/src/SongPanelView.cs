@@ -278,7 +278,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
 
         meter.SetSource(host.GetMeterSource());
 
-        balanceKnob.SetValue(host.GetBalance());
+        balanceKnob.SetValue(host.GetSendBalance());
         gainSlider.Value = host.Gain;
 
         // A null or empty caption falls back to a placeholder string so the button never shows
@@ -349,7 +349,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
 
     private void OnBalanceChanged(double value)
     {
-        host.SetBalance((float)value);
+        host.SetSendBalance((float)value);
     }
 
     private void OnCustomButton1Click()

@@ -306,7 +306,7 @@ public sealed class FindRoutableDialog : Dialog
         var rack = doc as AudioMidiRack;
         if (rack != null && rack.GetParentRack() != null)
         {
-            return GetPathFrom(GetPath(rack.GetParentRack()?.GetOwnerDocument()), rack.GetParentRack().GetShortName());
+            return GetPathFrom(GetPath(rack.GetParentRack()?.GetDocument()), rack.GetParentRack().GetName());
         }
 
         return string.Empty;
@@ -469,17 +469,17 @@ public sealed class FindRoutableDialog : Dialog
 
         public override string GetName()
         {
-            return routable.GetShortName();
+            return routable.GetName();
         }
 
         public override void Reveal()
         {
-            MainWindow2.Instance.GetRackCommandHandler(routable.GetOwnerDocument(), true).RevealObject(routable);
+            MainWindow2.Instance.GetRackCommandHandler(routable.GetDocument(), true).RevealObject(routable);
         }
 
         public override string GetFullPath()
         {
-            return GetPathFrom(GetPath(routable.GetOwnerDocument()), routable.GetShortName());
+            return GetPathFrom(GetPath(routable.GetDocument()), routable.GetName());
         }
     }
 
@@ -625,7 +625,7 @@ public sealed class FindRoutableDialog : Dialog
 
         public override string GetFullPath()
         {
-            return GetPathFrom(GetPath(_conn.GetRoute().GetOwnerDocument()), _conn.GetName());
+            return GetPathFrom(GetPath(_conn.GetRoute().GetDocument()), _conn.GetName());
         }
 
         public override string GetKind()
@@ -644,7 +644,7 @@ public sealed class FindRoutableDialog : Dialog
 
         public override void Reveal()
         {
-            MainWindow2.Instance.GetRackCommandHandler(_conn.GetRoute().GetOwnerDocument(), true).RevealWire(_conn);
+            MainWindow2.Instance.GetRackCommandHandler(_conn.GetRoute().GetDocument(), true).RevealWire(_conn);
         }
 
         public override bool CanExecute()
