@@ -254,6 +254,10 @@ internal interface IBlockProvider
     IAliasable GetBlock();
 }
 
+/// <summary>
+/// A view that holds a selection of its own: whether it is ready (its selection is already
+/// applied) and the object that is selected in it.
+/// </summary>
 internal interface IBooleanState
 {
     bool IsReady();
