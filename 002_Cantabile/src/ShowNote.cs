@@ -104,7 +104,7 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 		if (_text != value)
 		{
 			_text = value;
-			LineDataChanged();
+			NotifyLineChanged();
 		}
 	}
 
@@ -151,7 +151,7 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 		// The owner is null during construction, so the constructor's call to this setter only
 		// stores the value.
 		if (GetOwner() != null)
-			GetOwner().NotifyShowNoteChanged(this, Hidden);
+			GetOwner().NotifyVisibilityChanged(this, Hidden);
 	}
 
 	public void MakeImagePathsRelative()
@@ -232,7 +232,7 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 		}
 		// Unlike SetImageScale this does not check for an owner, so loading a state requires the
 		// note to be attached to a list.
-		GetOwner().NotifyShowNoteChanged(this, hidden);
+		GetOwner().NotifyVisibilityChanged(this, hidden);
 	}
 
 	public INoteList GetOwner() => _owner;
@@ -240,7 +240,7 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 	internal void SetOwner(INoteList owner)
 	{
 		_owner = owner;
-		LineDataChanged();
+		NotifyLineChanged();
 	}
 
 
@@ -265,7 +265,7 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 	void IObjectState<ShowNoteState>.SetModified(bool b)
 	{
 		if (GetOwner() != null)
-			GetOwner().GetDocument().MarkModified(b, ModifySource.ShowNotesStateManager);
+			GetOwner().Document().MarkModified(b, ModifySource.ShowNotesStateManager);
 	}
 
 	IEnumerable<IdNamePair> ISourceBundle.GetEntries()
@@ -282,7 +282,7 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 
 	string ISourceBundle.GetName4() => Localizer.Translate(StringDecoder.GetString(1409999768), null);
 
-	RackDocument ISourceBundle.GetStream() => GetOwner().GetDocument();
+	RackDocument ISourceBundle.GetStream() => GetOwner().Document();
 
 	// Export to text
 	public void ExportText(StreamWriter wr, ShowNoteFormat options)
@@ -294,9 +294,9 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 		wr.WriteLine($"showNoteSetup");
 
 		var stateMap = new Dictionary<RackState, ShowNoteState>();
-		foreach (var rackState in GetOwner().GetDocument().GetStateList())
+		foreach (var rackState in GetOwner().Document().GetStateList())
 		{
-			var found = (ShowNoteState)_stateManager.GetValue(rackState.GetStateId());
+			var found = (ShowNoteState)_stateManager.GetValue(rackState.GetId());
 			if (found != null)
 				stateMap.Add(rackState, found);
 		}
@@ -315,7 +315,7 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 		{
 			if (!string.IsNullOrWhiteSpace(GetImageFile()))
 			{
-				var rel = PathUtil.GetRelativePathFromFile(GetOwner().GetDocument().GetFilePath(), GetImageFile());
+				var rel = PathUtil.GetRelativePathFromFile(GetOwner().Document().GetFilePath(), GetImageFile());
 				wr.WriteLine($"    imageFile \"{rel}\"");
 			}
 			stateFields &= ~ExportFlagImage;
@@ -397,7 +397,7 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 		// Group states that share the same values for the remaining fields
 		foreach (var group in stateMap.GroupBy(x => GenerateCommonState(x.Value, stateFields)).Where(x => x.Key != string.Empty))
 		{
-			wr.WriteLine($"    state " + string.Join(", ", group.Select(pr => pr.Key.GetFullStateName())));
+			wr.WriteLine($"    state " + string.Join(", ", group.Select(pr => pr.Key.GetName())));
 
 			var state = group.First().Value;
 
@@ -417,7 +417,7 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 			{
 				if (!string.IsNullOrWhiteSpace(state.GetImageFile()))
 				{
-					var rel = PathUtil.GetRelativePathFromFile(GetOwner().GetDocument().GetFilePath(), state.GetImageFile());
+					var rel = PathUtil.GetRelativePathFromFile(GetOwner().Document().GetFilePath(), state.GetImageFile());
 					wr.WriteLine($"    imageFile \"{rel}\"");
 				}
 			}
@@ -531,7 +531,7 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 
 	private void NotifyLineChanged()
 	{
-		GetOwner().OnShowNoteLineChanged(this);
+		GetOwner()?.NotifyItemChanged(this);
 	}
 
 	public sealed class ShowNoteDefaults
