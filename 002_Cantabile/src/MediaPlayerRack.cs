@@ -1449,10 +1449,10 @@ public sealed class MediaPlayerRack :
         switch (_syncMode)
         {
             case MediaPlayerSyncMode.SlaveRealtime:
-                t.SetSyncMode(SyncMode.Realtime);
+                t.SetSyncMode(TimeSyncMode.Realtime);
                 break;
             case MediaPlayerSyncMode.SlaveMusicalTime:
-                t.SetSyncMode(SyncMode.Musical);
+                t.SetSyncMode(TimeSyncMode.Musical);
                 break;
         }
     }
