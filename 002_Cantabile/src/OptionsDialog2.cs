@@ -62,6 +62,29 @@ internal sealed class OptionsDialog2 : global::Topten.GuiKit.Dialog {
     }
 
     /// <summary>
+    /// The marker file left in the data folder means the last run didn't end cleanly (a crash, or
+    /// another instance running): the dialog is shown first. Returns false only when it is
+    /// cancelled; the marker is then written again, holding this process's id.
+    /// </summary>
+    public static bool Start() {
+        // When the dump option is set no check is made.
+        if (CommandLineOptions.Instance.GetDump()) {
+            return true;
+        }
+
+        if (System.IO.File.Exists(GetCachedFilePath()) && !new OptionsDialog2().DoModal()) {
+            return false;
+        }
+
+        // A failure to write never stops the start.
+        try {
+            System.IO.File.WriteAllText(GetCachedFilePath(), System.Diagnostics.Process.GetCurrentProcess().Id.ToString());
+        } catch {
+        }
+        return true;
+    }
+
+    /// <summary>
     /// Best-effort removal of a file in the data folder; every failure is silent.
     /// </summary>
     public static void DeleteCachedFile() {
