@@ -376,7 +376,7 @@ class BindingPoint : BindingHandle, IBindingSource, IBindingPoint, IAudioHost, I
     public void PublishValue(double value)
     {
         _lastValue = value;
-        _sink?.SetDoubleValue(true, value);
+        _sink?.SetVolume(true, value);
     }
 
     public void PublishObject(object value)
@@ -485,7 +485,7 @@ class BindingPoint : BindingHandle, IBindingSource, IBindingPoint, IAudioHost, I
         }
     }
 
-    ParameterValueType IAudioHost.GetParameterType()
+    ParameterValueType IAudioHost.GetValueType()
     {
         return GetCurrentKind();
     }
@@ -509,7 +509,7 @@ class BindingPoint : BindingHandle, IBindingSource, IBindingPoint, IAudioHost, I
         return ReadValue();
     }
 
-    void IVolumeControl.SetDoubleValue(bool owner, double value)
+    void IVolumeControl.SetVolume(bool owner, double value)
     {
         try
         {

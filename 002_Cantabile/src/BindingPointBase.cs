@@ -82,7 +82,7 @@ abstract class BindingPointBase : IPluginSlot, IVolumeControl, INameHolder
                         // Depth is raised inside the try and lowered in finally, so a throwing
                         // target still leaves the count balanced.
                         _dispatchDepth++;
-                        _target.SetDoubleValue(enabled, value);
+                        _target.SetVolume(enabled, value);
                     }
                     finally
                     {
@@ -275,7 +275,7 @@ abstract class BindingPointBase : IPluginSlot, IVolumeControl, INameHolder
             _dispatchDepth--;
         }
 
-        // Reads the pending value, so this is only meaningful while SetValue or SetDoubleValue is
+        // Reads the pending value, so this is only meaningful while SetValue or SetVolume is
         // on the stack.
         _sink?.SetObjectRange(_pendingDouble.HasValue ? (object)_pendingDouble.Value : _pendingValue, false, value);
     }
@@ -303,7 +303,7 @@ abstract class BindingPointBase : IPluginSlot, IVolumeControl, INameHolder
     {
     }
 
-    void IVolumeControl.SetDoubleValue(bool enabled, double value)
+    void IVolumeControl.SetVolume(bool enabled, double value)
     {
         // Prevent recursing
         if (_recursionDepth != 0)

@@ -180,7 +180,7 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
         }
         if (a == StringDecoder.GetString(1410072238))
         {
-            return this.GetSink()?.__n51e568dceccab63a5672015c();
+            return this.GetSink()?.GetTarget();
         }
         if (a == StringDecoder.GetString(1410072278))
         {
@@ -268,9 +268,9 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
                 this.SourceRangeFull = range;
                 this.sourceRange = range;
             }
-            this.sourceValueType = source.__n5ffd59783d3ddfa600275d0f();
+            this.sourceValueType = source.GetValueType();
         }
-        var target = this.GetSink().__n51e568dceccab63a5672015c();
+        var target = this.GetSink().GetTarget();
         if (target != null)
         {
             var range = target.GetRoute();
@@ -279,7 +279,7 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
                 this.TargetRangeFull = range;
                 this.targetRange = range;
             }
-            this.targetValueType = target.__n5ffd59783d3ddfa600275d0f();
+            this.targetValueType = target.GetValueType();
         }
         // Re-runs OnConnected so the processor picks up the new ranges and value types.
         this.OnConnected();
@@ -289,7 +289,7 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     {
         // Jump prevention requires a readable target. Without one, this throws
         // ValidationException. The sink and its target must be non-null here.
-        if ((this.adav.syb && !this.GetSink().__n51e568dceccab63a5672015c().CanRead()))
+        if ((this.adav.syb && !this.GetSink().GetTarget().CanRead()))
         {
             throw new ValidationException(Localizer.Translate(StringDecoder.GetString(1410065106), null));
         }
