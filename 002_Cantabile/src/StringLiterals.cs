@@ -954,12 +954,6 @@ public sealed class AssignmentGroup : INamedNode, Topten.JsonKit.IJsonWriting
         this.assignments.Remove(key);
     }
 }
-internal sealed class ConfigurationException2 : System.Exception
-{
-    public ConfigurationException2()
-    {
-    }
-}
 internal sealed class CompositeEventItem : RegisteredListItem, IWindowHost, IHandleSource
 {
     private IWindowHandleHolder handleSource;

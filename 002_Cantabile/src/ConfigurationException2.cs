@@ -1,0 +1,6 @@
+internal sealed class ConfigurationException2 : System.Exception
+{
+    public ConfigurationException2()
+    {
+    }
+}
