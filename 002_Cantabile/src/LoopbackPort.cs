@@ -24,12 +24,12 @@ internal sealed class LoopbackPort : RegisteredListItem, IHandleSource
     {
         // The managed reference is kept so GetHandle returns the object that was set.
         _handleSource = value;
-        oap(1, HandleExtensions.ToHandle(value));
+        InvokeNative(1, HandleExtensions.ToHandle(value));
     }
 
     nint IHandleSource.GetHandle2()
     {
         // Reads slot 0, while SetHandle writes slot 1.
-        return oap(0);
+        return InvokeNative(0);
     }
 }

@@ -48,8 +48,25 @@ public sealed partial class MidiEventSender : RegisteredListItem, IHandleSource
         }
     }
 
+    // Send several messages, in order
+    public void SendMessage(MidiMessage[] messages)
+    {
+        foreach (var message in messages)
+            SendMessage(message);
+    }
+
     // Send data to a specific sample offset.
     public void SendMessageAtTime(MidiMessage message, long sampleOffset) => SendMessageAtTime([message], sampleOffset);
+
+    public void SendMessageAtTime(MidiMessage[] messages, long sampleOffset)
+    {
+        foreach (var message in messages)
+        {
+            var m = message;
+            m.Timestamp = (uint)sampleOffset;
+            SendMessage(m);
+        }
+    }
 
     public int GetQueuedCount() => (int)InvokeNative(9);
 

@@ -1,3 +1,4 @@
+using System;
 using Cantabile.Core;
 using Topten.GuiKit;
 

@@ -21,7 +21,7 @@ sealed class VolumeNode : RegisteredListItem, IIndexedHandle
 
     public void SetSource(IIndexedHandle value)
     {
-        Set(1, NativeHandleExtensions2.ToNativeHandle(_Source = value));
+        InvokeNative(1, NativeHandleExtensions2.ToNativeHandle(_Source = value));
     }
 
     public float GetVolume()
@@ -31,7 +31,7 @@ sealed class VolumeNode : RegisteredListItem, IIndexedHandle
 
     public void SetVolume(float value)
     {
-        Set(2, _Volume = value);
+        InvokeNative(2, _Volume = value);
     }
 
     public float GetBalance()
@@ -41,10 +41,10 @@ sealed class VolumeNode : RegisteredListItem, IIndexedHandle
 
     public void SetBalance(float value)
     {
-        Set(3, _Balance = value);
+        InvokeNative(3, _Balance = value);
     }
 
-    nint IIndexedHandle.GetHandle2() => Get(0);
+    nint IIndexedHandle.GetHandle2() => InvokeNative(0);
     /// <summary>
     /// The index follows the source, and is 0 when no source is set.
     /// </summary>
