@@ -700,14 +700,14 @@ public sealed class ChannelRouter : MidiDeviceBase
 	internal void Attach(PerformanceSession performance)
 	{
 		AppLogger.Log(StringDecoder.GetString(1410006751), new object[] { GetName() });
-		GetInputFilter().ConnectTo(outputNode);
+		GetMidiFilter().ConnectTo(outputNode);
 		// Channel mapping is added only when a single channel is set and the feature is available;
 		// incoming traffic on any channel is then rewritten to that channel.
 		int activeChannel = GetActiveChannel();
 		if (activeChannel != -1)
 		{
 			channelFilter = new MidiFilter();
-			channelFilter.ConnectTo(GetInputFilter());
+			channelFilter.ConnectTo(GetMidiFilter());
 			channelFilter.GetItems().Add(new ChannelMapFilterItem
 			{
 				SourceChannels = 65535u,
@@ -718,7 +718,7 @@ public sealed class ChannelRouter : MidiDeviceBase
 		IHandleSource filter = channelFilter;
 		// The host hangs off the channel filter when there is one, otherwise straight off the
 		// input filter.
-		itemHost.SetParentItem(filter ?? GetInputFilter());
+		itemHost.SetParentItem(filter ?? GetMidiFilter());
 		foreach (string deviceName in GetMidiDevices())
 		{
 			// Device names with no matching output node in the session are skipped.
@@ -734,7 +734,7 @@ public sealed class ChannelRouter : MidiDeviceBase
 	{
 		// Disconnecting first so nothing is routed through the filter or host while they are being
 		// torn down; the host is unregistered before it is unparented and disposed.
-		GetInputFilter().ConnectTo(null);
+		GetMidiFilter().ConnectTo(null);
 		if (channelFilter != null)
 		{
 			channelFilter.ConnectTo(null);
