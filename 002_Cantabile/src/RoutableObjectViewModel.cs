@@ -15,7 +15,7 @@ internal class RoutableObjectViewModel : ValueBinding
         Item = item;
     }
 
-    public override string DisplayName => string.Format(StringDecoder.GetString(1409916363), Item.GetName());
+    public override string DisplayValue => string.Format(StringDecoder.GetString(1409916363), Item.GetName());
 
     [ActionAttribute("enabled", "Enabled")]
     BindingHandle CreateEnabledBinding()

@@ -8,9 +8,9 @@ sealed class SessionNode : ParameterHostBase
     }
 
     /// <summary>
-    /// Target is set in the constructor, so Title and Description read its name on each access.
+    /// Target is set in the constructor, so Title and DisplayValue read its name on each access.
     /// </summary>
     public override string Title => StringDecoder.GetString(1410072438) + Target.GetName();
 
-    public override string Description => string.Format(Localizer.Translate(StringDecoder.GetString(1410047170), null), Target.GetName());
+    public override string DisplayValue => string.Format(Localizer.Translate(StringDecoder.GetString(1410047170), null), Target.GetName());
 }
