@@ -47,7 +47,7 @@ internal sealed class TriggerSettings : RegisteredListItem, IHandleSource
         // The field is assigned before the native call, so the getter returns the new value even
         // if the call fails. Each property uses its own fixed slot number; 7, 12, 13 and 17 are
         // taken by the handle, the two reads and Reset.
-        CallNative(16, HandleExtensions.ToHandle(_target = value));
+        InvokeNative(16, HandleExtensions.ToHandle(_target = value));
     }
 
     public bool GetEnabled()
@@ -57,7 +57,7 @@ internal sealed class TriggerSettings : RegisteredListItem, IHandleSource
 
     public void SetEnabled(bool value)
     {
-        CallNative(0, _enabled = value);
+        InvokeNative(0, _enabled = value);
     }
 
     public bool GetActive()
@@ -67,7 +67,7 @@ internal sealed class TriggerSettings : RegisteredListItem, IHandleSource
 
     public void SetActive(bool value)
     {
-        CallNative(1, _active = value);
+        InvokeNative(1, _active = value);
     }
 
     public uint GetMinValue()
@@ -77,7 +77,7 @@ internal sealed class TriggerSettings : RegisteredListItem, IHandleSource
 
     public void SetMinValue(uint value)
     {
-        CallNative(2, (long)(_minValue = value));
+        InvokeNative(2, (long)(_minValue = value));
     }
 
     public uint GetMaxValue()
@@ -87,7 +87,7 @@ internal sealed class TriggerSettings : RegisteredListItem, IHandleSource
 
     public void SetMaxValue(uint value)
     {
-        CallNative(3, (long)(_maxValue = value));
+        InvokeNative(3, (long)(_maxValue = value));
     }
 
     public int GetChannelFilter()
@@ -97,7 +97,7 @@ internal sealed class TriggerSettings : RegisteredListItem, IHandleSource
 
     public void SetChannelFilter(int value)
     {
-        CallNative(4, _channelFilter = value);
+        InvokeNative(4, _channelFilter = value);
     }
 
     public int GetNoteFilter()
@@ -107,7 +107,7 @@ internal sealed class TriggerSettings : RegisteredListItem, IHandleSource
 
     public void SetNoteFilter(int value)
     {
-        CallNative(5, _noteFilter = value);
+        InvokeNative(5, _noteFilter = value);
     }
 
     public int GetVelocityFilter()
@@ -117,7 +117,7 @@ internal sealed class TriggerSettings : RegisteredListItem, IHandleSource
 
     public void SetVelocityFilter(int value)
     {
-        CallNative(6, _velocityFilter = value);
+        InvokeNative(6, _velocityFilter = value);
     }
 
     public CurveMapping GetAction()
@@ -127,7 +127,7 @@ internal sealed class TriggerSettings : RegisteredListItem, IHandleSource
 
     public void SetAction(CurveMapping value)
     {
-        CallNative(14, HandleExtensions2.GetNativeHandle(_action = value));
+        InvokeNative(14, HandleExtensions2.GetNativeHandle(_action = value));
     }
 
     public int GetLowerThreshold()
@@ -137,7 +137,7 @@ internal sealed class TriggerSettings : RegisteredListItem, IHandleSource
 
     public void SetLowerThreshold(int value)
     {
-        CallNative(8, _lowerThreshold = value);
+        InvokeNative(8, _lowerThreshold = value);
     }
 
     public int GetUpperThreshold()
@@ -147,7 +147,7 @@ internal sealed class TriggerSettings : RegisteredListItem, IHandleSource
 
     public void SetUpperThreshold(int value)
     {
-        CallNative(9, _upperThreshold = value);
+        InvokeNative(9, _upperThreshold = value);
     }
 
     public ComparisonOperator GetComparison()
@@ -157,7 +157,7 @@ internal sealed class TriggerSettings : RegisteredListItem, IHandleSource
 
     public void SetComparison(ComparisonOperator value)
     {
-        CallNative(10, (int)(_comparison = value));
+        InvokeNative(10, (int)(_comparison = value));
     }
 
     public int GetSensitivity()
@@ -167,7 +167,7 @@ internal sealed class TriggerSettings : RegisteredListItem, IHandleSource
 
     public void SetSensitivity(int value)
     {
-        CallNative(11, _sensitivity = value);
+        InvokeNative(11, _sensitivity = value);
     }
 
     public bool GetIsInverted()
@@ -177,7 +177,7 @@ internal sealed class TriggerSettings : RegisteredListItem, IHandleSource
 
     public void SetIsInverted(bool value)
     {
-        CallNative(15, _isInverted = value);
+        InvokeNative(15, _isInverted = value);
     }
 
     public IndicatorState GetCachedValue()
@@ -185,20 +185,20 @@ internal sealed class TriggerSettings : RegisteredListItem, IHandleSource
         // Reads from native only when TryGetRevision reports a new revision. Each value keeps its
         // own revision, so reading one doesn't make the other look current.
         if (NativeHost.Current.TryGetRevision(ref _cachedRevision))
-            _cachedValue = (IndicatorState)(int)CallNative(12);
+            _cachedValue = (IndicatorState)(int)InvokeNative(12);
         return _cachedValue;
     }
 
     public IndicatorState GetOtherCachedValue()
     {
         if (NativeHost.Current.TryGetRevision(ref _otherCachedRevision))
-            _otherCachedValue = (IndicatorState)(int)CallNative(13);
+            _otherCachedValue = (IndicatorState)(int)InvokeNative(13);
         return _otherCachedValue;
     }
 
     public void Reset()
     {
-        CallNative(17);
+        InvokeNative(17);
     }
 
     /// <summary>
@@ -206,6 +206,6 @@ internal sealed class TriggerSettings : RegisteredListItem, IHandleSource
     /// </summary>
     nint IHandleSource.GetHandle2()
     {
-        return CallNative(7);
+        return InvokeNative(7);
     }
 }
