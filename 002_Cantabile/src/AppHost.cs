@@ -1851,7 +1851,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         {
             GetControlCurveHost().SetRecordPorts(new string[0]);
             GetControlCurveHost().SetAutoRecordPorts(new string[0]);
-            GetControlCurveHost().SetEnabled(false);
+            GetControlCurveHost().SetAutoRecordArmed(false);
         }
         recordingSetChanged?.Raise(previous);
         NotifyRecordingSetChanged();

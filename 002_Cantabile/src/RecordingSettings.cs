@@ -177,6 +177,15 @@ public sealed partial class RecordingSettings
         return m_autoRecordArmed;
     }
 
+    public void SetAutoRecordArmed(bool value)
+    {
+        if (m_autoRecordArmed == value)
+            return;
+        m_autoRecordArmed = value;
+        UpdateArmed();
+        AutoRecordChanged.Invoke();
+    }
+
     void UpdateArmed()
     {
         // Armed only while the auto-record flag is set and there is a path, a non-offline engine
