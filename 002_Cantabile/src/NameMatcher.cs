@@ -12,6 +12,17 @@ public sealed class NameMatcher
     int _suspendedCount;
     List<RegistryEntry> _entries;
 
+    public NameMatcher(AppHost host, SystemVariableStore variables)
+    {
+        _host = host;
+        _variables = variables;
+        _entries = new List<RegistryEntry>();
+        // The two variables this class notifies as documents are added, removed, suspended and
+        // resumed: the number of documents and the number suspended.
+        _variables.Register(StringDecoder.GetString(1409915342), GetCountText);
+        _variables.Register(StringDecoder.GetString(1409915360), GetSuspendedCountText);
+    }
+
     public void RenameEntry(string oldName, string newName)
     {
         var cs = FindEntry(oldName);
