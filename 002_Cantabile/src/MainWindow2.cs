@@ -203,7 +203,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         liveModeViewState = new WindowLayoutSettings(true);
         savedViewStates = new List<WindowLayoutSettings>();
         Formatting = new FormattingSettings();
-        TempoIndicator = new FlashController();
+        app.flashSource = TempoIndicator = new FlashController();
         m_RecorderPortSets2 = new Dictionary<string, RecorderPortSet>();
         m_recentSongs = new List<string>();
         m_recentSetLists = new List<string>();
