@@ -255,7 +255,7 @@ public class AudioMidiRack : RackDocument
 		if (outputs == null)
 			return;
 
-		foreach (RoutableObject2 item in outputs.GetRoutables())
+		foreach (RoutableObject2 item in outputs.GetDependentWires())
 		{
 			MarkWireChanged(item);
 		}

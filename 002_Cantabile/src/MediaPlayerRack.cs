@@ -778,7 +778,7 @@ public sealed class MediaPlayerRack :
             // port-change notifications run.
             _midiPorts.ForEach(x => x.SetDevice(this));
             MarkModified(false, ModifySource.MediaPlayerCommitMidiPorts);
-            OnPortsChanged();
+            NotifyStructureChanged();
         });
     }
 
@@ -846,7 +846,7 @@ public sealed class MediaPlayerRack :
             _audioPorts = newPorts;
             _audioPorts.ForEach(x => x.SetSource(this));
             MarkModified(false, ModifySource.MediaPlayerAudioPorts);
-            OnPortsChanged();
+            NotifyStructureChanged();
         });
     }
 

@@ -516,7 +516,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 
 					var newLayout = (GetInputChannelCount(), GetOutputChannelCount(), _plugin.GetInputPorts().Count, _plugin.GetOutputPorts().Count);
 					if (newLayout != oldLayout)
-						OnPortsChanged();
+						NotifyStructureChanged();
 				}
 
 				Notify();
@@ -826,7 +826,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 			_midiPorts.ForEach(p => p.SetParent(this));
 
 		MarkModified(false, ModifySource.PluginMidiPorts);
-		OnPortsChanged();
+		NotifyStructureChanged();
 	}
 
 	public List<ChannelGroup> GetAudioPorts()
@@ -855,7 +855,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 				_audioPorts.ForEach(p => p.SetOwner(this));
 
 			MarkModified(false, ModifySource.PluginAudioPorts);
-			OnPortsChanged();
+			NotifyStructureChanged();
 		});
 	}
 
@@ -1879,7 +1879,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		{
 			_midiPassthrough = value;
 			MarkModified(false, ModifySource.PluginMidiPassthrough);
-			OnPortsChanged();
+			NotifyStructureChanged();
 		});
 	}
 

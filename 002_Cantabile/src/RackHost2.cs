@@ -298,11 +298,6 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     /// </summary>
     public bool HandlesChildModifications() => _embeddedRack != null;
 
-    public void NotifyStructureChanged()
-    {
-        GetDocument()?.MarkObjectChanged(this);
-    }
-
     public override bool CanRoute() => true;
     public override bool AcceptsInput() => true;
 

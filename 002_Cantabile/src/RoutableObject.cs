@@ -167,7 +167,7 @@ public abstract class RoutableObject : IJsonWriting
     /// <summary>
     /// The ports changed: the document routes the object anew.
     /// </summary>
-    protected void OnPortsChanged()
+    public void NotifyStructureChanged()
     {
         _host?.MarkObjectChanged(this);
         Notify();
