@@ -177,6 +177,281 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         return ids.Select(id => StringDecoder.GetString(id)).ToArray();
     }
 
+    public MainWindow2()
+    {
+        var app = AppHost.GetInstance();
+
+        // Window state from shell?
+        if (Topten.GuiKit.Application.ShellRequestedWindowsState != null)
+            WindowState = Topten.GuiKit.Application.ShellRequestedWindowsState.Value;
+
+        // Global instance
+        Instance = this;
+
+        // Events raised by this window
+        SettingsDirty = new PrioritizedEvent();
+        LiveModeChanged = new PriorityEvent<bool>();
+        PointerLockChanged = new PriorityEvent<PointerLockState>();
+        PointerLockDirty = new PrioritizedEvent();
+        SaveRequested = new PrioritizedEvent();
+        MidiRouteChanged = new PrioritizedEvent();
+        SelectionChanged = new PrioritizedEvent();
+        PortWiringDirty = new PrioritizedEvent();
+
+        // Settings filled in place when loaded
+        normalViewState = new WindowLayoutSettings(false);
+        liveModeViewState = new WindowLayoutSettings(true);
+        savedViewStates = new List<WindowLayoutSettings>();
+        Formatting = new FormattingSettings();
+        TempoIndicator = new FlashController();
+        m_RecorderPortSets2 = new Dictionary<string, RecorderPortSet>();
+        m_recentSongs = new List<string>();
+        m_recentSetLists = new List<string>();
+        m_recentRecordingSets = new List<string>();
+        m_PortPositions = new Dictionary<string, double>();
+
+        // Register for settings
+        app.AddPersistedValue("mainWindow", this);
+
+        // Quick Controller
+        QuickController = new QuickController(app.GetVariableStore());
+
+        // Capture keyboard initially just for bindings
+        m_hkTrigger = new KeyboardHook();
+        m_hkTrigger.Filter = ProcessGlobalKeys;
+        m_hkTrigger.Kind = KeyboardHookKind.System;
+        m_hkTrigger.DisableInTextFields = false;
+        m_hkTrigger.Enabled = false;
+        app.GetPluginEntryProvider().AddChangedHandler(OnHotKeysChanged);
+
+        // Capture keyboard for mouse input
+        m_kbCapture = new KeyboardHook();
+        m_kbCapture.Filter = ProcessSystemKeys;
+        m_kbCapture.Kind = KeyboardHookKind.Application;
+        m_kbCapture.DisableInTextFields = true;
+
+        // Resizeable
+        Resizeable = true;
+        CanMinimize = true;
+        MinimumSize = new Size(200, 150);
+        Size = new Size(1000, 600);
+
+        // Create the view
+        Content = m_View = new SplitRackView();
+
+        // Main menu
+        m_MenuBar = new MenuBarView
+        {
+            Menu = MainWindow.CreateMenu(),
+        };
+        ((ViewHost)Client).MenuBarView = m_MenuBar;
+
+        // Global shortcut keys
+        ShortcutKeys = new CantabileShortcutKeys(GetShortcutScheme());
+
+        // Init stuff
+        ExternalTools = new List<ToolMenuEntry>();
+        StartupSong = StartupSongKind.LastSong;
+
+        // Update title
+        UpdateTitle();
+
+        // Setup the renderer
+        UpdateRenderer();
+
+        // Shortcut keys are detached while the quick controller takes multi-key input
+        ShortcutKeys saveShortcutKeys = null;
+        QuickController.ModeChanged.AddAction(() =>
+        {
+            if (QuickController.GetMode() != QuickController.InputMode.None)
+            {
+                if (saveShortcutKeys == null)
+                {
+                    saveShortcutKeys = ShortcutKeys;
+                    ShortcutKeys = null;
+                }
+            }
+            else if (saveShortcutKeys != null)
+            {
+                ShortcutKeys = saveShortcutKeys;
+                saveShortcutKeys = null;
+            }
+        }, 0);
+
+        // Setup drop handler
+        m_View.DropHandler = this;
+        m_View.DropFormats = new string[] { DataFormats.FileList };
+
+        // Command routing
+        m_CommandDispatcher = new CommandDispatcher(this);
+        m_RackCommandRouter = new RackCommandRouter();
+        m_CommandTarget = new BubblingCommandTarget<object>
+        {
+            GetContext = GetInactiveFocusedObject,
+            GetOuterContext = GetObjectFocusParent,
+        };
+
+        // Document changes
+        app.rackStateEvent.AddAction(OnSetListChanged, 0);
+        app.songLoadedEvent.AddAction(OnSongChanged, 0);
+        app.recordingSetEvent.AddAction(OnRecordingSetChanged, 0);
+        app.songUnloadedHandler.AddHandler(song => OnSongChangedStoreLiveModeState(), 0);
+        app.songChangedHandler.AddHandler(OnCurrentSongChanged, 0);
+        app.currentRackChanged.AddHandler(OnCurrentSetListChanged, 0);
+
+        // Show plugin editor handler
+        app.trackSelectionHandler = OnEditorPanelVisibilitySet;
+
+        // Errors the host reports
+        app.ErrorReported = message => MessageBox.Error(message);
+
+        // Update time based variables once a second
+        m_ServicesTimer = new Timer(1, t => app.GetVariableStore().Refresh());
+        m_ServicesTimer.Start();
+
+        // Default tooltips mode
+        TooltipsMode = TooltipsMode.Full;
+
+        // Power control
+        m_PowerManager = new PowerControl(Title);
+        m_PowerManager.OnPowerResume += ResumeEngineAfterSleep;
+        m_PowerManager.OnPowerSuspend += SuspendEngineForSleep;
+
+        // Update the notify icon when busy
+        BusyIndicator.AddBusyListener(busy => UpdateNotifyIcon());
+
+        // Update the notify icon when the engine starts/stops
+        app.RunningChanged.AddAction(UpdateNotifyIcon, 0);
+    }
+
+    /// <summary>
+    /// Startup order matters. Settings load first, then the options dialog shows if no audio driver
+    /// is configured, then the window opens, which must happen before plugin editors. After that
+    /// the engine starts, followed by the set list, the song and the recording set.
+    /// </summary>
+    public void OnStart()
+    {
+        var app = AppHost.GetInstance();
+
+        // Load settings from previous session (the crash check's fourth option skips them)
+        if (!OptionsDialog2.FourthOptionChecked)
+        {
+            app.LoadPersistedState();
+
+            // Was live mode set on the command line
+            if (CommandLineOptions.Instance.GetTrace())
+                _liveMode = true;
+
+            // Restore view state
+            UpdateViewFromSettings();
+
+            // Let the toolbar know about live mode and pointer lock state
+            LiveModeChanged.Raise(_liveMode);
+            PointerLockChanged.Raise(GetPointerLockState());
+
+            // Slider and knob settings
+            Slider.MouseWheelMode = (Slider.MouseWheelModes)app.MouseWheelMode;
+            KnobControl.MouseWheelMode = app.MouseWheelMode;
+        }
+
+        // First run, or no audio driver set: show the options
+        if (app.GetLastRunVersion() == null || app.GetAudioDriver() == null || app.GetAudioDriver().Key() == null)
+        {
+            // Initialize some defaults
+            app.CreateDefaultPorts();
+
+            // Show the options dialog
+            OptionsWindow.ShowOptions(null, null, true);
+        }
+
+        // Rename and drop old shortcut ids
+        ResolveShortcutKeys();
+
+        // Need to open before showing plugin editors
+        Open();
+
+        // Calculate delay before starting engine (none after the crash check's first option)
+        int delay = CommandLineOptions.Instance.GetThreadCount();
+        if (OptionsDialog2.FirstOptionChecked)
+            delay = -1;
+
+        // Start the audio engine now or after a delay
+        if (delay == 0)
+        {
+            app.StartEngine();
+        }
+        else if (delay > 0)
+        {
+            m_EngineStartTimer = new Timer(delay / 1000.0, OnEngineStartTimer);
+            m_EngineStartTimer.Start();
+        }
+
+        // Open the set list
+        string setList = ResolveStartupSetList();
+        if (!string.IsNullOrEmpty(setList))
+        {
+            try
+            {
+                app.OpenRack(setList);
+            }
+            catch (Exception x)
+            {
+                // Failed to open set list so create a new one
+                app.LoadRackFromName(null);
+
+                MessageBox.Error(x.Message);
+            }
+        }
+        else
+        {
+            app.LoadRackFromName(null);
+        }
+
+        // A set list from the command line without a song starts at its first song
+        if (!string.IsNullOrEmpty(CommandLineOptions.Instance.GetServerName()) && string.IsNullOrEmpty(CommandLineOptions.Instance.GetInputPath()) && GetCurrentSetList() != null)
+        {
+            GetCurrentSetList().LoadFirstTrack(LoadTarget.User, LoadMode.Instant, null);
+        }
+        else
+        {
+            string state;
+            string song = ResolveStartupSong(out state);
+            if (!string.IsNullOrEmpty(song))
+            {
+                OpenFile(song, state);
+            }
+            else if (GetCurrentSetList() != null)
+            {
+                switch (StartupSong)
+                {
+                    case StartupSongKind.FirstInSetList:
+                        GetCurrentSetList().LoadFirstTrack(LoadTarget.User, LoadMode.Instant, null);
+                        break;
+
+                    case StartupSongKind.CurrentInSetList:
+                        var performance = GetCurrentSetList().GetTracks().FirstOrDefault(IsLastSetListSong);
+                        if (performance != null)
+                            GetCurrentSetList().PlayTrack(LoadTarget.User, performance, StringDecoder.GetString(1410044173));
+                        break;
+                }
+            }
+        }
+
+        // Must have a song
+        if (app.GetCurrentSong() == null)
+            app.CreateNewSong(null);
+
+        // Open last used recording set
+        if (!UsePerSongRecordingSet && app.GetActiveRecordingSet() == null && m_recentRecordingSets.Count > 0)
+            app.CreateRecordingSet(m_recentRecordingSets[0], false);
+
+        // Run startup tools
+        ExternalTools.Where(x => x.RunOnStartup).ToList().ForEach(x => x.Execute());
+
+        // Check for updates
+        UpdateChecker.Instance.CheckForUpdatesIfDue();
+    }
+
     protected override void OnPendingKeySequenceChanged()
     {
         var statusPanel = m_View.GetMasterGainLevelsView().GetStatusPanel();
@@ -859,7 +1134,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         // Clears the global app host only if it is still the one seen at the start, so a
         // replacement made meanwhile is kept.
         if (AppHost.GetInstance() == app)
-            AppHost.SetInstance(null);
+            AppHost.SetCurrent(null);
     }
 
     protected override void OnLoadTheme()
@@ -993,9 +1268,9 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             // After a set list loads, its first track loads at once.
             if (AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists) && kind == SetListFileKind)
             {
-                app.LoadSetList(filename);
-                if (app.GetCurrentSetList() != null)
-                    app.GetCurrentSetList().LoadFirstTrack(LoadTarget.User, LoadMode.Instant, null);
+                app.OpenRack(filename);
+                if (app.GetCurrentRack() != null)
+                    app.GetCurrentRack().LoadFirstTrack(LoadTarget.User, LoadMode.Instant, null);
                 return true;
             }
 
@@ -1098,7 +1373,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
                 return;
 
             // Save set list
-            var sl = app.GetCurrentSetList();
+            var sl = app.GetCurrentRack();
             if (sl != null && sl.GetSongs().Count > 0 && !m_View.GetBrowserView().GetMonitorPanel().GetEditor().SaveIfNeeded())
                 return;
 
@@ -1636,8 +1911,8 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     {
         get
         {
-            if (AppHost.GetInstance().GetCurrentSetList() != null)
-                return DataDirectory.ToRootRelativePath(AppHost.GetInstance().GetCurrentSetList().GetSourcePath());
+            if (AppHost.GetInstance().GetCurrentRack() != null)
+                return DataDirectory.ToRootRelativePath(AppHost.GetInstance().GetCurrentRack().GetSourcePath());
             else
                 return null;
         }
@@ -1656,9 +1931,9 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     {
         get
         {
-            if (AppHost.GetInstance().GetCurrentSetList() != null)
+            if (AppHost.GetInstance().GetCurrentRack() != null)
             {
-                var sli = AppHost.GetInstance().GetCurrentSetList().GetCurrentTrack();
+                var sli = AppHost.GetInstance().GetCurrentRack().GetCurrentTrack();
                 if (sli != null)
                     return sli.GetSongName();
             }
@@ -2833,7 +3108,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
 
     public Playlist GetCurrentSetList()
     {
-        return AppHost.GetInstance().GetCurrentSetList();
+        return AppHost.GetInstance().GetCurrentRack();
     }
 
     public object GetSelection()
@@ -4210,8 +4485,8 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     private void OnSetListChanged()
     {
         UpdateTitle();
-        if (AppHost.GetInstance().GetCurrentSetList() != null)
-            StringListExtensions.PushRecentPath(m_recentSetLists, AppHost.GetInstance().GetCurrentSetList().GetSourcePath());
+        if (AppHost.GetInstance().GetCurrentRack() != null)
+            StringListExtensions.PushRecentPath(m_recentSetLists, AppHost.GetInstance().GetCurrentRack().GetSourcePath());
     }
 
     private void OnSongChanged()
@@ -4224,7 +4499,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     private void OnRecordingSetChanged()
     {
         UpdateTitle();
-        var recordingSet = AppHost.GetInstance().GetRecordingSet();
+        var recordingSet = AppHost.GetInstance().GetActiveRecordingSet();
         if (!UsePerSongRecordingSet && recordingSet != null && !recordingSet.IsNewUntitled())
             StringListExtensions.PushRecentPath(m_recentRecordingSets, recordingSet.GetFilePath());
     }
@@ -4302,7 +4577,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             previous.DirtyChanged.RemoveAction(UpdateTitle);
         }
 
-        var setList = AppHost.GetInstance().GetCurrentSetList();
+        var setList = AppHost.GetInstance().GetCurrentRack();
         if (setList != null)
         {
             setList.ReorderedItems.AddHandler(OnSetListItemChanged, 0);
