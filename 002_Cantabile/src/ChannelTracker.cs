@@ -25,6 +25,14 @@ internal sealed class ChannelTracker : ValueContext, IRunObserver, FrameArgs
         _progress = app.GetItemCollection();
     }
 
+    /// <summary>
+    /// Every document has been added: each one is activated as it finishes loading.
+    /// </summary>
+    public void Complete()
+    {
+        _completedCount = _documents.Count;
+    }
+
     void ValueContext.AddDocument(RackDocument document)
     {
         _documents.Add(document);
