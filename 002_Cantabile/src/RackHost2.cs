@@ -210,7 +210,6 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
 
     // A song numbers its rack hosts by their place among its objects
     public void SetSongIndex(int index) => _songIndex = index;
-    public int GetSongIndex() => _songIndex;
 
     public void InitializeDefaults()
     {
