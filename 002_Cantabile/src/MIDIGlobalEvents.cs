@@ -16,7 +16,7 @@ public sealed class ShortcutCommands : ValueBinding
 
 	public ShortcutCommands(AppHost host) : base(StringDecoder.GetString(1410069073), StringDecoder.GetString(1410047033))
 	{
-		host.RegisterService<ShortcutCommands>(this, null);
+		host.RegisterExtension<ShortcutCommands>(this, null);
 	}
 
 	Action m_bindingsChangedCallbacks;

@@ -64,7 +64,7 @@ sealed class VariableEventHub
     {
         var hub = new VariableEventHub(session, variableCount, eventCount);
         // Construction is private so every hub is registered as the session service.
-        session.RegisterService<VariableEventHub>(hub, null);
+        session.RegisterExtension<VariableEventHub>(hub, null);
         return hub;
     }
 
