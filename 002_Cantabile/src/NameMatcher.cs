@@ -162,7 +162,7 @@ public sealed class NameMatcher
                 }
                 else
                 {
-                    entry.Document.jgh(_host, null);
+                    entry.Document.Run(_host, null);
                 }
             }
         }
@@ -210,7 +210,7 @@ public sealed class NameMatcher
             }
             else
             {
-                cs.Document.jgi();
+                cs.Document.Stop();
             }
 
             cs.Document.ClearStates();
@@ -226,7 +226,7 @@ public sealed class NameMatcher
             }
             else
             {
-                cs.Document.jgh(_host, null);
+                cs.Document.Run(_host, null);
             }
 
             cs.Document.keepOpen = false;
@@ -302,7 +302,7 @@ public sealed class NameMatcher
         }
         else
         {
-            entry.Document.jgi();
+            entry.Document.Stop();
         }
     }
 
