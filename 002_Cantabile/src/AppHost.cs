@@ -70,8 +70,8 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     private Action<bool> delayedLoadCallback;
     public Action<string> loadRequested;
     public Action<Action> deferredInvoker;
-    public Func<List<TileSize>> GetSetListSongs;
-    public Func<List<double>> GetTempoList;
+    public Func<List<TileSize>> TimeSignaturePresets;
+    public Func<List<double>> TempoPresets;
     private RecordingSettings recordingSettings;
     private IItemCollection midiHost;
     public Action<PluginHost, bool, bool, bool> trackSelectionHandler;

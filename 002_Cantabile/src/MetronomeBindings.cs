@@ -7,7 +7,7 @@ sealed class MetronomeBindings : ValueBinding
 	public MetronomeBindings(AppHost arrangement) : base(StringDecoder.GetString(1410046833), Localizer.Translate(StringDecoder.GetString(1410046849), null))
 	{
 		this._host = arrangement;
-		_host.CurrentSongChanged.AddHandler(OnSongChanged, 0);
+		_host.songChangedHandler.AddHandler(OnSongChanged, 0);
 		if (_host.flashSource != null)
 			_host.flashSource.SettingsChanged += OnFlashChanged;
 		// Runs the song-change handler once at construction so a song that is already current gets

@@ -185,8 +185,8 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
 
         // These delegates read the fields each time they are called, so the host sees a list that
         // the _tempoPresets setter has replaced.
-        AppHost.GetInstance().TempoPresetsFunc = () => tempoPresets;
-        AppHost.GetInstance().GetSetListSongs = () => timeSignaturePresets;
+        AppHost.GetInstance().TempoPresets = () => tempoPresets;
+        AppHost.GetInstance().TimeSignaturePresets = () => timeSignaturePresets;
     }
 
     protected override void OnContextMenu(PointerKind deviceKind, View viewHit, Vector? pos)
