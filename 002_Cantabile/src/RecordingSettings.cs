@@ -411,7 +411,7 @@ public sealed partial class RecordingSettings
             tracks.Add(track);
         }
 
-        foreach (var device in AppHost.GetInstance().GetMidiDevices().Where(x => x.Enabled && IsRecordPortEnabled(x)))
+        foreach (var device in AppHost.GetInstance().GetMidiPorts().Where(x => x.Enabled && IsRecordPortEnabled(x)))
         {
             var track = new MidiBindingFilter();
             track.SetTarget(device.CreateRoute());
@@ -462,19 +462,19 @@ public sealed partial class RecordingSettings
             // the old port map, whatever their true or false value.
             if ((m_oldAutoRecordPorts & AutoRecordPortFlags.MidiInput) == AutoRecordPortFlags.MidiInput)
             {
-                foreach (var route in AppHost.GetInstance().GetMidiInputRoutes().Where(x => m_oldRecordPorts.ContainsKey(x.Describe())))
+                foreach (var route in AppHost.GetInstance().GetMidiInputPorts().Where(x => m_oldRecordPorts.ContainsKey(x.Describe())))
                     autoRecordPorts.Add(route.Describe());
             }
 
             if ((m_oldAutoRecordPorts & AutoRecordPortFlags.MidiOutput) == AutoRecordPortFlags.MidiOutput)
             {
-                foreach (var route in AppHost.GetInstance().GetMidiOutputRoutes().Where(x => m_oldRecordPorts.ContainsKey(x.Describe())))
+                foreach (var route in AppHost.GetInstance().GetMidiOutputPorts().Where(x => m_oldRecordPorts.ContainsKey(x.Describe())))
                     autoRecordPorts.Add(route.Describe());
             }
 
             if ((m_oldAutoRecordPorts & AutoRecordPortFlags.AudioInput) == AutoRecordPortFlags.AudioInput)
             {
-                foreach (var track in AppHost.GetInstance().GetAudioInputTracks().Where(x => m_oldRecordPorts.ContainsKey(x.Describe())))
+                foreach (var track in AppHost.GetInstance().GetAudioInputPorts().Where(x => m_oldRecordPorts.ContainsKey(x.Describe())))
                     autoRecordPorts.Add(track.Describe());
             }
 
