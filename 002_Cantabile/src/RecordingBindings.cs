@@ -113,7 +113,7 @@ internal sealed class RecordingBindings : ValueBinding
 		// getter throws instead of reporting off.
 		binding.ValueGetter = () =>
 		{
-			var s = AppHost.GetInstance().GetRecordingSet();
+			var s = AppHost.GetInstance().GetActiveRecordingSet();
 			if (s != null && s.GetRecordings().Count > 0)
 			{
 				return s.GetRecordings()[0].Pinned ? 1 : 0;
@@ -123,7 +123,7 @@ internal sealed class RecordingBindings : ValueBinding
 		// The setter quietly does nothing when there is no recording to pin.
 		binding.ValueSetter = a =>
 		{
-			var s = AppHost.GetInstance().GetRecordingSet();
+			var s = AppHost.GetInstance().GetActiveRecordingSet();
 			if (s != null && s.GetRecordings().Count > 0)
 			{
 				var r = s.GetRecordings()[0];

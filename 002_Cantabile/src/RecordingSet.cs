@@ -88,8 +88,8 @@ public sealed partial class RecordingSet
         if (filename != null)
         {
             _filename = filename;
-            if (AppHost.GetInstance().GetRecordingSet() == this)
-                AppHost.GetInstance().UpdateApplicationTitle();
+            if (AppHost.GetInstance().GetActiveRecordingSet() == this)
+                AppHost.GetInstance().NotifyRecordingSetChanged();
         }
     }
 
@@ -137,28 +137,28 @@ public sealed partial class RecordingSet
 
     private void PurgeExpiredRecordings()
     {
-        var settings = AppHost.GetInstance().GetSettings();
+        var settings = AppHost.GetInstance().GetControlCurveHost();
 
-        if (settings.AutoPurgePinnedJamTracks > 0)
+        if (settings.MaximumPinnedAge > 0)
         {
             // Remove pinned entries over age limit
             foreach (var p in _recordings.Where(x => x.Pinned).ToList())
             {
                 // Pinned takes are only dropped from the list; their audio files stay on disk. A
                 // limit of 0 or less disables this purge.
-                if (DateTime.Now.Subtract(p.TimeStamp) > TimeSpan.FromDays(settings.AutoPurgePinnedJamTracks))
+                if (DateTime.Now.Subtract(p.TimeStamp) > TimeSpan.FromDays(settings.MaximumPinnedAge))
                 {
                     _recordings.Remove(p);
                 }
             }
         }
 
-        if (settings.AutoPurgeUnpinnedJamTracks > 0)
+        if (settings.MaximumUnpinnedAge > 0)
         {
             // Remove unpinned entries over age limit
             foreach (var p in _recordings.Where(x => !x.Pinned).ToList())
             {
-                if (DateTime.Now.Subtract(p.TimeStamp) > TimeSpan.FromDays(settings.AutoPurgeUnpinnedJamTracks))
+                if (DateTime.Now.Subtract(p.TimeStamp) > TimeSpan.FromDays(settings.MaximumUnpinnedAge))
                 {
                     // Unpinned takes are deleted from disk as well as removed from the list.
                     DeleteRecording(p);
@@ -346,7 +346,7 @@ public sealed partial class RecordingSet
         item.SetFullPath(fullpath);
         item.TimeStamp = DateTime.UtcNow;
         // The time stamp is UTC and the pin state follows the global auto-pin setting.
-        item.Pinned = AppHost.GetInstance().GetSettings().AutoPinNew;
+        item.Pinned = AppHost.GetInstance().GetControlCurveHost().PinNewRecordings;
         _pendingRecording = item;
     }
 
@@ -377,7 +377,7 @@ public sealed partial class RecordingSet
             if (!string.IsNullOrEmpty(problem))
             {
                 AppLogger.LogErrorMessage("Recording completed with problems: " + problem, Array.Empty<object>());
-                AppHost.GetInstance().ShowErrorMessage(string.Format(Localizer.Translate("{0}", null), problem));
+                AppHost.GetInstance().ErrorReported(string.Format(Localizer.Translate("{0}", null), problem));
                 // With reported problems, the take is kept only if its source or output file
                 // exists.
                 if (!FileIsOK(recorder.GetSourceName()) && !FileIsOK(recorder.GetFileName()))
@@ -411,7 +411,7 @@ public sealed partial class RecordingSet
                 AppLogger.LogError("RecordingItemExceptionXX", ex2);
             }
 
-            AppHost.GetInstance().ShowErrorMessage(string.Format(Localizer.Translate("{0}", null), ex.Message));
+            AppHost.GetInstance().ErrorReported(string.Format(Localizer.Translate("{0}", null), ex.Message));
         }
         finally
         {
