@@ -7,7 +7,7 @@ using System;
 sealed class SequenceSettings : RegisteredListItem
 {
     // Held so the native side's callback isn't collected
-    NativeIntCallback _callback;
+    IntCallback _callback;
     public Action<int> ValueChanged;
     ActivatableHandle _effect;
     OutputMode _mode;
@@ -22,7 +22,7 @@ sealed class SequenceSettings : RegisteredListItem
     public SequenceSettings()
         : base(NativeInterop.Interop_Construct(NativeFunction.CreateSequenceSettings, 0))
     {
-        _callback = new NativeIntCallback(OnValueChanged);
+        _callback = new IntCallback(OnValueChanged);
         // Registers the callback under slot 1 straight after construction so value changes are
         // reported from the start.
         InvokeNative(1, _callback);
