@@ -303,10 +303,10 @@ internal sealed class MidiHookBinding : BindingPoint, IValueLookup, INameHolder,
         base.RaiseIndexChanged(priority);
     }
 
-    public override void Detach()
+    public override void RaiseReset()
     {
         StopObserving();
-        base.Detach();
+        base.RaiseReset();
     }
 
     public override IWindowHandleHolder ResolveBinding(int priority, out long objId)

@@ -1184,7 +1184,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 			_owner._propertyChanged.AddAction(OnChanged, priority);
 		}
 
-		public override void Detach()
+		public override void RaiseReset()
 		{
 			_owner._propertyChanged.RemoveAction(OnChanged);
 		}
@@ -1226,10 +1226,10 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 			base.RaiseIndexChanged(priority);
 		}
 
-		public override void Detach()
+		public override void RaiseReset()
 		{
 			_owner._stateChanged.RemoveAction(OnStateChanged);
-			base.Detach();
+			base.RaiseReset();
 		}
 
 		private void OnStateChanged()
