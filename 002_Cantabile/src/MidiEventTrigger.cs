@@ -134,7 +134,7 @@ sealed class MidiEventTrigger : BindingPoint, IValueLookup, INameHolder, IString
         }
     }
 
-    string INameHolder.GetDescription()
+    string INameHolder.GetName()
     {
         var str = new List<string>();
         var ev = MidiCompositeEvent2.GetDisplayName(EventKind);

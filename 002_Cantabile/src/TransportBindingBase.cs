@@ -896,7 +896,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 			}
 		}
 
-		string INameHolder.GetDisplayName()
+		string INameHolder.GetName()
 		{
 			return $"{StringDecoder.GetString(1410066117)}{_marker}";
 		}
@@ -1062,7 +1062,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 			}
 		}
 
-		string INameHolder.GetDisplayName()
+		string INameHolder.GetName()
 		{
 			return StringDecoder.GetString(1410071374) + GetModeName(_mode);
 		}
@@ -1275,7 +1275,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 			}
 		}
 
-		string INameHolder.GetDisplayName()
+		string INameHolder.GetName()
 		{
 			return $"{StringDecoder.GetString(1410066117)}{_index + OneBasedValueFormatter.DisplayOffset}";
 		}

@@ -629,7 +629,7 @@ internal sealed class TransportBindings : ValueBinding
             }
         }
 
-        string INameHolder.__ne6455c1fefbbb0c77d17dabf()
+        string INameHolder.GetName()
         {
             // Start uses FormatText, while end is interpolated through its own string conversion.
             return $"{StringDecoder.GetString(1410071374)}{startPosition.FormatText()}{StringDecoder.GetString(1410044274)}{endPosition}";
@@ -679,7 +679,7 @@ internal sealed class TransportBindings : ValueBinding
             }
         }
 
-        string INameHolder.__ne6455c1fefbbb0c77d17dabf()
+        string INameHolder.GetName()
         {
             return StringDecoder.GetString(1410071374) + position.FormatText();
         }
