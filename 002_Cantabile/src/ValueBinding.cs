@@ -2,7 +2,10 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Cantabile;
+<<<<<<< HEAD
 using Topten.GuiKit;
+=======
+>>>>>>> logic2
 using Topten.JsonKit;
 
 [JsonAttribute(ExplicitMembersOnly = true)]
