@@ -2,10 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Cantabile;
-<<<<<<< HEAD
 using Topten.GuiKit;
-=======
->>>>>>> logic2
 using Topten.JsonKit;
 
 [JsonAttribute(ExplicitMembersOnly = true)]
