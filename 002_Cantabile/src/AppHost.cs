@@ -159,6 +159,9 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     public TempoDetector tempoDetector = new TempoDetector();
     public PriorityEvent<RecordingSet> recordingSetChanged = new PriorityEvent<RecordingSet>();
     public PrioritizedEvent recordingSetEvent = new PrioritizedEvent();
+    // Actions polled while the host runs (the web server's sessions and connections), by priority.
+    public PrioritizedEvent ManagedScheduler = new PrioritizedEvent();
+    public PrioritizedEvent UnmanagedScheduler = new PrioritizedEvent();
     [Json("PatchListMap")]
     private Dictionary<string, string> patchListMap = new Dictionary<string, string>();
     private bool reopenPlugins = true;

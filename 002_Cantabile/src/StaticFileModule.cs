@@ -117,8 +117,8 @@ public sealed class StaticFileModule : HttpPageHost
                 AppHost.GetInstance().ErrorReported.Invoke(string.Format(Localizer.Translate("Failed to start onboard api server:\n{0}{1}", null), x.Message, strPrefixes));
             }
 
-            AppHost.GetInstance().ManagedScheduler.Enqueue(new Action(PollSessions), 0);
-            AppHost.GetInstance().UnmanagedScheduler.Enqueue(new Action(PollConnections), 0);
+            AppHost.GetInstance().ManagedScheduler.AddAction(new Action(PollSessions), 0);
+            AppHost.GetInstance().UnmanagedScheduler.AddAction(new Action(PollConnections), 0);
         }
     }
 
@@ -131,8 +131,8 @@ public sealed class StaticFileModule : HttpPageHost
 
         // A fresh delegate compares equal to the one enqueued in Start, because both wrap the same
         // method on this instance.
-        AppHost.GetInstance().ManagedScheduler.Dequeue(new Action(PollSessions));
-        AppHost.GetInstance().UnmanagedScheduler.Dequeue(new Action(PollConnections));
+        AppHost.GetInstance().ManagedScheduler.RemoveAction(new Action(PollSessions));
+        AppHost.GetInstance().UnmanagedScheduler.RemoveAction(new Action(PollConnections));
 
         Stop();
     }
