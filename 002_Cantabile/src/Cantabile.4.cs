@@ -372,36 +372,6 @@ class ItemPropertyAction : UndoableAction<RackDocument>
     BasicColor oldSysColor;
     BasicColor newSysColor;
 }
-/// <summary>
-/// Audio device settings, serialised by JsonKit under the names given in the attributes.
-/// </summary>
-public sealed class AudioSettings
-{
-    [JsonAttribute("sampleRate")]
-    public int SampleRate
-    {
-        get { return sampleRate; }
-        set { sampleRate = value; }
-    }
-
-    [JsonAttribute("bufferSize")]
-    public int BufferSize
-    {
-        get { return bufferSize; }
-        set { bufferSize = value; }
-    }
-
-    [JsonAttribute("sharedMode")]
-    public bool SharedMode
-    {
-        get { return sharedMode; }
-        set { sharedMode = value; }
-    }
-
-    private int sampleRate;
-    private int bufferSize;
-    private bool sharedMode;
-}
 public sealed class ProgressDialog2 : Dialog
 {
     public ProgressDialog2()
