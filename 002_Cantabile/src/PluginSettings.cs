@@ -3,11 +3,11 @@ using System;
 /// <summary>
 /// The metronome's sound node: sounds the beat and measure clicks of the transport it follows,
 /// and is a stereo source for the output ports that take the metronome. Setters push their value
-/// to the native node's slot. No caller names its native kind; 51 is one no other object uses.
+/// to the native node's slot. No caller names its native kind; 55 is one no other object uses.
 /// </summary>
 public sealed class PluginSettings : RegisteredListItem, IIndexedHandle
 {
-    public PluginSettings() : base(NativeInterop.Interop_Construct((NativeFunction)51, IntPtr.Zero))
+    public PluginSettings() : base(NativeInterop.Interop_Construct((NativeFunction)55, IntPtr.Zero))
     {
     }
 
