@@ -1,3 +1,4 @@
+using Cantabile;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +12,7 @@ public sealed class AudioOutputPort : AudioPort {
         ConnectToMetronome = true;
     }
 
-    internal void ActivatePageChannels(AudioDevice device, string page) {
+    internal void ActivateChannels(AudioDevice device, string page) {
         if (!Enabled) {
             return;
         }
@@ -33,7 +34,7 @@ public sealed class AudioOutputPort : AudioPort {
         }
     }
 
-    public override void BuildRouting(PerformanceSession session) {
+    public override void Build(PerformanceSession session) {
         _volumeGroup = new VolumeGroup();
         _volumeGroup.SetName(GetName());
         _volumeGroup.SetVolume(GetGain());
@@ -89,7 +90,7 @@ public sealed class AudioOutputPort : AudioPort {
         base.OnGainChanged();
     }
 
-    public override void ReleaseRouting() {
+    public override void Release() {
         if (_volumeGroup == null) {
             return;
         }
@@ -111,17 +112,17 @@ public sealed class AudioOutputPort : AudioPort {
         return _volumeGroup;
     }
 
-    public override IAudioBuffer GetSendController() {
+    public override IAudioBuffer GetMixer() {
         return _sink;
     }
 
-    public override void ApplyGains(float masterGain, float songGain) {
+    public override void SetGain(float masterGain, float songGain) {
         // Each gain applies only if the port responds to it. For example, master 0.8 and song 0.5
         // give 0.4, or 0.8 if only master gain applies.
         _sink.SetScale((RespondsToMasterGain ? masterGain : 1f) * (RespondsToSongGain ? songGain : 1f));
     }
 
-    public override IIndexedHandle GetOutputNode() {
+    public override IIndexedHandle GetMainTrack() {
         return _volumeGroup;
     }
 }

@@ -51,13 +51,6 @@ internal interface IPluginDescriptor
     IReadOnlyList<Declaration> GetParameters();
 }
 
-public interface INodeTree : IAudioDevice
-{
-    IEnumerable<INamedNode> GetNodes();
-    void SetNodes(IEnumerable<INamedNode> nodes);
-    INamedNode GetRootNode();
-}
-
 public interface IDocumentOpener
 {
     void OpenWith(PluginHost host, string path);

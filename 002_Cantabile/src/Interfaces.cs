@@ -258,6 +258,13 @@ internal interface IBlockProvider
 /// A view that holds a selection of its own: whether it is ready (its selection is already
 /// applied) and the object that is selected in it.
 /// </summary>
+public interface INodeTree : IAudioDevice
+{
+    IEnumerable<INamedNode> GetNodes();
+    void SetNodes(IEnumerable<INamedNode> nodes);
+    INamedNode GetRootNode();
+}
+
 internal interface IBooleanState
 {
     bool IsReady();

@@ -19,6 +19,9 @@ public abstract class MidiDeviceBase : IndicatorDefinition, IAliasedChannel, IAu
 
     public abstract ushort ChannelMask { get; set; }
 
+    // Only audio ports sound the metronome; the port dialog hides the choice for MIDI ports.
+    public bool ConnectToMetronome { get; set; }
+
     public abstract IndicatorState CreateEngine();
 
     public abstract IHandleSource CreateRoute();

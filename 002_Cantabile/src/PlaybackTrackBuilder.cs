@@ -1,3 +1,4 @@
+using Cantabile;
 using System;
 using System.Collections.Generic;
 using System.Linq;

@@ -107,15 +107,15 @@ public abstract class AudioPort : IndicatorDefinition, INodeTree, IAudioDevice, 
 		});
 	}
 
-	public abstract void BuildRouting(PerformanceSession session);
+	public abstract void Build(PerformanceSession session);
 
-	public abstract void ReleaseRouting();
+	public abstract void Release();
 
-	public abstract IAudioBuffer GetSendController();
+	public abstract IAudioBuffer GetMixer();
 
-	public abstract void ApplyGains(float songGain, float masterGain);
+	public abstract void SetGain(float songGain, float masterGain);
 
-	public abstract IIndexedHandle GetOutputNode();
+	public abstract IIndexedHandle GetMainTrack();
 
 	/// <summary>
 	/// Returns the stored list itself, so caller edits change this port.
@@ -156,7 +156,7 @@ public abstract class AudioPort : IndicatorDefinition, INodeTree, IAudioDevice, 
 	}
 
 	[SpecialName]
-	public override bool IsPlayback()
+	public override bool IsInput()
 	{
 		return this is PlaybackTrackBuilder;
 	}
