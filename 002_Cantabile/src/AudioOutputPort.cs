@@ -21,13 +21,13 @@ public sealed class AudioOutputPort : AudioPort {
         foreach (AssignmentGroup group in GetChannels()) {
             foreach (ChannelSettings3 assignment in group.GetOrCreateAssignments(page)) {
                 channelIndex = IndexParser.ParseIndex(assignment.AssignedChannel);
-                if (channelIndex < 0 || channelIndex >= device.GetNodes().Length) {
+                if (channelIndex < 0 || channelIndex >= device.GetOutputChannels().Length) {
                     // The first out-of-range index ends the whole pass, so later assignments and
                     // groups stay unhighlighted.
                     return;
                 }
-                device.GetNodes()[channelIndex].SetSelected(true);
-                string message = $"{StringDecoder.GetString(1410007029)}{GetName()}{StringDecoder.GetString(1410006901)}{groupIndex}{StringDecoder.GetString(1410071983)}{group.Name}{StringDecoder.GetString(1410006923)}{channelIndex}{StringDecoder.GetString(1410071983)}{device.GetNodes()[channelIndex].GetLabel()}{StringDecoder.GetString(1410061592)}";
+                device.GetOutputChannels()[channelIndex].SetActive(true);
+                string message = $"{StringDecoder.GetString(1410007029)}{GetName()}{StringDecoder.GetString(1410006901)}{groupIndex}{StringDecoder.GetString(1410071983)}{group.Name}{StringDecoder.GetString(1410006923)}{channelIndex}{StringDecoder.GetString(1410071983)}{device.GetOutputChannels()[channelIndex].GetName()}{StringDecoder.GetString(1410061592)}";
                 AppLogger.Log(message);
             }
             groupIndex++;
@@ -43,7 +43,7 @@ public sealed class AudioOutputPort : AudioPort {
         int groupIndex;
         ItemListOwner owner;
         int channelIndex, inputIndex;
-        AudioDevice.Channel[] nodes = session.GetInputDevice().GetOutputChannels();
+        AudioDevice.Channel[] nodes = session.GetCurrentAudioDevice().GetOutputChannels();
         groupIndex = 0;
         ChannelFader fader;
         foreach (AssignmentGroup group in GetChannels()) {
@@ -54,12 +54,12 @@ public sealed class AudioOutputPort : AudioPort {
                 _metronome = session.GetMetronome();
                 owner.GetItems().Add(new ChannelFader((IIndexedHandle)session.GetMetronome(), 0, 1f));
             }
-            foreach (ChannelSettings3 assignment in group.GetOrCreateAssignments(session.GetCurrentSong().GetStateName())) {
+            foreach (ChannelSettings3 assignment in group.GetOrCreateAssignments(session.GetAudioDriver().Key())) {
                 channelIndex = IndexParser.ParseIndex(assignment.AssignedChannel);
                 // Assignments outside the input device's node list are skipped here rather than
                 // ending the build.
                 if (channelIndex >= 0 && channelIndex < nodes.Length) {
-                    inputIndex = session.GetInputDevice().GetOutputChannels()[channelIndex].GetMixerIndex();
+                    inputIndex = session.GetCurrentAudioDevice().GetOutputChannels()[channelIndex].GetMixerIndex();
                     // A negative tag means the node has no mixer input, so no send is made.
                     if (inputIndex >= 0) {
                         string message = $"{StringDecoder.GetString(1410007029)}{GetName()}{StringDecoder.GetString(1410006901)}{groupIndex}{StringDecoder.GetString(1410071983)}{group.Name}{StringDecoder.GetString(1410006998)}{inputIndex}";
@@ -72,7 +72,7 @@ public sealed class AudioOutputPort : AudioPort {
                         newFader.SetSoloed(RespondsToMasterGain);
                         newFader.SetMonitored(RespondsToSongGain);
                         fader = newFader;
-                        session.GetInputMixer().GetItems()[inputIndex].GetItems().Add(fader);
+                        session.GetMasterLevels().GetItems()[inputIndex].GetItems().Add(fader);
                     }
                 }
             }

@@ -86,14 +86,14 @@ public sealed class ChannelRouter : MidiDeviceBase
 	internal void Attach(PerformanceSession performance)
 	{
 		AppLogger.Log(StringDecoder.GetString(1410006751), new object[] { GetName() });
-		GetMidiFilter().ConnectTo(outputNode);
+		GetMidiFilter().SetOutput(outputNode);
 		// Channel mapping is added only when a single channel is set and the feature is available;
 		// incoming traffic on any channel is then rewritten to that channel.
 		int activeChannel = GetActiveChannel();
 		if (activeChannel != -1)
 		{
 			channelFilter = new MidiFilter();
-			channelFilter.ConnectTo(GetMidiFilter());
+			channelFilter.SetOutput(GetMidiFilter());
 			channelFilter.GetItems().Add(new ChannelMapFilterItem
 			{
 				SourceChannels = 65535u,
@@ -108,7 +108,7 @@ public sealed class ChannelRouter : MidiDeviceBase
 		foreach (string deviceName in GetMidiDevices())
 		{
 			// Device names with no matching output node in the session are skipped.
-			performance.FindOutputNode(deviceName)?.GetChildren().Add(itemHost);
+			performance.FindMidiOutputDevice(deviceName)?.GetChildren().Add(itemHost);
 		}
 		itemHost.Register();
 		outputNode.SetName(GetName());
@@ -120,10 +120,10 @@ public sealed class ChannelRouter : MidiDeviceBase
 	{
 		// Disconnecting first so nothing is routed through the filter or host while they are being
 		// torn down; the host is unregistered before it is unparented and disposed.
-		GetMidiFilter().ConnectTo(null);
+		GetMidiFilter().SetOutput(null);
 		if (channelFilter != null)
 		{
-			channelFilter.ConnectTo(null);
+			channelFilter.SetOutput(null);
 			channelFilter.Dispose();
 			channelFilter = null;
 		}

@@ -110,7 +110,7 @@ internal static class Localizer
         return sb.ToString();
     }
 
-    public static string Translate(this string text, string context)
+    public static string Translate(this string text, string context = null)
     {
         // Load mappings if not already
         if (translations == null)

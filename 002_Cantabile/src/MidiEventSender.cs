@@ -277,6 +277,16 @@ public sealed partial class MidiEventSender : RegisteredListItem, IHandleSource
         }
     }
 
+    // Panic: all notes off and all controllers reset on each of the sixteen channels
+    public void Reset()
+    {
+        for (int channel = 0; channel < 16; channel++)
+            SendMessage([
+                MidiMessage.CreateControlChange(channel, 123, 0, 0),
+                MidiMessage.CreateControlChange(channel, 121, 0, 0),
+            ]);
+    }
+
     public void ClearQueue()
     {
         InvokeNative(6);

@@ -8,7 +8,7 @@ using Topten.JsonKit;
 /// the managed list of items is mirrored into it, and each item links itself to this filter and
 /// reports its setting changes here.
 /// </summary>
-public sealed class MidiFilter : NativeHandleObject
+public sealed class MidiFilter : NativeHandleObject, IHandleSource
 {
     const NativeFunction FilterFunction = (NativeFunction)51;
 
@@ -80,6 +80,8 @@ public sealed class MidiFilter : NativeHandleObject
     {
         _editorTag = tag;
     }
+
+    nint IHandleSource.GetHandle2() => InvokeNative(0);
 
     void OnItemAdded(int index, FilterItemBase item)
     {

@@ -115,7 +115,7 @@ public sealed class MidiRoute : MidiDeviceBase
         // Device names with no port in the session are skipped without error.
         foreach (string deviceName in GetMidiDevices())
         {
-            IHandleSource target = session.FindMidiPort(deviceName);
+            IHandleSource target = session.FindMidiInputDevice(deviceName);
             if (target != null)
             {
                 _mergeBus.GetChildren().Add(target);
@@ -134,7 +134,7 @@ public sealed class MidiRoute : MidiDeviceBase
 
             var loopbackPort = new LoopbackPort();
             loopbackPort.SetName(GetName() + StringDecoder.GetString(1410006952));
-            loopbackPort.SetSource(_loopbackNode);
+            loopbackPort.SetHandle(_loopbackNode);
             _loopbackPort = loopbackPort;
 
             var linkedSource = new LinkedSourceNode();

@@ -67,6 +67,11 @@ public sealed class MidiRouter : ActivatableHandle, IHandleSource
         InvokeNative(5, m_sendClock = value);
     }
 
+    public void SetIgnoreStartIfAlreadyPlaying(bool value)
+    {
+        InvokeNative(6, value);
+    }
+
     nint IHandleSource.GetHandle2()
     {
         return InvokeNative(0);

@@ -20,7 +20,7 @@ sealed class OfflineRenderer : AudioDevice
 
     public void SetFileName(string value)
     {
-        SetParameter(1000, _FileName = value);
+        InvokeNative(1000, _FileName = value);
     }
 
     public int GetChannelCount()
@@ -30,7 +30,7 @@ sealed class OfflineRenderer : AudioDevice
 
     public void SetChannelCount(int value)
     {
-        SetParameter(1001, _ChannelCount = value);
+        InvokeNative(1001, _ChannelCount = value);
     }
 
     public SampleType GetSampleType()
@@ -40,14 +40,14 @@ sealed class OfflineRenderer : AudioDevice
 
     public void SetSampleType(SampleType value)
     {
-        SetParameter(1002, (int)(_SampleType = value));
+        InvokeNative(1002, (int)(_SampleType = value));
     }
 
     public void Execute(Action action)
     {
         // A nonzero parameter 1003 means a run is already in progress, so a second Execute throws
         // before it touches anything.
-        if (GetParameter(1003, 0L) != 0)
+        if (GetLongValue(1003, 0L) != 0)
         {
             throw new InvalidOperationException("Recording '" + _FileName + "' already attempting to measure loudness");
         }
@@ -64,13 +64,13 @@ sealed class OfflineRenderer : AudioDevice
         {
             // Parameter 1011 is sent even when the action throws, so the device is always told the
             // run has ended.
-            SetParameter(1011);
+            InvokeNative(1011);
         }
     }
 
     public void Cancel()
     {
-        SetParameter(1004);
+        InvokeNative(1004);
     }
 
     public long GetStartPosition()
@@ -80,7 +80,7 @@ sealed class OfflineRenderer : AudioDevice
 
     public void SetStartPosition(long value)
     {
-        SetParameter(1005, _StartPosition = value);
+        InvokeNative(1005, _StartPosition = value);
     }
 
     public int GetMinChunkMs()
@@ -90,7 +90,7 @@ sealed class OfflineRenderer : AudioDevice
 
     public void SetMinChunkMs(int value)
     {
-        SetParameter(1006, _MinChunkMs = value);
+        InvokeNative(1006, _MinChunkMs = value);
     }
 
     public int GetMaxChunkMs()
@@ -100,7 +100,7 @@ sealed class OfflineRenderer : AudioDevice
 
     public void SetMaxChunkMs(int value)
     {
-        SetParameter(1007, _MaxChunkMs = value);
+        InvokeNative(1007, _MaxChunkMs = value);
     }
 
     public double GetTimeScale()
@@ -110,7 +110,7 @@ sealed class OfflineRenderer : AudioDevice
 
     public void SetTimeScale(double value)
     {
-        SetParameter(1008, _TimeScale = value);
+        InvokeNative(1008, _TimeScale = value);
     }
 
     public Action GetRenderCallback()
@@ -123,13 +123,13 @@ sealed class OfflineRenderer : AudioDevice
         _Completed = value;
         // The callback is passed to the device as a delegate, so replacing it here also replaces
         // what the device calls.
-        SetParameter(1009, (Delegate)_Completed);
+        InvokeNative(1009, (Delegate)_Completed);
     }
 
     public long GetRenderedSamples()
     {
         // Read fresh from the device on every call. There is no cached field, unlike the settings.
-        return GetParameter(1010, 0L);
+        return GetLongValue(1010, 0L);
     }
 
     string _FileName;

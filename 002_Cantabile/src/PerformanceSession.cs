@@ -584,6 +584,18 @@ public partial class PerformanceSession : IDisposable
         return _audioOutputDevices.FirstOrDefault(o => o.GetName6() == name);
     }
 
+    // The MIDI devices by name: an input device is a source for the ports and the clock; an
+    // output device takes its port's routes and the clock and MTC senders through its routing node
+    internal IHandleSource FindMidiInputDevice(string name)
+    {
+        return FindAudioInputDeviceByName(name);
+    }
+
+    internal MidiOutputNode FindMidiOutputDevice(string name)
+    {
+        return FindAudioOutputDeviceByName(name)?.GetRouting();
+    }
+
     /// <summary>
     /// Reset all audio outputs
     /// </summary>
@@ -884,7 +896,7 @@ public partial class PerformanceSession : IDisposable
 
     public void AssignAudioChannel(bool isOutput, string portName, string pairName, int channel)
     {
-        var port = GetAudioPorts().FirstOrDefault(p => p.IsOutput() == isOutput && p.GetName() == portName);
+        var port = GetAudioPorts().FirstOrDefault(p => p.IsInput() != isOutput && p.GetName() == portName);
         if (port == null)
             throw new InvalidOperationException("Unknown port id: " + portName + StringDecoder.GetString2(1410061592));
         var pair = port.GetChannels().FirstOrDefault(p => p.Name == pairName);
@@ -898,7 +910,7 @@ public partial class PerformanceSession : IDisposable
 
     public void AssignMidiDevice(bool isOutput, string portName, string deviceName, UInt16 value)
     {
-        var port = GetMidiPorts().FirstOrDefault(p => p.IsOutput() == isOutput && p.GetName() == portName);
+        var port = GetMidiPorts().FirstOrDefault(p => p.IsInput() != isOutput && p.GetName() == portName);
         if (port == null)
             throw new InvalidOperationException("Unknown port id: " + portName + StringDecoder.GetString2(1410061592));
 

@@ -27,23 +27,23 @@ public sealed class PlaybackTrackBuilder : AudioPort
             return;
 
         int groupIndex = 0;
-        foreach (AssignmentGroup group in GetAssignmentGroups())
+        foreach (AssignmentGroup group in GetChannels())
         {
             foreach (ChannelSettings3 assignment in group.GetOrCreateAssignments(key))
             {
                 int channelIndex = IndexParser.ParseIndex(assignment.AssignedChannel);
                 // An unparsable or out-of-range channel returns from the whole method, so any
                 // assignments and groups after it are skipped, not just this one.
-                if (channelIndex < 0 || channelIndex >= device.GetChannels().Length)
+                if (channelIndex < 0 || channelIndex >= device.GetInputChannels().Length)
                     return;
 
-                device.GetChannels()[channelIndex].SetActive(true);
+                device.GetInputChannels()[channelIndex].SetActive(true);
 
                 AppLogger.Log(StringDecoder.GetString(1410006872) + GetName()
                     + StringDecoder.GetString(1410006901) + groupIndex
                     + StringDecoder.GetString(1410071983) + group.Name
                     + StringDecoder.GetString(1410006923) + channelIndex
-                    + StringDecoder.GetString(1410071983) + device.GetChannels()[channelIndex].GetName()
+                    + StringDecoder.GetString(1410071983) + device.GetInputChannels()[channelIndex].GetName()
                     + StringDecoder.GetString(1410061592));
             }
             groupIndex++;
@@ -55,8 +55,8 @@ public sealed class PlaybackTrackBuilder : AudioPort
         var group = new VolumeGroup();
         group.SetName(GetName());
         group.SetVolume(GetGain());
-        group.SetFaderLevel(session.GetMasterLevel());
-        group.SetMasterLevel(session.GetSongLevel());
+        group.SetFaderLevel(session.GetMasterInputGain());
+        group.SetMasterLevel(session.GetMasterInputGainFallback());
         mainGroup = group;
 
         if (EnableLoopback)
@@ -76,18 +76,18 @@ public sealed class PlaybackTrackBuilder : AudioPort
             loopbackSource = linkedSource;
         }
 
-        sink.SetSource(mainGroup);
+        sink.SetTarget(mainGroup);
         sink.SetName(GetName());
 
-        var channels = session.GetAudioDevice().GetChannels();
+        var channels = session.GetCurrentAudioDevice().GetInputChannels();
         int loopbackIndex = 0;
         int groupIndex = 0;
-        foreach (AssignmentGroup assignmentGroup in GetAssignmentGroups())
+        foreach (AssignmentGroup assignmentGroup in GetChannels())
         {
             var owner = new ItemListOwner();
             owner.SetName(mainGroup.GetName());
 
-            foreach (ChannelSettings3 assignment in assignmentGroup.GetOrCreateAssignments(session.GetActiveConfiguration().GetKey()))
+            foreach (ChannelSettings3 assignment in assignmentGroup.GetOrCreateAssignments(session.GetAudioDriver().Key()))
             {
                 int channelIndex = IndexParser.ParseIndex(assignment.AssignedChannel);
                 // As in ActivateChannels, a bad channel index returns early. The sink and loopback
@@ -95,7 +95,7 @@ public sealed class PlaybackTrackBuilder : AudioPort
                 if (channelIndex < 0 || channelIndex >= channels.Length)
                     return;
 
-                int mixerIndex = session.GetAudioDevice().GetChannels()[channelIndex].GetMixerIndex();
+                int mixerIndex = session.GetCurrentAudioDevice().GetInputChannels()[channelIndex].GetMixerIndex();
                 if (mixerIndex >= 0)
                 {
                     AppLogger.Log(StringDecoder.GetString(1410006968) + GetName()
@@ -146,7 +146,7 @@ public sealed class PlaybackTrackBuilder : AudioPort
         // Unregistering comes before the graph references are cleared, the reverse of Build.
         sink.Unregister();
         loopbackWrapper?.Unregister();
-        sink.SetSource(null);
+        sink.SetTarget(null);
         mainGroup = null;
         loopbackWrapper = null;
         loopbackGroup = null;
@@ -192,7 +192,7 @@ public sealed class PlaybackTrackBuilder : AudioPort
     {
         // Each gain is replaced with 1 when the port doesn't respond to it. For example, master
         // 0.5 and song 0.8 with only master response gives 0.5.
-        sink.SetGain((RespondsToMasterGain ? masterGain : 1f) * (RespondsToSongGain ? songGain : 1f));
+        sink.SetScale((RespondsToMasterGain ? masterGain : 1f) * (RespondsToSongGain ? songGain : 1f));
     }
 
     public override IIndexedHandle GetMainTrack()

@@ -63,17 +63,17 @@ internal abstract class ValueSubscriptionHost
             // The session may come back null, which is why the two handler registrations use
             // null-conditional access; the host then stays unhooked and the next new key tries
             // again.
-            this.session = PerformanceSession.xxy();
-            this.session?.xvd.agtx(new System.Action(this.OnSessionStarted), 0);
-            this.session?.xve.agtx(new System.Action(this.OnSessionStopped), 0);
+            this.session = PerformanceSession.Instance();
+            this.session?.PortsActivated.AddAction(new System.Action(this.OnSessionStarted), 0);
+            this.session?.PortsDeactivated.AddAction(new System.Action(this.OnSessionStopped), 0);
             return;
         }
         // Unhooking happens only when the last key's entry is removed, so a host with no
         // subscriptions holds no handlers on the session.
         if ((!hook && (this.session != null)))
         {
-            this.session.xvd.agty(new System.Action(this.OnSessionStarted));
-            this.session.xve.agty(new System.Action(this.OnSessionStopped));
+            this.session.PortsActivated.RemoveAction(new System.Action(this.OnSessionStarted));
+            this.session.PortsDeactivated.RemoveAction(new System.Action(this.OnSessionStopped));
             this.session = null;
         }
     }
