@@ -104,7 +104,7 @@ public sealed class PlaybackTrackBuilder : AudioPort
                         + StringDecoder.GetString(1410006998) + mixerIndex);
 
                     var items = owner.GetItems();
-                    var fader = new ChannelFader(session.GetInputHandle(), mixerIndex, assignment.MixLevel);
+                    var fader = new ChannelFader(session.GetMasterMeter(), mixerIndex, assignment.MixLevel);
                     fader.SetTrim(1f);
                     fader.SetSoloed(RespondsToMasterGain);
                     fader.SetMonitored(RespondsToSongGain);
