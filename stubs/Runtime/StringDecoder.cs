@@ -34,8 +34,10 @@ internal static class StringTable
 
 internal static class HiddenString
 {
+    // "s_" and the id: some hidden strings are number formats (ToString(format)), and a letter
+    // followed by digits alone would be read as a standard format and refused.
     public static string Placeholder(int id)
     {
-        return "s" + id.ToString(System.Globalization.CultureInfo.InvariantCulture);
+        return "s_" + id.ToString(System.Globalization.CultureInfo.InvariantCulture);
     }
 }
