@@ -1,3 +1,4 @@
+using Cantabile;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -11,7 +12,7 @@ public sealed class AudioOutputPort : AudioPort {
         ConnectToMetronome = true;
     }
 
-    internal void ActivatePageChannels(AudioDevice device, string page) {
+    internal void ActivateChannels(AudioDevice device, string page) {
         if (!Enabled) {
             return;
         }
@@ -20,20 +21,20 @@ public sealed class AudioOutputPort : AudioPort {
         foreach (AssignmentGroup group in GetChannels()) {
             foreach (ChannelSettings3 assignment in group.GetOrCreateAssignments(page)) {
                 channelIndex = IndexParser.ParseIndex(assignment.AssignedChannel);
-                if (channelIndex < 0 || channelIndex >= device.GetNodes().Length) {
+                if (channelIndex < 0 || channelIndex >= device.GetOutputChannels().Length) {
                     // The first out-of-range index ends the whole pass, so later assignments and
                     // groups stay unhighlighted.
                     return;
                 }
-                device.GetNodes()[channelIndex].SetSelected(true);
-                string message = $"{StringDecoder.GetString(1410007029)}{GetName()}{StringDecoder.GetString(1410006901)}{groupIndex}{StringDecoder.GetString(1410071983)}{group.Name}{StringDecoder.GetString(1410006923)}{channelIndex}{StringDecoder.GetString(1410071983)}{device.GetNodes()[channelIndex].GetLabel()}{StringDecoder.GetString(1410061592)}";
+                device.GetOutputChannels()[channelIndex].SetActive(true);
+                string message = $"{StringDecoder.GetString(1410007029)}{GetName()}{StringDecoder.GetString(1410006901)}{groupIndex}{StringDecoder.GetString(1410071983)}{group.Name}{StringDecoder.GetString(1410006923)}{channelIndex}{StringDecoder.GetString(1410071983)}{device.GetOutputChannels()[channelIndex].GetName()}{StringDecoder.GetString(1410061592)}";
                 AppLogger.Log(message);
             }
             groupIndex++;
         }
     }
 
-    public override void BuildRouting(PerformanceSession session) {
+    public override void Build(PerformanceSession session) {
         _volumeGroup = new VolumeGroup();
         _volumeGroup.SetName(GetName());
         _volumeGroup.SetVolume(GetGain());
@@ -42,7 +43,7 @@ public sealed class AudioOutputPort : AudioPort {
         int groupIndex;
         ItemListOwner owner;
         int channelIndex, inputIndex;
-        AudioDevice.Channel[] nodes = session.GetInputDevice().GetOutputChannels();
+        AudioDevice.Channel[] nodes = session.GetCurrentAudioDevice().GetOutputChannels();
         groupIndex = 0;
         ChannelFader fader;
         foreach (AssignmentGroup group in GetChannels()) {
@@ -53,12 +54,12 @@ public sealed class AudioOutputPort : AudioPort {
                 _metronome = session.GetMetronome();
                 owner.GetItems().Add(new ChannelFader((IIndexedHandle)session.GetMetronome(), 0, 1f));
             }
-            foreach (ChannelSettings3 assignment in group.GetOrCreateAssignments(session.GetCurrentSong().GetStateName())) {
+            foreach (ChannelSettings3 assignment in group.GetOrCreateAssignments(session.GetAudioDriver().Key())) {
                 channelIndex = IndexParser.ParseIndex(assignment.AssignedChannel);
                 // Assignments outside the input device's node list are skipped here rather than
                 // ending the build.
                 if (channelIndex >= 0 && channelIndex < nodes.Length) {
-                    inputIndex = session.GetInputDevice().GetOutputChannels()[channelIndex].GetMixerIndex();
+                    inputIndex = session.GetCurrentAudioDevice().GetOutputChannels()[channelIndex].GetMixerIndex();
                     // A negative tag means the node has no mixer input, so no send is made.
                     if (inputIndex >= 0) {
                         string message = $"{StringDecoder.GetString(1410007029)}{GetName()}{StringDecoder.GetString(1410006901)}{groupIndex}{StringDecoder.GetString(1410071983)}{group.Name}{StringDecoder.GetString(1410006998)}{inputIndex}";
@@ -71,7 +72,7 @@ public sealed class AudioOutputPort : AudioPort {
                         newFader.SetSoloed(RespondsToMasterGain);
                         newFader.SetMonitored(RespondsToSongGain);
                         fader = newFader;
-                        session.GetInputMixer().GetItems()[inputIndex].GetItems().Add(fader);
+                        session.GetMasterLevels().GetItems()[inputIndex].GetItems().Add(fader);
                     }
                 }
             }
@@ -89,7 +90,7 @@ public sealed class AudioOutputPort : AudioPort {
         base.OnGainChanged();
     }
 
-    public override void ReleaseRouting() {
+    public override void Release() {
         if (_volumeGroup == null) {
             return;
         }
@@ -111,17 +112,17 @@ public sealed class AudioOutputPort : AudioPort {
         return _volumeGroup;
     }
 
-    public override IAudioBuffer GetSendController() {
+    public override IAudioBuffer GetMixer() {
         return _sink;
     }
 
-    public override void ApplyGains(float masterGain, float songGain) {
+    public override void SetGain(float masterGain, float songGain) {
         // Each gain applies only if the port responds to it. For example, master 0.8 and song 0.5
         // give 0.4, or 0.8 if only master gain applies.
         _sink.SetScale((RespondsToMasterGain ? masterGain : 1f) * (RespondsToSongGain ? songGain : 1f));
     }
 
-    public override IIndexedHandle GetOutputNode() {
+    public override IIndexedHandle GetMainTrack() {
         return _volumeGroup;
     }
 }
