@@ -263,7 +263,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         ShortcutKeys saveShortcutKeys = null;
         QuickController.ModeChanged.AddAction(() =>
         {
-            if (QuickController.GetMode() != QuickController.InputMode.None)
+            if (QuickController.GetMode() != QuickController.InputMode.Inactive)
             {
                 if (saveShortcutKeys == null)
                 {
@@ -630,7 +630,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     bool ProcessSystemKeys(Key e)
     {
         // Don't process system wide keys when quick controller running
-        if (QuickController.GetMode() != QuickController.InputMode.None)
+        if (QuickController.GetMode() != QuickController.InputMode.Inactive)
             return false;
 
         // Never process system virtual keys at global scope...
@@ -3287,7 +3287,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     [Command("view.quickController")]
     void CommandQuickController()
     {
-        QuickController.SetMode(QuickController.InputMode.Normal);
+        QuickController.SetMode(QuickController.InputMode.Active);
         if (!QuickController.ShowMenu)
         {
             m_View.GetMasterGainLevelsView().GetStatusPanel().ShowCommandList();

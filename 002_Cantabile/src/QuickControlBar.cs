@@ -114,14 +114,14 @@ public sealed class QuickControlBar : View, ICounterRange
     protected override void OnTouch(Touch t)
     {
         // Start tap & hold for keyboard
-        if (AppEnvironment.IsFormatEnabled(FeatureFlag.KeyboardEntry) && t.IsPrimary && t.State == TouchState.Pressed && !(t.TargetView is Button))
+        if (AppEnvironment.IsFormatEnabled(FeatureFlag.KeyboardEntry) && t.IsPrimary && t.State == TouchState.Down && !(t.TargetView is Button))
         {
             // The suppressed flag is what later makes the command list show the on-screen keypad.
             m_quickController.SetSuppressed(true);
-            m_quickController.SetMode(QuickController.InputMode.Keyboard);
+            m_quickController.SetMode(QuickController.InputMode.Active);
             // Cancelling tracking and returning keeps the base class from also handling this
             // press.
-            t.Update(TouchState.TrackMoveCancel);
+            t.Update(TouchState.Cancelled);
             return;
         }
 
@@ -132,7 +132,7 @@ public sealed class QuickControlBar : View, ICounterRange
     {
         bool haveCommandResult = !string.IsNullOrEmpty(m_lblCommandResult.Text);
         bool haveStatusText = !string.IsNullOrEmpty(m_lblHeaderStatus.Text);
-        bool keyboardMode = m_quickController.GetMode() != QuickController.InputMode.None;
+        bool keyboardMode = m_quickController.GetMode() != QuickController.InputMode.Inactive;
 
         // Visibility has a fixed priority. Header status hides everything else, keyboard mode
         // comes next, then a command result. Only when none of these apply are the labels and the
@@ -279,7 +279,7 @@ public sealed class QuickControlBar : View, ICounterRange
         // Modes not listed here leave the display unchanged.
         switch (m_quickController.GetMode())
         {
-            case QuickController.InputMode.Keyboard:
+            case QuickController.InputMode.Active:
             {
                 // In keyboard mode, the command list opens only when the controller asks for its
                 // menu; otherwise only the visibility is refreshed.
@@ -292,14 +292,14 @@ public sealed class QuickControlBar : View, ICounterRange
                 return;
             }
 
-            case QuickController.InputMode.None:
+            case QuickController.InputMode.Inactive:
             {
                 // Leaving input mode closes every tracked popup, then restores the idle layout.
                 EndTracking();
                 return;
             }
 
-            case QuickController.InputMode.Executed:
+            case QuickController.InputMode.Display:
             {
                 UpdateStatusText();
                 return;
@@ -350,7 +350,7 @@ public sealed class QuickControlBar : View, ICounterRange
             };
         }
 
-        protected override void OnMenuOpening()
+        protected internal override void OnMenuOpening()
         {
             // When the label's text matches none of the preset values, the last item is checked so
             // the menu still shows a selection.
@@ -361,7 +361,7 @@ public sealed class QuickControlBar : View, ICounterRange
             base.OnMenuOpening();
         }
 
-        protected override void OnContainedItemClicked(MenuItem item)
+        protected internal override void OnContainedItemClicked(MenuItem item)
         {
             if (item is ValueMenuItem x)
             {
@@ -527,7 +527,7 @@ public sealed class QuickControlBar : View, ICounterRange
                 {
                     // Key-up of Enter is not forwarded; every other key event, including Enter
                     // key-down, reaches the controller.
-                    if (k.EventKind == KeyEventKind.Up && k.KeyCode==13)
+                    if (k.EventKind == KeyEventKind.Release && k.KeyCode==13)
                         return;
                     m_owner.m_quickController.HandleKey(k);
                 },
@@ -563,7 +563,7 @@ public sealed class QuickControlBar : View, ICounterRange
             // The typed entry text is saved before the mode is reset. OnCommandChosen puts it back
             // as entry text before executing, so the command sees the text the user had typed.
             m_owner.SetSavedFilter(m_owner.m_quickController.GetEntryText());
-            m_owner.m_quickController.SetMode(QuickController.InputMode.None);
+            m_owner.m_quickController.SetMode(QuickController.InputMode.Inactive);
             base.OnDidClose();
         }
 

@@ -46,7 +46,7 @@ public sealed partial class QuickController
         if (!AppEnvironment.IsFormatEnabled(FeatureFlag.QuickController)) return; // has quick controller
         // Only KeyDown and KeyPress events drive input; acting on KeyUp too would handle each key
         // twice.
-        if (a.EventKind == KeyEventKind.KeyUp) return;
+        if (a.EventKind == KeyEventKind.Release) return;
         // Each mode has its own handler. A handler returns true when it consumed the key, and the
         // key is then cancelled so no other part of the program acts on it.
         switch (_mode)
@@ -64,7 +64,7 @@ public sealed partial class QuickController
     public bool HandleIdleKey(Key k)
     {
         // KeyDown: special keys
-        if (k.EventKind == KeyEventKind.KeyDown)
+        if (k.EventKind == KeyEventKind.Press)
         {
             switch (k.KeyCode)
             {
@@ -86,7 +86,7 @@ public sealed partial class QuickController
             }
         }
         // KeyPress: character input
-        if (k.EventKind == KeyEventKind.KeyPress)
+        if (k.EventKind == KeyEventKind.Characters)
         {
             if (!string.IsNullOrEmpty(k.Characters))
             {
@@ -159,7 +159,7 @@ public sealed partial class QuickController
     public bool HandleTextEntryKey(Key k)
     {
         // KeyDown: minimal
-        if (k.EventKind == KeyEventKind.KeyDown)
+        if (k.EventKind == KeyEventKind.Press)
         {
             switch (k.KeyCode)
             {
@@ -182,7 +182,7 @@ public sealed partial class QuickController
             }
         }
         // KeyPress: passthrough
-        if (k.EventKind == KeyEventKind.KeyPress)
+        if (k.EventKind == KeyEventKind.Characters)
         {
             // Control characters below space are not appended to the text.
             if (k.Characters.Length > 0 && k.Characters[0] < ' ') return false;
@@ -636,6 +636,14 @@ public sealed partial class QuickController
     private object GetPromptValue() => !string.IsNullOrEmpty(_entryText) ? string.Empty : GetFallbackText();
     private object GetChannelValue() => (GetMidiChannel() + 1).ToString();
     private object GetVelocityValue() => GetNoteVelocity().ToString();
+
+    // Inactive: no entry; Active: a number is being typed; Display: text entry for a caller
+    public enum InputMode
+    {
+        Inactive,
+        Active,
+        Display,
+    }
 
     public enum Command
     {

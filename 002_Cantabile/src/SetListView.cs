@@ -239,7 +239,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
 
     protected override void OnFocusPresenceChanged()
     {
-        MainWindow2.Instance.QuickController.SetMode(QuickController.InputMode.None);
+        MainWindow2.Instance.QuickController.SetMode(QuickController.InputMode.Inactive);
         base.OnFocusPresenceChanged();
     }
 
@@ -250,7 +250,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
 
     void OnItemSelectionChanged(int index, ColoredItem item)
     {
-        MainWindow2.Instance.QuickController.SetMode(QuickController.InputMode.None);
+        MainWindow2.Instance.QuickController.SetMode(QuickController.InputMode.Inactive);
         // Any reorder drops the filter first so the indices used below refer to the full set list.
         PerformFilter(null);
 
@@ -580,12 +580,12 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
         QuickController qc = MainWindow2.Instance.QuickController;
         // The find command toggles: the first call starts text entry that filters as typed, a
         // second call ends it.
-        if (qc.GetMode() == QuickController.InputMode.None)
+        if (qc.GetMode() == QuickController.InputMode.Inactive)
         {
             qc.BeginTextEntry(PerformFilter, Localizer.Translate(StringDecoder.GetString(1409910308), null));
             return;
         }
-        qc.SetMode(QuickController.InputMode.None);
+        qc.SetMode(QuickController.InputMode.Inactive);
     }
 
     [Command("view.panelMenu")]
@@ -840,7 +840,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
         if (index < 0)
             return;
 
-        MainWindow2.Instance.QuickController.SetMode(QuickController.InputMode.None);
+        MainWindow2.Instance.QuickController.SetMode(QuickController.InputMode.Inactive);
         // The filter is cleared so the index found above matches a list row.
         PerformFilter(null);
         _songList.MoveCurrentItem(index, SelectMode.Replace, true);

@@ -222,7 +222,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
         // The flag has to stay set for the whole SetMode call so the nested SetFilterText call can
         // see it.
         _updatingSongViewSelection = true;
-        MainWindow2.Instance.QuickController.SetMode(QuickController.InputMode.None);
+        MainWindow2.Instance.QuickController.SetMode(QuickController.InputMode.Inactive);
         _updatingSongViewSelection = false;
     }
 
@@ -236,7 +236,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
 
     protected override void OnFocusPresenceChanged()
     {
-        MainWindow2.Instance.QuickController.SetMode(QuickController.InputMode.None);
+        MainWindow2.Instance.QuickController.SetMode(QuickController.InputMode.Inactive);
 
         base.OnFocusPresenceChanged();
     }
@@ -277,7 +277,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
             return;
 
         // Cancel any filter box
-        MainWindow2.Instance.QuickController.SetMode(QuickController.InputMode.None);
+        MainWindow2.Instance.QuickController.SetMode(QuickController.InputMode.Inactive);
         // The filter must be cleared before UpdateProgram so the index it computes refers to the
         // full list.
         SetFilterText(null);
@@ -597,14 +597,14 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
         var qc = MainWindow2.Instance.QuickController;
         // The same command toggles: if any quick mode is active, it is turned off instead of
         // starting a search.
-        if (qc.GetMode() == QuickController.InputMode.None)
+        if (qc.GetMode() == QuickController.InputMode.Inactive)
         {
             // Activate quick control
             qc.BeginTextEntry((x) => SetFilterText(x), Localizer.Translate(StringDecoder.GetString(1409910308), null));
         }
         else
         {
-            qc.SetMode(QuickController.InputMode.None);
+            qc.SetMode(QuickController.InputMode.Inactive);
         }
     }
 
