@@ -7,12 +7,12 @@ using System.Linq;
 using Cantabile;
 using Cantabile.Core;
 
-public sealed partial class ControllerBarView : CanvasView
+public sealed partial class ControllerBarView : LockableSplitter
 {
     public PrioritizedEvent ChangeNotifier;
     string _selectedLayoutName;
     Dictionary<string, Dictionary<string, object>> _layoutsJson;
-    CanvasView _buttonContainer;
+    LockableSplitter _buttonContainer;
     CommandPanel _buttonRecord;
     CommandRow _buttonPlay;
     CommandRow _buttonPause;

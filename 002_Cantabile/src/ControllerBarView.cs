@@ -6,7 +6,7 @@ using System.Linq;
 using Cantabile;
 using Cantabile.Core;
 
-public sealed partial class ControllerBarView : CanvasView
+public sealed partial class ControllerBarView : LockableSplitter
 {
     #region Components
 
@@ -399,7 +399,7 @@ public sealed partial class ControllerBarView : CanvasView
     #endregion
 }
 
-public sealed partial class ControllerBarView : CanvasView
+public sealed partial class ControllerBarView : LockableSplitter
 {
     /// <summary>
     /// A live view over the parent bar, not a copy. Reading its properties gives the bar's current

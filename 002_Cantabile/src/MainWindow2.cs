@@ -5,6 +5,7 @@ using System.Linq;
 using Cantabile;
 using Cantabile.Core;
 using Cantabile.Racks;
+using Cantabile.Tools.Ipc;
 using Cantabile.Utils;
 using Topten.GuiKit;
 using Topten.GuiKit.DataTransfer;
@@ -127,7 +128,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     MidiMonitorFilter m_MidiMonitorSettings;
     Dictionary<string, string> m_RecorderPortSets;
     [Json("recorderPortSets2", KeepInstance = true)]
-    Dictionary<string, RecorderPortSet> m_RecorderPortSets2;
+    Dictionary<string, PortRecordingOptions> m_RecorderPortSets2;
     Dictionary<string, Dictionary<string, string>> m_StateBehaviourSets;
     string m_GlobalFindPlacement;
     Dictionary<int, double> m_GlobalFindColumnLayout;
@@ -204,7 +205,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         savedViewStates = new List<WindowLayoutSettings>();
         Formatting = new FormattingSettings();
         TempoIndicator = new FlashController();
-        m_RecorderPortSets2 = new Dictionary<string, RecorderPortSet>();
+        m_RecorderPortSets2 = new Dictionary<string, PortRecordingOptions>();
         m_recentSongs = new List<string>();
         m_recentSetLists = new List<string>();
         m_recentRecordingSets = new List<string>();
@@ -3768,7 +3769,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     /// One-time migration. The old map stores port names joined with ';'. It is converted only
     /// while the new map is still empty, so a migrated or user-edited new map is never overwritten.
     /// </summary>
-    public Dictionary<string, RecorderPortSet> GetRecorderPortSets()
+    public Dictionary<string, PortRecordingOptions> GetRecorderPortSets()
     {
         // Convert old setup
         if (_deprecatedRecorderPortSets != null && m_RecorderPortSets2.Count == 0)
@@ -3777,8 +3778,8 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             {
                 var names = kv.Value.Split(';');
                 // A port counts as selected only when an enabled MIDI input with that description
-                // exists and has a recorder. Names with no matching input stay in m_AllPorts but
-                // not in m_SelectedPorts.
+                // exists and has a recorder. Names with no matching input stay in RecordPorts but
+                // not in AutoRecordPorts.
                 var enabledPorts = names.Where(a =>
                 {
                     var n = a;
@@ -3789,10 +3790,10 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
                         return source.HasRecorder();
                 }).ToArray();
 
-                m_RecorderPortSets2.Add(kv.Key, new RecorderPortSet
+                m_RecorderPortSets2.Add(kv.Key, new PortRecordingOptions
                 {
-                    m_AllPorts = names,
-                    m_SelectedPorts = enabledPorts,
+                    RecordPorts = names,
+                    AutoRecordPorts = enabledPorts,
                 });
             }
         }

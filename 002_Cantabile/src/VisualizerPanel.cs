@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Cantabile.Tools.Ipc;
 using Topten.GuiKit;
 
 public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten.GuiKit.IProvideCommandTarget
