@@ -210,7 +210,6 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
 
     // A song numbers its rack hosts by their place among its objects
     public void SetSongIndex(int index) => _songIndex = index;
-    public int GetSongIndex() => _songIndex;
 
     public void InitializeDefaults()
     {
@@ -297,11 +296,6 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     /// An embedded rack is saved with the document, so its changes modify the document.
     /// </summary>
     public bool HandlesChildModifications() => _embeddedRack != null;
-
-    public void NotifyStructureChanged()
-    {
-        GetDocument()?.MarkObjectChanged(this);
-    }
 
     public override bool CanRoute() => true;
     public override bool AcceptsInput() => true;
