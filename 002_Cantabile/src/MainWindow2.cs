@@ -455,7 +455,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
 
     protected override void OnPendingKeySequenceChanged()
     {
-        var statusPanel = m_View.GetMasterGainLevelsView().GetStatusPanel();
+        var statusPanel = m_View.GetMasterGainLevelsView().GetNameField();
         var displayText = PendingKeySequenceDisplay;
         if (displayText != null)
         {
@@ -2321,12 +2321,12 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
 
     public string GetStatusText()
     {
-        return m_View.GetMasterGainLevelsView().GetText();
+        return m_View.GetMasterGainLevelsView().GetHiddenControlNames();
     }
 
     public void SetStatusText(string value)
     {
-        m_View.GetMasterGainLevelsView().SetText(value);
+        m_View.GetMasterGainLevelsView().SetHiddenControls(value);
     }
 
     /// <summary>
@@ -3291,7 +3291,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         QuickController.SetMode(QuickController.InputMode.Active);
         if (!QuickController.ShowMenu)
         {
-            m_View.GetMasterGainLevelsView().GetStatusPanel().ShowCommandList();
+            m_View.GetMasterGainLevelsView().GetNameField().ShowCommandList();
         }
     }
 
@@ -3310,13 +3310,13 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     [Command("control.selectMasterTransport")]
     void CommandSelectMasterTransport()
     {
-        m_View.GetMasterGainLevelsView().SelectMasterTransport();
+        m_View.GetMasterGainLevelsView().ShowSongMenu();
     }
 
     [Command("control.countdown.show")]
     void CommandCountdownShow()
     {
-        m_View.GetMasterGainLevelsView().ShowCountdownPopup();
+        m_View.GetMasterGainLevelsView().ShowPopupIfClosed();
     }
 
     [Command("control.countdown.start")]
@@ -3361,7 +3361,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     {
         get
         {
-            return m_View.GetMasterGainLevelsView().GetStatusPanel();
+            return m_View.GetMasterGainLevelsView().GetNameField();
         }
         set
         {
@@ -4545,7 +4545,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             song.modifiedChanged.AddAction(UpdateTitle, 0);
         }
 
-        m_View.GetThirdView().AttachSong(song);
+        m_View.GetThirdView().SetMetronome(song);
         m_View.GetEditView().AttachDocument(song);
         TransposeDialog.CloseInstance();
 

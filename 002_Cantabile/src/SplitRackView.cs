@@ -11,9 +11,9 @@ public sealed class SplitRackView : LinearLayout, IProvideCommandTarget
 {
     CommandDispatcher _mainCommandDispatcher;
     RackTabsPanel? _lastResolvedPanel;
-    MasterGainBarView _masterGainMeter;
-    TopBarView _topBar;
-    BottomBarView _bottomBar;
+    TransportBar _masterGainMeter;
+    PromoBanner _topBar;
+    MetronomeControls _bottomBar;
     ProgramNumberOptionsView _programNumberOptions;
     RackTabsPanel _mainPanel;
     JsonObjectMap _primaryPanelState = new JsonObjectMap();
@@ -39,9 +39,9 @@ public sealed class SplitRackView : LinearLayout, IProvideCommandTarget
 		InitSubViews=
 		[
             new CommandListenerView(),
-            _masterGainMeter = new MasterGainBarView(),
-            _topBar = new TopBarView(),
-            _bottomBar = new BottomBarView(),
+            _masterGainMeter = new TransportBar(),
+            _topBar = new PromoBanner(),
+            _bottomBar = new MetronomeControls(),
             _programNumberOptions = new ProgramNumberOptionsView(),
             new Splitter(Orientation.Vertical)
 			{
@@ -181,8 +181,8 @@ public sealed class SplitRackView : LinearLayout, IProvideCommandTarget
 #region Hide Panes
 
     public SidePanel GetBrowserView() => _sidePanel;
-    public MasterGainBarView GetMasterGainLevelsView() => _masterGainMeter;
-    public BottomBarView GetThirdView() => _bottomBar;
+    public TransportBar GetMasterGainLevelsView() => _masterGainMeter;
+    public MetronomeControls GetThirdView() => _bottomBar;
     public KeyboardView GetEditView() => _keyboard;
     public TimelinePanel GetInspectorView() => _timeline;
     public ControllerBarView GetFifthView() => _controllerBar;
