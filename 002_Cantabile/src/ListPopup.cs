@@ -23,21 +23,21 @@ class ListPopup<T> : PopupWindow
         {
             ContentView = mainLayout = new LinearLayout(Orientation.Vertical)
             {
-                Width = Length.MatchParent,
-                Height = Length.MatchParent,
+                Width = AutoSize.FillParent,
+                Height = AutoSize.FillParent,
                 InitSubViews = new View[] {
                     messageView=new TextView()
                     {
                         ThemeClass = "2f1e67086feb452d88a54c324cff0414",
                         Text = message??string.Empty,
                         Gone = message==null,
-                        Width = Length.MatchParent,
+                        Width = AutoSize.FillParent,
                     },
                     listRow = new LinearLayout(Orientation.Horizontal)
                     {
                         ThemeClass = "7111c274dcda464fa1396f8968b17b0b",
-                        Width = Length.MatchParent,
-                        Height = Length.MatchParent,
+                        Width = AutoSize.FillParent,
+                        Height = AutoSize.FillParent,
                         InitSubViews = new View[]
                         {
                             scrollView = new ScrollView()
@@ -134,7 +134,7 @@ class ListPopup<T> : PopupWindow
     // This also selects it
     public void SelectIndex(int index)
     {
-        listView.MoveCurrentItem(index, SelectMode.Single, true, true);
+        listView.MoveCurrentItem(index, SelectMode.Select, true, true);
     }
 
     // Get the preview content
@@ -199,21 +199,20 @@ class ListPopup<T> : PopupWindow
         if ((AnchorPoint & (Gravity.Top | Gravity.Bottom | Gravity.CenterVertical)) == Gravity.Bottom)
         {
             PopupPoint = Gravity.Top | Gravity.CenterHorizontal;
-            PlacementStrategy = PopupPlacementStrategy.FitWindowToVisibleRect | PopupPlacementStrategy.EdgeLeft;
+            PlacementStrategy = PopupPlacementStrategy.FlipTopBottom | PopupPlacementStrategy.SlideLeftRight | PopupPlacementStrategy.ResizeTopBottom;
         }
         else if ((AnchorPoint & (Gravity.Top | Gravity.Bottom | Gravity.CenterVertical)) == Gravity.Top)
         {
             PopupPoint = Gravity.Bottom | Gravity.CenterHorizontal;
-            PlacementStrategy = PopupPlacementStrategy.FitWindowToVisibleRect | PopupPlacementStrategy.EdgeLeft;
+            PlacementStrategy = PopupPlacementStrategy.FlipTopBottom | PopupPlacementStrategy.SlideLeftRight | PopupPlacementStrategy.ResizeTopBottom;
         }
         else
         {
             // A vertically centred anchor is shifted up 30 units and fitted as a whole to the
             // visible rect.
             AnchorOffset = new Vector(0, -30);
-            PlacementStrategy = PopupPlacementStrategy.FitToVisibleRect | PopupPlacementStrategy.EdgeBottom;
+            PlacementStrategy = PopupPlacementStrategy.SlideAll | PopupPlacementStrategy.ResizeTopBottom;
         }
-        PlacementStrategy |= PopupPlacementStrategy.AnchorModeControl;
 
         // With items but no current one, the first item is made current so the keyboard has a
         // starting point.
@@ -291,8 +290,8 @@ class ListPopup<T> : PopupWindow
         public CustomContentFrame()
         {
             ThemeClass = "55d02ea387814422bc20c0d400dadc1b";
-            Width = Length.MatchParent;
-            Height = Length.WrapContent;
+            Width = AutoSize.FillParent;
+            Height = AutoSize.WrapContent;
             Gone = true;
             Padding = new EdgeInsets(5);
             Gravity = Gravity.Left | Gravity.CenterVertical;
@@ -314,8 +313,8 @@ class ListPopup<T> : PopupWindow
     {
         public PopupItemList()
         {
-            Width = Length.MatchParent;
-            Height = Length.MatchParent;
+            Width = AutoSize.FillParent;
+            Height = AutoSize.FillParent;
             MinWidth = 280;
             ContentInsets = new EdgeInsets(3);
         }
@@ -338,13 +337,13 @@ class ListPopup<T> : PopupWindow
                 switch (keyCode.KeyCode)
                 {
                     // The Return key activates the current item, the same as a finished click.
-                    case KeyCodes.Return:
+                    case KeyCode.Return:
                         ((ListPopup<T>)ContainingWindow).OnItemActivated(CurrentItem);
                         return;
 
                     // The Left and Right keys close the popup and don't reach the base handler.
-                    case KeyCodes.Right:
-                    case KeyCodes.Left:
+                    case KeyCode.Right:
+                    case KeyCode.Left:
                         ((PopupWindow)ContainingWindow).EndTrack();
                         return;
                 }

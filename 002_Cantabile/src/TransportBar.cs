@@ -1,3 +1,4 @@
+using Cantabile;
 using Cantabile.Core;
 using System;
 using System.Collections.Generic;
