@@ -155,9 +155,9 @@ internal class FontSizedListView : HorizontalSelectionList, IVirtualListProvider
 				if (currentItem >= 0)
 				{
 					ScrollItemIntoView(currentItem, false);
-					GetItemList().MoveCurrentItem(currentItem, SelectMode.None, true, true);
+					GetItemList().MoveCurrentItem(currentItem, SelectMode.Default, true, true);
 				}
-				TakeFocus(focusVisible: true);
+				TakeFocus(true);
 			}
 		}
 	}
@@ -181,7 +181,7 @@ internal class FontSizedListView : HorizontalSelectionList, IVirtualListProvider
 
 	protected override void OnPreviewKey(Key key)
 	{
-		if (key.IsPress && key.Modifiers == KeyModifier.Ctrl)
+		if (key.IsPress && key.Modifiers == KeyModifier.Control)
 		{
 			if (key.KeyCode == 33)
 			{
@@ -251,7 +251,7 @@ internal class FontSizedListView : HorizontalSelectionList, IVirtualListProvider
 		ThemeDataItemBackground themeDataItemBackground = _itemBackgrounds[(int)color];
 		if (themeDataItemBackground == null)
 		{
-			themeDataItemBackground = (_itemBackgrounds[(int)color] = base.Theme.GetClass<ThemeDataItemBackground>(base.ResolvedThemeClass + StringDecoder.GetString(1409909925), ColorScheme.acob[(int)color]));
+			themeDataItemBackground = (_itemBackgrounds[(int)color] = base.Theme.GetClass<ThemeDataItemBackground>(base.ResolvedThemeClass + StringDecoder.GetString(1409909925), ColorScheme.fadedColors[(int)color]));
 		}
 		if (themeDataItemBackground != null)
 		{

@@ -10,8 +10,8 @@ internal class HorizontalSelectionList : Topten.GuiKit.ScrollView
 		Width = -1;
 		TakesFocus = true;
 		ThemeClass = "interstitialgallery";
-		HorizontalScrollBarStyle = Topten.GuiKit.ScrollBarStyle.Never;
-		VerticalScrollBarStyle = Topten.GuiKit.ScrollBarStyle.Never;
+		HorizontalScrollBarStyle = Topten.GuiKit.ScrollBarStyle.None;
+		VerticalScrollBarStyle = Topten.GuiKit.ScrollBarStyle.None;
 
 		HorizontalMouseWheel = true;
 
@@ -121,7 +121,7 @@ internal class HorizontalSelectionList : Topten.GuiKit.ScrollView
 	public void SelectItem(int item)
 	{
 		SetCursorItem(item);
-		GetItemList().MoveCurrentItem(item, Topten.GuiKit.SelectMode.None, true, true);
+		GetItemList().MoveCurrentItem(item, Topten.GuiKit.SelectMode.Default, true, true);
 		ScrollItemIntoView(GetSelectedIndex(), true);
 	}
 
@@ -180,14 +180,14 @@ internal class HorizontalSelectionList : Topten.GuiKit.ScrollView
 	{
 		// Moves the current item only when the selection is a valid index that differs from it.
 		if (GetSelectedIndex() != m_list.CurrentItem && GetSelectedIndex() >= 0 && GetSelectedIndex() < m_list.Provider.GetItemCount())
-			m_list.MoveCurrentItem(GetSelectedIndex(), Topten.GuiKit.SelectMode.None, false, true);
+			m_list.MoveCurrentItem(GetSelectedIndex(), Topten.GuiKit.SelectMode.Default, false, true);
 		base.OnSuperVisibilityChanged();
 	}
 
 	void ScrollCurrentIntoView()
 	{
 		if (GetSelectedIndex() != m_list.CurrentItem && GetSelectedIndex() >= 0 && GetSelectedIndex() < m_list.Provider.GetItemCount())
-			m_list.MoveCurrentItem(GetSelectedIndex(), Topten.GuiKit.SelectMode.None, false, true);
+			m_list.MoveCurrentItem(GetSelectedIndex(), Topten.GuiKit.SelectMode.Default, false, true);
 		ScrollItemIntoView(GetSelectedIndex(), true);
 	}
 

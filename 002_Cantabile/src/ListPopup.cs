@@ -134,7 +134,7 @@ class ListPopup<T> : PopupWindow
     // This also selects it
     public void SelectIndex(int index)
     {
-        listView.MoveCurrentItem(index, SelectMode.Select, true, true);
+        listView.MoveCurrentItem(index, SelectMode.Default, true, true);
     }
 
     // Get the preview content

@@ -478,7 +478,7 @@ public sealed class PianoRollView : View
     {
         // While the K letter is down, nothing is handled here, and the event goes back to the
         // caller as unprocessed.
-        if (Keyboard.IsLetterPressed('K'))
+        if (Keyboard.IsKeyPressed('K'))
         {
             return false;
         }
@@ -492,7 +492,7 @@ public sealed class PianoRollView : View
         }
 
         // Key down?
-        if (key.EventKind == KeyEventKind.Down)
+        if (key.EventKind == KeyEventKind.Press)
         {
             if (!bCtrlPressed && (_editable || bKeyboardCaptured))
             {
@@ -626,7 +626,7 @@ public sealed class PianoRollView : View
 
     protected override void OnGeometryChanged(GeometryFlag flags)
     {
-        if ((flags & (GeometryFlag.Size | GeometryFlag.Layout)) != 0)
+        if ((flags & (GeometryFlag.FrameSize | GeometryFlag.ContentSize)) != 0)
         {
             // A size or layout change puts 0 here, which makes the next draw rebuild the key
             // bitmap.
@@ -737,7 +737,7 @@ public sealed class PianoRollView : View
 
                 if (_editingNotes)
                 {
-                    var options = new DrawableOptions() { ControlState = note == _selectedNote ? ControlState.Highlighted : default };
+                    var options = new DrawableOptions() { ControlState = note == _selectedNote ? ControlState.Selected : default };
                     var sz = _theme.RangeHandle.PointSize ?? new Size(15, 15);
 
                     var handleY = (top + laneHeight / 2 - sz.Height / 2).Snap(DpiContent);
@@ -789,7 +789,7 @@ public sealed class PianoRollView : View
         {
             if (zone == NoteZone.Start || zone == NoteZone.End)
             {
-                SetCursor(CursorKind.ArrowVertical);
+                SetCursor(CursorKind.ResizeUpDown);
                 return;
             }
 
@@ -842,7 +842,7 @@ public sealed class PianoRollView : View
         if (_editingNotes)
         {
             // Key down?
-            if (e.EventKind == KeyEventKind.Down)
+            if (e.EventKind == KeyEventKind.Press)
             {
                 switch (e.KeyCode)
                 {
@@ -924,7 +924,7 @@ public sealed class PianoRollView : View
             }
 
             // Control key up?
-            if (e.EventKind == KeyEventKind.Up && e.KeyCode == KeyCodeControl)
+            if (e.EventKind == KeyEventKind.Release && e.KeyCode == KeyCodeControl)
             {
                 if (_lengthMode)
                 {
@@ -948,7 +948,7 @@ public sealed class PianoRollView : View
 
         int key = KeyAtPoint(p);
 
-        if (e.Kind == TouchKind.Drag && e.State == TouchState.Down)
+        if (e.Kind == TouchKind.RightMouse && e.State == TouchState.Down)
         {
             if (_editingNotes)
             {
@@ -980,7 +980,7 @@ public sealed class PianoRollView : View
                     {
                         // Double click activates the note
                         NoteActivated?.Invoke(note.Tag);
-                        e.Update(TouchState.Completed);
+                        e.Update(TouchState.Cancelled);
                     }
                     else
                     {
@@ -998,7 +998,7 @@ public sealed class PianoRollView : View
                 {
                     // Ctrl+Click latches the key
                     ToggleKeyHold(key, GetVelocity(e));
-                    e.Update(TouchState.Completed);
+                    e.Update(TouchState.Cancelled);
                 }
                 else
                 {
@@ -1014,13 +1014,13 @@ public sealed class PianoRollView : View
                 {
                     // Shift + Click = Change upper octave
                     SetRangeEndOctave(octave);
-                    e.Update(TouchState.Completed);
+                    e.Update(TouchState.Cancelled);
                 }
                 else if (Keyboard.IsKeyPressed(KeyCodeControl))
                 {
                     // Control + Click = Change lower octave
                     SetRangeStartOctave(octave);
-                    e.Update(TouchState.Completed);
+                    e.Update(TouchState.Cancelled);
                 }
                 else
                 {
@@ -1575,7 +1575,7 @@ public sealed class PianoRollView : View
         // gesture.
         if (_dragging)
         {
-            e.Update(TouchState.Completed);
+            e.Update(TouchState.Cancelled);
             return null;
         }
 
@@ -1873,11 +1873,11 @@ public sealed class PianoRollView : View
         {
             if (_theme.RangeBar is IDrawableRecolor recolor)
             {
-                _rangeBarDrawables[index] = recolor.Recolor(ColorScheme.acoc[index]);
+                _rangeBarDrawables[index] = recolor.Recolor(ColorScheme.colors[index]);
             }
             else
             {
-                _rangeBarDrawables[index] = (IDrawable)ColorScheme.acoc[index];
+                _rangeBarDrawables[index] = (IDrawable)ColorScheme.colors[index];
             }
         }
         return _rangeBarDrawables[index]!;
