@@ -25,7 +25,7 @@ public class SelectionPanel : LinearLayout
                 {
                     new ScrollView()
                     {
-                        HorizontalScrollBarStyle = ScrollBarStyle.ShowOnMouseHover,
+                        HorizontalScrollBarStyle = ScrollBarStyle.Automatic,
                         VerticalScrollBarStyle = ScrollBarStyle.None,
                         HorizontalMouseWheel = true,
                         MinWidth = 0,
@@ -310,8 +310,8 @@ public class SelectionPanel : LinearLayout
     {
         if (ev.IsPress && _Items.Count > 1)
         {
-            var dir = ev.KeyCode == Keys.PageUp ? -1 : ev.KeyCode == Keys.PageDown ? 1 : 0;
-            if (dir != 0 && ev.Modifiers.HasFlag(ModifierKeys.Control) && !ev.Modifiers.HasFlag(ModifierKeys.Shift))
+            var dir = ev.KeyCode == KeyCode.PageUp ? -1 : ev.KeyCode == KeyCode.PageDown ? 1 : 0;
+            if (dir != 0 && ev.Modifiers.HasFlag(KeyModifier.Control) && !ev.Modifiers.HasFlag(KeyModifier.Shift))
             {
                 // Ctrl+PageUp/PageDown cycles with wraparound; adding Count keeps the value
                 // non-negative, e.g. index 0 with dir -1 and 4 items gives (0-1+4)%4 = 3. With no
