@@ -346,7 +346,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
             }
         }
 
-        public int GetItemCount()
+        public int GetCount()
         {
             if (_song != null)
             {
@@ -399,7 +399,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
             return GetStateAt(index).GetColor();
         }
 
-        protected override void OnItemActivated(int index)
+        protected override void OnItemClicked(int index)
         {
             var state = GetStateAt(index);
             // The state is checked again against the list before loading, so a row that no longer
@@ -519,7 +519,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
             SelectItem(_playlist.GetSongs().IndexOf(_playlist.GetCurrentTrack()));
         }
 
-        public int GetItemCount()
+        public int GetCount()
         {
             if (_playlist != null)
             {
@@ -560,7 +560,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
             return _playlist.GetSongs()[index].GetColor();
         }
 
-        protected override void OnItemActivated(int index)
+        protected override void OnItemClicked(int index)
         {
             var performance = _playlist.GetSongs()[index] as SongPerformance;
             if (performance != null)

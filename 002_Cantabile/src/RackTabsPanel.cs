@@ -1620,7 +1620,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
             }
         }
 
-        void IPanelController.SetPosition(double x, double y)
+        void IPanelController.SetSize(double x, double y)
         {
         }
 
@@ -1706,6 +1706,15 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
                 TrackPopupMenu(menu, position ?? new Vector(10, 10), kind);
             }
         }
+    }
+
+    // A tab showing a rack, as the main view finds and shows it
+    public interface IRackItem
+    {
+        RackDocument GetRackSource();
+        RackViewMode GetViewMode();
+        bool IsActive();
+        RackViewHost Activate2();
     }
 
     private interface IRackSourceProvider

@@ -432,6 +432,13 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
     /// In search mode every row is a song, so no headers are reported even if the playlist holds
     /// titles.
     /// </summary>
+    Size IVirtualListProvider.GetItemSize(int index)
+    {
+        // The grid layout sizes every cell from its column width and row height, so per-item
+        // sizes are not asked for.
+        throw new NotSupportedException();
+    }
+
     bool IVirtualListProvider.IsHeaderItem(int index)
     {
         if (_filteredPrograms != null)

@@ -90,16 +90,16 @@ public sealed class SplitRackView : LinearLayout, IProvideCommandTarget
                 // The first choice is an existing tab that shows this rack in this view mode. When
                 // there is none, the next choice is any panel that already holds the rack. Only
                 // after both fail does the request fall through to the active panel.
-                var p = GetAllPanels().SelectMany(x => x.GetRackTabItems()).FirstOrDefault(x => x.GetRack() == rack && x.GetRackViewMode() == viewMode);
+                var p = GetAllPanels().SelectMany(x => x.GetRackTabItems()).FirstOrDefault(x => x.GetRackSource() == rack && x.GetViewMode() == viewMode);
                 if (p!=null)
                 {
-                    p.ShowPluginEditorDocked();
+                    p.Activate2();
                     return;
                 }
 
                 var s = GetAllPanels().FirstOrDefault(cc =>
                 {
-                    return cc.GetRackTabItems().Any(x => x.GetRack() == rack);
+                    return cc.GetRackTabItems().Any(x => x.GetRackSource() == rack);
                 });
                 if (s!=null)
                 {
@@ -153,15 +153,15 @@ public sealed class SplitRackView : LinearLayout, IProvideCommandTarget
     public RackViewHost ShowRackView(RackDocument rack, bool wantManual)
     {
         var v = _splitterPanel.SubViews.OfType<RackTabsPanel>().SelectMany(x => x.GetRackTabItems())
-                        .Where(x => ReferenceEquals(x.GetRack(), rack))
-                        .OrderBy(x => (x.GetRackViewMode() == RackViewMode.View || x.GetRackViewMode() == RackViewMode.Wiring) == wantManual) // manual cues have same value for these two modes
-                        .ThenBy(x => x.IsVisible())
+                        .Where(x => ReferenceEquals(x.GetRackSource(), rack))
+                        .OrderBy(x => (x.GetViewMode() == RackViewMode.View || x.GetViewMode() == RackViewMode.Wiring) == wantManual) // manual cues have same value for these two modes
+                        .ThenBy(x => x.IsActive())
                         .LastOrDefault();
 
         // When no tab shows the rack, one opens in the active panel. It uses Manual mode for
         // routing diagram racks and View mode for the rest.
         v ??= GetActivePanel().GetOrCreateRackTab(rack, rack.IsRoutingDiagramView() ? RackViewMode.Manual : RackViewMode.View);
-        return v.ShowPluginEditorDocked();
+        return v.Activate2();
     }
 
     // Handle animation timer for constantly updating UI

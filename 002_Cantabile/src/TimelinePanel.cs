@@ -614,7 +614,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
     }
 
     /// <summary>
-    /// Pauses for the step and remembers whether playback was running, so Resume can restart it.
+    /// Pauses for the step and remembers whether playback was running, so StepBack can restart it.
     /// </summary>
     void ITransportControl.StepForward()
     {
@@ -628,7 +628,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         }
     }
 
-    void ITransportControl.Resume()
+    void ITransportControl.StepBack()
     {
         if (_SlaveSync)
             return;

@@ -969,13 +969,13 @@ internal sealed partial class TimelineView2 : LinearLayout, IViewWithCustomZoom
         if (_cursorLocked)
             return;
 
-        // Only commits while the caret is shown. StepForward and EndSeek wrap the move, as they do
+        // Only commits while the caret is shown. StepForward and StepBack wrap the move, as they do
         // for a play head drag.
         if (_caret.Visible)
         {
             _listener.StepForward();
             MovePlayhead(_caret.GetPosition(), false, true);
-            _listener.EndSeek();
+            _listener.StepBack();
         }
     }
 

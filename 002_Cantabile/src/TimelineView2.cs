@@ -313,7 +313,7 @@ partial class TimelineView2
 
                     if (GetKind() == HandleKind.PlayHead)
                     {
-                        tl._listener.EndSeek();
+                        tl._listener.StepBack();
                         return;
                     }
 
