@@ -401,7 +401,7 @@ public sealed class QuickControlBar : View, ICounterRange
             ThemeClass = StringDecoder.GetString(1409920843);
 
             InitSubViews = new List<View>{
-                m_keyText = new TextView
+                (m_keyText = new TextView
                 {
                     ThemeClass = StringDecoder.GetString(1409920865),
                     Width = 22,
@@ -410,8 +410,8 @@ public sealed class QuickControlBar : View, ICounterRange
                     GravityOverride = Gravity.Center,
                     Padding = new EdgeInsets(0, 0, 0, 0),
                     MaxLines=1,
-                },
-                m_label = new TextView
+                }),
+                (m_label = new TextView
                 {
                     ThemeClass = StringDecoder.GetString(1410007798),
                     Width = -1,
@@ -419,8 +419,8 @@ public sealed class QuickControlBar : View, ICounterRange
                     Text = StringDecoder.GetString(1410052408),
                     Padding = new EdgeInsets(10, 0, 0, 0),
                     MaxLines = 1,
-                },
-                m_valueText = new TextView
+                }),
+                (m_valueText = new TextView
                 {
                     ThemeClass = StringDecoder.GetString(1409979106),
 
@@ -429,7 +429,7 @@ public sealed class QuickControlBar : View, ICounterRange
                     GravityOverride = Gravity.Center,
                     Padding = new EdgeInsets(0, 0, 10, 0),
                     MaxLines = 1,
-                }
+                })
             };
         }
 
