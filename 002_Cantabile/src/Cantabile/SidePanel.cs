@@ -1,4 +1,3 @@
-using Cantabile.Controller;
 using Cantabile.Gui.Controls;
 using System.Linq;
 using Topten.GuiKit;
@@ -23,7 +22,7 @@ namespace Cantabile
 				Gravity = Gravity.StartEnd,
 			};
 
-			if (Edition.Has(Feature.Recordings))
+			if (AppEnvironment.IsFormatEnabled(FeatureFlag.Recording))
 			{
 				CenterContainer.SubViews.Add(new TabBar.Button(Translation.T("Recordings"),
 					new Splitter(Orientation.Vertical)
@@ -32,22 +31,22 @@ namespace Cantabile
 						InitSubViews = new View[]
 						{
 							// Recordings
-							_recordingsPanel = new RecordingsPanel(),
+							_recordingsPanel = new RecordingListPanel(),
 
 							// Recorder Ports
-							_recorderPortsPanel = new RecorderPortsPanel(),
+							_recorderPortsPanel = new VisualizerPanel(),
 						}
 					})
 				{
-					// InternalId values 0 to 3 are cast directly to SidePanelTab in ActiveTab, so
+					// InternalId values 0 to 3 are cast directly to SidePanelTab in GetSelectedTab, so
 					// they must match that enum's values.
 					InternalId = 0,
 
-					TooltipInfo = new CantabileTooltipInfo(Translation.T("Recordings Panel"), Translation.T("View and manage previously made recordings")),
+					TooltipInfo = new ValueTooltipInfo(Translation.T("Recordings Panel"), Translation.T("View and manage previously made recordings")),
 				});
 			}
 
-			if (Edition.Has(Feature.SetList))
+			if (AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists))
 			{
 				CenterContainer.SubViews.Add(new TabBar.Button(Translation.T("Set List"),
 					new Splitter(Orientation.Vertical)
@@ -56,23 +55,23 @@ namespace Cantabile
 						InitSubViews = new View[]
 						{
 							// Set list panel
-							_setListPanel = new SetListPanel(),
+							_setListPanel = new SetListView(),
 	
 							// Song states
-							_songStatesPanel = new SongStatesPanel()
+							_songStatesPanel = new CollapsiblePanel()
 							{
-								Gone = !Edition.Has(Feature.States)
+								Gone = !AppEnvironment.IsFormatEnabled(FeatureFlag.States)
 							}
 						}
 					})
 				{
 					InternalId = 1,
 
-					TooltipInfo = new CantabileTooltipInfo(Translation.T("Set List Panel"), Translation.T("View, manage and switch betwen the songs in your set list")),
+					TooltipInfo = new ValueTooltipInfo(Translation.T("Set List Panel"), Translation.T("View, manage and switch betwen the songs in your set list")),
 				});
 			}
 
-			if (Edition.Has(Feature.States))
+			if (AppEnvironment.IsFormatEnabled(FeatureFlag.States))
 			{
 				CenterContainer.SubViews.Add(_statesButton = new TabBar.Button(Translation.T("States"),
 					new Splitter(Orientation.Vertical)
@@ -80,14 +79,14 @@ namespace Cantabile
 						CanHideResizableView = true,
 						InitSubViews = new View[]
 						{
-							_statesPanel = new StatesPanel(),
-							_stateBehaviourPanel = new StateBehaviourPanel(),
+							_statesPanel = new StatePanel(),
+							_stateBehaviourPanel = new StateFlagsPanel(),
 						}
 					})
 				{
 					InternalId = 2,
 
-					TooltipInfo = new CantabileTooltipInfo(Translation.T("State Panel"), Translation.T("View, manage and switch between the states of the current song or rack")),
+					TooltipInfo = new ValueTooltipInfo(Translation.T("State Panel"), Translation.T("View, manage and switch between the states of the current song or rack")),
 				});
 			}
 
@@ -97,7 +96,7 @@ namespace Cantabile
 					InitSubViews = new View[]
 					{
 						// Ports
-						_portsMonitorPanel = new PortsMonitorPanel(),
+						_portsMonitorPanel = new MidiPanel(),
 
 						// CPU load
 						_loadMonitorPanel = new LoadMonitorPanel(),
@@ -106,24 +105,24 @@ namespace Cantabile
 			{
 				InternalId = 3,
 
-				TooltipInfo = new CantabileTooltipInfo(Translation.T("Monitor Panel"), Translation.T("Displays audio and MIDI port activity and various system performance metrics.")),
+				TooltipInfo = new ValueTooltipInfo(Translation.T("Monitor Panel"), Translation.T("Displays audio and MIDI port activity and various system performance metrics.")),
 			});
 
 			// Select the first visible tab
-			if (Edition.Has(Feature.SetList))
+			if (AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists))
 			{
 				// The Set List tab is selected by finding its panel type, because its position
 				// varies with whether Recordings is present.
-				TabBar.SelectedTab = TabBar.FindTabOfType<SetListPanel>();
+				TabBar.SelectedTab = TabBar.FindTabOfType<SetListView>();
 			}
 			else
 			{
 				// The Monitor tab is always added, so this selection always finds a tab.
-				ActiveTab = SidePanelTab.Monitor;
+				SelectTab(SidePanelTab.Monitor);
 			}
 
 			// If no tabs, hide the whole tab bar
-			if (!Edition.Has(Feature.States) && !Edition.Has(Feature.Recordings) && !Edition.Has(Feature.SetList))
+			if (!AppEnvironment.IsFormatEnabled(FeatureFlag.States) && !AppEnvironment.IsFormatEnabled(FeatureFlag.Recording) && !AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists))
 			{
 				// The Monitor tab is then the only tab, so the bar itself has nothing to choose
 				// between.
@@ -138,65 +137,63 @@ namespace Cantabile
 			_statesButton.Text = str;
 		}
 
-		public SidePanelTab ActiveTab
+		public SidePanelTab GetSelectedTab()
 		{
-			get
+			// With no selected tab, or a tab without an InternalId, the getter reports SetList
+			// even when the Set List tab isn't present in this edition.
+			return TabBar.SelectedTab?.InternalId == null ? SidePanelTab.SetList : (SidePanelTab)TabBar.SelectedTab.InternalId;
+		}
+
+		public void SelectTab(SidePanelTab value)
+		{
+			// Tabs are matched by InternalId, not by position, because tabs left out for the
+			// edition shift the positions; an id with no tab leaves the selection unchanged.
+			int index = TabBar.CenterContainer.SubViews.OfType<TabBar.Button>().IndexWhere(x => (int)value == x.InternalId);
+			if (index >= 0)
 			{
-				// With no selected tab, or a tab without an InternalId, the getter reports SetList
-				// even when the Set List tab isn't present in this edition.
-				return TabBar.SelectedTab?.InternalId == null ? SidePanelTab.SetList : (SidePanelTab)TabBar.SelectedTab.InternalId;
-			}
-			set
-			{
-				// Tabs are matched by InternalId, not by position, because tabs left out for the
-				// edition shift the positions; an id with no tab leaves the selection unchanged.
-				int index = TabBar.CenterContainer.SubViews.OfType<TabBar.Button>().IndexWhere(x => (int)value == x.InternalId);
-				if (index >= 0)
-				{
-					TabBar.SelectedTabIndex = index;
-				}
+				TabBar.SelectedTabIndex = index;
 			}
 		}
 
-		public SetListPanel SetListPanel
+		public SetListView GetMonitorPanel()
 		{
-			get { return _setListPanel; }
+			return _setListPanel;
 		}
-		public SongStatesPanel SongPartsPanel
+		public CollapsiblePanel GetSettingsPanel()
 		{
-			get { return _songStatesPanel; }
+			return _songStatesPanel;
 		}
-		public StatesPanel StatesPanel
+		public StatePanel GetPendingPanel()
 		{
-			get { return _statesPanel; }
+			return _statesPanel;
 		}
-		public StateBehaviourPanel StateBehaviourPanel
+		public StateFlagsPanel GetLoggerPanel()
 		{
-			get { return _stateBehaviourPanel; }
+			return _stateBehaviourPanel;
 		}
 		/// <summary>
-		/// Same instance as SongPartsPanel; both names return _songStatesPanel.
+		/// Same instance as GetSettingsPanel; both names return _songStatesPanel.
 		/// </summary>
-		public SongStatesPanel SongStatesPanel => _songStatesPanel;
-		public RecordingsPanel RecordingsPanel => _recordingsPanel;
-		public RecorderPortsPanel RecorderPortsPanel => _recorderPortsPanel;
+		public CollapsiblePanel GetSettingsPanelAlias() => _songStatesPanel;
+		public RecordingListPanel GetPlanPanel() => _recordingsPanel;
+		public VisualizerPanel GetVisualizerPanel() => _recorderPortsPanel;
 		public LoadMonitorPanel LoadMonitorPanel => _loadMonitorPanel;
-		public PortsMonitorPanel PortsMonitorPanel => _portsMonitorPanel;
+		public MidiPanel GetMidiPanel() => _portsMonitorPanel;
 
 		TabBar.Button _statesButton;
-		SetListPanel _setListPanel;
-		StatesPanel _statesPanel;
-		SongStatesPanel _songStatesPanel;
-		StateBehaviourPanel _stateBehaviourPanel;
-		RecordingsPanel _recordingsPanel;
-		RecorderPortsPanel _recorderPortsPanel;
-		PortsMonitorPanel _portsMonitorPanel;
+		SetListView _setListPanel;
+		StatePanel _statesPanel;
+		CollapsiblePanel _songStatesPanel;
+		StateFlagsPanel _stateBehaviourPanel;
+		RecordingListPanel _recordingsPanel;
+		VisualizerPanel _recorderPortsPanel;
+		MidiPanel _portsMonitorPanel;
 		LoadMonitorPanel _loadMonitorPanel;
 
 		protected override void OnPreviewKey(Key key)
 		{
 			// Disable tab key from switching tabs
-			if (key.KeyCode == KeyCodes.Tab)
+			if (key.KeyCode == KeyCode.Tab)
 				return;
 
 			base.OnPreviewKey(key);
