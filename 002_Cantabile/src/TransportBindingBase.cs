@@ -896,7 +896,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 			}
 		}
 
-		string INameHolder.GetDisplayName()
+		string INameHolder.GetName()
 		{
 			return $"{StringDecoder.GetString(1410066117)}{_marker}";
 		}
@@ -1062,7 +1062,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 			}
 		}
 
-		string INameHolder.GetDisplayName()
+		string INameHolder.GetName()
 		{
 			return StringDecoder.GetString(1410071374) + GetModeName(_mode);
 		}
@@ -1184,7 +1184,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 			_owner._propertyChanged.AddAction(OnChanged, priority);
 		}
 
-		public override void Detach()
+		public override void RaiseReset()
 		{
 			_owner._propertyChanged.RemoveAction(OnChanged);
 		}
@@ -1226,10 +1226,10 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 			base.RaiseIndexChanged(priority);
 		}
 
-		public override void Detach()
+		public override void RaiseReset()
 		{
 			_owner._stateChanged.RemoveAction(OnStateChanged);
-			base.Detach();
+			base.RaiseReset();
 		}
 
 		private void OnStateChanged()
@@ -1275,7 +1275,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 			}
 		}
 
-		string INameHolder.GetDisplayName()
+		string INameHolder.GetName()
 		{
 			return $"{StringDecoder.GetString(1410066117)}{_index + OneBasedValueFormatter.DisplayOffset}";
 		}

@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Cantabile;
+using Topten.GuiKit;
 using Topten.JsonKit;
 
 [JsonAttribute(ExplicitMembersOnly = true)]
