@@ -34,6 +34,8 @@ public sealed class MidiFilter : NativeHandleObject, IHandleSource
 
     object _editorTag;
     FilterItemBase _activeItem;
+    NativeHandleObject _output;
+    MidiFilter _inputSource;
 
     /// <summary>
     /// Called whenever the items or any item's settings change.
@@ -65,7 +67,22 @@ public sealed class MidiFilter : NativeHandleObject, IHandleSource
     /// </summary>
     public void SetOutput(NativeHandleObject target)
     {
+        // A filter sending on to another filter is that filter's input source until it sends
+        // elsewhere.
+        if (_output is MidiFilter previous && previous._inputSource == this)
+            previous._inputSource = null;
+        if (target is MidiFilter next)
+            next._inputSource = this;
+        _output = target;
         InvokeNative(1, target);
+    }
+
+    /// <summary>
+    /// The filter that sends its events on to this one (null when none does).
+    /// </summary>
+    public IHandleSource GetInputSource()
+    {
+        return _inputSource;
     }
 
     /// <summary>

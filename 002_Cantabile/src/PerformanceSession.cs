@@ -1333,6 +1333,16 @@ public partial class PerformanceSession : IDisposable
         _audioDriver = value;
     }
 
+    /// <summary>
+    /// Run after the settings load: a file with no driver in it leaves the spec unset, so it
+    /// reads as Empty (the Null backend) for the load's fix-ups and for Start.
+    /// </summary>
+    internal void ParseAudioDriver()
+    {
+        if (_audioDriver == null)
+            _audioDriver = DeviceInfo.Empty;
+    }
+
     Dictionary<string, AudioSettings> _audioDriverSettings
     {
         get { return _audioDriverSpecSettings; }
