@@ -1,0 +1,47 @@
+using System;
+using System.Linq;
+using Xunit;
+
+namespace Tests.Engine
+{
+    // The program's session class on the engine stand-in (stubs/Engine).
+    public class SessionTests
+    {
+        sealed class DeviceHandle : PerformanceSession.IAudioDeviceHandle
+        {
+            public nint GetWindowHandle() => 0;
+            public void OnActivateRequested() { }
+            public void OnTickRequested() { }
+            public nint RegisterNativeCallback(int count, bool enabled, Action<nint> callback) => 0;
+            public void ReleaseNativeHandle(nint handle) { }
+            public void OnPlayRequested() { }
+            public void OnStopRequested() { }
+        }
+
+        [Fact]
+        public void StartsOnTheStandInDriverKeepsTheTransportTempoAndStops()
+        {
+            AppLogger.SetDefault(new AppLogger { Writer = (logger, level, message) => { } });
+            var session = new PerformanceSession(new SessionOptions { DeviceHandle = new DeviceHandle() });
+            try
+            {
+                session.SetAudioDriver(AudioDevice.GetAvailableDrivers().Single(d => d.GetDeviceType() == AudioBackendKind.Mock));
+                session.Start();
+                Assert.True(session.IsRunning());
+
+                var metronome = new MetronomeSettings();
+                session.GetTransport().GetItems().Add(metronome);
+                session.GetTransport().SetCurrentItem(metronome);
+                metronome.SetTempo(133.5);
+                Assert.Equal(133.5, session.GetTransport().GetSongPosition().Tempo);
+
+                session.Stop();
+                Assert.False(session.IsRunning());
+            }
+            finally
+            {
+                session.Dispose();
+            }
+        }
+    }
+}
