@@ -43,5 +43,29 @@ namespace Tests.Engine
                 session.Dispose();
             }
         }
+
+        [Fact]
+        public void SettingsLoadReadsNoDriverAsTheNullBackendAndMovesAWasapiIdToTheInstanceId()
+        {
+            var session = new PerformanceSession(new SessionOptions { DeviceHandle = new DeviceHandle() });
+            try
+            {
+                // A file with no driver in it loads; the spec then reads as the Null backend.
+                Topten.JsonKit.Json.ParseInto("{}", session.GetSettingsJsonProxy());
+                Assert.Equal(AudioBackendKind.Null, session.GetAudioDriver().GetDeviceType());
+
+                // An older WASAPI output spec keeps its device id in "id"; it moves to the instance id.
+                Topten.JsonKit.Json.ParseInto("{ \"audioDriver\": { \"type\": \"WASAPIOut\", \"id\": \"dev1\", \"name\": \"Speakers\" } }", session.GetSettingsJsonProxy());
+                var driver = session.GetAudioDriver();
+                Assert.Equal(AudioBackendKind.WASAPIOut, driver.GetDeviceType());
+                Assert.Equal(string.Empty, driver.GetId());
+                Assert.Equal("Speakers", driver.GetName());
+                Assert.Equal("dev1", driver.GetInstanceId());
+            }
+            finally
+            {
+                session.Dispose();
+            }
+        }
     }
 }
