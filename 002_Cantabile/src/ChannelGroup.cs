@@ -58,9 +58,9 @@ public sealed class ChannelGroup : IndicatorDefinition, INodeTree, IAudioDevice,
         return false;
     }
 
-    public override bool IsOutput()
+    public override bool IsInput()
     {
-        return _isOutput;
+        return !_isOutput;
     }
 
     /// <summary>

@@ -14,7 +14,7 @@ internal sealed class EmptyDataProvider : PluginItemBase, ISearchable, INamedIte
     {
     }
 
-    public override bool IsVisible()
+    public override bool IsInput()
     {
         return false;
     }

@@ -405,7 +405,7 @@ public abstract class PluginItemBase : IJsonWriting, IAliasedChannel, IAudioDevi
     private readonly PrioritizedEvent routingNegotiator = new();
     private readonly PrioritizedEvent midiMappingNegotiator = new();
 
-    public abstract bool IsMidi();
+    public abstract bool IsInput();
 
     /// <summary>
     /// Always active
@@ -480,9 +480,9 @@ public abstract class PluginItemBase : IJsonWriting, IAliasedChannel, IAudioDevi
 
     void IJsonWriting.OnJsonWriting(IJsonWriter writer)
     {
-        // Save whether this is a MIDI item
+        // Save whether this is an input item
         writer.WriteKey(StringDecoder.GetString(1409934786));
-        writer.WriteValue(IsMidi());
+        writer.WriteValue(IsInput());
     }
 
     #endregion

@@ -31,7 +31,7 @@ public sealed class MidiOutputPage : PluginItemBase, ISearchable, INamedItem, IR
         midiFilter.SetEntryLookup(_entries);
     }
 
-    public override bool SupportsRouting => true;
+    public override bool IsInput() => true;
 
     protected override void OnParentChanged()
     {

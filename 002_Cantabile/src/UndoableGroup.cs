@@ -75,7 +75,7 @@ public class UndoableGroup<T> : UndoableAction<T>
     /// <summary>
     /// A group with no children, or none that changed, reports no changes.
     /// </summary>
-    public override bool CanOverlay() => Children.Any(x => x.CanOverlay());
+    public override bool IsPersistant() => Children.Any(x => x.IsPersistant());
 
     internal override void CollectInto(List<UndoableAction<T>> items)
     {

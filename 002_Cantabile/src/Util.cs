@@ -42,7 +42,7 @@ sealed class ScopeStack
 
     public void Reset()
     {
-        GetContext().GetOwner().Pull(0);
+        GetContext().GetOwner().Dump(0);
     }
 
     public string RenderToString()
@@ -59,7 +59,7 @@ sealed class ScopeStack
             // The writer is only available through GetWriter while Dump runs. It is cleared even
             // when Dump throws.
             m_output = output;
-            GetContext().GetOwner().Dump(this);
+            GetContext().GetOwner().Accept(this);
         }
         finally
         {
@@ -442,7 +442,7 @@ public sealed class UndoManager<T0>
             RaiseBeforeChange();
         }
 
-        group.BeginPerform(m_current, false);
+        group.OnBeforeTraversal(m_current, false);
 
         return m_pauseHistoryDisposable;
     }
