@@ -12,7 +12,7 @@ abstract class TreeDumper
 
     internal abstract void Dump(int indent);
 
-    public static void WriteIndented(int indent, string text, object[] args)
+    public static void WriteIndented(int indent, string text, params object[] args)
     {
         // Each level indents four spaces, so indent 2 writes eight spaces.
         Console.Write(new string(' ', indent * 4));
