@@ -932,7 +932,7 @@ public sealed class MidiFilterDialog : Dialog
         if (_undo.CanUndo())
         {
             item.Enabled = true;
-            item.Title = Localizer.Translate(StringDecoder.GetString(1409958034), null) + _undo.GetUndoName();
+            item.Title = Localizer.Translate(StringDecoder.GetString(1409958034), null) + _undo.GetUndoDescription();
             return;
         }
         item.Title = Localizer.Translate(StringDecoder.GetString(1409958045), null);
@@ -944,7 +944,7 @@ public sealed class MidiFilterDialog : Dialog
         if (_undo.CanRedo())
         {
             item.Enabled = true;
-            item.Title = Localizer.Translate(StringDecoder.GetString(1409958060), null) + _undo.GetRedoName();
+            item.Title = Localizer.Translate(StringDecoder.GetString(1409958060), null) + _undo.GetRedoDescription();
             return;
         }
         item.Title = Localizer.Translate(StringDecoder.GetString(1409958079), null);

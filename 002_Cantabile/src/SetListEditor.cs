@@ -272,7 +272,7 @@ public sealed class SetListEditor : IColored
             {
                 if (!wasEmpty)
                 {
-                    CurrentSetList.GetCommandHistory().StartTransaction(matchingResolvableFilenames.Count == 1 ? Localizer.Translate(StringDecoder.GetString(1409996505), null) : Localizer.Translate(StringDecoder.GetString(1409909241), null));
+                    CurrentSetList.GetCommandHistory().BeginGroup(matchingResolvableFilenames.Count == 1 ? Localizer.Translate(StringDecoder.GetString(1409996505), null) : Localizer.Translate(StringDecoder.GetString(1409909241), null));
                     wasEmpty = true;
                 }
 
@@ -287,7 +287,7 @@ public sealed class SetListEditor : IColored
 
         if (wasEmpty)
         {
-            CurrentSetList.GetCommandHistory().CompleteTransaction();
+            CurrentSetList.GetCommandHistory().EndGroup();
         }
 
         // Inserting can disturb which entry is marked current, so the marker is set again by the
@@ -480,12 +480,12 @@ public sealed class SetListEditor : IColored
 
         // A single undo step covers all removals, with the wording depending on whether one item
         // or several were removed.
-        CurrentSetList.GetCommandHistory().StartTransaction(items.Count == 1 ? Localizer.Translate(StringDecoder.GetString(1409908776), null) : Localizer.Translate(StringDecoder.GetString(1409908750), null));
+        CurrentSetList.GetCommandHistory().BeginGroup(items.Count == 1 ? Localizer.Translate(StringDecoder.GetString(1409908776), null) : Localizer.Translate(StringDecoder.GetString(1409908750), null));
         foreach (var item in items)
         {
             CurrentSetList.RemoveSong(item);
         }
-        CurrentSetList.GetCommandHistory().CompleteTransaction();
+        CurrentSetList.GetCommandHistory().EndGroup();
     }
 
     [Command("edit.copy")]
@@ -566,9 +566,9 @@ public sealed class SetListEditor : IColored
             return;
         }
 
-        CurrentSetList.GetCommandHistory().StartTransaction(Localizer.Translate(StringDecoder.GetString(1410044907), null));
+        CurrentSetList.GetCommandHistory().BeginGroup(Localizer.Translate(StringDecoder.GetString(1410044907), null));
         InsertItems(items, false);
-        CurrentSetList.GetCommandHistory().CompleteTransaction();
+        CurrentSetList.GetCommandHistory().EndGroup();
     }
 
     private void DuplicateSelection()
@@ -582,9 +582,9 @@ public sealed class SetListEditor : IColored
         // Entries are cloned through a JSON round trip so the copies share no state with the
         // originals.
         var copies = Json.Clone(items);
-        CurrentSetList.GetCommandHistory().StartTransaction(Localizer.Translate(StringDecoder.GetString(1409908902), null));
+        CurrentSetList.GetCommandHistory().BeginGroup(Localizer.Translate(StringDecoder.GetString(1409908902), null));
         InsertItems(copies, true);
-        CurrentSetList.GetCommandHistory().CompleteTransaction();
+        CurrentSetList.GetCommandHistory().EndGroup();
     }
 
     [Command("edit.duplicate")]
@@ -633,11 +633,11 @@ public sealed class SetListEditor : IColored
                 var copy = new SongPerformance();
                 copy.SetSongFile(newFile);
                 copy.SetBankedProgramNumber(ProgramNumbers.NextIndex(CurrentSetList.GetTracks().Select(x => x.GetBankedProgramNumber())));
-                CurrentSetList.GetCommandHistory().StartTransaction(Localizer.Translate(StringDecoder.GetString(1409912528), null));
+                CurrentSetList.GetCommandHistory().BeginGroup(Localizer.Translate(StringDecoder.GetString(1409912528), null));
                 // The copy goes directly after the original entry, unlike the multi-selection
                 // path, which uses the host's insert-after position.
                 CurrentSetList.InsertSong(idx + 1, copy);
-                CurrentSetList.GetCommandHistory().CompleteTransaction();
+                CurrentSetList.GetCommandHistory().EndGroup();
             });
             win.SetAllowEmpty(false);
             win.DoModal();
@@ -652,9 +652,9 @@ public sealed class SetListEditor : IColored
             {
                 var copy = Json.Clone(sep);
                 copy.Title = win.GetResultText();
-                CurrentSetList.GetCommandHistory().StartTransaction(Localizer.Translate(Localizer.Translate(StringDecoder.GetString(1409908966), null), null));
+                CurrentSetList.GetCommandHistory().BeginGroup(Localizer.Translate(Localizer.Translate(StringDecoder.GetString(1409908966), null), null));
                 CurrentSetList.InsertSong(_host.GetInsertAfterIndex(), copy);
-                CurrentSetList.GetCommandHistory().CompleteTransaction();
+                CurrentSetList.GetCommandHistory().EndGroup();
             }
         }
     }
@@ -694,9 +694,9 @@ public sealed class SetListEditor : IColored
         }
         set
         {
-            CurrentSetList.GetCommandHistory().StartTransaction(Localizer.Translate(StringDecoder.GetString(1409908837), null));
+            CurrentSetList.GetCommandHistory().BeginGroup(Localizer.Translate(StringDecoder.GetString(1409908837), null));
             EnumerableExtensions2.ForEachItem(SelectedItems, a => CurrentSetList.SetSongColor(a, value));
-            CurrentSetList.GetCommandHistory().CompleteTransaction();
+            CurrentSetList.GetCommandHistory().EndGroup();
         }
     }
 
@@ -854,7 +854,7 @@ public sealed class SetListEditor : IColored
                 CurrentSetList.ApplySongAction(song, () => song.SetSongFile(newFile));
                 // The undo history is flushed after the change, because a file rename on disk
                 // can't be undone through it.
-                CurrentSetList.GetCommandHistory().Flush();
+                CurrentSetList.GetCommandHistory().Clear();
 
                 // A set list that has a file is saved at once so it doesn't keep pointing at the
                 // old song path. An unsaved set list is left dirty.
@@ -948,14 +948,14 @@ public sealed class SetListEditor : IColored
             return;
         }
 
-        CurrentSetList.GetCommandHistory().StartTransaction(items.Count == 1 ? Localizer.Translate(StringDecoder.GetString(1409909596), null) : Localizer.Translate(StringDecoder.GetString(1409909569), null));
+        CurrentSetList.GetCommandHistory().BeginGroup(items.Count == 1 ? Localizer.Translate(StringDecoder.GetString(1409909596), null) : Localizer.Translate(StringDecoder.GetString(1409909569), null));
         foreach (var item in items)
         {
             // AddClamped keeps each result in the valid range, so the selection can't step past
             // either end.
             CurrentSetList.SetTrackPosition(item, ProgramNumbers.AddClamped(item.GetBankedProgramNumber(), delta));
         }
-        CurrentSetList.GetCommandHistory().CompleteTransaction();
+        CurrentSetList.GetCommandHistory().EndGroup();
     }
 
     [Command("edit.sortByName")]
@@ -1004,7 +1004,7 @@ public sealed class SetListEditor : IColored
         }
 
         int programNumber = win.GetNumericValue();
-        CurrentSetList.GetCommandHistory().StartTransaction(Localizer.Translate(StringDecoder.GetString(1409995488), null));
+        CurrentSetList.GetCommandHistory().BeginGroup(Localizer.Translate(StringDecoder.GetString(1409995488), null));
         foreach (var item in items)
         {
             CurrentSetList.SetTrackPosition(item, programNumber);
@@ -1013,7 +1013,7 @@ public sealed class SetListEditor : IColored
             // the following items.
             programNumber = ProgramNumbers.AddClamped(item.GetBankedProgramNumber(), 1);
         }
-        CurrentSetList.GetCommandHistory().CompleteTransaction();
+        CurrentSetList.GetCommandHistory().EndGroup();
     }
 
     #endregion General Editing Commands
@@ -1323,7 +1323,7 @@ public sealed class SetListEditor : IColored
             {
                 if (!started)
                 {
-                    CurrentSetList.GetCommandHistory().StartTransaction(Localizer.Translate(StringDecoder.GetString(1410002924), null));
+                    CurrentSetList.GetCommandHistory().BeginGroup(Localizer.Translate(StringDecoder.GetString(1410002924), null));
                     started = true;
                 }
 
@@ -1340,7 +1340,7 @@ public sealed class SetListEditor : IColored
 
             if (started)
             {
-                CurrentSetList.GetCommandHistory().CompleteTransaction();
+                CurrentSetList.GetCommandHistory().EndGroup();
             }
 
             var currentSong = AppHost.GetInstance().GetCurrentSong();

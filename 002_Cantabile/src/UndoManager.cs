@@ -361,7 +361,7 @@ public sealed class UndoManager<T0>
     }
 
     // Undo text
-    public string GetUndoName()
+    public string GetUndoDescription()
     {
         var last = PeekUndo();
         if (last != null)
@@ -372,7 +372,7 @@ public sealed class UndoManager<T0>
         return null;
     }
 
-    public string GetRedoName()
+    public string GetRedoDescription()
     {
         var next = PeekRedo();
         if (next != null)
