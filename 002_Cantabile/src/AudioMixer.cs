@@ -32,7 +32,7 @@ public sealed class AudioMixer : TransportClip {
             return DirectGetterString(3, 0);
         }
 
-        public bool HasHandle() {
+        public bool HasEvents() {
             return !(Call(4) == System.IntPtr.Zero);
         }
         #endregion
@@ -72,7 +72,7 @@ public sealed class AudioMixer : TransportClip {
         Call(1, this.enabled = value);
     }
     
-    public System.Collections.ObjectModel.ReadOnlyCollection<AudioMixer.MidiChannel> GetSections() {
+    public System.Collections.ObjectModel.ReadOnlyCollection<AudioMixer.MidiChannel> GetTracks() {
         return this.sections;
     }
     #endregion

@@ -23,12 +23,12 @@ public sealed class ChannelItem : INamedNode
         }
     }
 
-    public string GetText()
+    public string GetLabel()
     {
         return text;
     }
 
-    public void SetText(string value)
+    public void SetLabel(string value)
     {
         text = value;
     }

@@ -411,7 +411,7 @@ public sealed class MediaPlayerRack :
         var song = GetDocument() as Song;
         if (song != null)
         {
-            song.GetRouter().RefreshSync(this);
+            song.GetRouter().UpdateItem(this);
             return;
         }
 
@@ -443,7 +443,7 @@ public sealed class MediaPlayerRack :
         if (song != null)
         {
             instance.GetEngine().Tag = null;
-            song.GetRouter().RefreshSync(this);
+            song.GetRouter().UpdateItem(this);
         }
         else
         {
@@ -1369,7 +1369,7 @@ public sealed class MediaPlayerRack :
         // Master status is held by the song's router rather than in _syncMode, so this reports
         // Master for the router's sync master whatever _syncMode holds.
         var song = GetDocument() as Song;
-        if (song != null && song.GetRouter().GetSyncMaster() == this)
+        if (song != null && song.GetRouter().GetActiveItem() == this)
         {
             return MediaPlayerSyncMode.Master;
         }
@@ -1396,8 +1396,8 @@ public sealed class MediaPlayerRack :
             var song = GetDocument() as Song;
             if (song != null)
             {
-                song.GetRouter().SetSyncMaster(this);
-                song.GetRouter().RefreshSync(this);
+                song.GetRouter().SetActiveItem(this);
+                song.GetRouter().UpdateItem(this);
             }
         }
         else
@@ -1407,9 +1407,9 @@ public sealed class MediaPlayerRack :
             var song2 = GetDocument() as Song;
             // Switching away from master clears this player as the router's sync master, if it
             // held that role.
-            if (song2 != null && song2.GetRouter().GetSyncMaster() == this)
+            if (song2 != null && song2.GetRouter().GetActiveItem() == this)
             {
-                song2.GetRouter().SetSyncMaster(null);
+                song2.GetRouter().SetActiveItem(null);
             }
 
             UpdateTransport();

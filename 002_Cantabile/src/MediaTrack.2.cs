@@ -241,7 +241,7 @@ public sealed partial class MediaTrack : IJsonLoaded
     {
         if (GetProject() != null)
         {
-            GetProject().SetModified(false, ModifySource.MediaPlayer);
+            GetProject().MarkModified(false, ModifySource.MediaPlayer);
         }
     }
 
