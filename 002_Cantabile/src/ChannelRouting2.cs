@@ -113,7 +113,7 @@ public sealed class ChannelRouting2 : PatchEndpoint, INodeTree, IAudioDevice
             _mainGroup = new VolumeGroup();
 
             var sink = new MainSink();
-            sink.SetSource(_mainGroup);
+            sink.SetTarget(_mainGroup);
             _mainSink = sink;
 
             // Loopback objects exist only for inputs with loopback enabled. Otherwise

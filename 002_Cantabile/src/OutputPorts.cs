@@ -40,7 +40,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
 
     protected override void OnColorChanged()
     {
-        __n2340ca48efe71da175f43804(stateManager.IsHidden(4L), Cantabile.Racks.ModifySource.SlotColor);
+        MarkModified(stateManager.IsHidden(4L), Cantabile.Racks.ModifySource.SlotColor);
     }
 
     public override Cantabile.Racks.RoutableObjectKind GetObjectKind()
@@ -164,10 +164,10 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
     /// </summary>
     public IndicatorState GetMaxOutputLevel()
     {
-        if (__n22ba3a29e643d64d1bac63e6() == null)
+        if (GetWiringPath() == null)
             return default;
 
-        return ((RoutingSession)__n22ba3a29e643d64d1bac63e6()).GetMaxLevel();
+        return ((RoutingSession)GetWiringPath()).GetMaxLevel();
     }
 
     public override bool CanRoute() => true;
@@ -351,9 +351,9 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
     public void SetGain(float value)
     {
         gain = value;
-        ((RoutingSession)__n22ba3a29e643d64d1bac63e6())?.UpdateGains();
-        __na036eb62465f43cbecd4c884();
-        __n2340ca48efe71da175f43804(stateManager.IsHidden(1L), Cantabile.Racks.ModifySource.OutputPortsGain);
+        ((RoutingSession)GetWiringPath())?.UpdateGains();
+        Notify();
+        MarkModified(stateManager.IsHidden(1L), Cantabile.Racks.ModifySource.OutputPortsGain);
         levelMeter.Invoke();
     }
 
@@ -364,7 +364,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
     public void SetGainTrim(float value)
     {
         gainTrim = value;
-        ((RoutingSession)__n22ba3a29e643d64d1bac63e6())?.UpdateGains();
+        ((RoutingSession)GetWiringPath())?.UpdateGains();
     }
 
     /// <summary>
@@ -457,7 +457,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         GetDocument().MarkModified(modified, Cantabile.Racks.ModifySource.OutputPortsStateManager);
     }
 
-    public string GetId() => string.Format(StringDecoder.GetString(1409935908), lrh);
+    public string GetId() => string.Format(StringDecoder.GetString(1409935908), UniqueId);
 
     IEnumerable<IdNamePair> ISourceBundle.GetEntries() => new[]
     {
@@ -719,7 +719,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                     {
                         // A loopback rack input is served from the channel's own state rather than
                         // from a binding.
-                        return loopback.GetState().aaoe();
+                        return loopback.GetState().GetLoopbackChain();
                     }
                 }
 
@@ -750,7 +750,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                     ChannelRouting2 loopback = _owner.FindLoopbackDestinationChannel(name);
                     if (loopback != null)
                     {
-                        return loopback.GetRouter().alwe();
+                        return loopback.GetRouter().GetLoopbackBus();
                     }
                 }
 
@@ -808,7 +808,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
 
                 _sink = new MainSink();
                 _sink.SetName(StringDecoder.GetString(1409936178) + port.GetName());
-                _sink.hqb(_volume);
+                _sink.SetTarget(_volume);
 
                 // One fader per channel slot, wired from the shared sink into the matching slot of
                 // the port's mixer, so slot i here must line up with item i of the port's item
@@ -857,7 +857,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
 
                 _sink = new MainSink();
                 _sink.SetName(StringDecoder.GetString(1409936296) + channel.Name);
-                _sink.hqb(_volume);
+                _sink.SetTarget(_volume);
 
                 for (int i = 0; i < channel.Channels.Count; i++)
                 {
@@ -866,7 +866,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                     fader.SetSlot(i);
                     fader.SetTrim(1f);
                     _faders.Add(fader);
-                    channel.GetRouter().alwd().GetItems()[i].GetItems().Add(fader);
+                    channel.GetRouter().GetMainBus().GetItems()[i].GetItems().Add(fader);
                 }
             }
 
@@ -891,7 +891,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
             {
                 _route = route;
                 _meter = new MidiOutputNode();
-                _meter.SetName(StringDecoder.GetString(1409936205) + route.GetName() + StringDecoder.GetString(1409936234) + rack.__nc4e1a74734d2e0bfce305d64());
+                _meter.SetName(StringDecoder.GetString(1409936205) + route.GetName() + StringDecoder.GetString(1409936234) + rack.GetDocumentName());
                 route.GetLoopbackBus().GetChildren().Add(_meter);
             }
 
@@ -912,7 +912,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
             {
                 _channel = channel;
                 _meter = new MidiOutputNode();
-                _meter.SetName(StringDecoder.GetString(1409936335) + channel.Name + StringDecoder.GetString(1409936234) + rack.__nc4e1a74734d2e0bfce305d64());
+                _meter.SetName(StringDecoder.GetString(1409936335) + channel.Name + StringDecoder.GetString(1409936234) + rack.GetDocumentName());
                 _channel.GetState().aaod().GetChildren().Add(_meter);
             }
 
@@ -933,7 +933,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
             {
                 _router = router;
                 _meter = new MidiOutputNode();
-                _meter.SetName(StringDecoder.GetString(1409936247) + router.GetName() + StringDecoder.GetString(1409936234) + rack.__nc4e1a74734d2e0bfce305d64());
+                _meter.SetName(StringDecoder.GetString(1409936247) + router.GetName() + StringDecoder.GetString(1409936234) + rack.GetDocumentName());
                 router.GetRouter().GetChildren().Add(_meter);
             }
 
@@ -954,7 +954,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
             {
                 _channel = channel;
                 _meter = new MidiOutputNode();
-                _meter.SetName(StringDecoder.GetString(1409936357) + channel.Name + StringDecoder.GetString(1409936234) + rack.__nc4e1a74734d2e0bfce305d64());
+                _meter.SetName(StringDecoder.GetString(1409936357) + channel.Name + StringDecoder.GetString(1409936234) + rack.GetDocumentName());
                 _channel.GetState().aaod().GetChildren().Add(_meter);
             }
 
@@ -984,8 +984,8 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
             {
             }
 
-            public override VolumeGroup Volume => _channel.GetRouter().alwd();
-            public override IAudioBuffer Source => _channel.GetRouter().alwf();
+            public override VolumeGroup Volume => _channel.GetRouter().GetMainBus();
+            public override IAudioBuffer Source => _channel.GetRouter().GetMainSink();
 
             ChannelRouting2 _channel;
         }
@@ -1005,7 +1005,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
 
                 _sink = new MainSink();
                 _sink.SetName(StringDecoder.GetString(1409935601) + track.GetName());
-                _sink.hqb(_volume);
+                _sink.SetTarget(_volume);
 
                 for (int i = 0; i < track.aagt().Count; i++)
                 {

@@ -2522,7 +2522,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 			inputBindings = owner.GetMidiPorts().OfType<MidiOutputPage>().ToDictionary(x => x, CreateInputBinding);
 			outputBindings = owner.GetMidiPorts().OfType<EmptyDataProvider>().ToDictionary(x => x, CreateOutputBinding);
 
-			mainRoute.SetInput(outputRoute);
+			mainRoute.SetTarget(outputRoute);
 			instance.SetHost(inputRoute);
 
 			for (int i = 0; i < Math.Min(instance.GetTailSize(), owner.GetOutputChannelCount()); i++)
@@ -2583,7 +2583,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 				fadeRoutes = null;
 			}
 
-			mainRoute.SetInput(null);
+			mainRoute.SetTarget(null);
 			instance.Dispose();
 
 			if (owner._runMode == RunMode.Unloaded)

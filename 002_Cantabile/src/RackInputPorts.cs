@@ -19,7 +19,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
     {
         // The colour is saved in state field 8, so the modify notice passes whether that field is
         // hidden.
-        this.NotifyModified(this.stateCache.IsHidden(8), ModifySource.SlotColor);
+        this.MarkModified(this.stateCache.IsHidden(8), ModifySource.SlotColor);
     }
 
     public override string GetPrefix() => string.Empty;
@@ -197,13 +197,13 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
     public void SetGain(float gain)
     {
         this.gain = gain;
-        (this.GetRunningInstance() as InputPortInstance)?.RefreshGains();
+        (this.GetWiringPath() as InputPortInstance)?.RefreshGains();
 
         // Notify dependencies
-        this.InvalidateDependents();
+        this.Notify();
 
         // Gain changed
-        this.NotifyModified(this.stateCache.IsHidden(1), ModifySource.InputPortsGain);
+        this.MarkModified(this.stateCache.IsHidden(1), ModifySource.InputPortsGain);
 
         // Let event subscribers know
         this.gainChanged.Invoke();
@@ -230,7 +230,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                 if (this.transposeSource == null)
                     this.CheckTransposeChanged();
 
-                this.NotifyModified(this.stateCache.IsHidden(2), ModifySource.InputPortsTranspose);
+                this.MarkModified(this.stateCache.IsHidden(2), ModifySource.InputPortsTranspose);
             }
         }
     }
@@ -286,7 +286,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
             this.transposeChanged.Invoke();
 
             // Notify dependencies
-            this.InvalidateDependents();
+            this.Notify();
         }
     }
 
@@ -412,7 +412,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
 
     public string GetId()
     {
-        return string.Format(StringDecoder.GetString(1409935531), this.Index);
+        return string.Format(StringDecoder.GetString(1409935531), this.UniqueId);
     }
 
     IEnumerable<IdNamePair> ISourceBundle.GetEntries()
