@@ -12,6 +12,17 @@ public sealed class NameMatcher
     int _suspendedCount;
     List<RegistryEntry> _entries;
 
+    public NameMatcher(AppHost host, SystemVariableStore variables)
+    {
+        _host = host;
+        _variables = variables;
+        _entries = new List<RegistryEntry>();
+        // The two variables this class notifies as documents are added, removed, suspended and
+        // resumed: the number of documents and the number suspended.
+        _variables.Register(StringDecoder.GetString(1409915342), GetCountText);
+        _variables.Register(StringDecoder.GetString(1409915360), GetSuspendedCountText);
+    }
+
     public void RenameEntry(string oldName, string newName)
     {
         var cs = FindEntry(oldName);
@@ -151,7 +162,7 @@ public sealed class NameMatcher
                 }
                 else
                 {
-                    entry.Document.jgh(_host, null);
+                    entry.Document.Run(_host, null);
                 }
             }
         }
@@ -199,7 +210,7 @@ public sealed class NameMatcher
             }
             else
             {
-                cs.Document.jgi();
+                cs.Document.Stop();
             }
 
             cs.Document.ClearStates();
@@ -215,7 +226,7 @@ public sealed class NameMatcher
             }
             else
             {
-                cs.Document.jgh(_host, null);
+                cs.Document.Run(_host, null);
             }
 
             cs.Document.keepOpen = false;
@@ -291,7 +302,7 @@ public sealed class NameMatcher
         }
         else
         {
-            entry.Document.jgi();
+            entry.Document.Stop();
         }
     }
 

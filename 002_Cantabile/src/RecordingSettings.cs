@@ -177,6 +177,15 @@ public sealed partial class RecordingSettings
         return m_autoRecordArmed;
     }
 
+    public void SetAutoRecordArmed(bool value)
+    {
+        if (m_autoRecordArmed == value)
+            return;
+        m_autoRecordArmed = value;
+        UpdateArmed();
+        AutoRecordChanged.Invoke();
+    }
+
     void UpdateArmed()
     {
         // Armed only while the auto-record flag is set and there is a path, a non-offline engine
@@ -402,7 +411,7 @@ public sealed partial class RecordingSettings
             tracks.Add(track);
         }
 
-        foreach (var device in AppHost.GetInstance().GetMidiDevices().Where(x => x.Enabled && IsRecordPortEnabled(x)))
+        foreach (var device in AppHost.GetInstance().GetMidiPorts().Where(x => x.Enabled && IsRecordPortEnabled(x)))
         {
             var track = new MidiBindingFilter();
             track.SetTarget(device.CreateRoute());
@@ -453,19 +462,19 @@ public sealed partial class RecordingSettings
             // the old port map, whatever their true or false value.
             if ((m_oldAutoRecordPorts & AutoRecordPortFlags.MidiInput) == AutoRecordPortFlags.MidiInput)
             {
-                foreach (var route in AppHost.GetInstance().GetMidiInputRoutes().Where(x => m_oldRecordPorts.ContainsKey(x.Describe())))
+                foreach (var route in AppHost.GetInstance().GetMidiInputPorts().Where(x => m_oldRecordPorts.ContainsKey(x.Describe())))
                     autoRecordPorts.Add(route.Describe());
             }
 
             if ((m_oldAutoRecordPorts & AutoRecordPortFlags.MidiOutput) == AutoRecordPortFlags.MidiOutput)
             {
-                foreach (var route in AppHost.GetInstance().GetMidiOutputRoutes().Where(x => m_oldRecordPorts.ContainsKey(x.Describe())))
+                foreach (var route in AppHost.GetInstance().GetMidiOutputPorts().Where(x => m_oldRecordPorts.ContainsKey(x.Describe())))
                     autoRecordPorts.Add(route.Describe());
             }
 
             if ((m_oldAutoRecordPorts & AutoRecordPortFlags.AudioInput) == AutoRecordPortFlags.AudioInput)
             {
-                foreach (var track in AppHost.GetInstance().GetAudioInputTracks().Where(x => m_oldRecordPorts.ContainsKey(x.Describe())))
+                foreach (var track in AppHost.GetInstance().GetAudioInputPorts().Where(x => m_oldRecordPorts.ContainsKey(x.Describe())))
                     autoRecordPorts.Add(track.Describe());
             }
 
