@@ -217,7 +217,7 @@ public interface IHandleOwner
 
 public interface IRootedCommandSource : INamedItem
 {
-    MidiFilter GetFilter();
+    MidiFilter GetMidiFilter();
 }
 
 public interface IDoubleValue

@@ -145,7 +145,7 @@ public abstract class MediaBinding
     {
     }
 
-    public virtual void SetMuted(bool muted)
+    public virtual void SetResendControllers(bool value)
     {
     }
 

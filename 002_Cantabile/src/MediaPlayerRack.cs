@@ -1777,9 +1777,9 @@ public sealed class MediaPlayerRack :
 
             public TrackBinding(PlaybackHost host, MidiPortSettings2 port)
             {
-                busTarget = port.OutputHost;
-                routeTarget = port.Forwarder;
-                routeHost = port.GetFilter();
+                busTarget = port._itemHost;
+                routeTarget = port._forwarder;
+                routeHost = port.GetMidiFilter();
                 var node = new MidiOutputNode();
                 node.SetName(port.GetName());
                 portTarget = node;

@@ -467,7 +467,7 @@ public sealed class RouteConfig : RoutableObject2,
 
     public MidiFilter MidiFilter => _filter;
 
-    MidiFilter IRootedCommandSource.GetFilter() => _filter;
+    MidiFilter IRootedCommandSource.GetMidiFilter() => _filter;
 
     public IndicatorState GetRouteTarget()
     {
