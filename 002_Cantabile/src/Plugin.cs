@@ -6,7 +6,7 @@ using System.Numerics;
 using System.Runtime.InteropServices;
 using System.Threading;
 
-public sealed class Plugin : RegisteredListItem, IIndexedHandle, IKeyLabelMap
+public sealed class PluginInstance : RegisteredListItem, IIndexedHandle, IKeyLabelMap
 {
     List<InputPort> _inputPorts;
     List<OutputPort> _outputPorts;
@@ -68,7 +68,7 @@ public sealed class Plugin : RegisteredListItem, IIndexedHandle, IKeyLabelMap
     List<ValueCell> _parameters = new List<ValueCell>();
     Dictionary<int, ValueCell> _parameterByIndex = new Dictionary<int, ValueCell>();
 
-    public Plugin(string path)
+    public PluginInstance(string path)
         : base(IntPtr.Zero)
     {
         // Create the plugin
@@ -1041,18 +1041,18 @@ public sealed class Plugin : RegisteredListItem, IIndexedHandle, IKeyLabelMap
     public sealed class InputPort
     {
         IHandleSource _connection;
-        Plugin _host;
+        PluginInstance _host;
         int _index;
         ItemName _info;
 
-        internal InputPort(Plugin host, int index, ItemName info)
+        internal InputPort(PluginInstance host, int index, ItemName info)
         {
             _host = host;
             _index = index;
             _info = info;
         }
 
-        public Plugin GetHost()
+        public PluginInstance GetHost()
         {
             return _host;
         }
@@ -1077,11 +1077,11 @@ public sealed class Plugin : RegisteredListItem, IIndexedHandle, IKeyLabelMap
 
     public sealed class OutputPort : NativeWrapper2
     {
-        Plugin _host;
+        PluginInstance _host;
         int _index;
         ItemName _info;
 
-        internal OutputPort(Plugin host, int index, ItemName info)
+        internal OutputPort(PluginInstance host, int index, ItemName info)
             : base((RegisteredListItem)host, index)
         {
             _host = host;
@@ -1089,7 +1089,7 @@ public sealed class Plugin : RegisteredListItem, IIndexedHandle, IKeyLabelMap
             _info = info;
         }
 
-        public Plugin GetHost()
+        public PluginInstance GetHost()
         {
             return _host;
         }

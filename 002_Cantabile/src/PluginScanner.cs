@@ -534,7 +534,7 @@ public class PluginScanner
         return ps._doScan(cacheFile, folders, usePartial, callback);
     }
 
-    public static PluginInfo2 CreatePluginInfo(Plugin spec)
+    public static PluginInfo2 CreatePluginInfo(PluginInstance spec)
     {
         var p = new PluginInfo2();
 
