@@ -1,16 +1,16 @@
 /// <summary>
-/// View of one parameter row of a ParameterSource; every getter except the index accessors reads
+/// View of one parameter row of a PluginInstance; every getter except the index accessors reads
 /// through to the source by row, and the column is only stored and returned.
 /// </summary>
 public sealed class ValueCell
 {
-	private ParameterSource _source;
+	private PluginInstance _source;
 
 	private int _row;
 
 	private int _column;
 
-	internal ValueCell(ParameterSource source, int column, int row)
+	internal ValueCell(PluginInstance source, int column, int row)
 	{
 		_source = source;
 		_column = column;
