@@ -36,5 +36,24 @@ namespace Topten.GuiKit
         /// The command should not be shown to the user
         /// </summary>
         Hidden = 1 << 4,
+
+        // The same states under the other names the application's command handlers return
+        None = Unsupported,
+        Enabled = Supported,
+        Normal = Supported,
+        Default = Supported,
+        Available = Supported,
+        Allowed = Supported,
+        SupportedAndEnabled = Supported,
+        Unchecked = Supported,
+        Off = Supported,
+        On = Supported | Checked,
+        NormalOn = Supported | Checked,
+        Ticked = Supported | Checked,
+        TickedDisabled = Supported | Checked | Disabled,
+        IsDisabled = Disabled,
+        ReadOnly = Disabled,
+        Invisible = Hidden,
+        Hide = Hidden,
     }
 }
