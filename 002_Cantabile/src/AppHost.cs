@@ -14,6 +14,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     private static AppHost current;
     public Action<string> ErrorReported;
     private NameMatcher itemManager;
+    private SystemVariableStore variableStore;
     private IntPtr engineCallbackHandle;
     private uint activeCount;
     private bool timingValid;
@@ -174,6 +175,11 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     /// </summary>
     public AppHost(SessionOptions options) : base(options)
     {
+        appDataFolder = DataDirectory.GetDataRoot() ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), AppEnvironment.documentsFolderName);
+        userDataFolder = AppEnvironment.GetDocumentsFolder();
+        Directory.CreateDirectory(appDataFolder);
+        variableStore = new SystemVariableStore();
+        itemManager = new NameMatcher(this, variableStore);
         SetSongsFolder(AppEnvironment.GetDocumentsFolder());
         SetRacksFolder(Path.Combine(AppEnvironment.GetDocumentsFolder(), StringDecoder.GetString(1410045375)));
         SetResourceFolder(GetDefaultSearchRoot());
@@ -183,7 +189,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         AddPersistedValue(StringDecoder.GetString(1410045403), this);
         pluginCatalog = new PluginCatalog(this);
         AddPersistedValue(StringDecoder.GetString(1410045417), pluginCatalog);
-        AddPersistedValue(StringDecoder.GetString(1410047985), GetControlCurveHost());
+        AddPersistedValue(StringDecoder.GetString(1410047985), GetRecordingSettings());
         PluginHost.PluginResolver = new Func<string, string, PluginInfo2>(pluginCatalog.FindPlugin);
         // These static dictionaries back DefaultStateBehaviours. Clearing them gives each host an
         // empty start before persisted values are read into them.
@@ -342,7 +348,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         set
         {
             musicalTransportPosition = value;
-            RefreshTransportDisplay();
+            RaiseDisplayOptionsChanged();
         }
     }
 
@@ -351,7 +357,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         return currentSetIndex;
     }
 
-    public bool IsHostActive()
+    public bool IsEngineSuspended()
     {
         return activeCount != 0;
     }
@@ -526,6 +532,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     public void LoadPersistedState()
     {
         AppLogger.Log(StringDecoder.GetString(1410043863));
+        loadedPersistedValues = SafeIo.FileExists(GetSessionStatePath()) ? Json.ParseFile<Dictionary<string, object>>(GetSessionStatePath()) : null;
         if (loadedPersistedValues != null)
         {
             foreach (KeyValuePair<string, object> pair in persistedValues)
@@ -538,7 +545,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
                 }
             }
         }
-        RecordingSet recordingSet = GetControlCurveHost().LoadRecordingSettings();
+        RecordingSet recordingSet = GetRecordingSettings().LoadRecordingSettings();
         if (recordingSet != null)
             SetActiveRecordingSet(recordingSet);
         RefreshSettingsState();
@@ -947,7 +954,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
             return false;
         using (BusyIndicator.BeginBusy())
         {
-            PrepareSongLoad(null);
+            CreateNewSong(null);
             GetCurrentSong().LoadFile(path, null);
             GetCurrentSong().GetUndoStack().Clear();
         }
@@ -975,7 +982,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         {
             if (!OpenSong(path, true, running))
                 return false;
-            return OpenSongInRack(path, null);
+            return OpenSong(path, null);
         }
         try
         {
@@ -1388,7 +1395,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     /// A pending delayed callback is first cancelled with false. Delayed and InstantWithPopup need
     /// loadRequested to be set. An unlisted mode returns without calling the callback.
     /// </summary>
-    public void LoadWithMode(LoadMode mode, LoadTarget target, string message, Action<bool> callback)
+    public void LoadWithMode(LoadMode mode, StateLoadTarget target, string message, Action<bool> callback)
     {
         delayedLoadCallback?.Invoke(false);
         delayedLoadCallback = null;
@@ -1410,7 +1417,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         }
     }
 
-    public RecordingSettings GetControlCurveHost()
+    public RecordingSettings GetRecordingSettings()
     {
         return recordingSettings;
     }
@@ -1848,13 +1855,13 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         activeRecordingSet = recordingSet;
         if (activeRecordingSet != null)
         {
-            activeRecordingSet.AttachSettings(GetControlCurveHost());
+            activeRecordingSet.AttachSettings(GetRecordingSettings());
         }
         else
         {
-            GetControlCurveHost().SetRecordPorts(new string[0]);
-            GetControlCurveHost().SetAutoRecordPorts(new string[0]);
-            GetControlCurveHost().SetAutoRecordArmed(false);
+            GetRecordingSettings().SetRecordPorts(new string[0]);
+            GetRecordingSettings().SetAutoRecordPorts(new string[0]);
+            GetRecordingSettings().SetAutoRecordArmed(false);
         }
         recordingSetChanged?.Raise(previous);
         NotifyRecordingSetChanged();

@@ -22,7 +22,7 @@ internal sealed class ChannelTracker : ValueContext, IRunObserver, FrameArgs
     public ChannelTracker(AppHost app)
     {
         _app = app;
-        _progress = app.GetItemCollection();
+        _progress = app.GetMidiHost();
     }
 
     /// <summary>
@@ -123,6 +123,6 @@ internal sealed class ChannelTracker : ValueContext, IRunObserver, FrameArgs
 
     private void LoadRack(AudioMidiRack rack)
     {
-        _app.GetRackLoader().LoadRack(rack, null);
+        _app.GetSession().RegisterDocument(rack, null);
     }
 }

@@ -193,7 +193,7 @@ public sealed partial class ControllerBarView : LockableSplitter
 
     public void ShowMarkerMenu()
     {
-        var playlist = AppHost.GetInstance().GetActivePlaylist();
+        var playlist = AppHost.GetInstance().GetCurrentRack();
         if (playlist == null || playlist.GetSongs().Count == 0)
             return;
 
@@ -204,7 +204,7 @@ public sealed partial class ControllerBarView : LockableSplitter
         // follows, nothing is played.
         popup.SetItemChosen(item =>
         {
-            if (AppHost.GetInstance().GetActivePlaylist() != playlist)
+            if (AppHost.GetInstance().GetCurrentRack() != playlist)
                 return;
 
             var song = item as SongPerformance;

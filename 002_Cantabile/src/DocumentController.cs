@@ -117,7 +117,7 @@ sealed partial class DocumentController : HttpPageHost
             IsReady = IsStarted(),
             ProcessId = Environment.ProcessId,
             Root = DataDirectory.GetDataRoot(),
-            SettingsFolder = host.GetSettingsFolder(),
+            SettingsFolder = host.GetAppDataFolder(),
             Config = host.GetConfig(),
             Edition = AppEnvironment.GetEditionName(),
             Features = EnumFlags.GetFlagNames<FeatureFlag>(AppEnvironment.GetCurrentFormat()),
@@ -186,7 +186,7 @@ sealed partial class DocumentController : HttpPageHost
         // capture never outlives this call.
         try
         {
-            r = host.LoadSong(fullPath, stateName);
+            r = host.OpenSong(fullPath, stateName);
         }
         finally
         {

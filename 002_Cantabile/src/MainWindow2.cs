@@ -992,8 +992,8 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     {
         var app = AppHost.GetInstance();
         string title = AppEnvironment.GetVersionedFolder();
-        if (!string.IsNullOrEmpty(app.GetTitleSuffix()))
-            title += string.Format(StringDecoder.GetString(1410056628), app.GetTitleSuffix());
+        if (!string.IsNullOrEmpty(app.GetCurrentSetName()))
+            title += string.Format(StringDecoder.GetString(1410056628), app.GetCurrentSetName());
         if (DataDirectory.HasDataRoot())
             title += string.Format(StringDecoder.GetString(1409985524), DataDirectory.GetDataRoot());
 
@@ -3522,7 +3522,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     [Command("tools.openSettingsFolder")]
     void OpenSettingsFolder()
     {
-        Platform.OpenFolderInShell(AppHost.GetInstance().GetSettingsFolder());
+        Platform.OpenFolderInShell(AppHost.GetInstance().GetAppDataFolder());
     }
 
     [Json("hiddenTips")]
@@ -3783,7 +3783,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
                 var enabledPorts = names.Where(a =>
                 {
                     var n = a;
-                    var source = AppHost.GetInstance().GetMidiInputs().FirstOrDefault(x => x.Enabled && x.Describe() == n);
+                    var source = AppHost.GetInstance().GetMidiInputPorts().FirstOrDefault(x => x.Enabled && x.Describe() == n);
                     if (source == null)
                         return false;
                     else

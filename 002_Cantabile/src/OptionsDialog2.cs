@@ -89,7 +89,7 @@ internal sealed class OptionsDialog2 : global::Topten.GuiKit.Dialog {
     /// </summary>
     public static void DeleteCachedFile() {
         // Without a host or data folder there is no path to build, so nothing is attempted.
-        if (AppHost.GetInstance() == null || AppHost.GetInstance().GetDataFolder() == null) {
+        if (AppHost.GetInstance() == null || AppHost.GetInstance().GetAppDataFolder() == null) {
             return;
         }
 
@@ -108,7 +108,7 @@ internal sealed class OptionsDialog2 : global::Topten.GuiKit.Dialog {
     }
 
     static string GetCachedFilePath() {
-        return System.IO.Path.Combine(AppHost.GetInstance().GetDataFolder(), StringDecoder.GetString(1410007572));
+        return System.IO.Path.Combine(AppHost.GetInstance().GetAppDataFolder(), StringDecoder.GetString(1410007572));
     }
 
     /// <summary>

@@ -125,11 +125,11 @@ public partial class Playlist
         // Marks the track as pending until the load finishes, so delayed navigation and
         // RequestTrackStep see the target as already chosen.
         _pendingTrack = track;
-        AppHost.GetInstance().RequestLoad(mode, TransportMode.Default, prefix + track.GetSongName(), loaded =>
+        AppHost.GetInstance().LoadWithMode(mode, StateLoadTarget.Song, prefix + track.GetSongName(), loaded =>
         {
             // If the load fails or another set list became active meanwhile, the track is not
             // played and _pendingTrack is left as it was.
-            if (loaded && AppHost.GetInstance().GetActivePlaylist() == this)
+            if (loaded && AppHost.GetInstance().GetCurrentRack() == this)
             {
                 _pendingTrack = null;
                 PlayTrack(target, track, label);
@@ -242,15 +242,15 @@ public partial class Playlist
         if (song != null && song.LoadAdjacentState(delta, mode, false, completed))
             return;
 
-        if (AppHost.GetInstance().GetActivePlaylist() == null)
+        if (AppHost.GetInstance().GetCurrentRack() == null)
             return;
 
         // Steps are ignored while a load is still pending, so a second one cannot start before the
         // first completes.
-        if (AppHost.GetInstance().GetActivePlaylist()._pendingTrack != null)
+        if (AppHost.GetInstance().GetCurrentRack()._pendingTrack != null)
             return;
 
-        AppHost.GetInstance().GetActivePlaylist().LoadAdjacentTrack(target, delta, mode, wrap,
+        AppHost.GetInstance().GetCurrentRack().LoadAdjacentTrack(target, delta, mode, wrap,
             delta < 0 ? StringDecoder.GetString(1409934435) : StringDecoder.GetString(1410044173), completed);
     }
 

@@ -171,7 +171,7 @@ public sealed partial class Playlist : IJsonLoading, IJsonLoaded
             SetDirty(false);
         _setListFilePath = null;
 
-        AppHost.GetInstance().AddToRecentFiles(path);
+        AppHost.GetInstance().NotifyPathChanged(path);
     }
 
     public void LoadFromFile(string path)

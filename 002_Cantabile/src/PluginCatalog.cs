@@ -140,7 +140,7 @@ public sealed class PluginCatalog : IJsonLoaded, IJsonWriting
 
     private string UserDataPath()
     {
-        return Path.Combine(_host.GetDataFolder(), "UserData.json");
+        return Path.Combine(_host.GetAppDataFolder(), "UserData.json");
     }
 
     // Save user data (favourites, hidden plugins, etc...)

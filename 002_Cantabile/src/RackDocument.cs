@@ -150,7 +150,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 			Json.WriteFileAtomic(path, this, JsonOptions.AutoSavePreviousVersion, null);
 			if (clearModified)
 				ClearModified();
-			AppHost.GetInstance().SetLastFile(GetFilePath());
+			AppHost.GetInstance().NotifyPathChanged(GetFilePath());
 		}
 	}
 
@@ -500,7 +500,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 	{
 		if (IsProcessing())
 		{
-			AppHost.GetInstance().GetDispatcher().Post(action);
+			AppHost.GetInstance().GetNativeHost().Post(action);
 			return;
 		}
 		action();
@@ -926,7 +926,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 	protected internal virtual void OnObjectMoved(int source, int dest)
 	{
 		UpdateEmbeddedRackIndices();
-		AppHost.GetInstance().RebuildRouteGraph();
+		AppHost.GetInstance().ScheduleDeferredUpdate();
 		AppHost.GetInstance().ValidateRoutingTargets();
 		objectMovedAt.Raise(source, dest);
 		RequestAudioUpdate();
@@ -1147,7 +1147,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 		// Pending state is what delayed-mode queries report until the queued load applies it.
 		_pendingState = state;
 		var target = IsSong() ? StateLoadTarget.Song : StateLoadTarget.Rack;
-		AppHost.GetInstance().QueueStateLoad(mode, target, prefix + state.GetName(), loaded =>
+		AppHost.GetInstance().LoadWithMode(mode, target, prefix + state.GetName(), loaded =>
 		{
 			if (loaded && _running)
 			{

@@ -133,7 +133,7 @@ public sealed class RackState
         GetOwner().SetCurrentState(this);
         GetOwner().MarkModified(false, ModifySource.StateSaved);
 
-        AppHost.GetInstance().ShowToast(string.Format(StringDecoder.GetString(1409934446), GetName()), LogLevel.Info);
+        AppHost.GetInstance().ShowStatus(string.Format(StringDecoder.GetString(1409934446), GetName()), LogLevel.Info);
     }
 
     public bool IsCurrent()

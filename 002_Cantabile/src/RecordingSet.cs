@@ -137,7 +137,7 @@ public sealed partial class RecordingSet
 
     private void PurgeExpiredRecordings()
     {
-        var settings = AppHost.GetInstance().GetControlCurveHost();
+        var settings = AppHost.GetInstance().GetRecordingSettings();
 
         if (settings.MaximumPinnedAge > 0)
         {
@@ -346,7 +346,7 @@ public sealed partial class RecordingSet
         item.SetFullPath(fullpath);
         item.TimeStamp = DateTime.UtcNow;
         // The time stamp is UTC and the pin state follows the global auto-pin setting.
-        item.Pinned = AppHost.GetInstance().GetControlCurveHost().PinNewRecordings;
+        item.Pinned = AppHost.GetInstance().GetRecordingSettings().PinNewRecordings;
         _pendingRecording = item;
     }
 

@@ -132,7 +132,7 @@ class SongController : HttpRouter
         // outside it.
         if (IsInsideFolder(AppHost.Instance.SongsPath, fileName) && SafeIo.FileExists(fileName))
         {
-            AppHost.Instance.LoadSong(fileName, state);
+            AppHost.Instance.OpenSong(fileName, state);
             return;
         }
 

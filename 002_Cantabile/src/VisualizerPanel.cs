@@ -44,7 +44,7 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
         list.Provider = this;
         indicators = AppHost.GetInstance().GetIndicators().Where(a => a.Enabled).ToList();
         AppHost.GetInstance().IndicatorsChanged.AddHandler(OnIndicatorsChanged, 0);
-        AppHost.GetInstance().GetControlCurveHost().RecordStateChanged.AddHandler(OnRecordStateChanged, 0);
+        AppHost.GetInstance().GetRecordingSettings().RecordStateChanged.AddHandler(OnRecordStateChanged, 0);
         commandDispatcher = new Topten.GuiKit.CommandDispatcher(this);
     }
     protected override void OnLoadTheme()
@@ -69,8 +69,8 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
             var combo = MainWindow2.Instance.GetRecorderPortSets()[tag];
             if (combo != null)
             {
-                AppHost.GetInstance().GetControlCurveHost().SetRecordPorts(combo.RecordPorts);
-                AppHost.GetInstance().GetControlCurveHost().SetAutoRecordPorts(combo.AutoRecordPorts);
+                AppHost.GetInstance().GetRecordingSettings().SetRecordPorts(combo.RecordPorts);
+                AppHost.GetInstance().GetRecordingSettings().SetAutoRecordPorts(combo.AutoRecordPorts);
             }
             // The name is remembered even when the lookup gives null. SaveAsPreset then offers it
             // as the starting text.
@@ -84,13 +84,13 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
     private void SaveAsDefault()
     {
         // ToArray copies the ports here too, so the default set stays as it was when saved.
-        AppHost.GetInstance().DefaultRecordingSet.RecordPorts = AppHost.GetInstance().GetControlCurveHost().GetRecordPorts().ToArray();
-        AppHost.GetInstance().DefaultRecordingSet.AutoRecordPorts = AppHost.GetInstance().GetControlCurveHost().GetAutoRecordPorts().ToArray();
+        AppHost.GetInstance().DefaultRecordingSet.RecordPorts = AppHost.GetInstance().GetRecordingSettings().GetRecordPorts().ToArray();
+        AppHost.GetInstance().DefaultRecordingSet.AutoRecordPorts = AppHost.GetInstance().GetRecordingSettings().GetAutoRecordPorts().ToArray();
     }
     private void LoadDefault()
     {
-        AppHost.GetInstance().GetControlCurveHost().SetRecordPorts(AppHost.GetInstance().DefaultRecordingSet.RecordPorts);
-        AppHost.GetInstance().GetControlCurveHost().SetAutoRecordPorts(AppHost.GetInstance().DefaultRecordingSet.AutoRecordPorts);
+        AppHost.GetInstance().GetRecordingSettings().SetRecordPorts(AppHost.GetInstance().DefaultRecordingSet.RecordPorts);
+        AppHost.GetInstance().GetRecordingSettings().SetAutoRecordPorts(AppHost.GetInstance().DefaultRecordingSet.AutoRecordPorts);
     }
     private void SaveAsPreset()
     {
@@ -114,8 +114,8 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
             // saved set.
             MainWindow2.Instance.GetRecorderPortSets()[dlg.GetResultText()] = new PortRecordingOptions
             {
-                RecordPorts = AppHost.GetInstance().GetControlCurveHost().GetRecordPorts().ToArray(),
-                AutoRecordPorts = AppHost.GetInstance().GetControlCurveHost().GetAutoRecordPorts().ToArray(),
+                RecordPorts = AppHost.GetInstance().GetRecordingSettings().GetRecordPorts().ToArray(),
+                AutoRecordPorts = AppHost.GetInstance().GetRecordingSettings().GetAutoRecordPorts().ToArray(),
             };
             currentPresetName = dlg.GetResultText();
         }
@@ -197,7 +197,7 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
             return false;
         }
 
-        if (AppHost.GetInstance().GetControlCurveHost().IsRecordingInProgress())
+        if (AppHost.GetInstance().GetRecordingSettings().IsRecordingInProgress())
             return false;
 
         return true;
@@ -233,34 +233,34 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
                             // Selection indices map straight into indicators, so this list must
                             // match the rows the VirtualList shows.
                             var port=this.indicators[SelectedItems[i]];
-                            if (AppHost.GetInstance().GetControlCurveHost().IsRecordEnabled(port))
+                            if (AppHost.GetInstance().GetRecordingSettings().IsRecordEnabled(port))
                             {
                                 if (!first.HasValue)
                                 {
-                                    first=!AppHost.GetInstance().GetControlCurveHost().IsAutoRecordEnabled(port);
+                                    first=!AppHost.GetInstance().GetRecordingSettings().IsAutoRecordEnabled(port);
                                 }
-                                AppHost.GetInstance().GetControlCurveHost().SetAutoRecordEnabled(port, first.Value);
+                                AppHost.GetInstance().GetRecordingSettings().SetAutoRecordEnabled(port, first.Value);
                             }
                         }
                     }
                     else
                     {
                         // Enter - toggles ports to default record
-                        bool bRecord=!AppHost.GetInstance().GetControlCurveHost().IsRecordEnabled(this.indicators[SelectedItems[0]]);
+                        bool bRecord=!AppHost.GetInstance().GetRecordingSettings().IsRecordEnabled(this.indicators[SelectedItems[0]]);
                         // The first selected item decides whether all selected items are switched
                         // on or off. Switching off also clears auto-record. Switching on sets each
                         // indicator back to its own auto-record default rather than keeping its
                         // previous auto state.
                         for (int i=0; i<SelectedItems.Count; i++)
                         {
-                            AppHost.GetInstance().GetControlCurveHost().SetRecordEnabled(this.indicators[SelectedItems[i]], bRecord);
+                            AppHost.GetInstance().GetRecordingSettings().SetRecordEnabled(this.indicators[SelectedItems[i]], bRecord);
                             if (!bRecord)
                             {
-                                AppHost.GetInstance().GetControlCurveHost().SetAutoRecordEnabled(this.indicators[SelectedItems[i]], false);
+                                AppHost.GetInstance().GetRecordingSettings().SetAutoRecordEnabled(this.indicators[SelectedItems[i]], false);
                             }
                             else
                             {
-                                AppHost.GetInstance().GetControlCurveHost().SetAutoRecordEnabled(this.indicators[SelectedItems[i]],
+                                AppHost.GetInstance().GetRecordingSettings().SetAutoRecordEnabled(this.indicators[SelectedItems[i]],
                                     this.indicators[SelectedItems[i]].GetAutoRecordDefault());
                             }
                         }
@@ -343,7 +343,7 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
                         if(!CanEditPorts())
                             return;
                         autoRecordButton.StateChecked=!autoRecordButton.StateChecked;
-                        AppHost.GetInstance().GetControlCurveHost().SetAutoRecordEnabled(indicator,autoRecordButton.StateChecked);
+                        AppHost.GetInstance().GetRecordingSettings().SetAutoRecordEnabled(indicator,autoRecordButton.StateChecked);
                     },
                     TooltipInfo=new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409916776), null), Localizer.Translate(StringDecoder.GetString(1409916806), null)),
                 },
@@ -377,15 +377,15 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
             autoRecordButton.StateChecked=auto;
             autoRecordButton.Visible=enableButton.StateChecked;
             // Recording is set before auto-record, the same order the Enter key uses.
-            AppHost.GetInstance().GetControlCurveHost().SetRecordEnabled(indicator, enableButton.StateChecked);
-            AppHost.GetInstance().GetControlCurveHost().SetAutoRecordEnabled(indicator, auto);
+            AppHost.GetInstance().GetRecordingSettings().SetRecordEnabled(indicator, enableButton.StateChecked);
+            AppHost.GetInstance().GetRecordingSettings().SetAutoRecordEnabled(indicator, auto);
         }
         public void OnAutoRecordClicked()
         {
             if (!CanEditPorts())
                 return;
             autoRecordButton.StateChecked=!autoRecordButton.StateChecked;
-            AppHost.GetInstance().GetControlCurveHost().SetAutoRecordEnabled(indicator, autoRecordButton.StateChecked);
+            AppHost.GetInstance().GetRecordingSettings().SetAutoRecordEnabled(indicator, autoRecordButton.StateChecked);
         }
         public void Bind(IndicatorDefinition a)
         {
@@ -396,9 +396,9 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
             captionText.Text=caption;
             // The auto-record button is disabled and hidden whenever the indicator is not set to
             // record.
-            enableButton.StateChecked=AppHost.GetInstance().GetControlCurveHost().IsRecordEnabled(indicator);
+            enableButton.StateChecked=AppHost.GetInstance().GetRecordingSettings().IsRecordEnabled(indicator);
             autoRecordButton.StateDisabled=!enableButton.StateChecked;
-            autoRecordButton.StateChecked=AppHost.GetInstance().GetControlCurveHost().IsAutoRecordEnabled(indicator);
+            autoRecordButton.StateChecked=AppHost.GetInstance().GetRecordingSettings().IsAutoRecordEnabled(indicator);
             autoRecordButton.Visible=enableButton.StateChecked;
         }
     }

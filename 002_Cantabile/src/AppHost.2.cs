@@ -1,0 +1,188 @@
+using System;
+using System.Linq;
+using Cantabile;
+
+// The rest of AppHost: members its own code and its callers use that no file defined.
+public sealed partial class AppHost
+{
+    private NodeBase globalPreRack;
+    private NodeBase globalPostRack;
+
+    public PerformanceSession GetEngine()
+    {
+        return this;
+    }
+
+    public SystemVariableStore GetVariableStore()
+    {
+        return variableStore;
+    }
+
+    /// <summary>
+    /// Suspensions nest; the engine counts as suspended until each one is resumed.
+    /// </summary>
+    public void SuspendEngine()
+    {
+        activeCount++;
+    }
+
+    public void ResumeEngine()
+    {
+        activeCount--;
+    }
+
+    /// <summary>
+    /// Shown through the host's Registry2 extension, whose entries event carries the message and
+    /// its level.
+    /// </summary>
+    public void ShowStatus(string message, LogLevel level)
+    {
+        GetExtension<Registry2>(null).Register(message, level);
+    }
+
+    /// <summary>
+    /// A new song, from a template file when one is given, becomes the current song; it has no
+    /// file path of its own.
+    /// </summary>
+    public void CreateNewSong(string templatePath)
+    {
+        SetCurrentSong(itemManager.GetOrCreate<Song>(null, templatePath, null), true);
+    }
+
+    /// <summary>
+    /// Opens the song at path (from the item manager when a set list has already loaded it) and
+    /// makes it current, then loads the state named by the set list entry, if any. Returns false
+    /// after reporting if the load throws.
+    /// </summary>
+    public bool OpenSong(string path, string setListEntry)
+    {
+        try
+        {
+            using (BusyIndicator.BeginBusy())
+            {
+                SetCurrentSong(itemManager.GetOrCreate<Song>(path, null, null), false);
+                RackState state = currentSong.GetStateList().FirstOrDefault(x => x.GetName() == setListEntry);
+                if (state != null)
+                    currentSong.LoadState(state, LoadMode.Instant, null);
+                return true;
+            }
+        }
+        catch (Exception ex)
+        {
+            AppLogger.LogError(StringDecoder.GetString(1410039988) + path + StringDecoder.GetString(1410061592), ex);
+            ErrorReported(string.Format(Localizer.Translate(StringDecoder.GetString(1410040016), null), path, ex.Message));
+            return false;
+        }
+    }
+
+    /// <summary>
+    /// A pending delayed load is cancelled: its callback gets false.
+    /// </summary>
+    public void CancelFileOpen()
+    {
+        Action<bool> callback = delayedLoadCallback;
+        delayedLoadCallback = null;
+        callback?.Invoke(false);
+    }
+
+    /// <summary>
+    /// The global racks are made on first use from their files; a missing file gives an empty
+    /// rack that saves to that file.
+    /// </summary>
+    public NodeBase GetGlobalPreRack()
+    {
+        if (globalPreRack == null)
+            globalPreRack = LoadGlobalRack(GetGlobalPreRackFile());
+        return globalPreRack;
+    }
+
+    public NodeBase GetGlobalPostRack()
+    {
+        if (globalPostRack == null)
+            globalPostRack = LoadGlobalRack(GetGlobalPostRackFile());
+        return globalPostRack;
+    }
+
+    private NodeBase LoadGlobalRack(string file)
+    {
+        NodeBase rack = itemManager.GetOrCreate<NodeBase>(SafeIo.FileExists(file) ? file : null, null, null);
+        rack.SetFilePath(file);
+        return rack;
+    }
+
+    /// <summary>
+    /// Coalesced: the update timer, once started, runs one update for every request made before
+    /// it fires.
+    /// </summary>
+    public void UpdateAudioGraph()
+    {
+        if (updateTimerHandle == IntPtr.Zero)
+            StartUpdateTimer();
+    }
+
+    /// <summary>
+    /// Hooks the one-shot flush handlers, so the next command queue flush raises the session and
+    /// startup events.
+    /// </summary>
+    private void PrepareState()
+    {
+        CommandQueue.Instance.SetBeforeFlush(OnBeforeFlush);
+        CommandQueue.Instance.SetAfterFlush(OnAfterFlush);
+    }
+
+    private void ApplyUpdate()
+    {
+        CommandQueue.Instance.WaitForFlush();
+    }
+
+    private void ProcessEngineCallback()
+    {
+        ProcessClock();
+    }
+
+    private void RefreshSettingsState()
+    {
+        persistedStateChanged.Raise(persistedValues);
+    }
+
+    /// <summary>
+    /// Records the current set list entry and song state, by index (-1 for none).
+    /// </summary>
+    private void RefreshState()
+    {
+        previousSongIndex = currentRack == null ? -1 : currentRack.GetSongs().IndexOf(currentRack.GetCurrentTrack());
+        previousStateIndex = currentSong?.GetCurrentState() == null ? -1 : currentSong.GetStateList().IndexOf(currentSong.GetCurrentState());
+    }
+
+    private void UpdateSetIndex()
+    {
+        NotifyRackChanged(currentSetIndex);
+    }
+
+    private void OnSongStatesChanged()
+    {
+        RefreshSongState();
+    }
+
+    private void OnSongLoaded()
+    {
+        ScheduleDeferredUpdate();
+    }
+
+    private void OnCurrentSongChanged()
+    {
+        songChanged.Invoke();
+        RefreshSongState();
+    }
+
+    private void OnRackStateChanged()
+    {
+        SetCurrentSetName(currentRack?.GetDisplayName());
+    }
+
+    private void OnRackSelectionChanged()
+    {
+        currentSetIndex = currentRack == null ? -1 : currentRack.GetSongs().IndexOf(currentRack.GetCurrentTrack());
+        UpdateSetIndex();
+    }
+}
