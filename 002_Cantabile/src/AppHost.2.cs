@@ -159,6 +159,23 @@ public sealed partial class AppHost
         NotifyRackChanged(currentSetIndex);
     }
 
+    /// <summary>
+    /// The global transpose is written back to the current song's main input; SyncChangeNotifier
+    /// carries it the other way. The input raises its event only on a real change, so the two stop.
+    /// </summary>
+    private void OnChangeNotifierChanged()
+    {
+        GetCurrentSong()?.GetMainInput().SetTranspose(ChangeNotifier.Instance.GetValue());
+    }
+
+    /// <summary>
+    /// After each pass of the command queue the documents' routes may have changed.
+    /// </summary>
+    public void OnQueueFlushed()
+    {
+        ScheduleDeferredUpdate();
+    }
+
     private void OnSongStatesChanged()
     {
         RefreshSongState();

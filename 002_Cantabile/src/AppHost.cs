@@ -180,6 +180,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         Directory.CreateDirectory(appDataFolder);
         variableStore = new SystemVariableStore();
         itemManager = new NameMatcher(this, variableStore);
+        deferredInvoker = action => GetNativeHost().Post(action);
         SetSongsFolder(AppEnvironment.GetDocumentsFolder());
         SetRacksFolder(Path.Combine(AppEnvironment.GetDocumentsFolder(), StringDecoder.GetString(1410045375)));
         SetResourceFolder(GetDefaultSearchRoot());
@@ -1022,7 +1023,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     /// </summary>
     private void SyncChangeNotifier()
     {
-        ChangeNotifier.Instance.SetValue(GetCurrentSong() == null ? 0 : GetCurrentSong().GetMainInput().GetValue());
+        ChangeNotifier.Instance.SetValue(GetCurrentSong() == null ? 0 : GetCurrentSong().GetMainInput().GetTranspose());
     }
 
     public BoundedList GetSongRecordingEntry()
@@ -1091,7 +1092,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
                     currentSong.stateInsertedAt.RemoveHandler(new Action<int, RackState>(OnStateInserted));
                     currentSong.stateRemovedAt.RemoveHandler(new Action<int, RackState>(OnStateRemoved));
                     currentSong.stateHistory.RemoveHandler(new Action<RackState>(OnStateHistoryChanged));
-                    currentSong.GetMainInput().Changed.RemoveAction(SyncChangeNotifier);
+                    currentSong.GetMainInput().transposeChanged.RemoveAction(SyncChangeNotifier);
                     currentSong.EndWiringBatch();
                 }
                 currentSong = song;
@@ -1101,7 +1102,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
                     currentSong.stateHistory.AddHandler(new Action<RackState>(OnStateHistoryChanged), 0);
                     currentSong.stateRemovedAt.AddHandler(new Action<int, RackState>(OnStateRemoved), 0);
                     currentSong.stateInsertedAt.AddHandler(new Action<int, RackState>(OnStateInserted), 0);
-                    currentSong.GetMainInput().Changed.AddAction(SyncChangeNotifier, 0);
+                    currentSong.GetMainInput().transposeChanged.AddAction(SyncChangeNotifier, 0);
                     itemManager.SuspendItem(currentSong);
                 }
                 // Listeners get the outgoing song, which may be null; the new one is read from
@@ -1288,8 +1289,8 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         {
             if (currentSong != null)
             {
-                currentSong.Metronome.SetSource(null);
-                currentSong.GetMainInput().SetSource(null);
+                currentSong.Metronome.SetTempoSource(null);
+                currentSong.GetMainInput().SetTransposeSource(null);
             }
         }
     }

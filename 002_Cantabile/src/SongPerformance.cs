@@ -133,7 +133,7 @@ public sealed class SongPerformance : ColoredItem, IDoubleValue, IIntegerHolder
         if (m_activeSong != null)
         {
             m_activeSong.modifiedChanged.RemoveAction(OnSongModifiedChanged);
-            AppHost.GetInstance().GetSession().Release(m_activeSong, null);
+            AppHost.GetInstance().GetSession().ReleaseItem(m_activeSong, null);
             m_activeSong = null;
             SetSelected(false);
         }
@@ -151,7 +151,7 @@ public sealed class SongPerformance : ColoredItem, IDoubleValue, IIntegerHolder
             m_activeSong.modifiedChanged.RemoveAction(OnSongModifiedChanged);
             m_activeSong = null;
             OnAttached(null);
-            AppHost.GetInstance().GetSession().Release(oldSong, null);
+            AppHost.GetInstance().GetSession().ReleaseItem(oldSong, null);
             // Re-evaluated because OnAttached may have failed to load a song, leaving m_activeSong
             // null.
             SetSelected(m_activeSong != null && m_activeSong.IsModified());
