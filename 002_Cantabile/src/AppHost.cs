@@ -119,7 +119,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     private int currentSetIndex = -1;
     public PrioritizedEvent songChanged = new PrioritizedEvent();
     public PrioritizedEvent rackLoadedEvent = new PrioritizedEvent();
-    public Func<object> getRackItemFunc = () => null;
+    public Func<object> CurrentSelectionProvider = () => null;
     private Dictionary<string, object> persistedValues = new Dictionary<string, object>();
     public PrioritizedEvent recordingSongChanged = new PrioritizedEvent();
     public PrioritizedEvent rackRecordingEntryChanged = new PrioritizedEvent();
@@ -298,7 +298,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
 
     private string GetSelectedMediaPlayerFilePath()
     {
-        MediaPlayerRack player = getRackItemFunc() as MediaPlayerRack;
+        MediaPlayerRack player = CurrentSelectionProvider() as MediaPlayerRack;
         if (player == null)
             return null;
         if (player.GetSelectedFile() == null)
@@ -308,7 +308,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
 
     private string GetSelectedMediaPlayerTitle()
     {
-        MediaPlayerRack player = getRackItemFunc() as MediaPlayerRack;
+        MediaPlayerRack player = CurrentSelectionProvider() as MediaPlayerRack;
         if (player == null)
             return null;
         if (player.GetSelectedFile() == null)
