@@ -90,7 +90,7 @@ internal abstract class BindingPanelBase : RackStateBinder
 
         // Loopback entries are listed only when the host shows them, and only for input ports with
         // loopback on.
-        if (!AppHost.GetInstance().ShowLoopbackPorts())
+        if (!AppHost.GetInstance().GetShowLoopbackPorts())
             yield break;
 
         foreach (var port in rack.GetMidiPorts().Where(x => x.IsInput && x.EnableLoopback))

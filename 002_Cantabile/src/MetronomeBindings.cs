@@ -486,7 +486,7 @@ sealed class MetronomeBindings : ValueBinding
 
 	void OnTapTempo(double value)
 	{
-		TempoDetector detector = AppHost.GetInstance().TempoDetector;
+		TempoDetector detector = AppHost.GetInstance().tempoDetector;
 		// The detector is given beat times in seconds; no tempo is set until a second tap gives it
 		// an interval.
 		detector.AddBeat(Clock.GetMilliseconds() / 1000.0);

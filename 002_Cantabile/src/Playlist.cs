@@ -119,7 +119,7 @@ public sealed partial class Playlist : IJsonLoading, IJsonLoaded
                 // SetPreloadEnabled finish normally.
                 AppLogger.LogError(StringDecoder.GetString(1409923143) + GetSourcePath() + StringDecoder.GetString(1410061592), ex);
                 EnumerableExtensions2.ForEachItem(_all, x => x.OnDetached());
-                AppHost.GetInstance().ReportError.Invoke(string.Format(StringDecoder.GetString(1409923179), ex.Message));
+                AppHost.GetInstance().ErrorReported.Invoke(string.Format(StringDecoder.GetString(1409923179), ex.Message));
                 _enabled = false;
             }
         }

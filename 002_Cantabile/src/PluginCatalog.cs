@@ -869,7 +869,7 @@ public sealed class PluginCatalog : IJsonLoaded, IJsonWriting
             AppLogger.LogError("Failed to scan for VST plugins", x);
 
             // Tell the user...
-            AppHost.GetInstance().ShowErrorAction(x.Message);
+            AppHost.GetInstance().ErrorReported(x.Message);
         }
         finally
         {

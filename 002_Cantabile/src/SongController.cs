@@ -15,7 +15,7 @@ class SongController : HttpRouter
     {
         // Register
         AppHost.Instance.SongChanged.Register(OnSongChanged, 0);
-        LoadSong(AppHost.Instance.CurrentSong, true);
+        LoadSong(AppHost.Instance.GetCurrentSong(), true);
         base.OnEnter();
     }
 
@@ -33,7 +33,7 @@ class SongController : HttpRouter
     /// </summary>
     protected override void BeforeRoute()
     {
-        LoadSong(AppHost.Instance.CurrentSong, false);
+        LoadSong(AppHost.Instance.GetCurrentSong(), false);
     }
 
     protected override void AfterRoute()
@@ -76,7 +76,7 @@ class SongController : HttpRouter
 
     void OnSongChanged(Song song)
     {
-        LoadSong(AppHost.Instance.CurrentSong, true);
+        LoadSong(AppHost.Instance.GetCurrentSong(), true);
         SendEvent(StringDecoder.GetString(1409969152), FormatSongEventualPerformerInfo());
     }
 
@@ -99,7 +99,7 @@ class SongController : HttpRouter
 
     static string ToRelativeFileName(string fileName)
     {
-        fileName = PathUtil.GetRelativePath(AppHost.Instance.SongsPath, fileName);
+        fileName = PathUtil.GetRelativePath(AppHost.Instance.GetSongsFolder(), fileName);
         // Drops the extension but keeps subfolders, for example "Live\Opener.ext" becomes
         // "Live/Opener".
         fileName = Path.Combine(Path.GetDirectoryName(fileName), Path.GetFileNameWithoutExtension(fileName));
@@ -116,7 +116,7 @@ class SongController : HttpRouter
         // Every song file under the songs folder, as relative names without extension, sorted
         // ignoring case.
         return new ValueHolder3<IOrderedEnumerable<string>>(
-            SafeIo.SafeEnumerateFiles(AppHost.Instance.SongsPath, "*"+ AppEnvironment.GetDefaultExtension(), SearchOption.AllDirectories).Select(x => ToRelativeFileName(x))
+            SafeIo.SafeEnumerateFiles(AppHost.Instance.GetSongsFolder(), "*"+ AppEnvironment.GetDefaultExtension(), SearchOption.AllDirectories).Select(x => ToRelativeFileName(x))
             .OrderBy((x) =>x, StringComparer.OrdinalIgnoreCase));
     }
 
@@ -125,12 +125,12 @@ class SongController : HttpRouter
     void LoadSongFile(string name, string state=null)
     {
         // Calculate full path
-        string fileName = Path.Join(AppHost.Instance.SongsPath, 
+        string fileName = Path.Join(AppHost.Instance.GetSongsFolder(), 
                 name + StringDecoder.GetString(1410061836) + AppEnvironment.GetDefaultExtension()).Replace('/', '\\');
 
         // The resolved path must lie under the songs folder, so names with ".." cannot reach files
         // outside it.
-        if (IsInsideFolder(AppHost.Instance.SongsPath, fileName) && SafeIo.FileExists(fileName))
+        if (IsInsideFolder(AppHost.Instance.GetSongsFolder(), fileName) && SafeIo.FileExists(fileName))
         {
             AppHost.Instance.OpenSong(fileName, state);
             return;

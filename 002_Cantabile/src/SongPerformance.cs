@@ -313,7 +313,7 @@ public sealed class SongPerformance : ColoredItem, IDoubleValue, IIntegerHolder
 
     bool IsCurrentItem()
     {
-        return (object)AppHost.GetInstance().GetActivePlaylist()?.GetCurrentTrack() == (object)this;
+        return (object)AppHost.GetInstance().GetCurrentRack()?.GetCurrentTrack() == (object)this;
     }
 
     public void ClearBinding()
