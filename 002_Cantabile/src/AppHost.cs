@@ -14,6 +14,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     private static AppHost current;
     public Action<string> ErrorReported;
     private NameMatcher itemManager;
+    private SystemVariableStore variableStore;
     private IntPtr engineCallbackHandle;
     private uint activeCount;
     private bool timingValid;
@@ -118,7 +119,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     private int currentSetIndex = -1;
     public PrioritizedEvent songChanged = new PrioritizedEvent();
     public PrioritizedEvent rackLoadedEvent = new PrioritizedEvent();
-    public Func<object> getRackItemFunc = () => null;
+    public Func<object> CurrentSelectionProvider = () => null;
     private Dictionary<string, object> persistedValues = new Dictionary<string, object>();
     public PrioritizedEvent recordingSongChanged = new PrioritizedEvent();
     public PrioritizedEvent rackRecordingEntryChanged = new PrioritizedEvent();
@@ -174,6 +175,12 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     /// </summary>
     public AppHost(SessionOptions options) : base(options)
     {
+        appDataFolder = DataDirectory.GetDataRoot() ?? Path.Combine(Environment.GetFolderPath(Environment.SpecialFolder.ApplicationData), AppEnvironment.documentsFolderName);
+        userDataFolder = AppEnvironment.GetDocumentsFolder();
+        Directory.CreateDirectory(appDataFolder);
+        variableStore = new SystemVariableStore();
+        itemManager = new NameMatcher(this, variableStore);
+        deferredInvoker = action => GetNativeHost().Post(action);
         SetSongsFolder(AppEnvironment.GetDocumentsFolder());
         SetRacksFolder(Path.Combine(AppEnvironment.GetDocumentsFolder(), StringDecoder.GetString(1410045375)));
         SetResourceFolder(GetDefaultSearchRoot());
@@ -183,7 +190,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         AddPersistedValue(StringDecoder.GetString(1410045403), this);
         pluginCatalog = new PluginCatalog(this);
         AddPersistedValue(StringDecoder.GetString(1410045417), pluginCatalog);
-        AddPersistedValue(StringDecoder.GetString(1410047985), GetControlCurveHost());
+        AddPersistedValue(StringDecoder.GetString(1410047985), GetRecordingSettings());
         PluginHost.PluginResolver = new Func<string, string, PluginInfo2>(pluginCatalog.FindPlugin);
         // These static dictionaries back DefaultStateBehaviours. Clearing them gives each host an
         // empty start before persisted values are read into them.
@@ -291,7 +298,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
 
     private string GetSelectedMediaPlayerFilePath()
     {
-        MediaPlayerRack player = getRackItemFunc() as MediaPlayerRack;
+        MediaPlayerRack player = CurrentSelectionProvider() as MediaPlayerRack;
         if (player == null)
             return null;
         if (player.GetSelectedFile() == null)
@@ -301,7 +308,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
 
     private string GetSelectedMediaPlayerTitle()
     {
-        MediaPlayerRack player = getRackItemFunc() as MediaPlayerRack;
+        MediaPlayerRack player = CurrentSelectionProvider() as MediaPlayerRack;
         if (player == null)
             return null;
         if (player.GetSelectedFile() == null)
@@ -342,7 +349,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         set
         {
             musicalTransportPosition = value;
-            RefreshTransportDisplay();
+            RaiseDisplayOptionsChanged();
         }
     }
 
@@ -351,7 +358,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         return currentSetIndex;
     }
 
-    public bool IsHostActive()
+    public bool IsEngineSuspended()
     {
         return activeCount != 0;
     }
@@ -526,6 +533,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     public void LoadPersistedState()
     {
         AppLogger.Log(StringDecoder.GetString(1410043863));
+        loadedPersistedValues = SafeIo.FileExists(GetSessionStatePath()) ? Json.ParseFile<Dictionary<string, object>>(GetSessionStatePath()) : null;
         if (loadedPersistedValues != null)
         {
             foreach (KeyValuePair<string, object> pair in persistedValues)
@@ -538,7 +546,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
                 }
             }
         }
-        RecordingSet recordingSet = GetControlCurveHost().LoadRecordingSettings();
+        RecordingSet recordingSet = GetRecordingSettings().LoadRecordingSettings();
         if (recordingSet != null)
             SetActiveRecordingSet(recordingSet);
         RefreshSettingsState();
@@ -947,7 +955,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
             return false;
         using (BusyIndicator.BeginBusy())
         {
-            PrepareSongLoad(null);
+            CreateNewSong(null);
             GetCurrentSong().LoadFile(path, null);
             GetCurrentSong().GetUndoStack().Clear();
         }
@@ -975,7 +983,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         {
             if (!OpenSong(path, true, running))
                 return false;
-            return OpenSongInRack(path, null);
+            return OpenSong(path, null);
         }
         try
         {
@@ -1015,7 +1023,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     /// </summary>
     private void SyncChangeNotifier()
     {
-        ChangeNotifier.Instance.SetValue(GetCurrentSong() == null ? 0 : GetCurrentSong().GetMainInput().GetValue());
+        ChangeNotifier.Instance.SetValue(GetCurrentSong() == null ? 0 : GetCurrentSong().GetMainInput().GetTranspose());
     }
 
     public BoundedList GetSongRecordingEntry()
@@ -1084,7 +1092,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
                     currentSong.stateInsertedAt.RemoveHandler(new Action<int, RackState>(OnStateInserted));
                     currentSong.stateRemovedAt.RemoveHandler(new Action<int, RackState>(OnStateRemoved));
                     currentSong.stateHistory.RemoveHandler(new Action<RackState>(OnStateHistoryChanged));
-                    currentSong.GetMainInput().Changed.RemoveAction(SyncChangeNotifier);
+                    currentSong.GetMainInput().transposeChanged.RemoveAction(SyncChangeNotifier);
                     currentSong.EndWiringBatch();
                 }
                 currentSong = song;
@@ -1094,7 +1102,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
                     currentSong.stateHistory.AddHandler(new Action<RackState>(OnStateHistoryChanged), 0);
                     currentSong.stateRemovedAt.AddHandler(new Action<int, RackState>(OnStateRemoved), 0);
                     currentSong.stateInsertedAt.AddHandler(new Action<int, RackState>(OnStateInserted), 0);
-                    currentSong.GetMainInput().Changed.AddAction(SyncChangeNotifier, 0);
+                    currentSong.GetMainInput().transposeChanged.AddAction(SyncChangeNotifier, 0);
                     itemManager.SuspendItem(currentSong);
                 }
                 // Listeners get the outgoing song, which may be null; the new one is read from
@@ -1281,8 +1289,8 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         {
             if (currentSong != null)
             {
-                currentSong.Metronome.SetSource(null);
-                currentSong.GetMainInput().SetSource(null);
+                currentSong.Metronome.SetTempoSource(null);
+                currentSong.GetMainInput().SetTransposeSource(null);
             }
         }
     }
@@ -1388,7 +1396,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     /// A pending delayed callback is first cancelled with false. Delayed and InstantWithPopup need
     /// loadRequested to be set. An unlisted mode returns without calling the callback.
     /// </summary>
-    public void LoadWithMode(LoadMode mode, LoadTarget target, string message, Action<bool> callback)
+    public void LoadWithMode(LoadMode mode, StateLoadTarget target, string message, Action<bool> callback)
     {
         delayedLoadCallback?.Invoke(false);
         delayedLoadCallback = null;
@@ -1410,7 +1418,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         }
     }
 
-    public RecordingSettings GetControlCurveHost()
+    public RecordingSettings GetRecordingSettings()
     {
         return recordingSettings;
     }
@@ -1848,13 +1856,13 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         activeRecordingSet = recordingSet;
         if (activeRecordingSet != null)
         {
-            activeRecordingSet.AttachSettings(GetControlCurveHost());
+            activeRecordingSet.AttachSettings(GetRecordingSettings());
         }
         else
         {
-            GetControlCurveHost().SetRecordPorts(new string[0]);
-            GetControlCurveHost().SetAutoRecordPorts(new string[0]);
-            GetControlCurveHost().SetAutoRecordArmed(false);
+            GetRecordingSettings().SetRecordPorts(new string[0]);
+            GetRecordingSettings().SetAutoRecordPorts(new string[0]);
+            GetRecordingSettings().SetAutoRecordArmed(false);
         }
         recordingSetChanged?.Raise(previous);
         NotifyRecordingSetChanged();
