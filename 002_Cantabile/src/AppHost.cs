@@ -281,7 +281,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
             return null;
         if (player.GetSelectedFile() == null)
             return null;
-        return player.GetSelectedFile().GetFilePath();
+        return player.GetSelectedFile().GetFileName();
     }
 
     private string GetMediaPlayerTitle()
@@ -293,7 +293,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
             return null;
         if (player.GetSelectedFile() == null)
             return null;
-        return player.GetSelectedFile().GetDisplayName();
+        return player.GetSelectedFile().GetName();
     }
 
     private string GetSelectedMediaPlayerFilePath()
@@ -303,7 +303,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
             return null;
         if (player.GetSelectedFile() == null)
             return null;
-        return player.GetSelectedFile().GetFilePath();
+        return player.GetSelectedFile().GetFileName();
     }
 
     private string GetSelectedMediaPlayerTitle()
@@ -313,7 +313,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
             return null;
         if (player.GetSelectedFile() == null)
             return null;
-        return player.GetSelectedFile().GetDisplayName();
+        return player.GetSelectedFile().GetName();
     }
 
     /// <summary>
@@ -326,7 +326,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
             return null;
         if (player.GetSelectedFile() == null)
             return null;
-        return player.GetSelectedFile().GetFilePath();
+        return player.GetSelectedFile().GetFileName();
     }
 
     private string GetTransportMediaTitle()
@@ -336,7 +336,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
             return null;
         if (player.GetSelectedFile() == null)
             return null;
-        return player.GetSelectedFile().GetDisplayName();
+        return player.GetSelectedFile().GetName();
     }
 
     /// <summary>

@@ -153,6 +153,10 @@ public partial class PerformanceSession : IDisposable
         return default(T);
     }
 
+    // Busy while delayed callbacks are still waiting on the native host.
+    public bool IsBusy() => _pendingCallbacks.Count != 0;
+    public bool IsIdle() => !IsBusy();
+
     public bool IsRunning()
     {
         return _isRunning;

@@ -87,7 +87,7 @@ public partial class Playlist
             song.GetMainInput().SetTransposeSource(null);
         };
 
-        AppHost.GetInstance().SongLoaded.AddAction(onSongLoaded, 0);
+        AppHost.GetInstance().songLoadedEvent.AddAction(onSongLoaded, 0);
         _changingTrack = true;
         try
         {
@@ -103,11 +103,11 @@ public partial class Playlist
         {
             // The handler and flag are cleaned up even if the filter throws.
             _changingTrack = false;
-            AppHost.GetInstance().SongLoaded.RemoveAction(onSongLoaded);
+            AppHost.GetInstance().songLoadedEvent.RemoveAction(onSongLoaded);
         }
 
         OnTrackChanged(_all.IndexOf(previous), previous);
-        AppHost.GetInstance().RefreshStatus();
+        AppHost.GetInstance().RefreshSongState();
     }
 
     public void LoadTrack(LoadTarget target, SongPerformance track, LoadMode mode, string label, Action completed)
@@ -137,7 +137,7 @@ public partial class Playlist
             // The completion callback runs whether or not the load succeeded.
             completed?.Invoke();
         });
-        AppHost.GetInstance().RefreshStatus();
+        AppHost.GetInstance().RefreshSongState();
     }
 
     public SongPerformance GetCurrentTrack()

@@ -392,7 +392,7 @@ public sealed partial class Playlist : IJsonLoading, IJsonLoaded
         if (string.IsNullOrEmpty(GetSourcePath()))
             return Localizer.Translate(StringDecoder.GetString(1410047740), null);
 
-        string path = PathUtil.GetRelativePath(AppHost.GetInstance().GetDocumentFolder(), GetSourcePath());
+        string path = PathUtil.GetRelativePath(AppHost.GetInstance().GetSetListsFolder(), GetSourcePath());
         // Removes the extension but keeps the folder part, and uses forward slashes so the text is
         // the same on every platform; for example "Sets\Live.json" becomes "Sets/Live".
         path = Path.Combine(Path.GetDirectoryName(path), Path.GetFileNameWithoutExtension(path));

@@ -28,6 +28,7 @@ public sealed class PluginInstance : RegisteredListItem, IIndexedHandle, IKeyLab
     MidiMapping2 _midiMapping;
     IEditorObserver _primaryObserver;
     IEditorObserver _secondaryObserver;
+    string _filePath;
     bool _resizable;
 
     [DllImport("CantabileCore")]
@@ -95,6 +96,7 @@ public sealed class PluginInstance : RegisteredListItem, IIndexedHandle, IKeyLab
 
         // Remember the handle
         Initialize(result);
+        _filePath = path;
 
         // Setup default short name
         SetName(Path.GetFileNameWithoutExtension(ChannelNaming.ExtractVst3Path(path)));
@@ -789,6 +791,7 @@ public sealed class PluginInstance : RegisteredListItem, IIndexedHandle, IKeyLab
     public string GetVersion() => GetStringValue(31, 0);
     public PluginFormat GetPlatformType() => (PluginFormat)InvokeNative(32).ToInt32();
     public string GetBinaryFolder() => GetStringValue(33, 0);
+    public string GetFilePath() => _filePath;
     public string GetBinaryName() => GetStringValue(34, 0);
     public bool IsSynthesizer() => InvokeNative(35).ToInt32() != 0;
     public bool AcceptsMidi() => InvokeNative(36).ToInt32() != 0;

@@ -242,7 +242,7 @@ public sealed partial class RecordingSettings
             return false;
 
         // Offline rendering never auto-records; a missing engine does not block it.
-        if (m_host.GetAudioEngine()?.GetBackendKind() == AudioBackendKind.OfflineRender)
+        if (m_host.GetEngine()?.GetAudioDriver()?.GetDeviceType() == AudioBackendKind.OfflineRender)
             return false;
 
         return HasTrackItems();

@@ -18,7 +18,7 @@ public abstract class RoutableObject : IJsonWriting
     /// A document's objects are saved with their kind first, so the factory can make the right
     /// class from the first key it reads.
     /// </summary>
-    static RoutableObject()
+    internal static void RegisterTypes()
     {
         Json.RegisterTypeFactory(typeof(RoutableObject), (reader, key) =>
         {
