@@ -72,8 +72,9 @@ public partial class Playlist
 
         // While the filter runs, a loaded song whose file matches the track is bound to the track;
         // any other song has its metronome and main input unbound.
-        Action<Song> onSongLoaded = song =>
+        Action onSongLoaded = () =>
         {
+            Song song = AppHost.GetInstance().GetCurrentSong();
             if (song == null)
                 return;
 

@@ -554,6 +554,8 @@ public sealed class PluginCatalog : IJsonLoaded, IJsonWriting
         // DB of all plugins indexed by Id
     private Dictionary<string, List<PluginInfo2>> _pluginIdLookup;
 
+    public List<PluginInfo2> GetPlugins() => _allPlugins;
+
     public PluginInfo2 FindPlugin(string uniqueId, string fileName)
     {
         if (uniqueId == null)
@@ -592,7 +594,7 @@ public sealed class PluginCatalog : IJsonLoaded, IJsonWriting
         {
             // Matches run from strictest to loosest: same platform and path, same platform and
             // name, platform alone, name alone, then first.
-            if (plugin.Platform == platform && NameMatcher.IsSamePath(plugin.GetStoredPath(), fileName))
+            if (plugin.Platform == platform && DataDirectory.PathsEqual(plugin.GetStoredPath(), fileName))
             {
                 return plugin;
             }
@@ -902,7 +904,7 @@ public sealed class PluginCatalog : IJsonLoaded, IJsonWriting
         }
 
         // Ensure default path is included
-        if (VersionChecks.IsVersionAtMost(AppHost.GetInstance().GetVersion(), StringDecoder.GetString(1409953114)) && !GetVstPluginPath().Contains(ChannelNaming.GetRequiredVstPath()))
+        if (VersionChecks.IsVersionAtMost(AppHost.GetInstance().GetLastRunVersion(), StringDecoder.GetString(1409953114)) && !GetVstPluginPath().Contains(ChannelNaming.GetRequiredVstPath()))
         {
             SetVstPluginPath(GetVstPluginPath() + ";" + ChannelNaming.GetRequiredVstPath());
         }

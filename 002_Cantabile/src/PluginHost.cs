@@ -636,7 +636,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 	{
 		if (_pluginInfo == null)
 		{
-			_pluginInfo = AppHost.GetInstance().GetPluginLibrary().FindPlugin(PluginId, _pluginPath);
+			_pluginInfo = AppHost.GetInstance().GetPluginCache().FindPlugin(PluginId, _pluginPath);
 			if (_pluginInfo == null && _plugin != null)
 				_pluginInfo = PluginScanner.CreatePluginInfo(_plugin);
 		}
@@ -1733,7 +1733,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 			{
 				byte[] data = File.ReadAllBytes(path);
 				uint pluginNumber = ChannelNaming.ReadPluginId(data);
-				PluginInfo2 info = AppHost.GetInstance().GetPluginLibrary().GetPlugins().FirstOrDefault(x => string.Compare(x.Id, string.Format(StringDecoder.GetString(1409939308), pluginNumber), true) == 0);
+				PluginInfo2 info = AppHost.GetInstance().GetPluginCache().GetPlugins().FirstOrDefault(x => string.Compare(x.Id, string.Format(StringDecoder.GetString(1409939308), pluginNumber), true) == 0);
 				if (info == null)
 					throw new InvalidOperationException(string.Format(Localizer.Translate(StringDecoder.GetString(1409939406), null), pluginNumber));
 
@@ -1746,7 +1746,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 			}
 			else if (extension == StringDecoder.GetString(1409953068) || extension == StringDecoder.GetString(1409953063) || extension == StringDecoder.GetString(1410033839))
 			{
-				PluginInfo2 info = AppHost.GetInstance().GetPluginLibrary().GetPlugins().FirstOrDefault(x => x.GetStoredPath() == path);
+				PluginInfo2 info = AppHost.GetInstance().GetPluginCache().GetPlugins().FirstOrDefault(x => x.GetStoredPath() == path);
 				string name = info != null ? info.Name : Path.GetFileNameWithoutExtension(path);
 				newName = document.MakeUniquePluginName(name, info == null ? string.Empty : info.Id);
 				SetRunMode(RunMode.Unloaded);
@@ -1758,7 +1758,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 			else if (extension == StringDecoder.GetString(1409938973))
 			{
 				var programState = Json.ParseFile<PluginProgramState>(path);
-				PluginInfo2 info = AppHost.GetInstance().GetPluginLibrary().GetPlugins().FirstOrDefault(x => string.Compare(x.Id, programState.PluginId, true) == 0);
+				PluginInfo2 info = AppHost.GetInstance().GetPluginCache().GetPlugins().FirstOrDefault(x => string.Compare(x.Id, programState.PluginId, true) == 0);
 				if (info == null)
 					throw new InvalidOperationException(string.Format(Localizer.Translate(StringDecoder.GetString(1409938997), null), programState.PluginId));
 
@@ -1773,7 +1773,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 			else if (extension == StringDecoder.GetString(1409939073))
 			{
 				var bankState = Json.ParseFile<BankState>(path);
-				PluginInfo2 info = AppHost.GetInstance().GetPluginLibrary().GetPlugins().FirstOrDefault(x => string.Compare(x.Id, bankState.PluginId, true) == 0);
+				PluginInfo2 info = AppHost.GetInstance().GetPluginCache().GetPlugins().FirstOrDefault(x => string.Compare(x.Id, bankState.PluginId, true) == 0);
 				if (info == null)
 					throw new InvalidOperationException(string.Format(Localizer.Translate(StringDecoder.GetString(1409938997), null), bankState.PluginId));
 

@@ -135,8 +135,8 @@ public sealed class Song : RackDocument
 	protected internal override void OnBeforeActivate()
 	{
 		_isActive = true;
-		AppHost.GetInstance().SetBackingTrackOutputGain(GetOutputGain());
-		AppHost.GetInstance().SetBackingTrackInputGain(GetInputGain());
+		AppHost.GetInstance().SetMasterOutputGain(GetOutputGain());
+		AppHost.GetInstance().SetMasterInputGain(GetInputGain());
 		_showNotes.AutoOpen();
 		base.OnBeforeActivate();
 	}
@@ -296,7 +296,7 @@ public sealed class Song : RackDocument
 
 		_inputGain = value;
 		if (AppHost.GetInstance().GetCurrentSong() == this)
-			AppHost.GetInstance().SetBackingTrackInputGain(_inputGain);
+			AppHost.GetInstance().SetMasterInputGain(_inputGain);
 
 		InputGainChanges.Invoke();
 
@@ -311,7 +311,7 @@ public sealed class Song : RackDocument
 
 		_outputGain = value;
 		if (AppHost.GetInstance().GetCurrentSong() == this)
-			AppHost.GetInstance().SetBackingTrackOutputGain(_outputGain);
+			AppHost.GetInstance().SetMasterOutputGain(_outputGain);
 
 		OutputGainChanges?.Invoke();
 
