@@ -1532,7 +1532,7 @@ public sealed class MediaPlayerRack :
 
     public override bool IsSuspended()
     {
-        return GetRunState() == RunState.Suspended;
+        return GetRunMode() == RunMode.Suspended;
     }
 
     public override IAudioDevice FindPort(bool pst, bool midi, string id)
