@@ -140,7 +140,7 @@ public sealed class PluginCatalog : IJsonLoaded, IJsonWriting
 
     private string UserDataPath()
     {
-        return Path.Combine(_host.GetDataFolder(), "UserData.json");
+        return Path.Combine(_host.GetAppDataFolder(), "UserData.json");
     }
 
     // Save user data (favourites, hidden plugins, etc...)
@@ -869,7 +869,7 @@ public sealed class PluginCatalog : IJsonLoaded, IJsonWriting
             AppLogger.LogError("Failed to scan for VST plugins", x);
 
             // Tell the user...
-            AppHost.GetInstance().ShowErrorAction(x.Message);
+            AppHost.GetInstance().ErrorReported(x.Message);
         }
         finally
         {
