@@ -25,7 +25,7 @@ sealed class PluginSlot
     public void Load()
     {
         // When no binding has that name the slot stays unloaded and no item is created.
-        _binding = _session.FindBinding(GetName());
+        _binding = _session.FindAudioOutputDeviceByName(GetName());
         if (_binding != null)
         {
             _item = _createItem(_binding);

@@ -26,7 +26,7 @@ internal sealed class Subscription
     /// </summary>
     public void Attach()
     {
-        _changeWatcher = _manager.WatchVariables(GetKey());
+        _changeWatcher = _manager.FindAudioInputDeviceByName(GetKey());
         if (_changeWatcher != null)
         {
             _changeWatcher.SetParent(GetTarget());

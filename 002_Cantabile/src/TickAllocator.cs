@@ -13,7 +13,7 @@ internal sealed class TickAllocator
 	/// <returns>The reserved tick</returns>
 	public uint ReserveTicks(int fixedAfterThis, int fromMostRecent)
 	{
-		var now = Clock.Now();
+		var now = Clock.GetTickCount();
 		// Zero means nothing reserved since construction or Reset, so the clock value is taken.
 		if (_offset == 0 || now > _offset)
 			_offset = now;
