@@ -591,5 +591,3 @@ public sealed class OptionPicker : LinearLayout, IOptionBound
 		}
 	}
 }
-	}
-}

@@ -68,6 +68,13 @@ public sealed partial class MidiEventSender : RegisteredListItem, IHandleSource
         }
     }
 
+    // Send raw bytes: SysEx as it stands, else the status and up to two data bytes
+    public void SendMessage(byte[] data) => SendMessage(FromBytes(data));
+
+    public void SendMessageAtTime(byte[] data, long sampleOffset) => SendMessageAtTime(FromBytes(data), sampleOffset);
+
+    static MidiMessage FromBytes(byte[] d) => d[0] == 0xF0 ? MidiMessage.CreateSysEx(d, 0) : new MidiMessage(0, d[0], d.Length > 1 ? d[1] : (byte)0, d.Length > 2 ? d[2] : (byte)0);
+
     public int GetQueuedCount() => (int)InvokeNative(9);
 
     // Implementation

@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Runtime.InteropServices;
 
 /// <summary>
@@ -52,6 +53,16 @@ internal sealed class NativeObject : RegisteredListItem, IHandleSource
 	public int GetFlags()
 	{
 		return (int)InvokeNative(3);
+	}
+
+	// Takes the queued events out one at a time until the native side has none left
+	public unsafe List<TimedEvent> DrainEvents()
+	{
+		var events = new List<TimedEvent>();
+		NativeRecord record;
+		while (InvokeNative(2, (nint)(&record)) != IntPtr.Zero)
+			events.Add(new TimedEvent(record.id, MidiMessage.FromNative(ref record.payload)));
+		return events;
 	}
 
 	public int GetLength()

@@ -12,6 +12,14 @@ sealed class PluginSlot
     RegisteredListItem _item;
     readonly string _name;
 
+    public PluginSlot(PerformanceSession session, string name, Func<SlotBinding, RegisteredListItem> createItem, Action<RegisteredListItem> releaseItem)
+    {
+        _session = session;
+        _name = name;
+        _createItem = createItem;
+        _releaseItem = releaseItem;
+    }
+
     public string GetName()
     {
         return _name;

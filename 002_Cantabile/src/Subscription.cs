@@ -5,6 +5,13 @@ internal sealed class Subscription
     readonly string _shortcutId;
     readonly IHandleSource _handler;
 
+    public Subscription(PerformanceSession manager, string shortcutId, IHandleSource handler)
+    {
+        _manager = manager;
+        _shortcutId = shortcutId;
+        _handler = handler;
+    }
+
     public string GetKey()
     {
         return _shortcutId;

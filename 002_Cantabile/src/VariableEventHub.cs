@@ -19,7 +19,7 @@ sealed class VariableEventHub
             var name = VariableName(i);
             var store = new MidiEventSender();
             store.SetName(name);
-            _variables.Add(name, new VariableSlot(new Subscription(session, name, name, store), store));
+            _variables.Add(name, new VariableSlot(new Subscription(session, name, store), store));
         }
 
         for (int i = 1; i <= eventCount; i++)
@@ -29,7 +29,7 @@ sealed class VariableEventHub
             target.SetName(name);
             // The handler binds the shared target to whatever owner loads it and clears the owner
             // on release, so each event name reuses one target object.
-            var handler = new PluginSlot(session, name, name,
+            var handler = new PluginSlot(session, name,
                 binding =>
                 {
                     target.SetOwner(binding);
@@ -40,8 +40,8 @@ sealed class VariableEventHub
         }
 
         // Subscribing last ensures all slots exist before the first load callback iterates them.
-        session.Loaded.Subscribe(OnLoaded, 0);
-        session.Unloaded.Subscribe(OnUnloaded, 0);
+        session.PortsActivated.AddAction(OnLoaded, 0);
+        session.PortsDeactivated.AddAction(OnUnloaded, 0);
     }
 
     public static string FormatNameList(IEnumerable<string> allNames, IEnumerable<string> availableNames)

@@ -163,7 +163,7 @@ static void freeObject(Object *o)
 /* ---------------------------------------------------------------- kinds with a behaviour of their own */
 
 /* Numbers of NativeFunction (002_Cantabile/src/NativeFunction.cs) and the transport's bare 54. */
-enum { F_DRIVER = -1, F_CLOCK = 1, F_CURVEMAPPING = 7, F_HOST = 9, F_METRONOME = 29, F_CLIP = 38, F_PROXY = 52, F_TRANSPORT = 54 };
+enum { F_DRIVER = -1, F_CLOCK = 1, F_CURVEMAPPING = 7, F_HOST = 9, F_METRONOME = 29, F_CLIP = 38, F_PROXY = 52, F_TRANSPORT = 54, F_EVENTSINK = 71 };
 
 /* The stand-in driver reports itself active and selectable (DeviceFlags). */
 #define DRIVER_FLAGS (1 | 4)
@@ -313,6 +313,8 @@ static int behaviour(Object *o, int prop, int hasValue, intptr_t value, intptr_t
         case 9: if (!value) return 1; ((void (*)(void))value)(); *result = 1; return 1;  /* post: runs at once */
         }
         return 0;
+    case F_EVENTSINK:
+        return prop == 2;                                                   /* take next event: none routed in */
     case F_TRANSPORT:
         switch (prop) {
         case 1: *result = o->state; return 1;                               /* is playing */
