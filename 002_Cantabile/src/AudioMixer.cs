@@ -20,20 +20,20 @@ public sealed class AudioMixer : TransportClip {
         /// Binds the new native object to its mixer, then its index.
         /// </summary>
         internal MidiChannel(AudioMixer mixer, int index) : base(NativeInterop.Interop_Construct((NativeFunction)39, 0)) {
-            Call(0, mixer.GetManagedReference());
-            Call(1, index);
+            InvokeNative(0, mixer);
+            InvokeNative(1, index);
         }
         #region nonvirt
         public string GetName() {
-            return DirectGetterString(2, 0);
+            return GetStringValue(2, 0);
         }
 
         public string GetLabel() {
-            return DirectGetterString(3, 0);
+            return GetStringValue(3, 0);
         }
 
         public bool HasHandle() {
-            return !(Call(4) == System.IntPtr.Zero);
+            return !(InvokeNative(4) == System.IntPtr.Zero);
         }
         #endregion
     }
@@ -43,19 +43,19 @@ public sealed class AudioMixer : TransportClip {
     public AudioMixer(string name) : base(NativeInterop.Interop_Construct((NativeFunction)38, System.IntPtr.Zero), name) {
         // The channel list is built once from the native count and never refreshed; a count of
         // zero gives an empty list.
-        this.sections = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, (int) Call(0)), CreateChannel)).AsReadOnly();
+        this.sections = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, (int) InvokeNative(0)), CreateChannel)).AsReadOnly();
     }
 
     public AudioMixer(byte[] data) : base(NativeInterop.Interop_Construct((NativeFunction)38, System.IntPtr.Zero)) {
         try {
-            CallP(2, data);
+            SetByteArray(2, data);
         } catch {
             // Releases the native object before rethrowing, because the caller never receives this
             // instance to dispose of it.
             Dispose();
             throw;
         }
-        this.sections = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, (int) Call(0)), index => new AudioMixer.MidiChannel(this, index))).AsReadOnly();
+        this.sections = System.Linq.Enumerable.ToList(System.Linq.Enumerable.Select(System.Linq.Enumerable.Range(0, (int) InvokeNative(0)), index => new AudioMixer.MidiChannel(this, index))).AsReadOnly();
     }
 
     #endregion
@@ -69,7 +69,7 @@ public sealed class AudioMixer : TransportClip {
     }
     
     public void SetEnabled(bool value) {
-        Call(1, this.enabled = value);
+        InvokeNative(1, this.enabled = value);
     }
     
     public System.Collections.ObjectModel.ReadOnlyCollection<AudioMixer.MidiChannel> GetSections() {
