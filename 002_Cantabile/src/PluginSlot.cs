@@ -12,6 +12,14 @@ sealed class PluginSlot
     RegisteredListItem _item;
     readonly string _name;
 
+    public PluginSlot(PerformanceSession session, string name, Func<SlotBinding, RegisteredListItem> createItem, Action<RegisteredListItem> releaseItem)
+    {
+        _session = session;
+        _name = name;
+        _createItem = createItem;
+        _releaseItem = releaseItem;
+    }
+
     public string GetName()
     {
         return _name;
@@ -25,7 +33,7 @@ sealed class PluginSlot
     public void Load()
     {
         // When no binding has that name the slot stays unloaded and no item is created.
-        _binding = _session.FindBinding(GetName());
+        _binding = _session.FindAudioOutputDeviceByName(GetName());
         if (_binding != null)
         {
             _item = _createItem(_binding);

@@ -5,6 +5,13 @@ internal sealed class Subscription
     readonly string _shortcutId;
     readonly IHandleSource _handler;
 
+    public Subscription(PerformanceSession manager, string shortcutId, IHandleSource handler)
+    {
+        _manager = manager;
+        _shortcutId = shortcutId;
+        _handler = handler;
+    }
+
     public string GetKey()
     {
         return _shortcutId;
@@ -26,7 +33,7 @@ internal sealed class Subscription
     /// </summary>
     public void Attach()
     {
-        _changeWatcher = _manager.WatchVariables(GetKey());
+        _changeWatcher = _manager.FindAudioInputDeviceByName(GetKey());
         if (_changeWatcher != null)
         {
             _changeWatcher.SetParent(GetTarget());
