@@ -9,7 +9,7 @@ using Topten.GuiKit;
 static class CallbackDeferral
 {
     static int s_suspendCount;
-    static Dictionary<PluginHost, PluginReloadReason> s_pending = new Dictionary<PluginHost, PluginReloadReason>();
+    static Dictionary<PluginHost, PluginInstance> s_pending = new Dictionary<PluginHost, PluginInstance>();
 
     public static bool IsSuspended()
     {
@@ -42,7 +42,7 @@ static class CallbackDeferral
         }
     }
 
-    internal static void Defer(PluginHost host, PluginReloadReason reason)
+    internal static void Defer(PluginHost host, PluginInstance reason)
     {
         // TryAdd keeps the first reason per host; later reasons for the same host while suspended
         // are dropped.

@@ -2385,6 +2385,11 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		private Dictionary<EmptyDataProvider, OutputPortBinding> outputBindings;
 		private MainSink mainRoute;
 
+		public ProcessorSession(PluginHost owner)
+		{
+			this.owner = owner;
+		}
+
 		public override RoutableObject CreateContext()
 		{
 			return owner;
