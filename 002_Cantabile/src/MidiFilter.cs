@@ -8,7 +8,7 @@ using Topten.JsonKit;
 /// the managed list of items is mirrored into it, and each item links itself to this filter and
 /// reports its setting changes here.
 /// </summary>
-public sealed class MidiFilter : NativeHandleObject, IHandleSource
+public sealed class MidiFilter : NativeHandleObject, IHandleSource, IWindowHandleHolder
 {
     const NativeFunction FilterFunction = (NativeFunction)51;
 
@@ -98,7 +98,7 @@ public sealed class MidiFilter : NativeHandleObject, IHandleSource
         _editorTag = tag;
     }
 
-    nint IHandleSource.GetHandle2() => InvokeNative(0);
+    public nint GetHandle2() => InvokeNative(0);
 
     void OnItemAdded(int index, FilterItemBase item)
     {
