@@ -423,15 +423,15 @@ public sealed class MediaPlayerRack :
         // master transport. Any other mode is attached to the host's master transport.
         if (_syncMode == MediaPlayerSyncMode.Normal)
         {
-            if (editor.GetTransport() == null || editor.GetTransport() == AppHost.GetInstance().GetMasterTransport())
+            if (editor.GetTransport() == null || editor.GetTransport() == AppHost.GetInstance().GetTransport())
             {
                 editor.SetTransport(new TransportController(), true);
                 return;
             }
         }
-        else if (editor.GetTransport() != AppHost.GetInstance().GetMasterTransport())
+        else if (editor.GetTransport() != AppHost.GetInstance().GetTransport())
         {
-            editor.SetTransport(AppHost.GetInstance().GetMasterTransport(), false);
+            editor.SetTransport(AppHost.GetInstance().GetTransport(), false);
         }
     }
 
