@@ -181,8 +181,8 @@ public sealed partial class RecordingSet
         _settings.SetRecordPorts(RecordPorts.ToArray());
         _settings.SetAutoRecordPorts(AutoRecordPorts);
         _settings.SetAutoRecordArmed(EnableAutoRecord);
-        _settings.RecordingCommit.Notifying(OnRecordingCommit, 0);
-        _settings.RecordingFinished.Notifying(OnRecordingFinished, 0);
+        _settings.RecordingStarted.AddAction(OnRecordingCommit, 0);
+        _settings.RecordingStopped.AddHandler(OnRecordingFinished, 0);
         _settings.FlushStagedRecordingItem.Notifying(OnFlushStagedRecordingItem, 0);
     }
 
@@ -192,8 +192,8 @@ public sealed partial class RecordingSet
         // attached.
         _settings?.StopIfRecording();
         _settings.SetOutputPath(null);
-        _settings.RecordingCommit.RemoveNotifying(OnRecordingCommit);
-        _settings.RecordingFinished.RemoveNotifying(OnRecordingFinished);
+        _settings.RecordingStarted.RemoveAction(OnRecordingCommit);
+        _settings.RecordingStopped.RemoveHandler(OnRecordingFinished);
         _settings.FlushStagedRecordingItem.RemoveNotifying(OnFlushStagedRecordingItem);
         _settings = null;
 

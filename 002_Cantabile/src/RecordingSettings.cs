@@ -199,6 +199,12 @@ public sealed partial class RecordingSettings
         UpdateRecordingState();
     }
 
+    // The record buttons and bindings read the recorder's state again on StateChanged.
+    void UpdateRecordingState()
+    {
+        StateChanged.Invoke();
+    }
+
     void OnRecorderChanged()
     {
         UpdateRecordingState();
