@@ -63,7 +63,7 @@ public sealed partial class RecordingSettings
         // The same decoded name is used for the recorder and, translated, as the profiler label.
         m_callsite = new ProfilerReader.CallsiteInfo(Localizer.Translate(StringDecoder.GetString(1410047490), null), 100);
         ProfilerReader.RegisterSession(m_recorder.GetHandle3(), m_callsite);
-        m_recorder.SetInputDevice(host.GetInputDevice());
+        m_recorder.SetInputDevice(host.GetTransport());
         m_recorder.AddStartedHandler(OnRecordingStarted);
         m_recorder.AddStoppedHandler(OnRecordingStopped);
         m_recorder.AddChangedHandler(OnRecorderChanged);
