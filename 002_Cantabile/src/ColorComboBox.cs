@@ -8,18 +8,18 @@ class ColorComboBox : ComboBox<BasicColor>
 {
     public ColorComboBox()
     {
-        Items.AddRange(Enumerable.Range(0, ColorScheme.ColorNames.Length).Select(x => (BasicColor)x));
+        Items.AddRange(Enumerable.Range(0, ColorScheme.names.Length).Select(x => (BasicColor)x));
         Width = 140;
     }
 
     /// <summary>
-    /// Auto is not an index into ColorNames, so it must be handled before the array lookup.
+    /// Auto is not an index into ColorScheme.names, so it must be handled before the array lookup.
     /// </summary>
     protected override string OnFormatItem(BasicColor item)
     {
         if (item == BasicColor.Auto)
             return _autoText;
-        return ColorScheme.ColorNames[(int)item];
+        return ColorScheme.names[(int)item];
     }
 
     public string GetAutoLabel()
@@ -42,14 +42,14 @@ class ColorComboBox : ComboBox<BasicColor>
         // If null, don't include an auto entry
         if (_autoText == null)
         {
-            Items.AddRange(Enumerable.Range(0, ColorScheme.ColorNames.Length).Select(x => (BasicColor)x));
+            Items.AddRange(Enumerable.Range(0, ColorScheme.names.Length).Select(x => (BasicColor)x));
             return;
 
         }
 
         // Add in auto text
 
-        Items.AddRange(Enumerable.Range(-1, ColorScheme.ColorNames.Length + 1).Select(x => (BasicColor)x));
+        Items.AddRange(Enumerable.Range(-1, ColorScheme.names.Length + 1).Select(x => (BasicColor)x));
     }
 
     string _autoText = TextIDs.T0G_AUTO.ManagedText();

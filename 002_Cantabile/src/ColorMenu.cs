@@ -14,6 +14,15 @@ public sealed class ColorMenu : Menu
 
 	public Action SelectionChanged;
 
+	/// <summary>
+	/// With hasAuto the items start at Auto (-1), which alone takes autoTitle.
+	/// </summary>
+	public ColorMenu(IColored target, string title, bool hasAuto, string autoTitle) : base(title ?? Localizer.Translate("Set C&olor", null))
+	{
+		SetTarget(target);
+		InitItems = Enumerable.Range(hasAuto ? -1 : 0, ColorScheme.names.Length + (hasAuto ? 1 : 0)).Select(x => (BasicColor)x).Select(x => new ColorMenuItem(x, x == BasicColor.Auto ? autoTitle : null));
+	}
+
 	public IColored GetTarget()
 	{
 		return _target;
@@ -24,7 +33,7 @@ public sealed class ColorMenu : Menu
 		_target = target;
 	}
 
-	protected override void OnContainedItemClicked(MenuItem item)
+	protected internal override void OnContainedItemClicked(MenuItem item)
 	{
 		// Assumes a target is set and the clicked item is a ColorMenuItem; items are disabled when
 		// there is no target, so a click should not reach here without one.
@@ -32,7 +41,7 @@ public sealed class ColorMenu : Menu
 		SelectionChanged?.Invoke();
 	}
 
-	protected override void OnMenuOpening()
+	protected internal override void OnMenuOpening()
 	{
 		base.OnMenuOpening();
 		foreach (var i in Items.OfType<ColorMenuItem>())
@@ -54,7 +63,7 @@ public sealed class ColorMenu : Menu
 	{
 		BasicColor _color;
 
-		public ColorMenuItem(BasicColor color, string optionalCaption) : base(optionalCaption ?? ColorScheme.ColorNames[(int)color], null)
+		public ColorMenuItem(BasicColor color, string optionalCaption) : base(optionalCaption ?? ColorScheme.names[(int)color], null)
 		{
 			SetColor(color);
 		}

@@ -29,8 +29,8 @@ public sealed partial class DiagramView
     public DiagramView(RackDocument diagram) : base(Orientation.Vertical)
     {
         _viewCache = new Dictionary<Type, View>();
-        Width = LayoutParam.Fill;
-        Height = LayoutParam.Fill;
+        Width = AutoSize.FillParent;
+        Height = AutoSize.FillParent;
 
         // Order in this array is the layout order: link panel, scrolling rack view, then the
         // column header.
@@ -43,16 +43,16 @@ public sealed partial class DiagramView
         views[0] = linkPanel;
 
         var rackView = new RackView();
-        rackView.SetOwner(this);
-        rackView.SetPointerLockHandler(() => MainWindow2.Instance.TryReleasePointerLock());
+        rackView.SetEditController(this);
+        rackView.SetInputFilter(() => MainWindow2.Instance.TryReleasePointerLock());
         // Must be set before SetDiagram at the end of the constructor, which reads the content
         // view.
         SetContentView(rackView);
 
         var scrollView = new ScrollView();
         scrollView.ContentView = rackView;
-        scrollView.Width = LayoutParam.Fill;
-        scrollView.Height = LayoutParam.Fill;
+        scrollView.Width = AutoSize.FillParent;
+        scrollView.Height = AutoSize.FillParent;
         scrollView.EnableZoom = true;
         scrollView.MousePanKey = 16;
         // Zoom is limited to between 20% and 200%.
@@ -68,26 +68,26 @@ public sealed partial class DiagramView
         _cmd = new CommandDispatcher(this);
         _cmd.AddTarget(new EditCommands(this));
 
-        SetDiagram(diagram);
+        SetDocument(diagram);
     }
 
     protected override void OnRetireView()
     {
         // Detaching with null releases the current wiring controller's hold on the document when
         // the view is retired.
-        SetDiagram(null);
+        SetDocument(null);
     }
 
     public void AddConnectionView(RoutableObject2 connection)
     {
-        GetContentView().Select(GetPresenter().TryGetConnectionView(connection));
-        GetContentView().ScrollToSelection();
+        GetContentView().SelectSingle(GetPresenter().TryGetConnectionView(connection));
+        GetContentView().EnsureSelectionVisible();
     }
 
     public void AddObjectView(RoutableObject obj)
     {
-        GetContentView().Select(GetPresenter().GetRoutableView(obj));
-        GetContentView().ScrollToSelection();
+        GetContentView().SelectSingle(GetPresenter().GetRoutableView(obj));
+        GetContentView().EnsureSelectionVisible();
     }
 
     /// <summary>
@@ -121,12 +121,17 @@ public sealed partial class DiagramView
         return StringDecoder.GetString(1410053152);
     }
 
-    public RackDocument GetDiagram()
+    public RackDocument GetDocument()
     {
         return _diagram;
     }
 
-    public void SetDiagram(RackDocument diagram)
+    public RackDocument GetModel()
+    {
+        return _diagram;
+    }
+
+    public void SetDocument(RackDocument diagram)
     {
         // Same document: skip the reset of scale and controller.
         if (ReferenceEquals(_diagram, diagram))
@@ -149,8 +154,8 @@ public sealed partial class DiagramView
 
         if (_diagram != null)
         {
-            GetContentView().SetShowPorts(_diagram.GetShowPorts());
-            GetContentView().ArrangeItems(true);
+            GetContentView().SetShowAllPorts(_diagram.GetShowPorts());
+            GetContentView().Relayout(true);
         }
 
         UpdateView();
@@ -165,7 +170,7 @@ public sealed partial class DiagramView
     /// <summary>
     /// Returns null both when nothing is selected and when more than one item is selected.
     /// </summary>
-    public object GetSingleSelection()
+    public object GetSingleSelectedItem()
     {
         var selection = GetSelectedObjects();
         // Count enumerates the whole selection; First then enumerates it again.
@@ -181,7 +186,7 @@ public sealed partial class DiagramView
 
     object IBooleanState.GetState()
     {
-        return GetSingleSelection();
+        return GetSingleSelectedItem();
     }
 
     public RackWiringController GetPresenter()
@@ -201,7 +206,7 @@ public sealed partial class DiagramView
             return _cmd;
 
         // Without a single selection no object-specific target is returned.
-        if (GetSingleSelection() is RoutableObject obj)
+        if (GetSingleSelectedItem() is RoutableObject obj)
         {
             switch (obj.GetObjectKind())
             {
@@ -222,7 +227,7 @@ public sealed partial class DiagramView
             }
         }
 
-        if (GetSingleSelection() is RoutableObject2 connection)
+        if (GetSingleSelectedItem() is RoutableObject2 connection)
         {
             return new MidiRouteCommands(GetSplitRackView, connection);
         }
@@ -238,7 +243,7 @@ public sealed partial class DiagramView
         if (dispatcher != null)
         {
             object port = null;
-            var hovered = GetContentView().GetHoveredItem();
+            var hovered = GetContentView().GetHoveredPort();
             if (hovered != null)
             {
                 // Passes the port under the pointer so the menu can offer actions for that port.
@@ -246,7 +251,7 @@ public sealed partial class DiagramView
             }
             // Keyboard-invoked menus have no position and fall back to a fixed offset near the
             // top-left.
-            TrackPopupMenu(dispatcher.BuildContextMenu(true, port), pos.HasValue ? pos.Value : new Vector(10, 10), kind);
+            TrackPopupMenu(dispatcher.CreateMenu(true, port), pos.HasValue ? pos.Value : new Vector(10, 10), kind);
             return;
         }
 
@@ -304,7 +309,7 @@ public sealed partial class DiagramView
         var menuPos = pos.HasValue ? pos.Value : new Vector(5, 5);
         m.ContainedItemClicked = (item) =>
         {
-            MainWindow2.Instance.GetMainCommandTarget().ExecuteCommand(item.Id, RoutableObjectView.ToDiagramPosition(_diagram, menuPos));
+            MainWindow2.Instance.GetMainCommandTarget().ExecuteCommand(item.Id, RoutableObjectView.FromWiringPosition(_diagram, menuPos));
         };
 
         TrackPopupMenu(m, menuPos, kind);
@@ -313,7 +318,7 @@ public sealed partial class DiagramView
     [Command("diagram|edit.autoArrange")]
     void OnAutoArrange()
     {
-        GetContentView().ArrangeItems(false);
+        GetContentView().Relayout(false);
     }
 
     [Command("diagram|view.toggleExpandObjectPorts")]
@@ -322,7 +327,7 @@ public sealed partial class DiagramView
         // The flag is stored in the document, so it stays with the diagram, and the view is then
         // updated to match it.
         _diagram.SetShowPorts(!_diagram.GetShowPorts());
-        GetContentView().SetShowPorts(_diagram.GetShowPorts());
+        GetContentView().SetShowAllPorts(_diagram.GetShowPorts());
     }
 
     [CommandState("diagram|view.toggleExpandObjectPorts")]
@@ -347,14 +352,14 @@ public sealed partial class DiagramView
     {
         // Uses the pointer when the view knows it, otherwise the centre of the given rectangle.
         ValueRange position;
-        if (GetContentView().HasPointerPosition())
+        if (GetContentView().GetIsBlankSlate())
         {
-            var pointer = GetContentView().GetPointerPosition();
-            position = RoutableObjectView.ToDiagramPosition(_diagram, pointer);
+            var pointer = GetContentView().GetNewNodePosition();
+            position = RoutableObjectView.FromWiringPosition(_diagram, pointer);
         }
         else
         {
-            position = RoutableObjectView.ToDiagramPosition(_diagram, rect.Center);
+            position = RoutableObjectView.FromWiringPosition(_diagram, rect.Center);
         }
         PagesMenuView.BuildPageCommands(_diagram, position).Track(GetContentView(), rect, Gravity.Right);
     }
@@ -381,6 +386,71 @@ public sealed partial class DiagramView
     {
         base.OnHostAttached();
         UpdateView();
+    }
+
+    /// <summary>
+    /// Shows, under the diagram, the row of the single selected object or route (the same rows as
+    /// the routing list), or a note when nothing or several things are selected. Skipped while the
+    /// view is not hosted; OnHostAttached runs it again.
+    /// </summary>
+    void UpdateView()
+    {
+        _columnHeader.ContentView = null;
+
+        if (!IsHostAttached)
+            return;
+
+        SuperviewOfType<SplitRackView>()?.UpdateActivePluginEditor();
+
+        var selection = GetSelectedObjects().ToList();
+        if (selection.Count != 1)
+        {
+            if (_placeholderText == null)
+            {
+                _placeholderText = new TextView()
+                {
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.FillParent,
+                    Gravity = Gravity.Center,
+                };
+            }
+            _placeholderText.Text = Localizer.Translate(selection.Count == 0 ? "(no selection)" : "(multiple selection)", null);
+            _columnHeader.ContentView = _placeholderText;
+            return;
+        }
+
+        switch (selection[0])
+        {
+            case PluginHost plugin:
+                var pluginRow = GetCachedView<TrackView>();
+                pluginRow.BindModel(plugin);
+                _columnHeader.ContentView = pluginRow;
+                break;
+
+            case MediaPlayerRack mediaPlayer:
+                var mediaPlayerRow = GetCachedView<TrackInspectorView>();
+                mediaPlayerRow.BindTrack(mediaPlayer);
+                _columnHeader.ContentView = mediaPlayerRow;
+                break;
+
+            case RackHost2 rack:
+                var rackRow = GetCachedView<SongPanelView>();
+                rackRow.SetViewModel(rack);
+                _columnHeader.ContentView = rackRow;
+                break;
+
+            case OutputPorts outputPorts:
+                var outputRow = GetCachedView<ItemEditorView>();
+                outputRow.Bind(outputPorts);
+                _columnHeader.ContentView = outputRow;
+                break;
+
+            case RoutableObject2 route:
+                var routeRow = GetCachedView<TrackInspectorView2>();
+                routeRow.BindTrack(route);
+                _columnHeader.ContentView = routeRow;
+                break;
+        }
     }
 
     /// <summary>
@@ -427,13 +497,13 @@ public sealed partial class DiagramView
     [Command("edit.followRouteForward")]
     void OnFollowRouteForward()
     {
-        AddItemView(ItemResolver.ResolveValue(GetSingleSelection()));
+        AddItemView(ItemResolver.ResolveValue(GetSingleSelectedItem()));
     }
 
     [Command("edit.followRouteReverse")]
     void OnFollowRouteReverse()
     {
-        AddItemView(ItemResolver.PickItem(GetSingleSelection()));
+        AddItemView(ItemResolver.PickItem(GetSingleSelectedItem()));
     }
 
     void ISurfaceController.BeginPaint()
@@ -481,29 +551,28 @@ public sealed partial class DiagramView
             route = new AudioRouteObject();
         }
 
-        route.SetSourcePort(source.Source.GetPortId(source.Index));
-        route.SetTarget(targetObject.GetObjectKind(), targetObject.GetTargetName(), target.Source.GetCategory(target.Index));
+        route.SetSourcePort(source.Source.GetSecondaryCategory(source.Index));
+        route.SetTarget(targetObject.GetObjectKind(), targetObject.GetName(), target.Source.GetCategory(target.Index));
         // -1 passes the insertion position to AddWire without a specific index.
         sourceObject.GetDocument().AddWire(sourceObject, route, -1);
     }
 
     /// <summary>
-    /// Moves the target end of an existing wire to another port.
+    /// Moves the source end of an existing wire to another output port.
     /// </summary>
     bool ISurfaceController.HitTest(LinkConfig link, ItemReference target)
     {
         var route = (RoutableObject2)GetPresenter().GetViewValue(link);
         var targetObject = (RoutableObject)GetPresenter().GetViewValue(target.Source);
-        string port = target.Source.GetPortId(target.Index);
+        string port = target.Source.GetSecondaryCategory(target.Index);
         route.GetRoute().GetDocument().ReassignWire(route, targetObject, port);
         return true;
     }
 
     /// <summary>
-    /// Moves the source end of an existing wire; it uses the category lookup where HitTest uses the
-    /// port id.
+    /// Moves the target end of an existing wire to another input port.
     /// </summary>
-    bool ISurfaceController.ReconnectSource(LinkConfig link, ItemReference target)
+    bool ISurfaceController.HitTestEnd(LinkConfig link, ItemReference target)
     {
         var route = (RoutableObject2)GetPresenter().GetViewValue(link);
         var targetObject = (RoutableObject)GetPresenter().GetViewValue(target.Source);

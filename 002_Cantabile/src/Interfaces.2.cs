@@ -114,7 +114,7 @@ public interface ISurfaceController
     bool Intersects(ItemReference first, ItemReference second);
     void Translate(ItemReference from, ItemReference to);
     bool HitTest(LinkConfig config, ItemReference item);
-    bool Contains(LinkConfig config, ItemReference item);
+    bool HitTestEnd(LinkConfig config, ItemReference item);
     void Clip(Rectangle rect);
 }
 
@@ -124,4 +124,26 @@ public interface IDocumentRef
     string GetName();
     bool IsModified();
     bool IsActive();
+}
+
+/// <summary>
+/// A view of a rack's objects and routes (the wiring diagram or the routing list) that selects
+/// the object or route it is given.
+/// </summary>
+public interface IRackItemHost
+{
+    RackDocument GetModel();
+    IEnumerable<object> GetSelectedObjects();
+    object GetSingleSelectedItem();
+    void AddObjectView(RoutableObject obj);
+    void AddConnectionView(RoutableObject2 route);
+}
+
+/// <summary>
+/// A view that shows one rack document, handed to it by the view that hosts it.
+/// </summary>
+public interface IRackAware
+{
+    RackDocument GetDocument();
+    void SetDocument(RackDocument document);
 }

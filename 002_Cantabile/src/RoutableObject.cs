@@ -215,6 +215,34 @@ public abstract class RoutableObject : IJsonWriting
         return _wires.Concat(GetDependentWires());
     }
 
+    /// <summary>
+    /// True when this object, or an object its routes lead to (through any number of routes),
+    /// is target; the route passed as except is not followed.
+    /// </summary>
+    public bool DependsOn(RoutableObject target, RoutableObject2 except)
+    {
+        var seen = new HashSet<RoutableObject>();
+        var pending = new Stack<RoutableObject>();
+        pending.Push(this);
+        while (pending.Count > 0)
+        {
+            var obj = pending.Pop();
+            if (obj == target)
+                return true;
+            if (!seen.Add(obj) || obj.GetDocument() == null)
+                continue;
+            foreach (var route in obj.GetWires())
+            {
+                if (route == except)
+                    continue;
+                var next = obj.GetDocument().FindObject(route.GetTargetKind(), route.GetTargetName());
+                if (next != null)
+                    pending.Push(next);
+            }
+        }
+        return false;
+    }
+
     public IEnumerable<RoutableObject2> GetDependentWires()
     {
         if (_host == null)

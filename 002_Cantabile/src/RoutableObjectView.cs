@@ -223,6 +223,17 @@ public sealed class RoutableObjectView : ItemSource
         return StringDecoder.GetString(1409916307);
     }
 
+    /// <summary>
+    /// The object's port behind an input (isInput) or output row: the MIDI rows come first, then
+    /// the audio rows.
+    /// </summary>
+    public IAudioDevice GetPort(bool isInput, int i)
+    {
+        if (isInput)
+            return _portProvider.FindPort(true, i < _inputs.Length, GetCategory(i));
+        return _portProvider.FindPort(false, i < _outputs.Length, GetSecondaryCategory(i));
+    }
+
     private int GetRowCount()
     {
         // For an input port provider the rows are its outputs (secondary ports); for every other

@@ -308,3 +308,18 @@ internal static class Compatibility
     public static readonly string[] S__N69 = ResourceString.Placeholders("Compatibility.S__N69", 5);
     public static readonly string[] S__N70 = ResourceString.Placeholders("Compatibility.S__N70", 20);
 }
+
+// The text ids some dialogs read through TextIDs.X.ManagedText(): the same stand-in, each id gives a
+// placeholder made from its own name.
+internal enum TextIDs
+{
+    T0G_ADD_NEW_PRESET, T0G_AUTO, T0G_CC, T0G_EDIT_PRESET, T0G_INCLUDE_WINDOW_PLACEMENT, T0G_MIDI_CHANNEL, T0G_NOTE, T0G_NOTE_OR_CC, T0G_OFF, T0G_PRESET_MUST_HAVE_A_NAME, T0G_PRESET_NAME, T0G_PRESET_PROGRAM, T0G_PRESET_PROGRAM_CHANGE, T0G_REPLACE, T0G_REPLACE_NAME_REQUIRED, T0G_REPLACE_NO_SUITABLE_MATCH_FOUND, T0G_REPLACE_WITH
+}
+
+internal static class TextIDsExtensions
+{
+    public static string ManagedText(this TextIDs id)
+    {
+        return ResourceString.Placeholder("TextIDs." + id);
+    }
+}
