@@ -45,7 +45,7 @@ sealed class ContextMenuProvider : CommandTarget
             {
                 menu.Items.Add(new MenuItem(Localizer.Translate(StringDecoder.GetString(1410002563), null), (string)null)
                 {
-                    Clicked = item => ApplicationView.ShowItem(target as ISearchable),
+                    Clicked = item => ApplicationView.ShowForSource(target as ISearchable),
                 });
             }
         }
@@ -69,7 +69,7 @@ sealed class ContextMenuProvider : CommandTarget
                 new MenuSeparator(),
                 new ListMenu<ISearchable>(Localizer.Translate(StringDecoder.GetString(1409999121), null), Localizer.Translate(StringDecoder.GetString(1409999141), null), _context)
                 {
-                    ItemClicked = item => ApplicationView.ShowItem(item),
+                    ItemClicked = item => ApplicationView.ShowForSource(item),
                     KeepEvenIfEmpty = true,
                     AllowFiltering = true,
                 },

@@ -37,15 +37,15 @@ public sealed class EditCommands
     void OnResetAllRacks(string commandId)
     {
         // Both command ids land here; any id other than the set-reset one clears the flag.
-        bool flag = commandId == Cantabile.Strings.CommandId.state_allRacksSetReset;
-        _app.GetModel().SetAllRacksResettable(flag);
+        bool flag = commandId == Strings.CommandId.state_allRacksSetReset;
+        _app.GetModel().SetEmbeddedRacksActive(flag);
     }
 
     public IEnumerable<object> GetSelectableItems()
     {
         // Only plugin hosts, routes, media players and rack hosts can be deleted; anything else
         // selected is ignored.
-        return _app.GetSelection().Where(x => x is PluginHost || x is RoutableObject2 || x is MediaPlayerRack || x is RackHost2);
+        return _app.GetSelectedObjects().Where(x => x is PluginHost || x is RoutableObject2 || x is MediaPlayerRack || x is RackHost2);
     }
 
     // We can only process a relevent object selection if it contains
@@ -55,8 +55,8 @@ public sealed class EditCommands
     {
         // Racks and routes are copied separately. A route is dropped when its owning rack is also
         // selected, since copying the rack carries it along.
-        var relevant = _app.GetSelection().Where(x => x is PluginHost || x is MediaPlayerRack || x is RackHost2).ToList();
-        var racks    = _app.GetSelection().OfType<RoutableObject2>().ToList();
+        var relevant = _app.GetSelectedObjects().Where(x => x is PluginHost || x is MediaPlayerRack || x is RackHost2).ToList();
+        var racks    = _app.GetSelectedObjects().OfType<RoutableObject2>().ToList();
 
         if (relevant.Count == 0)
             return racks;
@@ -74,11 +74,11 @@ public sealed class EditCommands
 
     public bool CanPasteFromClipboard()
     {
-        if (DataBundle.QueryClipboardFormat(Cantabile.Strings.DataBundleFormats.RackItems))
+        if (DataBundle.QueryClipboardFormat(Strings.DataBundleFormats.RackItems))
             return true;
         // A route list only counts as pasteable when there is a rack to receive it, so the paste
         // state stays in step with what OnPaste can do.
-        if (DataBundle.QueryClipboardFormat(Cantabile.Strings.DataBundleFormats.ConnectorList))
+        if (DataBundle.QueryClipboardFormat(Strings.DataBundleFormats.ConnectorList))
         {
             if (TryGetPasteTarget(out var _, out int _))
                 return true;
@@ -102,7 +102,7 @@ public sealed class EditCommands
         }
         else
         {
-            return _app.GetModel().GetRacks().Count;
+            return _app.GetModel().GetObjects().Count;
         }
     }
 
@@ -120,7 +120,7 @@ public sealed class EditCommands
         }
         else
         {
-            return _app.GetModel().GetRacks().Count;
+            return _app.GetModel().GetObjects().Count;
         }
     }
 
@@ -193,7 +193,7 @@ public sealed class EditCommands
         // clipboard format is written.
         if (rackItems.Count > 0)
         {
-            ProjectData data = _app.GetModel().Save(rackItems, false);
+            ProjectData data = _app.GetModel().CopyObjects(rackItems, false);
             DataBundle bundle = new DataBundle();
             bundle.Add(Strings.DataBundleFormats.RackItems, Json.Format(data));
             bundle.SetClipboard();
@@ -224,20 +224,20 @@ public sealed class EditCommands
     {
         foreach (var i in items.objects)
         {
-            // Pasted racks and their routes are reset to the normal rack position, whatever
-            // position they were copied from.
-            i.rackPosition = RoutableObject.RackPosition.Normal;
+            // Pasted objects and their routes lose their unique ids, so they get new ones when
+            // they are added.
+            i.UniqueId = 0;
             foreach (var j in i.GetRoutes())
-                j.rackPosition = RoutableObject.RackPosition.Normal;
+                j.UniqueID = 0;
             if (i is RackHost2 rackPatch)
             {
-                if (rackPatch.GetPatchPlayer() != null)
+                if (rackPatch.GetRackFile() != null)
                 {
-                    // A patch rack may only be pasted during setlist maintenance, and only when no
-                    // existing item already uses that patch player.
-                    if (_app.GetModel().IsSetlistMaintenance())
+                    // A linked rack may only be pasted into a song, and only when the song does not
+                    // already reference that rack file.
+                    if (_app.GetModel().IsSong())
                     {
-                        if (_app.GetModel().FindItemForPlayer(rackPatch.GetPatchPlayer()) != null)
+                        if (_app.GetModel().FindItemForPlayer(rackPatch.GetRackFile()) != null)
                         {
                             MessageBox.Error(Localizer.Translate("ErrorCannotPasteCannotDuplicatePatch", null));
                             // Returning here cancels the whole paste, including racks checked
@@ -258,22 +258,21 @@ public sealed class EditCommands
 
         foreach (var rc in items.sourceRoutes)
         {
-            // Routes carried alongside the racks get the same position reset as the racks
-            // themselves.
-            rc.Route.rackPosition = RoutableObject.RackPosition.Normal;
+            // Routes carried alongside the objects lose their unique ids as well.
+            rc.Route.UniqueID = 0;
         }
 
         // Duplicates land after the selection and plain pastes at the first insert index.
-        _app.GetModel().Paste(items, offset ? GetLastInsertIndex() : GetFirstInsertIndex());
+        _app.GetModel().PasteObjects(items, offset ? GetLastInsertIndex() : GetFirstInsertIndex());
         MainWindow2.Instance.Activate();
     }
 
     void PasteConnectors(RoutableObject2[] items, RoutableObject rackItem, int posConnector)
     {
-        // Set the display configs on pasted rack items
+        // Pasted routes lose their unique ids
         foreach (var i in items)
         {
-            i.rackPosition = RoutableObject.RackPosition.Normal;
+            i.UniqueID = 0;
         }
 
         // Finally add the rack items
@@ -281,7 +280,7 @@ public sealed class EditCommands
         {
             // Routes are inserted one after another starting at posConnector. For example, three
             // routes pasted at position 2 take slots 2, 3 and 4 in clipboard order.
-            _app.GetModel().AddRoute(rackItem, item, posConnector++);
+            _app.GetModel().AddWire(rackItem, item, posConnector++);
         }
     }
 
@@ -317,7 +316,7 @@ public sealed class EditCommands
                 return;
 
             // All route insertions are grouped into a single undo step.
-            using (ObservableExtensions.Subscribe(_app.GetModel().GetUndoManager(), Localizer.Translate("EditKeyboardActionPaste", null)))
+            using (ObservableExtensions.Subscribe(_app.GetModel().GetUndoStack(), Localizer.Translate("EditKeyboardActionPaste", null)))
             {
                 PasteConnectors(items, rackTarget, rackPos);
             }
@@ -340,8 +339,8 @@ public sealed class EditCommands
         if (rackItems.Count > 0)
         {
             // The saved data is cloned so the pasted copies share no objects with the originals.
-            var items = Json.Clone(_app.GetModel().Save(rackItems, false));
-            using (ObservableExtensions.Subscribe(_app.GetModel().GetUndoManager(), Localizer.Translate("EditKeyboardActionDuplicateRack", null)))
+            var items = Json.Clone(_app.GetModel().CopyObjects(rackItems, false));
+            using (ObservableExtensions.Subscribe(_app.GetModel().GetUndoStack(), Localizer.Translate("EditKeyboardActionDuplicateRack", null)))
             {
                 PasteRacks(items, true);
             }
@@ -354,7 +353,7 @@ public sealed class EditCommands
                 // When there is no duplicate target, duplicating routes does nothing.
                 if (TryGetDuplicateTarget(out RoutableObject rackTarget, out int rackPos))
                 {
-                    using (ObservableExtensions.Subscribe(_app.GetModel().GetUndoManager(), Localizer.Translate("EditKeyboardActionDuplicateConnector", null)))
+                    using (ObservableExtensions.Subscribe(_app.GetModel().GetUndoStack(), Localizer.Translate("EditKeyboardActionDuplicateConnector", null)))
                     {
                         // The routes are cloned, so the new routes are separate objects from the
                         // selected ones.
@@ -386,19 +385,19 @@ public sealed class EditCommands
         // Only deleteKeepConnections passes false; plain delete and cut pass true.
         var bypass = commandId != Strings.CommandId.edit_deleteKeepConnections ? true : false;
 
-        using (ObservableExtensions.Subscribe(_app.GetModel().GetUndoManager(), Localizer.Translate("EditActionDeleteRacks", null)))
+        using (ObservableExtensions.Subscribe(_app.GetModel().GetUndoStack(), Localizer.Translate("EditActionDeleteRacks", null)))
         {
             if (rackItems.Any())
             {
                 // Work out connect/remove actions 
-                _app.GetModel().RemoveRacks(
-                        rackItems.Select(x => _app.GetModel().GetRacks().IndexOf(x)), bypass);
+                _app.GetModel().RemoveObjects(
+                        rackItems.Select(x => _app.GetModel().GetObjects().IndexOf(x)), bypass);
             }
 
             // Delete explicity selected connectors
             foreach (var i in eligibleSelections.OfType<RoutableObject2>().Where(x => x.GetRoute() != null && !rackItems.Contains(x.GetRoute())))
             {
-                _app.GetModel().RemoveRoute(i);
+                _app.GetModel().RemoveWire(i);
             }
         }
     }
@@ -440,7 +439,7 @@ public sealed class EditCommands
         var item = GenericPickerDialog<ISearchable>.PickOne(_app.GetSingleSelectedItem());
         if (item != null)
         {
-            ApplicationView.ShowMidiMonitor(item);
+            ApplicationView.ShowForSource(item);
         }
     }
 

@@ -246,7 +246,7 @@ sealed class EditCommands2 : MenuCommandDispatcher
                 InitItems = new MenuBase[]
                 {
                     new MenuItem(Localizer.Translate("Edit Rack...", null), StringDecoder.GetString(1410057984)) { Param=instigator },
-                    new MenuItem(Localizer.Translate("Select Rack File...", null), null) { Clicked = item => ApplicationView.ShowItem(instigator as ISearchable) },
+                    new MenuItem(Localizer.Translate("Select Rack File...", null), null) { Clicked = item => ApplicationView.ShowForSource(instigator as ISearchable) },
                 }
             };
         }
@@ -261,7 +261,7 @@ sealed class EditCommands2 : MenuCommandDispatcher
                 {
                     InitItems = new MenuBase[]
                     {
-                        new ListMenu<ISearchable>(Localizer.Translate("Running", null), Localizer.Translate("Compiled Source Code & Ready to Perform.", null), m_Dock) { ItemClicked = x => ApplicationView.ShowItem(x), KeepEvenIfEmpty=true, ShowAllocation=true},
+                        new ListMenu<ISearchable>(Localizer.Translate("Running", null), Localizer.Translate("Compiled Source Code & Ready to Perform.", null), m_Dock) { ItemClicked = x => ApplicationView.ShowForSource(x), KeepEvenIfEmpty=true, ShowAllocation=true},
                         new MenuSeparator() { Hidden=!AppEnvironment.IsFormatEnabled(FeatureFlag.Debug)},
                         new MenuItem(Localizer.Translate(StringDecoder.GetString(1409952698), null), StringDecoder.GetString(1410056154)) { Hidden=!AppEnvironment.IsFormatEnabled(FeatureFlag.Debug)},
                         new MenuItem(Localizer.Translate(StringDecoder.GetString(1409952723), null), StringDecoder.GetString(1410056179)) { Hidden=!AppEnvironment.IsFormatEnabled(FeatureFlag.Debug)},

@@ -2028,6 +2028,14 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 		return false;
 	}
 
+	/// <summary>
+	/// The linked rack host that loads the given rack file, or null.
+	/// </summary>
+	public RackHost2 FindItemForPlayer(string rackFile)
+	{
+		return GetObjects().OfType<RackHost2>().FirstOrDefault(x => x.GetRackFile() != null && x.GetRackFile() == rackFile);
+	}
+
 	public RackHost2 FindEmbeddedRack(string name)
 	{
 		return GetEmbeddedRacks().FirstOrDefault(x => NameMatcher.NameEquals(x.GetRackFile(), name));
