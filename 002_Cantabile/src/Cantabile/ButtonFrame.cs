@@ -1,3 +1,4 @@
+global using ToggleButton = Cantabile.ButtonFrame;
 using System.Linq;
 using Topten.RichTextKit;
 using Topten.GuiKit;

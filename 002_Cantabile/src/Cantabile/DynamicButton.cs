@@ -1,3 +1,4 @@
+global using ControlButton = Cantabile.DynamicButton;
 using System;
 using Topten.GuiKit;
 
