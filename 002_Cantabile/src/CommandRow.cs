@@ -4,7 +4,7 @@ using Topten.GuiKit;
 /// Toolbar row pairing a caption with a button that runs a fixed command on the main window's
 /// command target when clicked; it starts hidden.
 /// </summary>
-class CommandRow : ToolbarView
+class CommandRow : Cantabile.ButtonFrame
 {
     BoundTextView _infoField;
     Button _button;

@@ -15,7 +15,7 @@ public sealed partial class ControllerBarView : LockableSplitter
     /// the last state seen, so each action runs once per edge and never again on repeated state
     /// changes with the same pressed value.
     /// </summary>
-    sealed class HoldableButton : ControlButton
+    sealed class HoldableButton : DynamicButton
     {
         bool _wasPressed;
         public Action PressedAction;
@@ -59,7 +59,7 @@ public sealed partial class ControllerBarView : LockableSplitter
         }
     }
 
-    public sealed partial class CustomButton : ToggleButton, IColored
+    public sealed partial class CustomButton : ButtonFrame, IColored
     {
         string _bindingName;
         string _command;
@@ -80,7 +80,7 @@ public sealed partial class ControllerBarView : LockableSplitter
         BasicColor _color;
 
         BoundTextView _tipLabel;
-        ControlButton _button;
+        DynamicButton _button;
         GainSlider _slider;
 
         /// <summary>
@@ -250,10 +250,10 @@ public sealed partial class ControllerBarView : LockableSplitter
         [Json("CaptionText")]
         public string CaptionText
         {
-            get => _button.GetText();
+            get => _button.FormatString;
             set
             {
-                _button.SetText(value);
+                _button.FormatString = value;
                 _slider.ShowValueOnChange = value != null && !value.Contains(StringDecoder.GetString(1410051610));
             }
         }

@@ -1,4 +1,3 @@
-global using ToggleButton = Cantabile.ButtonFrame;
 using System.Linq;
 using Topten.RichTextKit;
 using Topten.GuiKit;

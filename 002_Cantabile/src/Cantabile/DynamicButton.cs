@@ -1,4 +1,3 @@
-global using ControlButton = Cantabile.DynamicButton;
 using System;
 using Topten.GuiKit;
 
