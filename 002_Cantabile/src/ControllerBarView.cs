@@ -360,14 +360,14 @@ public sealed partial class ControllerBarView : LockableSplitter
 
         /// <summary>
         /// Applies the chosen preset colour as the background, or clears it for Auto so the theme
-        /// background shows through. The enum value indexes PresetColors directly.
+        /// background shows through. The enum value indexes the faded colours directly.
         /// </summary>
         void UpdateColor()
         {
             if (_color == BasicColor.Auto)
                 Background = null;
             else
-                Background = ColorScheme.PresetColors[(int)_color];
+                Background = ColorScheme.fadedColors[(int)_color];
         }
 
         /// <summary>
@@ -392,7 +392,7 @@ public sealed partial class ControllerBarView : LockableSplitter
 
         public bool ShowEditor()
         {
-            CustomButtonWindow dlg = new CustomButtonWindow(this);
+            ButtonEditDialog dlg = new ButtonEditDialog(this);
             return dlg.DoModal();
         }
     }
@@ -424,7 +424,7 @@ public sealed partial class ControllerBarView : LockableSplitter
             // child.
             set
             {
-                _parent._buttonContainer.InitSubViews = value;
+                _parent._buttonContainer.InitSubViews = value.ToArray<View>();
                 _parent._buttonContainer.SubViews.Add(new View() { Width = -1 });
                 _parent._buttonContainer.InvalidateLayout();
                 _parent.ChangeNotifier.Invoke();
