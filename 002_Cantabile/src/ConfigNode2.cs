@@ -255,27 +255,27 @@ sealed class ConfigNode2
         if (!selected)
             return false;
 
-        if (GetNamespace() != null && symbol.GetNamespace() != GetNamespace())
+        if (GetNamespace() != null && symbol.GetId() != GetNamespace())
             return false;
 
-        if (GetOwner() != null && symbol.GetOwner() != GetOwner())
+        if (GetOwner() != null && symbol.GetName() != GetOwner())
             return false;
 
-        if (GetAttribute() != null && !symbol.GetTags().Contains(GetAttribute()))
+        if (GetAttribute() != null && !symbol.GetTypeChain().Contains(GetAttribute()))
             return false;
 
-        // The prefix value is compared as the whole symbol name, not as a leading part.
-        if (GetPrefix() != null && symbol.GetName() != GetPrefix())
+        // The prefix value is compared with the whole text, not as a leading part.
+        if (GetPrefix() != null && symbol.GetTitle() != GetPrefix())
             return false;
 
-        // The suffix value is matched anywhere in the name, ordinally; a symbol with no name never
+        // The suffix value is matched anywhere in the text, ordinally; a node with no text never
         // matches.
-        if (GetSuffix() != null && (symbol.GetName() == null || !symbol.GetName().Contains(GetSuffix(), StringComparison.Ordinal)))
+        if (GetSuffix() != null && (symbol.GetTitle() == null || !symbol.GetTitle().Contains(GetSuffix(), StringComparison.Ordinal)))
             return false;
 
         // Tag is the last check, so when set its result decides the match outright.
         if (GetTag() != null)
-            return symbol.GetCategory()?.Id == GetTag();
+            return symbol.GetTooltip()?.Title == GetTag();
 
         return true;
     }
@@ -350,4 +350,15 @@ sealed class ConfigNode2
         }
         return sb.Append('"').ToString();
     }
+}
+
+/// <summary>
+/// How a rule treats a link's shown flag: Required (the default) keeps shown links only, Excluded
+/// keeps the others, Any ignores the flag.
+/// </summary>
+enum RuleMode
+{
+    Required,
+    Excluded,
+    Any,
 }

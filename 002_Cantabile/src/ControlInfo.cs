@@ -67,25 +67,25 @@ internal sealed class ControlInfo
         {
             Window = new TitledIndexEntry
             {
-                index = item.GetScope().AutomationIndex(),
-                type = item.GetScope().AutomationType()[0],
-                title = item.GetScope().AutomationTitle()
+                index = item.GetScope().GetVersion(),
+                type = item.GetScope().GetTags()[0],
+                title = item.GetScope().GetVendor()
             },
             Path = item.BuildPath(),
-            Id = ai.AutomationId(),
-            Name = ai.AutomationName(),
-            ElementType = ai.AutomationType()[0],
-            Types = ai.AutomationType().ToArray(),
-            Text = ai.AutomationText(),
-            Tooltip = ai.AutomationTooltip(),
+            Id = ai.GetId(),
+            Name = ai.GetName(),
+            ElementType = ai.GetTypeChain()[0],
+            Types = ai.GetTypeChain().ToArray(),
+            Text = ai.GetTitle(),
+            Tooltip = ai.GetTooltip(),
             Shown = item.GetFiltered(),
-            Gone = ai.Gone(),
-            Hidden = ai.Hidden(),
+            Gone = ai.IsGone(),
+            Hidden = ai.IsHidden(),
             Enabled = item.IsBoundary(),
-            Checked = ai.Checked(),
-            ControlStates = ai.ControlState().ToArray(),
-            Frame = ai.ViewFrame(),
-            ChildCount = ai.AutomationChildren().Count,
+            Checked = ai.IsStateChecked(),
+            ControlStates = ai.GetControlStates().ToArray(),
+            Frame = ai.GetFrame(),
+            ChildCount = ai.GetSubViews().Count,
         };
     }
 }

@@ -44,17 +44,17 @@ internal sealed class ViewWrapper : Declaration
 	public View GetView() => _view;
 
 	// Get the node ID
-	public string GetId() => GetView().Id;
+	public override string GetId() => GetView().Id;
 
 	// Get the name of this node
-	public string GetName() => GetView().OnGetName();
+	public override string GetName() => GetView().OnGetName();
 
-	public IReadOnlyList<string> GetTypeChain() => _typeChain;
+	public override IReadOnlyList<string> GetTypeChain() => _typeChain;
 
-	public string GetTitle() => _title;
+	public override string GetTitle() => _title;
 
 	// Get the tooltip information
-	public TooltipData GetTooltip()
+	public override TooltipData GetTooltip()
 	{
 		// The tooltip is built lazily once; a null result is also cached via the flag.
 		if (!_tooltipBuilt)
@@ -81,24 +81,24 @@ internal sealed class ViewWrapper : Declaration
 		return _tooltip;
 	}
 
-	public bool IsGone() => GetView().Gone;
+	public override bool IsGone() => GetView().Gone;
 
-	public bool IsHidden() => GetView().Hidden;
+	public override bool IsHidden() => GetView().Hidden;
 
 	public bool IsEnabled() => GetView().Enabled;
 
 	public bool IsStateDisabled() => GetView().StateDisabled;
 
-	public bool IsStateChecked() => GetView().StateChecked;
+	public override bool IsStateChecked() => GetView().StateChecked;
 
 	// Get the control state
-	public IReadOnlyList<string> GetControlStates() => _controlStates;
+	public override IReadOnlyList<string> GetControlStates() => _controlStates;
 
 	// Get the frame
-	public FrameRect GetFrame() => _frame;
+	public override FrameRect GetFrame() => _frame;
 
 	// Get the child nodes
-	public IReadOnlyList<Declaration> GetSubViews()
+	public override IReadOnlyList<Declaration> GetSubViews()
 	{
 		// Children are wrapped on first request and cached, so later changes to the view's
 		// subviews are not seen.
