@@ -53,7 +53,7 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
         };
         combo1.FormatItem = new System.Func<IAliasable, string>((IAliasable a) => {
             if (a != null) {
-                return a.GetDisplayName();
+                return a.Description();
             }
             return Localizer.Translate(StringDecoder.GetString(1410008456), null);
         });
@@ -330,7 +330,7 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
         if (state.ProjectContext == null) {
             return StringDecoder.GetString(1410034335);
         }
-        return state.ProjectContext.GetDisplayName() + StringDecoder.GetString(1410044274) + a.displayName;
+        return state.ProjectContext.Description() + StringDecoder.GetString(1410044274) + a.displayName;
     }
 
     private void AddEntry(LearnBindingDialog.BindingEntry a) {
@@ -378,7 +378,7 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
             if (a is INameHolder nameHolder) {
                 text = nameHolder.GetNameFormat().Replace(StringDecoder.GetString(1410071829), text);
             }
-            displayText = a.GetTarget().GetDisplayName() + StringDecoder.GetString(1410044274) + text;
+            displayText = a.GetTarget().Description() + StringDecoder.GetString(1410044274) + text;
         }
 
         public bool Matches(LearnBindingDialog.BindingEntry a) {
@@ -457,7 +457,7 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
 
         public string FormatMember(IAliasable a) {
             if (a != null) {
-                return a.GetDisplayName();
+                return a.Description();
             }
             return Localizer.Translate(StringDecoder.GetString(1410008456), null);
         }
@@ -467,7 +467,7 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
         }
 
         public string FormatMemberName(IAliasable a) {
-            return a.GetDisplayName();
+            return a.Description();
         }
     }
 }

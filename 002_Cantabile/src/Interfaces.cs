@@ -360,7 +360,7 @@ internal interface IStateSerializer<T>
 
 internal interface INameHolder
 {
-    string GetName();
+    string GetNameFormat();
 }
 
 public interface IWindowHost

@@ -17,6 +17,11 @@ namespace Topten.GuiKit
         void Move(int from, int to);
 
         /// <summary>
+        /// Removes every item that matches and returns how many were removed
+        /// </summary>
+        int RemoveAll(Predicate<T> match);
+
+        /// <summary>
         /// Starts a batch of changes; batches nest and end with <see cref="EndUpdate"/>
         /// </summary>
         void StartUpdate();
