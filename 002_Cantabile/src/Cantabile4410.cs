@@ -289,7 +289,7 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
             // source's binding manager before the entry is applied to it.
             if (state.PatchStore == null) {
                 state.PatchStore = new BindingSlot();
-                currentSource.GetBindingManager().InsertBinding(state.Model, -1, state.PatchStore);
+                currentSource.GetBindingManager().InsertClip(state.Model, -1, state.PatchStore);
             }
             SelectedEntry.ApplyTo(state.PatchStore);
             // The target is set only when a property is chosen. LoadProperties selects index 0, so

@@ -48,7 +48,7 @@ public sealed class ChannelMaskPage : ViewUpdater
 		};
 	}
 
-	protected override void LoadValues()
+	protected override void OnRefresh()
 	{
 		_channelMask.SetChannelMask(_filter.ChannelMask);
 		_targetChannelMask.SetChannelMask(_filter.TargetChannelMask);

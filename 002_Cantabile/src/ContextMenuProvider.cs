@@ -24,7 +24,7 @@ sealed class ContextMenuProvider : CommandTarget
         _context = context;
     }
 
-    public override Menu CreateContextMenu(bool showLayoutOptions, object target = null)
+    public override Menu CreateMenu(bool showLayoutOptions, object target = null)
     {
         var menu = new Menu((string)null);
 

@@ -44,7 +44,7 @@ public sealed class DedupPage : ViewUpdater
         };
     }
 
-    protected override void UpdateView()
+    protected override void OnRefresh()
     {
         channelMask.SetChannelMask(filter.ChannelMask);
         mode.SelectedItem = filter.Mode;

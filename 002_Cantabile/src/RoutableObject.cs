@@ -12,7 +12,7 @@ using Topten.JsonKit;
 /// that holds it is its host; while the document runs, the object has a running module (its
 /// wiring path).
 /// </summary>
-public abstract class RoutableObject : IJsonWriting
+public abstract class RoutableObject : IJsonWriting, IColored
 {
     /// <summary>
     /// A document's objects are saved with their kind first, so the factory can make the right
