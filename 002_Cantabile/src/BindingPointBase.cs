@@ -25,7 +25,7 @@ abstract class BindingPointBase : IPluginSlot, IVolumeControl, INameHolder
     IBindingTarget _target;
     public static UiScaleConfig Engine;
 
-    public abstract string GetName();
+    public abstract string GetDescription();
 
     protected virtual void OnSinkAttached()
     {

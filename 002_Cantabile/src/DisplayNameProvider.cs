@@ -13,19 +13,16 @@ internal sealed class DisplayNameProvider : UndoableGroup<RackDocument>
     {
     }
 
-    public override string Description
+    public override string GetName()
     {
-        get
+        if (base.GetName() == null)
         {
-            if (base.Description == null)
+            if (GetChildren().Count > 0)
             {
-                if (GetChildren().Count > 0)
-                {
-                    return GetChildren()[0].Description;
-                }
-                return Localizer.Translate(StringDecoder.GetString(1409916059), null);
+                return GetChildren()[0].GetName();
             }
-            return base.Description;
+            return Localizer.Translate(StringDecoder.GetString(1409916059), null);
         }
+        return base.GetName();
     }
 }

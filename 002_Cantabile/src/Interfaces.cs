@@ -360,7 +360,7 @@ internal interface IStateSerializer<T>
 
 internal interface INameHolder
 {
-    string GetNameFormat();
+    string GetDescription();
 }
 
 public interface IWindowHost
