@@ -47,8 +47,8 @@ internal sealed partial class CommandToValueMapping : BindingPointBase, IValueLo
 
         // With one value the parameter is passed as a text source for formatting; several values
         // are formatted without it.
-        var style = GetSink()?.GetParameter()?.GetValueType() ?? default(ParameterValueType);
-        var unit = (Values.Length == 1 ? (GetSink()?.GetParameter() as ITextProperty) : null);
+        var style = GetSink()?.GetHost()?.GetValueType() ?? default(ParameterValueType);
+        var unit = (Values.Length == 1 ? (GetSink()?.GetHost() as ITextProperty) : null);
 
         return string.Join(", ", Values.Select(x => ParameterValueConverter.FormatValueWithBank(x, style, unit)));
     }
@@ -59,7 +59,7 @@ internal sealed partial class CommandToValueMapping : BindingPointBase, IValueLo
         switch (name)
         {
             case "value":
-                return GetSink()?.GetParameter();
+                return GetSink()?.GetHost();
         }
 
         // Any name other than "value" throws.

@@ -19,16 +19,16 @@ abstract class ComparisonConditionBase : BindingPointBase, IValueLookup, FilterH
         // The operand field is disabled while no first operator is chosen.
         get => new ParameterSnapshot2()
         {
-            Selection = condition.FirstOperator,
+            Value = condition.FirstOperator,
             Timestamp = condition.FirstOperand,
-            ValueDisabled = condition.FirstOperator == ComparisonOperator.None
+            IsValid = condition.FirstOperator != ComparisonOperator.None
         };
         set
         {
             // The editor's selection is cast back to an operator. Complete runs only after both
             // fields are stored.
             var v = value;
-            condition.FirstOperator = (ComparisonOperator)v.Selection;
+            condition.FirstOperator = (ComparisonOperator)v.Value;
             condition.FirstOperand = v.Timestamp;
             Complete();
         }
@@ -40,14 +40,14 @@ abstract class ComparisonConditionBase : BindingPointBase, IValueLookup, FilterH
     {
         get => new ParameterSnapshot2()
         {
-            Selection = condition.SecondOperator,
+            Value = condition.SecondOperator,
             Timestamp = condition.SecondOperand,
-            ValueDisabled = condition.SecondOperator == ComparisonOperator.None
+            IsValid = condition.SecondOperator != ComparisonOperator.None
         };
         set
         {
             var v = value;
-            condition.SecondOperator = (ComparisonOperator)v.Selection;
+            condition.SecondOperator = (ComparisonOperator)v.Value;
             condition.SecondOperand = v.Timestamp;
             Complete();
         }
@@ -77,7 +77,7 @@ abstract class ComparisonConditionBase : BindingPointBase, IValueLookup, FilterH
 
         // Values are formatted in the bound source's units. Without a source a fixed text is
         // shown.
-        var prog = GetSink()?.GetBindingSource();
+        var prog = GetSink()?.GetHost();
         if (prog != null)
         {
             var units = prog.GetValueType();
@@ -140,12 +140,12 @@ abstract class ComparisonConditionBase : BindingPointBase, IValueLookup, FilterH
         ParameterValueType IAudioHost.GetValueType()
         {
             // Falls back to default type and zero range when there is no owner, sink or source.
-            return owner?.GetSink()?.GetBindingSource()?.GetValueType() ?? default;
+            return owner?.GetSink()?.GetHost()?.GetValueType() ?? default;
         }
 
         Range2 IAudioHost.GetRoute()
         {
-            return owner?.GetSink()?.GetBindingSource()?.GetRoute() ?? Range2.Zero;
+            return owner?.GetSink()?.GetHost()?.GetRoute() ?? Range2.Zero;
         }
     }
 
@@ -176,8 +176,8 @@ abstract class ComparisonConditionBase : BindingPointBase, IValueLookup, FilterH
             yield return ComparisonOperator.GreaterThanOrEqual;
         }
 
-        ParameterValueType IAudioHost.GetValueType() => owner?.GetSink()?.GetBindingSource()?.GetValueType() ?? default;
-        Range2 IAudioHost.GetRoute() => owner?.GetSink()?.GetBindingSource()?.GetRoute() ?? Range2.Zero;
+        ParameterValueType IAudioHost.GetValueType() => owner?.GetSink()?.GetHost()?.GetValueType() ?? default;
+        Range2 IAudioHost.GetRoute() => owner?.GetSink()?.GetHost()?.GetRoute() ?? Range2.Zero;
     }
 
 
