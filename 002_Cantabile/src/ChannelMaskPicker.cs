@@ -204,9 +204,9 @@ sealed class ChannelMaskPicker : LinearLayout
 	{
 		if (e.IsPress)
 		{
-			if (e.KeyCode == Keyboard.KEY_LEFT || e.KeyCode == Keyboard.KEY_RIGHT)
+			if (e.KeyCode == KeyCode.Left || e.KeyCode == KeyCode.Right)
 			{
-				var dir = e.KeyCode == Keyboard.KEY_LEFT ? -1 : 1;
+				var dir = e.KeyCode == KeyCode.Left ? -1 : 1;
 				// Left and right move focus between the visible buttons only; hidden ones are
 				// skipped.
 				var next = FindNextView(ActiveFocusedView, dir, (x) => IsNotIgnored(x), true);

@@ -3960,6 +3960,14 @@ namespace Topten.GuiKit
         }
 
         /// <summary>
+        /// Sets active focus to this control (see <see cref="TakeFocus(bool)"/>)
+        /// </summary>
+        public bool TakeFocus()
+        {
+            return TakeFocus(true);
+        }
+
+        /// <summary>
         /// Gets whether calls to TakeFocus() might succeed
         /// </summary>
         public bool CanTakeFocus => FindViewToTakeFocus() != null;

@@ -105,3 +105,16 @@ namespace Cantabile.Resources.Strings
         public static string Select_Select => ResourceString.Placeholder("StringCatalog.Select_Select");
     }
 }
+
+namespace Cantabile
+{
+    internal static class Locale
+    {
+        public static string All => ResourceString.Placeholder("Locale.All");
+        public static string DiskFilePickerDlgChooseFolder => ResourceString.Placeholder("Locale.DiskFilePickerDlgChooseFolder");
+        public static string DiskFilePickerDlgIntro => ResourceString.Placeholder("Locale.DiskFilePickerDlgIntro");
+        public static string VST3RoutingDlgExtraOutputsLabel => ResourceString.Placeholder("Locale.VST3RoutingDlgExtraOutputsLabel");
+        public static string VST3RoutingDlgHeading => ResourceString.Placeholder("Locale.VST3RoutingDlgHeading");
+        public static string Zero => ResourceString.Placeholder("Locale.Zero");
+    }
+}
