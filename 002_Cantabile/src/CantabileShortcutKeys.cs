@@ -20,12 +20,12 @@ public sealed class CantabileShortcutKeys : Topten.GuiKit.ShortcutKeys
     {
         _scheme = scheme;
 
-        // Only CantabileControls selects the first set. Every other value, including any scheme
+        // Only Classic selects the first set. Every other value, including any scheme
         // added to the enum later, falls through to the Reaper set, so a new scheme needs its own
         // case here or it silently gets the Reaper bindings.
         switch (scheme)
         {
-            case ShortcutKeyScheme.CantabileControls:
+            case ShortcutKeyScheme.Classic:
                 AddCantabileShortcuts();
                 break;
 

@@ -153,12 +153,12 @@ public sealed class ControlAdapter : LinkConfig
     public override bool GetEnabled()
     {
         ActivationState status = _route.GetStatus();
-        // True whenever the route is neither Active nor Pending, or whenever it is turned off,
+        // True (drawn disabled) when the route is inactive or in error, or whenever it is turned off,
         // regardless of status.
-        return (status != ActivationState.Active && status != ActivationState.Pending) || !_route.IsEnabled();
+        return (status != ActivationState.Active && status != ActivationState.Disabled) || !_route.IsEnabled();
     }
 
-    public override bool GetActive()
+    public override bool GetMarked()
     {
         return _route is RouteConfig config && config.GetEndpoint().IsActive();
     }

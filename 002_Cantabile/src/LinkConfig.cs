@@ -126,6 +126,14 @@ public class LinkConfig : BaseMarker
         _enabled = value;
     }
 
+    /// <summary>
+    /// Whether the wire is drawn marked (active); plain links never are.
+    /// </summary>
+    public virtual bool GetMarked()
+    {
+        return false;
+    }
+
     public virtual bool GetVisible()
     {
         return _visible;

@@ -54,5 +54,7 @@ namespace Topten.GuiKit
         BottomRight = Bottom | Right,
         BottomEnd = Bottom | End,
         LeftCenter = Left | Middle,
+        // Rows of labels and fields line up on their middles (the toolkit has no text baseline)
+        Baseline = Middle,
     }
 }
