@@ -56,8 +56,8 @@ public sealed class ControlCommandMap : DelegateHostBase, IKeyLabelMap
         switch ((ControlId)(int)controlID)
         {
             case ControlId.RunMode:
-                // Values of 0.5 and above count as on; here on means Edit mode.
-                GetTarget2().SetRunMode((value >= 0.5) ? RunMode.Edit : RunMode.Live);
+                // Values of 0.5 and above count as on; on means running.
+                GetTarget2().SetRunMode((value >= 0.5) ? RunMode.Running : RunMode.Suspended);
                 break;
             case ControlId.AudioBypass:
                 GetTarget2().SetAudioBypass(value >= 0.5);

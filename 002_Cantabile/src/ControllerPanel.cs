@@ -27,7 +27,7 @@ internal sealed class ControllerPanel : PropertyListControl
         // Controller items are numbered upward from -999, after the target at -1000 and before the
         // filter at -900, so this stays correct only while fewer than 100 items come back.
         int order = -999;
-        foreach (var item in GetPropertyItems(GetSource().GetController()))
+        foreach (var item in GetPropertyItems(GetSource().GetTargetBindable()))
         {
             item.Order = order++;
             yield return item;
@@ -37,7 +37,7 @@ internal sealed class ControllerPanel : PropertyListControl
             _filterComboBox = new FilteredItemComboBox(GetSource(), ItemKind.Controller);
         yield return new PropertyItem(Localizer.Translate(StringDecoder.GetString(1409921959), null), _filterComboBox, -900);
 
-        foreach (var item in GetPropertyItems(GetSource().GetTransformer()))
+        foreach (var item in GetPropertyItems(GetSource().GetTargetBindingPoint()))
         {
             yield return item;
         }
@@ -45,7 +45,7 @@ internal sealed class ControllerPanel : PropertyListControl
 
     protected override IStringResolver CreateTransformer()
     {
-        return GetSource()?.GetTransformer() as IStringResolver;
+        return GetSource()?.GetTargetBindingPoint() as IStringResolver;
     }
 
     protected override void OnReset()
