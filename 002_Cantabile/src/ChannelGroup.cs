@@ -37,6 +37,9 @@ public sealed class ChannelGroup : IndicatorDefinition, INodeTree, IAudioDevice,
         return _channels;
     }
 
+    [Json("connectToMetronome")]
+    public bool ConnectToMetronome { get; set; }
+
     [Json("kind")]
     public string Kind
     {

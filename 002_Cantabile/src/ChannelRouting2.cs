@@ -65,6 +65,12 @@ public sealed class ChannelRouting2 : PatchEndpoint, INodeTree, IAudioDevice
         set { }
     }
 
+    bool IAudioDevice.ConnectToMetronome
+    {
+        get { return false; }
+        set { }
+    }
+
     string IAudioDevice.GetName()
     {
         return Name;

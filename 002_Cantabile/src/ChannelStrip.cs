@@ -37,6 +37,13 @@ public sealed class ChannelStrip : PatchEndpoint, IAliasedChannel, IAudioDevice,
         set => throw new NotSupportedException();
     }
 
+    bool IAudioDevice.ConnectToMetronome
+    {
+        // A MIDI channel carries no metronome sound.
+        get => false;
+        set { }
+    }
+
     string IAudioDevice.GetName()
     {
         return Name;
@@ -148,7 +155,7 @@ public sealed class ChannelStrip : PatchEndpoint, IAliasedChannel, IAudioDevice,
                 loopbackNode.GetOrCreateChild();
 
                 loopbackPort = new LoopbackPort();
-                loopbackPort.Attach(loopbackNode);
+                loopbackPort.SetHandle(loopbackNode);
 
                 linkedSource = new LinkedSourceNode();
                 linkedSource.SetLinkedSource(loopbackPort);
@@ -159,7 +166,7 @@ public sealed class ChannelStrip : PatchEndpoint, IAliasedChannel, IAudioDevice,
             // The strip's own filter is shared rather than copied, so its settings persist across
             // sessions.
             midiFilter = this.owner.midiFilter;
-            midiFilter.Connect(inputNode);
+            inputNode.GetChildren().Add(midiFilter);
             midiFilter.SetName(this.owner.GetDisplayName());
 
             itemHost = new ObservableItemHost(false);

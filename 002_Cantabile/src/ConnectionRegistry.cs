@@ -295,7 +295,7 @@ internal sealed class ConnectionRegistry : IDocumentOpener
                     var port = new PortInfo();
                     port.Name = p.GetName();
                     port.IsMidi = false;
-                    port.IsInput = p.GetIsInput();
+                    port.IsInput = p.IsInput();
                     return port;
                 })
                 .Concat(host.GetMidiPorts().Select(p =>
@@ -303,7 +303,7 @@ internal sealed class ConnectionRegistry : IDocumentOpener
                     var port = new PortInfo();
                     port.Name = p.GetName();
                     port.IsMidi = true;
-                    port.IsInput = p.GetIsInput();
+                    port.IsInput = p.IsInput();
                     return port;
                 }))
                 .ToList(),

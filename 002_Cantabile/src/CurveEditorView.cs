@@ -17,7 +17,7 @@ public sealed class CurveEditorView : LinearLayout, IOptionBound
 		private LinePlot _plot;
 
 		public CurvePopup()
-			: base(modal: false)
+			: base(false)
 		{
 			PopupBackgroundView view = new PopupBackgroundView
 			{

@@ -122,7 +122,7 @@ public interface IDocumentRef
 {
     PluginHost GetDocument();
     string GetName();
-    bool IsModified();
+    bool IsInput();
     bool IsActive();
 }
 
