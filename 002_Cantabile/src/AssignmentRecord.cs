@@ -5,4 +5,6 @@ public interface AssignmentRecord
 {
     string AssignedChannel { get; set; }
     float MixLevel { get; set; }
+    Cantabile.PanPlacement PanPlacement { get; set; }
+    Cantabile.FadePlacement FadePlacement { get; set; }
 }

@@ -40,4 +40,19 @@ public sealed class ChannelItem : INamedNode
     {
         yield break;
     }
+
+    /// <summary>
+    /// A channel keeps no child records, so the given ones are not stored.
+    /// </summary>
+    public void SetChildren(object context, System.Collections.Generic.IEnumerable<AssignmentRecord> children)
+    {
+    }
+
+    /// <summary>
+    /// A channel makes no child records.
+    /// </summary>
+    public AssignmentRecord GetParent()
+    {
+        return null;
+    }
 }

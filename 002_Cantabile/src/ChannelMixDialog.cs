@@ -33,9 +33,9 @@ sealed class ChannelMixDialog : Dialog
 
         // Title
         Resizeable = true;
-        // The title depends on whether the mapping is a sidechain, so one dialog serves both
-        // sidechain and output mappings.
-        Title = string.Format(Localizer.Translate("Edit {0} Mapping", null), mapping.IsSidechain() ? Localizer.Translate("Sidechain", null) : Localizer.Translate("Output", null));
+        // The title depends on whether the mapping is an input (sidechain) one, so one dialog
+        // serves both sidechain and output mappings.
+        Title = string.Format(Localizer.Translate("Edit {0} Mapping", null), mapping.IsInput() ? Localizer.Translate("Sidechain", null) : Localizer.Translate("Output", null));
 
         GridLayout grid;
 

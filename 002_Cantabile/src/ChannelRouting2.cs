@@ -87,6 +87,11 @@ public sealed class ChannelRouting2 : PatchEndpoint, INodeTree, IAudioDevice
         set { Aliases = value; }
     }
 
+    bool INodeTree.IsInput()
+    {
+        return IsInput;
+    }
+
     IEnumerable<INamedNode> INodeTree.GetNodes()
     {
         return Channels;

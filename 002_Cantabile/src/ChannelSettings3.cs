@@ -43,7 +43,7 @@ public sealed class ChannelSettings3 : AssignmentRecord
     /// Pan is fixed at None for this record, is not saved, and setting it throws.
     /// </summary>
     [JsonExclude]
-    public Cantabile.PanPlacement PanMode
+    public Cantabile.PanPlacement PanPlacement
     {
         get
         {
@@ -59,7 +59,7 @@ public sealed class ChannelSettings3 : AssignmentRecord
     /// Fade is likewise fixed at None, not saved, and rejects any assignment.
     /// </summary>
     [JsonExclude]
-    public Cantabile.FadePlacement FadeMode
+    public Cantabile.FadePlacement FadePlacement
     {
         get
         {

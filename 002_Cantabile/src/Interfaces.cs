@@ -263,6 +263,7 @@ public interface INodeTree : IAudioDevice
     IEnumerable<INamedNode> GetNodes();
     void SetNodes(IEnumerable<INamedNode> nodes);
     INamedNode GetRootNode();
+    bool IsInput();
 }
 
 internal interface IBooleanState
