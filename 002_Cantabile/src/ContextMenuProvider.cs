@@ -69,7 +69,7 @@ sealed class ContextMenuProvider : CommandTarget
                 new MenuSeparator(),
                 new ListMenu<ISearchable>(Localizer.Translate(StringDecoder.GetString(1409999121), null), Localizer.Translate(StringDecoder.GetString(1409999141), null), _context)
                 {
-                    ItemClicked = item => ApplicationView.ShowForSource(item),
+                    ItemSelected = item => ApplicationView.ShowForSource(item),
                     KeepEvenIfEmpty = true,
                     AllowFiltering = true,
                 },

@@ -70,7 +70,7 @@ public class DropDownButton : Topten.GuiKit.Button, IPathChecker
             // also handle it.
             if (IsClickSuppressed() && touch.IsPrimary && touch.TapCount == 2)
             {
-                touch.Update(TouchState.CancelledByGui);
+                touch.Update(TouchState.Cancelled);
                 Click?.Invoke();
                 return;
             }
@@ -156,7 +156,7 @@ public class DropDownButton : Topten.GuiKit.Button, IPathChecker
         }
 
         // Notify popup button
-        _popupButton.SetControlStateRecursive(ControlState.Activated, ActiveFocusPresence == Presence.Absent ? ControlState.None : ControlState.Activated);
+        _popupButton.SetControlStateRecursive(ControlState.ContainerFocused, ActiveFocusPresence == Presence.Absent ? ControlState.None : ControlState.ContainerFocused);
 
         // Update visibility
         SetPopupButtonVisible(
@@ -272,7 +272,7 @@ public class DropDownButton : Topten.GuiKit.Button, IPathChecker
         base.OnContextMenu(effectivePointerKind, popupViewPrototype, popupPosition);
     }
 
-    bool IPathChecker.ShouldHandleAccelerator(string key)
+    bool IPathChecker.IsValidPath(string key)
     {
         return ShouldHandleAccelerator != null && ShouldHandleAccelerator(key);
     }

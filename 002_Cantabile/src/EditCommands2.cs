@@ -130,7 +130,7 @@ sealed class EditCommands2 : MenuCommandDispatcher
         MainWindow2.Instance.GetViewLayout().RestoreState(savedLayout);
 
         // Mark as modified
-        m_Dock.GetDocument().GetUndoStack().MarkModified();
+        m_Dock.GetDocument().GetUndoStack().RaiseChanged();
 
     }
 
@@ -190,7 +190,7 @@ sealed class EditCommands2 : MenuCommandDispatcher
             }
         });
 
-        m_Dock.GetDocument().GetUndoStack().MarkModified();
+        m_Dock.GetDocument().GetUndoStack().RaiseChanged();
     }
 
     [CommandState("edit.SoloControl")]
@@ -261,7 +261,7 @@ sealed class EditCommands2 : MenuCommandDispatcher
                 {
                     InitItems = new MenuBase[]
                     {
-                        new ListMenu<ISearchable>(Localizer.Translate("Running", null), Localizer.Translate("Compiled Source Code & Ready to Perform.", null), m_Dock) { ItemClicked = x => ApplicationView.ShowForSource(x), KeepEvenIfEmpty=true, ShowAllocation=true},
+                        new ListMenu<ISearchable>(Localizer.Translate("Running", null), Localizer.Translate("Compiled Source Code & Ready to Perform.", null), m_Dock) { ItemSelected = x => ApplicationView.ShowForSource(x), KeepEvenIfEmpty=true, ShowAllocation=true},
                         new MenuSeparator() { Hidden=!AppEnvironment.IsFormatEnabled(FeatureFlag.Debug)},
                         new MenuItem(Localizer.Translate(StringDecoder.GetString(1409952698), null), StringDecoder.GetString(1410056154)) { Hidden=!AppEnvironment.IsFormatEnabled(FeatureFlag.Debug)},
                         new MenuItem(Localizer.Translate(StringDecoder.GetString(1409952723), null), StringDecoder.GetString(1410056179)) { Hidden=!AppEnvironment.IsFormatEnabled(FeatureFlag.Debug)},
@@ -343,7 +343,7 @@ sealed class EditCommands2 : MenuCommandDispatcher
             c.KeyRangeMin = 48;
             c.KeyRangeMax = 72;
         }
-        MainWindow2.Instance.GetKeyboardPanel().OnItemChanged(c);
+        MainWindow2.Instance.GetKeyboardPanel().ShowForKeyRange(c);
     }
 
     [CommandState("edit.SetKeyRange")]

@@ -26,7 +26,7 @@ public sealed class EditMappingDialog : Dialog
         };
 
         m_numberEditor = new PathEditor();
-        m_numberEditor.SetNumericOnly(true);
+        m_numberEditor.SetWideRange(false);
         // -1 and -2 are GuiKit sizing codes for width, height and columns; they are not pixel
         // sizes.
         m_numberEditor.Width = -1;
@@ -116,12 +116,12 @@ public sealed class EditMappingDialog : Dialog
 
     public int GetNumber()
     {
-        return m_numberEditor.GetValue();
+        return m_numberEditor.ReadValue();
     }
 
     public void SetNumber(int value)
     {
-        m_numberEditor.SetValue(value);
+        m_numberEditor.WriteValue(value);
     }
 
     public bool GetEnabled()
