@@ -89,7 +89,7 @@ static class StaticFileExtensions
 public struct LoopStateInfo
 {
     public TransportClip.Segment Segment;
-    public LoopItem Item;
+    public LoopRegion Item;
     public int Index;
     byte active;
 
@@ -154,14 +154,14 @@ class ThrottledDispatcher : IVolumeControl
 
     double IVolumeControl.GetVolume() => target.GetVolume();
 
-    void IVolumeControl.SetNumericValue(bool flag, double value)
+    void IVolumeControl.SetVolume(bool flag, double value)
     {
         Schedule(() =>
         {
             // Cancel is checked when the action runs, so a change already scheduled is discarded
             // if Cancel came first.
             if (!cancelled)
-                target.SetNumericValue(flag, value);
+                target.SetVolume(flag, value);
             scheduled = false;
         });
     }
