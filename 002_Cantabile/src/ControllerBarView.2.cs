@@ -577,17 +577,17 @@ public sealed partial class ControllerBarView : LockableSplitter
 
             SaveLayout(null);
 
-            if (dlg.GetSelectedKind() != NameEntryDialog.EntryKind.None)
+            if (dlg.GetSelectedKind() != NameEntryDialog.EntryKind.Minimal)
             {
                 _buttonContainer.SubViews.Clear();
 
                 switch (dlg.GetSelectedKind())
                 {
-                    case NameEntryDialog.EntryKind.Original:
+                    case NameEntryDialog.EntryKind.Small_Project:
                         InitOriginalSetup();
                         break;
 
-                    case NameEntryDialog.EntryKind.Controller:
+                    case NameEntryDialog.EntryKind.MetalRun:
                         InitOriginalSetup();
                         InitControllerSetup();
                         break;
@@ -705,23 +705,23 @@ public sealed partial class ControllerBarView : LockableSplitter
     }
 
     /// <summary>
-    /// Off only clears the checked state and leaves the alternate flag as it was. Accent is shown
-    /// with the alternate state.
+    /// None only clears the checked state and leaves the alternate flag as it was. A beat other
+    /// than the downbeat is shown with the alternate state.
     /// </summary>
     void RefreshFlash()
     {
         switch (_flashController.GetState())
         {
-            case FlashController.FlashState.Off:
+            case FlashController.FlashState.None:
                 _buttonFlash.StateChecked = false;
                 return;
 
-            case FlashController.FlashState.On:
+            case FlashController.FlashState.Downbeat:
                 _buttonFlash.StateChecked = true;
                 _buttonFlash.StateAlternate = false;
                 return;
 
-            case FlashController.FlashState.Accent:
+            case FlashController.FlashState.Beat:
                 _buttonFlash.StateChecked = true;
                 _buttonFlash.StateAlternate = true;
                 return;
