@@ -15,7 +15,7 @@ internal sealed class TransposeBinding : RoutableObjectViewModel, IIntegerValue
     /// </summary>
     private RouteConfig GetRouteConfig() => (RouteConfig)(object)Item;
 
-    public override string Title() => "\n                    " + Item.GetName();
+    public override string Title => "\n                    " + Item.GetName();
 
     [ActionAttribute("transpose", "Transpose")]
     private BindingHandle CreateTransposePoint()
@@ -28,10 +28,10 @@ internal sealed class TransposeBinding : RoutableObjectViewModel, IIntegerValue
         // Incoming values can be fractional, so they are rounded to the nearest whole semitone
         // before they are stored.
         point.ValueSetter = value => GetRouteConfig().Transpose = (int)Math.Round(value);
-        point.afgr = () => GetRouteConfig().Transpose;
+        point.ValueGetter = () => GetRouteConfig().Transpose;
         // The point is passed in so the tracker can publish it again when the value changes.
-        point.IndexSetter = index => GetRouteConfig().ChangeTracker.agtx(point.PublishIfChanged, index);
-        point.ResetHandler = () => GetRouteConfig().ChangeTracker.agty(point.PublishIfChanged);
+        point.IndexSetter = index => GetRouteConfig().ChangeTracker.AddAction(point.PublishIfChanged, index);
+        point.ResetHandler = () => GetRouteConfig().ChangeTracker.RemoveAction(point.PublishIfChanged);
         return point;
     }
 
