@@ -320,7 +320,7 @@ namespace Cantabile
                     // Get the current selection
                     var sel = m.TextEditor.Selection;
 
-                    var dlg = new FolderDialog();
+                    var dlg = new FileDialog();
                     if (dlg.Prompt())
                     {
                         // Restore the selection and replace its text
