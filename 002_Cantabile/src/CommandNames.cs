@@ -25,12 +25,12 @@ internal sealed class CommandNames : ScriptCommands.ICommandSource
 
         // Command tables
         AddCommands(Localizer.Translate(StringDecoder.GetString(1410052359), null), StringTable3.Translations);
-        AddCommands(Localizer.Translate(StringDecoder.GetString(1410053188), null), StringTable.Translations);
+        AddCommands(Localizer.Translate(StringDecoder.GetString(1410053188), null), Cantabile.EditCommands.CommandMap);
         AddCommands(Localizer.Translate(StringDecoder.GetString(1410059963), null), TextTable.Entries);
         AddCommands(Localizer.Translate(StringDecoder.GetString(1410053201), null), ControllerLabelTable.DisplayNames);
         AddCommands(Localizer.Translate(StringDecoder.GetString(1410053213), null), StringTable2.Translations);
-        AddCommands(Localizer.Translate(StringDecoder.GetString(1410053226), null), LabelTable.Labels);
-        AddCommands(Localizer.Translate(StringDecoder.GetString(1410053239), null), StringTable4.Translations);
+        AddCommands(Localizer.Translate(StringDecoder.GetString(1410053226), null), Cantabile.LabelTable.Labels);
+        AddCommands(Localizer.Translate(StringDecoder.GetString(1410053239), null), Cantabile.ControlCommands.CommandMap);
         AddCommands(Localizer.Translate(StringDecoder.GetString(1410044827), null), Labels.Labels2);
     }
 
@@ -65,7 +65,7 @@ internal sealed class CommandNames : ScriptCommands.ICommandSource
     {
         foreach (var i in GetOrderedKeys())
         {
-            yield return new IdNamePair2<string, string>(i, GetDisplayName(i));
+            yield return new Pair<string, string>(i, GetDisplayName(i));
         }
     }
 
@@ -104,6 +104,10 @@ internal sealed class CommandNames : ScriptCommands.ICommandSource
         // here.
         return MainWindow2.Instance.IsCommandAvailable(id);
     }
+
+    string ScriptCommands.ICommandSource.CommandLabel(string id) => GetDisplayName(id);
+
+    IEnumerable<string> ScriptCommands.ICommandSource.GetCommands() => GetCommandIds();
 
     public IEnumerable<string> GetCommandIds()
     {
