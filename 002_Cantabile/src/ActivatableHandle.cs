@@ -8,7 +8,7 @@ using Cantabile.Core;
 /// positions, musical time and microseconds. Its own native slots start at 1000; the item kinds
 /// use theirs below (the router, the metronome) or from 2000 (clips).
 /// </summary>
-public class ActivatableHandle : NativeHandleObject
+public class ActivatableHandle : RegisteredListItem
 {
     /// <summary>
     /// What changed on an item (TransportController.NotifyItemChanged raises one event per flag).
@@ -45,6 +45,33 @@ public class ActivatableHandle : NativeHandleObject
     internal void SetOwner(TransportController value)
     {
         owner = value;
+    }
+
+    /// <summary>
+    /// The transport that plays this item: the one whose list holds it.
+    /// </summary>
+    public TransportController GetTransport()
+    {
+        return owner;
+    }
+
+    /// <summary>
+    /// Moves the item from its current transport's list to the given one's (null: to none),
+    /// optionally making it that transport's current item.
+    /// </summary>
+    public void SetTransport(TransportController transport, bool makeCurrent)
+    {
+        if (owner != null)
+        {
+            if (owner.GetCurrentItem() == this)
+                owner.SetCurrentItem(null);
+            owner.GetItems().Remove(this);
+        }
+        if (transport == null)
+            return;
+        transport.GetItems().Add(this);
+        if (makeCurrent)
+            transport.SetCurrentItem(this);
     }
 
     public bool IsActive()

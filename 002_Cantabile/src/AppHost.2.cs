@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Linq;
 using Cantabile;
 
@@ -118,6 +119,32 @@ public sealed partial class AppHost
     {
         if (updateTimerHandle == IntPtr.Zero)
             StartUpdateTimer();
+    }
+
+    /// <summary>
+    /// Objects were renamed or moved: the next audio graph update routes to them by their new
+    /// names and places.
+    /// </summary>
+    public void ValidateRoutingTargets()
+    {
+        UpdateAudioGraph();
+    }
+
+    /// <summary>
+    /// The objects a document refers to changed (a media player's file or devices): the lists
+    /// built from them are refreshed.
+    /// </summary>
+    public void ObjectReferencesChanged()
+    {
+        ScheduleDeferredUpdate();
+    }
+
+    /// <summary>
+    /// The plugin catalog's scan cache file, kept with the application's data.
+    /// </summary>
+    public string GetCommonPluginFolder()
+    {
+        return Path.Combine(GetAppDataFolder(), "plugins.json");
     }
 
     /// <summary>

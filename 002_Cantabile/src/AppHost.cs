@@ -1441,7 +1441,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     /// <summary>
     /// A null showUi uses the track's stored flag, so the track must then be non-null.
     /// </summary>
-    public void NotifyTrackSelection(PluginHost track, bool selected, bool? showUi, bool focus)
+    public void OpenPluginEditor(PluginHost track, bool selected, bool? showUi, bool focus)
     {
         if (!showUi.HasValue)
             showUi = track.GetStoredUiFlag();

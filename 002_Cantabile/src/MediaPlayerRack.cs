@@ -542,7 +542,7 @@ public sealed class MediaPlayerRack :
 
     public int GetFileLength()
     {
-        return GetActiveInstance()?.GetEngine().GetMediaSource().Info.Length ?? -1;
+        return (int?)GetActiveInstance()?.GetEngine().GetTotalLength() ?? -1;
     }
 
     void OnPositionChanged()

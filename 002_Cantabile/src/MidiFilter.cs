@@ -78,6 +78,14 @@ public sealed class MidiFilter : NativeHandleObject, IHandleSource, IWindowHandl
     }
 
     /// <summary>
+    /// Takes the filter's events from the given object (null to disconnect).
+    /// </summary>
+    public void SetInput(IHandleSource source)
+    {
+        InvokeNative(3, HandleExtensions.ToHandle(source));
+    }
+
+    /// <summary>
     /// The filter that sends its events on to this one (null when none does).
     /// </summary>
     public IHandleSource GetInputSource()

@@ -632,6 +632,17 @@ public sealed class PluginInstance : RegisteredListItem, IIndexedHandle, IKeyLab
         }
     }
 
+    /// <summary>
+    /// The values every parameter takes in the given program, read without selecting it.
+    /// </summary>
+    public unsafe ParameterValue[] GetProgramSnapshot(int program)
+    {
+        var values = new ParameterValue[GetParameterCount()];
+        fixed (ParameterValue* p = values)
+            Plugin_GetAllParametersForProgram(GetHandle3(), program, values.Length, p);
+        return values;
+    }
+
     internal double GetParameterValue(int index)
     {
         return GetDoubleValue(16, index);

@@ -93,8 +93,8 @@ public sealed class PluginCatalog : IJsonLoaded, IJsonWriting
         var dirs = new List<string>();
         // The host path is joined under the common plugin path and always comes first in the
         // search list.
-        if (AppEnvironment.Settings?.GetPluginHostPath()!=null)
-            dirs.Add(Path.Combine(AppEnvironment.Settings.CommonPluginPath, AppEnvironment.Settings.GetPluginHostPath()));
+        if (AppEnvironment.Settings?.GetPluginPath()!=null)
+            dirs.Add(Path.Combine(DataDirectory.GetCommonProgramFilesPath(), AppEnvironment.Settings.GetPluginPath()));
         if (!string.IsNullOrEmpty(GetVstPluginPath()))
             dirs.AddRange(GetVstPluginPath().Split(';').Where(x=>!string.IsNullOrWhiteSpace(x) && !x.StartsWith(@"Contents\Plugins")));
         return string.Join(";", (from x in dirs where x!=null select x));

@@ -2156,7 +2156,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		for (int i = 0; i < values.Length; i++)
 		{
 			MorphParameter parameter;
-			if (morphSet.parameters.TryGetValue(values[i].ParameterIndex, out parameter))
+			if (morphSet.parameters.TryGetValue(values[i].Index, out parameter))
 			{
 				if (position == 0f)
 					parameter.startValue = values[i].Value;
@@ -2339,7 +2339,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 
 	public override bool IsSuspended()
 	{
-		return GetCurrentRunMode() != RunMode.Running || GetProcessingState() == ProcessingState.Suspended;
+		return GetCurrentRunMode() != RunMode.Running || GetDocument()?.IsProcessing() == false;
 	}
 
 	public override IAudioDevice FindPort(bool isInput, bool midi, string name)

@@ -183,7 +183,7 @@ public sealed partial class RecordingSet
         _settings.SetAutoRecordArmed(EnableAutoRecord);
         _settings.RecordingStarted.AddAction(OnRecordingCommit, 0);
         _settings.RecordingStopped.AddHandler(OnRecordingFinished, 0);
-        _settings.FlushStagedRecordingItem.Notifying(OnFlushStagedRecordingItem, 0);
+        _settings.FlushStagedRecordingItem.AddAction(OnFlushStagedRecordingItem, 0);
     }
 
     public void DetachSettings()
@@ -194,7 +194,7 @@ public sealed partial class RecordingSet
         _settings.SetOutputPath(null);
         _settings.RecordingStarted.RemoveAction(OnRecordingCommit);
         _settings.RecordingStopped.RemoveHandler(OnRecordingFinished);
-        _settings.FlushStagedRecordingItem.RemoveNotifying(OnFlushStagedRecordingItem);
+        _settings.FlushStagedRecordingItem.RemoveAction(OnFlushStagedRecordingItem);
         _settings = null;
 
         // Unsaved port or list changes are flushed on detach.
@@ -308,6 +308,18 @@ public sealed partial class RecordingSet
     }
 
     public ObservableList<RecentFileEntry> GetRecordings() => _recordings;
+
+    /// <summary>
+    /// The take's file name from the name format: {RecordingSetName} is this set's file name,
+    /// {CN} the counter. usesCount tells whether the counter appears, so that the caller can move
+    /// it past names already taken.
+    /// </summary>
+    string FormatFilename(out bool usesCount)
+    {
+        string format = RecordingFileNameFormat ?? string.Empty;
+        usesCount = format.Contains("{CN}");
+        return format.Replace("{RecordingSetName}", GetFileStem() ?? string.Empty).Replace("{CN}", Counter.ToString());
+    }
 
     void OnRecordingCommit()
     {

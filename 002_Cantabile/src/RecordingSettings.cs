@@ -38,6 +38,11 @@ public sealed partial class RecordingSettings
     public PrioritizedEvent RecordingStarted = new PrioritizedEvent();
     public PriorityEvent<Recorder2> RecordingStopped = new PriorityEvent<Recorder2>();
     public PrioritizedEvent StateChanged = new PrioritizedEvent();
+    /// <summary>
+    /// Raised when the user changes the ports or the auto-record flag here, so the attached
+    /// recording set takes them back (its handlers join RecordPortChanged and AutoRecordChanged).
+    /// </summary>
+    public PrioritizedEvent FlushStagedRecordingItem = new PrioritizedEvent();
 
     HashSet<string> m_recordPorts = new HashSet<string>();
     HashSet<string> m_autoRecordPorts = new HashSet<string>();
@@ -67,6 +72,8 @@ public sealed partial class RecordingSettings
         m_recorder.AddStartedHandler(OnRecordingStarted);
         m_recorder.AddStoppedHandler(OnRecordingStopped);
         m_recorder.AddChangedHandler(OnRecorderChanged);
+        FlushStagedRecordingItem.Link(RecordPortChanged);
+        FlushStagedRecordingItem.Link(AutoRecordChanged);
         // These defaults apply first and are overwritten only if loaded settings provide values.
         AudioFormat = SampleType.Int16LSB;
         AutoRecordTimeout = 5f;
@@ -411,7 +418,7 @@ public sealed partial class RecordingSettings
         foreach (var port in AppHost.GetInstance().GetAudioPorts().Where(x => x.Enabled && IsRecordPortEnabled(x)))
         {
             var track = new MidiBindingFilter();
-            track.SetBinding(port.CreateRoute());
+            track.SetBinding(port.GetMainTrack());
             track.SetLabel(port.GetName());
             track.SetEnabled(IsAutoRecordPortEnabled(port));
             tracks.Add(track);

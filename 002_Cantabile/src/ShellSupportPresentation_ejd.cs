@@ -64,6 +64,18 @@ public sealed class Clock : NativeHandleObject
     /// </summary>
     public static uint startTimeMs = GetTickCount();
 
+    static long lastMarkUS;
+
+    /// <summary>
+    /// Marks a point in a timed run (a state load, say): logs the time since the last mark.
+    /// </summary>
+    public static void Mark()
+    {
+        long now = SystemTimeUS();
+        AppLogger.LogVerbose("{0} us", now - lastMarkUS);
+        lastMarkUS = now;
+    }
+
     public override void Dispose()
     {
         // Close runs while the handle is still valid. The callback is then cleared by passing null

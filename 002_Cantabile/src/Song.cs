@@ -137,7 +137,7 @@ public sealed class Song : RackDocument
 		_isActive = true;
 		AppHost.GetInstance().SetMasterOutputGain(GetOutputGain());
 		AppHost.GetInstance().SetMasterInputGain(GetInputGain());
-		_showNotes.AutoOpen();
+		_showNotes.BeginBatch();
 		base.OnBeforeActivate();
 	}
 
@@ -151,7 +151,7 @@ public sealed class Song : RackDocument
 
 	protected internal override void OnBeforeDeactivate()
 	{
-		_showNotes.AutoClose();
+		_showNotes.EndBatch();
 		base.OnBeforeDeactivate();
 	}
 
@@ -176,6 +176,16 @@ public sealed class Song : RackDocument
 				CollectRackIds(rack.GetRack(), rackIds);
 			}
 		}
+	}
+
+	/// <summary>
+	/// A rack linked from a file that this song no longer embeds is released from the session's
+	/// documents.
+	/// </summary>
+	void RemoveRack(string id, ValueContext context)
+	{
+		NameMatcher session = AppHost.GetInstance().GetSession();
+		session.ReleaseItem(session.GetEntry<RackDocument>(id), context);
 	}
 
 	protected internal override void OnAfterUnload()

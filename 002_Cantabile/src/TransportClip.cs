@@ -6,6 +6,10 @@ public abstract class TransportClip : ActivatableHandle, IWindowHandleSource
 {
     public object Tag;
 
+    public PrioritizedEvent PositionChanged = new PrioritizedEvent();
+    public PrioritizedEvent LevelChanged = new PrioritizedEvent();
+    public PrioritizedEvent StateChanged = new PrioritizedEvent();
+
     readonly string name;
 
     /// <summary>
@@ -29,6 +33,14 @@ public abstract class TransportClip : ActivatableHandle, IWindowHandleSource
     /// <param name="handle"></param>
     protected TransportClip(nint handle) : base(handle)
     {
+    }
+
+    /// <summary>
+    /// Closes the clip: its native object is released.
+    /// </summary>
+    public void Close()
+    {
+        Dispose();
     }
 
     public string GetFilePath()
