@@ -322,6 +322,15 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 		OnAfterUnload();
 	}
 
+	/// <summary>
+	/// Unloads the document's bindings ahead of its release (the session does the same for every
+	/// document in ShutdownAll).
+	/// </summary>
+	public void Shutdown()
+	{
+		_tracks.SetRunMode(RunMode.Unloaded);
+	}
+
 	protected internal virtual void OnBeforeRun()
 	{}
 	protected internal virtual void OnAfterRun()

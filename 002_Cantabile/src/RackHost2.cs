@@ -162,6 +162,12 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
         MarkModified(significant, ModifySource.RackParentNotify);
     }
 
+    /// <summary>
+    /// A rack can show its contents only when one is loaded; a minimised rack shows its row alone.
+    /// </summary>
+    public bool CanExpand() => GetRack() != null;
+    public bool IsMinimised() => !GetIsExpanded();
+
     public bool HasLoadError() => _loadError != null;
     public string GetLoadError() => _loadError;
 

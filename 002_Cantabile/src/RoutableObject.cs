@@ -54,6 +54,12 @@ public abstract class RoutableObject : IJsonWriting
     BasicColor _color;
 
     /// <summary>
+    /// Whether the object's row is shown expanded (its details open) in the rack's list.
+    /// </summary>
+    [Json("displayExpanded")]
+    bool _isExpanded;
+
+    /// <summary>
     /// Unique among the objects of one document (given when the object is added).
     /// </summary>
     [Json("uniqueId")]
@@ -289,6 +295,13 @@ public abstract class RoutableObject : IJsonWriting
     }
 
     public bool IsRunning() => _running;
+
+    public bool GetIsExpanded() => _isExpanded;
+
+    public void SetIsExpanded(bool value)
+    {
+        _isExpanded = value;
+    }
 
     public virtual void BeginUpdate()
     {
