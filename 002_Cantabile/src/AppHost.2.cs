@@ -9,6 +9,14 @@ public sealed partial class AppHost
     private NodeBase globalPreRack;
     private NodeBase globalPostRack;
 
+    /// <summary>
+    /// The options pages read and write the application's options on the application object.
+    /// </summary>
+    public static AppHost GetOptions()
+    {
+        return GetInstance();
+    }
+
     public PerformanceSession GetEngine()
     {
         return this;

@@ -251,7 +251,7 @@ public sealed partial class ControllerBarView : LockableSplitter
 
     public void ShowTrackMenu()
     {
-        var song = AppHost.GetInstance().GetActiveSong();
+        var song = AppHost.GetInstance().GetCurrentSong();
         if (song == null || song.GetStateList().Count == 0)
             return;
 
@@ -269,7 +269,7 @@ public sealed partial class ControllerBarView : LockableSplitter
         // different song.
         popup.SetItemChosen(x =>
         {
-            if (AppHost.GetInstance().GetActiveSong() == song)
+            if (AppHost.GetInstance().GetCurrentSong() == song)
                 song.LoadState(x, LoadMode.Instant, null);
         });
         popup.AddItems(song.GetStateList());
@@ -281,7 +281,7 @@ public sealed partial class ControllerBarView : LockableSplitter
 
     public void ShowTransposeMenu()
     {
-        var song = AppHost.GetInstance().GetActiveSong();
+        var song = AppHost.GetInstance().GetCurrentSong();
         if (song == null)
             return;
 
@@ -291,8 +291,8 @@ public sealed partial class ControllerBarView : LockableSplitter
         {
             // The active song is read again at the moment of choosing, so the transpose goes to
             // whichever song is then active.
-            if (AppHost.GetInstance().GetActiveSong() != null)
-                AppHost.GetInstance().GetActiveSong().GetMainInput().SetTranspose(x);
+            if (AppHost.GetInstance().GetCurrentSong() != null)
+                AppHost.GetInstance().GetCurrentSong().GetMainInput().SetTranspose(x);
         });
         // Offers transpose amounts from +12 down to -12, in 25 steps of one semitone.
         popup.AddItems(Enumerable.Range(-12, 25).Reverse());
@@ -730,7 +730,7 @@ public sealed partial class ControllerBarView : LockableSplitter
 
     void RefreshTranspose()
     {
-        _buttonTranspose.StateChecked = AppHost.GetInstance().GetActiveSong() != null && AppHost.GetInstance().GetActiveSong().GetMainInput().GetTranspose() != 0;
+        _buttonTranspose.StateChecked = AppHost.GetInstance().GetCurrentSong() != null && AppHost.GetInstance().GetCurrentSong().GetMainInput().GetTranspose() != 0;
     }
 
     void CustomButtonGlobalMidiReceived(MidiCompositeEvent2 midievent)

@@ -11,7 +11,7 @@ public sealed class NoteTriggerWindow : MessagePopup2
 {
     public NoteTriggerWindow()
     {
-        var srcs = AppHost.GetInstance().GetMidiRoutes();
+        var srcs = AppHost.GetInstance().GetMidiInputPorts();
         foreach (var src in srcs)
         {
             // Adds one note hook per MIDI route so a note from any route can answer. Each hook is

@@ -119,7 +119,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         ChannelStrip port = FindMidiPort(a);
         if (port != null)
             return port.GetDisplayName();
-        MidiRoute route = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalInputs(), a);
+        MidiRoute route = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiInputPorts(), a);
         if (route != null)
             return route.GetName();
         return null;
@@ -130,7 +130,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         ChannelRouting2 b = this.FindAudioPort(a);
         if (b != null)
             return b.GetDisplayName();
-        PlaybackTrackBuilder track = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalOutputs(), a);
+        PlaybackTrackBuilder track = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetInstance().GetAudioInputPorts(), a);
         if (track != null)
             return track.GetName();
         return null;
@@ -145,7 +145,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         if (this.GetDocument().CanUndoChanges() || !a)
         {
             // Global input ports
-            result.AddRange(AppHost.GetInstance().GetGlobalInputs().Where(x => x.Enabled).Select(x => x.GetName()));
+            result.AddRange(AppHost.GetInstance().GetMidiInputPorts().Where(x => x.Enabled).Select(x => x.GetName()));
 
             // Master rack ports
             if (!(this.GetDocument() is BoundedList))
@@ -170,7 +170,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         if (this.GetDocument().CanUndoChanges() || !a)
         {
             // Global group ports
-            result.AddRange(AppHost.GetInstance().GetGlobalOutputs().Where(x => x.Enabled).Select(x => x.GetName()));
+            result.AddRange(AppHost.GetInstance().GetAudioInputPorts().Where(x => x.Enabled).Select(x => x.GetName()));
 
             // Master rack ports
             if (!(this.GetDocument() is BoundedList))
@@ -451,11 +451,11 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         else
         {
             // Global outputs
-            foreach (var i in AppHost.GetInstance().GetGlobalOutputs())
+            foreach (var i in AppHost.GetInstance().GetAudioInputPorts())
                 yield return i;
 
             // Global inputs
-            foreach (var i in AppHost.GetInstance().GetGlobalInputs())
+            foreach (var i in AppHost.GetInstance().GetMidiInputPorts())
                 yield return i;
         }
     }
@@ -477,7 +477,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                 return result;
 
             // Find a global input
-            var resulta = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalInputs(), name);
+            var resulta = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiInputPorts(), name);
             if (resulta != null)
                 return resulta;
         }
@@ -489,7 +489,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                 return result;
 
             // Find a global output
-            var resulta = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalOutputs(), name);
+            var resulta = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetInstance().GetAudioInputPorts(), name);
             if (resulta != null)
                 return resulta;
         }
@@ -520,7 +520,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         public override void Reset()
         {
             // Create global ouput monitors
-            foreach (var i in AppHost.GetInstance().GetGlobalOutputs().Where(x => x.Enabled))
+            foreach (var i in AppHost.GetInstance().GetAudioInputPorts().Where(x => x.Enabled))
             {
                 PluginPortGroup omm = new PluginPortGroup(AppHost.GetInstance(), i);
                 this.pluginGroups[i] = omm;
@@ -579,7 +579,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                 var port = this.owner.FindMidiPort(name);
                 if (port != null)
                     return port.GetState().GetOutputNode();
-                var route = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalInputs(), name);
+                var route = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiInputPorts(), name);
                 if (route != null)
                     return route.GetOutputChain();
                 return null;
@@ -589,7 +589,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                 var port = this.owner.FindMidiPort(name);
                 if (port != null)
                     return port.GetState().GetRootNode();
-                var route = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalInputs(), name);
+                var route = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiInputPorts(), name);
                 if (route != null)
                     return route.GetRootChain();
                 return null;
@@ -608,7 +608,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                         return this.channelGroups[channel].GetPortGroup();
                     return channel.GetRouter().GetHandle();
                 }
-                var track = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalOutputs(), name);
+                var track = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetInstance().GetAudioInputPorts(), name);
                 // The pluginGroups indexer throws if this global output was not enabled when Reset
                 // ran, because only enabled outputs get a group.
                 if (track != null)

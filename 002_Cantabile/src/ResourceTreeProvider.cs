@@ -26,7 +26,7 @@ internal sealed partial class ResourceTreeProvider : ValueBinding
         };
 
         // Only enabled routes and routers are listed as bindable entries.
-        foreach (var route in _host.GetMidiRoutes().Where(x => x.Enabled))
+        foreach (var route in _host.GetMidiInputPorts().Where(x => x.Enabled))
         {
             yield return new ResourceEntry
             {
@@ -36,7 +36,7 @@ internal sealed partial class ResourceTreeProvider : ValueBinding
             };
         }
 
-        foreach (var router in _host.GetChannelRouters().Where(x => x.Enabled))
+        foreach (var router in _host.GetMidiOutputPorts().Where(x => x.Enabled))
         {
             yield return new ResourceEntry
             {
@@ -50,7 +50,7 @@ internal sealed partial class ResourceTreeProvider : ValueBinding
         // have it turned on.
         if (_host.HasLoopback())
         {
-            foreach (var route in _host.GetMidiRoutes().Where(x => x.Enabled && x.EnableLoopback))
+            foreach (var route in _host.GetMidiInputPorts().Where(x => x.Enabled && x.EnableLoopback))
             {
                 yield return new ResourceEntry
                 {
@@ -68,10 +68,10 @@ internal sealed partial class ResourceTreeProvider : ValueBinding
             return key;
 
         if (key.StartsWith(RoutePrefix))
-            return RoutePrefix + IndicatorDefinition.ResolveName(_host.GetMidiRoutes(), key.Substring(3));
+            return RoutePrefix + IndicatorDefinition.ResolveName(_host.GetMidiInputPorts(), key.Substring(3));
 
         if (key.StartsWith(RouterPrefix))
-            return RouterPrefix + IndicatorDefinition.ResolveName(_host.GetChannelRouters(), key.Substring(4));
+            return RouterPrefix + IndicatorDefinition.ResolveName(_host.GetMidiOutputPorts(), key.Substring(4));
 
         return base.Translate(key);
     }
@@ -95,7 +95,7 @@ internal sealed partial class ResourceTreeProvider : ValueBinding
 
         if (key.StartsWith(RoutePrefix))
         {
-            var route = (MidiRoute)IndicatorDefinition.FindByName(_host.GetMidiRoutes(), key.Substring(3));
+            var route = (MidiRoute)IndicatorDefinition.FindByName(_host.GetMidiInputPorts(), key.Substring(3));
             if (route == null)
                 return null;
             // The chain is fetched through a lambda when the binding uses it, not captured now.
@@ -104,7 +104,7 @@ internal sealed partial class ResourceTreeProvider : ValueBinding
 
         if (key.StartsWith(RouterPrefix))
         {
-            var router = (ChannelRouter)IndicatorDefinition.FindByName(_host.GetChannelRouters(), key.Substring(4));
+            var router = (ChannelRouter)IndicatorDefinition.FindByName(_host.GetMidiOutputPorts(), key.Substring(4));
             if (router == null)
                 return null;
             return new MidiHookBinding(() => router.GetMixNode());
@@ -123,7 +123,7 @@ internal sealed partial class ResourceTreeProvider : ValueBinding
 
         if (key.StartsWith(RoutePrefix))
         {
-            var route = (MidiRoute)IndicatorDefinition.FindByName(_host.GetMidiRoutes(), key.Substring(3));
+            var route = (MidiRoute)IndicatorDefinition.FindByName(_host.GetMidiInputPorts(), key.Substring(3));
             if (route == null)
                 return null;
             return new MidiEventTrigger(null, () => route.GetMergeBus());
@@ -131,7 +131,7 @@ internal sealed partial class ResourceTreeProvider : ValueBinding
 
         if (key.StartsWith(RouterPrefix))
         {
-            var router = (ChannelRouter)IndicatorDefinition.FindByName(_host.GetChannelRouters(), key.Substring(4));
+            var router = (ChannelRouter)IndicatorDefinition.FindByName(_host.GetMidiOutputPorts(), key.Substring(4));
             if (router == null)
                 return null;
             return new MidiEventTrigger(router.GetName(), () => router.GetRouter());
@@ -139,7 +139,7 @@ internal sealed partial class ResourceTreeProvider : ValueBinding
 
         if (key.StartsWith(LoopbackPrefix))
         {
-            var route = (MidiRoute)IndicatorDefinition.FindByName(_host.GetMidiRoutes(), key.Substring(9));
+            var route = (MidiRoute)IndicatorDefinition.FindByName(_host.GetMidiInputPorts(), key.Substring(9));
             // A loopback key also fails to resolve once loopback has been turned off on its route.
             if (route == null || !route.EnableLoopback)
                 return null;

@@ -51,8 +51,8 @@ internal sealed class WatchHost : HttpRouter, BindingService.IUpdateSink
         if (availableBindings == null)
             yield break;
 
-        var midi = AppHost.GetInstance().GetMidiRoutes().Select(x => x.GetName());
-        var audio = AppHost.GetInstance().GetChannelRouters().Select(x => x.GetName());
+        var midi = AppHost.GetInstance().GetMidiInputPorts().Select(x => x.GetName());
+        var audio = AppHost.GetInstance().GetMidiOutputPorts().Select(x => x.GetName());
         var vstPlugins = AppHost.GetInstance().GetPlaybackTrackBuilders().Select(x => x.GetName());
         var rackPlugins = AppHost.GetInstance().GetAudioOutputPorts().Select(x => x.GetName());
 
