@@ -118,7 +118,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
     {
         var binding = new PointBinding(this);
         binding.SetPointKind(BindingPointKind.Switch);
-        binding.ValueSetter = value => RequireTarget().GetOwner().SetSoloExclusive(RequireTarget(), ValueBinding.IsAboveHalf(value));
+        binding.ValueSetter = value => RequireTarget().GetDocument().SetSelectionForObject(RequireTarget(), ValueBinding.IsAboveHalf(value));
         binding.ValueGetter = () => RequireTarget().IsSelected() ? 1 : 0;
         return binding;
     }
@@ -653,7 +653,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
                 return null;
             // Routes are filtered to RouteConfig and copied to a list so RouteNumber indexes only
             // those routes.
-            var routes = host.GetOwner().GetRoutes(host).OfType<RouteConfig>().ToList();
+            var routes = host.GetRoutes().OfType<RouteConfig>().ToList();
             if (RouteNumber < 0 || RouteNumber >= routes.Count)
                 return null;
             var route = routes[RouteNumber];

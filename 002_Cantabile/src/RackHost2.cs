@@ -205,15 +205,6 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     public bool ContainsRack(RackHost2 host) => host == this || (GetRack() != null && GetRack().ContainsRack(host));
     public bool ContainsRack(AudioMidiRack rack) => GetRack() == rack || (GetRack() != null && GetRack().ContainsRack(rack));
 
-    /// <summary>
-    /// The position in the routing diagram the host is put at when inserted.
-    /// </summary>
-    public void SetKeyRange(ValueRange position)
-    {
-        WiringPositionX = position.X;
-        WiringPositionY = position.Y;
-    }
-
     // A song numbers its rack hosts by their place among its objects
     public void SetSongIndex(int index) => _songIndex = index;
 

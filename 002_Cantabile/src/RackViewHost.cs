@@ -218,7 +218,7 @@ public sealed class RackViewHost : FrameLayout, IProvideCommandTarget, IStreamPr
 				plugin.SetSelected(true);
 				plugin.LoadPlugin();
 				if (bandpass.HasValue)
-					plugin.SetBandpass(bandpass.Value);
+					plugin.SetKeyRange(bandpass.Value);
 
 				// The bandpass is applied before the load error check, but a failed plugin is
 				// never added to the document because the exception skips the paste.
@@ -253,7 +253,7 @@ public sealed class RackViewHost : FrameLayout, IProvideCommandTarget, IStreamPr
 				plugin.SetRunMode(RunMode.Running);
 				plugin.SetName(_document.MakeUniquePluginName(info.Name, plugin.PluginId));
 				if (bandpass.HasValue)
-					plugin.SetBandpass(bandpass.Value);
+					plugin.SetKeyRange(bandpass.Value);
 
 				_document.InsertObject(-1, plugin);
 				return plugin;
@@ -272,7 +272,7 @@ public sealed class RackViewHost : FrameLayout, IProvideCommandTarget, IStreamPr
 				plugin.SetRunMode(RunMode.Running);
 				plugin.SetName(_document.MakeUniquePluginName(info.Name, plugin.PluginId));
 				if (bandpass.HasValue)
-					plugin.SetBandpass(bandpass.Value);
+					plugin.SetKeyRange(bandpass.Value);
 
 				// The plugin is inserted into the document before its program state is applied,
 				// and state bindings are added last, after the state has been set.
@@ -298,7 +298,7 @@ public sealed class RackViewHost : FrameLayout, IProvideCommandTarget, IStreamPr
 				plugin.SetRunMode(RunMode.Running);
 				plugin.SetName(_document.MakeUniquePluginName(info.Name, plugin.PluginId));
 				if (bandpass.HasValue)
-					plugin.SetBandpass(bandpass.Value);
+					plugin.SetKeyRange(bandpass.Value);
 
 				_document.InsertObject(-1, plugin);
 				plugin.LoadBankState(bank);

@@ -200,6 +200,15 @@ public abstract class RoutableObject : IJsonWriting
         Notify();
     }
 
+    /// <summary>
+    /// The position in the routing diagram the object is put at when inserted.
+    /// </summary>
+    public void SetKeyRange(ValueRange position)
+    {
+        WiringPositionX = position.X;
+        WiringPositionY = position.Y;
+    }
+
     public bool HasWiringPosition() => !double.IsNaN(WiringPositionX) && !double.IsNaN(WiringPositionY);
 
     public virtual bool IsResizable() => true;
