@@ -1664,12 +1664,12 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
 
     string DescribeInstance()
     {
-        return $"{GetRackSession().GetDescription()} - {uniqueId}  [{DescribeSource()}  |  {DescribeTarget()}]";
+        return $"{GetRackSession().GetDisplayName()} - {uniqueId}  [{DescribeSource()}  |  {DescribeTarget()}]";
     }
 
     string DescribeInstanceReverse()
     {
-        return $"{GetRackSession().GetDescription()} - {uniqueId}  [{DescribeSource()}{StringDecoder.GetString(1410072001)}{DescribeTarget()}]";
+        return $"{GetRackSession().GetDisplayName()} - {uniqueId}  [{DescribeSource()}{StringDecoder.GetString(1410072001)}{DescribeTarget()}]";
     }
 
     void LogValue(bool reverse, object value, bool single, object other)

@@ -218,7 +218,7 @@ sealed class MediaPlayerCommands : MenuCommandDispatcher
                         {
                             Checked = syncMode == MediaPlayerSyncMode.Master,
                             Clicked = m => _rack.SetSyncMode(MediaPlayerSyncMode.Master),
-                            Hidden = !_rack.GetHost().SupportsMaster(),
+                            Hidden = !_rack.GetHost().IsSong(),
                         },
                         new MenuItem(Localizer.Translate(StringDecoder.GetString(1409962870), null), null)
                         {

@@ -2015,6 +2015,26 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 		PasteObjects(data, -1);
 	}
 
+	/// <summary>
+	/// Adds a host linked to the rack file, placed like AddEmbeddedRack's; returns the rack loaded
+	/// from the file (null when the load failed, its error kept on the host).
+	/// </summary>
+	public AudioMidiRack CreateEmbeddedRack(string rackFile, ValueRange? range)
+	{
+		var data = new ProjectData();
+		int count = GetObjects().OfType<RackHost2>().Count();
+		var host = new RackHost2();
+		host.SetName(MakeUniqueName(RoutableObjectKind.RackHost, Path.GetFileNameWithoutExtension(rackFile), count + 1, false));
+		host.LoadRack(rackFile);
+		if (range.HasValue)
+			host.SetKeyRange(range.Value);
+		data.objects.Add(host);
+		host.InitializeDefaults();
+		PasteConnections(data, host, true, true);
+		PasteObjects(data, -1);
+		return host.GetRack();
+	}
+
 	public bool ContainsRack(RackHost2 rack)
 	{
 		foreach (var host in GetObjects().OfType<RackHost2>())

@@ -22,7 +22,7 @@ public sealed partial class RecordingListPanel
 		var m = createFilePopupMenu();
 
 		// Add media player racks
-		var racks = AppHost.GetInstance().GetCurrentSong().GetRacks().OfType<MediaPlayerRack>().ToList();
+		var racks = AppHost.GetInstance().GetCurrentSong().GetObjects().OfType<MediaPlayerRack>().ToList();
 		if (racks.Count > 0)
 		{
 			// Get list of selected recording files

@@ -284,7 +284,7 @@ internal sealed partial class RoutingValidator
         {
             // Unsaved documents have no file path, so their display name is used instead.
             if (document.GetFilePath() == null)
-                names.Add(document.DisplayName);
+                names.Add(document.GetDisplayName());
             else
                 names.Add(document.GetFilePath());
         }

@@ -221,8 +221,8 @@ public sealed class SongFileDialog : Dialog
     {
         if (!string.IsNullOrEmpty(_song.GetSongFilePath()))
             yield return _song.GetSongFilePath();
-        if (AppHost.GetInstance().GetCurrentSong() != null && !string.IsNullOrEmpty(AppHost.GetInstance().GetCurrentSong().GetFileName()))
-            yield return AppHost.GetInstance().GetCurrentSong().GetFileName();
+        if (AppHost.GetInstance().GetCurrentSong() != null && !string.IsNullOrEmpty(AppHost.GetInstance().GetCurrentSong().GetFilePath()))
+            yield return AppHost.GetInstance().GetCurrentSong().GetFilePath();
         foreach (var s in _playlist.GetTracks())
         {
             yield return s.GetSongFilePath();

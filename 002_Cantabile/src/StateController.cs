@@ -57,7 +57,7 @@ class StateController : HttpRouter
             return null;
 
         return new Triple<string, int, IEnumerable<object>>(
-            _session.DisplayValue,
+            _session.GetDisplayName(),
             _session.GetCurrentState() == null ? -1 : _session.GetStateList().IndexOf(_session.GetCurrentState()),
             ((IEnumerable<RackState>)_session.GetStateList()).Select(x => GetStateInfo(x)));
     }
@@ -100,7 +100,7 @@ class StateController : HttpRouter
 
     void NotifyNameChanged()
     {
-        SendEvent(StringDecoder.GetString(1409968368), new NamedItem<string>(_session.DisplayValue));
+        SendEvent(StringDecoder.GetString(1409968368), new NamedItem<string>(_session.GetDisplayName()));
     }
 
     // Get list of all states for a session

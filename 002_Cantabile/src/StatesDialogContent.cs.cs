@@ -68,7 +68,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
 
     public void UpdateHeader()
     {
-        headerBar.SetLabelText(Rack == null || Rack.IsSong() ? Localizer.Translate(StringDecoder.GetString(1409919813), null) : Localizer.Translate(string.Format(StringDecoder.GetString(1409919789), Rack.Name), null));
+        headerBar.SetLabelText(Rack == null || Rack.IsSong() ? Localizer.Translate(StringDecoder.GetString(1409919813), null) : Localizer.Translate(string.Format(StringDecoder.GetString(1409919789), Rack.GetName()), null));
     }
 
     protected virtual string GetThemeClassName() => "States_List";

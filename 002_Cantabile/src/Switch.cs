@@ -540,7 +540,7 @@ public sealed class FindRoutableDialog : Dialog
 
         public override void Play()
         {
-            _set.GetOwner().LoadItem(LoadTarget.Song, _set, LoadMode.Instant, Labels.Panels.SPR.SongHistory, null);
+            _set.GetOwner().LoadTrack(LoadTarget.Song, _set, LoadMode.Instant, Labels.Panels.SPR.SongHistory, null);
         }
     }
 
