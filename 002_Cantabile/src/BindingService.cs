@@ -553,7 +553,7 @@ internal sealed class BindingService : HttpRouter, BindingService.IUpdateSink
     internal BindingSubscription ResolveBinding(string bindableId, string bindingPointId, bool source, object bindableParams, object bindingPointParams)
     {
         // Find the bindable
-        var bindable = ((IBindableObjectProvider)AppHost.aeuq()).BindableObjects().FirstOrDefault(x => x.Title() == bindableId);
+        var bindable = ((IBindableObjectProvider)AppHost.GetInstance()).BindableObjects().FirstOrDefault(x => x.Title() == bindableId);
 
         // Check found
         if (bindable == null)
@@ -612,7 +612,7 @@ internal sealed class BindingService : HttpRouter, BindingService.IUpdateSink
     IEnumerable<object> GetBindings()
     {
         // Enumerate bindables
-        foreach (var bindable in ((IBindableObjectProvider)AppHost.aeuq()).BindableObjects())
+        foreach (var bindable in ((IBindableObjectProvider)AppHost.GetInstance()).BindableObjects())
         {
             // Enumerate binding points
             foreach (var bp in bindable.GetChildren())

@@ -280,7 +280,7 @@ internal sealed class ConnectionRegistry : IDocumentOpener
             Plugin = host.GetName(),
             Kind = ValueHelpers2.DescribeToggleMode(entry.GetProcessor().GetContext()),
             Path = entry.GetName(),
-            Running = instance != null && host.GetRunningInstance() != null,
+            Running = instance != null && host.IsActivelyProcessing(),
             Failed = host.GetLoadError(),
             ProcessCalls = entry.GetProcessor().GetCount(),
             ReceivedMidi = entry.GetProcessor().GetItems().Select(m => m.GetBytes().Select(b => (int)b).ToArray()).ToList(),

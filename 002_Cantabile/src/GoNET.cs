@@ -194,9 +194,9 @@ internal sealed class SoundControlBindings: ValueBinding
         /// With no fixed trigger, the incoming value is cast to int and used as the trigger number;
         /// otherwise the fixed number is fired and the value is ignored.
         /// </summary>
-        public override void SetValue(double value) { if(triggerNumber < 0) { AppHost.aeuq().afar((int)value); } else { AppHost.aeuq().afar(triggerNumber); } }
-        public override void RaiseIndexChanged(int priority) { AppHost.aeuq().aeuo.ahko(OnUserTrigger, priority); base.RaiseIndexChanged(priority); }
-        public override void StopListening() { AppHost.aeuq().aeuo.ahkp(OnUserTrigger); base.StopListening(); }
+        public override void SetValue(double value) { if(triggerNumber < 0) { AppHost.GetInstance().afar((int)value); } else { AppHost.GetInstance().afar(triggerNumber); } }
+        public override void RaiseIndexChanged(int priority) { AppHost.GetInstance().aeuo.ahko(OnUserTrigger, priority); base.RaiseIndexChanged(priority); }
+        public override void StopListening() { AppHost.GetInstance().aeuo.ahkp(OnUserTrigger); base.StopListening(); }
         /// <summary>
         /// Only -1 acts as the catch-all here, while GetKind and SetValue test for any negative
         /// number, so other negative values match no trigger at all.

@@ -31,8 +31,8 @@ sealed class ListOptionsPage : OptionsPage, PresetPanel.IPresetHost
     /// </summary>
     public IEnumerable<INodeTree> GetPresets()
     {
-        var tracks = AppHost.aeuq().ybc().Select<PlaybackTrackBuilder, AudioPort>(x => Json.Clone(x));
-        var outputs = AppHost.aeuq().ybe().Select<AudioOutputPort, AudioPort>(x => Json.Clone(x));
+        var tracks = AppHost.GetInstance().ybc().Select<PlaybackTrackBuilder, AudioPort>(x => Json.Clone(x));
+        var outputs = AppHost.GetInstance().ybe().Select<AudioOutputPort, AudioPort>(x => Json.Clone(x));
         return tracks.Concat(outputs);
     }
 
@@ -162,10 +162,10 @@ sealed class ListOptionsPage : OptionsPage, PresetPanel.IPresetHost
     public override void ApplyChanges()
     {
         var items = _presetPanel.EnumeratePresets();
-        AppHost.aeuq().ybc().Clear();
-        AppHost.aeuq().ybc().AddRange(items.OfType<PlaybackTrackBuilder>());
-        AppHost.aeuq().ybe().Clear();
-        AppHost.aeuq().ybe().AddRange(items.OfType<AudioOutputPort>());
-        AppHost.aeuq().aexj();
+        AppHost.GetInstance().ybc().Clear();
+        AppHost.GetInstance().ybc().AddRange(items.OfType<PlaybackTrackBuilder>());
+        AppHost.GetInstance().ybe().Clear();
+        AppHost.GetInstance().ybe().AddRange(items.OfType<AudioOutputPort>());
+        AppHost.GetInstance().aexj();
     }
 }

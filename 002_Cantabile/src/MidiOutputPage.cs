@@ -87,7 +87,7 @@ public sealed class MidiOutputPage : PluginItemBase, ISearchable, INamedItem, IR
     private void OnFilterModified()
     {
         // The document may be null while the page has no parent, so the change is dropped then.
-        GetDocument()?.RaiseModified(false, ModifySource.PluginMidiFilter);
+        GetDocument()?.MarkModified(false, ModifySource.PluginMidiFilter);
     }
 
     private void OnProgramChanged()

@@ -25,7 +25,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 	public ReactiveParameterPanel(IPluginEditor editor) : this()
 	{
 		_editor = editor;
-		AppHost.aeuq().aeub.AddAction(akhg, 0);
+		AppHost.GetInstance().aeub.AddAction(akhg, 0);
 		akhg();
 	}
 
@@ -62,7 +62,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 
 	public override void Refresh()
 	{
-		AppHost.aeuq().aeub.RemoveAction(akhg);
+		AppHost.GetInstance().aeub.RemoveAction(akhg);
 		base.Refresh();
 	}
 
@@ -588,10 +588,10 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 
 			// The rack list is skipped entirely when aeyf() returns null. A second separator is
 			// added only when at least one rack was listed.
-			if (AppHost.aeuq().aeyf() != null)
+			if (AppHost.GetInstance().aeyf() != null)
 			{
 				bool any = false;
-				foreach (var rack in AppHost.aeuq().aeyf().GetObjects().OfType<RackHost2>())
+				foreach (var rack in AppHost.GetInstance().aeyf().GetObjects().OfType<RackHost2>())
 				{
 					yield return (rack.lsk(), rack.lsk());
 					any = true;

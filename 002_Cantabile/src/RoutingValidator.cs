@@ -325,7 +325,7 @@ internal sealed partial class RoutingValidator
         LogPluginUsage(plugin);
         // The file is checked only when no live instance exists; a loaded plugin counts as
         // present.
-        if (plugin.GetInstance() == null)
+        if (plugin.GetPluginInstance() == null)
         {
             CheckFileExists(plugin.GetPluginPath());
         }

@@ -24,7 +24,7 @@ internal sealed class TransportBindings : ValueBinding
     /// </summary>
     private TransportController GetController()
     {
-        var controller = appHost.xzy();
+        var controller = appHost.GetTransport();
         if (controller == null)
             throw new ConfigurationException2();
         return controller;
@@ -130,8 +130,8 @@ internal sealed class TransportBindings : ValueBinding
         // When the point is indexed, it subscribes PublishIfChanged to the controller's acms
         // event, so it republishes only when the read value differs. The reset handler removes the
         // same delegate, so the two calls must stay paired.
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acms.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acms.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().acms.agtx(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().acms.agty(binding.PublishIfChanged);
         return binding;
     }
 
@@ -142,8 +142,8 @@ internal sealed class TransportBindings : ValueBinding
         binding.SetPointKind(BindingPointKind.Value);
         binding.SetParameterKind(ParameterValueType.Integer);
         binding.afgr = () => GetCurrentClip().GetSpeed();
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acms.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acms.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().acms.agtx(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().acms.agty(binding.PublishIfChanged);
         return binding;
     }
 
@@ -154,8 +154,8 @@ internal sealed class TransportBindings : ValueBinding
         binding.SetPointKind(BindingPointKind.Value);
         binding.SetParameterKind(ParameterValueType.Integer);
         binding.afgr = () => GetCurrentClip().fko().lqk.aita;
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acms.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acms.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().acms.agtx(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().acms.agty(binding.PublishIfChanged);
         return binding;
     }
 
@@ -191,8 +191,8 @@ internal sealed class TransportBindings : ValueBinding
             else
                 GetCurrentClip().SetLoopMode(LoopMode.Auto);
         };
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acms.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acms.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().acms.agtx(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().acms.agty(binding.PublishIfChanged);
         return binding;
     }
 
@@ -209,8 +209,8 @@ internal sealed class TransportBindings : ValueBinding
             else
                 GetCurrentClip().SetLoopMode(LoopMode.Auto);
         };
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acms.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acms.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().acms.agtx(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().acms.agty(binding.PublishIfChanged);
         return binding;
     }
 
@@ -227,8 +227,8 @@ internal sealed class TransportBindings : ValueBinding
             else
                 GetCurrentClip().SetLoopMode(LoopMode.Auto);
         };
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acms.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acms.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().acms.agtx(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().acms.agty(binding.PublishIfChanged);
         return binding;
     }
 
@@ -245,8 +245,8 @@ internal sealed class TransportBindings : ValueBinding
             else
                 GetCurrentClip().SetLoopMode(LoopMode.Break);
         };
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acms.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acms.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().acms.agtx(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().acms.agty(binding.PublishIfChanged);
         return binding;
     }
 
@@ -263,8 +263,8 @@ internal sealed class TransportBindings : ValueBinding
             else
                 GetCurrentClip().SetLoopMode(LoopMode.Break);
         };
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acms.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acms.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().acms.agtx(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().acms.agty(binding.PublishIfChanged);
         return binding;
     }
 
@@ -323,8 +323,8 @@ internal sealed class TransportBindings : ValueBinding
         binding.afgr = () => GetController().GetTransportState() == TransportState.Playing ? 1 : 0;
         // State points listen to the controller's acmp event, the same event TransportTrigger uses
         // to detect transitions.
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acmp.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acmp.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().acmp.agtx(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().acmp.agty(binding.PublishIfChanged);
         return binding;
     }
 
@@ -334,8 +334,8 @@ internal sealed class TransportBindings : ValueBinding
         var binding = new BindingPoint();
         binding.SetPointKind(BindingPointKind.Switch);
         binding.afgr = () => GetController().GetTransportState() == TransportState.Paused ? 1 : 0;
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acmp.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acmp.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().acmp.agtx(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().acmp.agty(binding.PublishIfChanged);
         return binding;
     }
 
@@ -345,8 +345,8 @@ internal sealed class TransportBindings : ValueBinding
         var binding = new BindingPoint();
         binding.SetPointKind(BindingPointKind.Switch);
         binding.afgr = () => GetController().GetTransportState() == TransportState.Stopped ? 1 : 0;
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acmp.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acmp.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().acmp.agtx(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().acmp.agty(binding.PublishIfChanged);
         return binding;
     }
 
@@ -359,8 +359,8 @@ internal sealed class TransportBindings : ValueBinding
         // Exposes the transport state as its integer value in the range 0 to 2.
         binding.RangeProvider = () => new Range2(0, 2);
         binding.afgr = () => (int)GetController().GetTransportState();
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acmp.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acmp.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().acmp.agtx(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().acmp.agty(binding.PublishIfChanged);
         return binding;
     }
 
@@ -374,8 +374,8 @@ internal sealed class TransportBindings : ValueBinding
         binding.afgr = () => GetController().GetSongPosition().amat;
         // Tempo is republished on beatChanged. Time signature points below use tempoChanged
         // instead.
-        binding.IndexSetter = index => appHost.xzy().beatChanged.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => appHost.xzy().beatChanged.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => appHost.GetTransport().beatChanged.agtx(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => appHost.GetTransport().beatChanged.agty(binding.PublishIfChanged);
         return binding;
     }
 
@@ -387,8 +387,8 @@ internal sealed class TransportBindings : ValueBinding
         binding.SetParameterKind(ParameterValueType.Integer);
         binding.RangeProvider = () => new Range2(2, 12);
         binding.afgr = () => GetController().GetSongPosition().amav.sye;
-        binding.IndexSetter = index => appHost.xzy().tempoChanged.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => appHost.xzy().tempoChanged.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => appHost.GetTransport().tempoChanged.agtx(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => appHost.GetTransport().tempoChanged.agty(binding.PublishIfChanged);
         return binding;
     }
 
@@ -400,8 +400,8 @@ internal sealed class TransportBindings : ValueBinding
         binding.SetParameterKind(ParameterValueType.Integer);
         binding.RangeProvider = () => new Range2(1, 32);
         binding.afgr = () => GetController().GetSongPosition().amav.syf;
-        binding.IndexSetter = index => appHost.xzy().tempoChanged.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => appHost.xzy().tempoChanged.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => appHost.GetTransport().tempoChanged.agtx(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => appHost.GetTransport().tempoChanged.agty(binding.PublishIfChanged);
         return binding;
     }
 
@@ -419,8 +419,8 @@ internal sealed class TransportBindings : ValueBinding
             // denominators 1 to 32.
             return position.amav.syj();
         };
-        binding.IndexSetter = index => appHost.xzy().tempoChanged.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => appHost.xzy().tempoChanged.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => appHost.GetTransport().tempoChanged.agtx(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => appHost.GetTransport().tempoChanged.agty(binding.PublishIfChanged);
         return binding;
     }
 
@@ -715,21 +715,21 @@ internal sealed class TransportBindings : ValueBinding
         {
             // Seeds the previous state before subscribing, so the first notification is compared
             // with the state at attach time. A missing controller counts as Stopped.
-            previousState = AppHost.aeuq().xzy()?.GetTransportState() ?? TransportState.Stopped;
-            AppHost.aeuq().xzy().acmp.agtx(OnTransportStateChanged, index);
+            previousState = AppHost.GetInstance().GetTransport()?.GetTransportState() ?? TransportState.Stopped;
+            AppHost.GetInstance().GetTransport().acmp.agtx(OnTransportStateChanged, index);
             base.RaiseIndexChanged(index);
         }
 
         public override void __n8862ae4ca037c947229edcc8()
         {
             // Removes the handler that RaiseIndexChanged added, before base teardown.
-            AppHost.aeuq().xzy().acmp.agty(OnTransportStateChanged);
+            AppHost.GetInstance().GetTransport().acmp.agty(OnTransportStateChanged);
             base.__n8862ae4ca037c947229edcc8();
         }
 
         private void OnTransportStateChanged()
         {
-            var newState = AppHost.aeuq().xzy()?.GetTransportState() ?? TransportState.Stopped;
+            var newState = AppHost.GetInstance().GetTransport()?.GetTransportState() ?? TransportState.Stopped;
             // Repeated notifications with an unchanged state are ignored, and previousState is not
             // touched.
             if (newState == previousState)
@@ -808,7 +808,7 @@ internal sealed class TransportBindings : ValueBinding
         {
             // With no current item, nothing is attached and settings stays null. Detach then has
             // nothing to undo.
-            var item = AppHost.aeuq().xzy().GetCurrentItem();
+            var item = AppHost.GetInstance().GetTransport().GetCurrentItem();
             if (item == null)
                 return;
 
@@ -854,7 +854,7 @@ internal sealed class TransportBindings : ValueBinding
         {
             Attach(index);
             // Attaches to the current item and then follows later item changes through Reattach.
-            AppHost.aeuq().xzy().itemChanged.agtx(Reattach, index);
+            AppHost.GetInstance().GetTransport().itemChanged.agtx(Reattach, index);
             base.RaiseIndexChanged(index);
         }
 
@@ -863,7 +863,7 @@ internal sealed class TransportBindings : ValueBinding
             // Detaches before dropping the item-change subscription, so no Reattach can run after
             // teardown.
             Detach();
-            AppHost.aeuq().xzy().itemChanged.agty(Reattach);
+            AppHost.GetInstance().GetTransport().itemChanged.agty(Reattach);
             base.__n8862ae4ca037c947229edcc8();
         }
     }
