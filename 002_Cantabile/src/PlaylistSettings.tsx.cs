@@ -233,14 +233,14 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
     {
         var item = document.GetObjects()[index];
 
-        if (childIndex == item.GetChildren().Count)
+        if (childIndex == item.GetWires().Count)
         {
             var row = GetListView().GetReusableView<AddRouteView>() ?? new AddRouteView();
             row.SetObject(item);
             return row;
         }
 
-        var child = item.GetChildren()[childIndex];
+        var child = item.GetWires()[childIndex];
         var childRow = GetListView().GetReusableView<TrackInspectorView2>() ?? new TrackInspectorView2();
         childRow.BindTrack(child);
         return childRow;
@@ -257,7 +257,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
             var o = document.GetObjects()[index];
             if (o is OutputPorts)
                 return 0;
-            return o.GetChildren().Count + 1;
+            return o.GetWires().Count + 1;
         }
         return 0;
     }
@@ -319,9 +319,9 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         var o = document.GetObjects()[index];
         if (childIndex == -1)
             return o;
-        if (childIndex == o.GetChildren().Count)
+        if (childIndex == o.GetWires().Count)
             return null;
-        return o.GetChildren()[childIndex];
+        return o.GetWires()[childIndex];
     }
 
     /// <summary>
@@ -424,8 +424,8 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         obj = document.GetObjects()[key.Key];
         // A current row that is the group itself or its "add route" row targets the end of that
         // object's routes.
-        if (key.Value < 0 || key.Value == obj.GetChildren().Count)
-            index = obj.GetChildren().Count;
+        if (key.Value < 0 || key.Value == obj.GetWires().Count)
+            index = obj.GetWires().Count;
         else
             index = key.Value;
 
@@ -467,8 +467,8 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
 
         if (o is RoutableObject2 child)
         {
-            var i = child.GetRoute().GetChildren().IndexOf(child);
-            if (i + by >= 0 && i + by < child.GetRoute().GetChildren().Count)
+            var i = child.GetRoute().GetWires().IndexOf(child);
+            if (i + by >= 0 && i + by < child.GetRoute().GetWires().Count)
             {
                 if (!testOnly)
                     document.MoveWire(child.GetRoute(), i, i + by);
@@ -540,10 +540,10 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
                 continue;
             }
 
-            if (childIndex >= obj.GetChildren().Count)
+            if (childIndex >= obj.GetWires().Count)
                 continue;
 
-            yield return obj.GetChildren()[childIndex];
+            yield return obj.GetWires()[childIndex];
         }
     }
 
@@ -596,7 +596,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
 
             // Keep within the owning object's routes
             var first = GetChildListIndex(index, 0);
-            var last = GetChildListIndex(index, owner.GetChildren().Count);
+            var last = GetChildListIndex(index, owner.GetWires().Count);
             if (b < first)
                 b = first;
             if (b >= last)
@@ -652,7 +652,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
                 // slot lower. Routes 4 and 5 dropped at 1 land at 1 and 2.
                 foreach (RoutableObject2 item in movingItems)
                 {
-                    var originalIndex = owner.GetChildren().IndexOf(item);
+                    var originalIndex = owner.GetWires().IndexOf(item);
                     var index = position;
                     if (index > originalIndex)
                         index--;
@@ -742,7 +742,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
     {
         // Expand parent
         int x = document.GetObjects().IndexOf(child.GetRoute());
-        int y = child.GetRoute().GetChildren().IndexOf(child);
+        int y = child.GetRoute().GetWires().IndexOf(child);
         SetChecked(x, true);
         SelectChild(x, y);
     }

@@ -60,7 +60,7 @@ public sealed class RackWiringController
 
         foreach (var obj in rack.GetObjects())
         {
-            foreach (var connection in obj.GetConnections())
+            foreach (var connection in obj.GetWires())
             {
                 CreateConnectionView(connection);
             }
@@ -176,7 +176,7 @@ public sealed class RackWiringController
     void Rack_ObjectAddedAt(int index, RoutableObject obj)
     {
         CreateRoutableView(obj);
-        foreach (var connection in obj.GetConnections())
+        foreach (var connection in obj.GetWires())
         {
             CreateConnectionView(connection);
         }
@@ -186,7 +186,7 @@ public sealed class RackWiringController
     void Rack_ObjectRemovedAt(int index, RoutableObject obj)
     {
         // Connection views are removed before the object's own view.
-        foreach (var connection in obj.GetConnections())
+        foreach (var connection in obj.GetWires())
         {
             RemoveConnectionView(connection);
         }
@@ -268,7 +268,7 @@ public sealed class RackWiringController
             return;
 
         // The first grouping is by target object and sets the scale.
-        foreach (var group in obj.GetConnections().GroupBy(c => (c.GetTargetKind(), c.GetTargetName())))
+        foreach (var group in obj.GetWires().GroupBy(c => (c.GetTargetKind(), c.GetTargetName())))
         {
             int count = group.Count();
             int index = 0;
@@ -284,7 +284,7 @@ public sealed class RackWiringController
 
         // The second grouping is narrower, by target plus source and target port, and sets the
         // offset. Wires sharing an exact port pair are separated.
-        foreach (var group in obj.GetConnections().GroupBy(c => (c.GetTargetKind(), c.GetTargetName(), c.GetSourcePort(), c.GetTargetPort())))
+        foreach (var group in obj.GetWires().GroupBy(c => (c.GetTargetKind(), c.GetTargetName(), c.GetSourcePort(), c.GetTargetPort())))
         {
             int count = group.Count();
             int index = 0;
