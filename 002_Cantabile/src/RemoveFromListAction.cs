@@ -14,16 +14,16 @@ internal sealed class RemoveFromListAction : UndoableAction<RackDocument>
         _item = item;
         // The index is taken at construction, so Undo puts the item back where it was when the
         // action was created.
-        _index = _owner.GetItems().IndexOf(_item);
+        _index = _owner.GetWires().IndexOf(_item);
     }
 
     public override void Redo(RackDocument document)
     {
-        _owner.GetItems().Remove(_item);
+        _owner.GetWires().Remove(_item);
     }
 
     public override void Undo(RackDocument document)
     {
-        _owner.GetItems().Insert(_index, _item);
+        _owner.GetWires().Insert(_index, _item);
     }
 }

@@ -106,7 +106,9 @@ public abstract class RoutableObject : IJsonWriting
     {
         if (_name == value)
             return;
+        string oldName = _name;
         _name = value;
+        _host?.OnObjectRenamed(this, oldName);
         OnNameChanged();
         _primaryImage.Invoke();
         Notify();

@@ -128,7 +128,7 @@ public sealed class RoutableObjectView : ItemSource
 
     public override Vector GetPosition()
     {
-        var nav = _portProvider.GetParentRack();
+        var nav = _portProvider.GetDocument();
         if (nav == null)
             return Vector.Zero;
 
@@ -156,7 +156,7 @@ public sealed class RoutableObjectView : ItemSource
 
     public override void SetPosition(Vector value)
     {
-        var nav = _portProvider.GetParentRack();
+        var nav = _portProvider.GetDocument();
         // In this method nav is not checked for null, unlike in GetPosition, so a provider with no
         // parent rack throws here.
         if (nav.GetUseSharedWiringLayout())
@@ -239,7 +239,7 @@ public sealed class RoutableObjectView : ItemSource
     {
         // The widest hidden-port position is only tracked inside AudioMidiRack parents. Any other
         // parent gives an offset of 0.
-        if (_portProvider.GetParentRack() is AudioMidiRack)
+        if (_portProvider.GetDocument() is AudioMidiRack)
         {
             // A negative value means the cache is stale. It is rebuilt lazily and reset by
             // UpdateHiddenPorts and by the non-shared branch of SetValue.
@@ -271,7 +271,7 @@ public sealed class RoutableObjectView : ItemSource
 
     private bool HiddenPort()
     {
-        return _portProvider.GetParentRack().GetUseSharedWiringLayout();
+        return _portProvider.GetDocument().GetUseSharedWiringLayout();
     }
 
     public override IEnumerable<int> GetLinkedIndices(int column)

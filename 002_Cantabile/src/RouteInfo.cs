@@ -7,12 +7,12 @@ public sealed class RouteInfo
     public RouteInfo(RoutableObject2 source)
     {
         SourceName = source.GetRoute()?.GetName();
-        SourceKind = source.GetRoute()?.GetRoutableObjectKind() ?? default;
+        SourceKind = source.GetRoute()?.GetObjectKind() ?? default;
         Route = source;
         if (source.GetRoute() != null)
         {
             // The index is the source's position among its route's inputs.
-            SetRouteIndex(source.GetRoute().GetInputs().IndexOf(source));
+            SetRouteIndex(source.GetRoute().GetWires().IndexOf(source));
         }
         else
         {

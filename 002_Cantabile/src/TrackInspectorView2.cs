@@ -456,7 +456,7 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 				return string.IsNullOrEmpty(_route.GetTargetName());
 			// A choice matches the current target only when name, kind and port are all equal, so
 			// two objects with the same name but different kinds are not confused.
-			return choice.route.GetName() == _route.GetTargetName() && choice.route.GetKind() == _route.GetTargetKind() && choice.name == _route.GetTargetPort();
+			return choice.route.GetName() == _route.GetTargetName() && choice.route.GetObjectKind() == _route.GetTargetKind() && choice.name == _route.GetTargetPort();
 		}));
 
 		popup.Track(_targetButton, Gravity.Bottom);

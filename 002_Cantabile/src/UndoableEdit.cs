@@ -15,7 +15,7 @@ internal sealed class UndoableEdit : UndoableAction<RackDocument>
     public UndoableEdit(RoutableObject target, string newName)
     {
         _target = target;
-        _oldName = target.GetRouteName();
+        _oldName = target.GetName();
         _newName = newName;
     }
 
@@ -35,20 +35,20 @@ internal sealed class UndoableEdit : UndoableAction<RackDocument>
             oldQualifiedName = editable.GetQualifiedName();
         }
 
-        _target.SetRouteName(_newName);
+        _target.SetName(_newName);
 
         // Only wires actually retargeted are remembered, so undo reverts just those and not wires
         // that happened to use the new name.
         _retargeted = new List<RoutableObject2>();
         foreach (RoutableObject2 wire in document.EnumerateAllWires())
         {
-            if (wire.TryRetarget(_target.GetRoutableObjectKind(), _oldName, _newName))
+            if (wire.TryRetarget(_target.GetObjectKind(), _oldName, _newName))
             {
                 _retargeted.Add(wire);
             }
         }
 
-        foreach (RoutableObject2 routed in _target.GetRouteTargets())
+        foreach (RoutableObject2 routed in _target.GetWires())
         {
             routed.OnRouteNameChanged(_newName);
         }
@@ -81,15 +81,15 @@ internal sealed class UndoableEdit : UndoableAction<RackDocument>
             oldQualifiedName = editable.GetQualifiedName();
         }
 
-        _target.SetRouteName(_oldName);
+        _target.SetName(_oldName);
 
         foreach (RoutableObject2 wire in _retargeted)
         {
             // Undo walks the saved wires from Redo, so Redo must run before Undo.
-            wire.TryRetarget(_target.GetRoutableObjectKind(), _newName, _oldName);
+            wire.TryRetarget(_target.GetObjectKind(), _newName, _oldName);
         }
 
-        foreach (RoutableObject2 routed in _target.GetRouteTargets())
+        foreach (RoutableObject2 routed in _target.GetWires())
         {
             routed.OnRouteNameChanged(_oldName);
         }
