@@ -137,7 +137,7 @@ sealed class AboutPage : OptionsPage
                     // further left than the other sections.
                     MarginLeft = -10,
                     MarginTop = 15,
-                    Height = Measure.Auto,
+                    Height = AutoSize.WrapContent,
                     Spacing = 10,
                     InitSubViews = new View[]
                     {
@@ -149,7 +149,7 @@ sealed class AboutPage : OptionsPage
                         },
                         (_editionDetails = new LinearLayout(Orientation.Vertical)
                         {
-                            Height = Measure.Auto,
+                            Height = AutoSize.WrapContent,
                             InitSubViews = new View[]
                             {
                                 new TextView(string.Format("Cantabile® {0}{1}", AppEnvironment.GetVersionedFolder(), string.IsNullOrEmpty(PreReleaseTag) ? string.Empty : string.Format(" — ⚠ {0}", PreReleaseTag)))
@@ -174,7 +174,7 @@ sealed class AboutPage : OptionsPage
                 },
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = Measure.Auto,
+                    Height = AutoSize.WrapContent,
                     MarginTop = 5,
                     MarginBottom = 5,
                     Spacing = 7,
@@ -194,7 +194,7 @@ sealed class AboutPage : OptionsPage
                         },
                         new View()
                         {
-                            Width = Measure.Stretch,
+                            Width = AutoSize.FillParent,
                         },
                         _checkForUpdatesButton = new Button(Localizer.Translate("Check for updates now", null))
                         {
@@ -234,7 +234,7 @@ sealed class AboutPage : OptionsPage
                 },
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = Measure.Auto,
+                    Height = AutoSize.WrapContent,
                     MarginTop = 5,
                     MarginBottom = 5,
                     Spacing = 10,
@@ -244,7 +244,7 @@ sealed class AboutPage : OptionsPage
                     {
                         _aboutText = new TextView(Localizer.Translate("Cantabile® Commercial for 64-Bit Windows (with 32-bit support)", null))
                         {
-                            Width = Measure.Stretch,
+                            Width = AutoSize.FillParent,
                         },
                         new Button(Localizer.Translate("Select Edition", null))
                         {
@@ -256,7 +256,7 @@ sealed class AboutPage : OptionsPage
                 (supportCaption = new OffsetLabel(Localizer.Translate("Support", null))),
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = Measure.Auto,
+                    Height = AutoSize.WrapContent,
                     MarginTop = 5,
                     MarginBottom = 5,
                     Spacing = 10,
@@ -295,7 +295,7 @@ sealed class AboutPage : OptionsPage
                 new OffsetLabel(Localizer.Translate("Bug Reporting", null)),
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = Measure.Auto,
+                    Height = AutoSize.WrapContent,
                     MarginTop = 5,
                     MarginBottom = 5,
                     Spacing = 10,
@@ -309,7 +309,7 @@ sealed class AboutPage : OptionsPage
                             Localizer.Translate(StringDecoder.GetString(1409967642), null) +
                             Localizer.Translate(StringDecoder.GetString(1409967723), null))
                         {
-                            Width = Measure.Stretch,
+                            Width = AutoSize.FillParent,
                         },
                         new Button(Localizer.Translate(StringDecoder.GetString(1409967868), null))
                         {
@@ -358,7 +358,7 @@ sealed class AboutPage : OptionsPage
             // Edition buttons
             view.SubViews.Insert(index++, new LinearLayout(Orientation.Horizontal)
             {
-                Height = Measure.Auto,
+                Height = AutoSize.WrapContent,
                 MarginTop = 5,
                 MarginBottom = 5,
                 Spacing = 10,

@@ -20,8 +20,8 @@ static class ItemResolver
     {
         if ((a is RoutableObject2 route))
             return route.GetRoute().GetDocument().FindObject(route.GetTargetKind(), route.GetTargetName());
-        else if ((a is RoutableObject obj) && (obj.GetTargets().Count > 0))
-            return obj.GetTargets()[0];
+        else if ((a is RoutableObject obj) && (obj.GetRoutes().Count > 0))
+            return obj.GetRoutes()[0];
 
         return null;
     }
@@ -66,20 +66,20 @@ class MoveTrackAction : UndoableAction<RackDocument>
         // Both ids are fixed once here, so repeated Redo calls after Undo reuse the same new id
         // rather than allocating another.
         oldId = scenePreset.GetId();
-        newId = scenePreset.GetDocument().AllocateStateId();
+        newId = scenePreset.GetOwner().AllocateStateId();
     }
 
     public override void Redo(RackDocument patch)
     {
         // The binding snapshot is taken before any ids change, so Undo can restore the state's
         // binding exactly as it was.
-        stateSnapshot = patch.CaptureBindingSnapshot(state.GetBindingId());
+        stateSnapshot = patch.CaptureBindingSnapshot(state.GetIdNonLinked());
 
         // Cloning must happen before the state's id changes; every bindable then holds the same
         // data under both old and new ids.
         foreach (ISourceBundle i in patch.EnumerateBindables())
         {
-            i.GetStates().CloneState(oldId, newId);
+            i.GetSequence().CopyItem(oldId, newId);
         }
 
         state.SetId(newId);
@@ -95,7 +95,7 @@ class MoveTrackAction : UndoableAction<RackDocument>
             // This looks up the peer with the state's current id, which by now is the new id, not
             // the old one.
             var peer = patch.GetStateList().FirstOrDefault(x => x.GetId() == state.GetId());
-            peerSnapshot = patch.CaptureBindingSnapshot(peer.GetBindingId());
+            peerSnapshot = patch.CaptureBindingSnapshot(peer.GetIdNonLinked());
             patch.ClearStateIds(peer);
         }
     }
@@ -107,19 +107,19 @@ class MoveTrackAction : UndoableAction<RackDocument>
         if (patch.CountStatesWithId(oldId) == 1)
         {
             var peer = patch.GetStateList().FirstOrDefault(x => x.GetId() == state.GetId());
-            peer.SetBindingId(patch.RestoreBindingSnapshot(peerSnapshot));
+            peer.SetIdNonLinked(patch.RestoreBindingSnapshot(peerSnapshot));
         }
         // The old id is put back before the clones are removed, so the state never points at an id
         // with no stored data.
         state.SetId(oldId);
 
-        state.SetBindingId(patch.RestoreBindingSnapshot(stateSnapshot));
+        state.SetIdNonLinked(patch.RestoreBindingSnapshot(stateSnapshot));
 
         // Removing the new id from every bindable drops the copies that Redo made; the data under
         // the old id was never touched.
         foreach (ISourceBundle i in patch.EnumerateBindables())
         {
-            i.GetStates().RemoveState(newId);
+            i.GetSequence().Remove(newId);
         }
     }
 
@@ -135,11 +135,11 @@ class MoveTrackAction : UndoableAction<RackDocument>
 /// </summary>
 public sealed class MidiFilterEditor : ViewUpdater
 {
-    MidiFilter filter;
+    MidiSuppressEventsFilter filter;
 
     public MidiFilterEditor( FilterItemBase document ) : base(document)
     {
-        filter = (MidiFilter)document;
+        filter = (MidiSuppressEventsFilter)document;
     }
 
     public override View CreateView()
@@ -217,7 +217,7 @@ public sealed class MidiFilterEditor : ViewUpdater
             new GridLayout() {
                 Rows = GridMetrics.Repeat(2, -2),
                 ColumnSpacing = 10,
-                LayoutDirection = GridLayoutDirection.TopDown,
+                LayoutDirection = GridLayoutDirection.DownThenAcross,
                 InitSubViews = new View[]
                 {
                     notesCheck = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410019197), null)) { Click = SafeApply },
@@ -237,12 +237,12 @@ public sealed class MidiFilterEditor : ViewUpdater
     protected override void UpdateView()
     {
         channelMaskPicker.SetChannelMask(filter.ChannelMask);
-        notesCheck.Checked = (filter.EventMask & MidiFilter.EventKinds.Notes) != 0;
-        afterTouchCheck.Checked = (filter.EventMask & MidiFilter.EventKinds.AfterTouch) != 0;
-        programChangeCheck.Checked = (filter.EventMask & MidiFilter.EventKinds.ProgramChange) != 0;
-        channelPressureCheck.Checked = (filter.EventMask & MidiFilter.EventKinds.ChannelPressure) != 0;
-        pitchBendCheck.Checked = (filter.EventMask & MidiFilter.EventKinds.PitchBend) != 0;
-        sysexCheck.Checked = (filter.EventMask & MidiFilter.EventKinds.Sysex) != 0;
+        notesCheck.Checked = (filter.EventMask & MidiSuppressEventsFilter.EventKinds.Notes) != 0;
+        afterTouchCheck.Checked = (filter.EventMask & MidiSuppressEventsFilter.EventKinds.AfterTouch) != 0;
+        programChangeCheck.Checked = (filter.EventMask & MidiSuppressEventsFilter.EventKinds.ProgramChange) != 0;
+        channelPressureCheck.Checked = (filter.EventMask & MidiSuppressEventsFilter.EventKinds.ChannelPressure) != 0;
+        pitchBendCheck.Checked = (filter.EventMask & MidiSuppressEventsFilter.EventKinds.PitchBend) != 0;
+        sysexCheck.Checked = (filter.EventMask & MidiSuppressEventsFilter.EventKinds.Sysex) != 0;
         suppressClockCheck.Checked = filter.SuppressMidiClockEvents;
         allowControllersCombo.SelectedItem = filter.AllowControllers;
         // A new NoteModeChoice is built to select the entry; as a struct it matches a loaded item
@@ -257,13 +257,13 @@ public sealed class MidiFilterEditor : ViewUpdater
         filter.ChannelMask = channelMaskPicker.GetChannelMask();
         // The event mask is rebuilt from all six check boxes; any kind that has no check box here
         // is cleared.
-        filter.EventMask = (MidiFilter.EventKinds)
-            ( (notesCheck.Checked ? MidiFilter.EventKinds.Notes : 0) |
-            (afterTouchCheck.Checked ? MidiFilter.EventKinds.AfterTouch : 0) |
-            (programChangeCheck.Checked ? MidiFilter.EventKinds.ProgramChange : 0) |
-            (channelPressureCheck.Checked ? MidiFilter.EventKinds.ChannelPressure : 0) |
-            (pitchBendCheck.Checked ? MidiFilter.EventKinds.PitchBend : 0) |
-            (sysexCheck.Checked ? MidiFilter.EventKinds.Sysex : 0) );
+        filter.EventMask = (MidiSuppressEventsFilter.EventKinds)
+            ( (notesCheck.Checked ? MidiSuppressEventsFilter.EventKinds.Notes : 0) |
+            (afterTouchCheck.Checked ? MidiSuppressEventsFilter.EventKinds.AfterTouch : 0) |
+            (programChangeCheck.Checked ? MidiSuppressEventsFilter.EventKinds.ProgramChange : 0) |
+            (channelPressureCheck.Checked ? MidiSuppressEventsFilter.EventKinds.ChannelPressure : 0) |
+            (pitchBendCheck.Checked ? MidiSuppressEventsFilter.EventKinds.PitchBend : 0) |
+            (sysexCheck.Checked ? MidiSuppressEventsFilter.EventKinds.Sysex : 0) );
         filter.SuppressMidiClockEvents = suppressClockCheck.Checked;
         filter.AllowControllers = allowControllersCombo.SelectedItem;
         // The selected combo entry sets two filter values, AllowNotes and the suppress mode,
@@ -333,8 +333,8 @@ public sealed class MidiFilterEditor : ViewUpdater
 }
 
 /// <summary>
-/// Undoable change of a rack state's name and colour. All old values are captured in the
-/// constructor, so Undo restores them even if the state changes afterwards.
+/// Undoable change of a rack state's name, program number, reload flag and colour. All old values
+/// are captured in the constructor, so Undo restores them even if the state changes afterwards.
 /// </summary>
 class ItemPropertyAction : UndoableAction<RackDocument>
 {
@@ -343,9 +343,9 @@ class ItemPropertyAction : UndoableAction<RackDocument>
         SetName(Localizer.Translate(StringDecoder.GetString(1409915905), null));
         state = scenePreset;
         oldName = scenePreset.GetName();
-        oldColorIndex = scenePreset.GetColorIndex();
-        oldUseSysColor = scenePreset.GetUseSystemColor();
-        oldSysColor = scenePreset.GetSystemColor();
+        oldColorIndex = scenePreset.GetBankedProgramNumber();
+        oldUseSysColor = scenePreset.IsResetOnLoad();
+        oldSysColor = scenePreset.GetColor();
         newName = name;
         newColorIndex = colorIndex;
         newUseSysColor = useSysColor;
@@ -354,12 +354,12 @@ class ItemPropertyAction : UndoableAction<RackDocument>
 
     public override void Redo(RackDocument patch)
     {
-        state.SetAppearance(newName, newColorIndex, newUseSysColor, newSysColor);
+        state.Update(newName, newColorIndex, newUseSysColor, newSysColor);
     }
 
     public override void Undo(RackDocument patch)
     {
-        state.SetAppearance(oldName, oldColorIndex, oldUseSysColor, oldSysColor);
+        state.Update(oldName, oldColorIndex, oldUseSysColor, oldSysColor);
     }
 
     RackState state;
@@ -470,7 +470,7 @@ public sealed class ChannelMaskSelector : LinearLayout
                             Clicked = (a) => { binding.SetModifierFlags( binding.GetWindowId() ^ bit ); UpdateText(); }
                         });
                     }
-                    dropButton.TrackPopupMenu(menu, Gravity.Bottom | Gravity.Left);
+                    dropButton.TrackPopupMenu(menu, Gravity.Bottom | Gravity.Left, PointerKind.None);
                 }
             }
         };

@@ -4,7 +4,7 @@ using Topten.GuiKit;
 public abstract class ViewUpdater
 {
     /// <summary>
-    /// Set while OnRefresh is pushing values into controls, so their change events do not write
+    /// Set while UpdateView is pushing values into controls, so their change events do not write
     /// back through SafeApply.
     /// </summary>
     bool _refreshing;
@@ -13,7 +13,7 @@ public abstract class ViewUpdater
     public View view;
 
     public abstract View CreateView();
-    protected abstract void OnRefresh();
+    protected abstract void UpdateView();
     protected abstract void ApplyChanges();
 
     public ViewUpdater(FilterItemBase item)
@@ -50,8 +50,8 @@ public abstract class ViewUpdater
     public void Refresh()
     {
         _refreshing = true;
-        OnRefresh();
-        // Without try/finally, an exception in OnRefresh leaves _refreshing true, and every later
+        UpdateView();
+        // Without try/finally, an exception in UpdateView leaves _refreshing true, and every later
         // SafeApply then does nothing.
         _refreshing = false;
     }

@@ -45,6 +45,8 @@ namespace Topten.GuiKit
         VCenter = Middle,
         CenterY = Middle,
         CenterVertical = Middle,
+        CenterV = Middle,
+        CentreVertical = Middle,
         LeftRight = MaskH,
         Horz = MaskH,
         HorzMask = MaskH,
@@ -53,6 +55,8 @@ namespace Topten.GuiKit
         BottomLeft = Bottom | Left,
         BottomRight = Bottom | Right,
         BottomEnd = Bottom | End,
+        BottomCenter = Bottom | Center,
+        TopStretch = Top | FillHorizontal,
         LeftCenter = Left | Middle,
     }
 }

@@ -1,3 +1,4 @@
+global using OnscreenKeyboardControllerKind = Cantabile.Core.MidiCompositeEventKind;
 using System;
 using System.Linq;
 namespace Cantabile.Core;
