@@ -4,6 +4,7 @@ using System.Linq;
 using Cantabile;
 using Cantabile.Bindings;
 using Cantabile.Racks;
+using BindingPointKind = Cantabile.Bindings.BindingPointKind;
 using Topten.JsonKit;
 
 public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlot.SlotState>, IColored, IPluginEditor, IJsonLoaded
@@ -440,7 +441,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
             else if (sourceKind == BindingPointKind.Object)
                 mMapper.SetValue(false, mBindableSource.GetDefaultValue());
             else
-                mMapper.SourceSetDouble(false, mBindableSource.GetVolume());
+                mMapper.SetVolume(false, mBindableSource.GetVolume());
         }
         catch (ConfigurationException2)
         {
@@ -692,7 +693,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
         if (mBindableSource == null || _bindingPointTarget == null)
             return new Type[] { };
 
-        var availableTypes = BindingPointBase.GetMatchingTypes(mBindableSource.GetKind(), mBindableSource.GetBoxedValueType(), _bindingPointTarget.GetKind(), _bindingPointTarget.GetBoxedValueType()).ToArray();
+        var availableTypes = BindingPointBase.GetMatchingTypes(mBindableSource.GetKind(), mBindableSource.GetValueType(), _bindingPointTarget.GetKind(), _bindingPointTarget.GetValueType()).ToArray();
         if (availableTypes == null)
             return new Type[] { };
 
@@ -980,7 +981,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
 
         if (_bindableSource != null)
         {
-            szBindable = Localizer.Translate(_bindableSource.GetDescription(), null);
+            szBindable = Localizer.Translate(_bindableSource.Description(), null);
 
             // Resolve id to description
             var p = _bindableSource.GetChildren().FirstOrDefault(x => x.name == _sourceBindingPointId);
@@ -989,7 +990,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
         }
 
         if (mBindableSource is INameHolder nameHolder)
-            szBindingPoint = ReplacePlaceholder(nameHolder.GetNameFormat(), StringDecoder.GetString(1410071829), szBindingPoint);
+            szBindingPoint = ReplacePlaceholder(nameHolder.GetName(), StringDecoder.GetString(1410071829), szBindingPoint);
 
         if (szBindingPoint == null)
             szBindingPoint = Localizer.Translate("<not resolved>", null);
@@ -1132,7 +1133,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
         string desc = BindingPointBase.GetNameByType(mMapperType);
 
         if (mMapper is INameHolder nameHolder)
-            desc = ReplacePlaceholder(nameHolder.GetNameFormat(), StringDecoder.GetString(1410071829), desc);
+            desc = ReplacePlaceholder(nameHolder.GetName(), StringDecoder.GetString(1410071829), desc);
 
         return desc ?? "-";
     }
@@ -1245,7 +1246,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
 
         if (_bindableTarget != null)
         {
-            szBindable = Localizer.Translate(_bindableTarget.GetDescription(), null);
+            szBindable = Localizer.Translate(_bindableTarget.Description(), null);
 
             // Resolve id to description
             var p = _bindableTarget.GetChildren().FirstOrDefault(x => x.name == _targetBindingPointId);
@@ -1254,7 +1255,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
         }
 
         if (_bindingPointTarget is INameHolder nameHolder)
-            szBindingPoint = ReplacePlaceholder(nameHolder.GetNameFormat(), StringDecoder.GetString(1410071829), szBindingPoint);
+            szBindingPoint = ReplacePlaceholder(nameHolder.GetName(), StringDecoder.GetString(1410071829), szBindingPoint);
 
         if (szBindingPoint == null)
             szBindingPoint = Localizer.Translate("<not resolved>", null);
@@ -1664,12 +1665,12 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
 
     string DescribeInstance()
     {
-        return $"{GetRackSession().GetDescription()} - {uniqueId}  [{DescribeSource()}  |  {DescribeTarget()}]";
+        return $"{GetRackSession().GetDisplayName()} - {uniqueId}  [{DescribeSource()}  |  {DescribeTarget()}]";
     }
 
     string DescribeInstanceReverse()
     {
-        return $"{GetRackSession().GetDescription()} - {uniqueId}  [{DescribeSource()}{StringDecoder.GetString(1410072001)}{DescribeTarget()}]";
+        return $"{GetRackSession().GetDisplayName()} - {uniqueId}  [{DescribeSource()}{StringDecoder.GetString(1410072001)}{DescribeTarget()}]";
     }
 
     void LogValue(bool reverse, object value, bool single, object other)
@@ -1693,14 +1694,16 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
         AppLogger.Log($"{StringDecoder.GetString(1410071574)}{DescribeInstance()}{StringDecoder.GetString(1410072037)}{value}{StringDecoder.GetString(1410071556)}{other}");
     }
 
+    bool IPluginEditor.IsOpen() => IsConnected();
+
     void IPluginEditor.SetRange(double value, bool flag, double other)
     {
-        HandleValueChanged(false, value, flag, other);
+        LogValue(false, value, flag, other);
     }
 
     void IPluginEditor.SetObjectRange(object value, bool flag, object other)
     {
-        HandleValueChanged(false, value, flag, other);
+        LogValue(false, value, flag, other);
     }
 
     /// <summary>
@@ -1787,7 +1790,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
             return;
         }
 
-        mMapper?.SourceSetDouble(true, value);
+        mMapper?.SetVolume(true, value);
     }
 
     /// <summary>

@@ -15,14 +15,14 @@ public sealed class BindingsView : GroupedVirtualList, IProvideCommandTarget, IV
         Id = "{DDAA7D75-A0EF-4FDF-9FF2-848187EBDFCD}";
         Name = Localizer.Translate(Strings.BindingSet_Title, null);
 
-        (GetList().ListLayout as VirtualListVerticalLayout).FixedItemHeight = 30;
+        (GetVirtualList().ListLayout as VirtualListVerticalLayout).FixedItemHeight = 30;
 
         _commands = new CommandDispatcher(this);
-        GetFootnote().SetText(Localizer.Translate(Strings.BindingSet_Footnote, null));
-        GetFootnote().SetPadding(2);
-        GetFootnote().SetLink(StringDecoder.GetString(1410044759));
+        GetSpacer().SetMessage(Localizer.Translate(Strings.BindingSet_Footnote, null));
+        GetSpacer().SetMask(2);
+        GetSpacer().SetUrl(StringDecoder.GetString(1410044759));
 
-        GetList().SelectionChanged += OnSelectionChanged;
+        GetVirtualList().SelectionChanged += OnSelectionChanged;
 
         SetDocument(main);
     }
@@ -67,8 +67,8 @@ public sealed class BindingsView : GroupedVirtualList, IProvideCommandTarget, IV
         // undo-stack or collection events.
         if (Main != null)
         {
-            Main.GetUndoStack().StartUpdate.Remove(OnStartUpdate);
-            Main.GetUndoStack().EndUpdate.Remove(OnEndUpdate);
+            Main.GetUndoStack().ChangingHistory.RemoveAction(OnStartUpdate);
+            Main.GetUndoStack().ChangedHistory.RemoveAction(OnEndUpdate);
 
             Main = null;
         }
@@ -93,8 +93,8 @@ public sealed class BindingsView : GroupedVirtualList, IProvideCommandTarget, IV
         {
             _bindingGroups = Main.GetBindingManager();
 
-            Main.GetUndoStack().StartUpdate.Add(OnStartUpdate, 0);
-            Main.GetUndoStack().EndUpdate.Add(OnEndUpdate, 0);
+            Main.GetUndoStack().ChangingHistory.AddAction(OnStartUpdate, 0);
+            Main.GetUndoStack().ChangedHistory.AddAction(OnEndUpdate, 0);
         }
 
         if (_bindingGroups!=null)
@@ -116,21 +116,21 @@ public sealed class BindingsView : GroupedVirtualList, IProvideCommandTarget, IV
         if (Main!=null)
         {
             // Once a document is set, the first row becomes current and selected.
-            GetList().MoveCurrentItem(0, SelectMode.Single, true, true);
+            GetVirtualList().MoveCurrentItem(0, SelectMode.Single, true, true);
         }
     }
 
     private void OnStartUpdate()
     {
-        GetList().StartUpdates();
+        GetVirtualList().StartUpdates();
     }
 
     private void OnEndUpdate()
     {
         // Batched list updates from an undo-stack update are applied first, and then the selection
         // is restored from that update.
-        GetList().EndUpdates();
-        GetList().UpdateSelectionToLastUpdate();
+        GetVirtualList().EndUpdates();
+        GetVirtualList().UpdateSelectionToLastUpdate();
     }
 
     private void _BindingGroups_ItemCheckStateChanged(int index, bool isChecked)
@@ -264,17 +264,17 @@ public sealed class BindingsView : GroupedVirtualList, IProvideCommandTarget, IV
         return _bindingGroups.GetTracks()[groupIndex].GetItemCount() + 1;
     }
 
-    public override ThemedControl GetItemView(int groupIndex)
+    public override ThemedControl CreateGroupView(int groupIndex)
     {
         // The index at Count is the footer row.
         if (groupIndex >= _bindingGroups.GetTracks().Count)
         {
-            return GetList().CreateReusableView<SelectionMenuSection>();
+            return GetVirtualList().CreateReusableView<SelectionMenuSection>();
         }
 
         else
         {
-            var v = GetList().CreateReusableView<MainPanel>();
+            var v = GetVirtualList().CreateReusableView<MainPanel>();
             v.Bind(_bindingGroups.GetTracks()[groupIndex]);
             return v;
         }
@@ -287,13 +287,13 @@ public sealed class BindingsView : GroupedVirtualList, IProvideCommandTarget, IV
         // An index at or past the binding count is the group's trailing row.
         if (itemIndex >= group.GetItemCount())
         {
-            var fv = GetList().CreateReusableView<LoopMenuButtonView>();
+            var fv = GetVirtualList().CreateReusableView<LoopMenuButtonView>();
             fv.SetSourceItem(group);
             return fv;
         }
         else
         {
-            var v = GetList().CreateReusableView<TrackActionsView>();
+            var v = GetVirtualList().CreateReusableView<TrackActionsView>();
             v.Bind(group[itemIndex]);
             return v;
         }
@@ -313,12 +313,12 @@ public sealed class BindingsView : GroupedVirtualList, IProvideCommandTarget, IV
     }
 
     int _itemHeight = 5;
-    public override int GetIndentLevel()
+    public override int GetCount()
     {
         return _itemHeight;
     }
 
-    public override void SetIndentLevel(int height)
+    public override void SetCount(int height)
     {
         _itemHeight = height;
     }
@@ -479,10 +479,10 @@ public sealed class BindingsView : GroupedVirtualList, IProvideCommandTarget, IV
         {
             BindingGroups?.ForEach(x =>
             {
-                ((ISourceBundle)x.source).GetReferences().CleanupRelativePlugins(guids);
-                x.Bindings?.ForEach(y => ((ISourceBundle)y).GetReferences().CleanupRelativePlugins(guids));
+                ((ISourceBundle)x.source).GetSequence().ReplaceAll(guids);
+                x.Bindings?.ForEach(y => ((ISourceBundle)y).GetSequence().ReplaceAll(guids));
             });
-            Bindings?.ForEach(y => ((ISourceBundle)y).GetReferences().CleanupRelativePlugins(guids));
+            Bindings?.ForEach(y => ((ISourceBundle)y).GetSequence().ReplaceAll(guids));
         }
     }
 
@@ -643,12 +643,12 @@ public sealed class BindingsView : GroupedVirtualList, IProvideCommandTarget, IV
         var clip = Json.Clone(GetClip());
 
         // Do undo unit
-        _bindingGroups.GetCommandQueue().AddUndoUnit(Localizer.Translate(Strings.Undo_Duplicate, null));
+        _bindingGroups.GetCommandQueue().BeginGroup(Localizer.Translate(Strings.Undo_Duplicate, null));
 
         // Paste it
         InsertClip(clip, true);
 
-        _bindingGroups.GetCommandQueue().CloseUndoUnit();
+        _bindingGroups.GetCommandQueue().EndGroup();
 
         // Focus editor
         MainWindow2.Instance.Activate();
@@ -668,9 +668,9 @@ public sealed class BindingsView : GroupedVirtualList, IProvideCommandTarget, IV
             }
 
             // The paste is one undo step.
-            _bindingGroups.GetCommandQueue().AddUndoUnit(Localizer.Translate(Strings.Undo_Paste, null));
+            _bindingGroups.GetCommandQueue().BeginGroup(Localizer.Translate(Strings.Undo_Paste, null));
             InsertClip(clip, false);
-            _bindingGroups.GetCommandQueue().CloseUndoUnit();
+            _bindingGroups.GetCommandQueue().EndGroup();
 
             // Focus editor
             MainWindow2.Instance.Activate();
@@ -690,7 +690,7 @@ public sealed class BindingsView : GroupedVirtualList, IProvideCommandTarget, IV
     /// </summary>
     void DeleteSelection(bool onlyBindings)
     {
-        using (Main.GetUndoStack().AddUndoUnit(Localizer.Translate(Strings.Undo_Delete, null)))
+        using (Main.GetUndoStack().BeginGroup(Localizer.Translate(Strings.Undo_Delete, null)))
         {
             List<object> items;
             if (onlyBindings)
@@ -804,11 +804,11 @@ public sealed class BindingsView : GroupedVirtualList, IProvideCommandTarget, IV
         {
             InitItems = new MenuBase[]
             {
-                new MenuItem(Localizer.Translate(Strings.Menu_Cut, null), Commands.EditCut),
-                new MenuItem(Localizer.Translate(Strings.Menu_Copy, null), Commands.EditCopy),
-                new MenuItem(Localizer.Translate(Strings.Menu_Duplicate, null), Commands.EditDuplicate),
-                new MenuItem(Localizer.Translate(Strings.Menu_Paste, null), Commands.EditPaste),
-                new MenuItem(Localizer.Translate(Strings.Menu_Delete, null), Commands.EditDelete),
+                new MenuItem(Localizer.Translate(Strings.Menu_Cut, null), Cantabile.EditCommands.Cut),
+                new MenuItem(Localizer.Translate(Strings.Menu_Copy, null), Cantabile.EditCommands.Copy),
+                new MenuItem(Localizer.Translate(Strings.Menu_Duplicate, null), Cantabile.EditCommands.Duplicate),
+                new MenuItem(Localizer.Translate(Strings.Menu_Paste, null), Cantabile.EditCommands.Paste),
+                new MenuItem(Localizer.Translate(Strings.Menu_Delete, null), Cantabile.EditCommands.Delete),
                 new MenuSeparator(),
                 new ColorMenu(new ColorGroup(GetSelectedItems().OfType<IColored>()), null, false, null),
             },
@@ -839,10 +839,10 @@ public sealed class BindingsView : GroupedVirtualList, IProvideCommandTarget, IV
         
         // A menu opened without a pointer location appears beside the current row, at x 120 and
         // the row's vertical centre. Otherwise it falls back to (5,5).
-        if (!location.HasValue && GetList().CurrentItem != -1)
+        if (!location.HasValue && GetVirtualList().CurrentItem != -1)
         {
-            var r = GetList().GetItemRect(GetList().CurrentItem);
-            location= new Vector(120, GetList().ConvertCoordsTo(this, r.Center).Y);
+            var r = GetVirtualList().GetItemRect(GetVirtualList().CurrentItem);
+            location= new Vector(120, GetVirtualList().ConvertCoordsTo(this, r.Center).Y);
         }
 
 
@@ -987,7 +987,7 @@ public sealed class BindingsView : GroupedVirtualList, IProvideCommandTarget, IV
             // undo in one step.
             if (selectedGroups.Count > 1)
             {
-                _bindingGroups.GetCommandQueue().AddUndoUnit(Localizer.Translate(Strings.UndoUnitName_BindingGroups_Reorder, null));
+                _bindingGroups.GetCommandQueue().BeginGroup(Localizer.Translate(Strings.UndoUnitName_BindingGroups_Reorder, null));
             }
 
             foreach (var grp in selectedGroups)
@@ -1003,7 +1003,7 @@ public sealed class BindingsView : GroupedVirtualList, IProvideCommandTarget, IV
 
             if (selectedGroups.Count > 1)
             {
-                _bindingGroups.GetCommandQueue().CloseUndoUnit();
+                _bindingGroups.GetCommandQueue().EndGroup();
             }
         }
 
@@ -1051,7 +1051,7 @@ public sealed class BindingsView : GroupedVirtualList, IProvideCommandTarget, IV
         BindingSlot b = null;
         // The status dialog is retargeted only when exactly one row is selected and that row is a
         // binding.
-        if (GetList().SelectedCount == 1)
+        if (GetVirtualList().SelectedCount == 1)
         {
             b = GetTopLevelSelection().OfType<BindingSlot>().FirstOrDefault();
         }

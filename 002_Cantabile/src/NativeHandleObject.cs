@@ -4,7 +4,7 @@ using System.Runtime.InteropServices;
 /// <summary>
 /// Base class for managed objects that wrap a native handle
 /// </summary>
-public class NativeHandleObject : IDisposable
+public class NativeHandleObject : IDisposable, IHandleSource4
 {
     protected NativeHandleObject()
     {

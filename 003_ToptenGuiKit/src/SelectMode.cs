@@ -10,6 +10,9 @@ namespace Topten.GuiKit
         Select,
         Extend, 
         MoveAndToggle,
-        ExtendAndToggle
+        ExtendAndToggle,
+
+        // Other names used for the same modes
+        Single = Default,
     }
 }
