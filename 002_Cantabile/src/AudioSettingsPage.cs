@@ -67,7 +67,7 @@ sealed class AudioSettingsPage : OptionsPage
     {
         if (_portAudio != null)
         {
-            _portAudio.RemoveChangeListener(OnAudioDeviceChanged);
+            _portAudio.RemoveChangedHandler(OnAudioDeviceChanged);
             _portAudio.Dispose();
             _portAudio = null;
         }
@@ -117,7 +117,7 @@ sealed class AudioSettingsPage : OptionsPage
         _failedDevice = null;
 
         // Handle changes
-        _portAudio.AddChangeListener(OnAudioDeviceChanged);
+        _portAudio.AddChangedHandler(OnAudioDeviceChanged);
     }
 
     public override void OnDidLoad()
@@ -131,7 +131,7 @@ sealed class AudioSettingsPage : OptionsPage
         // Build the device menu, separating each kind of device
         var lastKind = AudioBackendKind.Null;
         var menu = _menu = new Menu(null);
-        foreach (DeviceInfo device in AudioDevice.GetDevices())
+        foreach (DeviceInfo device in AudioDevice.GetAvailableDrivers())
         {
             // Devices of the same kind are assumed to come in a run, so a separator is added only
             // when the kind changes. Starting from Null means a separator is also added before the
@@ -211,13 +211,13 @@ sealed class AudioSettingsPage : OptionsPage
             }
             // In shared mode the rate comes from the device's shared-mode setting, so the user
             // cannot pick one.
-            _comboLatency.Enabled = !_portAudio.IsWasapiShared();
+            _comboLatency.Enabled = !_portAudio.IsSharedMode();
 
             // Build the list
-            _comboLatency.Items.AddRange(_portAudio.GetLatencyValues());
+            _comboLatency.Items.AddRange(_portAudio.GetIds());
 
             // Store setting
-            _comboLatency.SelectedItem = _portAudio.IsWasapiShared() ? _portAudio.GetSharedModeLatency() : _portAudio.GetLatency();
+            _comboLatency.SelectedItem = _portAudio.IsSharedMode() ? _portAudio.GetMaximum() : _portAudio.GetSampleRate();
 
             // If its not a valid name
             if (_comboLatency.SelectedIndex < 0)
@@ -266,10 +266,10 @@ sealed class AudioSettingsPage : OptionsPage
             _comboBufferingCount.Enabled = true;
 
             // Build the list
-            _comboBufferingCount.Items.AddRange(_portAudio.GetBufferCountValues());
+            _comboBufferingCount.Items.AddRange(_portAudio.FetchIds());
 
             // Store setting
-            _comboBufferingCount.SelectedItem = _portAudio.GetBufferCount();
+            _comboBufferingCount.SelectedItem = _portAudio.GetBufferSize();
 
             // If its not a valid name
             if (_comboBufferingCount.SelectedIndex < 0)
@@ -347,8 +347,8 @@ sealed class AudioSettingsPage : OptionsPage
     {
         _btnStop.Enabled = _portAudio != null && _portAudio.HasSettingsDialog();
         _checkSharedMode.Enabled = _portAudio != null && _portAudio.CanWasapiSharedMode();
-        _checkSharedMode.Checked = _portAudio != null && _portAudio.IsWasapiShared();
-        _btnPopout.Visible = _portAudio != null && _portAudio.GetHelpUrl() != null;
+        _checkSharedMode.Checked = _portAudio != null && _portAudio.IsSharedMode();
+        _btnPopout.Visible = _portAudio != null && _portAudio.GetDeviceGroup() != null;
 
         UpdateLatency();
         UpdateBufferingCount();
@@ -449,12 +449,12 @@ sealed class AudioSettingsPage : OptionsPage
                         _btnStop = new Button(Localizer.Translate("General.StopAudio", null)) { Width=190, Click=()=>{
                             if (_portAudio != null && _portAudio.HasSettingsDialog())
                             {
-                                _portAudio.ShowSettingsDialog(IntPtr.Zero);
+                                _portAudio.SetParentWindow(IntPtr.Zero);
                                 _returnFromAudioSetup = true;
                             }
                         }},
                         _btnPopout = new Button("General.PopoutUI") { ThemeClass="btn-with-img btn-popout", Click=()=>{
-                            Platform.OpenURL(_portAudio.GetHelpUrl());
+                            Platform.OpenURL(_portAudio.GetDeviceGroup());
                         }, Visible=false },
                     }
                 },
@@ -477,7 +477,7 @@ sealed class AudioSettingsPage : OptionsPage
 
                                 if (_portAudio!=null)
                                 {
-                                    _portAudio.SetLatency(_comboLatency.SelectedItem);
+                                    _portAudio.SetSampleRate(_comboLatency.SelectedItem);
                                     // Changing the rate can change which buffer counts the device
                                     // offers, so that list is rebuilt after the new rate is
                                     // applied.
@@ -510,7 +510,7 @@ sealed class AudioSettingsPage : OptionsPage
 
                                 if (_portAudio!=null)
                                 {
-                                    _portAudio.SetBufferCount(_comboBufferingCount.SelectedItem);
+                                    _portAudio.SetBufferSize(_comboBufferingCount.SelectedItem);
                                 }
 
                                 UpdateActualLatencyText();
@@ -532,12 +532,12 @@ sealed class AudioSettingsPage : OptionsPage
                                     // This handler runs only while the checkbox is enabled, and
                                     // UpdateControlStates enables it only when a device exists.
                                     // That is why _portAudio is used here without a null check.
-                                    _portAudio.SetWasapiShared(_checkSharedMode.Checked);
+                                    _portAudio.SetSharedMode(_checkSharedMode.Checked);
                                     _comboLatency.Enabled = !_checkSharedMode.Checked;
                                     // The latency list is not rebuilt here, so the value read for
                                     // the new mode may be missing from it and leave nothing
                                     // selected.
-                                    _comboLatency.SelectedItem = _portAudio.IsWasapiShared() ? _portAudio.GetSharedModeLatency() : _portAudio.GetLatency();
+                                    _comboLatency.SelectedItem = _portAudio.IsSharedMode() ? _portAudio.GetMaximum() : _portAudio.GetSampleRate();
                                 },},
                             }
                         },

@@ -15,7 +15,7 @@ internal sealed class BindingMenuItem : MenuItem
 
 	Menu _triggerMenu;
 
-	protected override void OnMenuOpening()
+	protected internal override void OnMenuOpening()
 	{
 		// Records the item's position so the trigger submenu can be inserted directly after it.
 		var index = Owner.Items.IndexOf(this);
@@ -86,7 +86,7 @@ internal sealed class BindingMenuItem : MenuItem
 		base.OnMenuOpening();
 	}
 
-	protected override void OnMenuClosing()
+	protected internal override void OnMenuClosing()
 	{
 		if (_triggerMenu != null)
 		{

@@ -1,3 +1,4 @@
+global using OutsetTitleLabel = OffsetLabel;
 /// <summary>
 /// Text view with a fixed margin of -10 on the left and 20 on top.
 /// </summary>

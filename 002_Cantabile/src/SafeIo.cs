@@ -1,3 +1,4 @@
+global using SafeFileSystem = SafeIo;
 using System;
 using System.Collections.Generic;
 using System.IO;

@@ -1,3 +1,4 @@
+global using FolderDialog = Topten.GuiKit.FileDialog;
 using System;
 using System.Collections.Generic;
 using System.IO;

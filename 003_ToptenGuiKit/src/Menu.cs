@@ -193,9 +193,9 @@ namespace Topten.GuiKit
 		public Action<MenuItem> Clicked;
 
 		/// <summary>
-		/// Handler to be invoked when the item's menu opens
+		/// Handler to be invoked when the item's menu opens (the item is that menu)
 		/// </summary>
-		public Action<MenuItem> MenuOpening;
+		public Action<Menu> MenuOpening;
 
 		/// <summary>
 		/// Handler invoked when the item's menu closes
@@ -290,7 +290,7 @@ namespace Topten.GuiKit
 		/// </summary>
 		protected internal virtual void OnMenuOpening()
 		{
-			MenuOpening?.Invoke(this);
+			MenuOpening?.Invoke(this as Menu);
 		}
 
 		/// <summary>

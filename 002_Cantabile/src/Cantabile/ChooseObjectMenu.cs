@@ -77,7 +77,7 @@ namespace Cantabile
                 Items.Insert(_insertedMenuItems, new MenuSeparator());
         }
 
-        protected override void OnMenuOpening()
+        protected internal override void OnMenuOpening()
         {
             // Content is rebuilt on every opening, so it reflects the current selection.
             if (ResolveSelectedObject != null)

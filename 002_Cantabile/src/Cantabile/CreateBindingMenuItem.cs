@@ -49,7 +49,7 @@ namespace Cantabile
             Hidden = !Edition.Has(Feature.Bindings);
         }
 
-        protected override void OnMenuOpening()
+        protected internal override void OnMenuOpening()
         {
             // Find the position of this menu item
             var posMe = Owner.Items.IndexOf(this);
@@ -100,7 +100,7 @@ namespace Cantabile
             base.OnMenuOpening();
         }
 
-        protected override void OnMenuClosing()
+        protected internal override void OnMenuClosing()
         {
             if (_deleteItemsMenu != null)
             {

@@ -71,14 +71,14 @@ namespace Cantabile.Options
             }
 
 
-            var db = CantabileApp.Instance.PluginDatabase;
+            var db = CantabileApp.Instance.GetPluginCache();
 
             // Disabled entries are kept in the saved string with a "*" prefix so their unchecked
             // state survives a reload. The order of the list is kept too. For example "C:\A"
             // enabled and "D:\B" disabled gives "C:\A;*D:\B".
-            db.VstPluginPath = string.Join(";", _pluginPaths.Items.Select(x => x.Format()));
+            db.SetVstPluginPath(string.Join(";", _pluginPaths.Items.Select(x => x.Format())));
             db.ScanOnStartup = _scanOnStartup.Checked;
-            db.PresetsFolder = _presetsFolder.Text;
+            db.SetPresetsFolder(_presetsFolder.Text);
             CantabileApp.Instance.AutoOpenPlugins = _autoOpenPlugins.Checked;
         }
 
@@ -141,7 +141,7 @@ namespace Cantabile.Options
         public override View CreateLayout()
         {
             // List of plugin paths
-            var vst2Paths = CantabileApp.Instance.PluginDatabase.VstPluginPath?.Split(';')
+            var vst2Paths = CantabileApp.Instance.GetPluginCache().GetVstPluginPath()?.Split(';')
                             .Where(x => !string.IsNullOrEmpty(x))
                             .Select(x => new PluginPathEntry(x));
 
@@ -187,7 +187,7 @@ namespace Cantabile.Options
                                 {
                                     _scanOnStartup = new CheckBox(T("Re&scan plugin folders on startup"))
                                     {
-                                        Checked = CantabileApp.Instance.PluginDatabase.ScanOnStartup,
+                                        Checked = CantabileApp.Instance.GetPluginCache().ScanOnStartup,
                                         Visible = !OptionsDialog.WizardMode,
                                     },
                                 },
@@ -298,7 +298,7 @@ namespace Cantabile.Options
                     {
                         Width = -1,
                         MarginTop = 5,
-                        Text = CantabileApp.Instance.PluginDatabase.PresetsFolder,
+                        Text = CantabileApp.Instance.GetPluginCache().GetPresetsFolder(),
                     },
                     new LinearLayout(Orientation.Horizontal)
                     {
