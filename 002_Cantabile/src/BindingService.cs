@@ -37,7 +37,7 @@ internal sealed class BindingService : HttpRouter, BindingService.IUpdateSink
     }
 
     // Cleanup waatchers when connection is closed
-    public override void OnConnectionClosed()
+    public override void OnClose()
     {
         // Detach all watchers
         foreach (var watcher in _watchers.Values)
@@ -49,7 +49,7 @@ internal sealed class BindingService : HttpRouter, BindingService.IUpdateSink
         _watchers.Clear();
 
         // Call base
-        base.OnConnectionClosed();
+        base.OnClose();
     }
 
     // Send value changes of watched bindings to the client
