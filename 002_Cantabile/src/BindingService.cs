@@ -241,7 +241,7 @@ internal sealed class BindingService : HttpRouter, BindingService.IUpdateSink
         public string BindingPointId => _bpi.name;
 
         [Json("displayName")]
-        public string DisplayName => _bindingPoint.GetTarget().GetDisplayName() + "." + _bpi.path;
+        public string DisplayName => _bindingPoint.GetTarget().Description() + "." + _bpi.path;
         ResourceEntry _bpi;
 
         [Json("kind")]
@@ -270,7 +270,7 @@ internal sealed class BindingService : HttpRouter, BindingService.IUpdateSink
                     return null;
 
                 var vbp = _bindingPoint as IAudioHost;
-                return vbp.GetValueFormat();
+                return vbp.GetValueType();
             }
         }
 
@@ -303,7 +303,7 @@ internal sealed class BindingService : HttpRouter, BindingService.IUpdateSink
 
     /// <summary>
     /// Implements the editor and volume-control interfaces so it can be handed to a binding point
-    /// as its bound client; only CommandExecute and SetValue(bool, object) do anything, forwarding
+    /// as its bound client; only SetVolume and SetValue(bool, object) do anything, forwarding
     /// changes to the sink.
     /// </summary>
     public sealed class BindingSubscription : IPluginEditor, IVolumeControl
@@ -325,7 +325,7 @@ internal sealed class BindingService : HttpRouter, BindingService.IUpdateSink
             return null;
         }
 
-        public bool IsVisible()
+        public bool IsOpen()
         {
             return false;
         }
@@ -340,7 +340,7 @@ internal sealed class BindingService : HttpRouter, BindingService.IUpdateSink
             return valueBindingPoint;
         }
 
-        public IBindingTarget GetCommandTarget()
+        public IBindingTarget GetTarget()
         {
             return commandBindingPoint;
         }
@@ -396,7 +396,7 @@ internal sealed class BindingService : HttpRouter, BindingService.IUpdateSink
                 case BindingPointKind.Command:
                     {
                         // Commands ignore the supplied value and always fire with 1.
-                        commandBindingPoint.CommandExecute(true, 1);
+                        commandBindingPoint.SetVolume(true, 1);
                         break;
                     }
 
@@ -420,7 +420,7 @@ internal sealed class BindingService : HttpRouter, BindingService.IUpdateSink
                             throw new InvalidOperationException("UpdateValue value could not be converted to correct type (should be bool or 0/1)");
                         }
                     }
-                    commandBindingPoint.CommandExecute(true, asBool ? 1 : 0);
+                    commandBindingPoint.SetVolume(true, asBool ? 1 : 0);
                     break;
                 }
 
@@ -436,7 +436,7 @@ internal sealed class BindingService : HttpRouter, BindingService.IUpdateSink
                     {
                         throw new InvalidOperationException("UpdateValue value could not be converted to float");
                     }
-                    commandBindingPoint.CommandExecute(true, asFloat);
+                    commandBindingPoint.SetVolume(true, asFloat);
                     break;
 
                 case BindingPointKind.Object:
@@ -518,7 +518,7 @@ internal sealed class BindingService : HttpRouter, BindingService.IUpdateSink
             // Attach binding point value changed handler
             (valueBindingPoint as IEditorHost)?.SetEditor(this);
             // Binding attaches this object as the client, so later value changes come back through
-            // CommandExecute or SetValue and reach the sink.
+            // SetVolume or SetValue and reach the sink.
             valueBindingPoint.Bind(this, 0);
         }
 
@@ -539,7 +539,7 @@ internal sealed class BindingService : HttpRouter, BindingService.IUpdateSink
             return 0;
         }
 
-        public void CommandExecute(bool rate, double value)
+        public void SetVolume(bool rate, double value)
         {
             SetValue(rate, (object)value);
         }
@@ -553,7 +553,7 @@ internal sealed class BindingService : HttpRouter, BindingService.IUpdateSink
     internal BindingSubscription ResolveBinding(string bindableId, string bindingPointId, bool source, object bindableParams, object bindingPointParams)
     {
         // Find the bindable
-        var bindable = ((IBindableObjectProvider)AppHost.aeuq()).BindableObjects().FirstOrDefault(x => x.Title() == bindableId);
+        var bindable = ((IBindableObjectProvider)AppHost.GetInstance()).BindableObjects().FirstOrDefault(x => x.Title() == bindableId);
 
         // Check found
         if (bindable == null)
@@ -612,7 +612,7 @@ internal sealed class BindingService : HttpRouter, BindingService.IUpdateSink
     IEnumerable<object> GetBindings()
     {
         // Enumerate bindables
-        foreach (var bindable in ((IBindableObjectProvider)AppHost.aeuq()).BindableObjects())
+        foreach (var bindable in ((IBindableObjectProvider)AppHost.GetInstance()).BindableObjects())
         {
             // Enumerate binding points
             foreach (var bp in bindable.GetChildren())
@@ -621,7 +621,7 @@ internal sealed class BindingService : HttpRouter, BindingService.IUpdateSink
                 {
                     BindableID = bindable.Title(),
                     BindingPointID = bp.name,
-                    DisplayName = bindable.GetDisplayName() + "." + bp.path,
+                    DisplayName = bindable.Description() + "." + bp.path,
                     IsPersistent = (bp.data & ItemKind.PersistValue) == ItemKind.PersistValue,
                     IsAlwaysNotify = (bp.data & ItemKind.AlwaysNotifyValueChanged) == ItemKind.AlwaysNotifyValueChanged,
                 };
