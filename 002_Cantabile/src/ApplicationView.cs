@@ -312,7 +312,7 @@ public sealed class ApplicationView : Window, IProvideCommandTarget
     // Show the tool menu
     void TrackMenusPopup()
     {
-        _btSettings.TrackPopupMenu(_menu, Gravity.TopLeft, PointerKind.Default);
+        _btSettings.TrackPopupMenu(_menu, Gravity.TopLeft, PointerKind.None);
     }
 
     // Close the window

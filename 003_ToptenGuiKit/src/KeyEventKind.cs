@@ -9,5 +9,8 @@ namespace Topten.GuiKit
         Release,
         Characters,
         Cancelled,
+
+        // Other names used for the same kinds
+        KeyDown = Press,
     }
 }
