@@ -4,7 +4,6 @@ using System.Linq;
 using Cantabile;
 using Cantabile.Bindings;
 using Cantabile.Racks;
-using BindingPointKind = Cantabile.Bindings.BindingPointKind;
 using Topten.JsonKit;
 
 public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlot.SlotState>, IColored, IPluginEditor, IJsonLoaded
@@ -300,7 +299,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
                     {
                         try
                         {
-                            if (mBindableSource.GetKind() != BindingPointKind.Command && _bindingPointTarget.GetKind() != BindingPointKind.Command)
+                            if (mBindableSource.GetKind() != Cantabile.Bindings.BindingPointKind.Command && _bindingPointTarget.GetKind() != Cantabile.Bindings.BindingPointKind.Command)
                                 rate = mBindableSource.GetVolume();
                         }
                         catch (ConfigurationException2)
@@ -346,7 +345,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
             {
                 try
                 {
-                    if (mBindableSource.GetKind() == BindingPointKind.Object)
+                    if (mBindableSource.GetKind() == Cantabile.Bindings.BindingPointKind.Object)
                         initialValue = mBindableSource.GetDefaultValue();
                     else
                         initialValue = mBindableSource.GetVolume();
@@ -430,7 +429,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
 
             // Read it
             var sourceKind = mBindableSource.GetKind();
-            if (sourceKind == BindingPointKind.Command)
+            if (sourceKind == Cantabile.Bindings.BindingPointKind.Command)
                 return;
 
             if (!mBindableSource.CanRead())
@@ -438,7 +437,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
 
             if (_port != null)
                 _port.NotifyChanged(false, mBindableSource.GetVolume());
-            else if (sourceKind == BindingPointKind.Object)
+            else if (sourceKind == Cantabile.Bindings.BindingPointKind.Object)
                 mMapper.SetValue(false, mBindableSource.GetDefaultValue());
             else
                 mMapper.SetVolume(false, mBindableSource.GetVolume());
@@ -460,10 +459,10 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
 
             // Read it
             var sourceKind = mBindableSource.GetKind();
-            if (sourceKind == BindingPointKind.Command)
+            if (sourceKind == Cantabile.Bindings.BindingPointKind.Command)
                 return null;
 
-            if (sourceKind == BindingPointKind.Object)
+            if (sourceKind == Cantabile.Bindings.BindingPointKind.Object)
                 return mBindableSource.GetDefaultValue();
             else
                 return mBindableSource.GetVolume();

@@ -21,10 +21,10 @@ public sealed class BooleanComboBox : ComboBox<bool>, IOptionBound
         _property = property;
         _attribute = attribute;
         LoadItems = new bool[] { true, false };
-        LoadValue();
+        Refresh();
     }
 
-    public void LoadValue()
+    public void Refresh()
     {
         if (!_updating)
         {

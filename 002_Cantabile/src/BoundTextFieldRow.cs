@@ -28,7 +28,7 @@ public sealed class BoundTextFieldRow : LinearLayout, IOptionBound
         _pi = pi;
         // Fills the field from the property right away so the row never starts out of step with
         // the setting.
-        OnPropertyChanged();
+        Refresh();
     }
 
     TextField _textField;
@@ -54,7 +54,7 @@ public sealed class BoundTextFieldRow : LinearLayout, IOptionBound
             item.SetEditorProvider(GetTextEditor);
     }
 
-    public void OnPropertyChanged()
+    public void Refresh()
     {
         // The flag stops the two update paths from feeding back into each other: writing the field
         // raises the text-changed handler, which would write the property again.

@@ -34,7 +34,7 @@ public sealed class BuildSettingsView : ViewUpdater
 
                 Label_Usage = new Label("TEXT_IN_LIGHT_GREY")
                 {
-                    Width = Length.Fill
+                    Width = AutoSize.FillParent
                 },
 
                 new LinearLayout(Orientation.Horizontal)
@@ -45,7 +45,7 @@ public sealed class BuildSettingsView : ViewUpdater
                     {
                         TextField_SysExPattern = new TextField()
                         {
-                            Width = Length.Fill,
+                            Width = AutoSize.FillParent,
                             TextChanged= ()=>
                             {
                                 // Every keystroke reapplies, so the item's pattern and the usage
@@ -67,8 +67,8 @@ public sealed class BuildSettingsView : ViewUpdater
 
                 new GridLayout()
                 {
-                    Height = Length.Content,
-                    Columns = GridMetrics.Repeat(5, Length.Content),
+                    Height = AutoSize.WrapContent,
+                    Columns = GridMetrics.Repeat(5, AutoSize.WrapContent),
                     ColumnSpacing = 10,
                     RowSpacing = 5,
 

@@ -569,7 +569,7 @@ public sealed class OptionPicker : LinearLayout, IOptionBound
 		return menu;
 	}
 
-	public void UpdateValue()
+	public void Refresh()
 	{
 		// The updating flag stops a value pushed into the field from being written back to the
 		// property, and the reverse.

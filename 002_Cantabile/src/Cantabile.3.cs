@@ -867,4 +867,3 @@ internal sealed class PlaybackState
      public int SampleRate;
   public PlaybackState () {}
 }
-}

@@ -60,6 +60,13 @@ namespace Topten.GuiKit
 
         Alternate4=(1u<<23),
 
+        // The application's names for the alternate states: a loop button's loop mode
+        Auto = Alternate,
+        Loop = Alternate2,
+        LoopOnce = Alternate3,
+        Break = Alternate4,
+        LoopMask = Alternate | Alternate2 | Alternate3 | Alternate4,
+
         UserHidden=(1u<<24),
 
         ShowFocus=(1u<<28),
