@@ -8,5 +8,13 @@ namespace Topten.GuiKit
         Standard,
         System,
         Window,
+
+        /// <summary>
+        /// Per-monitor scaling of the first kind, which the toolkit neither reports nor sets
+        /// </summary>
+        PerMonitor,
+
+        // Other names used for the same modes
+        PerMonitorV2 = Window,
     }
 }
