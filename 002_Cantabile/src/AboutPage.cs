@@ -368,7 +368,7 @@ sealed class AboutPage : OptionsPage
                     {
                         Width = 140,
                         Click = () => Platform.OpenURL(x.Target)
-                    })
+                    }).ToArray()
             });
         }
 

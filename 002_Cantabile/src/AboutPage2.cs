@@ -42,7 +42,7 @@ internal sealed class AboutPage2 : OptionsPage
                 },
                 new LinearLayout(Orientation.Vertical)
                 {
-                    Height = LayoutParam.Content,
+                    Height = AutoSize.WrapContent,
                     Padding = new EdgeInsets(40, 15, 15, 15),
                     InitSubViews =
                     {

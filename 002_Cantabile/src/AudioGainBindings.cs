@@ -1,5 +1,6 @@
 using Cantabile.Bindings;
 using System;
+using Cantabile;
 using System.Collections.Generic;
 using System.Linq;
 
