@@ -16,7 +16,7 @@ namespace Cantabile
         public ButtonFrame() : base(Orientation.Vertical)
         {
             ThemeClass = ".ButtonFrame";
-            RenderMode = RenderMode.DrawToBitmap;
+            RenderMode = RenderMode.Rasterized;
             Height = -1;
             Padding = new EdgeInsets(3);
             Spacing = 3;

@@ -20,7 +20,7 @@ internal sealed class ClipList : RouteListSync
         }
     }
 
-    private static void DisposeItem(RoutableObject item) => item.__nbb54dceb058729d3f9675077();
+    private static void DisposeItem(RoutableObject item) => item.SyncPluginData();
 
     private static bool IsUnrouted(RouteInfo info) => !info.Route.HasPendingTargetChange();
 }
