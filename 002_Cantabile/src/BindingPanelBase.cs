@@ -18,23 +18,23 @@ internal abstract class BindingPanelBase : RackStateBinder
     {
     }
 
-    protected override void AttachDocument(RackDocument document)
+    protected override void SetHost(RackDocument document)
     {
         // Attaching the same document again would link the events twice.
-        if (ReferenceEquals(Document, document))
+        if (ReferenceEquals(_host, document))
             return;
 
-        // The old rack's events must be unlinked before the base swaps Document, because
+        // The old rack's events must be unlinked before the base swaps _host, because
         // afterwards only the new one can be reached.
-        if (Document is AudioMidiRack oldRack)
+        if (_host is AudioMidiRack oldRack)
         {
             _gainChanged.Unlink(oldRack.GainChanged);
             _buttonPressed.RemoveChild(oldRack.ButtonPressed);
         }
 
-        base.AttachDocument(document);
+        base.SetHost(document);
 
-        if (Document is AudioMidiRack newRack)
+        if (_host is AudioMidiRack newRack)
         {
             _gainChanged.Link(newRack.GainChanged);
             _buttonPressed.AddChild(newRack.ButtonPressed);
@@ -50,7 +50,7 @@ internal abstract class BindingPanelBase : RackStateBinder
     /// </summary>
     AudioMidiRack GetRack()
     {
-        if (Document is AudioMidiRack rack)
+        if (_host is AudioMidiRack rack)
             return rack;
         throw new ConfigurationException2();
     }
@@ -64,7 +64,7 @@ internal abstract class BindingPanelBase : RackStateBinder
         foreach (var child in base.GetChildren())
             yield return child;
 
-        var rack = Document as AudioMidiRack;
+        var rack = _host as AudioMidiRack;
         if (rack == null)
             yield break;
 
@@ -109,7 +109,7 @@ internal abstract class BindingPanelBase : RackStateBinder
         if (string.IsNullOrEmpty(name))
             return name;
 
-        if (Document is AudioMidiRack rack)
+        if (_host is AudioMidiRack rack)
         {
             if (name.StartsWith(StringDecoder.GetString(1410070343)))
                 return StringDecoder.GetString(1410070343) + IndicatorDefinition.ResolveName(rack.GetMidiPorts().Where(x => x.IsInput), name.Substring(8));
@@ -156,20 +156,20 @@ internal abstract class BindingPanelBase : RackStateBinder
         if (name == null)
             return null;
 
-        if (Document is AudioMidiRack rack)
+        if (_host is AudioMidiRack rack)
         {
             if (name.StartsWith(StringDecoder.GetString(1410070343)))
             {
                 var port = rack.GetMidiPorts().FirstOrDefault(x => x.IsInput && x.Name == name.Substring(8));
                 if (port != null)
-                    return new MidiHookBinding(() => port.GetState()?.GetAudioNode());
+                    return new MidiHookBinding(() => port.GetState()?.GetProcessorNode());
             }
 
             if (name.StartsWith(StringDecoder.GetString(1410070352)))
             {
                 var port = rack.GetMidiPorts().FirstOrDefault(x => !x.IsInput && x.Name == name.Substring(9));
                 if (port != null)
-                    return new MidiHookBinding(() => port.GetState()?.GetAudioNode());
+                    return new MidiHookBinding(() => port.GetState()?.GetProcessorNode());
             }
         }
 
@@ -181,20 +181,20 @@ internal abstract class BindingPanelBase : RackStateBinder
         if (name == null)
             return null;
 
-        if (Document is AudioMidiRack rack)
+        if (_host is AudioMidiRack rack)
         {
             if (name.StartsWith(StringDecoder.GetString(1410070343)))
             {
                 var port = rack.GetMidiPorts().FirstOrDefault(x => x.IsInput && x.Name == name.Substring(8));
                 if (port != null)
-                    return new MidiEventTrigger(null, () => port.GetState()?.GetMidiNode());
+                    return new MidiEventTrigger(null, () => port.GetState()?.GetInputChain());
             }
 
             if (name.StartsWith(StringDecoder.GetString(1410070352)))
             {
                 var port = rack.GetMidiPorts().FirstOrDefault(x => !x.IsInput && x.Name == name.Substring(9));
                 if (port != null)
-                    return new MidiEventTrigger(null, () => port.GetState()?.GetMidiNode());
+                    return new MidiEventTrigger(null, () => port.GetState()?.GetInputChain());
             }
 
             if (name.StartsWith(StringDecoder.GetString(1410047885)))
@@ -203,7 +203,7 @@ internal abstract class BindingPanelBase : RackStateBinder
                 // A loopback target is found only while the port still has loopback on; otherwise
                 // the lookup falls through to the base.
                 if (port != null && port.EnableLoopback)
-                    return new MidiEventTrigger(null, () => port.GetState()?.GetLoopbackNode());
+                    return new MidiEventTrigger(null, () => port.GetState()?.GetLoopbackChain());
             }
         }
 
@@ -252,7 +252,7 @@ internal abstract class BindingPanelBase : RackStateBinder
         }
         catch (Exception ex)
         {
-            AppLogger.LogError(StringDecoder.GetString(1410047964) + GetRack().GetDescription(), ex);
+            AppLogger.LogError(StringDecoder.GetString(1410047964) + GetRack().GetDisplayName(), ex);
         }
     }
 
@@ -286,7 +286,7 @@ internal abstract class BindingPanelBase : RackStateBinder
             }
         }
 
-        string INameHolder.GetDisplayName()
+        string INameHolder.GetName()
         {
             // Shown numbered from one, so button 0 appears as 1.
             return StringDecoder.GetString(1410066117) + (_button + 1);
@@ -314,10 +314,10 @@ internal abstract class BindingPanelBase : RackStateBinder
             base.RaiseIndexChanged(priority);
         }
 
-        public override void Detach()
+        public override void RaiseReset()
         {
             _owner._buttonPressed.RemoveHandler(OnButtonPressed);
-            base.Detach();
+            base.RaiseReset();
         }
 
         object IValueLookup.LookupValue(string key)
