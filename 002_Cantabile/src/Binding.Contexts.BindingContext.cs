@@ -1672,7 +1672,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
         return $"{GetRackSession().GetDisplayName()} - {uniqueId}  [{DescribeSource()}{StringDecoder.GetString(1410072001)}{DescribeTarget()}]";
     }
 
-    void LogValue(bool reverse, object value, bool single, object other)
+    internal void LogValue(bool reverse, object value, bool single, object other)
     {
         if (reverse)
         {

@@ -19,7 +19,7 @@ internal static class BindingMenus
         if (bindingPoint == null)
             return false;
 
-        switch (bindingPoint.GetBindingPointKind())
+        switch (bindingPoint.GetKind())
         {
             case BindingPointKind.Command:
                 // With menuOnly set, a command neither sends a value nor shows a menu, and the
@@ -57,13 +57,13 @@ internal static class BindingMenus
             {
                 // Lists the minimum, 1 for gain levels, then the maximum, each labeled with the
                 // same format string, followed by a slider dialog.
-                var valueType = bindingPoint.GetParameterValueType();
-                var range = bindingPoint.GetValueRange();
+                var valueType = bindingPoint.GetValueType();
+                var range = bindingPoint.GetRoute();
 
                 var menu = new Menu((string)null);
-                menu.Items.Add(new MenuItem(string.Format(Localizer.Translate(StringDecoder.GetString(1410058070), null), ParameterValueConverter.FormatValue(range.Minimum, valueType)), (string)null)
+                menu.Items.Add(new MenuItem(string.Format(Localizer.Translate(StringDecoder.GetString(1410058070), null), ParameterValueConverter.FormatValue(range.Min, valueType)), (string)null)
                 {
-                    Clicked = (item) => slot.SendValue(range.Minimum),
+                    Clicked = (item) => slot.SendValue(range.Min),
                 });
 
                 if (valueType == ParameterValueType.GainLevel)
@@ -74,9 +74,9 @@ internal static class BindingMenus
                     });
                 }
 
-                menu.Items.Add(new MenuItem(string.Format(Localizer.Translate(StringDecoder.GetString(1410058070), null), ParameterValueConverter.FormatValue(range.Maximum, valueType)), (string)null)
+                menu.Items.Add(new MenuItem(string.Format(Localizer.Translate(StringDecoder.GetString(1410058070), null), ParameterValueConverter.FormatValue(range.Max, valueType)), (string)null)
                 {
-                    Clicked = (item) => slot.SendValue(range.Maximum),
+                    Clicked = (item) => slot.SendValue(range.Max),
                 });
                 menu.Items.Add(new MenuSeparator());
                 menu.Items.Add(new MenuItem(Localizer.Translate(StringDecoder.GetString(1410058087), null), (string)null)

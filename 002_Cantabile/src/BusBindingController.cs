@@ -61,7 +61,7 @@ internal sealed class BusBindingController : IPluginEditor
         try
         {
             // Get the source binding
-            sourceBinding = bindingSlot.GetTargetBindable().GetBindingSource(bindingSlot.GetTargetBindable().FindBindingPoint(bindingSlot.GetTargetBindingPointId()));
+            sourceBinding = bindingSlot.GetTargetBindable().FindAlias(bindingSlot.GetTargetBindingPointId());
         }
         catch
         {
@@ -75,7 +75,7 @@ internal sealed class BusBindingController : IPluginEditor
         try
         {
             // Get the target binding
-            targetBinding = bindingSlot.GetSourceBindable().GetBindingTarget(bindingSlot.GetSourceBindable().FindBindingPoint(bindingSlot.GetSourceBindingPointId()));
+            targetBinding = bindingSlot.GetSourceBindable().ResolveHandler(bindingSlot.GetSourceBindingPointId());
         }
         catch
         {
@@ -224,7 +224,7 @@ internal sealed class BusBindingController : IPluginEditor
     }
 
     string IPluginEditor.GetTitle() => bindingSlot.GetTitle();
-    bool IPluginEditor.IsEnabled() => true;
+    bool IPluginEditor.IsOpen() => true;
     Action IPluginEditor.GetCloseAction() => null;
 
     IBindingSource IPluginEditor.GetHost() => sourceBinding;
@@ -240,12 +240,12 @@ internal sealed class BusBindingController : IPluginEditor
     /// </summary>
     void IPluginEditor.SetRange(double v, bool wasUserAction, double extra)
     {
-        bindingSlot.UpdateValue(true, v, wasUserAction, extra);
+        bindingSlot.LogValue(true, v, wasUserAction, extra);
     }
 
     void IPluginEditor.SetObjectRange(object v, bool wasUserAction, object extra)
     {
-        bindingSlot.UpdateValue(true, v, wasUserAction, extra);
+        bindingSlot.LogValue(true, v, wasUserAction, extra);
     }
 
     uint IPluginEditor.GetWindowId() => 0;
