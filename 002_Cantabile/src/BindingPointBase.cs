@@ -425,7 +425,7 @@ abstract class BindingPointBase : IPluginSlot, IVolumeControl, INameHolder
     /// </summary>
     static BindingRule[] _rules = new BindingRule[]
     {
-        new BindingRule(BindingPointKind.Command, BindingPointKind.Switch, typeof(CommandToSwitchBinding)),
+        new BindingRule(BindingPointKind.Command, BindingPointKind.Switch, typeof(Action_CommandToSwitch)),
         new BindingRule(BindingPointKind.Command, BindingPointKind.Value, typeof(CommandToValueMapping)),
         new BindingRule(BindingPointKind.Command, BindingPointKind.Command, typeof(CommandToCommandBinding)),
         new BindingRule(BindingPointKind.Switch, BindingPointKind.Command, typeof(SwitchToCommandSettings)),
@@ -436,7 +436,7 @@ abstract class BindingPointBase : IPluginSlot, IVolumeControl, INameHolder
         new BindingRule(BindingPointKind.Value, ParameterValueType.Any, BindingPointKind.Value, ParameterValueType.BankedProgramNumber, typeof(CommandToCommandBinding)),
         new BindingRule(BindingPointKind.Value, BindingPointKind.Value, typeof(RangeMapping)),
         new BindingRule(BindingPointKind.Value, BindingPointKind.Value, typeof(RelativeValueEncoder)),
-        new BindingRule(BindingPointKind.Value, BindingPointKind.Value, typeof(ValueToValueBinding)),
+        new BindingRule(BindingPointKind.Value, BindingPointKind.Value, typeof(ValueConditionToValue)),
         new BindingRule(BindingPointKind.Value, BindingPointKind.Command, typeof(ValueToCommandItem)),
         new BindingRule(BindingPointKind.Value, BindingPointKind.Switch, typeof(SettingsPanel)),
 
