@@ -312,14 +312,14 @@ internal sealed class AudioRouteObject : RoutableObject2, ISourceBundle, IObject
             float multiplier = _owner.GetVolumeLevelMultiplier();
 
             var sink = new MainSink();
-            sink.SetSource(_sourceHandle);
-            sink.SetGain(_owner._gainLevel * _targetGroup.GetMasterLevel());
+            sink.SetTarget(_sourceHandle);
+            sink.SetScale(_owner._gainLevel * _targetGroup.GetMasterLevel());
             sink.SetName(StringDecoder.GetString(1410003680));
             _sink = sink;
 
             foreach (var cell in WeightedPairUtil.WeightedPairs(_sourceHandle.GetIndex(), _targetGroup.GetItems().Count))
             {
-                _targetGroup.GetItems()[cell.GetColumn()].GetInputs().Add(AddFader(cell.GetRow(), cell.GetWeight()));
+                _targetGroup.GetItems()[cell.Column].GetItems().Add(AddFader(cell.Row, cell.Weight));
             }
 
             _owner.NotifyChanged();
@@ -399,11 +399,11 @@ internal sealed class AudioRouteObject : RoutableObject2, ISourceBundle, IObject
         {
             foreach (var fader in _faders)
             {
-                fader.GetDestination().GetInputs().Remove(fader);
+                fader.GetDestination().GetItems().Remove(fader);
             }
             if (_sink != null)
             {
-                _sink.SetSource(null);
+                _sink.SetTarget(null);
             }
             _owner.NotifyChanged();
             _resolved = null;
@@ -433,7 +433,7 @@ internal sealed class AudioRouteObject : RoutableObject2, ISourceBundle, IObject
         /// </summary>
         public void ApplyGain(float gain)
         {
-            _sink.SetGain(gain);
+            _sink.SetScale(gain);
             foreach (var fader in _faders)
             {
                 fader.SetGain(gain);
