@@ -46,7 +46,7 @@ internal class ArrangeOptionsDialog : Dialog
 								return StringDecoder.GetString(1410011800);
 							},
 							LoadItems = new[] { LayoutSettings.Spacings.Tight, LayoutSettings.Spacings.Medium, LayoutSettings.Spacings.Loose },
-							SelectedItem = options.aama,
+							SelectedItem = options.Spacing,
 						},
 
 						new Label(Localizer.Translate(StringDecoder.GetString(1410012418), null)),
@@ -74,7 +74,7 @@ internal class ArrangeOptionsDialog : Dialog
 
 				// Options
 				_groupGaps = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410012430), null)) { Checked = options.GroupGaps },
-				_relativePaths = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410012457), null)) { Checked = options.aame, MarginTop = -5, Gone = !allowRelativePaths },
+				_relativePaths = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410012457), null)) { Checked = options.ArrangeRackPorts, MarginTop = -5, Gone = !allowRelativePaths },
 				_arrangeSharedPorts = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410012480), null)) { Checked = options.ArrangeSharedPorts, MarginTop = -5, Gone = !allowRelativePaths },
 				_arrangeInputsAndOutput = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410012512), null)) { Checked = options.ArrangeInputsAndOutput, MarginTop = -5},
 				new OKCancelButtons(Orientation.Horizontal)
@@ -90,11 +90,11 @@ internal class ArrangeOptionsDialog : Dialog
 	{
 		var options = new LayoutSettings();
 		options.SortMode = _sortMode.SelectedItem;
-		options.aama = _spacings.SelectedItem;
+		options.Spacing = _spacings.SelectedItem;
 		options.GroupGaps = _groupGaps.Checked;
 		options.ArrangeInputsAndOutput = _arrangeInputsAndOutput.Checked;
 		options.ArrangeSharedPorts = _arrangeSharedPorts.Checked;
-		options.aame = _relativePaths.Checked;
+		options.ArrangeRackPorts = _relativePaths.Checked;
 		return options;
 	}
 
