@@ -24,7 +24,7 @@ public sealed class LoopMenuButtonView : ThemedControl
 			{
 				InternalId = 8,
 				TrackPopup = ShowPopup,
-				MenuProvider = CreateMenu,
+				ContextMenu = CreateMenu,
 				TooltipInfo = new ValueTooltipInfo(Localizer.Translate("Yabe", null), Localizer.Translate("Yabe description", null)),
 				PointerLock = MainWindow2.Instance.TryReleasePointerLock,
 			},
