@@ -257,7 +257,7 @@ public sealed class PluginEditorWindow : Dialog, IPanelController
     private PluginEditorWindow(PluginHost host, bool primary) : base()
     {
         _host = host;
-        Title = _host.lsk();
+        Title = _host.GetName();
         Owner = MainWindow2.Instance;
         Content = _view = new PluginEditorView(this, host, primary);
         // The window size is not limited to the client measure. OnConstrainSize asks the view to
@@ -382,7 +382,7 @@ public sealed class PluginEditorWindow : Dialog, IPanelController
         base.OnPositionChanged();
     }
 
-    void IPanelController.NotifyIncreaseViewportWidth(double width, double height)
+    void IPanelController.SetSize(double width, double height)
     {
         Size = new Size(Size.Width + width, Size.Height + height);
     }
@@ -400,7 +400,7 @@ public sealed class PluginEditorWindow : Dialog, IPanelController
         {
             // List mode raises the 320 minimum from the constructor to 450, using the measured
             // client height.
-            MinimumSize = new Size(450, Client.MeasureSize(DpiScale).Value.Height);
+            MinimumSize = new Size(450, Client.MeasureSize(DpiScale, MeasureKind.Minimum).Value.Height);
         }
 
         // The detached state saved on close is restored before opening, so a detached editor

@@ -99,7 +99,7 @@ internal static class BindingParsers
         return new NamedEntry()
         {
             Id = name,
-            DisplayName = nameXlate(name),
+            Name = nameXlate(name),
         };
     }
     public static IPluginDescriptor FindParameterByName(IReadOnlyList<IPluginDescriptor> a, object b)
