@@ -634,8 +634,8 @@ public sealed class MetronomeDialog : Dialog
             Spacing = 8,
             InitSubViews = new View[] {
                 new TextView(Localizer.Translate(StringDecoder.GetString(1409998300), null)),
-                new TextView(Localizer.Translate(StringDecoder.GetString(1409997868), null)) { Gone = !(_host.GetPluginInstance().aocj() == MetronomeMode.Fixed) },
-                new TextView(Localizer.Translate(StringDecoder.GetString(1409998002), null)) { Gone = !(_host.GetPluginInstance().aocj() == MetronomeMode.Variable) },
+                new TextView(Localizer.Translate(StringDecoder.GetString(1409997868), null)) { Gone = !(_host.GetPluginInstance().GetProcessPrecision() == MetronomeMode.Fixed) },
+                new TextView(Localizer.Translate(StringDecoder.GetString(1409998002), null)) { Gone = !(_host.GetPluginInstance().GetProcessPrecision() == MetronomeMode.Variable) },
                 new LinearLayout()
                 {
                     MarginLeft = 10,
@@ -665,7 +665,7 @@ public sealed class MetronomeDialog : Dialog
                         _valueField = new IntegerField()
                         {
                             MinValue = 1,
-                            Value = _host.GetPluginInstance().aocj() == MetronomeMode.None ? 128 : _host.GetPluginInstance().aocu(),
+                            Value = _host.GetPluginInstance().GetProcessPrecision() == MetronomeMode.None ? 128 : _host.GetPluginInstance().GetEditorWidth(),
                             HideValueWhenDisabled = true,
                         },
                         new Label(Localizer.Translate(StringDecoder.GetString(1409998543), null)),
@@ -683,7 +683,7 @@ public sealed class MetronomeDialog : Dialog
         };
 
         // The radio index must match the MetronomeMode numbering. OnOK casts it back the same way.
-        _modeRadio.SelectedIndex = (int)_host.GetPluginInstance().aocj();
+        _modeRadio.SelectedIndex = (int)_host.GetPluginInstance().GetProcessPrecision();
         UpdateEnabled();
     }
 
@@ -697,8 +697,8 @@ public sealed class MetronomeDialog : Dialog
     protected override void OnOK()
     {
         // The value is stored even when the value field is disabled.
-        _host.GetPluginInstance().aock((MetronomeMode)_modeRadio.SelectedIndex);
-        _host.GetPluginInstance().aocv(_valueField.Value);
+        _host.GetPluginInstance().SetProcessPrecision((MetronomeMode)_modeRadio.SelectedIndex);
+        _host.GetPluginInstance().SetEditorWidth(_valueField.Value);
         _host.SetSwitchPresetOnProgramChange(_switchPresetCombo.SelectedItem);
 
         base.OnOK();
