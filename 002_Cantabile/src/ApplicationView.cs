@@ -125,7 +125,7 @@ public sealed class ApplicationView : Window, IProvideCommandTarget
         ShortcutKeys.UpdateMenu(_menu, false);
 
         // Don't need the log split area
-        _midiLogView.GetSplitArea().RemoveFromSuperview();
+        _midiLogView.GetSpacer().RemoveFromSuperview();
 
         SetMidiMonitor(midiMonitor);
 
