@@ -13,7 +13,7 @@ namespace Cantabile
         public const string DeviceId = "Onscreen Keyboard";
 
         Subscription _deviceIn;
-        PluginSlot _deviceOut;
+        global::PluginSlot _deviceOut;
         BusyTracker _scope;
         bool _logMidiOut;
 
@@ -31,7 +31,7 @@ namespace Cantabile
         {
             // Create a new muxer
             var muxer = new MidiOutputNode();
-            muxer.Initialize("Onscreen Keyboard");
+            muxer.SetName("Onscreen Keyboard");
             muxer.GetOrCreateChild();
             return muxer;
         }
@@ -651,7 +651,7 @@ e.g:  cc(32) = LSB of CC0000-07F
         private RegisteredListItem CreateInputInterface(SlotBinding device)
         {
             var ii = new MessageForwarder();
-            ii.Initialize("Onscreen Keyboard Input");
+            ii.SetName("Onscreen Keyboard Input");
             ii.SetSource(device);
             ii.SetCallback(OnReceiveMidiEvent);
             return ii;
@@ -743,6 +743,11 @@ e.g:  cc(32) = LSB of CC0000-07F
 
         private sealed partial class PitchClassesHeldValue : CombinedValue
         {
+            // One any-octave value per pitch class; all requires every class to be held.
+            public PitchClassesHeldValue(OnscreenKeyboardDevice owner, int[] pitchClasses, int midiChannel, bool all)
+                : base(owner, pitchClasses.Select(x => (IntValueSource)owner.PitchClassValue(x, midiChannel)).ToArray(), all)
+            {
+            }
         }
 
         private abstract class ValueSource : IObservableValue
@@ -823,6 +828,11 @@ e.g:  cc(32) = LSB of CC0000-07F
 
         private sealed partial class NotesHeldValue : CombinedValue
         {
+            // One held value per note; all requires every note to be held.
+            public NotesHeldValue(OnscreenKeyboardDevice owner, int[] notes, int midiChannel, bool all)
+                : base(owner, notes.Select(x => (IntValueSource)owner._noteValueMap.GetOrCreate(x, midiChannel)).ToArray(), all)
+            {
+            }
         }
 
         private abstract class CombinedValue : IntValueSource, IValueVisitor
