@@ -1,4 +1,5 @@
 using System.Linq;
+using Cantabile;
 using Topten.GuiKit;
 
 /// <summary>
