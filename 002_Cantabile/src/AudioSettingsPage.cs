@@ -38,7 +38,7 @@ sealed class AudioSettingsPage : OptionsPage
     {
         // Falls back to the application default until the user picks a device from the menu. It
         // may still return null if there is no default.
-        return _selectedDevice ?? AppHost.GetInstance().GetDefaultDevice();
+        return _selectedDevice ?? AppHost.GetInstance().GetAudioDriver();
     }
 
     public DeviceInfo GetFailedDevice()
@@ -143,7 +143,7 @@ sealed class AudioSettingsPage : OptionsPage
 
             var menuItem = new MenuItem(device.GetDisplayName(), (string)null);
             menuItem.Tag = device;
-            menuItem.Checked = device.IsSameAs(AppHost.GetInstance().GetDefaultDevice());
+            menuItem.Checked = device.IsSameAs(AppHost.GetInstance().GetAudioDriver());
             menuItem.Clicked = OnSelectDevice;
             // The checked device also becomes the current selection and the button caption. If
             // none matches the default, _selectedDevice stays null and GetSelectedDevice falls
@@ -171,14 +171,14 @@ sealed class AudioSettingsPage : OptionsPage
             _comboChannelCount.Items.Add(i);
         }
 
-        _comboChannelCount.SelectedItem = AppHost.GetInstance().GetMaxSimultaneousPlaybacks();
+        _comboChannelCount.SelectedItem = AppHost.GetInstance().GetThreadPoolSize();
         _comboAffinityMode.SelectedItem = AppHost.GetInstance().GetThreadAffinityMode();
-        _comboSrcQual.SelectedIndex = (int)AppHost.GetInstance().GetSampleRateConversionQuality();
-        _checkFadeOutStop.Checked = AppHost.GetInstance().GetFadeOutOnStop();
+        _comboSrcQual.SelectedIndex = (int)AppHost.GetInstance().GetSrcQuality();
+        _checkFadeOutStop.Checked = AppHost.GetInstance().GetEnableAudioLimiter();
         // The step is stored as a fraction and shown as a rounded percent. For example, 0.05 * 100
         // + 0.5 = 5.5, which truncates to 5.
-        _tbVolumeCtrlStep.Text = string.Format("General.VolumeControlStepFmt", (int)(AppHost.GetInstance().GetVolumeControlStep() * 100 + 0.5f));
-        _checkAutoResample.Checked = AppHost.GetInstance().GetAutoResample();
+        _tbVolumeCtrlStep.Text = string.Format("General.VolumeControlStepFmt", (int)(AppHost.GetInstance().GetAudioLimiterThreshold() * 100 + 0.5f));
+        _checkAutoResample.Checked = AppHost.GetInstance().GetDoublePrecisionAudio();
 
         // Runs after InitializeAudioSystem so the enabled states and lists reflect the opened
         // driver, or a missing one.
@@ -377,13 +377,13 @@ sealed class AudioSettingsPage : OptionsPage
     public override void ApplyChanges()
     {
         var settings = AppHost.GetInstance();
-        settings.SetAudioDevice(_selectedDevice);
+        settings.SetAudioDriver(_selectedDevice);
 
         // Buffer size and rate are saved only while a driver is open. With no driver the combos
         // were emptied and hold no valid values.
         if (_portAudio != null)
         {
-            settings.SaveDeviceSettings(_selectedDevice, new AudioSettings()
+            settings.SetAudioDriverSettings(_selectedDevice, new AudioSettings()
             {
                 BufferSize = _comboBufferingCount.SelectedItem,
                 SampleRate = _comboLatency.SelectedItem,
@@ -400,17 +400,17 @@ sealed class AudioSettingsPage : OptionsPage
             }
         }
 
-        settings.SetMaxSimultaneousPlaybacks(_comboChannelCount.SelectedItem);
+        settings.SetThreadPoolSize(_comboChannelCount.SelectedItem);
         settings.SetThreadAffinityMode(_comboAffinityMode.SelectedItem);
-        settings.SetSampleRateConversionQuality((SrcQuality)_comboSrcQual.SelectedIndex);
-        settings.SetFadeOutOnStop(_checkFadeOutStop.Checked);
-        settings.SetAutoResample(_checkAutoResample.Checked);
-        settings.SetPowerScheme(_comboDevices.SelectedItem?.Name);
+        settings.SetSrcQuality((SrcQuality)_comboSrcQual.SelectedIndex);
+        settings.SetEnableAudioLimiter(_checkFadeOutStop.Checked);
+        settings.SetDoublePrecisionAudio(_checkAutoResample.Checked);
+        settings.SetPowerPlan(_comboDevices.SelectedItem?.Name);
         float stepPerc = _tbVolumeCtrlStep.GetValue<int>(Localizer.Translate("General.VolumeStepValidationDesc", null));
         // Accepts only 1 to 99, which matches the spinner range. It is checked before the value is
         // divided into a fraction.
         _tbVolumeCtrlStep.Validate(stepPerc>=1 && stepPerc<=99, Localizer.Translate("General.VolumeStepValidation", null));
-        settings.SetVolumeControlStep(stepPerc / 100);
+        settings.SetAudioLimiterThreshold(stepPerc / 100);
     }
 
     public override View CreateLayout()
