@@ -282,7 +282,7 @@ sealed class AppOptionsPage : OptionsPage
                                 MetronomeSoundsKind.Modern,
                                 MetronomeSoundsKind.Custom,
                             },
-                            SelectedItem = AppHost.GetInstance().GetMetronomeSounds(),
+                            SelectedItem = AppHost.GetInstance().GetMetronomeSoundsKind(),
                             SelectionChanged = ()=>MetronomeCustomSoundChanged(),
                         }.Assign(out _editMetronomeSoundsKind),
                         new View(),
@@ -291,7 +291,7 @@ sealed class AppOptionsPage : OptionsPage
                         new TextField()
                         {
                             Width=-1,
-                            Text = AppHost.GetInstance().GetMetronomeCustomBeatSoundPath()
+                            Text = AppHost.GetInstance().GetMetronomeMeasureSound()
                         }.Assign(out _editMetronomeStrongBeat),
                         new Button(Localisation.ButtonBrowse)
                         {
@@ -302,7 +302,7 @@ sealed class AppOptionsPage : OptionsPage
                         new TextField()
                         {
                             Width=-1,
-                            Text = AppHost.GetInstance().GetMetronomeCustomSubdivisionSoundPath()
+                            Text = AppHost.GetInstance().GetMetronomeBeatSound()
                         }.Assign(out _editMetronomeSubdivision),
                         new Button(Localisation.ButtonBrowse)
                         {
@@ -444,9 +444,9 @@ sealed class AppOptionsPage : OptionsPage
         var app = AppHost.GetInstance();
         // The custom paths are saved even when Classic or Modern is chosen. Switching back to
         // Custom later therefore keeps the earlier paths.
-        app.SetMetronomeSounds(_editMetronomeSoundsKind.SelectedItem);
-        app.SetMetronomeCustomBeatSoundPath(_editMetronomeStrongBeat.Text);
-        app.SetMetronomeCustomSubdivisionSoundPath(_editMetronomeSubdivision.Text);
+        app.SetMetronomeSoundsKind(_editMetronomeSoundsKind.SelectedItem);
+        app.SetMetronomeMeasureSound(_editMetronomeStrongBeat.Text);
+        app.SetMetronomeBeatSound(_editMetronomeSubdivision.Text);
 
         MainWindow2.Instance.AutoSaveSongs = _editAutoSaveSongs.SelectedItem;
         MainWindow2.Instance.AutoSaveSongsFromMidi = _editAutoSaveSongFromMidi.SelectedItem;
