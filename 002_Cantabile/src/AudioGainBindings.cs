@@ -1,6 +1,5 @@
 using Cantabile.Bindings;
 using System;
-using Cantabile;
 using System.Collections.Generic;
 using System.Linq;
 
@@ -24,12 +23,12 @@ sealed class AudioGainBindings : ValueBinding
 		var binding = new BindingPoint();
 		binding.SetPointKind(BindingPointKind.Value);
 		binding.SetParameterKind(ParameterValueType.GainLevel);
-		binding.ValueGetter = () => _audio.GetOutputGain();
-		binding.ValueSetter = (x) => _audio.SetOutputGain((float)x);
+		binding.ValueGetter = () => _audio.GetMasterOutputGain();
+		binding.ValueSetter = (x) => _audio.SetMasterOutputGain((float)x);
 		// Both handlers pass binding.PublishValue. Delegates for the same method on the same
 		// target compare equal, so RemoveAction finds the one AddAction registered.
-		binding.IndexSetter = (index) => _audio.OutputGainChanges.AddAction(binding.PublishValue, index);
-		binding.ResetHandler = () => _audio.OutputGainChanges.RemoveAction(binding.PublishValue);
+		binding.IndexSetter = (index) => _audio.MasterOutputGainChanged.AddAction(binding.PublishValue, index);
+		binding.ResetHandler = () => _audio.MasterOutputGainChanged.RemoveAction(binding.PublishValue);
 		return binding;
 	}
 
@@ -39,10 +38,10 @@ sealed class AudioGainBindings : ValueBinding
 		var binding = new BindingPoint();
 		binding.SetPointKind(BindingPointKind.Value);
 		binding.SetParameterKind(ParameterValueType.GainLevel);
-		binding.ValueGetter = () => _audio.GetInputGain();
-		binding.ValueSetter = (x) => _audio.SetInputGain((float)x);
-		binding.IndexSetter = (index) => _audio.InputGainChanges.AddAction(binding.PublishValue, index);
-		binding.ResetHandler = () => _audio.InputGainChanges.RemoveAction(binding.PublishValue);
+		binding.ValueGetter = () => _audio.GetMasterInputGain();
+		binding.ValueSetter = (x) => _audio.SetMasterInputGain((float)x);
+		binding.IndexSetter = (index) => _audio.MasterInputGainChanged.AddAction(binding.PublishValue, index);
+		binding.ResetHandler = () => _audio.MasterInputGainChanged.RemoveAction(binding.PublishValue);
 		return binding;
 	}
 
@@ -87,7 +86,7 @@ sealed class AudioGainBindings : ValueBinding
 		foreach (var entry in base.GetChildren())
 			yield return entry;
 
-		var tracks = _audio.GetTracks();
+		var tracks = _audio.GetAudioInputPorts();
 		// Only enabled ports are listed, and FindPort also skips disabled ones.
 		foreach (var i in tracks.Where(x => x.Enabled))
 		{
@@ -123,7 +122,7 @@ sealed class AudioGainBindings : ValueBinding
 			binding.ValueGetter = () => send.GetGain();
 			// Kept in a local so RemoveHandler receives the same delegate instance that AddHandler
 			// got. A new lambda there would not match.
-			Action<AudioPort> onChanged = (port) => binding.PublishIfChanged();
+			Action<Cantabile.AudioPort> onChanged = (port) => binding.PublishIfChanged();
 			binding.IndexSetter = (index) => send.Changed.AddHandler(onChanged, index);
 			binding.ResetHandler = () => send.Changed.RemoveHandler(onChanged);
 			return binding;
@@ -149,21 +148,21 @@ sealed class AudioGainBindings : ValueBinding
 		return base.FindTarget(subCommand);
 	}
 
-	AudioPort FindPort(string subCommand)
+	Cantabile.AudioPort FindPort(string subCommand)
 	{
 		if (subCommand == null)
 			return null;
 
-		IEnumerable<AudioPort> ports;
+		IEnumerable<Cantabile.AudioPort> ports;
 		string name;
 		if (subCommand.StartsWith("send-level-"))
 		{
-			ports = _audio.GetTracks();
+			ports = _audio.GetAudioInputPorts();
 			name = subCommand.Substring(13);
 		}
 		else if (subCommand.StartsWith("return-level-"))
 		{
-			ports = _audio.GetOutputPorts();
+			ports = _audio.GetAudioOutputPorts();
 			name = subCommand.Substring(14);
 		}
 		else
@@ -215,15 +214,15 @@ sealed class AudioGainBindings : ValueBinding
 			// Cleared before registering so a level left from an earlier subscription is not
 			// reported.
 			_holdValue = 0;
-			AppHost.GetInstance().tempoTapState.Register(
-				_isOutput ? AppHost.GetInstance().GetOutputMeter() : AppHost.GetInstance().GetInputMeter(), this
+			AppHost.GetInstance().tempoTapState.Add(
+				_isOutput ? AppHost.GetInstance().GetMasterIndicatorOutputs() : AppHost.GetInstance().GetMasterIndicatorInputs(), this
 			);
 			base.RaiseIndexChanged(indexParam);
 		}
 
 		public override void RaiseReset()
 		{
-			AppHost.GetInstance().tempoTapState.Unregister(this);
+			AppHost.GetInstance().tempoTapState.RemoveByTarget(this);
 			_holdValue = 0;
 			base.RaiseReset();
 		}
