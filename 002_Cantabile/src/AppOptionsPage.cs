@@ -608,7 +608,7 @@ sealed class AppOptionsPage : OptionsPage
 
         destination.Text = dlg.FileName;
         // Focus moves to the field so the new path can be checked or edited straight away.
-        destination.TakeFocus(focusByKeyboard: true);
+        destination.TakeFocus(true);
     }
 
     /// <summary>

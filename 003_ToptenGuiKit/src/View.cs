@@ -3901,7 +3901,7 @@ namespace Topten.GuiKit
         /// </summary>
         /// <param name="active">True to create an active focus (ie: if window is inactive, move focus but don't activate window), false for passive focus</param>
         /// <returns>True if focus could be set, false otherwise</returns>
-        public virtual bool TakeFocus(bool active)
+        public virtual bool TakeFocus(bool active = false)
         {
             if (!IsSuperVisibleAndEnabled)
                 return false;
