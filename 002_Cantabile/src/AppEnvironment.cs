@@ -1,3 +1,4 @@
+global using Edition = AppEnvironment;
 using System;
 using System.IO;
 using System.Reflection;
@@ -191,6 +192,14 @@ internal static class AppEnvironment
             return true;
         return (GetCurrentFormat() & features) == features;
     }
+
+    public static bool Has(FeatureFlag feature) => IsFormatEnabled(feature);
+
+    public static string SongExtension => GetDefaultExtension();
+
+    public static string SetListExtension => transcodeExtension;
+
+    public static string ExtensionKind(string fileName) => GetFileKind(fileName);
 
     public static string GetDocumentsFolder()
     {

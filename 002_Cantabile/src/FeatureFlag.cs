@@ -1,3 +1,4 @@
+global using Feature = FeatureFlag;
 using System;
 
 /// <summary>
@@ -90,6 +91,20 @@ public enum FeatureFlag : long
     OnboardApi = EnableRemote,
     OptionalUpdateChecks = SoftwareUpdated,
     RackInSongs = Racks,
+    KeyRange = KeyRanges,
+    KeyRangeFilter = KeyRanges,
+    ViewPlayer = MediaPlayer,
+    MenuTools = ExternalTools,
+    LinkedRacks = RackInSongs,
+    EmbeddedRacks = Embedding,
+    FileSongShowNotes = ShowNotes,
+    ViewSetListGrid = SetListGrid,
+    Desktop = SetListGrid,
+    RackStateReset = RackStates,
+    RackStateManagement = RackStates,
+    RackFiles = Racks,
+    FileMultipleRack = Racks,
+    PropertyControlDisable = AdvancedBindings,
 
     // Editions: each includes the one below it
     Basic = Racks | Bindings | MediaPlayer | Metronome | Transport | Backups | Sequencing | Loopback,

@@ -6,7 +6,7 @@ using Topten.GuiKit;
 /// Static menu builder with no state of its own. All live data, such as recent files, selection and
 /// external tools, is read through MainWindow2.Instance when a menu opens.
 /// </summary>
-static class MainWindow
+static class MainMenu
 {
     /// <summary>
     /// Produces display text. The decoded string is passed through the Localizer, so the visible

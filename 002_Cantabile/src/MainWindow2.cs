@@ -1,3 +1,4 @@
+global using MainWindow = MainWindow2;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -243,7 +244,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         // Main menu
         m_MenuBar = new MenuBarView
         {
-            Menu = MainWindow.CreateMenu(),
+            Menu = MainMenu.CreateMenu(),
         };
         ((ViewHost)Client).MenuBarView = m_MenuBar;
 

@@ -1,3 +1,4 @@
+global using CantabileTooltipInfo = ValueTooltipInfo;
 using System;
 using System.Linq;
 using Topten.GuiKit;
