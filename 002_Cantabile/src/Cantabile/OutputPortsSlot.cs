@@ -63,7 +63,7 @@ namespace Cantabile
 	                        InternalId = (int)SlotField.OutputGain,
 	                        ValueChanged = () => _provider.OutputGain = (float)_outputGainSlider.Value,
                             TooltipInfo = new CantabileTooltipInfo(Translation.T("Output Gain"), Translation.T("Controls the audio output gain setting for this song or rack.\n\n${value}")),
-	                        PointerLock = MainWindow.Instance.IsPointerLocked,
+	                        PointerLock = MainWindow.Instance.TryReleasePointerLock,
 	                    },
                         
 	                ]
@@ -105,7 +105,7 @@ namespace Cantabile
                         }
                     },
 	                TooltipInfo = new CantabileTooltipInfo(Translation.T("Comments"), Translation.T("Click to enter your own notes and reminders.")),
-	                PointerLock = MainWindow.Instance.IsPointerLocked,
+	                PointerLock = MainWindow.Instance.TryReleasePointerLock,
                 },
             ];
 

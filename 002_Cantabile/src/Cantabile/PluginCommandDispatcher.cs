@@ -178,8 +178,8 @@ namespace Cantabile
                 // change to be seen even though the object reference is unchanged. Panels showing
                 // the plugin then rebuild against the replaced plugin instead of keeping stale
                 // state.
-                MainWindow.Instance.ActiveObject = null;
-                MainWindow.Instance.ActiveObject = _plugin;
+                MainWindow.Instance.SetSelection(null);
+                MainWindow.Instance.SetSelection(_plugin);
             }
             catch (Exception x)
             {
@@ -244,8 +244,8 @@ namespace Cantabile
 
                 // Same null-then-reassign step as after replace, so views bound to the active
                 // object refresh for the upgraded plugin.
-                MainWindow.Instance.ActiveObject = null;
-                MainWindow.Instance.ActiveObject = _plugin;
+                MainWindow.Instance.SetSelection(null);
+                MainWindow.Instance.SetSelection(_plugin);
             }
             catch (Exception x)
             {
@@ -524,7 +524,7 @@ namespace Cantabile
             // exists.
             var route = ChooseMidiRoute();
             route.ShowKeyRange = true;
-            MainWindow.Instance.KeyboardPanel.EditKeyRange(route);
+            MainWindow.Instance.GetKeyboardPanel().ShowForKeyRange(route);
         }
 
         [CommandState("edit.SetKeyRange")]

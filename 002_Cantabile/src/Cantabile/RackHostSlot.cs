@@ -67,7 +67,7 @@ namespace Cantabile
                             {
                             },
                             Tag = new BindingPoints(Binding.ID_RackRunMode),
-                            PointerLock = MainWindow.Instance.IsPointerLocked,
+                            PointerLock = MainWindow.Instance.TryReleasePointerLock,
                         },
                         
                         _soloButton = new SoloModeButton()
@@ -77,7 +77,7 @@ namespace Cantabile
 							TooltipInfo = new CantabileTooltipInfo(Translation.T("Solo"), Translation.T("Solo this object")),
 							Tag = new BindingPoints(Binding.ID_RackSolo, Binding.ID_RackSoloExclusive),
 							MarginLeft = 22,
-                            PointerLock = MainWindow.Instance.IsPointerLocked,
+                            PointerLock = MainWindow.Instance.TryReleasePointerLock,
                         },
                         
                     },
@@ -106,7 +106,7 @@ namespace Cantabile
                     TooltipInfo = new CantabileTooltipInfo(Translation.T("Selected State"), Translation.T("The name of this rack's currently selected state.")),
                     Tag = new BindingPoints(Binding.ID_RackStateIndex, Binding.ID_RackStateName, Binding.ID_RackStateProgramNumber, Binding.ID_RackStateProgramChange, Binding.ID_RackStateResetFlag),
                     OnRename = OnRenamePreset,
-                    PointerLock = MainWindow.Instance.IsPointerLocked,
+                    PointerLock = MainWindow.Instance.TryReleasePointerLock,
                 },
 
                 new LinearLayout()
@@ -124,7 +124,7 @@ namespace Cantabile
 							ValueChanged = () => _rackHost.Gain = (float)_gainSlider.Value,
 							TooltipInfo = new CantabileTooltipInfo(Translation.T("Rack Gain"), Translation.T("Adjust the output gain of this rack.\n\n${value}")),
 							Tag = new BindingPoints(Binding.ID_RackGain),
-                            PointerLock = MainWindow.Instance.IsPointerLocked
+                            PointerLock = MainWindow.Instance.TryReleasePointerLock
 						},
 
                         _custom1 = new CustomSymbolButton()
@@ -211,7 +211,7 @@ namespace Cantabile
                             _rackHost.UserNotes = dlg.UserNotes;
                     },
                     TooltipInfo = new CantabileTooltipInfo(Translation.T("Comments"), Translation.T("Click to enter your own notes and reminders.")),
-                    PointerLock = MainWindow.Instance.IsPointerLocked,
+                    PointerLock = MainWindow.Instance.TryReleasePointerLock,
                 },
 
             };

@@ -236,7 +236,7 @@ namespace Cantabile
                         TakesFocus = false,
                         Click = () =>
                         {
-                            ((MainWindow)MainWindow.Instance).BubbleTarget.ExecuteCommand("view.toggleSetListGrid", null);
+                            MainWindow.Instance.GetMainCommandTarget().ExecuteCommand("view.toggleSetListGrid", null);
                         },
                         Gone = !Edition.Has(Feature.ViewSetListGrid),
                         TooltipInfo = new CantabileTooltipInfo(T("Set List Grid"), T("Show the set list in a large grid view.")),
@@ -327,7 +327,7 @@ namespace Cantabile
                             // Focus is taken before the command is sent so that it goes to this
                             // panel's command target rather than to another view.
                             this.TakeFocus(true);
-                            ((MainWindow)MainWindow.Instance).BubbleTarget.ExecuteCommand("view.routingViewTable", null);
+                            MainWindow.Instance.GetMainCommandTarget().ExecuteCommand("view.routingViewTable", null);
                         },
                         StateChecked = true,
                         TooltipInfo = new CantabileTooltipInfo(T("Table View"), T("Show routings as a table."))
@@ -341,7 +341,7 @@ namespace Cantabile
                         Click = () =>
                         {
                             this.TakeFocus(true);
-                            ((MainWindow)MainWindow.Instance).BubbleTarget.ExecuteCommand("view.routingViewWiring", null);
+                            MainWindow.Instance.GetMainCommandTarget().ExecuteCommand("view.routingViewWiring", null);
                         },
                         TooltipInfo = new CantabileTooltipInfo(T("Wiring View"), T("Show routings as wiring diagram."))
                     }),
@@ -525,7 +525,7 @@ namespace Cantabile
         public void SetCurrentRack(RackBase value)
         {
             // Save view state
-            if (_rack != null && !MainWindow.Instance.LiveMode)
+            if (_rack != null && !MainWindow.Instance.IsLiveMode())
             {
                 _rack.ViewState = new ViewState()
                 {
@@ -556,7 +556,7 @@ namespace Cantabile
             BindingsPanel.RackBase = _rack;
 
             // Restore view state
-            if (_rack != null && _rack.ViewState != null && !MainWindow.Instance.LiveMode)
+            if (_rack != null && _rack.ViewState != null && !MainWindow.Instance.IsLiveMode())
             {
                 // ViewState is stored on the rack as an object, and only this panel ever writes to
                 // it, so the cast holds.

@@ -202,7 +202,7 @@ namespace Cantabile
                 {
                     // In live mode the primary rack is only opened when the song panel is not on
                     // its first tab.
-                    if (!MainWindow.Instance.LiveMode || _songPanel.SelectedTab != 0)
+                    if (!MainWindow.Instance.IsLiveMode() || _songPanel.SelectedTab != 0)
                         PushRackBase(rackHost.Rack);
                 }
             }

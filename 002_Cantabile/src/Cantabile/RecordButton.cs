@@ -37,7 +37,7 @@ namespace Cantabile
                     Height = -1,
                     TakesFocus = false,
 
-                    Click = () => MainWindow.Instance.BubbleTarget.ExecuteCommand("control.toggleRecord"),
+                    Click = () => MainWindow.Instance.GetMainCommandTarget().ExecuteCommand("control.toggleRecord", null),
                 }),
             };
             // Here the binding points go on the frame rather than on the inner button, so a click

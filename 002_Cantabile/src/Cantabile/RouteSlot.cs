@@ -53,7 +53,7 @@ namespace Cantabile
                             TooltipInfo = new CantabileTooltipInfo(Translation.T( "Enabled"), Translation.T(@"Enables or disables this route.")),
                             Tag = new BindingPoints(BindingPoints.Enabled),
                             MarginLeft = 86,
-							PointerLock=MainWindow.Instance.IsPointerLocked,
+							PointerLock=MainWindow.Instance.TryReleasePointerLock,
                         },
                     }
                 },
@@ -65,14 +65,14 @@ namespace Cantabile
                     InternalId = (long)SlotInternalIds.Source,
                     GetContextMenu = _commandDispatcher.GetContextMenu,
                     TooltipInfo = new CantabileTooltipInfo(Translation.T( "Source Port"), Translation.T(@"The port that this route connects from.")),
-					PointerLock=MainWindow.Instance.IsPointerLocked,
+					PointerLock=MainWindow.Instance.TryReleasePointerLock,
                 },
                 _target = new SlotButton(Translation.T("Destination"))
                 {
                     InternalId = (long)SlotInternalIds.Target,
                     TrackPopup = OnTargetPopup,
                     TooltipInfo = new CantabileTooltipInfo(Translation.T( "Target Object/Port"), Translation.T(@"The object and port that this route connects to.")),
-					PointerLock=MainWindow.Instance.IsPointerLocked,
+					PointerLock=MainWindow.Instance.TryReleasePointerLock,
                 },
                 new LinearLayout(Orientation.Horizontal)
                 {
@@ -83,12 +83,12 @@ namespace Cantabile
                         _midiFilterButton = new SymbolButton("SlotMidiFiltersButton")
                         {
                            	InternalId = (long)SlotInternalIds.MidiFilters,
-                            Click = ()=> MainWindow.Instance.BubbleTarget.ExecuteCommand("edit.midiFilters"),
+                            Click = ()=> MainWindow.Instance.GetMainCommandTarget().ExecuteCommand("edit.midiFilters", null),
                             TakesFocus = true,
                             TakesFocusOnClick = true,
                             TooltipInfo = new CantabileTooltipInfo(Translation.T( "MIDI Filters"), Translation.T(@"Manipulate MIDI events passing through this route.")),
                             Visible = Edition.Has(Feature.MidiFilters),
-							PointerLock=MainWindow.Instance.IsPointerLocked,
+							PointerLock=MainWindow.Instance.TryReleasePointerLock,
                         },
                         _gainSlider = new Slider()
                         {
@@ -103,7 +103,7 @@ namespace Cantabile
                             Gone = true,
                             TooltipInfo = new CantabileTooltipInfo(Translation.T( "Gain"), Translation.T("Adjusts the gain of this audio route.\n\n${value}")),
                             Tag = new BindingPoints(BindingPoints.GainLevel),
-							PointerLock=MainWindow.Instance.IsPointerLocked,
+							PointerLock=MainWindow.Instance.TryReleasePointerLock,
                         },
                         _midiSettingsButton = new SlotButton(Translation.T("Settings"))
                         {
@@ -111,7 +111,7 @@ namespace Cantabile
                             Width = -1,        // expand
                             Click= _commandDispatcher.OnMidiSettings,
                             TooltipInfo = new CantabileTooltipInfo(Translation.T( "MIDI Route Settings"), Translation.T(@"Adjusts this MIDI settings for this route.")),
-							PointerLock=MainWindow.Instance.IsPointerLocked,
+							PointerLock=MainWindow.Instance.TryReleasePointerLock,
                         },
                     }
                 },
@@ -159,7 +159,7 @@ namespace Cantabile
                             _route.UserNotes = dlg.UserNotes;
                     },
                     TooltipInfo = new CantabileTooltipInfo(Translation.T( "Comments"), Translation.T(@"Click to enter your own notes and reminders.")),
-					PointerLock=MainWindow.Instance.IsPointerLocked,
+					PointerLock=MainWindow.Instance.TryReleasePointerLock,
                 },
             };
 

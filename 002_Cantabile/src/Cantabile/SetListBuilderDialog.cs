@@ -240,7 +240,7 @@ namespace Cantabile
             // Set around the add so the resulting SetListChanged callback does not reload the list
             // under this method.
             _inLocalUpdate = true;
-            MainWindow.Instance.SidePanel.SetListPanel.CommandHandler.AddFiles(_songList.SelectedItems.Select(x => x.FileName));
+            MainWindow.Instance.GetSidePanelView().SetListPanel.CommandHandler.AddFiles(_songList.SelectedItems.Select(x => x.FileName));
             _inLocalUpdate = false;
 
             // With a filter active the list is cleared and fully reloaded, since removed rows and
@@ -276,18 +276,18 @@ namespace Cantabile
         void AddBreak()
         {
             _inLocalUpdate = true;
-            MainWindow.Instance.BubbleTarget.ExecuteCommand("file.addBreakToEndOfSetList");
+            MainWindow.Instance.GetMainCommandTarget().ExecuteCommand("file.addBreakToEndOfSetList", null);
             _inLocalUpdate = false;
         }
 
         void Import()
         {
-            MainWindow.Instance.BubbleTarget.ExecuteCommand("file.importSongsFromSetList");
+            MainWindow.Instance.GetMainCommandTarget().ExecuteCommand("file.importSongsFromSetList", null);
         }
 
         void Undo()
         {
-            var ct = MainWindow.Instance.SidePanel.SetListPanel.GetCommandTarget("edit.undo");
+            var ct = MainWindow.Instance.GetSidePanelView().SetListPanel.GetCommandTarget("edit.undo");
             // Checked first so an unavailable undo is not executed.
             if (ct.GetCommandState("edit.undo")==CommandState.Enabled)
             {
@@ -297,7 +297,7 @@ namespace Cantabile
 
         void Browse()
         {
-            MainWindow.Instance.SidePanel.SetListPanel.GetCommandTarget("file.addSongsToSetListBrowse").ExecuteCommand("file.addSongsToSetListBrowse");
+            MainWindow.Instance.GetSidePanelView().SetListPanel.GetCommandTarget("file.addSongsToSetListBrowse").ExecuteCommand("file.addSongsToSetListBrowse");
         }
 
         void UseSongsFolder()
@@ -333,7 +333,7 @@ namespace Cantabile
 
         void UpdateUndoButton()
         {
-            var ct = MainWindow.Instance.SidePanel.SetListPanel.GetCommandTarget("edit.undo");
+            var ct = MainWindow.Instance.GetSidePanelView().SetListPanel.GetCommandTarget("edit.undo");
             _undoButton.Enabled = ct.GetCommandState("edit.undo") ==CommandState.Enabled;
         }
 

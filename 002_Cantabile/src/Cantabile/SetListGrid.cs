@@ -48,7 +48,7 @@ namespace Cantabile
                         Width = 28,
                         Height = -1,
                         TakesFocus = false,
-                        Click = () => MainWindow.Instance.BubbleTarget.ExecuteCommand("view.toggleSetListGrid"),
+                        Click = () => MainWindow.Instance.GetMainCommandTarget().ExecuteCommand("view.toggleSetListGrid", null),
                         Gone = !Edition.Has(Feature.Desktop),
                         TooltipInfo = new CantabileTooltipInfo(Translation.T("Set List Grid"), Translation.T("Show the set list in a large grid view.")),
                         Tag = new BindingPoints(BindingPointID.ViewSetListGrid),
@@ -665,7 +665,7 @@ namespace Cantabile
 
         void ISetListSite.ActivateSelf()
         {
-            MainWindow.Instance.BubbleTarget.ExecuteCommand("view.setListGrid");
+            MainWindow.Instance.GetMainCommandTarget().ExecuteCommand("view.setListGrid", null);
         }
 
         string IViewWithBindingTarget.GetBindingTargetName()
@@ -814,7 +814,7 @@ namespace Cantabile
                 // Close the Set List Grid
                 var slg = SuperviewOfType<SetListGrid>();
                 if (slg != null && !slg.Pinned)
-                    MainWindow.Instance.BubbleTarget.ExecuteCommand("view.hideSetListGrid");
+                    MainWindow.Instance.GetMainCommandTarget().ExecuteCommand("view.hideSetListGrid", null);
 
                 // This runs even when no SetListGrid superview is found, so the null check above
                 // covers only the hide command.

@@ -659,7 +659,7 @@ namespace Cantabile
 
         void ISetListSite.ActivateSelf()
         {
-            MainWindow.Instance.BubbleTarget.ExecuteCommand("view.setList", null);
+            MainWindow.Instance.GetMainCommandTarget().ExecuteCommand("view.setList", null);
         }
 
         [Command("edit.find")]
@@ -726,7 +726,7 @@ namespace Cantabile
             // string as the menu item above.
             var recentMenu = (Menu)menu.InitItems.First(x => x is Menu && ((Menu)x).Text == T("&Recent"));
 
-            MainWindow.Instance.RecentSetLists.UpdateMenu(recentMenu, null, filename => { MainWindow.Instance.OpenFile(filename); });
+            MainWindow.Instance.GetRecentSetLists().UpdateMenu(recentMenu, null, filename => { MainWindow.Instance.OpenFile(filename); });
 
             _title.MenuButton.TrackPopupMenu(menu, Gravity.Bottom, PointerKind.Control);
         }
@@ -805,7 +805,7 @@ namespace Cantabile
                 popup.Items.Clear();
                 if (MainWindow.Instance.SetListPickerRecentMode)
                 {
-                    popup.LoadItems = MainWindow.Instance.RecentSetLists;
+                    popup.LoadItems = MainWindow.Instance.GetRecentSetLists();
                 }
                 else
                 {

@@ -102,7 +102,7 @@ namespace Cantabile
                 {
                     if (MessageBox.PromptYesNo(string.Format(T("Do you want to add the song '{0}' to the set list '{1}'"), System.IO.Path.GetFileNameWithoutExtension(fd.FileName), System.IO.Path.GetFileNameWithoutExtension(Instance.SetList.FileName))))
                     {
-                        MainWindow.Instance.SidePanel.SetListPanel.CommandHandler.AddFiles(new string[] { fd.FileName });
+                        MainWindow.Instance.GetSidePanelView().SetListPanel.CommandHandler.AddFiles(new string[] { fd.FileName });
                     }
                 }
             }

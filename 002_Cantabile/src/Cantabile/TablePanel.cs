@@ -610,7 +610,7 @@ namespace Cantabile
         /// </summary>
         bool IVirtualListProviderWithMoveSupport.CanMove(IEnumerable<int> items)
         {
-            if (MainWindow.Instance.IsPointerLocked())
+            if (MainWindow.Instance.TryReleasePointerLock())
                 return false;
 
             return GetMoveableObjects(items) != null;
@@ -624,7 +624,7 @@ namespace Cantabile
         /// </summary>
         bool IVirtualListProviderWithMoveSupport.CanMove(IEnumerable<int> items, ref int targetItem)
         {
-            if (MainWindow.Instance.IsPointerLocked())
+            if (MainWindow.Instance.TryReleasePointerLock())
                 return false;
 
             var objs = GetMoveableObjects(items);
