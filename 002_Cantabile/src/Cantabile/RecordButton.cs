@@ -19,8 +19,8 @@ namespace Cantabile
             MinWidth = 70;
             Width = 100;
             TooltipInfo = new CantabileTooltipInfo(
-                TR("Record"),
-                TR("Starts and stops the recorder.\n\nThe small indicator lights up when auto record is enabled and can be controlled by right clicking.")
+                Translation.T("Record"),
+                Translation.T("Starts and stops the recorder.\n\nThe small indicator lights up when auto record is enabled and can be controlled by right clicking.")
             );
             InitSubViews = new View[]
             {
@@ -61,7 +61,7 @@ namespace Cantabile
                 {
                     InitItems = new MenuBase[]
                     {
-                        new MenuItem(TR("Auto Recor&d"), "control.toggleAutoRecord"),
+                        new MenuItem(Translation.T("Auto Recor&d"), "control.toggleAutoRecord"),
                         new MenuSeparator(),
                         new CreateBindingMenuItem(),
                     },

@@ -212,7 +212,7 @@ namespace Cantabile
             // ApplyFilter with an empty text, and the flag stops that callback from scrolling back
             // to the current song.
             _changingSongs = true;
-            MainWindow.Instance.QuickController.CurrentMode = QuickController.Mode.Inactive;
+            MainWindow.Instance.QuickController.SetMode(QuickController.InputMode.Inactive);
             _changingSongs = false;
         }
 
@@ -240,7 +240,7 @@ namespace Cantabile
         protected override void OnFocusPresenceChanged()
         {
             // End quick entry when we lose focus
-            MainWindow.Instance.QuickController.CurrentMode = QuickController.Mode.Inactive;
+            MainWindow.Instance.QuickController.SetMode(QuickController.InputMode.Inactive);
 
             base.OnFocusPresenceChanged();
         }
@@ -286,7 +286,7 @@ namespace Cantabile
                 return;
 
             // End quick entry
-            MainWindow.Instance.QuickController.CurrentMode = QuickController.Mode.Inactive;
+            MainWindow.Instance.QuickController.SetMode(QuickController.InputMode.Inactive);
 
             // The filter is cleared before the cells are updated, so the indexes below refer to
             // the unfiltered grid.
@@ -548,13 +548,13 @@ namespace Cantabile
             var mw = MainWindow.Instance;
             // Issuing the find command a second time while quick entry is active closes it, so the
             // command toggles.
-            if (mw.QuickController.CurrentMode == QuickController.Mode.Inactive)
+            if (mw.QuickController.GetMode() == QuickController.InputMode.Inactive)
             {
-                MainWindow.Instance.QuickController.EnterText(ApplyFilter, Translation.T("Type to filter set list"));
+                MainWindow.Instance.QuickController.BeginTextEntry(ApplyFilter, Translation.T("Type to filter set list"));
             }
             else
             {
-                mw.QuickController.CurrentMode = QuickController.Mode.Inactive;
+                mw.QuickController.SetMode(QuickController.InputMode.Inactive);
             }
         }
 

@@ -297,7 +297,7 @@ namespace Cantabile
 
         protected override void OnFocusPresenceChanged()
         {
-            MainWindow.Instance.QuickController.CurrentMode = QuickController.Mode.Inactive;
+            MainWindow.Instance.QuickController.SetMode(QuickController.InputMode.Inactive);
             base.OnFocusPresenceChanged();
         }
 
@@ -308,7 +308,7 @@ namespace Cantabile
 
         void OnCurrentSongChanged(int oldCurrentIndex, SetListEntry oldSong)
         {
-            MainWindow.Instance.QuickController.CurrentMode = QuickController.Mode.Inactive;
+            MainWindow.Instance.QuickController.SetMode(QuickController.InputMode.Inactive);
 
             // Switching songs drops any filter so the new current song can be scrolled to and
             // highlighted.
@@ -666,13 +666,13 @@ namespace Cantabile
         void OnFilter()
         {
             var qc = MainWindow.Instance.QuickController;
-            if (qc.CurrentMode == QuickController.Mode.Inactive)
+            if (qc.GetMode() == QuickController.InputMode.Inactive)
             {
-                qc.EnterText(ApplyFilter, T("Type to filter set list"));
+                qc.BeginTextEntry(ApplyFilter, T("Type to filter set list"));
             }
             else
             {
-                qc.CurrentMode = QuickController.Mode.Inactive;
+                qc.SetMode(QuickController.InputMode.Inactive);
             }
         }
 
@@ -946,7 +946,7 @@ namespace Cantabile
                 return;
 
             // Hide any filter
-            MainWindow.Instance.QuickController.CurrentMode = QuickController.Mode.Inactive;
+            MainWindow.Instance.QuickController.SetMode(QuickController.InputMode.Inactive);
             ApplyFilter(null);
 
             _list.MoveCurrentItem(index, SelectMode.Replace, true, true);
