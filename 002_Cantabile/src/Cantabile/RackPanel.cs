@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Topten.GuiKit;
+using Cantabile.Gui.Controls;
 using Topten.JsonKit;
 using static Cantabile.Translation;
 

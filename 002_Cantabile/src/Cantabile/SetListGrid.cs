@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Topten.GuiKit;
+using Cantabile.Gui.Controls;
 
 namespace Cantabile
 {
