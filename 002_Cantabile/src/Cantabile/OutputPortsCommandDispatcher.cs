@@ -44,8 +44,8 @@ namespace Cantabile
                 {
                     InitItems = new MenuBase[]
                     {
-                            new MenuItem(Translation.T("Rack &Audio Ports...")) { Command = "edit.audioPorts" },
-                            new MenuItem(Translation.T("Rack MIDI P&orts...")) { Command = "edit.midiPorts" },
+                            new MenuItem(Translation.T("Rack &Audio Ports..."), "edit.audioPorts"),
+                            new MenuItem(Translation.T("Rack MIDI P&orts..."), "edit.midiPorts"),
                             new MenuSeparator(),
                             new ChooseObjectMenu<IObjectWithMidiMonitor>(Translation.T("MIDI Mo&nitor"), Translation.T("No MIDI Ports"), _provider)
                             {

@@ -365,7 +365,7 @@ namespace Cantabile
             var unused = RackTrimming.FindUnusedPorts(_plugin.Owner as RackBase, o => o == _plugin);
             if (unused.Count == 0)
             {
-                MessageBox.Show(Translation.T("No unused plugins ports"), MessageBox.Button.OK, MessageBox.Icon.Information);
+                MessageBox.Show(Translation.T("No unused plugins ports"), MessageBox.Button.Ok, MessageBox.Icon.Information);
                 return;
             }
 

@@ -72,7 +72,7 @@ namespace Cantabile
             {
                 // The close cross shows only while the mouse is over the tab, which keeps
                 // unhovered plugin tabs uncluttered.
-                _closeButton.Visible = MousePresence != MousePresence.None;
+                _closeButton.Visible = MousePresence != MousePresence.Absent;
                 base.OnMousePresenceChanged();
             }
 
@@ -225,7 +225,7 @@ namespace Cantabile
             // Create the top bar
             TabBar.LeftContainer = new LinearLayout(Orientation.Horizontal)
             {
-                Gravity = Gravity.CenterTop,
+                Gravity = Gravity.Center | Gravity.Top,
                 Padding = new EdgeInsets(0, 0, 10, 0),
                 InitSubViews =
                 {
@@ -313,7 +313,7 @@ namespace Cantabile
             // Create the right hand top bar
             TabBar.RightContainer = new LinearLayout(Orientation.Horizontal)
             {
-                Gravity = Gravity.CenterBottom,
+                Gravity = Gravity.Center | Gravity.Bottom,
                 Padding = new EdgeInsets(10, 0, 0, 0),
                 InitSubViews =
                 {
@@ -1566,7 +1566,7 @@ namespace Cantabile
 
             if (unusedPorts.Count == 0)
             {
-                MessageBox.Show(T("No unused plugins ports"), MessageBox.Button.OK, MessageBox.Icon.Information);
+                MessageBox.Show(T("No unused plugins ports"), MessageBox.Button.Ok, MessageBox.Icon.Information);
                 return;
             }
 

@@ -196,7 +196,7 @@ namespace Cantabile
             if (_filteredItems != null)
             {
                 if (_filteredItems.Count > 0)
-                    _gridView.MoveCurrentItem(0, SelectMode.Reset, true);
+                    _gridView.MoveCurrentItem(0, SelectMode.Default, true);
             }
             else
             {
@@ -230,7 +230,7 @@ namespace Cantabile
             if (_filteredItems != null)
             {
                 if (_filteredItems.Count > 0)
-                    _gridView.MoveCurrentItem(0, SelectMode.Set, true);
+                    _gridView.MoveCurrentItem(0, SelectMode.Default, true);
             }
             else
             {
@@ -331,7 +331,7 @@ namespace Cantabile
                 }
 
                 // Update selection
-                _gridView.MoveCurrentItem(index, SelectMode.Set, true);
+                _gridView.MoveCurrentItem(index, SelectMode.Default, true);
             }
         }
 
@@ -733,7 +733,7 @@ namespace Cantabile
             public int LinesPerItem;
 
             [Topten.JsonKit.Json("layoutDirection")]
-            public GridLayoutDirection LayoutDirection = GridLayoutDirection.LeftRight;
+            public GridLayoutDirection LayoutDirection = GridLayoutDirection.AcrossThenDown;
 
 
             /// <summary>
@@ -752,7 +752,7 @@ namespace Cantabile
                 OverridesFontSize = 9,
                 OverridesFontBold = false,
                 LinesPerItem = 2,
-                LayoutDirection = GridLayoutDirection.LeftRight,
+                LayoutDirection = GridLayoutDirection.AcrossThenDown,
             };
         }
         #endregion
@@ -827,7 +827,7 @@ namespace Cantabile
             {
                 _overridesLabel.FramePixels = VisibleBoundsPixels;
 
-                int programLabelWidth = _programLabel.Measure(DpiContent, MeasureKind.Desired).Width;
+                int programLabelWidth = _programLabel.Measure(DpiContent, MeasureKind.Preferred).Width;
                 // The program label takes its desired width at the left edge. When it is visible,
                 // the cell is padded by the same width plus 6 on both sides, so the name text
                 // stays centred.

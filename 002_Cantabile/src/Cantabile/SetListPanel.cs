@@ -949,7 +949,7 @@ namespace Cantabile
             MainWindow.Instance.QuickController.SetMode(QuickController.InputMode.Inactive);
             ApplyFilter(null);
 
-            _list.MoveCurrentItem(index, SelectMode.Replace, true, true);
+            _list.MoveCurrentItem(index, SelectMode.Default, true, true);
             _list.TakeFocus(false);
         }
 
@@ -1048,7 +1048,7 @@ namespace Cantabile
             {
                 // A song with no colour gets no background, so reused views do not keep an earlier
                 // colour.
-                if (_song != null && _song.Color != BasicColor.None)
+                if (_song != null && _song.Color != BasicColor.Default)
                 {
                     Background = BasicColors.BackgroundColors[(int)_song.Color];
                     return;

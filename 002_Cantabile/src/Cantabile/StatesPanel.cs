@@ -120,7 +120,7 @@ namespace Cantabile
             {
                 // Selection is reset before the saved view state is restored, so the restored
                 // state takes effect rather than the default selection.
-                _list.MoveCurrentItem(0, SelectMode.Clear, true, true);
+                _list.MoveCurrentItem(0, SelectMode.Default, true, true);
                 _list.ViewState = _rack.GetUserData<object>(InstanceName + ".viewState");
 
                 if (_rack.CurrentState != null)
@@ -173,8 +173,8 @@ namespace Cantabile
                 // It then scrolls back to the top.
                 if (key.CharCode == 'A' && Keyboard.IsKeyPressed((int)KeyCode.Ctrl) && _rack.States.Count > 0)
                 {
-                    _list.MoveCurrentItem(0, SelectMode.SelectSingle, true, true);
-                    _list.MoveCurrentItem(_rack.States.Count - 1, SelectMode.SelectRange, true, true);
+                    _list.MoveCurrentItem(0, SelectMode.Default, true, true);
+                    _list.MoveCurrentItem(_rack.States.Count - 1, SelectMode.Extend, true, true);
                     _list.EnsureItemVisible(0, 0);
                     return;
                 }
@@ -318,7 +318,7 @@ namespace Cantabile
 
             void ApplyColors()
             {
-                if (_state != null && _state.Color != BasicColor.None)
+                if (_state != null && _state.Color != BasicColor.Default)
                 {
                     // The colour enum is used directly as an index into the background colour
                     // table, so its values must line up with that table.
@@ -344,7 +344,7 @@ namespace Cantabile
                 if (touch.IsPrimary)
                 {
                     // Double-clicking a row loads it, the same as clicking its radio button.
-                    if (touch.State == TouchState.Pressed && touch.TapCount == 2)
+                    if (touch.State == TouchState.Down && touch.TapCount == 2)
                     {
                         OnRadioClick();
                     }
@@ -448,7 +448,7 @@ namespace Cantabile
                 if (rowView != null)
                     rowView.IsCurrent = true;
 
-                _list.MoveCurrentItem(row, SelectMode.SelectSingle, true, true);
+                _list.MoveCurrentItem(row, SelectMode.Default, true, true);
             }
 
             UpdateLinkedIcons();
@@ -702,7 +702,7 @@ namespace Cantabile
                         return color;
                 }
 
-                return BasicColor.Multiple;
+                return BasicColor.Auto;
             }
             set
             {
@@ -1412,7 +1412,7 @@ namespace Cantabile
             {
                 // Moves the current item and clears any other selection, then focuses the list so
                 // the keys act on it.
-                _list.MoveCurrentItem(index, SelectMode.Clear, true, true);
+                _list.MoveCurrentItem(index, SelectMode.Default, true, true);
             }
 
             _list.TakeFocus();

@@ -78,7 +78,7 @@ namespace Cantabile
                 {
                     // Setting RackBase before the table has been completely intialized
                     // results in the top object not being selected.  So, force it here.
-                    VirtualList.MoveCurrentItem(0, SelectMode.Replace, true, true);
+                    VirtualList.MoveCurrentItem(0, SelectMode.Default, true, true);
                 }
             }
         }
