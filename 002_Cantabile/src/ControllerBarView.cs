@@ -1,3 +1,4 @@
+global using ControllerBar = ControllerBarView;
 using Topten.GuiKit;
 using System;
 using Topten.JsonKit;
