@@ -191,4 +191,16 @@ namespace Cantabile
             return _commandDispatcher;
         }
     }
+
+    /// <summary>
+    /// The internal ids of the output ports slot's fields, the numbers the other slots give the
+    /// controls of the same columns.
+    /// </summary>
+    enum SlotField
+    {
+        Source = 6,
+        Preset = 7,
+        OutputGain = 9,
+        Notes = 13,
+    }
 }

@@ -45,7 +45,7 @@ namespace Cantabile
                         new Gripper(),
                         _enabledButton = new SymbolButton("SlotEnableButton")
                         {
-                            InternalId = (long)SlotInternalIds.EnableButton,
+                            InternalId = (int)SlotInternalIds.EnableButton,
                             Click = () =>
                             {
                                 _route.Enabled = !_route.Enabled;
@@ -62,14 +62,14 @@ namespace Cantabile
                     ActsLikeMoveHandle = true,
                     DisclosureArrowClick = OnSourcePopup,
                     HasDisclosureArrow = true,
-                    InternalId = (long)SlotInternalIds.Source,
+                    InternalId = (int)SlotInternalIds.Source,
                     GetContextMenu = _commandDispatcher.GetContextMenu,
                     TooltipInfo = new CantabileTooltipInfo(Translation.T( "Source Port"), Translation.T(@"The port that this route connects from.")),
 					PointerLock=MainWindow.Instance.TryReleasePointerLock,
                 },
                 _target = new SlotButton(Translation.T("Destination"))
                 {
-                    InternalId = (long)SlotInternalIds.Target,
+                    InternalId = (int)SlotInternalIds.Target,
                     TrackPopup = OnTargetPopup,
                     TooltipInfo = new CantabileTooltipInfo(Translation.T( "Target Object/Port"), Translation.T(@"The object and port that this route connects to.")),
 					PointerLock=MainWindow.Instance.TryReleasePointerLock,
@@ -82,7 +82,7 @@ namespace Cantabile
                     {
                         _midiFilterButton = new SymbolButton("SlotMidiFiltersButton")
                         {
-                           	InternalId = (long)SlotInternalIds.MidiFilters,
+                           	InternalId = (int)SlotInternalIds.MidiFilters,
                             Click = ()=> MainWindow.Instance.GetMainCommandTarget().ExecuteCommand("edit.midiFilters", null),
                             TakesFocus = true,
                             TakesFocusOnClick = true,
@@ -93,7 +93,7 @@ namespace Cantabile
                         _gainSlider = new Slider()
                         {
 							Title=Translation.T("Route Gain"),
-                            InternalId = (long)SlotInternalIds.GainSlider,
+                            InternalId = (int)SlotInternalIds.GainSlider,
                             ValueChanged = () =>
                             {
                                 var ar = _route as Racks.AudioRoute;
@@ -107,7 +107,7 @@ namespace Cantabile
                         },
                         _midiSettingsButton = new SlotButton(Translation.T("Settings"))
                         {
-                            InternalId = (long)SlotInternalIds.MidiSettingsButton,
+                            InternalId = (int)SlotInternalIds.MidiSettingsButton,
                             Width = -1,        // expand
                             Click= _commandDispatcher.OnMidiSettings,
                             TooltipInfo = new CantabileTooltipInfo(Translation.T( "MIDI Route Settings"), Translation.T(@"Adjusts this MIDI settings for this route.")),
@@ -151,7 +151,7 @@ namespace Cantabile
                 },
                 _userNotes = new SlotButton("")
                 {
-                    InternalId = (long)SlotInternalIds.UserNotes,
+                    InternalId = (int)SlotInternalIds.UserNotes,
                     Click = () =>
                     {
                         var dlg = new Cantabile.Dialogs.UserNotesDialog(_route.UserNotes);
@@ -565,5 +565,21 @@ namespace Cantabile
             return (_route as IBindingClass).Name;
         }
         #endregion
+    }
+
+    /// <summary>
+    /// The internal ids of a route slot's controls: the same numbers as the controls in the same
+    /// column of the other slots (enable 3, source 6, target 7, filters 8, gain 9, notes 13), so
+    /// that moving between rows keeps the column.
+    /// </summary>
+    enum SlotInternalIds
+    {
+        EnableButton = 3,
+        Source = 6,
+        Target = 7,
+        MidiFilters = 8,
+        GainSlider = 9,
+        MidiSettingsButton = 10,
+        UserNotes = 13,
     }
 }
