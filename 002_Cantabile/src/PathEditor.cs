@@ -1,3 +1,4 @@
+global using ProgramNumberField = PathEditor;
 using System;
 using Topten.GuiKit;
 
@@ -72,6 +73,12 @@ internal sealed class PathEditor : Topten.GuiKit.TextField
             resultSP = tempSP;
             return resultSP;
         }
+    }
+
+    public int Value
+    {
+        get => ReadValue();
+        set => WriteValue(value);
     }
 
     public void WriteValue(int sp)

@@ -1,3 +1,4 @@
+global using ProgramNumber = ProgramNumbers;
 using System;
 using System.Linq;
 using Cantabile;

@@ -1,3 +1,4 @@
+global using CustomButtonWindow = Cantabile.CustomizeButtonDialog;
 using System;
 using System.Collections.Generic;
 using System.Linq;
@@ -45,10 +46,10 @@ namespace Cantabile
                 {
                     new GridLayout
                     {
-                        Columns = GridMetrics.Repeat(2, GridMetrics.Size.WrapContent),
+                        Columns = GridMetrics.Repeat(2, DimMath.WrapContent),
                         ColumnSpacing = 5,
                         RowSpacing = 5,
-                        Height = GridMetrics.WrapContent,
+                        Height = DimMath.WrapContent,
                         InitSubViews=new View[]
                         {
                             new Label(Translation.T("&Tip:")),
@@ -175,7 +176,7 @@ namespace Cantabile
                 _style.SelectedItem = ControllerBar.CustomButtonStyle.Button;
                 EnableMidiFields(false);
             }
-            else if (_button.MidiEventKind != MidiControllerEventKind.None)
+            else if (_button.MidiEventKind != MidiCompositeEventKind.None)
             {
                 // Only MidiAction entries are searched, so command entries, whose CommandId is
                 // null, never match here.
@@ -188,18 +189,18 @@ namespace Cantabile
                 // subtracts the 1 again.
                 _channelField.Value = _button.MidiChannel + 1;
 
-                if (_button.MidiEventKind == MidiControllerEventKind.ProgramChange)
+                if (_button.MidiEventKind == MidiCompositeEventKind.ProgramChange)
                 {
                     // Program Change keeps its number in MidiController but edits it through the
                     // program number field instead of the controller field.
                     _programNumberField.Value = _button.MidiController;
                 }
-                else if (_button.MidiEventKind == MidiControllerEventKind.ControlChange14bitMsbFirst || _button.MidiEventKind == MidiControllerEventKind.ControlChange14bitLsbFirst)
+                else if (_button.MidiEventKind == MidiCompositeEventKind.FineController)
                 {
                     // 14-bit CC controllers are stored zero-based but shown offset by
-                    // ProgramNumber.BaseProgram. The save step in OnOK subtracts the same offset,
+                    // OneBasedValueFormatter.DisplayOffset. The save step in OnOK subtracts the same offset,
                     // so the two must stay in step or the stored controller shifts on every edit.
-                    _controllerField.Value = _button.MidiController + ProgramNumber.BaseProgram;
+                    _controllerField.Value = _button.MidiController + OneBasedValueFormatter.DisplayOffset;
                 }
                 else
                 {
@@ -245,17 +246,14 @@ namespace Cantabile
                 // button.
                 switch (midiAction.EventKind)
                 {
-                    case MidiControllerEventKind.NoteOn:
+                    case MidiCompositeEventKind.Note:
                         _style.SelectedItem = ControllerBar.CustomButtonStyle.MomentaryButton;
                         break;
-                    case MidiControllerEventKind.ChannelPressure:
-                    case MidiControllerEventKind.ControlChange7bit:
-                    case MidiControllerEventKind.KeyPressure:
-                    case MidiControllerEventKind.PitchWheel:
-                    case MidiControllerEventKind.RPN7bit:
-                    case MidiControllerEventKind.RPNInc:
-                    case MidiControllerEventKind.RPNDec:
-                    case MidiControllerEventKind.RPN14bit:
+                    case MidiCompositeEventKind.ChannelPressure:
+                    case MidiCompositeEventKind.Controller:
+                    case MidiCompositeEventKind.PitchBend:
+                    case MidiCompositeEventKind.RpnCoarse:
+                    case MidiCompositeEventKind.RpnFine:
                         _style.SelectedItem = ControllerBar.CustomButtonStyle.Slider;
                         break;
                     default:
@@ -269,7 +267,7 @@ namespace Cantabile
                 // For example, a range of 128 gives 0..127, and pressed defaults to 127. A zero
                 // range leaves Max at -1, so the text is blanked below rather than showing a
                 // meaningless number.
-                int nPresses = MidiControllerEvent.GetControllerValueRange(midiAction.EventKind);
+                int nPresses = MidiCompositeEvent2.GetValueCount(midiAction.EventKind, -1);
                 _pressedValueField.MinValue = 0;
                 _pressedValueField.MaxValue = nPresses - 1;
                 _pressedValueField.Value = nPresses - 1;
@@ -286,14 +284,14 @@ namespace Cantabile
                 }
 
                 // Update controller value range
-                if (midiAction.EventKind == MidiControllerEventKind.ControlChange14bitLsbFirst || midiAction.EventKind == MidiControllerEventKind.ControlChange14bitMsbFirst)
+                if (midiAction.EventKind == MidiCompositeEventKind.FineController)
                 { 
-                    _controllerField.MinValue = ProgramNumber.BaseProgram;
-                    _controllerField.MaxValue = 127 + ProgramNumber.BaseProgram;
+                    _controllerField.MinValue = OneBasedValueFormatter.DisplayOffset;
+                    _controllerField.MaxValue = 127 + OneBasedValueFormatter.DisplayOffset;
                 }
                 else
                 {
-                    int nControllers = MidiControllerEvent.GetNumberOfControllers(midiAction.EventKind);
+                    int nControllers = MidiCompositeEvent2.GetRangeSize(midiAction.EventKind);
                     _controllerField.MinValue = 0;
                     _controllerField.MaxValue = nControllers - 1;
                     // With no controllers the max is -1; blanking the text avoids showing a
@@ -330,18 +328,18 @@ namespace Cantabile
                 return;
 
             // Uses program or controller?
-            _programNumberField.Gone = kind != MidiControllerEventKind.ProgramChange;
+            _programNumberField.Gone = kind != MidiCompositeEventKind.ProgramChange;
             // Exactly one of the program field and the controller field is visible. OnOK relies on
             // this to pick which one to save.
             _controllerField.Gone = !_programNumberField.Gone;
 
             // Labels
-            if (kind == MidiControllerEventKind.NoteOn)
+            if (kind == MidiCompositeEventKind.Note)
             {
                 _pressedValueLabel.Text = Translation.T("MIDI &Pressed Velocity:");
                 _releasedValueLabel.Text = Translation.T("MIDI &Released Velocity:");
             }
-            else if (_style.SelectedItem == ControllerBar.CustomButtonStyle.Slider && MidiControllerEvent.IsContinuous(kind.Value))
+            else if (_style.SelectedItem == ControllerBar.CustomButtonStyle.Slider && MidiCompositeEvent2.IsContinuousController(kind.Value))
             {
                 _releasedValueLabel.Text = Translation.T("MIDI Mi&nimum Value:");
                 _pressedValueLabel.Text = Translation.T("MIDI Ma&ximum Value:");
@@ -353,7 +351,7 @@ namespace Cantabile
             }
 
             // No value, disable value
-            if (MidiControllerEvent.GetControllerValueRange(kind.Value) == 0)
+            if (MidiCompositeEvent2.GetValueCount(kind.Value, -1) == 0)
             {
                 _pressedValueField.Enabled = false;
                 _pressedValueLabel.Enabled = false;
@@ -369,7 +367,7 @@ namespace Cantabile
             }
 
             // Controller
-            string controllerName = MidiControllerEvent.GetControllerKindName(kind.Value);
+            string controllerName = MidiCompositeEvent2.GetParameterLabel(kind.Value);
             if (controllerName == null)
             {
                 _controllerLabel.Text = Translation.T("MI&DI Controller:");
@@ -383,10 +381,10 @@ namespace Cantabile
             _controllerField.Enabled = _controllerLabel.Enabled = controllerName != null;
 
             // Style
-            _style.Enabled = MidiControllerEvent.IsContinuous(kind.Value) || (kind == MidiControllerEventKind.NoteOn);
+            _style.Enabled = MidiCompositeEvent2.IsContinuousController(kind.Value) || (kind == MidiCompositeEventKind.Note);
 
             // Channel
-            _channelLabel.Enabled = _channelField.Enabled = MidiControllerEvent.DoesUseMidiChannel(kind.Value);
+            _channelLabel.Enabled = _channelField.Enabled = MidiCompositeEvent2.HasUnitSuffix(kind.Value);
         }
 
 
@@ -406,7 +404,7 @@ namespace Cantabile
             // path.
             if (midi == null)
             {
-                _button.MidiEventKind = MidiControllerEventKind.None;
+                _button.MidiEventKind = MidiCompositeEventKind.None;
                 _button.MidiChannel = 0;
                 _button.MidiController = 0;
                 _button.MidiValueMin = 0;
@@ -423,12 +421,12 @@ namespace Cantabile
                 _button.MidiValueMin = _releasedValueField.Value;
                 _button.MidiValueMax = _pressedValueField.Value;
                 _button.InteractionStyle = _style.SelectedItem;
-                if (_button.MidiEventKind == MidiControllerEventKind.ControlChange14bitLsbFirst || _button.MidiEventKind == MidiControllerEventKind.ControlChange14bitMsbFirst)
+                if (_button.MidiEventKind == MidiCompositeEventKind.FineController)
                 {
                     // Undoes the display offset added when the dialog was populated, so the stored
                     // value is zero-based again. This runs after the generic assignment above,
                     // which copied the shown number as it stands.
-                    _button.MidiController -= ProgramNumber.BaseProgram;
+                    _button.MidiController -= OneBasedValueFormatter.DisplayOffset;
                 }
 
                 // Auto-home is stored as null when the checkbox is unchecked, matching how the
@@ -482,14 +480,14 @@ namespace Cantabile
 
         class MidiAction : Action
         {
-            private MidiControllerEventKind _eventKind;
+            private MidiCompositeEventKind _eventKind;
 
-            public MidiAction(MidiControllerEventKind eventKind)
+            public MidiAction(MidiCompositeEventKind eventKind)
             {
                 _eventKind = eventKind;
             }
 
-            public MidiControllerEventKind EventKind => _eventKind;
+            public MidiCompositeEventKind EventKind => _eventKind;
 
             /// <summary>
             /// Prefixes "MIDI " unless the localized name already starts with it, so names don't
@@ -499,7 +497,7 @@ namespace Cantabile
             {
                 get
                 {
-                    var name = MidiControllerEvent.EventKindToDisplayString(_eventKind);
+                    var name = MidiCompositeEvent2.GetDisplayName(_eventKind);
                     if (name.StartsWith(Translation.T("MIDI")))
                         return name;
                     else
@@ -514,20 +512,17 @@ namespace Cantabile
         /// This order is the order of the MIDI entries in the action combo. NoteOn appears twice,
         /// so it is listed twice. When the dialog is populated, the first match is selected.
         /// </summary>
-        private static MidiControllerEventKind[] _supportedMidiEventKinds = new MidiControllerEventKind[]
+        private static MidiCompositeEventKind[] _supportedMidiEventKinds = new MidiCompositeEventKind[]
         { 
-            MidiControllerEventKind.NoteOn,
-            MidiControllerEventKind.ChannelPressure,
-            MidiControllerEventKind.ControlChange14bitLsbFirst,
-            MidiControllerEventKind.ControlChange7bit,
-            MidiControllerEventKind.KeyPressure,
-            MidiControllerEventKind.NoteOn,
-            MidiControllerEventKind.PitchWheel,
-            MidiControllerEventKind.ProgramChange,
-            MidiControllerEventKind.RPN14bit,
-            MidiControllerEventKind.RPN7bit,
-            MidiControllerEventKind.RPNInc,
-            MidiControllerEventKind.RPNDec,
+            MidiCompositeEventKind.Note,
+            MidiCompositeEventKind.ChannelPressure,
+            MidiCompositeEventKind.FineController,
+            MidiCompositeEventKind.Controller,
+            MidiCompositeEventKind.Note,
+            MidiCompositeEventKind.PitchBend,
+            MidiCompositeEventKind.ProgramChange,
+            MidiCompositeEventKind.RpnFine,
+            MidiCompositeEventKind.RpnCoarse,
         };
 
         private TextField _tip;

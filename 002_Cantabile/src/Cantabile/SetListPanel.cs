@@ -479,7 +479,7 @@ namespace Cantabile
                 dlgSong.SongFile = song.FileName;
 
             // Allocate the next program number
-            dlgSong.ProgramNumber = ProgramNumber.AllocateNext(
+            dlgSong.ProgramNumber = ProgramNumber.NextIndex(
                 _setList.JustSongs.Select(x => x.ProgramNumber)
             );
 

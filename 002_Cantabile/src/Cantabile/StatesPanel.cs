@@ -882,7 +882,7 @@ namespace Cantabile
             _rack.UndoManager.StartGroup(selected.Count == 1 ? Translation.T("Adjust Program Number") : Translation.T("Adjust Program Numbers"));
             foreach (var state in selected)
             {
-                _rack.ChangeProgramNumber(state, ProgramNumber.Add(state.ProgramNumber, amount));
+                _rack.ChangeProgramNumber(state, ProgramNumber.AddClamped(state.ProgramNumber, amount));
             }
             _rack.UndoManager.EndGroup();
         }
@@ -931,7 +931,7 @@ namespace Cantabile
             foreach (var state in selection)
             {
                 _rack.ChangeProgramNumber(state, pn);
-                pn = ProgramNumber.Add(state.ProgramNumber, 1);
+                pn = ProgramNumber.AddClamped(state.ProgramNumber, 1);
             }
             _rack.UndoManager.EndGroup();
         }
@@ -1016,7 +1016,7 @@ namespace Cantabile
             if (cloneFrom != null)
                 dlg.Name = NumberedString.Increment(cloneFrom.Name, x => _rack.FindState(x) == null);
             // New states get the next free program number after those already used.
-            dlg.ProgramNumber = ProgramNumber.AllocateNext(_rack.States.Select(x => x.ProgramNumber));
+            dlg.ProgramNumber = ProgramNumber.NextIndex(_rack.States.Select(x => x.ProgramNumber));
 
             dlg.Validate = () =>
             {
