@@ -44,7 +44,7 @@ namespace Cantabile
                 _providerName = new SlotButton("")
                 {
                     InternalId = (int)SlotField.Source,
-                    GetContextMenu = _commandDispatcher.GetContextMenu,
+                    ContextMenu = _commandDispatcher.GetContextMenu,
                 },
                 _presetName = new SlotButton("")
                 {

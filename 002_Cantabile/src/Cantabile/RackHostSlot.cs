@@ -86,7 +86,7 @@ namespace Cantabile
                 _rackName = new SlotButton(Translation.T("Rack Name")) {
                     InternalId = 6,
                     ActsLikeMoveHandle = true,
-                    GetContextMenu = _commandDispatcher.GetContextMenu,
+                    ContextMenu = _commandDispatcher.GetContextMenu,
                     KeyClick = () =>
                     {
                         // Focus is taken first so that the primary action applies to this row.

@@ -60,10 +60,9 @@ namespace Cantabile
                 _source = new SlotButton(Translation.T("Source"))
                 {
                     ActsLikeMoveHandle = true,
-                    DisclosureArrowClick = OnSourcePopup,
-                    HasDisclosureArrow = true,
+                    PopupAction = OnSourcePopup,
                     InternalId = (int)SlotInternalIds.Source,
-                    GetContextMenu = _commandDispatcher.GetContextMenu,
+                    ContextMenu = _commandDispatcher.GetContextMenu,
                     TooltipInfo = new CantabileTooltipInfo(Translation.T( "Source Port"), Translation.T(@"The port that this route connects from.")),
 					PointerLock=MainWindow.Instance.TryReleasePointerLock,
                 },
@@ -163,6 +162,7 @@ namespace Cantabile
                 },
             };
 
+            _source.SetPopupButtonEnabled(true);
             _gainSlider.Kind = SliderKind.LevelOrGain;
         }
 

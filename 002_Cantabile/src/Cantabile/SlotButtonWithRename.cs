@@ -33,4 +33,30 @@ namespace Cantabile
             return _commandDispatcher;
         }
     }
+
+    /// <summary>
+    /// The button that shows one field of a table slot: a drop-down button (its owner's context
+    /// menu, popup arrow and pointer lock) that also takes typed text as a quick entry.
+    /// </summary>
+    public class SlotButton : DropDownButton, IQuickEntry
+    {
+        public SlotButton(string title) : base(title)
+        {
+        }
+
+        public Func<string, bool> QuickEntry { get; set; }
+
+        public bool OnQuickEntry(string str)
+        {
+            return QuickEntry != null && QuickEntry(str);
+        }
+    }
+
+    /// <summary>
+    /// A view that takes text typed while it has focus as a quick entry; true when it was used.
+    /// </summary>
+    public interface IQuickEntry
+    {
+        bool OnQuickEntry(string str);
+    }
 }
