@@ -1,3 +1,4 @@
+global using EditCommandTarget = Cantabile.SlotButtonWithRename;
 using System;
 using Topten.GuiKit;
 
@@ -20,6 +21,11 @@ namespace Cantabile
         /// Called in response to an edit.rename command
         /// </summary>
         public Action OnRename { get; set; }
+
+        public void SetRenameHandler(Action handler)
+        {
+            OnRename = handler;
+        }
 
         [Command("edit.rename")]
         private void OnRenameHandler()
