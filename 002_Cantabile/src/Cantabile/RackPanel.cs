@@ -72,7 +72,7 @@ namespace Cantabile
             {
                 // The close cross shows only while the mouse is over the tab, which keeps
                 // unhovered plugin tabs uncluttered.
-                _closeButton.Visible = MousePresence != MousePresence.Absent;
+                _closeButton.Visible = MousePresence != Presence.Absent;
                 base.OnMousePresenceChanged();
             }
 
