@@ -6,6 +6,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Topten.GuiKit;
+using Cantabile.Gui.Controls;
 using Topten.JsonKit;
 using static Cantabile.Translation;
 
@@ -71,7 +72,7 @@ namespace Cantabile
             {
                 // The close cross shows only while the mouse is over the tab, which keeps
                 // unhovered plugin tabs uncluttered.
-                _closeButton.Visible = MousePresence != MousePresence.None;
+                _closeButton.Visible = MousePresence != Presence.Absent;
                 base.OnMousePresenceChanged();
             }
 
@@ -224,7 +225,7 @@ namespace Cantabile
             // Create the top bar
             TabBar.LeftContainer = new LinearLayout(Orientation.Horizontal)
             {
-                Gravity = Gravity.CenterTop,
+                Gravity = Gravity.Center | Gravity.Top,
                 Padding = new EdgeInsets(0, 0, 10, 0),
                 InitSubViews =
                 {
@@ -236,7 +237,7 @@ namespace Cantabile
                         TakesFocus = false,
                         Click = () =>
                         {
-                            ((MainWindow)MainWindow.Instance).BubbleTarget.ExecuteCommand("view.toggleSetListGrid", null);
+                            MainWindow.Instance.GetMainCommandTarget().ExecuteCommand("view.toggleSetListGrid", null);
                         },
                         Gone = !Edition.Has(Feature.ViewSetListGrid),
                         TooltipInfo = new CantabileTooltipInfo(T("Set List Grid"), T("Show the set list in a large grid view.")),
@@ -312,7 +313,7 @@ namespace Cantabile
             // Create the right hand top bar
             TabBar.RightContainer = new LinearLayout(Orientation.Horizontal)
             {
-                Gravity = Gravity.CenterBottom,
+                Gravity = Gravity.Center | Gravity.Bottom,
                 Padding = new EdgeInsets(10, 0, 0, 0),
                 InitSubViews =
                 {
@@ -327,7 +328,7 @@ namespace Cantabile
                             // Focus is taken before the command is sent so that it goes to this
                             // panel's command target rather than to another view.
                             this.TakeFocus(true);
-                            ((MainWindow)MainWindow.Instance).BubbleTarget.ExecuteCommand("view.routingViewTable", null);
+                            MainWindow.Instance.GetMainCommandTarget().ExecuteCommand("view.routingViewTable", null);
                         },
                         StateChecked = true,
                         TooltipInfo = new CantabileTooltipInfo(T("Table View"), T("Show routings as a table."))
@@ -341,7 +342,7 @@ namespace Cantabile
                         Click = () =>
                         {
                             this.TakeFocus(true);
-                            ((MainWindow)MainWindow.Instance).BubbleTarget.ExecuteCommand("view.routingViewWiring", null);
+                            MainWindow.Instance.GetMainCommandTarget().ExecuteCommand("view.routingViewWiring", null);
                         },
                         TooltipInfo = new CantabileTooltipInfo(T("Wiring View"), T("Show routings as wiring diagram."))
                     }),
@@ -525,7 +526,7 @@ namespace Cantabile
         public void SetCurrentRack(RackBase value)
         {
             // Save view state
-            if (_rack != null && !MainWindow.Instance.LiveMode)
+            if (_rack != null && !MainWindow.Instance.IsLiveMode())
             {
                 _rack.ViewState = new ViewState()
                 {
@@ -556,7 +557,7 @@ namespace Cantabile
             BindingsPanel.RackBase = _rack;
 
             // Restore view state
-            if (_rack != null && _rack.ViewState != null && !MainWindow.Instance.LiveMode)
+            if (_rack != null && _rack.ViewState != null && !MainWindow.Instance.IsLiveMode())
             {
                 // ViewState is stored on the rack as an object, and only this panel ever writes to
                 // it, so the cast holds.
@@ -1565,7 +1566,7 @@ namespace Cantabile
 
             if (unusedPorts.Count == 0)
             {
-                MessageBox.Show(T("No unused plugins ports"), MessageBox.Button.OK, MessageBox.Icon.Information);
+                MessageBox.Show(T("No unused plugins ports"), MessageBox.Button.Ok, MessageBox.Icon.Information);
                 return;
             }
 
