@@ -58,5 +58,7 @@ namespace Topten.GuiKit
         BottomCenter = Bottom | Center,
         TopStretch = Top | FillHorizontal,
         LeftCenter = Left | Middle,
+        // Rows of labels and fields line up on their middles (the toolkit has no text baseline)
+        Baseline = Middle,
     }
 }
