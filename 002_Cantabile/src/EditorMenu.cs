@@ -1,3 +1,4 @@
+using System;
 using System.Text;
 using Topten.GuiKit;
 
@@ -15,7 +16,7 @@ public class EditorMenu : Menu
 		this.editorProvider = editorProvider;
 	}
 
-	protected override void OnContainedItemClicked(MenuItem menuItem)
+	protected internal override void OnContainedItemClicked(MenuItem menuItem)
 	{
 		if (editorProvider != null)
 		{

@@ -20,10 +20,10 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
     public GroupedVirtualList(Column[] columns) : base(columns)
     {
         // The provider is set before Rebuild so that ReloadData reads the rows just built.
-        GetList().Provider = this;
+        GetVirtualList().Provider = this;
         Rebuild();
 
-        GetList().SelectionChanged += OnSelectionChanged;
+        GetVirtualList().SelectionChanged += OnSelectionChanged;
     }
 
     protected virtual void OnSelectionChanged()
@@ -55,19 +55,19 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
     // Move the current item to a group
     public void SelectGroup(int groupIndex)
     {
-        GetList().MoveCurrentItem(ExpandableIndexOfItem(groupIndex));
+        GetVirtualList().MoveCurrentItem(ExpandableIndexOfItem(groupIndex));
     }
 
     // Move the current item to a child
     public void SelectChild(int groupIndex, int n)
     {
-        GetList().MoveCurrentItem(ExpandableIndexOfItem(groupIndex) + n + 1);
+        GetVirtualList().MoveCurrentItem(ExpandableIndexOfItem(groupIndex) + n + 1);
     }
 
     // Select item after update
     public void SelectGroupAfterUpdate(int groupIndex)
     {
-        GetList().SelectItemAfterUpdate(ExpandableIndexOfItem(groupIndex));
+        GetVirtualList().SelectItemAfterUpdate(ExpandableIndexOfItem(groupIndex));
     }
 
     public void SelectNextIfExpanded(int groupIndex, int childIndex)
@@ -76,14 +76,14 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
         // Collapsed groups have no child rows, so there is nothing to select.
         if (_items[n].IsExpanded)
         {
-            GetList().SelectItemAfterUpdate(ExpandableIndexOfItem(groupIndex) + childIndex + 1);
+            GetVirtualList().SelectItemAfterUpdate(ExpandableIndexOfItem(groupIndex) + childIndex + 1);
         }
     }
 
     // Insert a group
     public void InsertGroup(int groupIndex)
     {
-        GetList().StartUpdates();
+        GetVirtualList().StartUpdates();
 
         // Find position to insert
         int n = ExpandableIndexOfItem(groupIndex);
@@ -100,7 +100,7 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
         }
 
         _items.Insert(n, new ListEntry(groupIndex, -1));
-        GetList().InsertItem(n);
+        GetVirtualList().InsertItem(n);
 
         // IsExpanded reads the data model, so a group that is inserted already expanded shows its
         // children right away.
@@ -109,13 +109,13 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
             ExpandItem(groupIndex, n, true);
         }
 
-        GetList().EndUpdates();
+        GetVirtualList().EndUpdates();
     }
 
     // Delete a group
     public void RemoveGroup(int groupIndex)
     {
-        GetList().StartUpdates();
+        GetVirtualList().StartUpdates();
 
         int n = ExpandableIndexOfItem(groupIndex);
 
@@ -131,7 +131,7 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
         for (int i=0; i<toRemove; i++)
         {
             _items.RemoveAt(n);
-            GetList().DeleteItem(n);
+            GetVirtualList().DeleteItem(n);
         }
 
         // Adjust following item indicies
@@ -140,13 +140,13 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
             _items[i].GroupIndex--;
         }
 
-        GetList().EndUpdates();
+        GetVirtualList().EndUpdates();
     }
 
     // Move a group
     public void MoveGroup(int from, int to)
     {
-        GetList().StartUpdates();
+        GetVirtualList().StartUpdates();
 
         // Find from
         int n = ExpandableIndexOfItem(from);
@@ -200,15 +200,15 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
             // the first row is always the one at n, and it goes after the rows already moved.
             if (from > to)
             {
-                GetList().MoveItem(n + i, m + i);
+                GetVirtualList().MoveItem(n + i, m + i);
             }
             else
             {
-                GetList().MoveItem(n, m + toRemove - 1);
+                GetVirtualList().MoveItem(n, m + toRemove - 1);
             }
         }
 
-        GetList().EndUpdates();
+        GetVirtualList().EndUpdates();
     }
 
     // Insert a child
@@ -228,7 +228,7 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
                 _items[i].ChildIndex++;
             }
 
-            GetList().InsertItem(n + childIndex + 1);
+            GetVirtualList().InsertItem(n + childIndex + 1);
         }
     }
 
@@ -249,7 +249,7 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
                 _items[i].ChildIndex--;
             }
 
-            GetList().DeleteItem(n + childIndex + 1);
+            GetVirtualList().DeleteItem(n + childIndex + 1);
         }
     }
 
@@ -262,9 +262,9 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
         int n = ExpandableIndexOfItem(groupIndex);
         if (_items[n].IsExpanded)
         {
-            GetList().StartUpdates();
-            GetList().MoveItem(n + from + 1, n + to + 1);
-            GetList().EndUpdates();
+            GetVirtualList().StartUpdates();
+            GetVirtualList().MoveItem(n + from + 1, n + to + 1);
+            GetVirtualList().EndUpdates();
         }
     }
 
@@ -285,12 +285,12 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
 
         if (performUpdate)
         {
-            GetList().StartUpdates();
+            GetVirtualList().StartUpdates();
             for (int i = 0; i < nItems; i++)
             {
-                GetList().InsertItem(index + i + 1);
+                GetVirtualList().InsertItem(index + i + 1);
             }
-            GetList().EndUpdates();
+            GetVirtualList().EndUpdates();
         }
     }
 
@@ -307,13 +307,13 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
 
         if (performUpdate)
         {
-            GetList().StartUpdates();
+            GetVirtualList().StartUpdates();
             for (int i = 0; i < nItems; i++)
             {
                 // Each delete shifts the next child up into index + 1.
-                GetList().DeleteItem(index + 1);
+                GetVirtualList().DeleteItem(index + 1);
             }
-            GetList().EndUpdates();
+            GetVirtualList().EndUpdates();
         }
 
     }
@@ -349,14 +349,14 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
             }
         }
 
-        GetList().ReloadData();
+        GetVirtualList().ReloadData();
     }
 
     private void ApplyExpansionStateToItem(int groupIndex)
     {
         // The button is synced only on a realised row; rows created later pick up the state in
         // GetItemView.
-        var pvi = GetList().FindActiveItem<ThemedControl>(ExpandableIndexOfItem(groupIndex));
+        var pvi = GetVirtualList().FindActiveItem<ThemedControl>(ExpandableIndexOfItem(groupIndex));
         if (pvi == null)
             return;
         var cb = pvi.AllSubViews(false).Where<View>(x => x is ViewSelectButton).FirstOrDefault();
@@ -392,7 +392,7 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
     // Update expanded status for a group and visually expand/collapse the item
     public void SetCheckedForView(View view, bool isExpanded)
     {
-        int index = GetList().IndexOfView(view);
+        int index = GetVirtualList().IndexOfView(view);
         if (index < 0)
             return;
         int groupIndex = _items[index].GroupIndex;
@@ -406,7 +406,7 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
         {
             // The current row moves to the group before collapsing so it does not stay on a child
             // row that is being removed.
-            GetList().CurrentItem = ExpandableIndexOfItem(groupIndex);
+            GetVirtualList().CurrentItem = ExpandableIndexOfItem(groupIndex);
             SetExpanded(groupIndex, isExpanded);
             RefreshExpansion(groupIndex);
         }
@@ -415,13 +415,13 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
     // User manually toggled the expanded state 
     public void ToggleByView(View view)
     {
-        int index = GetList().IndexOfView(view);
+        int index = GetVirtualList().IndexOfView(view);
         if (index < 0)
             return;
         int groupIndex = _items[index].GroupIndex;
 
         // Update current item
-        GetList().MoveCurrentItem(ExpandableIndexOfItem(groupIndex), invokeCommands: false);
+        GetVirtualList().MoveCurrentItem(ExpandableIndexOfItem(groupIndex), invokeCommands: false);
 
         // Update data model
         SetExpanded(groupIndex, !IsExpanded(groupIndex));
@@ -433,7 +433,7 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
     // Get the current group and child indicies
     public KeyValuePair<int, int> GetCurrentEntryKey()
     {
-        int n = GetList().CurrentItem;
+        int n = GetVirtualList().CurrentItem;
         // -1 means there is no current row; it is returned as (-1, -1).
         if (n == -1)
             return new KeyValuePair<int, int>(-1, -1);
@@ -444,19 +444,19 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
     // Get selected group indexes
     public IEnumerable<int> GetSelectedGroupIndices()
     {
-        return GetList().SelectedItems.Select(x => _items[x]).Where(x=>x.ChildIndex==-1).Select(a => a.GroupIndex);
+        return GetVirtualList().SelectedItems.Select(x => _items[x]).Where(x=>x.ChildIndex==-1).Select(a => a.GroupIndex);
     }
 
     // Get the selected group and child indicies
     public IEnumerable<KeyValuePair<int, int>> GetSelectedKeys()
     {
-        return GetList().SelectedItems.Select(x => new KeyValuePair<int, int>(
+        return GetVirtualList().SelectedItems.Select(x => new KeyValuePair<int, int>(
             _items[x].GroupIndex, _items[x].ChildIndex));
     }
 
     public IEnumerable<KeyValuePair<int, int>> GetSelectedChildKeys()
     {
-        return GetList().SelectedItems.Select(x => _items[x]).Where(x=>x.ChildIndex >= 0).Select(x => new KeyValuePair<int, int>(x.GroupIndex, x.ChildIndex));
+        return GetVirtualList().SelectedItems.Select(x => _items[x]).Where(x=>x.ChildIndex >= 0).Select(x => new KeyValuePair<int, int>(x.GroupIndex, x.ChildIndex));
     }
 
     // Get selected child indicies only if all have the same parent
@@ -477,7 +477,7 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
         // Only applies when the current row is a child; on a group row this does nothing.
         if (GetCurrentEntryKey().Value >= 0)
         {
-            GetList().MoveCurrentItem(ExpandableIndexOfItem(GetCurrentEntryKey().Key));
+            GetVirtualList().MoveCurrentItem(ExpandableIndexOfItem(GetCurrentEntryKey().Key));
         }
     }
 

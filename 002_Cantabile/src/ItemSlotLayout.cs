@@ -55,11 +55,11 @@ public class ItemSlotLayout : LinearLayout
     protected override void OnKey(Key k)
     {
         // Tab to next/previous page
-        if (k.IsPress && k.KeyCode == Keys.Tab && (k.Modifiers & Modifiers.Control) == Modifiers.Control)
+        if (k.IsPress && k.KeyCode == KeyCode.Tab && (k.Modifiers & KeyModifier.Control) == KeyModifier.Control)
         {
             // Shift reverses the direction, so Ctrl+Shift+Tab goes back one page and Ctrl+Tab goes
             // forward.
-            var direction = (k.Modifiers & Modifiers.Shift) == Modifiers.Shift ? -1 : 1;
+            var direction = (k.Modifiers & KeyModifier.Shift) == KeyModifier.Shift ? -1 : 1;
             // Only visible, enabled page selector items are candidates; the final true argument is
             // passed through to FindNextView.
             var next = FindNextView(GetPanel().CurrentFocusable(), direction, x => x is ItemSelectorPanel.PageSelectorItem && !x.StateDisabled && x.Visible, true) as ItemSelectorPanel.PageSelectorItem;

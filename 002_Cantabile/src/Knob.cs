@@ -88,7 +88,7 @@ class KnobControl : View, IPathChecker
     public override View HitTest(PointerKind pointerKind, VectorI framePoint, bool fElaborate)
     {
         // For the stylus, hit test a couple more pixels so knobs easier to hit
-        if (pointerKind == Topten.GuiKit.PointerKind.StylusDigitizer)
+        if (pointerKind == Topten.GuiKit.PointerKind.Pen)
         {
             var r = FramePixels;
             if (r.Inflate(DpiFrame.ToPixels(10), DpiFrame.ToPixels(10)).Contains(framePoint))
@@ -149,7 +149,7 @@ class KnobControl : View, IPathChecker
 
         // Ignores presses while a popup is already open, so a second touch can't stack another
         // popup on top.
-        if (touch.IsPrimary && touch.State == TouchState.Pressed && _knobEntryPopup == null)
+        if (touch.IsPrimary && touch.State == TouchState.Down && _knobEntryPopup == null)
         {
             // Take focus
             TakeFocus(true);
@@ -159,12 +159,12 @@ class KnobControl : View, IPathChecker
             {
                 // Committing the touch stops it from becoming a drag while the guard handles the
                 // click.
-                touch.Update(TouchState.Committed);
+                touch.Update(TouchState.Cancelled);
                 return;
             }
 
             // Ctrl + Click to reset
-            if (Keyboard.IsKeyPressed((int)Topten.GuiKit.Keys.Control))
+            if (Keyboard.IsKeyPressed(KeyCode.Control))
             {
                 // Resetting posts the change event only if the default differs from the current
                 // value.
@@ -173,7 +173,7 @@ class KnobControl : View, IPathChecker
             }
 
             HandleDrag(touch);
-            touch.Update(TouchState.Committed);
+            touch.Update(TouchState.Cancelled);
         }
     }
 
@@ -209,7 +209,7 @@ class KnobControl : View, IPathChecker
                 return;
 
             case MouseWheelMode.OnlyWithKey:
-                if (!Keyboard.IsKeyPressed((int)Keys.Control))
+                if (!Keyboard.IsKeyPressed(KeyCode.Control))
                 {
                     base.OnWheel(position, delta);
                     return;
@@ -223,21 +223,21 @@ class KnobControl : View, IPathChecker
         {
             // The quarter factor scales each wheel delta unit down. With step 0.1 and a delta of
             // 1, this gives 0.025 per unit. Shift switches to the fine step.
-            AdjustValue((Keyboard.IsKeyPressed((int)Keys.Shift) ? delta.Y * GetFineStep() : delta.Y * GetStep()) / 4);
+            AdjustValue((Keyboard.IsKeyPressed(KeyCode.Shift) ? delta.Y * GetFineStep() : delta.Y * GetStep()) / 4);
             return;
         }
 
-        AdjustValue((Keyboard.IsKeyPressed((int)Keys.Shift) ? delta.X * GetFineStep() : delta.X * GetStep()) / 4);
+        AdjustValue((Keyboard.IsKeyPressed(KeyCode.Shift) ? delta.X * GetFineStep() : delta.X * GetStep()) / 4);
     }
 
     protected override void OnKey(Key key)
     {
         if (key.IsPress)
         {
-            switch ((Keys)key.KeyCode)
+            switch (key.KeyCode)
             {
-                case Keys.Return:
-                case Keys.Space:
+                case KeyCode.Return:
+                case KeyCode.Space:
                     // Return or Space opens the popup with no touch, so it anchors above and left
                     // of the knob and has no drag gesture until a touch finishes in the editor.
                     HandleDrag(null);
@@ -267,36 +267,36 @@ class KnobControl : View, IPathChecker
 
     bool HandleNavigationKey(Key key)
     {
-        switch ((Keys)key.KeyCode)
+        switch (key.KeyCode)
         {
-            case Keys.Up:
-            case Keys.Right:
+            case KeyCode.Up:
+            case KeyCode.Right:
                 // Ctrl switches the arrow keys to the coarse step. Without Ctrl they use the fine
                 // step, which is the opposite of the wheel's Shift rule.
-                AdjustValue(Keyboard.IsKeyPressed((int)Keys.Control) ? GetStep() : GetFineStep());
+                AdjustValue(Keyboard.IsKeyPressed(KeyCode.Control) ? GetStep() : GetFineStep());
                 return true;
 
-            case Keys.Left:
-            case Keys.Down:
-                AdjustValue(Keyboard.IsKeyPressed((int)Keys.Control) ? -GetStep() : -GetFineStep());
+            case KeyCode.Left:
+            case KeyCode.Down:
+                AdjustValue(Keyboard.IsKeyPressed(KeyCode.Control) ? -GetStep() : -GetFineStep());
                 return true;
 
-            case Keys.PageUp:
+            case KeyCode.PageUp:
                 AdjustValue(GetStep());
                 return true;
 
-            case Keys.PageDown:
+            case KeyCode.PageDown:
                 AdjustValue(-GetStep());
                 return true;
 
-            case Keys.Home:
-                if (Keyboard.IsKeyPressed((int)Keys.Control))
+            case KeyCode.Home:
+                if (Keyboard.IsKeyPressed(KeyCode.Control))
                     SetValue(GetDefaultValue(), true);
                 else
                     SetNormalized(0, true);
                 return true;
 
-            case Keys.End:
+            case KeyCode.End:
                 SetNormalized(1, true);
                 return true;
 
@@ -349,7 +349,7 @@ class KnobControl : View, IPathChecker
             // Attach to a point off the edge of the knob and track
             Transparent = true;
 
-            if (fromTouch != null && fromTouch.Kind == TouchKind.Stylus)
+            if (fromTouch != null && fromTouch.Kind == TouchKind.Pen)
             {
                 // A stylus hand would cover the text above, so for stylus input the popup opens
                 // below and to the right. Other input opens it above and to the left.
@@ -399,12 +399,12 @@ class KnobControl : View, IPathChecker
 
             protected override void OnKey(Key key)
             {
-                if (key.EventKind == KeyEventKind.KeyDown)
+                if (key.EventKind == KeyEventKind.Press)
                 {
-                    switch ((Keys)key.KeyCode)
+                    switch (key.KeyCode)
                     {
-                        case Keys.Return:
-                        case Keys.Escape:
+                        case KeyCode.Return:
+                        case KeyCode.Escape:
                             // Return and Escape both just close the popup. Typed text isn't
                             // applied on this path.
                             _popup._knob.CloseKnobEntry();
@@ -422,7 +422,7 @@ class KnobControl : View, IPathChecker
             {
                 // The drag gesture starts only after the first touch that opened the popup
                 // finishes, so the opening press isn't treated as a drag.
-                if (_gesture == null && touch.State == TouchState.Finished)
+                if (_gesture == null && touch.State == TouchState.Up)
                 {
                     _gesture = _popup._knob.CreateEntryGesture();
                 }
@@ -449,14 +449,14 @@ class KnobControl : View, IPathChecker
 
             StartDrag = (touch) =>
             {
-                prevShiftState = Keyboard.IsKeyPressed((int)Keys.Shift);
+                prevShiftState = Keyboard.IsKeyPressed(KeyCode.Shift);
                 startValue = GetNormalized();
                 startDrag = touch.ViewPoint(this);
             },
 
             ContinueDrag = (touch) =>
             {
-                var shiftState = Keyboard.IsKeyPressed((int)Keys.Shift);
+                var shiftState = Keyboard.IsKeyPressed(KeyCode.Shift);
                 if (shiftState!=prevShiftState)
                 {
                     // Toggling Shift mid-drag re-bases the start point, so switching precision
@@ -467,7 +467,7 @@ class KnobControl : View, IPathChecker
                 }
 
                 var delta = startDrag.Y - touch.ViewPoint(this).Y;
-                double mul = touch.PointerKind == PointerKind.StylusDigitizer ? 2.5 : 1;
+                double mul = touch.PointerKind == PointerKind.Pen ? 2.5 : 1;
                 // With sensitivity 1 and a mouse, 100 pixels span the full range. Stylus needs 250
                 // pixels, and Shift multiplies the distance by ten. Sensitivity 0 divides by zero.
                 SetNormalized(startValue + delta / (_sensitivity * mul * 100 * (shiftState ? 10 : 1)), true);

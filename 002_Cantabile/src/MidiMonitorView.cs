@@ -1,3 +1,5 @@
+using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Cantabile;
@@ -29,9 +31,9 @@ public sealed class MidiMonitorView : VirtualListHost, IProvideCommandTarget
         Width = -1;
         Height = -1;
 
-        _lastMessageTimestamp = Clock.Now;
+        _lastMessageTimestamp = Clock.GetTickCount();
         _commandDispatcher = new CommandDispatcher(this);
-        GetItemsView().HighlightSingleSelection = true;
+        GetVirtualList().HighlightSingleSelection = true;
     }
 
     ICommandTarget? IProvideCommandTarget.GetCommandTarget(string path) => _commandDispatcher;
@@ -74,7 +76,7 @@ public sealed class MidiMonitorView : VirtualListHost, IProvideCommandTarget
         foreach (var i in _activeNotes)
         {
             i.Value.SetPaired(false);
-            GetItemsView().FindActiveItem<MidiMonitorRow>(_filtered.IndexOf(i.Value))?.Bind(i.Value, _lastMessageTimestamp);
+            GetVirtualList().FindActiveItem<MidiMonitorRow>(_filtered.IndexOf(i.Value))?.Bind(i.Value, _lastMessageTimestamp);
         }
         _activeNotes.Clear();
     }
@@ -102,7 +104,7 @@ public sealed class MidiMonitorView : VirtualListHost, IProvideCommandTarget
                 if (_activeNotes.TryGetValue(noteKey, out var previous))
                 {
                     previous.SetPaired(false);
-                    GetItemsView().FindActiveItem<MidiMonitorRow>(_filtered.IndexOf(previous))?.Bind(previous, _lastMessageTimestamp);
+                    GetVirtualList().FindActiveItem<MidiMonitorRow>(_filtered.IndexOf(previous))?.Bind(previous, _lastMessageTimestamp);
                 }
                 _activeNotes[noteKey] = key;
             }
@@ -114,7 +116,7 @@ public sealed class MidiMonitorView : VirtualListHost, IProvideCommandTarget
                 if (_activeNotes.TryGetValue(noteKey, out var previous))
                 {
                     previous.SetPaired(false);
-                    GetItemsView().FindActiveItem<MidiMonitorRow>(_filtered.IndexOf(previous))?.Bind(previous, _lastMessageTimestamp);
+                    GetVirtualList().FindActiveItem<MidiMonitorRow>(_filtered.IndexOf(previous))?.Bind(previous, _lastMessageTimestamp);
                 }
                 _activeNotes.Remove(noteKey);
             }
@@ -149,12 +151,12 @@ public sealed class MidiMonitorView : VirtualListHost, IProvideCommandTarget
         {
             TestAndAddFilteredItem(m);
         }
-        GetItemsView().ReloadItems();
+        GetVirtualList().ReloadItems();
 
         // Scroll to bottom
         if (_filtered.Count > 0)
         {
-            GetItemsView().MoveCurrentItem(_filtered.Count - 1, SelectMode.Set, true, true);
+            GetVirtualList().MoveCurrentItem(_filtered.Count - 1, SelectMode.Default, true, true);
         }
 
         UpdateStatus();
@@ -170,7 +172,7 @@ public sealed class MidiMonitorView : VirtualListHost, IProvideCommandTarget
         bool scrolledToBottom = true;
         if (_filtered.Count != 0)
         {
-            foreach (var s in GetItemsView().SelectedItems)
+            foreach (var s in GetVirtualList().SelectedItems)
             {
                 if (s != _filtered.Count - 1)
                     scrolledToBottom = false;
@@ -183,10 +185,10 @@ public sealed class MidiMonitorView : VirtualListHost, IProvideCommandTarget
         // refiltering and Copy All.
         if (TestAndAddFilteredItem(item))
         {
-            GetItemsView().InsertItem(_filtered.Count - 1);
+            GetVirtualList().InsertItem(_filtered.Count - 1);
             if (scrolledToBottom)
             {
-                GetItemsView().MoveCurrentItem(_filtered.Count - 1, SelectMode.Set, true, true);
+                GetVirtualList().MoveCurrentItem(_filtered.Count - 1, SelectMode.Default, true, true);
             }
         }
 
@@ -204,12 +206,12 @@ public sealed class MidiMonitorView : VirtualListHost, IProvideCommandTarget
         {
             TestAndAddFilteredItem(m);
         }
-        GetItemsView().ReloadItems();
+        GetVirtualList().ReloadItems();
 
         // Scroll to bottom
         if (_filtered.Count > 0)
         {
-            GetItemsView().MoveCurrentItem(_filtered.Count - 1, SelectMode.Set, true, true);
+            GetVirtualList().MoveCurrentItem(_filtered.Count - 1, SelectMode.Default, true, true);
         }
 
         UpdateStatus();
@@ -219,7 +221,7 @@ public sealed class MidiMonitorView : VirtualListHost, IProvideCommandTarget
     {
         _messages.Clear();
         _filtered.Clear();
-        GetItemsView().ReloadData();
+        GetVirtualList().ReloadData();
         UpdateStatus();
     }
 
@@ -235,7 +237,7 @@ public sealed class MidiMonitorView : VirtualListHost, IProvideCommandTarget
 
     public override View GetItemView(int idx)
     {
-        var v = GetItemsView().GetReusableView<MidiMonitorRow>() ?? new MidiMonitorRow();
+        var v = GetVirtualList().GetReusableView<MidiMonitorRow>() ?? new MidiMonitorRow();
         v.Bind(_filtered[idx], _lastMessageTimestamp);
 
         return v;
@@ -278,7 +280,7 @@ public sealed class MidiMonitorView : VirtualListHost, IProvideCommandTarget
     {
         // Selection indexes are sorted so the copied text follows list order rather than click
         // order.
-        CopyHelper(GetItemsView().SelectedItems.OrderBy(stupid_cs => stupid_cs).Select(stupid_cs => _filtered[stupid_cs]));
+        CopyHelper(GetVirtualList().SelectedItems.OrderBy(stupid_cs => stupid_cs).Select(stupid_cs => _filtered[stupid_cs]));
     }
 
     [Command("midiMonitorWindow.copyAll")]
@@ -293,8 +295,8 @@ public sealed class MidiMonitorView : VirtualListHost, IProvideCommandTarget
     {
         if (_filtered.Count > 0)
         {
-            GetItemsView().MoveCurrentItem(0, SelectMode.None, false, true);
-            GetItemsView().MoveCurrentItem(_filtered.Count - 1, SelectMode.Extend, true, true);
+            GetVirtualList().MoveCurrentItem(0, SelectMode.MoveOnly, false, true);
+            GetVirtualList().MoveCurrentItem(_filtered.Count - 1, SelectMode.Extend, true, true);
         }
     }
 
@@ -305,8 +307,8 @@ public sealed class MidiMonitorView : VirtualListHost, IProvideCommandTarget
     public void SelectMatching(Func<TimeRangeItem, bool> match, int originalMessageCount)
     {
         var newSelection = Enumerable.Range(0, _filtered.Count).Where(i => match(_filtered[i])).ToList();
-        GetItemsView().SelectedItems = newSelection;
-        GetItemsView().TakeFocus(false);
+        GetVirtualList().SelectedItems = newSelection;
+        GetVirtualList().TakeFocus(false);
 
         // Check for hidden items and prompt to change filter
         if (newSelection.Count < originalMessageCount && (_filter.Flags & MidiMonitorFlags.EnableFiltering) != 0 && _filtered.Count != 0 && MessageBox.PromptYesNo(StringDecoder.GetString(1409958862)))
@@ -384,16 +386,16 @@ public sealed class MidiMonitorView : VirtualListHost, IProvideCommandTarget
             }
         }
 
-        GetItemsView().SelectedItems = sel;
+        GetVirtualList().SelectedItems = sel;
     }
 
     protected override void OnContextMenu(PointerKind kind, View? target, Vector? location)
     {
         // The custom menu is only offered for a single selection; otherwise the default handling
         // applies.
-        if (GetItemsView().SelectedCount == 1)
+        if (GetVirtualList().SelectedCount == 1)
         {
-            var idx = GetItemsView().SelectedItems.First();
+            var idx = GetVirtualList().SelectedItems.First();
             var item = _filtered[idx];
 
             var menu = new Menu(null);
@@ -423,7 +425,7 @@ public sealed class MidiMonitorView : VirtualListHost, IProvideCommandTarget
 
             // Keyboard-invoked menus arrive without a location, so the menu opens at the centre of
             // the selected row.
-            location ??= GetItemsView().ConvertCoordsTo(this, GetItemsView().GetItemRect(idx).Center);
+            location ??= GetVirtualList().ConvertCoordsTo(this, GetVirtualList().GetItemRect(idx).Center);
             TrackPopupMenu(menu, location.Value, kind);
         }
         else
