@@ -11,21 +11,21 @@ internal sealed class FontScaleSlider : KnobControl
         SetMeasurementText(Localizer.Translate(StringDecoder.GetString(1410012131), null));
         SetDefaultValue(1);
         SetLabel(Localizer.Translate(StringDecoder.GetString(1410012140), null));
-        FormatValue = v => string.Format(StringDecoder.GetString(1410056976), DecibelConverter.FormatDecibels(DecibelConverter.GainToDb(v), StringDecoder.GetString(1410065903)));
+        TextFormFunc = v => string.Format(StringDecoder.GetString(1410056976), DecibelConverter.FormatDecibels(DecibelConverter.GainToDb(v), StringDecoder.GetString(1410065903)));
         // Typed text is read as decibels and stored as linear gain; text that is not a number
         // makes double.Parse throw.
-        ParseValue = s => DecibelConverter.DbToGain(double.Parse(s));
+        TextParseFunc = s => DecibelConverter.DbToGain(double.Parse(s));
         // The lower three quarters of travel cover gain 0 to 1 linearly and the top quarter covers
         // 1 up to the gain of +14 dB, so unity sits at 0.75. The two mappings below must remain
         // exact inverses.
-        ToKnobValue = v =>
+        MapFromInternal = v =>
         {
             if (v < 1)
                 return v * 0.75;
             else
                 return 0.75 + 0.25 * (v - 1) / (DecibelConverter.DbToGain(14) - 1);
         };
-        FromKnobValue = v =>
+        MouseMapToInternal = v =>
         {
             if (v < 0.75)
                 return v / 0.75;

@@ -55,13 +55,13 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
     // Move the current item to a group
     public void SelectGroup(int groupIndex)
     {
-        GetVirtualList().MoveCurrentItem(ExpandableIndexOfItem(groupIndex));
+        GetVirtualList().MoveCurrentItem(ExpandableIndexOfItem(groupIndex), SelectMode.Default);
     }
 
     // Move the current item to a child
     public void SelectChild(int groupIndex, int n)
     {
-        GetVirtualList().MoveCurrentItem(ExpandableIndexOfItem(groupIndex) + n + 1);
+        GetVirtualList().MoveCurrentItem(ExpandableIndexOfItem(groupIndex) + n + 1, SelectMode.Default);
     }
 
     // Select item after update
@@ -421,7 +421,7 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
         int groupIndex = _items[index].GroupIndex;
 
         // Update current item
-        GetVirtualList().MoveCurrentItem(ExpandableIndexOfItem(groupIndex), invokeCommands: false);
+        GetVirtualList().MoveCurrentItem(ExpandableIndexOfItem(groupIndex), SelectMode.Default, fireSelectionChanged: false);
 
         // Update data model
         SetExpanded(groupIndex, !IsExpanded(groupIndex));
@@ -477,7 +477,7 @@ public abstract class GroupedVirtualList : ColumnListBase, IVirtualListProvider
         // Only applies when the current row is a child; on a group row this does nothing.
         if (GetCurrentEntryKey().Value >= 0)
         {
-            GetVirtualList().MoveCurrentItem(ExpandableIndexOfItem(GetCurrentEntryKey().Key));
+            GetVirtualList().MoveCurrentItem(ExpandableIndexOfItem(GetCurrentEntryKey().Key), SelectMode.Default);
         }
     }
 

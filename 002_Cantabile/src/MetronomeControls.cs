@@ -39,7 +39,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
         _volumeKnob = new FontScaleSlider()
         {
             Id = nameof(_volumeKnob),
-            ValueChanged = OnVolumeChanged,
+            ValueCommittedInternal = OnVolumeChanged,
             TooltipInfo = new ValueTooltipInfo(Localizer.Localize("Metronome volume", null), Localizer.Localize("Double click to restore default setting", null)),
             Tag = new KeyedValues("MetronomeToolBar", new string[] { "tempo.volume" }),
         };
@@ -50,11 +50,11 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
         _pitchKnob.Id = nameof(_pitchKnob);
         _pitchKnob.SetLabel(Localizer.Localize(StringDecoder.GetString(1409961341), null));
         _pitchKnob.InternalId = 12;
-        _pitchKnob.FormatValue = Percent.FormatPercent;
-        _pitchKnob.ParseValue = Percent.ParsePercent;
+        _pitchKnob.TextFormFunc = Percent.FormatPercent;
+        _pitchKnob.TextParseFunc = Percent.ParsePercent;
         _pitchKnob.SetMeasurementText(Localizer.Localize(StringDecoder.GetString(1409961358), null));
         _pitchKnob.SetFineStep(0.02f);
-        _pitchKnob.ValueAdjustTransform = val =>
+        _pitchKnob.MouseMapToInternal = val =>
         {
             // Maps knob travel 0..1 onto a relative pitch of -1..1, and snaps anything within 0.02
             // of centre to exactly 0. For example, 0.5 gives 0, 0.505 gives 0.01 and so snaps to
@@ -67,10 +67,10 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
         // This is the inverse of the adjust transform, taking pitch -1..1 back to knob travel
         // 0..1. A pitch of 0.5 is drawn at 0.75 of the travel, and the default of 0 is drawn at
         // the centre.
-        _pitchKnob.ValueDisplayTransform = val => (val + 1) / 2;
+        _pitchKnob.MapFromInternal = val => (val + 1) / 2;
         _pitchKnob.SetValue(0);
         _pitchKnob.SetDefaultValue(0);
-        _pitchKnob.ValueChanged = OnPitchChanged;
+        _pitchKnob.ValueCommittedInternal = OnPitchChanged;
         _pitchKnob.TooltipInfo = new ValueTooltipInfo(Localizer.Localize("Relative pitch", null), Localizer.Localize("Double click to restore default setting", null));
         _pitchKnob.SetTouchGuard(() => MainWindow2.Instance.TryReleasePointerLock());
 
