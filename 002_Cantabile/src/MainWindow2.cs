@@ -3434,7 +3434,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     {
         var song = AppHost.GetInstance().GetCurrentSong();
         if (song != null)
-            song.Metronome.SetMeasureSound(!song.Metronome.GetMeasureSound());
+            song.Metronome.SetMeasureSoundsEnabled(!song.Metronome.GetMeasureSoundsEnabled());
     }
 
     [CommandState("control.toggleMetronomeMeasureSound")]
@@ -3444,7 +3444,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         if (song == null)
             return CommandState.Disabled;
 
-        if (song.Metronome.GetMeasureSound())
+        if (song.Metronome.GetMeasureSoundsEnabled())
             return CommandState.Enabled | CommandState.Checked;
 
         return CommandState.Enabled;

@@ -242,7 +242,7 @@ public sealed class MappingSelection
 
 	internal void AttachAll()
 	{
-		_transport = AppHost.GetInstance().GetTransportController();
+		_transport = AppHost.GetInstance().GetTransport();
 		// States are applied before attaching, and in DetachAll after detaching, so the transport
 		// holds handles only while items are in their saved state.
 		ApplyItemStates(true);

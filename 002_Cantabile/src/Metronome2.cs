@@ -142,7 +142,7 @@ public sealed class Metronome2 : ISourceBundle, IObjectState<Metronome2.SavedSta
 
     public bool IsEngineOverride()
     {
-        return AppHost.GetInstance().GetMetronomeOverride();
+        return AppHost.GetInstance().GetMetronomePerSongSounds();
     }
 
     /// <summary>
@@ -153,7 +153,7 @@ public sealed class Metronome2 : ISourceBundle, IObjectState<Metronome2.SavedSta
     {
         if (IsEngineOverride() != v)
         {
-            AppHost.GetInstance().SetMetronomeOverride(v);
+            AppHost.GetInstance().SetMetronomePerSongSounds(v);
             UpdateAudioProcessors();
             EngineSettingsChanged?.Invoke();
         }
@@ -172,7 +172,7 @@ public sealed class Metronome2 : ISourceBundle, IObjectState<Metronome2.SavedSta
         }
         else
         {
-            return AppHost.GetInstance().GetMetronomeGain();
+            return AppHost.GetInstance().GetMetronomeSoundsGain();
         }
     }
 
@@ -190,7 +190,7 @@ public sealed class Metronome2 : ISourceBundle, IObjectState<Metronome2.SavedSta
             }
             else
             {
-                AppHost.GetInstance().SetMetronomeGain(value);
+                AppHost.GetInstance().SetMetronomeSoundsGain(value);
             }
 
             UpdateAudioProcessors();
@@ -206,7 +206,7 @@ public sealed class Metronome2 : ISourceBundle, IObjectState<Metronome2.SavedSta
         }
         else
         {
-            return AppHost.GetInstance().GetMetronomeBalance();
+            return AppHost.GetInstance().GetMetronomeSoundsBalance();
         }
     }
 
@@ -221,7 +221,7 @@ public sealed class Metronome2 : ISourceBundle, IObjectState<Metronome2.SavedSta
             }
             else
             {
-                AppHost.GetInstance().SetMetronomeBalance(value);
+                AppHost.GetInstance().SetMetronomeSoundsBalance(value);
             }
 
             UpdateAudioProcessors();
@@ -311,8 +311,8 @@ public sealed class Metronome2 : ISourceBundle, IObjectState<Metronome2.SavedSta
 
         setup.SetActive(svc.GetMetronomeMeasureSoundsEnabled());
         setup.SetEnabled(svc.GetMetronomeSoundsEnabled());
-        setup.SetGain(svc.GetMetronomeGain());
-        setup.SetOffset(svc.GetMetronomeBalance());
+        setup.SetGain(svc.GetMetronomeSoundsGain());
+        setup.SetOffset(svc.GetMetronomeSoundsBalance());
     }
 
     /// <summary>
@@ -505,8 +505,8 @@ public sealed class Metronome2 : ISourceBundle, IObjectState<Metronome2.SavedSta
     public string MasterTransportId
     {
         // The transport id is not stored on the metronome. It lives on the song's router.
-        get => _document.GetRouter().GetMasterTransportId();
-        set => _document.GetRouter().SetMasterTransportId(value);
+        get => _document.GetRouter().GetCurrentName();
+        set => _document.GetRouter().SelectByName(value);
     }
 
     /// <summary>

@@ -198,14 +198,14 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
                 new MenuItem(Localizer.Localize("Toggle Metronome Pane", null), (string)null)
                     {
                         Enabled = _metronome!=null,
-                        Checked = AppHost.GetInstance().IsMetronomeVisible(),
+                        Checked = MainWindow2.Instance.IsMetronomeVisible(),
                         Clicked = (MenuItem x) =>
                         {
                             // The menu item is disabled without a metronome, but the click handler
                             // checks again before dereferencing.
                             if (_metronome!=null)
                             {
-                                _metronome.Metronome.SetEnabled(!_metronome.Metronome.GetEnabled());
+                                MainWindow2.Instance.SetMetronomeVisible(!MainWindow2.Instance.IsMetronomeVisible());
                                 // Clearing first means the selection always changes from null to
                                 // the metronome, instead of being set to the value it may already
                                 // hold.
@@ -231,10 +231,10 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
         // With no metronome, start/stop is disabled and the knobs show volume 1 and pitch 0.
         if (_metronome != null)
         {
-            _startStopButton.StateChecked = _metronome.Metronome.IsOn();
+            _startStopButton.StateChecked = _metronome.Metronome.GetSoundsEnabled();
             _startStopButton.StateDisabled = false;
-            _volumeKnob.SetValue(_metronome.Metronome.GetVolume());
-            _pitchKnob.SetValue(_metronome.Metronome.GetPitch());
+            _volumeKnob.SetValue(_metronome.Metronome.GetSoundsGain());
+            _pitchKnob.SetValue(_metronome.Metronome.GetMeasureBeatBalance());
         }
         else
         {
@@ -374,7 +374,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
 
         // While the router reports a variable tempo, the button shows the placeholder and the
         // entry field keeps its last value. TrackTempoPresets also refuses to open in this state.
-        if (_metronome.GetRouter().IsVariable())
+        if (_metronome.GetRouter().HasSpecialActiveItem())
         {
             _tempoButton.Text = StringDecoder.GetString(1410057326);
             return;
@@ -443,7 +443,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
 
     void TrackTempoPresets()
     {
-        if (_metronome == null || _metronome.GetRouter().IsVariable())
+        if (_metronome == null || _metronome.GetRouter().HasSpecialActiveItem())
             return;
 
         UpdatePresets();
@@ -538,7 +538,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
         {
             _metronome.Metronome.TimeSignatureChanged -= UpdateTimeSignatureText;
             _metronome.Metronome.TempoChanged -= UpdateTempoText;
-            _metronome.Metronome.OnChanged -= UpdateUI;
+            _metronome.Metronome.EngineSettingsChanged -= UpdateUI;
             _metronome.GetRouter().RemoveChangeHandler(UpdateTextFields);
         }
 
@@ -548,7 +548,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
         {
             _metronome.Metronome.TimeSignatureChanged += UpdateTimeSignatureText;
             _metronome.Metronome.TempoChanged += UpdateTempoText;
-            _metronome.Metronome.OnChanged += UpdateUI;
+            _metronome.Metronome.EngineSettingsChanged += UpdateUI;
             _metronome.GetRouter().AddChangeHandler(UpdateTextFields);
         }
         
@@ -659,10 +659,10 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
             return;
 
         // Routing is checked only when switching on. Switching off is always allowed.
-        if (!_metronome.Metronome.IsOn() && !ValidateVisualMetronomeRouting())
+        if (!_metronome.Metronome.GetSoundsEnabled() && !ValidateVisualMetronomeRouting())
             return;
 
-        _metronome.Metronome.SetOn(!_metronome.Metronome.IsOn());
+        _metronome.Metronome.SetSoundsEnabled(!_metronome.Metronome.GetSoundsEnabled());
     }
 
 
@@ -670,7 +670,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
     {
         if (_metronome != null)
         {
-            _metronome.Metronome.SetVolume((float)value);
+            _metronome.Metronome.SetSoundsGain((float)value);
         }
     }
 
@@ -678,7 +678,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
     {
         if (_metronome != null)
         {
-            _metronome.Metronome.SetPitch((float)value);
+            _metronome.Metronome.SetMeasureBeatBalance((float)value);
         }
     }
 
