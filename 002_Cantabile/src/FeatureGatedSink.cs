@@ -28,11 +28,11 @@ internal sealed class FeatureGatedSink : IVolumeControl
     /// <summary>
     /// Updates arriving while delayed are dropped, not queued.
     /// </summary>
-    void IVolumeControl.SetGainLevel(bool sendGainChange, double gainLevel)
+    void IVolumeControl.SetVolume(bool sendGainChange, double gainLevel)
     {
         if (!ShouldDelayUpdate())
         {
-            _route.SetGainLevel(sendGainChange, gainLevel);
+            _route.SetVolume(sendGainChange, gainLevel);
         }
     }
 
