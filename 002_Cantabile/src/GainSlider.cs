@@ -262,7 +262,7 @@ internal sealed class GainSlider : Slider, IPathChecker
     }
     
 
-   bool IPathChecker.Apply(string s)
+   bool IPathChecker.IsValidPath(string s)
     {
         double pos;
 

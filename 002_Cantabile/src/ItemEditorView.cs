@@ -92,9 +92,7 @@ public sealed class ItemEditorView : ThemedControl, IBooleanState, IProvideComma
                 PointerLock = MainWindow2.Instance.TryReleasePointerLock,
             },
         };
-        // The slider reports its value only when the pointer is released, so OnGainChanged sets
-        // the gain once per drag rather than on every move.
-        _gainSlider.SetActivationMode(ActivationMode2.OnRelease);
+        _gainSlider.SetKind(ActivationMode2.Volume);
     }
 
     protected override void OnStyleChanged()

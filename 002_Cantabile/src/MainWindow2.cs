@@ -3300,7 +3300,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         for (var w = m_View.ActiveFocusedView; w != null; w = w.Superview)
         {
             var checker = w as IPathChecker;
-            if (checker != null && checker.Matches(context))
+            if (checker != null && checker.IsValidPath(context))
                 return true;
         }
 

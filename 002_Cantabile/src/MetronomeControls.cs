@@ -181,7 +181,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
 
         };
 
-        _tempoEntryField.SpinnerChanged(ActivationMode2.SpinNone);
+        _tempoEntryField.SetKind(ActivationMode2.Tempo);
 
         // These delegates read the fields each time they are called, so the host sees a list that
         // the _tempoPresets setter has replaced.
@@ -685,7 +685,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
     bool ParseTempo(string s)
     {
         // Tempo text is checked by the entry field's standard validation.
-        return ((IPathChecker)_tempoEntryField).InvokeStandardValidate(s);
+        return ((IPathChecker)_tempoEntryField).IsValidPath(s);
     }
 
     private sealed class PresetTextField : SingleLineButton, IPathChecker
@@ -701,7 +701,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
             TabStop = true;
         }
 
-        bool IPathChecker.InvokeStandardValidate(string s)
+        bool IPathChecker.IsValidPath(string s)
         {
             // With no validator set, every text is rejected.
             return textValidator != null && textValidator(s);
