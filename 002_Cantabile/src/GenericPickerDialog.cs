@@ -26,7 +26,7 @@ public sealed class GenericPickerDialog<T> : Dialog where T : class, INamedItem
                 Width = -1,
                 Height = 80,
                 MinWidth = 300,
-                FormatItem = x => x.GetDisplayName(),
+                FormatItem = x => x.GetName(),
                 LoadItems = _items,
                 DoubleClick = OnDoubleClick,
             },

@@ -50,7 +50,7 @@ public sealed class ItemSelectorPanel : BarLayout
         {
             if (t.IsPrimary && t.TapCount == 2)
             {
-                t.Update(TouchState.Handled);
+                t.Update(TouchState.Cancelled);
                 DoubleTapped?.Invoke();
             }
         }

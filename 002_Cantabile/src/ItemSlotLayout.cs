@@ -14,7 +14,7 @@ public class ItemSlotLayout : LinearLayout
         SubViews.Add(_focusContainer = new ItemSelectorPanel());
         // The first subview is the selector, so removing from index 1 clears only the old page
         // content and keeps the selector in place.
-        _focusContainer.ActiveFocusableChanged = (item, focus) =>
+        _focusContainer.SelectionChanged = (item, focus) =>
         {
             // Remove current contents
             while (SubViews.Count > 1)
@@ -23,11 +23,11 @@ public class ItemSlotLayout : LinearLayout
             }
 
             // Add current contents
-            SubViews.Add(item.ContentView());
+            SubViews.Add(item.GetContent());
             // Focus moves into the new content only when the change was made with focus, so the
             // selector can change pages without taking focus away.
             if (focus)
-                item.ContentView().TakeFocus(false);
+                item.GetContent().TakeFocus(false);
             InvalidateLayout();
         };
     }
@@ -44,9 +44,9 @@ public class ItemSlotLayout : LinearLayout
     protected override void OnSuperVisibilityChanged()
     {
         // Make sure we have something focused
-        if (IsSuperVisible && GetPanel().CurrentFocusableIndex() < 0)
+        if (IsSuperVisible && GetPanel().GetSelectedIndex() < 0)
         {
-            GetPanel().SetCurrentFocusableIndex(0);
+            GetPanel().SelectIndex(0);
         }
 
         base.OnSuperVisibilityChanged();
@@ -62,10 +62,10 @@ public class ItemSlotLayout : LinearLayout
             var direction = (k.Modifiers & KeyModifier.Shift) == KeyModifier.Shift ? -1 : 1;
             // Only visible, enabled page selector items are candidates; the final true argument is
             // passed through to FindNextView.
-            var next = FindNextView(GetPanel().CurrentFocusable(), direction, x => x is ItemSelectorPanel.PageSelectorItem && !x.StateDisabled && x.Visible, true) as ItemSelectorPanel.PageSelectorItem;
+            var next = FindNextView(GetPanel().GetSelected(), direction, x => x is ItemSelectorPanel.PageSelectorItem && !x.StateDisabled && x.Visible, true) as ItemSelectorPanel.PageSelectorItem;
             if (next != null)
             {
-                GetPanel().SetCurrentFocusable(next);
+                GetPanel().SelectItem(next);
             }
 
             // Ctrl+Tab is consumed even when no next page is found, so it never reaches the base

@@ -56,7 +56,7 @@ internal sealed class ListMenu<T0> : Menu where T0 : class, INamedItem
         {
             foreach (T0 t0 in list)
             {
-                string text = t0.GetDisplayName();
+                string text = t0.GetName();
                 if (this.PreferText && t0 is INamedText)
                 {
                     text = ((INamedText) t0).GetText();
@@ -79,7 +79,7 @@ internal sealed class ListMenu<T0> : Menu where T0 : class, INamedItem
         }
     }
 
-    protected override void OnMenuOpening()
+    protected internal override void OnMenuOpening()
     {
         // Clearing ArgumentProvider stops the menu from repopulating.
         if (this.ArgumentProvider != null)

@@ -388,8 +388,8 @@ static class MainWindow
                         new MenuItem(Label(1409974942), Command(1409974958)),
                         new ListMenu<ISearchable>(Label(1409999121), Label(1409974978), null)
                         {
-                            SelectionProvider = () => MainWindow2.Instance.GetSelection(),
-                            ItemClicked = item => ApplicationView.Reveal(item),
+                            ArgumentProvider = () => MainWindow2.Instance.GetSelection(),
+                            ItemSelected = item => ApplicationView.Reveal(item),
                             KeepEvenIfEmpty = true,
                         },
                         new MenuSeparator(),

@@ -522,7 +522,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     protected override bool OnPreviewGlobalKeyEvent(Key e)
     {
         // Try app-wide keys (if there's a matching system-wide key then stop it from propogating to other apps)
-        if (e.Token != 0 && e.EventKind != KeyEventKind.Text && AppHost.GetInstance().GetPluginEntryProvider().DispatchKey(e.EventKind == KeyEventKind.KeyDown, WindowScope.AnyWindow, e.Token))
+        if (e.Token != 0 && e.EventKind != KeyEventKind.Characters && AppHost.GetInstance().GetPluginEntryProvider().DispatchKey(e.EventKind == KeyEventKind.Press, WindowScope.AnyWindow, e.Token))
             return true;
 
         return base.OnPreviewGlobalKeyEvent(e);
@@ -536,7 +536,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     protected override bool OnPreviewKeyEvent(Key e)
     {
         // Try app-wide keys first
-        if (e.Token != 0 && e.EventKind != KeyEventKind.Text && AppHost.GetInstance().GetPluginEntryProvider().DispatchKey(e.EventKind == KeyEventKind.KeyDown, WindowScope.MainWindow, e.Token))
+        if (e.Token != 0 && e.EventKind != KeyEventKind.Characters && AppHost.GetInstance().GetPluginEntryProvider().DispatchKey(e.EventKind == KeyEventKind.Press, WindowScope.MainWindow, e.Token))
             return true;
 
         // In main-window capture mode the on-screen keyboard sees the key before the quick
@@ -618,7 +618,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             return false;
 
         // Try app-wide keys
-        if (e.Token != 0 && e.EventKind != KeyEventKind.Text && AppHost.GetInstance().GetPluginEntryProvider().DispatchKey(e.EventKind == KeyEventKind.KeyDown, WindowScope.SystemWide, e.Token))
+        if (e.Token != 0 && e.EventKind != KeyEventKind.Characters && AppHost.GetInstance().GetPluginEntryProvider().DispatchKey(e.EventKind == KeyEventKind.Press, WindowScope.SystemWide, e.Token))
             return true;
 
         return false;
@@ -638,7 +638,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         if (IsSystemVirtualKey(e.KeyCode))
             return false;
 
-        if (e.EventKind == KeyEventKind.KeyDown)
+        if (e.EventKind == KeyEventKind.Press)
         {
             // Handle keyboard capture toggle
             if (IsKeyboardCaptureActive() || KeyboardCaptureMode != KeyboardCaptureMode.System)
@@ -1150,12 +1150,12 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     {
         switch (e)
         {
-            case PointerEvent.Left:
-                WindowState = WindowState.Restored;
+            case PointerEvent.PrimaryUp:
+                WindowState = WindowState.Restore;
                 Activate();
                 break;
 
-            case PointerEvent.Context:
+            case PointerEvent.AltUp:
 
                 // Show the context menu
                 var popup = new Menu((string)null)
@@ -1166,7 +1166,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
                         {
                             Clicked = _ =>
                             {
-                                WindowState = WindowState.Restored;
+                                WindowState = WindowState.Restore;
                                 Activate();
                             },
                         },
@@ -1534,10 +1534,10 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         if (m_PointerLockMode)
         {
             if (!m_PointerLockModeDisableOnceRequest)
-                return PointerLockState.On;
-            return PointerLockState.Suspended;
+                return PointerLockState.Enabled;
+            return PointerLockState.DisabledOne;
         }
-        return PointerLockState.Off;
+        return PointerLockState.Disabled;
     }
 
     [Command("view.pointerLockOffOnce")]
@@ -4435,6 +4435,32 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
 
         var ts = m_View.SaveState(string.Empty, false);
         song.ViewState.SetValue(StringDecoder.GetString(1409982925), ts);
+    }
+
+    /// <summary>
+    /// The current song's saved tab sets (an empty list while it has none), or null with no song.
+    /// </summary>
+    List<SplitRackView.SplitLayoutState> GetCurrentTabSets()
+    {
+        var song = AppHost.GetInstance().GetCurrentSong();
+        if (song == null)
+            return null;
+
+        return song.ViewState.GetValueAs<List<SplitRackView.SplitLayoutState>>(StringDecoder.GetString(1409982830)) ?? new List<SplitRackView.SplitLayoutState>();
+    }
+
+    /// <summary>
+    /// Only in normal mode. Brings back the panel arrangement SaveTabSetToSong stored on the song;
+    /// with none stored the panels are left as they are.
+    /// </summary>
+    void RestoreNormalTabSet()
+    {
+        if (_liveMode)
+            return;
+
+        var ts = AppHost.GetInstance().GetCurrentSong()?.ViewState.GetValueAs<SplitRackView.SplitLayoutState>(StringDecoder.GetString(1409982925));
+        if (ts != null)
+            m_View.RestoreState(ts);
     }
 
     public SplitRackView GetViewLayout()

@@ -237,7 +237,7 @@ sealed class MediaPlayerCommands : MenuCommandDispatcher
                 new MenuSeparator(),
                 new ListMenu<ISearchable>(Localizer.Translate(StringDecoder.GetString(1409962919), null), Localizer.Translate(StringDecoder.GetString(1409974978), null), _rack)
                 {
-                    ItemClicked = x => ApplicationView.Reveal(x),
+                    ItemSelected = x => ApplicationView.Reveal(x),
                     KeepEvenIfEmpty = true,
                     Sorted = true,
                 },

@@ -438,7 +438,7 @@ public sealed class MidiRouteDialog : Dialog
     {
         // Escape goes through OnClose, which restores the original settings the same way Cancel
         // does.
-        if (key.KeyCode == (int)ConsoleKey.Escape && key.EventKind==KeyEventKind.Down)
+        if (key.KeyCode == KeyCode.Escape && key.EventKind==KeyEventKind.Press)
         {
             OnClose();
             return true;

@@ -52,6 +52,8 @@ namespace Topten.GuiKit
 
         Inactive=(1u<<18),
 
+        Collapsed=(1u<<19),
+
         Alternate=(1u<<20),
 
         Alternate2=(1u<<21),

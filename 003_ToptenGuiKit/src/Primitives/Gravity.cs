@@ -32,6 +32,7 @@ namespace Topten.GuiKit
         GoldenMean = 64,
 
         Fill = FillHorizontal | FillVertical,
+        Expand = Fill,
 
         // Other names used for the same places
         Start = Left,
