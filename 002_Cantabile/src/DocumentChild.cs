@@ -75,6 +75,14 @@ internal abstract class DocumentChild
 		return true;
 	}
 
+	/// <summary>
+	/// The document this item is linked into, or null before it is attached.
+	/// </summary>
+	public RackDocument GetParent()
+	{
+		return _owner;
+	}
+
 	RackDocument? _owner;
 	bool _closed;
 	bool _detaching;
