@@ -27,7 +27,7 @@ sealed class UpdateNoticeView : ThemedLinearLayout
                 name += StringDecoder.GetString(1409978526);
                 break;
         }
-        Gravity = Gravity.CentreHorizontal;
+        Gravity = Gravity.CenterHorizontal;
         Padding = new EdgeInsets(10);
         InitSubViews = 
         [
@@ -43,8 +43,8 @@ sealed class UpdateNoticeView : ThemedLinearLayout
                 MarginTop = 40, 
                 Spacing = 10,
  
-                Width = Sizing.WrapContent, 
-                Height = Sizing.WrapContent, 
+                Width = AutoSize.WrapContent, 
+                Height = AutoSize.WrapContent, 
                 InitSubViews = 
                 [
                     agreeButton = new Button(string.Empty) 
@@ -57,14 +57,14 @@ sealed class UpdateNoticeView : ThemedLinearLayout
                 ]
             },
             new TextView { ThemeClass = StringDecoder.GetString(1410013939), Text = Localizer.Translate(StringDecoder.GetString(1409979265), null), Gravity = Gravity.Centre, MarginTop = 40},
-            new FrameLayout { Height = Sizing.Fill, },
+            new FrameLayout { Height = AutoSize.FillParent, },
             new ThemedTextView(Localizer.Translate(StringDecoder.GetString(1410000486), null)),
             new LinearLayout(Orientation.Horizontal) 
             {
                 Padding = new EdgeInsets(10),
                 Height = 48,
                 Spacing = 10,
-                Width = Sizing.WrapContent, 
+                Width = AutoSize.WrapContent, 
                 InitSubViews =
                 [
                     new Button(Localizer.Translate(StringDecoder.GetString(1409979370), null)) { Width = 160, Click = OnGotIt },

@@ -1,3 +1,4 @@
+using System.IO;
 using System.Collections.Generic;
 using Topten.GuiKit;
 using System.Linq;
@@ -29,8 +30,8 @@ public sealed class ItemPickerDialog : Dialog
 
                     _exporterList = new ListBox<Song>()
                     {
-                        Width = Stretch,
-                        Height = Stretch,
+                        Width = AutoSize.FillParent,
+                        Height = AutoSize.FillParent,
                         GetItemCheck = item => _defaultSet.Contains(item),
                         SetItemCheck = (item, check) =>
                         {
@@ -47,8 +48,8 @@ public sealed class ItemPickerDialog : Dialog
 
                     new LinearLayout(Orientation.Horizontal)
                     {
-                        Width = Stretch,
-                        Height = WrapContent,
+                        Width = AutoSize.FillParent,
+                        Height = AutoSize.WrapContent,
                         Gravity = Gravity.BottomCenter,
                         Spacing = 5,
                         InitSubViews = new View[]

@@ -94,9 +94,9 @@ internal sealed partial class SlotSelection : ParameterHostBase, IValueLookup
 		// Without an editor there is no selection to describe, so the base text is used.
 		if (_editor != null)
 		{
-			return LabelFormatter.FormatIndex(Localizer.Translate(StringDecoder.GetString(1410065984), null), _rackIndex, Localizer.Translate(StringDecoder.GetString(1410065979), null), 0, false)
+			return LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410065984), null), _rackIndex, Localizer.Translate(StringDecoder.GetString(1410065979), null), 0, false)
 				+ StringDecoder.GetString(1410068699)
-				+ LabelFormatter.FormatIndex(Localizer.Translate(StringDecoder.GetString(1410070278), null), _pluginIndex, 1, false);
+				+ LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410070278), null), _pluginIndex, 1, false);
 		}
 		else
 		{
@@ -131,14 +131,14 @@ internal sealed partial class SlotSelection : ParameterHostBase, IValueLookup
 
 		public string GetKeyName()
 		{
-			return LabelFormatter.FormatIndex(Localizer.Translate(StringDecoder.GetString(1410065984), null), _owner.RackIndex, Localizer.Translate(StringDecoder.GetString(1410065979), null), 0, true);
+			return LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410065984), null), _owner.RackIndex, Localizer.Translate(StringDecoder.GetString(1410065979), null), 0, true);
 		}
 
 		public void SetKeyName(string name)
 		{
 			// The parsed result is assigned through RackIndex, so the int coercion and editor
 			// notification both apply.
-			_owner.RackIndex = LabelFormatter.ParseIndex(name, Localizer.Translate(StringDecoder.GetString(1410065979), null), 0);
+			_owner.RackIndex = LabelFormatter.Parse(name, Localizer.Translate(StringDecoder.GetString(1410065979), null), 0);
 		}
 
 		public IEnumerable<(string, string)> GetEntries()
@@ -166,7 +166,7 @@ internal sealed partial class SlotSelection : ParameterHostBase, IValueLookup
 			// the plain form the value.
 			for (int i=1; i<16; i++)
 			{
-				yield return (LabelFormatter.FormatIndex(Localizer.Translate(StringDecoder.GetString(1410065984), null), i, 0, true), LabelFormatter.FormatIndex(Localizer.Translate(StringDecoder.GetString(1410065984), null), i, 0, false));
+				yield return (LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410065984), null), i, 0, true), LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410065984), null), i, 0, false));
 			}
 		}
 	}
@@ -183,13 +183,13 @@ internal sealed partial class SlotSelection : ParameterHostBase, IValueLookup
 
 		public string GetKeyName()
 		{
-			return LabelFormatter.FormatIndex(Localizer.Translate(StringDecoder.GetString(1410070278), null), _owner.PluginIndex, 1, true);
+			return LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410070278), null), _owner.PluginIndex, 1, true);
 		}
 
 		public void SetKeyName(string name)
 		{
 			// Plugin names parse with base 1, matching how GetKeyName formats them.
-			_owner.PluginIndex = LabelFormatter.ParseIndex(name, 1);
+			_owner.PluginIndex = LabelFormatter.Parse(name, 1);
 		}
 
 		public IEnumerable<(string, string)> GetEntries()
@@ -214,7 +214,7 @@ internal sealed partial class SlotSelection : ParameterHostBase, IValueLookup
 			// Numbered plugin entries start at 0, giving 16 entries formatted with base 1.
 			for (int i=0; i<16; i++)
 			{
-				yield return (LabelFormatter.FormatIndex(Localizer.Translate(StringDecoder.GetString(1410070278), null), i, 1, true), LabelFormatter.FormatIndex(Localizer.Translate(StringDecoder.GetString(1410070278), null), i, 1, false));
+				yield return (LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410070278), null), i, 1, true), LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410070278), null), i, 1, false));
 			}
 		}
 	}
