@@ -1,3 +1,5 @@
+global using BindingPointKind = Cantabile.Bindings.BindingPointKind;
+
 public enum ParameterValueType : int
 {
     /// <summary>
