@@ -76,7 +76,7 @@ public sealed class MidiRouteDialog : Dialog
                     ContentView = new LinearLayout(Orientation.Vertical)
                     {
                         Spacing = 5,
-                        Height = Size.Content,
+                        Height = AutoSize.WrapContent,
                         InitSubViews = new View[]
                         {
                             new Label(Localizer.Translate("From Controller:", null)),
@@ -98,14 +98,14 @@ public sealed class MidiRouteDialog : Dialog
                     ContentView = new LinearLayout(Orientation.Vertical)
                     {
                         Spacing = 5,
-                        Height = Size.Content,
+                        Height = AutoSize.WrapContent,
                         InitSubViews = new View[]
                         {
                             new GridLayout()
                             {
                                     Gone = !AppEnvironment.IsFormatEnabled(FeatureFlag.DisplayMidiRoute),
-                                    LayoutDirection = GridLayoutDirection.ColumnMajor,
-                                    Rows = GridMetrics.Repeat(2, LinearLayout.Size.Content),
+                                    LayoutDirection = GridLayoutDirection.DownThenAcross,
+                                    Rows = GridMetrics.Repeat(2, AutoSize.WrapContent),
                                     ColumnSpacing = 10,
                                     RowSpacing = 5,
                                 InitSubViews = new View[]
@@ -142,7 +142,7 @@ public sealed class MidiRouteDialog : Dialog
                             new GridLayout()
                             {
                                 Gone = !AppEnvironment.IsFormatEnabled(FeatureFlag.DisplayMidiRoute),
-                                Columns=GridMetrics.Repeat(2, LinearLayout.Size.Content),
+                                Columns=GridMetrics.Repeat(2, AutoSize.WrapContent),
                                 ColumnSpacing = 10,
                                 RowSpacing = 5,
                                 InitSubViews = new View[]
@@ -158,7 +158,7 @@ public sealed class MidiRouteDialog : Dialog
                                     new Label(Localizer.Translate("Replace Bank-MSB/LSB:", null))
                                     {
                                         GravityOverride = Gravity.Left|Gravity.Middle,
-                                        Width = Size.Content,
+                                        Width = AutoSize.WrapContent,
                                     },
 
 
@@ -184,14 +184,14 @@ public sealed class MidiRouteDialog : Dialog
                     ContentView = new LinearLayout(Orientation.Horizontal)
                     {
                         Spacing = 5,
-                        Height = Size.Content,
+                        Height = AutoSize.WrapContent,
                         InitSubViews = new View[]
                         {
                             new LinearLayout(Orientation.Vertical)
                             {
                                 Spacing=5,
-                                Height = Size.Content,
-                                Width = Size.Content,
+                                Height = AutoSize.WrapContent,
+                                Width = AutoSize.WrapContent,
                                 InitSubViews = new View[]
                                 {
                                     new GridLayout()
@@ -221,7 +221,7 @@ public sealed class MidiRouteDialog : Dialog
                                     new LinearLayout(Orientation.Horizontal)
                                     {
                                         Spacing = 10,
-                                        Height = Size.Content,
+                                        Height = AutoSize.WrapContent,
                                         IsRadioGroup = true,
                                         InitSubViews = new View[]
                                         {
@@ -260,10 +260,10 @@ public sealed class MidiRouteDialog : Dialog
                     Tag = "Lock Key/Tab Fields",
                     ContentView = new GridLayout
                     {
-                        Columns = GridMetrics.Repeat(2, LinearLayout.Size.Content),
+                        Columns = GridMetrics.Repeat(2, AutoSize.WrapContent),
                         ColumnSpacing = 5,
                         RowSpacing = 5,
-                        Height = Size.Content,
+                        Height = AutoSize.WrapContent,
                         InitSubViews = new View[]
                         {
                             _lockKeyTabFields = new CheckBox(Localizer.Translate("Lock fields to width of %", null))
@@ -290,7 +290,7 @@ public sealed class MidiRouteDialog : Dialog
                     ContentView = new LinearLayout(Orientation.Horizontal)
                     {
                         Spacing = 10,
-                        Height = Size.Content,
+                        Height = AutoSize.WrapContent,
                         InitSubViews = new View[]
                         {
                             _limitsEnabled = new CheckBox(Localizer.Translate("Limits Enabled", null))
@@ -346,7 +346,7 @@ public sealed class MidiRouteDialog : Dialog
                 {
                     MarginTop = 8,
                     Width = -1,
-                    Height=Size.Content,
+                    Height=AutoSize.WrapContent,
                     Gravity= Gravity.Left|Gravity.Middle,
                     Spacing=5,
 
@@ -463,10 +463,10 @@ public sealed class MidiRouteDialog : Dialog
         // Unsubscribe
         if (_route != null)
         {
-            _route.ChangeTracker.Unsubscribe(OnPathChanged);
-            _route.NameChanged.Unsubscribe(UpdateTitle);
-            _route.GetPrimaryImage().Unsubscribe(UpdateTitle);
-            _route.GetSecondaryImage().Unsubscribe(OnRouteRemoved);
+            _route.ChangeTracker.RemoveAction(OnPathChanged);
+            _route.Changed.RemoveAction(UpdateTitle);
+            _route.GetPrimaryImage().RemoveAction(UpdateTitle);
+            _route.GetSecondaryImage().RemoveAction(OnRouteRemoved);
             // SaveStateEntries is the call that stops note learning. It mirrors LoadStateEntries
             // in OnClickKeyTab.
             _route.SaveStateEntries(OnStateChanged);
@@ -484,10 +484,10 @@ public sealed class MidiRouteDialog : Dialog
             UpdateTitle();
 
             // Update on property change
-            _route.ChangeTracker.Subscribe(OnPathChanged, 0);
-            _route.NameChanged.Subscribe(UpdateTitle, 0);
-            _route.GetPrimaryImage().Subscribe(UpdateTitle, 0);
-            _route.GetSecondaryImage().Subscribe(OnRouteRemoved, 0);
+            _route.ChangeTracker.AddAction(OnPathChanged, 0);
+            _route.Changed.AddAction(UpdateTitle, 0);
+            _route.GetPrimaryImage().AddAction(UpdateTitle, 0);
+            _route.GetSecondaryImage().AddAction(OnRouteRemoved, 0);
 
             // Pick up played notes while key learning is on
             if (_keyTab.Checked)
@@ -570,10 +570,10 @@ public sealed class MidiRouteDialog : Dialog
         _filterMidiControlChanges.Checked = _route.IsKeyRangeVisible();
         _replaceMidiPatchChanges.SelectedItem = _route.GetKeyRangeColor();
         _replaceBankSelect.Text = _route.GetKeyRangeText();
-        _editInputMin.WriteValue(_route.VelocityCurve.InputMin);
-        _editInputMax.WriteValue(_route.VelocityCurve.InputMax);
-        _editOutputMin.WriteValue(_route.VelocityCurve.OutputMin);
-        _editOutputMax.WriteValue(_route.VelocityCurve.OutputMax);
+        _editInputMin.WriteValue((int)_route.VelocityCurve.InputMin);
+        _editInputMax.WriteValue((int)_route.VelocityCurve.InputMax);
+        _editOutputMin.WriteValue((int)_route.VelocityCurve.OutputMin);
+        _editOutputMax.WriteValue((int)_route.VelocityCurve.OutputMax);
         // Maps CurveAmount from -1..1 onto the slider's 0..1. For example, -1 becomes 0, 0 becomes
         // 0.5 and 1 becomes 1.
         _sliderCurveAmount.Value = (float)(_route.VelocityCurve.CurveAmount+1)/2.0f;
@@ -610,7 +610,7 @@ public sealed class MidiRouteDialog : Dialog
     void UpdateTitle()
     {
         // Called only while a route is bound, since it reads _route directly.
-        Title = string.Format(Localizer.Translate("MIDI Route - {0}", null), _route.GetDisplayName());
+        Title = string.Format(Localizer.Translate("MIDI Route - {0}", null), _route.GetName());
     }
 
     /// <summary>
@@ -784,7 +784,7 @@ public sealed class MidiRouteDialog : Dialog
         if (_route==null || _route.VelocityCurve==null)
             return 0;
 
-        return (float)_route.VelocityCurve.CalcCurve(x);
+        return (float)_route.VelocityCurve.ApplyCurve(x);
     }
 
     /// <summary>
