@@ -279,16 +279,16 @@ public sealed class MidiFilterDialog : Dialog
 
         if (_source != null)
         {
-            _source.GetSecondaryImage().Unsubscribe(OnSourceRemoved);
-            _source.GetPrimaryImage().Unsubscribe(UpdateTitle);
+            _source.GetSecondaryImage().RemoveAction(OnSourceRemoved);
+            _source.GetPrimaryImage().RemoveAction(UpdateTitle);
         }
 
         _source = source;
 
         if (source != null)
         {
-            _source.GetSecondaryImage().Subscribe(OnSourceRemoved, 0);
-            _source.GetPrimaryImage().Subscribe(UpdateTitle, 0);
+            _source.GetSecondaryImage().AddAction(OnSourceRemoved, 0);
+            _source.GetPrimaryImage().AddAction(UpdateTitle, 0);
             SetFilter(source.GetMidiFilter());
             UpdateTitle();
             return;
@@ -311,8 +311,8 @@ public sealed class MidiFilterDialog : Dialog
         if (item != null)
         {
             if (!item.Enabled)
-                return Localizer.Translate(StringDecoder.GetString(1409961474), null) + item.GetDisplayName();
-            return item.GetDisplayName();
+                return Localizer.Translate(StringDecoder.GetString(1409961474), null) + item.UIText();
+            return item.UIText();
         }
         return Localizer.Translate(StringDecoder.GetString(1409961488), null);
     }
@@ -448,7 +448,7 @@ public sealed class MidiFilterDialog : Dialog
 
         _selectedItem = item;
         _filter.SetActiveItem(item);
-        _editorGroup.Title = FilterItemBase.GetTypeDisplayName(item.GetItemType()).Replace(StringDecoder.GetString(1410059529), string.Empty);
+        _editorGroup.Title = FilterItemBase.GetDisplayName(item.GetItemType()).Replace(StringDecoder.GetString(1410059529), string.Empty);
 
         if (!_editors.TryGetValue(item, out var editor))
         {
@@ -477,9 +477,9 @@ public sealed class MidiFilterDialog : Dialog
                 MarginTop = 5,
                 MarginBottom = 10,
                 PlaceholderText = Localizer.Translate(StringDecoder.GetString(1410057224), null),
-                Text = filterItem.GetDescription(),
+                Text = filterItem.GetUserNotes(),
             };
-            descriptionBox.TextChanged = () => filterItem.SetDescription(descriptionBox.Text);
+            descriptionBox.TextChanged = () => filterItem.SetUserNotes(descriptionBox.Text);
             layout.SubViews.Add(descriptionBox);
 
             editor.view = layout;
@@ -833,9 +833,9 @@ public sealed class MidiFilterDialog : Dialog
     {
         // The item class is looked up from the menu entry's type and created with its
         // parameterless constructor, then appended at the end.
-        var item = (FilterItemBase)Activator.CreateInstance(FilterItemBase.GetItemClass(((FilterTypeMenuItem)menuItem).FilterType()));
+        var item = (FilterItemBase)Activator.CreateInstance(FilterItemBase.GetFilterType(((FilterTypeMenuItem)menuItem).FilterType()));
         _undo.BeginGroup(string.Format(Localizer.Translate(StringDecoder.GetString(1409958016), null),
-            FilterItemBase.GetTypeDisplayName(item.GetItemType()).Replace(StringDecoder.GetString(1410059529), string.Empty)));
+            FilterItemBase.GetDisplayName(item.GetItemType()).Replace(StringDecoder.GetString(1410059529), string.Empty)));
         _undo.Execute(new InsertItemsCommand(Enumerable.Repeat(item, 1), _filter.GetItems().Count));
         _undo.EndGroup();
     }
@@ -920,9 +920,9 @@ public sealed class MidiFilterDialog : Dialog
     /// <summary>
     /// Parameter automation can only be added when the filter has an automation target.
     /// </summary>
-    private void OnAddMenuOpening(Menu menu)
+    private void OnAddMenuOpening(MenuItem item)
     {
-        menu.Items.OfType<FilterTypeMenuItem>()
+        ((Menu)item).Items.OfType<FilterTypeMenuItem>()
             .First(m => m.FilterType() == MidiFilterItemType.ParameterAutomation)
             .Enabled = _filter.GetAutomationTarget() != null;
     }
@@ -1075,7 +1075,7 @@ public sealed class MidiFilterDialog : Dialog
     {
         private MidiFilterItemType _filterType;
 
-        public FilterTypeMenuItem(MidiFilterItemType filterType) : base(FilterItemBase.GetTypeDisplayName(filterType), (string)null)
+        public FilterTypeMenuItem(MidiFilterItemType filterType) : base(FilterItemBase.GetDisplayName(filterType), (string)null)
         {
             _filterType = filterType;
         }

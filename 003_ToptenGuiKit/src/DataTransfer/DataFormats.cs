@@ -18,7 +18,7 @@ namespace Topten.GuiKit.DataTransfer
         public const string Text = "text";
 
         /// <summary>
-        /// A list of file names (an array of strings)
+        /// A list of file names (a FileList)
         /// </summary>
         public const string FileList = "filelist";
 
@@ -85,7 +85,7 @@ namespace Topten.GuiKit.DataTransfer
                 int end = text.IndexOf("\0\0");
                 if (end >= 0)
                     text = text.Substring(0, end);
-                return text.Split('\0', StringSplitOptions.RemoveEmptyEntries);
+                return new FileList(text.Split('\0', StringSplitOptions.RemoveEmptyEntries));
             }
 
             public byte[] Format(object data, string format)
