@@ -44,9 +44,9 @@ public sealed class InputParametersPanel : PagedDialog.DialogPage, RoutingListPa
         base.Apply();
     }
 
-    public bool CanAdd => !(_rack is BoundedList);
+    public bool CanAdd() => !(_rack is BoundedList);
 
-    public bool CanAddBlank => !(_rack is MetronomePlugin);
+    public bool CanAddBlank() => !(_rack is MetronomePlugin);
 
     public bool SupportsDefault(bool isInput)
     {
@@ -54,13 +54,13 @@ public sealed class InputParametersPanel : PagedDialog.DialogPage, RoutingListPa
         return false;
     }
 
-    public bool AllowsEditing => true;
+    public bool ShowAliases() => true;
 
-    public bool SupportsMultiValue => false;
+    public bool SupportsMultiValue() => false;
 
-    public bool AllowsMerging => false;
+    public bool ShowEnabled() => false;
 
-    public bool SupportsLoopback => true;
+    public bool SupportsLoopback() => true;
 
     public IEnumerable<IAliasedChannel> GetAllItems()
     {
@@ -74,7 +74,12 @@ public sealed class InputParametersPanel : PagedDialog.DialogPage, RoutingListPa
         return new ChannelStrip() { IsInput = isInput };
     }
 
-    public string ClipboardFormat => StringDecoder.GetString(1409995733);
+    // Without multiple values there are no pads to map to, so the list offers no pad menu.
+    public IEnumerable<string> GetPadNames(bool isOutput) => Enumerable.Empty<string>();
 
-    public Type ItemType => typeof(ChannelStrip);
+    public string GetAliasLabel(bool isOutput, string alias) => alias;
+
+    public string ClipboardFormat() => StringDecoder.GetString(1409995733);
+
+    public Type GetItemType() => typeof(ChannelStrip);
 }

@@ -46,22 +46,22 @@ public sealed class ItemSelectionDialog4 : PagedDialog.DialogPage, RoutingListPa
 		base.Apply();
 	}
 
-	public bool CanAdd => false;
+	public bool CanAdd() => false;
 
-	public bool CanAddBlank => true;
+	public bool CanAddBlank() => true;
 
 	public bool SupportsDefault(bool value)
 	{
 		return false;
 	}
 
-	public bool CanReorder => false;
+	public bool ShowAliases() => false;
 
-	public bool SupportsMultiValue => false;
+	public bool SupportsMultiValue() => false;
 
-	public bool CanRename => false;
+	public bool ShowEnabled() => false;
 
-	public bool SupportsLoopback => false;
+	public bool SupportsLoopback() => false;
 
 	public IEnumerable<IAliasedChannel> GetAllItems()
 	{
@@ -74,7 +74,12 @@ public sealed class ItemSelectionDialog4 : PagedDialog.DialogPage, RoutingListPa
 		return new MidiPortSettings2();
 	}
 
-	public string ClipboardFormat => StringDecoder.GetString(1410019339);
+	// Without multiple values there are no pads to map to, so the list offers no pad menu.
+	public IEnumerable<string> GetPadNames(bool isOutput) => Enumerable.Empty<string>();
 
-	public Type ItemType => typeof(MidiPortSettings2);
+	public string GetAliasLabel(bool isOutput, string alias) => alias;
+
+	public string ClipboardFormat() => StringDecoder.GetString(1410019339);
+
+	public Type GetItemType() => typeof(MidiPortSettings2);
 }

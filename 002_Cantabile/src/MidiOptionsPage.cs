@@ -19,22 +19,22 @@ internal sealed class MidiOptionsPage : OptionsPage, RoutingListPanel.IRoutingHo
     {
     }
 
-    public bool CanAdd => true;
+    public bool CanAdd() => true;
 
-    public bool CanAddBlank => true;
+    public bool CanAddBlank() => true;
 
     public bool SupportsDefault(bool value)
     {
         return value;
     }
 
-    public bool CanRemove => true;
+    public bool ShowAliases() => true;
 
-    public bool SupportsMultiValue => true;
+    public bool SupportsMultiValue() => true;
 
-    public bool CanEdit => true;
+    public bool ShowEnabled() => true;
 
-    public bool SupportsLoopback => true;
+    public bool SupportsLoopback() => true;
 
     public IEnumerable<IAliasedChannel> GetAllItems()
     {
@@ -53,9 +53,9 @@ internal sealed class MidiOptionsPage : OptionsPage, RoutingListPanel.IRoutingHo
         return new ChannelRouter();
     }
 
-    public string ClipboardFormat => StringDecoder.GetString(1409941603);
+    public string ClipboardFormat() => StringDecoder.GetString(1409941603);
 
-    public Type ItemType => typeof(MidiDeviceBase);
+    public Type GetItemType() => typeof(MidiDeviceBase);
 
     public override void OnDidLoad()
     {
