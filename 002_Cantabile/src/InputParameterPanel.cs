@@ -52,26 +52,26 @@ public sealed class InputParameterPanel : PagedDialog.DialogPage, PresetPanel.IP
         base.Apply();
     }
 
-    public bool IsNameEditable => _parent is not BoundedList;
+    public bool IsNameEditable() => _parent is not BoundedList;
 
-    public bool IsValueEditable => _parent is not MetronomePlugin;
+    public bool IsValueEditable() => _parent is not MetronomePlugin;
 
-    public bool IsModulationEnabled => false;
+    public bool IsModulationEnabled() => false;
 
     public bool IsDefaultAllowed(bool isInput)
     {
         return false;
     }
 
-    public bool SupportsDependenciesInSaveAs => true;
+    public bool HasExtraOption() => true;
 
-    public bool SupportsExport => false;
+    public bool HasSecondaryOption() => false;
 
-    public bool AllowsEditing => false;
+    public bool AllowsEditing() => false;
 
-    public bool ShowsHints => true;
+    public bool ShowsHints() => true;
 
-    public bool AllowsCopy => false;
+    public bool AllowsCopy() => false;
 
     public IEnumerable<INodeTree> GetPresets()
     {
@@ -93,12 +93,12 @@ public sealed class InputParameterPanel : PagedDialog.DialogPage, PresetPanel.IP
         yield break;
     }
 
-    public bool SupportsInputsAndOutputs => true;
-    public bool HasChannelSupport => false;
+    public bool TracksChannelChanges() => true;
+    public bool HasChannelSupport() => false;
 
-    public string GetClipboardFormat => StringDecoder.GetString(1409994775);
+    public string GetClipboardFormat() => StringDecoder.GetString(1409994775);
 
-    public Type RuntimeObjectType => typeof(ChannelRouting2);
+    public Type GetPresetType() => typeof(ChannelRouting2);
 
-    public Type GetModulationType => typeof(NamedItem3);
+    public Type GetModulationType() => typeof(NamedItem3);
 }

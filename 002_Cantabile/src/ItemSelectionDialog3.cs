@@ -60,12 +60,12 @@ public sealed class ItemSelectionDialog3 : PagedDialog.DialogPage, PresetPanel.I
         return false;
     }
 
-    public bool AllowsImport()
+    public bool HasExtraOption()
     {
         return false;
     }
 
-    public bool AllowsExport()
+    public bool HasSecondaryOption()
     {
         return false;
     }
@@ -111,7 +111,7 @@ public sealed class ItemSelectionDialog3 : PagedDialog.DialogPage, PresetPanel.I
         yield break;
     }
 
-    public bool AllowsDelete()
+    public bool TracksChannelChanges()
     {
         return true;
     }
