@@ -20,8 +20,8 @@ sealed class ListOptionsPage : OptionsPage, PresetPanel.IPresetHost
     /// Only single items may be defaults, never all at once.
     /// </summary>
     public bool IsDefaultAllowed(bool all) => !all;
-    public bool AllowsAdding() => true;
-    public bool AllowsRemoving() => true;
+    public bool HasExtraOption() => true;
+    public bool HasSecondaryOption() => true;
     public bool AllowsEditing() => false;
     public bool ShowsHints() => true;
     public bool AllowsCopy() => true;
@@ -31,8 +31,8 @@ sealed class ListOptionsPage : OptionsPage, PresetPanel.IPresetHost
     /// </summary>
     public IEnumerable<INodeTree> GetPresets()
     {
-        var tracks = AppHost.aeuq().ybc().Select<PlaybackTrackBuilder, AudioPort>(x => Json.Clone(x));
-        var outputs = AppHost.aeuq().ybe().Select<AudioOutputPort, AudioPort>(x => Json.Clone(x));
+        var tracks = AppHost.GetInstance().GetAudioInputPorts().Select<PlaybackTrackBuilder, AudioPort>(x => Json.Clone(x));
+        var outputs = AppHost.GetInstance().GetAudioOutputPorts().Select<AudioOutputPort, AudioPort>(x => Json.Clone(x));
         return tracks.Concat(outputs);
     }
 
@@ -53,17 +53,17 @@ sealed class ListOptionsPage : OptionsPage, PresetPanel.IPresetHost
         if (device == null)
             yield break;
 
-        var channels = includeHidden ? device.vjl() : device.vjm();
+        var channels = includeHidden ? device.GetInputChannels() : device.GetOutputChannels();
         for (int i = 0; i < channels.Length; i++)
         {
-            yield return new StringPair(string.Format(StringDecoder.GetString(1410066233), i), channels[i].vlb());
+            yield return new StringPair(string.Format(StringDecoder.GetString(1410066233), i), channels[i].GetName());
         }
     }
 
-    public bool AllowsReordering() => false;
+    public bool TracksChannelChanges() => false;
     public bool HasChannelSupport() => true;
     public string GetClipboardFormat() => StringDecoder.GetString(1409948718);
-    public Type GetItemType() => typeof(AudioPort);
+    public Type GetPresetType() => typeof(AudioPort);
     public Type GetModulationType() => typeof(AssignmentGroup);
 
     public override void OnDidLoad()
@@ -157,15 +157,15 @@ sealed class ListOptionsPage : OptionsPage, PresetPanel.IPresetHost
 
     /// <summary>
     /// Replaces both live lists wholesale with the panel's items, split by type, then calls the
-    /// host's aexj.
+    /// host's SavePersistedState.
     /// </summary>
     public override void ApplyChanges()
     {
         var items = _presetPanel.EnumeratePresets();
-        AppHost.aeuq().ybc().Clear();
-        AppHost.aeuq().ybc().AddRange(items.OfType<PlaybackTrackBuilder>());
-        AppHost.aeuq().ybe().Clear();
-        AppHost.aeuq().ybe().AddRange(items.OfType<AudioOutputPort>());
-        AppHost.aeuq().aexj();
+        AppHost.GetInstance().GetAudioInputPorts().Clear();
+        AppHost.GetInstance().GetAudioInputPorts().AddRange(items.OfType<PlaybackTrackBuilder>());
+        AppHost.GetInstance().GetAudioOutputPorts().Clear();
+        AppHost.GetInstance().GetAudioOutputPorts().AddRange(items.OfType<AudioOutputPort>());
+        AppHost.GetInstance().SavePersistedState();
     }
 }

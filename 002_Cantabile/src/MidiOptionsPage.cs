@@ -40,8 +40,8 @@ internal sealed class MidiOptionsPage : OptionsPage, RoutingListPanel.IRoutingHo
     {
         // Items are cloned so edits in the list do not touch live settings until ApplyChanges
         // succeeds or at all if cancelled.
-        return AppHost.GetInstance().GetMidiRoutes().Select<MidiRoute, IAliasedChannel>(x => Json.Clone(x))
-            .Concat(AppHost.GetInstance().GetChannelRouters().Select<ChannelRouter, IAliasedChannel>(x => Json.Clone(x)));
+        return AppHost.GetInstance().GetMidiInputPorts().Select<MidiRoute, IAliasedChannel>(x => Json.Clone(x))
+            .Concat(AppHost.GetInstance().GetMidiOutputPorts().Select<ChannelRouter, IAliasedChannel>(x => Json.Clone(x)));
     }
 
     public IAliasedChannel CreateItem(bool midi)
@@ -92,7 +92,7 @@ internal sealed class MidiOptionsPage : OptionsPage, RoutingListPanel.IRoutingHo
 
         // Recorded on layout so the confirmation prompt in ApplyChanges only appears when a
         // matching device is newly added.
-        _hadMatchingDevice = AppHost.GetInstance().GetChannelRouters().Any(x => x.GetMidiDevices().Any(y => IsMatchingDevice(y)));
+        _hadMatchingDevice = AppHost.GetInstance().GetMidiOutputPorts().Any(x => x.GetMidiDevices().Any(y => IsMatchingDevice(y)));
         return layout;
     }
 
@@ -157,11 +157,11 @@ internal sealed class MidiOptionsPage : OptionsPage, RoutingListPanel.IRoutingHo
 
         var app = AppHost.GetInstance();
         // Live lists are cleared and refilled only after validation and the prompt have passed.
-        app.GetMidiRoutes().Clear();
-        app.GetMidiRoutes().AddRange(_list.GetItems().OfType<MidiRoute>());
-        app.GetChannelRouters().Clear();
-        app.GetChannelRouters().AddRange(_list.GetItems().OfType<ChannelRouter>());
-        AppHost.GetInstance().Save();
+        app.GetMidiInputPorts().Clear();
+        app.GetMidiInputPorts().AddRange(_list.GetItems().OfType<MidiRoute>());
+        app.GetMidiOutputPorts().Clear();
+        app.GetMidiOutputPorts().AddRange(_list.GetItems().OfType<ChannelRouter>());
+        AppHost.GetInstance().SavePersistedState();
     }
 
     private void OnEditSearchPaths()
