@@ -111,8 +111,8 @@ public sealed class InputFilterPage : ViewUpdater
         _noteKindEdit.SelectedItem = _view.NoteKind;
         // The base program editor is enabled only while banked program change is on, matching
         // OnCheckChanged.
-        _baseProgramInput.SetEnabled(_view.BankedProgramChange);
-        _baseProgramInput.SetValue(_view.BaseProgram);
+        _baseProgramInput.Enabled = _view.BankedProgramChange;
+        _baseProgramInput.WriteValue(_view.BaseProgram);
         _bankedPCEdit.Checked = _view.BankedProgramChange;
     }
 
@@ -127,7 +127,7 @@ public sealed class InputFilterPage : ViewUpdater
         _view.MinNote = Math.Min(_minNoteEdit.ParseValue(), _maxNoteEdit.ParseValue());
         _view.MaxNote = Math.Max(_minNoteEdit.ParseValue(), _maxNoteEdit.ParseValue());
         _view.NoteKind = _noteKindEdit.SelectedItem;
-        _view.BaseProgram = _baseProgramInput.GetValue();
+        _view.BaseProgram = _baseProgramInput.ReadValue();
         _view.BankedProgramChange = _bankedPCEdit.Checked;
     }
 
@@ -137,7 +137,7 @@ public sealed class InputFilterPage : ViewUpdater
     /// </summary>
     void OnCheckChanged()
     {
-        _baseProgramInput.SetEnabled(_bankedPCEdit.Checked);
+        _baseProgramInput.Enabled = _bankedPCEdit.Checked;
         SafeApply();
     }
 }

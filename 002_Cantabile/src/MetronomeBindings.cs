@@ -489,7 +489,7 @@ sealed class MetronomeBindings : ValueBinding
 		TempoDetector detector = AppHost.GetInstance().tempoDetector;
 		// The detector is given beat times in seconds; no tempo is set until a second tap gives it
 		// an interval.
-		detector.AddBeat(Clock.GetMilliseconds() / 1000.0);
+		detector.AddBeat(Clock.GetTickCount() / 1000.0);
 		if (detector.HasMultipleBeats())
 		{
 			GetMetronome().SetTempo(detector.GetRoundedTempo());

@@ -36,7 +36,7 @@ internal sealed class TriStateCheckButton : Button
             case filterState.Unset:
                 // Unset leaves StateChecked and StateIndeterminate as they were and only changes
                 // visibility, so a later return to a visible state must set both flags again.
-                Visibility = GetHideWhenUnset() ? Visibility.Hidden : Visibility.Visible;
+                Visibility = GetHideWhenUnset() ? Visibility.Invisible : Visibility.Visible;
                 break;
 
             case filterState.Unchecked:
