@@ -82,7 +82,7 @@ sealed class FileInfoPanel : LinearLayout, IVirtualListProvider
         {
             if (_file.Index2 == 0)
                 return StringDecoder.GetString(1410057326);
-            return string.Format(StringDecoder.GetString(1409929071), _file.Performance.GetPeak());
+            return string.Format(StringDecoder.GetString(1409929071), _file.Range.GetPeak());
         }));
         _items.Add(new FileInfoItem(Localizer.Translate(StringDecoder.GetString(1409979844), null), GetUsedMemoryText));
         _items.Add(new FileInfoItem(Localizer.Translate(StringDecoder.GetString(1409979887), null), GetPeakMemoryText));
@@ -197,7 +197,7 @@ sealed class FileInfoPanel : LinearLayout, IVirtualListProvider
     {
         if (_file.Index2 == 0)
             return StringDecoder.GetString(1410057326);
-        return string.Format(StringDecoder.GetString(1409929071), _file.Performance.GetAverage());
+        return string.Format(StringDecoder.GetString(1409929071), _file.Range.GetLoad());
     }
 
     string GetUsedMemoryText()

@@ -52,12 +52,12 @@ internal sealed class HostTimeInfo
             var timing = canvas.GetRect();
             return new HostTimeInfo()
             {
-                Valid = timing.ValidFlags != 0,
+                Valid = timing.Flags != 0,
                 Tempo = timing.Tempo,
                 Playing = timing.IsActive(),
-                Ppq = timing.PpqPosition,
+                Ppq = timing.Position,
                 SamplePosition = timing.SamplePosition,
-                TimeSigNumerator = timing.TimeSigNumerator,
+                TimeSigNumerator = timing.Index,
                 TimeSigDenominator = timing.Count,
             };
         }

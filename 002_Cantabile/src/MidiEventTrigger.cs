@@ -262,7 +262,7 @@ sealed class MidiEventTrigger : BindingPoint, IValueLookup, INameHolder, IString
     public override bool CanRead()
     {
         var kind = EventKind;
-        return kind == MidiCompositeEventKind.Controller || kind == MidiCompositeEventKind.Rpn || kind == MidiCompositeEventKind.Nrpn;
+        return kind == MidiCompositeEventKind.Controller || kind == MidiCompositeEventKind.RpnCoarse || kind == MidiCompositeEventKind.RpnFine || kind == MidiCompositeEventKind.NRpnCoarse || kind == MidiCompositeEventKind.NRpnFine;
     }
 
     /// <summary>

@@ -52,7 +52,7 @@ public sealed class MoveItemsMenu : Menu
         });
     }
 
-    protected override void OnContainedItemClicked(MenuItem item1)
+    protected internal override void OnContainedItemClicked(MenuItem item1)
     {
         // Only plugin entries carry a target; other items such as the separator fall through and
         // do nothing.

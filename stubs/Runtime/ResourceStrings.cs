@@ -1,4 +1,4 @@
-// Stand-in for the program's string resources (the classes Strings, R and Compatibility, made from
+// Stand-in for the program's string resources (the classes Strings, R, Compatibility and ResourceStrings, made from
 // resource files that are not in the source). The texts are not there and none is put in their
 // place: each resource gives a neutral placeholder made from its own name (the same name, the same
 // text), so that the code that uses them runs. Only the resources the code reads are here.
@@ -299,6 +299,14 @@ internal static class R
     public static string _keyRangeN2n3nc4 => ResourceString.Placeholder("R._keyRangeN2n3nc4");
     public static string _notesOnly => ResourceString.Placeholder("R._notesOnly");
     public static string _passthroughOriginalEvents => ResourceString.Placeholder("R._passthroughOriginalEvents");
+}
+
+internal static class ResourceStrings
+{
+    public static string AddClause => ResourceString.Placeholder("ResourceStrings.AddClause");
+    public static string Cancel => ResourceString.Placeholder("ResourceStrings.Cancel");
+    public static string NewParameter => ResourceString.Placeholder("ResourceStrings.NewParameter");
+    public static string ProgressDialogDefaultText => ResourceString.Placeholder("ResourceStrings.ProgressDialogDefaultText");
 }
 
 internal static class Compatibility
