@@ -17,17 +17,17 @@ public sealed partial class LabelEditPage : PagedDialog.DialogPage
         m_host = host;
         SetName(CantabileEnUs.Rack_EditRack);
 
-        var lc = new LinearLayout(Orientation.vertical)
+        var lc = new LinearLayout(Orientation.Vertical)
         {
             Padding = new EdgeInsets(10),
             Spacing = 5,
             InitSubViews = [
                 new GridLayout
                 {
-                    Columns = GridMetrics.Repeat(2, Sizing.Auto),
+                    Columns = GridMetrics.Repeat(2, AutoSize.WrapContent),
                     ColumnSpacing = 5,
                     RowSpacing = 5,
-                    Height = Sizing.Auto,
+                    Height = AutoSize.WrapContent,
                     InitSubViews = [
                         // Name
                         new Label(CantabileEnUs.Rack_Config_Name),
@@ -42,7 +42,7 @@ public sealed partial class LabelEditPage : PagedDialog.DialogPage
                         (m_color = new ColorComboBox()
                         {
                             SelectedItem = m_host.Color,
-                            Width = Sizing.Fill,
+                            Width = AutoSize.FillParent,
                         }),
                     ],
                 },
@@ -105,6 +105,14 @@ public sealed partial class LabelEditPage : PagedDialog.DialogPage
             if (!Object.Equals(newValue, valueToBeAdjusted))
                 propertyChanged(newValue);
             return valueToBeAdjusted;
+        }
+
+        /// <summary>
+        /// Swaps the host's color with the stored one, so the stored one is the color to go back to.
+        /// </summary>
+        public override void Redo(RackDocument document)
+        {
+            Color = Set(m_host.Color, Color, SetColor);
         }
 
         /// <summary>
