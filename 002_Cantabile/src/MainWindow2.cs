@@ -541,7 +541,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
 
         // In main-window capture mode the on-screen keyboard sees the key before the quick
         // controller does.
-        if (IsKeyboardCaptureActive() && m_KeyboardCaptureMode == KeyboardCaptureMode.MainWindow && m_View.GetEditView().GetKeyboard().HandleKeyEvent(e, true))
+        if (IsKeyboardCaptureActive() && m_KeyboardCaptureMode == KeyboardCaptureMode.MainWindow && m_View.GetEditView().GetKeyboard().ProcessKey(e, true))
             return true;
 
         // Give Quick controller a chance to handle the event
@@ -551,7 +551,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             return true;
 
         // Let onscreenkeyboard check for playing notes
-        if (GetKeyboardPanel().GetKeyboard().ActiveFocusPresence != Presence.Absent && m_View.GetEditView().GetKeyboard().HandleKeyEvent(e, false))
+        if (GetKeyboardPanel().GetKeyboard().ActiveFocusPresence != Presence.Absent && m_View.GetEditView().GetKeyboard().ProcessKey(e, false))
             return true;
 
         return base.OnPreviewKeyEvent(e);
@@ -660,7 +660,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         if (!IsKeyboardCaptureActive())
             return false;
 
-        return m_View.GetEditView().GetKeyboard().HandleKeyEvent(e, true);
+        return m_View.GetEditView().GetKeyboard().ProcessKey(e, true);
     }
 
     [Json("quickController", KeepInstance = true)]
@@ -3328,7 +3328,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     [Command("control.countdown.restart")]
     void CommandCountdownRestart()
     {
-        AppHost.GetInstance().CountdownTimer.Reset();
+        AppHost.GetInstance().CountdownTimer.Stop();
         AppHost.GetInstance().CountdownTimer.Start();
     }
 
@@ -3341,7 +3341,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     [Command("control.countdown.stop")]
     void CommandCountdownStop()
     {
-        AppHost.GetInstance().CountdownTimer.Reset();
+        AppHost.GetInstance().CountdownTimer.Stop();
     }
 
     [Json("timelinePanel", KeepInstance = true)]
@@ -3860,22 +3860,22 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     [Json("onscreenKeyboardRangeMin")]
     public int OnscreenKeyboardRangeMin
     {
-        get { return GetKeyboardPanel().GetKeyboard().GetKeyRangeMin(); }
-        set { GetKeyboardPanel().GetKeyboard().SetKeyRangeMin(value); }
+        get { return GetKeyboardPanel().GetKeyboard().GetVisibleLow(); }
+        set { GetKeyboardPanel().GetKeyboard().SetVisibleLow(value); }
     }
 
     [Json("onscreenKeyboardRangeMax")]
     public int OnscreenKeyboardRangeMax
     {
-        get { return GetKeyboardPanel().GetKeyboard().GetKeyRangeMax(); }
-        set { GetKeyboardPanel().GetKeyboard().SetKeyRangeMax(value); }
+        get { return GetKeyboardPanel().GetKeyboard().GetVisibleHigh(); }
+        set { GetKeyboardPanel().GetKeyboard().SetVisibleHigh(value); }
     }
 
     [Json("onscreenKeyboardShowMidiNoteNumbers")]
     public bool OnscreenKeyboardShowMidiNoteNumbers
     {
-        get { return GetKeyboardPanel().GetKeyboard().GetShowNoteNumbers(); }
-        set { GetKeyboardPanel().GetKeyboard().SetShowNoteNumbers(value); }
+        get { return GetKeyboardPanel().GetKeyboard().GetShowNoteNames(); }
+        set { GetKeyboardPanel().GetKeyboard().SetShowNoteNames(value); }
     }
 
     [Command("edit.globalFind")]
