@@ -4490,7 +4490,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
                 ActiveTabId = StringDecoder.GetString(1409982483),
             }
         };
-        ts.ActivePanelId = StringDecoder.GetString(1409982945);
+        ts.ActivePanel = StringDecoder.GetString(1409982945);
         return ts;
     }
 

@@ -630,15 +630,15 @@ public sealed class MidiBinding
         while (types.Count > 1)
         {
             int count = types.Count;
-            if (types.Contains(typeof(ConditionalSwitchToValueAction)))
+            if (types.Contains(typeof(ValueConditionToValue)))
             {
                 if (Condition.IsActive())
                 {
                     types.Clear();
-                    types.Add(typeof(ConditionalSwitchToValueAction));
+                    types.Add(typeof(ValueConditionToValue));
                     break;
                 }
-                types.Remove(typeof(ConditionalSwitchToValueAction));
+                types.Remove(typeof(ValueConditionToValue));
             }
             else
             {
@@ -756,7 +756,7 @@ public sealed class MidiBinding
             return;
         }
 
-        if (mapperType == typeof(ConditionalSwitchToValueAction))
+        if (mapperType == typeof(ValueConditionToValue))
         {
             AddMapperParam(StringDecoder.GetString(1410068770), Condition);
             AddMapperParam(StringDecoder.GetString(1410072171), TargetRangeMin);
