@@ -12,6 +12,10 @@ internal sealed class ListMenu<T0> : Menu where T0 : class, INamedItem
     private int _itemCount;
     private string _emptyText;
     public bool PreferText;
+    /// <summary>
+    /// Lists the items by name instead of in the order they are enumerated.
+    /// </summary>
+    public bool Sorted;
     public Action<T0> ItemSelected;
     public Func<object> ArgumentProvider;
 
@@ -37,6 +41,10 @@ internal sealed class ListMenu<T0> : Menu where T0 : class, INamedItem
 
         this._itemCount = 0;
         List<T0> list = GenericPickerDialog<T0>.Enumerate(argument).ToList<T0>();
+        if (this.Sorted)
+        {
+            list = list.OrderBy(x => x.GetName()).ToList();
+        }
 
         if (list.Count == 0)
         {
