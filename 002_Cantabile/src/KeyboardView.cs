@@ -65,7 +65,7 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
         // move this view's octave range.
         if (_Song != null)
         {
-            _Song.GetKeyboardState().RemoveHandler(OnConfigFieldChanged);
+            _Song.GetKeyboardState().RemoveChangedHandler(OnConfigFieldChanged);
         }
 
 
@@ -73,7 +73,7 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
 
         if (_Song != null)
         {
-            _Song.GetKeyboardState().AddHandler(OnConfigFieldChanged);
+            _Song.GetKeyboardState().AddChangedHandler(OnConfigFieldChanged);
             // Sync once on attach, since the handler only fires on later changes.
             OnConfigFieldChanged();
         }
@@ -409,8 +409,8 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
     {
         public ControlBar()
         {
-            Width = LayoutLength.Fill;
-            Height = LayoutLength.Fill;
+            Width = AutoSize.FillParent;
+            Height = AutoSize.FillParent;
 
 
             _Keyboard = new PianoRollView();
@@ -426,8 +426,8 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
                     _BankButton = new Button(string.Empty)
                     {
                         ThemeClass = nameof(_BankButton),
-                        Width = LayoutLength.Wrap,
-                        Height = LayoutLength.Fill,
+                        Width = AutoSize.WrapContent,
+                        Height = AutoSize.FillParent,
                         MeasurementText = "99",
                         Padding = new EdgeInsets(1, 1 ,1, 0),
                         TrackPopup = TrackBankMenu,
@@ -440,7 +440,7 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
                     {
                         ThemeClass = nameof(_HideButton),
                         Width = 20,
-                        Height = LayoutLength.Fill,
+                        Height = AutoSize.FillParent,
                         Click = () => { MainWindow2.Instance.SetKeyboardCaptureState(!MainWindow2.Instance.IsKeyboardCaptureActive()); },
                         TooltipInfo = new ValueTooltipInfo(Localizer.Translate("ShowHideKeyboard", null), Localizer.Translate("ShowHideKeyboardHint", null))
                     },
