@@ -418,7 +418,7 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
 
             _Container = new LinearLayout()
             {
-                RenderMode = RenderMode.FlattenVectors,
+                RenderMode = RenderMode.Rasterized,
                 ThemeClass = nameof(_Container),
                 Padding = new EdgeInsets(5, 0, 0, 0),
                 InitSubViews = new View[]

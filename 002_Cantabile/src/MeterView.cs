@@ -14,7 +14,7 @@ sealed class MeterView : View
     public MeterView()
     {
 	ThemeClass = "Cantabile.VuMeter2";
-	RenderMode = RenderMode.DontResample;
+	RenderMode = RenderMode.Direct;
 	WantsAnimationTimer = true;
 	Height = -2;
     instances.Add(this);

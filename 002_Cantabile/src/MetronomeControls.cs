@@ -81,7 +81,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
                 Spacing = 10,
                 Width = -2,
                 Height = -1,
-                RenderMode = RenderMode.CacheRealtime,
+                RenderMode = RenderMode.Rasterized,
                 InitSubViews = new View[]
                 {
                     _timeSignatureButton = new PresetTextField(StringDecoder.GetString(1410057326))
