@@ -389,7 +389,7 @@ static class MainWindow
                         new ListMenu<ISearchable>(Label(1409999121), Label(1409974978), null)
                         {
                             ArgumentProvider = () => MainWindow2.Instance.GetSelection(),
-                            ItemSelected = item => ApplicationView.Reveal(item),
+                            ItemSelected = item => ApplicationView.ShowForSource(item),
                             KeepEvenIfEmpty = true,
                         },
                         new MenuSeparator(),

@@ -172,7 +172,7 @@ sealed class MediaPlayerCommands : MenuCommandDispatcher
                     },
                     new MenuItem(Localizer.Translate(StringDecoder.GetString(1410002563), null), null)
                     {
-                        Clicked = m => ApplicationView.Reveal(item as ISearchable),
+                        Clicked = m => ApplicationView.ShowForSource(item as ISearchable),
                     },
                 },
             };
@@ -237,7 +237,7 @@ sealed class MediaPlayerCommands : MenuCommandDispatcher
                 new MenuSeparator(),
                 new ListMenu<ISearchable>(Localizer.Translate(StringDecoder.GetString(1409962919), null), Localizer.Translate(StringDecoder.GetString(1409974978), null), _rack)
                 {
-                    ItemSelected = x => ApplicationView.Reveal(x),
+                    ItemSelected = x => ApplicationView.ShowForSource(x),
                     KeepEvenIfEmpty = true,
                     Sorted = true,
                 },
