@@ -238,11 +238,11 @@ sealed class CustomSourceItem : BindingPanelBase
     public CustomSourceItem(AudioMidiRack rack)
         : base(null, null)
     {
-        SetTarget(rack);
+        SetHost(rack);
     }
 
-    public override string Title() => StringDecoder.GetString(1410072476);
-    public override string FooterText() => Localizer.Translate(StringDecoder.GetString(1410065984), null); 
+    public override string Title => StringDecoder.GetString(1410072476);
+    public override string DisplayValue => Localizer.Translate(StringDecoder.GetString(1410065984), null); 
 }
 
 /// <summary>

@@ -184,7 +184,7 @@ public sealed class ItemEditorView : ThemedControl, IBooleanState, IProvideComma
 
     private Menu BuildMenu()
     {
-        return _menuProvider.BuildMenu(false, null);
+        return _menuProvider.CreateMenu(false, null);
     }
 
     private void OnGainChanged()

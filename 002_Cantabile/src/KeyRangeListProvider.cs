@@ -16,15 +16,15 @@ internal sealed class KeyRangeListProvider : HttpRouter
 
     public override void OnEnter()
     {
-        // Subscribed only while clients are attached; OnLeave must unsubscribe the same delegate.
+        // Subscribed only while clients are attached; OnClose must unsubscribe the same delegate.
         AppHost.GetInstance().Routes.Subscribe(OnRoutesChanged, 0);
         base.OnEnter();
     }
 
-    public override void OnLeave()
+    public override void OnClose()
     {
         AppHost.GetInstance().Routes.Unsubscribe(OnRoutesChanged);
-        base.OnLeave();
+        base.OnClose();
     }
 
     private void OnRoutesChanged(List<RouteConfig> routes)

@@ -10,18 +10,18 @@ internal sealed class LiveStateObserver : StateController
 
     public override void OnEnter()
     {
-        // Subscribe before attaching so a song change in between is not missed; OnLeave undoes
+        // Subscribe before attaching so a song change in between is not missed; OnClose undoes
         // both in reverse order.
         AppHost.GetInstance().SongEvents.AddHandler(OnSongChanged, 0);
         Attach(AppHost.GetInstance().GetCurrentRack(), true);
         base.OnEnter();
     }
 
-    public override void OnLeave()
+    public override void OnClose()
     {
         Attach(null, false);
         AppHost.GetInstance().SongEvents.RemoveHandler(OnSongChanged);
-        base.OnLeave();
+        base.OnClose();
     }
 
     private void OnSongChanged(Song song)
