@@ -157,7 +157,7 @@ class KnobControl : View, IPathChecker
             // Check if back click function requests priority for click
             if (GetTouchGuard()!=null && GetTouchGuard()())
             {
-                // Committing the touch stops it from becoming a drag while the guard handles the
+                // Cancelling the touch stops it from becoming a drag while the guard handles the
                 // click.
                 touch.Update(TouchState.Cancelled);
                 return;
