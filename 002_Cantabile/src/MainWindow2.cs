@@ -3853,8 +3853,8 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     [Json("customColorBackgroundOpacity")]
     float CustomColorBackgroundOpacity
     {
-        get { return ColorScheme.BackgroundOpacity; }
-        set { ColorScheme.BackgroundOpacity = value; }
+        get { return ColorScheme.fadeAlpha; }
+        set { ColorScheme.fadeAlpha = value; ColorScheme.RefreshColors(); }
     }
 
     [Json("onscreenKeyboardRangeMin")]

@@ -273,13 +273,13 @@ public sealed class MidiPanel : LinearLayout, IVirtualListProvider, IProvideComm
 
         private void Rebuild()
         {
-            if (Dev.Color == BasicColor.None)
+            if (Dev.Color == BasicColor.Default)
             {
                 Background = null;
             }
             else
             {
-                Background = ColorScheme.Color[(int)Dev.Color];
+                Background = ColorScheme.colors[(int)Dev.Color];
             }
         }
 
@@ -380,13 +380,13 @@ public sealed class MidiPanel : LinearLayout, IVirtualListProvider, IProvideComm
         {
             // The colour is read from the input when one exists, and otherwise from the output.
             var col = ((MidiDeviceBase)(Data.InputItem ?? Data.OutputItem)).Color;
-            if (col == BasicColor.None)
+            if (col == BasicColor.Default)
             {
                 Background = null;
             }
             else
             {
-                Background = ColorScheme.Color[(int)col];
+                Background = ColorScheme.colors[(int)col];
             }
         }
 
