@@ -80,7 +80,7 @@ internal sealed class MidiPortProvider : ILayoutTarget {
     this.keyPrefix = input ? StringDecoder.GetString(1409916390) : StringDecoder.GetString(1409916377);
   }
 
-  public IEnumerable<string> GetInputNames () {
+  public IEnumerable<string> GetSourceNames () {
     if (this.isInput)
       return this.session.GetMidiInputs().Where(i => i.Enabled).Select(i => i.GetName());
     // Output names are the enabled outputs, followed by enabled inputs that have loopback on, each
@@ -89,7 +89,7 @@ internal sealed class MidiPortProvider : ILayoutTarget {
     return AppHost.GetSession().IsLoopbackSupported() ? this.session.GetMidiOutputs().Where(i => i.Enabled).Select(i => i.GetName()).Concat(this.session.GetMidiInputs().Where(i => i.Enabled && i.EnableLoopback).Select(i => StringDecoder.GetString(1410069721) + i.GetName())) : this.session.GetMidiOutputs().Where(i => i.Enabled).Select(i => i.GetName());
   }
 
-  public IEnumerable<string> GetOutputNames () {
+  public IEnumerable<string> GetTargetNames () {
     if (this.isInput)
       return this.session.GetAudioInputs().Where(i => i.Enabled).Select(i => i.GetName());
     // Same rule as the MIDI list: enabled audio outputs first, then loopback-enabled inputs with
@@ -97,11 +97,11 @@ internal sealed class MidiPortProvider : ILayoutTarget {
     return AppHost.GetSession().IsLoopbackSupported() ? this.session.GetAudioOutputs().Where(i => i.Enabled).Select(i => i.GetName()).Concat(this.session.GetAudioInputs().Where(i => i.Enabled && i.EnableLoopback).Select(i => StringDecoder.GetString(1410069721) + i.GetName())) : this.session.GetAudioOutputs().Where(i => i.Enabled).Select(i => i.GetName());
   }
 
-  public double ReadSetting (string name) {
+  public double GetValue (string name) {
     return this.mainWindow.GetPortWiringPosition(this.keyPrefix + name);
   }
 
-  public void WriteSetting (string name, double value) {
+  public void SetValue (string name, double value) {
     this.mainWindow.SetPortWiringPosition(this.keyPrefix + name, value);
   }
 }
