@@ -30,7 +30,7 @@ public static class MenuLayout
                 LayoutPorts(new MidiPortProvider(true), wop);
             }
 
-            if (wop.ArrangeMainPorts && !rt.IsSong())
+            if (wop.ArrangeRackPorts && !rt.IsSong())
             {
                 LayoutPorts(new PrefixFilteredSource(rt.GetMainInput(), true), wop);
             }
@@ -50,7 +50,7 @@ public static class MenuLayout
                 LayoutPorts(new MidiPortProvider(false), wop);
             }
 
-            if (wop.ArrangeMainPorts && !rt.IsSong())
+            if (wop.ArrangeRackPorts && !rt.IsSong())
             {
                 LayoutPorts(new PrefixFilteredSource(rt.GetMainOutput(), true), wop);
             }
