@@ -29,9 +29,9 @@ sealed class IndexedItemCommand : UndoableAction<RackDocument>
         {
             _stateSnapshot = doc.CaptureBindingSnapshot(_state.GetId());
         }
-        if (_state.GetLinkedId() != 0)
+        if (_state.GetIdNonLinked() != 0)
         {
-            _linkedSnapshot = doc.CaptureBindingSnapshot(_state.GetLinkedId());
+            _linkedSnapshot = doc.CaptureBindingSnapshot(_state.GetIdNonLinked());
         }
 
         doc.GetStateList().RemoveAt(_index);

@@ -215,7 +215,7 @@ internal sealed class MidiClockOptionsPage : OptionsPage
                 host.GetClockReceiveOutputPorts().Add(item.name);
         }
 
-        host.SetClockSensitivity(_clockSensitivity.SelectedItem);
+        host.SetMidiClockSensitivity(_clockSensitivity.SelectedItem);
         host.SetSequencerClockForDrums(_sequencerClockForDrums.Checked);
         host.SetSendDrumClockToAllOutputs(_sendDrumClockToAllOutputs.Checked);
 
