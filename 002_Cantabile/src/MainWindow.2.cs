@@ -73,7 +73,7 @@ internal sealed class MidiPortProvider : ILayoutTarget {
 
   public MidiPortProvider (bool input) {
     this.mainWindow = MainWindow2.Instance;
-    this.session = AppHost.GetSession();
+    this.session = AppHost.GetInstance();
     this.isInput = input;
     // Input and output providers get different key prefixes, so the same port name keeps a
     // separate wiring position in each direction.
@@ -82,19 +82,19 @@ internal sealed class MidiPortProvider : ILayoutTarget {
 
   public IEnumerable<string> GetSourceNames () {
     if (this.isInput)
-      return this.session.GetMidiInputs().Where(i => i.Enabled).Select(i => i.GetName());
+      return this.session.GetMidiInputPorts().Where(i => i.Enabled).Select(i => i.GetName());
     // Output names are the enabled outputs, followed by enabled inputs that have loopback on, each
-    // with a fixed prefix, but only when the session supports loopback. The prefix keeps a
+    // with a fixed prefix, but only while loopback ports are shown. The prefix keeps a
     // loopback entry from clashing with an output of the same name.
-    return AppHost.GetSession().IsLoopbackSupported() ? this.session.GetMidiOutputs().Where(i => i.Enabled).Select(i => i.GetName()).Concat(this.session.GetMidiInputs().Where(i => i.Enabled && i.EnableLoopback).Select(i => StringDecoder.GetString(1410069721) + i.GetName())) : this.session.GetMidiOutputs().Where(i => i.Enabled).Select(i => i.GetName());
+    return AppHost.GetInstance().GetShowLoopbackPorts() ? this.session.GetMidiOutputPorts().Where(i => i.Enabled).Select(i => i.GetName()).Concat(this.session.GetMidiInputPorts().Where(i => i.Enabled && i.EnableLoopback).Select(i => StringDecoder.GetString(1410069721) + i.GetName())) : this.session.GetMidiOutputPorts().Where(i => i.Enabled).Select(i => i.GetName());
   }
 
   public IEnumerable<string> GetTargetNames () {
     if (this.isInput)
-      return this.session.GetAudioInputs().Where(i => i.Enabled).Select(i => i.GetName());
+      return this.session.GetAudioInputPorts().Where(i => i.Enabled).Select(i => i.GetName());
     // Same rule as the MIDI list: enabled audio outputs first, then loopback-enabled inputs with
-    // the same prefix when loopback is supported.
-    return AppHost.GetSession().IsLoopbackSupported() ? this.session.GetAudioOutputs().Where(i => i.Enabled).Select(i => i.GetName()).Concat(this.session.GetAudioInputs().Where(i => i.Enabled && i.EnableLoopback).Select(i => StringDecoder.GetString(1410069721) + i.GetName())) : this.session.GetAudioOutputs().Where(i => i.Enabled).Select(i => i.GetName());
+    // the same prefix while loopback ports are shown.
+    return AppHost.GetInstance().GetShowLoopbackPorts() ? this.session.GetAudioOutputPorts().Where(i => i.Enabled).Select(i => i.GetName()).Concat(this.session.GetAudioInputPorts().Where(i => i.Enabled && i.EnableLoopback).Select(i => StringDecoder.GetString(1410069721) + i.GetName())) : this.session.GetAudioOutputPorts().Where(i => i.Enabled).Select(i => i.GetName());
   }
 
   public double GetValue (string name) {
