@@ -198,14 +198,14 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
                 new MenuItem(Localizer.Localize("Toggle Metronome Pane", null), (string)null)
                     {
                         Enabled = _metronome!=null,
-                        Checked = MainWindow2.Instance.IsMetronomeVisible(),
+                        Checked = AppHost.GetInstance().GetMetronomePerSongSounds(),
                         Clicked = (MenuItem x) =>
                         {
                             // The menu item is disabled without a metronome, but the click handler
                             // checks again before dereferencing.
                             if (_metronome!=null)
                             {
-                                MainWindow2.Instance.SetMetronomeVisible(!MainWindow2.Instance.IsMetronomeVisible());
+                                _metronome.Metronome.SetEngineOverride(!_metronome.Metronome.IsEngineOverride());
                                 // Clearing first means the selection always changes from null to
                                 // the metronome, instead of being set to the value it may already
                                 // hold.
