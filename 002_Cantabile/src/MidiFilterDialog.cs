@@ -263,7 +263,7 @@ public sealed class MidiFilterDialog : Dialog
 
     private void UpdateTitle()
     {
-        Title = string.Format(Localizer.Translate(StringDecoder.GetString(1409958160), null), _source.GetDisplayName());
+        Title = string.Format(Localizer.Translate(StringDecoder.GetString(1409958160), null), _source.GetName());
     }
 
     private void SetSource(IRootedCommandSource source)
@@ -510,7 +510,7 @@ public sealed class MidiFilterDialog : Dialog
             case MidiFilterItemType.CCMap:
                 return new ControllerMappingEditor2(item);
             case MidiFilterItemType.ChannelSelect:
-                return new ChannelSelectEditor(item);
+                return new ChannelSettingsView2(item);
             case MidiFilterItemType.Transpose:
                 return new ChannelMappingPage(item);
             case MidiFilterItemType.CCLatch:
@@ -526,7 +526,7 @@ public sealed class MidiFilterDialog : Dialog
             case MidiFilterItemType.KeyRange:
                 return new MidiRemapView(item);
             case MidiFilterItemType.PitchedVelocityRamp:
-                return new VelocityRampEditor(item);
+                return new VelocityScaleEditor(item);
             case MidiFilterItemType.NoteAsController:
                 return new NoteEditView(item);
             case MidiFilterItemType.CCToNote:

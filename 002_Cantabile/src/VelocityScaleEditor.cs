@@ -5,7 +5,7 @@ using Topten.GuiKit;
 /// </summary>
 public sealed class VelocityScaleEditor : ViewUpdater
 {
-    private VelocityScaleFilterItem _item;
+    private PitchedVelocityRampFilter _item;
     private ChannelMaskPicker _channelPicker;
     private IntegerSpinnerField2 _keyRangeMin;
     private IntegerSpinnerField2 _keyRangeMax;
@@ -16,7 +16,7 @@ public sealed class VelocityScaleEditor : ViewUpdater
 
     public VelocityScaleEditor(FilterItemBase item) : base(item)
     {
-        _item = (VelocityScaleFilterItem)item;
+        _item = (PitchedVelocityRampFilter)item;
     }
 
     public override View CreateView()
@@ -92,7 +92,7 @@ public sealed class VelocityScaleEditor : ViewUpdater
         };
     }
 
-    protected override void Refresh()
+    protected override void OnRefresh()
     {
         _channelPicker.SetChannelMask(_item.ChannelMask);
         _keyRangeMin.SetIntValue(_item.KeyRangeMin);
