@@ -101,7 +101,7 @@ internal sealed class ImageSizeCache : IAsyncCommand, IEventSource
 
 				using (var bitmap = new Topten.GuiKit.Bitmap(p, 1))
 				{
-					entry.Size = bitmap.PixelSize;
+					entry.Size = new Topten.GuiKit.SizeI(bitmap.PixelWidth, bitmap.PixelHeight);
 				}
 
 				_imageSizes[p] = entry;

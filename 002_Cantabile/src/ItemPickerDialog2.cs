@@ -26,7 +26,7 @@ public sealed class ItemPickerDialog2 : Dialog
                 Width = -1,
                 Height = 80,
                 MinWidth = 350,
-                FormatItem = x => x.GetDisplayName(),
+                FormatItem = x => x.GetName(),
                 LoadItems = items,
                 DoubleClick = OnDoubleClick,
             },

@@ -79,7 +79,7 @@ public sealed class ModifiedBehaviourOptions : PagedDialog.DialogPage
         base.Apply();
         // The new values are captured from the controls when the undo action is built, so later
         // edits to the page do not change it.
-        _document.GetUndoStack().Do(new ModifiedBehaviourUndo(_document, this));
+        _document.GetUndoStack().Execute(new ModifiedBehaviourUndo(_document, this));
     }
 
     /// <summary>

@@ -40,14 +40,14 @@ public sealed class MoveItemsMenu : Menu
                 if (newParam == null)
                     return;
 
-                _deviceSet.GetCommandQueue().ModalSceneScope(_instruments.Count() > 1 ? Strings.AssistantModal.AddedNewParameterToManyInstruments : Strings.AssistantModal.AddedNewParameterToInstrument);
+                _deviceSet.GetCommandQueue().BeginGroup(_instruments.Count() > 1 ? Strings.AssistantModal.AddedNewParameterToManyInstruments : Strings.AssistantModal.AddedNewParameterToInstrument);
                 // Index -1 appends the new track, and it must exist in the set before the clips
                 // are moved onto it.
                 _deviceSet.InsertTrack(-1, newParam);
                 _deviceSet.MoveClips(_instruments, newParam, -1);
 
                 // End global undo scope
-                _deviceSet.GetCommandQueue().EndModalGlobalUndoScope();
+                _deviceSet.GetCommandQueue().EndGroup();
             },
         });
     }
