@@ -166,7 +166,7 @@ internal sealed class NativeCanvas : NativeHandleObject, ISessionDocument, IDisp
     /// <summary>
     /// Reads until ReadLine returns null; stops early at the first empty line.
     /// </summary>
-    public string[] ReadAllLines()
+    public string[] GetNames()
     {
         var items = new List<string>();
         string item;
