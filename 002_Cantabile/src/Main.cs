@@ -188,7 +188,7 @@ internal sealed class SessionInfo
 			Name = BuildSessionKey(session),
 			State = session.GetStatus().ToString(),
 			Rtg = session.GetWiringPath() != null,
-			Registered = session.GetWiringPath()?.GetParent()?.Children.Contains(session.GetWiringPath()) == true,
+			Registered = session.GetWiringPath()?.GetParent()?.GetLinks().Contains(session.GetWiringPath()) == true,
 		};
 	}
 
@@ -220,8 +220,8 @@ public sealed class ItemReference
 
 	public override string ToString()
 	{
-		var t = IsAlternate ? Source.GetCategory(Index) : Source.GetText(Index);
-		return $"{Source.GetName()}, {(IsAlternate ? "StageNote" : "Note")}, Line: {Index}, Text 10: {t}";
+		var t = IsAlternate ? Source.GetCategory(Index) : Source.GetSecondaryCategory(Index);
+		return $"{Source.GetDisplayName()}, {(IsAlternate ? "StageNote" : "Note")}, Line: {Index}, Text 10: {t}";
 	}
 
 	/// <summary>

@@ -73,35 +73,35 @@ internal sealed class MidiPortProvider : ILayoutTarget {
 
   public MidiPortProvider (bool input) {
     this.mainWindow = MainWindow2.Instance;
-    this.session = AppHost.GetSession();
+    this.session = AppHost.GetInstance();
     this.isInput = input;
     // Input and output providers get different key prefixes, so the same port name keeps a
     // separate wiring position in each direction.
     this.keyPrefix = input ? StringDecoder.GetString(1409916390) : StringDecoder.GetString(1409916377);
   }
 
-  public IEnumerable<string> GetInputNames () {
+  public IEnumerable<string> GetSourceNames () {
     if (this.isInput)
-      return this.session.GetMidiInputs().Where(i => i.Enabled).Select(i => i.GetName());
+      return this.session.GetMidiInputPorts().Where(i => i.Enabled).Select(i => i.GetName());
     // Output names are the enabled outputs, followed by enabled inputs that have loopback on, each
-    // with a fixed prefix, but only when the session supports loopback. The prefix keeps a
+    // with a fixed prefix, but only while loopback ports are shown. The prefix keeps a
     // loopback entry from clashing with an output of the same name.
-    return AppHost.GetSession().IsLoopbackSupported() ? this.session.GetMidiOutputs().Where(i => i.Enabled).Select(i => i.GetName()).Concat(this.session.GetMidiInputs().Where(i => i.Enabled && i.EnableLoopback).Select(i => StringDecoder.GetString(1410069721) + i.GetName())) : this.session.GetMidiOutputs().Where(i => i.Enabled).Select(i => i.GetName());
+    return AppHost.GetInstance().GetShowLoopbackPorts() ? this.session.GetMidiOutputPorts().Where(i => i.Enabled).Select(i => i.GetName()).Concat(this.session.GetMidiInputPorts().Where(i => i.Enabled && i.EnableLoopback).Select(i => StringDecoder.GetString(1410069721) + i.GetName())) : this.session.GetMidiOutputPorts().Where(i => i.Enabled).Select(i => i.GetName());
   }
 
-  public IEnumerable<string> GetOutputNames () {
+  public IEnumerable<string> GetTargetNames () {
     if (this.isInput)
-      return this.session.GetAudioInputs().Where(i => i.Enabled).Select(i => i.GetName());
+      return this.session.GetAudioInputPorts().Where(i => i.Enabled).Select(i => i.GetName());
     // Same rule as the MIDI list: enabled audio outputs first, then loopback-enabled inputs with
-    // the same prefix when loopback is supported.
-    return AppHost.GetSession().IsLoopbackSupported() ? this.session.GetAudioOutputs().Where(i => i.Enabled).Select(i => i.GetName()).Concat(this.session.GetAudioInputs().Where(i => i.Enabled && i.EnableLoopback).Select(i => StringDecoder.GetString(1410069721) + i.GetName())) : this.session.GetAudioOutputs().Where(i => i.Enabled).Select(i => i.GetName());
+    // the same prefix while loopback ports are shown.
+    return AppHost.GetInstance().GetShowLoopbackPorts() ? this.session.GetAudioOutputPorts().Where(i => i.Enabled).Select(i => i.GetName()).Concat(this.session.GetAudioInputPorts().Where(i => i.Enabled && i.EnableLoopback).Select(i => StringDecoder.GetString(1410069721) + i.GetName())) : this.session.GetAudioOutputPorts().Where(i => i.Enabled).Select(i => i.GetName());
   }
 
-  public double ReadSetting (string name) {
+  public double GetValue (string name) {
     return this.mainWindow.GetPortWiringPosition(this.keyPrefix + name);
   }
 
-  public void WriteSetting (string name, double value) {
+  public void SetValue (string name, double value) {
     this.mainWindow.SetPortWiringPosition(this.keyPrefix + name, value);
   }
 }
@@ -267,7 +267,7 @@ internal sealed class TrackMenuProvider : CommandTarget {
         menu.Items.Add(new MenuItem(Localizer.Translate(StringDecoder.GetString(1410002519), null), StringDecoder.GetString(1410002543)){ Param = param });
       }
       if (param is ISearchable) {
-        menu.Items.Add(new MenuItem(Localizer.Translate(StringDecoder.GetString(1410002563), null), (string) null){ Clicked = _ => ApplicationView.OpenItem(param as ISearchable) });
+        menu.Items.Add(new MenuItem(Localizer.Translate(StringDecoder.GetString(1410002563), null), (string) null){ Clicked = _ => ApplicationView.ShowForSource(param as ISearchable) });
       }
     }
     else {
@@ -276,7 +276,7 @@ internal sealed class TrackMenuProvider : CommandTarget {
       if (this.host.GetDocument().IsRackDocument()) {
         menu.Items.AddRange(new MenuBase[2]{ new MenuItem(Localizer.Translate(StringDecoder.GetString(1409955601), null), StringDecoder.GetString(1410057984)), new MenuSeparator() });
       }
-      menu.Items.AddRange(new MenuBase[6]{ new MenuItem(Localizer.Translate(StringDecoder.GetString(1410002605), null), StringDecoder.GetString(1410002633)), new MenuItem(Localizer.Translate(StringDecoder.GetString(1410002658), null), StringDecoder.GetString(1410002687)), new MenuSeparator(), new ListMenu<ISearchable>(Localizer.Translate(StringDecoder.GetString(1409999121), null), Localizer.Translate(StringDecoder.GetString(1409999141), null), this.host){ ItemClicked = item => ApplicationView.OpenItem(item), KeepEvenIfEmpty = true, ShowFilter = true }, new MenuSeparator(), new ColorMenu(this.host, null, false, null) });
+      menu.Items.AddRange(new MenuBase[6]{ new MenuItem(Localizer.Translate(StringDecoder.GetString(1410002605), null), StringDecoder.GetString(1410002633)), new MenuItem(Localizer.Translate(StringDecoder.GetString(1410002658), null), StringDecoder.GetString(1410002687)), new MenuSeparator(), new ListMenu<ISearchable>(Localizer.Translate(StringDecoder.GetString(1409999121), null), Localizer.Translate(StringDecoder.GetString(1409999141), null), this.host){ ItemSelected = item => ApplicationView.ShowForSource(item), KeepEvenIfEmpty = true, ShowFilter = true }, new MenuSeparator(), new ColorMenu(this.host, null, false, null) });
       if (withToolbar) {
         // The checkmark is read when the menu is built, and the click flips the document's current
         // value, so a stale menu still toggles correctly.

@@ -162,6 +162,12 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
         MarkModified(significant, ModifySource.RackParentNotify);
     }
 
+    /// <summary>
+    /// A rack can show its contents only when one is loaded; a minimised rack shows its row alone.
+    /// </summary>
+    public bool CanExpand() => GetRack() != null;
+    public bool IsMinimised() => !GetIsExpanded();
+
     public bool HasLoadError() => _loadError != null;
     public string GetLoadError() => _loadError;
 
@@ -198,15 +204,6 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
 
     public bool ContainsRack(RackHost2 host) => host == this || (GetRack() != null && GetRack().ContainsRack(host));
     public bool ContainsRack(AudioMidiRack rack) => GetRack() == rack || (GetRack() != null && GetRack().ContainsRack(rack));
-
-    /// <summary>
-    /// The position in the routing diagram the host is put at when inserted.
-    /// </summary>
-    public void SetKeyRange(ValueRange position)
-    {
-        WiringPositionX = position.X;
-        WiringPositionY = position.Y;
-    }
 
     // A song numbers its rack hosts by their place among its objects
     public void SetSongIndex(int index) => _songIndex = index;

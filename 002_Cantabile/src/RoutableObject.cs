@@ -54,6 +54,12 @@ public abstract class RoutableObject : IJsonWriting, IColored
     BasicColor _color;
 
     /// <summary>
+    /// Whether the object's row is shown expanded (its details open) in the rack's list.
+    /// </summary>
+    [Json("displayExpanded")]
+    bool _isExpanded;
+
+    /// <summary>
     /// Unique among the objects of one document (given when the object is added).
     /// </summary>
     [Json("uniqueId")]
@@ -100,7 +106,9 @@ public abstract class RoutableObject : IJsonWriting, IColored
     {
         if (_name == value)
             return;
+        string oldName = _name;
         _name = value;
+        _host?.OnObjectRenamed(this, oldName);
         OnNameChanged();
         _primaryImage.Invoke();
         Notify();
@@ -192,6 +200,15 @@ public abstract class RoutableObject : IJsonWriting, IColored
             return;
         _sendBalance = value;
         Notify();
+    }
+
+    /// <summary>
+    /// The position in the routing diagram the object is put at when inserted.
+    /// </summary>
+    public void SetKeyRange(ValueRange position)
+    {
+        WiringPositionX = position.X;
+        WiringPositionY = position.Y;
     }
 
     public bool HasWiringPosition() => !double.IsNaN(WiringPositionX) && !double.IsNaN(WiringPositionY);
@@ -317,6 +334,13 @@ public abstract class RoutableObject : IJsonWriting, IColored
     }
 
     public bool IsRunning() => _running;
+
+    public bool GetIsExpanded() => _isExpanded;
+
+    public void SetIsExpanded(bool value)
+    {
+        _isExpanded = value;
+    }
 
     public virtual void BeginUpdate()
     {

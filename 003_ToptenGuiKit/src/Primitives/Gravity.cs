@@ -32,6 +32,7 @@ namespace Topten.GuiKit
         GoldenMean = 64,
 
         Fill = FillHorizontal | FillVertical,
+        Expand = Fill,
 
         // Other names used for the same places
         Start = Left,
@@ -45,6 +46,8 @@ namespace Topten.GuiKit
         VCenter = Middle,
         CenterY = Middle,
         CenterVertical = Middle,
+        CenterV = Middle,
+        CentreVertical = Middle,
         LeftRight = MaskH,
         Horz = MaskH,
         HorzMask = MaskH,
@@ -53,6 +56,8 @@ namespace Topten.GuiKit
         BottomLeft = Bottom | Left,
         BottomRight = Bottom | Right,
         BottomEnd = Bottom | End,
+        BottomCenter = Bottom | Center,
+        TopStretch = Top | FillHorizontal,
         LeftCenter = Left | Middle,
         // Rows of labels and fields line up on their middles (the toolkit has no text baseline)
         Baseline = Middle,
