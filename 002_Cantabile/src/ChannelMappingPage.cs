@@ -100,7 +100,7 @@ public sealed class ChannelMappingPage : ViewUpdater
     /// <summary>
     /// Uses the fields created in CreateView, so it must run after the view exists.
     /// </summary>
-    protected override void OnRefresh()
+    protected override void UpdateView()
     {
         _channelMask.SetChannelMask(_settings.ChannelMask);
         _keyRangeMin.SetIntValue(_settings.KeyRangeMin);

@@ -48,7 +48,7 @@ public sealed class ChannelMaskPage : ViewUpdater
 		};
 	}
 
-	protected override void OnRefresh()
+	protected override void UpdateView()
 	{
 		_channelMask.SetChannelMask(_filter.ChannelMask);
 		_targetChannelMask.SetChannelMask(_filter.TargetChannelMask);

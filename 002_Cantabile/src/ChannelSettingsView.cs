@@ -3,7 +3,7 @@ using Topten.GuiKit;
 
 /// <summary>
 /// Settings panel for a CcToProgramMapFilter: every control writes straight back to the filter
-/// through SafeApply, and OnRefresh pushes the filter's values into the controls.
+/// through SafeApply, and UpdateView pushes the filter's values into the controls.
 /// </summary>
 public sealed class ChannelSettingsView : ViewUpdater
 {
@@ -80,7 +80,7 @@ public sealed class ChannelSettingsView : ViewUpdater
     /// Sets every control from the filter; the field order here matches ApplyChanges so each
     /// control reads and writes the same property.
     /// </summary>
-    protected override void OnRefresh()
+    protected override void UpdateView()
     {
         channelPicker.SetChannelMask(filter.ChannelMask);
         selectProgramField.DisplayValue(filter.SelectProgramCC);

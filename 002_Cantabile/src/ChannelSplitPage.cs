@@ -60,7 +60,7 @@ public sealed class ChannelSplitPage : ViewUpdater
     /// Copies the current settings into the controls; the order of assignments does not matter
     /// since each control maps to one property.
     /// </summary>
-    protected override void OnRefresh()
+    protected override void UpdateView()
     {
         channelMask.SetChannelMask(settings.ChannelMask);
         splitPoint.SetIntValue(settings.SplitPoint);

@@ -3,7 +3,7 @@ using Topten.GuiKit;
 
 /// <summary>
 /// Editor panel for a controller-to-switch filter. Controls are created in CreateView, filled from
-/// the filter in OnRefresh, and written back in ApplyChanges whenever any control
+/// the filter in UpdateView, and written back in ApplyChanges whenever any control
 /// changes.
 /// </summary>
 public sealed class ControllerMappingEditor : ViewUpdater
@@ -117,7 +117,7 @@ public sealed class ControllerMappingEditor : ViewUpdater
     /// Each controller kind is set before its value is written, so the value is shown and parsed in
     /// the range of that kind. Reordering these calls could show values under the previous kind.
     /// </summary>
-    protected override void OnRefresh()
+    protected override void UpdateView()
     {
         m_ChannelMask.SetChannelMask(m_Filter.ChannelMask);
         m_SourceController.SelectedItem = m_Filter.SourceControllerKind;

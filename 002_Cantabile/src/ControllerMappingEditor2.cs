@@ -100,7 +100,7 @@ public sealed class ControllerMappingEditor2 : ViewUpdater
 	/// Each field gets its controller kind before its value is written, so the value is shown for
 	/// that kind; null is passed here where the kind-change handlers pass true or false.
 	/// </summary>
-	protected override void OnRefresh()
+	protected override void UpdateView()
 	{
 		_channelMask.SetChannelMask(_item.ChannelMask);
 		_sourceKind.SelectedItem = _item.SourceControllerKind;

@@ -64,7 +64,7 @@ public sealed class ControllerTriggerEditor : ViewUpdater
 			}
 		};
 	}
-	protected override void OnRefresh()
+	protected override void UpdateView()
 	{
 		channelPicker.SetChannelMask(filter.ChannelMask);
 		sourceField.DisplayValue(filter.SourceController);
@@ -74,7 +74,7 @@ public sealed class ControllerTriggerEditor : ViewUpdater
 	}
 	protected override void ApplyChanges()
 	{
-		// The order of writes mirrors OnRefresh; each call parses the current text, so a
+		// The order of writes mirrors UpdateView; each call parses the current text, so a
 		// half-typed value is applied as parsed.
 		filter.ChannelMask = channelPicker.GetChannelMask();
 		filter.SourceController = sourceField.ParseValue();

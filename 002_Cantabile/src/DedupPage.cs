@@ -44,7 +44,7 @@ public sealed class DedupPage : ViewUpdater
         };
     }
 
-    protected override void OnRefresh()
+    protected override void UpdateView()
     {
         channelMask.SetChannelMask(filter.ChannelMask);
         mode.SelectedItem = filter.Mode;
