@@ -28,8 +28,8 @@ internal sealed class DocumentSyncController : HttpRouter
         {
             // Handlers are only attached when runtime is true, so they are only detached under the
             // same condition. The flags checked here are still the old ones.
-            _documents.DocumentChanges.Remove(OnExtensionsChanged);
-            _documents.DocumentKeys.Remove(OnDocumentChanged);
+            _documents.DocumentChanges.RemoveAction(OnExtensionsChanged);
+            _documents.DocumentKeys.RemoveHandler(OnDocumentChanged);
         }
 
         // Update document
@@ -42,8 +42,8 @@ internal sealed class DocumentSyncController : HttpRouter
         // Subscribe
         if (_documents != null && _runtime)
         {
-            _documents.DocumentChanges.Add(OnExtensionsChanged, 0);
-            _documents.DocumentKeys.Add(OnDocumentChanged, 0);
+            _documents.DocumentChanges.AddAction(OnExtensionsChanged, 0);
+            _documents.DocumentKeys.AddHandler(OnDocumentChanged, 0);
         }
     }
 
@@ -85,12 +85,12 @@ internal sealed class DocumentSyncController : HttpRouter
             // The old song is detached first so that a song switch never leaves a stale handler
             // behind.
             if (_document != null)
-                _document.DocumentKeys.Remove(OnDocumentChanged);
+                _document.DocumentKeys.RemoveHandler(OnDocumentChanged);
 
             _document = doc;
 
             if (_document != null)
-                _document.DocumentKeys.Add(OnDocumentChanged, 0);
+                _document.DocumentKeys.AddHandler(OnDocumentChanged, 0);
         }
 
         // Called when document changed
@@ -114,7 +114,7 @@ internal sealed class DocumentSyncController : HttpRouter
         {
             // Content is null when no song is loaded, or when the song has no document with this
             // name.
-            _parent.SendEvent("documentChanged", new WatchedPair<int, string>(_watcherId, _parent._documents?.GetDocument(_docName)));
+            _parent.SendEvent("documentChanged", new WatchResult<int, string>(_watcherId, _parent._documents?.GetDocument(_docName)));
         }
 
         DocumentSyncController _parent;
@@ -144,7 +144,7 @@ internal sealed class DocumentSyncController : HttpRouter
         base.OnEnter();
     }
 
-    public override void OnLeave()
+    public override void OnClose()
     {
         // Stop watchers
         foreach (var w in _watchers)
@@ -156,7 +156,7 @@ internal sealed class DocumentSyncController : HttpRouter
         // Unsubscribe
         AppHost.GetInstance().SongChanged.Remove(OnDocumentNotificationChanged);
 
-        base.OnLeave();
+        base.OnClose();
     }
 
     /// <summary>
