@@ -230,7 +230,7 @@ internal sealed class ChannelLayoutBuilder
     static void NumberDuplicateNames(List<ChannelGroup> groups)
     {
         // Group names are replaced, position by position, with the results of NumberDuplicates.
-        var named = groups.Zip(SequenceExtensions.NumberDuplicates(groups.Select(x => x.GetName())), (group, name) => new NamedPort<ChannelGroup, string>(group, name));
+        var named = groups.Zip(SequenceExtensions.NumberDuplicates(groups.Select(x => x.GetName())), (group, name) => new { port = group, name = name });
         foreach (var item in named)
         {
             item.port.SetName(item.name);

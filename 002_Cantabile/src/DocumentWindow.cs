@@ -13,9 +13,9 @@ public sealed class DocumentWindow : PagedDialog
 	
 	protected override void ApplyPages()
 	{
-		// The scope is null when lsq() returns null; a using statement accepts null and the base
+		// The scope is null when the host has no document; a using statement accepts null and the base
 		// apply still runs.
-		using (var lr = _host.lsq()?.jjk().wjw(Localizer.Translate("Application Preferences", null)))
+		using (var lr = _host.GetDocument()?.GetUndoStack().BeginGroup(Localizer.Translate("Application Preferences", null)))
 		base.ApplyPages();
 	}
 }
