@@ -989,7 +989,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
         }
 
         if (mBindableSource is INameHolder nameHolder)
-            szBindingPoint = ReplacePlaceholder(nameHolder.GetDescription(), StringDecoder.GetString(1410071829), szBindingPoint);
+            szBindingPoint = ReplacePlaceholder(nameHolder.GetName(), StringDecoder.GetString(1410071829), szBindingPoint);
 
         if (szBindingPoint == null)
             szBindingPoint = Localizer.Translate("<not resolved>", null);
@@ -1132,7 +1132,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
         string desc = BindingPointBase.GetNameByType(mMapperType);
 
         if (mMapper is INameHolder nameHolder)
-            desc = ReplacePlaceholder(nameHolder.GetDescription(), StringDecoder.GetString(1410071829), desc);
+            desc = ReplacePlaceholder(nameHolder.GetName(), StringDecoder.GetString(1410071829), desc);
 
         return desc ?? "-";
     }
@@ -1254,7 +1254,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
         }
 
         if (_bindingPointTarget is INameHolder nameHolder)
-            szBindingPoint = ReplacePlaceholder(nameHolder.GetDescription(), StringDecoder.GetString(1410071829), szBindingPoint);
+            szBindingPoint = ReplacePlaceholder(nameHolder.GetName(), StringDecoder.GetString(1410071829), szBindingPoint);
 
         if (szBindingPoint == null)
             szBindingPoint = Localizer.Translate("<not resolved>", null);

@@ -25,7 +25,7 @@ abstract class BindingPointBase : IPluginSlot, IVolumeControl, INameHolder
     IBindingTarget _target;
     public static UiScaleConfig Engine;
 
-    public abstract string GetDescription();
+    public abstract string GetName();
 
     protected virtual void OnSinkAttached()
     {

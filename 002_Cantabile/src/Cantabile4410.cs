@@ -169,7 +169,7 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
                     // replace the placeholder in the property path.
                     Topten.JsonKit.Json.ParseInto(choice.valueJson, parsed);
                     if (parsed is INameHolder nameHolder) {
-                        choice.displayName = nameHolder.GetDescription().Replace(StringDecoder.GetString(1410071829), choice.displayName);
+                        choice.displayName = nameHolder.GetName().Replace(StringDecoder.GetString(1410071829), choice.displayName);
                     }
                 }
                 propertyCombo.Items.Add(choice);
@@ -376,7 +376,7 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
             })
             .path;
             if (a is INameHolder nameHolder) {
-                text = nameHolder.GetDescription().Replace(StringDecoder.GetString(1410071829), text);
+                text = nameHolder.GetName().Replace(StringDecoder.GetString(1410071829), text);
             }
             displayText = a.GetTarget().Description() + StringDecoder.GetString(1410044274) + text;
         }

@@ -361,7 +361,7 @@ internal interface IStateSerializer<T>
 
 internal interface INameHolder
 {
-    string GetDescription();
+    string GetName();
 }
 
 public interface IWindowHost

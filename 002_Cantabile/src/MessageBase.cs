@@ -377,7 +377,7 @@ internal abstract class MessageBase : BindingPanelBase
 			}
 		}
 
-		string INameHolder.GetDescription()
+		string INameHolder.GetDisplayName()
 		{
 			return $"{StringDecoder.GetString(1410066117)}{_routeNumber + 1}";
 		}
