@@ -56,8 +56,8 @@ internal sealed class ConnectionRegistry : IDocumentOpener
 
         // The result always carries both current settings, whichever one was changed.
         var settings = new VstPairSettings();
-        settings.SessionSettings = _sessionSettings;
-        settings.CanvasSettings = _canvasSettings;
+        settings.Vst2 = _sessionSettings;
+        settings.Vst3 = _canvasSettings;
         return settings;
     }
 
