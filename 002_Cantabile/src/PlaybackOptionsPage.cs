@@ -64,20 +64,20 @@ sealed class PlaybackOptionsPage : OptionsPage
         MainWindow2.Instance.KeyboardCaptureMode = _keyboardCaptureMode.SelectedItem;
 
 
-        AppHost.GetOptions().PrimaryGainControlCurveName = _kcPrimaryGainCurveName.GetCurveName();
-        AppHost.GetOptions().MidiGainControlCurveName = _kcMidiGainCurveName.GetCurveName();
-        AppHost.GetOptions().LevelMeterControlCurveName = _kcLevelMeterCurveName.GetCurveName();
+        AppHost.GetInstance().PrimaryGainControlCurveName = _kcPrimaryGainCurveName.GetCurveName();
+        AppHost.GetInstance().MidiGainControlCurveName = _kcMidiGainCurveName.GetCurveName();
+        AppHost.GetInstance().LevelMeterControlCurveName = _kcLevelMeterCurveName.GetCurveName();
 
-        AppHost.GetOptions().MouseWheelMode = _mouseWheelAdjustsValues.SelectedItem;
+        AppHost.GetInstance().MouseWheelMode = _mouseWheelAdjustsValues.SelectedItem;
         // Slider and KnobControl keep their own static copy of the wheel mode, so they are updated
         // here as well as the stored option; otherwise they would keep the old behaviour until it
         // is loaded again.
-        Slider.MouseWheelMode = AppHost.GetOptions().MouseWheelMode;
-        KnobControl.MouseWheelMode = AppHost.GetOptions().MouseWheelMode;
+        Slider.MouseWheelMode = AppHost.GetInstance().MouseWheelMode;
+        KnobControl.MouseWheelMode = AppHost.GetInstance().MouseWheelMode;
 
-        AppHost.GetOptions().WrapAtEndOfSetList = _wrapAtEndOfSetList.Checked;
-        AppHost.GetOptions().WrapAtEndOfSongStates = _wrapAtEndOfSongStates.Checked;
-        AppHost.GetOptions().WrapAtEndOfRackStates = _wrapAtEndOfRackStates.Checked;
+        AppHost.GetInstance().WrapAtEndOfSetList = _wrapAtEndOfSetList.Checked;
+        AppHost.GetInstance().WrapAtEndOfSongStates = _wrapAtEndOfSongStates.Checked;
+        AppHost.GetInstance().WrapAtEndOfRackStates = _wrapAtEndOfRackStates.Checked;
 
         // The fields show seconds, but the metrics hold whole milliseconds. Each value is
         // multiplied by 1000 and rounded, so 0.35 s becomes 350. The two measure counts are
@@ -325,7 +325,7 @@ sealed class PlaybackOptionsPage : OptionsPage
                             return string.Empty;
                         },
                         LoadItems = new MouseWheelMode[] { MouseWheelMode.Disabled, MouseWheelMode.Enabled, MouseWheelMode.OnlyWithKey },
-                        SelectedItem = AppHost.GetOptions().MouseWheelMode
+                        SelectedItem = AppHost.GetInstance().MouseWheelMode
                     },
                 }
             },
@@ -377,13 +377,13 @@ sealed class PlaybackOptionsPage : OptionsPage
                 MarginBottom = 5,
                 InitSubViews = new View[] {
                 new Label(Text.OnScreenVolumeControl_Gain_Response) { MinWidth = 170},
-                _kcPrimaryGainCurveName=new CurveComboBox(AppHost.GetOptions().PrimaryGainControlCurveName),
+                _kcPrimaryGainCurveName=new CurveComboBox(AppHost.GetInstance().PrimaryGainControlCurveName),
 
                 new Label(Text.Level_meter_control),
-                _kcLevelMeterCurveName=new CurveComboBox(AppHost.GetOptions().LevelMeterControlCurveName),
+                _kcLevelMeterCurveName=new CurveComboBox(AppHost.GetInstance().LevelMeterControlCurveName),
 
                 new Label(Text.OnScreenVolumeControl_MIDI_Output_Response),
-                _kcMidiGainCurveName=new CurveComboBox(AppHost.GetOptions().MidiGainControlCurveName) }
+                _kcMidiGainCurveName=new CurveComboBox(AppHost.GetInstance().MidiGainControlCurveName) }
             },
 
 
@@ -396,19 +396,19 @@ sealed class PlaybackOptionsPage : OptionsPage
                     _wrapAtEndOfSetList = new CheckBox
                     {
                         Text = Text.Wrap_to_start_of_set_list,
-                        Checked = AppHost.GetOptions().WrapAtEndOfSetList,
+                        Checked = AppHost.GetInstance().WrapAtEndOfSetList,
                     },
 
                     _wrapAtEndOfSongStates = new CheckBox
                     {
                         Text = Text.Go_to_next_set_list_entry,
-                        Checked = AppHost.GetOptions().WrapAtEndOfSongStates,
+                        Checked = AppHost.GetInstance().WrapAtEndOfSongStates,
                     },
 
                     _wrapAtEndOfRackStates = new CheckBox
                     {
                         Text = Text.Wrap_to_first_song,
-                        Checked = AppHost.GetOptions().WrapAtEndOfRackStates,
+                        Checked = AppHost.GetInstance().WrapAtEndOfRackStates,
                     },
                 }
             },
@@ -520,21 +520,21 @@ sealed class PlaybackOptionsPage : OptionsPage
             // own curve names.
             FormatItem = x => x != null ? x : string.Format(StringDecoder.GetString(1410012385), curveName);
 
-            int index = EnumerableExtensions.FindIndex(AppHost.GetOptions().GetGainCurves(), x => x.Name == curveName);
+            int index = EnumerableExtensions.FindIndex(AppHost.GetInstance().GetControlCurves(), x => x.Name == curveName);
             if (index < 0)
             {
                 // The saved curve name is not among the known curves, so a null entry is put first
                 // and selected. FormatItem shows it through the format string with the saved name,
                 // and GetCurveName hands back that name, so an unknown curve survives a save
                 // unchanged.
-                LoadItems = Enumerable.Repeat<string>(null, 1).Concat(AppHost.GetOptions().GetGainCurves().Select(x => x.Name));
+                LoadItems = Enumerable.Repeat<string>(null, 1).Concat(AppHost.GetInstance().GetControlCurves().Select(x => x.Name));
                 SelectedIndex = 0;
             }
             else
             {
                 // A known name gets the plain list with no placeholder, so the index found above
                 // matches the loaded items one for one.
-                LoadItems = AppHost.GetOptions().GetGainCurves().Select(x => x.Name);
+                LoadItems = AppHost.GetInstance().GetControlCurves().Select(x => x.Name);
                 SelectedIndex = index;
             }
 

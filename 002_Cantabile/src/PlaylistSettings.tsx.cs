@@ -19,9 +19,9 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
     {
         _commandDispatcher = new CommandDispatcher(this);
         _commandDispatcher.AddTarget(new EditCommands(this));
-        GetHeaderView().SetTitle(Localizer.Translate(StringDecoder.GetString(1409899540), null));
-        GetHeaderView().SetFlags(1u);
-        GetHeaderView().SetIconName(StringDecoder.GetString(1409899745));
+        GetSpacer().SetMessage(Localizer.Translate(StringDecoder.GetString(1409899540), null));
+        GetSpacer().SetMask(1u);
+        GetSpacer().SetUrl(StringDecoder.GetString(1409899745));
         SetModel(document);
     }
 
@@ -76,7 +76,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         {
             // Moves the current item to the first row so keyboard commands have a target straight
             // after binding.
-            GetListView().MoveCurrentItem(0, default(SelectMode), true, true);
+            GetVirtualList().MoveCurrentItem(0, default(SelectMode), true, true);
         }
     }
 
@@ -86,13 +86,13 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
     /// </summary>
     void OnUndoBatchStarted()
     {
-        GetListView().StartUpdates();
+        GetVirtualList().StartUpdates();
     }
 
     void OnUndoBatchEnded()
     {
-        GetListView().EndUpdates();
-        GetListView().UpdateSelectionToLastUpdate();
+        GetVirtualList().EndUpdates();
+        GetVirtualList().UpdateSelectionToLastUpdate();
     }
 
     /// <summary>
@@ -178,14 +178,14 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
     public override ThemedControl CreateItemView(int index)
     {
         if (index >= document.GetObjects().Count)
-            return GetListView().GetReusableView<PagesMenuView>() ?? new PagesMenuView();
+            return GetVirtualList().GetReusableView<PagesMenuView>() ?? new PagesMenuView();
 
         var item = document.GetObjects()[index];
 
         // Plugin
         if (item is PluginHost plugin)
         {
-            var row = GetListView().GetReusableView<TrackView>() ?? new TrackView();
+            var row = GetVirtualList().GetReusableView<TrackView>() ?? new TrackView();
             row.BindModel(plugin);
             return row;
         }
@@ -193,7 +193,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         // Media player
         if (item is MediaPlayerRack mediaPlayer)
         {
-            var row = GetListView().GetReusableView<TrackInspectorView>() ?? new TrackInspectorView();
+            var row = GetVirtualList().GetReusableView<TrackInspectorView>() ?? new TrackInspectorView();
             row.BindTrack(mediaPlayer);
             return row;
         }
@@ -201,7 +201,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         // Rack
         if (item is RackHost2 rack)
         {
-            var row = GetListView().GetReusableView<SongPanelView>() ?? new SongPanelView();
+            var row = GetVirtualList().GetReusableView<SongPanelView>() ?? new SongPanelView();
             row.SetViewModel(rack);
             return row;
         }
@@ -209,7 +209,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         // Input ports
         if (item is RackInputPorts inputPorts)
         {
-            var row = GetListView().GetReusableView<RackInputPortsView>() ?? new RackInputPortsView();
+            var row = GetVirtualList().GetReusableView<RackInputPortsView>() ?? new RackInputPortsView();
             row.Bind(inputPorts);
             return row;
         }
@@ -217,7 +217,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         // Output ports
         if (item is OutputPorts outputPorts)
         {
-            var row = GetListView().GetReusableView<ItemEditorView>() ?? new ItemEditorView();
+            var row = GetVirtualList().GetReusableView<ItemEditorView>() ?? new ItemEditorView();
             row.Bind(outputPorts);
             return row;
         }
@@ -235,13 +235,13 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
 
         if (childIndex == item.GetChildren().Count)
         {
-            var row = GetListView().GetReusableView<AddRouteView>() ?? new AddRouteView();
+            var row = GetVirtualList().GetReusableView<AddRouteView>() ?? new AddRouteView();
             row.SetObject(item);
             return row;
         }
 
         var child = item.GetChildren()[childIndex];
-        var childRow = GetListView().GetReusableView<TrackInspectorView2>() ?? new TrackInspectorView2();
+        var childRow = GetVirtualList().GetReusableView<TrackInspectorView2>() ?? new TrackInspectorView2();
         childRow.BindTrack(child);
         return childRow;
     }
@@ -511,7 +511,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
     void View_ExpandAll()
     {
         EnumerableExtensions2.ForEachItem<RoutableObject>(document.GetObjects(), ExpandItem);
-        GetListView().EnsureItemVisible(GetListView().CurrentItem, 0);
+        GetVirtualList().EnsureItemVisible(GetVirtualList().CurrentItem, 0);
     }
 
     [Command("view.collapseAll")]
@@ -520,7 +520,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         // Moves the cursor off any route row before collapsing so it is not left on a hidden row.
         MoveToCurrentChild();
         EnumerableExtensions2.ForEachItem<RoutableObject>(document.GetObjects(), CollapseItem);
-        GetListView().EnsureItemVisible(GetListView().CurrentItem, 0);
+        GetVirtualList().EnsureItemVisible(GetVirtualList().CurrentItem, 0);
     }
 
     IEnumerable<object> EnumerateSelectedItems(IEnumerable<int> indices)
@@ -726,10 +726,10 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         }
 
         // A menu opened from the keyboard has no position and is placed beside the current row.
-        if (!position.HasValue && GetListView().CurrentItem != -1)
+        if (!position.HasValue && GetVirtualList().CurrentItem != -1)
         {
-            var r = GetListView().GetItemRect(GetListView().CurrentItem);
-            position = new Vector(120, GetListView().ConvertCoordsTo(this, r.Center).Y);
+            var r = GetVirtualList().GetItemRect(GetVirtualList().CurrentItem);
+            position = new Vector(120, GetVirtualList().ConvertCoordsTo(this, r.Center).Y);
         }
 
         TrackPopupMenu(m, position ?? new Vector(5, 5), kind);

@@ -92,13 +92,13 @@ public sealed class RoutableObjectView : ItemSource
         switch (_portProvider.GetObjectKind())
         {
             case RoutableObjectKind.InputPortProvider:
-                return ItemKind2.InputPortProvider;
+                return ItemKind2.LeftEnv;
 
             case RoutableObjectKind.OutputPortProvider:
-                return ItemKind2.OutputPortProvider;
+                return ItemKind2.RightEnv;
 
             default:
-                return ItemKind2.NodeKind;
+                return ItemKind2.Block;
         }
     }
 
