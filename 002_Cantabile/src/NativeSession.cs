@@ -79,7 +79,7 @@ internal sealed class NativeSession : NativeHandleObject, ISessionDocument, IDis
 		return line;
 	}
 
-	public string[] ReadAllLines()
+	public string[] GetNames()
 	{
 		var lines = new List<string>();
 		string line;

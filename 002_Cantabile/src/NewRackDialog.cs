@@ -56,7 +56,7 @@ public sealed class NewRackDialog : Dialog
 
         // Checked before the overwrite prompt, so a path the session is using is refused outright
         // rather than offered for overwrite.
-        if (AppHost.GetInstance().GetSession().CheckPathInUse(GetFullPath()))
+        if (AppHost.GetInstance().GetSession().Contains(GetFullPath()))
         {
             MessageBox.Information(Localizer.Translate(StringDecoder.GetString(1409969791), null));
             return;

@@ -1,3 +1,5 @@
+using System;
+using System.Linq;
 using Topten.GuiKit;
 using static Topten.GuiKit.ColumnHeaders;
 using Topten.GuiKit.DataTransfer;
@@ -39,7 +41,7 @@ public sealed class NoteMapEditor : ViewUpdater
         var m = new Menu(Localizer.Translate("", null));
 
         // Get the menu definition file
-        var file = AppHost.GetApp().GetMetadataFile(Paths.NoteMapFile);
+        var file = AppHost.GetInstance().FindResourceFile(Paths.NoteMapFile);
         if (file != null)
         {
             // Load if file present
@@ -271,7 +273,7 @@ public sealed class NoteMapEditor : ViewUpdater
         };
     }
 
-    protected override void OnStart()
+    protected override void OnRefresh()
     {
         // The target field is filled before the channel mask is set, so it shows the mapping for
         // the initial selection.

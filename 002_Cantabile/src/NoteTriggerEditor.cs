@@ -78,7 +78,7 @@ public sealed class NoteTriggerEditor : ViewUpdater
 			}
 		};
 	}
-	protected override void LoadValues()
+	protected override void OnRefresh()
 	{
 		channelPicker.SetChannelMask(filter.ChannelMask);
 		// Values are loaded as shown; nothing here keeps the low key at or below the high key, so
