@@ -1,7 +1,7 @@
 using Topten.GuiKit;
 
 /// <summary>
-/// Settings page that edits a MidiEditorPayload's channel mask, velocity range, velocity delta,
+/// Settings page that edits a VelocityGateFilterItem's channel mask, velocity range, velocity delta,
 /// target channel and event flags. Every control writes straight back to the payload when it
 /// changes.
 /// </summary>
@@ -11,8 +11,8 @@ public sealed class NoteFilterPage
     public NoteFilterPage(FilterItemBase item)
         : base(item)
     {
-        // The item must be a MidiEditorPayload, or this cast throws.
-        _payload = (MidiEditorPayload)item;
+        // The item must be a VelocityGateFilterItem, or this cast throws.
+        _payload = (VelocityGateFilterItem)item;
     }
 
     public override View CreateView()
@@ -135,7 +135,7 @@ public sealed class NoteFilterPage
         base.ApplyViewState(view, message);
     }
 
-    readonly MidiEditorPayload _payload;
+    readonly VelocityGateFilterItem _payload;
 
     ChannelMaskPicker _channelMask;
     ValueSpinnerField _velocityMin;

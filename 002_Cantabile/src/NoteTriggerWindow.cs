@@ -11,7 +11,7 @@ public sealed class NoteTriggerWindow : MessagePopup2
 {
     public NoteTriggerWindow()
     {
-        var srcs = AppHost.GetInstance().GetMidiRoutes();
+        var srcs = AppHost.GetInstance().GetMidiInputPorts();
         foreach (var src in srcs)
         {
             // Adds one note hook per MIDI route so a note from any route can answer. Each hook is
@@ -19,7 +19,7 @@ public sealed class NoteTriggerWindow : MessagePopup2
             var f = new MidiHook();
             f.SetEventKind(MidiCompositeEventKind.Note);
             f.SetCallback(e => OnEvent(e));
-            src.GetRootChain().GetInputFilters().Add(f);
+            src.GetRootChain().GetItems().Add(f);
             _filters.Add(f);
 
         }
@@ -35,7 +35,7 @@ public sealed class NoteTriggerWindow : MessagePopup2
         {
             // Each hook is removed from its owner's filter list, so no callback reaches a window
             // that has been closed.
-            f.GetOwner().GetInputFilters().Remove(f);
+            f.GetOwner().GetItems().Remove(f);
         }
 
         base.OnDidClose();

@@ -6,6 +6,27 @@ using Topten.GuiKit;
 /// </summary>
 public sealed class PathPicker : LinearLayout, IOptionBound
 {
+    public PathPicker(object target, System.Reflection.PropertyInfo property, SourceLineAttribute attribute) : base(Orientation.Horizontal)
+    {
+        // The store of keys is looked up on the target under the property's key.
+        _store = JsonPropertyReader.ReadJsonObject<IKeyValueStore>(target, property, attribute);
+        Width = -1;
+        Height = -2;
+        Spacing = 5;
+        InitSubViews = new View[]
+        {
+            _text = new TextField() { Width = -1, TextChanged = PushText },
+            _button = new Button(StringDecoder.GetString(1410011404))
+            {
+                MinHeight = 22,
+                Height = -1,
+                PopupMenuAlignment = Gravity.Right,
+                ProvidePopupMenu = GetMenu,
+            },
+        };
+        Refresh();
+    }
+
     /// <summary>
     /// Generate the popup menu
     /// </summary>
@@ -37,7 +58,7 @@ public sealed class PathPicker : LinearLayout, IOptionBound
     }
 
     // Update controls
-    public void UpdateControls()
+    public void Refresh()
     {
         // The flag stops re-entry while the text and the store update each other.
         if (!_suspendEvents)

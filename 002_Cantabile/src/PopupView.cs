@@ -13,6 +13,17 @@ public sealed class PopupView : ComboBox<object>, IOptionBound
     private IKeyedItems _items;
     private bool _updating;
 
+    public PopupView(object target, PropertyInfo property, SourceLineAttribute attribute)
+    {
+        _target = target;
+        _property = property;
+        _attribute = attribute;
+        // The choices are looked up on the target under the property's key.
+        _items = JsonPropertyReader.ReadJsonObject<IKeyedItems>(target, property, attribute);
+        LoadItems = _items.GetItems();
+        Refresh();
+    }
+
     public void Refresh()
     {
         if (!_updating)

@@ -7,14 +7,14 @@ public sealed class PropertyBoundHotKeyField : HotKeyField, IOptionBound
     {
         bindingObject = target;
         bindingProperty = property;
-        PerformBind();
+        Refresh();
     }
 
     /// <summary>
     /// The flag stops the key assignment from raising OnChanged and writing the same value straight
     /// back to the property.
     /// </summary>
-    public void PerformBind()
+    public void Refresh()
     {
         if (!ignoreChanged)
         {

@@ -11,6 +11,43 @@ public sealed class PropertyComboBox : LinearLayout, IOptionBound
     private IKeyedItems keyedItems;
     private bool updating;
 
+    public PropertyComboBox(object target, PropertyInfo property, SourceLineAttribute attribute) : base(Orientation.Horizontal)
+    {
+        Target = target;
+        this.property = property;
+        sourceLine = attribute;
+        // The choices are looked up on the target under the property's key.
+        keyedItems = JsonPropertyReader.ReadJsonObject<IKeyedItems>(target, property, attribute);
+        Spacing = 5;
+        InitSubViews = new View[]
+        {
+            ClassNameCombo = new ComboBox<object>()
+            {
+                LoadItems = keyedItems.GetItems(),
+                FormatItem = FormatItem,
+                SelectionChanged = PushValueToProperty,
+            },
+            valueField = new NumericSpinTextField()
+            {
+                Width = -1,
+                TextChanged = PushValueToProperty,
+            },
+        };
+        Refresh();
+    }
+
+    public void Refresh()
+    {
+        if (!updating)
+        {
+            updating = true;
+            var snapshot = (ParameterSnapshot2)property.GetValue(Target);
+            ClassNameCombo.SelectedItem = snapshot.Value;
+            valueField.SetValue(snapshot.Timestamp);
+            updating = false;
+        }
+    }
+
     protected void PushValueToProperty()
     {
         // The updating flag blocks re-entry while setting the property raises change notifications

@@ -52,13 +52,13 @@ public sealed class PropertyEditorRow2 : LinearLayout, IOptionBound
 			textField,
 			button
 		};
-		__na036eb62465f43cbecd4c884();
+		Refresh();
 	}
 
 	/// <summary>
 	/// Loads the property value into the field without triggering a write-back.
 	/// </summary>
-	public void __na036eb62465f43cbecd4c884()
+	public void Refresh()
 	{
 		if (!updating)
 		{

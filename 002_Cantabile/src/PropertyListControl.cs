@@ -71,9 +71,9 @@ public abstract class PropertyListControl : ComponentBase
 		}
 	}
 
-	protected override void OnReset()
+	protected override void OnCleared()
 	{
-		base.OnReset();
+		base.OnCleared();
 		// The child views are cleared by the base reset, so the tracking list must be emptied too.
 		// Otherwise the next diff would try to remove views that are no longer children.
 		_itemViews.Clear();
@@ -87,11 +87,11 @@ public abstract class PropertyListControl : ComponentBase
 		// Update the view
 		ListExtensions.ApplyDiff(_itemViews, fixedValues, index =>
 		{
-			RemoveChild(_itemViews[index].GuiView);
+			RemoveRow(_itemViews[index].GuiView);
 			_itemViews.RemoveAt(index);
 		}, (index, item) =>
 		{
-			AddChild(index, item.Text, item.GuiView);
+			InsertRow(index, item.Text, item.GuiView);
 			_itemViews.Insert(index, item);
 		});
 
@@ -126,7 +126,7 @@ public abstract class PropertyListControl : ComponentBase
 			// sync.
 			if (oldValue != newValue)
 			{
-				SetChildLabel(i.GuiView, newValue);
+				SetRowLabel(i.GuiView, newValue);
 			}
 		}
 	}

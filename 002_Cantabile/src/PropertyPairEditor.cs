@@ -28,7 +28,7 @@ public sealed partial class PropertyPairEditor : LinearLayout, IOptionBound
                 TextChanged = PushValue
             }
         ];
-        RegisterListeners();
+        Refresh();
     }
 
     object _target;
@@ -47,6 +47,21 @@ public sealed partial class PropertyPairEditor : LinearLayout, IOptionBound
         // pair.
         _prop.SetValue(_target, new Range2(_first.GetValue(), _second.GetValue()));
         // Skipped if SetValue throws, which leaves the flag set and later edits ignored.
+        _inGetterSetter = false;
+    }
+
+    /// <summary>
+    /// Loads the property's pair into the two fields without writing it back.
+    /// </summary>
+    public void Refresh()
+    {
+        if (_inGetterSetter)
+            return;
+
+        _inGetterSetter = true;
+        var value = (Range2)_prop.GetValue(_target);
+        _first.SetValue(value.Min);
+        _second.SetValue(value.Max);
         _inGetterSetter = false;
     }
 }

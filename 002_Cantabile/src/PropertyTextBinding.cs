@@ -29,10 +29,10 @@ public sealed class PropertyTextBinding : IntegerSpinnerField, IOptionBound
         }
 
         // Bind data
-        LoadFromSource();
+        Refresh();
     }
 
-    public void LoadFromSource()
+    public void Refresh()
     {
         if (!_updating)
         {

@@ -1,4 +1,4 @@
-// Stand-in for more of the program's string resources (the classes Text and CantabileEnUs, made from
+// Stand-in for more of the program's string resources (the classes Text, CantabileEnUs and Resources, made from
 // resource files that are not in the source), on the pattern of ResourceStrings.cs: no text is put in
 // their place; each resource gives the neutral placeholder made from its own name. Only the resources
 // the code reads are here.
@@ -69,4 +69,23 @@ internal static class CantabileEnUs
     public static string Rack_RackSettings_ViewClone => ResourceString.Placeholder("CantabileEnUs.Rack_RackSettings_ViewClone");
     public static string Rack_SaveTips_NativeRack => ResourceString.Placeholder("CantabileEnUs.Rack_SaveTips_NativeRack");
     public static string Rack_SaveTips_Unsaved => ResourceString.Placeholder("CantabileEnUs.Rack_SaveTips_Unsaved");
+}
+
+internal static class Resources
+{
+    internal static class BindingTypes
+    {
+        public static string SuggDescription_ToggleInverted => ResourceString.Placeholder("Resources.BindingTypes.SuggDescription_ToggleInverted");
+    }
+
+    internal static class MidiTools
+    {
+        public static string MidiInputControllerWizardWindow_Title => ResourceString.Placeholder("Resources.MidiTools.MidiInputControllerWizardWindow_Title");
+        public static string MidiSignalControllerWizardWindow_Title2 => ResourceString.Placeholder("Resources.MidiTools.MidiSignalControllerWizardWindow_Title2");
+    }
+
+    internal static class Strings
+    {
+        public static string WaitWindow_DefaultText => ResourceString.Placeholder("Resources.Strings.WaitWindow_DefaultText");
+    }
 }
