@@ -44,13 +44,13 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
     {
         if (document != null)
         {
-            document.objectAddedAt.Remove(OnObjectAdded);
-            document.objectRemovedAt.Remove(OnObjectRemoved);
-            document.objectMovedAt.Remove(OnObjectMoved);
-            document.wireAddingAt.Remove(OnWireAdding);
-            document.wireAddedAt.Remove(OnWireRemoved);
-            document.wireMovedAt.Remove(OnWireMoved);
-            document.stateLockChanges.Remove(OnStateLockChanged);
+            document.objectAddedAt.RemoveHandler(OnObjectAdded);
+            document.objectRemovedAt.RemoveHandler(OnObjectRemoved);
+            document.objectMovedAt.RemoveHandler(OnObjectMoved);
+            document.wireAddingAt.Unsubscribe(OnWireAdding);
+            document.wireAddedAt.Unsubscribe(OnWireRemoved);
+            document.wireMovedAt.Unsubscribe(OnWireMoved);
+            document.stateLockChanges.RemoveHandler(OnStateLockChanged);
             document.GetUndoStack().batchStarted.Remove(OnUndoBatchStarted);
             document.GetUndoStack().batchEnded.Remove(OnUndoBatchEnded);
         }
@@ -59,13 +59,13 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
 
         if (document != null)
         {
-            document.objectAddedAt.Add(OnObjectAdded, 0);
-            document.objectRemovedAt.Add(OnObjectRemoved, 0);
-            document.objectMovedAt.Add(OnObjectMoved, 0);
-            document.wireAddingAt.Add(OnWireAdding, 0);
-            document.wireAddedAt.Add(OnWireRemoved, 0);
-            document.wireMovedAt.Add(OnWireMoved, 0);
-            document.stateLockChanges.Add(OnStateLockChanged, 0);
+            document.objectAddedAt.AddHandler(OnObjectAdded, 0);
+            document.objectRemovedAt.AddHandler(OnObjectRemoved, 0);
+            document.objectMovedAt.AddHandler(OnObjectMoved, 0);
+            document.wireAddingAt.Subscribe(OnWireAdding, 0);
+            document.wireAddedAt.Subscribe(OnWireRemoved, 0);
+            document.wireMovedAt.Subscribe(OnWireMoved, 0);
+            document.stateLockChanges.AddHandler(OnStateLockChanged, 0);
             document.GetUndoStack().batchStarted.Add(OnUndoBatchStarted, 0);
             document.GetUndoStack().batchEnded.Add(OnUndoBatchEnded, 0);
         }

@@ -995,11 +995,11 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 		else
 			host.GetPluginInstance().SetPrimaryObserver(null);
 
-		host.GetIcon().Unsubscribe(UpdateState);
-		host.MorphChangedSignal.Unsubscribe(OnMorphChanged);
-		host.MorphParameterNotifier.Unsubscribe(OnMorphParameterChanged);
-		host.MorphPositionSignal.Unsubscribe(OnMorphPositionChanged);
-		host.RandomizeSignal.Unsubscribe(UpdateRandomizeState);
+		host.GetIcon().RemoveAction(UpdateState);
+		host.MorphChangedSignal.RemoveAction(OnMorphChanged);
+		host.MorphParameterNotifier.RemoveHandler(OnMorphParameterChanged);
+		host.MorphPositionSignal.RemoveAction(OnMorphPositionChanged);
+		host.RandomizeSignal.RemoveAction(UpdateRandomizeState);
 		host = null;
 	}
 

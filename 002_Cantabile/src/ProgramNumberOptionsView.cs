@@ -267,12 +267,12 @@ public sealed class ProgramNumberOptionsView : LinearLayout
             // Unhook events
             if (_song != null)
             {
-                _song.stateAddedAt.Unsubscribe(OnStateAdded);
-                _song.stateRemovedAt.Unsubscribe(OnStateRemoved);
-                _song.stateOrderChanged.Unsubscribe(OnStateOrderChanged);
-                _song.stateMovedAt.Unsubscribe(OnStateMoved);
-                _song.stateInsertedAt.Unsubscribe(OnStateInserted);
-                _song.stateHistory.Unsubscribe(OnCurrentStateChanged);
+                _song.stateAddedAt.RemoveHandler(OnStateAdded);
+                _song.stateRemovedAt.RemoveHandler(OnStateRemoved);
+                _song.stateOrderChanged.RemoveAction(OnStateOrderChanged);
+                _song.stateMovedAt.RemoveHandler(OnStateMoved);
+                _song.stateInsertedAt.RemoveHandler(OnStateInserted);
+                _song.stateHistory.RemoveHandler(OnCurrentStateChanged);
             }
 
             // Update field
@@ -451,12 +451,12 @@ public sealed class ProgramNumberOptionsView : LinearLayout
             // Unhook events
             if (_playlist != null)
             {
-                _playlist.AddedItems.Unsubscribe(OnItemAdded);
-                _playlist.RemovedItems.Unsubscribe(OnItemRemoved);
-                _playlist.MovedIndices.Unsubscribe(OnItemMoved);
-                _playlist.OrderChanged.Unsubscribe(OnOrderChanged);
-                _playlist.ChangedItems.Unsubscribe(OnItemChanged);
-                _playlist.ReorderedItems.Unsubscribe(OnItemReordered);
+                _playlist.AddedItems.RemoveHandler(OnItemAdded);
+                _playlist.RemovedItems.RemoveHandler(OnItemRemoved);
+                _playlist.MovedIndices.RemoveHandler(OnItemMoved);
+                _playlist.OrderChanged.RemoveAction(OnOrderChanged);
+                _playlist.ChangedItems.RemoveHandler(OnItemChanged);
+                _playlist.ReorderedItems.RemoveHandler(OnItemReordered);
             }
 
             // Update field

@@ -225,9 +225,9 @@ public sealed class RackStatusDialog : Dialog
             {
                 m_slot.RemoveChangedHandler(OnEngineRackChanged);
                 m_slot.RemoveUpdatedHandler(OnSlotUpdated);
-                m_slot.GetOwnerNotifier().Remove(OnCloseClicked);
-                m_slot.changeNotifier.Remove(OnModelKindChanged);
-                m_slot.messages.Remove(OnIssueRecorded);
+                m_slot.GetOwnerNotifier().RemoveAction(OnCloseClicked);
+                m_slot.changeNotifier.RemoveAction(OnModelKindChanged);
+                m_slot.messages.RemoveHandler(OnIssueRecorded);
                 // Clears any transient message left over from the slot being detached.
                 OnIssueRecorded(false, null);
             }
@@ -243,9 +243,9 @@ public sealed class RackStatusDialog : Dialog
             {
                 m_slot.AddChangedHandler(OnEngineRackChanged);
                 m_slot.AddUpdatedHandler(OnSlotUpdated);
-                m_slot.changeNotifier.Add(OnModelKindChanged, 0);
-                m_slot.GetOwnerNotifier().Add(OnCloseClicked, 0);
-                m_slot.messages.Add(OnIssueRecorded, 0);
+                m_slot.changeNotifier.AddAction(OnModelKindChanged, 0);
+                m_slot.GetOwnerNotifier().AddAction(OnCloseClicked, 0);
+                m_slot.messages.AddHandler(OnIssueRecorded, 0);
             }
         }
         
@@ -414,13 +414,13 @@ public sealed class RackStatusDialog : Dialog
     {
         // Listens for mode changes only while the dialog is open, and removes the listener in
         // OnDidClose.
-        NativeHost.Current.modeChanges.Add(UpdateRackInfo, 0);
+        NativeHost.Current.modeChanges.AddHandler(UpdateRackInfo, 0);
         base.OnWillOpen();
     }
 
     protected override void OnDidClose()
     {
-        NativeHost.Current.modeChanges.Remove(UpdateRackInfo);
+        NativeHost.Current.modeChanges.RemoveHandler(UpdateRackInfo);
         base.OnDidClose();
     }
 
@@ -445,7 +445,7 @@ public sealed class RackStatusDialog : Dialog
             AppHost.GetInstance().SongChanged.Add(song => s_instance!.OnClose(), 0);
             // Saves the placement on save requests only while visible, the same rule OnClose
             // follows.
-            MainWindow2.Instance.SaveRequested.Add(() =>
+            MainWindow2.Instance.SaveRequested.AddAction(() =>
             {
                 if (!s_instance!.Hidden)
                     MainWindow2.Instance.BindingSettingsDialogPlacement = s_instance.Placement;

@@ -619,8 +619,8 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
         // from JSON writing, do nothing.
         SaveTabStates();
         _viewState.SetCurrentName(null);
-        MainWindow2.Instance.LiveModeChanged.Unsubscribe(OnLiveModeChanged);
-        MainWindow2.Instance.SaveRequested.Unsubscribe(SaveTabStates);
+        MainWindow2.Instance.LiveModeChanged.RemoveHandler(OnLiveModeChanged);
+        MainWindow2.Instance.SaveRequested.RemoveAction(SaveTabStates);
         // A copy is taken because removing items changes the collection. Each removed tab receives
         // OnMessage(null) and releases its subscriptions.
         GetItems().ToList().ForEach(x => RemoveItem(x));
@@ -1375,7 +1375,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
             if (_view != null)
             {
                 _view.RetireView();
-                _view.updateTracker.Unsubscribe(OnViewUpdated);
+                _view.updateTracker.RemoveAction(OnViewUpdated);
             }
         }
 
@@ -1388,7 +1388,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
             _owner = owner;
             if (_owner == null)
             {
-                _source.wiringBatchEnded.Unsubscribe(RemoveFromOwner);
+                _source.wiringBatchEnded.RemoveAction(RemoveFromOwner);
                 return;
             }
             _source.wiringBatchEnded.Subscribe(RemoveFromOwner, 0);
@@ -1430,7 +1430,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
         {
             if (_source != null)
             {
-                _source.wiringBatchEnded.Unsubscribe(RemoveFromOwner);
+                _source.wiringBatchEnded.RemoveAction(RemoveFromOwner);
             }
 
             // The tab's source and mode follow the view. This changes what IsSameTab and
@@ -1644,7 +1644,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
                 _editor = null;
                 return;
             }
-            _plugin.GetIcon().Unsubscribe(OnRunModeChanged);
+            _plugin.GetIcon().RemoveAction(OnRunModeChanged);
         }
 
         public void OnMessage(SelectionPanel owner)
@@ -1668,7 +1668,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
             if (_editor == null)
             {
                 // Once an editor exists the tab stops listening for run-mode changes.
-                _plugin.GetIcon().Unsubscribe(OnRunModeChanged);
+                _plugin.GetIcon().RemoveAction(OnRunModeChanged);
                 _editor = new PluginEditorView(this, _plugin, false);
             }
             return _editor;
