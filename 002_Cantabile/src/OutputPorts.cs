@@ -75,7 +75,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         if (GetDocument() is MetronomePlugin)
             return null;
 
-        MetronomePlugin host = AppHost.GetInstance().aeyd();
+        MetronomePlugin host = AppHost.GetInstance().GetRackRecordingEntry();
         if (host != null)
         {
             ChannelStrip found = host.GetMidiPorts()
@@ -129,7 +129,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         if (GetDocument() is MetronomePlugin)
             return null;
 
-        MetronomePlugin host = AppHost.GetInstance().aeyd();
+        MetronomePlugin host = AppHost.GetInstance().GetRackRecordingEntry();
         if (host != null)
         {
             ChannelRouting2 found = host.GetAudioPorts()
@@ -190,20 +190,20 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         if (GetDocument().CanUndoChanges() || !omit_source_hostslot_bidi)
         {
             names.AddRange(
-                AppHost.GetInstance().ybi().Where(x => x.Enabled).Select(x => x.GetName())
+                AppHost.GetInstance().GetMidiOutputPorts().Where(x => x.Enabled).Select(x => x.GetName())
             );
 
-            if (AppHost.GetInstance().aexm())
+            if (AppHost.GetInstance().GetShowLoopbackPorts())
             {
                 names.AddRange(
-                    AppHost.GetInstance().ybg().Where(x => x.Enabled && x.EnableLoopback).Select(x => LoopbackPrefix + x.GetName())
+                    AppHost.GetInstance().GetMidiInputPorts().Where(x => x.Enabled && x.EnableLoopback).Select(x => LoopbackPrefix + x.GetName())
                 );
             }
 
-            if (!(GetDocument() is MetronomePlugin) && AppHost.GetInstance().aeyd() != null)
+            if (!(GetDocument() is MetronomePlugin) && AppHost.GetInstance().GetRackRecordingEntry() != null)
             {
                 names.AddRange(
-                    AppHost.GetInstance().aeyd().GetMidiPorts().Where(x => x.IsInput).Select(cc => cc.GetDisplayName())
+                    AppHost.GetInstance().GetRackRecordingEntry().GetMidiPorts().Where(x => x.IsInput).Select(cc => cc.GetDisplayName())
                 );
             }
         }
@@ -214,7 +214,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                 rack.GetMidiPorts().Where(x => !x.IsInput).Select(ch => ch.GetDisplayName())
             );
 
-            if (AppHost.GetInstance().aexm())
+            if (AppHost.GetInstance().GetShowLoopbackPorts())
             {
                 names.AddRange(
                     rack.GetMidiPorts().Where(x => x.IsInput && x.EnableLoopback).Select(x => LoopbackPrefix + x.GetDisplayName())
@@ -232,20 +232,20 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         if (GetDocument().CanUndoChanges() || !omit_source_hostslot_bidi)
         {
             names.AddRange(
-                AppHost.GetInstance().ybe().Where(x => x.Enabled).Select(x => x.GetName())
+                AppHost.GetInstance().GetAudioOutputPorts().Where(x => x.Enabled).Select(x => x.GetName())
             );
 
-            if (AppHost.GetInstance().aexm())
+            if (AppHost.GetInstance().GetShowLoopbackPorts())
             {
                 names.AddRange(
-                    AppHost.GetInstance().ybc().Where(x => x.Enabled && x.EnableLoopback).Select(x => LoopbackPrefix + x.GetName())
+                    AppHost.GetInstance().GetAudioInputPorts().Where(x => x.Enabled && x.EnableLoopback).Select(x => LoopbackPrefix + x.GetName())
                 );
             }
 
-            if (!(GetDocument() is MetronomePlugin) && AppHost.GetInstance().aeyd() != null)
+            if (!(GetDocument() is MetronomePlugin) && AppHost.GetInstance().GetRackRecordingEntry() != null)
             {
                 names.AddRange(
-                    AppHost.GetInstance().aeyd().GetAudioPorts().Where(x => x.IsInput).Select(x => x.GetDisplayName())
+                    AppHost.GetInstance().GetRackRecordingEntry().GetAudioPorts().Where(x => x.IsInput).Select(x => x.GetDisplayName())
                 );
             }
         }
@@ -256,7 +256,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                 rack.GetAudioPorts().Where(x => !x.IsInput).Select(x => x.GetDisplayName())
             );
 
-            if (AppHost.GetInstance().aexm())
+            if (AppHost.GetInstance().GetShowLoopbackPorts())
             {
                 names.AddRange(
                     rack.GetAudioPorts().Where(x => x.IsInput && x.EnableLoopback).Select(x => LoopbackPrefix + x.GetDisplayName())
@@ -288,7 +288,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
             // Same nine-character offset as the loopback lookups: the remainder after the prefix
             // is the device name, and a device is only accepted while its loopback flag is still
             // set.
-            MidiRoute devMon = IndicatorDefinition.FindByName(AppHost.GetInstance().ybg(), source_port_name.Substring(9));
+            MidiRoute devMon = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiInputPorts(), source_port_name.Substring(9));
             if (devMon != null && devMon.EnableLoopback)
             {
                 return LoopbackPrefix + devMon.GetName();
@@ -296,7 +296,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         }
         else
         {
-            ChannelRouter devWav = IndicatorDefinition.FindByName(AppHost.GetInstance().ybi(), source_port_name);
+            ChannelRouter devWav = (ChannelRouter)IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiOutputPorts(), source_port_name);
             if (devWav != null)
             {
                 return devWav.GetName();
@@ -320,7 +320,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         // Is it a loopback device?
         if (dest_port_name.StartsWith(LoopbackPrefix))
         {
-            PlaybackTrackBuilder devMon = IndicatorDefinition.FindByName(AppHost.GetInstance().ybc(), dest_port_name.Substring(9));
+            PlaybackTrackBuilder devMon = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetInstance().GetAudioInputPorts(), dest_port_name.Substring(9));
             if (devMon != null && devMon.EnableLoopback)
             {
                 return LoopbackPrefix + devMon.GetName();
@@ -328,7 +328,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         }
         else
         {
-            AudioOutputPort devWav = IndicatorDefinition.FindByName(AppHost.GetInstance().ybe(), dest_port_name);
+            AudioOutputPort devWav = (AudioOutputPort)IndicatorDefinition.FindByName(AppHost.GetInstance().GetAudioOutputPorts(), dest_port_name);
             if (devWav != null)
             {
                 return devWav.GetName();
@@ -493,8 +493,8 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         }
         else
         {
-            foreach (var x in AppHost.GetInstance().ybe()) yield return x;
-            foreach (var x in AppHost.GetInstance().ybi()) yield return x;
+            foreach (var x in AppHost.GetInstance().GetAudioOutputPorts()) yield return x;
+            foreach (var x in AppHost.GetInstance().GetMidiOutputPorts()) yield return x;
         }
     }
 
@@ -518,7 +518,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
 
             if (name.StartsWith(LoopbackPrefix))
             {
-                MidiRoute dev = IndicatorDefinition.FindByName(AppHost.GetInstance().ybg(), name.Substring(9));
+                MidiRoute dev = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiInputPorts(), name.Substring(9));
                 if (dev != null)
                 {
                     return dev;
@@ -526,7 +526,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
             }
             else
             {
-                ChannelRouter dev = IndicatorDefinition.FindByName(AppHost.GetInstance().ybi(), name);
+                ChannelRouter dev = (ChannelRouter)IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiOutputPorts(), name);
                 if (dev != null)
                 {
                     return dev;
@@ -543,7 +543,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
 
             if (name.StartsWith(LoopbackPrefix))
             {
-                PlaybackTrackBuilder dev = IndicatorDefinition.FindByName(AppHost.GetInstance().ybc(), name.Substring(9));
+                PlaybackTrackBuilder dev = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetInstance().GetAudioInputPorts(), name.Substring(9));
                 if (dev != null)
                 {
                     return dev;
@@ -551,7 +551,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
             }
             else
             {
-                AudioOutputPort dev = IndicatorDefinition.FindByName(AppHost.GetInstance().ybe(), name);
+                AudioOutputPort dev = (AudioOutputPort)IndicatorDefinition.FindByName(AppHost.GetInstance().GetAudioOutputPorts(), name);
                 if (dev != null)
                 {
                     return dev;
@@ -585,27 +585,27 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         {
             AppHost host = AppHost.GetInstance();
 
-            foreach (var ch in host.ybi().Where(x => x.Enabled))
+            foreach (var ch in host.GetMidiOutputPorts().Where(x => x.Enabled))
             {
                 connections[ch] = new RoutablePortBinding(_owner.GetDocument(), ch);
             }
 
-            foreach (var ch in host.ybg().Where(x => x.Enabled && x.EnableLoopback))
+            foreach (var ch in host.GetMidiInputPorts().Where(x => x.Enabled && x.EnableLoopback))
             {
                 connections[ch] = new LoopbackBinding(_owner.GetDocument(), ch);
             }
 
-            foreach (var ch in host.ybe().Where(x => x.Enabled))
+            foreach (var ch in host.GetAudioOutputPorts().Where(x => x.Enabled))
             {
                 routes[ch] = new HardwareInputBinding(ch);
             }
 
-            foreach (var ch in host.ybc().Where(x => x.Enabled && x.EnableLoopback))
+            foreach (var ch in host.GetAudioInputPorts().Where(x => x.Enabled && x.EnableLoopback))
             {
                 routes[ch] = new LoopbackRoute(ch);
             }
 
-            MetronomePlugin provider = AppHost.GetInstance().aeyd();
+            MetronomePlugin provider = AppHost.GetInstance().GetRackRecordingEntry();
             if (provider != null)
             {
                 foreach (var ch in provider.GetMidiPorts().Where(x => x.IsInput))
@@ -727,11 +727,11 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                 {
                     if (name.StartsWith(LoopbackPrefix))
                     {
-                        wavein = IndicatorDefinition.FindByName(AppHost.GetInstance().ybg(), name.Substring(9));
+                        wavein = IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiInputPorts(), name.Substring(9));
                     }
                     else
                     {
-                        wavein = IndicatorDefinition.FindByName(AppHost.GetInstance().ybi(), name);
+                        wavein = IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiOutputPorts(), name);
                     }
                 }
 
@@ -758,11 +758,11 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                 {
                     if (name.StartsWith(LoopbackPrefix))
                     {
-                        waveout = IndicatorDefinition.FindByName(AppHost.GetInstance().ybc(), name.Substring(9));
+                        waveout = IndicatorDefinition.FindByName(AppHost.GetInstance().GetAudioInputPorts(), name.Substring(9));
                     }
                     else
                     {
-                        waveout = IndicatorDefinition.FindByName(AppHost.GetInstance().ybe(), name);
+                        waveout = IndicatorDefinition.FindByName(AppHost.GetInstance().GetAudioOutputPorts(), name);
                     }
                 }
 
@@ -799,7 +799,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
             {
                 _volume = new VolumeGroup();
                 _volume.SetName(StringDecoder.GetString(1409936151) + port.GetName());
-                foreach (AssignmentGroup group in port.aagt())
+                foreach (AssignmentGroup group in port.GetChannels())
                 {
                     ItemListOwner item = new ItemListOwner();
                     item.SetName(group.Name);
@@ -813,14 +813,14 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                 // One fader per channel slot, wired from the shared sink into the matching slot of
                 // the port's mixer, so slot i here must line up with item i of the port's item
                 // list.
-                for (int i = 0; i < port.aagt().Count; i++)
+                for (int i = 0; i < port.GetChannels().Count; i++)
                 {
                     ChannelFader fader = new ChannelFader();
                     fader.SetSource(_sink);
                     fader.SetSlot(i);
                     fader.SetTrim(1f);
                     _faders.Add(fader);
-                    port.afsn().GetItems()[i].GetItems().Add(fader);
+                    port.GetRoutingGraph().GetItems()[i].GetItems().Add(fader);
                 }
             }
 
@@ -913,12 +913,12 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                 _channel = channel;
                 _meter = new MidiOutputNode();
                 _meter.SetName(StringDecoder.GetString(1409936335) + channel.Name + StringDecoder.GetString(1409936234) + rack.GetDocumentName());
-                _channel.GetState().aaod().GetChildren().Add(_meter);
+                _channel.GetState().GetInputChain().GetChildren().Add(_meter);
             }
 
             public override void Release()
             {
-                _channel.GetState().aaod().GetChildren().Remove(_meter);
+                _channel.GetState().GetInputChain().GetChildren().Remove(_meter);
             }
 
             public override MidiOutputNode Meter => _meter;
@@ -955,12 +955,12 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                 _channel = channel;
                 _meter = new MidiOutputNode();
                 _meter.SetName(StringDecoder.GetString(1409936357) + channel.Name + StringDecoder.GetString(1409936234) + rack.GetDocumentName());
-                _channel.GetState().aaod().GetChildren().Add(_meter);
+                _channel.GetState().GetInputChain().GetChildren().Add(_meter);
             }
 
             public override void Release()
             {
-                _channel.GetState().aaod().GetChildren().Remove(_meter);
+                _channel.GetState().GetInputChain().GetChildren().Remove(_meter);
             }
 
             public override MidiOutputNode Meter => _meter;
@@ -996,7 +996,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
             {
                 _volume = new VolumeGroup();
                 _volume.SetName(StringDecoder.GetString(1409935571) + track.GetName());
-                foreach (AssignmentGroup group in track.aagt())
+                foreach (AssignmentGroup group in track.GetChannels())
                 {
                     ItemListOwner item = new ItemListOwner();
                     item.SetName(group.Name);
@@ -1007,7 +1007,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                 _sink.SetName(StringDecoder.GetString(1409935601) + track.GetName());
                 _sink.SetTarget(_volume);
 
-                for (int i = 0; i < track.aagt().Count; i++)
+                for (int i = 0; i < track.GetChannels().Count; i++)
                 {
                     ChannelFader fader = new ChannelFader();
                     fader.SetSource(_sink);

@@ -47,7 +47,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         if (this.GetDocument() is BoundedList)
             return null;
 
-        BoundedList master = AppHost.GetInstance().GetMasterRack();
+        BoundedList master = AppHost.GetInstance().GetSongRecordingEntry();
         if (master != null)
         {
             // In the master rack the wanted ports are outputs (!IsInput), while in the rack they
@@ -81,7 +81,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         if (this.GetDocument() is BoundedList)
             return null;
 
-        BoundedList master = AppHost.GetInstance().GetMasterRack();
+        BoundedList master = AppHost.GetInstance().GetSongRecordingEntry();
         if (master != null)
         {
             ChannelRouting2 x = master.GetAudioPorts().FirstOrDefault(p => !p.IsInput && p.GetDisplayName() == a);
@@ -119,7 +119,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         ChannelStrip port = FindMidiPort(a);
         if (port != null)
             return port.GetDisplayName();
-        MidiRoute route = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalInputs(), a);
+        MidiRoute route = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiInputPorts(), a);
         if (route != null)
             return route.GetName();
         return null;
@@ -130,7 +130,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         ChannelRouting2 b = this.FindAudioPort(a);
         if (b != null)
             return b.GetDisplayName();
-        PlaybackTrackBuilder track = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalOutputs(), a);
+        PlaybackTrackBuilder track = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetInstance().GetAudioInputPorts(), a);
         if (track != null)
             return track.GetName();
         return null;
@@ -145,13 +145,13 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         if (this.GetDocument().CanUndoChanges() || !a)
         {
             // Global input ports
-            result.AddRange(AppHost.GetInstance().GetGlobalInputs().Where(x => x.Enabled).Select(x => x.GetName()));
+            result.AddRange(AppHost.GetInstance().GetMidiInputPorts().Where(x => x.Enabled).Select(x => x.GetName()));
 
             // Master rack ports
             if (!(this.GetDocument() is BoundedList))
             {
-                if (AppHost.GetInstance().GetMasterRack() != null)
-                    result.AddRange(AppHost.GetInstance().GetMasterRack().GetMidiPorts().Where(x => !x.IsInput).Select(x => x.GetDisplayName()));
+                if (AppHost.GetInstance().GetSongRecordingEntry() != null)
+                    result.AddRange(AppHost.GetInstance().GetSongRecordingEntry().GetMidiPorts().Where(x => !x.IsInput).Select(x => x.GetDisplayName()));
             }
         }
 
@@ -170,13 +170,13 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         if (this.GetDocument().CanUndoChanges() || !a)
         {
             // Global group ports
-            result.AddRange(AppHost.GetInstance().GetGlobalOutputs().Where(x => x.Enabled).Select(x => x.GetName()));
+            result.AddRange(AppHost.GetInstance().GetAudioInputPorts().Where(x => x.Enabled).Select(x => x.GetName()));
 
             // Master rack ports
             if (!(this.GetDocument() is BoundedList))
             {
-                if (AppHost.GetInstance().GetMasterRack() != null)
-                    result.AddRange(AppHost.GetInstance().GetMasterRack().GetAudioPorts().Where(x => !x.IsInput).Select(x => x.GetDisplayName()));
+                if (AppHost.GetInstance().GetSongRecordingEntry() != null)
+                    result.AddRange(AppHost.GetInstance().GetSongRecordingEntry().GetAudioPorts().Where(x => !x.IsInput).Select(x => x.GetDisplayName()));
             }
         }
 
@@ -451,11 +451,11 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         else
         {
             // Global outputs
-            foreach (var i in AppHost.GetInstance().GetGlobalOutputs())
+            foreach (var i in AppHost.GetInstance().GetAudioInputPorts())
                 yield return i;
 
             // Global inputs
-            foreach (var i in AppHost.GetInstance().GetGlobalInputs())
+            foreach (var i in AppHost.GetInstance().GetMidiInputPorts())
                 yield return i;
         }
     }
@@ -477,7 +477,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                 return result;
 
             // Find a global input
-            var resulta = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalInputs(), name);
+            var resulta = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiInputPorts(), name);
             if (resulta != null)
                 return resulta;
         }
@@ -489,7 +489,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                 return result;
 
             // Find a global output
-            var resulta = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalOutputs(), name);
+            var resulta = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetInstance().GetAudioInputPorts(), name);
             if (resulta != null)
                 return resulta;
         }
@@ -520,7 +520,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         public override void Reset()
         {
             // Create global ouput monitors
-            foreach (var i in AppHost.GetInstance().GetGlobalOutputs().Where(x => x.Enabled))
+            foreach (var i in AppHost.GetInstance().GetAudioInputPorts().Where(x => x.Enabled))
             {
                 PluginPortGroup omm = new PluginPortGroup(AppHost.GetInstance(), i);
                 this.pluginGroups[i] = omm;
@@ -528,7 +528,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
 
             // Create master rack output monitors
             {
-                var master = AppHost.GetInstance().GetMasterRack();
+                var master = AppHost.GetInstance().GetSongRecordingEntry();
                 if (master != null)
                 {
                     foreach (var i in master.GetAudioPorts().Where(x => !x.IsInput))
@@ -578,8 +578,8 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
             {
                 var port = this.owner.FindMidiPort(name);
                 if (port != null)
-                    return port.GetState().GetOutputNode();
-                var route = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalInputs(), name);
+                    return port.GetState().GetProcessor();
+                var route = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiInputPorts(), name);
                 if (route != null)
                     return route.GetOutputChain();
                 return null;
@@ -588,8 +588,8 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
             {
                 var port = this.owner.FindMidiPort(name);
                 if (port != null)
-                    return port.GetState().GetRootNode();
-                var route = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalInputs(), name);
+                    return port.GetState().GetProcessorNode();
+                var route = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiInputPorts(), name);
                 if (route != null)
                     return route.GetRootChain();
                 return null;
@@ -608,7 +608,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                         return this.channelGroups[channel].GetPortGroup();
                     return channel.GetRouter().GetHandle();
                 }
-                var track = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetInstance().GetGlobalOutputs(), name);
+                var track = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetInstance().GetAudioInputPorts(), name);
                 // The pluginGroups indexer throws if this global output was not enabled when Reset
                 // ran, because only enabled outputs get a group.
                 if (track != null)
@@ -630,9 +630,9 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                 // One item and one fader per group of the port, using the same index i. That is
                 // why the fader can be added through group.GetItems()[i] just after the item is
                 // appended.
-                for (int i = 0; i < port.GetGroups().Count; i++)
+                for (int i = 0; i < port.GetChannels().Count; i++)
                 {
-                    AssignmentGroup c = port.GetGroups()[i];
+                    AssignmentGroup c = port.GetChannels()[i];
                     ItemListOwner ch = new ItemListOwner();
                     ch.SetName(c.Name);
                     group.GetItems().Add(ch);

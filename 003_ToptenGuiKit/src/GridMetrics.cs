@@ -8,6 +8,11 @@ namespace Topten.GuiKit
 	public class GridMetrics
 	{
 		/// <summary>
+		/// The size of a row or column that takes the size of its content
+		/// </summary>
+		public const double Auto = DimMath.WrapContent;
+
+		/// <summary>
 		/// The alignment to use for each cell in this row or column
 		/// </summary>
 		/// <remarks>
