@@ -10,7 +10,7 @@ public sealed class RackView : Topten.GuiKit.View
 		base.ThemeClass = StringDecoder.GetString(1409889020);
 		Width = -1.0;
 		Height = -1.0;
-		base.RenderMode = Topten.GuiKit.RenderMode.Cache;
+		base.RenderMode = Topten.GuiKit.RenderMode.Rasterized;
 		base.Background = (Topten.GuiKit.IDrawable)Topten.GuiKit.Color.White;
 		base.TakesFocus = true;
 		// One shared disposable serves every BeginUpdate. The depth counter is what makes nested
@@ -1391,7 +1391,7 @@ public sealed class RackView : Topten.GuiKit.View
 		{
 			if (this.addButtonBounds.Value.Contains(point))
 			{
-				touch.Update(Topten.GuiKit.TouchState.Cancel);
+				touch.Update(Topten.GuiKit.TouchState.Cancelled);
 				this.OnAddButtonClicked();
 				return null;
 			}
@@ -1452,7 +1452,7 @@ public sealed class RackView : Topten.GuiKit.View
 						this.SelectSingle(wire);
 					}
 					this.SetExpandedNode(null);
-					touch.Update(Topten.GuiKit.TouchState.Cancel);
+					touch.Update(Topten.GuiKit.TouchState.Cancelled);
 					return null;
 				}
 				node = this.HitTestEnvEdge(point);
@@ -1497,7 +1497,7 @@ public sealed class RackView : Topten.GuiKit.View
 				this.DrawWireHandles(p0.Canvas, value.Value);
 			}
 		};
-		touch.Flags |= Topten.GuiKit.TouchFlags.Handled;
+		touch.Flags |= Topten.GuiKit.TouchFlags.DragHandle;
 		return new Topten.GuiKit.GestureDrag(this)
 		{
 			ContinueDrag = delegate(Topten.GuiKit.Touch p0)
@@ -1538,7 +1538,7 @@ public sealed class RackView : Topten.GuiKit.View
 		ItemReference originalPort = this.GetWireEnd(wire, !isDraggingStart);
 		ItemReference candidatePort = this.GetWireEnd(wire, isDraggingStart);
 		Topten.GuiKit.Vector dragStartPoint = touch.ViewPoint(this);
-		touch.Flags |= Topten.GuiKit.TouchFlags.Handled;
+		touch.Flags |= Topten.GuiKit.TouchFlags.DragHandle;
 		return new Topten.GuiKit.GestureDrag(this)
 		{
 			DetectMovement = true,
@@ -1617,7 +1617,7 @@ public sealed class RackView : Topten.GuiKit.View
 		this.SelectSingle(null);
 		ItemReference candidatePort = null;
 		Topten.GuiKit.Vector lastPoint = touch.ViewPoint(this);
-		touch.Flags |= Topten.GuiKit.TouchFlags.Handled;
+		touch.Flags |= Topten.GuiKit.TouchFlags.DragHandle;
 		return new Topten.GuiKit.GestureDrag(this)
 		{
 			DetectMovement = true,
@@ -1739,7 +1739,7 @@ public sealed class RackView : Topten.GuiKit.View
 		// column or row.
 		snapper.AddRectangle(this.GetNodeBounds(node, false));
 		Topten.GuiKit.Vector startPoint = touch.ViewPoint(this);
-		touch.Flags |= Topten.GuiKit.TouchFlags.Handled;
+		touch.Flags |= Topten.GuiKit.TouchFlags.DragHandle;
 		return new Topten.GuiKit.GestureDrag(this)
 		{
 			DetectMovement = true,
@@ -1836,7 +1836,7 @@ public sealed class RackView : Topten.GuiKit.View
 		ItemLayout slider = new ItemLayout(sliderSource);
 		bool wasMultiSelect = false;
 		this.SetExpandedNode(null);
-		touch.Flags |= Topten.GuiKit.TouchFlags.Handled;
+		touch.Flags |= Topten.GuiKit.TouchFlags.DragHandle;
 		return new Topten.GuiKit.GestureDrag(this)
 		{
 			ContinueDrag = delegate(Topten.GuiKit.Touch p0)
@@ -1921,7 +1921,7 @@ public sealed class RackView : Topten.GuiKit.View
 		};
 		this.boundsAdjuster = adjuster;
 
-		touch.Flags |= Topten.GuiKit.TouchFlags.Handled;
+		touch.Flags |= Topten.GuiKit.TouchFlags.DragHandle;
 		return new Topten.GuiKit.GestureDrag(this)
 		{
 			ContinueDrag = delegate(Topten.GuiKit.Touch p0)
@@ -1968,7 +1968,7 @@ public sealed class RackView : Topten.GuiKit.View
 		{
 			p0.DrawDrawable(this.theme.BoxSelectionHighlight, selectionRect);
 		};
-		touch.Flags |= Topten.GuiKit.TouchFlags.Handled;
+		touch.Flags |= Topten.GuiKit.TouchFlags.DragHandle;
 		return new RackView.BackgroundDragGesture(this)
 		{
 			ContinueDrag = delegate(Topten.GuiKit.Touch p0)
@@ -2040,11 +2040,11 @@ public sealed class RackView : Topten.GuiKit.View
 		{
 			this.HandleMouseMove(touch.ViewPoint(this));
 		}
-		else if (touch.State == Topten.GuiKit.TouchState.Begin && touch.IsAlternate)
+		else if (touch.State == Topten.GuiKit.TouchState.Down && touch.IsAlternate)
 		{
 			HandleAlternateClick(touch.ViewPoint(this));
 		}
-		else if (touch.State == Topten.GuiKit.TouchState.Begin)
+		else if (touch.State == Topten.GuiKit.TouchState.Down)
 		{
 			if (touch.TapCount == 2)
 			{
@@ -2069,7 +2069,7 @@ public sealed class RackView : Topten.GuiKit.View
 		// exempt and is recognised by its gesture type.
 		if (startedGesture && this.GetInputFilter() != null && this.GetInputFilter()() && !(this.activeGesture is RackView.BackgroundDragGesture))
 		{
-			touch.Update(Topten.GuiKit.TouchState.Cancel);
+			touch.Update(Topten.GuiKit.TouchState.Cancelled);
 		}
 		else
 		{
@@ -2085,22 +2085,22 @@ public sealed class RackView : Topten.GuiKit.View
 		{
 			if (isHandle)
 			{
-				base.SetCursor(Topten.GuiKit.CursorKind.Pointer);
+				base.SetCursor(Topten.GuiKit.CursorKind.Arrow);
 			}
 			else
 			{
-				base.SetCursor(Topten.GuiKit.CursorKind.ResizeHorizontal);
+				base.SetCursor(Topten.GuiKit.CursorKind.ResizeLeftRight);
 			}
 			return;
 		}
 		if (this.HitTestEnvPort(point, Topten.GuiKit.PointerKind.Mouse) != null)
 		{
-			base.SetCursor(Topten.GuiKit.CursorKind.ResizeHorizontal);
+			base.SetCursor(Topten.GuiKit.CursorKind.ResizeLeftRight);
 			return;
 		}
 		if (this.HitTestEnvEdge(point) != null)
 		{
-			base.SetCursor(Topten.GuiKit.CursorKind.Pointer);
+			base.SetCursor(Topten.GuiKit.CursorKind.Arrow);
 			return;
 		}
 		ItemSource node = this.HitTestNode(point, true, false);
@@ -2112,7 +2112,7 @@ public sealed class RackView : Topten.GuiKit.View
 			}
 			else
 			{
-				base.SetCursor(Topten.GuiKit.CursorKind.ResizeHorizontal);
+				base.SetCursor(Topten.GuiKit.CursorKind.ResizeLeftRight);
 			}
 		}
 		else

@@ -13,6 +13,8 @@ namespace Topten.GuiKit
         /// </summary>
         None = 0,
 
+        Normal = None,
+
         Disabled = (1u<<0),
 
         Focused = (1u<<1),

@@ -55,5 +55,7 @@ namespace Topten.GuiKit
         BottomEnd = Bottom | End,
         LeftCenter = Left | Middle,
         LeftOrFill = Left | FillVertical,
+        TopCenter = Top | Center,
+        CenterLeft = Left | Middle,
     }
 }
