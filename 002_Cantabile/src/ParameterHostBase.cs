@@ -505,9 +505,9 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
     {
         var binding = new BindingPoint();
         binding.SetPointKind(BindingPointKind.Command);
-        // Invokes SelectRequested with the current Target, which may be null if no host is bound;
+        // Invokes SourceRegistered with the current Target, which may be null if no host is bound;
         // nothing happens when there are no subscribers.
-        binding.ValueSetter = value => SelectRequested?.Invoke(Target);
+        binding.ValueSetter = value => SourceRegistered?.Invoke(Target);
         return binding;
     }
 
@@ -569,12 +569,12 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
         return base.FindBinding(bindingName);
     }
 
-    public override IBindingTarget FindBindingTarget(string bindingName)
+    public override IBindingTarget FindTarget(string bindingName)
     {
         int? index = ParseParameterIndex(bindingName);
         if (index.HasValue)
             return new NamedParameterBinding(Target, index.Value);
-        return base.FindBindingTarget(bindingName);
+        return base.FindTarget(bindingName);
     }
 
     /// <summary>
@@ -595,7 +595,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
             owner._changed.AddAction(OnChanged, priority);
         }
 
-        public override void DetachIndexChanged()
+        public override void RaiseReset()
         {
             owner._changed.RemoveAction(OnChanged);
         }
@@ -633,7 +633,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
             set { _routeNumber = value; NotifyChanged(); }
         }
 
-        string INameHolder.GetDisplayName()
+        string INameHolder.GetName()
         {
             // The route number is stored zero-based and shown one-based, so route 0 displays as 1.
             return $"{StringDecoder.GetString(1410066117)}{_routeNumber + 1}";
@@ -761,12 +761,12 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
             base.RaiseIndexChanged(priority);
         }
 
-        public override void DetachIndexChanged()
+        public override void RaiseReset()
         {
             _attached = false;
             if (_host != null)
                 _host.ParameterChangeNotifier.RemoveHandler(OnParameterChanged);
-            base.DetachIndexChanged();
+            base.RaiseReset();
         }
 
         private void OnParameterChanged(ValueCell parameter)
@@ -783,7 +783,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
         {
             if (_attached)
             {
-                DetachIndexChanged();
+                RaiseReset();
                 RaiseIndexChanged(_priority);
                 PublishValue(GetValue());
             }
@@ -858,10 +858,10 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
             base.RaiseIndexChanged(priority);
         }
 
-        public override void DetachIndexChanged()
+        public override void RaiseReset()
         {
             _owner._targetChanged.RemoveAction(Rebind);
-            base.DetachIndexChanged();
+            base.RaiseReset();
         }
 
         [Json("parameterIndex")]
@@ -974,10 +974,10 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
             base.RaiseIndexChanged(priority);
         }
 
-        public override void DetachIndexChanged()
+        public override void RaiseReset()
         {
             _owner._targetChanged.RemoveAction(Rebind);
-            base.DetachIndexChanged();
+            base.RaiseReset();
         }
 
         [Json("parameterId")]
@@ -1020,7 +1020,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
             set { _presetIndex = value; NotifyChanged(); }
         }
 
-        string INameHolder.GetDisplayName()
+        string INameHolder.GetName()
         {
             // The stored index is zero-based; the display adds the formatter's offset.
             return $"{StringDecoder.GetString(1410066117)}{Preset + OneBasedValueFormatter.DisplayOffset}";
