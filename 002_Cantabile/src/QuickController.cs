@@ -233,11 +233,11 @@ public sealed partial class QuickController
 
     private void ShowWarning(string a) // Fail
     {
-        AppHost.aeuq().xyh(a, LogLevel.Warning);
+        AppHost.GetInstance().xyh(a, LogLevel.Warning);
     }
     private void ShowInfo(string a) // Report
     {
-        AppHost.aeuq().xyh(a, LogLevel.Info);
+        AppHost.GetInstance().xyh(a, LogLevel.Info);
     }
     /// <summary>
     /// The MIDI channel is stored zero-based and shown one-based, so stored 0 reads as "1".
@@ -274,7 +274,7 @@ public sealed partial class QuickController
                     // A negative parse result ends the command silently. These early returns also
                     // skip CommandExecuted at the end.
                     if (songIndex < 0) return;
-                    var playlist = AppHost.aeuq().aeyp();
+                    var playlist = AppHost.GetInstance().aeyp();
                     if (playlist != null)
                     {
                         var song = playlist.GetTracks().FirstOrDefault(s => s.GetBankedProgramNumber() == songIndex);
@@ -292,7 +292,7 @@ public sealed partial class QuickController
                 {
                     int stateIndex = ProgramNumbers.Parse(GetEntryText());
                     if (stateIndex < 0) return;
-                    var engine = AppHost.aeuq().aeyf();
+                    var engine = AppHost.GetInstance().aeyf();
                     if (engine != null)
                     {
                         var state = engine.GetStateList().FirstOrDefault(st => st.ahpt() == stateIndex);
@@ -310,7 +310,7 @@ public sealed partial class QuickController
                 {
                     // The user types a one-based number. For example, typing 3 selects index 2.
                     int igIndex = PromptInt(1, null) - 1;
-                    var ig = AppHost.aeuq().aequ() as IIndexedList;
+                    var ig = AppHost.GetInstance().aequ() as IIndexedList;
                     if (ig == null) { ShowWarning(Localizer.Translate(StringDecoder.GetString(1409940030), null)); return; }
                     // Index values from GetCurrentIndex() upward are rejected as out of range.
                     if (igIndex < 0 || igIndex >= ig.GetCurrentIndex()) { ShowWarning(Localizer.Translate(StringDecoder.GetString(1409940129), null)); return; }
@@ -322,7 +322,7 @@ public sealed partial class QuickController
                 {
                     // The mask is limited to 21 bits, 0 to 0x1FFFFF.
                     int mask = PromptInt(0, 0x1FFFFF);
-                    AppHost.aeuq().afar(mask);
+                    AppHost.GetInstance().afar(mask);
                     ShowInfo(string.Format(Localizer.Translate(StringDecoder.GetString(1409940184), null), mask));
                     break;
                 }
@@ -432,7 +432,7 @@ public sealed partial class QuickController
                 }
             case Command.SetTempo:
                 {
-                    var engine = AppHost.aeuq().aeyf();
+                    var engine = AppHost.GetInstance().aeyf();
                     if (engine != null)
                     {
                         // Tempo is limited to 30 to 300. When there is no engine, nothing happens
@@ -443,7 +443,7 @@ public sealed partial class QuickController
                 }
             case Command.SetTimeSignature:
                 {
-                    var engine = AppHost.aeuq().aeyf();
+                    var engine = AppHost.GetInstance().aeyf();
                     if (engine != null)
                     {
                         var ts = TileSize.ParseJson(GetEntryText());

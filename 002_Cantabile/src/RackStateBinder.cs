@@ -138,9 +138,9 @@ internal abstract class RackStateBinder : ValueBinding
 			return reverse.Value;
 
 		if (host().IsSong())
-			return AppHost.aeuq().WrapAtEndOfSongStates;
+			return AppHost.GetInstance().WrapAtEndOfSongStates;
 		else
-			return AppHost.aeuq().WrapAtEndOfRackStates;
+			return AppHost.GetInstance().WrapAtEndOfRackStates;
 	}
 
 	// Next state 
