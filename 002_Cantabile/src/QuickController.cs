@@ -233,11 +233,11 @@ public sealed partial class QuickController
 
     private void ShowWarning(string a) // Fail
     {
-        AppHost.GetInstance().xyh(a, LogLevel.Warning);
+        AppHost.GetInstance().ShowStatus(a, LogLevel.Warning);
     }
     private void ShowInfo(string a) // Report
     {
-        AppHost.GetInstance().xyh(a, LogLevel.Info);
+        AppHost.GetInstance().ShowStatus(a, LogLevel.Info);
     }
     /// <summary>
     /// The MIDI channel is stored zero-based and shown one-based, so stored 0 reads as "1".
@@ -274,7 +274,7 @@ public sealed partial class QuickController
                     // A negative parse result ends the command silently. These early returns also
                     // skip CommandExecuted at the end.
                     if (songIndex < 0) return;
-                    var playlist = AppHost.GetInstance().aeyp();
+                    var playlist = AppHost.GetInstance().GetCurrentRack();
                     if (playlist != null)
                     {
                         var song = playlist.GetTracks().FirstOrDefault(s => s.GetBankedProgramNumber() == songIndex);
@@ -292,14 +292,14 @@ public sealed partial class QuickController
                 {
                     int stateIndex = ProgramNumbers.Parse(GetEntryText());
                     if (stateIndex < 0) return;
-                    var engine = AppHost.GetInstance().aeyf();
+                    var engine = AppHost.GetInstance().GetCurrentSong();
                     if (engine != null)
                     {
-                        var state = engine.GetStateList().FirstOrDefault(st => st.ahpt() == stateIndex);
+                        var state = engine.GetStateList().FirstOrDefault(st => st.GetBankedProgramNumber() == stateIndex);
                         if (state != null)
                         {
                             engine.LoadState(state, LoadMode.Instant, null);
-                            ShowInfo(string.Format(Localizer.Translate(StringDecoder.GetString(1409940058), null), ProgramNumbers.Format(stateIndex), state.ahpn()));
+                            ShowInfo(string.Format(Localizer.Translate(StringDecoder.GetString(1409940058), null), ProgramNumbers.Format(stateIndex), state.GetName()));
                             return;
                         }
                     }
@@ -432,7 +432,7 @@ public sealed partial class QuickController
                 }
             case Command.SetTempo:
                 {
-                    var engine = AppHost.GetInstance().aeyf();
+                    var engine = AppHost.GetInstance().GetCurrentSong();
                     if (engine != null)
                     {
                         // Tempo is limited to 30 to 300. When there is no engine, nothing happens
@@ -443,7 +443,7 @@ public sealed partial class QuickController
                 }
             case Command.SetTimeSignature:
                 {
-                    var engine = AppHost.GetInstance().aeyf();
+                    var engine = AppHost.GetInstance().GetCurrentSong();
                     if (engine != null)
                     {
                         var ts = TileSize.ParseJson(GetEntryText());

@@ -99,7 +99,7 @@ internal abstract class RackStateBinder : ValueBinding
 			if (state == null)
 				return 2097151;
 
-			return state.ahpt();
+			return state.GetBankedProgramNumber();
 		};
 		return binding;
 	}
@@ -149,7 +149,7 @@ internal abstract class RackStateBinder : ValueBinding
 	{
 		return new WrapOption
 		{
-			aicg = (mode, reverse, setValueBracketOpen) => host().LoadAdjacentState(1, mode, doWrap(reverse), setValueBracketOpen())
+			Triggered = (mode, reverse, setValueBracketOpen) => host().LoadAdjacentState(1, mode, doWrap(reverse), setValueBracketOpen())
 		};
 	}
 
@@ -159,7 +159,7 @@ internal abstract class RackStateBinder : ValueBinding
 	{
 		return new WrapOption
 		{
-			aicg = (mode, reverse, setValueBracketOpen) => host().LoadAdjacentState(-1, mode, doWrap(reverse), setValueBracketOpen())
+			Triggered = (mode, reverse, setValueBracketOpen) => host().LoadAdjacentState(-1, mode, doWrap(reverse), setValueBracketOpen())
 		};
 	}
 
@@ -242,7 +242,7 @@ internal abstract class RackStateBinder : ValueBinding
 					{
 						// Index i is shown with OneBasedValueFormatter.DisplayOffset added, but
 						// the item key stays the zero-based i that Invoked receives.
-						yield return (i, string.Format(StringDecoder.GetString(1410047190), i + OneBasedValueFormatter.DisplayOffset, rack.GetStateList()[i].ahpn()));
+						yield return (i, string.Format(StringDecoder.GetString(1410047190), i + OneBasedValueFormatter.DisplayOffset, rack.GetStateList()[i].GetName()));
 					}
 				}
 			}
@@ -280,7 +280,7 @@ internal abstract class RackStateBinder : ValueBinding
 		for (int i = 0; i < host().GetStateList().Count; i++)
 		{
 			var state = rack.GetStateList()[i];
-			yield return (i, string.Format(StringDecoder.GetString(1410047190), ProgramNumbers.Format(state.ahpt()), state.ahpn()));
+			yield return (i, string.Format(StringDecoder.GetString(1410047190), ProgramNumbers.Format(state.GetBankedProgramNumber()), state.GetName()));
 		}
 	}
 
@@ -356,7 +356,7 @@ internal abstract class RackStateBinder : ValueBinding
 		b.SetPointKind(BindingPointKind.Value);
 		b.SetParameterKind(ParameterValueType.Index);
 		// This value is -1 when there is no current state or the current state is not in the list.
-		b.afgr = () => host().GetStateList().IndexOf(host().GetCurrentState());
+		b.ValueGetter = () => host().GetStateList().IndexOf(host().GetCurrentState());
 		// Selected-state sources are refreshed from the state list event, and PublishIfChanged
 		// only publishes when the value differs from the last one sent.
 		b.IndexSetter = (priority) => _evtStateListChanged.AddAction(b.PublishIfChanged, priority);
@@ -371,7 +371,7 @@ internal abstract class RackStateBinder : ValueBinding
 		b.SetPointKind(BindingPointKind.Value);
 		b.SetParameterKind(ParameterValueType.Float);
 		b.RangeProvider = () => new Range2(0d, 1d);
-		b.afgr = () => ValueBinding.ComputeFraction(host().GetStateList().IndexOf(host().GetCurrentState()), host().GetStateList().Count);
+		b.ValueGetter = () => ValueBinding.ComputeFraction(host().GetStateList().IndexOf(host().GetCurrentState()), host().GetStateList().Count);
 		b.IndexSetter = (priority) => _evtStateListChanged.AddAction(b.PublishIfChanged, priority);
 		b.ResetHandler = () => _evtStateListChanged.RemoveAction(b.PublishIfChanged);
 		return b;
@@ -384,10 +384,10 @@ internal abstract class RackStateBinder : ValueBinding
 		var b = new BindingPoint();
 		b.SetPointKind(BindingPointKind.Value);
 		b.SetParameterKind(ParameterValueType.BankedProgramNumber);
-		b.afgr = () =>
+		b.ValueGetter = () =>
 		{
 			var currentState = host().GetCurrentState();
-			return currentState == null ? 2097151 : currentState.ahpt();
+			return currentState == null ? 2097151 : currentState.GetBankedProgramNumber();
 		};
 		b.IndexSetter = (priority) => _evtStateListChanged.AddAction(b.PublishIfChanged, priority);
 		b.ResetHandler = () => _evtStateListChanged.RemoveAction(b.PublishIfChanged);
@@ -402,7 +402,7 @@ internal abstract class RackStateBinder : ValueBinding
 		b.SetPointKind(BindingPointKind.Object);
 		// Checks _host before calling host(), so with no host this returns null instead of
 		// throwing. With a host but no pending or current state, it returns an empty string.
-		b.afgs = () => { return _host == null ? null : host().GetPendingOrCurrentState()?.ahpn() ?? string.Empty; };
+		b.ObjectGetter = () => { return _host == null ? null : host().GetPendingOrCurrentState()?.GetName() ?? string.Empty; };
 		b.IndexSetter = (priority) => _evtStateListChanged.AddAction(b.PublishObjectIfChanged, priority);
 		b.ResetHandler = () => _evtStateListChanged.RemoveAction(b.PublishObjectIfChanged);
 		return b;
@@ -417,7 +417,7 @@ internal abstract class RackStateBinder : ValueBinding
 		b.SetParameterKind(ParameterValueType.GainLevel);
 		// First() throws when the rack has no OutputPorts object, and the same applies to
 		// RackInputPorts in the input gain and balance bindings below.
-		b.afgr = () => host().GetObjects().OfType<OutputPorts>().First().GetGain();
+		b.ValueGetter = () => host().GetObjects().OfType<OutputPorts>().First().GetGain();
 		b.ValueSetter = (value) => host().GetObjects().OfType<OutputPorts>().First().SetGain((float)value);
 		b.IndexSetter = (priority) => _evtOutputGainChanged.AddAction(b.PublishIfChanged, priority);
 		b.ResetHandler = () => _evtOutputGainChanged.RemoveAction(b.PublishIfChanged);
@@ -431,7 +431,7 @@ internal abstract class RackStateBinder : ValueBinding
 		var b = new BindingPoint();
 		b.SetPointKind(BindingPointKind.Value);
 		b.SetParameterKind(ParameterValueType.GainLevel);
-		b.afgr = () => host().GetObjects().OfType<RackInputPorts>().First().GetGain();
+		b.ValueGetter = () => host().GetObjects().OfType<RackInputPorts>().First().GetGain();
 		b.ValueSetter = (value) => host().GetObjects().OfType<RackInputPorts>().First().SetGain((float)value);
 		b.IndexSetter = (priority) => _evtInputGainChanged.AddAction(b.PublishIfChanged, priority);
 		b.ResetHandler = () => _evtInputGainChanged.RemoveAction(b.PublishIfChanged);
@@ -446,7 +446,7 @@ internal abstract class RackStateBinder : ValueBinding
 		b.SetPointKind(BindingPointKind.Value);
 		b.SetParameterKind(ParameterValueType.Float);
 		b.RangeProvider = () => new Range2(0d, 1d);
-		b.afgr = () => host().GetObjects().OfType<RackInputPorts>().First().lsm();
+		b.ValueGetter = () => host().GetObjects().OfType<RackInputPorts>().First().lsm();
 		b.ValueSetter = (value) => host().GetObjects().OfType<RackInputPorts>().First().lsn((float)value);
 		b.IndexSetter = (priority) => _evtInputSendBalanceChanged.AddAction(b.PublishIfChanged, priority);
 		b.ResetHandler = () => _evtInputSendBalanceChanged.RemoveAction(b.PublishIfChanged);
