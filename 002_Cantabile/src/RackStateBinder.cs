@@ -41,8 +41,8 @@ internal abstract class RackStateBinder : ValueBinding
 			_evtWiringCleared.Unlink(_host.wiringCleared);
 			_evtStateChanged.Unlink(_host.stateChanged);
 			_evtStateChangeStarting.Unlink(_host.stateChangeStarting);
-			_evtInputGainChanged.Unlink(_host.GetMainInput().aigy);
-			_evtInputSendBalanceChanged.Unlink(_host.GetMainInput().lrq);
+			_evtInputGainChanged.Unlink(_host.GetMainInput().gainChanged);
+			_evtInputSendBalanceChanged.Unlink(_host.GetMainInput().Changed);
 			_evtOutputGainChanged.Unlink(_host.GetMainOutput().levelMeter);
 		}
 
@@ -56,8 +56,8 @@ internal abstract class RackStateBinder : ValueBinding
 			_evtWiringCleared.Link(_host.wiringCleared);
 			_evtStateChanged.Link(_host.stateChanged);
 			_evtStateChangeStarting.Link(_host.stateChangeStarting);
-			_evtInputGainChanged.Link(_host.GetMainInput().aigy);
-			_evtInputSendBalanceChanged.Link(_host.GetMainInput().lrq);
+			_evtInputGainChanged.Link(_host.GetMainInput().gainChanged);
+			_evtInputSendBalanceChanged.Link(_host.GetMainInput().Changed);
 			_evtOutputGainChanged.Link(_host.GetMainOutput().levelMeter);
 		}
 
@@ -194,7 +194,7 @@ internal abstract class RackStateBinder : ValueBinding
 		binding.SetPointKind(BindingPointKind.Command);
 		binding.ValueSetter = (value) =>
 		{
-			host().GetCurrentState()?.ahqa();
+			host().GetCurrentState()?.Capture();
 		};
 		return binding;
 	}
@@ -446,8 +446,8 @@ internal abstract class RackStateBinder : ValueBinding
 		b.SetPointKind(BindingPointKind.Value);
 		b.SetParameterKind(ParameterValueType.Float);
 		b.RangeProvider = () => new Range2(0d, 1d);
-		b.ValueGetter = () => host().GetObjects().OfType<RackInputPorts>().First().lsm();
-		b.ValueSetter = (value) => host().GetObjects().OfType<RackInputPorts>().First().lsn((float)value);
+		b.ValueGetter = () => host().GetObjects().OfType<RackInputPorts>().First().GetSendBalance();
+		b.ValueSetter = (value) => host().GetObjects().OfType<RackInputPorts>().First().SetSendBalance((float)value);
 		b.IndexSetter = (priority) => _evtInputSendBalanceChanged.AddAction(b.PublishIfChanged, priority);
 		b.ResetHandler = () => _evtInputSendBalanceChanged.RemoveAction(b.PublishIfChanged);
 		return b;
@@ -475,7 +475,7 @@ internal abstract class RackStateBinder : ValueBinding
 		binding.SetPointKind(BindingPointKind.Command);
 		binding.ValueSetter = (value) =>
 		{
-			host().GetBindingManager().aksu();
+			host().GetBindingManager().RefreshClips();
 		};
 		return binding;
 	}
