@@ -639,11 +639,11 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 
 		gainSlider.SetActivationMode(ActivationMode2.Popup);
 		// These subscriptions are mirrored one for one by the unsubscribes in Unbind.
-		host!.GetIcon().Subscribe(UpdateState, 0);
-		host.MorphChangedSignal.Subscribe(OnMorphChanged, 0);
-		host.MorphParameterNotifier.Subscribe(OnMorphParameterChanged, 0);
-		host.MorphPositionSignal.Subscribe(OnMorphPositionChanged, 0);
-		host.RandomizeSignal.Subscribe(UpdateRandomizeState, 0);
+		host!.GetIcon().AddAction(UpdateState, 0);
+		host.MorphChangedSignal.AddAction(OnMorphChanged, 0);
+		host.MorphParameterNotifier.AddHandler(OnMorphParameterChanged, 0);
+		host.MorphPositionSignal.AddAction(OnMorphPositionChanged, 0);
+		host.RandomizeSignal.AddAction(UpdateRandomizeState, 0);
 		UpdateState();
 		UpdateRandomizeState();
 		return row;

@@ -281,12 +281,12 @@ public sealed class ProgramNumberOptionsView : LinearLayout
             // Hook events
             if (_song != null)
             {
-                _song.stateAddedAt.Subscribe(OnStateAdded, 0);
-                _song.stateRemovedAt.Subscribe(OnStateRemoved, 0);
-                _song.stateOrderChanged.Subscribe(OnStateOrderChanged, 0);
-                _song.stateMovedAt.Subscribe(OnStateMoved, 0);
-                _song.stateInsertedAt.Subscribe(OnStateInserted, 0);
-                _song.stateHistory.Subscribe(OnCurrentStateChanged, 0);
+                _song.stateAddedAt.AddHandler(OnStateAdded, 0);
+                _song.stateRemovedAt.AddHandler(OnStateRemoved, 0);
+                _song.stateOrderChanged.AddAction(OnStateOrderChanged, 0);
+                _song.stateMovedAt.AddHandler(OnStateMoved, 0);
+                _song.stateInsertedAt.AddHandler(OnStateInserted, 0);
+                _song.stateHistory.AddHandler(OnCurrentStateChanged, 0);
             }
 
             // Update list
@@ -465,12 +465,12 @@ public sealed class ProgramNumberOptionsView : LinearLayout
             // Hook events
             if (_playlist != null)
             {
-                _playlist.AddedItems.Subscribe(OnItemAdded, 0);
-                _playlist.RemovedItems.Subscribe(OnItemRemoved, 0);
-                _playlist.MovedIndices.Subscribe(OnItemMoved, 0);
-                _playlist.OrderChanged.Subscribe(OnOrderChanged, 0);
-                _playlist.ChangedItems.Subscribe(OnItemChanged, 0);
-                _playlist.ReorderedItems.Subscribe(OnItemReordered, 0);
+                _playlist.AddedItems.AddHandler(OnItemAdded, 0);
+                _playlist.RemovedItems.AddHandler(OnItemRemoved, 0);
+                _playlist.MovedIndices.AddHandler(OnItemMoved, 0);
+                _playlist.OrderChanged.AddAction(OnOrderChanged, 0);
+                _playlist.ChangedItems.AddHandler(OnItemChanged, 0);
+                _playlist.ReorderedItems.AddHandler(OnItemReordered, 0);
             }
 
             // Update list

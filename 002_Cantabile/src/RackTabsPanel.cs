@@ -604,8 +604,8 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
 
     protected override void OnHostAttached()
     {
-        MainWindow2.Instance.LiveModeChanged.Subscribe(OnLiveModeChanged, 0);
-        MainWindow2.Instance.SaveRequested.Subscribe(SaveTabStates, 0);
+        MainWindow2.Instance.LiveModeChanged.AddHandler(OnLiveModeChanged, 0);
+        MainWindow2.Instance.SaveRequested.AddAction(SaveTabStates, 0);
         // On attach the view state is selected before restoring, because RestoreTabStates does
         // nothing while the current name is null.
         SelectViewState(MainWindow2.Instance.IsLiveMode());
@@ -1391,7 +1391,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
                 _source.wiringBatchEnded.RemoveAction(RemoveFromOwner);
                 return;
             }
-            _source.wiringBatchEnded.Subscribe(RemoveFromOwner, 0);
+            _source.wiringBatchEnded.AddAction(RemoveFromOwner, 0);
         }
 
         private string GetTitle()
@@ -1412,7 +1412,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
             if (_view == null)
             {
                 _view = new RackViewHost(_source, _viewMode);
-                _view.updateTracker.Subscribe(OnViewUpdated, 0);
+                _view.updateTracker.AddAction(OnViewUpdated, 0);
             }
             return _view;
         }
@@ -1440,7 +1440,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
 
             if (_source != null)
             {
-                _source.wiringBatchEnded.Subscribe(RemoveFromOwner, 0);
+                _source.wiringBatchEnded.AddAction(RemoveFromOwner, 0);
             }
 
             _button?.ApplyViewMode(_viewMode);
@@ -1561,7 +1561,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
         public PluginTab(PluginHost plugin)
         {
             _plugin = plugin;
-            _plugin.GetIcon().Subscribe(OnRunModeChanged, 0);
+            _plugin.GetIcon().AddAction(OnRunModeChanged, 0);
         }
 
         private void OnRunModeChanged()
