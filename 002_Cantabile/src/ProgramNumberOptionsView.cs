@@ -19,7 +19,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
         Spacing = 8;
 
         _showSongListView = new SongListView();
-        _showSongListView.SetHeader(new TextView
+        _showSongListView.SetEmptyView(new TextView
         {
             Text = Localizer.Translate(StringDecoder.GetString(1409905594), null),
             Gravity = Gravity.TopLeft,
@@ -27,7 +27,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
         _showSongListView.TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409905618), null), Localizer.Translate(StringDecoder.GetString(1409905632), null));
 
         _showStateListView = new StateListView();
-        _showStateListView.SetHeader(new TextView
+        _showStateListView.SetEmptyView(new TextView
         {
             Text = Localizer.Translate(StringDecoder.GetString(1409905186), null),
             Gravity = Gravity.TopLeft,
@@ -93,7 +93,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
         // Handle up/down to move between the two lists
         if (ev.IsPress)
         {
-            if (ev.KeyCode == Keyboard.KeyCodes.Up)
+            if (ev.KeyCode == KeyCode.Up)
             {
                 // The check also matches child views, so a key pressed on an inner item of the
                 // list still counts as being in that list.
@@ -103,7 +103,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
                 }
                 return;
             }
-            else if (ev.KeyCode == Keyboard.KeyCodes.Down)
+            else if (ev.KeyCode == KeyCode.Down)
             {
                 if (ev.TargetView == _showSongListView || _showSongListView.IsSuperviewOf(ev.TargetView))
                 {
@@ -111,7 +111,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
                 }
                 return;
             }
-            else if (ev.KeyCode == Keyboard.KeyCodes.Tab)
+            else if (ev.KeyCode == KeyCode.Tab)
             {
                 if (ev.TargetView == _showSongListView || _showSongListView.IsSuperviewOf(ev.TargetView))
                 {
@@ -229,14 +229,14 @@ public sealed class ProgramNumberOptionsView : LinearLayout
     /// </summary>
     private void OnAppDeactivated()
     {
-        _showSongListView.NotifyDisplayChanged(false);
-        _showSongListView.NotifyDisplayChanged(false);
+        _showSongListView.SetAutoScroll(false);
+        _showSongListView.SetAutoScroll(false);
     }
 
     private void OnAppActivated()
     {
-        _showSongListView.NotifyDisplayChanged(true);
-        _showSongListView.NotifyDisplayChanged(true);
+        _showSongListView.SetAutoScroll(true);
+        _showSongListView.SetAutoScroll(true);
     }
 
     /// <summary>
@@ -255,7 +255,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
             // The current song is set before subscribing to song changes.
             SetSong(AppHost.GetInstance().GetCurrentSong());
             AppHost.GetInstance().SongChanged.Subscribe(OnSongChanged, 0);
-            SetItems(this);
+            SetItemSource(this);
         }
 
         /// <summary>
@@ -290,7 +290,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
             }
 
             // Update list
-            GetList().ReloadData();
+            GetItemList().ReloadData();
             // Runs after the reload, so the selection matches the current state of the new song.
             // The argument is not used.
             OnCurrentStateChanged(null);
@@ -298,12 +298,12 @@ public sealed class ProgramNumberOptionsView : LinearLayout
 
         private void OnStateAdded(int index, RackState state)
         {
-            InsertItem(index);
+            InsertItem2(index);
         }
 
         private void OnStateRemoved(int index, RackState state)
         {
-            DeleteItem(index);
+            RemoveItem(index);
         }
 
         /// <summary>
@@ -312,7 +312,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
         /// </summary>
         private void OnStateOrderChanged()
         {
-            GetList().ReloadData();
+            GetItemList().ReloadData();
             if (_song != null)
             {
                 // IndexOf returns -1 when the current state is not in the list, for example when
@@ -323,7 +323,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
 
         private void OnStateMoved(int index, int dest)
         {
-            GetList().ReloadData();
+            GetItemList().ReloadData();
             if (_song != null)
             {
                 SelectItem(_song.GetStateList().IndexOf(_song.GetCurrentState()));
@@ -335,7 +335,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
         /// </summary>
         private void OnStateInserted(int index, RackState state)
         {
-            GetList().ReloadItem(index);
+            GetItemList().ReloadItem(index);
         }
 
         private void OnCurrentStateChanged(RackState state)
@@ -388,7 +388,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
             // the shared format string. With them off, only the name is shown.
             if (_showProgram)
             {
-                return string.Format(StringDecoder.GetString(1410046516), ProgramNumbers.Format(state.GetProgramNumber()), state.GetName());
+                return string.Format(StringDecoder.GetString(1410046516), ProgramNumbers.Format(state.GetBankedProgramNumber()), state.GetName());
             }
 
             return state.GetName();
@@ -419,7 +419,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
         {
             // Every row's text depends on this flag, so the whole list is reloaded.
             _showProgram = value;
-            GetList().ReloadData();
+            GetItemList().ReloadData();
         }
 
         private void OnSongChanged(Song song)
@@ -443,7 +443,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
             // these steps in the opposite order.
             AppHost.GetInstance().PlaylistChanged.Subscribe(OnPlaylistChanged, 0);
             SetPlaylist(AppHost.GetInstance().GetCurrentPlaylist());
-            SetItems(this);
+            SetItemSource(this);
         }
 
         private void SetPlaylist(Playlist playlist)
@@ -474,7 +474,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
             }
 
             // Update list
-            GetList().ReloadData();
+            GetItemList().ReloadData();
             // The call passes -1 and null only to sync the selection with the current track. The
             // handler ignores its arguments and returns early when there is no playlist.
             OnItemReordered(-1, null);
@@ -482,12 +482,12 @@ public sealed class ProgramNumberOptionsView : LinearLayout
 
         private void OnItemAdded(int index, ColoredItem item)
         {
-            InsertItem(index);
+            InsertItem2(index);
         }
 
         private void OnItemRemoved(int index, ColoredItem item)
         {
-            DeleteItem(index);
+            RemoveItem(index);
         }
 
         /// <summary>
@@ -495,18 +495,18 @@ public sealed class ProgramNumberOptionsView : LinearLayout
         /// </summary>
         private void OnItemMoved(int index, int dest)
         {
-            GetList().ReloadData();
+            GetItemList().ReloadData();
         }
 
         private void OnOrderChanged()
         {
-            GetList().ReloadData();
+            GetItemList().ReloadData();
             SelectItem(_playlist.GetSongs().IndexOf(_playlist.GetCurrentTrack()));
         }
 
         private void OnItemChanged(int index, ColoredItem item)
         {
-            ReloadItem(index);
+            RefreshItem(index);
             SelectItem(_playlist.GetSongs().IndexOf(_playlist.GetCurrentTrack()));
         }
 
@@ -578,7 +578,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
         public void SetShowingProgramNumbers(bool value)
         {
             _showProgram = value;
-            GetList().ReloadData();
+            GetItemList().ReloadData();
         }
 
         /// <summary>
