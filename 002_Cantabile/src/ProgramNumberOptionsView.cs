@@ -254,7 +254,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
 
             // The current song is set before subscribing to song changes.
             SetSong(AppHost.GetInstance().GetCurrentSong());
-            AppHost.GetInstance().SongChanged.Subscribe(OnSongChanged, 0);
+            AppHost.GetInstance().songChangedHandler.AddHandler(OnSongChanged, 0);
             SetItemSource(this);
         }
 
@@ -441,8 +441,8 @@ public sealed class ProgramNumberOptionsView : LinearLayout
         {
             // Here the change subscription comes before the first SetPlaylist. The state list does
             // these steps in the opposite order.
-            AppHost.GetInstance().PlaylistChanged.Subscribe(OnPlaylistChanged, 0);
-            SetPlaylist(AppHost.GetInstance().GetCurrentPlaylist());
+            AppHost.GetInstance().currentRackChanged.AddHandler(OnPlaylistChanged, 0);
+            SetPlaylist(AppHost.GetInstance().GetCurrentRack());
             SetItemSource(this);
         }
 
@@ -586,7 +586,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
         /// </summary>
         private void OnPlaylistChanged(Playlist playlist)
         {
-            SetPlaylist(AppHost.GetInstance().GetCurrentPlaylist());
+            SetPlaylist(AppHost.GetInstance().GetCurrentRack());
         }
     }
 }
