@@ -443,18 +443,18 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
         m = PreSongRackSourceRe.Match(description);
         // Pre- and post-song entries only apply when the host currently has that rack. Otherwise
         // matching continues with the later patterns.
-        if (m.Success && AppHost.GetInstance().GetPreSongRack() != null)
+        if (m.Success && AppHost.GetInstance().GetSongRecordingEntry() != null)
         {
             var viewMode = Enum.Parse<RackViewMode>(m.Groups[1].Captures[0].Value);
-            return new RackTab(AppHost.GetInstance().GetPreSongRack(), viewMode);
+            return new RackTab(AppHost.GetInstance().GetSongRecordingEntry(), viewMode);
         }
 
         // Post-song rack
         m = PostSongRackSourceRe.Match(description);
-        if (m.Success && AppHost.GetInstance().GetPostSongRack() != null)
+        if (m.Success && AppHost.GetInstance().GetRackRecordingEntry() != null)
         {
             var viewMode = Enum.Parse<RackViewMode>(m.Groups[1].Captures[0].Value);
-            return new RackTab(AppHost.GetInstance().GetPostSongRack(), viewMode);
+            return new RackTab(AppHost.GetInstance().GetRackRecordingEntry(), viewMode);
         }
 
         // Nested rack
