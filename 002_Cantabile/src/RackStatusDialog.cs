@@ -21,10 +21,10 @@ public sealed class RackStatusDialog : Dialog
         Resizeable = true;
         MinimumSize = new Size(880, 380);
 
-        Content = new LinearLayout(Orientation.vertical)
+        Content = new LinearLayout(Orientation.Vertical)
         {
             InitSubViews = [
-                new LinearLayout(Orientation.horizontal)
+                new LinearLayout(Orientation.Horizontal)
                 {
                     Width = Sizing.Fill,
                     Height = 250,
@@ -68,7 +68,7 @@ public sealed class RackStatusDialog : Dialog
                     Gravity = Gravity.Left | Gravity.Bottom,
                     Width = Sizing.Fill,
                 }),
-                new LinearLayout(Orientation.horizontal)
+                new LinearLayout(Orientation.Horizontal)
                 {
                     Width = Sizing.Fill,
                     Height = Sizing.Auto,
@@ -203,7 +203,7 @@ public sealed class RackStatusDialog : Dialog
     protected override bool OnPreviewKeyEvent(Key key)
     {
         // Key code 27 is Escape, which hides the dialog instead of passing the key on.
-        if (key.EventKind == KeyEventKind.KeyDown && key.KeyCode == 27)
+        if (key.EventKind == KeyEventKind.Press && key.KeyCode == 27)
         {
             OnClose();
             return true;
