@@ -211,18 +211,18 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
         // ever stays attached to a list this panel no longer shows.
         if (_document != null)
         {
-            _document.GetUndoStack().TransactionStarting.Remove(_itemList_BeforeReload);
-            _document.GetUndoStack().TransactionFinished.Remove(_itemList_BeforeUpdate);
+            _document.GetUndoStack().ChangingHistory.RemoveAction(_itemList_BeforeReload);
+            _document.GetUndoStack().ChangedHistory.RemoveAction(_itemList_BeforeUpdate);
             _document = null;
         }
 
         if (_itemList != null)
         {
-            _itemList.RemoveInsertHandler(_itemList_BeforeInsert);
-            _itemList.RemoveDeleteHandler(_itemList_BeforeDelete);
-            _itemList.RemoveMoveHandler(_itemList_BeforeMove);
-            _itemList.RemoveUpdateHandler(_itemList_BeforeUpdate);
-            _itemList.RemoveChangeHandler(_itemList_ItemChanged);
+            _itemList.RemoveItemAddedHandler(_itemList_BeforeInsert);
+            _itemList.RemoveItemRemovedHandler(_itemList_BeforeDelete);
+            _itemList.RemoveItemMovedHandler(_itemList_BeforeMove);
+            _itemList.RemoveItemVisibilityChangedHandler(_itemList_BeforeUpdate);
+            _itemList.RemoveItemChangedHandler(_itemList_ItemChanged);
             _itemList = null;
             _visibleItems = null;
         }
@@ -240,17 +240,17 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
         {
             // Undo transactions bracket list edits with StartUpdates/EndUpdates, so a multi-item
             // edit reaches the virtual list as one batch.
-            _document.GetUndoStack().TransactionStarting.Add(_itemList_BeforeReload, 0);
-            _document.GetUndoStack().TransactionFinished.Add(_itemList_BeforeUpdate, 0);
+            _document.GetUndoStack().ChangingHistory.AddAction(_itemList_BeforeReload, 0);
+            _document.GetUndoStack().ChangedHistory.AddAction(_itemList_BeforeUpdate, 0);
         }
 
         if (_itemList != null)
         {
-            _itemList.AddInsertHandler(_itemList_BeforeInsert);
-            _itemList.AddDeleteHandler(_itemList_BeforeDelete);
-            _itemList.AddMoveHandler(_itemList_BeforeMove);
-            _itemList.AddUpdateHandler(_itemList_BeforeUpdate);
-            _itemList.AddChangeHandler(_itemList_ItemChanged);
+            _itemList.AddItemAddedHandler(_itemList_BeforeInsert);
+            _itemList.AddItemRemovedHandler(_itemList_BeforeDelete);
+            _itemList.AddItemMovedHandler(_itemList_BeforeMove);
+            _itemList.AddItemVisibilityChangedHandler(_itemList_BeforeUpdate);
+            _itemList.AddItemChangedHandler(_itemList_ItemChanged);
         }
 
         // Refresh entire list
@@ -725,11 +725,11 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
         if (items.Count == 0)
             return;
 
-        _itemList.GetUndoStack().BeginUndoTransaction(Localizer.Localize(StringDecoder.GetString2(1409924267), null));
+        _itemList.CommandHistory().BeginGroup(Localizer.Localize(StringDecoder.GetString2(1409924267), null));
 
         InsertClonedItems(items, true);
 
-        _itemList.GetUndoStack().EndUndoTransaction();
+        _itemList.CommandHistory().EndGroup();
 
         // Returns focus to the main window after the insert.
         MainWindow2.Instance.Activate();
@@ -746,11 +746,11 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
             if (items == null)
                 return;
 
-            _itemList.GetUndoStack().BeginUndoTransaction(Localizer.Localize(StringDecoder.GetString2(1410044907), null));
+            _itemList.CommandHistory().BeginGroup(Localizer.Localize(StringDecoder.GetString2(1410044907), null));
 
             InsertClonedItems(items, false);
 
-            _itemList.GetUndoStack().EndUndoTransaction();
+            _itemList.CommandHistory().EndGroup();
 
             MainWindow2.Instance.Activate();
         }
@@ -760,14 +760,14 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
     [Command("edit.deleteKeepConnections")]
     private void Delete_Execute()
     {
-        _itemList.GetUndoStack().BeginUndoTransaction(Localizer.Localize(StringDecoder.GetString2(1410044919), null));
+        _itemList.CommandHistory().BeginGroup(Localizer.Localize(StringDecoder.GetString2(1410044919), null));
 
         // The selection is copied first because each removal changes the visible rows that
         // GetSelectedNotes reads.
         foreach (var i in GetSelectedNotes().ToList())
             _itemList.RemoveItem(i);
 
-        _itemList.GetUndoStack().EndUndoTransaction();
+        _itemList.CommandHistory().EndGroup();
     }
 
     private bool Move(int delta, bool fake)
@@ -860,7 +860,7 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
                 sText = Localizer.Localize(StringDecoder.GetString2(1409924875), null);
         }
 
-        _itemList.GetUndoStack().BeginUndoTransaction(sText);
+        _itemList.CommandHistory().BeginGroup(sText);
         foreach (var i in items.ToList())
         {
             // Notes already in the wanted state add no action, so the undo entry only covers real
@@ -869,13 +869,13 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
             {
                 // Goes through the list so each change is undoable and fires the update handler
                 // with hiddenChanged set.
-                _itemList.AddTransactionalAction(i, () =>
+                _itemList.ModifyItem(i, () =>
                 {
                     i.Hidden = hidden;
                 });
             }
         }
-        _itemList.GetUndoStack().EndUndoTransaction();
+        _itemList.CommandHistory().EndGroup();
     }
 
     protected override void OnContextMenu(PointerKind kind, View ctxView, Vector? pos)
@@ -978,7 +978,7 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
                         .Select(GetItemFromIndex)
                         .ToList();
 
-        using var undo = _document.GetUndoStack().BeginUndoTransaction(Localizer.Localize(StringDecoder.GetString2(1409925097), null));
+        using var undo = _document.GetUndoStack().BeginGroup(Localizer.Localize(StringDecoder.GetString2(1409925097), null));
 
         // Get the insert position
         if (!_showHiddenItems)
@@ -1118,15 +1118,15 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
             set
             {
                 // One undo entry recolours every note the lazy enumeration yields at set time.
-                noteList.GetUndoStack().BeginUndoTransaction(Localizer.Localize(StringDecoder.GetString2(1409924394), null));
+                noteList.CommandHistory().BeginGroup(Localizer.Localize(StringDecoder.GetString2(1409924394), null));
                 foreach (var note in notes.ToList())
                 {
-                    noteList.AddTransactionalAction(note, () =>
+                    noteList.ModifyItem(note, () =>
                     {
                         note.TextColor = value;
                     });
                 }
-                noteList.GetUndoStack().EndUndoTransaction();
+                noteList.CommandHistory().EndGroup();
             }
         }
     }
@@ -1158,15 +1158,15 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
             }
             set
             {
-                noteList.GetUndoStack().BeginUndoTransaction(Localizer.Localize(StringDecoder.GetString2(1409924365), null));
+                noteList.CommandHistory().BeginGroup(Localizer.Localize(StringDecoder.GetString2(1409924365), null));
                 foreach (var note in notes.ToList())
                 {
-                    noteList.AddTransactionalAction(note, () =>
+                    noteList.ModifyItem(note, () =>
                     {
                         note.BackgroundColor = value;
                     });
                 }
-                noteList.GetUndoStack().EndUndoTransaction();
+                noteList.CommandHistory().EndGroup();
             }
         }
     }
