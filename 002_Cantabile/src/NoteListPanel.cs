@@ -56,7 +56,7 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
             {
                 ThemeClass = null,
                 HorizontalScrollBarStyle = ScrollBarStyle.None,
-                VerticalScrollBarStyle = ScrollBarStyle.Scrollable,
+                VerticalScrollBarStyle = ScrollBarStyle.Automatic,
                 ContentView = new VirtualList()
                 {
                     Width = -1,
@@ -163,7 +163,7 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
         // the list does not also treat it as a tap on a row.
         if (touch.IsPrimary && touch.State == Topten.GuiKit.TouchState.Down && touch.TapCount == 2)
         {
-            touch.Update(TouchState.Cancel);
+            touch.Update(TouchState.Cancelled);
             ShowEditors();
         }
         else
@@ -1180,7 +1180,7 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
         public NoteView(NoteListPanel owner)
         {
             this.owner = owner;
-            RenderMode = Topten.GuiKit.RenderMode.TextAndVectors;
+            RenderMode = Topten.GuiKit.RenderMode.Direct;
             ThemeClass = StringDecoder.GetString2(1409924413);
         }
 
