@@ -222,7 +222,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 	{
 		if (!listMode)
 		{
-			scrollView.VerticalScrollBarStyle = scrollView.HorizontalScrollBarStyle = on ? ScrollBarStyle.Disappearing : ScrollBarStyle.None;
+			scrollView.VerticalScrollBarStyle = scrollView.HorizontalScrollBarStyle = on ? ScrollBarStyle.Automatic : ScrollBarStyle.None;
 		}
 	}
 
@@ -328,13 +328,13 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 
 		if (!key.IsCancelled && nativeHandle is not null)
 		{
-			if (key.EventKind == KeyEventKind.Down)
+			if (key.EventKind == KeyEventKind.Press)
 			{
 				// A key-down is swallowed only when the plugin takes it.
 				if (nativeHandle.TryEnable(key.OSKeyCode))
 					key.Cancel();
 			}
-			else if (key.EventKind == KeyEventKind.Up)
+			else if (key.EventKind == KeyEventKind.Release)
 			{
 				// A key-up is swallowed whenever the plugin supports that key, so the host never
 				// sees an up without its down.
@@ -474,7 +474,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 			ThemeClass = StringDecoder.GetString(1409972599),
 			Gravity = Gravity.CenterY | Gravity.Left,
 		};
-		row.GeometryChanged = () =>
+		row.GeometryChangedCallback = () =>
 		{
 			// Thresholds by header width: gain hides below 180, the editor toggle below 225, and
 			// the previous and next buttons below 290, so the narrowest headers keep the program
@@ -780,9 +780,9 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 				randomizeAmountKnob = new KnobControl()
 				{
 					Id = StringDecoder.GetString(1409931819),
-					ValueFormatterFn = a => string.Format(StringDecoder.GetString(1409952932), a * 100),
+					TextFormFunc = a => string.Format(StringDecoder.GetString(1409952932), a * 100),
 					TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409931842), null), Localizer.Translate(StringDecoder.GetString(1409931860), null)),
-					ValueChanged = a => host!.SetRandomizeAmount((float)a),
+					ValueCommittedInternal = a => host!.SetRandomizeAmount((float)a),
 					TakesFocus = false
 				},
 			]
@@ -1709,7 +1709,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 
 	protected override void OnGeometryChanged(GeometryFlag flags)
 	{
-		if ((flags & (GeometryFlag.Size | GeometryFlag.Scale)) != 0)
+		if ((flags & (GeometryFlag.FrameSize | GeometryFlag.Scale)) != 0)
 		{
 			if (nativeHandle is not null)
 			{
@@ -1867,7 +1867,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 				valueSlider.RangeEnd = morph.endValue;
 				// At A or B the full A–B range is drawn; between them only a highlight is shown.
 				bool atExtreme = host.GetMorphPosition() == 0f || host.GetMorphPosition() == 1f;
-				valueSlider.ShowRangeMode = atExtreme ? Slider.RangeMode.Range : Slider.RangeMode.Highlight;
+				valueSlider.ShowRangeMode = atExtreme ? Slider.RangeMode.Show : Slider.RangeMode.ShowAltColor;
 			}
 			morphButton.StateChecked = morph != null;
 		}
