@@ -4,6 +4,7 @@ using System.Linq;
 using Topten.GuiKit;
 using static Topten.GuiKit.ColumnHeaders;
 using Topten.JsonKit;
+using Cantabile.Racks;
 
 /// <summary>
 /// Virtual list of the rack's objects as groups, each group's children being that object's routes
@@ -51,8 +52,8 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
             document.wireAddedAt.Unsubscribe(OnWireRemoved);
             document.wireMovedAt.Unsubscribe(OnWireMoved);
             document.stateLockChanges.RemoveHandler(OnStateLockChanged);
-            document.GetUndoStack().batchStarted.Remove(OnUndoBatchStarted);
-            document.GetUndoStack().batchEnded.Remove(OnUndoBatchEnded);
+            document.GetUndoStack().ChangingHistory.RemoveAction(OnUndoBatchStarted);
+            document.GetUndoStack().ChangedHistory.RemoveAction(OnUndoBatchEnded);
         }
 
         document = value;
@@ -66,8 +67,8 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
             document.wireAddedAt.Subscribe(OnWireRemoved, 0);
             document.wireMovedAt.Subscribe(OnWireMoved, 0);
             document.stateLockChanges.AddHandler(OnStateLockChanged, 0);
-            document.GetUndoStack().batchStarted.Add(OnUndoBatchStarted, 0);
-            document.GetUndoStack().batchEnded.Add(OnUndoBatchEnded, 0);
+            document.GetUndoStack().ChangingHistory.AddAction(OnUndoBatchStarted, 0);
+            document.GetUndoStack().ChangedHistory.AddAction(OnUndoBatchEnded, 0);
         }
         // Rebuild runs after the handlers are swapped so the list reflects the new document, or
         // shows no rows when it is null.
@@ -175,7 +176,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
     /// <summary>
     /// Indices past the last object belong to the extra trailing group created by GetItemCount.
     /// </summary>
-    public override ThemedControl CreateItemView(int index)
+    public override ThemedControl CreateGroupView(int index)
     {
         if (index >= document.GetObjects().Count)
             return GetVirtualList().GetReusableView<PagesMenuView>() ?? new PagesMenuView();
@@ -233,14 +234,14 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
     {
         var item = document.GetObjects()[index];
 
-        if (childIndex == item.GetChildren().Count)
+        if (childIndex == item.GetRoutes().Count)
         {
             var row = GetVirtualList().GetReusableView<AddRouteView>() ?? new AddRouteView();
             row.SetObject(item);
             return row;
         }
 
-        var child = item.GetChildren()[childIndex];
+        var child = item.GetRoutes()[childIndex];
         var childRow = GetVirtualList().GetReusableView<TrackInspectorView2>() ?? new TrackInspectorView2();
         childRow.BindTrack(child);
         return childRow;
@@ -257,7 +258,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
             var o = document.GetObjects()[index];
             if (o is OutputPorts)
                 return 0;
-            return o.GetChildren().Count + 1;
+            return o.GetRoutes().Count + 1;
         }
         return 0;
     }
@@ -319,9 +320,9 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         var o = document.GetObjects()[index];
         if (childIndex == -1)
             return o;
-        if (childIndex == o.GetChildren().Count)
+        if (childIndex == o.GetRoutes().Count)
             return null;
-        return o.GetChildren()[childIndex];
+        return o.GetRoutes()[childIndex];
     }
 
     /// <summary>
@@ -424,8 +425,8 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         obj = document.GetObjects()[key.Key];
         // A current row that is the group itself or its "add route" row targets the end of that
         // object's routes.
-        if (key.Value < 0 || key.Value == obj.GetChildren().Count)
-            index = obj.GetChildren().Count;
+        if (key.Value < 0 || key.Value == obj.GetRoutes().Count)
+            index = obj.GetRoutes().Count;
         else
             index = key.Value;
 
@@ -467,8 +468,8 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
 
         if (o is RoutableObject2 child)
         {
-            var i = child.GetRoute().GetChildren().IndexOf(child);
-            if (i + by >= 0 && i + by < child.GetRoute().GetChildren().Count)
+            var i = child.GetRoute().GetRoutes().IndexOf(child);
+            if (i + by >= 0 && i + by < child.GetRoute().GetRoutes().Count)
             {
                 if (!testOnly)
                     document.MoveWire(child.GetRoute(), i, i + by);
@@ -540,10 +541,10 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
                 continue;
             }
 
-            if (childIndex >= obj.GetChildren().Count)
+            if (childIndex >= obj.GetRoutes().Count)
                 continue;
 
-            yield return obj.GetChildren()[childIndex];
+            yield return obj.GetRoutes()[childIndex];
         }
     }
 
@@ -596,7 +597,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
 
             // Keep within the owning object's routes
             var first = GetChildListIndex(index, 0);
-            var last = GetChildListIndex(index, owner.GetChildren().Count);
+            var last = GetChildListIndex(index, owner.GetRoutes().Count);
             if (b < first)
                 b = first;
             if (b >= last)
@@ -644,7 +645,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
             if (!TryGetEntryIndices(b, out int groupIndex, out int position))
                 return;
 
-            using (document.GetUndoStack().BeginOperation(Localizer.Translate("PlaylistEditor/Edit.Description.MoveDelayedAction", null)))
+            using (document.GetUndoStack().BeginGroup(Localizer.Translate("PlaylistEditor/Edit.Description.MoveDelayedAction", null)))
             {
                 // Each item is moved in turn, one undo step for all. The target is reduced by one
                 // when it lies after the item's current slot, because removing the item shifts it
@@ -652,7 +653,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
                 // slot lower. Routes 4 and 5 dropped at 1 land at 1 and 2.
                 foreach (RoutableObject2 item in movingItems)
                 {
-                    var originalIndex = owner.GetChildren().IndexOf(item);
+                    var originalIndex = owner.GetRoutes().IndexOf(item);
                     var index = position;
                     if (index > originalIndex)
                         index--;
@@ -678,7 +679,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
             if (position < 2)
                 position = 2;
 
-            using (document.GetUndoStack().BeginOperation(Localizer.Translate("PlaylistEditor/Edit.Description.MoveItem", null)))
+            using (document.GetUndoStack().BeginGroup(Localizer.Translate("PlaylistEditor/Edit.Description.MoveItem", null)))
             {
                 foreach (RoutableObject item in movingItems)
                 {
@@ -742,7 +743,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
     {
         // Expand parent
         int x = document.GetObjects().IndexOf(child.GetRoute());
-        int y = child.GetRoute().GetChildren().IndexOf(child);
+        int y = child.GetRoute().GetRoutes().IndexOf(child);
         SetChecked(x, true);
         SelectChild(x, y);
     }
