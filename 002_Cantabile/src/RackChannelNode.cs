@@ -84,9 +84,9 @@ internal sealed partial class RackChannelNode : TransportBindingBase, IValueLook
             // otherwise the base summary is used.
             if (_editor != null)
             {
-                return LabelFormatter.FormatLabel(Localizer.Translate(StringDecoder.GetString(1410065984), null), _rackIndex, Localizer.Translate(StringDecoder.GetString(1410065979), null), 0, false)
+                return LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410065984), null), _rackIndex, Localizer.Translate(StringDecoder.GetString(1410065979), null), 0, false)
                     + StringDecoder.GetString(1410068699)
-                    + LabelFormatter.FormatLabel(Localizer.Translate(StringDecoder.GetString(1410059942), null), _mediaPlayerIndex, 1, false);
+                    + LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410059942), null), _mediaPlayerIndex, 1, false);
             }
             return base.Summary;
         }
@@ -114,14 +114,14 @@ internal sealed partial class RackChannelNode : TransportBindingBase, IValueLook
 
         public string GetKeyName()
         {
-            return LabelFormatter.FormatLabel(Localizer.Translate(StringDecoder.GetString(1410065984), null), _owner.RackIndex, Localizer.Translate(StringDecoder.GetString(1410065979), null), 0, true);
+            return LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410065984), null), _owner.RackIndex, Localizer.Translate(StringDecoder.GetString(1410065979), null), 0, true);
         }
 
         public void SetKeyName(string name)
         {
             // Text typed in the pick list is parsed back with the same special label and base 0
             // used when it was formatted, so the two stay in step.
-            _owner.RackIndex = LabelFormatter.ParseLabel(name, Localizer.Translate(StringDecoder.GetString(1410065979), null), 0);
+            _owner.RackIndex = LabelFormatter.Parse(name, Localizer.Translate(StringDecoder.GetString(1410065979), null), 0);
         }
 
         public IEnumerable<(string, string)> GetEntries()
@@ -148,8 +148,8 @@ internal sealed partial class RackChannelNode : TransportBindingBase, IValueLook
             // above.
             for (int i = 1; i < 16; i++)
             {
-                yield return (LabelFormatter.FormatLabel(Localizer.Translate(StringDecoder.GetString(1410065984), null), i, 0, true),
-                              LabelFormatter.FormatLabel(Localizer.Translate(StringDecoder.GetString(1410065984), null), i, 0, false));
+                yield return (LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410065984), null), i, 0, true),
+                              LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410065984), null), i, 0, false));
             }
         }
     }
@@ -165,13 +165,13 @@ internal sealed partial class RackChannelNode : TransportBindingBase, IValueLook
 
         public string GetKeyName()
         {
-            return LabelFormatter.FormatLabel(Localizer.Translate(StringDecoder.GetString(1410059942), null), _owner.MediaPlayerIndex, 1, true);
+            return LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410059942), null), _owner.MediaPlayerIndex, 1, true);
         }
 
         public void SetKeyName(string name)
         {
             // Parsed with base 1 to match how GetKeyName formats the index.
-            _owner.MediaPlayerIndex = LabelFormatter.ParseLabel(name, 1);
+            _owner.MediaPlayerIndex = LabelFormatter.Parse(name, 1);
         }
 
         public IEnumerable<(string, string)> GetEntries()
@@ -195,8 +195,8 @@ internal sealed partial class RackChannelNode : TransportBindingBase, IValueLook
             // Unlike racks, numbered media player entries start at 0 and run to 15.
             for (int i = 0; i < 16; i++)
             {
-                yield return (LabelFormatter.FormatLabel(Localizer.Translate(StringDecoder.GetString(1410059942), null), i, 1, true),
-                              LabelFormatter.FormatLabel(Localizer.Translate(StringDecoder.GetString(1410059942), null), i, 1, false));
+                yield return (LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410059942), null), i, 1, true),
+                              LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410059942), null), i, 1, false));
             }
         }
     }
