@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 
 namespace Topten.GuiKit
 {
@@ -26,5 +27,37 @@ namespace Topten.GuiKit
         /// Starts a batch that ends when the returned object is disposed
         /// </summary>
         IDisposable UpdateBatch();
+    }
+
+    public static class ListExMoves
+    {
+        /// <summary>
+        /// Whether the items at the given indices can all move by delta places and stay in the list
+        /// </summary>
+        public static bool CanMoveBy<T>(this IListEx<T> list, IEnumerable<int> indices, int delta)
+        {
+            if (delta == 0 || !indices.Any())
+                return false;
+            return indices.Min() + delta >= 0 && indices.Max() + delta < list.Count;
+        }
+
+        /// <summary>
+        /// Moves the items at the given indices by delta places, in one batch; nothing moves if
+        /// one of them would leave the list
+        /// </summary>
+        public static void MoveBy<T>(this IListEx<T> list, IEnumerable<int> indices, int delta)
+        {
+            if (!list.CanMoveBy(indices, delta))
+                return;
+
+            // The item nearest the direction of travel moves first, so each moves past items that
+            // are not moving.
+            var order = delta < 0 ? indices.OrderBy(x => x) : indices.OrderByDescending(x => x);
+            using (list.UpdateBatch())
+            {
+                foreach (var index in order.ToList())
+                    list.Move(index, index + delta);
+            }
+        }
     }
 }
