@@ -354,7 +354,7 @@ internal sealed class PlaylistEditorDialog : Dialog
 
             // The modifier must match exactly, so Cmd combined with another modifier does not
             // trigger these shortcuts. Returning false marks the key as handled.
-            if (Keyboard.CurrentModifiers == KeyModifier.Cmd)
+            if (Keyboard.CurrentModifiers == KeyModifier.Control)
             {
                 switch (key.CharCode)
                 {

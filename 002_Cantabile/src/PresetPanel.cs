@@ -980,7 +980,7 @@ public sealed class PresetPanel
         if (!key.IsPress)
             return true;
 
-        if (Keyboard.CurrentModifiers == KeyModifier.CmdOrCtrl)
+        if (Keyboard.CurrentModifiers == KeyModifier.Control)
         {
             // Modifier shortcuts
             switch (key.CharCode)

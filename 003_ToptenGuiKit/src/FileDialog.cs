@@ -43,9 +43,15 @@ namespace Topten.GuiKit
         /// </summary>
         public string Folder { get; set; }
 
+        /// <summary>
+        /// Whether <see cref="PromptOpen"/> lets more than one file be chosen (all of them in <see cref="FileNames"/>)
+        /// </summary>
+        public bool MultiSelect { get; set; }
+
         // The Windows FOS_ options
         const uint FOS_OVERWRITEPROMPT = 0x00000002;
         const uint FOS_PICKFOLDERS = 0x00000020;
+        const uint FOS_ALLOWMULTISELECT = 0x00000200;
         const uint FOS_FORCEFILESYSTEM = 0x00000040;
         const uint FOS_PATHMUSTEXIST = 0x00000800;
         const uint FOS_FILEMUSTEXIST = 0x00001000;
@@ -58,7 +64,7 @@ namespace Topten.GuiKit
         /// </summary>
         public bool PromptOpen()
         {
-            return PromptFile(CLSID_FileOpenDialog, FOS_FORCEFILESYSTEM | FOS_PATHMUSTEXIST | FOS_FILEMUSTEXIST);
+            return PromptFile(CLSID_FileOpenDialog, FOS_FORCEFILESYSTEM | FOS_PATHMUSTEXIST | FOS_FILEMUSTEXIST | (MultiSelect ? FOS_ALLOWMULTISELECT : 0));
         }
 
         /// <summary>
