@@ -141,7 +141,7 @@ public class PagedDialog : Dialog {
 				Height = -2.0,
 				Weight = 3.0
 			},
-			pmu = OnSelectedPageChanged
+			SelectionChanged = OnSelectedPageChanged
 		};
 		subViews[0] = selector;
 		pageContainer = new FrameLayout
@@ -180,13 +180,13 @@ public class PagedDialog : Dialog {
 
 	public DialogPage FindSelectedPage()
 	{
-		selector.pnb();
+		selector.GetSelected();
 		return pages.FirstOrDefault(IsSelectedPage);
 	}
 
 	public void SelectPage(DialogPage category)
 	{
-		selector.pnc(category?.GetPageItem());
+		selector.SelectItem(category?.GetPageItem());
 	}
 
 	private void SyncSelectedPage()
@@ -199,7 +199,7 @@ public class PagedDialog : Dialog {
 		}
 		DialogPage activating = null;
 		DialogPage deactivating = null;
-		ItemSelectorPanel.PageSelectorItem selectedItem = selector.pnb();
+		ItemSelectorPanel.PageSelectorItem selectedItem = selector.GetSelected();
 		View inactiveFocusedView = selector.InactiveFocusedView;
 		foreach (DialogPage item in pages)
 		{
@@ -234,7 +234,7 @@ public class PagedDialog : Dialog {
 		if (deactivating != null && !deactivating.CanDeactivate(!inUserMode))
 		{
 			isReverting = true;
-			selector.pnc(deactivating.GetPageItem());
+			selector.SelectItem(deactivating.GetPageItem());
 			isReverting = false;
 			return;
 		}
@@ -277,11 +277,11 @@ public class PagedDialog : Dialog {
 
 	protected override void OnWillOpen()
 	{
-		if (selector.pnb() == null)
+		if (selector.GetSelected() == null)
 		{
 			// With no selection, the first default page is used, else the first page. Opening with
 			// no pages throws here.
-			selector.pnc(pages.FirstOrDefault(page => page.IsDefault())?.GetPageItem() ?? pages[0].GetPageItem());
+			selector.SelectItem(pages.FirstOrDefault(page => page.IsDefault())?.GetPageItem() ?? pages[0].GetPageItem());
 		}
 		// inUserMode is cleared so the page callbacks receive true, marking this switch as not
 		// made by the user.
@@ -313,10 +313,10 @@ public class PagedDialog : Dialog {
 	{
 		// Skips disabled or invisible items; the final true argument lets the search continue past
 		// the end of the list.
-		ItemSelectorPanel.PageSelectorItem next = selector.FindNextView(selector.pnb(), direction, view => view is ItemSelectorPanel.PageSelectorItem && !view.StateDisabled && view.Visible, true) as ItemSelectorPanel.PageSelectorItem;
+		ItemSelectorPanel.PageSelectorItem next = selector.FindNextView(selector.GetSelected(), direction, view => view is ItemSelectorPanel.PageSelectorItem && !view.StateDisabled && view.Visible, true) as ItemSelectorPanel.PageSelectorItem;
 		if (next != null)
 		{
-			selector.pnc(next);
+			selector.SelectItem(next);
 		}
 	}
 
@@ -354,12 +354,12 @@ public class PagedDialog : Dialog {
 			}
 			catch (OperationCanceledException)
 			{
-				selector.pnc(item.GetPageItem());
+				selector.SelectItem(item.GetPageItem());
 				return false;
 			}
 			catch (ValidationErrorBase error)
 			{
-				selector.pnc(item.GetPageItem());
+				selector.SelectItem(item.GetPageItem());
 				MessageBox.Error(error.Message);
 				error.OnErrorShown();
 				return false;
@@ -401,6 +401,6 @@ public class PagedDialog : Dialog {
 
 	private bool IsSelectedPage(DialogPage category)
 	{
-		return category.GetPageItem() == selector.pnb();
+		return category.GetPageItem() == selector.GetSelected();
 	}
 }
