@@ -270,7 +270,7 @@ public sealed class ProfilerHost : Dialog
         var snapshots = _provider as SnapshotCollection;
         if (snapshots != null)
         {
-            _pauseButton.StateChecked = snapshots.IsPaused();
+            _pauseButton.StateChecked = snapshots.IsStarted();
         }
         else
         {
@@ -342,7 +342,7 @@ public sealed class ProfilerHost : Dialog
 
     void OnMore()
     {
-        _moreButton.TrackPopupMenu(_moreMenu, Gravity.Bottom|Gravity.LeftAlign);
+        _moreButton.TrackPopupMenu(_moreMenu, Gravity.Bottom|Gravity.Left, PointerKind.Mouse);
     }
 
     /// <summary>
@@ -353,7 +353,7 @@ public sealed class ProfilerHost : Dialog
     {
         // Restore layout
         Placement = MainWindow2.Instance.ProfilerWindowPlacement;
-        _profilerPanel.GetListView().ColumnWidthsByKey = MainWindow2.Instance.ProfilerWindowColumnLayout;
+        _profilerPanel.GetColumnHeaders().ColumnWidthsByKey = MainWindow2.Instance.ProfilerWindowColumnLayout;
         _renderPanel.Width = MainWindow2.Instance.ProfilerSidePanelWidth;
         ShowTopNodes(MainWindow2.Instance.ProfilerTopNodes);
 
@@ -374,7 +374,7 @@ public sealed class ProfilerHost : Dialog
     {
         // Save layout
         MainWindow2.Instance.ProfilerWindowPlacement = this.Placement;
-        MainWindow2.Instance.ProfilerWindowColumnLayout = _profilerPanel.GetListView().ColumnWidthsByKey;
+        MainWindow2.Instance.ProfilerWindowColumnLayout = _profilerPanel.GetColumnHeaders().ColumnWidthsByKey;
         MainWindow2.Instance.ProfilerSidePanelWidth = _renderPanel.Width;
         MainWindow2.Instance.ProfilerTopNodes = _profilerPanel.IsFlat();
 
@@ -486,7 +486,7 @@ public sealed class ProfilerHost : Dialog
             return;
         }
 
-        if (snapshots.IsPaused())
+        if (snapshots.IsStarted())
             snapshots.Stop();
         else
             snapshots.Start();
@@ -500,7 +500,7 @@ public sealed class ProfilerHost : Dialog
         var snapshots = _provider as SnapshotCollection;
         if (snapshots == null)
             return CommandState.Checked;
-        if (!snapshots.IsPaused())
+        if (!snapshots.IsStarted())
             return CommandState.Enabled;
         return CommandState.Checked;
     }

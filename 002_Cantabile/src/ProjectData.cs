@@ -24,7 +24,7 @@ public sealed class ProjectData : IJsonLoaded
         var oldName = obj.GetName();
 
         // Retarget all routes that point at the renamed object
-        foreach (var route in objects.SelectMany(x => x.GetOutgoingRoutes()).Where(x => x.GetTargetKind() == obj.GetObjectKind() && x.GetTargetName() == oldName))
+        foreach (var route in objects.SelectMany(x => x.GetRoutes()).Where(x => x.GetTargetKind() == obj.GetObjectKind() && x.GetTargetName() == oldName))
         {
             route.TryRetarget(obj.GetObjectKind(), oldName, newName);
         }
@@ -34,7 +34,7 @@ public sealed class ProjectData : IJsonLoaded
             route.Route.TryRetarget(obj.GetObjectKind(), oldName, newName);
         }
 
-        foreach (var route in obj.GetOutgoingRoutes())
+        foreach (var route in obj.GetRoutes())
         {
             route.OnRouteNameChanged(newName);
         }
@@ -71,7 +71,7 @@ public sealed class ProjectData : IJsonLoaded
 
         foreach (var i in objects)
         {
-            foreach (var j in i.GetOutgoingRoutes())
+            foreach (var j in i.GetRoutes())
                 yield return (ISourceBundle)j;
         }
 
