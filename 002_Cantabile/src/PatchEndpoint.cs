@@ -143,6 +143,8 @@ public class PatchEndpoint : INamedItem, INamedText, IJsonLoading
         return GetOwner().GetPath() + AppEnvironment.tanner + Name;
     }
 
+    string INamedItem.GetName() => Name;
+
     string INamedText.GetText() => Name;
 
     string PrefixWithKind(string alias)
