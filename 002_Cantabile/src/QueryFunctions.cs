@@ -61,7 +61,7 @@ internal static class QueryFunctions
 		{
 			return new TreeState
 			{
-				Content = TreeRenderer.RenderSummary(paths, size, 2000),
+				Tree = TreeRenderer.RenderSummary(paths, size, 2000),
 			};
 		}
 		else
@@ -72,7 +72,7 @@ internal static class QueryFunctions
 
 			return new TreeState
 			{
-				Content = TreeRenderer.RenderTree(lookups, size, 2000),
+				Tree = TreeRenderer.RenderTree(lookups, size, 2000),
 			};
 		}
 	}
