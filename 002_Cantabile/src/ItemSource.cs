@@ -1,3 +1,5 @@
+using System.Collections.Generic;
+using System.Linq;
 using Cantabile;
 using Topten.GuiKit;
 
@@ -114,6 +116,26 @@ public abstract class ItemSource : BaseMarker
             }
         }
         return -1;
+    }
+
+    /// <summary>
+    /// The stored position of a port row (0 while it has not been placed).
+    /// </summary>
+    public virtual double GetValue(int index)
+    {
+        return 0;
+    }
+
+    public virtual void SetValue(int index, double position)
+    {
+    }
+
+    /// <summary>
+    /// The rows that move together with a row when it is dragged: by default all of them.
+    /// </summary>
+    public virtual IEnumerable<int> GetLinkedIndices(int index)
+    {
+        return Enumerable.Range(0, GetCount());
     }
 
     public virtual bool IsSelectable()

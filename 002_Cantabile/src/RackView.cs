@@ -89,7 +89,7 @@ public sealed class RackView : Topten.GuiKit.View
 
 	public ItemSource FindNodeByName(string name)
 	{
-		return System.Linq.Enumerable.FirstOrDefault<ItemSource>(this.nodes, (ItemSource node) => node.GetName() == name);
+		return System.Linq.Enumerable.FirstOrDefault<ItemSource>(this.nodes, (ItemSource node) => node.GetDisplayName() == name);
 	}
 
 	public System.Collections.Generic.IReadOnlyList<ItemSource> GetNodes()
@@ -821,7 +821,7 @@ public sealed class RackView : Topten.GuiKit.View
 
 	private int HitTestButton(ItemSource node, Topten.GuiKit.Vector point)
 	{
-		int count = node.GetButtonCount();
+		int count = node.GetHintCount();
 		if (count == 0)
 			return -1;
 		Topten.GuiKit.Rectangle nodeBounds = this.GetNodeBounds(node, false);
@@ -1678,7 +1678,7 @@ public sealed class RackView : Topten.GuiKit.View
 
 	private Topten.GuiKit.Gesture CreateButtonGesture(Topten.GuiKit.Touch touch, ItemSource node, int index)
 	{
-		Topten.GuiKit.Rectangle bounds = this.GetButtonBounds(this.GetNodeBounds(node, false), node.GetButtonCount(), index);
+		Topten.GuiKit.Rectangle bounds = this.GetButtonBounds(this.GetNodeBounds(node, false), node.GetHintCount(), index);
 		Topten.GuiKit.GestureTap tap = new Topten.GuiKit.GestureTap(this)
 		{
 			IsInBounds = ((Topten.GuiKit.Touch t) => bounds.Contains(t.ViewPoint(this))),
@@ -2321,10 +2321,10 @@ public sealed class RackView : Topten.GuiKit.View
 				// 18 is held back at the bottom, the 16 button height plus 2, so the name text
 				// avoids the buttons.
 				child2.Bottom = child2.Bottom - 16.0 - 2.0;
-				context.DrawText(node.GetName(), child2, themeDataComponent.Font, themeDataComponent.TextColor.Resolve(state), Topten.GuiKit.Gravity.Center, 2, Topten.GuiKit.MnemonicTextStyle.None);
+				context.DrawText(node.GetDisplayName(), child2, themeDataComponent.Font, themeDataComponent.TextColor.Resolve(state), Topten.GuiKit.Gravity.Center, 2, Topten.GuiKit.MnemonicTextStyle.None);
 				if (themeDataComponent.Icons != null)
 				{
-					int buttonCount = node.GetButtonCount();
+					int buttonCount = node.GetHintCount();
 					for (int k = 0; k < buttonCount; k++)
 					{
 						Topten.GuiKit.Rectangle rectangle4 = this.GetButtonBounds(bounds, buttonCount, k);
@@ -2344,7 +2344,7 @@ public sealed class RackView : Topten.GuiKit.View
 						else
 						{
 							string text;
-							if ((text = node.GetButtonText(k)) != null)
+							if ((text = node.GetHintDescription(k)) != null)
 							{
 								context.DrawText(text, rectangle4, themeDataComponent.Font, themeDataComponent.TextColor.Resolve(Topten.GuiKit.ControlState.Normal), Topten.GuiKit.Gravity.Center, 1, Topten.GuiKit.MnemonicTextStyle.None);
 							}
@@ -2366,7 +2366,7 @@ public sealed class RackView : Topten.GuiKit.View
 				}
 				Topten.GuiKit.ControlState state2 = IsSelected(node) ? Topten.GuiKit.ControlState.Focused : Topten.GuiKit.ControlState.Normal;
 				context.DrawDrawable(themeDataEnvPorts.Background, bounds, state2);
-				context.DrawText(node.GetName(), new Topten.GuiKit.Rectangle(bounds.Left, 0.0, bounds.Width, themeDataEnvPorts.TitleFont.Size * 2.0), themeDataEnvPorts.TitleFont, themeDataEnvPorts.TitleTextColor, Topten.GuiKit.Gravity.Center, 1, Topten.GuiKit.MnemonicTextStyle.None);
+				context.DrawText(node.GetDisplayName(), new Topten.GuiKit.Rectangle(bounds.Left, 0.0, bounds.Width, themeDataEnvPorts.TitleFont.Size * 2.0), themeDataEnvPorts.TitleFont, themeDataEnvPorts.TitleTextColor, Topten.GuiKit.Gravity.Center, 1, Topten.GuiKit.MnemonicTextStyle.None);
 				Topten.GuiKit.Rectangle child3 = bounds;
 				child3.Height = themeDataEnvPorts.PortHeight;
 				int l = 0;
@@ -2443,7 +2443,7 @@ public sealed class RackView : Topten.GuiKit.View
 				int button = this.HitTestButton(node, point.Value);
 				if (button >= 0)
 				{
-					return node.GetButtonTooltip(button)?.Resolve(this);
+					return node.GetTooltip(button)?.Resolve(this);
 				}
 			}
 		}
