@@ -809,7 +809,7 @@ public sealed class RackView : Topten.GuiKit.View
 		// Buttons are 16 wide with a gap of 2 and are centered. For example, 3 buttons with center
 		// 100 start at 74, 92 and 110, a 52-wide row from 74 to 126. They sit 4 above the block's
 		// bottom.
-		result.Left = nodeBounds.CenterX - (double)count * 16.0 / 2.0;
+		result.Left = nodeBounds.Center.X - (double)count * 16.0 / 2.0;
 		if (count > 1)
 			result.Left -= (double)(count - 1) * 2.0 / 2.0;
 		result.Left += (double)index * 18.0;

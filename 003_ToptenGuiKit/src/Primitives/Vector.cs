@@ -33,6 +33,16 @@ namespace Topten.GuiKit
             return new Vector(X * cos - Y * sin, X * sin + Y * cos);
         }
 
+        /// <summary>
+        /// Rotates a point about a centre by an angle in radians
+        /// </summary>
+        public static Vector Rotate(Vector point, Vector center, double angle) => center + (point - center).Rotate(angle);
+
+        /// <summary>
+        /// The vector scaled to a length of one (the zero vector stays zero)
+        /// </summary>
+        public Vector Normalized => Magnitude == 0 ? this : this / Magnitude;
+
         public static double Distance(Vector a, Vector b) => (b - a).Magnitude;
 
         /// <summary>
