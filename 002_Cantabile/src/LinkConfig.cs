@@ -137,6 +137,14 @@ public class LinkConfig : BaseMarker
     }
 
     /// <summary>
+    /// Whether what the link leads to is active (the diagram marks such a wire).
+    /// </summary>
+    public virtual bool GetActive()
+    {
+        return false;
+    }
+
+    /// <summary>
     /// The accessors are virtual so a subclass can override how each value is stored or read.
     /// </summary>
     ItemSource _left;

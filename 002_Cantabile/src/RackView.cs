@@ -1493,7 +1493,7 @@ public sealed class RackView : Topten.GuiKit.View
 			RackView.WireGeometry? value = this.GetWireGeometry(wire);
 			if (value.HasValue)
 			{
-				this.DrawWire(p0.Canvas, value.Value, this.wireTheme.Colors.Resolve(Topten.GuiKit.ControlState.Focused), false, wire.GetMarked());
+				this.DrawWire(p0.Canvas, value.Value, this.wireTheme.Colors.Resolve(Topten.GuiKit.ControlState.Focused), false, wire.GetActive());
 				this.DrawWireHandles(p0.Canvas, value.Value);
 			}
 		};
@@ -1771,7 +1771,7 @@ public sealed class RackView : Topten.GuiKit.View
 						{
 							foreach (AlignmentGuideFinder.Guide current in snapper.GetMergedGuides(aabb))
 							{
-								p1.Canvas.DrawLine((float)current.Start.X, (float)current.Start.Y, (float)current.End.X, (float)current.End.Y, skpaint);
+								p1.Canvas.DrawLine((float)current.From.X, (float)current.From.Y, (float)current.End.X, (float)current.End.Y, skpaint);
 							}
 						}
 					}
@@ -2183,7 +2183,7 @@ public sealed class RackView : Topten.GuiKit.View
 				{
 					color = Topten.GuiKit.Color.Gray;
 				}
-				this.DrawWire(canvas, value.Value, color, current2.GetEnabled(), current2.GetMarked());
+				this.DrawWire(canvas, value.Value, color, current2.GetEnabled(), current2.GetActive());
 			}
 		}
 		if (this.hoveredWire != null && !this.IsSelected(this.hoveredWire) && this.hoveredWire != this.draggingWire)
@@ -2198,7 +2198,7 @@ public sealed class RackView : Topten.GuiKit.View
 					typeColor = Topten.GuiKit.Color.Gray;
 				}
 				color2 = Topten.GuiKit.Color.Blend(typeColor, this.wireTheme.Colors.Resolve(Topten.GuiKit.ControlState.Selected));
-				this.DrawWire(canvas, value2.Value, color2, this.hoveredWire.GetEnabled(), this.hoveredWire.GetMarked());
+				this.DrawWire(canvas, value2.Value, color2, this.hoveredWire.GetEnabled(), this.hoveredWire.GetActive());
 			}
 		}
 		// Selected blocks, then the expanded one, are drawn last so they sit on top. Hit testing
@@ -2411,7 +2411,7 @@ public sealed class RackView : Topten.GuiKit.View
 				System.Nullable<RackView.WireGeometry> value3 = this.GetWireGeometry(current5);
 				if (value3.HasValue)
 				{
-					this.DrawWire(canvas, value3.Value, wireTheme.Colors.Resolve(Topten.GuiKit.ControlState.Focused), current5.GetEnabled(), current5.GetMarked());
+					this.DrawWire(canvas, value3.Value, wireTheme.Colors.Resolve(Topten.GuiKit.ControlState.Focused), current5.GetEnabled(), current5.GetActive());
 				}
 			}
 		}
