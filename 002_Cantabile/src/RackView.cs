@@ -2250,15 +2250,15 @@ public sealed class RackView : Topten.GuiKit.View
 						Topten.GuiKit.ControlState controlState = (this.IsPortHovered(node, i, true)) ? Topten.GuiKit.ControlState.Selected : Topten.GuiKit.ControlState.Normal;
 						if (node.IsSelectable())
 						{
-							controlState |= Topten.GuiKit.ControlState.CheckMark;
+							controlState |= Topten.GuiKit.ControlState.Checked;
 						}
 						if (node.IsHidden())
 						{
-							controlState |= Topten.GuiKit.ControlState.DebugFlags;
+							controlState |= Topten.GuiKit.ControlState.Alternate;
 						}
 						if (node.GetLabel(i) == markerLabel)
 						{
-							controlState |= Topten.GuiKit.ControlState.DebugFlags2;
+							controlState |= Topten.GuiKit.ControlState.Alternate2;
 						}
 						context.DrawDrawable(themeDataComponentPorts.PortBackground, child, controlState);
 						context.DrawText(node.GetCategory(i), child.ApplyInsets(themeDataComponentPorts.PortTextPadding), themeDataComponentPorts.PortFont, themeDataComponentPorts.PortTextColor.Resolve(controlState), themeDataComponentPorts.PortTextAlign, 1, Topten.GuiKit.MnemonicTextStyle.None);
@@ -2279,15 +2279,15 @@ public sealed class RackView : Topten.GuiKit.View
 						Topten.GuiKit.ControlState controlState2 = (this.IsPortHovered(node, j, false)) ? Topten.GuiKit.ControlState.Selected : Topten.GuiKit.ControlState.Normal;
 						if (node.IsSelectable())
 						{
-							controlState2 |= Topten.GuiKit.ControlState.CheckMark;
+							controlState2 |= Topten.GuiKit.ControlState.Checked;
 						}
 						if (node.IsHidden())
 						{
-							controlState2 |= Topten.GuiKit.ControlState.DebugFlags;
+							controlState2 |= Topten.GuiKit.ControlState.Alternate;
 						}
 						if (node.GetSecondaryLabel(j) == markerLabel)
 						{
-							controlState2 |= Topten.GuiKit.ControlState.DebugFlags2;
+							controlState2 |= Topten.GuiKit.ControlState.Alternate2;
 						}
 						context.DrawDrawable(themeDataComponentPorts2.PortBackground, child, controlState2);
 						context.DrawText(node.GetSecondaryCategory(j), child.ApplyInsets(themeDataComponentPorts2.PortTextPadding), themeDataComponentPorts2.PortFont, themeDataComponentPorts2.PortTextColor.Resolve(controlState2), themeDataComponentPorts2.PortTextAlign, 1, Topten.GuiKit.MnemonicTextStyle.None);
@@ -2297,11 +2297,11 @@ public sealed class RackView : Topten.GuiKit.View
 				Topten.GuiKit.ControlState state = IsSelected(node) ? Topten.GuiKit.ControlState.Focused : Topten.GuiKit.ControlState.Normal;
 				if (node.IsSelectable())
 				{
-					state |= Topten.GuiKit.ControlState.CheckMark;
+					state |= Topten.GuiKit.ControlState.Checked;
 				}
 				if (node.IsHidden())
 				{
-					state |= Topten.GuiKit.ControlState.DebugFlags;
+					state |= Topten.GuiKit.ControlState.Alternate;
 				}
 				
 				RackView.ThemeDataComponent themeDataComponent = this.componentTheme;
@@ -2378,12 +2378,12 @@ public sealed class RackView : Topten.GuiKit.View
 					{
 						if (node.GetSecondaryLabel(l) == markerLabel)
 						{
-							controlState3 |= Topten.GuiKit.ControlState.DebugFlags2;
+							controlState3 |= Topten.GuiKit.ControlState.Alternate2;
 						}
 					}
 					else if (node.GetLabel(l) == markerLabel)
 					{
-						controlState3 |= Topten.GuiKit.ControlState.DebugFlags2;
+						controlState3 |= Topten.GuiKit.ControlState.Alternate2;
 					}
 					context.DrawDrawable(themeDataEnvPorts.PortBackground, child3, controlState3);
 					Topten.GuiKit.Rectangle child4 = child3.ApplyInsets(themeDataEnvPorts.PortTextPadding);
