@@ -142,7 +142,7 @@ public sealed partial class QuickController
             {
                 // Entry does not start while the keyboard panel's focus presence is anything other
                 // than Inactive.
-                if (MainWindow2.Instance.GetKeyboardPanel().uwk().ActiveFocusPresence != Presence.Absent) return false;
+                if (MainWindow2.Instance.GetKeyboardPanel().GetKeyboard().ActiveFocusPresence != Presence.Absent) return false;
                 if (GetEntryText() == StringDecoder.GetString(1410058902)) SetEntryText(c.ToString());
                 else SetEntryText(GetEntryText() + c);
                 SetMode(InputMode.Active);
