@@ -47,7 +47,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         if (this.GetDocument() is BoundedList)
             return null;
 
-        BoundedList master = AppHost.GetInstance().GetMasterRack();
+        BoundedList master = AppHost.GetInstance().GetSongRecordingEntry();
         if (master != null)
         {
             // In the master rack the wanted ports are outputs (!IsInput), while in the rack they
@@ -81,7 +81,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         if (this.GetDocument() is BoundedList)
             return null;
 
-        BoundedList master = AppHost.GetInstance().GetMasterRack();
+        BoundedList master = AppHost.GetInstance().GetSongRecordingEntry();
         if (master != null)
         {
             ChannelRouting2 x = master.GetAudioPorts().FirstOrDefault(p => !p.IsInput && p.GetDisplayName() == a);
@@ -150,8 +150,8 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
             // Master rack ports
             if (!(this.GetDocument() is BoundedList))
             {
-                if (AppHost.GetInstance().GetMasterRack() != null)
-                    result.AddRange(AppHost.GetInstance().GetMasterRack().GetMidiPorts().Where(x => !x.IsInput).Select(x => x.GetDisplayName()));
+                if (AppHost.GetInstance().GetSongRecordingEntry() != null)
+                    result.AddRange(AppHost.GetInstance().GetSongRecordingEntry().GetMidiPorts().Where(x => !x.IsInput).Select(x => x.GetDisplayName()));
             }
         }
 
@@ -175,8 +175,8 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
             // Master rack ports
             if (!(this.GetDocument() is BoundedList))
             {
-                if (AppHost.GetInstance().GetMasterRack() != null)
-                    result.AddRange(AppHost.GetInstance().GetMasterRack().GetAudioPorts().Where(x => !x.IsInput).Select(x => x.GetDisplayName()));
+                if (AppHost.GetInstance().GetSongRecordingEntry() != null)
+                    result.AddRange(AppHost.GetInstance().GetSongRecordingEntry().GetAudioPorts().Where(x => !x.IsInput).Select(x => x.GetDisplayName()));
             }
         }
 
@@ -528,7 +528,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
 
             // Create master rack output monitors
             {
-                var master = AppHost.GetInstance().GetMasterRack();
+                var master = AppHost.GetInstance().GetSongRecordingEntry();
                 if (master != null)
                 {
                     foreach (var i in master.GetAudioPorts().Where(x => !x.IsInput))
@@ -578,7 +578,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
             {
                 var port = this.owner.FindMidiPort(name);
                 if (port != null)
-                    return port.GetState().GetOutputNode();
+                    return port.GetState().GetProcessor();
                 var route = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiInputPorts(), name);
                 if (route != null)
                     return route.GetOutputChain();
@@ -588,7 +588,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
             {
                 var port = this.owner.FindMidiPort(name);
                 if (port != null)
-                    return port.GetState().GetRootNode();
+                    return port.GetState().GetProcessorNode();
                 var route = (MidiRoute)IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiInputPorts(), name);
                 if (route != null)
                     return route.GetRootChain();
@@ -630,9 +630,9 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                 // One item and one fader per group of the port, using the same index i. That is
                 // why the fader can be added through group.GetItems()[i] just after the item is
                 // appended.
-                for (int i = 0; i < port.GetGroups().Count; i++)
+                for (int i = 0; i < port.GetChannels().Count; i++)
                 {
-                    AssignmentGroup c = port.GetGroups()[i];
+                    AssignmentGroup c = port.GetChannels()[i];
                     ItemListOwner ch = new ItemListOwner();
                     ch.SetName(c.Name);
                     group.GetItems().Add(ch);
