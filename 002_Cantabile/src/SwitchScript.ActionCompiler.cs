@@ -9,11 +9,11 @@ using System.IO;
 sealed class TemplateParser
 {
     public List<PropertyBag2> MetaBlocks;
-    ActionTokenizer _t;
+    TemplateLexer _t;
 
-    public TemplateParser( TemplateSource source )
+    public TemplateParser( TextCursor source )
     {
-        _t = new ActionTokenizer( source );
+        _t = new TemplateLexer( source );
     }
 
     /// <summary>
@@ -23,69 +23,69 @@ sealed class TemplateParser
     /// </summary>
     internal CompositeNode ParseBlock()
     {
-        var res = new CompositeNode( _t.TokenStart );
+        var res = new CompositeNode( _t.SaveState() );
         while ( true )
         {
-            var t = _t.Current;
+            var t = _t.CurrentToken();
             switch ( t )
             {
-                case ActionToken.content:
-                    res.AddChild( new PathEscapeError( _t.TokenStart, _t.RawText ) );
-                    _t.Read();
+                case TokenKind.content:
+                    res.AddChild( new PathEscapeError( _t.SaveState(), _t.CurrentText() ) );
+                    _t.Advance();
                     break;
 
-                case ActionToken.openIf:
+                case TokenKind.openIf:
                     {
-                        var cmd = new IfCommand( _t.TokenStart );
-                        _t.Read();
+                        var cmd = new IfCommand( _t.SaveState() );
+                        _t.Advance();
                         cmd.Condition = ParseExpression();
-                        _t.SkipDirectiveEnd();
+                        _t.ExpectCloseBrace();
                         cmd.IfTrue = ParseBlock();
                         // Else is optional; the same ParseBlock stops at it, so nested ifs each
                         // take the nearest else before their own close.
-                        if ( _t.Accept( ActionToken.Else ) )
+                        if ( _t.Accept( TokenKind.Else ) )
                         {
                             cmd.IfFalse = ParseBlock();
                         }
-                        _t.Skip( ActionToken.closeIf );
+                        _t.ExpectAndAdvance( TokenKind.closeIf );
                         res.AddChild( cmd );
                         break;
                     }
 
-                case ActionToken.openForEach:
+                case TokenKind.openForEach:
                     {
-                        var cmd = new IfNode( _t.TokenStart );
-                        _t.Read();
+                        var cmd = new IfNode( _t.SaveState() );
+                        _t.Advance();
                         cmd.condition = ParseExpression();
                         // An identifier "item" after the expression is consumed here and sets
                         // isNegated; any other identifier is left for SkipDirectiveEnd.
-                        if ( _t.Current == ActionToken.identifier && _t.TokenText == "item" )
+                        if ( _t.CurrentToken() == TokenKind.identifier && _t.TokenTextValue() == "item" )
                         {
                             cmd.isNegated = true;
-                            _t.Read();
+                            _t.Advance();
                         }
-                        _t.SkipDirectiveEnd();
-                        cmd.Content = ParseBlock();
-                        if ( _t.Accept( ActionToken.Else ) )
+                        _t.ExpectCloseBrace();
+                        cmd.trueBody = ParseBlock();
+                        if ( _t.Accept( TokenKind.Else ) )
                         {
                             // Unlike the if branch, the else of a foreach needs its own directive
                             // end skipped before the empty-branch block.
-                            _t.SkipDirectiveEnd();
-                            cmd.IfEmpty = ParseBlock();
+                            _t.ExpectCloseBrace();
+                            cmd.falseBody = ParseBlock();
                         }
-                        _t.Skip( ActionToken.closeForEach );
+                        _t.ExpectAndAdvance( TokenKind.closeForEach );
                         res.AddChild( cmd );
                         break;
                     }
 
-                case ActionToken.openUsing:
+                case TokenKind.openUsing:
                     {
-                        var cmd = new SequenceNode( _t.TokenStart );
-                        _t.Read();
+                        var cmd = new SequenceNode( _t.SaveState() );
+                        _t.Advance();
                         cmd.first = ParseExpression();
-                        _t.SkipDirectiveEnd();
+                        _t.ExpectCloseBrace();
                         cmd.second = ParseBlock();
-                        _t.Skip( ActionToken.closeUsing );
+                        _t.ExpectAndAdvance( TokenKind.closeUsing );
                         res.AddChild( cmd );
                         break;
                     }
@@ -93,34 +93,34 @@ sealed class TemplateParser
                 // Meta blocks add no node to the tree; they are collected in MetaBlocks. Each
                 // entry must be identifier = literal, and a repeated key throws from Add if values
                 // is a dictionary.
-                case ActionToken.openMeta:
+                case TokenKind.openMeta:
                     {
                         var metaInfo = new PropertyBag2();
-                        _t.Read();
-                        while ( _t.Current != ActionToken.closeBrace )
+                        _t.Advance();
+                        while ( _t.CurrentToken() != TokenKind.closeBrace )
                         {
-                            _t.Expect( ActionToken.identifier );
-                            var key = _t.TokenText;
-                            _t.Read();
-                            _t.Skip( ActionToken.equals );
-                            _t.Expect( ActionToken.literal );
-                            object value = _t.TokenValue;
-                            _t.Read();
+                            _t.Expect( TokenKind.identifier );
+                            var key = _t.TokenTextValue();
+                            _t.Advance();
+                            _t.ExpectAndAdvance( TokenKind.equals );
+                            _t.Expect( TokenKind.literal );
+                            object value = _t.TokenValue();
+                            _t.Advance();
                             metaInfo.values.Add( key, value );
                         }
-                        _t.SkipDirectiveEnd();
+                        _t.ExpectCloseBrace();
                         // Throws if ParseBlock is called directly, because MetaBlocks is only
                         // created by ParseTemplate.
                         MetaBlocks.Add( metaInfo );
                         break;
                     }
 
-                case ActionToken.openBrace:
+                case TokenKind.openBrace:
                     {
-                        _t.Read();
+                        _t.Advance();
                         var r = ParseExpression();
                         res.AddChild( new ViewPrinter( r.node, r ) );
-                        _t.Skip( ActionToken.closeBrace );
+                        _t.ExpectAndAdvance( TokenKind.closeBrace );
                         break;
                     }
 
@@ -140,8 +140,8 @@ sealed class TemplateParser
     {
         MetaBlocks = new List<PropertyBag2>();
         var act = ParseBlock();
-        if (_t.Current != ActionToken.EOF)
-            throw new LoadException(string.Format("Unexpected token: {0}", _t.TokenDescription), _t);
+        if (_t.CurrentToken() != TokenKind.eof)
+            throw new LoadException(string.Format("Unexpected token: {0}", _t.DescribeCurrent()), _t);
 
         return new FormatContext(act, MetaBlocks);
     }
@@ -150,15 +150,15 @@ sealed class TemplateParser
     /// Parses a left-associative chain: "a - b - c" becomes ((a - b) - c). Operators at this level
     /// bind more tightly inside each operand, taken from the lower-level parser.
     /// </summary>
-    MatchRuleBase ParseBinary(ParseStep operand, Func<ActionToken, bool> isOperator)
+    MatchRuleBase ParseBinary(ParseStep operand, Func<TokenKind, bool> isOperator)
     {
         MatchRuleBase left = operand();
 
-        while (isOperator(_t.Current))
+        while (isOperator(_t.CurrentToken()))
         {
-            var op = OperatorFromToken(_t.Current);
-            var opPos = _t.TokenStart;
-            _t.Read();
+            var op = OperatorFromToken(_t.CurrentToken());
+            var opPos = _t.SaveState();
+            _t.Advance();
             MatchRuleBase right = operand();
             left = new BinaryExpression(opPos, op, left, right);
         }
@@ -172,66 +172,66 @@ sealed class TemplateParser
     internal MatchRuleBase ParseIdentifierOrCall(MatchRuleBase x)
     {
         // Get the identifier
-        _t.Expect(ActionToken.identifier);
-        var name = _t.TokenText;
-        _t.Read();
+        _t.Expect(TokenKind.identifier);
+        var name = _t.TokenTextValue();
+        _t.Advance();
 
         // Is it a method call?
-        if (_t.Accept(ActionToken.openRound))
+        if (_t.Accept(TokenKind.openRound))
         {
-            var mc = new MethodCallExpression(_t.TokenStart, x, name);
-            if (_t.Current != ActionToken.closeRound)
+            var mc = new MethodCallExpression(_t.SaveState(), x, name);
+            if (_t.CurrentToken() != TokenKind.closeRound)
             {
                 do
                 {
                     mc.Arguments.Add(ParseExpression());
-                } while (_t.Accept(ActionToken.comma));
+                } while (_t.Accept(TokenKind.comma));
             }
-            _t.Skip(ActionToken.closeRound);
+            _t.ExpectAndAdvance(TokenKind.closeRound);
             return mc;
         }
 
         // No, simple member access
-        return new MemberAccess(_t.TokenStart, x, name);
+        return new MemberAccess(_t.SaveState(), x, name);
     }
 
     internal MatchRuleBase ParsePrimary()
     {
-        switch (_t.Current)
+        switch (_t.CurrentToken())
         {
-            case ActionToken.identifier:
+            case TokenKind.identifier:
                 return ParseIdentifierOrCall(null);
 
-            case ActionToken.literal:
+            case TokenKind.literal:
                 {
-                    var c = new ConstantBinding(_t.TokenStart, _t.TokenValue);
-                    _t.Read();
+                    var c = new ConstantBinding(_t.SaveState(), _t.TokenValue());
+                    _t.Advance();
                     return c;
                 }
 
-            case ActionToken.openRound:
-                _t.Read();
+            case TokenKind.openRound:
+                _t.Advance();
                 var i = ParseExpression();
-                _t.Skip(ActionToken.closeRound);
+                _t.ExpectAndAdvance(TokenKind.closeRound);
                 return i;
 
             // A run of leading colons is counted, so "::name" gives an IndexedExpression with
             // count 2 that the following identifier or call is then applied to.
-            case ActionToken.colon:
+            case TokenKind.colon:
                 {
-                    var opPos = _t.TokenStart;
+                    var opPos = _t.SaveState();
                     var vl = 0;
-                    while (_t.Current == ActionToken.colon)
+                    while (_t.CurrentToken() == TokenKind.colon)
                     {
                         vl++;
-                        _t.Read();
+                        _t.Advance();
                     }
                     var ace = new IndexedExpression(opPos, vl);
                     return ParseIdentifierOrCall(ace);
                 }
 
             default:
-                throw new LoadException(string.Format("Syntax error: {0}", _t.TokenDescription), _t);
+                throw new LoadException(string.Format("Syntax error: {0}", _t.DescribeCurrent()), _t);
         }
     }
 
@@ -239,7 +239,7 @@ sealed class TemplateParser
     {
         var value = ParsePrimary();
 
-        while (_t.Accept(ActionToken.period))
+        while (_t.Accept(TokenKind.period))
         {
             value = ParseIdentifierOrCall(value);
         }
@@ -250,13 +250,13 @@ sealed class TemplateParser
     {
         // Unary plus is dropped: "++-x" parses the same as "-x". Prefix operators recurse, so
         // "!-x" nests two conversion nodes.
-        while (_t.Current == ActionToken.add)
-            _t.Read();
-        if (_t.Current == ActionToken.bitwiseNot || _t.Current == ActionToken.logicalNot || _t.Current == ActionToken.subtract)
+        while (_t.CurrentToken() == TokenKind.add)
+            _t.Advance();
+        if (_t.CurrentToken() == TokenKind.bitwiseNot || _t.CurrentToken() == TokenKind.logicalNot || _t.CurrentToken() == TokenKind.subtract)
         {
-            var op = UnaryOperatorFromToken(_t.Current);
-            var opPos = _t.TokenStart;
-            _t.Read();
+            var op = UnaryOperatorFromToken(_t.CurrentToken());
+            var opPos = _t.SaveState();
+            _t.Advance();
             return new ConversionNode(opPos, op, ParseUnary());
         }
         else
@@ -267,17 +267,17 @@ sealed class TemplateParser
 
     MatchRuleBase ParseMultiplicative()
     {
-        return ParseBinary(ParseUnary, t => t == ActionToken.multiply || t == ActionToken.divide || t == ActionToken.modulus);
+        return ParseBinary(ParseUnary, t => t == TokenKind.multiply || t == TokenKind.divide || t == TokenKind.modulus);
     }
 
     MatchRuleBase ParseAdditive()
     {
-        return ParseBinary(ParseMultiplicative, t => t == ActionToken.add || t == ActionToken.subtract);
+        return ParseBinary(ParseMultiplicative, t => t == TokenKind.add || t == TokenKind.subtract);
     }
 
     MatchRuleBase ParseShift()
     {
-        return ParseBinary(ParseAdditive, t => t == ActionToken.shl || t == ActionToken.shr);
+        return ParseBinary(ParseAdditive, t => t == TokenKind.shl || t == TokenKind.shr);
     }
 
     /// <summary>
@@ -288,18 +288,18 @@ sealed class TemplateParser
     {
         return ParseBinary(() =>
         {
-            return ParseBinary(ParseShift, t => t == ActionToken.compareLT || t == ActionToken.compareLE || t == ActionToken.compareGT || t == ActionToken.compareGE);
-        }, t => t == ActionToken.compareEQ || t == ActionToken.compareNE);
+            return ParseBinary(ParseShift, t => t == TokenKind.compareLT || t == TokenKind.compareLE || t == TokenKind.compareGT || t == TokenKind.compareGE);
+        }, t => t == TokenKind.compareEQ || t == TokenKind.compareNE);
     }
 
     MatchRuleBase ParseBitwiseAnd()
     {
-        return ParseBinary(ParseEquality, t => t == ActionToken.bitwiseAnd);
+        return ParseBinary(ParseEquality, t => t == TokenKind.bitwiseAnd);
     }
 
     MatchRuleBase ParseBitwiseXor()
     {
-        return ParseBinary(ParseBitwiseAnd, t => t == ActionToken.bitwiseXor);
+        return ParseBinary(ParseBitwiseAnd, t => t == TokenKind.bitwiseXor);
     }
 
     /// <summary>
@@ -310,13 +310,13 @@ sealed class TemplateParser
     {
         return ParseBinary(() =>
         {
-            return ParseBinary(ParseBitwiseXor, t => t == ActionToken.bitwiseOr);
-        }, t => t == ActionToken.logicalAnd);
+            return ParseBinary(ParseBitwiseXor, t => t == TokenKind.bitwiseOr);
+        }, t => t == TokenKind.logicalAnd);
     }
 
     MatchRuleBase ParseLogicalOr()
     {
-        return ParseBinary(ParseLogicalAnd, t => t == ActionToken.logicalOr);
+        return ParseBinary(ParseLogicalAnd, t => t == TokenKind.logicalOr);
     }
 
     /// <summary>
@@ -327,11 +327,11 @@ sealed class TemplateParser
     MatchRuleBase ParseConditional()
     {
         var cond = ParseLogicalOr();
-        if (_t.Accept(ActionToken.question))
+        if (_t.Accept(TokenKind.question))
         {
-            var opPos = _t.TokenStart;
+            var opPos = _t.SaveState();
             var ifTrue = ParseConditional();
-            _t.Skip(ActionToken.colon);
+            _t.ExpectAndAdvance(TokenKind.colon);
             var ifFalse = ParseConditional();
             return new ConditionalNode(opPos, cond, ifTrue, ifFalse);
         }
@@ -343,22 +343,22 @@ sealed class TemplateParser
         return ParseConditional();
     }
 
-    public static FormatContext ParseTemplate(TemplateSource source)
+    public static FormatContext ParseTemplate(TextCursor source)
     {
         return new TemplateParser(source).ParseTemplate();
     }
 
     public static FormatContext ParseTemplate(string name, string text)
     {
-        var source = new TemplateSource(text);
-        source.SetFileName(name);
+        var source = new TextCursor(text);
+        source.SetLabel(name);
         return ParseTemplate(source);
     }
 
     public static FormatContext ParseFile(string fileName)
     {
-        var source = new TemplateSource(File.ReadAllText(fileName));
-        source.SetFileName(fileName);
+        var source = new TextCursor(File.ReadAllText(fileName));
+        source.SetLabel(fileName);
         return ParseTemplate(source);
     }
 
@@ -366,41 +366,41 @@ sealed class TemplateParser
     /// Tokens that are not binary operators give NotApplicable; ParseBinary only calls this for
     /// tokens its predicate accepted.
     /// </summary>
-    static ExpressionOperator OperatorFromToken(ActionToken value)
+    static ExpressionOperator OperatorFromToken(TokenKind value)
     {
         switch (value)
         {
-            case ActionToken.add: return ExpressionOperator.add;
-            case ActionToken.subtract: return ExpressionOperator.subtract;
-            case ActionToken.multiply: return ExpressionOperator.multiply;
-            case ActionToken.divide: return ExpressionOperator.divide;
-            case ActionToken.modulus: return ExpressionOperator.modulus;
-            case ActionToken.bitwiseAnd: return ExpressionOperator.bitwise_and;
-            case ActionToken.bitwiseOr: return ExpressionOperator.bitwise_or;
-            case ActionToken.bitwiseXor: return ExpressionOperator.bitwise_xor;
-            case ActionToken.bitwiseNot: return ExpressionOperator.bitwise_not;
-            case ActionToken.shl: return ExpressionOperator.shl;
-            case ActionToken.shr: return ExpressionOperator.shr;
-            case ActionToken.compareEQ: return ExpressionOperator.compare_eq;
-            case ActionToken.compareNE: return ExpressionOperator.compare_ne;
-            case ActionToken.compareLT: return ExpressionOperator.compare_lt;
-            case ActionToken.compareLE: return ExpressionOperator.compare_le;
-            case ActionToken.compareGT: return ExpressionOperator.compare_gt;
-            case ActionToken.compareGE: return ExpressionOperator.compare_ge;
-            case ActionToken.logicalAnd: return ExpressionOperator.logical_and;
-            case ActionToken.logicalOr: return ExpressionOperator.logical_or;
+            case TokenKind.add: return ExpressionOperator.add;
+            case TokenKind.subtract: return ExpressionOperator.subtract;
+            case TokenKind.multiply: return ExpressionOperator.multiply;
+            case TokenKind.divide: return ExpressionOperator.divide;
+            case TokenKind.modulus: return ExpressionOperator.modulus;
+            case TokenKind.bitwiseAnd: return ExpressionOperator.bitwise_and;
+            case TokenKind.bitwiseOr: return ExpressionOperator.bitwise_or;
+            case TokenKind.bitwiseXor: return ExpressionOperator.bitwise_xor;
+            case TokenKind.bitwiseNot: return ExpressionOperator.bitwise_not;
+            case TokenKind.shl: return ExpressionOperator.shl;
+            case TokenKind.shr: return ExpressionOperator.shr;
+            case TokenKind.compareEQ: return ExpressionOperator.compare_eq;
+            case TokenKind.compareNE: return ExpressionOperator.compare_ne;
+            case TokenKind.compareLT: return ExpressionOperator.compare_lt;
+            case TokenKind.compareLE: return ExpressionOperator.compare_le;
+            case TokenKind.compareGT: return ExpressionOperator.compare_gt;
+            case TokenKind.compareGE: return ExpressionOperator.compare_ge;
+            case TokenKind.logicalAnd: return ExpressionOperator.logical_and;
+            case TokenKind.logicalOr: return ExpressionOperator.logical_or;
             default:
                 return ExpressionOperator.NotApplicable;
         }
     }
 
-    static ExpressionOperator UnaryOperatorFromToken(ActionToken value)
+    static ExpressionOperator UnaryOperatorFromToken(TokenKind value)
     {
         switch (value)
         {
-            case ActionToken.subtract: return ExpressionOperator.negate;
-            case ActionToken.logicalNot: return ExpressionOperator.logical_not;
-            case ActionToken.bitwiseNot: return ExpressionOperator.bitwise_not;
+            case TokenKind.subtract: return ExpressionOperator.negate;
+            case TokenKind.logicalNot: return ExpressionOperator.logical_not;
+            case TokenKind.bitwiseNot: return ExpressionOperator.bitwise_not;
             default: return ExpressionOperator.NotApplicable;
         }
     }
