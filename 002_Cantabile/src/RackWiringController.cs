@@ -35,20 +35,20 @@ public sealed class RackWiringController
             return;
 
         AppHost.GetInstance().PortsChanged.Subscribe(AppHost_PortsChanged, 0);
-        MainWindow2.Instance.PortWiringDirty.Subscribe(MainWindow_PortWiringDirty, 0);
+        MainWindow2.Instance.PortWiringDirty.AddAction(MainWindow_PortWiringDirty, 0);
         _rack.GetUndoStack().UndoRedoStarting.Subscribe(UndoStack_UndoRedoStarting, 0);
         _rack.GetUndoStack().UndoRedoFinished.Subscribe(UndoStack_UndoRedoFinished, 0);
-        _rack.loadingStarted.Subscribe(Rack_LoadingStarted, 0);
-        _rack.resetRequested.Subscribe(Rack_ResetRequested, 0);
-        _rack.stateLockChanges.Subscribe(Rack_StateLockChanges, 0);
-        _rack.removedObjects.Subscribe(RefreshRoutableView, 0);
-        _rack.objectAddingAt.Subscribe(Rack_ObjectAddingAt, 0);
-        _rack.objectAddedAt.Subscribe(Rack_ObjectAddedAt, 0);
-        _rack.objectRemovedAt.Subscribe(Rack_ObjectRemovedAt, 0);
-        _rack.removedWires.Subscribe(Rack_RemovedWires, 0);
+        _rack.loadingStarted.AddAction(Rack_LoadingStarted, 0);
+        _rack.resetRequested.AddAction(Rack_ResetRequested, 0);
+        _rack.stateLockChanges.AddHandler(Rack_StateLockChanges, 0);
+        _rack.removedObjects.AddHandler(RefreshRoutableView, 0);
+        _rack.objectAddingAt.AddHandler(Rack_ObjectAddingAt, 0);
+        _rack.objectAddedAt.AddHandler(Rack_ObjectAddedAt, 0);
+        _rack.objectRemovedAt.AddHandler(Rack_ObjectRemovedAt, 0);
+        _rack.removedWires.AddHandler(Rack_RemovedWires, 0);
         _rack.wireAddingAt.Subscribe(Rack_WireAddingAt, 0);
         _rack.wireAddedAt.Subscribe(Rack_WireAddedAt, 0);
-        _rack.wiringLayoutChanged.Subscribe(Rack_WiringLayoutChanged, 0);
+        _rack.wiringLayoutChanged.AddAction(Rack_WiringLayoutChanged, 0);
 
         // All object views are created before any connection view, and offsets are computed only
         // after both passes. UpdateConnectionOffsets returns early for objects with no view and
@@ -233,20 +233,20 @@ public sealed class RackWiringController
         if (_rack != null)
         {
             AppHost.GetInstance().PortsChanged.Unsubscribe(AppHost_PortsChanged);
-            MainWindow2.Instance.PortWiringDirty.Unsubscribe(MainWindow_PortWiringDirty);
+            MainWindow2.Instance.PortWiringDirty.RemoveAction(MainWindow_PortWiringDirty);
             _rack.GetUndoStack().UndoRedoStarting.Unsubscribe(UndoStack_UndoRedoStarting);
             _rack.GetUndoStack().UndoRedoFinished.Unsubscribe(UndoStack_UndoRedoFinished);
-            _rack.loadingStarted.Unsubscribe(Rack_LoadingStarted);
-            _rack.resetRequested.Unsubscribe(Rack_ResetRequested);
-            _rack.stateLockChanges.Unsubscribe(Rack_StateLockChanges);
-            _rack.objectAddedAt.Unsubscribe(Rack_ObjectAddedAt);
-            _rack.objectRemovedAt.Unsubscribe(Rack_ObjectRemovedAt);
-            _rack.objectAddingAt.Unsubscribe(Rack_ObjectAddingAt);
-            _rack.removedObjects.Unsubscribe(RefreshRoutableView);
+            _rack.loadingStarted.RemoveAction(Rack_LoadingStarted);
+            _rack.resetRequested.RemoveAction(Rack_ResetRequested);
+            _rack.stateLockChanges.RemoveHandler(Rack_StateLockChanges);
+            _rack.objectAddedAt.RemoveHandler(Rack_ObjectAddedAt);
+            _rack.objectRemovedAt.RemoveHandler(Rack_ObjectRemovedAt);
+            _rack.objectAddingAt.RemoveHandler(Rack_ObjectAddingAt);
+            _rack.removedObjects.RemoveHandler(RefreshRoutableView);
             _rack.wireAddingAt.Unsubscribe(Rack_WireAddingAt);
             _rack.wireAddedAt.Unsubscribe(Rack_WireAddedAt);
-            _rack.removedWires.Unsubscribe(Rack_RemovedWires);
-            _rack.wiringLayoutChanged.Unsubscribe(Rack_WiringLayoutChanged);
+            _rack.removedWires.RemoveHandler(Rack_RemovedWires);
+            _rack.wiringLayoutChanged.RemoveAction(Rack_WiringLayoutChanged);
         }
 
         _rack = null;

@@ -96,11 +96,11 @@ internal sealed class RecordingBindings : ValueBinding
 		};
 		binding.IndexSetter = channel =>
 		{
-			GetRecordingSettings().AutoRecordChanged.Subscribe(binding.PublishIfChanged, channel);
+			GetRecordingSettings().AutoRecordChanged.AddAction(binding.PublishIfChanged, channel);
 		};
 		binding.ResetHandler = () =>
 		{
-			GetRecordingSettings().AutoRecordChanged.Unsubscribe(binding.PublishIfChanged);
+			GetRecordingSettings().AutoRecordChanged.RemoveAction(binding.PublishIfChanged);
 		};
 		return binding;
 	}

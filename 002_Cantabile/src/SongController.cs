@@ -61,16 +61,16 @@ class SongController : HttpRouter
     {
         if (_currentSelectedSong!=null)
         {
-            _currentSelectedSong.nameChanged.Unregister(OnNameChanged);
-            _currentSelectedSong.stateHistory.Unregister(OnStateChanged);
+            _currentSelectedSong.nameChanged.RemoveAction(OnNameChanged);
+            _currentSelectedSong.stateHistory.RemoveHandler(OnStateChanged);
         }
 
         _currentSelectedSong = song;
 
         if (_currentSelectedSong != null)
         {
-            _currentSelectedSong.nameChanged.Register(OnNameChanged, 0);
-            _currentSelectedSong.stateHistory.Register(OnStateChanged, 0);
+            _currentSelectedSong.nameChanged.AddAction(OnNameChanged, 0);
+            _currentSelectedSong.stateHistory.AddHandler(OnStateChanged, 0);
         }
     }
 

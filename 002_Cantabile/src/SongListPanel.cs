@@ -360,26 +360,26 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
     // Detach from the song list
     void Unsubscribe()
     {
-        _song.AddedItems.Unsubscribe(this.OnProgramInserted);
-        _song.RemovedItems.Unsubscribe(this.OnProgramDeleted);
-        _song.MovedIndices.Unsubscribe(this.OnProgramMoved);
-        _song.ChangedItems.Unsubscribe(this.OnProgramModified);
-        _song.ItemsRefreshed.Unsubscribe(this.OnProgramsChanging);
-        _song.OrderChanged.Unsubscribe(this.OnProgramsChanged);
-        _song.ReorderedItems.Unsubscribe(this.OnCurrentProgramChanged);
+        _song.AddedItems.RemoveHandler(this.OnProgramInserted);
+        _song.RemovedItems.RemoveHandler(this.OnProgramDeleted);
+        _song.MovedIndices.RemoveHandler(this.OnProgramMoved);
+        _song.ChangedItems.RemoveHandler(this.OnProgramModified);
+        _song.ItemsRefreshed.RemoveAction(this.OnProgramsChanging);
+        _song.OrderChanged.RemoveAction(this.OnProgramsChanged);
+        _song.ReorderedItems.RemoveHandler(this.OnCurrentProgramChanged);
         _song.GetCommandHistory().OperationStarting.Unsubscribe(this.OnHistoryOperationStarting);
         _song.GetCommandHistory().OperationFinished.Unsubscribe(this.OnHistoryOperationFinished);
     }
 
     void Subscribe()
     {
-        _song.AddedItems.Subscribe(this.OnProgramInserted, 0);
-        _song.RemovedItems.Subscribe(this.OnProgramDeleted, 0);
-        _song.MovedIndices.Subscribe(this.OnProgramMoved, 0);
-        _song.ChangedItems.Subscribe(this.OnProgramModified, 0);
-        _song.ItemsRefreshed.Subscribe(this.OnProgramsChanging, 0);
-        _song.OrderChanged.Subscribe(this.OnProgramsChanged, 0);
-        _song.ReorderedItems.Subscribe(this.OnCurrentProgramChanged, 0);
+        _song.AddedItems.AddHandler(this.OnProgramInserted, 0);
+        _song.RemovedItems.AddHandler(this.OnProgramDeleted, 0);
+        _song.MovedIndices.AddHandler(this.OnProgramMoved, 0);
+        _song.ChangedItems.AddHandler(this.OnProgramModified, 0);
+        _song.ItemsRefreshed.AddAction(this.OnProgramsChanging, 0);
+        _song.OrderChanged.AddAction(this.OnProgramsChanged, 0);
+        _song.ReorderedItems.AddHandler(this.OnCurrentProgramChanged, 0);
         _song.GetCommandHistory().OperationStarting.Subscribe(this.OnHistoryOperationStarting, 0);
         _song.GetCommandHistory().OperationFinished.Subscribe(this.OnHistoryOperationFinished, 0);
     }

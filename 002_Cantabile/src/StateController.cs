@@ -33,13 +33,13 @@ class StateController : HttpRouter
 
         if (_session!=null && _observing)
         {
-            _session.stateAddedAt.Add(NotifyStateAdded, 0);
-            _session.stateInsertedAt.Add(NotifyStateInserted, 0);
-            _session.stateMovedAt.Add(NotifyStateMoved, 0);
-            _session.stateOrderChanged.Add(NotifyStateNamesChanged, 0);
-            _session.stateRemovedAt.Add(NotifyStateRemoved, 0);
-            _session.stateHistory.Add(NotifyCurrentStateChanged, 0);
-            _session.nameChanged.Add(NotifyNameChanged, 0);
+            _session.stateAddedAt.AddHandler(NotifyStateAdded, 0);
+            _session.stateInsertedAt.AddHandler(NotifyStateInserted, 0);
+            _session.stateMovedAt.AddHandler(NotifyStateMoved, 0);
+            _session.stateOrderChanged.AddAction(NotifyStateNamesChanged, 0);
+            _session.stateRemovedAt.AddHandler(NotifyStateRemoved, 0);
+            _session.stateHistory.AddHandler(NotifyCurrentStateChanged, 0);
+            _session.nameChanged.AddAction(NotifyNameChanged, 0);
         }
     }
 
