@@ -69,6 +69,11 @@ public sealed class ChannelStrip : PatchEndpoint, IAliasedChannel, IAudioDevice,
         set => Aliases = value;
     }
 
+    bool IAliasedChannel.IsInput()
+    {
+        return IsInput;
+    }
+
     MidiFilter IAliasedChannel.GetMidiFilter()
     {
         return midiFilter;

@@ -104,6 +104,14 @@ public sealed partial class MidiPortSettings2 : IAliasedChannel, IAudioDevice, I
         return _secondaryImage;
     }
 
+    /// <summary>
+    /// A media player's MIDI port sends the player's tracks into the rack: never an input.
+    /// </summary>
+    public bool IsInput()
+    {
+        return false;
+    }
+
     public bool IsHidden()
     {
         return false;

@@ -62,7 +62,7 @@ public sealed class RoutingListPanel
         {
             // The pending entry is matched by name, enabled flag and direction, not by reference,
             // since the passed instance may not be the one held in the list.
-            int foundInitial = EnumerableExtensions.FindIndex(ItemList.Items, a => a.GetName() == notificationPending.GetName() && a.Enabled == notificationPending.Enabled && a.IsOutput() == notificationPending.IsOutput());
+            int foundInitial = EnumerableExtensions.FindIndex(ItemList.Items, a => a.GetName() == notificationPending.GetName() && a.Enabled == notificationPending.Enabled && a.IsInput() == notificationPending.IsInput());
             if (foundInitial >= 0)
             {
                 ItemList.SelectedIndex = foundInitial;
@@ -213,13 +213,13 @@ public sealed class RoutingListPanel
             return null;
 
         var row = ItemList.Items[item];
-        var padNames = _context.GetPadNames(row.IsOutput()).ToList();
+        var padNames = _context.GetPadNames(row.IsInput()).ToList();
         if (padNames.Count == 0)
             return null;
 
         return new Menu()
         {
-            InitItems = padNames.Select(x => new MenuItem(_context.GetAliasLabel(row.IsOutput(), x), x) { Checked = MetadataExtensions.GetSingleValue(row, _pane) == x }),
+            InitItems = padNames.Select(x => new MenuItem(_context.GetAliasLabel(row.IsInput(), x), x) { Checked = MetadataExtensions.GetSingleValue(row, _pane) == x }),
             Items = { 
                 new MenuSeparator(),
                 new MenuItem(Localizer.Translate("No Mapping", null), null) { Checked = row.GetAliasList(_pane)==null || row.GetAliasList(_pane).Count==0 }
@@ -241,14 +241,14 @@ public sealed class RoutingListPanel
         if (dlg.DoModal())
         {
             // Make sure there's only one default pin for this item type
-            if (_context.ShowEnabled() && _context.SupportsDefault(entry.IsOutput()) && entry.Enabled == false)
+            if (_context.ShowEnabled() && _context.SupportsDefault(entry.IsInput()) && entry.Enabled == false)
                 entry.Default = false;
 
             // Only one entry of each concrete type may be the default. Setting it here clears the
             // flag on every other entry of the same runtime type, and refreshes those rows.
-            if (_context.SupportsDefault(entry.IsOutput()) && entry.Default)
+            if (_context.SupportsDefault(entry.IsInput()) && entry.Default)
             {
-                // Matching is on GetType rather than IsOutput, so the rule is scoped by item
+                // Matching is on GetType rather than IsInput, so the rule is scoped by item
                 // class.
                 foreach (var item in ItemList.Items.Where(x => x.GetType() == entry.GetType() && x != entry && x.Default))
                 {
@@ -277,7 +277,7 @@ public sealed class RoutingListPanel
             // entry is placed before the first item that is an output while it is an input, or
             // that has a greater name within its own group. Equal names go after the existing
             // ones. For example, input "b" lands ahead of output "a" and after input "B".
-            bool isEarlier = (!entry.IsOutput() && item.IsOutput()) || ((!entry.IsOutput() || item.IsOutput()) && string.Compare(entry.GetName(), item.GetName(), true) < 0);
+            bool isEarlier = (!entry.IsInput() && item.IsInput()) || ((!entry.IsInput() || item.IsInput()) && string.Compare(entry.GetName(), item.GetName(), true) < 0);
             if (isEarlier)
                 break;
 
@@ -356,7 +356,7 @@ public sealed class RoutingListPanel
         {
             // Pasted entries never arrive as the default, which keeps the one-default rule intact
             // without asking which existing entry should win.
-            if (_context.SupportsDefault(item.IsOutput()))
+            if (_context.SupportsDefault(item.IsInput()))
                 item.Default = false;
             // Names are made unique against the current list before insertion. Because each item
             // is inserted right after renaming, later items in the same paste also avoid names
@@ -382,9 +382,9 @@ public sealed class RoutingListPanel
         if (i == 0)
         {
             return string.Format("{0} {1} {2}",
-                s.IsOutput() ? Localizer.Translate("→", null) : Localizer.Translate("←", null), 
+                s.IsInput() ? Localizer.Translate("→", null) : Localizer.Translate("←", null), 
                 s.GetName(),
-                (_context.SupportsDefault(s.IsOutput()) && s.Default) ? Localizer.Translate(" (default)", null) : string.Empty);
+                (_context.SupportsDefault(s.IsInput()) && s.Default) ? Localizer.Translate(" (default)", null) : string.Empty);
         }
         else
         {
@@ -392,7 +392,7 @@ public sealed class RoutingListPanel
                 return string.Empty;
 
             // An empty alias list gives an empty string, which shows as "No mapping".
-            string mapped = string.Join(", ", s.GetAliasList(_pane).Select(_key => _context.GetAliasLabel(s.IsOutput(), _key)));
+            string mapped = string.Join(", ", s.GetAliasList(_pane).Select(_key => _context.GetAliasLabel(s.IsInput(), _key)));
 
             if (string.IsNullOrEmpty(mapped))
                 return Localizer.Translate("No mapping", null);
@@ -449,7 +449,7 @@ public sealed class RoutingListPanel
         {
             _context = context;
             _parent = parent;
-            Title = string.Format(Localizer.Translate("{0} Settings", null), item.IsOutput() ? Localizer.Translate("Route", null) : Localizer.Translate("Import", null));
+            Title = string.Format(Localizer.Translate("{0} Settings", null), item.IsInput() ? Localizer.Translate("Route", null) : Localizer.Translate("Import", null));
 
             Content = new LinearLayout(Orientation.Vertical)
             {
@@ -486,7 +486,7 @@ public sealed class RoutingListPanel
                     GetItemCheck = isAssigned,
                     SetItemCheck = ApplyAssignedPad,
                 },
-                new TextView(item.IsOutput() ? Localizer.Translate("(note that only individual routes can be targeted by triggers...)", null) : Localizer.Translate("(note that only individual imports can be set as triggers' targets...)", null))
+                new TextView(item.IsInput() ? Localizer.Translate("(note that only individual routes can be targeted by triggers...)", null) : Localizer.Translate("(note that only individual imports can be set as triggers' targets...)", null))
                 {
                     Gone = !_context.SupportsMultiValue() || !AppEnvironment.IsFormatEnabled(FeatureFlag.ChannelMasks),
                     MarginTop = 5
@@ -519,7 +519,7 @@ public sealed class RoutingListPanel
                 _isDefault = new CheckBox(Localizer.Translate("Default (catch-all) Route", null))
                 {
                     Width = -1,
-                    Gone = !_context.SupportsDefault(item.IsOutput()),
+                    Gone = !_context.SupportsDefault(item.IsInput()),
                     MarginTop=-2,
                 },
                 _showInMonitor = new CheckBox(Localizer.Translate("Show in Peak Meters", null))
@@ -538,7 +538,7 @@ public sealed class RoutingListPanel
                 {
                     Width = -1,
                     MarginTop=-3,
-                    Gone = !_context.SupportsLoopback() || !item.IsOutput()
+                    Gone = !_context.SupportsLoopback() || !item.IsInput()
                 },
                 _routeMidiClock = new CheckBox(Localizer.Translate("Route MIDI Clock", null))
                 {
@@ -554,7 +554,7 @@ public sealed class RoutingListPanel
             if (_context.SupportsMultiValue())
             {
                 // Prepare pad list
-                _initiallyAssignedPads = _context.GetPadNames(_item.IsOutput()).ToList();
+                _initiallyAssignedPads = _context.GetPadNames(_item.IsInput()).ToList();
                 // This is a working copy, so toggling pads does not touch the item until OK.
                 _nowAssignedPads = item.GetAliasList(_parent).ToList();
                 var items = _initiallyAssignedPads
@@ -565,7 +565,7 @@ public sealed class RoutingListPanel
             }
 
             _isEnabled.Checked = _context.ShowEnabled() && _item.Enabled;
-            _isDefault.Checked = _context.SupportsDefault(_item.IsOutput()) && _item.Default;
+            _isDefault.Checked = _context.SupportsDefault(_item.IsInput()) && _item.Default;
             if (_item is MidiDeviceBase)
             {
                 _showInMonitor.Checked = ((MidiDeviceBase)_item).ShowInMonitor;
@@ -587,7 +587,7 @@ public sealed class RoutingListPanel
                 _aliases.Text = _item.Aliases;
 
             // Outputs can select several channels. Inputs pick one channel, or the "all" choice.
-            if (_item.IsOutput())
+            if (_item.IsInput())
             {
                 _channelMask.SetMultiSelect(true);
             }
@@ -607,7 +607,7 @@ public sealed class RoutingListPanel
             _item.SetName(_name.Text.Trim());
             if (_context.ShowEnabled())
                 _item.Enabled = _isEnabled.Checked;
-            if (_context.SupportsDefault(_item.IsOutput()))
+            if (_context.SupportsDefault(_item.IsInput()))
                 _item.Default = _isDefault.Checked;
             if (_context.ShowAliases())
                 _item.Aliases = _aliases.Text;
@@ -646,11 +646,11 @@ public sealed class RoutingListPanel
         {
             if (!_initiallyAssignedPads.Contains(key))
             {
-                return string.Format("{0} *", _context.GetAliasLabel(_item.IsOutput(), key));
+                return string.Format("{0} *", _context.GetAliasLabel(_item.IsInput(), key));
             }
             else
             {
-                return _context.GetAliasLabel(_item.IsOutput(), key);
+                return _context.GetAliasLabel(_item.IsInput(), key);
             }
         }
 
