@@ -10,4 +10,22 @@ internal sealed partial class DeviceHandle : TypedHandle<DeviceHandle.DeviceConf
     {
         SetAll(functions);
     }
+
+    /// <summary>
+    /// The range mapping's settings (RangeMapping): out-of-range mode, curve kind and amount,
+    /// source and target ranges, jump prevention, and the source's and target's gain tables.
+    /// </summary>
+    internal struct DeviceConfig
+    {
+        public Cantabile.Core.OutOfRangeMode sxu;
+        public Cantabile.Core.CurveKind sxv;
+        public double sxw;
+        public double sxx;
+        public double sxy;
+        public double sxz;
+        public double sya;
+        public bool syb;
+        public IntPtr syc;
+        public IntPtr syd;
+    }
 }

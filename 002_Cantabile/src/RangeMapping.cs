@@ -11,6 +11,8 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     private Range2 sourceRangeFull;
     private Range2 targetRange;
     private Range2 targetRangeFull;
+    private DeviceHandle.DeviceConfig adav;
+    private DeviceHandle processor;
     public RangeMapping()
     {
         this.processor = new DeviceHandle(this.adav);
@@ -208,38 +210,38 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
         var targetRange = this.targetRange;
         if (sourceValueType == ParameterValueType.GainLevel)
         {
-            // On gain-level values, a float.MaxValue end is replaced by Engine.rly(1d) before
+            // On gain-level values, a float.MaxValue end is replaced by Engine.ScaleMax(1d) before
             // conversion.
-            if (sourceRange.aedr == float.MaxValue)
+            if (sourceRange.Min == float.MaxValue)
             {
-                sourceRange.aedr = (float)Engine.rly(1d);
+                sourceRange.Min = (float)Engine.ScaleMax(1d);
             }
-            if (sourceRange.aeds == float.MaxValue)
+            if (sourceRange.Max == float.MaxValue)
             {
-                sourceRange.aeds = (float)Engine.rly(1d);
+                sourceRange.Max = (float)Engine.ScaleMax(1d);
             }
         }
         if (targetValueType == ParameterValueType.GainLevel)
         {
-            if (targetRange.aedr == float.MaxValue)
+            if (targetRange.Min == float.MaxValue)
             {
-                targetRange.aedr = (float)Engine.rly(1d);
+                targetRange.Min = (float)Engine.ScaleMax(1d);
             }
-            if (targetRange.aeds == float.MaxValue)
+            if (targetRange.Max == float.MaxValue)
             {
-                targetRange.aeds = (float)Engine.rly(1d);
+                targetRange.Max = (float)Engine.ScaleMax(1d);
             }
         }
         // Conversion must come after the substitution above, so the replaced ends are converted
         // too.
-        sourceRange.aedr = SourceToInternal(sourceRange.aedr);
-        sourceRange.aeds = SourceToInternal(sourceRange.aeds);
-        targetRange.aedr = TargetToInternal(targetRange.aedr);
-        targetRange.aeds = TargetToInternal(targetRange.aeds);
-        this.adav.sxx = sourceRange.aedr;
-        this.adav.sxy = sourceRange.aeds;
-        this.adav.sxz = targetRange.aedr;
-        this.adav.sya = targetRange.aeds;
+        sourceRange.Min = SourceToInternal(sourceRange.Min);
+        sourceRange.Max = SourceToInternal(sourceRange.Max);
+        targetRange.Min = TargetToInternal(targetRange.Min);
+        targetRange.Max = TargetToInternal(targetRange.Max);
+        this.adav.sxx = sourceRange.Min;
+        this.adav.sxy = sourceRange.Max;
+        this.adav.sxz = targetRange.Min;
+        this.adav.sya = targetRange.Max;
         this.adav.syc = ReadGainPointer(this.sourceValueType);
         this.adav.syd = ReadGainPointer(this.targetValueType);
         // Pushes the full state to the processor before the base connect runs.
@@ -302,7 +304,7 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     {
         if (this.sourceValueType == ParameterValueType.GainLevel)
         {
-            return Engine.rlx(a);
+            return Engine.ScaleMin(a);
         }
         return a;
     }
@@ -310,7 +312,7 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     {
         if (this.targetValueType == ParameterValueType.GainLevel)
         {
-            return Engine.rlx(a);
+            return Engine.ScaleMin(a);
         }
         return a;
     }
@@ -318,7 +320,7 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     {
         if (this.targetValueType == ParameterValueType.GainLevel)
         {
-            return Engine.rly(a);
+            return Engine.ScaleMax(a);
         }
         return a;
     }

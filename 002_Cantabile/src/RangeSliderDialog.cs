@@ -15,8 +15,8 @@ internal sealed class RangeSliderDialog : Dialog
 		var field = new NumericSpinTextField();
 		field.ConfigureKind(source.GetKind());
 		field.SetMultiValued(true);
-		field.MinimumValue = source.GetRoute().Minimum;
-		field.MaximumValue = source.GetRoute().Maximum;
+		field.MinimumValue = source.GetRoute().Min;
+		field.MaximumValue = source.GetRoute().Max;
 		field.Width = 280;
 		_valueField = field;
 

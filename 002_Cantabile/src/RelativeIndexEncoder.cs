@@ -6,6 +6,9 @@ using Topten.JsonKit;
 [DualName("valueRelativeToIndex", "Relative Index Encoder")]
 internal sealed partial class RelativeIndexEncoder : BindingPointBase, IValueLookup, FilterHost
 {
+    ClockHandle.chp _settings;
+    ClockHandle _handle;
+
     /// <summary>
     /// Scaling starts at 1, so a new encoder applies relative steps at 100% until a stored value
     /// replaces it.
@@ -26,7 +29,7 @@ internal sealed partial class RelativeIndexEncoder : BindingPointBase, IValueLoo
         bool isHighResolution = false;
         IBindingSource host = GetSink().GetHost();
         if (host != null)
-            isHighResolution = host.GetRoute().MaxValue == 16383d;
+            isHighResolution = host.GetRoute().Max == 16383d;
 
         _settings.IsHighResolution = isHighResolution;
         // The handle is handed the settings again so the native side picks up the resolution just
@@ -51,7 +54,7 @@ internal sealed partial class RelativeIndexEncoder : BindingPointBase, IValueLoo
     protected override void ResetCore()
     {
         // Reset is refused with a translated validation error when the bound point cannot be read.
-        if (!GetSink().GetBindingPoint().CanRead())
+        if (!GetSink().GetTarget().CanRead())
             throw new ValidationException(Localizer.Translate(StringDecoder.GetString(1410065376), null));
 
         base.ResetCore();
@@ -111,7 +114,7 @@ internal sealed partial class RelativeIndexEncoder : BindingPointBase, IValueLoo
             return new EncodingModeSource(this);
 
         if (key == StringDecoder.GetString(1410072238))
-            return GetSink()?.GetBindingPoint();
+            return GetSink()?.GetTarget();
 
         // The scaling editor is bounded to -1000..1000 percent, that is -10..10 as a stored
         // factor.
@@ -144,12 +147,9 @@ internal sealed partial class RelativeIndexEncoder : BindingPointBase, IValueLoo
         return StringDecoder.GetString(1410071859);
     }
 
-    public override string Description
+    public override string GetName()
     {
-        get
-        {
-            return string.Format(Localizer.Translate(StringDecoder.GetString(1410064982), null));
-        }
+        return string.Format(Localizer.Translate(StringDecoder.GetString(1410064982), null));
     }
 
     private sealed class EncodingModeSource : IKeyedItems

@@ -14,6 +14,8 @@ sealed partial class RelativeValueEncoder : BindingPointBase, IValueLookup, Filt
     Range2 _targetRangeFull;
     Cantabile.Core.CurveKind _curveKind;
     double _curveAmount;
+    WindowHandle.WindowArgs _cfg;
+    WindowHandle _converter;
 
     public RelativeValueEncoder()
     {
@@ -28,7 +30,7 @@ sealed partial class RelativeValueEncoder : BindingPointBase, IValueLookup, Filt
             return;
 
         bool targetSignedInteger = false;
-        var sourceModule = GetSink().GetSource();
+        var sourceModule = GetSink().GetHost();
         if (sourceModule != null)
         {
             // A source whose full range ends at 16383 sets the converter's SignedInteger flag. Any
@@ -43,31 +45,31 @@ sealed partial class RelativeValueEncoder : BindingPointBase, IValueLookup, Filt
         {
             // A gain bound still at float.MaxValue is replaced by the gain level for normalised
             // 1.0, so the conversion below gets a finite value.
-            if (range.Minimum == float.MaxValue)
-                range.Minimum = (float)Engine.NormalisedValueToGainLevel(1.0);
-            if (range.Maximum == float.MaxValue)
-                range.Maximum = (float)Engine.NormalisedValueToGainLevel(1.0);
+            if (range.Min == float.MaxValue)
+                range.Min = (float)Engine.ScaleMax(1.0);
+            if (range.Max == float.MaxValue)
+                range.Max = (float)Engine.ScaleMax(1.0);
         }
 
         if (_targetValueType == ParameterValueType.GainLevel)
         {
-            if (range2.Minimum == float.MaxValue)
-                range2.Minimum = (float)Engine.NormalisedValueToGainLevel(1.0);
-            if (range2.Maximum == float.MaxValue)
-                range2.Maximum = (float)Engine.NormalisedValueToGainLevel(1.0);
+            if (range2.Min == float.MaxValue)
+                range2.Min = (float)Engine.ScaleMax(1.0);
+            if (range2.Max == float.MaxValue)
+                range2.Max = (float)Engine.ScaleMax(1.0);
         }
 
 
-        range.Minimum = ConvertSource(range.Minimum);
-        range.Maximum = ConvertSource(range.Maximum);
+        range.Min = ConvertSource(range.Min);
+        range.Max = ConvertSource(range.Max);
 
         // Gain-level target bounds are turned into normalised values before they reach _cfg. Every
         // other value type passes through unchanged.
-        range2.Minimum = ConvertTarget(range2.Minimum);
-        range2.Maximum = ConvertTarget(range2.Maximum);
+        range2.Min = ConvertTarget(range2.Min);
+        range2.Max = ConvertTarget(range2.Max);
 
-        _cfg.MinimumValue = range2.Minimum;
-        _cfg.MaximumValue = range2.Maximum;
+        _cfg.MinimumValue = range2.Min;
+        _cfg.MaximumValue = range2.Max;
         _cfg.SignedInteger = targetSignedInteger;
 
         // Only these stepped value types make the converter emit relative steps. All other types
@@ -88,9 +90,9 @@ sealed partial class RelativeValueEncoder : BindingPointBase, IValueLookup, Filt
         }
         _cfg.ValueType = ReadGainPointer(_targetValueType);
 
-        // Init has to run after every _cfg field above is set, because the converter reads the
+        // SetValue has to run after every _cfg field above is set, because the converter reads the
         // whole configuration at once.
-        _converter.Init(_cfg);
+        _converter.SetValue(_cfg);
         base.OnConnected();
     }
 
@@ -107,7 +109,7 @@ sealed partial class RelativeValueEncoder : BindingPointBase, IValueLookup, Filt
         // ConvertSource and ConvertTarget.
         _sourceValueType = ParameterValueType.None;
         _targetValueType = ParameterValueType.None;
-        var sourceModule = GetSink().GetSource();
+        var sourceModule = GetSink().GetHost();
         if (sourceModule != null)
         {
             var full = sourceModule.GetRoute();
@@ -138,9 +140,9 @@ sealed partial class RelativeValueEncoder : BindingPointBase, IValueLookup, Filt
 
     protected override void ResetCore()
     {
-        // Targets that can't take relative encoding are rejected with a ValidationException before
+        // Targets that can't be read are rejected with a ValidationException before
         // the base reset runs.
-        if (!GetSink().GetTarget().SupportsRelativeEncoding())
+        if (!GetSink().GetTarget().CanRead())
             throw new ValidationException(Localizer.Translate(StringDecoder.GetString(1410065376), null));
 
         base.ResetCore();
@@ -150,7 +152,7 @@ sealed partial class RelativeValueEncoder : BindingPointBase, IValueLookup, Filt
     {
         // Only gain levels are mapped to normalised values. Every other type is returned as given.
         if (_sourceValueType == ParameterValueType.GainLevel)
-            return Engine.GainLevelToNormalisedValue(a);
+            return Engine.ScaleMin(a);
 
         return a;
     }
@@ -158,7 +160,7 @@ sealed partial class RelativeValueEncoder : BindingPointBase, IValueLookup, Filt
     double ConvertTarget(double a)
     {
         if (_targetValueType == ParameterValueType.GainLevel)
-            return Engine.GainLevelToNormalisedValue(a);
+            return Engine.ScaleMin(a);
 
         return a;
     }
@@ -166,7 +168,7 @@ sealed partial class RelativeValueEncoder : BindingPointBase, IValueLookup, Filt
     double ConvertTargetInverse(double a)
     {
         if (_targetValueType == ParameterValueType.GainLevel)
-            return Engine.NormalisedValueToGainLevel(a);
+            return Engine.ScaleMax(a);
 
         return a;
     }
@@ -257,11 +259,11 @@ sealed partial class RelativeValueEncoder : BindingPointBase, IValueLookup, Filt
         // The source range and the curve can be edited only while a source exists. The curve
         // amount also needs a curve kind other than None.
         if (propertyName == "sourceRange" || propertyName == "curve")
-            return GetSink().HasSource();
+            return GetSink().GetHost() != null;
 
         if (propertyName == "curveAmount")
         {
-            if (GetSink().HasSource())
+            if (GetSink().GetHost() != null)
                 return CurveKind != Cantabile.Core.CurveKind.None;
 
             return false;
@@ -354,18 +356,15 @@ sealed partial class RelativeValueEncoder : BindingPointBase, IValueLookup, Filt
         return null;
     }
 
-    public override string ConfigurationText
+    public override string GetName()
     {
-        get
-        {
-            var targetModule = GetSink()?.GetTarget();
-            var targetValueType = targetModule == null ? default(ParameterValueType) : targetModule.GetValueType();
-            // Only the target range appears in the summary, formatted with the target's value
-            // type, or the default type when there is no target.
-            return string.Format(Localizer.Translate(StringDecoder.GetString(1410065011), null),
-                ParameterValueConverter.FormatValue(_targetRange.Minimum, targetValueType),
-                ParameterValueConverter.FormatValue(_targetRange.Maximum, targetValueType));
-        }
+        var targetModule = GetSink()?.GetTarget();
+        var targetValueType = targetModule == null ? default(ParameterValueType) : targetModule.GetValueType();
+        // Only the target range appears in the summary, formatted with the target's value
+        // type, or the default type when there is no target.
+        return string.Format(Localizer.Translate(StringDecoder.GetString(1410065011), null),
+            ParameterValueConverter.FormatValue(_targetRange.Min, targetValueType),
+            ParameterValueConverter.FormatValue(_targetRange.Max, targetValueType));
     }
 
     // Curve
@@ -403,9 +402,9 @@ sealed partial class RelativeValueEncoder : BindingPointBase, IValueLookup, Filt
     }
 
 
-    public override bool IsOpen
+    public override bool IsOpen()
     {
-        get { return true; }
+        return true;
     }
 
     public override IPluginSlot GetParent()

@@ -4,13 +4,26 @@ internal sealed partial class ControlHandle : HandleBase<ControlHandle.ControlAr
 {
     /// <summary>
     /// Each handle creates its native object first, passing a zero pointer, and only then applies
-    /// its arguments through Initialize, so the arguments always reach an object that already
+    /// its arguments through SetValue, so the arguments always reach an object that already
     /// exists.
     /// </summary>
     public ControlHandle(ControlHandle.ControlArgs a) : base(NativeObjects.Create(NativeObjectType.Control, System.IntPtr.Zero))
 
     {
-        base.Initialize(a);
+        SetValue(a);
+    }
+
+    /// <summary>
+    /// The value-to-switch settings (SettingsPanel): the condition's two operators and operands,
+    /// and whether the switch is inverted.
+    /// </summary>
+    internal struct ControlArgs
+    {
+        public Cantabile.Core.ComparisonOperator Mode;
+        public double Parameter1;
+        public Cantabile.Core.ComparisonOperator Parameter2;
+        public double Parameter3;
+        public bool Inverted;
     }
 }
 
@@ -18,7 +31,14 @@ internal sealed partial class ClipHandle : HandleBase<ClipHandle.ClipArgs>
 {
     public ClipHandle(ClipHandle.ClipArgs a) : base(NativeObjects.Create(NativeObjectType.Clip, System.IntPtr.Zero))
     {
-        base.Initialize(a);
+        SetValue(a);
+    }
+
+    /// <summary>
+    /// No caller sets any of its settings.
+    /// </summary>
+    internal struct ClipArgs
+    {
     }
 }
 
@@ -26,7 +46,14 @@ internal sealed partial class FilterHandle : HandleBase<FilterHandle.FilterArgs>
 {
     public FilterHandle(FilterHandle.FilterArgs a) : base(NativeObjects.Create(NativeObjectType.Filter, System.IntPtr.Zero))
     {
-        base.Initialize(a);
+        SetValue(a);
+    }
+
+    /// <summary>
+    /// No caller sets any of its settings.
+    /// </summary>
+    internal struct FilterArgs
+    {
     }
 }
 
@@ -34,7 +61,14 @@ internal sealed partial class TrackHandle : HandleBase<TrackHandle.TrackArgs>
 {
     public TrackHandle(TrackHandle.TrackArgs a) : base(NativeObjects.Create(NativeObjectType.Track, System.IntPtr.Zero))
     {
-        base.Initialize(a);
+        SetValue(a);
+    }
+
+    /// <summary>
+    /// No caller sets any of its settings.
+    /// </summary>
+    internal struct TrackArgs
+    {
     }
 }
 
@@ -43,7 +77,14 @@ internal sealed partial class ModuleHandle : HandleBase<ModuleHandle.ModuleArgs>
     public ModuleHandle(ModuleHandle.ModuleArgs a) : base(NativeObjects.Create(NativeObjectType.Module, System.IntPtr.Zero))
 
     {
-        base.Initialize(a);
+        SetValue(a);
+    }
+
+    /// <summary>
+    /// No caller sets any of its settings.
+    /// </summary>
+    internal struct ModuleArgs
+    {
     }
 }
 
@@ -51,7 +92,14 @@ internal sealed partial class PluginHandle : HandleBase<PluginHandle.PluginArgs>
 {
     public PluginHandle(PluginHandle.PluginArgs a) : base(NativeObjects.Create(NativeObjectType.Plugin, System.IntPtr.Zero))
     {
-        base.Initialize(a);
+        SetValue(a);
+    }
+
+    /// <summary>
+    /// No caller sets any of its settings.
+    /// </summary>
+    internal struct PluginArgs
+    {
     }
 }
 
@@ -76,7 +124,14 @@ internal sealed partial class MixerHandle : NativeHandleBase<MixerHandle.MixerAr
     public MixerHandle(MixerHandle.MixerArgs a) : base(NativeObjects.Create(NativeObjectType.Mixer, System.IntPtr.Zero))
 
     {
-        base.Initialize(a);
+        SetValue(a);
+    }
+
+    /// <summary>
+    /// No caller sets any of its settings.
+    /// </summary>
+    internal struct MixerArgs
+    {
     }
 }
 
@@ -84,7 +139,14 @@ internal sealed partial class ScriptHandle : HandleBase<ScriptHandle.ScriptArgs>
 {
     public ScriptHandle(ScriptHandle.ScriptArgs a) : base(NativeObjects.Create(NativeObjectType.Script, System.IntPtr.Zero))
     {
-        base.Initialize(a);
+        SetValue(a);
+    }
+
+    /// <summary>
+    /// No caller sets any of its settings.
+    /// </summary>
+    internal struct ScriptArgs
+    {
     }
 }
 
@@ -92,7 +154,14 @@ internal sealed partial class SurfaceHandle : HandleBase<SurfaceHandle.SurfaceAr
 {
     public SurfaceHandle(SurfaceHandle.SurfaceArgs a) : base(NativeObjects.Create(NativeObjectType.Surface, System.IntPtr.Zero))
     {
-        base.Initialize(a);
+        SetValue(a);
+    }
+
+    /// <summary>
+    /// No caller sets any of its settings.
+    /// </summary>
+    internal struct SurfaceArgs
+    {
     }
 }
 
@@ -100,7 +169,16 @@ internal sealed partial class TimerHandle : HandleBase<TimerHandle.TimerArgs>
 {
     public TimerHandle(TimerHandle.TimerArgs a) : base(NativeObjects.Create(NativeObjectType.Timer, System.IntPtr.Zero))
     {
-        base.Initialize(a);
+        SetValue(a);
+    }
+
+    /// <summary>
+    /// The switch-to-value settings (SwitchToValueAction): the values sent for off and on.
+    /// </summary>
+    internal struct TimerArgs
+    {
+        public double OffValue;
+        public double OnValue;
     }
 }
 
@@ -108,7 +186,22 @@ internal sealed partial class WindowHandle : HandleBase<WindowHandle.WindowArgs>
 {
     public WindowHandle(WindowHandle.WindowArgs a) : base(NativeObjects.Create(NativeObjectType.Window, System.IntPtr.Zero))
     {
-        base.Initialize(a);
+        SetValue(a);
+    }
+
+    /// <summary>
+    /// The relative value encoder's settings (RelativeValueEncoder): encoding, scaling, target
+    /// range, 14-bit source, stepped target and the target's gain table.
+    /// </summary>
+    internal struct WindowArgs
+    {
+        public RelativeEncodingMode EncodingMode;
+        public double RelativeScaling;
+        public double MinimumValue;
+        public double MaximumValue;
+        public bool SignedInteger;
+        public bool ConvertToRelative;
+        public System.IntPtr ValueType;
     }
 }
 
@@ -116,7 +209,14 @@ internal sealed partial class CommandHandle : HandleBase<CommandHandle.CommandAr
 {
     public CommandHandle(CommandHandle.CommandArgs a) : base(NativeObjects.Create(NativeObjectType.Command, System.IntPtr.Zero))
     {
-        base.Initialize(a);
+        SetValue(a);
+    }
+
+    /// <summary>
+    /// No caller sets any of its settings.
+    /// </summary>
+    internal struct CommandArgs
+    {
     }
 	
 	/// <summary>

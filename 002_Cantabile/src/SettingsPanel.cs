@@ -6,6 +6,9 @@ using Topten.JsonKit;
 [DualName("valueToSwitch", "Value to Switch")]
 internal sealed partial class SettingsPanel : ComparisonConditionBase
 {
+    ControlHandle.ControlArgs Settings;
+    ControlHandle appProcessor;
+
     public SettingsPanel() 
     {
         appProcessor = new ControlHandle(Settings);
@@ -15,10 +18,10 @@ internal sealed partial class SettingsPanel : ComparisonConditionBase
     {
         // Copies the connected condition's mode and three parameters into Settings before the
         // handle is refreshed, so the handle never shows values from a different condition.
-        Settings.Mode = GetCondition().Parameter;
-        Settings.Parameter1 = GetCondition().Param1;
-        Settings.Parameter2 = GetCondition().Param2;
-        Settings.Parameter3 = GetCondition().Param3;
+        Settings.Mode = GetCondition().FirstOperator;
+        Settings.Parameter1 = GetCondition().FirstOperand;
+        Settings.Parameter2 = GetCondition().SecondOperator;
+        Settings.Parameter3 = GetCondition().SecondOperand;
         appProcessor.SetValue(Settings);
         base.OnConnected();
     }
@@ -28,15 +31,12 @@ internal sealed partial class SettingsPanel : ComparisonConditionBase
         return appProcessor;
     }
 
-    public override string StatusText
+    public override string GetName()
     {
-        get
-        {
-            if (Inverted)
-                return string.Format(Resources.BindingTypes.SuggDescription_ToggleInverted, GetDisplayText());
-            else
-                return GetDisplayText();
-        }
+        if (Inverted)
+            return string.Format(Resources.BindingTypes.SuggDescription_ToggleInverted, GetDisplayText());
+        else
+            return GetDisplayText();
     }
 
     [Json("inverted")]
