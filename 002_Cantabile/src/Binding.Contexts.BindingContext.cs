@@ -299,7 +299,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
                     {
                         try
                         {
-                            if (mBindableSource.GetKind() != BindingPointKind.Command && _bindingPointTarget.GetKind() != BindingPointKind.Command)
+                            if (mBindableSource.GetKind() != Cantabile.Bindings.BindingPointKind.Command && _bindingPointTarget.GetKind() != Cantabile.Bindings.BindingPointKind.Command)
                                 rate = mBindableSource.GetVolume();
                         }
                         catch (ConfigurationException2)
@@ -345,7 +345,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
             {
                 try
                 {
-                    if (mBindableSource.GetKind() == BindingPointKind.Object)
+                    if (mBindableSource.GetKind() == Cantabile.Bindings.BindingPointKind.Object)
                         initialValue = mBindableSource.GetDefaultValue();
                     else
                         initialValue = mBindableSource.GetVolume();
@@ -429,7 +429,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
 
             // Read it
             var sourceKind = mBindableSource.GetKind();
-            if (sourceKind == BindingPointKind.Command)
+            if (sourceKind == Cantabile.Bindings.BindingPointKind.Command)
                 return;
 
             if (!mBindableSource.CanRead())
@@ -437,10 +437,10 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
 
             if (_port != null)
                 _port.NotifyChanged(false, mBindableSource.GetVolume());
-            else if (sourceKind == BindingPointKind.Object)
+            else if (sourceKind == Cantabile.Bindings.BindingPointKind.Object)
                 mMapper.SetValue(false, mBindableSource.GetDefaultValue());
             else
-                mMapper.SourceSetDouble(false, mBindableSource.GetVolume());
+                mMapper.SetVolume(false, mBindableSource.GetVolume());
         }
         catch (ConfigurationException2)
         {
@@ -459,10 +459,10 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
 
             // Read it
             var sourceKind = mBindableSource.GetKind();
-            if (sourceKind == BindingPointKind.Command)
+            if (sourceKind == Cantabile.Bindings.BindingPointKind.Command)
                 return null;
 
-            if (sourceKind == BindingPointKind.Object)
+            if (sourceKind == Cantabile.Bindings.BindingPointKind.Object)
                 return mBindableSource.GetDefaultValue();
             else
                 return mBindableSource.GetVolume();
@@ -692,7 +692,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
         if (mBindableSource == null || _bindingPointTarget == null)
             return new Type[] { };
 
-        var availableTypes = BindingPointBase.GetMatchingTypes(mBindableSource.GetKind(), mBindableSource.GetBoxedValueType(), _bindingPointTarget.GetKind(), _bindingPointTarget.GetBoxedValueType()).ToArray();
+        var availableTypes = BindingPointBase.GetMatchingTypes(mBindableSource.GetKind(), mBindableSource.GetValueType(), _bindingPointTarget.GetKind(), _bindingPointTarget.GetValueType()).ToArray();
         if (availableTypes == null)
             return new Type[] { };
 
@@ -980,7 +980,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
 
         if (_bindableSource != null)
         {
-            szBindable = Localizer.Translate(_bindableSource.GetDescription(), null);
+            szBindable = Localizer.Translate(_bindableSource.Description(), null);
 
             // Resolve id to description
             var p = _bindableSource.GetChildren().FirstOrDefault(x => x.name == _sourceBindingPointId);
@@ -989,7 +989,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
         }
 
         if (mBindableSource is INameHolder nameHolder)
-            szBindingPoint = ReplacePlaceholder(nameHolder.GetNameFormat(), StringDecoder.GetString(1410071829), szBindingPoint);
+            szBindingPoint = ReplacePlaceholder(nameHolder.GetDescription(), StringDecoder.GetString(1410071829), szBindingPoint);
 
         if (szBindingPoint == null)
             szBindingPoint = Localizer.Translate("<not resolved>", null);
@@ -1132,7 +1132,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
         string desc = BindingPointBase.GetNameByType(mMapperType);
 
         if (mMapper is INameHolder nameHolder)
-            desc = ReplacePlaceholder(nameHolder.GetNameFormat(), StringDecoder.GetString(1410071829), desc);
+            desc = ReplacePlaceholder(nameHolder.GetDescription(), StringDecoder.GetString(1410071829), desc);
 
         return desc ?? "-";
     }
@@ -1245,7 +1245,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
 
         if (_bindableTarget != null)
         {
-            szBindable = Localizer.Translate(_bindableTarget.GetDescription(), null);
+            szBindable = Localizer.Translate(_bindableTarget.Description(), null);
 
             // Resolve id to description
             var p = _bindableTarget.GetChildren().FirstOrDefault(x => x.name == _targetBindingPointId);
@@ -1254,7 +1254,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
         }
 
         if (_bindingPointTarget is INameHolder nameHolder)
-            szBindingPoint = ReplacePlaceholder(nameHolder.GetNameFormat(), StringDecoder.GetString(1410071829), szBindingPoint);
+            szBindingPoint = ReplacePlaceholder(nameHolder.GetDescription(), StringDecoder.GetString(1410071829), szBindingPoint);
 
         if (szBindingPoint == null)
             szBindingPoint = Localizer.Translate("<not resolved>", null);
@@ -1664,15 +1664,15 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
 
     string DescribeInstance()
     {
-        return $"{GetRackSession().GetDescription()} - {uniqueId}  [{DescribeSource()}  |  {DescribeTarget()}]";
+        return $"{GetRackSession().GetDisplayName()} - {uniqueId}  [{DescribeSource()}  |  {DescribeTarget()}]";
     }
 
     string DescribeInstanceReverse()
     {
-        return $"{GetRackSession().GetDescription()} - {uniqueId}  [{DescribeSource()}{StringDecoder.GetString(1410072001)}{DescribeTarget()}]";
+        return $"{GetRackSession().GetDisplayName()} - {uniqueId}  [{DescribeSource()}{StringDecoder.GetString(1410072001)}{DescribeTarget()}]";
     }
 
-    void LogValue(bool reverse, object value, bool single, object other)
+    internal void LogValue(bool reverse, object value, bool single, object other)
     {
         if (reverse)
         {
@@ -1693,14 +1693,16 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
         AppLogger.Log($"{StringDecoder.GetString(1410071574)}{DescribeInstance()}{StringDecoder.GetString(1410072037)}{value}{StringDecoder.GetString(1410071556)}{other}");
     }
 
+    bool IPluginEditor.IsOpen() => IsConnected();
+
     void IPluginEditor.SetRange(double value, bool flag, double other)
     {
-        HandleValueChanged(false, value, flag, other);
+        LogValue(false, value, flag, other);
     }
 
     void IPluginEditor.SetObjectRange(object value, bool flag, object other)
     {
-        HandleValueChanged(false, value, flag, other);
+        LogValue(false, value, flag, other);
     }
 
     /// <summary>
@@ -1787,7 +1789,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
             return;
         }
 
-        mMapper?.SourceSetDouble(true, value);
+        mMapper?.SetVolume(true, value);
     }
 
     /// <summary>

@@ -52,6 +52,8 @@ namespace Topten.GuiKit
 
         Inactive=(1u<<18),
 
+        Collapsed=(1u<<19),
+
         Alternate=(1u<<20),
 
         Alternate2=(1u<<21),
@@ -59,6 +61,13 @@ namespace Topten.GuiKit
         Alternate3=(1u<<22),
 
         Alternate4=(1u<<23),
+
+        // The application's names for the alternate states: a loop button's loop mode
+        Auto = Alternate,
+        Loop = Alternate2,
+        LoopOnce = Alternate3,
+        Break = Alternate4,
+        LoopMask = Alternate | Alternate2 | Alternate3 | Alternate4,
 
         UserHidden=(1u<<24),
 

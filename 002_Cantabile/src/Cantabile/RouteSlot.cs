@@ -45,7 +45,7 @@ namespace Cantabile
                         new Gripper(),
                         _enabledButton = new SymbolButton("SlotEnableButton")
                         {
-                            InternalId = (long)SlotInternalIds.EnableButton,
+                            InternalId = (int)SlotInternalIds.EnableButton,
                             Click = () =>
                             {
                                 _route.Enabled = !_route.Enabled;
@@ -53,26 +53,25 @@ namespace Cantabile
                             TooltipInfo = new CantabileTooltipInfo(Translation.T( "Enabled"), Translation.T(@"Enables or disables this route.")),
                             Tag = new BindingPoints(BindingPoints.Enabled),
                             MarginLeft = 86,
-							PointerLock=MainWindow.Instance.IsPointerLocked,
+							PointerLock=MainWindow.Instance.TryReleasePointerLock,
                         },
                     }
                 },
                 _source = new SlotButton(Translation.T("Source"))
                 {
                     ActsLikeMoveHandle = true,
-                    DisclosureArrowClick = OnSourcePopup,
-                    HasDisclosureArrow = true,
-                    InternalId = (long)SlotInternalIds.Source,
-                    GetContextMenu = _commandDispatcher.GetContextMenu,
+                    PopupAction = OnSourcePopup,
+                    InternalId = (int)SlotInternalIds.Source,
+                    ContextMenu = _commandDispatcher.GetContextMenu,
                     TooltipInfo = new CantabileTooltipInfo(Translation.T( "Source Port"), Translation.T(@"The port that this route connects from.")),
-					PointerLock=MainWindow.Instance.IsPointerLocked,
+					PointerLock=MainWindow.Instance.TryReleasePointerLock,
                 },
                 _target = new SlotButton(Translation.T("Destination"))
                 {
-                    InternalId = (long)SlotInternalIds.Target,
+                    InternalId = (int)SlotInternalIds.Target,
                     TrackPopup = OnTargetPopup,
                     TooltipInfo = new CantabileTooltipInfo(Translation.T( "Target Object/Port"), Translation.T(@"The object and port that this route connects to.")),
-					PointerLock=MainWindow.Instance.IsPointerLocked,
+					PointerLock=MainWindow.Instance.TryReleasePointerLock,
                 },
                 new LinearLayout(Orientation.Horizontal)
                 {
@@ -82,18 +81,18 @@ namespace Cantabile
                     {
                         _midiFilterButton = new SymbolButton("SlotMidiFiltersButton")
                         {
-                           	InternalId = (long)SlotInternalIds.MidiFilters,
-                            Click = ()=> MainWindow.Instance.BubbleTarget.ExecuteCommand("edit.midiFilters"),
+                           	InternalId = (int)SlotInternalIds.MidiFilters,
+                            Click = ()=> MainWindow.Instance.GetMainCommandTarget().ExecuteCommand("edit.midiFilters", null),
                             TakesFocus = true,
                             TakesFocusOnClick = true,
                             TooltipInfo = new CantabileTooltipInfo(Translation.T( "MIDI Filters"), Translation.T(@"Manipulate MIDI events passing through this route.")),
                             Visible = Edition.Has(Feature.MidiFilters),
-							PointerLock=MainWindow.Instance.IsPointerLocked,
+							PointerLock=MainWindow.Instance.TryReleasePointerLock,
                         },
                         _gainSlider = new Slider()
                         {
 							Title=Translation.T("Route Gain"),
-                            InternalId = (long)SlotInternalIds.GainSlider,
+                            InternalId = (int)SlotInternalIds.GainSlider,
                             ValueChanged = () =>
                             {
                                 var ar = _route as Racks.AudioRoute;
@@ -103,15 +102,15 @@ namespace Cantabile
                             Gone = true,
                             TooltipInfo = new CantabileTooltipInfo(Translation.T( "Gain"), Translation.T("Adjusts the gain of this audio route.\n\n${value}")),
                             Tag = new BindingPoints(BindingPoints.GainLevel),
-							PointerLock=MainWindow.Instance.IsPointerLocked,
+							PointerLock=MainWindow.Instance.TryReleasePointerLock,
                         },
                         _midiSettingsButton = new SlotButton(Translation.T("Settings"))
                         {
-                            InternalId = (long)SlotInternalIds.MidiSettingsButton,
+                            InternalId = (int)SlotInternalIds.MidiSettingsButton,
                             Width = -1,        // expand
                             Click= _commandDispatcher.OnMidiSettings,
                             TooltipInfo = new CantabileTooltipInfo(Translation.T( "MIDI Route Settings"), Translation.T(@"Adjusts this MIDI settings for this route.")),
-							PointerLock=MainWindow.Instance.IsPointerLocked,
+							PointerLock=MainWindow.Instance.TryReleasePointerLock,
                         },
                     }
                 },
@@ -151,7 +150,7 @@ namespace Cantabile
                 },
                 _userNotes = new SlotButton("")
                 {
-                    InternalId = (long)SlotInternalIds.UserNotes,
+                    InternalId = (int)SlotInternalIds.UserNotes,
                     Click = () =>
                     {
                         var dlg = new Cantabile.Dialogs.UserNotesDialog(_route.UserNotes);
@@ -159,10 +158,11 @@ namespace Cantabile
                             _route.UserNotes = dlg.UserNotes;
                     },
                     TooltipInfo = new CantabileTooltipInfo(Translation.T( "Comments"), Translation.T(@"Click to enter your own notes and reminders.")),
-					PointerLock=MainWindow.Instance.IsPointerLocked,
+					PointerLock=MainWindow.Instance.TryReleasePointerLock,
                 },
             };
 
+            _source.SetPopupButtonEnabled(true);
             _gainSlider.Kind = SliderKind.LevelOrGain;
         }
 
@@ -565,5 +565,21 @@ namespace Cantabile
             return (_route as IBindingClass).Name;
         }
         #endregion
+    }
+
+    /// <summary>
+    /// The internal ids of a route slot's controls: the same numbers as the controls in the same
+    /// column of the other slots (enable 3, source 6, target 7, filters 8, gain 9, notes 13), so
+    /// that moving between rows keeps the column.
+    /// </summary>
+    enum SlotInternalIds
+    {
+        EnableButton = 3,
+        Source = 6,
+        Target = 7,
+        MidiFilters = 8,
+        GainSlider = 9,
+        MidiSettingsButton = 10,
+        UserNotes = 13,
     }
 }

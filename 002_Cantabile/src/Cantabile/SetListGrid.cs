@@ -6,6 +6,7 @@ using System;
 using System.Collections.Generic;
 using System.Linq;
 using Topten.GuiKit;
+using Cantabile.Gui.Controls;
 
 namespace Cantabile
 {
@@ -48,7 +49,7 @@ namespace Cantabile
                         Width = 28,
                         Height = -1,
                         TakesFocus = false,
-                        Click = () => MainWindow.Instance.BubbleTarget.ExecuteCommand("view.toggleSetListGrid"),
+                        Click = () => MainWindow.Instance.GetMainCommandTarget().ExecuteCommand("view.toggleSetListGrid", null),
                         Gone = !Edition.Has(Feature.Desktop),
                         TooltipInfo = new CantabileTooltipInfo(Translation.T("Set List Grid"), Translation.T("Show the set list in a large grid view.")),
                         Tag = new BindingPoints(BindingPointID.ViewSetListGrid),
@@ -195,7 +196,7 @@ namespace Cantabile
             if (_filteredItems != null)
             {
                 if (_filteredItems.Count > 0)
-                    _gridView.MoveCurrentItem(0, SelectMode.Reset, true);
+                    _gridView.MoveCurrentItem(0, SelectMode.Default, true);
             }
             else
             {
@@ -212,7 +213,7 @@ namespace Cantabile
             // ApplyFilter with an empty text, and the flag stops that callback from scrolling back
             // to the current song.
             _changingSongs = true;
-            MainWindow.Instance.QuickController.CurrentMode = QuickController.Mode.Inactive;
+            MainWindow.Instance.QuickController.SetMode(QuickController.InputMode.Inactive);
             _changingSongs = false;
         }
 
@@ -229,7 +230,7 @@ namespace Cantabile
             if (_filteredItems != null)
             {
                 if (_filteredItems.Count > 0)
-                    _gridView.MoveCurrentItem(0, SelectMode.Set, true);
+                    _gridView.MoveCurrentItem(0, SelectMode.Default, true);
             }
             else
             {
@@ -240,7 +241,7 @@ namespace Cantabile
         protected override void OnFocusPresenceChanged()
         {
             // End quick entry when we lose focus
-            MainWindow.Instance.QuickController.CurrentMode = QuickController.Mode.Inactive;
+            MainWindow.Instance.QuickController.SetMode(QuickController.InputMode.Inactive);
 
             base.OnFocusPresenceChanged();
         }
@@ -286,7 +287,7 @@ namespace Cantabile
                 return;
 
             // End quick entry
-            MainWindow.Instance.QuickController.CurrentMode = QuickController.Mode.Inactive;
+            MainWindow.Instance.QuickController.SetMode(QuickController.InputMode.Inactive);
 
             // The filter is cleared before the cells are updated, so the indexes below refer to
             // the unfiltered grid.
@@ -330,7 +331,7 @@ namespace Cantabile
                 }
 
                 // Update selection
-                _gridView.MoveCurrentItem(index, SelectMode.Set, true);
+                _gridView.MoveCurrentItem(index, SelectMode.Default, true);
             }
         }
 
@@ -548,13 +549,13 @@ namespace Cantabile
             var mw = MainWindow.Instance;
             // Issuing the find command a second time while quick entry is active closes it, so the
             // command toggles.
-            if (mw.QuickController.CurrentMode == QuickController.Mode.Inactive)
+            if (mw.QuickController.GetMode() == QuickController.InputMode.Inactive)
             {
-                MainWindow.Instance.QuickController.EnterText(ApplyFilter, Translation.T("Type to filter set list"));
+                MainWindow.Instance.QuickController.BeginTextEntry(ApplyFilter, Translation.T("Type to filter set list"));
             }
             else
             {
-                mw.QuickController.CurrentMode = QuickController.Mode.Inactive;
+                mw.QuickController.SetMode(QuickController.InputMode.Inactive);
             }
         }
 
@@ -665,7 +666,7 @@ namespace Cantabile
 
         void ISetListSite.ActivateSelf()
         {
-            MainWindow.Instance.BubbleTarget.ExecuteCommand("view.setListGrid");
+            MainWindow.Instance.GetMainCommandTarget().ExecuteCommand("view.setListGrid", null);
         }
 
         string IViewWithBindingTarget.GetBindingTargetName()
@@ -732,7 +733,7 @@ namespace Cantabile
             public int LinesPerItem;
 
             [Topten.JsonKit.Json("layoutDirection")]
-            public GridLayoutDirection LayoutDirection = GridLayoutDirection.LeftRight;
+            public GridLayoutDirection LayoutDirection = GridLayoutDirection.AcrossThenDown;
 
 
             /// <summary>
@@ -751,7 +752,7 @@ namespace Cantabile
                 OverridesFontSize = 9,
                 OverridesFontBold = false,
                 LinesPerItem = 2,
-                LayoutDirection = GridLayoutDirection.LeftRight,
+                LayoutDirection = GridLayoutDirection.AcrossThenDown,
             };
         }
         #endregion
@@ -814,7 +815,7 @@ namespace Cantabile
                 // Close the Set List Grid
                 var slg = SuperviewOfType<SetListGrid>();
                 if (slg != null && !slg.Pinned)
-                    MainWindow.Instance.BubbleTarget.ExecuteCommand("view.hideSetListGrid");
+                    MainWindow.Instance.GetMainCommandTarget().ExecuteCommand("view.hideSetListGrid", null);
 
                 // This runs even when no SetListGrid superview is found, so the null check above
                 // covers only the hide command.
@@ -826,7 +827,7 @@ namespace Cantabile
             {
                 _overridesLabel.FramePixels = VisibleBoundsPixels;
 
-                int programLabelWidth = _programLabel.Measure(DpiContent, MeasureKind.Desired).Width;
+                int programLabelWidth = _programLabel.Measure(DpiContent, MeasureKind.Preferred).Width;
                 // The program label takes its desired width at the left edge. When it is visible,
                 // the cell is padded by the same width plus 6 on both sides, so the name text
                 // stays centred.
