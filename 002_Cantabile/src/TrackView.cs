@@ -347,8 +347,8 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
     {
         if (m_Model != null)
         {
-            m_Model.GetIcon().agty(new Action(OnModelChanged));
-            m_Model.ProgramChangedSignal.agty(new Action(OnModelChanged));
+            m_Model.GetIcon().RemoveAction(new Action(OnModelChanged));
+            m_Model.ProgramChangedSignal.RemoveAction(new Action(OnModelChanged));
             m_Model = null;
 
             m_CommandHandler.SetPlugin(null);
@@ -378,8 +378,8 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
         m_InputLevelIndicator.StateProvider = m_Model.GetMaxInputLevel;
         m_OutputLevelIndicator.StateProvider = m_Model.GetMaxOutputLevel;
 
-        m_Model.GetIcon().agtx(new Action(OnModelChanged), 0);
-        m_Model.ProgramChangedSignal.agtx(new Action(OnModelChanged), 0);
+        m_Model.GetIcon().AddAction(new Action(OnModelChanged), 0);
+        m_Model.ProgramChangedSignal.AddAction(new Action(OnModelChanged), 0);
 
         // Runs once immediately so the strip shows current state before any signal fires.
         OnModelChanged();

@@ -24,7 +24,7 @@ internal sealed class TransportBindings : ValueBinding
     /// </summary>
     private TransportController GetController()
     {
-        var controller = appHost.xzy();
+        var controller = appHost.GetTransport();
         if (controller == null)
             throw new ConfigurationException2();
         return controller;
@@ -78,7 +78,7 @@ internal sealed class TransportBindings : ValueBinding
         var binding = new BindingPoint();
         binding.SetPointKind(BindingPointKind.Switch);
         // The switch reads 1 only while the state is Playing. Paused and Stopped both read 0.
-        binding.afgr = () => GetController().GetTransportState() == TransportState.Playing ? 1 : 0;
+        binding.ValueGetter = () => GetController().GetTransportState() == TransportState.Playing ? 1 : 0;
         binding.ValueSetter = value =>
         {
             // Values above the IsAboveHalf threshold play and values at or below it pause. A
@@ -96,7 +96,7 @@ internal sealed class TransportBindings : ValueBinding
     {
         var binding = new BindingPoint();
         binding.SetPointKind(BindingPointKind.Switch);
-        binding.afgr = () => GetController().GetTransportState() == TransportState.Playing ? 1 : 0;
+        binding.ValueGetter = () => GetController().GetTransportState() == TransportState.Playing ? 1 : 0;
         binding.ValueSetter = value =>
         {
             if (IsAboveHalf(value))
@@ -117,7 +117,7 @@ internal sealed class TransportBindings : ValueBinding
         binding.SetParameterKind(ParameterValueType.Integer);
         // Loop mode is exposed as the integers 0 to 4. The setter enforces the same bounds.
         binding.RangeProvider = () => new Range2(0, 4);
-        binding.afgr = () => (int)GetCurrentClip().GetLoopMode();
+        binding.ValueGetter = () => (int)GetCurrentClip().GetLoopMode();
         binding.ValueSetter = value =>
         {
             // Math.Round uses banker's rounding, so 2.5 becomes 2 and 3.5 becomes 4. After
@@ -127,11 +127,11 @@ internal sealed class TransportBindings : ValueBinding
             if (n >= 0 && n <= 4)
                 GetCurrentClip().SetLoopMode((LoopMode)n);
         };
-        // When the point is indexed, it subscribes PublishIfChanged to the controller's acms
+        // When the point is indexed, it subscribes PublishIfChanged to the controller's loopModeChanged
         // event, so it republishes only when the read value differs. The reset handler removes the
         // same delegate, so the two calls must stay paired.
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acms.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acms.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().loopModeChanged.AddAction(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().loopModeChanged.RemoveAction(binding.PublishIfChanged);
         return binding;
     }
 
@@ -141,9 +141,9 @@ internal sealed class TransportBindings : ValueBinding
         var binding = new BindingPoint();
         binding.SetPointKind(BindingPointKind.Value);
         binding.SetParameterKind(ParameterValueType.Integer);
-        binding.afgr = () => GetCurrentClip().GetSpeed();
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acms.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acms.agty(binding.PublishIfChanged);
+        binding.ValueGetter = () => GetCurrentClip().GetSpeed();
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().loopModeChanged.AddAction(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().loopModeChanged.RemoveAction(binding.PublishIfChanged);
         return binding;
     }
 
@@ -153,9 +153,9 @@ internal sealed class TransportBindings : ValueBinding
         var binding = new BindingPoint();
         binding.SetPointKind(BindingPointKind.Value);
         binding.SetParameterKind(ParameterValueType.Integer);
-        binding.afgr = () => GetCurrentClip().fko().lqk.aita;
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acms.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acms.agty(binding.PublishIfChanged);
+        binding.ValueGetter = () => GetCurrentClip().fko().lqk.aita;
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().loopModeChanged.AddAction(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().loopModeChanged.RemoveAction(binding.PublishIfChanged);
         return binding;
     }
 
@@ -183,7 +183,7 @@ internal sealed class TransportBindings : ValueBinding
         binding.SetPointKind(BindingPointKind.Switch);
         // The switch reads 1 only for Break. All other modes read 0, so an external mode change
         // can turn it off.
-        binding.afgr = () => GetCurrentClip().GetLoopMode() == LoopMode.Break ? 1 : 0;
+        binding.ValueGetter = () => GetCurrentClip().GetLoopMode() == LoopMode.Break ? 1 : 0;
         binding.ValueSetter = value =>
         {
             if (IsAboveHalf(value))
@@ -191,8 +191,8 @@ internal sealed class TransportBindings : ValueBinding
             else
                 GetCurrentClip().SetLoopMode(LoopMode.Auto);
         };
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acms.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acms.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().loopModeChanged.AddAction(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().loopModeChanged.RemoveAction(binding.PublishIfChanged);
         return binding;
     }
 
@@ -201,7 +201,7 @@ internal sealed class TransportBindings : ValueBinding
     {
         var binding = new BindingPoint();
         binding.SetPointKind(BindingPointKind.Switch);
-        binding.afgr = () => GetCurrentClip().GetLoopMode() == LoopMode.LoopOnce ? 1 : 0;
+        binding.ValueGetter = () => GetCurrentClip().GetLoopMode() == LoopMode.LoopOnce ? 1 : 0;
         binding.ValueSetter = value =>
         {
             if (IsAboveHalf(value))
@@ -209,8 +209,8 @@ internal sealed class TransportBindings : ValueBinding
             else
                 GetCurrentClip().SetLoopMode(LoopMode.Auto);
         };
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acms.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acms.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().loopModeChanged.AddAction(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().loopModeChanged.RemoveAction(binding.PublishIfChanged);
         return binding;
     }
 
@@ -219,7 +219,7 @@ internal sealed class TransportBindings : ValueBinding
     {
         var binding = new BindingPoint();
         binding.SetPointKind(BindingPointKind.Switch);
-        binding.afgr = () => GetCurrentClip().GetLoopMode() == LoopMode.Loop ? 1 : 0;
+        binding.ValueGetter = () => GetCurrentClip().GetLoopMode() == LoopMode.Loop ? 1 : 0;
         binding.ValueSetter = value =>
         {
             if (IsAboveHalf(value))
@@ -227,8 +227,8 @@ internal sealed class TransportBindings : ValueBinding
             else
                 GetCurrentClip().SetLoopMode(LoopMode.Auto);
         };
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acms.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acms.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().loopModeChanged.AddAction(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().loopModeChanged.RemoveAction(binding.PublishIfChanged);
         return binding;
     }
 
@@ -237,7 +237,7 @@ internal sealed class TransportBindings : ValueBinding
     {
         var binding = new BindingPoint();
         binding.SetPointKind(BindingPointKind.Switch);
-        binding.afgr = () => GetCurrentClip().GetLoopMode() == LoopMode.LoopOnce ? 1 : 0;
+        binding.ValueGetter = () => GetCurrentClip().GetLoopMode() == LoopMode.LoopOnce ? 1 : 0;
         binding.ValueSetter = value =>
         {
             if (IsAboveHalf(value))
@@ -245,8 +245,8 @@ internal sealed class TransportBindings : ValueBinding
             else
                 GetCurrentClip().SetLoopMode(LoopMode.Break);
         };
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acms.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acms.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().loopModeChanged.AddAction(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().loopModeChanged.RemoveAction(binding.PublishIfChanged);
         return binding;
     }
 
@@ -255,7 +255,7 @@ internal sealed class TransportBindings : ValueBinding
     {
         var binding = new BindingPoint();
         binding.SetPointKind(BindingPointKind.Switch);
-        binding.afgr = () => GetCurrentClip().GetLoopMode() == LoopMode.Loop ? 1 : 0;
+        binding.ValueGetter = () => GetCurrentClip().GetLoopMode() == LoopMode.Loop ? 1 : 0;
         binding.ValueSetter = value =>
         {
             if (IsAboveHalf(value))
@@ -263,8 +263,8 @@ internal sealed class TransportBindings : ValueBinding
             else
                 GetCurrentClip().SetLoopMode(LoopMode.Break);
         };
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acms.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acms.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().loopModeChanged.AddAction(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().loopModeChanged.RemoveAction(binding.PublishIfChanged);
         return binding;
     }
 
@@ -320,11 +320,11 @@ internal sealed class TransportBindings : ValueBinding
     {
         var binding = new BindingPoint();
         binding.SetPointKind(BindingPointKind.Switch);
-        binding.afgr = () => GetController().GetTransportState() == TransportState.Playing ? 1 : 0;
-        // State points listen to the controller's acmp event, the same event TransportTrigger uses
+        binding.ValueGetter = () => GetController().GetTransportState() == TransportState.Playing ? 1 : 0;
+        // State points listen to the controller's stateChanged event, the same event TransportTrigger uses
         // to detect transitions.
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acmp.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acmp.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().stateChanged.AddAction(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().stateChanged.RemoveAction(binding.PublishIfChanged);
         return binding;
     }
 
@@ -333,9 +333,9 @@ internal sealed class TransportBindings : ValueBinding
     {
         var binding = new BindingPoint();
         binding.SetPointKind(BindingPointKind.Switch);
-        binding.afgr = () => GetController().GetTransportState() == TransportState.Paused ? 1 : 0;
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acmp.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acmp.agty(binding.PublishIfChanged);
+        binding.ValueGetter = () => GetController().GetTransportState() == TransportState.Paused ? 1 : 0;
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().stateChanged.AddAction(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().stateChanged.RemoveAction(binding.PublishIfChanged);
         return binding;
     }
 
@@ -344,9 +344,9 @@ internal sealed class TransportBindings : ValueBinding
     {
         var binding = new BindingPoint();
         binding.SetPointKind(BindingPointKind.Switch);
-        binding.afgr = () => GetController().GetTransportState() == TransportState.Stopped ? 1 : 0;
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acmp.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acmp.agty(binding.PublishIfChanged);
+        binding.ValueGetter = () => GetController().GetTransportState() == TransportState.Stopped ? 1 : 0;
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().stateChanged.AddAction(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().stateChanged.RemoveAction(binding.PublishIfChanged);
         return binding;
     }
 
@@ -358,9 +358,9 @@ internal sealed class TransportBindings : ValueBinding
         binding.SetParameterKind(ParameterValueType.Integer);
         // Exposes the transport state as its integer value in the range 0 to 2.
         binding.RangeProvider = () => new Range2(0, 2);
-        binding.afgr = () => (int)GetController().GetTransportState();
-        binding.IndexSetter = index => AppHost.aeuq().xzy().acmp.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => AppHost.aeuq().xzy().acmp.agty(binding.PublishIfChanged);
+        binding.ValueGetter = () => (int)GetController().GetTransportState();
+        binding.IndexSetter = index => AppHost.GetInstance().GetTransport().stateChanged.AddAction(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => AppHost.GetInstance().GetTransport().stateChanged.RemoveAction(binding.PublishIfChanged);
         return binding;
     }
 
@@ -371,11 +371,11 @@ internal sealed class TransportBindings : ValueBinding
         binding.SetPointKind(BindingPointKind.Value);
         binding.SetParameterKind(ParameterValueType.Integer);
         binding.RangeProvider = () => new Range2(5, 300);
-        binding.afgr = () => GetController().GetSongPosition().amat;
+        binding.ValueGetter = () => GetController().GetSongPosition().Tempo;
         // Tempo is republished on beatChanged. Time signature points below use tempoChanged
         // instead.
-        binding.IndexSetter = index => appHost.xzy().beatChanged.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => appHost.xzy().beatChanged.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => appHost.GetTransport().beatChanged.AddAction(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => appHost.GetTransport().beatChanged.RemoveAction(binding.PublishIfChanged);
         return binding;
     }
 
@@ -386,9 +386,9 @@ internal sealed class TransportBindings : ValueBinding
         binding.SetPointKind(BindingPointKind.Value);
         binding.SetParameterKind(ParameterValueType.Integer);
         binding.RangeProvider = () => new Range2(2, 12);
-        binding.afgr = () => GetController().GetSongPosition().amav.sye;
-        binding.IndexSetter = index => appHost.xzy().tempoChanged.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => appHost.xzy().tempoChanged.agty(binding.PublishIfChanged);
+        binding.ValueGetter = () => GetController().GetSongPosition().BarsBeatsTicks.Level;
+        binding.IndexSetter = index => appHost.GetTransport().tempoChanged.AddAction(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => appHost.GetTransport().tempoChanged.RemoveAction(binding.PublishIfChanged);
         return binding;
     }
 
@@ -399,9 +399,9 @@ internal sealed class TransportBindings : ValueBinding
         binding.SetPointKind(BindingPointKind.Value);
         binding.SetParameterKind(ParameterValueType.Integer);
         binding.RangeProvider = () => new Range2(1, 32);
-        binding.afgr = () => GetController().GetSongPosition().amav.syf;
-        binding.IndexSetter = index => appHost.xzy().tempoChanged.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => appHost.xzy().tempoChanged.agty(binding.PublishIfChanged);
+        binding.ValueGetter = () => GetController().GetSongPosition().BarsBeatsTicks.Stride;
+        binding.IndexSetter = index => appHost.GetTransport().tempoChanged.AddAction(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => appHost.GetTransport().tempoChanged.RemoveAction(binding.PublishIfChanged);
         return binding;
     }
 
@@ -412,15 +412,15 @@ internal sealed class TransportBindings : ValueBinding
         binding.SetPointKind(BindingPointKind.Value);
         binding.SetParameterKind(ParameterValueType.Integer);
         binding.RangeProvider = () => new Range2(0, 5);
-        binding.afgr = () =>
+        binding.ValueGetter = () =>
         {
             var position = GetController().GetSongPosition();
             // Reads the denominator as a power-of-two exponent. The range 0 to 5 covers
             // denominators 1 to 32.
-            return position.amav.syj();
+            return position.BarsBeatsTicks.StrideLog2();
         };
-        binding.IndexSetter = index => appHost.xzy().tempoChanged.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => appHost.xzy().tempoChanged.agty(binding.PublishIfChanged);
+        binding.IndexSetter = index => appHost.GetTransport().tempoChanged.AddAction(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => appHost.GetTransport().tempoChanged.RemoveAction(binding.PublishIfChanged);
         return binding;
     }
 
@@ -432,9 +432,9 @@ internal sealed class TransportBindings : ValueBinding
         binding.SetParameterKind(ParameterValueType.Integer);
         binding.RangeProvider = () => new Range2(1, 127);
         // Tempo LEDs and the current beat are both refreshed from the host's aeql event.
-        binding.afgr = () => appHost.aevq();
-        binding.IndexSetter = index => appHost.aeql.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => appHost.aeql.agty(binding.PublishIfChanged);
+        binding.ValueGetter = () => appHost.aevq();
+        binding.IndexSetter = index => appHost.aeql.AddAction(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => appHost.aeql.RemoveAction(binding.PublishIfChanged);
         return binding;
     }
 
@@ -447,9 +447,9 @@ internal sealed class TransportBindings : ValueBinding
         binding.RangeProvider = () => new Range2(1, 127);
         // Keeps only the low four bits, giving 0 to 15. For example, a raw value of 35 (0x23)
         // yields 3.
-        binding.afgr = () => appHost.aevq() & 15;
-        binding.IndexSetter = index => appHost.aeql.agtx(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => appHost.aeql.agty(binding.PublishIfChanged);
+        binding.ValueGetter = () => appHost.aevq() & 15;
+        binding.IndexSetter = index => appHost.aeql.AddAction(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => appHost.aeql.RemoveAction(binding.PublishIfChanged);
         return binding;
     }
 
@@ -462,18 +462,18 @@ internal sealed class TransportBindings : ValueBinding
         binding.SetPointKind(BindingPointKind.Switch);
         // Lit only while aevr is true and the low four bits are non-zero. The measure flasher
         // takes the zero case, so the two flashers are never lit at the same time.
-        binding.afgr = () => !appHost.aevr() || (appHost.aevq() & 15) == 0 ? 0 : 1;
+        binding.ValueGetter = () => !appHost.aevr() || (appHost.aevq() & 15) == 0 ? 0 : 1;
         binding.IndexSetter = index =>
         {
             // Flashers subscribe to both aeql and aeqm so they turn off as well as on. Reset must
             // remove both subscriptions.
-            appHost.aeql.agtx(binding.PublishIfChanged, index);
-            appHost.aeqm.agtx(binding.PublishIfChanged, index);
+            appHost.aeql.AddAction(binding.PublishIfChanged, index);
+            appHost.aeqm.AddAction(binding.PublishIfChanged, index);
         };
         binding.ResetHandler = () =>
         {
-            appHost.aeql.agty(binding.PublishIfChanged);
-            appHost.aeqm.agty(binding.PublishIfChanged);
+            appHost.aeql.RemoveAction(binding.PublishIfChanged);
+            appHost.aeqm.RemoveAction(binding.PublishIfChanged);
         };
         return binding;
     }
@@ -483,16 +483,16 @@ internal sealed class TransportBindings : ValueBinding
     {
         var binding = new BindingPoint();
         binding.SetPointKind(BindingPointKind.Switch);
-        binding.afgr = () => !appHost.aevr() || (appHost.aevq() & 15) != 0 ? 0 : 1;
+        binding.ValueGetter = () => !appHost.aevr() || (appHost.aevq() & 15) != 0 ? 0 : 1;
         binding.IndexSetter = index =>
         {
-            appHost.aeql.agtx(binding.PublishIfChanged, index);
-            appHost.aeqm.agtx(binding.PublishIfChanged, index);
+            appHost.aeql.AddAction(binding.PublishIfChanged, index);
+            appHost.aeqm.AddAction(binding.PublishIfChanged, index);
         };
         binding.ResetHandler = () =>
         {
-            appHost.aeql.agty(binding.PublishIfChanged);
-            appHost.aeqm.agty(binding.PublishIfChanged);
+            appHost.aeql.RemoveAction(binding.PublishIfChanged);
+            appHost.aeqm.RemoveAction(binding.PublishIfChanged);
         };
         return binding;
     }
@@ -502,16 +502,16 @@ internal sealed class TransportBindings : ValueBinding
     {
         var binding = new BindingPoint();
         binding.SetPointKind(BindingPointKind.Switch);
-        binding.afgr = () => appHost.aevr() ? 1 : 0;
+        binding.ValueGetter = () => appHost.aevr() ? 1 : 0;
         binding.IndexSetter = index =>
         {
-            appHost.aeql.agtx(binding.PublishIfChanged, index);
-            appHost.aeqm.agtx(binding.PublishIfChanged, index);
+            appHost.aeql.AddAction(binding.PublishIfChanged, index);
+            appHost.aeqm.AddAction(binding.PublishIfChanged, index);
         };
         binding.ResetHandler = () =>
         {
-            appHost.aeql.agty(binding.PublishIfChanged);
-            appHost.aeqm.agty(binding.PublishIfChanged);
+            appHost.aeql.RemoveAction(binding.PublishIfChanged);
+            appHost.aeqm.RemoveAction(binding.PublishIfChanged);
         };
         return binding;
     }
@@ -558,7 +558,7 @@ internal sealed class TransportBindings : ValueBinding
         trigger.Triggered = settings => settings.SetMode(OutputMode.Relative);
         // As a switch, the point reports the tracked state: -1 until the settings first report,
         // then 0 or 1. Fired republishes only when that value changes.
-        trigger.afgr = () => trigger.GetValue2();
+        trigger.ValueGetter = () => trigger.GetValue2();
         trigger.Fired = () => trigger.PublishIfChanged();
         return trigger;
     }
@@ -571,7 +571,7 @@ internal sealed class TransportBindings : ValueBinding
         trigger.Triggered = settings => settings.SetMode(OutputMode.Relative);
         // Same settings as the after-position trigger, but 0 and 1 are swapped. The unknown state
         // -1 passes through unchanged.
-        trigger.afgr = () => trigger.GetInvertedValue();
+        trigger.ValueGetter = () => trigger.GetInvertedValue();
         trigger.Fired = () => trigger.PublishIfChanged();
         return trigger;
     }
@@ -582,7 +582,7 @@ internal sealed class TransportBindings : ValueBinding
         var trigger = new RangeTrigger();
         trigger.SetPointKind(BindingPointKind.Switch);
         trigger.Triggered = settings => settings.SetMode(OutputMode.InRange);
-        trigger.afgr = () => trigger.GetValue2();
+        trigger.ValueGetter = () => trigger.GetValue2();
         trigger.Fired = () => trigger.PublishIfChanged();
         return trigger;
     }
@@ -644,14 +644,14 @@ internal sealed class TransportBindings : ValueBinding
                 // Numeric positions are scaled by one million and truncated to a long before
                 // conversion through the handle. For example, 1.5 becomes 1500000.
                 if (startPosition.IsNumber)
-                    GetContext().SetOffset(handle.__n2457bfcfb9ec06f4cbfb0e09((long)(startPosition.Number * 1e+06)));
+                    GetContext().SetOffset(handle.MicrosecondsToPosition((long)(startPosition.Number * 1e+06)));
                 else
-                    GetContext().SetOffset(handle.__nbfaf7c1e10f614dfff00c8b9(startPosition.Reference));
+                    GetContext().SetOffset(handle.MusicalTimeToPosition(startPosition.Reference));
 
                 if (endPosition.IsNumber)
-                    GetContext().SetLength(handle.__n2457bfcfb9ec06f4cbfb0e09((long)(endPosition.Number * 1e+06)));
+                    GetContext().SetLength(handle.MicrosecondsToPosition((long)(endPosition.Number * 1e+06)));
                 else
-                    GetContext().SetLength(handle.__nbfaf7c1e10f614dfff00c8b9(endPosition.Reference));
+                    GetContext().SetLength(handle.MusicalTimeToPosition(endPosition.Reference));
             }
         }
     }
@@ -689,9 +689,9 @@ internal sealed class TransportBindings : ValueBinding
             if (GetContext() != null)
             {
                 if (position.IsNumber)
-                    GetContext().SetOffset(handle.__n2457bfcfb9ec06f4cbfb0e09((long)(position.Number * 1e+06)));
+                    GetContext().SetOffset(handle.MicrosecondsToPosition((long)(position.Number * 1e+06)));
                 else
-                    GetContext().SetOffset(handle.__nbfaf7c1e10f614dfff00c8b9(position.Reference));
+                    GetContext().SetOffset(handle.MusicalTimeToPosition(position.Reference));
             }
         }
     }
@@ -715,21 +715,21 @@ internal sealed class TransportBindings : ValueBinding
         {
             // Seeds the previous state before subscribing, so the first notification is compared
             // with the state at attach time. A missing controller counts as Stopped.
-            previousState = AppHost.aeuq().xzy()?.GetTransportState() ?? TransportState.Stopped;
-            AppHost.aeuq().xzy().acmp.agtx(OnTransportStateChanged, index);
+            previousState = AppHost.GetInstance().GetTransport()?.GetTransportState() ?? TransportState.Stopped;
+            AppHost.GetInstance().GetTransport().stateChanged.AddAction(OnTransportStateChanged, index);
             base.RaiseIndexChanged(index);
         }
 
-        public override void __n8862ae4ca037c947229edcc8()
+        public override void RaiseReset()
         {
             // Removes the handler that RaiseIndexChanged added, before base teardown.
-            AppHost.aeuq().xzy().acmp.agty(OnTransportStateChanged);
-            base.__n8862ae4ca037c947229edcc8();
+            AppHost.GetInstance().GetTransport().stateChanged.RemoveAction(OnTransportStateChanged);
+            base.RaiseReset();
         }
 
         private void OnTransportStateChanged()
         {
-            var newState = AppHost.aeuq().xzy()?.GetTransportState() ?? TransportState.Stopped;
+            var newState = AppHost.GetInstance().GetTransport()?.GetTransportState() ?? TransportState.Stopped;
             // Repeated notifications with an unchanged state are ignored, and previousState is not
             // touched.
             if (newState == previousState)
@@ -808,7 +808,7 @@ internal sealed class TransportBindings : ValueBinding
         {
             // With no current item, nothing is attached and settings stays null. Detach then has
             // nothing to undo.
-            var item = AppHost.aeuq().xzy().GetCurrentItem();
+            var item = AppHost.GetInstance().GetTransport().GetCurrentItem();
             if (item == null)
                 return;
 
@@ -823,7 +823,7 @@ internal sealed class TransportBindings : ValueBinding
             settings.ValueChanged = OnValueChanged;
             // Re-applies positions when the item's fkf event fires, so edits to the item keep the
             // trigger aligned.
-            item.fkf.agtx(ApplyPositions, 0);
+            item.fkf.AddAction(ApplyPositions, 0);
             settings.Register();
         }
 
@@ -833,7 +833,7 @@ internal sealed class TransportBindings : ValueBinding
             {
                 // Unsubscribes from the same item that Attach subscribed to, because that item is
                 // stored as the effect of settings.
-                settings.GetEffect().fkf.agty(ApplyPositions);
+                settings.GetEffect().fkf.RemoveAction(ApplyPositions);
                 settings.ValueChanged = null;
                 settings.Unregister();
                 // ValueChanged is cleared and the settings unregistered before disposal, so no
@@ -854,17 +854,17 @@ internal sealed class TransportBindings : ValueBinding
         {
             Attach(index);
             // Attaches to the current item and then follows later item changes through Reattach.
-            AppHost.aeuq().xzy().itemChanged.agtx(Reattach, index);
+            AppHost.GetInstance().GetTransport().itemChanged.AddAction(Reattach, index);
             base.RaiseIndexChanged(index);
         }
 
-        public override void __n8862ae4ca037c947229edcc8()
+        public override void RaiseReset()
         {
             // Detaches before dropping the item-change subscription, so no Reattach can run after
             // teardown.
             Detach();
-            AppHost.aeuq().xzy().itemChanged.agty(Reattach);
-            base.__n8862ae4ca037c947229edcc8();
+            AppHost.GetInstance().GetTransport().itemChanged.RemoveAction(Reattach);
+            base.RaiseReset();
         }
     }
 }
