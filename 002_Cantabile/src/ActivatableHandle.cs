@@ -1,3 +1,4 @@
+global using TempoMap = ActivatableHandle;
 using System;
 using Cantabile.Core;
 
@@ -94,5 +95,13 @@ public class ActivatableHandle : NativeHandleObject
     {
         // The native side reads the position through its address during the call.
         return (long)InvokeNative(1006, (IntPtr)(&position));
+    }
+
+    public unsafe CellPosition PositionToMusicalTime(long position)
+    {
+        // The native side writes the bar and beat through the result's address during the call.
+        CellPosition result;
+        InvokeNative(1007, (IntPtr)position, (IntPtr)(&result));
+        return result;
     }
 }

@@ -1,12 +1,13 @@
 /// <summary>
-/// Per-item record of timing, thread name, context and colour; Tag carries any caller data.
+/// A region shown on the timeline: its start and end positions, label, loop-count text and colour;
+/// Tag carries any caller data.
 /// </summary>
 internal sealed class ItemInfo
 {
-    public long nominalStartTime;
-    public long realStartTime;
-    public string threadName;
-    public string context;
-    public Cantabile.BasicColor color;
+    public long Start;
+    public long End;
+    public string Label;
+    public string NumberText;
+    public Cantabile.BasicColor Color;
     public object Tag;
 }

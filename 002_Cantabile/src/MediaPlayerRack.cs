@@ -79,6 +79,12 @@ public sealed class MediaPlayerRack :
     public PrioritizedEvent positionSignal = new PrioritizedEvent();
     public PrioritizedEvent levelSignal = new PrioritizedEvent();
     public PrioritizedEvent stateSignal = new PrioritizedEvent();
+    PrioritizedEvent removedSignal = new PrioritizedEvent();
+
+    /// <summary>
+    /// Raised when the player is removed from its document.
+    /// </summary>
+    public PrioritizedEvent GetRemovedEvent() => removedSignal;
 
     string ProfilerReader.ICallsiteSource.GetName()
     {
@@ -98,6 +104,7 @@ public sealed class MediaPlayerRack :
     public override void OnRemoved()
     {
         base.OnRemoved();
+        removedSignal.Invoke();
     }
 
     public override RoutableObjectKind GetObjectKind()

@@ -2,7 +2,7 @@
 /// Fields are unvalidated, so Label and Tag may be null.
 /// </summary>
 internal sealed class TimeMarker {
-    public long Ticks;
+    public long Position;
     public string Label;
     public Cantabile.BasicColor Color;
     /// <summary>

@@ -70,8 +70,8 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         DropFormats = new string[] { DataFormats.FileList };
 
         // Subscribed for the panel's whole lifetime and never unsubscribed in this class.
-        MainWindow2.Instance.SelectionChanged.Subscribe(OnSelectionChanged, 0);
-        AppHost.GetInstance().SongChanged.Subscribe(OnSongChanged, 0);
+        MainWindow2.Instance.SelectionChanged.AddAction(OnSelectionChanged, 0);
+        AppHost.GetInstance().songChangedHandler.AddHandler(OnSongChanged, 0);
 
         // Timeline view
         _Timeline = new TimelineView2()
@@ -90,7 +90,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
             {
                 Id = StringDecoder.GetString(1409906101),
                 Name = Localizer.Translate(StringDecoder.GetString(1409906127), null),
-                RenderMode = RenderMode.Layered,
+                RenderMode = RenderMode.Composited,
                 Width = -1,
                 Height = 28,
                 Gravity = Gravity.Left | Gravity.CenterVertical,
@@ -150,7 +150,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                         Id = StringDecoder.GetString(1409972608),
                         Name = Localizer.Translate(StringDecoder.GetString(1410053319), null),
                         TakesFocus = false,
-                        Click = () => _Binding?.GetEngine().GetTransport().Previous(),
+                        Click = () => _Binding?.GetEngine().GetOwner().Previous(),
                         TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1410053319), null), Localizer.Translate(StringDecoder.GetString(1409906624), null)),
                         Tag = new KeyedValues(null, new string[] { StringDecoder.GetString(1410051833), StringDecoder.GetString(1410051754) }),
                     },
@@ -281,7 +281,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                             {
                                 _Timeline.GetMarkers().Remove(marker);
                                 _Timeline.GetMarkers().Add(CreateMixTimelineMarker((NamedMarker)marker.Tag));
-                                _Binding?.GetStream().MarkChanged();
+                                _Binding?.GetStream().NotifyModified();
                             }
                         },
                     },
@@ -297,7 +297,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                                 marker.Position = _Timeline.GetPlayPosition();
                                 ((NamedMarker)marker.Tag).SetPosition(marker.Position);
                                 _Timeline.InvalidateRuler();
-                                _Binding?.GetStream().MarkChanged();
+                                _Binding?.GetStream().NotifyModified();
                             }
                         },
                     },
@@ -321,7 +321,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                                 // already passed.
                                 if (_Binding?.GetStream() != null)
                                 {
-                                    _Binding.GetStream().SetLoopRange(_Timeline.GetLoopStart(), _Timeline.GetLoopEnd());
+                                    _Binding.GetStream().SetStartAndEndPositions(_Timeline.GetLoopStart(), _Timeline.GetLoopEnd());
                                 }
                             }
                         },
@@ -341,7 +341,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                                 }
                                 if (_Binding?.GetStream() != null)
                                 {
-                                    _Binding.GetStream().SetLoopRange(_Timeline.GetLoopStart(), _Timeline.GetLoopEnd());
+                                    _Binding.GetStream().SetStartAndEndPositions(_Timeline.GetLoopStart(), _Timeline.GetLoopEnd());
                                 }
                             }
                         },
@@ -357,7 +357,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                                 // timeline's own list. Each list must be updated separately.
                                 _Binding.GetStream().GetMarkers().Remove((NamedMarker)marker.Tag);
                                 _Timeline.GetMarkers().Remove(marker);
-                                _Binding.GetStream().MarkChanged();
+                                _Binding.GetStream().NotifyModified();
                             }
                         },
                     },
@@ -369,7 +369,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                             // ColorMenu sets the colour on the NamedMarker. The timeline item
                             // keeps its own copy, so it has to be refreshed here.
                             marker.Color = ((NamedMarker)marker.Tag).Color;
-                            _Binding?.GetStream().MarkChanged();
+                            _Binding?.GetStream().NotifyModified();
                         },
                     },
                     new MenuSeparator(),
@@ -404,15 +404,15 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                         {
                             // The dialog receives the stream's loop list, so it can check the
                             // edited range against the other loops.
-                            var dlg = new TimeRangeDialog((LoopRegion)loopRange.Tag, _Binding?.GetStream()?.GetLoops(), _Timeline.GetTempoMap(), _Timeline.GetTimeFormat());
+                            var dlg = new TimeRangeDialog((LoopRegion)loopRange.Tag, _Binding?.GetStream()?.GetLoopRanges(), _Timeline.GetTempoMap(), _Timeline.GetTimeFormat());
                             if (dlg.DoModal())
                             {
                                 _Timeline.GetRegions().Remove(loopRange);
                                 _Timeline.GetRegions().Add(CreateTimelineLoop((LoopRegion)loopRange.Tag));
-                                // NormalizeLoops runs after every edit to the stored loops, so the
-                                // stream can bring its loop list back into order.
-                                _Binding?.GetStream()?.NormalizeLoops();
-                                _Binding?.GetStream()?.MarkChanged();
+                                // The stream's loop list is announced after every edit to the stored
+                                // loops, so the engine takes the loops anew, in order.
+                                _Binding?.GetStream()?.RaiseViewChanged();
+                                _Binding?.GetStream()?.NotifyModified();
                             }
                         },
                     },
@@ -428,7 +428,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                                 _Timeline.SetLoopEnd(loopRange.End);
                                 if (_Binding?.GetStream() != null)
                                 {
-                                    _Binding.GetStream().SetLoopRange(loopRange.Start, loopRange.End);
+                                    _Binding.GetStream().SetStartAndEndPositions(loopRange.Start, loopRange.End);
                                 }
                             }
                         },
@@ -444,7 +444,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                                 var region = (LoopRegion)loopRange.Tag;
 
                                 // Refuse to overlap another loop
-                                foreach (var other in _Binding.GetStream().GetLoops())
+                                foreach (var other in _Binding.GetStream().GetLoopRanges())
                                 {
                                     // Half-open overlap test. A range touching this one exactly at
                                     // an edge (other.End == loopStart) is allowed, and the region
@@ -458,10 +458,9 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
 
                                 region.SetStartPosition(_Timeline.GetLoopStart());
                                 region.SetEndPosition(_Timeline.GetLoopEnd());
-                                _Binding.GetStream().NormalizeLoops();
-                                _Binding.GetStream().MarkChanged();
-                                // Rebuilds every timeline region, because NormalizeLoops may have
-                                // changed other loops as well as this one.
+                                _Binding.GetStream().RaiseViewChanged();
+                                _Binding.GetStream().NotifyModified();
+                                // Rebuilds every timeline region from the stream's loop list.
                                 CreateTimelineLoops();
                             }
                         },
@@ -476,10 +475,10 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                                 // The stream list is searched by the LoopRegion object and the
                                 // timeline list by the ItemInfo object. The two lists are kept
                                 // parallel by hand.
-                                _Binding.GetStream().GetLoops().Remove((LoopRegion)loopRange.Tag);
+                                _Binding.GetStream().GetLoopRanges().Remove((LoopRegion)loopRange.Tag);
                                 _Timeline.GetRegions().Remove(loopRange);
-                                _Binding?.GetStream()?.NormalizeLoops();
-                                _Binding?.GetStream()?.MarkChanged();
+                                _Binding?.GetStream()?.RaiseViewChanged();
+                                _Binding?.GetStream()?.NotifyModified();
                             }
                         },
                     },
@@ -489,7 +488,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                         SelectionChanged = () =>
                         {
                             loopRange.Color = ((LoopRegion)loopRange.Tag).Color;
-                            _Binding?.GetStream().MarkChanged();
+                            _Binding?.GetStream().NotifyModified();
                         },
                     },
                 };
@@ -531,7 +530,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         {
             m.SetNumber(noNumber++);
         }
-        _Binding.GetStream().MarkChanged();
+        _Binding.GetStream().NotifyModified();
         CreateTimelineMarkers();
     }
 
@@ -556,7 +555,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         _Timeline.GetRegions().Clear();
         if (_Binding != null)
         {
-            foreach (var m in _Binding.GetStream().GetLoops())
+            foreach (var m in _Binding.GetStream().GetLoopRanges())
             {
                 _Timeline.GetRegions().Add(CreateTimelineLoop(m));
             }
@@ -582,15 +581,15 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         if (_Binding == null)
             return;
 
-        _Binding.GetStream().SetViewStart(_Timeline.GetVisibleStart());
-        _Binding.GetStream().SetViewEnd(_Timeline.GetVisibleEnd());
+        _Binding.GetStream().SetViewStartPosition(_Timeline.GetVisibleStart());
+        _Binding.GetStream().SetViewEndPosition(_Timeline.GetVisibleEnd());
     }
 
     void ITransportControl.Stop()
     {
         if (_Binding != null)
         {
-            _Binding.GetStream().SetLoopRange(_Timeline.GetLoopStart(), _Timeline.GetLoopEnd());
+            _Binding.GetStream().SetStartAndEndPositions(_Timeline.GetLoopStart(), _Timeline.GetLoopEnd());
         }
     }
 
@@ -605,11 +604,11 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
 
         if (_Binding != null)
         {
-            if (_Binding.GetEngine().GetTransport().GetTransportState() == TransportState.Playing)
+            if (_Binding.GetEngine().GetOwner().GetTransportState() == TransportState.Playing)
             {
-                _Binding.GetEngine().GetTransport().Pause();
+                _Binding.GetEngine().GetOwner().Pause();
             }
-            _Binding.GetEngine().GetTransport().SeekTo(position);
+            _Binding.GetEngine().GetOwner().SeekTo(position);
         }
     }
 
@@ -623,8 +622,8 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
 
         if (_Binding != null)
         {
-            _WasPlaying = _Binding.GetEngine().GetTransport().GetTransportState() == TransportState.Playing;
-            _Binding.GetEngine().GetTransport().Pause();
+            _WasPlaying = _Binding.GetEngine().GetOwner().GetTransportState() == TransportState.Playing;
+            _Binding.GetEngine().GetOwner().Pause();
         }
     }
 
@@ -635,7 +634,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
 
         if (_Binding != null && _WasPlaying)
         {
-            _Binding.GetEngine().GetTransport().Play();
+            _Binding.GetEngine().GetOwner().Play();
         }
     }
 
@@ -651,10 +650,10 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         // Unhook previous
         if (_Rack != null)
         {
-            _Rack.GetRemovedEvent().Unsubscribe(OnRackRemoved);
-            _Rack.GetSyncChangedEvent().Unsubscribe(UpdateSyncState);
-            _Rack.loadedInstances.Unsubscribe(OnInstanceLoaded);
-            _Rack.unloadedInstances.Unsubscribe(OnInstanceUnloaded);
+            _Rack.GetRemovedEvent().RemoveAction(OnRackRemoved);
+            _Rack.Changed.RemoveAction(UpdateSyncState);
+            _Rack.loadedInstances.RemoveHandler(OnInstanceLoaded);
+            _Rack.unloadedInstances.RemoveHandler(OnInstanceUnloaded);
         }
 
         // Store
@@ -665,10 +664,10 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         // Hook new
         if (_Rack != null)
         {
-            _Rack.GetRemovedEvent().Subscribe(OnRackRemoved, 0);
-            _Rack.GetSyncChangedEvent().Subscribe(UpdateSyncState, 0);
-            _Rack.loadedInstances.Subscribe(OnInstanceLoaded, 0);
-            _Rack.unloadedInstances.Subscribe(OnInstanceUnloaded, 0);
+            _Rack.GetRemovedEvent().AddAction(OnRackRemoved, 0);
+            _Rack.Changed.AddAction(UpdateSyncState, 0);
+            _Rack.loadedInstances.AddHandler(OnInstanceLoaded, 0);
+            _Rack.unloadedInstances.AddHandler(OnInstanceUnloaded, 0);
         }
 
         // Binds to the new rack's active instance. This is null when the rack is null, which
@@ -706,14 +705,14 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         // Unhook the old one
         if (_Binding != null)
         {
-            _Binding.GetStream().UnadviseRangeChanged(UpdateRange);
-            _Binding.GetStream().UnadvisePlayRangeChanged(UpdatePlayRangeText);
-            _Binding.GetStream().UnadviseLoopCountChanged(UpdateLoopModeText);
+            _Binding.GetStream().RemoveRangeChangedHandler(UpdateRange);
+            _Binding.GetStream().RemovePlayRangeListChangedHandler(UpdatePlayRangeText);
+            _Binding.GetStream().RemoveLoopCountChangedHandler(UpdateLoopModeText);
 
             // Unhook the transport
-            _Binding.GetEngine().StateChanged.Unsubscribe(OnTransportStateChanged);
-            _Binding.GetEngine().LoopModeChanged.Unsubscribe(OnLoopModeChanged);
-            _Binding.GetEngine().ContentChanged.Unsubscribe(OnContentChanged);
+            _Binding.GetEngine().GetOwner().stateChanged.RemoveAction(OnTransportStateChanged);
+            _Binding.GetEngine().GetOwner().loopModeChanged.RemoveAction(OnLoopModeChanged);
+            _Binding.GetEngine().GetOwner().durationChanged.RemoveAction(OnContentChanged);
         }
 
         // Store
@@ -726,13 +725,13 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
             CreateTimelineMarkers();
             CreateTimelineLoops();
 
-            _Binding.GetStream().AdviseRangeChanged(UpdateRange);
-            _Binding.GetStream().AdvisePlayRangeChanged(UpdatePlayRangeText);
-            _Binding.GetStream().AdviseLoopCountChanged(UpdateLoopModeText);
+            _Binding.GetStream().AddRangeChangedHandler(UpdateRange);
+            _Binding.GetStream().AddPlayRangeListChangedHandler(UpdatePlayRangeText);
+            _Binding.GetStream().AddLoopCountChangedHandler(UpdateLoopModeText);
 
-            _Binding.GetEngine().StateChanged.Subscribe(OnTransportStateChanged, 0);
-            _Binding.GetEngine().LoopModeChanged.Subscribe(OnLoopModeChanged, 0);
-            _Binding.GetEngine().ContentChanged.Subscribe(OnContentChanged, 0);
+            _Binding.GetEngine().GetOwner().stateChanged.AddAction(OnTransportStateChanged, 0);
+            _Binding.GetEngine().GetOwner().loopModeChanged.AddAction(OnLoopModeChanged, 0);
+            _Binding.GetEngine().GetOwner().durationChanged.AddAction(OnContentChanged, 0);
 
             _Timeline.SetGridSettings(new SeriesRenderer(_Binding.GetEngine()));
             _Timeline.SetTempoMap(_Binding.GetEngine());
@@ -827,9 +826,9 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
     {
         if (_Binding != null)
         {
-            _Timeline.SetLoopStart(_Binding.GetStream().GetLoopStart());
-            _Timeline.SetLoopEnd(_Binding.GetStream().GetLoopEnd());
-            _Timeline.SetVisibleRange(_Binding.GetStream().GetViewStart(), _Binding.GetStream().GetViewEnd(), false);
+            _Timeline.SetLoopStart(_Binding.GetStream().GetStartPosition());
+            _Timeline.SetLoopEnd(_Binding.GetStream().GetEndPosition());
+            _Timeline.SetVisibleRange(_Binding.GetStream().GetViewStartPosition(), _Binding.GetStream().GetViewEndPosition(), false);
         }
     }
 
@@ -845,9 +844,9 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
             return;
         }
 
-        if (_Binding.GetStream().GetPlayRange() != null)
+        if (_Binding.GetStream().GetCurrentPlayRange() != null)
         {
-            _MenuPlayRange.Text = _Binding.GetStream().GetPlayRange().GetName();
+            _MenuPlayRange.Text = _Binding.GetStream().GetCurrentPlayRange().GetName();
             return;
         }
 
@@ -883,8 +882,8 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         if (_Binding == null)
             return;
 
-        // Pending stream edits are committed first, so the list reflects them.
-        _Binding.GetStream().CommitPending();
+        // The live positions are saved into the current range first, so the list reflects them.
+        _Binding.GetStream().SaveCurrentPlayRange();
 
         var cmd = new ListPopup<LoopMarker>(null);
 
@@ -900,7 +899,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         // A leading null entry stands for "no play range". The formatter shows it with the
         // localized "none" text, and choosing it clears the range.
         cmd.AddItems(Enumerable.Repeat((LoopMarker)null, 1).Concat(_Binding.GetStream().GetPlayRanges())); 
-        cmd.SelectItem(_Binding.GetStream().GetPlayRange());
+        cmd.SelectItem(_Binding.GetStream().GetCurrentPlayRange());
 
         cmd.SetTitle(Localizer.Translate(StringDecoder.GetString(1409903161), null));
 
@@ -912,7 +911,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         if (_Binding == null)
             return;
 
-        _Binding.GetStream().CommitPending();
+        _Binding.GetStream().SaveCurrentPlayRange();
 
         // The list holds counts 0 to 17. Entry 17 is not a count: it opens AmountDialog so any
         // count can be entered. If the dialog is cancelled, the loop count is left unchanged.
@@ -985,7 +984,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
     private void OnTransportStateChanged()
     {
         TransportClip t = _Binding?.GetEngine();
-        var state = t?.GetState() ?? TransportState.Stopped;
+        var state = t?.GetTransportState() ?? TransportState.Stopped;
         _PlayButton.StateChecked = (state == TransportState.Playing);
         _PauseButton.StateChecked = (state == TransportState.Paused);
         ViewStateHelper.RestoreCheckedVisibility(_PlayButton, _PauseButton, _SlaveSync);
@@ -1001,7 +1000,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         }
 
         // With no tempo map, the playhead is placed at 0.
-        _Timeline.MovePlayhead(_Timeline.GetTempoMap()?.GetCurrentPosition() ?? 0L, true, false);
+        _Timeline.MovePlayhead(_Timeline.GetTempoMap()?.GetPosition() ?? 0L, true, false);
         ButtonExtensions.SetLoopModeState(_LoopMode, t?.GetLoopMode() ?? LoopMode.None);
     }
 
@@ -1018,7 +1017,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
 
     protected override void OnAnimationTimer()
     {
-        _Timeline.MovePlayhead(_Timeline.GetTempoMap()?.GetCurrentPosition() ?? 0L, true, false);
+        _Timeline.MovePlayhead(_Timeline.GetTempoMap()?.GetPosition() ?? 0L, true, false);
         UpdatePositionLabel();
     }
 
@@ -1142,8 +1141,8 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
             _Timeline.SetLoopEnd(_Timeline.GetPlayPosition());
             if (!_SlaveSync)
             {
-                _Binding.GetEngine().GetTransport().Next();
-                _Binding.GetEngine().GetTransport().SeekTo(_Timeline.GetLoopStart());
+                _Binding.GetEngine().GetOwner().Next();
+                _Binding.GetEngine().GetOwner().SeekTo(_Timeline.GetLoopStart());
             }
         }
     }
@@ -1152,7 +1151,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
     private void OnClearMarkers()
     {
         if (_Binding != null)
-            _Binding.GetStream().SetPlayRange(null);
+            _Binding.GetStream().SetCurrentPlayRange(null);
     }
 
     [CommandState("timeline|edit.savePlayRange")]
@@ -1176,9 +1175,9 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         string name = string.Empty;
         // The name box is prefilled only when the current play range is temporary. Otherwise it
         // starts empty. An empty name is refused.
-        if (_Binding.GetStream().GetPlayRange() != null && _Binding.GetStream().GetPlayRange().Temporary)
+        if (_Binding.GetStream().GetCurrentPlayRange() != null && _Binding.GetStream().GetCurrentPlayRange().Temporary)
         {
-            name = _Binding.GetStream().GetPlayRange().GetDescription();
+            name = _Binding.GetStream().GetCurrentPlayRange().GetDescription();
         }
 
         var dlg = new TextInputDialog4(Localizer.Translate(StringDecoder.GetString(1409992019), null), name, x =>
@@ -1188,7 +1187,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
 
         if (dlg.DoModal())
         {
-            _Binding.GetStream().SavePlayRange(dlg.GetResultText());
+            _Binding.GetStream().CreatePlayRange(dlg.GetResultText());
         }
     }
 
@@ -1231,7 +1230,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         // The marker is added to the stream only after the dialog is confirmed, so cancelling
         // leaves nothing behind.
         _Binding.GetStream().GetMarkers().Add(marker);
-        _Binding.GetStream().MarkChanged();
+        _Binding.GetStream().NotifyModified();
         _Timeline.GetMarkers().Add(CreateMixTimelineMarker(marker));
     }
 
@@ -1260,15 +1259,15 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         item.SetEndPosition(_Timeline.GetLoopEnd());
 
         // Create the popup
-        var dlg = new TimeRangeDialog(item, _Binding?.GetStream()?.GetLoops(), _Timeline.GetTempoMap(), _Timeline.GetTimeFormat());
+        var dlg = new TimeRangeDialog(item, _Binding?.GetStream()?.GetLoopRanges(), _Timeline.GetTempoMap(), _Timeline.GetTimeFormat());
 
         // Show...
         if (!dlg.DoModal())
             return;
 
-        _Binding.GetStream().GetLoops().Add(item);
-        _Binding.GetStream().NormalizeLoops();
-        _Binding.GetStream().MarkChanged();
+        _Binding.GetStream().GetLoopRanges().Add(item);
+        _Binding.GetStream().RaiseViewChanged();
+        _Binding.GetStream().NotifyModified();
         _Timeline.GetRegions().Add(CreateTimelineLoop(item));
     }
 
@@ -1279,16 +1278,16 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
             return;
 
         // Renaming when no play range exists falls through to saving a new one.
-        if (_Binding.GetStream().GetPlayRange() == null)
+        if (_Binding.GetStream().GetCurrentPlayRange() == null)
         {
             OnSavePlayRange();
             return;
         }
 
-        var dlg = new TextInputDialog4(Localizer.Translate(StringDecoder.GetString(1409903727), null), _Binding.GetStream().GetPlayRange().GetName(), ValidatePlayRangeName);
+        var dlg = new TextInputDialog4(Localizer.Translate(StringDecoder.GetString(1409903727), null), _Binding.GetStream().GetCurrentPlayRange().GetName(), ValidatePlayRangeName);
         if (dlg.DoModal())
         {
-            _Binding.GetStream().RenamePlayRange(dlg.GetResultText());
+            _Binding.GetStream().RenameCurrentPlayRange(dlg.GetResultText());
         }
     }
 
@@ -1297,7 +1296,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
     private void OnEditDelete()
     {
         if (_Binding != null)
-            _Binding.GetStream().DeletePlayRange();
+            _Binding.GetStream().DeleteCurrentPlayRange();
     }
 
     [CommandText("edit.rename")]
@@ -1374,7 +1373,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
     [Command("timeline|edit.selectContent")]
     private void OnSelectContentTool()
     {
-        _Timeline.FocusHandle(TimelineView2.HandleKind.Content);
+        _Timeline.FocusHandle(TimelineView2.HandleKind.Timeline);
     }
 
     [Command("timeline|edit.selectLeftMarker")]
@@ -1392,7 +1391,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
     [Command("timeline|edit.selectPlayPosition")]
     private void OnSelectPlayPositionTool()
     {
-        _Timeline.FocusHandle(TimelineView2.HandleKind.Playhead);
+        _Timeline.FocusHandle(TimelineView2.HandleKind.PlayHead);
     }
 
     [Command("timeline|edit.snapMode")]
@@ -1445,7 +1444,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
     {
         if (_Binding == null)
             return null;
-        return _Rack.GetRackDocument();
+        return _Rack.GetDocument();
     }
 
     bool IBooleanState.IsReady()
@@ -1478,23 +1477,23 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
     private void OnSongChanged(Song song)
     {
         MediaPlayerRack rack = null;
-        if (AppHost.GetInstance().GetActiveDocument() != null)
+        if (AppHost.GetInstance().GetCurrentSong() != null)
         {
             // Uses the first MediaPlayerRack in the active document, or clears the rack when there
             // is none.
-            rack = AppHost.GetInstance().GetActiveDocument().GetObjects().OfType<MediaPlayerRack>().FirstOrDefault();
+            rack = AppHost.GetInstance().GetCurrentSong().GetObjects().OfType<MediaPlayerRack>().FirstOrDefault();
         }
         SetRack(rack);
     }
 
     private void OnPlayClicked()
     {
-        _Binding?.GetEngine().GetTransport().Play();
+        _Binding?.GetEngine().GetOwner().Play();
     }
 
     private void OnStopClicked()
     {
-        _Binding?.GetEngine().GetTransport().Stop();
+        _Binding?.GetEngine().GetOwner().Stop();
     }
 
     private void OnLoopClicked()
@@ -1521,14 +1520,14 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         TransportPlayMode mode;
         if (_Timeline.GetTimeFormat() == TimeFormat.Musical)
         {
-            mode = Keyboard.IsKeyPressed(VK_SHIFT) ? TransportPlayMode.MusicalPrimaryShift : TransportPlayMode.MusicalPrimary;
+            mode = Keyboard.IsKeyPressed(VK_SHIFT) ? TransportPlayMode.MusicalRewindSpeed1 : TransportPlayMode.MusicalRewindSpeed2;
         }
         else
         {
-            mode = Keyboard.IsKeyPressed(VK_SHIFT) ? TransportPlayMode.RealtimePrimaryShift : TransportPlayMode.RealtimePrimary;
+            mode = Keyboard.IsKeyPressed(VK_SHIFT) ? TransportPlayMode.RealtimeRewindSpeed1 : TransportPlayMode.RealtimeRewindSpeed2;
         }
 
-        var transport = _Binding?.GetEngine().GetTransport();
+        var transport = _Binding?.GetEngine().GetOwner();
         if (transport != null)
         {
             // When the button is not pressed, the transport is set to the default play mode.
@@ -1542,14 +1541,14 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         TransportPlayMode mode;
         if (_Timeline.GetTimeFormat() == TimeFormat.Musical)
         {
-            mode = Keyboard.IsKeyPressed(VK_SHIFT) ? TransportPlayMode.MusicalSecondaryShift : TransportPlayMode.MusicalSecondary;
+            mode = Keyboard.IsKeyPressed(VK_SHIFT) ? TransportPlayMode.MusicalFastForwardSpeed1 : TransportPlayMode.MusicalFastForwardSpeed2;
         }
         else
         {
-            mode = Keyboard.IsKeyPressed(VK_SHIFT) ? TransportPlayMode.RealtimeSecondaryShift : TransportPlayMode.RealtimeSecondary;
+            mode = Keyboard.IsKeyPressed(VK_SHIFT) ? TransportPlayMode.RealtimeFastForwardSpeed1 : TransportPlayMode.RealtimeFastForwardSpeed2;
         }
 
-        var transport = _Binding?.GetEngine().GetTransport();
+        var transport = _Binding?.GetEngine().GetOwner();
         if (transport != null)
         {
             transport.SetTransportPlayMode(_SecondaryPlayModeButton.StatePressed ? mode : default);
@@ -1590,14 +1589,14 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
 
     private void OnPlayRangeChosen(LoopMarker playRange)
     {
-        _Binding.GetStream().SetPlayRange(playRange);
+        _Binding.GetStream().SetCurrentPlayRange(playRange);
     }
 
     private void ValidatePlayRangeName(string name)
     {
         // Rejects a name already used by another play range. The current range is skipped by
         // reference, so keeping its own name is allowed.
-        if (_Binding.GetStream().GetPlayRanges().Any(x => x.GetName() == name && !ReferenceEquals(x, _Binding.GetStream().GetPlayRange())))
+        if (_Binding.GetStream().GetPlayRanges().Any(x => x.GetName() == name && !ReferenceEquals(x, _Binding.GetStream().GetCurrentPlayRange())))
         {
             throw new ValidationError(Localizer.Translate(StringDecoder.GetString(1409903839), null), null);
         }

@@ -53,10 +53,10 @@ internal sealed partial class TimelineView2 : LinearLayout, IViewWithCustomZoom
         // Put something in the event list so people know what it's for
         _events.Add(new ItemInfo
         {
-            StartTimeUs = 1000000,
-            EndTimeUs = 2000000,
-            BackgroundColor = BasicColor.Red,
-            MarkerLabel = Strings.TimelineView_MidiEvents,
+            Start = 1000000,
+            End = 2000000,
+            Color = BasicColor.Red,
+            Label = Strings.TimelineView_MidiEvents,
         });
     }
 
@@ -1005,6 +1005,19 @@ internal sealed partial class TimelineView2 : LinearLayout, IViewWithCustomZoom
     }
 
     // Time under a finger at the start of a pinch
+    /// <summary>
+    /// The focusable parts of the timeline: the hover caret, the play head, the loop's two ends and
+    /// the timeline strip itself.
+    /// </summary>
+    public enum HandleKind
+    {
+        Caret,
+        PlayHead,
+        LoopStart,
+        LoopEnd,
+        Timeline,
+    }
+
     sealed class ZoomTouchState
     {
         public long DistanceAtStartOfPinch;

@@ -267,6 +267,17 @@ public abstract class TransportClip : ActivatableHandle, IWindowHandleSource
         return time * GetSpeed() / 1e6;
     }
 
+    /// <summary>
+    /// A position of this clip as shown to the user: bar and beat in musical time, else the time
+    /// from the start.
+    /// </summary>
+    public string FormatPosition(long position, bool musical)
+    {
+        if (musical)
+            return PositionToMusicalTime(position).ToShortString();
+        return DurationText.ToDurationString(PositionToMicroseconds(position) / 1e6);
+    }
+
     nint IWindowHandleSource.GetHandle2()
     {
         return InvokeNative(2001);
