@@ -4,6 +4,7 @@ using Topten.JsonKit;
 using Cantabile;
 using Cantabile.Bindings;
 using Cantabile.Core;
+using BindingPointKind = Cantabile.Bindings.BindingPointKind;
 
 /// <summary>
 /// This class is used internally to expose music file transport functions
@@ -21,6 +22,10 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 	private PrioritizedEvent _endOfTrack = new PrioritizedEvent();
 	private PrioritizedEvent _stateChanged = new PrioritizedEvent();
 	private PrioritizedEvent _loopChanged = new PrioritizedEvent();
+	/// <summary>
+	/// Raised by the select command with the engine to be selected.
+	/// </summary>
+	public event Action<MediaPlayerRack> SelectRequested;
 
 	public TransportBindingBase(string ns, string name) : base(ns, name)
 	{
@@ -426,7 +431,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 		s.SetPointKind(BindingPointKind.Switch);
 		// Exclusive solo goes through the solo group so that other members can be affected
 		// together with this engine.
-		s.ValueSetter = (v) => GetEngine().GetSoloGroup().SetExclusive(GetEngine(), ValueBinding.IsAboveHalf(v));
+		s.ValueSetter = (v) => GetEngine().GetDocument().SetSoloExclusive(GetEngine(), ValueBinding.IsAboveHalf(v));
 		s.ValueGetter = () => GetEngine().IsSelected() ? 1 : 0;
 		return s;
 	}
@@ -663,7 +668,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 		point.SetPointKind(BindingPointKind.Value);
 		point.SetParameterKind(ParameterValueType.Integer);
 		// Fractional inputs are rounded to the nearest whole marker number.
-		point.ValueSetter = (n) => GetEngine().GotoMarker((int)Math.Round(n));
+		point.ValueSetter = (n) => GetEngine().SelectMarker((int)Math.Round(n));
 		return point;
 	}
 
@@ -908,7 +913,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 			// instead of returning.
 			if (engine == null)
 				return;
-			engine.GotoMarker(_marker);
+			engine.SelectMarker(_marker);
 		}
 
 		object IValueLookup.LookupValue(string key)
@@ -937,7 +942,12 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 			/// With no engine or no selected file, the list is empty. Items come from the selected
 			/// file's markers, so they change with the selection.
 			/// </summary>
-			public IEnumerable<(object, string)> GetItems()
+			public override object GetSelectedValue()
+			{
+				return Value;
+			}
+
+			public override IEnumerable<(object, string)> GetChoices()
 			{
 				var engine = _binding._owner.GetEngine();
 				var file = engine?.GetSelectedFile();
@@ -1025,7 +1035,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 		{
 			// Any missing link in the chain, from engine to controller, raises
 			// ConfigurationException2 instead of returning null.
-			var controller = GetEngine()?.GetActiveInstance()?.GetHost()?.GetTransportController();
+			var controller = GetEngine()?.GetActiveInstance()?.GetEngine()?.GetOwner();
 			if (controller == null)
 				throw new ConfigurationException2();
 			return controller;
@@ -1312,7 +1322,12 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 				set { _binding.Index = (int)value; }
 			}
 
-			public IEnumerable<(object, string)> GetItems()
+			public override object GetSelectedValue()
+			{
+				return Value;
+			}
+
+			public override IEnumerable<(object, string)> GetChoices()
 			{
 				var engine = _binding._owner.GetEngine();
 				if (engine == null)
