@@ -14,7 +14,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 	private static ControlDefinition[] s_ControlDefinitions;
 
 	public TransportBar()
-		: base(Topten.GuiKit.Orientation.Horz)
+		: base(Topten.GuiKit.Orientation.Horizontal)
 	{
 		Name = Localizer.Translate(StringDecoder.GetString(1409988834), null);
 		ThemeClass = StringDecoder.GetString(1409988855);
@@ -28,9 +28,9 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 
 		InitSubViews = new Topten.GuiKit.View[]
 		{
-			m_LeftPane = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Horz)
+			m_LeftPane = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Horizontal)
 			{
-				RenderMode = Topten.GuiKit.RenderMode.Shared,
+				RenderMode = Topten.GuiKit.RenderMode.Composited,
 				MinWidth = 10,
 				Height = 50,
 				Gravity = Topten.GuiKit.Gravity.VCenter,
@@ -111,7 +111,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 			},
 			m_RightPane = new SecondaryRow()
 			{
-				RenderMode = Topten.GuiKit.RenderMode.Shared,
+				RenderMode = Topten.GuiKit.RenderMode.Composited,
 				MinWidth = 10,
 				Height = 50,
 				Tag = 1,
@@ -130,7 +130,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 						TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1410046849), null), Localizer.Translate(StringDecoder.GetString(1409989731), null)),
 						Tag = new KeyedValues(StringDecoder.GetString(1409976209), new string[] { StringDecoder.GetString(1410046833) })
 					},
-					new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Vert)
+					new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Vertical)
 					{
 						Id = StringDecoder.GetString(1409989828),
 						Width = -2,
@@ -151,14 +151,14 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 							},
 						}
 					},
-					new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Horz)
+					new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Horizontal)
 					{
 						Width = -1,
 						Height = -1,
 						Gravity = Topten.GuiKit.Gravity.Center,
 						InitSubViews = new Topten.GuiKit.View[]
 						{
-							m_SliderPane = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Vert)
+							m_SliderPane = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Vertical)
 							{
 								Id = StringDecoder.GetString(1409990468),
 								Width = -2,
@@ -188,7 +188,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 									},
 								}
 							},
-							m_MeterPane = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Vert)
+							m_MeterPane = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Vertical)
 							{
 								Id = StringDecoder.GetString(1409990213),
 								Width = -2,
@@ -208,7 +208,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 									},
 								}
 							},
-							m_IndicatorPane = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Vert)
+							m_IndicatorPane = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Vertical)
 							{
 								Id = StringDecoder.GetString(1409990290),
 								Width = -2,
@@ -229,7 +229,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 							},
 						}
 					},
-					m_StatusPane = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Horz)
+					m_StatusPane = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Horizontal)
 					{
 						Width = -2,
 						Gravity = Topten.GuiKit.Gravity.Right,
@@ -261,37 +261,37 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 		AppHost.GetInstance().LowerGainChanged.Subscribe(OnLowerGainChanged, 0);
 		AppHost.GetInstance().UpperGainChanged.Subscribe(OnUpperGainChanged, 0);
 		AppHost.GetInstance().AudioEngineStateChanged.Subscribe(OnAudioEngineStateChanged, 0);
-		AppHost.GetInstance().CountdownTimer.AddStateChanged(UpdateCountdownState);
+		AppHost.GetInstance().CountdownTimer.AddStateChangedHandler(UpdateCountdownState);
 		AppHost.GetInstance().AudioEngineErrorChanged.Subscribe(OnAudioEngineError, 0);
-		AppHost.GetInstance().GetTransport().itemChanged.Subscribe(OnTransportItemChanged, 0);
-		AppHost.GetInstance().GetTransport().stateChanged.Subscribe(OnTransportStateChanged, 0);
-		AppHost.GetInstance().GetTransport().loopModeChanged.Subscribe(OnLoopModeChanged, 0);
+		AppHost.GetInstance().GetTransport().itemChanged.AddAction(OnTransportItemChanged, 0);
+		AppHost.GetInstance().GetTransport().stateChanged.AddAction(OnTransportStateChanged, 0);
+		AppHost.GetInstance().GetTransport().loopModeChanged.AddAction(OnLoopModeChanged, 0);
 		BusyIndicator.AddBusyListener(OnBusyChanged);
 
 		// Holds the song whose router currently has UpdateSongName attached. The handler can then
 		// be detached from the old router before attaching to the new one, so node changes in a
 		// previous song no longer rewrite the button.
 		Song currentSong = null;
-		AppHost.GetInstance().songChangedHandler.Subscribe(song =>
+		AppHost.GetInstance().songChangedHandler.AddHandler(song =>
 		{
 			if (currentSong != null)
 			{
-				currentSong.GetRouter().RemoveActiveNodeChanged(UpdateSongName);
+				currentSong.GetRouter().RemoveChangeHandler(UpdateSongName);
 			}
 			// Reads the host's current song rather than the event argument.
 			currentSong = AppHost.GetInstance().GetCurrentSong();
 			if (currentSong != null)
 			{
-				currentSong.GetRouter().AddActiveNodeChanged(UpdateSongName);
+				currentSong.GetRouter().AddChangeHandler(UpdateSongName);
 			}
 			UpdateSongName();
 		}, 0);
 		UpdateSongName();
 
 		AppHost.GetInstance().GetControlCurveHost().EnabledChanged.Subscribe(OnMetronomeEnabledChanged, 0);
-		MainWindow2.Instance.LiveModeChanged.Subscribe(SetFirstToggleChecked, 0);
-		MainWindow2.Instance.PointerLockChanged.Subscribe(SetSecondToggleState, 0);
-		MainWindow2.Instance.PointerLockDirty.Subscribe(StartBlink, 0);
+		MainWindow2.Instance.LiveModeChanged.AddHandler(SetFirstToggleChecked, 0);
+		MainWindow2.Instance.PointerLockChanged.AddHandler(SetSecondToggleState, 0);
+		MainWindow2.Instance.PointerLockDirty.AddAction(StartBlink, 0);
 
 		// Initial state is read after all subscriptions are in place.
 		UpdateTransportState();
@@ -457,7 +457,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 	/// </summary>
 	protected override void OnKey(Key key)
 	{
-		if (key.EventKind == KeyEventKind.Down)
+		if (key.EventKind == KeyEventKind.Press)
 		{
 			switch (key.KeyCode)
 			{
@@ -488,13 +488,13 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 	}
 
 	/// <summary>
-	/// Off leaves the toggle unchecked. Temporary is checked plus alternate. Any other state is
+	/// Disabled leaves the toggle unchecked. DisabledOne is checked plus alternate. Any other state is
 	/// checked only.
 	/// </summary>
 	public void SetSecondToggleState(PointerLockState state)
 	{
-		m_PointerLockToggle.StateChecked = state != PointerLockState.Off;
-		m_PointerLockToggle.StateAlternate = state == PointerLockState.Temporary;
+		m_PointerLockToggle.StateChecked = state != PointerLockState.Disabled;
+		m_PointerLockToggle.StateAlternate = state == PointerLockState.DisabledOne;
 	}
 
 	/// <summary>
@@ -519,7 +519,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 	private void UpdateSongName()
 	{
 		// Falls back to the default label when there is no current song or no active node.
-		m_SongButton.Text = AppHost.GetInstance().GetCurrentSong()?.GetRouter().GetActiveNode()?.GetDescription() ?? StringDecoder.GetString(1410057326);
+		m_SongButton.Text = AppHost.GetInstance().GetCurrentSong()?.GetRouter().GetActiveItem()?.GetDescription() ?? StringDecoder.GetString(1410057326);
 	}
 
 	/// <summary>
@@ -555,9 +555,9 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 
 		ListPopup<IEditableItem> popup = new ListPopup<IEditableItem>(Localizer.Translate(StringDecoder.GetString(1410050927), null));
 		popup.SetFormatter(item => item.GetDescription());
-		popup.SetItemChosen(item => song.GetRouter().SetActiveNode(item));
+		popup.SetItemChosen(item => song.GetRouter().SetActiveItem(item));
 		popup.AddItems(song.EnumerateAudioNodes());
-		popup.SelectItem(song.GetRouter().GetActiveNode());
+		popup.SelectItem(song.GetRouter().GetActiveItem());
 		popup.Track(m_SongButton, Topten.GuiKit.Gravity.HCenter | Topten.GuiKit.Gravity.Bottom);
 	}
 
@@ -587,15 +587,15 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 	}
 
 	/// <summary>
-	/// Frozen looks like Disabled on the button, but the countdown text stays visible. The text is
-	/// hidden only when the timer is disabled or the popup is open.
+	/// Paused looks like Stopped on the button, but the countdown text stays visible. The text is
+	/// hidden only when the timer is stopped or the popup is open.
 	/// </summary>
 	void UpdateCountdownState()
 	{
 		CountdownState state = AppHost.GetInstance().CountdownTimer.GetState();
 		switch (state)
 		{
-			case CountdownState.Disabled:
+			case CountdownState.Stopped:
 				m_CountdownButton.StateChecked = false;
 				m_CountdownButton.StateAlternate = false;
 				break;
@@ -605,17 +605,17 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 				m_CountdownButton.StateAlternate = false;
 				break;
 
-			case CountdownState.Alternate:
+			case CountdownState.Expired:
 				m_CountdownButton.StateChecked = false;
 				m_CountdownButton.StateAlternate = true;
 				break;
 
-			case CountdownState.Frozen:
+			case CountdownState.Paused:
 				m_CountdownButton.StateChecked = false;
 				m_CountdownButton.StateAlternate = false;
 				break;
 		}
-		m_CountdownText.Hidden = state == CountdownState.Disabled || m_CountdownPopupOpen;
+		m_CountdownText.Hidden = state == CountdownState.Stopped || m_CountdownPopupOpen;
 	}
 
 	public QuickControlBar GetNameField()
@@ -859,16 +859,16 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 		{
 			switch (m_FlashController.GetState())
 			{
-				case FlashController.FlashState.Off:
+				case FlashController.FlashState.None:
 					StateChecked = false;
 					return;
 
-				case FlashController.FlashState.On:
+				case FlashController.FlashState.Beat:
 					StateAlternate = false;
 					StateChecked = true;
 					return;
 
-				case FlashController.FlashState.Accent:
+				case FlashController.FlashState.Downbeat:
 					StateAlternate = true;
 					StateChecked = true;
 					return;
@@ -932,7 +932,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 	private sealed class SecondaryRow : Topten.GuiKit.LinearLayout
 	{
 		public SecondaryRow()
-			: base(Topten.GuiKit.Orientation.Horz)
+			: base(Topten.GuiKit.Orientation.Horizontal)
 		{
 		}
 	}
