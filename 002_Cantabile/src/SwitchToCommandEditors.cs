@@ -18,16 +18,16 @@ internal sealed class CountdownTimerPopup : PopupWindow
         {
             ContentView = new LinearLayout(Orientation.Vertical)
             {
-                Width = WrapContent,
-                Height = WrapContent,
+                Width = AutoSize.WrapContent,
+                Height = AutoSize.WrapContent,
                 Padding = new EdgeInsets(10),
                 Spacing = 10,
                 InitSubViews = 
                 { 
                     new FrameLayout()
                     {
-                        Width = MatchParent,
-                        Height = WrapContent,
+                        Width = AutoSize.FillParent,
+                        Height = AutoSize.WrapContent,
                         Gravity = Gravity.CenterBoth,
                         InitSubViews = 
                         { 
@@ -37,7 +37,7 @@ internal sealed class CountdownTimerPopup : PopupWindow
                                 // and the label is shown.
                                 Hidden = true,
                                 GravityOverride = Gravity.CenterBoth,
-                                Width = WrapContent,
+                                Width = AutoSize.WrapContent,
                                 ColumnSpacing = 10,
                                 RowSpacing = 0,
                                 Columns = new GridMetrics[]
@@ -48,15 +48,15 @@ internal sealed class CountdownTimerPopup : PopupWindow
                                 },
                                 InitSubViews = 
                                 { 
-                                    _hour = new TextField() { Text = "0", HasSpinner=true, Width = 45, SpinnerFunction = Spin0, Gravity = Gravity.Right }.Set(_ =>  _.TextChanged = CoundownTimerChanged),
-                                    _minute = new TextField() { Text = "0", HasSpinner=true, Width = 45, SpinnerFunction = Spin1, Gravity = Gravity.Right }.Set(_ =>  _.TextChanged = CoundownTimerChanged),
-                                    _second = new TextField() { Text = "0", HasSpinner=true, Width = 45, SpinnerFunction = Spin2, Gravity = Gravity.Right }.Set(_ =>  _.TextChanged = CoundownTimerChanged),
-                                    new TextView(Localizer.Translate("Hour", null)) { Width = WrapContent, ThemeClass = "PopupText"},
-                                    new TextView(Localizer.Translate("Min", null)) { Width = WrapContent, ThemeClass = "PopupText"},
-                                    new TextView(Localizer.Translate("Sec", null)) { Width = WrapContent, ThemeClass = "PopupText"},
+                                    (_hour = new TextField() { Text = "0", HasSpinner=true, Width = 45, SpinnerFunction = Spin0, Gravity = Gravity.Right }.Set(_ =>  _.TextChanged = CoundownTimerChanged)),
+                                    (_minute = new TextField() { Text = "0", HasSpinner=true, Width = 45, SpinnerFunction = Spin1, Gravity = Gravity.Right }.Set(_ =>  _.TextChanged = CoundownTimerChanged)),
+                                    (_second = new TextField() { Text = "0", HasSpinner=true, Width = 45, SpinnerFunction = Spin2, Gravity = Gravity.Right }.Set(_ =>  _.TextChanged = CoundownTimerChanged)),
+                                    new TextView(Localizer.Translate("Hour", null)) { Width = AutoSize.WrapContent, ThemeClass = "PopupText"},
+                                    new TextView(Localizer.Translate("Min", null)) { Width = AutoSize.WrapContent, ThemeClass = "PopupText"},
+                                    new TextView(Localizer.Translate("Sec", null)) { Width = AutoSize.WrapContent, ThemeClass = "PopupText"},
                                 }
                             }.Set(out _editor),
-                            _label = new BoundTextView(null) { ThemeClass = "PopupText", Gravity = Gravity.CenterBoth, Width = MatchParent, Height = MatchParent }.Set(_ => _.SetText("Counting...")),
+                            (_label = new BoundTextView(null) { ThemeClass = "PopupText", Gravity = Gravity.CenterBoth, Width = AutoSize.FillParent, Height = AutoSize.FillParent }.Set(_ => _.SetText("Counting..."))),
                         }
                     },
 
@@ -105,25 +105,25 @@ internal sealed class CountdownTimerPopup : PopupWindow
         // Check its running
         switch (timer.GetState())
         {
-            case CountdownTimerState.Stopped:
+            case CountdownState.Stopped:
             {
                 timer.Start();
                 break;
             }
 
-            case CountdownTimerState.Paused:
+            case CountdownState.Paused:
             {
                 timer.Start();
                 break;
             }
 
-            case CountdownTimerState.Counting:
+            case CountdownState.Running:
             {
                 timer.Pause();
                 break;
             }
 
-            case CountdownTimerState.Expired:
+            case CountdownState.Expired:
             {
                 timer.Stop();
                 break;
@@ -140,7 +140,7 @@ internal sealed class CountdownTimerPopup : PopupWindow
         var timer = AppHost.GetInstance().CountdownTimer;
         switch (timer.GetState())
         {
-            case CountdownTimerState.Stopped:
+            case CountdownState.Stopped:
                 {
                     _editor.Hidden = false;
                     _label.Hidden = true;
@@ -150,7 +150,7 @@ internal sealed class CountdownTimerPopup : PopupWindow
                     break;
                 }
 
-            case CountdownTimerState.Paused:
+            case CountdownState.Paused:
                 {
                     _editor.Hidden = true;
                     _label.Hidden = false;
@@ -158,7 +158,7 @@ internal sealed class CountdownTimerPopup : PopupWindow
                     break;
                 }
 
-            case CountdownTimerState.Counting:
+            case CountdownState.Running:
                 {
                     _editor.Hidden = true;
                     _label.Hidden = false;
@@ -166,7 +166,7 @@ internal sealed class CountdownTimerPopup : PopupWindow
                     break;
                 }
 
-            case CountdownTimerState.Expired:
+            case CountdownState.Expired:
                 {
                     _editor.Hidden = true;
                     _label.Hidden = false;
@@ -314,7 +314,7 @@ internal sealed class CountdownTimerPopup : PopupWindow
     protected override void OnWillOpen()
     {
         // Register countdown timer state change handler
-        AppHost.GetInstance().CountdownTimer.RegisterStateChanged(UpdateState);
+        AppHost.GetInstance().CountdownTimer.AddStateChangedHandler(UpdateState);
 
         _minute.TakeFocus(false);
         base.OnWillOpen();
@@ -323,7 +323,7 @@ internal sealed class CountdownTimerPopup : PopupWindow
     protected override void OnWillClose()
     {
         // Unregister countdown timer state change handler
-        AppHost.GetInstance().CountdownTimer.UnregisterStateChanged(UpdateState);
+        AppHost.GetInstance().CountdownTimer.RemoveStateChangedHandler(UpdateState);
 
         base.OnWillClose();
     }
@@ -337,7 +337,7 @@ internal sealed class CountdownTimerPopup : PopupWindow
         var timer = AppHost.GetInstance().CountdownTimer;
 
         // Check it's running
-        if (timer.GetState() == CountdownTimerState.Stopped)
+        if (timer.GetState() == CountdownState.Stopped)
         {
             EndTrack();
         }

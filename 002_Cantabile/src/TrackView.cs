@@ -25,15 +25,15 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
         {
             Id = StringDecoder.GetString(1409999339),
             InternalId = 10,
-            acow = FormatBalance,
-            acox = ParsePercent,
+            TextFormFunc = FormatBalance,
+            TextParseFunc = ParsePercent,
             TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409998866), null), Localizer.Translate(StringDecoder.GetString(1409998891), null)),
             Tag = new KeyedValues(null, new[] { StringDecoder.GetString(1409963336) }),
         };
         m_BalanceKnob.SetValue(0);
         m_BalanceKnob.SetDefaultValue(0);
         m_BalanceKnob.SetLabel(null);
-        m_BalanceKnob.acov = OnBalanceChanged;
+        m_BalanceKnob.ValueCommittedInternal = OnBalanceChanged;
         m_BalanceKnob.SetMeasurementText(Localizer.Translate(StringDecoder.GetString(1409999357), null));
         m_BalanceKnob.SetTouchGuard(MainWindow2.Instance.TryReleasePointerLock);
 
@@ -41,15 +41,15 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
         {
             Id = StringDecoder.GetString(1409927992),
             InternalId = 11,
-            acow = FormatPanning,
-            acox = a => double.Parse(a) / 100.0,
+            TextFormFunc = FormatPanning,
+            TextParseFunc = a => double.Parse(a) / 100.0,
             TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409928032), null), Localizer.Translate(StringDecoder.GetString(1409928054), null)),
             Tag = new KeyedValues(null, new[] { StringDecoder.GetString(1409927688) }),
         };
         m_MinGainKnob.SetValue(1);
         m_MinGainKnob.SetDefaultValue(1);
         m_MinGainKnob.SetLabel(null);
-        m_MinGainKnob.acov = OnMinGainChanged;
+        m_MinGainKnob.ValueCommittedInternal = OnMinGainChanged;
         m_MinGainKnob.SetMeasurementText(Localizer.Translate(StringDecoder.GetString(1409928015), null));
         m_MinGainKnob.SetTouchGuard(MainWindow2.Instance.TryReleasePointerLock);
 
@@ -61,17 +61,17 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
             Tag = new KeyedValues(null, new[] { StringDecoder.GetString(1409963041) }),
         };
         m_MaxGainKnob.SetLabel(Localizer.Translate(StringDecoder.GetString(1409963457), null));
-        m_MaxGainKnob.acow = PanFadeFormatting.FormatBalancePercent;
-        m_MaxGainKnob.acox = PanFadeFormatting.ParsePercent;
+        m_MaxGainKnob.TextFormFunc = PanFadeFormatting.FormatBalancePercent;
+        m_MaxGainKnob.TextParseFunc = PanFadeFormatting.ParsePercent;
         m_MaxGainKnob.SetMeasurementText(Localizer.Translate(StringDecoder.GetString(1409963470), null));
         m_MaxGainKnob.SetFineStep(0.02f);
         // Display and storage go through a bipolar mapping, so 0 here is the centre position and
         // not the left end.
-        m_MaxGainKnob.acoy = ToDeadZoneBipolar;
-        m_MaxGainKnob.acoz = ToUnipolar;
+        m_MaxGainKnob.MouseMapToInternal = ToDeadZoneBipolar;
+        m_MaxGainKnob.MapFromInternal = ToUnipolar;
         m_MaxGainKnob.SetValue(0);
         m_MaxGainKnob.SetDefaultValue(0);
-        m_MaxGainKnob.acov = OnMaxGainChanged;
+        m_MaxGainKnob.ValueCommittedInternal = OnMaxGainChanged;
         m_MaxGainKnob.SetTouchGuard(MainWindow2.Instance.TryReleasePointerLock);
 
         m_DefaultGainKnob = new KnobControl()
@@ -82,11 +82,11 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
             Tag = new KeyedValues(null, new[] { StringDecoder.GetString(1409963148) }),
         };
         m_DefaultGainKnob.SetLabel(Localizer.Translate(StringDecoder.GetString(1409963055), null));
-        m_DefaultGainKnob.acow = PanFadeFormatting.FormatPanPercent;
-        m_DefaultGainKnob.acox = PanFadeFormatting.ParsePercentValue;
+        m_DefaultGainKnob.TextFormFunc = PanFadeFormatting.FormatPanPercent;
+        m_DefaultGainKnob.TextParseFunc = PanFadeFormatting.ParsePercentValue;
         m_DefaultGainKnob.SetFineStep(0.02f);
         m_DefaultGainKnob.SetMeasurementText(Localizer.Translate(StringDecoder.GetString(1409963067), null));
-        m_DefaultGainKnob.acoy = a =>
+        m_DefaultGainKnob.MouseMapToInternal = a =>
         {
             // Maps the knob's 0..1 travel to -1..1, then snaps values within 0.02 of centre to
             // exactly 0, so 0.5 gives 0 and 0.51 (which maps to 0.02) also gives 0.
@@ -95,12 +95,12 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
                 return 0;
             return a;
         };
-        m_DefaultGainKnob.acoz = ToUnipolar;
+        m_DefaultGainKnob.MapFromInternal = ToUnipolar;
         m_DefaultGainKnob.SetValue(0);
         // The default (1) differs from the start value (0), so a reset moves this knob to the top
         // of its unipolar range rather than back to centre.
         m_DefaultGainKnob.SetDefaultValue(1);
-        m_DefaultGainKnob.acov = OnDefaultGainChanged;
+        m_DefaultGainKnob.ValueCommittedInternal = OnDefaultGainChanged;
         m_DefaultGainKnob.SetTouchGuard(MainWindow2.Instance.TryReleasePointerLock);
 
         this.InitSubViews =

@@ -43,7 +43,7 @@ internal sealed class PaletteOptionsPage : OptionsPage
         // Apply the current values
         ApplyCurrentGain();
 
-        ColorScheme.PolaritySmoothing = (float)SmoothingAmount.Value;
+        ColorScheme.fadeAlpha = (float)SmoothingAmount.Value;
         ColorScheme.SetColorEntries(ColorStops.Items.ToArray());
     }
 
@@ -72,8 +72,8 @@ internal sealed class PaletteOptionsPage : OptionsPage
         UpdateButtonsEnablement(item != null);
         if (item != null)
         {
-            ((TextEditor)ColorStopPosition).Text = item.Name;
-            ColorStopColor.Value = item.Color;
+            ((TextEditor)ColorStopPosition).Text = item.name;
+            ColorStopColor.Value = item.color;
         }
     }
 
@@ -86,8 +86,8 @@ internal sealed class PaletteOptionsPage : OptionsPage
         var item = _selectedEntry;
         if (item == null)
             return;
-        item.Name = ((TextEditor)ColorStopPosition).Text;
-        item.Color = ColorStopColor.Value;
+        item.name = ((TextEditor)ColorStopPosition).Text;
+        item.color = ColorStopColor.Value;
     }
 
     /// <summary>
@@ -97,14 +97,14 @@ internal sealed class PaletteOptionsPage : OptionsPage
     {
         if (_selectedEntry != null)
         {
-            _selectedEntry.Name = ((TextEditor)ColorStopPosition).Text;
+            _selectedEntry.name = ((TextEditor)ColorStopPosition).Text;
             ColorStops.UpdateItemAt(ColorStops.SelectedIndex);
         }
     }
 
     void ColorStopColor_Click()
     {
-        _selectedEntry.Color = ColorStopColor.Value;
+        _selectedEntry.color = ColorStopColor.Value;
         ColorStops.UpdateItemAt(ColorStops.SelectedIndex);
     }
 
@@ -121,8 +121,8 @@ internal sealed class PaletteOptionsPage : OptionsPage
         // the list has items.
         for (int i = 0; i < ColorStops.Items.Count; i++)
         {
-            ColorStops.Items[i].Name = ColorScheme.defaultNames[i+1];
-            ColorStops.Items[i].Color = ColorScheme.defaultColors[i+1];
+            ColorStops.Items[i].name = ColorScheme.defaultNames[i+1];
+            ColorStops.Items[i].color = ColorScheme.defaultColors[i+1];
         }
 
         // The entries change in place, so the rows and the editors must be refreshed explicitly.
@@ -146,11 +146,11 @@ internal sealed class PaletteOptionsPage : OptionsPage
 
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = LayoutContainer.WrapContent,
+                    Height = AutoSize.WrapContent,
                     InitSubViews =
                     [
                         new Label(TR.VSTHost.ScopeUi.TransformConfig.SmoothingLabel.Text),
-                        SmoothingAmount = new GainSlider { TrackInPopup = false, Width = 200, Value = ColorScheme.PolaritySmoothing, ValueChanged = UpdateAppearance, ShowValueOnChange=false },
+                        SmoothingAmount = new GainSlider { TrackInPopup = false, Width = 200, Value = ColorScheme.fadeAlpha, ValueChanged = UpdateAppearance, ShowValueOnChange=false },
                         PolarityLabel = new TextView("") { Width = 50 },
                     ]
                 },
@@ -159,8 +159,8 @@ internal sealed class PaletteOptionsPage : OptionsPage
 
                 ColorStops = new ListBox<ColorScheme.ColorEntry>()
                 {
-                    Width = LayoutContainer.MatchParent,
-                    Height = LayoutContainer.MatchParent,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.FillParent,
                     Weight = 1,
                     Columns = new Column[]
                     {
@@ -171,10 +171,10 @@ internal sealed class PaletteOptionsPage : OptionsPage
                     {
                         switch (col)
                         {
-                            case 0: return item.Name;
+                            case 0: return item.name;
                             // Shows the color as six hex digits, RGB without alpha: R 255, G 128,
                             // B 0 gives FF8000.
-                            case 1: return $"{item.Color.R:X2}{item.Color.G:X2}{item.Color.B:X2}";
+                            case 1: return $"{item.color.R:X2}{item.color.G:X2}{item.color.B:X2}";
                             default:
                                 return String.Empty;
                         }
@@ -185,14 +185,14 @@ internal sealed class PaletteOptionsPage : OptionsPage
 
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = LayoutContainer.WrapContent,
+                    Height = AutoSize.WrapContent,
                     Spacing = 5,
                     MarginTop = 10,
                     Gravity = Gravity.CenterY,
                     InitSubViews =
                     [
                         new Label(TR.VSTHost.ScopeUi.TransformConfig.Edit.Position),
-                        ColorStopPosition = new TextField() { Width = LayoutContainer.MatchParent, TextChanged = ColorStopPosition_TextChanged },
+                        ColorStopPosition = new TextField() { Width = AutoSize.FillParent, TextChanged = ColorStopPosition_TextChanged },
                         ColorStopColor = new ColorButton() { Click = ColorStopColor_Click },
                     ],
                 },
@@ -211,17 +211,17 @@ internal sealed class PaletteOptionsPage : OptionsPage
 
 public sealed class ChannelOptionsPage : ViewUpdater
 {
-    Transform _plugin;
+    HuiSwitchDecoderItem _plugin;
     ChannelMaskPicker Channels;
     ChannelMaskPicker TargetChannel;
 
     /// <summary>
-    /// The plugin must be a Transform, or the cast throws.
+    /// The plugin must be a HuiSwitchDecoderItem, or the cast throws.
     /// </summary>
     public ChannelOptionsPage(FilterItemBase plugin)
         : base(plugin)
     {
-        _plugin = (Transform)plugin;
+        _plugin = (HuiSwitchDecoderItem)plugin;
     }
 
     public override View CreateView()
@@ -255,7 +255,7 @@ public sealed class ChannelOptionsPage : ViewUpdater
     /// <summary>
     /// Fills the pickers from the plugin's current state.
     /// </summary>
-    protected override void OnLoad()
+    protected override void UpdateView()
     {
         Channels.SetChannelMask(_plugin.ChannelMask);
         TargetChannel.SetSelectedIndex(_plugin.TargetChannel);

@@ -1,5 +1,5 @@
 // Stand-in for the program's string resources (the classes Strings, R and Compatibility, made from
-// resource files that are not in the source). The texts are not there and none is put in their
+// resource files that are not in the source; TR as well). The texts are not there and none is put in their
 // place: each resource gives a neutral placeholder made from its own name (the same name, the same
 // text), so that the code that uses them runs. Only the resources the code reads are here.
 internal static class ResourceString
@@ -307,4 +307,51 @@ internal static class Compatibility
     public static readonly string[] S__N68 = ResourceString.Placeholders("Compatibility.S__N68", 1);
     public static readonly string[] S__N69 = ResourceString.Placeholders("Compatibility.S__N69", 5);
     public static readonly string[] S__N70 = ResourceString.Placeholders("Compatibility.S__N70", 20);
+}
+
+internal static class TR
+{
+    public static class VSTHost
+    {
+        public static class ScopeUi
+        {
+            public static class TransformConfig
+            {
+                const string P = "TR.VSTHost.ScopeUi.TransformConfig.";
+                public static string Title => ResourceString.Placeholder(P + "Title");
+
+                public static class SmoothingValueX
+                {
+                    public static string Text => ResourceString.Placeholder(P + "SmoothingValueX.Text");
+                }
+
+                public static class SmoothingLabel
+                {
+                    public static string Text => ResourceString.Placeholder(P + "SmoothingLabel.Text");
+                }
+
+                public static class ColorStopsLabel
+                {
+                    public static string Text => ResourceString.Placeholder(P + "ColorStopsLabel.Text");
+                }
+
+                public static class ColorStopsColumns
+                {
+                    public static string Position => ResourceString.Placeholder(P + "ColorStopsColumns.Position");
+                    public static string Color => ResourceString.Placeholder(P + "ColorStopsColumns.Color");
+                }
+
+                public static class Edit
+                {
+                    public static string Position => ResourceString.Placeholder(P + "Edit.Position");
+                }
+
+                public static class ResetToDefault
+                {
+                    public static string Button => ResourceString.Placeholder(P + "ResetToDefault.Button");
+                    public static string ConfirmMessage => ResourceString.Placeholder(P + "ResetToDefault.ConfirmMessage");
+                }
+            }
+        }
+    }
 }

@@ -54,5 +54,6 @@ namespace Topten.GuiKit
         BottomRight = Bottom | Right,
         BottomEnd = Bottom | End,
         LeftCenter = Left | Middle,
+        CenterBoth = Center | Middle,
     }
 }
