@@ -60,16 +60,16 @@ public sealed class TimeEntryDialog : Dialog
                 new OKCancelButtons(Orientation.Horizontal),
             }
         };
-        // The position is shown as a musical position in bars and beats mode, and as seconds
+        // The position is shown as a musical position in musical mode, and as seconds
         // otherwise.
-        if (format == TimeFormat.BarsBeats)
+        if (format == TimeFormat.Musical)
         {
-            m_DurationField.SetParsedValue(new ObjectOrNumber(db.GetMusicalPosition(source.GetPosition())));
+            m_DurationField.SetParsedValue(new ObjectOrNumber(db.PositionToMusicalTime(source.GetPosition())));
         }
         else
         {
             // Integer division truncates to whole seconds, so 2,750,000 microseconds shows as 2.
-            m_DurationField.SetParsedValue(new ObjectOrNumber((double)(db.GetTimeInMicroseconds(source.GetPosition()) / 1000000L)));
+            m_DurationField.SetParsedValue(new ObjectOrNumber((double)(db.PositionToMicroseconds(source.GetPosition()) / 1000000L)));
         }
         // Saved so OKing an untouched field keeps the exact stored position rather than rounding
         // it to whole seconds.
@@ -83,11 +83,11 @@ public sealed class TimeEntryDialog : Dialog
             // conversion to ticks.
             if (m_DurationField.GetParsedValue().IsNumber)
             {
-                m_Source.SetPosition(m_DataSource.GetTicksFromMicroseconds((long)(m_DurationField.GetParsedValue().Number * 1e6)));
+                m_Source.SetPosition(m_DataSource.MicrosecondsToPosition((long)(m_DurationField.GetParsedValue().Number * 1e6)));
             }
             else
             {
-                m_Source.SetPosition(m_DataSource.GetTicksFromMusicalPosition(m_DurationField.GetParsedValue().Reference));
+                m_Source.SetPosition(m_DataSource.MusicalTimeToPosition(m_DurationField.GetParsedValue().Reference));
             }
         }
         m_Source.SetMarkerName(m_NameField.Text);

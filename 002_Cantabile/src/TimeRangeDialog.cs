@@ -66,15 +66,15 @@ public sealed class TimeRangeDialog : Dialog
         // Show the current range
         if (timeFormat == TimeFormat.Musical)
         {
-            _StartField.SetParsedValue(new ObjectOrNumber(_TempoMap.ToMusicalPosition(_Region.GetStartPosition())));
-            _EndField.SetParsedValue(new ObjectOrNumber(_TempoMap.ToMusicalPosition(_Region.GetEndPosition())));
+            _StartField.SetParsedValue(new ObjectOrNumber(_TempoMap.PositionToMusicalTime(_Region.GetStartPosition())));
+            _EndField.SetParsedValue(new ObjectOrNumber(_TempoMap.PositionToMusicalTime(_Region.GetEndPosition())));
         }
         else
         {
             // Integer division by 1,000,000 truncates to whole seconds before converting to
             // double, e.g. 2,750,000 µs shows as 2.
-            _StartField.SetParsedValue(new ObjectOrNumber((double)(_TempoMap.ToMicroseconds(_Region.GetStartPosition()) / 1000000L)));
-            _EndField.SetParsedValue(new ObjectOrNumber((double)(_TempoMap.ToMicroseconds(_Region.GetEndPosition()) / 1000000L)));
+            _StartField.SetParsedValue(new ObjectOrNumber((double)(_TempoMap.PositionToMicroseconds(_Region.GetStartPosition()) / 1000000L)));
+            _EndField.SetParsedValue(new ObjectOrNumber((double)(_TempoMap.PositionToMicroseconds(_Region.GetEndPosition()) / 1000000L)));
         }
 
         // Remember the original text so unedited values aren't re-parsed
@@ -90,17 +90,17 @@ public sealed class TimeRangeDialog : Dialog
         if (_OriginalStartText != _StartField.Text)
         {
             if (_StartField.GetParsedValue().IsNumber)
-                start = _TempoMap.FromMicroseconds((long)(_StartField.GetParsedValue().Number * 1e6));
+                start = _TempoMap.MicrosecondsToPosition((long)(_StartField.GetParsedValue().Number * 1e6));
             else
-                start = _TempoMap.FromMusicalPosition(_StartField.GetParsedValue().Reference);
+                start = _TempoMap.MusicalTimeToPosition(_StartField.GetParsedValue().Reference);
         }
 
         if (_OriginalEndText != _EndField.Text)
         {
             if (_EndField.GetParsedValue().IsNumber)
-                end = _TempoMap.FromMicroseconds((long)(_EndField.GetParsedValue().Number * 1e6));
+                end = _TempoMap.MicrosecondsToPosition((long)(_EndField.GetParsedValue().Number * 1e6));
             else
-                end = _TempoMap.FromMusicalPosition(_EndField.GetParsedValue().Reference);
+                end = _TempoMap.MusicalTimeToPosition(_EndField.GetParsedValue().Reference);
         }
 
         // Make sure the range is in order
@@ -134,7 +134,7 @@ public sealed class TimeRangeDialog : Dialog
         }
 
         // Confirm very short ranges
-        if (_TempoMap.ToMicroseconds(end) - _TempoMap.ToMicroseconds(start) < 2000000L && !MessageBox.PromptYesNo(StringDecoder.GetString(1410023409)))
+        if (_TempoMap.PositionToMicroseconds(end) - _TempoMap.PositionToMicroseconds(start) < 2000000L && !MessageBox.PromptYesNo(StringDecoder.GetString(1410023409)))
             return;
 
         // The region is only modified after every check passes.

@@ -46,7 +46,7 @@ internal sealed class TimelineScroller : Topten.GuiKit.ScrollView
     void OnRecordingChanged()
     {
         // Sizes are only refreshed once recording has stopped, not while it is still running.
-        if (_data is SnapshotCollection snapshots && !snapshots.IsRunning())
+        if (_data is SnapshotCollection snapshots && !snapshots.IsStarted())
         {
             UpdateSizes();
         }
@@ -56,7 +56,7 @@ internal sealed class TimelineScroller : Topten.GuiKit.ScrollView
     void SelectPos(int pos)
     {
         var container = SuperviewOfType<ProfilerHost>();
-        container.SelectPosition(pos, false, true);
+        container.ShowInterval(pos, false, true);
     }
 
     // Update widths of the timeline view
@@ -109,7 +109,7 @@ internal sealed class TimelineScroller : Topten.GuiKit.ScrollView
         public BarView()
         {
             ThemeClass = "timeline.timingbar";
-            RenderMode = RenderMode.Deferred;
+            RenderMode = RenderMode.Composited;
         }
 
         public int GetSelectedIndex()
@@ -194,11 +194,11 @@ internal sealed class TimelineScroller : Topten.GuiKit.ScrollView
                 // Calculate bar height
                 double f = (double)e.MaxTime * (double)items.GetStartTicks() * e.Level / (items.GetEndTicks() * e.Index2);
                 var fh = ControlState.None;
-                // Heights above full scale are capped at the top and drawn in the warning state.
+                // Heights above full scale are capped at the top and drawn in the error state.
                 if (f > 1)
                 {
                     f = 1;
-                    fh |= ControlState.Warning;
+                    fh |= ControlState.Error;
                 }
 
                 // Draw bar
@@ -238,11 +238,11 @@ internal sealed class TimelineScroller : Topten.GuiKit.ScrollView
         {
             // A drag is only started on the primary touch when it begins, and only while data is
             // present. Mouse input does not take capture.
-            if (_currentGesture == null && t.IsPrimary && t.State == TouchState.Begin && items != null)
+            if (_currentGesture == null && t.IsPrimary && t.State == TouchState.Down && items != null)
             {
                 _currentGesture = new GestureDrag(this)
                 {
-                    TakeCapture = t.Kind != TouchKind.Mouse,
+                    TakeCapture = t.Kind != TouchKind.LeftMouse,
                     StartDrag = (te) => SelectViewPoint(te.ViewPoint(this)),
                     ContinueDrag = (te) => SelectViewPoint(te.ViewPoint(this)),
                     Finished = (te) => _currentGesture = null,

@@ -12,19 +12,19 @@ internal sealed class TransportService : HttpRouter
     {
         var host = AppHost.GetInstance();
         // Subscriptions made here must be removed by the matching call in OnLeave.
-        host.GetTransport().transportStateChanged.Subscribe(HandlePollTransportStateChanged, 0);
-        host.GetTransport().loopChanged.Subscribe(HandlePollRunningChanged, 0);
-        host.GetTransport().tempoChanged.Subscribe(HandlePollPositionChanged, 0);
-        host.GetTransport().beatChanged.Subscribe(HandlePollTempoChanged, 0);
+        host.GetTransport().stateChanged.AddAction(HandlePollTransportStateChanged, 0);
+        host.GetTransport().loopChanged.AddAction(HandlePollRunningChanged, 0);
+        host.GetTransport().tempoChanged.AddAction(HandlePollPositionChanged, 0);
+        host.GetTransport().beatChanged.AddAction(HandlePollTempoChanged, 0);
     }
 
     public override void OnLeave()
     {
         var host = AppHost.GetInstance();
-        host.GetTransport().transportStateChanged.Unsubscribe(HandlePollTransportStateChanged);
-        host.GetTransport().loopChanged.Unsubscribe(HandlePollRunningChanged);
-        host.GetTransport().tempoChanged.Unsubscribe(HandlePollPositionChanged);
-        host.GetTransport().beatChanged.Unsubscribe(HandlePollTempoChanged);
+        host.GetTransport().stateChanged.RemoveAction(HandlePollTransportStateChanged);
+        host.GetTransport().loopChanged.RemoveAction(HandlePollRunningChanged);
+        host.GetTransport().tempoChanged.RemoveAction(HandlePollPositionChanged);
+        host.GetTransport().beatChanged.RemoveAction(HandlePollTempoChanged);
     }
 
     TransportState _state;
@@ -82,7 +82,7 @@ internal sealed class TransportService : HttpRouter
         if (clip != null)
         {
             lm = clip.GetLoopMode();
-            var beatInfo = clip.GetBeatInfo();
+            var beatInfo = HostTransport.GetBeatPosition();
             if (beatInfo.LoopRange.IsValid())
             {
                 start = beatInfo.LoopRange.Start.Bar;
@@ -193,10 +193,10 @@ internal sealed class TransportService : HttpRouter
             if (!CellPosition.TryParse(musical, out var tmp))
                 throw new InvalidDataException("Failed to convert bars/beats/ticks string");
 
-            var samples = item.ConvertBarsBeatsTicksToSampleTime(tmp);
+            var samples = item.MusicalTimeToPosition(tmp);
             // Realtime values are in microseconds; dividing by 1e6 gives seconds for display. For
             // example, 2500000 becomes 2.5.
-            var real = item.ConvertSamplesToRealtime(samples);
+            var real = item.PositionToMicroseconds(samples);
 
             return new
             {
@@ -213,8 +213,8 @@ internal sealed class TransportService : HttpRouter
 
             // The parsed duration is in seconds and is scaled to microseconds, so 1.5 becomes
             // 1500000.
-            var samples = item.ConvertRealtimeToSampleTime((long)(tmp * 1e6));
-            var bbt = item.ConvertSampleTimeToBarsBeatsTicks(samples);
+            var samples = item.MicrosecondsToPosition((long)(tmp * 1e6));
+            var bbt = item.PositionToMusicalTime(samples);
 
 
             return new
