@@ -557,7 +557,7 @@ public sealed class TrackCollection
             return;
 
         foreach (var p in (List<BindingSlot.RenameChange>)op)
-            p.plugin.UndoRename(p);
+            p.slot.UndoRename(p);
     }
 
     public void RefreshClips()

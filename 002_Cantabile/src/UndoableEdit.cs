@@ -15,7 +15,7 @@ internal sealed class UndoableEdit : UndoableAction<RackDocument>
     public UndoableEdit(RoutableObject target, string newName)
     {
         _target = target;
-        _oldName = target.GetRouteName();
+        _oldName = target.GetName();
         _newName = newName;
     }
 
@@ -32,23 +32,23 @@ internal sealed class UndoableEdit : UndoableAction<RackDocument>
         var editable = _target as IEditableItem;
         if (editable != null)
         {
-            oldQualifiedName = editable.GetQualifiedName();
+            oldQualifiedName = editable.GetName();
         }
 
-        _target.SetRouteName(_newName);
+        _target.SetName(_newName);
 
         // Only wires actually retargeted are remembered, so undo reverts just those and not wires
         // that happened to use the new name.
         _retargeted = new List<RoutableObject2>();
         foreach (RoutableObject2 wire in document.EnumerateAllWires())
         {
-            if (wire.TryRetarget(_target.GetRoutableObjectKind(), _oldName, _newName))
+            if (wire.TryRetarget(_target.GetObjectKind(), _oldName, _newName))
             {
                 _retargeted.Add(wire);
             }
         }
 
-        foreach (RoutableObject2 routed in _target.GetRouteTargets())
+        foreach (RoutableObject2 routed in _target.GetWires())
         {
             routed.OnRouteNameChanged(_newName);
         }
@@ -57,7 +57,7 @@ internal sealed class UndoableEdit : UndoableAction<RackDocument>
         {
             // Binding state is kept only when the object has a block title; undo restores from
             // this saved state.
-            _bindingState = document.GetBindingManager().RenameSource(oldTitle, GetBlockTitle());
+            _bindingState = document.GetBindingManager().FindClipMatches(oldTitle, GetBlockTitle());
         }
 
         if (editable != null)
@@ -67,7 +67,7 @@ internal sealed class UndoableEdit : UndoableAction<RackDocument>
             {
                 // Metronome sounds are keyed by qualified name, so songs rename them to follow the
                 // object.
-                song.Metronome.RenameSound(oldQualifiedName, editable.GetQualifiedName());
+                song.Metronome.RenameTransportId(oldQualifiedName, editable.GetName());
             }
         }
     }
@@ -78,30 +78,30 @@ internal sealed class UndoableEdit : UndoableAction<RackDocument>
         var editable = _target as IEditableItem;
         if (editable != null)
         {
-            oldQualifiedName = editable.GetQualifiedName();
+            oldQualifiedName = editable.GetName();
         }
 
-        _target.SetRouteName(_oldName);
+        _target.SetName(_oldName);
 
         foreach (RoutableObject2 wire in _retargeted)
         {
             // Undo walks the saved wires from Redo, so Redo must run before Undo.
-            wire.TryRetarget(_target.GetRoutableObjectKind(), _newName, _oldName);
+            wire.TryRetarget(_target.GetObjectKind(), _newName, _oldName);
         }
 
-        foreach (RoutableObject2 routed in _target.GetRouteTargets())
+        foreach (RoutableObject2 routed in _target.GetWires())
         {
             routed.OnRouteNameChanged(_oldName);
         }
 
-        document.GetBindingManager().RestoreSource(_bindingState);
+        document.GetBindingManager().ApplyClipMatches(_bindingState);
 
         if (editable != null)
         {
             var song = document as Song;
             if (song != null)
             {
-                song.Metronome.RenameSound(oldQualifiedName, editable.GetQualifiedName());
+                song.Metronome.RenameTransportId(oldQualifiedName, editable.GetName());
             }
         }
     }
