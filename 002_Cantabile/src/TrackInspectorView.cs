@@ -55,10 +55,10 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
         mixKnob.SetDefaultValue(0);
         mixKnob.SetLabel(null);
         mixKnob.InternalId = 10;
-        mixKnob.ValueChanged = OnMixChanged;
+        mixKnob.ValueCommittedInternal = OnMixChanged;
         mixKnob.SetMeasurementText(Localizer.Translate(StringDecoder.GetString(1409999357), null));
-        mixKnob.Formatter = FormatMixRatio;
-        mixKnob.Parser = ParseMixRatio;
+        mixKnob.TextFormFunc = FormatMixRatio;
+        mixKnob.TextParseFunc = ParseMixRatio;
         mixKnob.TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409998866), null), Localizer.Translate(StringDecoder.GetString(1409998891), null));
         mixKnob.Tag = new KeyedValues(null, new string[] { StringDecoder.GetString(1409963336) });
         mixKnob.SetTouchGuard(MainWindow2.Instance.TryReleasePointerLock);
@@ -68,14 +68,14 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
         stepGainKnob.SetLabel(Localizer.Translate(StringDecoder.GetString(1409963358), null));
         stepGainKnob.SetDefaultValue(1);
         stepGainKnob.InternalId = 11;
-        stepGainKnob.Formatter = FormatPercent;
-        stepGainKnob.Parser = ParsePercent;
+        stepGainKnob.TextFormFunc = FormatPercent;
+        stepGainKnob.TextParseFunc = ParsePercent;
         stepGainKnob.SetMeasurementText(Localizer.Translate(StringDecoder.GetString(1409963369), null));
         stepGainKnob.SetFineStep(0.01f);
-        stepGainKnob.PositionToValue = ToFaderCurve;
-        stepGainKnob.ValueToPosition = FromFaderCurve;
+        stepGainKnob.MouseMapToInternal = ToFaderCurve;
+        stepGainKnob.MapFromInternal = FromFaderCurve;
         stepGainKnob.SetValue(1);
-        stepGainKnob.ValueChanged = OnStepGainChanged;
+        stepGainKnob.ValueCommittedInternal = OnStepGainChanged;
         stepGainKnob.TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409963382), null), Localizer.Translate(StringDecoder.GetString(1409963394), null));
         stepGainKnob.Tag = new KeyedValues(null, new string[] { StringDecoder.GetString(1409963445) });
         stepGainKnob.SetTouchGuard(MainWindow2.Instance.TryReleasePointerLock);
@@ -84,15 +84,15 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
         var maxGainKnob = new KnobControl();
         maxGainKnob.SetLabel(Localizer.Translate(StringDecoder.GetString(1409963457), null));
         maxGainKnob.InternalId = 12;
-        maxGainKnob.Formatter = PanFadeFormatting.FormatBalancePercent;
-        maxGainKnob.Parser = PanFadeFormatting.ParsePercent;
+        maxGainKnob.TextFormFunc = PanFadeFormatting.FormatBalancePercent;
+        maxGainKnob.TextParseFunc = PanFadeFormatting.ParsePercent;
         maxGainKnob.SetMeasurementText(Localizer.Translate(StringDecoder.GetString(1409963470), null));
         maxGainKnob.SetFineStep(0.02f);
-        maxGainKnob.PositionToValue = ToCenteredDeadZone;
-        maxGainKnob.ValueToPosition = ToNormalized;
+        maxGainKnob.MouseMapToInternal = ToCenteredDeadZone;
+        maxGainKnob.MapFromInternal = ToNormalized;
         maxGainKnob.SetDefaultValue(0);
         maxGainKnob.SetValue(0);
-        maxGainKnob.ValueChanged = OnMaxGainChanged;
+        maxGainKnob.ValueCommittedInternal = OnMaxGainChanged;
         maxGainKnob.TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409963485), null), Localizer.Translate(StringDecoder.GetString(1409963499), null));
         maxGainKnob.Tag = new KeyedValues(null, new string[] { StringDecoder.GetString(1409963041) });
         maxGainKnob.SetTouchGuard(MainWindow2.Instance.TryReleasePointerLock);
@@ -101,15 +101,15 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
         var defaultGainKnob = new KnobControl();
         defaultGainKnob.SetLabel(Localizer.Translate(StringDecoder.GetString(1409963055), null));
         defaultGainKnob.InternalId = 13;
-        defaultGainKnob.Formatter = PanFadeFormatting.FormatPanPercent;
-        defaultGainKnob.Parser = PanFadeFormatting.ParsePercentValue;
+        defaultGainKnob.TextFormFunc = PanFadeFormatting.FormatPanPercent;
+        defaultGainKnob.TextParseFunc = PanFadeFormatting.ParsePercentValue;
         defaultGainKnob.SetFineStep(0.02f);
         defaultGainKnob.SetMeasurementText(Localizer.Translate(StringDecoder.GetString(1409963067), null));
-        defaultGainKnob.PositionToValue = ToCenteredDeadZoneSnap;
-        defaultGainKnob.ValueToPosition = ToNormalizedAlt;
+        defaultGainKnob.MouseMapToInternal = ToCenteredDeadZoneSnap;
+        defaultGainKnob.MapFromInternal = ToNormalizedAlt;
         defaultGainKnob.SetValue(0);
         defaultGainKnob.SetDefaultValue(1);
-        defaultGainKnob.ValueChanged = OnDefaultGainChanged;
+        defaultGainKnob.ValueCommittedInternal = OnDefaultGainChanged;
         defaultGainKnob.TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409963082), null), Localizer.Translate(StringDecoder.GetString(1409963095), null));
         defaultGainKnob.Tag = new KeyedValues(null, new string[] { StringDecoder.GetString(1409963148) });
         defaultGainKnob.SetTouchGuard(MainWindow2.Instance.TryReleasePointerLock);
@@ -186,7 +186,7 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
                     {
                         Title = Localizer.Translate(StringDecoder.GetString(1409962742), null),
                         InternalId = 9,
-                        ValueChanged = OnGainChanged,
+                        ValueCommittedInternal = OnGainChanged,
                         TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409963279), null), Localizer.Translate(StringDecoder.GetString(1409963284), null)),
                         Tag = new KeyedValues(null, new string[] { StringDecoder.GetString(1410072500) }),
                         PointerLock = MainWindow2.Instance.TryReleasePointerLock,
@@ -374,10 +374,10 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
         _dropHandler.SetHandler(null);
         if (_rack != null)
         {
-            _rack.GetIcon().Unsubscribe(UpdateState);
-            _rack.positionSignal.Unsubscribe(UpdateTransport);
-            _rack.unloadedInstances.Unsubscribe(OnInstanceUnloaded);
-            _rack.loadedInstances.Unsubscribe(OnInstanceLoaded);
+            _rack.GetIcon().RemoveAction(UpdateState);
+            _rack.positionSignal.RemoveAction(UpdateTransport);
+            _rack.unloadedInstances.RemoveHandler(OnInstanceUnloaded);
+            _rack.loadedInstances.RemoveHandler(OnInstanceLoaded);
             _rack = null;
             _commands.SetRack(null);
             _meterView.SetSource(null);
@@ -399,10 +399,10 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
         // the fields have already been set.
         DebugName = _rack.GetName();
 
-        _rack.GetIcon().Subscribe(UpdateState, 0);
-        _rack.positionSignal.Subscribe(UpdateTransport, 0);
-        _rack.unloadedInstances.Subscribe(OnInstanceUnloaded, 0);
-        _rack.loadedInstances.Subscribe(OnInstanceLoaded, 0);
+        _rack.GetIcon().AddAction(UpdateState, 0);
+        _rack.positionSignal.AddAction(UpdateTransport, 0);
+        _rack.unloadedInstances.AddHandler(OnInstanceUnloaded, 0);
+        _rack.loadedInstances.AddHandler(OnInstanceLoaded, 0);
 
         UpdateState();
         // UpdateTransport already calls UpdateState, so the earlier call repeats that work.
@@ -498,7 +498,7 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
             _rack.SetSelected(!_rack.IsSelected());
             return;
         }
-        _rack.GetSelectionSet().SelectExclusive(_rack, !_rack.IsSelected());
+        _rack.GetDocument().SetSoloExclusive(_rack, !_rack.IsSelected());
     }
 
     void OnRename()
@@ -594,7 +594,7 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
             return Localizer.Translate(StringDecoder.GetString(1410012341), null);
 
         // Files are shown one-based, so index 0 is displayed as 1.
-        return string.Format(StringDecoder.GetString(1410046516), index + 1, _rack.GetFiles()[index].GetDisplayName());
+        return string.Format(StringDecoder.GetString(1410046516), index + 1, _rack.GetFiles()[index].GetName());
     }
 
     void OnFileChosen(int index)

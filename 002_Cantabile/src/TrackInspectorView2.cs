@@ -205,7 +205,7 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 	{
 		if (_route != null)
 		{
-			_route.Changed.Unsubscribe(RefreshDisplay);
+			_route.Changed.RemoveAction(RefreshDisplay);
 		}
 
 		var config = _route as RouteConfig;
@@ -213,7 +213,7 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 		{
 			// RouteConfig subscriptions are undone here because BindTrack adds them only when the
 			// route is a RouteConfig.
-			config.ChangeTracker.Unsubscribe(RefreshKeyRange);
+			config.ChangeTracker.RemoveAction(RefreshKeyRange);
 			config.GetMonitor().Changed.Unsubscribe(RefreshDisplay);
 		}
 
@@ -235,7 +235,7 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 	{
 		_route = route;
 		_commands.SetCurrentItem(route);
-		_route.Changed.Subscribe(RefreshDisplay, 0);
+		_route.Changed.AddAction(RefreshDisplay, 0);
 
 		var audio = _route as AudioRouteObject;
 		_gainSlider.Gone = audio == null;
@@ -265,7 +265,7 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 			_filterIndicator.StateProvider = config.GetFilterOutput;
 			// RefreshKeyRange is subscribed to the config's ChangeTracker, so edits to key range,
 			// transpose or details update the row without a full refresh.
-			config.ChangeTracker.Subscribe(RefreshKeyRange, 0);
+			config.ChangeTracker.AddAction(RefreshKeyRange, 0);
 			config.GetMonitor().Changed.Subscribe(RefreshDisplay, 0);
 			// This explicit call fills the details text and key range before the first
 			// RefreshDisplay; RefreshDisplay also calls it again at its end.
