@@ -20,10 +20,10 @@ public abstract class ThemedControl : ColumnLayoutView
     public ThemedControl(string themeClass)
     {
         ThemeClass = themeClass;
-        Width = View.FillParent;
-        Height = View.FillParent;
+        Width = AutoSize.FillParent;
+        Height = AutoSize.FillParent;
         TakesFocus = true;
-        RenderMode = RenderMode.Buffered;
+        RenderMode = RenderMode.Rasterized;
     }
 
     /// <summary>
@@ -94,7 +94,7 @@ public abstract class ThemedControl : ColumnLayoutView
     /// </summary>
     protected override void OnPreviewKey(Key e)
     {
-        if (e.EventKind == KeyEventKind.Down)
+        if (e.EventKind == KeyEventKind.Press)
         {
             if (!Keyboard.IsKeyPressed(KeyControl))
             {
@@ -105,13 +105,13 @@ public abstract class ThemedControl : ColumnLayoutView
                         {
                             break;
                         }
-                        FindNextTabStop(-1)?.TakeFocus();
+                        FindNextTabStop(-1)?.TakeFocus(true);
                         return;
 
                     case KeyTab:
                         // Tab walks forwards and Shift+Tab backwards; the extra argument is passed
                         // only for Tab, not for the arrows.
-                        FindNextTabStop(Keyboard.IsKeyPressed(KeyShift) ? -1 : 1, true)?.TakeFocus();
+                        FindNextTabStop(Keyboard.IsKeyPressed(KeyShift) ? -1 : 1, true)?.TakeFocus(true);
                         return;
 
                     case KeyRight:
@@ -119,7 +119,7 @@ public abstract class ThemedControl : ColumnLayoutView
                         {
                             break;
                         }
-                        FindNextTabStop(1)?.TakeFocus();
+                        FindNextTabStop(1)?.TakeFocus(true);
                         return;
                 }
             }
@@ -209,10 +209,10 @@ public abstract class ThemedControl : ColumnLayoutView
 
     protected override void OnDraw(DrawingContext dc)
     {
-        if (backgroundColor != BasicColor.Transparent)
+        if (backgroundColor != BasicColor.Default)
         {
             // The colour enum value indexes the scheme's colour array directly.
-            dc.FillRectangle(ContentBounds, ColorScheme.acob[(int)backgroundColor]);
+            dc.FillRectangle(ContentBounds, ColorScheme.colors[(int)backgroundColor]);
         }
 
         if (showBorder)

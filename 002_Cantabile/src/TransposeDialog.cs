@@ -60,7 +60,7 @@ public sealed class TransposeDialog : Dialog
     static TransposeDialog()
     {
         // Saves the window position when the main window saves, but only while the window is open.
-        MainWindow2.Instance.SaveRequested.Subscribe(() =>
+        MainWindow2.Instance.SaveRequested.AddAction(() =>
         {
             if (_transposeDialog != null)
                 MainWindow2.Instance.TransposeDialogPlacement = _transposeDialog.Placement;
@@ -127,14 +127,14 @@ public sealed class TransposeDialog : Dialog
     }
     void OnSongChanged(Song song)
     {
-        // The argument is ignored; the session's current song is read again instead.
-        SetSong(AppHost.GetSession().GetSong());
+        // The argument is ignored; the host's current song is read again instead.
+        SetSong(AppHost.GetInstance().GetCurrentSong());
     }
     protected override void OnWillOpen()
     {
         base.OnWillOpen();
-        AppHost.GetSession().SongChanged.Subscribe(OnSongChanged, 0);
-        SetSong(AppHost.GetSession().GetSong());
+        AppHost.GetInstance().songChangedHandler.AddHandler(OnSongChanged, 0);
+        SetSong(AppHost.GetInstance().GetCurrentSong());
     }
     protected override void OnWillClose()
     {
@@ -146,7 +146,7 @@ public sealed class TransposeDialog : Dialog
     protected override void OnDidClose()
     {
         base.OnDidClose();
-        AppHost.GetSession().SongChanged.Unsubscribe(OnSongChanged);
+        AppHost.GetInstance().songChangedHandler.RemoveHandler(OnSongChanged);
         // Passing null unsubscribes from the last song's transpose events before the instance is
         // dropped.
         SetSong(null);

@@ -199,7 +199,7 @@ public sealed class FileListBox : ListBox<FileListBox.FileItem>
 
 	    // Update sort indicators
 	    int nColumn = 0;
-	    Topten.GuiKit.SortIndicator indicator = Topten.GuiKit.SortIndicator.Up;
+	    Topten.GuiKit.SortIndicator indicator = Topten.GuiKit.SortIndicator.Ascending;
 
 	    if (string.IsNullOrEmpty(quickSearchText))
 	    {
@@ -207,27 +207,27 @@ public sealed class FileListBox : ListBox<FileListBox.FileItem>
 		    {
 			    case SortMode.NameFirst:
 				    nColumn = 0;
-				    indicator = Topten.GuiKit.SortIndicator.Up;
+				    indicator = Topten.GuiKit.SortIndicator.Ascending;
 				    break;
 			    case SortMode.NameLast:
 				    nColumn = 0;
-				    indicator = Topten.GuiKit.SortIndicator.Down;
+				    indicator = Topten.GuiKit.SortIndicator.Descending;
 				    break;
 			    case SortMode.BaseDirFirst:
 				    nColumn = 1;
-				    indicator = Topten.GuiKit.SortIndicator.Up;
+				    indicator = Topten.GuiKit.SortIndicator.Ascending;
 				    break;
 			    case SortMode.BaseDirLast:
 				    nColumn = 1;
-				    indicator = Topten.GuiKit.SortIndicator.Down;
+				    indicator = Topten.GuiKit.SortIndicator.Descending;
 				    break;
 			    case SortMode.ModFirst:
 				    nColumn = 2;
-				    indicator = Topten.GuiKit.SortIndicator.Up;
+				    indicator = Topten.GuiKit.SortIndicator.Ascending;
 				    break;
 			    case SortMode.ModLast:
 				    nColumn = 2;
-				    indicator = Topten.GuiKit.SortIndicator.Down;
+				    indicator = Topten.GuiKit.SortIndicator.Descending;
 				    break;
 		    }
 	    }
@@ -247,7 +247,7 @@ public sealed class FileListBox : ListBox<FileListBox.FileItem>
 		    }
 		    else
 		    {
-			    colHeaders[i].SortIndicator = SortIndicator.Off;
+			    colHeaders[i].SortIndicator = SortIndicator.None;
 		    }
 	    }
     }
