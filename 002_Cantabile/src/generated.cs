@@ -34,6 +34,15 @@ public sealed partial class TextPropertyBinding : SpinnerNumberField, IOptionBou
             updating = false;
         }
     }
+
+    void LoadFromProperty()
+    {
+        // Set while the field shows the property's value, so the text change does not write it
+        // back.
+        updating = true;
+        SetValue((int)property.GetValue(target));
+        updating = false;
+    }
 }
 
 internal class RouteListSync : UndoableAction<RackDocument>

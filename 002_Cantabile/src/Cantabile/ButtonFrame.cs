@@ -1,3 +1,5 @@
+global using ToolbarPanel = Cantabile.ButtonFrame;
+global using ToolbarView = Cantabile.ButtonFrame;
 using System.Linq;
 using Topten.RichTextKit;
 using Topten.GuiKit;
