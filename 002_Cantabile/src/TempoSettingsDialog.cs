@@ -19,7 +19,7 @@ public sealed class TempoSettingsDialog : Dialog
 	public TempoSettingsDialog()
 	{
 		base.Title = Localizer.Translate(StringDecoder.GetString(1410051569), null);
-		_tempoDetector = AppHost.GetInstance().TempoDetector;
+		_tempoDetector = AppHost.GetInstance().tempoDetector;
 		LinearLayout layout = new LinearLayout(Orientation.Vertical)
 		{
 			Padding = new EdgeInsets(10.0),

@@ -507,9 +507,9 @@ sealed class ThumbnailTreeView : VirtualListHost
     protected override void OnKey(Key e)
     {
         // 按下 Ctrl?
-        if ( e.IsPress && ( e.Modifiers & KeyboardModifiers.CtrlOrCmd ) == KeyboardModifiers.CtrlOrCmd)
+        if ( e.IsPress && ( e.Modifiers & KeyModifier.Control ) == KeyModifier.Control)
         {
-            if ( GetWindow() != null )
+            if ( ContainingWindow != null )
             {
                 var item = GetVirtualList().CurrentItem;
                 if ( item >=0 && item < _allitems.Count)
@@ -528,7 +528,7 @@ sealed class ThumbnailTreeView : VirtualListHost
                                 if (p != null )
                                 {
                                     SetItemExpansion(p, false);
-                                    GetVirtualList().MoveCurrentItem(_allitems.IndexOf(p), SelectMode.MoveTo, true, true);
+                                    GetVirtualList().MoveCurrentItem(_allitems.IndexOf(p), SelectMode.Default, true, true);
                                 }
                             }
                             else

@@ -10,7 +10,7 @@ sealed class TriStateIndicatorView : View
     public TriStateIndicatorView()
     {
         SetThreshold(0.2);
-        RenderMode = RenderMode.Window;
+        RenderMode = RenderMode.Direct;
         WantsAnimationTimer = true;
         ThemeClass = "PanelUtilityIndicator";
     }

@@ -241,7 +241,7 @@ public sealed class UpdateChecker : IJsonLoaded
         {
             var args = new Dictionary<string, string>()
             {
-                { StringDecoder.GetString(1409901496), AppEnvironment.GetCurrentDocument().Identifier },
+                { StringDecoder.GetString(1409901496), AppEnvironment.GetCurrentDocument().Serial },
                 { StringDecoder.GetString(1409901508), Environment.OSVersion.Platform.ToString() },
                 { StringDecoder.GetString(1409901525), AppEnvironment.GetBuildNumber() },
                 { StringDecoder.GetString(1409901537), AppEnvironment.GetEditionName() },

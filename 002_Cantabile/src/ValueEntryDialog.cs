@@ -43,6 +43,14 @@ internal sealed partial class ValueEntryDialog : Dialog
         Content = layout;
     }
 
+    /// <summary>
+    /// Fills the field with the transport's current position.
+    /// </summary>
+    void OnExtraButtonClicked()
+    {
+        valueField.SetParsedValue(new ObjectOrNumber(AppHost.GetInstance().GetTransport().GetSongPosition().position));
+    }
+
     protected override void OnOK()
     {
         // The dialog stays open on text that will not parse, and focus goes back to the field so
