@@ -50,7 +50,7 @@ partial class TimelineView2
         base.OnGeometryChanged(geometry);
 
         // Re layout handles
-        if ((geometry & GeometryFlag.AnyVisibleBoundsChanged) != 0)
+        if ((geometry & (GeometryFlag.ContentScale | GeometryFlag.ContentOffset | GeometryFlag.FrameSize | GeometryFlag.FrameScale)) != 0)
         {
             InvalidateLayout();
         }
@@ -65,7 +65,7 @@ partial class TimelineView2
             }
 
             // Work out if fully zoomed out
-            if ((geometry & GeometryFlag.AnyVisibleBoundsChanged) != 0)
+            if ((geometry & (GeometryFlag.ContentScale | GeometryFlag.ContentOffset | GeometryFlag.FrameSize | GeometryFlag.FrameScale)) != 0)
             {
                 NotifyScroll();
 

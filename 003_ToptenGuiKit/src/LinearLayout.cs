@@ -142,9 +142,18 @@ public class LinearLayout : LayoutContainer
 			var slot = Horizontal
 				? new RectangleI(pos, bounds.Top, sizes[i], bounds.Height)
 				: new RectangleI(bounds.Left, pos, bounds.Width, sizes[i]);
-			subviews[i].Layout(slot, gravityAcross);
+			OnLayoutView(subviews[i], slot, gravityAcross);
 			pos += sizes[i] + spacing;
 		}
+	}
+
+	/// <summary>
+	/// Places one child in its slot; a derived layout may adjust the child after the default
+	/// placement.
+	/// </summary>
+	protected virtual void OnLayoutView(View view, RectangleI bounds, Gravity defaultGravity)
+	{
+		view.Layout(bounds, defaultGravity);
 	}
 
 	bool IsFill(View v) => (Horizontal ? v.Width : v.Height) == DimMath.FillWidth;
