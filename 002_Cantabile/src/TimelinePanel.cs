@@ -710,7 +710,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
             _Binding.GetStream().RemoveLoopCountChangedHandler(UpdateLoopModeText);
 
             // Unhook the transport
-            _Binding.GetEngine().GetOwner().stateChanged.RemoveAction(OnTransportStateChanged);
+            _Binding.GetEngine().StateChanged.RemoveAction(OnTransportStateChanged);
             _Binding.GetEngine().GetOwner().loopModeChanged.RemoveAction(OnLoopModeChanged);
             _Binding.GetEngine().GetOwner().durationChanged.RemoveAction(OnContentChanged);
         }
@@ -729,7 +729,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
             _Binding.GetStream().AddPlayRangeListChangedHandler(UpdatePlayRangeText);
             _Binding.GetStream().AddLoopCountChangedHandler(UpdateLoopModeText);
 
-            _Binding.GetEngine().GetOwner().stateChanged.AddAction(OnTransportStateChanged, 0);
+            _Binding.GetEngine().StateChanged.AddAction(OnTransportStateChanged, 0);
             _Binding.GetEngine().GetOwner().loopModeChanged.AddAction(OnLoopModeChanged, 0);
             _Binding.GetEngine().GetOwner().durationChanged.AddAction(OnContentChanged, 0);
 
