@@ -27,7 +27,7 @@ public sealed class TrackActionsView : ThemedControl, IProvideCommandTarget, IBo
         {
             Id = StringDecoder.GetString(1410070932),
             InternalId = 8,
-            MenuProvider = CreateMenu,
+            ContextMenu = CreateMenu,
             TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1410070951), null), Localizer.Translate(StringDecoder.GetString(1410070962), null)),
             PointerLock = MainWindow2.Instance.TryReleasePointerLock,
         };

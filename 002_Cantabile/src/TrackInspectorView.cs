@@ -164,7 +164,7 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
             {
                 InternalId = 6,
                 ActsLikeMoveHandle = true,
-                MenuProvider = CreateMenu,
+                ContextMenu = CreateMenu,
                 KeyClick = OnNameKeyClick,
                 DoubleClick = OnNameDoubleClick,
                 TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409962557), null), Localizer.Translate(StringDecoder.GetString(1409962581), null)),

@@ -17,7 +17,7 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 			PopupAction = ShowSourcePortMenu,
 		};
 		_sourceButton.SetPopupButtonEnabled(true);
-		_sourceButton.MenuProvider = BuildCommandMenu;
+		_sourceButton.ContextMenu = BuildCommandMenu;
 		_sourceButton.TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409935364), null), Localizer.Translate(StringDecoder.GetString(1409910933), null));
 		_sourceButton.PointerLock = MainWindow2.Instance.TryReleasePointerLock;
 

@@ -155,7 +155,7 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
                 Id = StringDecoder.GetString(1410049726),
                 InternalId = 6,
                 ActsLikeMoveHandle = true,
-                amtr = CreateMenu,
+                ContextMenu = CreateMenu,
                 KeyClick = OnNameKeyClick,
                 DoubleClick = OnNameDoubleClick,
                 TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409927671), null), Localizer.Translate(StringDecoder.GetString(1409927173), null)),
@@ -319,17 +319,17 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
         m_RunModeButton.SetStateError(m_Model.HasLoadError());
         m_BypassButton.StateChecked = m_Model.IsAudioBypassed();
         m_SelectButton.StateChecked = m_Model.lsu();
-        m_NameButton.Text = m_Model.lsk();
+        m_NameButton.Text = m_Model.GetName();
 
         // A load error overrides the program text, because the instance cannot give a program
         // number or name in that state.
         if (m_Model.HasLoadError())
             m_ProgramButton.Text = Localizer.Translate(StringDecoder.GetString(1409928620), null);
         else
-            m_ProgramButton.Text = m_Model.GetPluginInstance() != null ? string.Format(StringDecoder.GetString(1410046516), m_Model.GetPluginInstance().aocw() + OneBasedValueFormatter.DisplayOffset, m_Model.GetPluginInstance().aoeh()) : StringDecoder.GetString(1410057326);
+            m_ProgramButton.Text = m_Model.GetPluginInstance() != null ? string.Format(StringDecoder.GetString(1410046516), m_Model.GetPluginInstance().GetCurrentProgram() + OneBasedValueFormatter.DisplayOffset, m_Model.GetPluginInstance().aoeh()) : StringDecoder.GetString(1410057326);
 
         m_GainSlider.Value = m_Model.GetGain();
-        m_BalanceKnob.SetValue(m_Model.lsm());
+        m_BalanceKnob.SetValue(m_Model.GetSendBalance());
         m_MinGainKnob.SetValue(m_Model.GetMinGain());
         m_MaxGainKnob.SetValue(m_Model.GetMaxGain());
         m_DefaultGainKnob.SetValue(m_Model.GetDefaultGain2());
@@ -372,7 +372,7 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
 
         m_CommandHandler.SetPlugin(plugin);
 
-        DebugName = m_Model.lsk();
+        DebugName = m_Model.GetName();
 
         m_Meter.SetSource(m_Model.GetOwnerBinding());
         m_InputLevelIndicator.StateProvider = m_Model.GetMaxInputLevel;
@@ -408,7 +408,7 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
         var popup = new ListPopup<int>(Localizer.Translate(StringDecoder.GetString(1409932031), null));
         popup.SetFormatter(FormatProgramName);
         popup.SetItemChosen(OnProgramChosen);
-        popup.AddItems(Enumerable.Range(0, m_Model.GetPluginInstance().aocu()));
+        popup.AddItems(Enumerable.Range(0, m_Model.GetPluginInstance().GetEditorWidth()));
 
         popup.SetTopView(new LinearLayout(Orientation.Horizontal)
         {
@@ -449,8 +449,8 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
 
         // Typed numbers are one-based. The range check uses the display bounds, and subtracting 1
         // turns the value back into a zero-based index; with 8 programs, typing 8 selects index 7.
-        int index = RangeParser.ParseIntInRange(text, OneBasedValueFormatter.DisplayOffset, m_Model.GetPluginInstance().aocu() + OneBasedValueFormatter.DisplayOffset) - 1;
-        m_Model.GetPluginInstance().aocx(index);
+        int index = RangeParser.ParseIntInRange(text, OneBasedValueFormatter.DisplayOffset, m_Model.GetPluginInstance().GetEditorWidth() + OneBasedValueFormatter.DisplayOffset) - 1;
+        m_Model.GetPluginInstance().SetCurrentProgram(index);
         return true;
     }
 
@@ -472,10 +472,10 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
     {
         if (Keyboard.IsKeyPressed(VK_CONTROL))
         {
-            m_Model.__n4ee64dacb442dfe8f0f8dfa0(!m_Model.IsSelected());
+            m_Model.SetSelected(!m_Model.IsSelected());
             return;
         }
-        m_Model.lsq().jmg(m_Model, !m_Model.IsSelected());
+        m_Model.GetDocument().SetSoloExclusive(m_Model, !m_Model.IsSelected());
     }
 
     void OnRenameProgram()
@@ -539,7 +539,7 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
 
     void OnBalanceChanged(double value)
     {
-        m_Model.lsn((float)value);
+        m_Model.SetSendBalance((float)value);
     }
 
     void OnMinGainChanged(double value)
@@ -566,12 +566,12 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
 
     string FormatProgramName(int index)
     {
-        return string.Format(StringDecoder.GetString(1410046516), index + OneBasedValueFormatter.DisplayOffset, m_Model.GetPluginInstance().aoel(index));
+        return string.Format(StringDecoder.GetString(1410046516), index + OneBasedValueFormatter.DisplayOffset, m_Model.GetPluginInstance().GetChannelLayout(index));
     }
 
     void OnProgramChosen(int index)
     {
-        m_Model.GetPluginInstance().aocx(index);
+        m_Model.GetPluginInstance().SetCurrentProgram(index);
     }
 
     #endregion
