@@ -518,7 +518,7 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
 
     Menu CreateMenu()
     {
-        return m_CommandHandler.__n185d822d857cace287ea83af(false, null);
+        return m_CommandHandler.CreateMenu(false, null);
     }
 
     void OnNameKeyClick()

@@ -40,7 +40,7 @@ public sealed class ChannelSet : IndicatorDefinition, INodeTree, IAudioDevice
 
     public override bool IsActive() => false;
 
-    public override bool IsEnabled() => false;
+    public override bool IsInput() => false;
 
     public INamedNode GetRootNode()
     {
@@ -67,7 +67,7 @@ public sealed class MenuProvider : CommandTarget
 {
     AudioMidiRack vow;
 
-    protected override AudioMidiRack GetConfig() => vow;
+    protected override AudioMidiRack GetRack() => vow;
 
     public void SetConfig(AudioMidiRack patch)
     {
