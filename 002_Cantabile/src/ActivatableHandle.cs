@@ -64,10 +64,17 @@ public class ActivatableHandle : NativeHandleObject
     }
 
     /// <summary>
-    /// Tells the owning transport (if any) what changed, so it raises its events.
+    /// Raised when the item reports a change of its own.
+    /// </summary>
+    public PrioritizedEvent Changed = new PrioritizedEvent();
+
+    /// <summary>
+    /// Tells the item's listeners and the owning transport (if any) what changed, so it raises its
+    /// events.
     /// </summary>
     protected void NotifyItemChanged(ItemChange change)
     {
+        Changed.Invoke();
         owner?.NotifyItemChanged(change);
     }
 

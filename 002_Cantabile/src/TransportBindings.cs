@@ -431,10 +431,10 @@ internal sealed class TransportBindings : ValueBinding
         binding.SetPointKind(BindingPointKind.Value);
         binding.SetParameterKind(ParameterValueType.Integer);
         binding.RangeProvider = () => new Range2(1, 127);
-        // Tempo LEDs and the current beat are both refreshed from the host's aeql event.
-        binding.ValueGetter = () => appHost.aevq();
-        binding.IndexSetter = index => appHost.aeql.AddAction(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => appHost.aeql.RemoveAction(binding.PublishIfChanged);
+        // Tempo LEDs and the current beat are both refreshed on the transport's beat event.
+        binding.ValueGetter = () => GetBeat();
+        binding.IndexSetter = index => appHost.GetTransport().beatChanged.AddAction(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => appHost.GetTransport().beatChanged.RemoveAction(binding.PublishIfChanged);
         return binding;
     }
 
@@ -447,10 +447,26 @@ internal sealed class TransportBindings : ValueBinding
         binding.RangeProvider = () => new Range2(1, 127);
         // Keeps only the low four bits, giving 0 to 15. For example, a raw value of 35 (0x23)
         // yields 3.
-        binding.ValueGetter = () => appHost.aevq() & 15;
-        binding.IndexSetter = index => appHost.aeql.AddAction(binding.PublishIfChanged, index);
-        binding.ResetHandler = () => appHost.aeql.RemoveAction(binding.PublishIfChanged);
+        binding.ValueGetter = () => GetBeat() & 15;
+        binding.IndexSetter = index => appHost.GetTransport().beatChanged.AddAction(binding.PublishIfChanged, index);
+        binding.ResetHandler = () => appHost.GetTransport().beatChanged.RemoveAction(binding.PublishIfChanged);
         return binding;
+    }
+
+    /// <summary>
+    /// The transport's beat within the bar, 0 on the downbeat.
+    /// </summary>
+    private int GetBeat()
+    {
+        return (int)appHost.GetTransport().GetSongPosition().position.Column;
+    }
+
+    /// <summary>
+    /// Whether the tempo flash is lit; without a flash source (no main window) it never is.
+    /// </summary>
+    private bool IsFlashLit()
+    {
+        return appHost.flashSource != null && appHost.flashSource.GetState() != FlashController.FlashState.None;
     }
 
     // --- Beat flasher binding points ---
@@ -460,20 +476,20 @@ internal sealed class TransportBindings : ValueBinding
     {
         var binding = new BindingPoint();
         binding.SetPointKind(BindingPointKind.Switch);
-        // Lit only while aevr is true and the low four bits are non-zero. The measure flasher
+        // Lit only while the flash is lit and the low four bits are non-zero. The measure flasher
         // takes the zero case, so the two flashers are never lit at the same time.
-        binding.ValueGetter = () => !appHost.aevr() || (appHost.aevq() & 15) == 0 ? 0 : 1;
+        binding.ValueGetter = () => !IsFlashLit() || (GetBeat() & 15) == 0 ? 0 : 1;
         binding.IndexSetter = index =>
         {
-            // Flashers subscribe to both aeql and aeqm so they turn off as well as on. Reset must
+            // Flashers follow both the beat and the flash state so they turn off as well as on. Reset must
             // remove both subscriptions.
-            appHost.aeql.AddAction(binding.PublishIfChanged, index);
-            appHost.aeqm.AddAction(binding.PublishIfChanged, index);
+            appHost.GetTransport().beatChanged.AddAction(binding.PublishIfChanged, index);
+            appHost.flashSource?.AddStateChanged(binding.PublishIfChanged);
         };
         binding.ResetHandler = () =>
         {
-            appHost.aeql.RemoveAction(binding.PublishIfChanged);
-            appHost.aeqm.RemoveAction(binding.PublishIfChanged);
+            appHost.GetTransport().beatChanged.RemoveAction(binding.PublishIfChanged);
+            appHost.flashSource?.RemoveStateChanged(binding.PublishIfChanged);
         };
         return binding;
     }
@@ -483,16 +499,16 @@ internal sealed class TransportBindings : ValueBinding
     {
         var binding = new BindingPoint();
         binding.SetPointKind(BindingPointKind.Switch);
-        binding.ValueGetter = () => !appHost.aevr() || (appHost.aevq() & 15) != 0 ? 0 : 1;
+        binding.ValueGetter = () => !IsFlashLit() || (GetBeat() & 15) != 0 ? 0 : 1;
         binding.IndexSetter = index =>
         {
-            appHost.aeql.AddAction(binding.PublishIfChanged, index);
-            appHost.aeqm.AddAction(binding.PublishIfChanged, index);
+            appHost.GetTransport().beatChanged.AddAction(binding.PublishIfChanged, index);
+            appHost.flashSource?.AddStateChanged(binding.PublishIfChanged);
         };
         binding.ResetHandler = () =>
         {
-            appHost.aeql.RemoveAction(binding.PublishIfChanged);
-            appHost.aeqm.RemoveAction(binding.PublishIfChanged);
+            appHost.GetTransport().beatChanged.RemoveAction(binding.PublishIfChanged);
+            appHost.flashSource?.RemoveStateChanged(binding.PublishIfChanged);
         };
         return binding;
     }
@@ -502,16 +518,16 @@ internal sealed class TransportBindings : ValueBinding
     {
         var binding = new BindingPoint();
         binding.SetPointKind(BindingPointKind.Switch);
-        binding.ValueGetter = () => appHost.aevr() ? 1 : 0;
+        binding.ValueGetter = () => IsFlashLit() ? 1 : 0;
         binding.IndexSetter = index =>
         {
-            appHost.aeql.AddAction(binding.PublishIfChanged, index);
-            appHost.aeqm.AddAction(binding.PublishIfChanged, index);
+            appHost.GetTransport().beatChanged.AddAction(binding.PublishIfChanged, index);
+            appHost.flashSource?.AddStateChanged(binding.PublishIfChanged);
         };
         binding.ResetHandler = () =>
         {
-            appHost.aeql.RemoveAction(binding.PublishIfChanged);
-            appHost.aeqm.RemoveAction(binding.PublishIfChanged);
+            appHost.GetTransport().beatChanged.RemoveAction(binding.PublishIfChanged);
+            appHost.flashSource?.RemoveStateChanged(binding.PublishIfChanged);
         };
         return binding;
     }
@@ -821,9 +837,9 @@ internal sealed class TransportBindings : ValueBinding
             OnTriggered();
             ApplyPositions(item);
             settings.ValueChanged = OnValueChanged;
-            // Re-applies positions when the item's fkf event fires, so edits to the item keep the
+            // Re-applies positions when the item reports a change, so edits to the item keep the
             // trigger aligned.
-            item.fkf.AddAction(ApplyPositions, 0);
+            item.Changed.AddAction(ApplyPositions, 0);
             settings.Register();
         }
 
@@ -833,7 +849,7 @@ internal sealed class TransportBindings : ValueBinding
             {
                 // Unsubscribes from the same item that Attach subscribed to, because that item is
                 // stored as the effect of settings.
-                settings.GetEffect().fkf.RemoveAction(ApplyPositions);
+                settings.GetEffect().Changed.RemoveAction(ApplyPositions);
                 settings.ValueChanged = null;
                 settings.Unregister();
                 // ValueChanged is cleared and the settings unregistered before disposal, so no
