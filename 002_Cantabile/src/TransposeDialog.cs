@@ -115,12 +115,12 @@ public sealed class TransposeDialog : Dialog
     {
         // Unsubscribes from the old song first so a replaced song stops updating this window.
         if (_currentSong != null)
-            _currentSong.GetMainInput().TransposeChanged.Unsubscribe(OnTransposeChanged);
+            _currentSong.GetMainInput().transposeChanged.RemoveAction(OnTransposeChanged);
 
         _currentSong = song;
 
         if (_currentSong != null)
-            _currentSong.GetMainInput().TransposeChanged.Subscribe(OnTransposeChanged, 0);
+            _currentSong.GetMainInput().transposeChanged.AddAction(OnTransposeChanged, 0);
 
         // Refreshes the editor immediately, including the disabled zero state when song is null.
         OnTransposeChanged();

@@ -10,27 +10,27 @@ internal sealed class TransposeViewModel : RackStateBinder, IIntegerValue
 		: base("Transpose Widget", "Controls the state of a transpose plugin")
 	{
 		this.host = host;
-		this.host.songChangedHandler.ahko(delegate (Song song)
+		this.host.songChangedHandler.AddHandler(delegate (Song song)
 		{
-			__n4eadb844f9254f606cf8a035(this.host.GetCurrentSong());
+			SetHost(this.host.GetCurrentSong());
 		}, 0);
-		__n4eadb844f9254f606cf8a035(this.host.GetCurrentSong());
+		SetHost(this.host.GetCurrentSong());
 	}
 
-	protected override void __n4eadb844f9254f606cf8a035(RackDocument document)
+	protected override void SetHost(RackDocument document)
 	{
-		// Captured before the base call so the old song's change source is unlinked. alns is read
+		// Captured before the base call so the old song's change source is unlinked. _host is read
 		// again afterwards for the new song.
-		Song oldSong = alns as Song;
+		Song oldSong = _host as Song;
 		if (oldSong != null)
 		{
-			transposeChanged.Unlink(oldSong.GetMainInput().aihc);
+			transposeChanged.Unlink(oldSong.GetMainInput().transposeChanged);
 		}
-		base.__n4eadb844f9254f606cf8a035(document);
-		Song newSong = alns as Song;
+		base.SetHost(document);
+		Song newSong = _host as Song;
 		if (newSong != null)
 		{
-			transposeChanged.Link(newSong.GetMainInput().aihc);
+			transposeChanged.Link(newSong.GetMainInput().transposeChanged);
 		}
 		// Fires even when the new document is not a Song, so bound points still republish.
 		transposeChanged.Invoke();
@@ -40,7 +40,7 @@ internal sealed class TransposeViewModel : RackStateBinder, IIntegerValue
 	{
 		// With no current Song, every getter and setter below throws instead of returning a
 		// default.
-		return (alns as Song) ?? throw new ConfigurationException2();
+		return (_host as Song) ?? throw new ConfigurationException2();
 	}
 
 	[ActionAttribute("transpose", "Transpose", Group = (FeatureFlag)4194304)]
@@ -53,9 +53,9 @@ internal sealed class TransposeViewModel : RackStateBinder, IIntegerValue
 		point.ValueSetter = delegate(double value)
 		{
 			// Math.Round rounds to even: 2.5 gives 2, 3.5 gives 4.
-			GetSong().GetMainInput().aihl((int)Math.Round(value));
+			GetSong().GetMainInput().SetTranspose((int)Math.Round(value));
 		};
-		point.afgr = () => GetSong().GetMainInput().aihk();
+		point.ValueGetter = () => GetSong().GetMainInput().GetTranspose();
 		point.IndexSetter = delegate(int priority)
 		{
 			transposeChanged.AddAction(point.PublishIfChanged, priority);
@@ -72,7 +72,7 @@ internal sealed class TransposeViewModel : RackStateBinder, IIntegerValue
 	{
 		BindingPoint point = new BindingPoint();
 		point.SetPointKind(Cantabile.Bindings.BindingPointKind.Object);
-		point.afgs = () => GetSong().GetDocumentName();
+		point.ObjectGetter = () => GetSong().GetDocumentName();
 		point.IndexSetter = delegate(int priority)
 		{
 			host.songLoadedEvent.AddAction(point.PublishObject, priority);
@@ -98,12 +98,12 @@ internal sealed class TransposeViewModel : RackStateBinder, IIntegerValue
 
 	int IIntegerValue.GetValue()
 	{
-		return GetSong().GetMainInput().aihk();
+		return GetSong().GetMainInput().GetTranspose();
 	}
 
 	void IIntegerValue.SetValue(int value)
 	{
-		GetSong().GetMainInput().aihl(value);
+		GetSong().GetMainInput().SetTranspose(value);
 	}
 
 	[ActionAttribute("adjustTranspose", "Adjust Transpose")]
