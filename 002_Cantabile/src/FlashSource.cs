@@ -1,8 +1,8 @@
 using System;
 
 /// <summary>
-/// The tempo flash settings and state as the application object and the metronome and transport
-/// bindings reach them (FlashController implements it).
+/// The tempo flash settings and state changes as the application object and the metronome and
+/// transport bindings reach them (FlashController implements it).
 /// </summary>
 public interface FlashSource
 {
@@ -11,7 +11,6 @@ public interface FlashSource
     bool GetFlashTempoWhenStopped();
     void SetFlashTempoWhenStopped(bool value);
     event Action SettingsChanged;
-    FlashController.FlashState GetState();
     void AddStateChanged(Action handler);
     void RemoveStateChanged(Action handler);
 }

@@ -466,7 +466,7 @@ internal sealed class TransportBindings : ValueBinding
     /// </summary>
     private bool IsFlashLit()
     {
-        return appHost.flashSource != null && appHost.flashSource.GetState() != FlashController.FlashState.None;
+        return appHost.flashSource is FlashController flash && flash.GetState() != FlashController.FlashState.None;
     }
 
     // --- Beat flasher binding points ---
