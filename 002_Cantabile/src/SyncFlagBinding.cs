@@ -41,7 +41,7 @@ internal sealed class SyncFlagBinding : HttpRouter
             product = StringDecoder.GetString(1410044505),
             vendor = StringDecoder.GetString(1410044483),
             version = AppEnvironment.GetFullVersion(),
-            shortVersion = AppEnvironment.GetShortVersion(),
+            shortVersion = AppEnvironment.GetMajorMinorVersion(),
             edition = AppEnvironment.GetEditionName(),
             build = int.Parse(AppEnvironment.GetBuildNumber()),
             busy = BusyIndicator.IsBusy(),

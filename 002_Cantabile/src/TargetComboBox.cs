@@ -20,7 +20,7 @@ public sealed class TargetComboBox : ComboBox<IAliasable>, IOptionBound
 			// The Source flag picks the source id; any other kind uses the target id.
 			string strRequiredSourceName = (_kind & ItemKind.Source) == ItemKind.Source ? _slot.GetSourceBindableId() : _slot.GetTargetBindableId();
 			// Natural ordering puts "Synth 2" before "Synth 10".
-			Items.ApplyDiff(_slot.GetSession().EnumBindables().Where(Has).OrderBy(x => x.GetDisplayName(), NaturalStringComparer.CaseInsensitive).ToList());
+			Items.ApplyDiff(_slot.GetSession().BindableObjects().Where(Has).OrderBy(x => x.Description(), NaturalStringComparer.CaseInsensitive).ToList());
 			// An id matching no title leaves nothing selected.
 			SelectedItem = Items.FirstOrDefault(x => x.Title() == strRequiredSourceName);
 			_refrehshing = false;
@@ -48,7 +48,7 @@ public sealed class TargetComboBox : ComboBox<IAliasable>, IOptionBound
 
 	protected override string OnFormatItem(IAliasable item)
 	{
-		return Localizer.Translate(item.GetDisplayName(), null);
+		return Localizer.Translate(item.Description(), null);
 	}
 
 	bool Has(IAliasable a)
