@@ -38,7 +38,7 @@ sealed class AudioSettingsPage : OptionsPage
     {
         // Falls back to the application default until the user picks a device from the menu. It
         // may still return null if there is no default.
-        return _selectedDevice ?? AppHost.GetInstance().GetDefaultDevice();
+        return _selectedDevice ?? AppHost.GetInstance().GetAudioDriver();
     }
 
     public DeviceInfo GetFailedDevice()
@@ -67,7 +67,7 @@ sealed class AudioSettingsPage : OptionsPage
     {
         if (_portAudio != null)
         {
-            _portAudio.RemoveChangeListener(OnAudioDeviceChanged);
+            _portAudio.RemoveChangedHandler(OnAudioDeviceChanged);
             _portAudio.Dispose();
             _portAudio = null;
         }
@@ -117,7 +117,7 @@ sealed class AudioSettingsPage : OptionsPage
         _failedDevice = null;
 
         // Handle changes
-        _portAudio.AddChangeListener(OnAudioDeviceChanged);
+        _portAudio.AddChangedHandler(OnAudioDeviceChanged);
     }
 
     public override void OnDidLoad()
@@ -131,7 +131,7 @@ sealed class AudioSettingsPage : OptionsPage
         // Build the device menu, separating each kind of device
         var lastKind = AudioBackendKind.Null;
         var menu = _menu = new Menu(null);
-        foreach (DeviceInfo device in AudioDevice.GetDevices())
+        foreach (DeviceInfo device in AudioDevice.GetAvailableDrivers())
         {
             // Devices of the same kind are assumed to come in a run, so a separator is added only
             // when the kind changes. Starting from Null means a separator is also added before the
@@ -143,7 +143,7 @@ sealed class AudioSettingsPage : OptionsPage
 
             var menuItem = new MenuItem(device.GetDisplayName(), (string)null);
             menuItem.Tag = device;
-            menuItem.Checked = device.IsSameAs(AppHost.GetInstance().GetDefaultDevice());
+            menuItem.Checked = device.IsSameAs(AppHost.GetInstance().GetAudioDriver());
             menuItem.Clicked = OnSelectDevice;
             // The checked device also becomes the current selection and the button caption. If
             // none matches the default, _selectedDevice stays null and GetSelectedDevice falls
@@ -171,14 +171,14 @@ sealed class AudioSettingsPage : OptionsPage
             _comboChannelCount.Items.Add(i);
         }
 
-        _comboChannelCount.SelectedItem = AppHost.GetInstance().GetMaxSimultaneousPlaybacks();
+        _comboChannelCount.SelectedItem = AppHost.GetInstance().GetThreadPoolSize();
         _comboAffinityMode.SelectedItem = AppHost.GetInstance().GetThreadAffinityMode();
-        _comboSrcQual.SelectedIndex = (int)AppHost.GetInstance().GetSampleRateConversionQuality();
-        _checkFadeOutStop.Checked = AppHost.GetInstance().GetFadeOutOnStop();
+        _comboSrcQual.SelectedIndex = (int)AppHost.GetInstance().GetSrcQuality();
+        _checkFadeOutStop.Checked = AppHost.GetInstance().GetEnableAudioLimiter();
         // The step is stored as a fraction and shown as a rounded percent. For example, 0.05 * 100
         // + 0.5 = 5.5, which truncates to 5.
-        _tbVolumeCtrlStep.Text = string.Format("General.VolumeControlStepFmt", (int)(AppHost.GetInstance().GetVolumeControlStep() * 100 + 0.5f));
-        _checkAutoResample.Checked = AppHost.GetInstance().GetAutoResample();
+        _tbVolumeCtrlStep.Text = string.Format("General.VolumeControlStepFmt", (int)(AppHost.GetInstance().GetAudioLimiterThreshold() * 100 + 0.5f));
+        _checkAutoResample.Checked = AppHost.GetInstance().GetDoublePrecisionAudio();
 
         // Runs after InitializeAudioSystem so the enabled states and lists reflect the opened
         // driver, or a missing one.
@@ -211,13 +211,13 @@ sealed class AudioSettingsPage : OptionsPage
             }
             // In shared mode the rate comes from the device's shared-mode setting, so the user
             // cannot pick one.
-            _comboLatency.Enabled = !_portAudio.IsWasapiShared();
+            _comboLatency.Enabled = !_portAudio.IsSharedMode();
 
             // Build the list
-            _comboLatency.Items.AddRange(_portAudio.GetLatencyValues());
+            _comboLatency.Items.AddRange(_portAudio.GetIds());
 
             // Store setting
-            _comboLatency.SelectedItem = _portAudio.IsWasapiShared() ? _portAudio.GetSharedModeLatency() : _portAudio.GetLatency();
+            _comboLatency.SelectedItem = _portAudio.IsSharedMode() ? _portAudio.GetMaximum() : _portAudio.GetSampleRate();
 
             // If its not a valid name
             if (_comboLatency.SelectedIndex < 0)
@@ -266,10 +266,10 @@ sealed class AudioSettingsPage : OptionsPage
             _comboBufferingCount.Enabled = true;
 
             // Build the list
-            _comboBufferingCount.Items.AddRange(_portAudio.GetBufferCountValues());
+            _comboBufferingCount.Items.AddRange(_portAudio.FetchIds());
 
             // Store setting
-            _comboBufferingCount.SelectedItem = _portAudio.GetBufferCount();
+            _comboBufferingCount.SelectedItem = _portAudio.GetBufferSize();
 
             // If its not a valid name
             if (_comboBufferingCount.SelectedIndex < 0)
@@ -347,8 +347,8 @@ sealed class AudioSettingsPage : OptionsPage
     {
         _btnStop.Enabled = _portAudio != null && _portAudio.HasSettingsDialog();
         _checkSharedMode.Enabled = _portAudio != null && _portAudio.CanWasapiSharedMode();
-        _checkSharedMode.Checked = _portAudio != null && _portAudio.IsWasapiShared();
-        _btnPopout.Visible = _portAudio != null && _portAudio.GetHelpUrl() != null;
+        _checkSharedMode.Checked = _portAudio != null && _portAudio.IsSharedMode();
+        _btnPopout.Visible = _portAudio != null && _portAudio.GetDeviceGroup() != null;
 
         UpdateLatency();
         UpdateBufferingCount();
@@ -377,13 +377,13 @@ sealed class AudioSettingsPage : OptionsPage
     public override void ApplyChanges()
     {
         var settings = AppHost.GetInstance();
-        settings.SetAudioDevice(_selectedDevice);
+        settings.SetAudioDriver(_selectedDevice);
 
         // Buffer size and rate are saved only while a driver is open. With no driver the combos
         // were emptied and hold no valid values.
         if (_portAudio != null)
         {
-            settings.SaveDeviceSettings(_selectedDevice, new AudioSettings()
+            settings.SetAudioDriverSettings(_selectedDevice, new AudioSettings()
             {
                 BufferSize = _comboBufferingCount.SelectedItem,
                 SampleRate = _comboLatency.SelectedItem,
@@ -400,17 +400,17 @@ sealed class AudioSettingsPage : OptionsPage
             }
         }
 
-        settings.SetMaxSimultaneousPlaybacks(_comboChannelCount.SelectedItem);
+        settings.SetThreadPoolSize(_comboChannelCount.SelectedItem);
         settings.SetThreadAffinityMode(_comboAffinityMode.SelectedItem);
-        settings.SetSampleRateConversionQuality((SrcQuality)_comboSrcQual.SelectedIndex);
-        settings.SetFadeOutOnStop(_checkFadeOutStop.Checked);
-        settings.SetAutoResample(_checkAutoResample.Checked);
-        settings.SetPowerScheme(_comboDevices.SelectedItem?.Name);
+        settings.SetSrcQuality((SrcQuality)_comboSrcQual.SelectedIndex);
+        settings.SetEnableAudioLimiter(_checkFadeOutStop.Checked);
+        settings.SetDoublePrecisionAudio(_checkAutoResample.Checked);
+        settings.SetPowerPlan(_comboDevices.SelectedItem?.Name);
         float stepPerc = _tbVolumeCtrlStep.GetValue<int>(Localizer.Translate("General.VolumeStepValidationDesc", null));
         // Accepts only 1 to 99, which matches the spinner range. It is checked before the value is
         // divided into a fraction.
         _tbVolumeCtrlStep.Validate(stepPerc>=1 && stepPerc<=99, Localizer.Translate("General.VolumeStepValidation", null));
-        settings.SetVolumeControlStep(stepPerc / 100);
+        settings.SetAudioLimiterThreshold(stepPerc / 100);
     }
 
     public override View CreateLayout()
@@ -449,12 +449,12 @@ sealed class AudioSettingsPage : OptionsPage
                         _btnStop = new Button(Localizer.Translate("General.StopAudio", null)) { Width=190, Click=()=>{
                             if (_portAudio != null && _portAudio.HasSettingsDialog())
                             {
-                                _portAudio.ShowSettingsDialog(IntPtr.Zero);
+                                _portAudio.SetParentWindow(IntPtr.Zero);
                                 _returnFromAudioSetup = true;
                             }
                         }},
                         _btnPopout = new Button("General.PopoutUI") { ThemeClass="btn-with-img btn-popout", Click=()=>{
-                            Platform.OpenURL(_portAudio.GetHelpUrl());
+                            Platform.OpenURL(_portAudio.GetDeviceGroup());
                         }, Visible=false },
                     }
                 },
@@ -477,7 +477,7 @@ sealed class AudioSettingsPage : OptionsPage
 
                                 if (_portAudio!=null)
                                 {
-                                    _portAudio.SetLatency(_comboLatency.SelectedItem);
+                                    _portAudio.SetSampleRate(_comboLatency.SelectedItem);
                                     // Changing the rate can change which buffer counts the device
                                     // offers, so that list is rebuilt after the new rate is
                                     // applied.
@@ -510,7 +510,7 @@ sealed class AudioSettingsPage : OptionsPage
 
                                 if (_portAudio!=null)
                                 {
-                                    _portAudio.SetBufferCount(_comboBufferingCount.SelectedItem);
+                                    _portAudio.SetBufferSize(_comboBufferingCount.SelectedItem);
                                 }
 
                                 UpdateActualLatencyText();
@@ -532,12 +532,12 @@ sealed class AudioSettingsPage : OptionsPage
                                     // This handler runs only while the checkbox is enabled, and
                                     // UpdateControlStates enables it only when a device exists.
                                     // That is why _portAudio is used here without a null check.
-                                    _portAudio.SetWasapiShared(_checkSharedMode.Checked);
+                                    _portAudio.SetSharedMode(_checkSharedMode.Checked);
                                     _comboLatency.Enabled = !_checkSharedMode.Checked;
                                     // The latency list is not rebuilt here, so the value read for
                                     // the new mode may be missing from it and leave nothing
                                     // selected.
-                                    _comboLatency.SelectedItem = _portAudio.IsWasapiShared() ? _portAudio.GetSharedModeLatency() : _portAudio.GetLatency();
+                                    _comboLatency.SelectedItem = _portAudio.IsSharedMode() ? _portAudio.GetMaximum() : _portAudio.GetSampleRate();
                                 },},
                             }
                         },

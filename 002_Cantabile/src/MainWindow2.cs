@@ -1,3 +1,4 @@
+global using MainWindow = MainWindow2;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -243,7 +244,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         // Main menu
         m_MenuBar = new MenuBarView
         {
-            Menu = MainWindow.CreateMenu(),
+            Menu = MainMenu.CreateMenu(),
         };
         ((ViewHost)Client).MenuBarView = m_MenuBar;
 
@@ -4693,12 +4694,12 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     /// </summary>
     private void OnPluginAdded(RoutableObject plugin)
     {
-        GetRackCommandHandler(plugin.GetRack(), true)?.AddPluginInstance(plugin);
+        GetRackCommandHandler(plugin.GetDocument(), true)?.AddPluginInstance(plugin);
     }
 
     private void OnRoutableAdded(RoutableObject2 item)
     {
-        GetRackCommandHandler(item.GetRoute().GetRack(), true)?.AddRackItem(item);
+        GetRackCommandHandler(item.GetRoute().GetDocument(), true)?.AddRackItem(item);
     }
 
     private bool IsLastSetListSong(SongPerformance performance)

@@ -322,6 +322,15 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 		OnAfterUnload();
 	}
 
+	/// <summary>
+	/// Unloads the document's bindings ahead of its release (the session does the same for every
+	/// document in ShutdownAll).
+	/// </summary>
+	public void Shutdown()
+	{
+		_tracks.SetRunMode(RunMode.Unloaded);
+	}
+
 	protected internal virtual void OnBeforeRun()
 	{}
 	protected internal virtual void OnAfterRun()
@@ -2004,6 +2013,26 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 		host.InitializeDefaults();
 		PasteConnections(data, host, true, true);
 		PasteObjects(data, -1);
+	}
+
+	/// <summary>
+	/// Adds a host linked to the rack file, placed like AddEmbeddedRack's; returns the rack loaded
+	/// from the file (null when the load failed, its error kept on the host).
+	/// </summary>
+	public AudioMidiRack CreateEmbeddedRack(string rackFile, ValueRange? range)
+	{
+		var data = new ProjectData();
+		int count = GetObjects().OfType<RackHost2>().Count();
+		var host = new RackHost2();
+		host.SetName(MakeUniqueName(RoutableObjectKind.RackHost, Path.GetFileNameWithoutExtension(rackFile), count + 1, false));
+		host.LoadRack(rackFile);
+		if (range.HasValue)
+			host.SetKeyRange(range.Value);
+		data.objects.Add(host);
+		host.InitializeDefaults();
+		PasteConnections(data, host, true, true);
+		PasteObjects(data, -1);
+		return host.GetRack();
 	}
 
 	public bool ContainsRack(RackHost2 rack)

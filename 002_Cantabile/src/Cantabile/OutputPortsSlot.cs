@@ -44,7 +44,7 @@ namespace Cantabile
                 _providerName = new SlotButton("")
                 {
                     InternalId = (int)SlotField.Source,
-                    GetContextMenu = _commandDispatcher.GetContextMenu,
+                    ContextMenu = _commandDispatcher.GetContextMenu,
                 },
                 _presetName = new SlotButton("")
                 {
@@ -63,7 +63,7 @@ namespace Cantabile
 	                        InternalId = (int)SlotField.OutputGain,
 	                        ValueChanged = () => _provider.OutputGain = (float)_outputGainSlider.Value,
                             TooltipInfo = new CantabileTooltipInfo(Translation.T("Output Gain"), Translation.T("Controls the audio output gain setting for this song or rack.\n\n${value}")),
-	                        PointerLock = MainWindow.Instance.IsPointerLocked,
+	                        PointerLock = MainWindow.Instance.TryReleasePointerLock,
 	                    },
                         
 	                ]
@@ -105,7 +105,7 @@ namespace Cantabile
                         }
                     },
 	                TooltipInfo = new CantabileTooltipInfo(Translation.T("Comments"), Translation.T("Click to enter your own notes and reminders.")),
-	                PointerLock = MainWindow.Instance.IsPointerLocked,
+	                PointerLock = MainWindow.Instance.TryReleasePointerLock,
                 },
             ];
 
@@ -190,5 +190,17 @@ namespace Cantabile
         {
             return _commandDispatcher;
         }
+    }
+
+    /// <summary>
+    /// The internal ids of the output ports slot's fields, the numbers the other slots give the
+    /// controls of the same columns.
+    /// </summary>
+    enum SlotField
+    {
+        Source = 6,
+        Preset = 7,
+        OutputGain = 9,
+        Notes = 13,
     }
 }

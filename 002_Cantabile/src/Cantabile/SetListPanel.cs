@@ -297,7 +297,7 @@ namespace Cantabile
 
         protected override void OnFocusPresenceChanged()
         {
-            MainWindow.Instance.QuickController.CurrentMode = QuickController.Mode.Inactive;
+            MainWindow.Instance.QuickController.SetMode(QuickController.InputMode.Inactive);
             base.OnFocusPresenceChanged();
         }
 
@@ -308,7 +308,7 @@ namespace Cantabile
 
         void OnCurrentSongChanged(int oldCurrentIndex, SetListEntry oldSong)
         {
-            MainWindow.Instance.QuickController.CurrentMode = QuickController.Mode.Inactive;
+            MainWindow.Instance.QuickController.SetMode(QuickController.InputMode.Inactive);
 
             // Switching songs drops any filter so the new current song can be scrolled to and
             // highlighted.
@@ -479,7 +479,7 @@ namespace Cantabile
                 dlgSong.SongFile = song.FileName;
 
             // Allocate the next program number
-            dlgSong.ProgramNumber = ProgramNumber.AllocateNext(
+            dlgSong.ProgramNumber = ProgramNumber.NextIndex(
                 _setList.JustSongs.Select(x => x.ProgramNumber)
             );
 
@@ -659,20 +659,20 @@ namespace Cantabile
 
         void ISetListSite.ActivateSelf()
         {
-            MainWindow.Instance.BubbleTarget.ExecuteCommand("view.setList", null);
+            MainWindow.Instance.GetMainCommandTarget().ExecuteCommand("view.setList", null);
         }
 
         [Command("edit.find")]
         void OnFilter()
         {
             var qc = MainWindow.Instance.QuickController;
-            if (qc.CurrentMode == QuickController.Mode.Inactive)
+            if (qc.GetMode() == QuickController.InputMode.Inactive)
             {
-                qc.EnterText(ApplyFilter, T("Type to filter set list"));
+                qc.BeginTextEntry(ApplyFilter, T("Type to filter set list"));
             }
             else
             {
-                qc.CurrentMode = QuickController.Mode.Inactive;
+                qc.SetMode(QuickController.InputMode.Inactive);
             }
         }
 
@@ -726,7 +726,7 @@ namespace Cantabile
             // string as the menu item above.
             var recentMenu = (Menu)menu.InitItems.First(x => x is Menu && ((Menu)x).Text == T("&Recent"));
 
-            MainWindow.Instance.RecentSetLists.UpdateMenu(recentMenu, null, filename => { MainWindow.Instance.OpenFile(filename); });
+            MainWindow.Instance.GetRecentSetLists().UpdateMenu(recentMenu, null, filename => { MainWindow.Instance.OpenFile(filename); });
 
             _title.MenuButton.TrackPopupMenu(menu, Gravity.Bottom, PointerKind.Control);
         }
@@ -805,7 +805,7 @@ namespace Cantabile
                 popup.Items.Clear();
                 if (MainWindow.Instance.SetListPickerRecentMode)
                 {
-                    popup.LoadItems = MainWindow.Instance.RecentSetLists;
+                    popup.LoadItems = MainWindow.Instance.GetRecentSetLists();
                 }
                 else
                 {
@@ -946,10 +946,10 @@ namespace Cantabile
                 return;
 
             // Hide any filter
-            MainWindow.Instance.QuickController.CurrentMode = QuickController.Mode.Inactive;
+            MainWindow.Instance.QuickController.SetMode(QuickController.InputMode.Inactive);
             ApplyFilter(null);
 
-            _list.MoveCurrentItem(index, SelectMode.Replace, true, true);
+            _list.MoveCurrentItem(index, SelectMode.Default, true, true);
             _list.TakeFocus(false);
         }
 
@@ -1048,7 +1048,7 @@ namespace Cantabile
             {
                 // A song with no colour gets no background, so reused views do not keep an earlier
                 // colour.
-                if (_song != null && _song.Color != BasicColor.None)
+                if (_song != null && _song.Color != BasicColor.Default)
                 {
                     Background = BasicColors.BackgroundColors[(int)_song.Color];
                     return;
