@@ -25,15 +25,15 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
         {
             Id = StringDecoder.GetString(1409999339),
             InternalId = 10,
-            acow = FormatBalance,
-            acox = ParsePercent,
+            TextFormFunc = FormatBalance,
+            TextParseFunc = ParsePercent,
             TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409998866), null), Localizer.Translate(StringDecoder.GetString(1409998891), null)),
             Tag = new KeyedValues(null, new[] { StringDecoder.GetString(1409963336) }),
         };
         m_BalanceKnob.SetValue(0);
         m_BalanceKnob.SetDefaultValue(0);
         m_BalanceKnob.SetLabel(null);
-        m_BalanceKnob.acov = OnBalanceChanged;
+        m_BalanceKnob.ValueCommittedInternal = OnBalanceChanged;
         m_BalanceKnob.SetMeasurementText(Localizer.Translate(StringDecoder.GetString(1409999357), null));
         m_BalanceKnob.SetTouchGuard(MainWindow2.Instance.TryReleasePointerLock);
 
@@ -41,15 +41,15 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
         {
             Id = StringDecoder.GetString(1409927992),
             InternalId = 11,
-            acow = FormatPanning,
-            acox = a => double.Parse(a) / 100.0,
+            TextFormFunc = FormatPanning,
+            TextParseFunc = a => double.Parse(a) / 100.0,
             TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409928032), null), Localizer.Translate(StringDecoder.GetString(1409928054), null)),
             Tag = new KeyedValues(null, new[] { StringDecoder.GetString(1409927688) }),
         };
         m_MinGainKnob.SetValue(1);
         m_MinGainKnob.SetDefaultValue(1);
         m_MinGainKnob.SetLabel(null);
-        m_MinGainKnob.acov = OnMinGainChanged;
+        m_MinGainKnob.ValueCommittedInternal = OnMinGainChanged;
         m_MinGainKnob.SetMeasurementText(Localizer.Translate(StringDecoder.GetString(1409928015), null));
         m_MinGainKnob.SetTouchGuard(MainWindow2.Instance.TryReleasePointerLock);
 
@@ -61,17 +61,17 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
             Tag = new KeyedValues(null, new[] { StringDecoder.GetString(1409963041) }),
         };
         m_MaxGainKnob.SetLabel(Localizer.Translate(StringDecoder.GetString(1409963457), null));
-        m_MaxGainKnob.acow = PanFadeFormatting.FormatBalancePercent;
-        m_MaxGainKnob.acox = PanFadeFormatting.ParsePercent;
+        m_MaxGainKnob.TextFormFunc = PanFadeFormatting.FormatBalancePercent;
+        m_MaxGainKnob.TextParseFunc = PanFadeFormatting.ParsePercent;
         m_MaxGainKnob.SetMeasurementText(Localizer.Translate(StringDecoder.GetString(1409963470), null));
         m_MaxGainKnob.SetFineStep(0.02f);
         // Display and storage go through a bipolar mapping, so 0 here is the centre position and
         // not the left end.
-        m_MaxGainKnob.acoy = ToDeadZoneBipolar;
-        m_MaxGainKnob.acoz = ToUnipolar;
+        m_MaxGainKnob.MouseMapToInternal = ToDeadZoneBipolar;
+        m_MaxGainKnob.MapFromInternal = ToUnipolar;
         m_MaxGainKnob.SetValue(0);
         m_MaxGainKnob.SetDefaultValue(0);
-        m_MaxGainKnob.acov = OnMaxGainChanged;
+        m_MaxGainKnob.ValueCommittedInternal = OnMaxGainChanged;
         m_MaxGainKnob.SetTouchGuard(MainWindow2.Instance.TryReleasePointerLock);
 
         m_DefaultGainKnob = new KnobControl()
@@ -82,11 +82,11 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
             Tag = new KeyedValues(null, new[] { StringDecoder.GetString(1409963148) }),
         };
         m_DefaultGainKnob.SetLabel(Localizer.Translate(StringDecoder.GetString(1409963055), null));
-        m_DefaultGainKnob.acow = PanFadeFormatting.FormatPanPercent;
-        m_DefaultGainKnob.acox = PanFadeFormatting.ParsePercentValue;
+        m_DefaultGainKnob.TextFormFunc = PanFadeFormatting.FormatPanPercent;
+        m_DefaultGainKnob.TextParseFunc = PanFadeFormatting.ParsePercentValue;
         m_DefaultGainKnob.SetFineStep(0.02f);
         m_DefaultGainKnob.SetMeasurementText(Localizer.Translate(StringDecoder.GetString(1409963067), null));
-        m_DefaultGainKnob.acoy = a =>
+        m_DefaultGainKnob.MouseMapToInternal = a =>
         {
             // Maps the knob's 0..1 travel to -1..1, then snaps values within 0.02 of centre to
             // exactly 0, so 0.5 gives 0 and 0.51 (which maps to 0.02) also gives 0.
@@ -95,12 +95,12 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
                 return 0;
             return a;
         };
-        m_DefaultGainKnob.acoz = ToUnipolar;
+        m_DefaultGainKnob.MapFromInternal = ToUnipolar;
         m_DefaultGainKnob.SetValue(0);
         // The default (1) differs from the start value (0), so a reset moves this knob to the top
         // of its unipolar range rather than back to centre.
         m_DefaultGainKnob.SetDefaultValue(1);
-        m_DefaultGainKnob.acov = OnDefaultGainChanged;
+        m_DefaultGainKnob.ValueCommittedInternal = OnDefaultGainChanged;
         m_DefaultGainKnob.SetTouchGuard(MainWindow2.Instance.TryReleasePointerLock);
 
         this.InitSubViews =
@@ -155,7 +155,7 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
                 Id = StringDecoder.GetString(1410049726),
                 InternalId = 6,
                 ActsLikeMoveHandle = true,
-                amtr = CreateMenu,
+                ContextMenu = CreateMenu,
                 KeyClick = OnNameKeyClick,
                 DoubleClick = OnNameDoubleClick,
                 TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409927671), null), Localizer.Translate(StringDecoder.GetString(1409927173), null)),
@@ -319,17 +319,17 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
         m_RunModeButton.SetStateError(m_Model.HasLoadError());
         m_BypassButton.StateChecked = m_Model.IsAudioBypassed();
         m_SelectButton.StateChecked = m_Model.lsu();
-        m_NameButton.Text = m_Model.lsk();
+        m_NameButton.Text = m_Model.GetName();
 
         // A load error overrides the program text, because the instance cannot give a program
         // number or name in that state.
         if (m_Model.HasLoadError())
             m_ProgramButton.Text = Localizer.Translate(StringDecoder.GetString(1409928620), null);
         else
-            m_ProgramButton.Text = m_Model.GetPluginInstance() != null ? string.Format(StringDecoder.GetString(1410046516), m_Model.GetPluginInstance().aocw() + OneBasedValueFormatter.DisplayOffset, m_Model.GetPluginInstance().aoeh()) : StringDecoder.GetString(1410057326);
+            m_ProgramButton.Text = m_Model.GetPluginInstance() != null ? string.Format(StringDecoder.GetString(1410046516), m_Model.GetPluginInstance().GetCurrentProgram() + OneBasedValueFormatter.DisplayOffset, m_Model.GetPluginInstance().aoeh()) : StringDecoder.GetString(1410057326);
 
         m_GainSlider.Value = m_Model.GetGain();
-        m_BalanceKnob.SetValue(m_Model.lsm());
+        m_BalanceKnob.SetValue(m_Model.GetSendBalance());
         m_MinGainKnob.SetValue(m_Model.GetMinGain());
         m_MaxGainKnob.SetValue(m_Model.GetMaxGain());
         m_DefaultGainKnob.SetValue(m_Model.GetDefaultGain2());
@@ -347,8 +347,8 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
     {
         if (m_Model != null)
         {
-            m_Model.GetIcon().agty(new Action(OnModelChanged));
-            m_Model.ProgramChangedSignal.agty(new Action(OnModelChanged));
+            m_Model.GetIcon().RemoveAction(new Action(OnModelChanged));
+            m_Model.ProgramChangedSignal.RemoveAction(new Action(OnModelChanged));
             m_Model = null;
 
             m_CommandHandler.SetPlugin(null);
@@ -372,14 +372,14 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
 
         m_CommandHandler.SetPlugin(plugin);
 
-        DebugName = m_Model.lsk();
+        DebugName = m_Model.GetName();
 
         m_Meter.SetSource(m_Model.GetOwnerBinding());
         m_InputLevelIndicator.StateProvider = m_Model.GetMaxInputLevel;
         m_OutputLevelIndicator.StateProvider = m_Model.GetMaxOutputLevel;
 
-        m_Model.GetIcon().agtx(new Action(OnModelChanged), 0);
-        m_Model.ProgramChangedSignal.agtx(new Action(OnModelChanged), 0);
+        m_Model.GetIcon().AddAction(new Action(OnModelChanged), 0);
+        m_Model.ProgramChangedSignal.AddAction(new Action(OnModelChanged), 0);
 
         // Runs once immediately so the strip shows current state before any signal fires.
         OnModelChanged();
@@ -408,7 +408,7 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
         var popup = new ListPopup<int>(Localizer.Translate(StringDecoder.GetString(1409932031), null));
         popup.SetFormatter(FormatProgramName);
         popup.SetItemChosen(OnProgramChosen);
-        popup.AddItems(Enumerable.Range(0, m_Model.GetPluginInstance().aocu()));
+        popup.AddItems(Enumerable.Range(0, m_Model.GetPluginInstance().GetEditorWidth()));
 
         popup.SetTopView(new LinearLayout(Orientation.Horizontal)
         {
@@ -449,8 +449,8 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
 
         // Typed numbers are one-based. The range check uses the display bounds, and subtracting 1
         // turns the value back into a zero-based index; with 8 programs, typing 8 selects index 7.
-        int index = RangeParser.ParseIntInRange(text, OneBasedValueFormatter.DisplayOffset, m_Model.GetPluginInstance().aocu() + OneBasedValueFormatter.DisplayOffset) - 1;
-        m_Model.GetPluginInstance().aocx(index);
+        int index = RangeParser.ParseIntInRange(text, OneBasedValueFormatter.DisplayOffset, m_Model.GetPluginInstance().GetEditorWidth() + OneBasedValueFormatter.DisplayOffset) - 1;
+        m_Model.GetPluginInstance().SetCurrentProgram(index);
         return true;
     }
 
@@ -472,10 +472,10 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
     {
         if (Keyboard.IsKeyPressed(VK_CONTROL))
         {
-            m_Model.__n4ee64dacb442dfe8f0f8dfa0(!m_Model.IsSelected());
+            m_Model.SetSelected(!m_Model.IsSelected());
             return;
         }
-        m_Model.lsq().jmg(m_Model, !m_Model.IsSelected());
+        m_Model.GetDocument().SetSoloExclusive(m_Model, !m_Model.IsSelected());
     }
 
     void OnRenameProgram()
@@ -518,7 +518,7 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
 
     Menu CreateMenu()
     {
-        return m_CommandHandler.__n185d822d857cace287ea83af(false, null);
+        return m_CommandHandler.CreateMenu(false, null);
     }
 
     void OnNameKeyClick()
@@ -539,7 +539,7 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
 
     void OnBalanceChanged(double value)
     {
-        m_Model.lsn((float)value);
+        m_Model.SetSendBalance((float)value);
     }
 
     void OnMinGainChanged(double value)
@@ -566,12 +566,12 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
 
     string FormatProgramName(int index)
     {
-        return string.Format(StringDecoder.GetString(1410046516), index + OneBasedValueFormatter.DisplayOffset, m_Model.GetPluginInstance().aoel(index));
+        return string.Format(StringDecoder.GetString(1410046516), index + OneBasedValueFormatter.DisplayOffset, m_Model.GetPluginInstance().GetChannelLayout(index));
     }
 
     void OnProgramChosen(int index)
     {
-        m_Model.GetPluginInstance().aocx(index);
+        m_Model.GetPluginInstance().SetCurrentProgram(index);
     }
 
     #endregion

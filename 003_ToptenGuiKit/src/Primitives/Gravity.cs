@@ -64,5 +64,6 @@ namespace Topten.GuiKit
         LeftOrFill = Left | FillVertical,
         TopCenter = Top | Center,
         CenterLeft = Left | Middle,
+        CenterBoth = Center | Middle,
     }
 }
