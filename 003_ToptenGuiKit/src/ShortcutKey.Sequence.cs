@@ -48,6 +48,14 @@ namespace Topten.GuiKit
         }
 
         /// <summary>
+        /// The name of the keystrokes a key names, for display; null if it doesn't parse
+        /// </summary>
+        public static string FormatDisplay(string key)
+        {
+            return Parse(key, out var sequence) ? FormatDisplay(sequence) : null;
+        }
+
+        /// <summary>
         /// The name of a sequence of keystroke tokens
         /// </summary>
         public static string FormatTokensDisplay(int[] tokens)
@@ -77,17 +85,19 @@ namespace Topten.GuiKit
         }
 
         /// <summary>
+        /// The tokens of the keystrokes a key names (empty if it doesn't parse)
+        /// </summary>
+        public static int[] ParseKeyToTokens(string key)
+        {
+            if (!Parse(key, out var sequence))
+                return Array.Empty<int>();
+            return sequence.Select(x => FormatToken(x.Item1, x.Item2)).ToArray();
+        }
+
+        /// <summary>
         /// The tokens of this key's keystrokes (empty if it doesn't parse)
         /// </summary>
-        internal int[] Tokens
-        {
-            get
-            {
-                if (!Parse(_key, out var sequence))
-                    return Array.Empty<int>();
-                return sequence.Select(x => FormatToken(x.Item1, x.Item2)).ToArray();
-            }
-        }
+        internal int[] Tokens => ParseKeyToTokens(_key);
 
         /// <summary>
         /// The command part of the id (after the context)
