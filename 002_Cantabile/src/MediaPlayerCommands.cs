@@ -142,7 +142,7 @@ sealed class MediaPlayerCommands : MenuCommandDispatcher
         }
     }
 
-    public override Menu GetContextMenu(bool popup, object item = null)
+    public override Menu CreateMenu(bool popup, object item = null)
     {
         // Node trees get a one-item menu and aliased channels a two-item menu; neither gets the
         // full rack menu below.

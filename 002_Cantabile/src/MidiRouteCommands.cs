@@ -237,7 +237,7 @@ internal sealed class MidiRouteCommands : MenuCommandDispatcher
     /// </summary>
     static Topten.GuiKit.Menu s_defaultMenu;
     static Topten.GuiKit.Menu s_routeMenu;
-    public override Topten.GuiKit.Menu __n185d822d857cace287ea83af(bool isTouchBar, object args = null)
+    public override Topten.GuiKit.Menu CreateMenu(bool isTouchBar, object args = null)
     {
         if (_current is RouteConfig)
         {
