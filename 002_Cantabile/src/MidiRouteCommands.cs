@@ -69,7 +69,7 @@ internal sealed class MidiRouteCommands : MenuCommandDispatcher
             bnd.KeyRangeMax = 72;
         }
         bnd.SetKeyRangeVisible(true);
-        MainWindow2.Instance.GetKeyboardPanel().uwf(bnd);
+        MainWindow2.Instance.GetKeyboardPanel().ShowForKeyRange(bnd);
     }
 
     [Topten.GuiKit.CommandState("edit.SetKeyRange")]
