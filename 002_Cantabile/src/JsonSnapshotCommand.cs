@@ -42,7 +42,7 @@ internal sealed class JsonSnapshotCommand : UndoableAction<RackDocument>
 			Json.ParseInto(snapshot, note);
 		}
 		snapshot = text;
-		noteList.ocn(note, hidden);
+		noteList.NotifyVisibilityChanged(note, hidden);
 	}
 
 	public override void Undo(RackDocument self)

@@ -25,7 +25,7 @@ internal sealed class MenuBuilder : PropertyListControl
         // Generated rows start at -999, after the target row at -1000 and before the filter row at
         // -900.
         int i = -999;
-        foreach (var source in GetPropertyItems(GetSource().xlk()))
+        foreach (var source in GetPropertyItems(GetSource().GetTargetBindable()))
         {
             source.Order = i++;
             yield return source;
@@ -38,7 +38,7 @@ internal sealed class MenuBuilder : PropertyListControl
         yield return new PropertyListControl.PropertyItem(Localizer.Translate(StringDecoder.GetString(1409921959), null), this._filteredComboBox, -900);
 
         // These rows keep the order values they already have.
-        foreach (var source in GetPropertyItems(GetSource().xll()))
+        foreach (var source in GetPropertyItems(GetSource().GetTargetBindingPoint()))
         {
             yield return source;
         }
@@ -56,6 +56,6 @@ internal sealed class MenuBuilder : PropertyListControl
 
     protected override IStringResolver CreateTransformer()
     {
-        return this.GetSource()?.xll() as IStringResolver;
+        return this.GetSource()?.GetTargetBindingPoint() as IStringResolver;
     }
 }
