@@ -92,7 +92,7 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
 
     private int GetChannel()
     {
-         return MainWindow2.Instance.QuickController.GetCurrentBank();
+         return MainWindow2.Instance.QuickController.GetMidiChannel();
     }
 
 
@@ -450,8 +450,8 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
 
             CurrentBankChanged();
             // Called once first so the button shows the bank before any change event arrives.
-            MainWindow2.Instance.QuickController.CurrentBankChanged.Subscribe(CurrentBankChanged, 0);
-            MainWindow2.Instance.SettingsDirty.Subscribe(UpdateCaptureButton, 0);
+            MainWindow2.Instance.QuickController.ChannelChanged.AddAction(CurrentBankChanged, 0);
+            MainWindow2.Instance.SettingsDirty.AddAction(UpdateCaptureButton, 0);
         }
 
         public PianoRollView GetKeyboard() => _Keyboard;
@@ -482,16 +482,16 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
             var m = new ListPopup<int>(Localizer.Translate("SelectBank", null));
             // Banks are held 0 to 15 but shown 1 to 16.
             m.SetFormatter((x) => string.Format(Localizer.Translate("BankX", null), x + 1));
-            m.SetItemChosen((x) => MainWindow2.Instance.QuickController.SetCurrentBank(x));
+            m.SetItemChosen((x) => MainWindow2.Instance.QuickController.SetMidiChannel2(x));
             m.AddItems(Enumerable.Range(0, 16));
-            m.SelectIndex(MainWindow2.Instance.QuickController.GetCurrentBank());
+            m.SelectIndex(MainWindow2.Instance.QuickController.GetMidiChannel());
 
             m.Track(_BankButton, Gravity.Top);
         }
 
         void CurrentBankChanged()
         {
-            _BankButton.Text = string.Format(Localizer.Translate("BankX", null), MainWindow2.Instance.QuickController.GetCurrentBank() + 1);
+            _BankButton.Text = string.Format(Localizer.Translate("BankX", null), MainWindow2.Instance.QuickController.GetMidiChannel() + 1);
         }
 
         void UpdateCaptureButton()
