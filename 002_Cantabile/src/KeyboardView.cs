@@ -472,7 +472,7 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
             // The keyboard fills the whole bar; the button strip is laid over its bottom-right
             // corner at its natural size.
             _Keyboard.FramePixels = VisibleBoundsPixels;
-            var sz = _Container.Measure(DpiContent, MeasureKind.Unspecified, int.MaxValue, int.MaxValue);
+            var sz = _Container.Measure(DpiContent, MeasureKind.Preferred, int.MaxValue, int.MaxValue);
             _Container.Layout(new RectangleI(VisibleBoundsPixels.Width - sz.Width, VisibleBoundsPixels.Height - sz.Height, sz.Width, sz.Height), Gravity.BottomRight);
             base.OnLayoutSubviews();
         }
