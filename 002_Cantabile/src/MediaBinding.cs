@@ -161,7 +161,7 @@ public abstract class MediaBinding
 
     public void SelectNextItem()
     {
-        long position = GetEngine().GetTransportInfo().Position;
+        long position = GetEngine().GetPosition();
         var marker = GetStream().GetMarkers()
             .Where(x => x.GetPosition() > position)
             .OrderBy(x => x.GetPosition())
@@ -172,18 +172,18 @@ public abstract class MediaBinding
 
     public void SelectPreviousItem()
     {
-        long position = GetEngine().GetTransportInfo().Position;
+        long position = GetEngine().GetPosition();
 
         // While playing, the search starts half a second earlier (500000 time units), floored at
         // zero. This lets a repeated press move past the marker just passed rather than landing on
         // it again.
         if (GetEngine().GetTransportState() == TransportState.Playing)
         {
-            long time = GetEngine().PositionToTime(position);
+            long time = GetEngine().PositionToMicroseconds(position);
             time -= 500000L;
             if (time < 0L)
                 time = 0L;
-            position = GetEngine().TimeToPosition(time);
+            position = GetEngine().MicrosecondsToPosition(time);
         }
 
         var marker = GetStream().GetMarkers()
@@ -197,7 +197,7 @@ public abstract class MediaBinding
         }
 
         // With no earlier marker, playback seeks to the start.
-        GetEngine().GetTransport().Seek(0L);
+        GetEngine().GetOwner().SeekTo(0L);
     }
 
     public void SelectByIndex(int number)
@@ -208,11 +208,11 @@ public abstract class MediaBinding
 
         // Number 0 seeks to the start only when no marker carries that number.
         if (marker == null && number == 0)
-            GetEngine().GetTransport().Seek(0L);
+            GetEngine().GetOwner().SeekTo(0L);
     }
 
     public void SelectItem(NamedMarker marker)
     {
-        GetEngine().GetTransport().Seek(marker.GetPosition());
+        GetEngine().GetOwner().SeekTo(marker.GetPosition());
     }
 }
