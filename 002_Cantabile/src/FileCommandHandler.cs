@@ -278,17 +278,17 @@ abstract partial class FileCommandHandler : CommandDispatcher
         {
             // Overwriting a template file that is open as a document is refused, since that file
             // is in use.
-            if (AppHost.GetInstance().GetDocuments().IsFileOpen(dlg.GetFileName()))
+            if (AppHost.GetInstance().GetDocuments().IsFileOpen(dlg.BuildTargetPath()))
             {
-                MessageBox.Error(string.Format(Localizer.Translate("You can't overwrite '{0}' because the template is in use.", null), dlg.GetFileName()));
+                MessageBox.Error(string.Format(Localizer.Translate("You can't overwrite '{0}' because the template is in use.", null), dlg.BuildTargetPath()));
                 return;
             }
 
-            GetDocument().SaveFile(dlg.GetFileName(), false);
+            GetDocument().SaveFile(dlg.BuildTargetPath(), false);
         }
         catch (Exception x)
         {
-            MessageBox.Error(string.Format(Localizer.Translate("Failed to save '{0}'", null), dlg.GetFileName()), x);
+            MessageBox.Error(string.Format(Localizer.Translate("Failed to save '{0}'", null), dlg.BuildTargetPath()), x);
         }
     }
 
