@@ -21,7 +21,7 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
         {
             // A null target means the route's object is not in its rack; such a range falls back
             // to the default color and, without its own text, gets no label.
-            var target = x.GetRoute().GetRack().FindObject(x.GetTargetKind(), x.GetTargetName());
+            var target = x.GetRoute().GetDocument().FindObject(x.GetTargetKind(), x.GetTargetName());
             return new PianoRollView.NoteData()
             {
                 StartKey = x.KeyRangeMin,

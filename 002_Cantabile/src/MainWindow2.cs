@@ -4719,12 +4719,12 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     /// </summary>
     private void OnPluginAdded(RoutableObject plugin)
     {
-        GetRackCommandHandler(plugin.GetRack(), true)?.AddPluginInstance(plugin);
+        GetRackCommandHandler(plugin.GetDocument(), true)?.AddPluginInstance(plugin);
     }
 
     private void OnRoutableAdded(RoutableObject2 item)
     {
-        GetRackCommandHandler(item.GetRoute().GetRack(), true)?.AddRackItem(item);
+        GetRackCommandHandler(item.GetRoute().GetDocument(), true)?.AddRackItem(item);
     }
 
     private bool IsLastSetListSong(SongPerformance performance)
