@@ -7,7 +7,7 @@ sealed class InsertItemCommand3 : UndoableAction<RackDocument>
 	{
 		// -1 means append. It is resolved here so Redo and Undo always use the same index.
 		if (index == -1)
-			index = rig.PatchPoints().Count;
+			index = rig.GetRoutes().Count;
 
 		SetName(Localizer.Translate("Add Patch Point", null));
 
@@ -18,7 +18,7 @@ sealed class InsertItemCommand3 : UndoableAction<RackDocument>
 
 	public override void Redo(RackDocument doc)
 	{
-		_rig.PatchPoints().Insert(_index, _pp);
+		_rig.GetRoutes().Insert(_index, _pp);
 		doc.AddStateBindings(_pp);
 	}
 
@@ -27,7 +27,7 @@ sealed class InsertItemCommand3 : UndoableAction<RackDocument>
 	/// </summary>
 	public override void Undo(RackDocument doc)
 	{
-		_rig.PatchPoints().RemoveAt(_index);
+		_rig.GetRoutes().RemoveAt(_index);
 	}
 
 	int _index;

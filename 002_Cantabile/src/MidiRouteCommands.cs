@@ -53,7 +53,7 @@ internal sealed class MidiRouteCommands : MenuCommandDispatcher
             return;
         // The new name is passed with the item to the route's owner rather than set on the item
         // directly.
-        _current.GetRoute().lsq().jjw(_current, dlg.GetResultText());
+        _current.GetRoute().GetDocument().RenameWire(_current, dlg.GetResultText());
     }
 
     [Topten.GuiKit.Command("edit.SetKeyRange")]
@@ -306,7 +306,7 @@ internal sealed class MidiRouteCommands : MenuCommandDispatcher
 
         // Names must be unique among every item of every child of the route's owner, the item
         // being renamed excepted.
-        if (_current.GetRoute().lsq().jki().SelectMany(x => x.lsh()).Any(x => x != _current && x.GetName() == value))
+        if (_current.GetRoute().GetDocument().GetObjects().SelectMany(x => x.GetRoutes()).Any(x => x != _current && x.GetName() == value))
         {
             throw new Topten.GuiKit.ValidationError(string.Format(StringDecoder.GetString(1409910832), value), null);
         }
