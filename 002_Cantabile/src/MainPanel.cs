@@ -161,7 +161,7 @@ public sealed class MainPanel : ThemedControl, IProvideCommandTarget, IBooleanSt
             return;
 
         // Update the name
-        _node.GetOwner().RenameNode(_node, dlg.GetResultText());
+        _node.GetOwner().RenameTrack(_node, dlg.GetResultText());
     }
 
     void EnableButton_Clicked()
