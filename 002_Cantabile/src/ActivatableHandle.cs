@@ -1,3 +1,4 @@
+global using TempoMap = ActivatableHandle;
 using System;
 using Cantabile.Core;
 
@@ -8,7 +9,7 @@ using Cantabile.Core;
 /// positions, musical time and microseconds. Its own native slots start at 1000; the item kinds
 /// use theirs below (the router, the metronome) or from 2000 (clips).
 /// </summary>
-public class ActivatableHandle : NativeHandleObject
+public class ActivatableHandle : RegisteredListItem
 {
     /// <summary>
     /// What changed on an item (TransportController.NotifyItemChanged raises one event per flag).
@@ -47,6 +48,33 @@ public class ActivatableHandle : NativeHandleObject
         owner = value;
     }
 
+    /// <summary>
+    /// The transport that plays this item: the one whose list holds it.
+    /// </summary>
+    public TransportController GetTransport()
+    {
+        return owner;
+    }
+
+    /// <summary>
+    /// Moves the item from its current transport's list to the given one's (null: to none),
+    /// optionally making it that transport's current item.
+    /// </summary>
+    public void SetTransport(TransportController transport, bool makeCurrent)
+    {
+        if (owner != null)
+        {
+            if (owner.GetCurrentItem() == this)
+                owner.SetCurrentItem(null);
+            owner.GetItems().Remove(this);
+        }
+        if (transport == null)
+            return;
+        transport.GetItems().Add(this);
+        if (makeCurrent)
+            transport.SetCurrentItem(this);
+    }
+
     public bool IsActive()
     {
         return active;
@@ -63,10 +91,17 @@ public class ActivatableHandle : NativeHandleObject
     }
 
     /// <summary>
-    /// Tells the owning transport (if any) what changed, so it raises its events.
+    /// Raised when the item reports a change of its own.
+    /// </summary>
+    public PrioritizedEvent Changed = new PrioritizedEvent();
+
+    /// <summary>
+    /// Tells the item's listeners and the owning transport (if any) what changed, so it raises its
+    /// events.
     /// </summary>
     protected void NotifyItemChanged(ItemChange change)
     {
+        Changed.Invoke();
         owner?.NotifyItemChanged(change);
     }
 
@@ -94,5 +129,13 @@ public class ActivatableHandle : NativeHandleObject
     {
         // The native side reads the position through its address during the call.
         return (long)InvokeNative(1006, (IntPtr)(&position));
+    }
+
+    public unsafe CellPosition PositionToMusicalTime(long position)
+    {
+        // The native side writes the bar and beat through the result's address during the call.
+        CellPosition result;
+        InvokeNative(1007, (IntPtr)position, (IntPtr)(&result));
+        return result;
     }
 }

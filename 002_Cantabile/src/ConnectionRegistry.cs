@@ -280,7 +280,7 @@ internal sealed class ConnectionRegistry : IDocumentOpener
             Plugin = host.GetName(),
             Kind = ValueHelpers2.DescribeToggleMode(entry.GetProcessor().GetContext()),
             Path = entry.GetName(),
-            Running = instance != null && host.GetRunningInstance() != null,
+            Running = instance != null && host.IsActivelyProcessing(),
             Failed = host.GetLoadError(),
             ProcessCalls = entry.GetProcessor().GetCount(),
             ReceivedMidi = entry.GetProcessor().GetItems().Select(m => m.GetBytes().Select(b => (int)b).ToArray()).ToList(),
@@ -295,7 +295,7 @@ internal sealed class ConnectionRegistry : IDocumentOpener
                     var port = new PortInfo();
                     port.Name = p.GetName();
                     port.IsMidi = false;
-                    port.IsInput = p.GetIsInput();
+                    port.IsInput = p.IsInput();
                     return port;
                 })
                 .Concat(host.GetMidiPorts().Select(p =>
@@ -303,7 +303,7 @@ internal sealed class ConnectionRegistry : IDocumentOpener
                     var port = new PortInfo();
                     port.Name = p.GetName();
                     port.IsMidi = true;
-                    port.IsInput = p.GetIsInput();
+                    port.IsInput = p.IsInput();
                     return port;
                 }))
                 .ToList(),

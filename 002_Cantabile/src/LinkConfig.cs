@@ -126,6 +126,14 @@ public class LinkConfig : BaseMarker
         _enabled = value;
     }
 
+    /// <summary>
+    /// Whether the wire is drawn marked (active); plain links never are.
+    /// </summary>
+    public virtual bool GetMarked()
+    {
+        return false;
+    }
+
     public virtual bool GetVisible()
     {
         return _visible;
@@ -134,6 +142,14 @@ public class LinkConfig : BaseMarker
     public virtual void SetVisible(bool value)
     {
         _visible = value;
+    }
+
+    /// <summary>
+    /// Whether what the link leads to is active (the diagram marks such a wire).
+    /// </summary>
+    public virtual bool GetActive()
+    {
+        return false;
     }
 
     /// <summary>

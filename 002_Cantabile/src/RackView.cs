@@ -10,7 +10,7 @@ public sealed class RackView : Topten.GuiKit.View
 		base.ThemeClass = StringDecoder.GetString(1409889020);
 		Width = -1.0;
 		Height = -1.0;
-		base.RenderMode = Topten.GuiKit.RenderMode.Cache;
+		base.RenderMode = Topten.GuiKit.RenderMode.Rasterized;
 		base.Background = (Topten.GuiKit.IDrawable)Topten.GuiKit.Color.White;
 		base.TakesFocus = true;
 		// One shared disposable serves every BeginUpdate. The depth counter is what makes nested
@@ -89,7 +89,7 @@ public sealed class RackView : Topten.GuiKit.View
 
 	public ItemSource FindNodeByName(string name)
 	{
-		return System.Linq.Enumerable.FirstOrDefault<ItemSource>(this.nodes, (ItemSource node) => node.GetName() == name);
+		return System.Linq.Enumerable.FirstOrDefault<ItemSource>(this.nodes, (ItemSource node) => node.GetDisplayName() == name);
 	}
 
 	public System.Collections.Generic.IReadOnlyList<ItemSource> GetNodes()
@@ -809,7 +809,7 @@ public sealed class RackView : Topten.GuiKit.View
 		// Buttons are 16 wide with a gap of 2 and are centered. For example, 3 buttons with center
 		// 100 start at 74, 92 and 110, a 52-wide row from 74 to 126. They sit 4 above the block's
 		// bottom.
-		result.Left = nodeBounds.CenterX - (double)count * 16.0 / 2.0;
+		result.Left = nodeBounds.Center.X - (double)count * 16.0 / 2.0;
 		if (count > 1)
 			result.Left -= (double)(count - 1) * 2.0 / 2.0;
 		result.Left += (double)index * 18.0;
@@ -821,7 +821,7 @@ public sealed class RackView : Topten.GuiKit.View
 
 	private int HitTestButton(ItemSource node, Topten.GuiKit.Vector point)
 	{
-		int count = node.GetButtonCount();
+		int count = node.GetHintCount();
 		if (count == 0)
 			return -1;
 		Topten.GuiKit.Rectangle nodeBounds = this.GetNodeBounds(node, false);
@@ -1391,7 +1391,7 @@ public sealed class RackView : Topten.GuiKit.View
 		{
 			if (this.addButtonBounds.Value.Contains(point))
 			{
-				touch.Update(Topten.GuiKit.TouchState.Cancel);
+				touch.Update(Topten.GuiKit.TouchState.Cancelled);
 				this.OnAddButtonClicked();
 				return null;
 			}
@@ -1452,7 +1452,7 @@ public sealed class RackView : Topten.GuiKit.View
 						this.SelectSingle(wire);
 					}
 					this.SetExpandedNode(null);
-					touch.Update(Topten.GuiKit.TouchState.Cancel);
+					touch.Update(Topten.GuiKit.TouchState.Cancelled);
 					return null;
 				}
 				node = this.HitTestEnvEdge(point);
@@ -1493,11 +1493,11 @@ public sealed class RackView : Topten.GuiKit.View
 			RackView.WireGeometry? value = this.GetWireGeometry(wire);
 			if (value.HasValue)
 			{
-				this.DrawWire(p0.Canvas, value.Value, this.wireTheme.Colors.Resolve(Topten.GuiKit.ControlState.Focused), false, wire.GetMarked());
+				this.DrawWire(p0.Canvas, value.Value, this.wireTheme.Colors.Resolve(Topten.GuiKit.ControlState.Focused), false, wire.GetActive());
 				this.DrawWireHandles(p0.Canvas, value.Value);
 			}
 		};
-		touch.Flags |= Topten.GuiKit.TouchFlags.Handled;
+		touch.Flags |= Topten.GuiKit.TouchFlags.DragHandle;
 		return new Topten.GuiKit.GestureDrag(this)
 		{
 			ContinueDrag = delegate(Topten.GuiKit.Touch p0)
@@ -1538,7 +1538,7 @@ public sealed class RackView : Topten.GuiKit.View
 		ItemReference originalPort = this.GetWireEnd(wire, !isDraggingStart);
 		ItemReference candidatePort = this.GetWireEnd(wire, isDraggingStart);
 		Topten.GuiKit.Vector dragStartPoint = touch.ViewPoint(this);
-		touch.Flags |= Topten.GuiKit.TouchFlags.Handled;
+		touch.Flags |= Topten.GuiKit.TouchFlags.DragHandle;
 		return new Topten.GuiKit.GestureDrag(this)
 		{
 			DetectMovement = true,
@@ -1617,7 +1617,7 @@ public sealed class RackView : Topten.GuiKit.View
 		this.SelectSingle(null);
 		ItemReference candidatePort = null;
 		Topten.GuiKit.Vector lastPoint = touch.ViewPoint(this);
-		touch.Flags |= Topten.GuiKit.TouchFlags.Handled;
+		touch.Flags |= Topten.GuiKit.TouchFlags.DragHandle;
 		return new Topten.GuiKit.GestureDrag(this)
 		{
 			DetectMovement = true,
@@ -1678,7 +1678,7 @@ public sealed class RackView : Topten.GuiKit.View
 
 	private Topten.GuiKit.Gesture CreateButtonGesture(Topten.GuiKit.Touch touch, ItemSource node, int index)
 	{
-		Topten.GuiKit.Rectangle bounds = this.GetButtonBounds(this.GetNodeBounds(node, false), node.GetButtonCount(), index);
+		Topten.GuiKit.Rectangle bounds = this.GetButtonBounds(this.GetNodeBounds(node, false), node.GetHintCount(), index);
 		Topten.GuiKit.GestureTap tap = new Topten.GuiKit.GestureTap(this)
 		{
 			IsInBounds = ((Topten.GuiKit.Touch t) => bounds.Contains(t.ViewPoint(this))),
@@ -1739,7 +1739,7 @@ public sealed class RackView : Topten.GuiKit.View
 		// column or row.
 		snapper.AddRectangle(this.GetNodeBounds(node, false));
 		Topten.GuiKit.Vector startPoint = touch.ViewPoint(this);
-		touch.Flags |= Topten.GuiKit.TouchFlags.Handled;
+		touch.Flags |= Topten.GuiKit.TouchFlags.DragHandle;
 		return new Topten.GuiKit.GestureDrag(this)
 		{
 			DetectMovement = true,
@@ -1771,7 +1771,7 @@ public sealed class RackView : Topten.GuiKit.View
 						{
 							foreach (AlignmentGuideFinder.Guide current in snapper.GetMergedGuides(aabb))
 							{
-								p1.Canvas.DrawLine((float)current.Start.X, (float)current.Start.Y, (float)current.End.X, (float)current.End.Y, skpaint);
+								p1.Canvas.DrawLine((float)current.From.X, (float)current.From.Y, (float)current.End.X, (float)current.End.Y, skpaint);
 							}
 						}
 					}
@@ -1836,7 +1836,7 @@ public sealed class RackView : Topten.GuiKit.View
 		ItemLayout slider = new ItemLayout(sliderSource);
 		bool wasMultiSelect = false;
 		this.SetExpandedNode(null);
-		touch.Flags |= Topten.GuiKit.TouchFlags.Handled;
+		touch.Flags |= Topten.GuiKit.TouchFlags.DragHandle;
 		return new Topten.GuiKit.GestureDrag(this)
 		{
 			ContinueDrag = delegate(Topten.GuiKit.Touch p0)
@@ -1921,7 +1921,7 @@ public sealed class RackView : Topten.GuiKit.View
 		};
 		this.boundsAdjuster = adjuster;
 
-		touch.Flags |= Topten.GuiKit.TouchFlags.Handled;
+		touch.Flags |= Topten.GuiKit.TouchFlags.DragHandle;
 		return new Topten.GuiKit.GestureDrag(this)
 		{
 			ContinueDrag = delegate(Topten.GuiKit.Touch p0)
@@ -1968,7 +1968,7 @@ public sealed class RackView : Topten.GuiKit.View
 		{
 			p0.DrawDrawable(this.theme.BoxSelectionHighlight, selectionRect);
 		};
-		touch.Flags |= Topten.GuiKit.TouchFlags.Handled;
+		touch.Flags |= Topten.GuiKit.TouchFlags.DragHandle;
 		return new RackView.BackgroundDragGesture(this)
 		{
 			ContinueDrag = delegate(Topten.GuiKit.Touch p0)
@@ -2040,11 +2040,11 @@ public sealed class RackView : Topten.GuiKit.View
 		{
 			this.HandleMouseMove(touch.ViewPoint(this));
 		}
-		else if (touch.State == Topten.GuiKit.TouchState.Begin && touch.IsAlternate)
+		else if (touch.State == Topten.GuiKit.TouchState.Down && touch.IsAlternate)
 		{
 			HandleAlternateClick(touch.ViewPoint(this));
 		}
-		else if (touch.State == Topten.GuiKit.TouchState.Begin)
+		else if (touch.State == Topten.GuiKit.TouchState.Down)
 		{
 			if (touch.TapCount == 2)
 			{
@@ -2069,7 +2069,7 @@ public sealed class RackView : Topten.GuiKit.View
 		// exempt and is recognised by its gesture type.
 		if (startedGesture && this.GetInputFilter() != null && this.GetInputFilter()() && !(this.activeGesture is RackView.BackgroundDragGesture))
 		{
-			touch.Update(Topten.GuiKit.TouchState.Cancel);
+			touch.Update(Topten.GuiKit.TouchState.Cancelled);
 		}
 		else
 		{
@@ -2085,22 +2085,22 @@ public sealed class RackView : Topten.GuiKit.View
 		{
 			if (isHandle)
 			{
-				base.SetCursor(Topten.GuiKit.CursorKind.Pointer);
+				base.SetCursor(Topten.GuiKit.CursorKind.Arrow);
 			}
 			else
 			{
-				base.SetCursor(Topten.GuiKit.CursorKind.ResizeHorizontal);
+				base.SetCursor(Topten.GuiKit.CursorKind.ResizeLeftRight);
 			}
 			return;
 		}
 		if (this.HitTestEnvPort(point, Topten.GuiKit.PointerKind.Mouse) != null)
 		{
-			base.SetCursor(Topten.GuiKit.CursorKind.ResizeHorizontal);
+			base.SetCursor(Topten.GuiKit.CursorKind.ResizeLeftRight);
 			return;
 		}
 		if (this.HitTestEnvEdge(point) != null)
 		{
-			base.SetCursor(Topten.GuiKit.CursorKind.Pointer);
+			base.SetCursor(Topten.GuiKit.CursorKind.Arrow);
 			return;
 		}
 		ItemSource node = this.HitTestNode(point, true, false);
@@ -2112,7 +2112,7 @@ public sealed class RackView : Topten.GuiKit.View
 			}
 			else
 			{
-				base.SetCursor(Topten.GuiKit.CursorKind.ResizeHorizontal);
+				base.SetCursor(Topten.GuiKit.CursorKind.ResizeLeftRight);
 			}
 		}
 		else
@@ -2183,7 +2183,7 @@ public sealed class RackView : Topten.GuiKit.View
 				{
 					color = Topten.GuiKit.Color.Gray;
 				}
-				this.DrawWire(canvas, value.Value, color, current2.GetEnabled(), current2.GetMarked());
+				this.DrawWire(canvas, value.Value, color, current2.GetEnabled(), current2.GetActive());
 			}
 		}
 		if (this.hoveredWire != null && !this.IsSelected(this.hoveredWire) && this.hoveredWire != this.draggingWire)
@@ -2198,7 +2198,7 @@ public sealed class RackView : Topten.GuiKit.View
 					typeColor = Topten.GuiKit.Color.Gray;
 				}
 				color2 = Topten.GuiKit.Color.Blend(typeColor, this.wireTheme.Colors.Resolve(Topten.GuiKit.ControlState.Selected));
-				this.DrawWire(canvas, value2.Value, color2, this.hoveredWire.GetEnabled(), this.hoveredWire.GetMarked());
+				this.DrawWire(canvas, value2.Value, color2, this.hoveredWire.GetEnabled(), this.hoveredWire.GetActive());
 			}
 		}
 		// Selected blocks, then the expanded one, are drawn last so they sit on top. Hit testing
@@ -2250,15 +2250,15 @@ public sealed class RackView : Topten.GuiKit.View
 						Topten.GuiKit.ControlState controlState = (this.IsPortHovered(node, i, true)) ? Topten.GuiKit.ControlState.Selected : Topten.GuiKit.ControlState.Normal;
 						if (node.IsSelectable())
 						{
-							controlState |= Topten.GuiKit.ControlState.CheckMark;
+							controlState |= Topten.GuiKit.ControlState.Checked;
 						}
 						if (node.IsHidden())
 						{
-							controlState |= Topten.GuiKit.ControlState.DebugFlags;
+							controlState |= Topten.GuiKit.ControlState.Alternate;
 						}
 						if (node.GetLabel(i) == markerLabel)
 						{
-							controlState |= Topten.GuiKit.ControlState.DebugFlags2;
+							controlState |= Topten.GuiKit.ControlState.Alternate2;
 						}
 						context.DrawDrawable(themeDataComponentPorts.PortBackground, child, controlState);
 						context.DrawText(node.GetCategory(i), child.ApplyInsets(themeDataComponentPorts.PortTextPadding), themeDataComponentPorts.PortFont, themeDataComponentPorts.PortTextColor.Resolve(controlState), themeDataComponentPorts.PortTextAlign, 1, Topten.GuiKit.MnemonicTextStyle.None);
@@ -2279,15 +2279,15 @@ public sealed class RackView : Topten.GuiKit.View
 						Topten.GuiKit.ControlState controlState2 = (this.IsPortHovered(node, j, false)) ? Topten.GuiKit.ControlState.Selected : Topten.GuiKit.ControlState.Normal;
 						if (node.IsSelectable())
 						{
-							controlState2 |= Topten.GuiKit.ControlState.CheckMark;
+							controlState2 |= Topten.GuiKit.ControlState.Checked;
 						}
 						if (node.IsHidden())
 						{
-							controlState2 |= Topten.GuiKit.ControlState.DebugFlags;
+							controlState2 |= Topten.GuiKit.ControlState.Alternate;
 						}
 						if (node.GetSecondaryLabel(j) == markerLabel)
 						{
-							controlState2 |= Topten.GuiKit.ControlState.DebugFlags2;
+							controlState2 |= Topten.GuiKit.ControlState.Alternate2;
 						}
 						context.DrawDrawable(themeDataComponentPorts2.PortBackground, child, controlState2);
 						context.DrawText(node.GetSecondaryCategory(j), child.ApplyInsets(themeDataComponentPorts2.PortTextPadding), themeDataComponentPorts2.PortFont, themeDataComponentPorts2.PortTextColor.Resolve(controlState2), themeDataComponentPorts2.PortTextAlign, 1, Topten.GuiKit.MnemonicTextStyle.None);
@@ -2297,11 +2297,11 @@ public sealed class RackView : Topten.GuiKit.View
 				Topten.GuiKit.ControlState state = IsSelected(node) ? Topten.GuiKit.ControlState.Focused : Topten.GuiKit.ControlState.Normal;
 				if (node.IsSelectable())
 				{
-					state |= Topten.GuiKit.ControlState.CheckMark;
+					state |= Topten.GuiKit.ControlState.Checked;
 				}
 				if (node.IsHidden())
 				{
-					state |= Topten.GuiKit.ControlState.DebugFlags;
+					state |= Topten.GuiKit.ControlState.Alternate;
 				}
 				
 				RackView.ThemeDataComponent themeDataComponent = this.componentTheme;
@@ -2321,10 +2321,10 @@ public sealed class RackView : Topten.GuiKit.View
 				// 18 is held back at the bottom, the 16 button height plus 2, so the name text
 				// avoids the buttons.
 				child2.Bottom = child2.Bottom - 16.0 - 2.0;
-				context.DrawText(node.GetName(), child2, themeDataComponent.Font, themeDataComponent.TextColor.Resolve(state), Topten.GuiKit.Gravity.Center, 2, Topten.GuiKit.MnemonicTextStyle.None);
+				context.DrawText(node.GetDisplayName(), child2, themeDataComponent.Font, themeDataComponent.TextColor.Resolve(state), Topten.GuiKit.Gravity.Center, 2, Topten.GuiKit.MnemonicTextStyle.None);
 				if (themeDataComponent.Icons != null)
 				{
-					int buttonCount = node.GetButtonCount();
+					int buttonCount = node.GetHintCount();
 					for (int k = 0; k < buttonCount; k++)
 					{
 						Topten.GuiKit.Rectangle rectangle4 = this.GetButtonBounds(bounds, buttonCount, k);
@@ -2344,7 +2344,7 @@ public sealed class RackView : Topten.GuiKit.View
 						else
 						{
 							string text;
-							if ((text = node.GetButtonText(k)) != null)
+							if ((text = node.GetHintDescription(k)) != null)
 							{
 								context.DrawText(text, rectangle4, themeDataComponent.Font, themeDataComponent.TextColor.Resolve(Topten.GuiKit.ControlState.Normal), Topten.GuiKit.Gravity.Center, 1, Topten.GuiKit.MnemonicTextStyle.None);
 							}
@@ -2366,7 +2366,7 @@ public sealed class RackView : Topten.GuiKit.View
 				}
 				Topten.GuiKit.ControlState state2 = IsSelected(node) ? Topten.GuiKit.ControlState.Focused : Topten.GuiKit.ControlState.Normal;
 				context.DrawDrawable(themeDataEnvPorts.Background, bounds, state2);
-				context.DrawText(node.GetName(), new Topten.GuiKit.Rectangle(bounds.Left, 0.0, bounds.Width, themeDataEnvPorts.TitleFont.Size * 2.0), themeDataEnvPorts.TitleFont, themeDataEnvPorts.TitleTextColor, Topten.GuiKit.Gravity.Center, 1, Topten.GuiKit.MnemonicTextStyle.None);
+				context.DrawText(node.GetDisplayName(), new Topten.GuiKit.Rectangle(bounds.Left, 0.0, bounds.Width, themeDataEnvPorts.TitleFont.Size * 2.0), themeDataEnvPorts.TitleFont, themeDataEnvPorts.TitleTextColor, Topten.GuiKit.Gravity.Center, 1, Topten.GuiKit.MnemonicTextStyle.None);
 				Topten.GuiKit.Rectangle child3 = bounds;
 				child3.Height = themeDataEnvPorts.PortHeight;
 				int l = 0;
@@ -2378,12 +2378,12 @@ public sealed class RackView : Topten.GuiKit.View
 					{
 						if (node.GetSecondaryLabel(l) == markerLabel)
 						{
-							controlState3 |= Topten.GuiKit.ControlState.DebugFlags2;
+							controlState3 |= Topten.GuiKit.ControlState.Alternate2;
 						}
 					}
 					else if (node.GetLabel(l) == markerLabel)
 					{
-						controlState3 |= Topten.GuiKit.ControlState.DebugFlags2;
+						controlState3 |= Topten.GuiKit.ControlState.Alternate2;
 					}
 					context.DrawDrawable(themeDataEnvPorts.PortBackground, child3, controlState3);
 					Topten.GuiKit.Rectangle child4 = child3.ApplyInsets(themeDataEnvPorts.PortTextPadding);
@@ -2411,7 +2411,7 @@ public sealed class RackView : Topten.GuiKit.View
 				System.Nullable<RackView.WireGeometry> value3 = this.GetWireGeometry(current5);
 				if (value3.HasValue)
 				{
-					this.DrawWire(canvas, value3.Value, wireTheme.Colors.Resolve(Topten.GuiKit.ControlState.Focused), current5.GetEnabled(), current5.GetMarked());
+					this.DrawWire(canvas, value3.Value, wireTheme.Colors.Resolve(Topten.GuiKit.ControlState.Focused), current5.GetEnabled(), current5.GetActive());
 				}
 			}
 		}
@@ -2443,7 +2443,7 @@ public sealed class RackView : Topten.GuiKit.View
 				int button = this.HitTestButton(node, point.Value);
 				if (button >= 0)
 				{
-					return node.GetButtonTooltip(button)?.Resolve(this);
+					return node.GetTooltip(button)?.Resolve(this);
 				}
 			}
 		}

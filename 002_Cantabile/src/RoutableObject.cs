@@ -12,7 +12,7 @@ using Topten.JsonKit;
 /// that holds it is its host; while the document runs, the object has a running module (its
 /// wiring path).
 /// </summary>
-public abstract class RoutableObject : IJsonWriting
+public abstract class RoutableObject : IJsonWriting, IColored
 {
     /// <summary>
     /// A document's objects are saved with their kind first, so the factory can make the right
@@ -52,6 +52,12 @@ public abstract class RoutableObject : IJsonWriting
 
     [Json("color")]
     BasicColor _color;
+
+    /// <summary>
+    /// Whether the object's row is shown expanded (its details open) in the rack's list.
+    /// </summary>
+    [Json("displayExpanded")]
+    bool _isExpanded;
 
     /// <summary>
     /// Unique among the objects of one document (given when the object is added).
@@ -100,7 +106,9 @@ public abstract class RoutableObject : IJsonWriting
     {
         if (_name == value)
             return;
+        string oldName = _name;
         _name = value;
+        _host?.OnObjectRenamed(this, oldName);
         OnNameChanged();
         _primaryImage.Invoke();
         Notify();
@@ -194,6 +202,15 @@ public abstract class RoutableObject : IJsonWriting
         Notify();
     }
 
+    /// <summary>
+    /// The position in the routing diagram the object is put at when inserted.
+    /// </summary>
+    public void SetKeyRange(ValueRange position)
+    {
+        WiringPositionX = position.X;
+        WiringPositionY = position.Y;
+    }
+
     public bool HasWiringPosition() => !double.IsNaN(WiringPositionX) && !double.IsNaN(WiringPositionY);
 
     public virtual bool IsResizable() => true;
@@ -213,6 +230,34 @@ public abstract class RoutableObject : IJsonWriting
         if (_host == null)
             return _wires;
         return _wires.Concat(GetDependentWires());
+    }
+
+    /// <summary>
+    /// True when this object, or an object its routes lead to (through any number of routes),
+    /// is target; the route passed as except is not followed.
+    /// </summary>
+    public bool DependsOn(RoutableObject target, RoutableObject2 except)
+    {
+        var seen = new HashSet<RoutableObject>();
+        var pending = new Stack<RoutableObject>();
+        pending.Push(this);
+        while (pending.Count > 0)
+        {
+            var obj = pending.Pop();
+            if (obj == target)
+                return true;
+            if (!seen.Add(obj) || obj.GetDocument() == null)
+                continue;
+            foreach (var route in obj.GetWires())
+            {
+                if (route == except)
+                    continue;
+                var next = obj.GetDocument().FindObject(route.GetTargetKind(), route.GetTargetName());
+                if (next != null)
+                    pending.Push(next);
+            }
+        }
+        return false;
     }
 
     public IEnumerable<RoutableObject2> GetDependentWires()
@@ -289,6 +334,13 @@ public abstract class RoutableObject : IJsonWriting
     }
 
     public bool IsRunning() => _running;
+
+    public bool GetIsExpanded() => _isExpanded;
+
+    public void SetIsExpanded(bool value)
+    {
+        _isExpanded = value;
+    }
 
     public virtual void BeginUpdate()
     {

@@ -13,6 +13,8 @@ namespace Topten.GuiKit
         /// </summary>
         None = 0,
 
+        Normal = None,
+
         Disabled = (1u<<0),
 
         Focused = (1u<<1),
@@ -61,6 +63,13 @@ namespace Topten.GuiKit
         Alternate3=(1u<<22),
 
         Alternate4=(1u<<23),
+
+        // The application's names for the alternate states: a loop button's loop mode
+        Auto = Alternate,
+        Loop = Alternate2,
+        LoopOnce = Alternate3,
+        Break = Alternate4,
+        LoopMask = Alternate | Alternate2 | Alternate3 | Alternate4,
 
         UserHidden=(1u<<24),
 

@@ -3901,7 +3901,7 @@ namespace Topten.GuiKit
         /// </summary>
         /// <param name="active">True to create an active focus (ie: if window is inactive, move focus but don't activate window), false for passive focus</param>
         /// <returns>True if focus could be set, false otherwise</returns>
-        public virtual bool TakeFocus(bool active)
+        public virtual bool TakeFocus(bool active = false)
         {
             if (!IsSuperVisibleAndEnabled)
                 return false;
@@ -3957,6 +3957,14 @@ namespace Topten.GuiKit
             }
 
             return null;
+        }
+
+        /// <summary>
+        /// Sets active focus to this control (see <see cref="TakeFocus(bool)"/>)
+        /// </summary>
+        public bool TakeFocus()
+        {
+            return TakeFocus(true);
         }
 
         /// <summary>

@@ -46,6 +46,8 @@ namespace Topten.GuiKit
         VCenter = Middle,
         CenterY = Middle,
         CenterVertical = Middle,
+        CenterV = Middle,
+        CentreVertical = Middle,
         LeftRight = MaskH,
         Horz = MaskH,
         HorzMask = MaskH,
@@ -54,6 +56,14 @@ namespace Topten.GuiKit
         BottomLeft = Bottom | Left,
         BottomRight = Bottom | Right,
         BottomEnd = Bottom | End,
+        BottomCenter = Bottom | Center,
+        TopStretch = Top | FillHorizontal,
         LeftCenter = Left | Middle,
+        // Rows of labels and fields line up on their middles (the toolkit has no text baseline)
+        Baseline = Middle,
+        LeftOrFill = Left | FillVertical,
+        TopCenter = Top | Center,
+        CenterLeft = Left | Middle,
+        CenterBoth = Center | Middle,
     }
 }
