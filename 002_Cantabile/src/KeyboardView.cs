@@ -92,7 +92,7 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
 
     private int GetChannel()
     {
-         return MainWindow2.Instance.QuickController.GetCurrentBank();
+         return MainWindow2.Instance.QuickController.GetMidiChannel();
     }
 
 
@@ -450,8 +450,8 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
 
             CurrentBankChanged();
             // Called once first so the button shows the bank before any change event arrives.
-            MainWindow2.Instance.QuickController.CurrentBankChanged.Subscribe(CurrentBankChanged, 0);
-            MainWindow2.Instance.SettingsDirty.Subscribe(UpdateCaptureButton, 0);
+            MainWindow2.Instance.QuickController.ChannelChanged.AddAction(CurrentBankChanged, 0);
+            MainWindow2.Instance.SettingsDirty.AddAction(UpdateCaptureButton, 0);
         }
 
         public PianoRollView GetKeyboard() => _Keyboard;
@@ -472,7 +472,7 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
             // The keyboard fills the whole bar; the button strip is laid over its bottom-right
             // corner at its natural size.
             _Keyboard.FramePixels = VisibleBoundsPixels;
-            var sz = _Container.Measure(DpiContent, MeasureKind.Unspecified, int.MaxValue, int.MaxValue);
+            var sz = _Container.Measure(DpiContent, MeasureKind.Preferred, int.MaxValue, int.MaxValue);
             _Container.Layout(new RectangleI(VisibleBoundsPixels.Width - sz.Width, VisibleBoundsPixels.Height - sz.Height, sz.Width, sz.Height), Gravity.BottomRight);
             base.OnLayoutSubviews();
         }
@@ -482,16 +482,16 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
             var m = new ListPopup<int>(Localizer.Translate("SelectBank", null));
             // Banks are held 0 to 15 but shown 1 to 16.
             m.SetFormatter((x) => string.Format(Localizer.Translate("BankX", null), x + 1));
-            m.SetItemChosen((x) => MainWindow2.Instance.QuickController.SetCurrentBank(x));
+            m.SetItemChosen((x) => MainWindow2.Instance.QuickController.SetMidiChannel2(x));
             m.AddItems(Enumerable.Range(0, 16));
-            m.SelectIndex(MainWindow2.Instance.QuickController.GetCurrentBank());
+            m.SelectIndex(MainWindow2.Instance.QuickController.GetMidiChannel());
 
             m.Track(_BankButton, Gravity.Top);
         }
 
         void CurrentBankChanged()
         {
-            _BankButton.Text = string.Format(Localizer.Translate("BankX", null), MainWindow2.Instance.QuickController.GetCurrentBank() + 1);
+            _BankButton.Text = string.Format(Localizer.Translate("BankX", null), MainWindow2.Instance.QuickController.GetMidiChannel() + 1);
         }
 
         void UpdateCaptureButton()
