@@ -33,8 +33,8 @@ public sealed class ChannelRouting : PropertyListControl
     {
         return this.GetSource()?.GetMapper() as IStringResolver;
     }
-    protected override void OnReset()
+    protected override void OnCleared()
     {
-        base.OnReset();
+        base.OnCleared();
     }
 }

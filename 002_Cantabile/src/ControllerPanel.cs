@@ -48,10 +48,10 @@ internal sealed class ControllerPanel : PropertyListControl
         return GetSource()?.GetTargetBindingPoint() as IStringResolver;
     }
 
-    protected override void OnReset()
+    protected override void OnCleared()
     {
         _targetComboBox = null;
         _filterComboBox = null;
-        base.OnReset();
+        base.OnCleared();
     }
 }
