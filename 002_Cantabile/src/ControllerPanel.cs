@@ -18,7 +18,7 @@ internal sealed class ControllerPanel : PropertyListControl
         if (GetSource() == null)
             yield break;
 
-        // The combo boxes are created once and reused across enumerations; OnReset clears them so
+        // The combo boxes are created once and reused across enumerations; OnCleared clears them so
         // the next enumeration builds them for the new source.
         if (_targetComboBox == null)
             _targetComboBox = new TargetComboBox(GetSource(), ItemKind.Controller);
