@@ -29,6 +29,225 @@ public sealed partial class ControllerBarView : LockableSplitter
     FlashController _flashController;
     Button _buttonTranspose;
 
+    /// <summary>
+    /// The bar starts hidden. From the left: the custom buttons (the original button and the six
+    /// controller buttons, then the stretch view the button editing relies on), record, play, pause,
+    /// stop and loop mode, then the transpose, tempo, song, song part and continue groups. The
+    /// play, pause, stop and loop buttons are the transport bar's buttons (same look, command,
+    /// tooltip and binding points).
+    /// </summary>
+    public ControllerBarView() : base(Orientation.Horizontal)
+    {
+        ChangeNotifier = new PrioritizedEvent();
+        _layoutsJson = new Dictionary<string, Dictionary<string, object>>();
+
+        Id = StringDecoder.GetString(1410051617);
+        Name = Localizer.Translate("Controller Bar", null);
+        ThemeClass = StringDecoder.GetString(1410051617);
+        Gone = true;
+        Width = -1;
+        Height = 72;
+        MinHeight = 46;
+        MaxHeight = 240;
+
+        InitSubViews = new View[]
+        {
+            _buttonContainer = new LockableSplitter(Orientation.Horizontal)
+            {
+                Name = Localizer.Translate("User Buttons", null),
+                ShouldClip = true,
+            },
+
+            _buttonRecord = new CommandPanel(),
+
+            _buttonPlay = new CommandRow(StringDecoder.GetString(1410051677), StringDecoder.GetString(1410053265),
+                new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1410053286), null), Localizer.Translate(StringDecoder.GetString(1410051699), null)),
+                new KeyedValues(StringDecoder.GetString(1410067150), new string[] { StringDecoder.GetString(1410051741), StringDecoder.GetString(1410051754) })),
+            _buttonPause = new CommandRow(StringDecoder.GetString(1410051770), StringDecoder.GetString(1410053921),
+                new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1410053319), null), Localizer.Translate(StringDecoder.GetString(1410051791), null)),
+                new KeyedValues(StringDecoder.GetString(1410067150), new string[] { StringDecoder.GetString(1410051833), StringDecoder.GetString(1410051754) })),
+            _buttonStop = new CommandRow(StringDecoder.GetString(1410048261), StringDecoder.GetString(1410053331),
+                new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1410053344), null), Localizer.Translate(StringDecoder.GetString(1410048283), null)),
+                new KeyedValues(StringDecoder.GetString(1410067150), new string[] { StringDecoder.GetString(1410048326), StringDecoder.GetString(1410048339) })),
+            _comboLoopMode = new CommandRow(StringDecoder.GetString(1410048348), StringDecoder.GetString(1410048374),
+                new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1410048399), null), Localizer.Translate(StringDecoder.GetString(1410048415), null))
+                {
+                    GetPlaceholder = text => LoopStateInfo.GetLoopModeLabel(AppHost.GetInstance().GetTransport().GetLoopMode())
+                },
+                new KeyedValues(StringDecoder.GetString(1410067150), new string[]
+                {
+                    StringDecoder.GetString(1410044257),
+                    StringDecoder.GetString(1410048491),
+                    StringDecoder.GetString(1410048511),
+                    StringDecoder.GetString(1410048013),
+                    StringDecoder.GetString(1410048037),
+                    StringDecoder.GetString(1410048066),
+                    StringDecoder.GetString(1410048091),
+                    StringDecoder.GetString(1410048119)
+                })),
+
+            _containerTransposeLabel = new ButtonFrame()
+            {
+                MinWidth = 160,
+                Width = 160,
+                TooltipInfo = new ValueTooltipInfo(Localizer.Translate("Global Transpose", null), Localizer.Translate("Adjusts the global MIDI tranpose setting.", null)),
+                InitSubViews = new View[]
+                {
+                    CreateTitle(Localizer.Translate("Transpose", null)),
+                    new LinearLayout(Orientation.Horizontal)
+                    {
+                        InitSubViews = new View[]
+                        {
+                            CreateCommandButton(StringDecoder.GetString(1410052093), "-", "control.transposeDown"),
+                            _buttonTranspose = new DynamicButton(null)
+                            {
+                                ThemeClass = StringDecoder.GetString(1410052093),
+                                Width = -1,
+                                Height = -1,
+                                FormatString = "$(Transpose)",
+                                TakesFocus = false,
+                                TrackPopup = ShowTransposeMenu,
+                                TextUpdated = RefreshTranspose,
+                            },
+                            CreateCommandButton(StringDecoder.GetString(1410052093), "+", "control.transposeUp"),
+                        },
+                    },
+                },
+            },
+
+            _containerTempoLabel = new ButtonFrame()
+            {
+                MinWidth = 70,
+                Width = 100,
+                TooltipInfo = new ValueTooltipInfo(Localizer.Translate("Tap Tempo", null), Localizer.Translate("Tap this button to set the metronome tempo.", null)),
+                InitSubViews = new View[]
+                {
+                    CreateTitle("$(TimeSignature) $(Tempo)bpm"),
+                    _buttonFlash = new Button(string.Empty)
+                    {
+                        ThemeClass = ".TempoButton",
+                        Width = -1,
+                        Height = -1,
+                        TakesFocus = false,
+                        Click = SyncFlash,
+                    },
+                },
+            },
+
+            _containerSongLabel = new ButtonFrame()
+            {
+                MinWidth = 140,
+                Width = 200,
+                TooltipInfo = new ValueTooltipInfo(Localizer.Translate("Song Selector", null), Localizer.Translate("Select a song from the set list.", null)),
+                InitSubViews = new View[]
+                {
+                    CreateTitle(Localizer.Translate("Song $(SongNumber) of $(SongCount)", null)),
+                    new LinearLayout(Orientation.Horizontal)
+                    {
+                        ThemeClass = ".ButtonGroup",
+                        InitSubViews = new View[]
+                        {
+                            CreateCommandButton(".Previous", string.Empty, "control.previousSong"),
+                            _buttonMarker = new DynamicButton(null)
+                            {
+                                ThemeClass = StringDecoder.GetString(1410052093),
+                                Width = -1,
+                                Height = -1,
+                                FormatString = "$(Song)",
+                                TakesFocus = false,
+                                TrackPopup = ShowMarkerMenu,
+                            },
+                            CreateCommandButton(".Next", string.Empty, "control.nextSong"),
+                        },
+                    },
+                },
+            },
+
+            _containerState = new ButtonFrame()
+            {
+                MinWidth = 140,
+                Width = 200,
+                TooltipInfo = new ValueTooltipInfo(Localizer.Translate("Song Part Selector", null), Localizer.Translate("Select a part from the current song.", null)),
+                InitSubViews = new View[]
+                {
+                    CreateTitle(Localizer.Translate("Part $(SongPart) of $(SongPartCount)", null)),
+                    new LinearLayout(Orientation.Horizontal)
+                    {
+                        ThemeClass = ".ButtonGroup",
+                        InitSubViews = new View[]
+                        {
+                            CreateCommandButton(".Previous", string.Empty, "control.previousSongPart"),
+                            _buttonTrack = new DynamicButton(null)
+                            {
+                                ThemeClass = StringDecoder.GetString(1410052093),
+                                Width = -1,
+                                Height = -1,
+                                FormatString = "$(State)",
+                                TakesFocus = false,
+                                TrackPopup = ShowTrackMenu,
+                            },
+                            CreateCommandButton(".Next", string.Empty, "control.nextSongPart"),
+                        },
+                    },
+                },
+            },
+
+            _containerCondition = new ButtonFrame()
+            {
+                MinWidth = 70,
+                Width = 100,
+                TooltipInfo = new ValueTooltipInfo(Localizer.Translate("Continue", null), Localizer.Translate("Moves to the next song part, or next song if at the end of the current song.", null)),
+                InitSubViews = new View[]
+                {
+                    CreateTitle(Localizer.Translate("Continue", null)),
+                    new Button(string.Empty)
+                    {
+                        ThemeClass = ".ContinueButton",
+                        Width = -1,
+                        Height = -1,
+                        TakesFocus = false,
+                        Click = () => MainWindow2.Instance.GetMainCommandTarget().ExecuteCommand("control.nextSongOrPartInstant", null),
+                    },
+                },
+            },
+        };
+
+        InitOriginalSetup();
+        InitControllerSetup();
+        _buttonContainer.SubViews.Add(new View() { Width = -1 });
+
+        _flashController = MainWindow2.Instance.TempoIndicator;
+        _flashController.AddStateChanged(RefreshFlash);
+
+        AppHost.GetInstance().GetTransport().itemChanged.AddAction(OnScoreLoopChanged, 0);
+        AppHost.GetInstance().GetTransport().stateChanged.AddAction(OnTransportStateChanged, 0);
+        AppHost.GetInstance().GetTransport().loopModeChanged.AddAction(OnLoopModeChanged, 0);
+        AppHost.GetInstance().GetRecorder().StateChanged.Subscribe(OnRecordingChanged, 0);
+        RefreshTransportState();
+        RefreshLoopMode();
+    }
+
+    static BoundTextView CreateTitle(string text)
+    {
+        return new BoundTextView(text)
+        {
+            ThemeClass = StringDecoder.GetString(1410052082),
+            Width = -1,
+        };
+    }
+
+    static Button CreateCommandButton(string themeClass, string text, string command)
+    {
+        return new Button(text)
+        {
+            ThemeClass = themeClass,
+            Width = 44,
+            Height = -1,
+            TakesFocus = false,
+            Click = () => MainWindow2.Instance.GetMainCommandTarget().ExecuteCommand(command, null),
+        };
+    }
+
     #region Designer and Resizing
 
     public override string OnGetClassName()
