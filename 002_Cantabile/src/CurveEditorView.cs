@@ -134,10 +134,10 @@ public sealed class CurveEditorView : LinearLayout, IOptionBound
 		_target = target;
 		_property = prop;
 		// Loads the initial value from the target property into the controls.
-		__na036eb62465f43cbecd4c884();
+		Refresh();
 	}
 
-	public void __na036eb62465f43cbecd4c884()
+	public void Refresh()
 	{
 		if (!_updating)
 		{
