@@ -40,7 +40,7 @@ internal sealed partial class CommandToValueMapping : BindingPointBase, IValueLo
         }
     }
 
-    public override string GetDescription()
+    public override string GetName()
     {
         if (Values == null || Values.Length == 0)
             return null;
