@@ -66,7 +66,7 @@ class MoveTrackAction : UndoableAction<RackDocument>
         // Both ids are fixed once here, so repeated Redo calls after Undo reuse the same new id
         // rather than allocating another.
         oldId = scenePreset.GetId();
-        newId = scenePreset.GetDocument().AllocateStateId();
+        newId = scenePreset.GetOwner().AllocateStateId();
     }
 
     public override void Redo(RackDocument patch)

@@ -258,7 +258,7 @@ public sealed partial class ControllerBarView : LockableSplitter
         var popup = new ListPopup<RackState>(null);
         popup.SetFormatter(x =>
         {
-            var pn = ProgramNumbers.Format(x.GetProgramNumber());
+            var pn = ProgramNumbers.Format(x.GetBankedProgramNumber());
             if (!string.IsNullOrWhiteSpace(pn))
             {
                 return string.Format(StringDecoder.GetString(1410046516), pn, x.GetName());

@@ -370,6 +370,26 @@ public sealed partial class MediaTrack : IJsonLoaded
         return LoopRanges;
     }
 
+    /// <summary>
+    /// Loop ranges are kept in start order (then end order) after an edit, and the players take
+    /// them again.
+    /// </summary>
+    public void NormalizeLoops()
+    {
+        LoopRanges.Sort((a, b) => a.GetStartPosition() != b.GetStartPosition() ? a.GetStartPosition().CompareTo(b.GetStartPosition()) : a.GetEndPosition().CompareTo(b.GetEndPosition()));
+        RaiseViewChanged();
+    }
+
+    /// <summary>
+    /// After markers or loop ranges were edited in place: the players take the loop ranges again
+    /// and the project is marked modified.
+    /// </summary>
+    public void MarkChanged()
+    {
+        RaiseViewChanged();
+        NotifyModified();
+    }
+
     public List<LoopMarker> GetPlayRanges()
     {
         return PlayRanges;

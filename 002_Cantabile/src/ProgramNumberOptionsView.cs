@@ -388,7 +388,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
             // the shared format string. With them off, only the name is shown.
             if (_showProgram)
             {
-                return string.Format(StringDecoder.GetString(1410046516), ProgramNumbers.Format(state.GetProgramNumber()), state.GetName());
+                return string.Format(StringDecoder.GetString(1410046516), ProgramNumbers.Format(state.GetBankedProgramNumber()), state.GetName());
             }
 
             return state.GetName();

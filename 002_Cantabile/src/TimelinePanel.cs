@@ -321,7 +321,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                                 // already passed.
                                 if (_Binding?.GetStream() != null)
                                 {
-                                    _Binding.GetStream().SetLoopRange(_Timeline.GetLoopStart(), _Timeline.GetLoopEnd());
+                                    _Binding.GetStream().SetStartAndEndPositions(_Timeline.GetLoopStart(), _Timeline.GetLoopEnd());
                                 }
                             }
                         },
@@ -341,7 +341,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                                 }
                                 if (_Binding?.GetStream() != null)
                                 {
-                                    _Binding.GetStream().SetLoopRange(_Timeline.GetLoopStart(), _Timeline.GetLoopEnd());
+                                    _Binding.GetStream().SetStartAndEndPositions(_Timeline.GetLoopStart(), _Timeline.GetLoopEnd());
                                 }
                             }
                         },
@@ -404,7 +404,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                         {
                             // The dialog receives the stream's loop list, so it can check the
                             // edited range against the other loops.
-                            var dlg = new TimeRangeDialog((LoopRegion)loopRange.Tag, _Binding?.GetStream()?.GetLoops(), _Timeline.GetTempoMap(), _Timeline.GetTimeFormat());
+                            var dlg = new TimeRangeDialog((LoopRegion)loopRange.Tag, _Binding?.GetStream()?.GetLoopRanges(), _Timeline.GetTempoMap(), _Timeline.GetTimeFormat());
                             if (dlg.DoModal())
                             {
                                 _Timeline.GetRegions().Remove(loopRange);
@@ -428,7 +428,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                                 _Timeline.SetLoopEnd(loopRange.End);
                                 if (_Binding?.GetStream() != null)
                                 {
-                                    _Binding.GetStream().SetLoopRange(loopRange.Start, loopRange.End);
+                                    _Binding.GetStream().SetStartAndEndPositions(loopRange.Start, loopRange.End);
                                 }
                             }
                         },
@@ -444,7 +444,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                                 var region = (LoopRegion)loopRange.Tag;
 
                                 // Refuse to overlap another loop
-                                foreach (var other in _Binding.GetStream().GetLoops())
+                                foreach (var other in _Binding.GetStream().GetLoopRanges())
                                 {
                                     // Half-open overlap test. A range touching this one exactly at
                                     // an edge (other.End == loopStart) is allowed, and the region
@@ -476,7 +476,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                                 // The stream list is searched by the LoopRegion object and the
                                 // timeline list by the ItemInfo object. The two lists are kept
                                 // parallel by hand.
-                                _Binding.GetStream().GetLoops().Remove((LoopRegion)loopRange.Tag);
+                                _Binding.GetStream().GetLoopRanges().Remove((LoopRegion)loopRange.Tag);
                                 _Timeline.GetRegions().Remove(loopRange);
                                 _Binding?.GetStream()?.NormalizeLoops();
                                 _Binding?.GetStream()?.MarkChanged();
@@ -556,7 +556,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         _Timeline.GetRegions().Clear();
         if (_Binding != null)
         {
-            foreach (var m in _Binding.GetStream().GetLoops())
+            foreach (var m in _Binding.GetStream().GetLoopRanges())
             {
                 _Timeline.GetRegions().Add(CreateTimelineLoop(m));
             }
@@ -582,15 +582,15 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         if (_Binding == null)
             return;
 
-        _Binding.GetStream().SetViewStart(_Timeline.GetVisibleStart());
-        _Binding.GetStream().SetViewEnd(_Timeline.GetVisibleEnd());
+        _Binding.GetStream().SetViewStartPosition(_Timeline.GetVisibleStart());
+        _Binding.GetStream().SetViewEndPosition(_Timeline.GetVisibleEnd());
     }
 
     void ITransportControl.Stop()
     {
         if (_Binding != null)
         {
-            _Binding.GetStream().SetLoopRange(_Timeline.GetLoopStart(), _Timeline.GetLoopEnd());
+            _Binding.GetStream().SetStartAndEndPositions(_Timeline.GetLoopStart(), _Timeline.GetLoopEnd());
         }
     }
 
@@ -706,9 +706,9 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         // Unhook the old one
         if (_Binding != null)
         {
-            _Binding.GetStream().UnadviseRangeChanged(UpdateRange);
-            _Binding.GetStream().UnadvisePlayRangeChanged(UpdatePlayRangeText);
-            _Binding.GetStream().UnadviseLoopCountChanged(UpdateLoopModeText);
+            _Binding.GetStream().RemoveRangeChangedHandler(UpdateRange);
+            _Binding.GetStream().RemovePlayRangeSelectedHandler(UpdatePlayRangeText);
+            _Binding.GetStream().RemoveLoopCountChangedHandler(UpdateLoopModeText);
 
             // Unhook the transport
             _Binding.GetEngine().StateChanged.Unsubscribe(OnTransportStateChanged);
@@ -726,9 +726,9 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
             CreateTimelineMarkers();
             CreateTimelineLoops();
 
-            _Binding.GetStream().AdviseRangeChanged(UpdateRange);
-            _Binding.GetStream().AdvisePlayRangeChanged(UpdatePlayRangeText);
-            _Binding.GetStream().AdviseLoopCountChanged(UpdateLoopModeText);
+            _Binding.GetStream().AddRangeChangedHandler(UpdateRange);
+            _Binding.GetStream().AddPlayRangeSelectedHandler(UpdatePlayRangeText);
+            _Binding.GetStream().AddLoopCountChangedHandler(UpdateLoopModeText);
 
             _Binding.GetEngine().StateChanged.Subscribe(OnTransportStateChanged, 0);
             _Binding.GetEngine().LoopModeChanged.Subscribe(OnLoopModeChanged, 0);
@@ -827,9 +827,9 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
     {
         if (_Binding != null)
         {
-            _Timeline.SetLoopStart(_Binding.GetStream().GetLoopStart());
-            _Timeline.SetLoopEnd(_Binding.GetStream().GetLoopEnd());
-            _Timeline.SetVisibleRange(_Binding.GetStream().GetViewStart(), _Binding.GetStream().GetViewEnd(), false);
+            _Timeline.SetLoopStart(_Binding.GetStream().GetStartPosition());
+            _Timeline.SetLoopEnd(_Binding.GetStream().GetEndPosition());
+            _Timeline.SetVisibleRange(_Binding.GetStream().GetViewStartPosition(), _Binding.GetStream().GetViewEndPosition(), false);
         }
     }
 
@@ -845,9 +845,9 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
             return;
         }
 
-        if (_Binding.GetStream().GetPlayRange() != null)
+        if (_Binding.GetStream().GetCurrentPlayRange() != null)
         {
-            _MenuPlayRange.Text = _Binding.GetStream().GetPlayRange().GetName();
+            _MenuPlayRange.Text = _Binding.GetStream().GetCurrentPlayRange().GetName();
             return;
         }
 
@@ -884,7 +884,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
             return;
 
         // Pending stream edits are committed first, so the list reflects them.
-        _Binding.GetStream().CommitPending();
+        _Binding.GetStream().SaveCurrentPlayRange();
 
         var cmd = new ListPopup<LoopMarker>(null);
 
@@ -900,7 +900,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         // A leading null entry stands for "no play range". The formatter shows it with the
         // localized "none" text, and choosing it clears the range.
         cmd.AddItems(Enumerable.Repeat((LoopMarker)null, 1).Concat(_Binding.GetStream().GetPlayRanges())); 
-        cmd.SelectItem(_Binding.GetStream().GetPlayRange());
+        cmd.SelectItem(_Binding.GetStream().GetCurrentPlayRange());
 
         cmd.SetTitle(Localizer.Translate(StringDecoder.GetString(1409903161), null));
 
@@ -912,7 +912,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         if (_Binding == null)
             return;
 
-        _Binding.GetStream().CommitPending();
+        _Binding.GetStream().SaveCurrentPlayRange();
 
         // The list holds counts 0 to 17. Entry 17 is not a count: it opens AmountDialog so any
         // count can be entered. If the dialog is cancelled, the loop count is left unchanged.
@@ -1152,7 +1152,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
     private void OnClearMarkers()
     {
         if (_Binding != null)
-            _Binding.GetStream().SetPlayRange(null);
+            _Binding.GetStream().SetCurrentPlayRange(null);
     }
 
     [CommandState("timeline|edit.savePlayRange")]
@@ -1176,9 +1176,9 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         string name = string.Empty;
         // The name box is prefilled only when the current play range is temporary. Otherwise it
         // starts empty. An empty name is refused.
-        if (_Binding.GetStream().GetPlayRange() != null && _Binding.GetStream().GetPlayRange().Temporary)
+        if (_Binding.GetStream().GetCurrentPlayRange() != null && _Binding.GetStream().GetCurrentPlayRange().Temporary)
         {
-            name = _Binding.GetStream().GetPlayRange().GetDescription();
+            name = _Binding.GetStream().GetCurrentPlayRange().GetDescription();
         }
 
         var dlg = new TextInputDialog4(Localizer.Translate(StringDecoder.GetString(1409992019), null), name, x =>
@@ -1188,7 +1188,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
 
         if (dlg.DoModal())
         {
-            _Binding.GetStream().SavePlayRange(dlg.GetResultText());
+            _Binding.GetStream().CreatePlayRange(dlg.GetResultText());
         }
     }
 
@@ -1260,13 +1260,13 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         item.SetEndPosition(_Timeline.GetLoopEnd());
 
         // Create the popup
-        var dlg = new TimeRangeDialog(item, _Binding?.GetStream()?.GetLoops(), _Timeline.GetTempoMap(), _Timeline.GetTimeFormat());
+        var dlg = new TimeRangeDialog(item, _Binding?.GetStream()?.GetLoopRanges(), _Timeline.GetTempoMap(), _Timeline.GetTimeFormat());
 
         // Show...
         if (!dlg.DoModal())
             return;
 
-        _Binding.GetStream().GetLoops().Add(item);
+        _Binding.GetStream().GetLoopRanges().Add(item);
         _Binding.GetStream().NormalizeLoops();
         _Binding.GetStream().MarkChanged();
         _Timeline.GetRegions().Add(CreateTimelineLoop(item));
@@ -1279,16 +1279,16 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
             return;
 
         // Renaming when no play range exists falls through to saving a new one.
-        if (_Binding.GetStream().GetPlayRange() == null)
+        if (_Binding.GetStream().GetCurrentPlayRange() == null)
         {
             OnSavePlayRange();
             return;
         }
 
-        var dlg = new TextInputDialog4(Localizer.Translate(StringDecoder.GetString(1409903727), null), _Binding.GetStream().GetPlayRange().GetName(), ValidatePlayRangeName);
+        var dlg = new TextInputDialog4(Localizer.Translate(StringDecoder.GetString(1409903727), null), _Binding.GetStream().GetCurrentPlayRange().GetName(), ValidatePlayRangeName);
         if (dlg.DoModal())
         {
-            _Binding.GetStream().RenamePlayRange(dlg.GetResultText());
+            _Binding.GetStream().RenameCurrentPlayRange(dlg.GetResultText());
         }
     }
 
@@ -1297,7 +1297,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
     private void OnEditDelete()
     {
         if (_Binding != null)
-            _Binding.GetStream().DeletePlayRange();
+            _Binding.GetStream().DeleteCurrentPlayRange();
     }
 
     [CommandText("edit.rename")]
@@ -1590,14 +1590,14 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
 
     private void OnPlayRangeChosen(LoopMarker playRange)
     {
-        _Binding.GetStream().SetPlayRange(playRange);
+        _Binding.GetStream().SetCurrentPlayRange(playRange);
     }
 
     private void ValidatePlayRangeName(string name)
     {
         // Rejects a name already used by another play range. The current range is skipped by
         // reference, so keeping its own name is allowed.
-        if (_Binding.GetStream().GetPlayRanges().Any(x => x.GetName() == name && !ReferenceEquals(x, _Binding.GetStream().GetPlayRange())))
+        if (_Binding.GetStream().GetPlayRanges().Any(x => x.GetName() == name && !ReferenceEquals(x, _Binding.GetStream().GetCurrentPlayRange())))
         {
             throw new ValidationError(Localizer.Translate(StringDecoder.GetString(1409903839), null), null);
         }

@@ -594,7 +594,7 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
             return Localizer.Translate(StringDecoder.GetString(1410012341), null);
 
         // Files are shown one-based, so index 0 is displayed as 1.
-        return string.Format(StringDecoder.GetString(1410046516), index + 1, _rack.GetFiles()[index].GetDisplayName());
+        return string.Format(StringDecoder.GetString(1410046516), index + 1, _rack.GetFiles()[index].GetName());
     }
 
     void OnFileChosen(int index)
