@@ -255,7 +255,7 @@ public sealed class ItemPickerDialog3 : Dialog
 		if (showAllCheckBox.Checked)
 			return a;
 		
-		var b = AppHost.GetInstance().GetCurrentPlaylist();
+		var b = AppHost.GetInstance().GetCurrentRack();
 		// With no current playlist, nothing is hidden.
 		if (b == null)
 			return a;

@@ -90,7 +90,7 @@ public sealed class ItemSelectionDialog2 : Dialog
 		{
 			// Songs are compared by file path against the tracks of the app's current playlist,
 			// not the source playlist.
-			HashSet<string> excludedKeys = new HashSet<string>(from n in AppHost.GetInstance().GetCurrentPlaylist().GetTracks()
+			HashSet<string> excludedKeys = new HashSet<string>(from n in AppHost.GetInstance().GetCurrentRack().GetTracks()
 				select n.GetSongFilePath());
 			listBox.Items.AddRange(from n in playlist.GetSongs()
 				where n is TitleModel || !excludedKeys.Contains(((SongPerformance)n).GetSongFilePath())

@@ -442,7 +442,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
             // Here the change subscription comes before the first SetPlaylist. The state list does
             // these steps in the opposite order.
             AppHost.GetInstance().PlaylistChanged.Subscribe(OnPlaylistChanged, 0);
-            SetPlaylist(AppHost.GetInstance().GetCurrentPlaylist());
+            SetPlaylist(AppHost.GetInstance().GetCurrentRack());
             SetItems(this);
         }
 
@@ -586,7 +586,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
         /// </summary>
         private void OnPlaylistChanged(Playlist playlist)
         {
-            SetPlaylist(AppHost.GetInstance().GetCurrentPlaylist());
+            SetPlaylist(AppHost.GetInstance().GetCurrentRack());
         }
     }
 }

@@ -142,13 +142,13 @@ public sealed class SetListEditor : IColored
         }
 
         // Check for changes to the setlist
-        if (AppHost.GetInstance().GetCurrentSetList() == null)
+        if (AppHost.GetInstance().GetCurrentRack() == null)
         {
             return true;
         }
 
 
-        if (!AppHost.GetInstance().GetCurrentSetList().GetDirty())
+        if (!AppHost.GetInstance().GetCurrentRack().GetDirty())
         {
             return true;
         }
@@ -163,7 +163,7 @@ public sealed class SetListEditor : IColored
             return !autoSaveSetLists.Value || SaveSetList();
 
         // Cancel or closing the dialog lands in the default branch and aborts the close.
-        switch (MessageBox.PromptYesNoCancel(string.Format(Localizer.Translate(StringDecoder.GetString(1409912562), null), AppHost.GetInstance().GetCurrentSetList().GetDisplayName())))
+        switch (MessageBox.PromptYesNoCancel(string.Format(Localizer.Translate(StringDecoder.GetString(1409912562), null), AppHost.GetInstance().GetCurrentRack().GetDisplayName())))
         {
             case MessageBox.Result.Yes:
                 return SaveSetList();
@@ -180,7 +180,7 @@ public sealed class SetListEditor : IColored
     {
         // A set list that has never been saved has no path, so saving falls back to Save As and
         // prompts for one.
-        if (AppHost.GetInstance().GetCurrentSetList().GetSourcePath() == null)
+        if (AppHost.GetInstance().GetCurrentRack().GetSourcePath() == null)
         {
             return SaveSetListAs(false);
         }
@@ -197,7 +197,7 @@ public sealed class SetListEditor : IColored
         var dlg = new FileDialog()
         {
             LoadFileTypes = new string[] { Localizer.Translate(StringDecoder.GetString(1409985583), null), StringDecoder.GetString(1410021846) + AppEnvironment.transcodeExtension },
-            FileName = AppHost.GetInstance().GetCurrentSetList().GetSourcePath(),
+            FileName = AppHost.GetInstance().GetCurrentRack().GetSourcePath(),
         };
 
         // Only a set list without a path starts in the set-list directory, which is created first

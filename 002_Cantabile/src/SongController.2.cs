@@ -19,7 +19,7 @@ internal sealed class SongBindings : ValueBinding
         this.service.ActiveSongChanged.AddAction(OnSongListChanged, 0);
         // Links the starting set list by hand, since PlaylistChanged only fires on later switches.
         // There is no previous list to unlink.
-        SwitchPlaylist(this.service.GetActivePlaylist(), null);
+        SwitchPlaylist(this.service.GetCurrentRack(), null);
     }
 
     protected void SwitchPlaylist(Playlist newSetList, Playlist oldSetList)
@@ -45,7 +45,7 @@ internal sealed class SongBindings : ValueBinding
             // Each access reads the host's active set list afresh instead of caching it, so
             // bindings always act on the list in use at the time. Having no active list is
             // reported as a configuration error.
-            var setList = service.GetActivePlaylist();
+            var setList = service.GetCurrentRack();
             if (setList == null)
                 throw new ConfigurationException2();
             return setList;
@@ -310,7 +310,7 @@ internal sealed class SongBindings : ValueBinding
 
     void OnSetListChanged(Playlist oldSetList)
     {
-        SwitchPlaylist(service.GetActivePlaylist(), oldSetList);
+        SwitchPlaylist(service.GetCurrentRack(), oldSetList);
     }
 
     void OnSongListChanged()

@@ -94,7 +94,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
 
         // And changes to sets and programs
 
-        OnSongChanged(AppHost.GetInstance().GetPlaylist());
+        OnSongChanged(AppHost.GetInstance().GetCurrentRack());
     }
 
     void OnSongChanged(Playlist newSong)
@@ -113,7 +113,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
 
         // The playlist is read again from the host instead of taking the argument, so the panel
         // always tracks the host's current playlist.
-        _song = AppHost.GetInstance().GetPlaylist();
+        _song = AppHost.GetInstance().GetCurrentRack();
 
         if (_song != null)
         {
@@ -408,7 +408,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
 
     void OnCurrentSongChanged(Playlist song)
     {
-        OnSongChanged(AppHost.GetInstance().GetPlaylist());
+        OnSongChanged(AppHost.GetInstance().GetCurrentRack());
     }
 
     void IVirtualListProvider.SetList(VirtualList list)
