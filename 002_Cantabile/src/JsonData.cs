@@ -148,10 +148,10 @@ internal sealed partial class SlotSelection : ParameterHostBase, IValueLookup
 
 			// Named racks appear only when a document is open; the separator after them is emitted
 			// only if at least one rack was listed.
-			if (AppHost.GetInstance().GetActiveDocument() != null)
+			if (AppHost.GetInstance().GetCurrentSong() != null)
 			{
 				bool any = false;
-				foreach (var rack in AppHost.GetInstance().GetActiveDocument().GetObjects().OfType<RackHost2>())
+				foreach (var rack in AppHost.GetInstance().GetCurrentSong().GetObjects().OfType<RackHost2>())
 				{
 					yield return (rack.GetDisplayName(), rack.GetDisplayName());
 					any = true;

@@ -1075,7 +1075,7 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
 
         protected override RackDocument GetDocument()
         {
-            return AppHost.GetInstance().GetActiveDocument();
+            return AppHost.GetInstance().GetCurrentSong();
         }
 
         protected override void SetDocument(RackDocument document)

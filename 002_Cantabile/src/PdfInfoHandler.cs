@@ -22,7 +22,7 @@ internal sealed partial class PdfInfoHandler : IAsyncCommand, IEventSource
     string _FindFile(string file)
     {
         // default path
-        var defaultBasePath = AppHost.GetInstance().GetCurrentDocument()?.GetFilePath();
+        var defaultBasePath = AppHost.GetInstance().GetCurrentSong()?.GetFilePath();
         if (defaultBasePath != null)
         {
             var path = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(defaultBasePath), file);

@@ -130,10 +130,10 @@ internal sealed partial class RackChannelNode : TransportBindingBase, IValueLook
             // The same fixed entry also closes the rack-name group below, acting as a separator.
             yield return (StringDecoder.GetString(1410057326), StringDecoder.GetString(1410057326));
 
-            if (AppHost.GetInstance().GetActiveDocument() != null)
+            if (AppHost.GetInstance().GetCurrentSong() != null)
             {
                 bool any = false;
-                foreach (var rack in AppHost.GetInstance().GetActiveDocument().GetObjects().OfType<RackHost2>())
+                foreach (var rack in AppHost.GetInstance().GetCurrentSong().GetObjects().OfType<RackHost2>())
                 {
                     yield return (rack.GetName(), rack.GetName());
                     any = true;

@@ -280,7 +280,7 @@ public sealed class SplitRackView : LinearLayout, IProvideCommandTarget
 
     public void UpdateActiveRackView()
     {
-        var rack = GetActivePanel()?.GetActiveRackSource() ?? AppHost.GetInstance().GetCurrentDocument();
+        var rack = GetActivePanel()?.GetActiveRackSource() ?? AppHost.GetInstance().GetCurrentSong();
         GetBrowserView().GetPendingPanel()?.ShowRack(rack);
     }
 
@@ -480,12 +480,12 @@ public sealed class SplitRackView : LinearLayout, IProvideCommandTarget
 #region Save / Restore
     public IEnumerable<PluginHost> GetPluginEditors()
     {
-        if (AppHost.GetInstance().GetCurrentDocument() == null)
+        if (AppHost.GetInstance().GetCurrentSong() == null)
             return [];
 
         // Only plugins with a live instance are included. In foundation mode, plugins with the GUI
         // state flag are left out as well.
-        var rv = AppHost.GetInstance().GetCurrentDocument()!.CollectPlugins().Where(x => x.GetPluginInstance() != null);
+        var rv = AppHost.GetInstance().GetCurrentSong()!.CollectPlugins().Where(x => x.GetPluginInstance() != null);
         if (AppEnvironment.IsFormatEnabled(FeatureFlag.FoundationMode))
             rv = rv.Where(x => !x.HasGuiStateFlag());
 
@@ -571,7 +571,7 @@ public sealed class SplitRackView : LinearLayout, IProvideCommandTarget
 
 
         // Check for empty panels
-        if (AppHost.GetInstance().GetCurrentDocument() != null)
+        if (AppHost.GetInstance().GetCurrentSong() != null)
         {
             // When a document is loaded but no panel has a tab, the first panel is given one, so
             // the view is never empty.

@@ -1478,11 +1478,11 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
     private void OnSongChanged(Song song)
     {
         MediaPlayerRack rack = null;
-        if (AppHost.GetInstance().GetActiveDocument() != null)
+        if (AppHost.GetInstance().GetCurrentSong() != null)
         {
             // Uses the first MediaPlayerRack in the active document, or clears the rack when there
             // is none.
-            rack = AppHost.GetInstance().GetActiveDocument().GetObjects().OfType<MediaPlayerRack>().FirstOrDefault();
+            rack = AppHost.GetInstance().GetCurrentSong().GetObjects().OfType<MediaPlayerRack>().FirstOrDefault();
         }
         SetRack(rack);
     }
