@@ -78,7 +78,7 @@ namespace Cantabile
                 {
                     // Setting RackBase before the table has been completely intialized
                     // results in the top object not being selected.  So, force it here.
-                    VirtualList.MoveCurrentItem(0, SelectMode.Replace, true, true);
+                    VirtualList.MoveCurrentItem(0, SelectMode.Default, true, true);
                 }
             }
         }
@@ -610,7 +610,7 @@ namespace Cantabile
         /// </summary>
         bool IVirtualListProviderWithMoveSupport.CanMove(IEnumerable<int> items)
         {
-            if (MainWindow.Instance.IsPointerLocked())
+            if (MainWindow.Instance.TryReleasePointerLock())
                 return false;
 
             return GetMoveableObjects(items) != null;
@@ -624,7 +624,7 @@ namespace Cantabile
         /// </summary>
         bool IVirtualListProviderWithMoveSupport.CanMove(IEnumerable<int> items, ref int targetItem)
         {
-            if (MainWindow.Instance.IsPointerLocked())
+            if (MainWindow.Instance.TryReleasePointerLock())
                 return false;
 
             var objs = GetMoveableObjects(items);
