@@ -75,7 +75,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         if (GetDocument() is MetronomePlugin)
             return null;
 
-        MetronomePlugin host = AppHost.GetInstance().aeyd();
+        MetronomePlugin host = AppHost.GetInstance().GetRackRecordingEntry();
         if (host != null)
         {
             ChannelStrip found = host.GetMidiPorts()
@@ -129,7 +129,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         if (GetDocument() is MetronomePlugin)
             return null;
 
-        MetronomePlugin host = AppHost.GetInstance().aeyd();
+        MetronomePlugin host = AppHost.GetInstance().GetRackRecordingEntry();
         if (host != null)
         {
             ChannelRouting2 found = host.GetAudioPorts()
@@ -190,20 +190,20 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         if (GetDocument().CanUndoChanges() || !omit_source_hostslot_bidi)
         {
             names.AddRange(
-                AppHost.GetInstance().ybi().Where(x => x.Enabled).Select(x => x.GetName())
+                AppHost.GetInstance().GetMidiOutputPorts().Where(x => x.Enabled).Select(x => x.GetName())
             );
 
-            if (AppHost.GetInstance().aexm())
+            if (AppHost.GetInstance().GetShowLoopbackPorts())
             {
                 names.AddRange(
-                    AppHost.GetInstance().ybg().Where(x => x.Enabled && x.EnableLoopback).Select(x => LoopbackPrefix + x.GetName())
+                    AppHost.GetInstance().GetMidiInputPorts().Where(x => x.Enabled && x.EnableLoopback).Select(x => LoopbackPrefix + x.GetName())
                 );
             }
 
-            if (!(GetDocument() is MetronomePlugin) && AppHost.GetInstance().aeyd() != null)
+            if (!(GetDocument() is MetronomePlugin) && AppHost.GetInstance().GetRackRecordingEntry() != null)
             {
                 names.AddRange(
-                    AppHost.GetInstance().aeyd().GetMidiPorts().Where(x => x.IsInput).Select(cc => cc.GetDisplayName())
+                    AppHost.GetInstance().GetRackRecordingEntry().GetMidiPorts().Where(x => x.IsInput).Select(cc => cc.GetDisplayName())
                 );
             }
         }
@@ -214,7 +214,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                 rack.GetMidiPorts().Where(x => !x.IsInput).Select(ch => ch.GetDisplayName())
             );
 
-            if (AppHost.GetInstance().aexm())
+            if (AppHost.GetInstance().GetShowLoopbackPorts())
             {
                 names.AddRange(
                     rack.GetMidiPorts().Where(x => x.IsInput && x.EnableLoopback).Select(x => LoopbackPrefix + x.GetDisplayName())
@@ -232,20 +232,20 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         if (GetDocument().CanUndoChanges() || !omit_source_hostslot_bidi)
         {
             names.AddRange(
-                AppHost.GetInstance().ybe().Where(x => x.Enabled).Select(x => x.GetName())
+                AppHost.GetInstance().GetAudioOutputPorts().Where(x => x.Enabled).Select(x => x.GetName())
             );
 
-            if (AppHost.GetInstance().aexm())
+            if (AppHost.GetInstance().GetShowLoopbackPorts())
             {
                 names.AddRange(
-                    AppHost.GetInstance().ybc().Where(x => x.Enabled && x.EnableLoopback).Select(x => LoopbackPrefix + x.GetName())
+                    AppHost.GetInstance().GetAudioInputPorts().Where(x => x.Enabled && x.EnableLoopback).Select(x => LoopbackPrefix + x.GetName())
                 );
             }
 
-            if (!(GetDocument() is MetronomePlugin) && AppHost.GetInstance().aeyd() != null)
+            if (!(GetDocument() is MetronomePlugin) && AppHost.GetInstance().GetRackRecordingEntry() != null)
             {
                 names.AddRange(
-                    AppHost.GetInstance().aeyd().GetAudioPorts().Where(x => x.IsInput).Select(x => x.GetDisplayName())
+                    AppHost.GetInstance().GetRackRecordingEntry().GetAudioPorts().Where(x => x.IsInput).Select(x => x.GetDisplayName())
                 );
             }
         }
@@ -256,7 +256,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                 rack.GetAudioPorts().Where(x => !x.IsInput).Select(x => x.GetDisplayName())
             );
 
-            if (AppHost.GetInstance().aexm())
+            if (AppHost.GetInstance().GetShowLoopbackPorts())
             {
                 names.AddRange(
                     rack.GetAudioPorts().Where(x => x.IsInput && x.EnableLoopback).Select(x => LoopbackPrefix + x.GetDisplayName())
@@ -288,7 +288,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
             // Same nine-character offset as the loopback lookups: the remainder after the prefix
             // is the device name, and a device is only accepted while its loopback flag is still
             // set.
-            MidiRoute devMon = IndicatorDefinition.FindByName(AppHost.GetInstance().ybg(), source_port_name.Substring(9));
+            MidiRoute devMon = IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiInputPorts(), source_port_name.Substring(9));
             if (devMon != null && devMon.EnableLoopback)
             {
                 return LoopbackPrefix + devMon.GetName();
@@ -296,7 +296,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         }
         else
         {
-            ChannelRouter devWav = IndicatorDefinition.FindByName(AppHost.GetInstance().ybi(), source_port_name);
+            ChannelRouter devWav = IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiOutputPorts(), source_port_name);
             if (devWav != null)
             {
                 return devWav.GetName();
@@ -320,7 +320,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         // Is it a loopback device?
         if (dest_port_name.StartsWith(LoopbackPrefix))
         {
-            PlaybackTrackBuilder devMon = IndicatorDefinition.FindByName(AppHost.GetInstance().ybc(), dest_port_name.Substring(9));
+            PlaybackTrackBuilder devMon = IndicatorDefinition.FindByName(AppHost.GetInstance().GetAudioInputPorts(), dest_port_name.Substring(9));
             if (devMon != null && devMon.EnableLoopback)
             {
                 return LoopbackPrefix + devMon.GetName();
@@ -328,7 +328,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         }
         else
         {
-            AudioOutputPort devWav = IndicatorDefinition.FindByName(AppHost.GetInstance().ybe(), dest_port_name);
+            AudioOutputPort devWav = IndicatorDefinition.FindByName(AppHost.GetInstance().GetAudioOutputPorts(), dest_port_name);
             if (devWav != null)
             {
                 return devWav.GetName();
@@ -493,8 +493,8 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         }
         else
         {
-            foreach (var x in AppHost.GetInstance().ybe()) yield return x;
-            foreach (var x in AppHost.GetInstance().ybi()) yield return x;
+            foreach (var x in AppHost.GetInstance().GetAudioOutputPorts()) yield return x;
+            foreach (var x in AppHost.GetInstance().GetMidiOutputPorts()) yield return x;
         }
     }
 
@@ -518,7 +518,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
 
             if (name.StartsWith(LoopbackPrefix))
             {
-                MidiRoute dev = IndicatorDefinition.FindByName(AppHost.GetInstance().ybg(), name.Substring(9));
+                MidiRoute dev = IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiInputPorts(), name.Substring(9));
                 if (dev != null)
                 {
                     return dev;
@@ -526,7 +526,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
             }
             else
             {
-                ChannelRouter dev = IndicatorDefinition.FindByName(AppHost.GetInstance().ybi(), name);
+                ChannelRouter dev = IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiOutputPorts(), name);
                 if (dev != null)
                 {
                     return dev;
@@ -543,7 +543,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
 
             if (name.StartsWith(LoopbackPrefix))
             {
-                PlaybackTrackBuilder dev = IndicatorDefinition.FindByName(AppHost.GetInstance().ybc(), name.Substring(9));
+                PlaybackTrackBuilder dev = IndicatorDefinition.FindByName(AppHost.GetInstance().GetAudioInputPorts(), name.Substring(9));
                 if (dev != null)
                 {
                     return dev;
@@ -551,7 +551,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
             }
             else
             {
-                AudioOutputPort dev = IndicatorDefinition.FindByName(AppHost.GetInstance().ybe(), name);
+                AudioOutputPort dev = IndicatorDefinition.FindByName(AppHost.GetInstance().GetAudioOutputPorts(), name);
                 if (dev != null)
                 {
                     return dev;
@@ -585,27 +585,27 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
         {
             AppHost host = AppHost.GetInstance();
 
-            foreach (var ch in host.ybi().Where(x => x.Enabled))
+            foreach (var ch in host.GetMidiOutputPorts().Where(x => x.Enabled))
             {
                 connections[ch] = new RoutablePortBinding(_owner.GetDocument(), ch);
             }
 
-            foreach (var ch in host.ybg().Where(x => x.Enabled && x.EnableLoopback))
+            foreach (var ch in host.GetMidiInputPorts().Where(x => x.Enabled && x.EnableLoopback))
             {
                 connections[ch] = new LoopbackBinding(_owner.GetDocument(), ch);
             }
 
-            foreach (var ch in host.ybe().Where(x => x.Enabled))
+            foreach (var ch in host.GetAudioOutputPorts().Where(x => x.Enabled))
             {
                 routes[ch] = new HardwareInputBinding(ch);
             }
 
-            foreach (var ch in host.ybc().Where(x => x.Enabled && x.EnableLoopback))
+            foreach (var ch in host.GetAudioInputPorts().Where(x => x.Enabled && x.EnableLoopback))
             {
                 routes[ch] = new LoopbackRoute(ch);
             }
 
-            MetronomePlugin provider = AppHost.GetInstance().aeyd();
+            MetronomePlugin provider = AppHost.GetInstance().GetRackRecordingEntry();
             if (provider != null)
             {
                 foreach (var ch in provider.GetMidiPorts().Where(x => x.IsInput))
@@ -727,11 +727,11 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                 {
                     if (name.StartsWith(LoopbackPrefix))
                     {
-                        wavein = IndicatorDefinition.FindByName(AppHost.GetInstance().ybg(), name.Substring(9));
+                        wavein = IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiInputPorts(), name.Substring(9));
                     }
                     else
                     {
-                        wavein = IndicatorDefinition.FindByName(AppHost.GetInstance().ybi(), name);
+                        wavein = IndicatorDefinition.FindByName(AppHost.GetInstance().GetMidiOutputPorts(), name);
                     }
                 }
 
@@ -758,11 +758,11 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
                 {
                     if (name.StartsWith(LoopbackPrefix))
                     {
-                        waveout = IndicatorDefinition.FindByName(AppHost.GetInstance().ybc(), name.Substring(9));
+                        waveout = IndicatorDefinition.FindByName(AppHost.GetInstance().GetAudioInputPorts(), name.Substring(9));
                     }
                     else
                     {
-                        waveout = IndicatorDefinition.FindByName(AppHost.GetInstance().ybe(), name);
+                        waveout = IndicatorDefinition.FindByName(AppHost.GetInstance().GetAudioOutputPorts(), name);
                     }
                 }
 

@@ -292,7 +292,7 @@ public sealed partial class QuickController
                 {
                     int stateIndex = ProgramNumbers.Parse(GetEntryText());
                     if (stateIndex < 0) return;
-                    var engine = AppHost.GetInstance().aeyf();
+                    var engine = AppHost.GetInstance().GetCurrentSong();
                     if (engine != null)
                     {
                         var state = engine.GetStateList().FirstOrDefault(st => st.ahpt() == stateIndex);
@@ -432,7 +432,7 @@ public sealed partial class QuickController
                 }
             case Command.SetTempo:
                 {
-                    var engine = AppHost.GetInstance().aeyf();
+                    var engine = AppHost.GetInstance().GetCurrentSong();
                     if (engine != null)
                     {
                         // Tempo is limited to 30 to 300. When there is no engine, nothing happens
@@ -443,7 +443,7 @@ public sealed partial class QuickController
                 }
             case Command.SetTimeSignature:
                 {
-                    var engine = AppHost.GetInstance().aeyf();
+                    var engine = AppHost.GetInstance().GetCurrentSong();
                     if (engine != null)
                     {
                         var ts = TileSize.ParseJson(GetEntryText());

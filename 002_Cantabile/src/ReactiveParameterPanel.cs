@@ -588,10 +588,10 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 
 			// The rack list is skipped entirely when aeyf() returns null. A second separator is
 			// added only when at least one rack was listed.
-			if (AppHost.GetInstance().aeyf() != null)
+			if (AppHost.GetInstance().GetCurrentSong() != null)
 			{
 				bool any = false;
-				foreach (var rack in AppHost.GetInstance().aeyf().GetObjects().OfType<RackHost2>())
+				foreach (var rack in AppHost.GetInstance().GetCurrentSong().GetObjects().OfType<RackHost2>())
 				{
 					yield return (rack.lsk(), rack.lsk());
 					any = true;
