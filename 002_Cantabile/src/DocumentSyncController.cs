@@ -136,7 +136,7 @@ internal sealed class DocumentSyncController : HttpRouter
     public override void OnEnter()
     {
         // Subscribe
-        AppHost.GetInstance().SongChanged.Add(OnDocumentNotificationChanged, 0);
+        AppHost.GetInstance().songChangedHandler.AddHandler(OnDocumentNotificationChanged, 0);
 
         // Initial document
         SetDocument(AppHost.GetInstance().GetCurrentSong(), true);
@@ -154,7 +154,7 @@ internal sealed class DocumentSyncController : HttpRouter
         SetDocument(null, false);
 
         // Unsubscribe
-        AppHost.GetInstance().SongChanged.Remove(OnDocumentNotificationChanged);
+        AppHost.GetInstance().songChangedHandler.RemoveHandler(OnDocumentNotificationChanged);
 
         base.OnLeave();
     }

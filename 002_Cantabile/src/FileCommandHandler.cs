@@ -278,7 +278,7 @@ abstract partial class FileCommandHandler : CommandDispatcher
         {
             // Overwriting a template file that is open as a document is refused, since that file
             // is in use.
-            if (AppHost.GetInstance().GetDocuments().IsFileOpen(dlg.GetFileName()))
+            if (AppHost.GetInstance().GetSession().Contains(dlg.GetFileName()))
             {
                 MessageBox.Error(string.Format(Localizer.Translate("You can't overwrite '{0}' because the template is in use.", null), dlg.GetFileName()));
                 return;
@@ -363,10 +363,11 @@ abstract partial class FileCommandHandler : CommandDispatcher
         var layout = workspace.SaveState(string.Empty, false);
         try
         {
-            // The batch groups the release and reload so the document list sees a single change.
-            using (AppHost.GetInstance().GetDocuments().BeginBatch())
+            // The scope holds the session's racks, so the rack file is not unloaded between the
+            // release and the reload.
+            using (AppHost.GetInstance().GetSession().BeginScope())
             {
-                host.ReplaceRack(true, () => AppHost.GetInstance().GetDocuments().ReleaseDocument(rack, null));
+                host.ReplaceRack(true, () => AppHost.GetInstance().GetSession().ReleaseItem(rack, null));
             }
             // The released rack object is set back as the document after the host reloads it.
             SetDocument(rack);

@@ -1357,7 +1357,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 
 		var dlg = new FileDialog();
 		dlg.LoadFileTypes = fileTypes.ToArray();
-		dlg.Directory = AppHost.GetInstance().GetSettings().GetPresetsFolder();
+		dlg.Directory = AppHost.GetInstance().GetPluginCache().GetPresetsFolder();
 		if (!DialogHelpers.PromptForFile(dlg))
 			return;
 
@@ -1404,7 +1404,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 	public void ExportProgramFile(PluginHost pluginHost)
 	{
 		var dlg = new FileDialog();
-		dlg.Directory = AppHost.GetInstance().GetSettings().GetPresetsFolder();
+		dlg.Directory = AppHost.GetInstance().GetPluginCache().GetPresetsFolder();
 
 		var fileTypes = new List<string>();
 		fileTypes.Add(Localizer.Translate(StringDecoder.GetString(1409933158), null));
@@ -1448,7 +1448,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 	public void ExportBankFile(PluginHost pluginHost)
 	{
 		var dlg = new FileDialog();
-		dlg.Directory = AppHost.GetInstance().GetSettings().GetPresetsFolder();
+		dlg.Directory = AppHost.GetInstance().GetPluginCache().GetPresetsFolder();
 
 		var fileTypes = new List<string>();
 		fileTypes.Add(Localizer.Translate(StringDecoder.GetString(1409933276), null));

@@ -254,7 +254,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
 
             // The current song is set before subscribing to song changes.
             SetSong(AppHost.GetInstance().GetCurrentSong());
-            AppHost.GetInstance().SongChanged.Subscribe(OnSongChanged, 0);
+            AppHost.GetInstance().songChangedHandler.AddHandler(OnSongChanged, 0);
             SetItems(this);
         }
 

@@ -442,7 +442,7 @@ public sealed class RackStatusDialog : Dialog
             s_instance.Hidden = false;
             // These handlers are added only when the instance is first created, so each is
             // registered once.
-            AppHost.GetInstance().SongChanged.Add(song => s_instance!.OnClose(), 0);
+            AppHost.GetInstance().songChangedHandler.AddHandler(song => s_instance!.OnClose(), 0);
             // Saves the placement on save requests only while visible, the same rule OnClose
             // follows.
             MainWindow2.Instance.SaveRequested.Add(() =>

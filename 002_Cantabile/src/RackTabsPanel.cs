@@ -48,7 +48,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
 
         // Subscribed with priority -100 so the show notes tab is rebuilt relative to other
         // SongChanged handlers in the order that priority gives.
-        AppHost.GetInstance().SongChanged.Subscribe(OnSongChanged, -100);
+        AppHost.GetInstance().songChangedHandler.AddHandler(OnSongChanged, -100);
 
         // Create current song show notes tab
         UpdateShowNotesTab(AppHost.GetInstance().GetCurrentSong());

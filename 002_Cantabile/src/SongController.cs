@@ -14,7 +14,7 @@ class SongController : HttpRouter
     public override void OnEnter()
     {
         // Register
-        AppHost.Instance.SongChanged.Register(OnSongChanged, 0);
+        AppHost.Instance.songChangedHandler.AddHandler(OnSongChanged, 0);
         LoadSong(AppHost.Instance.GetCurrentSong(), true);
         base.OnEnter();
     }
@@ -23,7 +23,7 @@ class SongController : HttpRouter
     public override void OnDetach()
     {
         LoadSong(null, false);
-        AppHost.Instance.SongChanged.Unregister(OnSongChanged);
+        AppHost.Instance.songChangedHandler.RemoveHandler(OnSongChanged);
         base.OnDetach();
     }
 

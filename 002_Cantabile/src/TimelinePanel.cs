@@ -71,7 +71,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
 
         // Subscribed for the panel's whole lifetime and never unsubscribed in this class.
         MainWindow2.Instance.SelectionChanged.Subscribe(OnSelectionChanged, 0);
-        AppHost.GetInstance().SongChanged.Subscribe(OnSongChanged, 0);
+        AppHost.GetInstance().songChangedHandler.AddHandler(OnSongChanged, 0);
 
         // Timeline view
         _Timeline = new TimelineView2()
