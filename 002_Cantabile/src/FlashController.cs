@@ -75,7 +75,7 @@ public sealed class FlashController : IAnimationTimerListener, FlashSource
         Song song = AppHost.GetInstance().GetCurrentSong();
         if (song != null)
         {
-            TempoDetector detector = AppHost.GetInstance().TapTempo;
+            TempoDetector detector = AppHost.GetInstance().tempoDetector;
             detector.AddBeat(Clock.GetTickCount() / 1000d);
             if (detector.HasMultipleBeats())
             {
@@ -183,7 +183,7 @@ public sealed class FlashController : IAnimationTimerListener, FlashSource
         // transport stops.
         resetTempoTiming = true;
         int beat = (int)transport.GetSongPosition().BarsBeatsTicks.Stride;
-        bool withinTapWindow = AppHost.GetInstance().TapTempo.IsWithinBeatWindow(Clock.GetTickCount() / 1000d);
+        bool withinTapWindow = AppHost.GetInstance().tempoDetector.IsWithinBeatWindow(Clock.GetTickCount() / 1000d);
         if (lastBeat != beat)
         {
             if (!flashing)

@@ -441,7 +441,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
         {
             // Here the change subscription comes before the first SetPlaylist. The state list does
             // these steps in the opposite order.
-            AppHost.GetInstance().PlaylistChanged.Subscribe(OnPlaylistChanged, 0);
+            AppHost.GetInstance().currentRackChanged.AddHandler(OnPlaylistChanged, 0);
             SetPlaylist(AppHost.GetInstance().GetCurrentRack());
             SetItems(this);
         }

@@ -443,18 +443,18 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
         m = PreSongRackSourceRe.Match(description);
         // Pre- and post-song entries only apply when the host currently has that rack. Otherwise
         // matching continues with the later patterns.
-        if (m.Success && AppHost.GetInstance().GetPreSongRack() != null)
+        if (m.Success && AppHost.GetInstance().GetGlobalPreRack() != null)
         {
             var viewMode = Enum.Parse<RackViewMode>(m.Groups[1].Captures[0].Value);
-            return new RackTab(AppHost.GetInstance().GetPreSongRack(), viewMode);
+            return new RackTab(AppHost.GetInstance().GetGlobalPreRack(), viewMode);
         }
 
         // Post-song rack
         m = PostSongRackSourceRe.Match(description);
-        if (m.Success && AppHost.GetInstance().GetPostSongRack() != null)
+        if (m.Success && AppHost.GetInstance().GetGlobalPostRack() != null)
         {
             var viewMode = Enum.Parse<RackViewMode>(m.Groups[1].Captures[0].Value);
-            return new RackTab(AppHost.GetInstance().GetPostSongRack(), viewMode);
+            return new RackTab(AppHost.GetInstance().GetGlobalPostRack(), viewMode);
         }
 
         // Nested rack

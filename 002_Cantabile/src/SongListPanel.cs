@@ -90,7 +90,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
 
         // Subscribe to changes of the current song list
 
-        AppHost.GetInstance().PlaylistChanged.Subscribe(OnCurrentSongChanged, 0);
+        AppHost.GetInstance().currentRackChanged.AddHandler(OnCurrentSongChanged, 0);
 
         // And changes to sets and programs
 

@@ -365,9 +365,9 @@ public sealed class FindRoutableDialog : Dialog
         }
 
         // Add additional items
-        if (AppHost.GetInstance().GetSetList() != null)
+        if (AppHost.GetInstance().GetCurrentRack() != null)
         {
-            allItems.AddRange(AppHost.GetInstance().GetSetList().GetSongs().Select(x => new SetListResultItem(x)));
+            allItems.AddRange(AppHost.GetInstance().GetCurrentRack().GetSongs().Select(x => new SetListResultItem(x)));
         }
     }
 
@@ -504,7 +504,7 @@ public sealed class FindRoutableDialog : Dialog
         public override void Play()
         {
             var plugin = routable as PluginHost;
-            AppHost.GetInstance().EditPlugin(plugin, false, null, true);
+            AppHost.GetInstance().OpenPluginEditor(plugin, false, null, true);
         }
     }
 
