@@ -1445,7 +1445,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
     {
         if (_Binding == null)
             return null;
-        return _Rack.GetRackDocument();
+        return _Rack.GetDocument();
     }
 
     bool IBooleanState.IsReady()
