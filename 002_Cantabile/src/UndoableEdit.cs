@@ -32,7 +32,7 @@ internal sealed class UndoableEdit : UndoableAction<RackDocument>
         var editable = _target as IEditableItem;
         if (editable != null)
         {
-            oldQualifiedName = editable.GetQualifiedName();
+            oldQualifiedName = editable.GetName();
         }
 
         _target.SetName(_newName);
@@ -57,7 +57,7 @@ internal sealed class UndoableEdit : UndoableAction<RackDocument>
         {
             // Binding state is kept only when the object has a block title; undo restores from
             // this saved state.
-            _bindingState = document.GetBindingManager().RenameSource(oldTitle, GetBlockTitle());
+            _bindingState = document.GetBindingManager().FindClipMatches(oldTitle, GetBlockTitle());
         }
 
         if (editable != null)
@@ -67,7 +67,7 @@ internal sealed class UndoableEdit : UndoableAction<RackDocument>
             {
                 // Metronome sounds are keyed by qualified name, so songs rename them to follow the
                 // object.
-                song.Metronome.RenameSound(oldQualifiedName, editable.GetQualifiedName());
+                song.Metronome.RenameTransportId(oldQualifiedName, editable.GetName());
             }
         }
     }
@@ -78,7 +78,7 @@ internal sealed class UndoableEdit : UndoableAction<RackDocument>
         var editable = _target as IEditableItem;
         if (editable != null)
         {
-            oldQualifiedName = editable.GetQualifiedName();
+            oldQualifiedName = editable.GetName();
         }
 
         _target.SetName(_oldName);
@@ -94,14 +94,14 @@ internal sealed class UndoableEdit : UndoableAction<RackDocument>
             routed.OnRouteNameChanged(_oldName);
         }
 
-        document.GetBindingManager().RestoreSource(_bindingState);
+        document.GetBindingManager().ApplyClipMatches(_bindingState);
 
         if (editable != null)
         {
             var song = document as Song;
             if (song != null)
             {
-                song.Metronome.RenameSound(oldQualifiedName, editable.GetQualifiedName());
+                song.Metronome.RenameTransportId(oldQualifiedName, editable.GetName());
             }
         }
     }

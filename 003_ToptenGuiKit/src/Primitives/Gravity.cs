@@ -61,5 +61,9 @@ namespace Topten.GuiKit
         LeftCenter = Left | Middle,
         // Rows of labels and fields line up on their middles (the toolkit has no text baseline)
         Baseline = Middle,
+        LeftOrFill = Left | FillVertical,
+        TopCenter = Top | Center,
+        CenterLeft = Left | Middle,
+        CenterBoth = Center | Middle,
     }
 }
