@@ -1,8 +1,10 @@
 using System;
 
 /// <summary>
-/// Plugin path helpers. A plugin inside a shell file is named by the file's path, "::" and the
-/// plugin's own name; a plain plugin by its file's path. Preset files name their plugin by its id.
+/// Plugin path helpers. A plugin inside a shell file (or a VST3 bundle) is named by the file's
+/// path, "::" and the plugin's own name (a VST3 class id in braces); a plain plugin by its file's
+/// path. A probe the host opens itself (a session or canvas) is named by its kind alone. Preset
+/// files name their plugin by its id.
 /// </summary>
 internal static class ChannelNaming
 {
@@ -13,9 +15,46 @@ internal static class ChannelNaming
     /// </summary>
     public static bool ScanVst2 = true;
 
+    /// <summary>
+    /// Whether the OS is macOS, the one platform that loads VST3 bundles by class id.
+    /// </summary>
+    public static readonly bool IsMac = OperatingSystem.IsMacOS();
+
+    /// <summary>
+    /// The probe kind a plugin path names (null when it names a file).
+    /// </summary>
+    public static NativeCallback? ParseKind(string path)
+    {
+        NativeCallback kind;
+        if (path != null && Enum.TryParse(path, out kind) && Enum.IsDefined(kind))
+            return kind;
+        return null;
+    }
+
+    /// <summary>
+    /// Whether the path names a probe the host opens itself rather than a plugin file.
+    /// </summary>
     public static bool IsShellPath(string path)
     {
-        return path != null && path.Contains(ShellSeparator);
+        return ParseKind(path).HasValue;
+    }
+
+    /// <summary>
+    /// A VST3 path up to and including the separator and the class id's opening brace; any other
+    /// path unchanged.
+    /// </summary>
+    public static string ExtractVst3Path(string path)
+    {
+        int index = path.IndexOf(ShellSeparator + "{", StringComparison.Ordinal);
+        return index < 0 ? path : path.Substring(0, index + ShellSeparator.Length + 1);
+    }
+
+    /// <summary>
+    /// The class id of a VST3 path, in braces.
+    /// </summary>
+    public static string ExtractVst3ClassId(string path)
+    {
+        return path.Substring(path.IndexOf(ShellSeparator + "{", StringComparison.Ordinal) + ShellSeparator.Length);
     }
 
     /// <summary>
@@ -23,9 +62,8 @@ internal static class ChannelNaming
     /// </summary>
     public static string GetFilePath(string path)
     {
-        if (!IsShellPath(path))
-            return path;
-        return path.Substring(0, path.IndexOf(ShellSeparator, StringComparison.Ordinal));
+        int index = path.IndexOf(ShellSeparator, StringComparison.Ordinal);
+        return index < 0 ? path : path.Substring(0, index);
     }
 
     public static string GetBasePath(string path)

@@ -136,7 +136,7 @@ internal sealed class ConnectionRegistry : IDocumentOpener
             }
 
             var host = candidate as PluginHost;
-            if (host == null || !ChannelNaming.IsSupportedPath(host.GetPluginPath()))
+            if (host == null || !ChannelNaming.IsShellPath(host.GetPluginPath()))
                 throw new HttpException(409, StringDecoder.GetString(1410061592) + name + StringDecoder.GetString(1409894127));
 
             // The candidate exists but has no entry here, so it is reported as not running.

@@ -119,7 +119,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
     {
         var binding = new PointBinding(this);
         binding.SetPointKind(BindingPointKind.Switch);
-        binding.ValueSetter = value => RequireTarget().GetDocument().SetSelectionForObject(RequireTarget(), ValueBinding.IsAboveHalf(value));
+        binding.ValueSetter = value => RequireTarget().GetDocument().SetSoloExclusive(RequireTarget(), ValueBinding.IsAboveHalf(value));
         binding.ValueGetter = () => RequireTarget().IsSelected() ? 1 : 0;
         return binding;
     }

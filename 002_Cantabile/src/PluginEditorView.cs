@@ -597,7 +597,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 						host!.SetSelected(!host.IsSelected());
 						return;
 					}
-					host!.GetDocument().SetSelectionForObject(host, !host.IsSelected());
+					host!.GetDocument().SetSoloExclusive(host, !host.IsSelected());
 				},
 				TakesFocus = false,
 				InternalId = 5,

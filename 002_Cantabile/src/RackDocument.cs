@@ -2647,7 +2647,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 		return true;
 	}
 
-	public void SetSelectionForObject(IToggleable target, bool selected)
+	public void SetSoloExclusive(IToggleable target, bool selected)
 	{
 		EnumerableExtensions2.ForEachItem(GetObjects().OfType<IToggleable>(), x => x.SetSelected(x == target && selected));
 	}

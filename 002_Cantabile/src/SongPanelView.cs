@@ -505,7 +505,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
             return;
         }
 
-        host.GetDocument().SetSelectionForObject(host, !host.IsSelected());
+        host.GetDocument().SetSoloExclusive(host, !host.IsSelected());
     }
 
     private Menu GetContextMenu()
