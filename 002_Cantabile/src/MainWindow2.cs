@@ -2676,13 +2676,13 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     [Command("tools.scanPluginsQuick")]
     void CommandToolsScanPluginsQuick()
     {
-        AppHost.GetInstance().GetPluginCache().BeginUpdate(true);
+        AppHost.GetInstance().GetPluginCache().ScanPlugins(true);
     }
 
     [Command("tools.scanPluginsFull")]
     void CommandToolsScanPluginsFull()
     {
-        AppHost.GetInstance().GetPluginCache().BeginUpdate(false);
+        AppHost.GetInstance().GetPluginCache().ScanPlugins(false);
     }
 
     [CommandState("tools.startStopEngine")]

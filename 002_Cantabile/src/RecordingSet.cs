@@ -57,6 +57,11 @@ public sealed partial class RecordingSet
         _filename = value;
     }
 
+    /// <summary>
+    /// A set made in this session and never saved has no file yet.
+    /// </summary>
+    public bool IsNewUntitled() => _filename == null;
+
     public string GetFileStem() => Path.GetFileNameWithoutExtension(_filename);
 
     // Save
