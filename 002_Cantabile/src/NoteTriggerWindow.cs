@@ -67,7 +67,7 @@ public sealed class NoteTriggerWindow : MessagePopup2
         // The controller number is the second note minus the first, so it is negative if the
         // second note is lower; for example, notes 60 then 67 give 7. Nothing is added when no
         // rack is active.
-        AppHost.GetInstance().GetActiveRack()?.GetMainInput().AddControllerNumber(noteNumber - _firstNote.Value);
+        AppHost.GetInstance().GetCurrentSong()?.GetMainInput().AddControllerNumber(noteNumber - _firstNote.Value);
         Close();
     }
 

@@ -126,7 +126,7 @@ public sealed class SetListEditor : IColored
 
         // Check for unsaved songs
         return PromptSaveSongs(
-            AppHost.GetInstance().GetDocumentCache().GetOpenDocuments().OfType<Song>()
+            AppHost.GetInstance().GetSession().GetItems().OfType<Song>()
                 .Where(x => x.IsModified()));
     }
 
@@ -849,7 +849,7 @@ public sealed class SetListEditor : IColored
 
                 // The document cache is re-keyed from the old path to the new one before the entry
                 // is updated. At this point song.GetSongFilePath() still returns the old path.
-                AppHost.GetInstance().GetDocumentCache().RenameDocument(song.GetSongFilePath(), newFile);
+                AppHost.GetInstance().GetSession().RenameEntry(song.GetSongFilePath(), newFile);
 
                 CurrentSetList.ApplySongAction(song, () => song.SetSongFile(newFile));
                 // The undo history is flushed after the change, because a file rename on disk
