@@ -12,7 +12,7 @@ internal sealed class LiveStateObserver : StateController
     {
         // Subscribe before attaching so a song change in between is not missed; OnClose undoes
         // both in reverse order.
-        AppHost.GetInstance().SongEvents.AddHandler(OnSongChanged, 0);
+        AppHost.GetInstance().songChangedHandler.AddHandler(OnSongChanged, 0);
         Attach(AppHost.GetInstance().GetCurrentRack(), true);
         base.OnEnter();
     }
@@ -20,7 +20,7 @@ internal sealed class LiveStateObserver : StateController
     public override void OnClose()
     {
         Attach(null, false);
-        AppHost.GetInstance().SongEvents.RemoveHandler(OnSongChanged);
+        AppHost.GetInstance().songChangedHandler.RemoveHandler(OnSongChanged);
         base.OnClose();
     }
 
