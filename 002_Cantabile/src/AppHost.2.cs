@@ -7,14 +7,6 @@ using Cantabile;
 public sealed partial class AppHost
 {
 
-    /// <summary>
-    /// The options pages read and write the application's options on the application object.
-    /// </summary>
-    public static AppHost GetOptions()
-    {
-        return GetInstance();
-    }
-
     public PerformanceSession GetEngine()
     {
         return this;
