@@ -12,7 +12,7 @@ public sealed partial class OfflineRenderDialog : Dialog
     {
         Title = Localizer.Translate(StringDecoder.GetString(1410029671), null);
 
-        selectedPorts = new HashSet<AudioOutputPort>(AppHost.GetInstance().GetOutputPorts().Where(a => a.Enabled));
+        selectedPorts = new HashSet<AudioOutputPort>(AppHost.GetInstance().GetAudioOutputPorts().Where(a => a.Enabled));
 
         durationField = new NumericTextField();
         durationField.WriteValue(0);
@@ -103,7 +103,7 @@ public sealed partial class OfflineRenderDialog : Dialog
                             InitSubViews = new View[]
                             {
                                 new Label(Localizer.Translate(StringDecoder.GetString(1410016966), null)),
-                                portList=new ListBox<AudioOutputPort>() {Width=Fill,Height=Fill, GetItemCheck = IsPortChecked, SetItemCheck=SetPortChecked, FormatItem = a => a.GetName(), LoadItems = AppHost.GetInstance().GetOutputPorts(), },
+                                portList=new ListBox<AudioOutputPort>() {Width=Fill,Height=Fill, GetItemCheck = IsPortChecked, SetItemCheck=SetPortChecked, FormatItem = a => a.GetName(), LoadItems = AppHost.GetInstance().GetAudioOutputPorts(), },
                                 channelCountView = new TextView(StringDecoder.GetString(1410016985))
                             }
                         },
@@ -151,7 +151,7 @@ public sealed partial class OfflineRenderDialog : Dialog
 
     void SetEnabledPorts(HashSet<AudioOutputPort> channels)
     {
-        foreach (var channel in AppHost.GetInstance().GetOutputPorts())
+        foreach (var channel in AppHost.GetInstance().GetAudioOutputPorts())
         {
             channel.Enabled = channels.Contains(channel);
         }
@@ -170,23 +170,23 @@ public sealed partial class OfflineRenderDialog : Dialog
             cleanupActions.Push(CallbackDeferral.Resume);
 
             // Deactivate the engine while switching device
-            if (host.IsActive())
+            if (host.IsEngineRunning())
             {
-                host.Deactivate();
-                cleanupActions.Push(host.Activate);
+                host.StopEngine();
+                cleanupActions.Push(host.StartEngine);
             }
 
             // Store the currently selected device
-            var cfg = host.GetSelectedDevice();
+            var cfg = host.GetAudioDriver();
 
             // Start offline render cycle
-            host.SetSelectedDevice(new DeviceInfo(AudioBackendKind.OfflineRender, null, null, null));
+            host.SetAudioDriver(new DeviceInfo(AudioBackendKind.OfflineRender, null, null, null));
             // The previous device is captured before the switch, so this restores the real device
             // rather than the offline one.
-            cleanupActions.Push(() => host.SetSelectedDevice(cfg));
+            cleanupActions.Push(() => host.SetAudioDriver(cfg));
 
             // Set up channels...
-            var enabledPorts = new HashSet<AudioOutputPort>(host.GetOutputPorts().Where(a => a.Enabled));
+            var enabledPorts = new HashSet<AudioOutputPort>(host.GetAudioOutputPorts().Where(a => a.Enabled));
             SetEnabledPorts(selectedPorts);
             // The enabled set is captured before SetEnabledPorts runs; if it were read afterwards,
             // the restore would just keep the render selection.
@@ -194,7 +194,7 @@ public sealed partial class OfflineRenderDialog : Dialog
 
 
             // Prepare for create/rebuild
-            string folder = host.GetSelectedDevice().Key();
+            string folder = host.GetAudioDriver().Key();
             // The key comes from the offline device that is now selected, so assignments are added
             // under a key of their own and removed under the same key. Clearing first drops any
             // assignments left from an earlier render that failed.
@@ -203,7 +203,7 @@ public sealed partial class OfflineRenderDialog : Dialog
 
             // Assign output channels
             int channelCount = 0;
-            foreach (var channel in host.GetOutputPorts().Where(a => a.Enabled))
+            foreach (var channel in host.GetAudioOutputPorts().Where(a => a.Enabled))
             {
                 foreach (var port in channel.GetAssignments())
                 {
@@ -218,7 +218,7 @@ public sealed partial class OfflineRenderDialog : Dialog
 
 
             // Create/rebuild
-            host.Rebuild(host.GetSelectedDevice(), new AudioSettings()
+            host.Rebuild(host.GetAudioDriver(), new AudioSettings()
             {
                 BufferSize = 256,
                 SampleRate = sampleRateCombo.SelectedItem,
@@ -274,14 +274,14 @@ public sealed partial class OfflineRenderDialog : Dialog
 
 
             // Deactivate again when done
-            cleanupActions.Push(host.Deactivate);
+            cleanupActions.Push(host.StopEngine);
 
             // Switch to offline render
-            host.Activate();
+            host.StartEngine();
 
             // Activate
-            if (!host.IsActive() || host.GetActivationError() != null)
-                throw new InvalidOperationException(host.GetActivationError() ?? Localizer.Translate(StringDecoder.GetString(1409997126), null));
+            if (!host.IsEngineRunning() || host.GetEngineStartupException()?.Message != null)
+                throw new InvalidOperationException(host.GetEngineStartupException()?.Message ?? Localizer.Translate(StringDecoder.GetString(1409997126), null));
 
             // Get the engine length
             var rf = host.GetTransport().GetClip() as TransportClip;
@@ -326,7 +326,7 @@ public sealed partial class OfflineRenderDialog : Dialog
                 // Cancel is only sent while the engine is still active. By the time this step is
                 // popped, the Deactivate step pushed earlier has not run yet, so the engine is
                 // still active.
-                if (host.IsActive())
+                if (host.IsEngineRunning())
                     job.Cancel();
             });
 
@@ -383,7 +383,7 @@ public sealed partial class OfflineRenderDialog : Dialog
 
     void ClearAssignments(string folder)
     {
-        foreach (var channel in AppHost.GetInstance().GetOutputPorts())
+        foreach (var channel in AppHost.GetInstance().GetAudioOutputPorts())
         {
             foreach (var port in channel.GetAssignments())
             {
@@ -659,7 +659,7 @@ public sealed partial class OfflineRenderDialog : Dialog
         disableLoopRangesCheckBox.Checked = scp.DisableLoopRanges;
         // Ports are matched by name, so saved ports that no longer exist are dropped, and ports
         // sharing a name would all be selected.
-        selectedPorts = new HashSet<AudioOutputPort>(AppHost.GetInstance().GetOutputPorts().Where(a => scp.Ports.Contains(a.GetName())));
+        selectedPorts = new HashSet<AudioOutputPort>(AppHost.GetInstance().GetAudioOutputPorts().Where(a => scp.Ports.Contains(a.GetName())));
         // Refreshes the list's checkboxes, because selectedPorts has been replaced with a new set.
         portList.UpdateAllItems();
     }

@@ -669,8 +669,8 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 	/// </summary>
 	private void OnAudioEngineStateChanged()
 	{
-		m_EngineButton.StateChecked = AppHost.GetInstance().IsAudioEngineActive();
-		m_EngineButton.StateIndeterminate = AppHost.GetInstance().IsAudioEngineActive() && AppHost.GetInstance().GetAudioEngine().GetBackendKind() == AudioBackendKind.Null;
+		m_EngineButton.StateChecked = AppHost.GetInstance().IsEngineRunning();
+		m_EngineButton.StateIndeterminate = AppHost.GetInstance().IsEngineRunning() && AppHost.GetInstance().GetAudioEngine().GetBackendKind() == AudioBackendKind.Null;
 	}
 
 	/// <summary>
