@@ -472,7 +472,7 @@ public sealed class BindingsView : GroupedVirtualList, IProvideCommandTarget, IV
         public string InstanceId;
 
         /// <summary>
-        /// Clears relative plugin references whose ids are not in the given set. This covers each
+        /// Drops stored per-state values whose state ids are not in the given set. This covers each
         /// group, the bindings in each group, and the loose bindings.
         /// </summary>
         public void RemapIds(HashSet<long> guids)
