@@ -193,9 +193,9 @@ namespace Topten.GuiKit
 		public Action<MenuItem> Clicked;
 
 		/// <summary>
-		/// Handler to be invoked when the item's menu opens (the item is that menu)
+		/// Handler to be invoked when the item's menu opens
 		/// </summary>
-		public Action<Menu> MenuOpening;
+		public Action<MenuItem> MenuOpening;
 
 		/// <summary>
 		/// Handler invoked when the item's menu closes
@@ -290,7 +290,7 @@ namespace Topten.GuiKit
 		/// </summary>
 		protected internal virtual void OnMenuOpening()
 		{
-			MenuOpening?.Invoke(this as Menu);
+			MenuOpening?.Invoke(this);
 		}
 
 		/// <summary>

@@ -236,8 +236,10 @@ namespace Cantabile.Options
                                         }
                                     },
 
-                                    MenuOpening = (menu) =>
+                                    MenuOpening = (item) =>
                                     {
+                                        // The handler is set on the popup menu, so the item opening is that menu
+                                        var menu = (Menu)item;
                                         // Remove previous items
                                         while (menu.Items.Count > 3)
                                         {
