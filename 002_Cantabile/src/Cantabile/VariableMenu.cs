@@ -1,3 +1,4 @@
+global using HelpMenu = Cantabile.SysexVariableMenu;
 using System;
 using System.Text;
 using Topten.GuiKit;
