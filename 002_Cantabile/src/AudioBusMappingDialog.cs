@@ -26,7 +26,7 @@ public sealed class AudioBusMappingDialog : PagedDialog.DialogPage, PresetPanel.
         channelGroups = host.GetAudioPorts() == null ? new List<ChannelGroup>() : Json.Clone(host.GetAudioPorts());
         // Bus configuration is only copied when the plugin reports buses; otherwise it stays null
         // and channels come from plain input/output counts.
-        if (host.GetPluginInstance().GetBusCount() > 0 )
+        if (host.GetPluginInstance().GetChannelCount() > 0 )
         {
             busConfiguration = Json.Clone(host.AudioBusConfiguration);
         }
@@ -192,20 +192,20 @@ public sealed class AudioBusMappingDialog : PagedDialog.DialogPage, PresetPanel.
         {
             if (forInputs)
             {
-                for (int i = 0; i < host.GetPluginInstance().GetInputCount(); i++)
+                for (int i = 0; i < host.GetPluginInstance().GetBusCount(true); i++)
                 {
-                    yield return new StringPair(string.Format(StringDecoder.GetString(1410066233), i), host.GetPluginInstance().GetInputName(i));
+                    yield return new StringPair(string.Format(StringDecoder.GetString(1410066233), i), host.GetPluginInstance().GetAudioPortInfo(true, i).Name);
                 }
             }
             else
             {
-                for (int i = 0; i < host.GetPluginInstance().GetOutputCount(); i++)
+                for (int i = 0; i < host.GetPluginInstance().GetBusCount(false); i++)
                 {
-                    yield return new StringPair(string.Format(StringDecoder.GetString(1409997728), i), string.Format(Localizer.Translate(StringDecoder.GetString(1409997802), null), host.GetPluginInstance().GetOutputName(i)));
+                    yield return new StringPair(string.Format(StringDecoder.GetString(1409997728), i), string.Format(Localizer.Translate(StringDecoder.GetString(1409997802), null), host.GetPluginInstance().GetAudioPortInfo(false, i).Name));
                 }
-                for (int i = 0; i < host.GetPluginInstance().GetInputCount(); i++)
+                for (int i = 0; i < host.GetPluginInstance().GetBusCount(true); i++)
                 {
-                    yield return new StringPair(string.Format(StringDecoder.GetString(1409997752), i), string.Format(Localizer.Translate(StringDecoder.GetString(1409997312), null), host.GetPluginInstance().GetInputName(i)));
+                    yield return new StringPair(string.Format(StringDecoder.GetString(1409997752), i), string.Format(Localizer.Translate(StringDecoder.GetString(1409997312), null), host.GetPluginInstance().GetAudioPortInfo(true, i).Name));
                 }
             }
         }
