@@ -24,7 +24,7 @@ sealed class ContextMenuProvider : CommandTarget
         _context = context;
     }
 
-    public override Menu CreateContextMenu(bool showLayoutOptions, object target = null)
+    public override Menu CreateMenu(bool showLayoutOptions, object target = null)
     {
         var menu = new Menu((string)null);
 
@@ -45,7 +45,7 @@ sealed class ContextMenuProvider : CommandTarget
             {
                 menu.Items.Add(new MenuItem(Localizer.Translate(StringDecoder.GetString(1410002563), null), (string)null)
                 {
-                    Clicked = item => ApplicationView.ShowItem(target as ISearchable),
+                    Clicked = item => ApplicationView.ShowForSource(target as ISearchable),
                 });
             }
         }
@@ -69,7 +69,7 @@ sealed class ContextMenuProvider : CommandTarget
                 new MenuSeparator(),
                 new ListMenu<ISearchable>(Localizer.Translate(StringDecoder.GetString(1409999121), null), Localizer.Translate(StringDecoder.GetString(1409999141), null), _context)
                 {
-                    ItemClicked = item => ApplicationView.ShowItem(item),
+                    ItemSelected = item => ApplicationView.ShowForSource(item),
                     KeepEvenIfEmpty = true,
                     AllowFiltering = true,
                 },

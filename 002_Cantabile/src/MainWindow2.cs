@@ -1,3 +1,4 @@
+global using MainWindow = MainWindow2;
 using System;
 using System.Collections.Generic;
 using System.Diagnostics;
@@ -243,7 +244,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         // Main menu
         m_MenuBar = new MenuBarView
         {
-            Menu = MainWindow.CreateMenu(),
+            Menu = MainMenu.CreateMenu(),
         };
         ((ViewHost)Client).MenuBarView = m_MenuBar;
 
@@ -522,7 +523,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     protected override bool OnPreviewGlobalKeyEvent(Key e)
     {
         // Try app-wide keys (if there's a matching system-wide key then stop it from propogating to other apps)
-        if (e.Token != 0 && e.EventKind != KeyEventKind.Text && AppHost.GetInstance().GetPluginEntryProvider().DispatchKey(e.EventKind == KeyEventKind.KeyDown, WindowScope.AnyWindow, e.Token))
+        if (e.Token != 0 && e.EventKind != KeyEventKind.Characters && AppHost.GetInstance().GetPluginEntryProvider().DispatchKey(e.EventKind == KeyEventKind.Press, WindowScope.AnyWindow, e.Token))
             return true;
 
         return base.OnPreviewGlobalKeyEvent(e);
@@ -536,12 +537,12 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     protected override bool OnPreviewKeyEvent(Key e)
     {
         // Try app-wide keys first
-        if (e.Token != 0 && e.EventKind != KeyEventKind.Text && AppHost.GetInstance().GetPluginEntryProvider().DispatchKey(e.EventKind == KeyEventKind.KeyDown, WindowScope.MainWindow, e.Token))
+        if (e.Token != 0 && e.EventKind != KeyEventKind.Characters && AppHost.GetInstance().GetPluginEntryProvider().DispatchKey(e.EventKind == KeyEventKind.Press, WindowScope.MainWindow, e.Token))
             return true;
 
         // In main-window capture mode the on-screen keyboard sees the key before the quick
         // controller does.
-        if (IsKeyboardCaptureActive() && m_KeyboardCaptureMode == KeyboardCaptureMode.MainWindow && m_View.GetEditView().GetKeyboard().HandleKeyEvent(e, true))
+        if (IsKeyboardCaptureActive() && m_KeyboardCaptureMode == KeyboardCaptureMode.MainWindow && m_View.GetEditView().GetKeyboard().ProcessKey(e, true))
             return true;
 
         // Give Quick controller a chance to handle the event
@@ -551,7 +552,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             return true;
 
         // Let onscreenkeyboard check for playing notes
-        if (GetKeyboardPanel().GetKeyboard().ActiveFocusPresence != Presence.Absent && m_View.GetEditView().GetKeyboard().HandleKeyEvent(e, false))
+        if (GetKeyboardPanel().GetKeyboard().ActiveFocusPresence != Presence.Absent && m_View.GetEditView().GetKeyboard().ProcessKey(e, false))
             return true;
 
         return base.OnPreviewKeyEvent(e);
@@ -618,7 +619,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             return false;
 
         // Try app-wide keys
-        if (e.Token != 0 && e.EventKind != KeyEventKind.Text && AppHost.GetInstance().GetPluginEntryProvider().DispatchKey(e.EventKind == KeyEventKind.KeyDown, WindowScope.SystemWide, e.Token))
+        if (e.Token != 0 && e.EventKind != KeyEventKind.Characters && AppHost.GetInstance().GetPluginEntryProvider().DispatchKey(e.EventKind == KeyEventKind.Press, WindowScope.SystemWide, e.Token))
             return true;
 
         return false;
@@ -638,7 +639,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         if (IsSystemVirtualKey(e.KeyCode))
             return false;
 
-        if (e.EventKind == KeyEventKind.KeyDown)
+        if (e.EventKind == KeyEventKind.Press)
         {
             // Handle keyboard capture toggle
             if (IsKeyboardCaptureActive() || KeyboardCaptureMode != KeyboardCaptureMode.System)
@@ -660,7 +661,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         if (!IsKeyboardCaptureActive())
             return false;
 
-        return m_View.GetEditView().GetKeyboard().HandleKeyEvent(e, true);
+        return m_View.GetEditView().GetKeyboard().ProcessKey(e, true);
     }
 
     [Json("quickController", KeepInstance = true)]
@@ -1150,12 +1151,12 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     {
         switch (e)
         {
-            case PointerEvent.Left:
-                WindowState = WindowState.Restored;
+            case PointerEvent.PrimaryUp:
+                WindowState = WindowState.Restore;
                 Activate();
                 break;
 
-            case PointerEvent.Context:
+            case PointerEvent.AltUp:
 
                 // Show the context menu
                 var popup = new Menu((string)null)
@@ -1166,7 +1167,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
                         {
                             Clicked = _ =>
                             {
-                                WindowState = WindowState.Restored;
+                                WindowState = WindowState.Restore;
                                 Activate();
                             },
                         },
@@ -1534,10 +1535,10 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         if (m_PointerLockMode)
         {
             if (!m_PointerLockModeDisableOnceRequest)
-                return PointerLockState.On;
-            return PointerLockState.Suspended;
+                return PointerLockState.Enabled;
+            return PointerLockState.DisabledOne;
         }
-        return PointerLockState.Off;
+        return PointerLockState.Disabled;
     }
 
     [Command("view.pointerLockOffOnce")]
@@ -3300,7 +3301,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         for (var w = m_View.ActiveFocusedView; w != null; w = w.Superview)
         {
             var checker = w as IPathChecker;
-            if (checker != null && checker.Matches(context))
+            if (checker != null && checker.IsValidPath(context))
                 return true;
         }
 
@@ -3328,7 +3329,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     [Command("control.countdown.restart")]
     void CommandCountdownRestart()
     {
-        AppHost.GetInstance().CountdownTimer.Reset();
+        AppHost.GetInstance().CountdownTimer.Stop();
         AppHost.GetInstance().CountdownTimer.Start();
     }
 
@@ -3341,7 +3342,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     [Command("control.countdown.stop")]
     void CommandCountdownStop()
     {
-        AppHost.GetInstance().CountdownTimer.Reset();
+        AppHost.GetInstance().CountdownTimer.Stop();
     }
 
     [Json("timelinePanel", KeepInstance = true)]
@@ -3434,7 +3435,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     {
         var song = AppHost.GetInstance().GetCurrentSong();
         if (song != null)
-            song.Metronome.SetMeasureSound(!song.Metronome.GetMeasureSound());
+            song.Metronome.SetMeasureSoundsEnabled(!song.Metronome.GetMeasureSoundsEnabled());
     }
 
     [CommandState("control.toggleMetronomeMeasureSound")]
@@ -3444,7 +3445,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         if (song == null)
             return CommandState.Disabled;
 
-        if (song.Metronome.GetMeasureSound())
+        if (song.Metronome.GetMeasureSoundsEnabled())
             return CommandState.Enabled | CommandState.Checked;
 
         return CommandState.Enabled;
@@ -3853,29 +3854,29 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     [Json("customColorBackgroundOpacity")]
     float CustomColorBackgroundOpacity
     {
-        get { return ColorScheme.BackgroundOpacity; }
-        set { ColorScheme.BackgroundOpacity = value; }
+        get { return ColorScheme.fadeAlpha; }
+        set { ColorScheme.fadeAlpha = value; ColorScheme.RefreshColors(); }
     }
 
     [Json("onscreenKeyboardRangeMin")]
     public int OnscreenKeyboardRangeMin
     {
-        get { return GetKeyboardPanel().GetKeyboard().GetKeyRangeMin(); }
-        set { GetKeyboardPanel().GetKeyboard().SetKeyRangeMin(value); }
+        get { return GetKeyboardPanel().GetKeyboard().GetVisibleLow(); }
+        set { GetKeyboardPanel().GetKeyboard().SetVisibleLow(value); }
     }
 
     [Json("onscreenKeyboardRangeMax")]
     public int OnscreenKeyboardRangeMax
     {
-        get { return GetKeyboardPanel().GetKeyboard().GetKeyRangeMax(); }
-        set { GetKeyboardPanel().GetKeyboard().SetKeyRangeMax(value); }
+        get { return GetKeyboardPanel().GetKeyboard().GetVisibleHigh(); }
+        set { GetKeyboardPanel().GetKeyboard().SetVisibleHigh(value); }
     }
 
     [Json("onscreenKeyboardShowMidiNoteNumbers")]
     public bool OnscreenKeyboardShowMidiNoteNumbers
     {
-        get { return GetKeyboardPanel().GetKeyboard().GetShowNoteNumbers(); }
-        set { GetKeyboardPanel().GetKeyboard().SetShowNoteNumbers(value); }
+        get { return GetKeyboardPanel().GetKeyboard().GetShowNoteNames(); }
+        set { GetKeyboardPanel().GetKeyboard().SetShowNoteNames(value); }
     }
 
     [Command("edit.globalFind")]
@@ -4437,6 +4438,32 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         song.ViewState.SetValue(StringDecoder.GetString(1409982925), ts);
     }
 
+    /// <summary>
+    /// The current song's saved tab sets (an empty list while it has none), or null with no song.
+    /// </summary>
+    List<SplitRackView.SplitLayoutState> GetCurrentTabSets()
+    {
+        var song = AppHost.GetInstance().GetCurrentSong();
+        if (song == null)
+            return null;
+
+        return song.ViewState.GetValueAs<List<SplitRackView.SplitLayoutState>>(StringDecoder.GetString(1409982830)) ?? new List<SplitRackView.SplitLayoutState>();
+    }
+
+    /// <summary>
+    /// Only in normal mode. Brings back the panel arrangement SaveTabSetToSong stored on the song;
+    /// with none stored the panels are left as they are.
+    /// </summary>
+    void RestoreNormalTabSet()
+    {
+        if (_liveMode)
+            return;
+
+        var ts = AppHost.GetInstance().GetCurrentSong()?.ViewState.GetValueAs<SplitRackView.SplitLayoutState>(StringDecoder.GetString(1409982925));
+        if (ts != null)
+            m_View.RestoreState(ts);
+    }
+
     public SplitRackView GetViewLayout()
     {
         return m_View;
@@ -4464,7 +4491,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
                 ActiveTabId = StringDecoder.GetString(1409982483),
             }
         };
-        ts.ActivePanelId = StringDecoder.GetString(1409982945);
+        ts.ActivePanel = StringDecoder.GetString(1409982945);
         return ts;
     }
 
@@ -4693,12 +4720,12 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     /// </summary>
     private void OnPluginAdded(RoutableObject plugin)
     {
-        GetRackCommandHandler(plugin.GetRack(), true)?.AddPluginInstance(plugin);
+        GetRackCommandHandler(plugin.GetDocument(), true)?.AddPluginInstance(plugin);
     }
 
     private void OnRoutableAdded(RoutableObject2 item)
     {
-        GetRackCommandHandler(item.GetRoute().GetRack(), true)?.AddRackItem(item);
+        GetRackCommandHandler(item.GetRoute().GetDocument(), true)?.AddRackItem(item);
     }
 
     private bool IsLastSetListSong(SongPerformance performance)

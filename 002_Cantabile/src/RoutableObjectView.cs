@@ -92,13 +92,13 @@ public sealed class RoutableObjectView : ItemSource
         switch (_portProvider.GetObjectKind())
         {
             case RoutableObjectKind.InputPortProvider:
-                return ItemKind2.InputPortProvider;
+                return ItemKind2.LeftEnv;
 
             case RoutableObjectKind.OutputPortProvider:
-                return ItemKind2.OutputPortProvider;
+                return ItemKind2.RightEnv;
 
             default:
-                return ItemKind2.NodeKind;
+                return ItemKind2.Block;
         }
     }
 
@@ -128,7 +128,7 @@ public sealed class RoutableObjectView : ItemSource
 
     public override Vector GetPosition()
     {
-        var nav = _portProvider.GetParentRack();
+        var nav = _portProvider.GetDocument();
         if (nav == null)
             return Vector.Zero;
 
@@ -156,7 +156,7 @@ public sealed class RoutableObjectView : ItemSource
 
     public override void SetPosition(Vector value)
     {
-        var nav = _portProvider.GetParentRack();
+        var nav = _portProvider.GetDocument();
         // In this method nav is not checked for null, unlike in GetPosition, so a provider with no
         // parent rack throws here.
         if (nav.GetUseSharedWiringLayout())
@@ -223,6 +223,17 @@ public sealed class RoutableObjectView : ItemSource
         return StringDecoder.GetString(1409916307);
     }
 
+    /// <summary>
+    /// The object's port behind an input (isInput) or output row: the MIDI rows come first, then
+    /// the audio rows.
+    /// </summary>
+    public IAudioDevice GetPort(bool isInput, int i)
+    {
+        if (isInput)
+            return _portProvider.FindPort(true, i < _inputs.Length, GetCategory(i));
+        return _portProvider.FindPort(false, i < _outputs.Length, GetSecondaryCategory(i));
+    }
+
     private int GetRowCount()
     {
         // For an input port provider the rows are its outputs (secondary ports); for every other
@@ -239,7 +250,7 @@ public sealed class RoutableObjectView : ItemSource
     {
         // The widest hidden-port position is only tracked inside AudioMidiRack parents. Any other
         // parent gives an offset of 0.
-        if (_portProvider.GetParentRack() is AudioMidiRack)
+        if (_portProvider.GetDocument() is AudioMidiRack)
         {
             // A negative value means the cache is stale. It is rebuilt lazily and reset by
             // UpdateHiddenPorts and by the non-shared branch of SetValue.
@@ -271,7 +282,7 @@ public sealed class RoutableObjectView : ItemSource
 
     private bool HiddenPort()
     {
-        return _portProvider.GetParentRack().GetUseSharedWiringLayout();
+        return _portProvider.GetDocument().GetUseSharedWiringLayout();
     }
 
     public override IEnumerable<int> GetLinkedIndices(int column)
