@@ -286,7 +286,7 @@ internal abstract class BindingPanelBase : RackStateBinder
             }
         }
 
-        string INameHolder.GetName()
+        string INameHolder.GetDescription()
         {
             // Shown numbered from one, so button 0 appears as 1.
             return StringDecoder.GetString(1410066117) + (_button + 1);
