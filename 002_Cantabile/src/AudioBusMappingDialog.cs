@@ -71,7 +71,7 @@ public sealed class AudioBusMappingDialog : PagedDialog.DialogPage, PresetPanel.
             var keys = RouteCollector.CollectRoutes(host.GetDocument(), xd => xd == host);
             // The snapshot is taken with ToArray before removal so the preset collection is not
             // changed while it is being enumerated.
-            var toRemove = presetPanel.EnumeratePresets().ToList().Where(q => keys.FirstOrDefault(d => d.HasKey() == q.HasKey() && d.GetName() == q.GetName()) == null).ToArray();
+            var toRemove = presetPanel.EnumeratePresets().ToList().Where(q => keys.FirstOrDefault(d => d.IsInput() == q.IsInput() && d.GetName() == q.GetName()) == null).ToArray();
             foreach (var d in toRemove)
             {
                 presetPanel.RemovePresetByKey(d.HasKey(), d.GetName());
@@ -214,7 +214,7 @@ public sealed class AudioBusMappingDialog : PagedDialog.DialogPage, PresetPanel.
         // contain a backslash are skipped.
         if (forInputs)
         {
-            foreach (var j in presetPanel.EnumeratePresets().Where(q => q.HasKey()))
+            foreach (var j in presetPanel.EnumeratePresets().Where(q => q.IsInput()))
             {
                 if (j.GetName().Contains('\\'))
                     continue;
