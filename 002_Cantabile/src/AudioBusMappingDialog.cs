@@ -74,7 +74,7 @@ public sealed class AudioBusMappingDialog : PagedDialog.DialogPage, PresetPanel.
             var toRemove = presetPanel.EnumeratePresets().ToList().Where(q => keys.FirstOrDefault(d => d.IsInput() == q.IsInput() && d.GetName() == q.GetName()) == null).ToArray();
             foreach (var d in toRemove)
             {
-                presetPanel.RemovePresetByKey(d.HasKey(), d.GetName());
+                presetPanel.RemovePresetByKey(d.IsInput(), d.GetName());
             }
         });
         // Rebuilds the list from the bus layout when one exists, else from the host's plain
