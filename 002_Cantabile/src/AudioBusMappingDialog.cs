@@ -108,9 +108,9 @@ public sealed class AudioBusMappingDialog : PagedDialog.DialogPage, PresetPanel.
 
     public bool IsDefaultAllowed(bool value) => false;
 
-    public bool AllowsReordering() => false;
+    public bool HasExtraOption() => false;
 
-    public bool AllowsImport() => false;
+    public bool HasSecondaryOption() => false;
 
     public bool AllowsEditing() => true;
 
@@ -224,7 +224,7 @@ public sealed class AudioBusMappingDialog : PagedDialog.DialogPage, PresetPanel.
         }
     }
 
-    public bool IsChannelListVisible() => true;
+    public bool TracksChannelChanges() => true;
 
     public bool HasChannelSupport() => false;
 
