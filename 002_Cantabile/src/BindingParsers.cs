@@ -58,7 +58,7 @@ internal static class BindingParsers
         string errMsg = null;
         // Checks run in order and only the first failing one is reported, as a 409 error
         // describing the control.
-        if (!ctrl.GetSymbol().GetTags().Contains(StringDecoder.GetString(1409907977)))
+        if (!ctrl.GetSymbol().GetTypeChain().Contains(StringDecoder.GetString(1409907977)))
             errMsg = StringDecoder.GetString(1409907992);
         else if (!ctrl.GetFiltered())
             errMsg = StringDecoder.GetString(1409907203);
@@ -66,7 +66,7 @@ internal static class BindingParsers
             errMsg = StringDecoder.GetString(1409907251);
         else if (!ctrl.IsBoundary())
             errMsg = StringDecoder.GetString(1409908055);
-        else if (ctrl.GetSymbol().GetCategories().Contains(StringDecoder.GetString(1409908075)))
+        else if (ctrl.GetSymbol().GetControlStates().Contains(StringDecoder.GetString(1409908075)))
             errMsg = StringDecoder.GetString(1409908084);
 
         if (errMsg is not null)
@@ -81,8 +81,8 @@ internal static class BindingParsers
     {
         // Assumes the symbol has at least one tag; the title part is added only when a title
         // exists.
-        var identifier = ctrl.GetSymbol().GetTags()[0];
-        var genGroup = ctrl.GetSymbol().Title() == null ? string.Empty : StringDecoder.GetString(1410071968) + ctrl.GetSymbol().Title();
+        var identifier = ctrl.GetSymbol().GetTypeChain()[0];
+        var genGroup = ctrl.GetSymbol().GetTitle() == null ? string.Empty : StringDecoder.GetString(1410071968) + ctrl.GetSymbol().GetTitle();
         return identifier + genGroup + $"{StringDecoder.GetString(1409908129)}{ctrl.GetScope().GetVersion()}{StringDecoder.GetString(1409908151)}{ctrl.BuildPath()}";
     }
     public static NamedEntry ResolveOption(object value, ICollection<string> list, Func<string, string> nameXlate)
