@@ -72,7 +72,7 @@ sealed class PlaybackOptionsPage : OptionsPage
         // Slider and KnobControl keep their own static copy of the wheel mode, so they are updated
         // here as well as the stored option; otherwise they would keep the old behaviour until it
         // is loaded again.
-        Slider.MouseWheelMode = AppHost.GetInstance().MouseWheelMode;
+        Slider.MouseWheelMode = (Slider.MouseWheelModes)AppHost.GetInstance().MouseWheelMode;
         KnobControl.MouseWheelMode = AppHost.GetInstance().MouseWheelMode;
 
         AppHost.GetInstance().WrapAtEndOfSetList = _wrapAtEndOfSetList.Checked;
@@ -466,7 +466,7 @@ sealed class PlaybackOptionsPage : OptionsPage
             _maxNote = maxNote;
         }
 
-        protected override void OnMenuOpening()
+        protected internal override void OnMenuOpening()
         {
             // The preset is ticked only when both fields parse to exactly its notes, so a range
             // picked by hand that matches a preset shows that preset as checked.

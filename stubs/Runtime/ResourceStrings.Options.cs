@@ -41,6 +41,7 @@ internal static class Text
     public static string When_holding_shift_key => ResourceString.Placeholder("Text.When_holding_shift_key");
     public static string With_individual_presses => ResourceString.Placeholder("Text.With_individual_presses");
     public static string With_measure_beat_position => ResourceString.Placeholder("Text.With_measure_beat_position");
+    public static string and_change_faster => ResourceString.Placeholder("Text.and_change_faster");
     public static string With_time_position => ResourceString.Placeholder("Text.With_time_position");
     public static string Wrap_to_first_song => ResourceString.Placeholder("Text.Wrap_to_first_song");
     public static string Wrap_to_start_of_set_list => ResourceString.Placeholder("Text.Wrap_to_start_of_set_list");
