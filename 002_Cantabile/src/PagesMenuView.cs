@@ -20,8 +20,8 @@ internal sealed class PagesMenuView : ThemedControl {
 			InternalId = 6,
 			TrackPopup = ShowFilterPopup
 		};
-		// amtr is given the lazily built shared menu rather than a fresh one per button.
-		button.amtr = GetFilterMenu;
+		// The context menu is the lazily built shared menu rather than a fresh one per button.
+		button.ContextMenu = GetFilterMenu;
 		button.TooltipInfo = new ValueTooltipInfo(Localizer.Translate("Browse Filter", null), Localizer.Translate("Click to open menu of filter options", null));
 		button.PointerLock = MainWindow2.Instance.TryReleasePointerLock;
 		filterButton = button;
