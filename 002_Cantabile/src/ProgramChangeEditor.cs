@@ -56,16 +56,16 @@ public sealed class ProgramChangeEditor : ViewUpdater
 	protected override void OnRefresh()
 	{
 		_channelMask.SetChannelMask(_settings.ChannelMask);
-		_sourceProgram.SetValue(_settings.SourceProgram);
-		_targetProgram.SetValue(_settings.TargetProgram);
+		_sourceProgram.Value = _settings.SourceProgram;
+		_targetProgram.Value = _settings.TargetProgram;
 		_targetChannel.SelectedItem = _settings.TargetChannel;
 	}
 
 	protected override void ApplyChanges()
 	{
 		_settings.ChannelMask = _channelMask.GetChannelMask();
-		_settings.SourceProgram = _sourceProgram.GetValue();
-		_settings.TargetProgram = _targetProgram.GetValue();
+		_settings.SourceProgram = _sourceProgram.Value;
+		_settings.TargetProgram = _targetProgram.Value;
 		_settings.TargetChannel = _targetChannel.SelectedItem;
 	}
 }
