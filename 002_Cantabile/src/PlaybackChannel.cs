@@ -72,16 +72,16 @@ internal sealed class PlaybackChannel : MediaBinding
 	{
 		// One slot host per mixer source, kept in source order so indexes match.
 		slots = new List<ChildSlotHost>();
-		for (int i = 0; i < mixer.GetSources().Count; i++)
+		for (int i = 0; i < mixer.GetTracks().Count; i++)
 		{
 			ChildSlotHost h = new ChildSlotHost();
-			h.SetParent(mixer.GetSources()[i]);
+			h.SetParent(mixer.GetTracks()[i]);
 			h.Register();
 			slots.Add(h);
 		}
 
 		// Hook up inputs
-		int maxSource = mixer.GetSources().Count;
+		int maxSource = mixer.GetTracks().Count;
 		if (track.MidiPortAssignments != null)
 		{
 			foreach (var j in track.MidiPortAssignments)
@@ -94,7 +94,7 @@ internal sealed class PlaybackChannel : MediaBinding
 				var source = GetOwner().FindMidiOutput(j.PortName);
 				if (source != null)
 				{
-					j.GetMidiFilter().SetTarget(mixer.GetSources()[j.SourceTrack]);
+					j.GetMidiFilter().SetTarget(mixer.GetTracks()[j.SourceTrack]);
 					source.GetChildren().Add(j.GetMidiFilter());
 				}
 			}
