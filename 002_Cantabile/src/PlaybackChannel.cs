@@ -31,9 +31,9 @@ internal sealed class PlaybackChannel : MediaBinding
 
 		// Rack gain and track gain multiply, e.g. 0.5 * 0.8 gives 0.4; SetGain later reapplies the
 		// same product.
-		mixer.SetVolume(GetOwner().GetRack().Gain * b.GetGain());
-		mixer.SetPan(GetOwner().GetRack().GetStepGain() * b.GetSpeed());
-		mixer.SetResendControllers(GetOwner().GetRack().IsResendControllers());
+		mixer.SetVolume(GetOwner().GetOwner().Gain * b.GetGain());
+		mixer.SetPan(GetOwner().GetOwner().GetStepGain() * b.GetSpeed());
+		mixer.SetResendControllers(GetOwner().GetOwner().IsResendControllers());
 	}
 
 	// Highest indicator state of all slots
@@ -94,7 +94,7 @@ internal sealed class PlaybackChannel : MediaBinding
 				var source = GetOwner().FindMidiOutput(j.PortName);
 				if (source != null)
 				{
-					j.GetMidiFilter().SetTarget(mixer.GetTracks()[j.SourceTrack]);
+					j.GetMidiFilter().SetOutput(mixer.GetTracks()[j.SourceTrack]);
 					source.GetChildren().Add(j.GetMidiFilter());
 				}
 			}
@@ -125,7 +125,7 @@ internal sealed class PlaybackChannel : MediaBinding
 				if (source != null)
 				{
 					source.GetChildren().Remove(j.GetMidiFilter());
-					j.GetMidiFilter().SetTarget(null);
+					j.GetMidiFilter().SetOutput(null);
 				}
 			}
 		}
