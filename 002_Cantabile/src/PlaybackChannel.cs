@@ -91,7 +91,7 @@ internal sealed class PlaybackChannel : MediaBinding
 				if (j.SourceTrack < 0 || j.SourceTrack >= maxSource)
 					continue;
 
-				var source = GetOwner().FindMidiOutput(j.PortName);
+				var source = GetOwner().FindMidiPortTarget(j.PortName);
 				if (source != null)
 				{
 					j.GetMidiFilter().SetOutput(mixer.GetTracks()[j.SourceTrack]);
@@ -121,7 +121,7 @@ internal sealed class PlaybackChannel : MediaBinding
 			foreach (var j in track.MidiPortAssignments)
 			{
 				// Only assignments whose port is still found are unhooked.
-				var source = GetOwner().FindMidiOutput(j.PortName);
+				var source = GetOwner().FindMidiPortTarget(j.PortName);
 				if (source != null)
 				{
 					source.GetChildren().Remove(j.GetMidiFilter());
