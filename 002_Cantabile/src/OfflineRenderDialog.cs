@@ -12,7 +12,7 @@ public sealed partial class OfflineRenderDialog : Dialog
     {
         Title = Localizer.Translate(StringDecoder.GetString(1410029671), null);
 
-        selectedPorts = new HashSet<AudioOutputPort>(AppHost.GetInstance().GetOutputPorts().Where(a => a.Enabled));
+        selectedPorts = new HashSet<AudioOutputPort>(AppHost.GetInstance().GetAudioOutputPorts().Where(a => a.Enabled));
 
         durationField = new NumericTextField();
         durationField.WriteValue(0);
@@ -103,7 +103,7 @@ public sealed partial class OfflineRenderDialog : Dialog
                             InitSubViews = new View[]
                             {
                                 new Label(Localizer.Translate(StringDecoder.GetString(1410016966), null)),
-                                portList=new ListBox<AudioOutputPort>() {Width=Fill,Height=Fill, GetItemCheck = IsPortChecked, SetItemCheck=SetPortChecked, FormatItem = a => a.GetName(), LoadItems = AppHost.GetInstance().GetOutputPorts(), },
+                                portList=new ListBox<AudioOutputPort>() {Width=Fill,Height=Fill, GetItemCheck = IsPortChecked, SetItemCheck=SetPortChecked, FormatItem = a => a.GetName(), LoadItems = AppHost.GetInstance().GetAudioOutputPorts(), },
                                 channelCountView = new TextView(StringDecoder.GetString(1410016985))
                             }
                         },
@@ -127,7 +127,7 @@ public sealed partial class OfflineRenderDialog : Dialog
 
     void UpdateChannelCount()
     {
-        int channelCount = selectedPorts.Sum(a => a.GetAssignments().Count);
+        int channelCount = selectedPorts.Sum(a => a.GetChannels().Count);
         if (channelCount == 1)
             channelCountView.Text = string.Format(Localizer.Translate(StringDecoder.GetString(1409997056), null), channelCount);
         else
@@ -151,7 +151,7 @@ public sealed partial class OfflineRenderDialog : Dialog
 
     void SetEnabledPorts(HashSet<AudioOutputPort> channels)
     {
-        foreach (var channel in AppHost.GetInstance().GetOutputPorts())
+        foreach (var channel in AppHost.GetInstance().GetAudioOutputPorts())
         {
             channel.Enabled = channels.Contains(channel);
         }
@@ -186,7 +186,7 @@ public sealed partial class OfflineRenderDialog : Dialog
             cleanupActions.Push(() => host.SetSelectedDevice(cfg));
 
             // Set up channels...
-            var enabledPorts = new HashSet<AudioOutputPort>(host.GetOutputPorts().Where(a => a.Enabled));
+            var enabledPorts = new HashSet<AudioOutputPort>(host.GetAudioOutputPorts().Where(a => a.Enabled));
             SetEnabledPorts(selectedPorts);
             // The enabled set is captured before SetEnabledPorts runs; if it were read afterwards,
             // the restore would just keep the render selection.
@@ -203,9 +203,9 @@ public sealed partial class OfflineRenderDialog : Dialog
 
             // Assign output channels
             int channelCount = 0;
-            foreach (var channel in host.GetOutputPorts().Where(a => a.Enabled))
+            foreach (var channel in host.GetAudioOutputPorts().Where(a => a.Enabled))
             {
-                foreach (var port in channel.GetAssignments())
+                foreach (var port in channel.GetChannels())
                 {
                     // Render channels are numbered one after another across all enabled ports in
                     // enumeration order. For example, two ports with 2 assignments each map to
@@ -383,9 +383,9 @@ public sealed partial class OfflineRenderDialog : Dialog
 
     void ClearAssignments(string folder)
     {
-        foreach (var channel in AppHost.GetInstance().GetOutputPorts())
+        foreach (var channel in AppHost.GetInstance().GetAudioOutputPorts())
         {
-            foreach (var port in channel.GetAssignments())
+            foreach (var port in channel.GetChannels())
             {
                 port.RemoveAssignments(folder);
             }
@@ -442,7 +442,7 @@ public sealed partial class OfflineRenderDialog : Dialog
         {
             // Counts the assignments on the chosen ports rather than the ports themselves, so
             // selected ports with no assignments still fail this check.
-            if (selectedPorts.Sum(a => a.GetAssignments().Count) == 0)
+            if (selectedPorts.Sum(a => a.GetChannels().Count) == 0)
                 throw new InvalidOperationException(Localizer.Translate(StringDecoder.GetString(1409997310), null));
 
             if (durationField.Enabled && durationField.ReadValue() == 0)
@@ -659,7 +659,7 @@ public sealed partial class OfflineRenderDialog : Dialog
         disableLoopRangesCheckBox.Checked = scp.DisableLoopRanges;
         // Ports are matched by name, so saved ports that no longer exist are dropped, and ports
         // sharing a name would all be selected.
-        selectedPorts = new HashSet<AudioOutputPort>(AppHost.GetInstance().GetOutputPorts().Where(a => scp.Ports.Contains(a.GetName())));
+        selectedPorts = new HashSet<AudioOutputPort>(AppHost.GetInstance().GetAudioOutputPorts().Where(a => scp.Ports.Contains(a.GetName())));
         // Refreshes the list's checkboxes, because selectedPorts has been replaced with a new set.
         portList.UpdateAllItems();
     }
