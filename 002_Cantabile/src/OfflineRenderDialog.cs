@@ -20,7 +20,7 @@ public sealed partial class OfflineRenderDialog : Dialog
 
         normalizeLevel = new ChannelSelector();
         normalizeLevel.SetStepSize(1);
-        normalizeLevel.SetValue(1);
+        normalizeLevel.WriteValue(1);
         normalizeLevel.Enabled = false;
 
         Content = new LinearLayout(Orientation.Vertical)
@@ -373,7 +373,7 @@ public sealed partial class OfflineRenderDialog : Dialog
         });
         // 0 means no normalisation. This uses the same convention as NormalizeLevel in the saved
         // settings.
-        renderer.SetTimeScale(normalizeCheckBox.Checked ? normalizeLevel.GetValue() : 0);
+        renderer.SetTimeScale(normalizeCheckBox.Checked ? normalizeLevel.ReadValue() : 0);
 
         // Set loop end time?
         if (durationField.Enabled)
@@ -636,7 +636,7 @@ public sealed partial class OfflineRenderDialog : Dialog
         scp.LeadOut = leadOutField.Value;
         // A level of 0 records that normalisation is off. LoadSettings turns this back into an
         // unchecked box with the level reset to 1.
-        scp.NormalizeLevel = normalizeCheckBox.Checked ? normalizeLevel.GetValue() : 0;
+        scp.NormalizeLevel = normalizeCheckBox.Checked ? normalizeLevel.ReadValue() : 0;
         scp.DisableLoopRanges = disableLoopRangesCheckBox.Checked;
         scp.Ports = selectedPorts.Select(a => a.GetName()).ToList();
 
@@ -654,7 +654,7 @@ public sealed partial class OfflineRenderDialog : Dialog
         sampleFormatCombo.SelectedItem = scp.SampleFormat;
         leadInField.Value = scp.LeadIn;
         leadOutField.Value = scp.LeadOut;
-        normalizeLevel.SetValue(scp.NormalizeLevel == 0 ? 1 : scp.NormalizeLevel);
+        normalizeLevel.WriteValue(scp.NormalizeLevel == 0 ? 1 : scp.NormalizeLevel);
         normalizeCheckBox.Checked = scp.NormalizeLevel != 0;
         disableLoopRangesCheckBox.Checked = scp.DisableLoopRanges;
         // Ports are matched by name, so saved ports that no longer exist are dropped, and ports
