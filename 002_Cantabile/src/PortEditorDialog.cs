@@ -41,7 +41,7 @@ public sealed class PortEditorDialog : Dialog
             Id = "DeviceMap",
             Width = -1,
         };
-        _deviceMap.SetValue(docInfo.GetGain());
+        _deviceMap.WriteValue(docInfo.GetGain());
 
         _dynamicPort = new PercentSpinnerField
         {
@@ -461,9 +461,9 @@ public sealed class PortEditorDialog : Dialog
             if (mixer != null)
             {
                 int index = _midiPortMaps.SelectedItem.SourceTrack;
-                if (index >= 0 && index < mixer.GetChannels().Count)
+                if (index >= 0 && index < mixer.GetTracks().Count)
                 {
-                    MessageBox.Information(mixer.GetChannels()[index].GetDetails());
+                    MessageBox.Information(mixer.GetTracks()[index].GetDetails());
                     return;
                 }
             }
@@ -573,7 +573,7 @@ public sealed class PortEditorDialog : Dialog
         _docInfo.SetTempo(latency);
         _docInfo.SetTimeSignature(timeOffset);
         _docInfo.SetSpeed((float)_dynamicPort.GetValue());
-        _docInfo.SetGain((float)_deviceMap.GetValue());
+        _docInfo.SetGain((float)_deviceMap.ReadValue());
         _docInfo.SetTranspose(_transpose.GetValue());
         _docInfo.SetIgnoreGlobalTranspose(_tickSyncCheckbox.Checked);
 
@@ -634,7 +634,7 @@ public sealed class PortEditorDialog : Dialog
             // Get channel names from this document
             if (_sessionType == MediaKind.Midi)
             {
-                _channelNames = ((AudioMixer)_doc).GetChannels().Select(x => x.GetName()).ToList();
+                _channelNames = ((AudioMixer)_doc).GetTracks().Select(x => x.GetName()).ToList();
             }
         }
         catch
