@@ -223,7 +223,7 @@ public sealed class PluginSelectorDialog : Dialog
                                     new MenuItem(Localizer.Translate(StringDecoder.GetString(1409931130), null), null) { Tag = PluginGroup.ByTag },
                                     new MenuItem(Localizer.Translate(StringDecoder.GetString(1409931140), null), null) { Tag = PluginGroup.ByVendor },
                                 },
-                                MenuOpening = OnProvideAddMenu,
+                                MenuOpening = m => OnProvideAddMenu((Menu)m),
                                 ContainedItemClicked = OnClickAddToGroup,
                             },
                             new MenuSeparator(),
@@ -265,8 +265,8 @@ public sealed class PluginSelectorDialog : Dialog
                 }
             }
 
-            // Only the first token of the parsed shortcut is compared.
-            if (k.Token == ShortcutKey.ParseKeyToTokens(StringDecoder.GetString(1409965382))[0])
+            // The key is compared with the parsed shortcut's token.
+            if (k.Token == ShortcutKey.ParseKeyToToken(StringDecoder.GetString(1409965382)))
             {
                 EditSelectedPlugins();
                 k.Cancel();
