@@ -762,7 +762,7 @@ public sealed class PresetPanel
 
             var selectedChannel = GetConcreteChannel(li.Modulation, _context);
 
-            EnumerableExtensions2.ForEachItem(Enumerable.Where(Enumerable.OfType<MenuItem>(me.Items), x => x.Tag != null), x =>
+            EnumerableExtensions2.ForEachItem(Enumerable.Where(Enumerable.OfType<MenuItem>(((Menu)me).Items), x => x.Tag != null), x =>
             {
                 x.Checked = ((StringPair)x.Tag).FirstValue == selectedChannel;
             });
@@ -880,7 +880,7 @@ public sealed class PresetPanel
                                             Clicked = AddMenuCopy_Clicked
                                         },
                                 },
-                                MenuOpening = me => OnMenuOpening(me),
+                                MenuOpening = me => OnMenuOpening((Menu)me),
                             }
                     },
                     _uiButtonEditController = new Button(Localizer.Translate("Edit...", null))

@@ -73,6 +73,14 @@ namespace Topten.GuiKit
         }
 
         /// <summary>
+        /// The item of this menu with an id (null if none has it)
+        /// </summary>
+        public MenuItem ItemById(string id)
+        {
+            return Items.OfType<MenuItem>().FirstOrDefault(x => x.Id == id);
+        }
+
+        /// <summary>
         /// Removes, at every level, the items the predicate rejects
         /// </summary>
         public void FilterItems(Func<MenuBase, bool> predicate)
