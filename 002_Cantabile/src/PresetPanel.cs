@@ -415,7 +415,7 @@ public sealed class PresetPanel
         {
             var d = new ItemPropertiesDialog(_host, editControl.Data);
 
-            d.m_fnValidate = nm =>
+            d.IsNameUnique = nm =>
             {
                 return !_uiControlList.Items.OfType<PresetRow>().Any(a =>
                     (object)a != editControl
