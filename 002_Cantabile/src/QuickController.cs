@@ -437,7 +437,7 @@ public sealed partial class QuickController
                     {
                         // Tempo is limited to 30 to 300. When there is no engine, nothing happens
                         // and no message is shown.
-                        engine.Metronome.aegt(PromptDouble(30, 300));
+                        engine.Metronome.SetTempo(PromptDouble(30, 300));
                     }
                     break;
                 }
