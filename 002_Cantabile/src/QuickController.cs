@@ -337,7 +337,7 @@ public sealed partial class QuickController
                     // and the program in bits 0 to 7. A byte equal to 0x80 marks that part as not
                     // given. For example, 0x800005 sends only program change 5.
                     int programNumber = ProgramNumberText.ParseProgram(GetEntryText());
-                    uint time = Clock.dje_z76RMWUD66NLNUF2_ejd();
+                    uint time = Clock.GetTickCount();
                     // The messages go in the order bank MSB (CC 0), bank LSB (CC 32), then
                     // program. Each later message is stamped 20 units after the previous one, so
                     // the bank arrives before the program that depends on it.
@@ -361,7 +361,7 @@ public sealed partial class QuickController
             case Command.SendCCButton:
                 {
                     int num = PromptInt(0, 127);
-                    uint time = Clock.dje_z76RMWUD66NLNUF2_ejd();
+                    uint time = Clock.GetTickCount();
                     // A button press is sent as 127 followed 20 units later by a release of 0 on
                     // the same controller.
                     SendMidiMessage(MidiMessage.CreateControlChange(GetMidiChannel(), num, 127, time));
