@@ -404,7 +404,7 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 	/// </summary>
 	IEnumerable<RoutableObject2> getSelectedChildModules()
 	{
-		return _session.GetRack().GetSelection(_session);
+		return _session.GetDocument().GetSelection(_session);
 	}
 
 	RouteConfig getFirstSelectedChildModule()

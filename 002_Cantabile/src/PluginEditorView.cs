@@ -597,7 +597,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 						host!.SetSelected(!host.IsSelected());
 						return;
 					}
-					host!.GetRack().SetSelectionForObject(host, !host.IsSelected());
+					host!.GetDocument().SetSelectionForObject(host, !host.IsSelected());
 				},
 				TakesFocus = false,
 				InternalId = 5,
@@ -1531,7 +1531,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 			return;
 
 		var state = new SessionState();
-		state.Sources = new List<RackDocument>() { host.GetRack() };
+		state.Sources = new List<RackDocument>() { host.GetDocument() };
 		state.RoutingTable = recentParameterValues;
 		state.ProjectContext = ((IBlockProvider)host).GetBlock();
 		state.WindowRef = new WeakReference<Window>(ContainingWindow as Window);
