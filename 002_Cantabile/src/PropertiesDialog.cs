@@ -31,7 +31,7 @@ public sealed class PropertiesDialog : PagedDialog
 	{
 		// Every page's changes are recorded while this subscription is open. They form one step
 		// tagged with the dialog's title string, closed after all pages apply.
-		using (ObservableExtensions.SubscribeTagged(_host.GetOwner().GetChanges(), Localizer.Translate(StringDecoder.GetString(1409998254), null)))
+		using (ObservableExtensions.SubscribeTagged(_host.GetDocument().GetUndoStack(), Localizer.Translate(StringDecoder.GetString(1409998254), null)))
 		{
 			base.ApplyPages();
 		}
