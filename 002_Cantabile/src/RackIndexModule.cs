@@ -18,21 +18,21 @@ internal sealed partial class RackIndexModule : MessageBase, IValueLookup
     public RackIndexModule(IPluginEditor rackHeadController) : this()
     {
         _rackHeadController = rackHeadController;
-        // Only the editor-bound instance listens for rack index changes; Detach removes the
+        // Only the editor-bound instance listens for rack index changes; Refresh removes the
         // handler.
         AppHost.GetInstance().RackIndexChanged.Notifying(InvalidateIndex, 0);
         InvalidateIndex();
     }
 
-    public override IAliasable CreateCopy(IPluginEditor editor, bool forLayout)
+    public override IAliasable WithOptions(IPluginEditor editor, bool forLayout)
     {
         return new RackIndexModule(editor);
     }
 
-    public override void Detach()
+    public override void Refresh()
     {
         AppHost.GetInstance().RackIndexChanged.RemoveNotifying(InvalidateIndex);
-        base.Detach();
+        base.Refresh();
     }
     
     [Json("rackIndex")]
@@ -53,7 +53,7 @@ internal sealed partial class RackIndexModule : MessageBase, IValueLookup
         }
     }
 
-    public override string DisplayName
+    public override string Title
     {
         get
         {
@@ -63,7 +63,7 @@ internal sealed partial class RackIndexModule : MessageBase, IValueLookup
                 return LabelFormatter.Format(Localizer.Translate("RackViewFiedls", null), _rackIndex, 1, false);
             }
 
-            return base.DisplayName;
+            return base.Title;
         }
     }
 
