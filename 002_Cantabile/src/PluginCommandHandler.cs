@@ -319,7 +319,7 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 
 						new ListMenu<ISearchable>(Localizer.Translate("RackCommands.strip", null), Localizer.Translate(StringDecoder.GetString2(1409974978), null), _session)
 						{
-							ItemClicked = (item) => ApplicationView.NavigateTo(item),
+							ItemSelected = (item) => ApplicationView.NavigateTo(item),
 							KeepEvenIfEmpty = true,
 							ShowFilter = true,
 						},
