@@ -297,7 +297,7 @@ public sealed class RackStatusDialog : Dialog
     private void OnIssueRecorded(bool force, string? issue)
     {
         // Don't overwrite status
-        if ((m_status.ControlState & (ControlState.kStatePending | ControlState.kStateError)) != 0)
+        if ((m_status.ControlState & (ControlState.kStatePending | ControlState.Error)) != 0)
             return;
 
         if (issue is null)
@@ -333,7 +333,7 @@ public sealed class RackStatusDialog : Dialog
         // Only reached with a slot set, because OpenForRack calls this only when m_slot is not
         // null.
         m_enabled.Checked = m_slot!.IsEnabled();
-        m_bidirectional.Checked = m_slot.IsBidirectional();
+        m_bidirectional.Checked = m_slot.GetBidirectional();
 
         switch (m_slot.GetStatus())
         {
@@ -356,9 +356,9 @@ public sealed class RackStatusDialog : Dialog
                 m_status.ControlState = 0;
                 break;
 
-            case ObjectStatus.Issue:
+            case ObjectStatus.Error:
                 m_status.Text = m_slot.GetLastError();
-                m_status.ControlState = ControlState.kStateError;
+                m_status.ControlState = ControlState.Error;
                 m_statusTimer?.Stop();
                 break;
 
