@@ -189,7 +189,9 @@ public sealed class RackStatusDialog : Dialog
         // can be smaller than the list.
         var filtered = dict.Where(x => include.Contains(x.Key)).ToDictionary(x=>x.Key, x=>x.Value);
 
-        TextClipboard.Set(Json.Format(filtered));
+        var data = new DataBundle();
+        data.Add(DataFormats.Text, Json.Format(filtered));
+        data.SetClipboard();
     }
 
     void OnModelKindChanged()
