@@ -199,7 +199,7 @@ public sealed class RackStatusDialog : Dialog
         if (m_slot is null)
             Title = CantabileEnUs.Rack_RackSettings_Title;
         else
-            Title = string.Format(CantabileEnUs.Rack_RackSettings_TitleDetailed, m_slot.GetRackSession().GetDocumentName(), m_slot.GetOwner().GetDisplayName(), m_slot.GetOwner().IndexOf(m_slot)+1);
+            Title = string.Format(CantabileEnUs.Rack_RackSettings_TitleDetailed, m_slot.GetRackSession().GetDocumentName(), m_slot.GetOwner().GetName3(), m_slot.GetOwner().IndexOfItem(m_slot)+1);
     }
 
     protected override bool OnPreviewKeyEvent(Key key)
