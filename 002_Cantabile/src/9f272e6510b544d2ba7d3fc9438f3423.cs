@@ -1,4 +1,5 @@
 using System;
+using Cantabile;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
@@ -256,7 +257,7 @@ public sealed class PluginEditorWindow : Dialog, IPanelController
     private PluginEditorWindow(PluginHost host, bool primary) : base()
     {
         _host = host;
-        Title = _host.lsk();
+        Title = _host.GetName();
         Owner = MainWindow2.Instance;
         Content = _view = new PluginEditorView(this, host, primary);
         // The window size is not limited to the client measure. OnConstrainSize asks the view to
@@ -381,7 +382,7 @@ public sealed class PluginEditorWindow : Dialog, IPanelController
         base.OnPositionChanged();
     }
 
-    void IPanelController.NotifyIncreaseViewportWidth(double width, double height)
+    void IPanelController.SetSize(double width, double height)
     {
         Size = new Size(Size.Width + width, Size.Height + height);
     }
@@ -399,7 +400,7 @@ public sealed class PluginEditorWindow : Dialog, IPanelController
         {
             // List mode raises the 320 minimum from the constructor to 450, using the measured
             // client height.
-            MinimumSize = new Size(450, Client.MeasureSize(DpiScale).Value.Height);
+            MinimumSize = new Size(450, Client.MeasureSize(DpiScale, MeasureKind.Minimum).Value.Height);
         }
 
         // The detached state saved on close is restored before opening, so a detached editor
@@ -633,8 +634,8 @@ public sealed class MetronomeDialog : Dialog
             Spacing = 8,
             InitSubViews = new View[] {
                 new TextView(Localizer.Translate(StringDecoder.GetString(1409998300), null)),
-                new TextView(Localizer.Translate(StringDecoder.GetString(1409997868), null)) { Gone = !(_host.GetPluginInstance().aocj() == MetronomeMode.Fixed) },
-                new TextView(Localizer.Translate(StringDecoder.GetString(1409998002), null)) { Gone = !(_host.GetPluginInstance().aocj() == MetronomeMode.Variable) },
+                new TextView(Localizer.Translate(StringDecoder.GetString(1409997868), null)) { Gone = !(_host.GetPluginInstance().GetProcessPrecision() == MetronomeMode.Fixed) },
+                new TextView(Localizer.Translate(StringDecoder.GetString(1409998002), null)) { Gone = !(_host.GetPluginInstance().GetProcessPrecision() == MetronomeMode.Variable) },
                 new LinearLayout()
                 {
                     MarginLeft = 10,
@@ -664,7 +665,7 @@ public sealed class MetronomeDialog : Dialog
                         _valueField = new IntegerField()
                         {
                             MinValue = 1,
-                            Value = _host.GetPluginInstance().aocj() == MetronomeMode.None ? 128 : _host.GetPluginInstance().aocu(),
+                            Value = _host.GetPluginInstance().GetProcessPrecision() == MetronomeMode.None ? 128 : _host.GetPluginInstance().GetEditorWidth(),
                             HideValueWhenDisabled = true,
                         },
                         new Label(Localizer.Translate(StringDecoder.GetString(1409998543), null)),
@@ -682,7 +683,7 @@ public sealed class MetronomeDialog : Dialog
         };
 
         // The radio index must match the MetronomeMode numbering. OnOK casts it back the same way.
-        _modeRadio.SelectedIndex = (int)_host.GetPluginInstance().aocj();
+        _modeRadio.SelectedIndex = (int)_host.GetPluginInstance().GetProcessPrecision();
         UpdateEnabled();
     }
 
@@ -696,8 +697,8 @@ public sealed class MetronomeDialog : Dialog
     protected override void OnOK()
     {
         // The value is stored even when the value field is disabled.
-        _host.GetPluginInstance().aock((MetronomeMode)_modeRadio.SelectedIndex);
-        _host.GetPluginInstance().aocv(_valueField.Value);
+        _host.GetPluginInstance().SetProcessPrecision((MetronomeMode)_modeRadio.SelectedIndex);
+        _host.GetPluginInstance().SetEditorWidth(_valueField.Value);
         _host.SetSwitchPresetOnProgramChange(_switchPresetCombo.SelectedItem);
 
         base.OnOK();

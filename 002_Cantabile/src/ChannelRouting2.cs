@@ -65,6 +65,12 @@ public sealed class ChannelRouting2 : PatchEndpoint, INodeTree, IAudioDevice
         set { }
     }
 
+    bool IAudioDevice.ConnectToMetronome
+    {
+        get { return false; }
+        set { }
+    }
+
     string IAudioDevice.GetName()
     {
         return Name;
@@ -79,6 +85,11 @@ public sealed class ChannelRouting2 : PatchEndpoint, INodeTree, IAudioDevice
     {
         get { return Aliases; }
         set { Aliases = value; }
+    }
+
+    bool INodeTree.IsInput()
+    {
+        return IsInput;
     }
 
     IEnumerable<INamedNode> INodeTree.GetNodes()

@@ -1,3 +1,4 @@
+global using ControllerBar = ControllerBarView;
 using Topten.GuiKit;
 using System;
 using Topten.JsonKit;
@@ -15,7 +16,7 @@ public sealed partial class ControllerBarView : LockableSplitter
     /// the last state seen, so each action runs once per edge and never again on repeated state
     /// changes with the same pressed value.
     /// </summary>
-    sealed class HoldableButton : ControlButton
+    sealed class HoldableButton : DynamicButton
     {
         bool _wasPressed;
         public Action PressedAction;
@@ -59,7 +60,7 @@ public sealed partial class ControllerBarView : LockableSplitter
         }
     }
 
-    public sealed partial class CustomButton : ToggleButton, IColored
+    public sealed partial class CustomButton : ButtonFrame, IColored
     {
         string _bindingName;
         string _command;
@@ -80,7 +81,7 @@ public sealed partial class ControllerBarView : LockableSplitter
         BasicColor _color;
 
         BoundTextView _tipLabel;
-        ControlButton _button;
+        DynamicButton _button;
         GainSlider _slider;
 
         /// <summary>
@@ -250,10 +251,10 @@ public sealed partial class ControllerBarView : LockableSplitter
         [Json("CaptionText")]
         public string CaptionText
         {
-            get => _button.GetText();
+            get => _button.FormatString;
             set
             {
-                _button.SetText(value);
+                _button.FormatString = value;
                 _slider.ShowValueOnChange = value != null && !value.Contains(StringDecoder.GetString(1410051610));
             }
         }
@@ -360,14 +361,14 @@ public sealed partial class ControllerBarView : LockableSplitter
 
         /// <summary>
         /// Applies the chosen preset colour as the background, or clears it for Auto so the theme
-        /// background shows through. The enum value indexes PresetColors directly.
+        /// background shows through. The enum value indexes the faded colours directly.
         /// </summary>
         void UpdateColor()
         {
             if (_color == BasicColor.Auto)
                 Background = null;
             else
-                Background = ColorScheme.PresetColors[(int)_color];
+                Background = ColorScheme.fadedColors[(int)_color];
         }
 
         /// <summary>
@@ -392,7 +393,7 @@ public sealed partial class ControllerBarView : LockableSplitter
 
         public bool ShowEditor()
         {
-            CustomButtonWindow dlg = new CustomButtonWindow(this);
+            ButtonEditDialog dlg = new ButtonEditDialog(this);
             return dlg.DoModal();
         }
     }
@@ -424,7 +425,7 @@ public sealed partial class ControllerBarView : LockableSplitter
             // child.
             set
             {
-                _parent._buttonContainer.InitSubViews = value;
+                _parent._buttonContainer.InitSubViews = value.ToArray<View>();
                 _parent._buttonContainer.SubViews.Add(new View() { Width = -1 });
                 _parent._buttonContainer.InvalidateLayout();
                 _parent.ChangeNotifier.Invoke();

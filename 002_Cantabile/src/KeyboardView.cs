@@ -21,7 +21,7 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
         {
             // A null target means the route's object is not in its rack; such a range falls back
             // to the default color and, without its own text, gets no label.
-            var target = x.GetRoute().GetRack().FindObject(x.GetTargetKind(), x.GetTargetName());
+            var target = x.GetRoute().GetDocument().FindObject(x.GetTargetKind(), x.GetTargetName());
             return new PianoRollView.NoteData()
             {
                 StartKey = x.KeyRangeMin,
@@ -65,7 +65,7 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
         // move this view's octave range.
         if (_Song != null)
         {
-            _Song.GetKeyboardState().RemoveHandler(OnConfigFieldChanged);
+            _Song.GetKeyboardState().RemoveChangedHandler(OnConfigFieldChanged);
         }
 
 
@@ -73,7 +73,7 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
 
         if (_Song != null)
         {
-            _Song.GetKeyboardState().AddHandler(OnConfigFieldChanged);
+            _Song.GetKeyboardState().AddChangedHandler(OnConfigFieldChanged);
             // Sync once on attach, since the handler only fires on later changes.
             OnConfigFieldChanged();
         }
@@ -92,7 +92,7 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
 
     private int GetChannel()
     {
-         return MainWindow2.Instance.QuickController.GetCurrentBank();
+         return MainWindow2.Instance.QuickController.GetMidiChannel();
     }
 
 
@@ -409,8 +409,8 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
     {
         public ControlBar()
         {
-            Width = LayoutLength.Fill;
-            Height = LayoutLength.Fill;
+            Width = AutoSize.FillParent;
+            Height = AutoSize.FillParent;
 
 
             _Keyboard = new PianoRollView();
@@ -418,7 +418,7 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
 
             _Container = new LinearLayout()
             {
-                RenderMode = RenderMode.FlattenVectors,
+                RenderMode = RenderMode.Rasterized,
                 ThemeClass = nameof(_Container),
                 Padding = new EdgeInsets(5, 0, 0, 0),
                 InitSubViews = new View[]
@@ -426,8 +426,8 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
                     _BankButton = new Button(string.Empty)
                     {
                         ThemeClass = nameof(_BankButton),
-                        Width = LayoutLength.Wrap,
-                        Height = LayoutLength.Fill,
+                        Width = AutoSize.WrapContent,
+                        Height = AutoSize.FillParent,
                         MeasurementText = "99",
                         Padding = new EdgeInsets(1, 1 ,1, 0),
                         TrackPopup = TrackBankMenu,
@@ -440,7 +440,7 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
                     {
                         ThemeClass = nameof(_HideButton),
                         Width = 20,
-                        Height = LayoutLength.Fill,
+                        Height = AutoSize.FillParent,
                         Click = () => { MainWindow2.Instance.SetKeyboardCaptureState(!MainWindow2.Instance.IsKeyboardCaptureActive()); },
                         TooltipInfo = new ValueTooltipInfo(Localizer.Translate("ShowHideKeyboard", null), Localizer.Translate("ShowHideKeyboardHint", null))
                     },
@@ -450,8 +450,8 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
 
             CurrentBankChanged();
             // Called once first so the button shows the bank before any change event arrives.
-            MainWindow2.Instance.QuickController.CurrentBankChanged.Subscribe(CurrentBankChanged, 0);
-            MainWindow2.Instance.SettingsDirty.Subscribe(UpdateCaptureButton, 0);
+            MainWindow2.Instance.QuickController.ChannelChanged.AddAction(CurrentBankChanged, 0);
+            MainWindow2.Instance.SettingsDirty.AddAction(UpdateCaptureButton, 0);
         }
 
         public PianoRollView GetKeyboard() => _Keyboard;
@@ -472,7 +472,7 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
             // The keyboard fills the whole bar; the button strip is laid over its bottom-right
             // corner at its natural size.
             _Keyboard.FramePixels = VisibleBoundsPixels;
-            var sz = _Container.Measure(DpiContent, MeasureKind.Unspecified, int.MaxValue, int.MaxValue);
+            var sz = _Container.Measure(DpiContent, MeasureKind.Preferred, int.MaxValue, int.MaxValue);
             _Container.Layout(new RectangleI(VisibleBoundsPixels.Width - sz.Width, VisibleBoundsPixels.Height - sz.Height, sz.Width, sz.Height), Gravity.BottomRight);
             base.OnLayoutSubviews();
         }
@@ -482,16 +482,16 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
             var m = new ListPopup<int>(Localizer.Translate("SelectBank", null));
             // Banks are held 0 to 15 but shown 1 to 16.
             m.SetFormatter((x) => string.Format(Localizer.Translate("BankX", null), x + 1));
-            m.SetItemChosen((x) => MainWindow2.Instance.QuickController.SetCurrentBank(x));
+            m.SetItemChosen((x) => MainWindow2.Instance.QuickController.SetMidiChannel2(x));
             m.AddItems(Enumerable.Range(0, 16));
-            m.SelectIndex(MainWindow2.Instance.QuickController.GetCurrentBank());
+            m.SelectIndex(MainWindow2.Instance.QuickController.GetMidiChannel());
 
             m.Track(_BankButton, Gravity.Top);
         }
 
         void CurrentBankChanged()
         {
-            _BankButton.Text = string.Format(Localizer.Translate("BankX", null), MainWindow2.Instance.QuickController.GetCurrentBank() + 1);
+            _BankButton.Text = string.Format(Localizer.Translate("BankX", null), MainWindow2.Instance.QuickController.GetMidiChannel() + 1);
         }
 
         void UpdateCaptureButton()

@@ -6,7 +6,7 @@ using Topten.GuiKit;
 /// Static menu builder with no state of its own. All live data, such as recent files, selection and
 /// external tools, is read through MainWindow2.Instance when a menu opens.
 /// </summary>
-static class MainWindow
+static class MainMenu
 {
     /// <summary>
     /// Produces display text. The decoded string is passed through the Localizer, so the visible
@@ -388,8 +388,8 @@ static class MainWindow
                         new MenuItem(Label(1409974942), Command(1409974958)),
                         new ListMenu<ISearchable>(Label(1409999121), Label(1409974978), null)
                         {
-                            SelectionProvider = () => MainWindow2.Instance.GetSelection(),
-                            ItemClicked = item => ApplicationView.Reveal(item),
+                            ArgumentProvider = () => MainWindow2.Instance.GetSelection(),
+                            ItemSelected = item => ApplicationView.ShowForSource(item),
                             KeepEvenIfEmpty = true,
                         },
                         new MenuSeparator(),

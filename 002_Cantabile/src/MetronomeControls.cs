@@ -39,7 +39,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
         _volumeKnob = new FontScaleSlider()
         {
             Id = nameof(_volumeKnob),
-            ValueChanged = OnVolumeChanged,
+            ValueCommittedInternal = OnVolumeChanged,
             TooltipInfo = new ValueTooltipInfo(Localizer.Localize("Metronome volume", null), Localizer.Localize("Double click to restore default setting", null)),
             Tag = new KeyedValues("MetronomeToolBar", new string[] { "tempo.volume" }),
         };
@@ -50,11 +50,11 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
         _pitchKnob.Id = nameof(_pitchKnob);
         _pitchKnob.SetLabel(Localizer.Localize(StringDecoder.GetString(1409961341), null));
         _pitchKnob.InternalId = 12;
-        _pitchKnob.FormatValue = Percent.FormatPercent;
-        _pitchKnob.ParseValue = Percent.ParsePercent;
+        _pitchKnob.TextFormFunc = Percent.FormatPercent;
+        _pitchKnob.TextParseFunc = Percent.ParsePercent;
         _pitchKnob.SetMeasurementText(Localizer.Localize(StringDecoder.GetString(1409961358), null));
         _pitchKnob.SetFineStep(0.02f);
-        _pitchKnob.ValueAdjustTransform = val =>
+        _pitchKnob.MouseMapToInternal = val =>
         {
             // Maps knob travel 0..1 onto a relative pitch of -1..1, and snaps anything within 0.02
             // of centre to exactly 0. For example, 0.5 gives 0, 0.505 gives 0.01 and so snaps to
@@ -67,10 +67,10 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
         // This is the inverse of the adjust transform, taking pitch -1..1 back to knob travel
         // 0..1. A pitch of 0.5 is drawn at 0.75 of the travel, and the default of 0 is drawn at
         // the centre.
-        _pitchKnob.ValueDisplayTransform = val => (val + 1) / 2;
+        _pitchKnob.MapFromInternal = val => (val + 1) / 2;
         _pitchKnob.SetValue(0);
         _pitchKnob.SetDefaultValue(0);
-        _pitchKnob.ValueChanged = OnPitchChanged;
+        _pitchKnob.ValueCommittedInternal = OnPitchChanged;
         _pitchKnob.TooltipInfo = new ValueTooltipInfo(Localizer.Localize("Relative pitch", null), Localizer.Localize("Double click to restore default setting", null));
         _pitchKnob.SetTouchGuard(() => MainWindow2.Instance.TryReleasePointerLock());
 
@@ -81,7 +81,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
                 Spacing = 10,
                 Width = -2,
                 Height = -1,
-                RenderMode = RenderMode.CacheRealtime,
+                RenderMode = RenderMode.Rasterized,
                 InitSubViews = new View[]
                 {
                     _timeSignatureButton = new PresetTextField(StringDecoder.GetString(1410057326))
@@ -181,7 +181,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
 
         };
 
-        _tempoEntryField.SpinnerChanged(ActivationMode2.SpinNone);
+        _tempoEntryField.SetKind(ActivationMode2.Tempo);
 
         // These delegates read the fields each time they are called, so the host sees a list that
         // the _tempoPresets setter has replaced.
@@ -198,14 +198,14 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
                 new MenuItem(Localizer.Localize("Toggle Metronome Pane", null), (string)null)
                     {
                         Enabled = _metronome!=null,
-                        Checked = AppHost.GetInstance().IsMetronomeVisible(),
+                        Checked = AppHost.GetInstance().GetMetronomePerSongSounds(),
                         Clicked = (MenuItem x) =>
                         {
                             // The menu item is disabled without a metronome, but the click handler
                             // checks again before dereferencing.
                             if (_metronome!=null)
                             {
-                                _metronome.Metronome.SetEnabled(!_metronome.Metronome.GetEnabled());
+                                _metronome.Metronome.SetEngineOverride(!_metronome.Metronome.IsEngineOverride());
                                 // Clearing first means the selection always changes from null to
                                 // the metronome, instead of being set to the value it may already
                                 // hold.
@@ -231,10 +231,10 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
         // With no metronome, start/stop is disabled and the knobs show volume 1 and pitch 0.
         if (_metronome != null)
         {
-            _startStopButton.StateChecked = _metronome.Metronome.IsOn();
+            _startStopButton.StateChecked = _metronome.Metronome.GetSoundsEnabled();
             _startStopButton.StateDisabled = false;
-            _volumeKnob.SetValue(_metronome.Metronome.GetVolume());
-            _pitchKnob.SetValue(_metronome.Metronome.GetPitch());
+            _volumeKnob.SetValue(_metronome.Metronome.GetSoundsGain());
+            _pitchKnob.SetValue(_metronome.Metronome.GetMeasureBeatBalance());
         }
         else
         {
@@ -374,7 +374,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
 
         // While the router reports a variable tempo, the button shows the placeholder and the
         // entry field keeps its last value. TrackTempoPresets also refuses to open in this state.
-        if (_metronome.GetRouter().IsVariable())
+        if (_metronome.GetRouter().HasSpecialActiveItem())
         {
             _tempoButton.Text = StringDecoder.GetString(1410057326);
             return;
@@ -443,7 +443,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
 
     void TrackTempoPresets()
     {
-        if (_metronome == null || _metronome.GetRouter().IsVariable())
+        if (_metronome == null || _metronome.GetRouter().HasSpecialActiveItem())
             return;
 
         UpdatePresets();
@@ -538,7 +538,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
         {
             _metronome.Metronome.TimeSignatureChanged -= UpdateTimeSignatureText;
             _metronome.Metronome.TempoChanged -= UpdateTempoText;
-            _metronome.Metronome.OnChanged -= UpdateUI;
+            _metronome.Metronome.EngineSettingsChanged -= UpdateUI;
             _metronome.GetRouter().RemoveChangeHandler(UpdateTextFields);
         }
 
@@ -548,7 +548,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
         {
             _metronome.Metronome.TimeSignatureChanged += UpdateTimeSignatureText;
             _metronome.Metronome.TempoChanged += UpdateTempoText;
-            _metronome.Metronome.OnChanged += UpdateUI;
+            _metronome.Metronome.EngineSettingsChanged += UpdateUI;
             _metronome.GetRouter().AddChangeHandler(UpdateTextFields);
         }
         
@@ -659,10 +659,10 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
             return;
 
         // Routing is checked only when switching on. Switching off is always allowed.
-        if (!_metronome.Metronome.IsOn() && !ValidateVisualMetronomeRouting())
+        if (!_metronome.Metronome.GetSoundsEnabled() && !ValidateVisualMetronomeRouting())
             return;
 
-        _metronome.Metronome.SetOn(!_metronome.Metronome.IsOn());
+        _metronome.Metronome.SetSoundsEnabled(!_metronome.Metronome.GetSoundsEnabled());
     }
 
 
@@ -670,7 +670,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
     {
         if (_metronome != null)
         {
-            _metronome.Metronome.SetVolume((float)value);
+            _metronome.Metronome.SetSoundsGain((float)value);
         }
     }
 
@@ -678,14 +678,14 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
     {
         if (_metronome != null)
         {
-            _metronome.Metronome.SetPitch((float)value);
+            _metronome.Metronome.SetMeasureBeatBalance((float)value);
         }
     }
 
     bool ParseTempo(string s)
     {
         // Tempo text is checked by the entry field's standard validation.
-        return ((IPathChecker)_tempoEntryField).InvokeStandardValidate(s);
+        return ((IPathChecker)_tempoEntryField).IsValidPath(s);
     }
 
     private sealed class PresetTextField : SingleLineButton, IPathChecker
@@ -701,7 +701,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
             TabStop = true;
         }
 
-        bool IPathChecker.InvokeStandardValidate(string s)
+        bool IPathChecker.IsValidPath(string s)
         {
             // With no validator set, every text is rejected.
             return textValidator != null && textValidator(s);

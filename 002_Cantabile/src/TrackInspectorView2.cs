@@ -17,7 +17,7 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 			PopupAction = ShowSourcePortMenu,
 		};
 		_sourceButton.SetPopupButtonEnabled(true);
-		_sourceButton.MenuProvider = BuildCommandMenu;
+		_sourceButton.ContextMenu = BuildCommandMenu;
 		_sourceButton.TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409935364), null), Localizer.Translate(StringDecoder.GetString(1409910933), null));
 		_sourceButton.PointerLock = MainWindow2.Instance.TryReleasePointerLock;
 
@@ -205,7 +205,7 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 	{
 		if (_route != null)
 		{
-			_route.Changed.Unsubscribe(RefreshDisplay);
+			_route.Changed.RemoveAction(RefreshDisplay);
 		}
 
 		var config = _route as RouteConfig;
@@ -213,7 +213,7 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 		{
 			// RouteConfig subscriptions are undone here because BindTrack adds them only when the
 			// route is a RouteConfig.
-			config.ChangeTracker.Unsubscribe(RefreshKeyRange);
+			config.ChangeTracker.RemoveAction(RefreshKeyRange);
 			config.GetMonitor().Changed.Unsubscribe(RefreshDisplay);
 		}
 
@@ -235,7 +235,7 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 	{
 		_route = route;
 		_commands.SetCurrentItem(route);
-		_route.Changed.Subscribe(RefreshDisplay, 0);
+		_route.Changed.AddAction(RefreshDisplay, 0);
 
 		var audio = _route as AudioRouteObject;
 		_gainSlider.Gone = audio == null;
@@ -265,7 +265,7 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 			_filterIndicator.StateProvider = config.GetFilterOutput;
 			// RefreshKeyRange is subscribed to the config's ChangeTracker, so edits to key range,
 			// transpose or details update the row without a full refresh.
-			config.ChangeTracker.Subscribe(RefreshKeyRange, 0);
+			config.ChangeTracker.AddAction(RefreshKeyRange, 0);
 			config.GetMonitor().Changed.Subscribe(RefreshDisplay, 0);
 			// This explicit call fills the details text and key range before the first
 			// RefreshDisplay; RefreshDisplay also calls it again at its end.
@@ -456,7 +456,7 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 				return string.IsNullOrEmpty(_route.GetTargetName());
 			// A choice matches the current target only when name, kind and port are all equal, so
 			// two objects with the same name but different kinds are not confused.
-			return choice.route.GetName() == _route.GetTargetName() && choice.route.GetKind() == _route.GetTargetKind() && choice.name == _route.GetTargetPort();
+			return choice.route.GetName() == _route.GetTargetName() && choice.route.GetObjectKind() == _route.GetTargetKind() && choice.name == _route.GetTargetPort();
 		}));
 
 		popup.Track(_targetButton, Gravity.Bottom);

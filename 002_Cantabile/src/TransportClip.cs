@@ -6,6 +6,10 @@ public abstract class TransportClip : ActivatableHandle, IWindowHandleSource
 {
     public object Tag;
 
+    public PrioritizedEvent PositionChanged = new PrioritizedEvent();
+    public PrioritizedEvent LevelChanged = new PrioritizedEvent();
+    public PrioritizedEvent StateChanged = new PrioritizedEvent();
+
     readonly string name;
 
     /// <summary>
@@ -29,6 +33,14 @@ public abstract class TransportClip : ActivatableHandle, IWindowHandleSource
     /// <param name="handle"></param>
     protected TransportClip(nint handle) : base(handle)
     {
+    }
+
+    /// <summary>
+    /// Closes the clip: its native object is released.
+    /// </summary>
+    public void Close()
+    {
+        Dispose();
     }
 
     public string GetFilePath()
@@ -265,6 +277,17 @@ public abstract class TransportClip : ActivatableHandle, IWindowHandleSource
             time += PositionToMicroseconds(te) - PositionToMicroseconds(prevx);
         }
         return time * GetSpeed() / 1e6;
+    }
+
+    /// <summary>
+    /// A position of this clip as shown to the user: bar and beat in musical time, else the time
+    /// from the start.
+    /// </summary>
+    public string FormatPosition(long position, bool musical)
+    {
+        if (musical)
+            return PositionToMusicalTime(position).ToShortString();
+        return DurationText.ToDurationString(PositionToMicroseconds(position) / 1e6);
     }
 
     nint IWindowHandleSource.GetHandle2()

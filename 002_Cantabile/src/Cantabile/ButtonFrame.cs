@@ -1,3 +1,5 @@
+global using ToolbarPanel = Cantabile.ButtonFrame;
+global using ToolbarView = Cantabile.ButtonFrame;
 using System.Linq;
 using Topten.RichTextKit;
 using Topten.GuiKit;
@@ -16,7 +18,7 @@ namespace Cantabile
         public ButtonFrame() : base(Orientation.Vertical)
         {
             ThemeClass = ".ButtonFrame";
-            RenderMode = RenderMode.DrawToBitmap;
+            RenderMode = RenderMode.Rasterized;
             Height = -1;
             Padding = new EdgeInsets(3);
             Spacing = 3;

@@ -11,10 +11,10 @@ namespace Topten.GuiKit.DataTransfer
         object GetData(Type type, string format);
     }
 
-    public static class DataBundleExtensions
+    public static class IDataBundleExtensions
     {
         /// <summary>
-        /// Gets the data in a format as the type the caller asks for.
+        /// Gets the data of a format as a T
         /// </summary>
         public static T GetData<T>(this IDataBundle bundle, string format)
         {
