@@ -1162,6 +1162,18 @@ public sealed class PluginInstance : RegisteredListItem, IIndexedHandle, IKeyLab
         public double Value;
     }
 
+    /// <summary>
+    /// What the engine reports of a loaded VST2 plugin: its category, vendor and product names.
+    /// </summary>
+    public struct PluginInfo
+    {
+        public PluginCategory Category;
+        [MarshalAs(UnmanagedType.LPUTF8Str)]
+        public string Vendor;
+        [MarshalAs(UnmanagedType.LPUTF8Str)]
+        public string Product;
+    }
+
     public delegate void PluginInfoCallback(PluginInfo info);
 
     public delegate void AudioPortCallback(AudioPortInfo info);
