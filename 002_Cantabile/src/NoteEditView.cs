@@ -100,7 +100,7 @@ public sealed class NoteEditView : ViewUpdater
         _maxValueLabel.Text = Localizer.Translate(StringDecoder.GetString(1410017653), null);
     }
 
-    protected override void OnRefresh()
+    protected override void UpdateView()
     {
         // The mode is set before UpdateLabels runs at the end, so the labels match the loaded
         // filter.

@@ -87,7 +87,7 @@ public sealed class NoteFilterPage
     /// <summary>
     /// CreateView must run before this, because it creates the controls being filled here.
     /// </summary>
-    protected override void OnRefresh()
+    protected override void UpdateView()
     {
         _channelMask.SetChannelMask(_payload.ChannelMask);
         _velocityMin.WriteValue(_payload.VelocityMin);

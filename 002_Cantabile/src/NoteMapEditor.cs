@@ -273,7 +273,7 @@ public sealed class NoteMapEditor : ViewUpdater
         };
     }
 
-    protected override void OnRefresh()
+    protected override void UpdateView()
     {
         // The target field is filled before the channel mask is set, so it shows the mapping for
         // the initial selection.

@@ -289,7 +289,7 @@ public sealed class NoteMappingPage : ViewUpdater
         return true;
     }
 
-    protected override void OnRefresh()
+    protected override void UpdateView()
     {
         // Edits go to a clone, so the filter's entries stay untouched until ApplyChanges; the
         // placeholder is appended after loading.

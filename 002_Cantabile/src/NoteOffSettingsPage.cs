@@ -40,7 +40,7 @@ public sealed class NoteOffSettingsPage : ViewUpdater
     /// The combo offers only the two listed modes, so a stored Mode outside that list has no
     /// matching entry to select.
     /// </summary>
-    protected override void OnRefresh()
+    protected override void UpdateView()
     {
         m_channelsField.SetChannelMask(m_item.ChannelMask);
         m_modeCombo.SelectedItem = m_item.Mode;

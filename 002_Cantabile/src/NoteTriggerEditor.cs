@@ -78,7 +78,7 @@ public sealed class NoteTriggerEditor : ViewUpdater
 			}
 		};
 	}
-	protected override void OnRefresh()
+	protected override void UpdateView()
 	{
 		channelPicker.SetChannelMask(filter.ChannelMask);
 		// Values are loaded as shown; nothing here keeps the low key at or below the high key, so

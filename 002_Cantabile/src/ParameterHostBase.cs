@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Cantabile;
 using Cantabile.Bindings;
-using BindingPointKind = Cantabile.Bindings.BindingPointKind;
 using Topten.JsonKit;
 
 internal abstract class ParameterHostBase : PrefixedLookupProvider

@@ -81,7 +81,7 @@ public sealed class PatternSettingsView : ViewUpdater
     /// Reads the encode field before the decode field; each assignment may raise TextChanged and
     /// apply both fields back to the item.
     /// </summary>
-    protected override void OnRefresh()
+    protected override void UpdateView()
     {
         _encodeField.Text = _item.EncodePattern;
         _decodeField.Text = _item.DecodePattern;

@@ -77,7 +77,7 @@ public sealed class PolyphonyPage : ViewUpdater
     /// Copies filter state into the controls; every control calls SafeApply on change, so this
     /// order only matters if that base method does not guard against re-entry.
     /// </summary>
-    protected override void OnRefresh()
+    protected override void UpdateView()
     {
         channelMask.SetChannelMask(filter.ChannelMask);
         noteField.SetIntValue(filter.ReleaseNote);

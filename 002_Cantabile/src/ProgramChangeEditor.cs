@@ -53,7 +53,7 @@ public sealed class ProgramChangeEditor : ViewUpdater
 	/// <summary>
 	/// Copies settings into the controls; ApplyChanges does the reverse, field by field.
 	/// </summary>
-	protected override void OnRefresh()
+	protected override void UpdateView()
 	{
 		_channelMask.SetChannelMask(_settings.ChannelMask);
 		_sourceProgram.Value = _settings.SourceProgram;

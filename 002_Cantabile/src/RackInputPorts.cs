@@ -47,7 +47,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         if (this.GetDocument() is BoundedList)
             return null;
 
-        BoundedList master = AppHost.GetInstance().GetSongRecordingEntry();
+        BoundedList master = AppHost.GetInstance().GetMasterRack();
         if (master != null)
         {
             // In the master rack the wanted ports are outputs (!IsInput), while in the rack they
@@ -81,7 +81,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
         if (this.GetDocument() is BoundedList)
             return null;
 
-        BoundedList master = AppHost.GetInstance().GetSongRecordingEntry();
+        BoundedList master = AppHost.GetInstance().GetMasterRack();
         if (master != null)
         {
             ChannelRouting2 x = master.GetAudioPorts().FirstOrDefault(p => !p.IsInput && p.GetDisplayName() == a);
@@ -150,8 +150,8 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
             // Master rack ports
             if (!(this.GetDocument() is BoundedList))
             {
-                if (AppHost.GetInstance().GetSongRecordingEntry() != null)
-                    result.AddRange(AppHost.GetInstance().GetSongRecordingEntry().GetMidiPorts().Where(x => !x.IsInput).Select(x => x.GetDisplayName()));
+                if (AppHost.GetInstance().GetMasterRack() != null)
+                    result.AddRange(AppHost.GetInstance().GetMasterRack().GetMidiPorts().Where(x => !x.IsInput).Select(x => x.GetDisplayName()));
             }
         }
 
@@ -175,8 +175,8 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
             // Master rack ports
             if (!(this.GetDocument() is BoundedList))
             {
-                if (AppHost.GetInstance().GetSongRecordingEntry() != null)
-                    result.AddRange(AppHost.GetInstance().GetSongRecordingEntry().GetAudioPorts().Where(x => !x.IsInput).Select(x => x.GetDisplayName()));
+                if (AppHost.GetInstance().GetMasterRack() != null)
+                    result.AddRange(AppHost.GetInstance().GetMasterRack().GetAudioPorts().Where(x => !x.IsInput).Select(x => x.GetDisplayName()));
             }
         }
 
@@ -528,7 +528,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
 
             // Create master rack output monitors
             {
-                var master = AppHost.GetInstance().GetSongRecordingEntry();
+                var master = AppHost.GetInstance().GetMasterRack();
                 if (master != null)
                 {
                     foreach (var i in master.GetAudioPorts().Where(x => !x.IsInput))

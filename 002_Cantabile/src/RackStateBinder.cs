@@ -1,6 +1,5 @@
 using Cantabile;
 using Cantabile.Bindings;
-using BindingPointKind = Cantabile.Bindings.BindingPointKind;
 using Cantabile.Racks;
 using System;
 using System.Collections.Generic;

@@ -443,10 +443,10 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
         m = PreSongRackSourceRe.Match(description);
         // Pre- and post-song entries only apply when the host currently has that rack. Otherwise
         // matching continues with the later patterns.
-        if (m.Success && AppHost.GetInstance().GetSongRecordingEntry() != null)
+        if (m.Success && AppHost.GetInstance().GetMasterRack() != null)
         {
             var viewMode = Enum.Parse<RackViewMode>(m.Groups[1].Captures[0].Value);
-            return new RackTab(AppHost.GetInstance().GetSongRecordingEntry(), viewMode);
+            return new RackTab(AppHost.GetInstance().GetMasterRack(), viewMode);
         }
 
         // Post-song rack
