@@ -23,12 +23,12 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         GetSpacer().SetMessage(Localizer.Translate(StringDecoder.GetString(1409899540), null));
         GetSpacer().SetMask(1u);
         GetSpacer().SetUrl(StringDecoder.GetString(1409899745));
-        SetModel(document);
+        SetDocument(document);
     }
 
     protected override void OnRetireView()
     {
-        SetModel(null);
+        SetDocument(null);
     }
 
     ICommandTarget IProvideCommandTarget.GetCommandTarget(string context)
@@ -41,7 +41,12 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         return document;
     }
 
-    public void SetModel(RackDocument value)
+    public RackDocument GetDocument()
+    {
+        return document;
+    }
+
+    public void SetDocument(RackDocument value)
     {
         if (document != null)
         {
@@ -739,7 +744,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
     /// <summary>
     /// Expands the owning object before selecting the route so the route's row exists.
     /// </summary>
-    public void SelectChild(RoutableObject2 child)
+    public void AddConnectionView(RoutableObject2 child)
     {
         // Expand parent
         int x = document.GetObjects().IndexOf(child.GetRoute());
@@ -748,7 +753,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         SelectChild(x, y);
     }
 
-    public void SelectGroup(RoutableObject obj)
+    public void AddObjectView(RoutableObject obj)
     {
         base.SelectGroup(document.GetObjects().IndexOf(obj));
     }
@@ -760,10 +765,10 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
     public void SelectItem(object thing)
     {
         if (thing is RoutableObject2 child)
-            SelectChild(child);
+            AddConnectionView(child);
 
         if (thing is RoutableObject obj)
-            SelectGroup(obj);
+            AddObjectView(obj);
     }
 
     [Command("edit.followRouteForward")]
