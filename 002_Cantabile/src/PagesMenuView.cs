@@ -97,7 +97,7 @@ internal sealed class PagesMenuView : ThemedControl {
 	{
 		// Rebuilt on every open so flag changes and the current rack are picked up each time; null
 		// means no range.
-		BuildPageCommands(SuperviewOfType<IRackAware>().__na834a7a21447510e0aaeb70f(), null).Track(filterButton, (Topten.GuiKit.Gravity)2);
+		BuildPageCommands(SuperviewOfType<IRackAware>().GetDocument(), null).Track(filterButton, (Topten.GuiKit.Gravity)2);
 	}
 
 	private static Topten.GuiKit.Menu GetFilterMenu()
