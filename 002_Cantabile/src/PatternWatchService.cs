@@ -6,7 +6,7 @@ sealed class PatternWatchService : HttpRouter
 {
     SystemVariableStore _variables;
 
-    public override void PostBoxDelete()
+    public override void OnClose()
     {
         // Every watch is disposed before the map is cleared, which removes each name handler
         // before the base teardown runs.
@@ -16,7 +16,7 @@ sealed class PatternWatchService : HttpRouter
         }
         _watchedSources.Clear();
 
-        base.PostBoxDelete();
+        base.OnClose();
     }
 
     [SwitchToCommandDescriptor]
@@ -24,9 +24,9 @@ sealed class PatternWatchService : HttpRouter
     object OnResolve(string pattern)
     {
         // Resolve answers once and registers nothing, unlike /watch.
-        var module = _variables.GetBindings().ResolveSourcePattern(pattern);
-        var name = _variables.GetBindings().GetSourceNameFromModule(module, null);
-        bool isValid = Expression2.IsValueModuleExtension(module);
+        var module = _variables.GetBindings().Parse(pattern);
+        var name = _variables.GetBindings().RenderNodes(module, null);
+        bool isValid = Expression2.IsDynamic(module);
         return new ResolvedPair<string, bool>(name, isValid);
     }
 
@@ -40,9 +40,9 @@ sealed class PatternWatchService : HttpRouter
         if (!IsConnected())
             throw new InvalidOperationException(StringDecoder.GetString(1409971189));
 
-        var module = _variables.GetBindings().ResolveSourcePattern(pattern);
-        var name = _variables.GetBindings().GetSourceNameFromModule(module, null);
-        bool isValid = Expression2.IsValueModuleExtension(module);
+        var module = _variables.GetBindings().Parse(pattern);
+        var name = _variables.GetBindings().RenderNodes(module, null);
+        bool isValid = Expression2.IsDynamic(module);
 
         int watchId = 0;
         // Only a valid pattern gets a watch. An invalid one returns a watchId of 0 and no entry is
@@ -85,9 +85,9 @@ sealed class PatternWatchService : HttpRouter
             _moduleExtension = module;
             _currentName = name;
             _resolver = owner._variables.GetBindings();
-            _resolver.AddMessageHandler(_moduleExtension, () =>
+            _resolver.Subscribe(_moduleExtension, () =>
             {
-                string name = _resolver.GetSourceNameFromModule(_moduleExtension, null);
+                string name = _resolver.RenderNodes(_moduleExtension, null);
                 // The debouncer fires only on a real name change, so repeated events with an
                 // unchanged name send nothing.
                 if (name != _currentName)
@@ -115,7 +115,7 @@ sealed class PatternWatchService : HttpRouter
             if (_moduleExtension != null)
             {
                 _nameChanged.Dispose();
-                _resolver.RemoveMessageHandler(_moduleExtension, null);
+                _resolver.Unsubscribe(_moduleExtension, null);
                 _moduleExtension = null;
                 _resolver = null;
             }
