@@ -13,7 +13,7 @@ sealed class OptionsWindow : OptionsDialog
         MainWindow2.Instance.SetReloading(false);
         // Audio and services are stopped while the dialog is open so settings can change
         // underneath them; both are restarted at the end.
-        AppHost.GetInstance().GetAudioEngine().Stop();
+        AppHost.GetInstance().StopEngine();
 
         // Recorded before StopServices, since that call would otherwise change the answer.
         bool wasRunning = AppHost.GetInstance().IsServerRunning() || AppHost.GetInstance().GetNotifier() != null;
@@ -58,7 +58,7 @@ sealed class OptionsWindow : OptionsDialog
             AppHost.GetInstance().StartServices();
         }
 
-        AppHost.GetInstance().GetAudioEngine().Start();
+        AppHost.GetInstance().StartEngine();
         MainWindow2.Instance.NotifyMidiRouteChanged();
     }
 
