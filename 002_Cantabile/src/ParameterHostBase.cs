@@ -632,7 +632,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
             set { _routeNumber = value; NotifyChanged(); }
         }
 
-        string INameHolder.GetName()
+        string INameHolder.GetDescription()
         {
             // The route number is stored zero-based and shown one-based, so route 0 displays as 1.
             return $"{StringDecoder.GetString(1410066117)}{_routeNumber + 1}";
@@ -1019,7 +1019,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
             set { _presetIndex = value; NotifyChanged(); }
         }
 
-        string INameHolder.GetName()
+        string INameHolder.GetDescription()
         {
             // The stored index is zero-based; the display adds the formatter's offset.
             return $"{StringDecoder.GetString(1410066117)}{Preset + OneBasedValueFormatter.DisplayOffset}";
@@ -1053,7 +1053,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
                 _binding = binding;
             }
 
-            public object GetPreset()
+            public override object GetSelectedValue()
             {
                 return _binding.Preset;
             }
@@ -1063,7 +1063,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
                 _binding.Preset = (int)value;
             }
 
-            public IEnumerable<(object, string)> GetPresetOptions()
+            public override IEnumerable<(object, string)> GetChoices()
             {
                 var instance = _binding.owner.RequireTarget()?.GetPluginInstance();
                 if (instance == null)

@@ -38,7 +38,7 @@ internal sealed class ProgramCommand : MidiLoadBehavior, INameHolder
     /// <summary>
     /// Discovery name depends on the current program, so it changes whenever Program is set.
     /// </summary>
-    string INameHolder.GetName()
+    string INameHolder.GetDescription()
     {
         return "sdk-bank-program-button-" + ProgramNumbers.Format(_program);
     }
@@ -65,7 +65,7 @@ internal sealed class ProgramCommand : MidiLoadBehavior, INameHolder
             _model = model;
         }
 
-        public object ReadProgram()
+        public override object GetSelectedValue()
         {
             return _model.Program;
         }
@@ -76,14 +76,19 @@ internal sealed class ProgramCommand : MidiLoadBehavior, INameHolder
             _model.Program = (int)value;
         }
 
-        public IEnumerable<(object id, string name)> GetChoices()
+        public override IEnumerable<(object, string)> GetChoices()
         {
             return _model.ProgramChoices();
         }
 
-        public ParameterValueType DefaultValueForCapture()
+        public ParameterValueType GetValueType()
         {
             return ParameterValueType.BankedProgramNumber;
+        }
+
+        Range2 IAudioHost.GetRoute()
+        {
+            throw new NotSupportedException();
         }
     }
 
