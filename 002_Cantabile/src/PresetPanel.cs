@@ -42,7 +42,7 @@ public sealed class PresetPanel
 
             if (selectedControl != null)
             {
-                var j = EnumerableExtensions.FindIndex(_uiControlList.Items, a => a is PresetRow be && be.Data.GetName() == selectedControl.GetName() && be.Data.Enabled == selectedControl.Enabled && be.Data.GetIsController() == selectedControl.GetIsController());
+                var j = EnumerableExtensions.FindIndex(_uiControlList.Items, a => a is PresetRow be && be.Data.GetName() == selectedControl.GetName() && be.Data.Enabled == selectedControl.Enabled && be.Data.IsInput() == selectedControl.IsInput());
 
                 if (j >= 0)
                 {
@@ -116,7 +116,7 @@ public sealed class PresetPanel
 
         foreach (var c in l)
         {
-            var j = _host.GetChannels(c.GetIsController()).ToList();
+            var j = _host.GetChannels(c.IsInput()).ToList();
             var controlChannels = c.GetNodes().ToList();
 
             for (var i = 0; i < Math.Min(controlChannels.Count, j.Count); i++)
@@ -153,7 +153,7 @@ public sealed class PresetPanel
         var dialog = new TextAndChoiceDialog(_host.IsNameEditable(), _host.IsValueEditable());
         dialog.Validator = () => !_uiControlList.Items.OfType<PresetRow>().Any(a =>
             string.Compare(a.Data.GetName(), dialog.GetText(), true) == 0
-            && a.Data.GetIsController() == dialog.GetChoice());
+            && a.Data.IsInput() == dialog.GetChoice());
 
         if (!dialog.DoModal())
         {
@@ -271,7 +271,7 @@ public sealed class PresetPanel
             var l = new List<PresetRow>();
             foreach (INodeTree c in all)
             {
-                if (_host.IsDefaultAllowed(c.GetIsController()))
+                if (_host.IsDefaultAllowed(c.IsInput()))
                 {
                     c.Default = false;
                 }
@@ -420,7 +420,7 @@ public sealed class PresetPanel
                 return !_uiControlList.Items.OfType<PresetRow>().Any(a =>
                     (object)a != editControl
                     && string.Compare(a.Data.GetName(), nm, true) == 0
-                    && a.Data.GetIsController() == editControl.Data.GetIsController());
+                    && a.Data.IsInput() == editControl.Data.IsInput());
             };
 
             if (!d.DoModal())
@@ -490,7 +490,7 @@ public sealed class PresetPanel
     {
         foreach (var i in _uiControlList.Items.OfType<PresetRow>())
         {
-            if (i.Data.GetIsController() == directBinding && i.Data.GetName() == name)
+            if (i.Data.IsInput() == directBinding && i.Data.GetName() == name)
             {
                 RemoveControl(i);
                 return true;
@@ -528,12 +528,12 @@ public sealed class PresetPanel
         {
             var a2 = a[j];
 
-            if (!b.Data.GetIsController() && a2.Data.GetIsController())
+            if (!b.Data.IsInput() && a2.Data.IsInput())
             {
                 break;
             }
 
-            if (b.Data.GetIsController() && !a2.Data.GetIsController())
+            if (b.Data.IsInput() && !a2.Data.IsInput())
             {
                 continue;
             }
@@ -605,7 +605,7 @@ public sealed class PresetPanel
         }
         else
         {
-            var cms = _getCoreMidiChannels(c.Data.GetIsController());
+            var cms = _getCoreMidiChannels(c.Data.IsInput());
             if (cms == null)
             {
                 return;
@@ -670,7 +670,7 @@ public sealed class PresetPanel
             return null;
         }
 
-        if (GetSelectedController().Data.GetIsController())
+        if (GetSelectedController().Data.IsInput())
         {
             return _uiControllerChannelContextMenu ?? (_uiControllerChannelContextMenu = BuildChannelContextMenu(true));
         }
@@ -698,7 +698,7 @@ public sealed class PresetPanel
             return Localizer.Translate("-", null);
         }
 
-        var cc = Enumerable.ToArray(_getCoreMidiChannels(a.Preset.Data.GetIsController()));
+        var cc = Enumerable.ToArray(_getCoreMidiChannels(a.Preset.Data.IsInput()));
 
         var name = new Func<string, string>(nm =>
         {
@@ -948,7 +948,7 @@ public sealed class PresetPanel
             if (index == 0)
             {
                 return string.Format("{0}{1}{2}",
-                    ce.Data.GetIsController() ? Localizer.Translate("🎛 ", null) : Localizer.Translate("🔒 ", null),
+                    ce.Data.IsInput() ? Localizer.Translate("🎛 ", null) : Localizer.Translate("🔒 ", null),
                     ce.Data.GetName(),
                     ce.Data.Default ? Localizer.Translate(" (default)", null) : string.Empty);
             }
