@@ -258,7 +258,7 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 	}
 
 
-	public override Menu getContextMenu(bool secondary, object args = null)
+	public override Menu CreateMenu(bool secondary, object args = null)
 	{
 		// Node-tree and aliased-channel arguments get a short single-item menu instead of the full
 		// plugin menu.
