@@ -130,7 +130,7 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 	{
 		try
 		{
-			var dlg = new PluginSelectorDialog(AppHost.GetInstance().GetPluginLibrary());
+			var dlg = new PluginSelectorDialog(AppHost.GetInstance().GetPluginCache());
 			dlg.SetPendingSelectionId(_session.PluginId);
 			if (!dlg.DoModal())
 				return;
@@ -172,8 +172,8 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 
 		// This repeats the lookup done by the upgrade command, so the menu item is enabled only
 		// when that command would find a target.
-		string pluginId = _session.GetPluginInstance().GetPluginId();
-		var newPlugin = AppHost.GetInstance().GetPluginLibrary().GetByNameOrGuid(pluginId, null);
+		string pluginId = _session.GetPluginInstance().GetSubCategories();
+		var newPlugin = AppHost.GetInstance().GetPluginCache().FindPlugin(pluginId, null);
 		if (newPlugin == null)
 			return CommandState.Disabled;
 
@@ -186,8 +186,8 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 		try
 		{
 			// Look up
-			string pluginId = _session.GetPluginInstance().GetPluginId();
-			var newPlugin = AppHost.GetInstance().GetPluginLibrary().GetByNameOrGuid(pluginId, null);
+			string pluginId = _session.GetPluginInstance().GetSubCategories();
+			var newPlugin = AppHost.GetInstance().GetPluginCache().FindPlugin(pluginId, null);
 			if (newPlugin == null)
 			{
 				MessageBox.Information("SessionCommands.noNewVersion");
