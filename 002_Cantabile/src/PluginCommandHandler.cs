@@ -86,13 +86,13 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 	[Command("edit.showEditor")]
 	void _cmd_showPlugin()
 	{
-		AppHost.GetInstance().ShowPluginEditor(_session, false, null, true);
+		AppHost.GetInstance().OpenPluginEditor(_session, false, null, true);
 	}
 
 	[Command("edit.parameters")]
 	void _cmd_showParameters()
 	{
-		AppHost.GetInstance().ShowPluginEditor(_session, true, null, true);
+		AppHost.GetInstance().OpenPluginEditor(_session, true, null, true);
 	}
 
 	/// <summary>
