@@ -120,7 +120,7 @@ public sealed class FolderChooserDialog : Dialog
 	protected override void OnOK()
 	{
 		// A null path leaves the dialog open instead of accepting.
-		_selection = _list.SelectedItem.GetFilePath();
+		_selection = _list.SelectedItem.GetPath();
 		if (_selection == null)
 			return;
 
