@@ -3,12 +3,11 @@ using System;
 internal sealed partial class DeviceHandle : TypedHandle<DeviceHandle.DeviceConfig>
 {
     /// <summary>
-    /// The host is created first with no context, then every function in the config is installed on
-    /// it.
+    /// The host is created first with no context, then its settings are applied.
     /// </summary>
-    public DeviceHandle(DeviceHandle.DeviceConfig functions) : base(NativeApi.CreateHost(HandleKind.Device, IntPtr.Zero))
+    public DeviceHandle(DeviceHandle.DeviceConfig functions) : base(NativeObjects.Create(NativeObjectType.Device, IntPtr.Zero))
     {
-        SetAll(functions);
+        SetValue(functions);
     }
 
     /// <summary>

@@ -11,7 +11,7 @@ using System.Security.Cryptography;
 /// Maps keys to translated labels; translation happens once, when the class is first used, so a
 /// later language change is not reflected.
 /// </summary>
-public static class Labels
+public static partial class Labels
 {
 	public static Dictionary<string, string> Labels2 = new Dictionary<string, string>()
 	{

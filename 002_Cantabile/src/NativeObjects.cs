@@ -18,6 +18,8 @@ internal enum NativeObjectType
     Timer,
     Window,
     Command,
+    Stream,
+    Device,
 }
 
 /// <summary>

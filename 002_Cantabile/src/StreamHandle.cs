@@ -3,10 +3,18 @@ using System;
 internal sealed partial class StreamHandle : TypedHandle<StreamHandle.StreamConfig>
 {
     /// <summary>
-    /// The host is created first with no context, then every stream function is installed on it.
+    /// The host is created first with no context, then its settings are applied.
     /// </summary>
-    public StreamHandle(StreamHandle.StreamConfig functions) : base(NativeApi.CreateHost(HandleKind.Stream, IntPtr.Zero))
+    public StreamHandle(StreamHandle.StreamConfig functions) : base(NativeObjects.Create(NativeObjectType.Stream, IntPtr.Zero))
     {
-        SetAll(functions);
+        SetValue(functions);
+    }
+
+    /// <summary>
+    /// The switch-to-switch settings (SwitchToSwitchAction): whether the switch is inverted.
+    /// </summary>
+    internal struct StreamConfig
+    {
+        public bool Inverted;
     }
 }

@@ -9,6 +9,9 @@ using Topten.JsonKit;
 [DualName("switchToSwitch", "Switch to Switch")]
 sealed partial class SwitchToSwitchAction : BindingPointBase
 {
+    StreamHandle.StreamConfig _settings;
+    StreamHandle _handle;
+
     public SwitchToSwitchAction()
     {
         _handle = new StreamHandle(_settings);

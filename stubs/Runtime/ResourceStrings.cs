@@ -1,7 +1,8 @@
-// Stand-in for the program's string resources (the classes Strings, R, Compatibility and ResourceStrings, made from
-// resource files that are not in the source). The texts are not there and none is put in their
-// place: each resource gives a neutral placeholder made from its own name (the same name, the same
-// text), so that the code that uses them runs. Only the resources the code reads are here.
+// Stand-in for the program's string resources (the classes Strings, R, Compatibility,
+// ResourceStrings and Labels' Global and Panels, made from resource files that are not in the
+// source). The texts are not there and none is put in their place: each resource gives a neutral
+// placeholder made from its own name (the same name, the same text), so that the code that uses
+// them runs. Only the resources the code reads are here.
 internal static class ResourceString
 {
     public static string Placeholder(string name)
@@ -299,6 +300,47 @@ internal static class R
     public static string _keyRangeN2n3nc4 => ResourceString.Placeholder("R._keyRangeN2n3nc4");
     public static string _notesOnly => ResourceString.Placeholder("R._notesOnly");
     public static string _passthroughOriginalEvents => ResourceString.Placeholder("R._passthroughOriginalEvents");
+}
+
+public static partial class Labels
+{
+    public static class Global
+    {
+        public static class Buttons
+        {
+            public static string Apply => ResourceString.Placeholder("Labels.Global.Buttons.Apply");
+        }
+
+        public static class SPR
+        {
+            public static string GlobalFindPath => ResourceString.Placeholder("Labels.Global.SPR.GlobalFindPath");
+            public static string GlobalFindPlaceholder => ResourceString.Placeholder("Labels.Global.SPR.GlobalFindPlaceholder");
+            public static string GlobalFindTitle => ResourceString.Placeholder("Labels.Global.SPR.GlobalFindTitle");
+            public static string GlobalFindType => ResourceString.Placeholder("Labels.Global.SPR.GlobalFindType");
+            public static string ItemMediaPlayer => ResourceString.Placeholder("Labels.Global.SPR.ItemMediaPlayer");
+            public static string ItemMidiMapEntry => ResourceString.Placeholder("Labels.Global.SPR.ItemMidiMapEntry");
+            public static string ItemPlugin => ResourceString.Placeholder("Labels.Global.SPR.ItemPlugin");
+            public static string ItemPreset => ResourceString.Placeholder("Labels.Global.SPR.ItemPreset");
+            public static string ItemRackContainer => ResourceString.Placeholder("Labels.Global.SPR.ItemRackContainer");
+            public static string ItemScriptSignal => ResourceString.Placeholder("Labels.Global.SPR.ItemScriptSignal");
+            public static string ItemSetListItem => ResourceString.Placeholder("Labels.Global.SPR.ItemSetListItem");
+            public static string ItemSongState => ResourceString.Placeholder("Labels.Global.SPR.ItemSongState");
+        }
+
+        public static class SignalTypes
+        {
+            public static string SwitchToSwitch => ResourceString.Placeholder("Labels.Global.SignalTypes.SwitchToSwitch");
+            public static string SwitchToSwitchInverted => ResourceString.Placeholder("Labels.Global.SignalTypes.SwitchToSwitchInverted");
+        }
+    }
+
+    public static class Panels
+    {
+        public static class SPR
+        {
+            public static string SongHistory => ResourceString.Placeholder("Labels.Panels.SPR.SongHistory");
+        }
+    }
 }
 
 internal static class ResourceStrings
