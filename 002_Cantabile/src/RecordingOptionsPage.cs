@@ -47,13 +47,13 @@ internal sealed class RecordingOptionsPage : OptionsPage
             {
                 // Master enable
                 new OffsetLabel(Localizer.Translate("Master", null)),
-                m_enableRecording = new CheckBox(Localizer.Translate("Enable Recording", null)) { Checked = settings.IsRecordingEnabled() },
+                (m_enableRecording = new CheckBox(Localizer.Translate("Enable Recording", null)) { Checked = settings.IsRecordingEnabled() }),
 
                 // Files
                 new OffsetLabel(Localizer.Translate("Files", null)),
                 new GridLayout()
                     {
-                        Columns = { 
+                        Columns = new GridMetrics[] { 
                             new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -2 },
                             new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -1}, 
                             new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -2 }},
@@ -110,7 +110,7 @@ internal sealed class RecordingOptionsPage : OptionsPage
                 new OffsetLabel(Localizer.Translate("Formats", null)),
                 new GridLayout()
                     {
-                        Columns = { 
+                        Columns = new GridMetrics[] { 
                             new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -2 },
                             new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -1}, }, 
                         ColumnSpacing = 10,
@@ -230,7 +230,7 @@ internal sealed class RecordingOptionsPage : OptionsPage
                 new OffsetLabel(Localizer.Translate("Behavior Options", null)),
                 new GridLayout()
                 {
-                        Columns = {
+                        Columns = new GridMetrics[] {
                             new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -2 },
                             new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -2 },
                             new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -2},
@@ -241,7 +241,7 @@ internal sealed class RecordingOptionsPage : OptionsPage
                         InitSubViews =
                         {
                             new Label(Localizer.Translate("Automatically stop after:", null)),
-                            m_autoRecordTimeout = new DoubleField()
+                            (m_autoRecordTimeout = new DoubleField()
                             {
                                 HasSpinner = true,
                                 Width = 70,
@@ -249,11 +249,11 @@ internal sealed class RecordingOptionsPage : OptionsPage
                                 Step = 0.1,
                                 Value = recordingSet.AutoRecordTimeout,
                                 MinValue = 0.1,
-                            },
+                            }),
                             new TextView(Localizer.Translate("seconds", null)),
 
                             new Label(Localizer.Translate("Discard recordings less than:", null)),
-                            m_minimumRecordingDuration = new DoubleField()
+                            (m_minimumRecordingDuration = new DoubleField()
                             {
                                 HasSpinner = true,
                                 Width = 70,
@@ -261,11 +261,11 @@ internal sealed class RecordingOptionsPage : OptionsPage
                                 Step = 0.1,
                                 Value = recordingSet.MinimumRecordingLength,
                                 MinValue = 0.1,
-                            },
+                            }),
                             new TextView(Localizer.Translate("seconds", null)),
 
                             new Label(Localizer.Translate("Auto-stop audio threshold:", null)),
-                            m_audioAutoStopThreshold = new DoubleField()
+                            (m_audioAutoStopThreshold = new DoubleField()
                             {
                                 HasSpinner = true,
                                 Width = 70,
@@ -273,17 +273,17 @@ internal sealed class RecordingOptionsPage : OptionsPage
                                 Step = 0.05,
                                 Value = recordingSet.AudioNoiseThreshold * 100,
                                 MinValue = 0
-                            },
+                            }),
                             new TextView("%" ),
                         }
                 },
 
                 // MIDI files...
                 new OffsetLabel(Localizer.Translate("MIDI File Options", null)),
-                m_enableMidiLooping = new CheckBox(Localizer.Translate("Import MIDI Loops", null)) { Checked = recordingSet.EnableMidiLooping},
+                (m_enableMidiLooping = new CheckBox(Localizer.Translate("Import MIDI Loops", null)) { Checked = recordingSet.EnableMidiLooping}),
                 new GridLayout
                 { 
-                        Columns = {
+                        Columns = new GridMetrics[] {
                             new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -2 },
                             new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -2 },
                             new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -2},
@@ -295,21 +295,21 @@ internal sealed class RecordingOptionsPage : OptionsPage
                         InitSubViews =
                         {
                             new Label(Localizer.Translate("Recording time ahead:", null)),
-                            m_recordingTimeAheadMs = new IntegerField
+                            (m_recordingTimeAheadMs = new IntegerField
                             {
                                 Width = 70,
                                 Value = recordingSet.RecordingTimeAheadMs,
                                 MinValue = 0
-                            },
+                            }),
                             new TextView(Localizer.Translate("ms", null)),
 
                             new Label(Localizer.Translate("User latency:", null)),
-                            m_recordingUserLatencyMs = new IntegerField
+                            (m_recordingUserLatencyMs = new IntegerField
                             {
                                 Width = 70,
                                 Value = recordingSet.RecordingUserLatencyMs,
                                 MinValue = 0
-                            },
+                            }),
                             new TextView(Localizer.Translate("ms", null)),
                         }
                 },
