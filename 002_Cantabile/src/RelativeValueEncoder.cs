@@ -35,7 +35,7 @@ sealed partial class RelativeValueEncoder : BindingPointBase, IValueLookup, Filt
         {
             // A source whose full range ends at 16383 sets the converter's SignedInteger flag. Any
             // other maximum, or no source at all, leaves it false.
-            targetSignedInteger = sourceModule.GetRoute().Maximum == 16383;
+            targetSignedInteger = sourceModule.GetRoute().Max == 16383;
         }
 
         var range = SourceRange;
@@ -238,7 +238,7 @@ sealed partial class RelativeValueEncoder : BindingPointBase, IValueLookup, Filt
                 return new EncodingModeChoices(this);
 
             case "sourceRange":
-                return GetSink()?.GetSource();
+                return GetSink()?.GetHost();
 
             case "targetRange":
                 return GetSink()?.GetTarget();
@@ -356,7 +356,7 @@ sealed partial class RelativeValueEncoder : BindingPointBase, IValueLookup, Filt
         return null;
     }
 
-    public override string GetName()
+    public override string GetDescription()
     {
         var targetModule = GetSink()?.GetTarget();
         var targetValueType = targetModule == null ? default(ParameterValueType) : targetModule.GetValueType();
