@@ -100,11 +100,11 @@ internal sealed class RouteCollector
                 {
                     RemoveEventLink(route.GetTargetKind(), route.GetTargetName(), route.GetTargetPort());
                     RemoveEventPort(obj, route.GetSourcePort());
-                    var flags = ((ISourceBundle)route).GetStateValues();
-                    // One saved state per document state, looked up by the state's index; states
+                    var flags = ((ISourceBundle)route).GetSequence();
+                    // One saved state per document state, looked up by the state's id; states
                     // the route holds nothing for come back null and are dropped.
                     var states = document.GetStateList()
-                        .Select(s => (RouteConfig.SavedState)flags.GetValue(s.GetIndex()))
+                        .Select(s => (RouteConfig.SavedState)flags.GetValue(s.GetId()))
                         .Where(s => s != null);
                     foreach (var state in states)
                     {
@@ -121,9 +121,9 @@ internal sealed class RouteCollector
                 {
                     RemoveAudioLink(route.GetTargetKind(), route.GetTargetName(), route.GetTargetPort());
                     RemoveAudioPort(obj, route.GetSourcePort());
-                    var flags = ((ISourceBundle)route).GetStateValues();
+                    var flags = ((ISourceBundle)route).GetSequence();
                     var states = document.GetStateList()
-                        .Select(s => (AudioRouteObject.RouteState)flags.GetValue(s.GetIndex()))
+                        .Select(s => (AudioRouteObject.RouteState)flags.GetValue(s.GetId()))
                         .Where(s => s != null);
                     foreach (var state in states)
                     {
@@ -202,9 +202,9 @@ internal sealed class RouteCollector
                 {
                     AddEventLink(route.GetTargetKind(), route.GetTargetName(), route.GetTargetPort());
                     AddEventPort(obj, route.GetSourcePort());
-                    var flags = ((ISourceBundle)route).GetStateValues();
+                    var flags = ((ISourceBundle)route).GetSequence();
                     var states = document.GetStateList()
-                        .Select(s => (RouteConfig.SavedState)flags.GetValue(s.GetIndex()))
+                        .Select(s => (RouteConfig.SavedState)flags.GetValue(s.GetId()))
                         .Where(s => s != null);
                     foreach (var state in states)
                     {
@@ -218,9 +218,9 @@ internal sealed class RouteCollector
                 {
                     AddAudioLink(route.GetTargetKind(), route.GetTargetName(), route.GetTargetPort());
                     AddAudioPort(obj, route.GetSourcePort());
-                    var flags = ((ISourceBundle)route).GetStateValues();
+                    var flags = ((ISourceBundle)route).GetSequence();
                     var states = document.GetStateList()
-                        .Select(s => (AudioRouteObject.RouteState)flags.GetValue(s.GetIndex()))
+                        .Select(s => (AudioRouteObject.RouteState)flags.GetValue(s.GetId()))
                         .Where(s => s != null);
                     foreach (var state in states)
                     {

@@ -199,7 +199,7 @@ internal sealed partial class RoutingValidator
         }
 
         // Check the saved states
-        var states = ((ISourceBundle)route).GetStates();
+        var states = ((ISourceBundle)route).GetSequence();
         // Routes other than RouteConfig have their saved states read as audio route states.
         if (route is RouteConfig)
         {
@@ -374,7 +374,7 @@ internal sealed partial class RoutingValidator
             // Saved slot targets are checked only when flag 8 is set on the states.
             if (AppEnvironment.IsFormatEnabled(FeatureFlag.RackStates))
             {
-                var states = ((ISourceBundle)slot).GetStates();
+                var states = ((ISourceBundle)slot).GetSequence();
                 if (states.HasFlag(8))
                 {
                     ForEachState(state => ValidateTrackTarget(slot, states, state));

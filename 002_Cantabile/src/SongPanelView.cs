@@ -248,7 +248,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
         // "program: name", then the stored RackState string, then empty.
         if (host.GetRack() != null && host.GetRack().GetCurrentState() != null)
         {
-            ShowSetListSongs.Text = string.Format("{0}: {1}", ProgramNumbers.Format(host.GetRack().GetCurrentState().GetProgram()), host.GetRack().GetCurrentState().GetName());
+            ShowSetListSongs.Text = string.Format("{0}: {1}", ProgramNumbers.Format(host.GetRack().GetCurrentState().GetBankedProgramNumber()), host.GetRack().GetCurrentState().GetName());
         }
         else if (!string.IsNullOrEmpty(host.RackState))
         {
@@ -522,7 +522,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
         var popup = new ListPopup<int>(Localizer.Translate(StringDecoder.GetString(1409939265), null));
         popup.SetFormatter(index =>
         {
-            return string.Format("{0}: {1}", ProgramNumbers.Format(host.GetRack().GetStateList()[index].GetProgram()), host.GetRack().GetStateList()[index].GetName());
+            return string.Format("{0}: {1}", ProgramNumbers.Format(host.GetRack().GetStateList()[index].GetBankedProgramNumber()), host.GetRack().GetStateList()[index].GetName());
         });
         popup.SetItemChosen(OnStateChosen);
         // Popup items are state indexes, not states. The formatter and OnStateChosen look each one

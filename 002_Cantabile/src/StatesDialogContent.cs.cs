@@ -21,7 +21,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
     {
         Id = ThemeClass = "States_List";               // For theming
 
-        Width = Height = LinearLayout.MatchParent;
+        Width = Height = AutoSize.FillParent;
 
         _Commands = new CommandDispatcher(this, typeof(StatePanel));
 
@@ -44,8 +44,8 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
                 ThemeClass = null,
 
                 ContentView = StatesListView = new VirtualList() {
-                    Width = LinearLayout.MatchParent,
-                    Height = LinearLayout.MatchParent,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.FillParent,
                     ListLayout = new VirtualListVerticalLayout() {
                         FixedItemHeight = 28,
                     },
@@ -291,7 +291,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
         // each one below the previous. Program numbers start at the next free number and count
         // upward, clamped by AddClamped.
         int pos = GetSelectedIndices().Max() + 1;
-        int programNo = ProgramNumbers.NextIndex(Rack.GetStateList().Select(x => x.GetProgramNumber()));
+        int programNo = ProgramNumbers.NextIndex(Rack.GetStateList().Select(x => x.GetBankedProgramNumber()));
         using (Rack.GetUndoStack().BeginGroup(Localizer.Translate(StringDecoder.GetString(1409919862), null)))
         {
             foreach (var state in GetSelectedStates())
@@ -563,8 +563,8 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
     {
         var dlg = new EditMappingDialog(false);
         dlg.SetName(item.GetName());
-        dlg.SetNumber(item.GetProgramNumber());
-        dlg.SetEnabled(item.IsReset());
+        dlg.SetNumber(item.GetBankedProgramNumber());
+        dlg.SetEnabled(item.IsResetOnLoad());
         dlg.SetAutoFlag(item.IsLocked());
         dlg.SetColor(item.GetColor());
         dlg.Confirmed = () =>
@@ -676,7 +676,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
             {
                 // Each selected state is shifted on its own, with clamping, so states near a range
                 // edge can end up sharing a number.
-                Rack.SetStateOrder(state, ProgramNumbers.AddClamped(state.GetProgramNumber(), offset));
+                Rack.SetStateOrder(state, ProgramNumbers.AddClamped(state.GetBankedProgramNumber(), offset));
             }
         }
     }
@@ -696,7 +696,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
             return;
         // A subtraction comparer is fine here only because program numbers are small ints, so it
         // cannot overflow.
-        Rack.SortStates((a, b) => a.GetProgramNumber() - b.GetProgramNumber());
+        Rack.SortStates((a, b) => a.GetBankedProgramNumber() - b.GetBankedProgramNumber());
     }
 
     [Command("edit.reassignProgramNumbers")]
@@ -708,7 +708,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
 
         // With the first choice, numbering restarts from the chosen value across every state in
         // list order, not just the selected ones.
-        var dlg = new RadioChoiceDialog(selected.Count > 1, selected[0].GetProgramNumber());
+        var dlg = new RadioChoiceDialog(selected.Count > 1, selected[0].GetBankedProgramNumber());
         if (!dlg.DoModal())
             return;
 
@@ -727,7 +727,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
                 Rack.SetStateOrder(state, newProgramNo);
                 // The next number follows the value actually stored, which can differ from the
                 // requested one if SetStateOrder adjusts it, not the number that was requested.
-                newProgramNo = ProgramNumbers.AddClamped(state.GetProgramNumber(), 1);
+                newProgramNo = ProgramNumbers.AddClamped(state.GetBankedProgramNumber(), 1);
             }
         }
     }
@@ -802,7 +802,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
         // Suggest name
         if (specifiedOrigin != null)
             dlg.SetName(NameGenerator.GenerateUniqueName(specifiedOrigin.GetName(), n => Rack.FindState(n) == null));
-        dlg.SetNumber(ProgramNumbers.NextIndex(Rack.GetStateList().Select(x => x.GetProgramNumber())));
+        dlg.SetNumber(ProgramNumbers.NextIndex(Rack.GetStateList().Select(x => x.GetBankedProgramNumber())));
         dlg.Confirmed = () =>
         {
             // Check it's unique
@@ -1199,7 +1199,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
                 _currentButton = new Button(string.Empty) {
                     ThemeClass = StringDecoder.GetString(1410052093),
                     Width = 24,
-                    Height = LinearLayout.MatchParent,
+                    Height = AutoSize.FillParent,
                     TakesFocus = false,
                     Click = EditRequested,
                 },
@@ -1207,7 +1207,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
                 _label = new TextView() {
                     ThemeClass = StringDecoder.GetString(1410007798),
                     Text = string.Empty,
-                    Width = LinearLayout.MatchParent,
+                    Width = AutoSize.FillParent,
                     Height = -2,
                     MinWidth = 0,
                     MaxLines = 1,
@@ -1216,7 +1216,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
                 _resetMarker = new Button(string.Empty) {
                     ThemeClass = StringDecoder.GetString(1409921726),
                     Width = 20,
-                    Height = LinearLayout.MatchParent,
+                    Height = AutoSize.FillParent,
                     TakesFocus = false,
                     StateChecked = true,
                     Visibility = Visibility.Gone,
@@ -1226,7 +1226,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
                 _linkedMarker = new Button(string.Empty) {
                     ThemeClass = StringDecoder.GetString(1409919404),
                     Width = 20,
-                    Height = LinearLayout.MatchParent,
+                    Height = AutoSize.FillParent,
                     TakesFocus = false,
                     StateChecked = true,
                     Visibility = Visibility.Gone,
@@ -1236,7 +1236,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
                 _lockMarker = new Button(string.Empty) {
                     ThemeClass = StringDecoder.GetString(1409919483),
                     Width = 20,
-                    Height = LinearLayout.MatchParent,
+                    Height = AutoSize.FillParent,
                     TakesFocus = false,
                     StateChecked = true,
                     TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409918985), null), Localizer.Translate(StringDecoder.GetString(1409918996), null)),
@@ -1261,7 +1261,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
 
         public void Bind(RackState state, bool current)
         {
-            string programNo = ProgramNumbers.Format(state.GetProgramNumber());
+            string programNo = ProgramNumbers.Format(state.GetBankedProgramNumber());
             if (!string.IsNullOrWhiteSpace(programNo))
                 programNo = string.Format(StringDecoder.GetString(1409934470), programNo);
 
@@ -1270,7 +1270,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
             _label.StateInactive = false;
             _linkedMarker.Visibility = Visibility.Gone;
             _lockMarker.Visibility = state.IsLocked() ? Visibility.Visible : Visibility.Gone;
-            _resetMarker.Visibility = state.IsReset() ? Visibility.Visible : Visibility.Gone;
+            _resetMarker.Visibility = state.IsResetOnLoad() ? Visibility.Visible : Visibility.Gone;
             SetChecked(current);
         }
 
@@ -1278,7 +1278,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
         {
             // _state must be set here. Rows shown by ShowEmpty have a null _state, and callers
             // only reach this after Bind.
-            _linkedMarker.Visibility = shared && _state.GetRack().GetCurrentState() != null && _state.GetRack().GetCurrentState().GetId() == _state.GetId() ? Visibility.Visible : Visibility.Gone;
+            _linkedMarker.Visibility = shared && _state.GetOwner().GetCurrentState() != null && _state.GetOwner().GetCurrentState().GetId() == _state.GetId() ? Visibility.Visible : Visibility.Gone;
         }
 
         public void SetLockVisible(bool visible)

@@ -428,14 +428,14 @@ public sealed class FindRoutableDialog : Dialog
 
         public override string GetKind()
         {
-            return _state.GetDocument().IsSong()
+            return _state.GetOwner().IsSong()
                 ? Labels.Global.SPR.ItemSongState
                 : Labels.Global.SPR.ItemPreset;
         }
 
         public override string GetFullPath()
         {
-            return GetPathFrom(GetPath(_state.GetDocument()), _state.GetName());
+            return GetPathFrom(GetPath(_state.GetOwner()), _state.GetName());
         }
 
         public override string GetName()
@@ -445,7 +445,7 @@ public sealed class FindRoutableDialog : Dialog
 
         public override void Reveal()
         {
-            MainWindow2.Instance.GetRackCommandHandler(_state.GetDocument(), true);
+            MainWindow2.Instance.GetRackCommandHandler(_state.GetOwner(), true);
             MainWindow2.Instance.SetSidePanelTab(SidePanelTab.States);
             MainWindow2.Instance.GetSidePanelView().GetStatesPanel().SelectState(_state);
         }
@@ -457,7 +457,7 @@ public sealed class FindRoutableDialog : Dialog
 
         public override void Play()
         {
-            _state.GetDocument().LoadState(_state, LoadMode.Instant, null);
+            _state.GetOwner().LoadState(_state, LoadMode.Instant, null);
         }
     }
 
