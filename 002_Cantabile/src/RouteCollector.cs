@@ -128,9 +128,9 @@ internal sealed class RouteCollector
                     foreach (var state in states)
                     {
                         if (flags.HasFlag(4L))
-                            RemoveAudioLink(state.TargetKind, state.TargetName, state.TargetPort);
+                            RemoveAudioLink(state.targetKind, state.targetName, state.TargetPort);
                         if (flags.HasFlag(2L))
-                            RemoveAudioPort(obj, state.SourcePort);
+                            RemoveAudioPort(obj, state.sourcePort);
                     }
                 }
             }
@@ -225,9 +225,9 @@ internal sealed class RouteCollector
                     foreach (var state in states)
                     {
                         if (flags.HasFlag(4L))
-                            AddAudioLink(state.TargetKind, state.TargetName, state.TargetPort);
+                            AddAudioLink(state.targetKind, state.targetName, state.TargetPort);
                         if (flags.HasFlag(2L))
-                            AddAudioPort(obj, state.SourcePort);
+                            AddAudioPort(obj, state.sourcePort);
                     }
                 }
             }

@@ -250,20 +250,20 @@ internal sealed partial class RoutingValidator
         if (saved == null)
             return;
 
-        if ((!route.IsEnabled() && !states.HasFlag(1)) || !saved.Enabled)
+        if ((!route.IsEnabled() && !states.HasFlag(1)) || !saved.enabled)
             return;
 
-        if (states.HasFlag(2) && route.GetRoute().FindAudioPortName(saved.SourcePort) == null)
+        if (states.HasFlag(2) && route.GetRoute().FindAudioPortName(saved.sourcePort) == null)
         {
-            LogError(StringDecoder.GetString(1409876839), new object[] { saved.SourcePort });
+            LogError(StringDecoder.GetString(1409876839), new object[] { saved.sourcePort });
         }
 
         if (states.HasFlag(4))
         {
-            var target = route.GetRoute().GetDocument().FindObject(saved.TargetKind, saved.TargetName);
+            var target = route.GetRoute().GetDocument().FindObject(saved.targetKind, saved.targetName);
             if (target == null)
             {
-                LogError(StringDecoder.GetString(1409876215), new object[] { saved.TargetKind.ToString(), saved.TargetName });
+                LogError(StringDecoder.GetString(1409876215), new object[] { saved.targetKind.ToString(), saved.targetName });
                 return;
             }
 
@@ -399,9 +399,9 @@ internal sealed partial class RoutingValidator
         if ((!slot.IsEnabled() && !states.HasFlag(1)) || !saved.Enabled)
             return;
 
-        if (!slot.CanBind(saved.TargetBindableId, saved.TargetBindingPointId, false))
+        if (!slot.CanBind(saved.TargetBindableID, saved.TargetBindingPointID, false))
         {
-            LogError(StringDecoder.GetString(1409876491), new object[] { saved.TargetBindableId, saved.TargetBindingPointId });
+            LogError(StringDecoder.GetString(1409876491), new object[] { saved.TargetBindableID, saved.TargetBindingPointID });
         }
     }
 
