@@ -640,7 +640,7 @@ public sealed class RackViewHost : FrameLayout, IProvideCommandTarget, IStreamPr
 		// With nothing collected, the user is only told so, and no dialog is opened.
 		if (inst_data.Count == 0)
 		{
-			MessageBox.Show(Localizer.Translate(StringDecoder.GetString(1409935691), null), MessageBox.Button.OK, MessageBox.Icon.Information);
+			MessageBox.Show(Localizer.Translate(StringDecoder.GetString(1409935691), null), MessageBox.Button.Ok, MessageBox.Icon.Information);
 			return;
 		}
 

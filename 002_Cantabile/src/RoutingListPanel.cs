@@ -126,7 +126,7 @@ public sealed class RoutingListPanel
                         return true;
 
                     // Only plain Ctrl counts, so Ctrl+Shift+C and the like fall through.
-                    if (Keyboard.CurrentModifiers == KeyModifier.Ctrl)
+                    if (Keyboard.CurrentModifiers == KeyModifier.Control)
                     {
                         switch (k.CharCode)
                         {

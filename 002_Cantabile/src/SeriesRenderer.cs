@@ -124,7 +124,7 @@ public sealed class SeriesRenderer : IDrawSession, IDisposable
                 path.AddPoly(points, false);
                 dc.Canvas.DrawPath(path, new SKPaint {
                     Style = SKPaintStyle.Stroke,
-                    Color = color.Resolve(disabled ? ControlState.Disabled : ControlState.Normal).ToSK(),
+                    Color = color.Resolve(disabled ? ControlState.Disabled : ControlState.None).ToSK(),
                     IsAntialias = true
                 });
             }
@@ -165,7 +165,7 @@ public sealed class SeriesRenderer : IDrawSession, IDisposable
             index--;
         }
 
-        var color2 = color.Resolve(disabled ? ControlState.Disabled : ControlState.Normal);
+        var color2 = color.Resolve(disabled ? ControlState.Disabled : ControlState.None);
         var path = new SKPath();
         try
         {
@@ -213,7 +213,7 @@ public sealed class SeriesRenderer : IDrawSession, IDisposable
 
         // Note 60 is placed at the vertical center, with higher notes drawn above it.
         double baseY = (contentRect.Center.Y + ((60 * noteHeight) / divisor));
-        var penColor = color.Resolve(disabled ? ControlState.Disabled : ControlState.Normal);
+        var penColor = color.Resolve(disabled ? ControlState.Disabled : ControlState.None);
         double pixelsPerUnit = contentRect.Width / (xpxEnd - xpxStart);
         double left = (int)(-xpxStart * pixelsPerUnit) + contentRect.Left;
         rectangle = new Rectangle();

@@ -64,7 +64,7 @@ internal sealed class ShortcutsDialog : Dialog
                 new LinearLayout(Orientation.Horizontal)
                 {
                     Gravity = Gravity.Bottom|Gravity.Right,
-                    Height = View.WrapContent,
+                    Height = AutoSize.WrapContent,
                     Spacing = 5,
                     InitSubViews = new View[]
                     {

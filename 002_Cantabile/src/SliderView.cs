@@ -22,7 +22,7 @@ internal sealed class SliderView : View
         _beatsLight = new MeterView();
         _overlay = new GainSlider()
         {
-            RenderAlignment = Gravity.Stretch,
+            RenderAlignment = Gravity.Fill,
         };
         _overlay.SetActivationMode(ActivationMode2.Drag);
         _overlay.TakesFocus = true;

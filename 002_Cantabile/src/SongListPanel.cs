@@ -202,7 +202,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
             {
                 // With a filter active the top result becomes current, so confirming the entry
                 // acts on the best match. An empty result leaves the current item alone.
-                _virtualList.MoveCurrentItem(0, SelectMode.None, true, true);
+                _virtualList.MoveCurrentItem(0, SelectMode.MoveOnly, true, true);
             }
         }
         else
@@ -311,7 +311,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
             var row = _virtualList.FindActiveItem<SongItemView>(index);
             if (row != null)
                 row.SetActive(true);
-            _virtualList.MoveCurrentItem(index, SelectMode.Replace, true, true);
+            _virtualList.MoveCurrentItem(index, SelectMode.Select, true, true);
         }
     }
 
@@ -767,7 +767,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
             // inside.
             _overridesText.FramePixels = VisibleBoundsPixels;
 
-            int statusIconWidth = _programIcon.Measure(DpiContent, MeasureKind.AtMost, int.MaxValue, int.MaxValue).Width;
+            int statusIconWidth = _programIcon.Measure(DpiContent, MeasureKind.Preferred, int.MaxValue, int.MaxValue).Width;
             _programIcon.FramePixels = VisibleBoundsPixels.IntrudeLeft(statusIconWidth);
 
             if (_programIcon.Visible)
@@ -894,7 +894,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
         [Json("linesPerItem")] 
         public int LinesPerItem;
         [Json("layoutDirection")] 
-        public GridLayoutDirection LayoutDirection = GridLayoutDirection.ColumnsThenRows;
+        public GridLayoutDirection LayoutDirection = GridLayoutDirection.AcrossThenDown;
 
         /// <summary>
         /// One shared instance is used as the default. It is only replaced as a whole, never
@@ -912,7 +912,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
             OverridesFontSize = 9,
             OverridesFontBold = false,
             LinesPerItem = 2,
-            LayoutDirection = GridLayoutDirection.ColumnsThenRows,
+            LayoutDirection = GridLayoutDirection.AcrossThenDown,
         };
     }
 

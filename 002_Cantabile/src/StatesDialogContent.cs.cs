@@ -102,8 +102,8 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
             if (ev.CharCode == 'A' && Keyboard.IsKeyPressed(17) && Rack.GetStateList().Count > 0)
             {
                 // Select all
-                StatesListView.MoveCurrentItem(0, SelectMode.Set, true, true);
-                StatesListView.MoveCurrentItem(Rack.GetStateList().Count - 1, SelectMode.SelectRange, true, true);
+                StatesListView.MoveCurrentItem(0, SelectMode.Select, true, true);
+                StatesListView.MoveCurrentItem(Rack.GetStateList().Count - 1, SelectMode.Extend, true, true);
                 StatesListView.EnsureItemVisible(0, 0);
                 return;
             }
@@ -196,7 +196,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
             }
 
             // Selection follows the active state, which replaces any multi-selection the user had.
-            StatesListView.MoveCurrentItem(index, SelectMode.Set, true, true);
+            StatesListView.MoveCurrentItem(index, SelectMode.Select, true, true);
         }
         UpdateIsCurrentInAllItems();
     }
@@ -1167,8 +1167,8 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
         var index = Rack.GetStateList().IndexOf(state);
         if (index >= 0)
         {
-            // This only scrolls and focuses; SelectMode.None leaves the selection unchanged.
-            StatesListView.MoveCurrentItem(index, SelectMode.None, true, true);
+            // This only scrolls and focuses; SelectMode.MoveOnly leaves the selection unchanged.
+            StatesListView.MoveCurrentItem(index, SelectMode.MoveOnly, true, true);
         }
 
         StatesListView.TakeFocus(true);
@@ -1336,7 +1336,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
         {
             // Only a primary double-tap or click activates the row; single taps are left to list
             // selection.
-            if (touch.IsPrimary && touch.State == TouchState.Pressed && touch.TapCount == 2)
+            if (touch.IsPrimary && touch.State == TouchState.Down && touch.TapCount == 2)
                 EditRequested();
             base.OnTouch(touch);
         }
