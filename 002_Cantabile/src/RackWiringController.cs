@@ -36,8 +36,8 @@ public sealed class RackWiringController
 
         AppHost.GetInstance().PortsChanged.Subscribe(AppHost_PortsChanged, 0);
         MainWindow2.Instance.PortWiringDirty.AddAction(MainWindow_PortWiringDirty, 0);
-        _rack.GetUndoStack().UndoRedoStarting.Subscribe(UndoStack_UndoRedoStarting, 0);
-        _rack.GetUndoStack().UndoRedoFinished.Subscribe(UndoStack_UndoRedoFinished, 0);
+        _rack.GetUndoStack().ChangingHistory.AddAction(UndoStack_UndoRedoStarting, 0);
+        _rack.GetUndoStack().ChangedHistory.AddAction(UndoStack_UndoRedoFinished, 0);
         _rack.loadingStarted.AddAction(Rack_LoadingStarted, 0);
         _rack.resetRequested.AddAction(Rack_ResetRequested, 0);
         _rack.stateLockChanges.AddHandler(Rack_StateLockChanges, 0);
@@ -234,8 +234,8 @@ public sealed class RackWiringController
         {
             AppHost.GetInstance().PortsChanged.Unsubscribe(AppHost_PortsChanged);
             MainWindow2.Instance.PortWiringDirty.RemoveAction(MainWindow_PortWiringDirty);
-            _rack.GetUndoStack().UndoRedoStarting.Unsubscribe(UndoStack_UndoRedoStarting);
-            _rack.GetUndoStack().UndoRedoFinished.Unsubscribe(UndoStack_UndoRedoFinished);
+            _rack.GetUndoStack().ChangingHistory.RemoveAction(UndoStack_UndoRedoStarting);
+            _rack.GetUndoStack().ChangedHistory.RemoveAction(UndoStack_UndoRedoFinished);
             _rack.loadingStarted.RemoveAction(Rack_LoadingStarted);
             _rack.resetRequested.RemoveAction(Rack_ResetRequested);
             _rack.stateLockChanges.RemoveHandler(Rack_StateLockChanges);

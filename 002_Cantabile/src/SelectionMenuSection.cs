@@ -25,7 +25,7 @@ internal sealed class SelectionMenuSection : ThemedControl
 			{
 				InternalId = 8,
 				Click = OnClick,
-				MenuProvider = GetMenu,
+				ContextMenu = GetMenu,
 				TooltipInfo = new ValueTooltipInfo(
 					Localizer.Translate(StringDecoder.GetString(1410059449), null),
 					Localizer.Translate(StringDecoder.GetString(1410059465), null)),

@@ -367,8 +367,8 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
         _song.ItemsRefreshed.RemoveAction(this.OnProgramsChanging);
         _song.OrderChanged.RemoveAction(this.OnProgramsChanged);
         _song.ReorderedItems.RemoveHandler(this.OnCurrentProgramChanged);
-        _song.GetCommandHistory().OperationStarting.Unsubscribe(this.OnHistoryOperationStarting);
-        _song.GetCommandHistory().OperationFinished.Unsubscribe(this.OnHistoryOperationFinished);
+        _song.GetCommandHistory().ChangingHistory.RemoveAction(this.OnHistoryOperationStarting);
+        _song.GetCommandHistory().ChangedHistory.RemoveAction(this.OnHistoryOperationFinished);
     }
 
     void Subscribe()
@@ -380,8 +380,8 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
         _song.ItemsRefreshed.AddAction(this.OnProgramsChanging, 0);
         _song.OrderChanged.AddAction(this.OnProgramsChanged, 0);
         _song.ReorderedItems.AddHandler(this.OnCurrentProgramChanged, 0);
-        _song.GetCommandHistory().OperationStarting.Subscribe(this.OnHistoryOperationStarting, 0);
-        _song.GetCommandHistory().OperationFinished.Subscribe(this.OnHistoryOperationFinished, 0);
+        _song.GetCommandHistory().ChangingHistory.AddAction(this.OnHistoryOperationStarting, 0);
+        _song.GetCommandHistory().ChangedHistory.AddAction(this.OnHistoryOperationFinished, 0);
     }
 
     [Json("pinned")]

@@ -104,7 +104,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
                 {
                     InternalId=6,
                     ActsLikeMoveHandle=true,
-                    ContextMenuProvider = GetContextMenu,
+                    ContextMenu = GetContextMenu,
                     KeyClick = OnHandleKeyClick,
                     DoubleClick = OnHandleDoubleClick,
                     TooltipInfo=new ValueTooltipInfo(Localizer.Translate("Performance Name", null), Localizer.Translate("Move view to reveal the set list or song selector", null))
