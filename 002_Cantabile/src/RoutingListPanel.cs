@@ -104,9 +104,10 @@ public sealed class RoutingListPanel
         _context = context;
         var mainPane = new LinearLayout(Orientation.Vertical)
         {
-            Spacing = 5
-        }.InitSubViews(
-            ItemList = new ListBox<IAliasedChannel>()
+            Spacing = 5,
+            InitSubViews =
+            {
+            (ItemList = new ListBox<IAliasedChannel>()
             {
                 Width = -1,
                 Height = -1,
@@ -150,15 +151,16 @@ public sealed class RoutingListPanel
 
                     return true;
                 }
-            },
+            }),
 
             new LinearLayout(Orientation.Horizontal)
             {
                 Gravity = Gravity.Right | Gravity.CenterVertical,
-                Height = SizeSpec.WrapContent,
+                Height = AutoSize.WrapContent,
                 Spacing = 5,
-                Id = "__buttons"
-            }.InitSubViews(
+                Id = "__buttons",
+                InitSubViews =
+                {
                 new Button(Localizer.Translate("Add...", null))
                 {
                     HasDropArrow = true,
@@ -189,16 +191,18 @@ public sealed class RoutingListPanel
                         }
                     }
                 },
-                EditButton = new Button(Localizer.Translate("Edit...", null))
+                (EditButton = new Button(Localizer.Translate("Edit...", null))
                 {
                     Click = EditItem
-                },
-                RemoveButton = new Button(Localizer.Translate("Remove", null))
+                }),
+                (RemoveButton = new Button(Localizer.Translate("Remove", null))
                 {
                     Click = DeleteSelection
+                })
                 }
-            )
-        );
+            }
+            }
+        };
         return mainPane;
     }
 
@@ -456,28 +460,29 @@ public sealed class RoutingListPanel
                 MinWidth = 400,
                 Padding = new EdgeInsets(10),
                 Spacing = 5,
-            }.InitSubViews(
+                InitSubViews =
+                {
                 new Label(Localizer.Translate("Name:", null)),
-                _name = new TextField
+                (_name = new TextField
                 {
                     Width = -1,
-                },
+                }),
                 new Label(Localizer.Translate("Alias:", null))
                 {
                     Gone = !_context.ShowAliases(),
                     MarginTop = 5
                 },
-                _aliases = new TextField
+                (_aliases = new TextField
                 {
                     Width = -1,
                     Gone = !_context.ShowAliases()
-                },
+                }),
                 new Label(Localizer.Translate("Pads:", null))
                 {
                     Gone = !_context.SupportsMultiValue(),
                     MarginTop = 5
                 },
-                _padsList = new ListBox<string>
+                (_padsList = new ListBox<string>
                 {
                     Gone=!_context.SupportsMultiValue(),
                     Width=-1,
@@ -485,69 +490,72 @@ public sealed class RoutingListPanel
                     FormatSubItem = FormatAssignedPad,
                     GetItemCheck = isAssigned,
                     SetItemCheck = ApplyAssignedPad,
-                },
+                }),
                 new TextView(item.IsInput() ? Localizer.Translate("(note that only individual routes can be targeted by triggers...)", null) : Localizer.Translate("(note that only individual imports can be set as triggers' targets...)", null))
                 {
                     Gone = !_context.SupportsMultiValue() || !AppEnvironment.IsFormatEnabled(FeatureFlag.ChannelMasks),
                     MarginTop = 5
                 },
-                _channelMask = new ChannelMaskPicker()
+                (_channelMask = new ChannelMaskPicker()
                 {
                     Gone = !_context.SupportsMultiValue() || !AppEnvironment.IsFormatEnabled(FeatureFlag.ChannelMasks)
-                },
+                }),
                 new LinearLayout(Orientation.Horizontal)
                 {
                     Gone = !AppEnvironment.IsFormatEnabled(FeatureFlag.ChannelMasks),
                     MarginTop = 15,
                     MarginBottom=15,
                     Spacing = 20,
-                }.InitSubViews(
+                    InitSubViews =
+                    {
                    new Button(Localizer.Translate("Select All", null))
                    {
                        Width = 90,
                        Click = OpenDetails
                    },
                    new TextView(Localizer.Translate("Use the strummer (5) for multiple aliases", null))
-                ),
+                    }
+                },
 
-                _isEnabled = new CheckBox(Localizer.Translate("Initial Visibility", null))
+                (_isEnabled = new CheckBox(Localizer.Translate("Initial Visibility", null))
                 {
                     Width = -1,
                     Gone = !_context.ShowEnabled(),
                     MarginTop=10,
-                },
-                _isDefault = new CheckBox(Localizer.Translate("Default (catch-all) Route", null))
+                }),
+                (_isDefault = new CheckBox(Localizer.Translate("Default (catch-all) Route", null))
                 {
                     Width = -1,
                     Gone = !_context.SupportsDefault(item.IsInput()),
                     MarginTop=-2,
-                },
-                _showInMonitor = new CheckBox(Localizer.Translate("Show in Peak Meters", null))
+                }),
+                (_showInMonitor = new CheckBox(Localizer.Translate("Show in Peak Meters", null))
                 {
                     Width = -1,
                     Gone = item is not MidiDeviceBase,
                     MarginTop=-2,
-                },
-                _includeInMasterIndicator = new CheckBox(Localizer.Translate("Include in Master Peak Meter", null))
+                }),
+                (_includeInMasterIndicator = new CheckBox(Localizer.Translate("Include in Master Peak Meter", null))
                 {
                     Width = -1,
                     Gone = item is not MidiDeviceBase,
                     MarginTop=-2,
-                },
-                _enableLoopback = new CheckBox(Localizer.Translate("Allow Loopback", null))
+                }),
+                (_enableLoopback = new CheckBox(Localizer.Translate("Allow Loopback", null))
                 {
                     Width = -1,
                     MarginTop=-3,
                     Gone = !_context.SupportsLoopback() || !item.IsInput()
-                },
-                _routeMidiClock = new CheckBox(Localizer.Translate("Route MIDI Clock", null))
+                }),
+                (_routeMidiClock = new CheckBox(Localizer.Translate("Route MIDI Clock", null))
                 {
                     Width = -1,
                     Gone = item is not MidiRoute,
                     MarginTop=-2,
-                },
+                }),
                 new OKCancelButtons()
-            );
+                }
+            };
 
             _item = item;
 

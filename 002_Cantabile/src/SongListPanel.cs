@@ -346,7 +346,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
         {
             _itemBackgroundOptions[(int)color] = background = Theme.GetClass<ThemeDataItemBackground>(
                 ResolvedThemeClass + StringDecoder.GetString(1409909925),
-                new object[] { ColorScheme.ColorNames[(int)color] });
+                new object[] { ColorScheme.names[(int)color] });
         }
         // A theme may define no background for a color; in that case nothing is drawn.
         if (background != null)

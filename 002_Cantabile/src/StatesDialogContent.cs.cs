@@ -1319,7 +1319,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
             // The row tint follows the state's colour; Auto and the empty row have no background.
             if (_state != null && _state.GetColor() != BasicColor.Auto)
             {
-                Background = ColorScheme.Backgrounds[(int)_state.GetColor()];
+                Background = ColorScheme.fadedColors[(int)_state.GetColor()];
                 return;
             }
             Background = null;
