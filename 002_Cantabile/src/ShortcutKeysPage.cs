@@ -43,7 +43,7 @@ internal sealed class ShortcutKeysPage : OptionsPage
 
 				if (outerKeys.Tokens.SequenceEqual(innerKeys.Tokens))
 				{
-					throw new InvalidOperationException(string.Format(Localizer.Translate("Duplicate shortcut: {0} (for {1} and {2})", null), outerKeys.DisplayKey, _commandNames.FormatCommandName(outerKeys.id), _commandNames.FormatCommandName(innerKeys.id)));
+					throw new InvalidOperationException(string.Format(Localizer.Translate("Duplicate shortcut: {0} (for {1} and {2})", null), outerKeys.DisplayKey, _commandNames.GetDisplayName(outerKeys.id), _commandNames.GetDisplayName(innerKeys.id)));
 				}
 			}
 		}
@@ -130,10 +130,10 @@ internal sealed class ShortcutKeysPage : OptionsPage
 	/// </summary>
 	int FindNewSortOrder(ShortcutKey key)
 	{
-		var nameToSearch = _commandNames.FormatCommandName(key.id);
+		var nameToSearch = _commandNames.GetDisplayName(key.id);
 		for (int i=0; i< ShortcutKeysList.Items.Count; i++)
 		{
-			if (string.Compare(_commandNames.FormatCommandName(ShortcutKeysList.Items[i].id), nameToSearch) > 0)
+			if (string.Compare(_commandNames.GetDisplayName(ShortcutKeysList.Items[i].id), nameToSearch) > 0)
 			{
 				return i;
 			}
@@ -177,7 +177,7 @@ internal sealed class ShortcutKeysPage : OptionsPage
 
 	string FormatName(ShortcutKey a)
 	{
-		return _commandNames.FormatCommandName(a.id);
+		return _commandNames.GetDisplayName(a.id);
 	}
 
 	ShortcutKey _currentShortcutKey;
@@ -187,7 +187,7 @@ internal sealed class ShortcutKeysPage : OptionsPage
 	Button AddShortcutKeyButton;
 	Button EditShortcutKeyButton;
 	Button DeleteShortcutKeyButton;
-	CommandNames _commandNames = CommandNames.Create();
+	CommandNames _commandNames = CommandNames.GetInstance();
 
 	public override View CreateLayout()
 	{
@@ -213,7 +213,7 @@ internal sealed class ShortcutKeysPage : OptionsPage
 					{
 						if (subItemIndex == 0)
 						{
-							return _commandNames.FormatCommandName(a.id);
+							return _commandNames.GetDisplayName(a.id);
 						}
 						else
 						{
@@ -282,7 +282,7 @@ internal sealed class ShortcutKeysPage : OptionsPage
 					{
 						FormatItem = FormatName,
 						Width = -1,
-						LoadItems = _parent._commandNames.GetCommandNames(),
+						LoadItems = _parent._commandNames.GetCommandIds(),
 						SelectedItem = _key.id,
 						MinWidth = 300,
 					},
@@ -338,7 +338,7 @@ internal sealed class ShortcutKeysPage : OptionsPage
 					return;
 				}
 
-				KeyMeaning.Text = string.Format(Localizer.Translate("'{0}' uses the same key", null), _parent._commandNames.FormatCommandName(sk.id));
+				KeyMeaning.Text = string.Format(Localizer.Translate("'{0}' uses the same key", null), _parent._commandNames.GetDisplayName(sk.id));
 			}
 		}
 
@@ -369,7 +369,7 @@ internal sealed class ShortcutKeysPage : OptionsPage
 
 		string FormatName(string a)
 		{
-			return _parent._commandNames.FormatCommandName(a);
+			return _parent._commandNames.GetDisplayName(a);
 		}
 
 		void ClearKey()
