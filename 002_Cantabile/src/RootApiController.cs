@@ -11,9 +11,9 @@ internal sealed class RootApiController : HttpRouter
         base.OnEnter();
     }
 
-    public override void OnLeave()
+    public override void OnClose()
     {
-        base.OnLeave();
+        base.OnClose();
     }
 
     /// <summary>

@@ -12,9 +12,9 @@ sealed class ServiceController : HttpRouter
         base.OnEnter();
     }
 
-    public override void OnLeave()
+    public override void OnClose()
     {
-        base.OnLeave();
+        base.OnClose();
     }
 
     [PlaylistLabel]

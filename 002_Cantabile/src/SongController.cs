@@ -20,11 +20,11 @@ class SongController : HttpRouter
     }
 
 
-    public override void OnDetach()
+    public override void OnClose()
     {
         LoadSong(null, false);
         AppHost.Instance.SongChanged.Unregister(OnSongChanged);
-        base.OnDetach();
+        base.OnClose();
     }
 
     /// <summary>
