@@ -21,28 +21,28 @@ sealed class ServiceController : HttpRouter
     [Name("/")]
     private object GetStatus()
     {
-        return new ValueHolder<bool>(AppHost.GetEngine().IsRunning());
+        return new ValueHolder<bool>(AppHost.GetInstance().GetEngine().IsRunning());
     }
 
     [SwitchToCommandDescriptor]
     [Name("/start")]
     private void Start()
     {
-        AppHost.GetEngine().Start();
+        AppHost.GetInstance().GetEngine().Start();
     }
 
     [SwitchToCommandDescriptor]
     [Name("/stop")]
     private void Stop()
     {
-        AppHost.GetEngine().Stop();
+        AppHost.GetInstance().GetEngine().Stop();
     }
 
     [SwitchToCommandDescriptor]
     [Name("/restart")]
     private void Restart()
     {
-        AppHost.GetEngine().Restart();
+        AppHost.GetInstance().GetEngine().Restart();
     }
 
     [SwitchToCommandDescriptor]
@@ -51,11 +51,11 @@ sealed class ServiceController : HttpRouter
     {
         // Acts on the state at the moment of the request; if the state changes between the check
         // and the call, the opposite action still runs.
-        if (AppHost.GetEngine().IsRunning())
+        if (AppHost.GetInstance().GetEngine().IsRunning())
         {
-            AppHost.GetEngine().Stop();
+            AppHost.GetInstance().GetEngine().Stop();
             return;
         }
-        AppHost.GetEngine().Start();
+        AppHost.GetInstance().GetEngine().Start();
     }
 }
