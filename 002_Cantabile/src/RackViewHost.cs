@@ -201,7 +201,7 @@ public sealed class RackViewHost : FrameLayout, IProvideCommandTarget, IStreamPr
 		// returns null, without any message.
 		try
 		{
-			string ext = Path.GetExtension(ChannelNaming.ResolvePath(filename)).ToLower();
+			string ext = Path.GetExtension(ChannelNaming.GetFilePath(filename)).ToLower();
 
 			// Plugin binary
 			if (ext == StringDecoder.GetString(1409953068) || ext == StringDecoder.GetString(1409953063) || ext == StringDecoder.GetString(1410033839))
@@ -317,10 +317,10 @@ public sealed class RackViewHost : FrameLayout, IProvideCommandTarget, IStreamPr
 	// Preview key strokes
 	protected override void OnPreviewKey(Key key)
 	{
-		if (key.IsPress && key.KeyCode == KeyCode.Tab && key.Modifiers.HasFlag(KeyModifiers.Ctrl))
+		if (key.IsPress && key.KeyCode == KeyCode.Tab && key.Modifiers.HasFlag(KeyModifier.Control))
 		{
 			// Cycle view with ctrl-tab and  ctrl-shift-tab
-			int dir = key.Modifiers.HasFlag(KeyModifiers.Shift) ? -1 : 1;
+			int dir = key.Modifiers.HasFlag(KeyModifier.Shift) ? -1 : 1;
 			// Adding 3 before the modulo keeps the index non-negative when stepping back from mode
 			// 0, e.g. Table (0) with ctrl-shift-tab gives (0 + 3 - 1) % 3 = 2, Bindings. This
 			// assumes exactly three view modes, matching the size of _views.
@@ -493,16 +493,16 @@ public sealed class RackViewHost : FrameLayout, IProvideCommandTarget, IStreamPr
 			var doc = new AudioMidiRack();
 
 			// Load the template if one was chosen
-			if (dlg.GetTemplateFile() != null)
-				doc.LoadFile(dlg.GetTemplateFile(), null);
+			if (dlg.GetSelectedItem() != null)
+				doc.LoadFile(dlg.GetSelectedItem(), null);
 
 			// Save and add it
-			doc.SaveFile(dlg.GetName(), true);
-			InsertRack(dlg.GetName(), data as ValueRange?);
+			doc.SaveFile(dlg.GetFullPath(), true);
+			InsertRack(dlg.GetFullPath(), data as ValueRange?);
 		}
 		catch (Exception x)
 		{
-			MessageBox.Error(string.Format(Localizer.Translate(StringDecoder.GetString(1409935649), null), dlg.GetName()), x);
+			MessageBox.Error(string.Format(Localizer.Translate(StringDecoder.GetString(1409935649), null), dlg.GetFullPath()), x);
 		}
 	}
 
