@@ -542,7 +542,7 @@ public sealed class RackViewHost : FrameLayout, IProvideCommandTarget, IStreamPr
 
 		ValueRange? bandpass = data as ValueRange?;
 		if (bandpass.HasValue)
-			mp.SetBandpass(bandpass.Value);
+			mp.SetKeyRange(bandpass.Value);
 
 		var port_name = mp.GetAudioPortNames(false).FirstOrDefault();
 		if (port_name != null)
@@ -557,8 +557,8 @@ public sealed class RackViewHost : FrameLayout, IProvideCommandTarget, IStreamPr
 			{
 				var wire = new AudioRouteObject();
 				wire.SetSourcePort(port_name);
-				wire.SetTarget(audio_out.RoutableKind(), audio_out.GetName(), port_desc.GetName());
-				mp.GetConnections().Add(wire);
+				wire.SetTarget(audio_out.GetObjectKind(), audio_out.GetName(), port_desc.GetName());
+				mp.GetRoutes().Add(wire);
 			}
 		}
 
