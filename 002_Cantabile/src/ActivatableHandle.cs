@@ -1,3 +1,4 @@
+global using TempoMap = ActivatableHandle;
 using System;
 using Cantabile.Core;
 
@@ -90,10 +91,17 @@ public class ActivatableHandle : RegisteredListItem
     }
 
     /// <summary>
-    /// Tells the owning transport (if any) what changed, so it raises its events.
+    /// Raised when the item reports a change of its own.
+    /// </summary>
+    public PrioritizedEvent Changed = new PrioritizedEvent();
+
+    /// <summary>
+    /// Tells the item's listeners and the owning transport (if any) what changed, so it raises its
+    /// events.
     /// </summary>
     protected void NotifyItemChanged(ItemChange change)
     {
+        Changed.Invoke();
         owner?.NotifyItemChanged(change);
     }
 
@@ -121,5 +129,13 @@ public class ActivatableHandle : RegisteredListItem
     {
         // The native side reads the position through its address during the call.
         return (long)InvokeNative(1006, (IntPtr)(&position));
+    }
+
+    public unsafe CellPosition PositionToMusicalTime(long position)
+    {
+        // The native side writes the bar and beat through the result's address during the call.
+        CellPosition result;
+        InvokeNative(1007, (IntPtr)position, (IntPtr)(&result));
+        return result;
     }
 }

@@ -19,7 +19,7 @@ public sealed class NoteTriggerWindow : MessagePopup2
             var f = new MidiHook();
             f.SetEventKind(MidiCompositeEventKind.Note);
             f.SetCallback(e => OnEvent(e));
-            src.GetRootChain().GetInputFilters().Add(f);
+            src.GetRootChain().GetItems().Add(f);
             _filters.Add(f);
 
         }
@@ -35,7 +35,7 @@ public sealed class NoteTriggerWindow : MessagePopup2
         {
             // Each hook is removed from its owner's filter list, so no callback reaches a window
             // that has been closed.
-            f.GetOwner().GetInputFilters().Remove(f);
+            f.GetOwner().GetItems().Remove(f);
         }
 
         base.OnDidClose();

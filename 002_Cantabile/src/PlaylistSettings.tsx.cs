@@ -4,6 +4,7 @@ using System.Linq;
 using Topten.GuiKit;
 using static Topten.GuiKit.ColumnHeaders;
 using Topten.JsonKit;
+using Cantabile.Racks;
 
 /// <summary>
 /// Virtual list of the rack's objects as groups, each group's children being that object's routes
@@ -19,9 +20,9 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
     {
         _commandDispatcher = new CommandDispatcher(this);
         _commandDispatcher.AddTarget(new EditCommands(this));
-        GetHeaderView().SetTitle(Localizer.Translate(StringDecoder.GetString(1409899540), null));
-        GetHeaderView().SetFlags(1u);
-        GetHeaderView().SetIconName(StringDecoder.GetString(1409899745));
+        GetSpacer().SetMessage(Localizer.Translate(StringDecoder.GetString(1409899540), null));
+        GetSpacer().SetMask(1u);
+        GetSpacer().SetUrl(StringDecoder.GetString(1409899745));
         SetModel(document);
     }
 
@@ -44,30 +45,30 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
     {
         if (document != null)
         {
-            document.objectAddedAt.Remove(OnObjectAdded);
-            document.objectRemovedAt.Remove(OnObjectRemoved);
-            document.objectMovedAt.Remove(OnObjectMoved);
-            document.wireAddingAt.Remove(OnWireAdding);
-            document.wireAddedAt.Remove(OnWireRemoved);
-            document.wireMovedAt.Remove(OnWireMoved);
-            document.stateLockChanges.Remove(OnStateLockChanged);
-            document.GetUndoStack().batchStarted.Remove(OnUndoBatchStarted);
-            document.GetUndoStack().batchEnded.Remove(OnUndoBatchEnded);
+            document.objectAddedAt.RemoveHandler(OnObjectAdded);
+            document.objectRemovedAt.RemoveHandler(OnObjectRemoved);
+            document.objectMovedAt.RemoveHandler(OnObjectMoved);
+            document.wireAddingAt.Unsubscribe(OnWireAdding);
+            document.wireAddedAt.Unsubscribe(OnWireRemoved);
+            document.wireMovedAt.Unsubscribe(OnWireMoved);
+            document.stateLockChanges.RemoveHandler(OnStateLockChanged);
+            document.GetUndoStack().ChangingHistory.RemoveAction(OnUndoBatchStarted);
+            document.GetUndoStack().ChangedHistory.RemoveAction(OnUndoBatchEnded);
         }
 
         document = value;
 
         if (document != null)
         {
-            document.objectAddedAt.Add(OnObjectAdded, 0);
-            document.objectRemovedAt.Add(OnObjectRemoved, 0);
-            document.objectMovedAt.Add(OnObjectMoved, 0);
-            document.wireAddingAt.Add(OnWireAdding, 0);
-            document.wireAddedAt.Add(OnWireRemoved, 0);
-            document.wireMovedAt.Add(OnWireMoved, 0);
-            document.stateLockChanges.Add(OnStateLockChanged, 0);
-            document.GetUndoStack().batchStarted.Add(OnUndoBatchStarted, 0);
-            document.GetUndoStack().batchEnded.Add(OnUndoBatchEnded, 0);
+            document.objectAddedAt.AddHandler(OnObjectAdded, 0);
+            document.objectRemovedAt.AddHandler(OnObjectRemoved, 0);
+            document.objectMovedAt.AddHandler(OnObjectMoved, 0);
+            document.wireAddingAt.Subscribe(OnWireAdding, 0);
+            document.wireAddedAt.Subscribe(OnWireRemoved, 0);
+            document.wireMovedAt.Subscribe(OnWireMoved, 0);
+            document.stateLockChanges.AddHandler(OnStateLockChanged, 0);
+            document.GetUndoStack().ChangingHistory.AddAction(OnUndoBatchStarted, 0);
+            document.GetUndoStack().ChangedHistory.AddAction(OnUndoBatchEnded, 0);
         }
         // Rebuild runs after the handlers are swapped so the list reflects the new document, or
         // shows no rows when it is null.
@@ -76,7 +77,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         {
             // Moves the current item to the first row so keyboard commands have a target straight
             // after binding.
-            GetListView().MoveCurrentItem(0, default(SelectMode), true, true);
+            GetVirtualList().MoveCurrentItem(0, default(SelectMode), true, true);
         }
     }
 
@@ -86,13 +87,13 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
     /// </summary>
     void OnUndoBatchStarted()
     {
-        GetListView().StartUpdates();
+        GetVirtualList().StartUpdates();
     }
 
     void OnUndoBatchEnded()
     {
-        GetListView().EndUpdates();
-        GetListView().UpdateSelectionToLastUpdate();
+        GetVirtualList().EndUpdates();
+        GetVirtualList().UpdateSelectionToLastUpdate();
     }
 
     /// <summary>
@@ -175,17 +176,17 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
     /// <summary>
     /// Indices past the last object belong to the extra trailing group created by GetItemCount.
     /// </summary>
-    public override ThemedControl CreateItemView(int index)
+    public override ThemedControl CreateGroupView(int index)
     {
         if (index >= document.GetObjects().Count)
-            return GetListView().GetReusableView<PagesMenuView>() ?? new PagesMenuView();
+            return GetVirtualList().GetReusableView<PagesMenuView>() ?? new PagesMenuView();
 
         var item = document.GetObjects()[index];
 
         // Plugin
         if (item is PluginHost plugin)
         {
-            var row = GetListView().GetReusableView<TrackView>() ?? new TrackView();
+            var row = GetVirtualList().GetReusableView<TrackView>() ?? new TrackView();
             row.BindModel(plugin);
             return row;
         }
@@ -193,7 +194,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         // Media player
         if (item is MediaPlayerRack mediaPlayer)
         {
-            var row = GetListView().GetReusableView<TrackInspectorView>() ?? new TrackInspectorView();
+            var row = GetVirtualList().GetReusableView<TrackInspectorView>() ?? new TrackInspectorView();
             row.BindTrack(mediaPlayer);
             return row;
         }
@@ -201,7 +202,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         // Rack
         if (item is RackHost2 rack)
         {
-            var row = GetListView().GetReusableView<SongPanelView>() ?? new SongPanelView();
+            var row = GetVirtualList().GetReusableView<SongPanelView>() ?? new SongPanelView();
             row.SetViewModel(rack);
             return row;
         }
@@ -209,7 +210,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         // Input ports
         if (item is RackInputPorts inputPorts)
         {
-            var row = GetListView().GetReusableView<RackInputPortsView>() ?? new RackInputPortsView();
+            var row = GetVirtualList().GetReusableView<RackInputPortsView>() ?? new RackInputPortsView();
             row.Bind(inputPorts);
             return row;
         }
@@ -217,7 +218,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         // Output ports
         if (item is OutputPorts outputPorts)
         {
-            var row = GetListView().GetReusableView<ItemEditorView>() ?? new ItemEditorView();
+            var row = GetVirtualList().GetReusableView<ItemEditorView>() ?? new ItemEditorView();
             row.Bind(outputPorts);
             return row;
         }
@@ -233,15 +234,15 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
     {
         var item = document.GetObjects()[index];
 
-        if (childIndex == item.GetWires().Count)
+        if (childIndex == item.GetRoutes().Count)
         {
-            var row = GetListView().GetReusableView<AddRouteView>() ?? new AddRouteView();
+            var row = GetVirtualList().GetReusableView<AddRouteView>() ?? new AddRouteView();
             row.SetObject(item);
             return row;
         }
 
-        var child = item.GetWires()[childIndex];
-        var childRow = GetListView().GetReusableView<TrackInspectorView2>() ?? new TrackInspectorView2();
+        var child = item.GetRoutes()[childIndex];
+        var childRow = GetVirtualList().GetReusableView<TrackInspectorView2>() ?? new TrackInspectorView2();
         childRow.BindTrack(child);
         return childRow;
     }
@@ -257,7 +258,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
             var o = document.GetObjects()[index];
             if (o is OutputPorts)
                 return 0;
-            return o.GetWires().Count + 1;
+            return o.GetRoutes().Count + 1;
         }
         return 0;
     }
@@ -319,9 +320,9 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         var o = document.GetObjects()[index];
         if (childIndex == -1)
             return o;
-        if (childIndex == o.GetWires().Count)
+        if (childIndex == o.GetRoutes().Count)
             return null;
-        return o.GetWires()[childIndex];
+        return o.GetRoutes()[childIndex];
     }
 
     /// <summary>
@@ -424,8 +425,8 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         obj = document.GetObjects()[key.Key];
         // A current row that is the group itself or its "add route" row targets the end of that
         // object's routes.
-        if (key.Value < 0 || key.Value == obj.GetWires().Count)
-            index = obj.GetWires().Count;
+        if (key.Value < 0 || key.Value == obj.GetRoutes().Count)
+            index = obj.GetRoutes().Count;
         else
             index = key.Value;
 
@@ -467,8 +468,8 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
 
         if (o is RoutableObject2 child)
         {
-            var i = child.GetRoute().GetWires().IndexOf(child);
-            if (i + by >= 0 && i + by < child.GetRoute().GetWires().Count)
+            var i = child.GetRoute().GetRoutes().IndexOf(child);
+            if (i + by >= 0 && i + by < child.GetRoute().GetRoutes().Count)
             {
                 if (!testOnly)
                     document.MoveWire(child.GetRoute(), i, i + by);
@@ -511,7 +512,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
     void View_ExpandAll()
     {
         EnumerableExtensions2.ForEachItem<RoutableObject>(document.GetObjects(), ExpandItem);
-        GetListView().EnsureItemVisible(GetListView().CurrentItem, 0);
+        GetVirtualList().EnsureItemVisible(GetVirtualList().CurrentItem, 0);
     }
 
     [Command("view.collapseAll")]
@@ -520,7 +521,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         // Moves the cursor off any route row before collapsing so it is not left on a hidden row.
         MoveToCurrentChild();
         EnumerableExtensions2.ForEachItem<RoutableObject>(document.GetObjects(), CollapseItem);
-        GetListView().EnsureItemVisible(GetListView().CurrentItem, 0);
+        GetVirtualList().EnsureItemVisible(GetVirtualList().CurrentItem, 0);
     }
 
     IEnumerable<object> EnumerateSelectedItems(IEnumerable<int> indices)
@@ -540,10 +541,10 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
                 continue;
             }
 
-            if (childIndex >= obj.GetWires().Count)
+            if (childIndex >= obj.GetRoutes().Count)
                 continue;
 
-            yield return obj.GetWires()[childIndex];
+            yield return obj.GetRoutes()[childIndex];
         }
     }
 
@@ -596,7 +597,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
 
             // Keep within the owning object's routes
             var first = GetChildListIndex(index, 0);
-            var last = GetChildListIndex(index, owner.GetWires().Count);
+            var last = GetChildListIndex(index, owner.GetRoutes().Count);
             if (b < first)
                 b = first;
             if (b >= last)
@@ -644,7 +645,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
             if (!TryGetEntryIndices(b, out int groupIndex, out int position))
                 return;
 
-            using (document.GetUndoStack().BeginOperation(Localizer.Translate("PlaylistEditor/Edit.Description.MoveDelayedAction", null)))
+            using (document.GetUndoStack().BeginGroup(Localizer.Translate("PlaylistEditor/Edit.Description.MoveDelayedAction", null)))
             {
                 // Each item is moved in turn, one undo step for all. The target is reduced by one
                 // when it lies after the item's current slot, because removing the item shifts it
@@ -652,7 +653,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
                 // slot lower. Routes 4 and 5 dropped at 1 land at 1 and 2.
                 foreach (RoutableObject2 item in movingItems)
                 {
-                    var originalIndex = owner.GetWires().IndexOf(item);
+                    var originalIndex = owner.GetRoutes().IndexOf(item);
                     var index = position;
                     if (index > originalIndex)
                         index--;
@@ -678,7 +679,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
             if (position < 2)
                 position = 2;
 
-            using (document.GetUndoStack().BeginOperation(Localizer.Translate("PlaylistEditor/Edit.Description.MoveItem", null)))
+            using (document.GetUndoStack().BeginGroup(Localizer.Translate("PlaylistEditor/Edit.Description.MoveItem", null)))
             {
                 foreach (RoutableObject item in movingItems)
                 {
@@ -726,10 +727,10 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         }
 
         // A menu opened from the keyboard has no position and is placed beside the current row.
-        if (!position.HasValue && GetListView().CurrentItem != -1)
+        if (!position.HasValue && GetVirtualList().CurrentItem != -1)
         {
-            var r = GetListView().GetItemRect(GetListView().CurrentItem);
-            position = new Vector(120, GetListView().ConvertCoordsTo(this, r.Center).Y);
+            var r = GetVirtualList().GetItemRect(GetVirtualList().CurrentItem);
+            position = new Vector(120, GetVirtualList().ConvertCoordsTo(this, r.Center).Y);
         }
 
         TrackPopupMenu(m, position ?? new Vector(5, 5), kind);
@@ -742,7 +743,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
     {
         // Expand parent
         int x = document.GetObjects().IndexOf(child.GetRoute());
-        int y = child.GetRoute().GetWires().IndexOf(child);
+        int y = child.GetRoute().GetRoutes().IndexOf(child);
         SetChecked(x, true);
         SelectChild(x, y);
     }

@@ -48,7 +48,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
 
         // Subscribed with priority -100 so the show notes tab is rebuilt relative to other
         // SongChanged handlers in the order that priority gives.
-        AppHost.GetInstance().SongChanged.Subscribe(OnSongChanged, -100);
+        AppHost.GetInstance().songChangedHandler.AddHandler(OnSongChanged, -100);
 
         // Create current song show notes tab
         UpdateShowNotesTab(AppHost.GetInstance().GetCurrentSong());
@@ -443,18 +443,18 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
         m = PreSongRackSourceRe.Match(description);
         // Pre- and post-song entries only apply when the host currently has that rack. Otherwise
         // matching continues with the later patterns.
-        if (m.Success && AppHost.GetInstance().GetPreSongRack() != null)
+        if (m.Success && AppHost.GetInstance().GetSongRecordingEntry() != null)
         {
             var viewMode = Enum.Parse<RackViewMode>(m.Groups[1].Captures[0].Value);
-            return new RackTab(AppHost.GetInstance().GetPreSongRack(), viewMode);
+            return new RackTab(AppHost.GetInstance().GetSongRecordingEntry(), viewMode);
         }
 
         // Post-song rack
         m = PostSongRackSourceRe.Match(description);
-        if (m.Success && AppHost.GetInstance().GetPostSongRack() != null)
+        if (m.Success && AppHost.GetInstance().GetRackRecordingEntry() != null)
         {
             var viewMode = Enum.Parse<RackViewMode>(m.Groups[1].Captures[0].Value);
-            return new RackTab(AppHost.GetInstance().GetPostSongRack(), viewMode);
+            return new RackTab(AppHost.GetInstance().GetRackRecordingEntry(), viewMode);
         }
 
         // Nested rack
@@ -604,8 +604,8 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
 
     protected override void OnHostAttached()
     {
-        MainWindow2.Instance.LiveModeChanged.Subscribe(OnLiveModeChanged, 0);
-        MainWindow2.Instance.SaveRequested.Subscribe(SaveTabStates, 0);
+        MainWindow2.Instance.LiveModeChanged.AddHandler(OnLiveModeChanged, 0);
+        MainWindow2.Instance.SaveRequested.AddAction(SaveTabStates, 0);
         // On attach the view state is selected before restoring, because RestoreTabStates does
         // nothing while the current name is null.
         SelectViewState(MainWindow2.Instance.IsLiveMode());
@@ -619,8 +619,8 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
         // from JSON writing, do nothing.
         SaveTabStates();
         _viewState.SetCurrentName(null);
-        MainWindow2.Instance.LiveModeChanged.Unsubscribe(OnLiveModeChanged);
-        MainWindow2.Instance.SaveRequested.Unsubscribe(SaveTabStates);
+        MainWindow2.Instance.LiveModeChanged.RemoveHandler(OnLiveModeChanged);
+        MainWindow2.Instance.SaveRequested.RemoveAction(SaveTabStates);
         // A copy is taken because removing items changes the collection. Each removed tab receives
         // OnMessage(null) and releases its subscriptions.
         GetItems().ToList().ForEach(x => RemoveItem(x));
@@ -1375,7 +1375,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
             if (_view != null)
             {
                 _view.RetireView();
-                _view.updateTracker.Unsubscribe(OnViewUpdated);
+                _view.updateTracker.RemoveAction(OnViewUpdated);
             }
         }
 
@@ -1388,10 +1388,10 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
             _owner = owner;
             if (_owner == null)
             {
-                _source.wiringBatchEnded.Unsubscribe(RemoveFromOwner);
+                _source.wiringBatchEnded.RemoveAction(RemoveFromOwner);
                 return;
             }
-            _source.wiringBatchEnded.Subscribe(RemoveFromOwner, 0);
+            _source.wiringBatchEnded.AddAction(RemoveFromOwner, 0);
         }
 
         private string GetTitle()
@@ -1412,7 +1412,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
             if (_view == null)
             {
                 _view = new RackViewHost(_source, _viewMode);
-                _view.updateTracker.Subscribe(OnViewUpdated, 0);
+                _view.updateTracker.AddAction(OnViewUpdated, 0);
             }
             return _view;
         }
@@ -1430,7 +1430,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
         {
             if (_source != null)
             {
-                _source.wiringBatchEnded.Unsubscribe(RemoveFromOwner);
+                _source.wiringBatchEnded.RemoveAction(RemoveFromOwner);
             }
 
             // The tab's source and mode follow the view. This changes what IsSameTab and
@@ -1440,7 +1440,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
 
             if (_source != null)
             {
-                _source.wiringBatchEnded.Subscribe(RemoveFromOwner, 0);
+                _source.wiringBatchEnded.AddAction(RemoveFromOwner, 0);
             }
 
             _button?.ApplyViewMode(_viewMode);
@@ -1561,7 +1561,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
         public PluginTab(PluginHost plugin)
         {
             _plugin = plugin;
-            _plugin.GetIcon().Subscribe(OnRunModeChanged, 0);
+            _plugin.GetIcon().AddAction(OnRunModeChanged, 0);
         }
 
         private void OnRunModeChanged()
@@ -1644,7 +1644,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
                 _editor = null;
                 return;
             }
-            _plugin.GetIcon().Unsubscribe(OnRunModeChanged);
+            _plugin.GetIcon().RemoveAction(OnRunModeChanged);
         }
 
         public void OnMessage(SelectionPanel owner)
@@ -1668,7 +1668,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
             if (_editor == null)
             {
                 // Once an editor exists the tab stops listening for run-mode changes.
-                _plugin.GetIcon().Unsubscribe(OnRunModeChanged);
+                _plugin.GetIcon().RemoveAction(OnRunModeChanged);
                 _editor = new PluginEditorView(this, _plugin, false);
             }
             return _editor;

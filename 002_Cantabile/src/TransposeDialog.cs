@@ -60,7 +60,7 @@ public sealed class TransposeDialog : Dialog
     static TransposeDialog()
     {
         // Saves the window position when the main window saves, but only while the window is open.
-        MainWindow2.Instance.SaveRequested.Subscribe(() =>
+        MainWindow2.Instance.SaveRequested.AddAction(() =>
         {
             if (_transposeDialog != null)
                 MainWindow2.Instance.TransposeDialogPlacement = _transposeDialog.Placement;
@@ -115,26 +115,26 @@ public sealed class TransposeDialog : Dialog
     {
         // Unsubscribes from the old song first so a replaced song stops updating this window.
         if (_currentSong != null)
-            _currentSong.GetMainInput().TransposeChanged.Unsubscribe(OnTransposeChanged);
+            _currentSong.GetMainInput().transposeChanged.RemoveAction(OnTransposeChanged);
 
         _currentSong = song;
 
         if (_currentSong != null)
-            _currentSong.GetMainInput().TransposeChanged.Subscribe(OnTransposeChanged, 0);
+            _currentSong.GetMainInput().transposeChanged.AddAction(OnTransposeChanged, 0);
 
         // Refreshes the editor immediately, including the disabled zero state when song is null.
         OnTransposeChanged();
     }
     void OnSongChanged(Song song)
     {
-        // The argument is ignored; the session's current song is read again instead.
-        SetSong(AppHost.GetSession().GetSong());
+        // The argument is ignored; the host's current song is read again instead.
+        SetSong(AppHost.GetInstance().GetCurrentSong());
     }
     protected override void OnWillOpen()
     {
         base.OnWillOpen();
-        AppHost.GetSession().SongChanged.Subscribe(OnSongChanged, 0);
-        SetSong(AppHost.GetSession().GetSong());
+        AppHost.GetInstance().songChangedHandler.AddHandler(OnSongChanged, 0);
+        SetSong(AppHost.GetInstance().GetCurrentSong());
     }
     protected override void OnWillClose()
     {
@@ -146,7 +146,7 @@ public sealed class TransposeDialog : Dialog
     protected override void OnDidClose()
     {
         base.OnDidClose();
-        AppHost.GetSession().SongChanged.Unsubscribe(OnSongChanged);
+        AppHost.GetInstance().songChangedHandler.RemoveHandler(OnSongChanged);
         // Passing null unsubscribes from the last song's transpose events before the instance is
         // dropped.
         SetSong(null);
