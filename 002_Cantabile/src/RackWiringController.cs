@@ -79,8 +79,8 @@ public sealed class RackWiringController
     void RefreshRoutableView(RoutableObject obj)
     {
         var view = GetRoutableView(obj);
-        view.Rebuild();
-        _host.InvalidateRoutableView(view);
+        view.UpdateHiddenPorts();
+        _host.RefreshNode(view);
     }
 
     void Rack_ObjectAddingAt(int index, RoutableObject obj)
@@ -89,13 +89,13 @@ public sealed class RackWiringController
         var view = TryGetRoutableView(obj);
         if (view != null)
         {
-            _host.InvalidateRoutableView(view);
+            _host.RefreshNode(view);
         }
     }
 
     public void RefreshConnectionView(ControlAdapter view)
     {
-        _host.InvalidateConnectionView(view);
+        _host.RefreshWire(view);
     }
 
     void AppHost_PortsChanged()
@@ -104,13 +104,13 @@ public sealed class RackWiringController
         {
             // Only port-provider objects are rebuilt, because their contents come from the host's
             // port list.
-            if (obj.GetUnit() == RoutableObjectKind.InputPortProvider || obj.GetUnit() == RoutableObjectKind.OutputPortProvider)
+            if (obj.GetObjectKind() == RoutableObjectKind.InputPortProvider || obj.GetObjectKind() == RoutableObjectKind.OutputPortProvider)
             {
                 RefreshRoutableView(obj);
             }
         }
 
-        _host.RequestLayout(true);
+        _host.Relayout(true);
     }
 
     void MainWindow_PortWiringDirty()
@@ -132,13 +132,13 @@ public sealed class RackWiringController
         // current selection is kept.
         if (_selectedRoutableObjects.Count > 0)
         {
-            _host.SetSelectedView(null);
+            _host.SelectSingle(null);
             foreach (var obj in _selectedRoutableObjects)
             {
                 var view = GetRoutableView(obj);
                 if (view != null)
                 {
-                    _host.SelectView(view, true);
+                    _host.SetSelected(view, true);
                 }
             }
         }
@@ -148,7 +148,7 @@ public sealed class RackWiringController
         // Layout is requested only when the host is attached.
         if (_host.IsHostAttached)
         {
-            _host.RequestLayout(true);
+            _host.Relayout(true);
         }
     }
 
@@ -198,7 +198,7 @@ public sealed class RackWiringController
         // Offsets for the remaining wires on the route object are recomputed before the removed
         // wire's view is invalidated.
         UpdateConnectionOffsets(connection.GetRoute());
-        _host.InvalidateConnectionView(TryGetConnectionView(connection));
+        _host.RefreshWire(TryGetConnectionView(connection));
     }
 
     void Rack_WireAddingAt(RoutableObject obj, int index, RoutableObject2 connection)
@@ -218,11 +218,11 @@ public sealed class RackWiringController
         // GetRoutableView returns null when the rack has no main input or output, which is why the
         // calls below use ?.
         var inputView = GetRoutableView(_rack.GetMainInput());
-        inputView?.UpdateLayout();
+        inputView?.UpdateHiddenPortPositions();
         var outputView = GetRoutableView(_rack.GetMainOutput());
-        outputView?.UpdateLayout();
-        _host.InvalidateRoutableView(inputView);
-        _host.InvalidateRoutableView(outputView);
+        outputView?.UpdateHiddenPortPositions();
+        _host.RefreshNode(inputView);
+        _host.RefreshNode(outputView);
     }
 
     // Unsubscribe from all rack events
@@ -250,7 +250,7 @@ public sealed class RackWiringController
         }
 
         _rack = null;
-        _host.RemoveAllViews();
+        _host.ClearAll();
         _routableViews.Clear();
         // Each wire view is detached before the map is cleared, so no view keeps a link to the
         // controller.
@@ -305,7 +305,7 @@ public sealed class RackWiringController
         // The indexer overwrites any existing entry, so a repeated call replaces the map entry.
         // The earlier view is not removed from the host here.
         _routableViews[obj] = view;
-        _host.AddRoutableView(view);
+        _host.AddNode(view);
         return view;
     }
 
@@ -313,14 +313,14 @@ public sealed class RackWiringController
     {
         var view = GetRoutableView(obj);
         _routableViews.Remove(obj);
-        _host.RemoveRoutableView(view);
+        _host.RemoveNode(view);
     }
 
     public ControlAdapter CreateConnectionView(RoutableObject2 connection)
     {
         var view = new ControlAdapter(this, connection);
         _wireViews[connection] = view;
-        _host.AddConnectionView(view);
+        _host.AddWire(view);
         return view;
     }
 
@@ -329,7 +329,7 @@ public sealed class RackWiringController
         var view = TryGetConnectionView(connection);
         view.Detach();
         _wireViews.Remove(connection);
-        _host.RemoveConnectionView(view);
+        _host.RemoveWire(view);
     }
 
     public RoutableObjectView GetRoutableView(RoutableObjectKind kind, string name)
@@ -373,7 +373,7 @@ public sealed class RackWiringController
     {
         var routableView = view as RoutableObjectView;
         if (routableView != null)
-            return routableView.GetRoutableObject();
+            return routableView.GetPortProvider();
 
         var connectionView = view as ControlAdapter;
         if (connectionView != null)
