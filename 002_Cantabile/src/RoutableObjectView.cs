@@ -72,7 +72,7 @@ public sealed class RoutableObjectView : ItemSource
         }
     }
 
-    public override string GetTitle()
+    public override string GetDisplayName()
     {
         switch (_portProvider.GetObjectKind())
         {
@@ -172,7 +172,7 @@ public sealed class RoutableObjectView : ItemSource
                     break;
 
                 default:
-                    _portProvider.SetWiringRange(FromWiringPosition(nav, value));
+                    _portProvider.SetKeyRange(FromWiringPosition(nav, value));
                     break;
             }
         }
@@ -181,12 +181,12 @@ public sealed class RoutableObjectView : ItemSource
             if (_portProvider.GetObjectKind() == RoutableObjectKind.InputPortProvider)
             {
                 // Without shared layout, moving the input provider shifts every wiring position by
-                // how far it moved. This uses the old range start, so it has to happen before
-                // SetWiringRange.
-                _node.ShiftWiringPositions(value.X - _portProvider.GetWiringRange().Start);
+                // how far it moved. This uses the old X position, so it has to happen before
+                // SetKeyRange.
+                _node.ShiftWiringPositions(value.X - _portProvider.WiringPositionX);
             }
 
-            _portProvider.SetWiringRange(FromWiringPosition(nav, value));
+            _portProvider.SetKeyRange(FromWiringPosition(nav, value));
         }
     }
 
@@ -375,7 +375,7 @@ public sealed class RoutableObjectView : ItemSource
 
     public override string ToString()
     {
-        return GetTitle();
+        return GetDisplayName();
     }
 
     public override bool IsSelectable()
@@ -398,7 +398,7 @@ public sealed class RoutableObjectView : ItemSource
         return _portProvider.FindPort(isInput, isStereo, n);
     }
 
-    public override int GetLinkCount()
+    public override int GetHintCount()
     {
         switch (_portProvider.GetObjectKind())
         {
@@ -501,7 +501,7 @@ public sealed class RoutableObjectView : ItemSource
         return null;
     }
 
-    public override string GetLinkName(int i)
+    public override string GetHintDescription(int i)
     {
         var rh = _portProvider as RackHost2;
         if (rh != null && i>0 && rh.GetHostedRack() != null)
@@ -601,7 +601,7 @@ public sealed class RoutableObjectView : ItemSource
         }
     }
 
-    public override TooltipInfo GetLinkTooltip(int i)
+    public override TooltipInfo GetTooltip(int i)
     {
         if (_portProvider is PluginHost)
         {
