@@ -141,6 +141,21 @@ public sealed class MenuContainer : IAsyncCommand, IEventSource
         Add(container);
     }
 
+    /// <summary>
+    /// Like Mount, but the handler runs only for requests that match the route pattern.
+    /// </summary>
+    public void AddRoute(string route, IEventSource handler)
+    {
+        var container = handler as MenuContainer;
+        if (container == null)
+        {
+            container = new MenuContainer();
+            container.Add(handler);
+        }
+        container.Route = route;
+        Add(container);
+    }
+
     public static void NotFound(HttpExchange exchange)
     {
         throw new HttpException(404, StringDecoder.GetString(1409860101));

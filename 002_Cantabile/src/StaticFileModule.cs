@@ -83,11 +83,11 @@ public sealed class StaticFileModule : HttpPageHost
                 // A value that is not an existing folder is treated as an archive path.
                 if (Directory.Exists(kp.Value))
                 {
-                    _server.AddRoute(assetPath, new StaticFileHandler(new ProcessedFileSystem(kp.Value)));
+                    _server.Mount(assetPath, new StaticFileHandler(new ProcessedFileSystem(kp.Value)));
                 }
                 else
                 {
-                    _server.AddRoute(assetPath, new StaticFileHandler(new ZipFileProvider(kp.Value)));
+                    _server.Mount(assetPath, new StaticFileHandler(new ZipFileProvider(kp.Value)));
                 }
             }
 
@@ -97,8 +97,8 @@ public sealed class StaticFileModule : HttpPageHost
             }
             _server.AddRoute("get/remote-ui", new PdfInfoHandler(_storedAssetPath));
 
-            _server.AddCallback(MenuContainer.OnRequestComplete);
-            _server.AddCallback(MenuContainer.OnRequestError);
+            _server.Add(MenuContainer.NotFound);
+            _server.Add(MenuContainer.HandleError);
 
             try
             {
