@@ -31,9 +31,9 @@ internal sealed class KeypadLayout : LinearLayout
         public KeyButton(string text)
             : base(text)
         {
-            Width = Stretch;
-            Height = Stretch;
-            Gravity = Gravity.CenterCenter;
+            Width = AutoSize.FillParent;
+            Height = AutoSize.FillParent;
+            Gravity = Gravity.CenterBoth;
             // Keys never take focus, so presses go to whatever view had focus before.
             TakesFocus = false;
             TakesFocusOnClick = false;
@@ -44,18 +44,18 @@ internal sealed class KeypadLayout : LinearLayout
         {
             // Fires once on the transition into the pressed state, so holding a key does not
             // repeat it.
-            if (!oldState.HasFlag(ControlState.MouseDown) && ControlState.HasFlag(ControlState.MouseDown))
+            if (!oldState.HasFlag(ControlState.Pressed) && ControlState.HasFlag(ControlState.Pressed))
             {
                 var keyboard = SuperviewOfType<KeypadLayout>()!;
                 // Single-character captions are submitted as typed text; a longer caption only
                 // acts if it equals the translated return arrow.
                 if (Text.Length == 1)
                 {
-                    keyboard.RaiseKeyPressed(new Key { EventKind = KeyEventKind.CharacterSubmitted, Characters = Text });
+                    keyboard.RaiseKeyPressed(new Key { EventKind = KeyEventKind.Characters, Characters = Text });
                 }
                 else if (Text == Localizer.Translate("\u21B5", null))
                 {
-                    keyboard.RaiseKeyPressed(new Key { EventKind = KeyEventKind.KeyDown, KeyCode = KeyCodes.Enter });
+                    keyboard.RaiseKeyPressed(new Key { EventKind = KeyEventKind.KeyDown, KeyCode = KeyCode.Return });
                 }
             }
             base.OnControlStateChanged(oldState);
@@ -67,7 +67,7 @@ internal sealed class KeypadLayout : LinearLayout
         // Three key columns plus four 6-unit gaps (two outer padding, two spacing): 60*3 + 24 =
         // 204.
         Width = keyWidth * 3 + 4 * 6;
-        Height = WrapContent;
+        Height = AutoSize.WrapContent;
         Padding = 6;
         Spacing = 6;
 
