@@ -62,7 +62,7 @@ internal sealed class ScriptCommands : ValueBinding
             SetObjectValue(value);
         }
 
-        string INameHolder.GetDisplayValue()
+        string INameHolder.GetDescription()
         {
             // Display text wraps the message between two fixed pieces; a null message adds nothing
             // between them.
@@ -91,7 +91,7 @@ internal sealed class ScriptCommands : ValueBinding
             SetObjectValue(value);
         }
 
-        string INameHolder.GetDisplayValue()
+        string INameHolder.GetDescription()
         {
             return StringDecoder.GetString(1410066263) + _message + StringDecoder.GetString(1410066290);
         }
@@ -149,7 +149,7 @@ internal sealed class ScriptCommands : ValueBinding
             SetObjectValue(value);
         }
 
-        string INameHolder.GetDisplayValue()
+        string INameHolder.GetDescription()
         {
             return StringDecoder.GetString(1410066263) + _command + StringDecoder.GetString(1410066290);
         }
@@ -190,9 +190,8 @@ internal sealed class ScriptCommands : ValueBinding
             public UiCommandAccessor(UiCommandParameter command)
             {
                 _command = command;
-                // The command source comes from the main window; if its commands do not implement
-                // ICommandSource, the listing and labelling below fail.
-                _source = Globals.Core.MainWindowViewModel.Commands as ICommandSource;
+                // The command source is the program's table of command names.
+                _source = CommandNames.GetInstance();
             }
 
             public object ReadCommand()
