@@ -1171,11 +1171,11 @@ public sealed class SetListEditor : IColored
         // Template save errors are shown to the user rather than propagated.
         try
         {
-            AppHost.GetInstance().SaveCurrentSetList(win.GetFilePath(), true);
+            AppHost.GetInstance().SaveCurrentSetList(win.BuildTargetPath(), true);
         }
         catch (Exception ex)
         {
-            MessageBox.Error(string.Format(Localizer.Translate(StringDecoder.GetString(1409909320), null), win.GetFilePath()), ex);
+            MessageBox.Error(string.Format(Localizer.Translate(StringDecoder.GetString(1409909320), null), win.BuildTargetPath()), ex);
         }
     }
 

@@ -71,6 +71,46 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
         headerBar.SetLabelText(Rack == null || Rack.IsSong() ? Localizer.Translate(StringDecoder.GetString(1409919813), null) : Localizer.Translate(string.Format(StringDecoder.GetString(1409919789), Rack.GetName()), null));
     }
 
+    /// <summary>
+    /// Shows the states of a rack, or none for null: the list follows the rack's states (added,
+    /// removed, moved, updated, locked, reordered), its current state and its name.
+    /// </summary>
+    public void ShowRack(RackDocument rack)
+    {
+        if (Rack == rack)
+            return;
+
+        if (Rack != null)
+        {
+            Rack.stateAddedAt.RemoveHandler(OnItemsChanged_StatesChanged_ItemInserted);
+            Rack.stateRemovedAt.RemoveHandler(OnItemsChanged_StatesChanged_ItemDeleted);
+            Rack.stateMovedAt.RemoveHandler(OnItemsChanged_StatesChanged_ItemMoved);
+            Rack.stateInsertedAt.RemoveHandler(OnItemsChanged_StatesChanged_ItemUpdated);
+            Rack.stateLockChangedAt.RemoveHandler(OnItemsChanged_StatesChanged_ItemLocked);
+            Rack.stateHistory.RemoveHandler(OnActiveStateChanged);
+            Rack.stateOrderChanged.RemoveAction(OnItemsChanged_StatesChanged_ItemsReloaded);
+            Rack.nameChanged.RemoveAction(UpdateHeader);
+        }
+
+        Rack = rack;
+
+        if (Rack != null)
+        {
+            Rack.stateAddedAt.AddHandler(OnItemsChanged_StatesChanged_ItemInserted, 0);
+            Rack.stateRemovedAt.AddHandler(OnItemsChanged_StatesChanged_ItemDeleted, 0);
+            Rack.stateMovedAt.AddHandler(OnItemsChanged_StatesChanged_ItemMoved, 0);
+            Rack.stateInsertedAt.AddHandler(OnItemsChanged_StatesChanged_ItemUpdated, 0);
+            Rack.stateLockChangedAt.AddHandler(OnItemsChanged_StatesChanged_ItemLocked, 0);
+            Rack.stateHistory.AddHandler(OnActiveStateChanged, 0);
+            Rack.stateOrderChanged.AddAction(OnItemsChanged_StatesChanged_ItemsReloaded, 0);
+            Rack.nameChanged.AddAction(UpdateHeader, 0);
+        }
+
+        StatesListView.ReloadData();
+        UpdateHeader();
+        UpdateIsCurrentInAllItems();
+    }
+
     protected virtual string GetThemeClassName() => "States_List";
 
     [Command("view.panelMenu")]
