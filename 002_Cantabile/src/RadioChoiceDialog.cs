@@ -43,7 +43,7 @@ public sealed class RadioChoiceDialog : Dialog
             }
         };
 
-        numPickAt.SetValue(enableInsertAt ? defaultInsertAt : 0);
+        numPickAt.WriteValue(enableInsertAt ? defaultInsertAt : 0);
 
         if (enableInsertAt)
         {
@@ -77,7 +77,7 @@ public sealed class RadioChoiceDialog : Dialog
     /// </summary>
     public int GetNumericValue()
     {
-        return numPickAt.GetValue();
+        return numPickAt.ReadValue();
     }
 
     protected override void OnOK()

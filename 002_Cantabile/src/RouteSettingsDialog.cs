@@ -47,7 +47,7 @@ public sealed class RouteSettingsDialog : Topten.GuiKit.Dialog
                             Width = 180,
                             MinWidth = 200,
                             FormatItem = CboSourceFormatItem,
-                            LoadItems = Enumerable.Range(0, _mixer.GetItems().Count),
+                            LoadItems = Enumerable.Range(0, _mixer.GetTracks().Count),
                             SelectedItem = settings.SourceTrack,
                         },
                         new Label(Localizer.Translate("main_window.audio_sends_section.field_port", null)),
@@ -71,8 +71,8 @@ public sealed class RouteSettingsDialog : Topten.GuiKit.Dialog
 
         // An allocated source with no port chosen selects the first port item, which is the "off"
         // entry.
-        if (_settings.SourceTrack >= 0 && _settings.SourceTrack < _mixer.GetItems().Count &&
-                _mixer.GetItems()[_settings.SourceTrack].IsAllocated() && _settings.PortName == null &&
+        if (_settings.SourceTrack >= 0 && _settings.SourceTrack < _mixer.GetTracks().Count &&
+                _mixer.GetTracks()[_settings.SourceTrack].HasEvents() && _settings.PortName == null &&
                 _comboPort.Items.Count > 0)
         {
             _comboPort.SelectedIndex = 0;
@@ -91,8 +91,8 @@ public sealed class RouteSettingsDialog : Topten.GuiKit.Dialog
     /// </summary>
     string CboSourceFormatItem(int index)
     {
-        var rack = _mixer.GetItems()[index];
-        string s = rack.GetUserObjectLabel();
+        var rack = _mixer.GetTracks()[index];
+        string s = rack.GetLabel();
         if (string.IsNullOrEmpty(s))
         {
             return string.Format(StringDecoder.GetString(1410022116), index + 1);

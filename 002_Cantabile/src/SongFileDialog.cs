@@ -28,8 +28,8 @@ public sealed class SongFileDialog : Dialog
 
         // No value is allowed so an entry can leave the program number unset.
         _programPicker = new PathEditor();
-        _programPicker.SetAllowNoValue(true);
-        _programPicker.SetValue(_song.GetBankedProgramNumber());
+        _programPicker.SetAllowsEmpty(true);
+        _programPicker.WriteValue(_song.GetBankedProgramNumber());
 
         _transpose = new NumericField()
         {
@@ -175,7 +175,7 @@ public sealed class SongFileDialog : Dialog
     /// </summary>
     void UpdateSongValues()
     {
-        _song.SetBankedProgramNumber(_programPicker.GetValue());
+        _song.SetBankedProgramNumber(_programPicker.ReadValue());
         _song.SetSongFile(_filename.SelectedItem);
         _song.SetTempoOverride(_tempoOverride.Checked ? _tempo.Value : (double?)null);
         _song.SetTransposeOverride(_transposeOverride.Checked ? _transpose.GetValue() : (int?)null);
