@@ -26,7 +26,7 @@ internal sealed class RecordingGate
         }
 
         SongPosition position = state.Position;
-        bool running = state.EngineStarted && position.Beat > 0;
+        bool running = state.HasClock && position.Beat > 0;
         var reasons = new List<string>();
 
         if (state.IsPlaying)
@@ -104,7 +104,7 @@ internal sealed class RecordingGate
             Pending = reasons,
             Cycles = requiredCycles,
             QuietCycles = quietCycles,
-            EngineStarted = state.EngineStarted,
+            EngineStarted = state.HasClock,
             SampleIndex = position.SamplePosition,
             BufferSize = position.Beat,
             PlanGenerationRequested = position.Tick,

@@ -94,7 +94,7 @@ internal struct ProcessingState
 {
     public bool IsPlaying;
     public bool IsRecording;
-    public bool IsMuted;
+    public bool HasClock;
     public bool IsSoloed;
     public SongPosition Position;
     public bool IsLooping;
