@@ -60,6 +60,11 @@ internal sealed class SnapshotCollection : IEventStream, IEventSequence, IDispos
         return _started;
     }
 
+    bool IEventStream.IsRunning()
+    {
+        return IsStarted();
+    }
+
     public IReadOnlyList<ItemTree> GetItems()
     {
         if (!_started)
