@@ -129,9 +129,9 @@ internal static class RouteTemplate
         {
             job.Options.Set<string>(name, groups[name].ToString());
         }
-        // The matched part becomes Prefix and the remainder, starting at its '/', becomes
+        // The matched part becomes Source and the remainder, starting at its '/', becomes
         // Destination.
-        job.Prefix = path.Substring(0, length);
+        job.Source = path.Substring(0, length);
         job.Destination = path.Substring(length);
         return job;
     }
