@@ -50,7 +50,7 @@ class SongController : HttpRouter
         string name = _currentSelectedSong.GetFilePath() == null ? null : Path.GetFileNameWithoutExtension(_currentSelectedSong.GetFilePath());
         int? index = AppHost.Instance.LoadedSetList?.FindSong(_currentSelectedSong.GetFilePath())?.SetListSongIndex;
         // Index is -1 when no set list is loaded or the song is not in it.
-        return new NamedState<string, int, string>(name, index.GetValueOrDefault(-1), _currentSelectedSong?.GetCurrentState()?.Name);
+        return new NamedState<string, int, string>(name, index.GetValueOrDefault(-1), _currentSelectedSong?.GetCurrentState()?.GetName());
     }
 
     /// <summary>
@@ -87,7 +87,7 @@ class SongController : HttpRouter
 
     void OnStateChanged(RackState state)
     {
-        SendEvent(StringDecoder.GetString(1409969174), new ContentValue<string>(_currentSelectedSong?.GetCurrentState()?.Name));
+        SendEvent(StringDecoder.GetString(1409969174), new ContentValue<string>(_currentSelectedSong?.GetCurrentState()?.GetName()));
     }
 
     [PlaylistLabel]

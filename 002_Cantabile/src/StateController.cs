@@ -19,13 +19,13 @@ class StateController : HttpRouter
     {
         if (_session!=null && _observing)
         {
-            _session.stateAddedAt.Remove(NotifyStateAdded);
-            _session.stateInsertedAt.Remove(NotifyStateInserted);
-            _session.stateMovedAt.Remove(NotifyStateMoved);
-            _session.stateOrderChanged.Remove(NotifyStateNamesChanged);
-            _session.stateRemovedAt.Remove(NotifyStateRemoved);
-            _session.stateHistory.Remove(NotifyCurrentStateChanged);
-            _session.nameChanged.Remove(NotifyNameChanged);
+            _session.stateAddedAt.RemoveHandler(NotifyStateAdded);
+            _session.stateInsertedAt.RemoveHandler(NotifyStateInserted);
+            _session.stateMovedAt.RemoveHandler(NotifyStateMoved);
+            _session.stateOrderChanged.RemoveAction(NotifyStateNamesChanged);
+            _session.stateRemovedAt.RemoveHandler(NotifyStateRemoved);
+            _session.stateHistory.RemoveHandler(NotifyCurrentStateChanged);
+            _session.nameChanged.RemoveAction(NotifyNameChanged);
         }
 
         _session = session;
@@ -121,8 +121,8 @@ class StateController : HttpRouter
         if (index<0 || index>=_session.GetStateList().Count)
             throw new HttpException(400, $"Invalid state index {index}. Only {_session.GetStateList().Count} states are availalble");
 
-        // In delayed mode, only the head part of the state loads.
-        _session.LoadState(_session.GetStateList()[index], delayed ? Cantabile.LoadMode.HeadOnly : Cantabile.LoadMode.HeadAndTail, null);
+        // In delayed mode the state loads later, otherwise at once.
+        _session.LoadState(_session.GetStateList()[index], delayed ? Cantabile.LoadMode.Delayed : Cantabile.LoadMode.Instant, null);
     }
 
     // Load by program number
@@ -136,7 +136,7 @@ class StateController : HttpRouter
         if (state==null)
             throw new HttpException(400, $"No state found with program number {pr}");
 
-        _session.LoadState(state, delayed ? Cantabile.LoadMode.HeadOnly : Cantabile.LoadMode.HeadAndTail, null);
+        _session.LoadState(state, delayed ? Cantabile.LoadMode.Delayed : Cantabile.LoadMode.Instant, null);
     }
 
 
@@ -147,7 +147,7 @@ class StateController : HttpRouter
         if (_session == null)
             return;
 
-        _session.LoadFirstState(delayed ? Cantabile.LoadMode.HeadOnly : Cantabile.LoadMode.HeadAndTail, null);
+        _session.LoadFirstState(delayed ? Cantabile.LoadMode.Delayed : Cantabile.LoadMode.Instant, null);
     }
 
     // Load last state
@@ -156,7 +156,7 @@ class StateController : HttpRouter
     {
         if (_session == null)
             return;
-        _session.LoadLastState(delayed ? Cantabile.LoadMode.HeadOnly : Cantabile.LoadMode.HeadAndTail, null);
+        _session.LoadLastState(delayed ? Cantabile.LoadMode.Delayed : Cantabile.LoadMode.Instant, null);
     }
 
     // Load next state
@@ -168,7 +168,7 @@ class StateController : HttpRouter
 
         // direction can be any integer step, and it may be negative. With wrap set, stepping past
         // an end wraps around.
-        _session.LoadAdjacentState(direction, delayed ? Cantabile.LoadMode.HeadOnly : Cantabile.LoadMode.HeadAndTail, wrap, null);
+        _session.LoadAdjacentState(direction, delayed ? Cantabile.LoadMode.Delayed : Cantabile.LoadMode.Instant, wrap, null);
     }
 
     // Get current state index
