@@ -106,7 +106,7 @@ internal sealed class SongBindings : ValueBinding
     IBindingTarget NextSong()
     {
         var binding = new WrapOption();
-        binding.Invoked = (mode, value, cleanup) =>
+        binding.Triggered = (mode, value, cleanup) =>
         {
             // An explicit wrap choice on the binding wins; a null choice falls back to the host's
             // setting for wrapping at the end of the set list.
@@ -119,7 +119,7 @@ internal sealed class SongBindings : ValueBinding
     IBindingTarget PreviousSong()
     {
         var binding = new WrapOption();
-        binding.Invoked = (mode, value, cleanup) =>
+        binding.Triggered = (mode, value, cleanup) =>
         {
             SetList.LoadAdjacentTrack(LoadTarget.OnDemand, -1, mode, value ?? AppHost.GetSettings().WrapAtEndOfSetList, StringDecoder.GetString(1410044173), cleanup());
         };
@@ -155,7 +155,7 @@ internal sealed class SongBindings : ValueBinding
     {
         var binding = new WrapOption();
         binding.SetPointKind(BindingPointKind.Command);
-        binding.Invoked = (mode, value, cleanup) =>
+        binding.Triggered = (mode, value, cleanup) =>
         {
             // Static step through parts, moving on to the adjacent song at a boundary; the wrap
             // choice falls back to the host setting as above.
@@ -169,7 +169,7 @@ internal sealed class SongBindings : ValueBinding
     {
         var binding = new WrapOption();
         binding.SetPointKind(BindingPointKind.Command);
-        binding.Invoked = (mode, value, cleanup) =>
+        binding.Triggered = (mode, value, cleanup) =>
         {
             Playlist.RequestTrackStep(LoadTarget.OnDemand, -1, mode, value ?? AppHost.GetSettings().WrapAtEndOfSetList, cleanup());
         };
@@ -231,7 +231,7 @@ internal sealed class SongBindings : ValueBinding
         var point = new BindingPoint();
         point.SetPointKind(BindingPointKind.Value);
         point.SetParameterKind(ParameterValueType.Index);
-        point.ValueProvider = () => Songs.IndexOf(SetList.GetCurrentTrack());
+        point.ValueGetter = () => Songs.IndexOf(SetList.GetCurrentTrack());
         // Subscribes at the caller's priority when the source becomes active; the reset handler
         // removes the same delegate, so both must name the same Publish method.
         point.IndexSetter = (priority) => songListChanged.AddAction(point.PublishIfChanged, priority);
@@ -246,7 +246,7 @@ internal sealed class SongBindings : ValueBinding
         point.SetPointKind(BindingPointKind.Value);
         point.SetParameterKind(ParameterValueType.Float);
         point.RangeProvider = () => new Range2(0d, 1d);
-        point.ValueProvider = () =>
+        point.ValueGetter = () =>
         {
             var songs = Songs;
             // Inverse of the scaled load, so a scaled binding can echo the current position back.
@@ -264,7 +264,7 @@ internal sealed class SongBindings : ValueBinding
         var point = new BindingPoint();
         point.SetPointKind(BindingPointKind.Value);
         point.SetParameterKind(ParameterValueType.BankedProgramNumber);
-        point.ValueProvider = () =>
+        point.ValueGetter = () =>
         {
             var song = SetList.GetCurrentTrack();
             // Same fixed value as the load-by-program binding reports when no song resolves, so
@@ -283,7 +283,7 @@ internal sealed class SongBindings : ValueBinding
     {
         var point = new BindingPoint();
         point.SetPointKind(BindingPointKind.Object);
-        point.ObjectProvider = () =>
+        point.ObjectGetter = () =>
         {
             var song = SetList.GetCurrentTrack();
             if (song == null)
@@ -302,7 +302,7 @@ internal sealed class SongBindings : ValueBinding
     {
         var point = new BindingPoint();
         point.SetPointKind(BindingPointKind.Object);
-        point.ObjectProvider = () => SetList.GetDisplayName();
+        point.ObjectGetter = () => SetList.GetDisplayName();
         point.IndexSetter = (priority) => songListChanged.AddAction(point.PublishObjectIfChanged, priority);
         point.ResetHandler = () => songListChanged.RemoveAction(point.PublishObjectIfChanged);
         return point;
