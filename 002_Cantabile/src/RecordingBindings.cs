@@ -70,11 +70,11 @@ internal sealed class RecordingBindings : ValueBinding
 		// removes that subscription so a discarded binding stops receiving events.
 		binding.IndexSetter = channel =>
 		{
-			GetRecordingSettings().RecordingStateChanged.Subscribe(binding.PublishIfChanged, channel);
+			GetRecordingSettings().StateChanged.AddAction(binding.PublishIfChanged, channel);
 		};
 		binding.ResetHandler = () =>
 		{
-			GetRecordingSettings().RecordingStateChanged.Unsubscribe(binding.PublishIfChanged);
+			GetRecordingSettings().StateChanged.RemoveAction(binding.PublishIfChanged);
 		};
 		return binding;
 	}
@@ -91,7 +91,7 @@ internal sealed class RecordingBindings : ValueBinding
 		{
 			RunDeferred(() =>
 			{
-				GetRecordingSettings().SetAutoRecord(ValueBinding.IsAboveHalf(a));
+				GetRecordingSettings().SetAutoRecordArmed(ValueBinding.IsAboveHalf(a));
 			});
 		};
 		binding.IndexSetter = channel =>
@@ -285,11 +285,11 @@ internal sealed partial class TimeSignatureMap : NativeHandleObject, IJsonLoadin
 		}
 		public double GetTime()
 		{
-			return data.Time;
+			return data.Value;
 		}
 		internal void SetTime(double a)
 		{
-			data.Time = a;
+			data.Value = a;
 		}
 	}
 }
