@@ -106,14 +106,17 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 		}
 	}
 
-	public override string __nc4e1a74734d2e0bfce305d64()
+	public override string DisplayValue
 	{
-		if (_editor != null)
-			return LabelFormatter.acoo(Localizer.Translate(StringDecoder.GetString(1410065984), null), _rackIndex, Localizer.Translate(StringDecoder.GetString(1410065979), null), 0, false)
-				+ StringDecoder.GetString(1410068699)
-				+ LabelFormatter.acoo(Localizer.Translate(StringDecoder.GetString(1410065960), null), _objectIndex, 1, false);
+		get
+		{
+			if (_editor != null)
+				return LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410065984), null), _rackIndex, Localizer.Translate(StringDecoder.GetString(1410065979), null), 0, false)
+					+ StringDecoder.GetString(1410068699)
+					+ LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410065960), null), _objectIndex, 1, false);
 
-		return base.__nc4e1a74734d2e0bfce305d64();
+			return base.DisplayValue;
+		}
 	}
 
 	// IValueLookup ------------------------------------------------------------------
@@ -143,7 +146,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 		var binding = new ParameterBinding(this);
 		binding.SetPointKind(BindingPointKind.Value);
 		binding.SetParameterKind(ParameterValueType.GainLevel);
-		binding.afgr = GetGain;
+		binding.ValueGetter = GetGain;
 		binding.ValueSetter = SetGain;
 		return binding;
 	}
@@ -155,7 +158,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 		binding.SetPointKind(BindingPointKind.Value);
 		binding.SetParameterKind(ParameterValueType.Float);
 		binding.RangeProvider = () => new Range2(0, 1);
-		binding.afgr = GetWetDry;
+		binding.ValueGetter = GetWetDry;
 		binding.ValueSetter = SetWetDry;
 		return binding;
 	}
@@ -167,7 +170,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 		binding.SetPointKind(BindingPointKind.Value);
 		binding.SetParameterKind(ParameterValueType.Float);
 		binding.RangeProvider = () => new Range2(-1, 1);
-		binding.afgr = GetPan;
+		binding.ValueGetter = GetPan;
 		binding.ValueSetter = SetPan;
 		return binding;
 	}
@@ -179,7 +182,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 		binding.SetPointKind(BindingPointKind.Value);
 		binding.SetParameterKind(ParameterValueType.Float);
 		binding.RangeProvider = () => new Range2(-1, 1);
-		binding.afgr = GetFade;
+		binding.ValueGetter = GetFade;
 		binding.ValueSetter = SetFade;
 		return binding;
 	}
@@ -191,7 +194,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 		binding.SetPointKind(BindingPointKind.Value);
 		binding.SetParameterKind(ParameterValueType.Float);
 		binding.RangeProvider = () => new Range2(-0.1, 5);
-		binding.afgr = GetSpeed;
+		binding.ValueGetter = GetSpeed;
 		binding.ValueSetter = SetSpeed;
 		return binding;
 	}
@@ -221,7 +224,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 		binding.SetPointKind(BindingPointKind.Value);
 		binding.SetParameterKind(ParameterValueType.Float);
 		binding.RangeProvider = () => new Range2(0, 1);
-		binding.afgr = GetPresetScaled;
+		binding.ValueGetter = GetPresetScaled;
 		binding.ValueSetter = SetPresetScaled;
 		return binding;
 	}
@@ -232,7 +235,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 		var binding = new ParameterBinding(this);
 		binding.SetPointKind(BindingPointKind.Value);
 		binding.SetParameterKind(ParameterValueType.BankedProgramNumber);
-		binding.afgr = GetPresetIndex;
+		binding.ValueGetter = GetPresetIndex;
 		// The incoming value is truncated toward zero by the int cast, not rounded.
 		binding.ValueSetter = value => GetTarget().SetCurrentIndex((int)value);
 		return binding;
@@ -243,7 +246,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 	{
 		var binding = new ParameterBinding(this);
 		binding.SetPointKind(BindingPointKind.Object);
-		binding.afgs = () => GetTarget().__n1c4d7b26a0bc98afabf7291f();
+		binding.ObjectGetter = () => GetTarget().__n1c4d7b26a0bc98afabf7291f();
 		return binding;
 	}
 
@@ -252,7 +255,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 	{
 		var binding = new ParameterBinding(this);
 		binding.SetPointKind(BindingPointKind.Object);
-		binding.afgs = GetName;
+		binding.ObjectGetter = GetName;
 		return binding;
 	}
 
@@ -261,7 +264,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 	{
 		var binding = new ParameterBinding(this);
 		binding.SetPointKind(BindingPointKind.Object);
-		binding.afgs = GetNotes;
+		binding.ObjectGetter = GetNotes;
 		return binding;
 	}
 
@@ -289,7 +292,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 		var point = new BindingPoint();
 		point.SetPointKind(BindingPointKind.Command);
 		point.ValueSetter = Stop;
-		point.afgr = GetStopState;
+		point.ValueGetter = GetStopState;
 		return point;
 	}
 
@@ -298,7 +301,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 	{
 		var point = new BindingPoint();
 		point.SetPointKind(BindingPointKind.Switch);
-		point.afgr = GetPlayPauseState;
+		point.ValueGetter = GetPlayPauseState;
 		// Values above one half play; anything else pauses. Targets that are not a MediaPlayerRack
 		// are silently ignored.
 		point.ValueSetter = value =>
@@ -322,7 +325,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 	{
 		var point = new BindingPoint();
 		point.SetPointKind(BindingPointKind.Switch);
-		point.afgr = GetPlayStopState;
+		point.ValueGetter = GetPlayStopState;
 		// Same as play/pause, but the low half stops instead of pausing.
 		point.ValueSetter = value =>
 		{
@@ -347,7 +350,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 		binding.SetPointKind(BindingPointKind.Value);
 		binding.SetParameterKind(ParameterValueType.Integer);
 		binding.RangeProvider = () => new Range2(0, 14);
-		binding.afgr = GetColor;
+		binding.ValueGetter = GetColor;
 		binding.ValueSetter = SetColor;
 		return binding;
 	}
@@ -444,7 +447,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 
 	object GetName()
 	{
-		return GetTarget().__nc4e1a74734d2e0bfce305d64();
+		return GetTarget().GetName();
 	}
 
 	object GetNotes()
@@ -518,12 +521,12 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 
 		public string GetKeyName()
 		{
-			return LabelFormatter.acoo(Localizer.Translate(StringDecoder.GetString(1410065960), null), _owner.ObjectIndex, 1, true);
+			return LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410065960), null), _owner.ObjectIndex, 1, true);
 		}
 
 		public void SetKeyName(string value)
 		{
-			_owner.ObjectIndex = LabelFormatter.acop(value, 1);
+			_owner.ObjectIndex = LabelFormatter.Parse(value, 1);
 		}
 
 		/// <summary>
@@ -552,7 +555,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 			for (int i = 0; i < 16; i++)
 			{
 				var label = Localizer.Translate(StringDecoder.GetString(1410065960), null);
-				yield return (LabelFormatter.acoo(label, i, 1, true), LabelFormatter.acoo(label, i, 1, false));
+				yield return (LabelFormatter.Format(label, i, 1, true), LabelFormatter.Format(label, i, 1, false));
 			}
 		}
 	}
@@ -572,12 +575,12 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 
 		public string GetKeyName()
 		{
-			return LabelFormatter.acoo(Localizer.Translate(StringDecoder.GetString(1410065984), null), _owner.RackIndex, Localizer.Translate(StringDecoder.GetString(1410065979), null), 0, true);
+			return LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410065984), null), _owner.RackIndex, Localizer.Translate(StringDecoder.GetString(1410065979), null), 0, true);
 		}
 
 		public void SetKeyName(string value)
 		{
-			_owner.RackIndex = LabelFormatter.acop(value, Localizer.Translate(StringDecoder.GetString(1410065979), null), 0);
+			_owner.RackIndex = LabelFormatter.Parse(value, Localizer.Translate(StringDecoder.GetString(1410065979), null), 0);
 		}
 
 		public IEnumerable<(string, string)> GetEntries()
@@ -605,7 +608,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 			for (int i = 1; i < 16; i++)
 			{
 				var label = Localizer.Translate(StringDecoder.GetString(1410065984), null);
-				yield return (LabelFormatter.acoo(label, i, 0, true), LabelFormatter.acoo(label, i, 0, false));
+				yield return (LabelFormatter.Format(label, i, 0, true), LabelFormatter.Format(label, i, 0, false));
 			}
 		}
 	}
@@ -632,7 +635,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 			_owner._changed.AddAction(OnChanged, priority);
 		}
 
-		public override void __n8862ae4ca037c947229edcc8()
+		public override void RaiseReset()
 		{
 			_owner._changed.RemoveAction(OnChanged);
 		}
@@ -643,9 +646,9 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 		/// </summary>
 		void OnChanged()
 		{
-			if (afgr != null)
+			if (ValueGetter != null)
 				PublishIfChanged();
-			if (afgs != null)
+			if (ObjectGetter != null)
 				PublishObjectIfChanged();
 		}
 	}
