@@ -358,8 +358,8 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 	bool IsSelectedObject(RoutableObject obj)
 	{
 		// Compared as strings so an index stored either as an int or as a name matches the
-		// object's lsk() text. A null _objectIndex compares against null.
-		return obj.lsk() == _objectIndex?.ToString();
+		// object's name. A null _objectIndex compares against null.
+		return obj.GetName() == _objectIndex?.ToString();
 	}
 
 	double GetGain()
@@ -543,7 +543,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 				{
 					// The double cast goes through object because IGainControl and RoutableObject
 					// are unrelated static types.
-					var name = ((RoutableObject)(object)obj).lsk();
+					var name = ((RoutableObject)(object)obj).GetName();
 					yield return (name, name);
 					any = true;
 				}
@@ -596,7 +596,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 				bool any = false;
 				foreach (var rack in AppHost.GetInstance().aeyf().GetObjects().OfType<RackHost2>())
 				{
-					yield return (rack.lsk(), rack.lsk());
+					yield return (rack.GetName(), rack.GetName());
 					any = true;
 				}
 
