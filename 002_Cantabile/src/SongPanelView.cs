@@ -43,7 +43,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
             ThemeClass = StringDecoder.GetString(1409937963),
             InternalId = 7,
             TrackPopup = ShowStatePopup,
-            TextEntered = OnStateNumberEntered,
+            QuickEntry = OnStateNumberEntered,
             TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409937978), null), Localizer.Translate(StringDecoder.GetString(1409937997), null)),
             Tag = new KeyedValues(null, new string[] { StringDecoder.GetString(1410066884), StringDecoder.GetString(1410066838), StringDecoder.GetString(1410049385), StringDecoder.GetString(1410049446) }),
         };
@@ -60,10 +60,10 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
         balanceKnob.SetDefaultValue(0);
         balanceKnob.SetLabel(null);
         balanceKnob.InternalId = 10;
-        balanceKnob.ValueChanged = OnBalanceChanged;
+        balanceKnob.ValueCommittedInternal = OnBalanceChanged;
         balanceKnob.SetMeasurementText(Localizer.Translate(StringDecoder.GetString(1409999357), null));
-        balanceKnob.FormatValue = FormatBalance;
-        balanceKnob.ParseValue = ParseBalance;
+        balanceKnob.TextFormFunc = FormatBalance;
+        balanceKnob.TextParseFunc = ParseBalance;
         balanceKnob.TooltipInfo = new ValueTooltipInfo(Localizer.Translate("Set List Gain", null), Localizer.Translate("Drag to adjust set list gain. Double click to reset.", null));
         balanceKnob.Tag = new KeyedValues(null, new string[] { StringDecoder.GetString(1409963336) });
         balanceKnob.SetTouchGuard(MainWindow2.Instance.TryReleasePointerLock);
@@ -202,13 +202,13 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
 
     public override string OnGetClassName() => "StatusBar";
 
-    protected override void PrimReloadLayout()
+    protected override void OnShowBorderChanged()
     {
         // The view-select button and the first PassThroughView are shown or hidden together with
         // the border. First() throws if the tree has no PassThroughView.
         viewSelectButton.Gone = !showBorder;
         AllSubViews(false).OfType<PassThroughView>().First().Gone = !showBorder;
-        base.PrimReloadLayout();
+        base.OnShowBorderChanged();
     }
 
 
