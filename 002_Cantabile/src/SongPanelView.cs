@@ -271,8 +271,8 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
             ShowSetListSongs.ThemeClass = StringDecoder.GetString(1409937963);
         }
 
-        // Only Running is passed through. Any other run mode shows as Editing.
-        runModeButton.SetRunMode(host.GetRunMode() == RunMode.Running ? RunMode.Running : RunMode.Editing);
+        // Only Running is passed through. Any other run mode shows as Suspended.
+        runModeButton.SetRunMode(host.GetRunMode() == RunMode.Running ? RunMode.Running : RunMode.Suspended);
         runModeButton.StateDisabled = !host.CanGoLive();
         runModeButton.SetStateError(host.HasRunModeError());
 
@@ -301,7 +301,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
         // Throws if no rack is loaded. It is reached only from the custom buttons'
         // selection-changed handlers.
         host.GetRack().SetCustomButton(index, button);
-        host.MarkModified();
+        host.MarkModified(false, Cantabile.Racks.ModifySource.RackCustomButton);
     }
 
     /// <summary>
@@ -483,7 +483,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
 
     private void ToggleRunMode()
     {
-        commands.SetRunMode(host.GetRunMode() == RunMode.Running ? RunMode.Editing : RunMode.Running);
+        commands.SetRunMode(host.GetRunMode() == RunMode.Running ? RunMode.Suspended : RunMode.Running);
     }
 
     /// <summary>
