@@ -657,7 +657,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
         var states = GetSelectedStates().ToList();
 
         // Unlink just 1 linked clone only when 1 linked clone selected
-        if (states.Count == 1 && states[0].IsLinkedClone())
+        if (states.Count == 1 && states[0].IsReferenced())
             return CommandState.Enabled;
 
         return CommandState.Invisible;
@@ -841,7 +841,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
 
         // Suggest name
         if (specifiedOrigin != null)
-            dlg.SetName(NameGenerator.GenerateUniqueName(specifiedOrigin.GetName(), n => Rack.FindState(n) == null));
+            dlg.SetName(UniqueNameGenerator.GenerateUniqueName(specifiedOrigin.GetName(), n => Rack.FindState(n) == null));
         dlg.SetNumber(ProgramNumbers.NextIndex(Rack.GetStateList().Select(x => x.GetBankedProgramNumber())));
         dlg.Confirmed = () =>
         {
@@ -874,7 +874,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
         }
         else
         {
-            Rack.GetCurrentState().Update();
+            Rack.GetCurrentState().Capture();
         }
     }
 
@@ -1021,7 +1021,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
         if (Rack == null || Rack.GetCurrentState() == null)
             return;
 
-        Rack.GetCurrentState().Update();
+        Rack.GetCurrentState().Capture();
     }
 
     [Command("state.delete")]
