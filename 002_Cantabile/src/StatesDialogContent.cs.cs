@@ -275,6 +275,12 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
         return Rack == null ? 0 : Rack.GetStateList().Count + 1;
     }
 
+    Size IVirtualListProvider.GetItemSize(int index)
+    {
+        // Never called while FixedItemHeight is set on the layout.
+        throw new NotSupportedException();
+    }
+
     bool IVirtualListProvider.IsHeaderItem(int index)
     {
         return false;
