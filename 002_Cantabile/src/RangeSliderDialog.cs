@@ -13,7 +13,7 @@ internal sealed class RangeSliderDialog : Dialog
 		Title = Localizer.Translate(StringDecoder.GetString2(1410007346), null);
 
 		var field = new NumericSpinTextField();
-		field.ConfigureKind(source.GetKind());
+		field.ConfigureKind(source.GetValueType());
 		field.SetMultiValued(true);
 		field.MinimumValue = source.GetRoute().Min;
 		field.MaximumValue = source.GetRoute().Max;

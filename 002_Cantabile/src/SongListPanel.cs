@@ -83,7 +83,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
             }
         };
         // There is only one page, so it is selected at once.
-        GetPanel().SelectPage(0);
+        GetPanel().SelectIndex(0);
 
         _virtualList.Provider = this;
         _virtualList.ItemPadding = new EdgeInsets(5);
