@@ -10,11 +10,11 @@ internal sealed class SettingsPage : BindingPanelBase
 		host = a;
 		// The listener is added and never removed here, so the host keeps this page alive.
 		host.Events.AddListener(OnSettingsChanged, 0);
-		SetModel(host.GetCurrentSettings());
+		SetHost(host.GetCurrentSettings());
 	}
 
 	private void OnSettingsChanged()
 	{
-		SetModel(host.GetCurrentSettings());
+		SetHost(host.GetCurrentSettings());
 	}
 }

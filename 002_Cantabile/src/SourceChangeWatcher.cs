@@ -13,11 +13,11 @@ internal sealed class SourceChangeWatcher : BindingPanelBase
         // Subscribe before the first read so the panel picks up every later change; the initial
         // source is set right after.
         _host.SourceChanged.Add(new Action(OnSourceChanged), 0);
-        SetSource(_host.GetSource());
+        SetHost(_host.GetSource());
     }
 
     void OnSourceChanged()
     {
-        SetSource(_host.GetSource());
+        SetHost(_host.GetSource());
     }
 }
