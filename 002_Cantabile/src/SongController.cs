@@ -20,11 +20,11 @@ class SongController : HttpRouter
     }
 
 
-    public override void OnDetach()
+    public override void OnClose()
     {
         LoadSong(null, false);
         AppHost.Instance.songChangedHandler.RemoveHandler(OnSongChanged);
-        base.OnDetach();
+        base.OnClose();
     }
 
     /// <summary>
