@@ -41,7 +41,7 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
         {
             InternalId = 7,
             TrackPopup = ShowFilePopup,
-            CommitText = OnFileTextEntered,
+            QuickEntry = OnFileTextEntered,
             TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1410021881), null), Localizer.Translate(StringDecoder.GetString(1409962659), null)),
             Tag = new KeyedValues(null, new string[] { StringDecoder.GetString(1410066946), StringDecoder.GetString(1409962704), StringDecoder.GetString(1409962721) }),
         };
@@ -186,7 +186,7 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
                     {
                         Title = Localizer.Translate(StringDecoder.GetString(1409962742), null),
                         InternalId = 9,
-                        ValueCommittedInternal = OnGainChanged,
+                        ValueChanged = OnGainChanged,
                         TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409963279), null), Localizer.Translate(StringDecoder.GetString(1409963284), null)),
                         Tag = new KeyedValues(null, new string[] { StringDecoder.GetString(1410072500) }),
                         PointerLock = MainWindow2.Instance.TryReleasePointerLock,

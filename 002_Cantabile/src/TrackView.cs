@@ -166,7 +166,7 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
                 Id = StringDecoder.GetString(1409927288),
                 InternalId = 7,
                 TrackPopup = OnTrackProgramPopup,
-                amts = OnProgramTyped,
+                QuickEntry = OnProgramTyped,
                 TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409927309), null), Localizer.Translate(StringDecoder.GetString(1409927331), null)),
                 Tag = new KeyedValues(null, new[] { StringDecoder.GetString(1410070502), StringDecoder.GetString(1409927394), StringDecoder.GetString(1409927409) }),
                 PointerLock = MainWindow2.Instance.TryReleasePointerLock,
@@ -290,13 +290,13 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
         return StringDecoder.GetString(1409928605);
     }
 
-    protected override void __nd9ddc8712227799508dadddd()
+    protected override void OnShowBorderChanged()
     {
         // The select button and the first PassThroughView appear only with a border; First()
         // throws if the layout ever loses its PassThroughView.
         m_SelectButton.Gone = !showBorder;
         AllSubViews(false).OfType<PassThroughView>().First().Gone = !showBorder;
-        base.__nd9ddc8712227799508dadddd();
+        base.OnShowBorderChanged();
     }
 
     ICommandTarget IProvideCommandTarget.GetCommandTarget(string command)

@@ -21,7 +21,7 @@ internal sealed class UndoableEdit : UndoableAction<RackDocument>
 
     private string GetBlockTitle()
     {
-        return (_target as IBlockProvider)?.GetBlock()?.Title;
+        return (_target as IBlockProvider)?.GetBlock()?.Title();
     }
 
     public override void Redo(RackDocument document)

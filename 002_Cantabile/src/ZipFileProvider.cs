@@ -80,7 +80,7 @@ class ZipFileProvider : FileSystem
         }
     }
 
-    public Stream OpenStream(string path)
+    public Stream OpenRead(string path)
     {
         lock (_zip)
         {
