@@ -263,6 +263,7 @@ public interface INodeTree : IAudioDevice
     IEnumerable<INamedNode> GetNodes();
     void SetNodes(IEnumerable<INamedNode> nodes);
     INamedNode GetRootNode();
+    bool IsInput();
 }
 
 internal interface IBooleanState
@@ -360,7 +361,7 @@ internal interface IStateSerializer<T>
 
 internal interface INameHolder
 {
-    string GetName();
+    string GetDescription();
 }
 
 public interface IWindowHost

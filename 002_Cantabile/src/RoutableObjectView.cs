@@ -92,13 +92,13 @@ public sealed class RoutableObjectView : ItemSource
         switch (_portProvider.GetObjectKind())
         {
             case RoutableObjectKind.InputPortProvider:
-                return ItemKind2.InputPortProvider;
+                return ItemKind2.LeftEnv;
 
             case RoutableObjectKind.OutputPortProvider:
-                return ItemKind2.OutputPortProvider;
+                return ItemKind2.RightEnv;
 
             default:
-                return ItemKind2.NodeKind;
+                return ItemKind2.Block;
         }
     }
 
@@ -221,6 +221,17 @@ public sealed class RoutableObjectView : ItemSource
         if (i < _outputs.Length)
             return StringDecoder.GetString(1410011599);
         return StringDecoder.GetString(1409916307);
+    }
+
+    /// <summary>
+    /// The object's port behind an input (isInput) or output row: the MIDI rows come first, then
+    /// the audio rows.
+    /// </summary>
+    public IAudioDevice GetPort(bool isInput, int i)
+    {
+        if (isInput)
+            return _portProvider.FindPort(true, i < _inputs.Length, GetCategory(i));
+        return _portProvider.FindPort(false, i < _outputs.Length, GetSecondaryCategory(i));
     }
 
     private int GetRowCount()

@@ -13,6 +13,8 @@ namespace Topten.GuiKit
         /// </summary>
         None = 0,
 
+        Normal = None,
+
         Disabled = (1u<<0),
 
         Focused = (1u<<1),
@@ -51,6 +53,8 @@ namespace Topten.GuiKit
         Error=(1u<<17),
 
         Inactive=(1u<<18),
+
+        Collapsed=(1u<<19),
 
         Alternate=(1u<<20),
 

@@ -32,6 +32,7 @@ namespace Topten.GuiKit
         GoldenMean = 64,
 
         Fill = FillHorizontal | FillVertical,
+        Expand = Fill,
 
         // Other names used for the same places
         Start = Left,
@@ -58,6 +59,11 @@ namespace Topten.GuiKit
         BottomCenter = Bottom | Center,
         TopStretch = Top | FillHorizontal,
         LeftCenter = Left | Middle,
+        // Rows of labels and fields line up on their middles (the toolkit has no text baseline)
+        Baseline = Middle,
+        LeftOrFill = Left | FillVertical,
+        TopCenter = Top | Center,
+        CenterLeft = Left | Middle,
         CenterBoth = Center | Middle,
     }
 }
