@@ -4,7 +4,6 @@ using Topten.JsonKit;
 using Cantabile;
 using Cantabile.Bindings;
 using Cantabile.Core;
-using BindingPointKind = Cantabile.Bindings.BindingPointKind;
 
 /// <summary>
 /// This class is used internally to expose music file transport functions
@@ -901,7 +900,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 			}
 		}
 
-		string INameHolder.GetName()
+		string INameHolder.GetDescription()
 		{
 			return $"{StringDecoder.GetString(1410066117)}{_marker}";
 		}
@@ -1072,7 +1071,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 			}
 		}
 
-		string INameHolder.GetName()
+		string INameHolder.GetDescription()
 		{
 			return StringDecoder.GetString(1410071374) + GetModeName(_mode);
 		}
@@ -1285,7 +1284,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 			}
 		}
 
-		string INameHolder.GetName()
+		string INameHolder.GetDescription()
 		{
 			return $"{StringDecoder.GetString(1410066117)}{_index + OneBasedValueFormatter.DisplayOffset}";
 		}

@@ -1,7 +1,6 @@
 using System;
 using Cantabile.Core;
 using Topten.JsonKit;
-using BindingPointKind = Cantabile.Bindings.BindingPointKind;
 
 /// <summary>
 /// Binding provider that exposes the host's transport controller and current clip as bindable
@@ -645,7 +644,7 @@ internal sealed class TransportBindings : ValueBinding
             }
         }
 
-        string INameHolder.GetName()
+        string INameHolder.GetDescription()
         {
             // Start uses FormatText, while end is interpolated through its own string conversion.
             return $"{StringDecoder.GetString(1410071374)}{startPosition.FormatText()}{StringDecoder.GetString(1410044274)}{endPosition}";
@@ -695,7 +694,7 @@ internal sealed class TransportBindings : ValueBinding
             }
         }
 
-        string INameHolder.GetName()
+        string INameHolder.GetDescription()
         {
             return StringDecoder.GetString(1410071374) + position.FormatText();
         }

@@ -35,7 +35,7 @@ public sealed class TypeComboBox : ComboBox<Type>, IOptionBound
         }
     }
 
-    public void UpdateSelection()
+    public void Refresh()
     {
 
         if (!_inhibitEvent)

@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using Cantabile;
 using Cantabile.Bindings;
 using Topten.JsonKit;
-using BindingPointKind = Cantabile.Bindings.BindingPointKind;
 
 internal sealed class WrapOption : MidiLoadBehavior
 {

@@ -20,7 +20,7 @@ public sealed partial class TextPropertyBinding : SpinnerNumberField, IOptionBou
         this.target = target;
         this.property = property;
         this.sourceLine = sourceLine;
-        LoadFromProperty();
+        Refresh();
     }
 
     protected override void OnTextChanged()
@@ -35,7 +35,7 @@ public sealed partial class TextPropertyBinding : SpinnerNumberField, IOptionBou
         }
     }
 
-    void LoadFromProperty()
+    public void Refresh()
     {
         // Set while the field shows the property's value, so the text change does not write it
         // back.
