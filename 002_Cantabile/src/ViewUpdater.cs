@@ -43,7 +43,7 @@ public abstract class ViewUpdater
         var selector = target as SelectorView;
         if (selector != null && message.IsControlChange())
         {
-            selector.SetSelectedValue(message.RequireControllerNumber(), true);
+            selector.UpdateValue(message.RequireControllerNumber(), true);
         }
     }
 

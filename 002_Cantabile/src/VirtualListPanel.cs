@@ -288,7 +288,7 @@ public sealed class VirtualListPanel : LinearLayout, IVirtualListProvider
 
     MidiMonitorView GetMidiMonitorView()
     {
-        return SuperviewOfType<ApplicationView>().GetMidiMonitorView();
+        return SuperviewOfType<ApplicationView>().GetActivityPanel();
     }
 
     sealed class LabelView : TextView
