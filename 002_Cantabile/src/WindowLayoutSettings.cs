@@ -129,9 +129,9 @@ public sealed class WindowLayoutSettings
         MetronomeVisible = prefs.IsMetronomeVisible();
         ControllerBarVisible = prefs.IsControllerBarVisible();
         ControllerBarSize = prefs.GetControllerBarHeight();
-        // The layout is kept as the opaque string from SaveGuiState and must round-trip through
-        // RestoreGuiState in WriteSettings.
-        ControllerBarLayout = prefs.ControllerBar.SaveGuiState();
+        // The controller bar layout is kept by name and switched to again
+        // in WriteSettings.
+        ControllerBarLayout = prefs.ControllerBar.GetCurrentLayoutName();
         TickerBarSongs = prefs.IsTickerBarOptionB();
         TickerBarSongStates = prefs.IsTickerBarOptionA();
         PointerLock = prefs.IsPointerLockEnabled();
@@ -173,7 +173,7 @@ public sealed class WindowLayoutSettings
         prefs.SetMetronomeVisible(MetronomeVisible);
         prefs.SetControllerBarVisible(ControllerBarVisible);
         prefs.SetControllerBarHeight(ControllerBarSize);
-        prefs.ControllerBar.RestoreGuiState(ControllerBarLayout);
+        prefs.ControllerBar.SwitchLayout(ControllerBarLayout);
         prefs.SetPointerLockEnabled(PointerLock);
         prefs.SetKeepSessionAlive(RequireLongPressToPowerOff);
         (((Topten.GuiKit.WindowCore)prefs).Content as SplitRackView).FocusActivePanel(false);
