@@ -127,7 +127,7 @@ public sealed class MixerPanel : LinearLayout, IVirtualListProvider
                     Width = LayoutDimension.Stretch,
                     PointerLock = () => MainWindow2.Instance.TryReleasePointerLock(),
                     ValueChanged = () => _vm.SetLevel((float)_slider.Value),
-                }.With(o => o.SetActivationMode(ActivationMode2.Immediate)),
+                }.With(o => o.SetKind(ActivationMode2.Volume)),
             ];
         }
 

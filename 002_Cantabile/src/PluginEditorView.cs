@@ -637,7 +637,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 		];
 		selectButton.SetHideWhenUnset(true);
 
-		gainSlider.SetActivationMode(ActivationMode2.Popup);
+		gainSlider.SetKind(ActivationMode2.Volume);
 		// These subscriptions are mirrored one for one by the unsubscribes in Unbind.
 		host!.GetIcon().AddAction(UpdateState, 0);
 		host.MorphChangedSignal.AddAction(OnMorphChanged, 0);

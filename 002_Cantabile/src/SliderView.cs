@@ -24,7 +24,7 @@ internal sealed class SliderView : View
         {
             RenderAlignment = Gravity.Stretch,
         };
-        _overlay.SetActivationMode(ActivationMode2.Drag);
+        _overlay.SetKind(ActivationMode2.Volume);
         _overlay.TakesFocus = true;
         _overlayDraw = new SliderOverlay(this);
         // Order matters: later subviews draw above earlier ones, so the overlay must be added last

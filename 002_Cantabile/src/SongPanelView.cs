@@ -193,9 +193,9 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
                 },
             };
 
-        // The slider exists only once InitSubViews has been assigned, so its activation mode is
+        // The slider exists only once InitSubViews has been assigned, so its kind is
         // set after the tree is built.
-        gainSlider.SetActivationMode(ActivationMode2.Immediate);
+        gainSlider.SetKind(ActivationMode2.Volume);
     }
 
     public static TooltipInfo DefaultTooltip = new ValueTooltipInfo(Localizer.Translate("Status", null), Localizer.Translate("Contains the song and set list load/save buttons, open recent button and midi panic button.", null));

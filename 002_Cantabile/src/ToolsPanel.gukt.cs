@@ -57,7 +57,7 @@ public sealed class TrackActionsView : ThemedControl, IProvideCommandTarget, IBo
         _mapperButton.SetClickSuppressed(true);
         // The mapper button opens the same status dialog as source and target, only on a different
         // page.
-        _mapperButton.Click = () => RackStatusDialog.Show(_binding, ActivationMode.Mapper);
+        _mapperButton.Click = () => RackStatusDialog.Show(_binding, ActivationMode.RackJumps);
 
         _nameButton = new DropDownButton(string.Empty)
         {
@@ -255,17 +255,17 @@ public sealed class TrackActionsView : ThemedControl, IProvideCommandTarget, IBo
 
     private void OnSourceClicked()
     {
-        RackStatusDialog.Show(_binding, ActivationMode.Source);
+        RackStatusDialog.Show(_binding, ActivationMode.Rack);
     }
 
     private void OnTargetClicked()
     {
-        RackStatusDialog.Show(_binding, ActivationMode.Target);
+        RackStatusDialog.Show(_binding, ActivationMode.RackSets);
     }
 
     private void OnNameClicked()
     {
-        RackStatusDialog.Show(_binding, ActivationMode.Name);
+        RackStatusDialog.Show(_binding, ActivationMode.RackNotes);
     }
 
     private void OnProperties(MenuItem item)

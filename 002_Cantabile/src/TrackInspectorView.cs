@@ -243,7 +243,7 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
 
         // This runs after InitSubViews, because _gainSlider is only assigned inside that
         // initializer.
-        _gainSlider.SetActivationMode(ActivationMode2.Immediate);
+        _gainSlider.SetKind(ActivationMode2.Volume);
     }
 
     public static TooltipInfo PlayTooltip = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1410053286), null), Localizer.Translate(StringDecoder.GetString(1409963963), null));

@@ -150,7 +150,7 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 			}),
 		};
 
-		_gainSlider.SetActivationMode(ActivationMode2.DoubleClick);
+		_gainSlider.SetKind(ActivationMode2.Volume);
 	}
 
 

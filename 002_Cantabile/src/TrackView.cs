@@ -255,7 +255,7 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
         m_ProgramButton.SetRenameHandler(OnRenameProgram);
         // Caps the meter at seven channels whatever the source provides.
         m_Meter.SetChannelLimit(7);
-        m_GainSlider.nuo(ActivationMode2.Immediate);
+        m_GainSlider.SetKind(ActivationMode2.Volume);
     }
 
     #region Controls

@@ -255,8 +255,8 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 		m_UpperMeter.SetSource(AppHost.GetInstance().GetUpperMeterSource());
 		m_LowerMeter.SetSource(AppHost.GetInstance().GetLowerMeterSource());
 
-		m_LowerSlider.SetActivationMode(ActivationMode2.Focused);
-		m_UpperSlider.SetActivationMode(ActivationMode2.Focused);
+		m_LowerSlider.SetKind(ActivationMode2.Volume);
+		m_UpperSlider.SetKind(ActivationMode2.Volume);
 
 		AppHost.GetInstance().LowerGainChanged.Subscribe(OnLowerGainChanged, 0);
 		AppHost.GetInstance().UpperGainChanged.Subscribe(OnUpperGainChanged, 0);
