@@ -182,7 +182,7 @@ public sealed class FlashController : IAnimationTimerListener, FlashSource
         // This is set during playback so stopped-mode timing starts fresh the next time the
         // transport stops.
         resetTempoTiming = true;
-        int beat = (int)transport.GetSongPosition().BarsBeatsTicks.Stride;
+        int beat = (int)transport.GetSongPosition().position.Column;
         bool withinTapWindow = AppHost.GetInstance().TapTempo.IsWithinBeatWindow(Clock.GetTickCount() / 1000d);
         if (lastBeat != beat)
         {
