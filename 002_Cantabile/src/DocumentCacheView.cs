@@ -114,11 +114,11 @@ sealed class DocumentCacheView : HttpRouter
         base.OnEnter();
     }
 
-    public override void OnLeave()
+    public override void OnClose()
     {
         SetSong(null, false);
         AppHost.GetInstance().songChangedHandler.Remove(OnSongChanged);
-        base.OnLeave();
+        base.OnClose();
     }
 
     void OnSongChanged(Song song)

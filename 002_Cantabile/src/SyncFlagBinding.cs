@@ -15,10 +15,10 @@ internal sealed class SyncFlagBinding : HttpRouter
         BusyIndicator.AddBusyListener(OnBusyChanged);
         base.OnEnter();
     }
-    public override void OnLeave()
+    public override void OnClose()
     {
         BusyIndicator.RemoveBusyListener(OnBusyChanged);
-        base.OnLeave();
+        base.OnClose();
     }
     protected override void BeforeRoute()
     {

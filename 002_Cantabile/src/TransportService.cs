@@ -18,7 +18,7 @@ internal sealed class TransportService : HttpRouter
         host.GetTransport().beatChanged.AddAction(HandlePollTempoChanged, 0);
     }
 
-    public override void OnLeave()
+    public override void OnClose()
     {
         var host = AppHost.GetInstance();
         host.GetTransport().stateChanged.RemoveAction(HandlePollTransportStateChanged);

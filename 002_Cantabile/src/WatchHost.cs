@@ -14,16 +14,16 @@ internal sealed class WatchHost : HttpRouter, BindingService.IUpdateSink
         base.OnEnter();
     }
 
-    public override void OnDisposed()
+    public override void OnClose()
     {
-        // Every open watch is unsubscribed before disposal, so the service stops publishing to
+        // Every open watch is unsubscribed on close, so the service stops publishing to
         // this sink.
         foreach (var nsw in _watchers.Values)
         {
             nsw.Unsubscribe();
         }
         _watchers.Clear();
-        base.OnDisposed();
+        base.OnClose();
     }
 
     void BindingService.IUpdateSink.Publish(long id, object e)
