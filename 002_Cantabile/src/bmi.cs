@@ -42,6 +42,13 @@ public sealed class ChannelSet : IndicatorDefinition, INodeTree, IAudioDevice
 
     public override bool IsInput() => false;
 
+    bool IAudioDevice.ConnectToMetronome
+    {
+        // A media player's port carries no metronome sound.
+        get => false;
+        set { }
+    }
+
     public INamedNode GetRootNode()
     {
         // Returns a new empty ChannelItem on every call, not a stored root.
@@ -72,6 +79,14 @@ public sealed class MenuProvider : CommandTarget
     public void SetConfig(AudioMidiRack patch)
     {
         vow = patch;
+    }
+
+    /// <summary>
+    /// This provider only dispatches the rack's commands; its menu has no items.
+    /// </summary>
+    public override Topten.GuiKit.Menu CreateMenu(bool forContext, object target)
+    {
+        return new Topten.GuiKit.Menu((string)null);
     }
 
     public override void RefreshMenu()
