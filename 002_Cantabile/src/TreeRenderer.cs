@@ -84,28 +84,28 @@ static class TreeRenderer
     private static string FormatNode(PathLink link, bool isRoot)
     {
         var declaration = link.GetSymbol();
-        var sb = new StringBuilder(declaration.GetTags()[0]);
-        if (!string.IsNullOrEmpty(declaration.GetQualifier()))
+        var sb = new StringBuilder(declaration.GetTypeChain()[0]);
+        if (!string.IsNullOrEmpty(declaration.GetId()))
         {
-            sb.Append(StringDecoder.GetString(1410071968)).Append(declaration.GetQualifier());
+            sb.Append(StringDecoder.GetString(1410071968)).Append(declaration.GetId());
         }
-        if (!string.IsNullOrEmpty(declaration.GetLabel()) && declaration.GetLabel() != declaration.GetTags()[0])
+        if (!string.IsNullOrEmpty(declaration.GetName()) && declaration.GetName() != declaration.GetTypeChain()[0])
         {
-            sb.Append(StringDecoder.GetString(1409904851)).Append(ConfigNode2.Quote(Truncate(declaration.GetLabel())));
+            sb.Append(StringDecoder.GetString(1409904851)).Append(ConfigNode2.Quote(Truncate(declaration.GetName())));
         }
-        if (declaration.GetValue() != null)
+        if (declaration.GetTitle() != null)
         {
-            sb.Append(' ').Append(ConfigNode2.Quote(Truncate(declaration.GetValue())));
+            sb.Append(' ').Append(ConfigNode2.Quote(Truncate(declaration.GetTitle())));
         }
-        if (declaration.GetOrigin() != null)
+        if (declaration.GetTooltip() != null)
         {
-            sb.Append(StringDecoder.GetString(1409904862)).Append(ConfigNode2.Quote(Truncate(declaration.GetOrigin().Text ?? string.Empty)));
+            sb.Append(StringDecoder.GetString(1409904862)).Append(ConfigNode2.Quote(Truncate(declaration.GetTooltip().Title ?? string.Empty)));
         }
 
         var flags = new List<string>();
-        if (declaration.IsCombined())
+        if (declaration.IsGone())
             flags.Add(StringDecoder.GetString(1409904878));
-        else if (declaration.IsEffect())
+        else if (declaration.IsHidden())
             flags.Add(StringDecoder.GetString(1409923714));
 
         // The flag at 1409904803 is shown only on non-boundary nodes that start a run: the root, a
@@ -120,11 +120,11 @@ static class TreeRenderer
         {
             sb.Append(StringDecoder.GetString(1410027600)).Append(string.Join(StringDecoder.GetString(1410061829), flags)).Append(']');
         }
-        if (declaration.GetAliases().Count > 0)
+        if (declaration.GetControlStates().Count > 0)
         {
-            sb.Append(StringDecoder.GetString(1409904891)).Append(string.Join(StringDecoder.GetString(1409970651), declaration.GetAliases()));
+            sb.Append(StringDecoder.GetString(1409904891)).Append(string.Join(StringDecoder.GetString(1409970651), declaration.GetControlStates()));
         }
-        sb.Append(StringDecoder.GetString(1409905413)).Append((object)declaration.GetLocation());
+        sb.Append(StringDecoder.GetString(1409905413)).Append((object)declaration.GetFrame());
         return sb.ToString();
     }
 
@@ -192,7 +192,7 @@ static class TreeRenderer
             // pluralised when the count is not 1.
             if (depth >= _maxDepth)
             {
-                var memberCount = node.GetSymbol().GetMembers().Count;
+                var memberCount = node.GetSymbol().GetSubViews().Count;
                 if (memberCount > 0)
                 {
                     AppendLine(indent + 1, $"{StringDecoder.GetString(1409905137)}{memberCount}{StringDecoder.GetString(1409905150)}{(memberCount == 1 ? string.Empty : StringDecoder.GetString(1410038534))}{StringDecoder.GetString(1409904655)}");
