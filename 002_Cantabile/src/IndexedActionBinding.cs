@@ -72,7 +72,7 @@ internal sealed class IndexedActionBinding : MidiLoadBehavior, INameHolder
         {
             m_Parent = parent;
         }
-        public object GetIndexValue()
+        public override object GetSelectedValue()
         {
             return m_Parent.Index;
         }
@@ -81,7 +81,7 @@ internal sealed class IndexedActionBinding : MidiLoadBehavior, INameHolder
             // The cast throws unless the value is a boxed int.
             m_Parent.Index = (int)value;
         }
-        public IEnumerable<ValueTuple<object, string>> GetItems()
+        public override IEnumerable<(object, string)> GetChoices()
         {
             return m_Parent.ItemsProvider();
         }

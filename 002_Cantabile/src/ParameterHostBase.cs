@@ -1054,7 +1054,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
                 _binding = binding;
             }
 
-            public object GetPreset()
+            public override object GetSelectedValue()
             {
                 return _binding.Preset;
             }
@@ -1064,7 +1064,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
                 _binding.Preset = (int)value;
             }
 
-            public IEnumerable<(object, string)> GetPresetOptions()
+            public override IEnumerable<(object, string)> GetChoices()
             {
                 var instance = _binding.owner.RequireTarget()?.GetPluginInstance();
                 if (instance == null)

@@ -65,7 +65,7 @@ internal sealed class ProgramCommand : MidiLoadBehavior, INameHolder
             _model = model;
         }
 
-        public object ReadProgram()
+        public override object GetSelectedValue()
         {
             return _model.Program;
         }
@@ -76,7 +76,7 @@ internal sealed class ProgramCommand : MidiLoadBehavior, INameHolder
             _model.Program = (int)value;
         }
 
-        public IEnumerable<(object id, string name)> GetChoices()
+        public override IEnumerable<(object, string)> GetChoices()
         {
             return _model.ProgramChoices();
         }
