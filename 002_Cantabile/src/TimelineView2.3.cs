@@ -131,7 +131,7 @@ internal sealed partial class TimelineView2 : LinearLayout, IViewWithCustomZoom
         _loopEnd.SetPosition(_totalLength);
         _caret.SetPosition(0);
         // Resets the play head from the tempo map's own play position.
-        _playHead.SetPosition(_tempoMap?.GetPlayPosition() ?? 0);
+        _playHead.SetPosition(_tempoMap?.GetPosition() ?? 0);
 
         // Hide everything when there's nothing to show
         _caret.Gone = _tempoMap == null;
@@ -282,7 +282,7 @@ internal sealed partial class TimelineView2 : LinearLayout, IViewWithCustomZoom
     /// </summary>
     public void ZoomIn()
     {
-        ZoomAt(1.1, VisibleBounds.CenterX);
+        ZoomAt(1.1, VisibleBounds.Center.X);
     }
 
     /// <summary>
@@ -290,7 +290,7 @@ internal sealed partial class TimelineView2 : LinearLayout, IViewWithCustomZoom
     /// </summary>
     public void ZoomOut()
     {
-        ZoomAt(0.9, VisibleBounds.CenterX);
+        ZoomAt(0.9, VisibleBounds.Center.X);
     }
 
     /// <summary>
@@ -302,15 +302,15 @@ internal sealed partial class TimelineView2 : LinearLayout, IViewWithCustomZoom
             return;
 
         // Expand just a bit
-        long start = _tempoMap.PositionToTime(GetPlayPosition()) - 1000;
+        long start = _tempoMap.PositionToMicroseconds(GetPlayPosition()) - 1000;
         if (start < 0)
             start = 0;
 
         long newDuration = 15 * 1000000L;
         long end = start + newDuration;
 
-        var snap = _tempoMap.TimeToPosition(start);
-        var snapEnd = _tempoMap.TimeToPosition(end);
+        var snap = _tempoMap.MicrosecondsToPosition(start);
+        var snapEnd = _tempoMap.MicrosecondsToPosition(end);
         // If that span covers the whole song, the view fits instead of zooming past it.
         if (snapEnd - snap >= _totalLength)
         {
@@ -685,16 +685,16 @@ internal sealed partial class TimelineView2 : LinearLayout, IViewWithCustomZoom
         // What kind of calc is it - bars and beats or time
         if (GetTimeFormat() == TimeFormat.Musical)
         {
-            var barBeat = _tempoMap.PositionToBarBeat(position);
-            long barStart = _tempoMap.BarBeatToPosition(new CellPosition(barBeat.Row, 0));
+            var barBeat = _tempoMap.PositionToMusicalTime(position);
+            long barStart = _tempoMap.MusicalTimeToPosition(new CellPosition(barBeat.Row, 0));
             double barX = TimeToPixel(barStart);
-            double beatWidth = TimeToPixel(_tempoMap.BarBeatToPosition(new CellPosition(barBeat.Row, 1))) - barX;
+            double beatWidth = TimeToPixel(_tempoMap.MusicalTimeToPosition(new CellPosition(barBeat.Row, 1))) - barX;
             // When beats are under 15 pixels apart, snapping goes to the nearest bar start. A tie
             // goes to the bar start.
             if (beatWidth < 15)
             {
                 // Beats too close together, snap to whole bars
-                long nextBar = _tempoMap.BarBeatToPosition(new CellPosition(barBeat.Row + 1, 0));
+                long nextBar = _tempoMap.MusicalTimeToPosition(new CellPosition(barBeat.Row + 1, 0));
                 if (Math.Abs(position - nextBar) < Math.Abs(position - barStart))
                 {
                     return nextBar;
@@ -707,8 +707,8 @@ internal sealed partial class TimelineView2 : LinearLayout, IViewWithCustomZoom
             var trybelow = new CellPosition(barBeat.Row, (double)(int)(barBeat.Column * divisions) / divisions);
             var tryabove = new CellPosition(barBeat.Row, trybelow.Column + 1.0 / divisions);
 
-            long nearTime = _tempoMap.BarBeatToPosition(trybelow);
-            long farTime = _tempoMap.BarBeatToPosition(tryabove);
+            long nearTime = _tempoMap.MusicalTimeToPosition(trybelow);
+            long farTime = _tempoMap.MusicalTimeToPosition(tryabove);
 
             if (Math.Abs(position - farTime) < Math.Abs(position - nearTime))
             {
@@ -718,10 +718,10 @@ internal sealed partial class TimelineView2 : LinearLayout, IViewWithCustomZoom
         }
         else
         {
-            long pos = _tempoMap.PositionToTime(position);
+            long pos = _tempoMap.PositionToMicroseconds(position);
             // Takes the time spanned by 10 pixels at this zoom. LoopSnapToNear rounds it up to a
             // step from the table, in whole thousands of time units.
-            long pixelSize = _tempoMap.PositionToTime(PixelToTime(110)) - _tempoMap.PositionToTime(PixelToTime(100));
+            long pixelSize = _tempoMap.PositionToMicroseconds(PixelToTime(110)) - _tempoMap.PositionToMicroseconds(PixelToTime(100));
             // In case we're too close, pick something big enough
             pixelSize = LoopSnapToNear(pixelSize / 1000) * 1000;
             // For example, pos 12345 with a step of 10000 tries 10000 and 20000 and picks 10000. A
@@ -736,7 +736,7 @@ internal sealed partial class TimelineView2 : LinearLayout, IViewWithCustomZoom
             {
                 pos = tryNext;
             }
-            return _tempoMap.TimeToPosition(pos);
+            return _tempoMap.MicrosecondsToPosition(pos);
         }
     }
 
@@ -752,7 +752,7 @@ internal sealed partial class TimelineView2 : LinearLayout, IViewWithCustomZoom
         }
         else if (GetTimeFormat() == TimeFormat.Realtime)
         {
-            long time = _tempoMap.PositionToTime(pos);
+            long time = _tempoMap.PositionToMicroseconds(pos);
             switch (unit)
             {
                 case StepUnit.Fine:
@@ -767,11 +767,11 @@ internal sealed partial class TimelineView2 : LinearLayout, IViewWithCustomZoom
                     time += direction * 5000000;
                     break;
             }
-            pos = _tempoMap.TimeToPosition(time);
+            pos = _tempoMap.MicrosecondsToPosition(time);
         }
         else
         {
-            var barBeat = _tempoMap.PositionToBarBeat(pos);
+            var barBeat = _tempoMap.PositionToMusicalTime(pos);
             switch (unit)
             {
                 case StepUnit.Fine:
@@ -784,7 +784,9 @@ internal sealed partial class TimelineView2 : LinearLayout, IViewWithCustomZoom
                         barBeat.Column = 0;
                         if (barBeat.Row > 0)
                         {
-                            barBeat.Column = _tempoMap.GetTimeSignatureAt(_tempoMap.BarBeatToPosition(barBeat)).BeatsPerBar - 1;
+                            // The clip keeps one time signature (beats per bar in Level) for its
+                            // whole length.
+                            barBeat.Column = ((TransportClip)_tempoMap).GetMixMatrix().Level - 1;
                         }
                     }
                     else
@@ -819,7 +821,7 @@ internal sealed partial class TimelineView2 : LinearLayout, IViewWithCustomZoom
             if (barBeat.Row < 0)
                 barBeat.Row = 0;
 
-            pos = _tempoMap.BarBeatToPosition(barBeat);
+            pos = _tempoMap.MusicalTimeToPosition(barBeat);
         }
 
         if (pos < 0)
@@ -1005,6 +1007,17 @@ internal sealed partial class TimelineView2 : LinearLayout, IViewWithCustomZoom
     }
 
     // Time under a finger at the start of a pinch
+    /// <summary>
+    /// How far a handle moves by keyboard: a fine or normal step, a coarse page, or to either end.
+    /// </summary>
+    public enum StepUnit
+    {
+        Fine,
+        Normal,
+        Coarse,
+        Absolute,
+    }
+
     /// <summary>
     /// The focusable parts of the timeline: the hover caret, the play head, the loop's two ends and
     /// the timeline strip itself.

@@ -13,7 +13,7 @@ partial class TimelineView2
         /// </summary>
         public TimelineHandle(HandleKind kind)
         {
-            RenderMode = RenderMode.Group;
+            RenderMode = RenderMode.Composited;
             // SetTempoMap and UpdateShowHideCaret later decide when each handle is shown.
             Gone = true;
 
@@ -142,7 +142,7 @@ partial class TimelineView2
 
         protected override void OnSetCursor(Vector pt)
         {
-            SetCursor(CursorKind.SizeWE);
+            SetCursor(CursorKind.ResizeLeftRight);
         }
 
         // True if this is the play head and the play head is locked
@@ -258,7 +258,7 @@ partial class TimelineView2
 
             // Only the primary touch starts a drag, and only when none is active, so a second
             // finger can't restart it.
-            if (t.State == TouchState.Start && t.IsPrimary && _totalGesture == null)
+            if (t.State == TouchState.Down && t.IsPrimary && _totalGesture == null)
             {
                 TakeFocus(true);
                 _totalGesture = CreateTotalGesture(t);

@@ -82,7 +82,7 @@ public class LinearLayout : LayoutContainer
 	protected override void OnLayoutSubviews()
 	{
 		var dpi = DpiContent;
-		var bounds = ContentBoundsPixels.ApplyInsets(dpi.ToPixels(Padding.Left), dpi.ToPixels(Padding.Top), dpi.ToPixels(Padding.Right), dpi.ToPixels(Padding.Bottom));
+		var bounds = OnGetLayoutBounds().ApplyInsets(dpi.ToPixels(Padding.Left), dpi.ToPixels(Padding.Top), dpi.ToPixels(Padding.Right), dpi.ToPixels(Padding.Bottom));
 		if (bounds.Width <= 0 || bounds.Height <= 0)
 			return;
 
@@ -145,6 +145,15 @@ public class LinearLayout : LayoutContainer
 			OnLayoutView(subviews[i], slot, gravityAcross);
 			pos += sizes[i] + spacing;
 		}
+	}
+
+	/// <summary>
+	/// The area the children are laid out in, before the padding; a derived layout may lay them out
+	/// in another area (a scrolled view in its visible part).
+	/// </summary>
+	protected virtual RectangleI OnGetLayoutBounds()
+	{
+		return ContentBoundsPixels;
 	}
 
 	/// <summary>
