@@ -47,7 +47,7 @@ internal sealed class SyncFlagBinding : HttpRouter
             busy = BusyIndicator.IsBusy(),
             displayOffset = OneBasedValueFormatter.DisplayOffset,
             numberFormat = ProgramNumbers.NumberFormat.ToString(),
-            colors = Enumerable.ToArray<Pair2<string, string>>(Enumerable.Select<int, Pair2<string, string>>(Enumerable.Range(0, 15), i => new Pair2<string, string>(ColorScheme.BackgroundColors[i].ToRGBAString(), ColorScheme.ForegroundColors[i].ToRGBAString())))
+            colors = Enumerable.ToArray<Pair2<string, string>>(Enumerable.Select<int, Pair2<string, string>>(Enumerable.Range(0, 15), i => new Pair2<string, string>(ColorScheme.fadedColors[i].ToRGBAString(), ColorScheme.colors[i].ToRGBAString())))
         };
     }
 }
