@@ -92,10 +92,10 @@ public class WebSocketSession
 
 			await OnStartedAsync();
 
-			GetOwner()!.RegisterSession(this);
+			GetOwner()!.AddConnection(this);
 
 			// Loop while receiving WebSocket requests
-			var sendChunk = new byte[GetOwner()!.GetReceiveBufferSize()];
+			var sendChunk = new byte[GetOwner()!.GetBufferSize()];
 			while (socket!.State == WebSocketState.Open)
 			{
 				var incoming = await socket.ReceiveAsync(
@@ -131,7 +131,7 @@ public class WebSocketSession
 			error = err;
 		}
 
-		GetOwner()!.UnregisterSession(this);
+		GetOwner()!.RemoveConnection(this);
 
 		// End write thread
 		stopping = true;
@@ -175,7 +175,7 @@ public class WebSocketSession
 
 		cancelSource = new CancellationTokenSource();
 		// Either Close or the owner's shutdown token cancels pending sends and receives.
-		linkedCancelSource = CancellationTokenSource.CreateLinkedTokenSource(cancelSource.Token, b.GetOwner().GetShutdownToken());
+		linkedCancelSource = CancellationTokenSource.CreateLinkedTokenSource(cancelSource.Token, b.GetOwner().GetCancellationToken());
 
 		stoppedEvent = new ManualResetEventSlim();
 		sendSignal = new AutoResetEvent(false);
