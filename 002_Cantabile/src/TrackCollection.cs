@@ -246,7 +246,7 @@ public sealed class TrackCollection
                 if (!entityFromUid.TryGetValue(w.GroupId, out var entity))
                     entity = GetOrCreateDefaultTrack();
 
-                entity.AddItem(w.CreateSlot(entity));
+                entity.AddItem(w.CreateBinding(entity));
             }
         }
 
