@@ -404,11 +404,11 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 		// ports for AudioRouteObject.
 		if (_route is RouteConfig)
 		{
-			IListExtensions.AddRange(popup.GetItems(), _route.GetRoute().GetMidiOutputPorts(true));
+			IListExtensions.AddRange(popup.GetItems(), _route.GetRoute().GetMidiPortNames(true));
 		}
 		if (_route is AudioRouteObject)
 		{
-			IListExtensions.AddRange(popup.GetItems(), _route.GetRoute().GetAudioOutputPorts(true));
+			IListExtensions.AddRange(popup.GetItems(), _route.GetRoute().GetAudioPortNames(true));
 		}
 
 		popup.SelectItem(_route.GetSourcePort());
@@ -593,14 +593,14 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 
 	bool IsValidTarget(RoutableObject target)
 	{
-		return !target.WouldCreateLoop(_route.GetRoute(), _route);
+		return !target.DependsOn(_route.GetRoute(), _route);
 	}
 
 	IEnumerable<RouteChoice> GetRouteChoices(RoutableObject target)
 	{
 		if (_route is AudioRouteObject)
 		{
-			return target.GetAudioInputPorts(true).Select(port => new RouteChoice()
+			return target.GetAudioFolderNames(true).Select(port => new RouteChoice()
 			{
 				route = target,
 				name = port,
@@ -608,7 +608,7 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 			});
 		}
 
-		return target.GetMidiInputPorts(true).Select(port => new RouteChoice()
+		return target.GetMidiFolderNames(true).Select(port => new RouteChoice()
 		{
 			route = target,
 			name = port,
