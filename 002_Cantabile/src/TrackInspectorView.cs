@@ -539,7 +539,7 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
 
     Menu CreateMenu()
     {
-        return _commands.BuildMenu(false, null);
+        return _commands.CreateMenu(false, null);
     }
 
     void OnNameKeyClick()

@@ -555,7 +555,7 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 
 	Menu BuildCommandMenu()
 	{
-		return _commands.BuildContextMenu(false, null);
+		return _commands.CreateMenu(false, null);
 	}
 
 	void OnGainChanged()
