@@ -280,7 +280,7 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
             var engine = _rack?.GetActiveInstance()?.GetEngine();
             if (engine != null)
             {
-                var marker = _rack.GetActiveInstance()?.GetStream().GetMarkers().FirstOrDefault(x => x.GetPosition() == engine.GetSelection().Id);
+                var marker = _rack.GetActiveInstance()?.GetStream().GetMarkers().FirstOrDefault(x => x.GetPosition() == engine.GetPosition());
                 if (marker != null)
                 {
                     label = label + StringDecoder.GetString(1410057319) + marker.GetNumber().ToString();

@@ -245,6 +245,16 @@ public abstract class TransportClip : ActivatableHandle, IWindowHandleSource
     }
 
     /// <summary>
+    /// The play position as a fraction of the file's total length (0 at the start, 1 at the end);
+    /// 0 while the length is not known.
+    /// </summary>
+    public double GetProgress()
+    {
+        long length = GetTotalLength();
+        return length > 0 ? (double)GetPosition() / length : 0;
+    }
+
+    /// <summary>
     /// Walks segments inside the loop, adding the gap before each at normal rate and the segment
     /// scaled by its rate; a zero speed or a zero-rate segment means infinite duration. Segments
     /// are assumed ordered by start. The total is converted to seconds with a factor of 1e6.
