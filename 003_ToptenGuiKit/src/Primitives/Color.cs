@@ -111,5 +111,10 @@ namespace Topten.GuiKit
         public override bool Equals(object obj) => obj is Color c && this == c;
         public override int GetHashCode() => ARGB.GetHashCode();
         public override string ToString() => $"#{ARGB:X8}";
+
+        /// <summary>
+        /// The colour as CSS writes it, "rgba(r,g,b,a)" with the alpha from 0 to 1 (for web clients)
+        /// </summary>
+        public string ToRGBAString() => string.Format(CultureInfo.InvariantCulture, "rgba({0},{1},{2},{3})", R, G, B, Math.Round(A / 255.0, 3));
     }
 }
