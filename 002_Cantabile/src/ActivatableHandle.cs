@@ -1,4 +1,3 @@
-global using TempoMap = ActivatableHandle;
 using System;
 using Cantabile.Core;
 

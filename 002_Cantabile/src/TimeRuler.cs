@@ -39,7 +39,7 @@ internal sealed class TimeRuler : View {
         Height = 45;
         Width = -1;
         TakesFocus = false;
-        RenderMode = RenderMode.Retained;
+        RenderMode = RenderMode.Rasterized;
     }
     public TimeFormat GetTimeFormat() {
         return _timeFormat;
@@ -75,7 +75,7 @@ internal sealed class TimeRuler : View {
         for (int i = markers.Count - 1; i >= 0; i--) {
             var marker = markers[i];
             double x = _timeline.TimeToPixel(marker.Position);
-            var size = _theme.LabelFont.MeasureString(marker.Name);
+            var size = _theme.LabelFont.MeasureString(marker.Label);
             var rect = new Rectangle(x, area.Top, size.Width + 2, area.Height);
             if (rect.Contains(point)) {
                 return marker;
@@ -105,8 +105,8 @@ internal sealed class TimeRuler : View {
         var area = RangeBounds(VisibleBounds);
         for (int i = regions.Count - 1; i >= 0; i--) {
             var region = regions[i];
-            double x1 = _timeline.TimeToPixel(region.StartTime);
-            double x2 = _timeline.TimeToPixel(region.EndTime);
+            double x1 = _timeline.TimeToPixel(region.Start);
+            double x2 = _timeline.TimeToPixel(region.End);
             var rect = new Rectangle(x1, area.Top, x2 - x1, area.Height);
             if (rect.Contains(point)) {
                 return region;
@@ -119,11 +119,11 @@ internal sealed class TimeRuler : View {
     /// Any other touch goes to the base handler.
     /// </summary>
     protected override void OnTouch(Touch touch) {
-        if (touch.IsPrimary && touch.State == TouchState.Began) {
+        if (touch.IsPrimary && touch.State == TouchState.Down) {
             var marker = MarkerAt(touch.ViewPoint(this));
             if (marker != null) {
                 _timeline.GoToMarker(marker);
-                touch.Update(TouchState.Ended);
+                touch.Update(TouchState.Up);
                 return;
             }
         }
@@ -136,7 +136,7 @@ internal sealed class TimeRuler : View {
         if (_timeline.GetTempoMap() == null) {
             return;
         }
-        if (_timeFormat == TimeFormat.Div) {
+        if (_timeFormat == TimeFormat.Musical) {
             DrawMusicalTicks(ctx);
         } else {
             DrawTimeTicks(ctx);
@@ -144,15 +144,15 @@ internal sealed class TimeRuler : View {
         var regions = _timeline.GetRegions();
         var regionBounds = RangeBounds(VisibleBounds);
         foreach (var region in regions) {
-            double x1 = _timeline.TimeToPixel(region.StartTime);
-            double x2 = _timeline.TimeToPixel(region.EndTime);
-            var background = GetSelectedRange() != region ? (IDrawable)ColorScheme.LabelBackgrounds[(int)region.ColorIndex] : _theme.SelectedLabelBackground;
-            string text = region.Name;
+            double x1 = _timeline.TimeToPixel(region.Start);
+            double x2 = _timeline.TimeToPixel(region.End);
+            var background = GetSelectedRange() != region ? (IDrawable)ColorScheme.fadedColors[(int)region.Color] : _theme.SelectedLabelBackground;
+            string text = region.Label;
             var size = _theme.LabelFont.MeasureString(text);
             // Falls back to the short name when the full name does not fit with 20 pixels to
             // spare. If neither fits, the bar is drawn with no text.
             if (size.Width >= x2 - x1 - 20) {
-                text = region.ShortName;
+                text = region.NumberText;
                 size = _theme.LabelFont.MeasureString(text);
             }
             if (size.Width < x2 - x1 - 20) {
@@ -173,11 +173,11 @@ internal sealed class TimeRuler : View {
         var markerBounds = MarkerBounds(VisibleBounds);
         foreach (var marker in markers) {
             double x = _timeline.TimeToPixel(marker.Position);
-            var size = _theme.LabelFont.MeasureString(marker.Name);
+            var size = _theme.LabelFont.MeasureString(marker.Label);
             Rectangle labelRect = new Rectangle(x, markerBounds.Top, size.Width + 2, markerBounds.Height);
             var state = (GetSelectedMarker() == marker ? ControlState.Focused : ControlState.Normal);
-            ctx.DrawDrawable((GetSelectedMarker() != marker ? (IDrawable)ColorScheme.LabelBackgrounds[(int)marker.ColorIndex] : _theme.SelectedLabelBackground), labelRect);
-            ctx.DrawText(marker.Name, labelRect, _theme.LabelFont, _theme.LabelTextColor.Resolve(state), Gravity.Center, 1, MnemonicTextStyle.None);
+            ctx.DrawDrawable((GetSelectedMarker() != marker ? (IDrawable)ColorScheme.fadedColors[(int)marker.Color] : _theme.SelectedLabelBackground), labelRect);
+            ctx.DrawText(marker.Label, labelRect, _theme.LabelFont, _theme.LabelTextColor.Resolve(state), Gravity.Center, 1, MnemonicTextStyle.None);
             // The tick is twice the marker band height, so it runs down through the region band.
             ctx.FillRectangle(new Rectangle(x, markerBounds.Top, 1, markerBounds.Height * 2).Snap(DpiContent), _theme.LabelTickColor.Resolve(state));
         }
@@ -210,14 +210,14 @@ internal sealed class TimeRuler : View {
         bounds = TickBounds(VisibleBounds);
         long from_time = _timeline.PixelToTime(bounds.Left);
         long to_time = _timeline.PixelToTime(bounds.Right);
-        CellPosition from_pos = song.TimeToPosition(from_time);
-        CellPosition to_pos = song.TimeToPosition(to_time);
+        CellPosition from_pos = song.PositionToMusicalTime(from_time);
+        CellPosition to_pos = song.PositionToMusicalTime(to_time);
         from_pos.Column = 0;
         to_pos.Column = 0;
         // Ends one bar past the last visible one so a partially visible bar still gets drawn.
         to_pos.Row++;
-        song.PositionToTime(from_pos);
-        song.PositionToTime(to_pos);
+        song.MusicalTimeToPosition(from_pos);
+        song.MusicalTimeToPosition(to_pos);
         double zero = _timeline.TimeToPixel(0);
         double max_tick_width = _theme.MajorTickFont.MeasureString(to_pos.Row.ToString()).Width;
         // The shortest bar length across all time-signature changes sets the spacing, so even the
@@ -225,8 +225,8 @@ internal sealed class TimeRuler : View {
         long min_time_per_div = long.MaxValue;
         foreach (var time in song.GetTimeSignatureChanges()) {
             song.GetTimeSignatureAt(time);
-            var tr = song.TimeToPosition(time);
-            long time_to_next = song.PositionToTime(new CellPosition(tr.Row + 1, tr.Column)) - time;
+            var tr = song.PositionToMusicalTime(time);
+            long time_to_next = song.MusicalTimeToPosition(new CellPosition(tr.Row + 1, tr.Column)) - time;
             if (min_time_per_div > time_to_next) {
                 min_time_per_div = time_to_next;
             }
@@ -272,14 +272,14 @@ internal sealed class TimeRuler : View {
             }
             if (div_skip != 0) {
                 for (int i = bar_from; i < to_pos.Row; i += div_skip) {
-                    long t0 = song.PositionToTime(new CellPosition(i, 0));
+                    long t0 = song.MusicalTimeToPosition(new CellPosition(i, 0));
                     double x0 = _timeline.TimeToPixel(t0);
                     ctx.FillRectangle(new Rectangle(x0, bounds.Top + 10, 1, bounds.Height - 10).Snap(DpiContent), _theme.MinorTickColor);
                 }
             }
             for (int bar = bar_from; bar < to_pos.Row; bar += divs) {
-                long time = song.PositionToTime(new CellPosition(bar, 0));
-                long time_per_beat = song.PositionToTime(new CellPosition(bar, 1)) - time;
+                long time = song.MusicalTimeToPosition(new CellPosition(bar, 0));
+                long time_per_beat = song.MusicalTimeToPosition(new CellPosition(bar, 1)) - time;
                 bool labelBeats = false;
                 if (divs == 1) {
                     var sig = song.GetTimeSignatureAt(time);
@@ -326,8 +326,8 @@ internal sealed class TimeRuler : View {
         bounds = TickBounds(VisibleBounds);
         var from_time = _timeline.PixelToTime(bounds.Left);
         var to_time = _timeline.PixelToTime(bounds.Right);
-        long from_us = song.TimeToMicroseconds(from_time);
-        long to_us = song.TimeToMicroseconds(to_time);
+        long from_us = song.PositionToMicroseconds(from_time);
+        long to_us = song.PositionToMicroseconds(to_time);
         var range_us = to_us - from_us;
         var fmt = "mm";
         // Hours are added to the format only once the visible end passes one hour (3,600,000,000
@@ -419,7 +419,7 @@ internal sealed class TimeRuler : View {
         long tick = (from_us / major_interval) * major_interval;
         double last_tick = -10000;
         while (tick < to_us) {
-            var time = song.MicrosecondsToTime(tick);
+            var time = song.MicrosecondsToPosition(tick);
             var x = _timeline.TimeToPixel(time);
             // Skips a label that would overlap the previous one. Its minor ticks are still drawn.
             if (x >= last_tick) {
@@ -434,7 +434,7 @@ internal sealed class TimeRuler : View {
             }
             long minor_time = tick + minor_interval;
             while (minor_time < tick + major_interval) {
-                time = song.MicrosecondsToTime(minor_time);
+                time = song.MicrosecondsToPosition(minor_time);
                 x = _timeline.TimeToPixel(time);
                 ctx.FillRectangle(new Rectangle(x, bounds.Top + 10, 1, bounds.Height - 10).Snap(DpiContent), _theme.MinorTickColor);
                 minor_time += minor_interval;

@@ -34,7 +34,7 @@ internal sealed class TimelineView : View
 		public SelectionOverlay()
 		{
 			base.Background = Color.Green.WithAlpha(0.3f);
-			base.RenderMode = RenderMode.AntiAlias;
+			base.RenderMode = RenderMode.Composited;
 		}
 
 		/// <summary>
@@ -60,7 +60,7 @@ internal sealed class TimelineView : View
 
 		internal void OnDragStart(Touch t)
 		{
-			if (t.Kind == TouchKind.Finger)
+			if (t.Kind == TouchKind.Touch)
 			{
 				owner.ViewHost.ShowTapOverlay(touch);
 			}
@@ -116,7 +116,7 @@ internal sealed class TimelineView : View
 		Height = -1.0;
 		Width = -1.0;
 		base.TakesFocus = true;
-		base.RenderMode = RenderMode.Cached;
+		base.RenderMode = RenderMode.Rasterized;
 	}
 
 	public IDrawSession GetLayer()
@@ -152,7 +152,7 @@ internal sealed class TimelineView : View
 		}
 		// Drawing stops at the pixel of this tempo-map time; when the visible area starts past it
 		// nothing is drawn.
-		long num = host.GetTempoMap().__n52c8c861ced530b67cd1cfe3();
+		long num = host.GetTempoMap().GetTotalLength();
 		double num2 = host.TimeToPixel(num);
 		Rectangle visibleBounds = base.VisibleBounds;
 		if (!(visibleBounds.Left > num2))
@@ -235,7 +235,7 @@ internal sealed class TimelineView : View
 		// running.
 		if (context.touch.State == TouchState.Down && context.touch.IsPrimary && gesture == null)
 		{
-			if (context.touch.Kind == TouchKind.Finger)
+			if (context.touch.Kind == TouchKind.Touch)
 			{
 				// Finger drags start on long tap and end in a menu; mouse drags with Alt set the
 				// loop and with Z set the zoom.
@@ -245,7 +245,7 @@ internal sealed class TimelineView : View
 			{
 				gesture = CreateDragGesture(context.touch, context.HandleAltDrag);
 			}
-			else if (Topten.GuiKit.Keyboard.IsLetterPressed('Z'))
+			else if (Topten.GuiKit.Keyboard.IsKeyPressed('Z'))
 			{
 				gesture = CreateDragGesture(context.touch, context.HandleZDrag);
 			}
@@ -289,13 +289,13 @@ internal sealed class TimelineView : View
 		// Start and current begin equal, so a press with no movement selects nothing.
 		context.startValue = host.SnapPosition(host.PixelToTime(context.touch.ViewPoint(this).X));
 		context.currentValue = context.startValue;
-		if (context.touch.Kind != TouchKind.Finger)
+		if (context.touch.Kind != TouchKind.Touch)
 		{
-			SetCursor(CursorKind.HResize);
+			SetCursor(CursorKind.ResizeLeftRight);
 		}
 		GestureDrag gestureDrag = new GestureDrag(this);
-		gestureDrag.StartOnLongTap = context.touch.Kind == TouchKind.Finger;
-		gestureDrag.TakeCapture = context.touch.Kind == TouchKind.Finger;
+		gestureDrag.StartOnLongTap = context.touch.Kind == TouchKind.Touch;
+		gestureDrag.TakeCapture = context.touch.Kind == TouchKind.Touch;
 		gestureDrag.StartDrag = context.OnDragStart;
 		gestureDrag.ContinueDrag = context.OnDragContinue;
 		gestureDrag.ReleaseDrag = context.OnDragRelease;

@@ -784,9 +784,7 @@ internal sealed partial class TimelineView2 : LinearLayout, IViewWithCustomZoom
                         barBeat.Column = 0;
                         if (barBeat.Row > 0)
                         {
-                            // The clip keeps one time signature (beats per bar in Level) for its
-                            // whole length.
-                            barBeat.Column = ((TransportClip)_tempoMap).GetMixMatrix().Level - 1;
+                            barBeat.Column = _tempoMap.GetTimeSignatureAt(_tempoMap.MusicalTimeToPosition(barBeat)).Level - 1;
                         }
                     }
                     else

@@ -1,3 +1,4 @@
+global using TempoMap = TransportClip;
 using Cantabile.Core;
 using System;
 using System.Collections.Generic;
@@ -114,6 +115,22 @@ public abstract class TransportClip : ActivatableHandle, IWindowHandleSource
     {
         // The matrix is packed into a single value for the native call.
         InvokeNative(2004, (mixMatrix = value).Pack());
+    }
+
+    /// <summary>
+    /// The time signature in force at a position: the clip keeps one for its whole length.
+    /// </summary>
+    public TileSize GetTimeSignatureAt(long position)
+    {
+        return GetMixMatrix();
+    }
+
+    /// <summary>
+    /// The positions where the time signature changes: only the start, as the clip keeps one.
+    /// </summary>
+    public IEnumerable<long> GetTimeSignatureChanges()
+    {
+        yield return 0;
     }
 
     int channelCount;
