@@ -900,7 +900,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 			}
 		}
 
-		string INameHolder.GetDescription()
+		string INameHolder.GetName()
 		{
 			return $"{StringDecoder.GetString(1410066117)}{_marker}";
 		}
@@ -1071,7 +1071,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 			}
 		}
 
-		string INameHolder.GetDescription()
+		string INameHolder.GetName()
 		{
 			return StringDecoder.GetString(1410071374) + GetModeName(_mode);
 		}
@@ -1284,7 +1284,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 			}
 		}
 
-		string INameHolder.GetDescription()
+		string INameHolder.GetName()
 		{
 			return $"{StringDecoder.GetString(1410066117)}{_index + OneBasedValueFormatter.DisplayOffset}";
 		}

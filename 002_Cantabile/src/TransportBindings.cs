@@ -644,7 +644,7 @@ internal sealed class TransportBindings : ValueBinding
             }
         }
 
-        string INameHolder.GetDescription()
+        string INameHolder.GetName()
         {
             // Start uses FormatText, while end is interpolated through its own string conversion.
             return $"{StringDecoder.GetString(1410071374)}{startPosition.FormatText()}{StringDecoder.GetString(1410044274)}{endPosition}";
@@ -694,7 +694,7 @@ internal sealed class TransportBindings : ValueBinding
             }
         }
 
-        string INameHolder.GetDescription()
+        string INameHolder.GetName()
         {
             return StringDecoder.GetString(1410071374) + position.FormatText();
         }
