@@ -1,3 +1,4 @@
+global using TempoMap = TransportClip;
 using Cantabile.Core;
 using System;
 using System.Collections.Generic;
@@ -114,6 +115,22 @@ public abstract class TransportClip : ActivatableHandle, IWindowHandleSource
     {
         // The matrix is packed into a single value for the native call.
         InvokeNative(2004, (mixMatrix = value).Pack());
+    }
+
+    /// <summary>
+    /// The time signature in force at a position: the clip keeps one for its whole length.
+    /// </summary>
+    public TileSize GetTimeSignatureAt(long position)
+    {
+        return GetMixMatrix();
+    }
+
+    /// <summary>
+    /// The positions where the time signature changes: only the start, as the clip keeps one.
+    /// </summary>
+    public IEnumerable<long> GetTimeSignatureChanges()
+    {
+        yield return 0;
     }
 
     int channelCount;
@@ -242,6 +259,16 @@ public abstract class TransportClip : ActivatableHandle, IWindowHandleSource
     public void SetSyncMode(Cantabile.Core.TimeSyncMode value)
     {
         InvokeNative(2017, (int)(syncMode = value));
+    }
+
+    /// <summary>
+    /// The play position as a fraction of the file's total length (0 at the start, 1 at the end);
+    /// 0 while the length is not known.
+    /// </summary>
+    public double GetProgress()
+    {
+        long length = GetTotalLength();
+        return length > 0 ? (double)GetPosition() / length : 0;
     }
 
     /// <summary>
