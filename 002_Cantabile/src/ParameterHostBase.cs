@@ -632,7 +632,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
             set { _routeNumber = value; NotifyChanged(); }
         }
 
-        string INameHolder.GetDescription()
+        string INameHolder.GetName()
         {
             // The route number is stored zero-based and shown one-based, so route 0 displays as 1.
             return $"{StringDecoder.GetString(1410066117)}{_routeNumber + 1}";
@@ -1019,7 +1019,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
             set { _presetIndex = value; NotifyChanged(); }
         }
 
-        string INameHolder.GetDescription()
+        string INameHolder.GetName()
         {
             // The stored index is zero-based; the display adds the formatter's offset.
             return $"{StringDecoder.GetString(1410066117)}{Preset + OneBasedValueFormatter.DisplayOffset}";

@@ -38,7 +38,7 @@ internal sealed class ProgramCommand : MidiLoadBehavior, INameHolder
     /// <summary>
     /// Discovery name depends on the current program, so it changes whenever Program is set.
     /// </summary>
-    string INameHolder.GetDescription()
+    string INameHolder.GetName()
     {
         return "sdk-bank-program-button-" + ProgramNumbers.Format(_program);
     }
