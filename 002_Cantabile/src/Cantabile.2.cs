@@ -532,6 +532,37 @@ public sealed class OptionPicker : LinearLayout, IOptionBound
 
 	private ChoiceItemBase choices;
 
+	public OptionPicker(object target, PropertyInfo property, SourceLineAttribute sourceLine)
+		: base(Orientation.Horizontal)
+	{
+		this.target = target;
+		this.property = property;
+		this.sourceLine = sourceLine;
+		// The choices are looked up on the target under the property's key; they also give the
+		// field its value type (index or program number).
+		choices = JsonPropertyReader.ReadJsonObject<ChoiceItemBase>(target, property, sourceLine);
+		base.Width = -1;
+		base.Height = -2;
+		base.Spacing = 5;
+		base.InitSubViews = new View[2]
+		{
+			valueField = new NumericSpinTextField
+			{
+				Width = -1,
+				TextChanged = StoreValue
+			},
+			menuButton = new Button(StringDecoder.GetString(1410011404))
+			{
+				MinHeight = 22,
+				Height = -1,
+				PopupMenuAlignment = Gravity.Right,
+				ProvidePopupMenu = BuildMenu
+			}
+		};
+		valueField.ConfigureKind((choices as IAudioHost)?.GetValueType() ?? ParameterValueType.Index);
+		Refresh();
+	}
+
 	private Menu BuildMenu()
 	{
 		if (choices == null)

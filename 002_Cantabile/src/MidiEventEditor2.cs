@@ -55,11 +55,11 @@ public sealed class MidiEventEditor2 : LinearLayout, IOptionBound
 		this.prop = prop;
 
 		// Initial update
-		UpdateFromProperty();
+		Refresh();
 	}
 
 	// Update from property
-	public void UpdateFromProperty()
+	public void Refresh()
 	{
 		// Guards against re-entry: setting control values fires change handlers that would write
 		// the property back mid-update.
@@ -107,7 +107,7 @@ public sealed class MidiEventEditor2 : LinearLayout, IOptionBound
 			return;
 		updating = true;
 
-		// Which constructor is used depends on visibility, which UpdateFromProperty keeps in step
+		// Which constructor is used depends on visibility, which Refresh keeps in step
 		// with the event kind.
 		if (sysEx.Gone)
 		{
