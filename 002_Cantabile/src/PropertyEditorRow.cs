@@ -26,6 +26,16 @@ public sealed class PropertyEditorRow : LinearLayout, IOptionBound
             _valueField = new NumericSpinTextField() { Width = -1, TextChanged = PushValue },
         };
         _valueField.SetMultiValued(property.PropertyType == typeof(double[]));
+        // The value type and limits are looked up on the target under the property's key (a plain
+        // number when it gives none); with no type the field would stay disabled.
+        var host = JsonPropertyReader.ReadJsonObject<IAudioHost>(target, property, attribute);
+        _valueField.ConfigureKind(host?.GetValueType() ?? ParameterValueType.Float);
+        if (host != null)
+        {
+            var limits = host.GetRoute();
+            _valueField.MinimumValue = limits.Min;
+            _valueField.MaximumValue = limits.Max;
+        }
         Refresh();
     }
 
