@@ -243,7 +243,7 @@ public sealed class RackView : Topten.GuiKit.View
 			{
 			case ItemKind2.Block:
 			{
-				if (!keepPositions || current.IsAutoPlaced())
+				if (!keepPositions || !current.IsFixed())
 					break;
 				int column = (int)((current.GetPosition().X - leftWidth - ColumnGap) / (this.nodeSize.Width + this.ColumnGap));
 				int row = (int)((current.GetPosition().Y - this.RowGap) / (this.nodeSize.Height + this.RowGap));

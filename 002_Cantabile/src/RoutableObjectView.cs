@@ -190,9 +190,9 @@ public sealed class RoutableObjectView : ItemSource
         }
     }
 
-    public override bool IsMovable()
+    public override bool IsFixed()
     {
-        return !_portProvider.IsFixed();
+        return _portProvider.HasWiringPosition();
     }
 
     public override string GetCategory(int i)
