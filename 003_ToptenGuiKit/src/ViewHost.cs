@@ -170,6 +170,28 @@ namespace Topten.GuiKit
                 rc.IsRectDirty = r => IsRectDirty(dpi.ToPoints(r));
                 rc.RenderView(_rootView, RenderContext.RenderCycle.Draw);
             }
+
+            // The tap overlay is drawn over every view, centred on its touch
+            if (_tapOverlayTouch != null)
+            {
+                _tapOverlay ??= new DrawableEllipse() { FillColor = Color.Gray.WithAlpha(0.4f) };
+                var pt = _rootView.FromHostPixels(_tapOverlayTouch.HostPixels);
+                ctx.DrawDrawable(_tapOverlay, new Rectangle(pt.X - 30, pt.Y - 30, 60, 60));
+            }
+        }
+
+        Touch _tapOverlayTouch;
+        DrawableEllipse _tapOverlay;
+
+        /// <summary>
+        /// Shows a marker under a touch (a long tap that starts a drag), until called with null
+        /// </summary>
+        public void ShowTapOverlay(Touch touch)
+        {
+            if (_tapOverlayTouch == touch)
+                return;
+            _tapOverlayTouch = touch;
+            Invalidate();
         }
 
         List<View> _clippedBoundsViews = new List<View>();
