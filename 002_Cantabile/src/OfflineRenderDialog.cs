@@ -12,7 +12,7 @@ public sealed partial class OfflineRenderDialog : Dialog
     {
         Title = Localizer.Translate(StringDecoder.GetString(1410029671), null);
 
-        selectedPorts = new HashSet<AudioOutputPort>(AppHost.GetInstance().GetOutputPorts().Where(a => a.Enabled));
+        selectedPorts = new HashSet<AudioOutputPort>(AppHost.GetInstance().GetAudioOutputPorts().Where(a => a.Enabled));
 
         durationField = new NumericTextField();
         durationField.WriteValue(0);
@@ -20,7 +20,7 @@ public sealed partial class OfflineRenderDialog : Dialog
 
         normalizeLevel = new ChannelSelector();
         normalizeLevel.SetStepSize(1);
-        normalizeLevel.SetValue(1);
+        normalizeLevel.WriteValue(1);
         normalizeLevel.Enabled = false;
 
         Content = new LinearLayout(Orientation.Vertical)
@@ -103,7 +103,7 @@ public sealed partial class OfflineRenderDialog : Dialog
                             InitSubViews = new View[]
                             {
                                 new Label(Localizer.Translate(StringDecoder.GetString(1410016966), null)),
-                                portList=new ListBox<AudioOutputPort>() {Width=Fill,Height=Fill, GetItemCheck = IsPortChecked, SetItemCheck=SetPortChecked, FormatItem = a => a.GetName(), LoadItems = AppHost.GetInstance().GetOutputPorts(), },
+                                portList=new ListBox<AudioOutputPort>() {Width=Fill,Height=Fill, GetItemCheck = IsPortChecked, SetItemCheck=SetPortChecked, FormatItem = a => a.GetName(), LoadItems = AppHost.GetInstance().GetAudioOutputPorts(), },
                                 channelCountView = new TextView(StringDecoder.GetString(1410016985))
                             }
                         },
@@ -127,7 +127,7 @@ public sealed partial class OfflineRenderDialog : Dialog
 
     void UpdateChannelCount()
     {
-        int channelCount = selectedPorts.Sum(a => a.GetAssignments().Count);
+        int channelCount = selectedPorts.Sum(a => a.GetChannels().Count);
         if (channelCount == 1)
             channelCountView.Text = string.Format(Localizer.Translate(StringDecoder.GetString(1409997056), null), channelCount);
         else
@@ -151,7 +151,7 @@ public sealed partial class OfflineRenderDialog : Dialog
 
     void SetEnabledPorts(HashSet<AudioOutputPort> channels)
     {
-        foreach (var channel in AppHost.GetInstance().GetOutputPorts())
+        foreach (var channel in AppHost.GetInstance().GetAudioOutputPorts())
         {
             channel.Enabled = channels.Contains(channel);
         }
@@ -170,23 +170,23 @@ public sealed partial class OfflineRenderDialog : Dialog
             cleanupActions.Push(CallbackDeferral.Resume);
 
             // Deactivate the engine while switching device
-            if (host.IsActive())
+            if (host.IsEngineRunning())
             {
-                host.Deactivate();
-                cleanupActions.Push(host.Activate);
+                host.StopEngine();
+                cleanupActions.Push(host.StartEngine);
             }
 
             // Store the currently selected device
-            var cfg = host.GetSelectedDevice();
+            var cfg = host.GetAudioDriver();
 
             // Start offline render cycle
-            host.SetSelectedDevice(new DeviceInfo(AudioBackendKind.OfflineRender, null, null, null));
+            host.SetAudioDriver(new DeviceInfo(AudioBackendKind.OfflineRender, null, null, null));
             // The previous device is captured before the switch, so this restores the real device
             // rather than the offline one.
-            cleanupActions.Push(() => host.SetSelectedDevice(cfg));
+            cleanupActions.Push(() => host.SetAudioDriver(cfg));
 
             // Set up channels...
-            var enabledPorts = new HashSet<AudioOutputPort>(host.GetOutputPorts().Where(a => a.Enabled));
+            var enabledPorts = new HashSet<AudioOutputPort>(host.GetAudioOutputPorts().Where(a => a.Enabled));
             SetEnabledPorts(selectedPorts);
             // The enabled set is captured before SetEnabledPorts runs; if it were read afterwards,
             // the restore would just keep the render selection.
@@ -194,7 +194,7 @@ public sealed partial class OfflineRenderDialog : Dialog
 
 
             // Prepare for create/rebuild
-            string folder = host.GetSelectedDevice().Key();
+            string folder = host.GetAudioDriver().Key();
             // The key comes from the offline device that is now selected, so assignments are added
             // under a key of their own and removed under the same key. Clearing first drops any
             // assignments left from an earlier render that failed.
@@ -203,9 +203,9 @@ public sealed partial class OfflineRenderDialog : Dialog
 
             // Assign output channels
             int channelCount = 0;
-            foreach (var channel in host.GetOutputPorts().Where(a => a.Enabled))
+            foreach (var channel in host.GetAudioOutputPorts().Where(a => a.Enabled))
             {
-                foreach (var port in channel.GetAssignments())
+                foreach (var port in channel.GetChannels())
                 {
                     // Render channels are numbered one after another across all enabled ports in
                     // enumeration order. For example, two ports with 2 assignments each map to
@@ -218,7 +218,7 @@ public sealed partial class OfflineRenderDialog : Dialog
 
 
             // Create/rebuild
-            host.Rebuild(host.GetSelectedDevice(), new AudioSettings()
+            host.Rebuild(host.GetAudioDriver(), new AudioSettings()
             {
                 BufferSize = 256,
                 SampleRate = sampleRateCombo.SelectedItem,
@@ -274,14 +274,14 @@ public sealed partial class OfflineRenderDialog : Dialog
 
 
             // Deactivate again when done
-            cleanupActions.Push(host.Deactivate);
+            cleanupActions.Push(host.StopEngine);
 
             // Switch to offline render
-            host.Activate();
+            host.StartEngine();
 
             // Activate
-            if (!host.IsActive() || host.GetActivationError() != null)
-                throw new InvalidOperationException(host.GetActivationError() ?? Localizer.Translate(StringDecoder.GetString(1409997126), null));
+            if (!host.IsEngineRunning() || host.GetEngineStartupException()?.Message != null)
+                throw new InvalidOperationException(host.GetEngineStartupException()?.Message ?? Localizer.Translate(StringDecoder.GetString(1409997126), null));
 
             // Get the engine length
             var rf = host.GetTransport().GetClip() as TransportClip;
@@ -326,7 +326,7 @@ public sealed partial class OfflineRenderDialog : Dialog
                 // Cancel is only sent while the engine is still active. By the time this step is
                 // popped, the Deactivate step pushed earlier has not run yet, so the engine is
                 // still active.
-                if (host.IsActive())
+                if (host.IsEngineRunning())
                     job.Cancel();
             });
 
@@ -373,7 +373,7 @@ public sealed partial class OfflineRenderDialog : Dialog
         });
         // 0 means no normalisation. This uses the same convention as NormalizeLevel in the saved
         // settings.
-        renderer.SetTimeScale(normalizeCheckBox.Checked ? normalizeLevel.GetValue() : 0);
+        renderer.SetTimeScale(normalizeCheckBox.Checked ? normalizeLevel.ReadValue() : 0);
 
         // Set loop end time?
         if (durationField.Enabled)
@@ -383,9 +383,9 @@ public sealed partial class OfflineRenderDialog : Dialog
 
     void ClearAssignments(string folder)
     {
-        foreach (var channel in AppHost.GetInstance().GetOutputPorts())
+        foreach (var channel in AppHost.GetInstance().GetAudioOutputPorts())
         {
-            foreach (var port in channel.GetAssignments())
+            foreach (var port in channel.GetChannels())
             {
                 port.RemoveAssignments(folder);
             }
@@ -442,7 +442,7 @@ public sealed partial class OfflineRenderDialog : Dialog
         {
             // Counts the assignments on the chosen ports rather than the ports themselves, so
             // selected ports with no assignments still fail this check.
-            if (selectedPorts.Sum(a => a.GetAssignments().Count) == 0)
+            if (selectedPorts.Sum(a => a.GetChannels().Count) == 0)
                 throw new InvalidOperationException(Localizer.Translate(StringDecoder.GetString(1409997310), null));
 
             if (durationField.Enabled && durationField.ReadValue() == 0)
@@ -636,7 +636,7 @@ public sealed partial class OfflineRenderDialog : Dialog
         scp.LeadOut = leadOutField.Value;
         // A level of 0 records that normalisation is off. LoadSettings turns this back into an
         // unchecked box with the level reset to 1.
-        scp.NormalizeLevel = normalizeCheckBox.Checked ? normalizeLevel.GetValue() : 0;
+        scp.NormalizeLevel = normalizeCheckBox.Checked ? normalizeLevel.ReadValue() : 0;
         scp.DisableLoopRanges = disableLoopRangesCheckBox.Checked;
         scp.Ports = selectedPorts.Select(a => a.GetName()).ToList();
 
@@ -654,12 +654,12 @@ public sealed partial class OfflineRenderDialog : Dialog
         sampleFormatCombo.SelectedItem = scp.SampleFormat;
         leadInField.Value = scp.LeadIn;
         leadOutField.Value = scp.LeadOut;
-        normalizeLevel.SetValue(scp.NormalizeLevel == 0 ? 1 : scp.NormalizeLevel);
+        normalizeLevel.WriteValue(scp.NormalizeLevel == 0 ? 1 : scp.NormalizeLevel);
         normalizeCheckBox.Checked = scp.NormalizeLevel != 0;
         disableLoopRangesCheckBox.Checked = scp.DisableLoopRanges;
         // Ports are matched by name, so saved ports that no longer exist are dropped, and ports
         // sharing a name would all be selected.
-        selectedPorts = new HashSet<AudioOutputPort>(AppHost.GetInstance().GetOutputPorts().Where(a => scp.Ports.Contains(a.GetName())));
+        selectedPorts = new HashSet<AudioOutputPort>(AppHost.GetInstance().GetAudioOutputPorts().Where(a => scp.Ports.Contains(a.GetName())));
         // Refreshes the list's checkboxes, because selectedPorts has been replaced with a new set.
         portList.UpdateAllItems();
     }

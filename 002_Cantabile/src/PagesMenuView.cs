@@ -20,8 +20,8 @@ internal sealed class PagesMenuView : ThemedControl {
 			InternalId = 6,
 			TrackPopup = ShowFilterPopup
 		};
-		// amtr is given the lazily built shared menu rather than a fresh one per button.
-		button.amtr = GetFilterMenu;
+		// The context menu is the lazily built shared menu rather than a fresh one per button.
+		button.ContextMenu = GetFilterMenu;
 		button.TooltipInfo = new ValueTooltipInfo(Localizer.Translate("Browse Filter", null), Localizer.Translate("Click to open menu of filter options", null));
 		button.PointerLock = MainWindow2.Instance.TryReleasePointerLock;
 		filterButton = button;
@@ -97,7 +97,7 @@ internal sealed class PagesMenuView : ThemedControl {
 	{
 		// Rebuilt on every open so flag changes and the current rack are picked up each time; null
 		// means no range.
-		BuildPageCommands(SuperviewOfType<IRackAware>().__na834a7a21447510e0aaeb70f(), null).Track(filterButton, (Topten.GuiKit.Gravity)2);
+		BuildPageCommands(SuperviewOfType<IRackAware>().GetDocument(), null).Track(filterButton, (Topten.GuiKit.Gravity)2);
 	}
 
 	private static Topten.GuiKit.Menu GetFilterMenu()

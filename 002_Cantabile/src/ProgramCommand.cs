@@ -38,7 +38,7 @@ internal sealed class ProgramCommand : MidiLoadBehavior, INameHolder
     /// <summary>
     /// Discovery name depends on the current program, so it changes whenever Program is set.
     /// </summary>
-    string INameHolder.GetName()
+    string INameHolder.GetDescription()
     {
         return "sdk-bank-program-button-" + ProgramNumbers.Format(_program);
     }
@@ -81,9 +81,14 @@ internal sealed class ProgramCommand : MidiLoadBehavior, INameHolder
             return _model.ProgramChoices();
         }
 
-        public ParameterValueType DefaultValueForCapture()
+        public ParameterValueType GetValueType()
         {
             return ParameterValueType.BankedProgramNumber;
+        }
+
+        Range2 IAudioHost.GetRoute()
+        {
+            throw new NotSupportedException();
         }
     }
 

@@ -189,7 +189,9 @@ public sealed class RackStatusDialog : Dialog
         // can be smaller than the list.
         var filtered = dict.Where(x => include.Contains(x.Key)).ToDictionary(x=>x.Key, x=>x.Value);
 
-        TextClipboard.Set(Json.Format(filtered));
+        var data = new DataBundle();
+        data.Add(DataFormats.Text, Json.Format(filtered));
+        data.SetClipboard();
     }
 
     void OnModelKindChanged()
@@ -197,7 +199,7 @@ public sealed class RackStatusDialog : Dialog
         if (m_slot is null)
             Title = CantabileEnUs.Rack_RackSettings_Title;
         else
-            Title = string.Format(CantabileEnUs.Rack_RackSettings_TitleDetailed, m_slot.GetRackSession().GetDocumentName(), m_slot.GetOwner().GetDisplayName(), m_slot.GetOwner().IndexOf(m_slot)+1);
+            Title = string.Format(CantabileEnUs.Rack_RackSettings_TitleDetailed, m_slot.GetRackSession().GetDocumentName(), m_slot.GetOwner().GetName3(), m_slot.GetOwner().IndexOfItem(m_slot)+1);
     }
 
     protected override bool OnPreviewKeyEvent(Key key)
@@ -297,7 +299,7 @@ public sealed class RackStatusDialog : Dialog
     private void OnIssueRecorded(bool force, string? issue)
     {
         // Don't overwrite status
-        if ((m_status.ControlState & (ControlState.kStatePending | ControlState.kStateError)) != 0)
+        if ((m_status.ControlState & (ControlState.kStatePending | ControlState.Error)) != 0)
             return;
 
         if (issue is null)
@@ -333,7 +335,7 @@ public sealed class RackStatusDialog : Dialog
         // Only reached with a slot set, because OpenForRack calls this only when m_slot is not
         // null.
         m_enabled.Checked = m_slot!.IsEnabled();
-        m_bidirectional.Checked = m_slot.IsBidirectional();
+        m_bidirectional.Checked = m_slot.GetBidirectional();
 
         switch (m_slot.GetStatus())
         {
@@ -356,9 +358,9 @@ public sealed class RackStatusDialog : Dialog
                 m_status.ControlState = 0;
                 break;
 
-            case ObjectStatus.Issue:
+            case ObjectStatus.Error:
                 m_status.Text = m_slot.GetLastError();
-                m_status.ControlState = ControlState.kStateError;
+                m_status.ControlState = ControlState.Error;
                 m_statusTimer?.Stop();
                 break;
 

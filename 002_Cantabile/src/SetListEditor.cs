@@ -126,7 +126,7 @@ public sealed class SetListEditor : IColored
 
         // Check for unsaved songs
         return PromptSaveSongs(
-            AppHost.GetInstance().GetDocumentCache().GetOpenDocuments().OfType<Song>()
+            AppHost.GetInstance().GetSession().GetItems().OfType<Song>()
                 .Where(x => x.IsModified()));
     }
 
@@ -142,13 +142,13 @@ public sealed class SetListEditor : IColored
         }
 
         // Check for changes to the setlist
-        if (AppHost.GetInstance().GetCurrentSetList() == null)
+        if (AppHost.GetInstance().GetCurrentRack() == null)
         {
             return true;
         }
 
 
-        if (!AppHost.GetInstance().GetCurrentSetList().GetDirty())
+        if (!AppHost.GetInstance().GetCurrentRack().GetDirty())
         {
             return true;
         }
@@ -163,7 +163,7 @@ public sealed class SetListEditor : IColored
             return !autoSaveSetLists.Value || SaveSetList();
 
         // Cancel or closing the dialog lands in the default branch and aborts the close.
-        switch (MessageBox.PromptYesNoCancel(string.Format(Localizer.Translate(StringDecoder.GetString(1409912562), null), AppHost.GetInstance().GetCurrentSetList().GetDisplayName())))
+        switch (MessageBox.PromptYesNoCancel(string.Format(Localizer.Translate(StringDecoder.GetString(1409912562), null), AppHost.GetInstance().GetCurrentRack().GetDisplayName())))
         {
             case MessageBox.Result.Yes:
                 return SaveSetList();
@@ -180,7 +180,7 @@ public sealed class SetListEditor : IColored
     {
         // A set list that has never been saved has no path, so saving falls back to Save As and
         // prompts for one.
-        if (AppHost.GetInstance().GetCurrentSetList().GetSourcePath() == null)
+        if (AppHost.GetInstance().GetCurrentRack().GetSourcePath() == null)
         {
             return SaveSetListAs(false);
         }
@@ -197,7 +197,7 @@ public sealed class SetListEditor : IColored
         var dlg = new FileDialog()
         {
             LoadFileTypes = new string[] { Localizer.Translate(StringDecoder.GetString(1409985583), null), StringDecoder.GetString(1410021846) + AppEnvironment.transcodeExtension },
-            FileName = AppHost.GetInstance().GetCurrentSetList().GetSourcePath(),
+            FileName = AppHost.GetInstance().GetCurrentRack().GetSourcePath(),
         };
 
         // Only a set list without a path starts in the set-list directory, which is created first
@@ -849,7 +849,7 @@ public sealed class SetListEditor : IColored
 
                 // The document cache is re-keyed from the old path to the new one before the entry
                 // is updated. At this point song.GetSongFilePath() still returns the old path.
-                AppHost.GetInstance().GetDocumentCache().RenameDocument(song.GetSongFilePath(), newFile);
+                AppHost.GetInstance().GetSession().RenameEntry(song.GetSongFilePath(), newFile);
 
                 CurrentSetList.ApplySongAction(song, () => song.SetSongFile(newFile));
                 // The undo history is flushed after the change, because a file rename on disk
@@ -1171,11 +1171,11 @@ public sealed class SetListEditor : IColored
         // Template save errors are shown to the user rather than propagated.
         try
         {
-            AppHost.GetInstance().SaveCurrentSetList(win.GetFilePath(), true);
+            AppHost.GetInstance().SaveCurrentSetList(win.BuildTargetPath(), true);
         }
         catch (Exception ex)
         {
-            MessageBox.Error(string.Format(Localizer.Translate(StringDecoder.GetString(1409909320), null), win.GetFilePath()), ex);
+            MessageBox.Error(string.Format(Localizer.Translate(StringDecoder.GetString(1409909320), null), win.BuildTargetPath()), ex);
         }
     }
 
