@@ -498,7 +498,7 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
             _rack.SetSelected(!_rack.IsSelected());
             return;
         }
-        _rack.GetDocument().SetSelectionForObject(_rack, !_rack.IsSelected());
+        _rack.GetDocument().SetSoloExclusive(_rack, !_rack.IsSelected());
     }
 
     void OnRename()

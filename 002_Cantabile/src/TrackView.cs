@@ -475,7 +475,7 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
             m_Model.SetSelected(!m_Model.IsSelected());
             return;
         }
-        m_Model.GetDocument().SetSelectionForObject(m_Model, !m_Model.IsSelected());
+        m_Model.GetDocument().SetSoloExclusive(m_Model, !m_Model.IsSelected());
     }
 
     void OnRenameProgram()

@@ -428,9 +428,9 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 	{
 		var s = new ControlBinding(this);
 		s.SetPointKind(BindingPointKind.Switch);
-		// Exclusive solo goes through the document so that the other objects are deselected
+		// Exclusive solo goes through the solo group so that other members can be affected
 		// together with this engine.
-		s.ValueSetter = (v) => GetEngine().GetDocument().SetSelectionForObject(GetEngine(), ValueBinding.IsAboveHalf(v));
+		s.ValueSetter = (v) => GetEngine().GetDocument().SetSoloExclusive(GetEngine(), ValueBinding.IsAboveHalf(v));
 		s.ValueGetter = () => GetEngine().IsSelected() ? 1 : 0;
 		return s;
 	}
