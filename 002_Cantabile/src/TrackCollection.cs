@@ -310,7 +310,7 @@ public sealed class TrackCollection
 
         // Offline rendering never puts clips into the Running state; a request for Running becomes
         // Suspended.
-        if (runMode == RunMode.Running && AppHost.GetInstance().GetAudioEngine().GetBackendKind() == AudioBackendKind.OfflineRender)
+        if (runMode == RunMode.Running && AppHost.GetInstance().GetAudioDriver().GetDeviceType() == AudioBackendKind.OfflineRender)
             runMode = RunMode.Suspended;
 
         // Pushes StartAllClips as a foreground operation only on leaving Unloaded and pops it only

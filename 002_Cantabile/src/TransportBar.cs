@@ -219,11 +219,11 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 								{
 									m_UpperIndicator = new TriStateIndicatorView() {
 										Id = StringDecoder.GetString(1409990317),
-										StateProvider = () => AppHost.GetInstance().GetUpperIndicatorState()
+										StateProvider = () => AppHost.GetInstance().GetMasterMidiInputStatus()
 									},
 									m_LowerIndicator = new TriStateIndicatorView() {
 										Id = StringDecoder.GetString(1409990350),
-										StateProvider = AppHost.GetInstance().GetLowerIndicatorState
+										StateProvider = AppHost.GetInstance().GetMasterMidiOutputStatus
 									},
 								}
 							},
@@ -252,15 +252,15 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 		};
 
 		// Meter sources are bound once, at construction.
-		m_UpperMeter.SetSource(AppHost.GetInstance().GetUpperMeterSource());
-		m_LowerMeter.SetSource(AppHost.GetInstance().GetLowerMeterSource());
+		m_UpperMeter.SetSource(AppHost.GetInstance().GetMasterIndicatorInputs());
+		m_LowerMeter.SetSource(AppHost.GetInstance().GetMasterIndicatorOutputs());
 
 		m_LowerSlider.SetKind(ActivationMode2.Volume);
 		m_UpperSlider.SetKind(ActivationMode2.Volume);
 
-		AppHost.GetInstance().LowerGainChanged.Subscribe(OnLowerGainChanged, 0);
-		AppHost.GetInstance().UpperGainChanged.Subscribe(OnUpperGainChanged, 0);
-		AppHost.GetInstance().AudioEngineStateChanged.Subscribe(OnAudioEngineStateChanged, 0);
+		AppHost.GetInstance().MasterOutputGainChanged.AddAction(OnLowerGainChanged, 0);
+		AppHost.GetInstance().MasterInputGainChanged.AddAction(OnUpperGainChanged, 0);
+		AppHost.GetInstance().RunningChanged.AddAction(OnAudioEngineStateChanged, 0);
 		AppHost.GetInstance().CountdownTimer.AddStateChangedHandler(UpdateCountdownState);
 		AppHost.GetInstance().AudioEngineErrorChanged.Subscribe(OnAudioEngineError, 0);
 		AppHost.GetInstance().GetTransport().itemChanged.AddAction(OnTransportItemChanged, 0);
@@ -297,8 +297,8 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 		UpdateTransportState();
 		UpdateLoopMode();
 
-		m_LowerSlider.Value = AppHost.GetInstance().GetLowerGain();
-		m_UpperSlider.Value = AppHost.GetInstance().GetUpperGain();
+		m_LowerSlider.Value = AppHost.GetInstance().GetMasterOutputGain();
+		m_UpperSlider.Value = AppHost.GetInstance().GetMasterInputGain();
 	}
 
 	/// <summary>
@@ -646,22 +646,22 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 	/// </summary>
 	private void OnUpperSliderChanged()
 	{
-		AppHost.GetInstance().SetUpperGain((float)m_UpperSlider.Value);
+		AppHost.GetInstance().SetMasterInputGain((float)m_UpperSlider.Value);
 	}
 
 	private void OnLowerSliderChanged()
 	{
-		AppHost.GetInstance().SetLowerGain((float)m_LowerSlider.Value);
+		AppHost.GetInstance().SetMasterOutputGain((float)m_LowerSlider.Value);
 	}
 
 	private void OnLowerGainChanged()
 	{
-		m_LowerSlider.Value = AppHost.GetInstance().GetLowerGain();
+		m_LowerSlider.Value = AppHost.GetInstance().GetMasterOutputGain();
 	}
 
 	private void OnUpperGainChanged()
 	{
-		m_UpperSlider.Value = AppHost.GetInstance().GetUpperGain();
+		m_UpperSlider.Value = AppHost.GetInstance().GetMasterInputGain();
 	}
 
 	/// <summary>
@@ -670,7 +670,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 	private void OnAudioEngineStateChanged()
 	{
 		m_EngineButton.StateChecked = AppHost.GetInstance().IsEngineRunning();
-		m_EngineButton.StateIndeterminate = AppHost.GetInstance().IsEngineRunning() && AppHost.GetInstance().GetAudioEngine().GetBackendKind() == AudioBackendKind.Null;
+		m_EngineButton.StateIndeterminate = AppHost.GetInstance().IsEngineRunning() && AppHost.GetInstance().GetAudioDriver().GetDeviceType() == AudioBackendKind.Null;
 	}
 
 	/// <summary>
