@@ -53,7 +53,7 @@ internal sealed class WatchHost : HttpRouter, BindingService.IUpdateSink
 
         var midi = AppHost.GetInstance().GetMidiInputPorts().Select(x => x.GetName());
         var audio = AppHost.GetInstance().GetMidiOutputPorts().Select(x => x.GetName());
-        var vstPlugins = AppHost.GetInstance().GetPlaybackTrackBuilders().Select(x => x.GetName());
+        var vstPlugins = AppHost.GetInstance().GetAudioInputPorts().Select(x => x.GetName());
         var rackPlugins = AppHost.GetInstance().GetAudioOutputPorts().Select(x => x.GetName());
 
         foreach (var avail in availableBindings)
