@@ -76,7 +76,7 @@ internal sealed partial class RackChannelNode : TransportBindingBase, IValueLook
         }
     }
 
-    public override string Summary
+    public override string DisplayValue
     {
         get
         {
@@ -88,8 +88,43 @@ internal sealed partial class RackChannelNode : TransportBindingBase, IValueLook
                     + StringDecoder.GetString(1410068699)
                     + LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410059942), null), _mediaPlayerIndex, 1, false);
             }
-            return base.Summary;
+            return base.DisplayValue;
         }
+    }
+
+    /// <summary>
+    /// The document the media player is picked from: the current song for rack 0, else the song's
+    /// rack named by RackIndex or numbered from 1 in the song's rack list; null when there is none.
+    /// </summary>
+    RackDocument GetRackDocument()
+    {
+        var song = AppHost.GetInstance().GetCurrentSong();
+        if (song == null)
+            return null;
+
+        var racks = song.GetObjects().OfType<RackHost2>();
+        if (_rackIndex is int index)
+            return index == 0 ? song : racks.ElementAtOrDefault(index - 1)?.GetRack();
+
+        return racks.FirstOrDefault(x => x.GetName() == _rackIndex as string)?.GetRack();
+    }
+
+    /// <summary>
+    /// Points the bindings at the media player MediaPlayerIndex names (by name, or numbered from 0)
+    /// in the chosen document, or at none.
+    /// </summary>
+    void UpdateTarget()
+    {
+        var players = GetRackDocument()?.GetObjects().OfType<MediaPlayerRack>();
+        MediaPlayerRack player = null;
+        if (players != null)
+        {
+            if (_mediaPlayerIndex is int index)
+                player = players.ElementAtOrDefault(index);
+            else
+                player = players.FirstOrDefault(x => x.GetName() == _mediaPlayerIndex as string);
+        }
+        SetEngine(player);
     }
 
     object IValueLookup.LookupValue(string key)

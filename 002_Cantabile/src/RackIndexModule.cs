@@ -53,6 +53,25 @@ internal sealed partial class RackIndexModule : MessageBase, IValueLookup
         }
     }
 
+    /// <summary>
+    /// Points the bindings at the rack view RackIndex names (by name, or numbered from 0 among the
+    /// current layout's rack views), or at none, and lets the editor show the new choice.
+    /// </summary>
+    void InvalidateIndex()
+    {
+        var racks = AppHost.GetInstance().GetCurrentLayout()?.GetAllViews().OfType<RackHost2>();
+        RackHost2 rack = null;
+        if (racks != null)
+        {
+            if (_rackIndex is int index)
+                rack = racks.ElementAtOrDefault(index);
+            else
+                rack = racks.FirstOrDefault(x => x.GetName() == _rackIndex as string);
+        }
+        SetChannel(rack);
+        _rackHeadController?.SetValue(this, true);
+    }
+
     public override string Title
     {
         get
