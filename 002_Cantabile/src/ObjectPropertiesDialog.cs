@@ -179,6 +179,32 @@ public sealed partial class ObjectPropertiesDialog : PagedDialog.DialogPage
             Redo(document);
         }
 
+        /// <summary>
+        /// Swaps every setting with the host's current one. A new preset model or count clears the
+        /// plugin's programs, so the programs from before are kept and put back on the next swap.
+        /// </summary>
+        public override void Redo(RackDocument document)
+        {
+            Color = SwapValue(_plugin.Color, Color, SetColor);
+            Bypassed = SwapValue(_plugin.IsFlushingTailSounds(), Bypassed, SetFlushTailSounds);
+            Hidden = SwapValue(_plugin.GetMidiPassthrough(), Hidden, SetMidiPassthrough);
+            State = SwapValue(_plugin.IsSwitchPresetOnProgramChange(), State, SetSwitchPresetOnProgramChange);
+
+            var instance = _plugin.GetPluginInstance();
+            if (_hasInstance && instance != null && (instance.GetProcessPrecision() != Mode || instance.GetEditorWidth() != Amount))
+            {
+                var programs = instance.GetBankData();
+                Mode = SwapValue(instance.GetProcessPrecision(), Mode, instance.SetProcessPrecision);
+                Amount = SwapValue(instance.GetEditorWidth(), Amount, instance.SetEditorWidth);
+                if (!_firstRun)
+                {
+                    instance.LoadBankData(_savedState);
+                }
+                _savedState = programs;
+                _firstRun = false;
+            }
+        }
+
         private void SetColor(BasicColor color)
         {
             _plugin.Color = color;
