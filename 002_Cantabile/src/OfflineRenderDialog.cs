@@ -31,7 +31,7 @@ public sealed partial class OfflineRenderDialog : Dialog
             {
                 new GridLayout()
                 {
-                    Columns = GridMetrics.Repeat(2,AutoSize),
+                    Columns = GridMetrics.Repeat(2,AutoSize.WrapContent),
                     ColumnSpacing = 5,
                     RowSpacing=5,
                     InitSubViews = new View[] {
@@ -42,7 +42,7 @@ public sealed partial class OfflineRenderDialog : Dialog
                             InitSubViews = new View[]
                             {
                                 fileNameField=new TextField() { Width=460, Text = StringDecoder.GetString(1410017252), TextChanged = OnPathChanged, },
-                                new Button(StringDecoder.GetString(1410011404)) { MinHeight = 22, Height = Fill, PopupMenu = EditorMenu2.CreateActionMenu(Localizer.Translate(StringDecoder.GetString(1410052484), null),BrowseForFile,GetFileNameEditor), PopupMenuAlignment = Gravity.Right }
+                                new Button(StringDecoder.GetString(1410011404)) { MinHeight = 22, Height = AutoSize.FillParent, PopupMenu = EditorMenu2.CreateActionMenu(Localizer.Translate(StringDecoder.GetString(1410052484), null),BrowseForFile,GetFileNameEditor), PopupMenuAlignment = Gravity.Right }
                             }
                         },
 
@@ -53,7 +53,7 @@ public sealed partial class OfflineRenderDialog : Dialog
                             InitSubViews = new View[]
                             {
                                 folderField=new TextField() { Width=460, Text = StringDecoder.GetString(1410016792), TextChanged = OnPathChanged, },
-                                new Button(StringDecoder.GetString(1410011404)) { MinHeight = 22,Height = Fill, PopupMenu = EditorMenu2.CreateInsertFolderMenu(GetFolderEditor), PopupMenuAlignment =Gravity.Right }
+                                new Button(StringDecoder.GetString(1410011404)) { MinHeight = 22,Height = AutoSize.FillParent, PopupMenu = EditorMenu2.CreateInsertFolderMenu(GetFolderEditor), PopupMenuAlignment =Gravity.Right }
                             }
                         },
 
@@ -70,8 +70,8 @@ public sealed partial class OfflineRenderDialog : Dialog
                     {
                         new GridLayout()
                         {
-                            Width=AutoSize,
-                            Columns = GridMetrics.Repeat(2, AutoSize),
+                            Width=AutoSize.WrapContent,
+                            Columns = GridMetrics.Repeat(2, AutoSize.WrapContent),
                             ColumnSpacing = 5,
                             RowSpacing=5,
                             InitSubViews = new View[] {
@@ -98,12 +98,12 @@ public sealed partial class OfflineRenderDialog : Dialog
                         },
                         new LinearLayout(Orientation.Vertical)
                         {
-                            Width=Fill,
+                            Width=AutoSize.FillParent,
                             Spacing = 5,
                             InitSubViews = new View[]
                             {
                                 new Label(Localizer.Translate(StringDecoder.GetString(1410016966), null)),
-                                portList=new ListBox<AudioOutputPort>() {Width=Fill,Height=Fill, GetItemCheck = IsPortChecked, SetItemCheck=SetPortChecked, FormatItem = a => a.GetName(), LoadItems = AppHost.GetInstance().GetAudioOutputPorts(), },
+                                portList=new ListBox<AudioOutputPort>() {Width=AutoSize.FillParent,Height=AutoSize.FillParent, GetItemCheck = IsPortChecked, SetItemCheck=SetPortChecked, FormatItem = a => a.GetName(), LoadItems = AppHost.GetInstance().GetAudioOutputPorts(), },
                                 channelCountView = new TextView(StringDecoder.GetString(1410016985))
                             }
                         },
@@ -123,6 +123,12 @@ public sealed partial class OfflineRenderDialog : Dialog
         // Prepare
         OnPathChanged();
         UpdateChannelCount();
+    }
+
+    // Shows the file the render writes (what OnOK takes): the file name in the folder
+    void OnPathChanged()
+    {
+        outputPathView.Text = Path.Combine(folderField.Text, fileNameField.Text);
     }
 
     void UpdateChannelCount()
@@ -550,7 +556,7 @@ public sealed partial class OfflineRenderDialog : Dialog
                 {
                     // The progress bar
                     progressBar=new ProgressBar() { Width=240, },
-                    progressText = new TextView(StringDecoder.GetString(1410068699)){ Width=Fill },
+                    progressText = new TextView(StringDecoder.GetString(1410068699)){ Width=AutoSize.FillParent },
                     cancelButton = new Button(Localizer.Translate(StringDecoder.GetString(1410052473), null))
                     {
                         GravityOverride = Gravity.Right,
