@@ -19,7 +19,7 @@ public sealed partial class OfflineRenderDialog : Dialog
         durationField.Enabled = !(AppHost.GetInstance().GetSongManager().GetCurrentSong().GetTimelineSource() is MediaPlayerRack);
 
         normalizeLevel = new ChannelSelector();
-        normalizeLevel.SetStepSize(1);
+        normalizeLevel.SetMaximum(1);
         normalizeLevel.WriteValue(1);
         normalizeLevel.Enabled = false;
 
