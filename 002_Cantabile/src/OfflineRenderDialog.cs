@@ -290,7 +290,7 @@ public sealed partial class OfflineRenderDialog : Dialog
                 throw new InvalidOperationException(host.GetEngineStartupException()?.Message ?? Localizer.Translate(StringDecoder.GetString(1409997126), null));
 
             // Get the engine length
-            var rf = host.GetTransport().GetClip() as TransportClip;
+            var rf = host.GetTransport().GetCurrentItem() as TransportClip;
             if (rf != null)
             {
                 // Setup the engines' offline mode processing
@@ -326,7 +326,7 @@ public sealed partial class OfflineRenderDialog : Dialog
             var job = renderer;
             // renderer is set by OnDeviceCreated during Activate. If no device event arrived, job
             // is null here.
-            job.Execute(host.GetTransport().Rewind);
+            job.Execute(host.GetTransport().Reset);
             cleanupActions.Push(() =>
             {
                 // Cancel is only sent while the engine is still active. By the time this step is
