@@ -44,9 +44,9 @@ public sealed class ProjectData : IJsonLoaded
 
     public void ValidateIds(HashSet<long> ids)
     {
-        // Adds the port ids of every source bundle, meaning objects, their outgoing routes and the
-        // top-level source routes, into the given set.
-        EnumerableExtensions2.ForEachItem(AllSourceBundles(), x => x.GetPorts().AddToHash(ids));
+        // Every source bundle, meaning objects, their outgoing routes and the top-level source
+        // routes, keeps only the saved states whose ids are in the given set.
+        EnumerableExtensions2.ForEachItem(AllSourceBundles(), x => x.GetSequence().ReplaceAll(ids));
     }
 
     public void OnJsonLoaded(IJsonReader reader)
@@ -57,7 +57,7 @@ public sealed class ProjectData : IJsonLoaded
             // freshly read objects.
             if (i is RackHost2 host && host.HasEmbeddedRack())
             {
-                host.EmbeddedRack.GetBindingManager().Refresh();
+                host.EmbeddedRack.GetBindingManager().RefreshClips();
             }
         }
     }
