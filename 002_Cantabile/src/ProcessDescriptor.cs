@@ -8,12 +8,12 @@ sealed class ProcessDescriptor : TransportBindingBase
 
     public override string Title
     {
-        // The fixed title is followed by the engine's argument text.
-        get { return "Raw MIDI data modifier" + Engine.GetArgsDisplayString(); }
+        // The fixed title is followed by the media player's name.
+        get { return "Raw MIDI data modifier" + Engine.GetName(); }
     }
 
-    public override string ConfigurationTextSummary
+    public override string DisplayValue
     {
-        get { return string.Format(Localizer.Translate(StringDecoder.GetString(1410046811), null), Engine.GetArgsDisplayString()); }
+        get { return string.Format(Localizer.Translate(StringDecoder.GetString(1410046811), null), Engine.GetName()); }
     }
 }
