@@ -510,7 +510,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
 
     private Menu GetContextMenu()
     {
-        return commands.BuildContextMenu(false, null);
+        return commands.CreateMenu(false, null);
     }
 
     private void ShowStatePopup()
