@@ -359,7 +359,7 @@ public sealed class FindRoutableDialog : Dialog
         allItems = new List<SearchResultItem>();
 
         // Add rack content
-        AddItemsFrom(allItems, (RackDocument)AppHost.GetInstance().GetActiveRack());
+        AddItemsFrom(allItems, (RackDocument)AppHost.GetInstance().GetCurrentSong());
 
         // Add child items
         for (int i = 0; i < allItems.Count; i++)
@@ -368,9 +368,9 @@ public sealed class FindRoutableDialog : Dialog
         }
 
         // Add additional items
-        if (AppHost.GetInstance().GetSetList() != null)
+        if (AppHost.GetInstance().GetCurrentRack() != null)
         {
-            allItems.AddRange(AppHost.GetInstance().GetSetList().GetSongs().Select(x => new SetListResultItem(x)));
+            allItems.AddRange(AppHost.GetInstance().GetCurrentRack().GetSongs().Select(x => new SetListResultItem(x)));
         }
     }
 
@@ -507,7 +507,7 @@ public sealed class FindRoutableDialog : Dialog
         public override void Play()
         {
             var plugin = routable as PluginHost;
-            AppHost.GetInstance().EditPlugin(plugin, false, null, true);
+            AppHost.GetInstance().OpenPluginEditor(plugin, false, null, true);
         }
     }
 
