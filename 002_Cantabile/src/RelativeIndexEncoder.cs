@@ -147,7 +147,7 @@ internal sealed partial class RelativeIndexEncoder : BindingPointBase, IValueLoo
         return StringDecoder.GetString(1410071859);
     }
 
-    public override string GetDescription()
+    public override string GetName()
     {
         return string.Format(Localizer.Translate(StringDecoder.GetString(1410064982), null));
     }

@@ -356,7 +356,7 @@ sealed partial class RelativeValueEncoder : BindingPointBase, IValueLookup, Filt
         return null;
     }
 
-    public override string GetDescription()
+    public override string GetName()
     {
         var targetModule = GetSink()?.GetTarget();
         var targetValueType = targetModule == null ? default(ParameterValueType) : targetModule.GetValueType();

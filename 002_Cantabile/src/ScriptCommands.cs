@@ -62,7 +62,7 @@ internal sealed class ScriptCommands : ValueBinding
             SetObjectValue(value);
         }
 
-        string INameHolder.GetDescription()
+        string INameHolder.GetName()
         {
             // Display text wraps the message between two fixed pieces; a null message adds nothing
             // between them.
@@ -91,7 +91,7 @@ internal sealed class ScriptCommands : ValueBinding
             SetObjectValue(value);
         }
 
-        string INameHolder.GetDescription()
+        string INameHolder.GetName()
         {
             return StringDecoder.GetString(1410066263) + _message + StringDecoder.GetString(1410066290);
         }
@@ -149,7 +149,7 @@ internal sealed class ScriptCommands : ValueBinding
             SetObjectValue(value);
         }
 
-        string INameHolder.GetDescription()
+        string INameHolder.GetName()
         {
             return StringDecoder.GetString(1410066263) + _command + StringDecoder.GetString(1410066290);
         }

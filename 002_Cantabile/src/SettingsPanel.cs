@@ -31,7 +31,7 @@ internal sealed partial class SettingsPanel : ComparisonConditionBase
         return appProcessor;
     }
 
-    public override string GetDescription()
+    public override string GetName()
     {
         if (Inverted)
             return string.Format(Resources.BindingTypes.SuggDescription_ToggleInverted, GetDisplayText());
