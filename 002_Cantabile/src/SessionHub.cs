@@ -98,12 +98,12 @@ internal sealed class SessionHub : WebSocketSession
 			message.Endpoint = job.Destination;
 		}
 
-		object result = await router.InvokeAsync(message);
+		object result = await router.RunWebCommand(message);
 
 		string method = message.Method;
 		if (method == StringDecoder.GetString(1409971401))
 		{
-			// The router is stored only after InvokeAsync returns, so a failing open leaves
+			// The router is stored only after RunWebCommand returns, so a failing open leaves
 			// nothing registered.
 			var envelope = new StatusEnvelope<int, string, int, int, object>(200, StringDecoder.GetString(1410052466), message.RequestId, router.messageId, result);
 			lock (_routers)
