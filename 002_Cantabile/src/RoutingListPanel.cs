@@ -11,15 +11,15 @@ public sealed class RoutingListPanel
     {
         bool CanAdd();
         bool CanAddBlank();
-        bool SupportsDefault(bool isOutput);
+        bool SupportsDefault(bool isInput);
         bool ShowAliases();
         bool SupportsMultiValue();
         bool ShowEnabled();
         bool SupportsLoopback();
         IEnumerable<IAliasedChannel> GetAllItems();
-        IAliasedChannel CreateItem(bool isOutput);
-        IEnumerable<string> GetPadNames(bool isOutput);
-        string GetAliasLabel(bool isOutput, string alias);
+        IAliasedChannel CreateItem(bool isInput);
+        IEnumerable<string> GetPadNames(bool isInput);
+        string GetAliasLabel(bool isInput, string alias);
         string ClipboardFormat();
         Type GetItemType();
     }
