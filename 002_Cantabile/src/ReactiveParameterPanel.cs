@@ -355,6 +355,50 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 		return binding;
 	}
 
+	/// <summary>
+	/// The rack the panel's objects come from, as the rack list offers them: 0 is the current
+	/// document itself, a name picks the rack of the rack host with that name in it, and a number
+	/// from 1 picks the rack hosts in their order. Null when nothing matches.
+	/// </summary>
+	internal RackDocument akhh()
+	{
+		RackDocument current = AppHost.GetInstance().aeyf();
+		if (current == null)
+			return null;
+
+		var hosts = current.GetObjects().OfType<RackHost2>().ToList();
+		if (_rackIndex is string name)
+			return hosts.FirstOrDefault(x => x.GetName() == name)?.GetHostedRack();
+
+		if (_rackIndex is int index)
+		{
+			if (index == 0)
+				return current;
+			if (index <= hosts.Count)
+				return hosts[index - 1].GetHostedRack();
+		}
+		return null;
+	}
+
+	/// <summary>
+	/// Resolves the target again from the rack and object settings: a name picks the object of that
+	/// name, a number the object at that position among the rack's gain controls.
+	/// </summary>
+	void akhg()
+	{
+		IGainControl target = null;
+		var rack = akhh();
+		if (rack != null)
+		{
+			var objects = rack.GetObjects().OfType<IGainControl>().ToList();
+			if (_objectIndex is string)
+				target = objects.FirstOrDefault(x => IsSelectedObject((RoutableObject)(object)x));
+			else if (_objectIndex is int index && index >= 0 && index < objects.Count)
+				target = objects[index];
+		}
+		UpdateTarget(target);
+	}
+
 	bool IsSelectedObject(RoutableObject obj)
 	{
 		// Compared as strings so an index stored either as an int or as a name matches the
