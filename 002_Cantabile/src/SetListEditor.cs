@@ -204,7 +204,7 @@ public sealed class SetListEditor : IColored
         // if it does not exist. Otherwise the dialog opens at the existing file.
         if (string.IsNullOrEmpty(dlg.FileName))
         {
-            dlg.Directory = DirectoryHelper.EnsureDirectory(AppHost.GetInstance().GetSetListDirectory());
+            dlg.Directory = DirectoryHelper.EnsureDirectory(AppHost.GetInstance().GetSetListsFolder());
         }
 
         // Repeats the prompt until the chosen file is of the set-list kind. Cancelling the dialog
@@ -1055,7 +1055,7 @@ public sealed class SetListEditor : IColored
 
         var dlg = new FileDialog()
         {
-            Directory = AppHost.GetInstance().GetSongDirectory(),
+            Directory = AppHost.GetInstance().GetSongsFolder(),
             LoadFileTypes = new string[] { Localizer.Translate(StringDecoder.GetString(1409993081), null), StringDecoder.GetString(1410021846) + AppEnvironment.GetDefaultExtension() },
             MultiSelect = true,
         };
