@@ -37,7 +37,7 @@ internal sealed class RecordingOptionsPage : OptionsPage
     {
         // Both values are read once, so the controls show the settings as they stood when the page
         // was built and do not follow later changes.
-        var settings = AppHost.GetSettings();
+        var settings = AppHost.GetInstance();
         var recordingSet = settings.GetRecordingSettings();
 
         return new LinearLayout(Orientation.Vertical)
@@ -315,6 +315,30 @@ internal sealed class RecordingOptionsPage : OptionsPage
                 },
             }
         };
+    }
+
+    /// <summary>
+    /// Writes every editor back where CreateLayout read it from: the master switch and the file
+    /// settings to the host and its default recording set, the rest to the recording settings.
+    /// </summary>
+    public override void ApplyChanges()
+    {
+        var settings = AppHost.GetInstance();
+        var recordingSet = settings.GetRecordingSettings();
+
+        settings.SetRecordingEnabled(m_enableRecording.Checked);
+        settings.DefaultRecordingSet.SetRecordingFolder(m_recordingFolder.Text);
+        settings.DefaultRecordingSet.RecordingFileNameFormat = m_recordingFileNameTemplate.Text;
+        recordingSet.MidiTimeFormat = m_midiFileTimeFormat.SelectedItem;
+        recordingSet.AudioFormat = m_audioFormat.SelectedItem;
+        recordingSet.WaveFormat = m_waveFormat.SelectedItem;
+        recordingSet.AutoRecordTimeout = (float)m_autoRecordTimeout.Value;
+        recordingSet.MinimumRecordingLength = (float)m_minimumRecordingDuration.Value;
+        // The editor shows the threshold as a percentage.
+        recordingSet.AudioNoiseThreshold = (float)(m_audioAutoStopThreshold.Value / 100);
+        recordingSet.EnableMidiLooping = m_enableMidiLooping.Checked;
+        recordingSet.RecordingTimeAheadMs = m_recordingTimeAheadMs.Value;
+        recordingSet.RecordingUserLatencyMs = m_recordingUserLatencyMs.Value;
     }
 
     /// <summary>

@@ -110,7 +110,7 @@ internal sealed class SongBindings : ValueBinding
         {
             // An explicit wrap choice on the binding wins; a null choice falls back to the host's
             // setting for wrapping at the end of the set list.
-            SetList.LoadAdjacentTrack(LoadTarget.OnDemand, 1, mode, value ?? AppHost.GetSettings().WrapAtEndOfSetList, StringDecoder.GetString(1410044173), cleanup());
+            SetList.LoadAdjacentTrack(LoadTarget.OnDemand, 1, mode, value ?? AppHost.GetInstance().WrapAtEndOfSetList, StringDecoder.GetString(1410044173), cleanup());
         };
         return binding;
     }
@@ -121,7 +121,7 @@ internal sealed class SongBindings : ValueBinding
         var binding = new WrapOption();
         binding.Triggered = (mode, value, cleanup) =>
         {
-            SetList.LoadAdjacentTrack(LoadTarget.OnDemand, -1, mode, value ?? AppHost.GetSettings().WrapAtEndOfSetList, StringDecoder.GetString(1410044173), cleanup());
+            SetList.LoadAdjacentTrack(LoadTarget.OnDemand, -1, mode, value ?? AppHost.GetInstance().WrapAtEndOfSetList, StringDecoder.GetString(1410044173), cleanup());
         };
         return binding;
     }
@@ -159,7 +159,7 @@ internal sealed class SongBindings : ValueBinding
         {
             // Static step through parts, moving on to the adjacent song at a boundary; the wrap
             // choice falls back to the host setting as above.
-            Playlist.RequestTrackStep(LoadTarget.OnDemand, 1, mode, value ?? AppHost.GetSettings().WrapAtEndOfSetList, cleanup());
+            Playlist.RequestTrackStep(LoadTarget.OnDemand, 1, mode, value ?? AppHost.GetInstance().WrapAtEndOfSetList, cleanup());
         };
         return binding;
     }
@@ -171,7 +171,7 @@ internal sealed class SongBindings : ValueBinding
         binding.SetPointKind(BindingPointKind.Command);
         binding.Triggered = (mode, value, cleanup) =>
         {
-            Playlist.RequestTrackStep(LoadTarget.OnDemand, -1, mode, value ?? AppHost.GetSettings().WrapAtEndOfSetList, cleanup());
+            Playlist.RequestTrackStep(LoadTarget.OnDemand, -1, mode, value ?? AppHost.GetInstance().WrapAtEndOfSetList, cleanup());
         };
         return binding;
     }
