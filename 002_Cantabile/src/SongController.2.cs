@@ -15,9 +15,9 @@ internal sealed class SongBindings : ValueBinding
         this.service = service;
         // One handler follows set list switches and the other forwards song changes, so each
         // published value below refreshes in both cases.
-        this.service.PlaylistChanged.AddAction(OnSetListChanged, 0);
-        this.service.ActiveSongChanged.AddAction(OnSongListChanged, 0);
-        // Links the starting set list by hand, since PlaylistChanged only fires on later switches.
+        this.service.currentRackChanged.AddHandler(OnSetListChanged, 0);
+        this.service.songChanged.AddAction(OnSongListChanged, 0);
+        // Links the starting set list by hand, since currentRackChanged only fires on later switches.
         // There is no previous list to unlink.
         SwitchPlaylist(this.service.GetCurrentRack(), null);
     }
