@@ -1267,7 +1267,7 @@ public sealed class SetListEditor : IColored
     {
         try
         {
-            var templateFile = AppHost.GetInstance().FindTemplate(StringDecoder.GetString(1409910079));
+            var templateFile = AppHost.GetInstance().FindResourceFile(StringDecoder.GetString(1409910079));
             if (templateFile == null)
             {
                 throw new InvalidOperationException(StringDecoder.GetString(1409910100));

@@ -1184,7 +1184,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
 
         try
         {
-            var templateFile = AppHost.GetInstance().GetStockFilePath(StringDecoder.GetString(1409919741));
+            var templateFile = AppHost.GetInstance().FindResourceFile(StringDecoder.GetString(1409919741));
             if (templateFile == null)
                 throw new InvalidOperationException("Couldn't find state list template file");
 
