@@ -292,12 +292,12 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
             SetItemSelected(document.GetObjects()[index], expanded);
     }
 
-    public override int GetIndent()
+    public override int GetCount()
     {
         return _indent;
     }
 
-    public override void SetIndent(int indent)
+    public override void SetCount(int indent)
     {
         _indent = indent;
     }
