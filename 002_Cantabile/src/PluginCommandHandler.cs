@@ -300,8 +300,8 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 		{
 			InitItems =
 			[
-				new MenuItem(Localizer.Translate("MenuCommands.showPluginEditor", null), Constants.CommandIds.ShowEditor),
-				new MenuItem(Localizer.Translate("MenuCommands.showPluginParameters", null), Constants.CommandIds.ShowParameters),
+				new MenuItem(Localizer.Translate("MenuCommands.showPluginEditor", null), Cantabile.EditCommands.ShowEditor),
+				new MenuItem(Localizer.Translate("MenuCommands.showPluginParameters", null), Cantabile.EditCommands.Parameters),
 
 				new MenuSeparator(),
 
@@ -357,8 +357,8 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 
 				new MenuSeparator(),
 
-				new MenuItem(Localizer.Translate("RackCommands.replaceWith", null), Constants.CommandIds.ReplaceWith),
-				new MenuItem(Localizer.Translate("RackCommands.upgrade", null), Constants.CommandIds.UpgradePlugin),
+				new MenuItem(Localizer.Translate("RackCommands.replaceWith", null), Cantabile.EditCommands.Replace),
+				new MenuItem(Localizer.Translate("RackCommands.upgrade", null), Cantabile.EditCommands.Upgrade),
 
 				new MenuSeparator(),
 
@@ -374,9 +374,9 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 	{
 		// Holding Ctrl opens the parameters view instead of the plugin editor.
 		if (Keyboard.IsKeyPressed(VK_CONTROL))
-			ExecuteCommand(Constants.CommandIds.ShowParameters, null);
+			ExecuteCommand(Cantabile.EditCommands.Parameters, null);
 		else
-			ExecuteCommand(Constants.CommandIds.ShowEditor, null);
+			ExecuteCommand(Cantabile.EditCommands.ShowEditor, null);
 	}
 
 	[Command("edit.changePresetModel")]
