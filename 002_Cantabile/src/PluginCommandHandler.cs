@@ -286,7 +286,7 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 					{
 						Clicked = (x) =>
 						{
-							ApplicationView.NavigateTo(args as ISearchable);
+							ApplicationView.ShowForSource(args as ISearchable);
 						}
 					}
 				]
@@ -319,7 +319,7 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 
 						new ListMenu<ISearchable>(Localizer.Translate("RackCommands.strip", null), Localizer.Translate(StringDecoder.GetString2(1409974978), null), _session)
 						{
-							ItemSelected = (item) => ApplicationView.NavigateTo(item),
+							ItemSelected = (item) => ApplicationView.ShowForSource(item),
 							KeepEvenIfEmpty = true,
 							ShowFilter = true,
 						},
