@@ -606,7 +606,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                     // volume itself.
                     if (channel.GetOwner() is BoundedList)
                         return this.channelGroups[channel].GetPortGroup();
-                    return channel.GetRouter().GetHandle();
+                    return channel.GetRouter().GetMainBus();
                 }
                 var track = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetInstance().GetAudioInputPorts(), name);
                 // The pluginGroups indexer throws if this global output was not enabled when Reset
@@ -679,7 +679,7 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                     group.GetItems().Add(ch);
 
                     ChannelFader m = new ChannelFader();
-                    m.SetSource(port.GetRouter().GetHandle());
+                    m.SetSource(port.GetRouter().GetMainBus());
                     m.SetSlot(i);
                     m.SetTrim(1);
                     faders.Add(m);
