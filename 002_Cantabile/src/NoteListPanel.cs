@@ -1027,11 +1027,11 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
             var stateIds = GetDocument().GetStateList().Select(x => x.GetId());
             foreach (var item in items)
             {
-                // Hidden is set true while SetStates records the state, then cleared, so the note
+                // Hidden is set true while ReplaceRange records it into the states, then cleared, so the note
                 // is hidden in every saved state but visible now. These changes bypass the undo
                 // stack.
                 item.Hidden = true;
-                item.GetStateManager().SetStates(stateIds, Enumerable.Repeat(1L, 1));
+                item.GetStateManager().ReplaceRange(stateIds, Enumerable.Repeat(1L, 1));
                 item.Hidden = false;
             }
         }
@@ -1049,7 +1049,7 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
             foreach (var item in items)
             {
                 item.Hidden = false;
-                item.GetStateManager().SetStates(stateIds, Enumerable.Repeat(1L, 1));
+                item.GetStateManager().ReplaceRange(stateIds, Enumerable.Repeat(1L, 1));
             }
         }
         catch (Exception x)
@@ -1209,7 +1209,7 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
         {
             if (_container.note.BackgroundColor != BasicColor.Default)
             {
-                dc.FillRectangle(VisibleBounds, ColorScheme.BackgroundColors[(int)_container.note.BackgroundColor]);
+                dc.FillRectangle(VisibleBounds, ColorScheme.fadedColors[(int)_container.note.BackgroundColor]);
             }
 
             var img = _container.GetBitmap();

@@ -2312,7 +2312,7 @@ public sealed class RackView : Topten.GuiKit.View
 					themeDataComponent = this.colorThemes[(int)node.GetColor()];
 					if (themeDataComponent == null)
 					{
-						this.colorThemes[(int)node.GetColor()] = (themeDataComponent = base.Theme.GetClass<RackView.ThemeDataComponent>(base.ResolvedThemeClass + StringDecoder.GetString(1409889714), ColorScheme.ClassNames[(int)node.GetColor()]));
+						this.colorThemes[(int)node.GetColor()] = (themeDataComponent = base.Theme.GetClass<RackView.ThemeDataComponent>(base.ResolvedThemeClass + StringDecoder.GetString(1409889714), ColorScheme.fadedColors[(int)node.GetColor()]));
 					}
 				}
 				context.DrawDrawable(themeDataComponent.Background, bounds, state);
