@@ -64,10 +64,10 @@ public sealed class NoteTriggerWindow : MessagePopup2
             return;
         }
 
-        // The controller number is the second note minus the first, so it is negative if the
-        // second note is lower; for example, notes 60 then 67 give 7. Nothing is added when no
-        // rack is active.
-        AppHost.GetInstance().GetCurrentSong()?.GetMainInput().AddControllerNumber(noteNumber - _firstNote.Value);
+        // The song's transpose becomes the second note minus the first, so it is negative if the
+        // second note is lower; for example, notes 60 then 67 give 7. Nothing is set when no song
+        // is loaded.
+        AppHost.GetInstance().GetCurrentSong()?.GetMainInput().SetTranspose(noteNumber - _firstNote.Value);
         Close();
     }
 
