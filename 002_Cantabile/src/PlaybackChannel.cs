@@ -33,7 +33,7 @@ internal sealed class PlaybackChannel : MediaBinding
 		// same product.
 		mixer.SetVolume(GetOwner().GetOwner().Gain * b.GetGain());
 		mixer.SetPan(GetOwner().GetOwner().GetStepGain() * b.GetSpeed());
-		mixer.SetResendControllers(GetOwner().GetOwner().IsResendControllers());
+		mixer.SetEnabled(GetOwner().GetOwner().IsResendControllers());
 	}
 
 	// Highest indicator state of all slots
@@ -152,7 +152,7 @@ internal sealed class PlaybackChannel : MediaBinding
 	}
 	public override void SetResendControllers(bool a)
 	{
-		mixer.SetResendControllers(a);
+		mixer.SetEnabled(a);
 	}
 	public override void SetIndex(int a)
 	{
