@@ -10,10 +10,10 @@ public sealed class PickerDialog : Dialog
     /// The preset is used only in the constructor; items are zero-based indexes displayed
     /// one-based, so index 0 is listed as "1: " followed by its channel layout.
     /// </summary>
-    MultiDevicePreset _preset;
+    PluginInstance _preset;
     ListBox<int> _list;
 
-    public PickerDialog(MultiDevicePreset preset, int selected)
+    public PickerDialog(PluginInstance preset, int selected)
     {
         _preset = preset;
 
