@@ -1307,6 +1307,8 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 		return row;
 	}
 
+	public Size GetItemSize(int index) => default(Size);
+
 	public void HandleItemPointer(int index, PointerKind kind)
 	{
 	}
