@@ -13,7 +13,7 @@ public sealed class PropertiesDialog : PagedDialog
 		if (host.GetPluginInstance() != null)
 		{
 			// The audio bus page appears only when the instance has at least one bus.
-			if (host.GetPluginInstance().GetAudioBusCount() > 0)
+			if (host.GetPluginInstance().GetChannelCount() > 0)
 			{
 				pages.Add(new AudioBusDialog(host));
 			}
