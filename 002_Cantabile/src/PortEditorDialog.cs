@@ -311,7 +311,7 @@ public sealed class PortEditorDialog : Dialog
 
     IEnumerable<NamedItem2> GetPortMapPresets()
     {
-        return MediaPlayerRack.Settings.GetPresets(_sessionType);
+        return MediaPlayerRack.Presets.GetPresets(_sessionType);
     }
 
     Menu CreatePublishMenu()
