@@ -14,13 +14,13 @@ sealed class PassThroughView : View
     }
 
     /// <summary>
-    /// Capturing the touch keeps later moves routed here even when the pointer leaves the narrow
-    /// bar.
+    /// A touch on the bar is a move handle's: dragging it moves the row in its list, selected or
+    /// not.
     /// </summary>
     protected override void OnTouch(Touch touch)
     {
         base.OnTouch(touch);
-        touch.Flags = touch.Flags | TouchFlags.Captured;
+        touch.Flags = touch.Flags | TouchFlags.MoveHandle;
     }
 
     protected override void OnLoadTheme()
