@@ -64,8 +64,8 @@ sealed partial class DocumentController : HttpPageHost
 
         var container = new MenuContainer();
         container.Mount(StringDecoder.GetString(1409968423), CreateSessionFactory());
-        container.Use(MenuContainer.LogRequest);
-        container.Use(MenuContainer.LogError);
+        container.Add(MenuContainer.NotFound);
+        container.Add(MenuContainer.HandleError);
 
         try
         {
@@ -118,7 +118,7 @@ sealed partial class DocumentController : HttpPageHost
             ProcessId = Environment.ProcessId,
             Root = DataDirectory.GetDataRoot(),
             SettingsFolder = host.GetAppDataFolder(),
-            Config = host.GetConfig(),
+            Config = host.GetSettingsPath(),
             Edition = AppEnvironment.GetEditionName(),
             Features = EnumFlags.GetFlagNames<FeatureFlag>(AppEnvironment.GetCurrentFormat()),
         };
@@ -143,7 +143,7 @@ sealed partial class DocumentController : HttpPageHost
         state.HasClock = clock != null;
         state.IsSoloed = clock?.IsActive() ?? false;
         state.Position = clock?.GetPosition() ?? default(SongPosition);
-        state.IsLooping = WindowTracker.IsModalOpen();
+        state.IsLooping = WindowListing.AnyLayoutPending();
         state.Length = GetStore().GetCount();
         return state;
     }
@@ -156,14 +156,14 @@ sealed partial class DocumentController : HttpPageHost
         var position = clock?.GetPosition() ?? default(SongPosition);
         return new AudioEngineStatus
         {
-            HasClock = clock != null,
-            DeviceName = host.GetDevice()?.GetName(),
-            EngineState = host.GetEngineState(),
-            Bar = position.Bar,
-            Beat = position.Beat,
-            SamplePosition = position.SamplePosition,
+            AudioEngineStarted = clock != null,
+            AudioDriverName = host.GetAudioDriver()?.GetName(),
+            AudioEngineError = host.GetEngineStartupException()?.Message,
+            SampleRate = position.Bar,
+            BufferSize = position.Beat,
+            SampleIndex = position.SamplePosition,
             PlanGenerationRequested = position.Tick,
-            Subdivision = position.Subdivision,
+            PlanGenerationActive = position.Subdivision,
         };
     }
 
@@ -211,7 +211,7 @@ sealed partial class DocumentController : HttpPageHost
         }
 
         var result = new SongState();
-        result.FilePath = song?.GetFilePath();
+        result.Song = song?.GetFilePath();
         result.State = song?.GetCurrentState()?.GetName();
         return result;
     }
@@ -227,7 +227,7 @@ sealed partial class DocumentController : HttpPageHost
     /// </summary>
     public RackBundle GetAllNodes()
     {
-        return RackBundle.CollectRacks(new RackDocument[] { host.GetCurrentSong() }.Concat(host.GetWorkspace()?.GetDocuments() ?? Enumerable.Empty<RackDocument>()));
+        return RackBundle.CollectRacks(new RackDocument[] { host.GetCurrentSong() }.Concat(host.GetSession()?.GetItems() ?? Enumerable.Empty<RackDocument>()));
     }
 
     public PortStatus Execute(string port, object a, object b, object c)
@@ -246,10 +246,26 @@ sealed partial class DocumentController : HttpPageHost
             Port = token.GetText(),
             AtSample = token.GetStamp(),
             Messages = token.GetChunkCount(),
-            SampleIndex = info.SamplePosition,
-            BufferSize = info.Beat,
-            SampleRate = info.Bar,
+            SampleIndex = info.SampleIndex,
+            BufferSize = info.BufferSize,
+            SampleRate = info.SampleRate,
         };
+    }
+
+    public PortEventSettings CaptureMidi(string port)
+    {
+        var hub = GetEventHub();
+        return RunGuarded(() => new PortEventSettings
+        {
+            Port = port,
+            Events = hub.ReadItems(port).Select(e => new FrameRecord
+            {
+                Sample = e.GetTime(),
+                Frame = (int)e.GetMessage().Timestamp,
+                Bytes = e.GetMessage().GetBytes().Select(x => (int)x).ToArray(),
+            }).ToList(),
+            Overflow = hub.CountItems(port),
+        });
     }
 
     public void Refresh(string name)
@@ -293,13 +309,13 @@ sealed partial class DocumentController : HttpPageHost
             {
                 Port = name,
                 InUse = hub.IsAvailable(name),
-                PendingCount = hub.GetPendingCount(name),
+                Late = hub.GetPendingCount(name),
             }).ToList(),
             outputs = hub.EventNames().Select(name => new PortStatus2
             {
                 Port = name,
                 InUse = hub.IsAvailable(name),
-                Count = hub.ReadItems(name).Count,
+                Captured = hub.ReadItems(name).Count,
                 Overflow = hub.CountItems(name),
             }).ToList(),
         };
@@ -314,8 +330,8 @@ sealed partial class DocumentController : HttpPageHost
         var info = BuildInfo();
 
         float[][] data = snapshot.GetOwner().GetKind() == WaveKind.Wav
-            ? SignalSpec.ScaleChannels(SignalSpec.LoadAudioData(snapshot.GetOwner().GetSourcePath()), snapshot.GetOwner().GetAmplitude(), channels.Length, info.Bar)
-            : new float[][] { snapshot.GetOwner().Render(info.Bar) };
+            ? SignalSpec.ScaleChannels(SignalSpec.LoadAudioData(snapshot.GetOwner().GetSourcePath()), snapshot.GetOwner().GetAmplitude(), channels.Length, info.SampleRate)
+            : new float[][] { snapshot.GetOwner().Render(info.SampleRate) };
 
         // Several buffers (for example a multi-channel WAV) need an explicit start sample so the
         // channels stay aligned. Without one the request is rejected before any audio is queued.
@@ -380,8 +396,8 @@ sealed partial class DocumentController : HttpPageHost
             RequestedStart = snapshot.GetHandleLongA(),
             StartSample = snapshot.GetHandleLongB(),
             Length = snapshot.GetHandleCount(),
-            FramesCaptured = snapshot.GetHandle().GetFrameCount(),
-            SampleRate = BuildInfo().Bar,
+            FramesCaptured = snapshot.GetHandle().GetSecondIndex(),
+            SampleRate = BuildInfo().SampleRate,
             Channels = snapshot.GetIndices().Select((channel, index) => new ChannelMessage
             {
                 Channel = channel + 1,
@@ -400,7 +416,7 @@ sealed partial class DocumentController : HttpPageHost
         report.Inputs = BuildSamples(levels.GetFirst(), processor.GetInputChannels());
         report.Outputs = BuildSamples(levels.GetSecond(), processor.GetOutputChannels());
         report.LateCount = timing.Position;
-        report.Length = timing.Length;
+        report.Overflow = timing.Length;
         return report;
     }
 
@@ -457,7 +473,7 @@ sealed partial class DocumentController : HttpPageHost
 
     IReadOnlyList<IPluginDescriptor> GetWindows()
     {
-        return WindowTracker.GetWindows(GetWindowCore());
+        return WindowListing.BuildWindowEntries(GetWindowCore());
     }
 
     public List<WindowInfo> GetCollections()
@@ -497,7 +513,18 @@ sealed partial class DocumentController : HttpPageHost
     }
 
     /// <summary>
-    /// The window is shown asynchronously; the reply describes it as it was found.
+    /// Same rule: the command runs later on the UI sync context; the reply names it.
+    /// </summary>
+    public NamedEntry RunCommand(object id)
+    {
+        var names = CommandNames.GetInstance();
+        var entry = BindingParsers.ResolveOption(id, MainWindow2.Instance == null ? null : names.GetCommandIds().ToList(), names.GetDisplayName);
+        TestHostController.PostToSyncContext(() => MainWindow2.Instance.GetMainCommandTarget().ExecuteCommand(entry.Id, null));
+        return entry;
+    }
+
+    /// <summary>
+    /// The window is closed asynchronously; the reply describes it as it was found.
     /// </summary>
     public WindowInfo GetRecordItem(object a)
     {
@@ -516,6 +543,14 @@ sealed partial class DocumentController : HttpPageHost
     }
 
     /// <summary>
+    /// The MIDI test ports the monitor registers on the engine session (null when monitoring is off).
+    /// </summary>
+    VariableEventHub GetEventHub()
+    {
+        return host.GetExtension<VariableEventHub>(null);
+    }
+
+    /// <summary>
     /// With no song loaded, the result is an empty sequence, so resolving a connection never sees
     /// null.
     /// </summary>
@@ -530,7 +565,7 @@ sealed partial class DocumentController : HttpPageHost
     /// </summary>
     static void CheckAudioAvailable()
     {
-        if (!AudioDevice.IsAvailable())
+        if (!AudioDevice.IsTestDriverAvailable())
         {
             throw new HttpException(501, StringDecoder.GetString(1409894498));
         }
@@ -545,14 +580,14 @@ sealed partial class DocumentController : HttpPageHost
     {
         if (host.IsEngineRunning())
         {
-            var processor = host.GetProcessor() as NativeProcessor;
+            var processor = host.GetCurrentAudioDevice() as NativeProcessor;
             if (processor != null)
                 return processor;
         }
 
         string reason = !host.IsEngineRunning()
             ? StringDecoder.GetString(1409894579)
-            : StringDecoder.GetString(1409894542) + (host.GetDevice()?.GetName() ?? StringDecoder.GetString(1409894561));
+            : StringDecoder.GetString(1409894542) + (host.GetAudioDriver()?.GetName() ?? StringDecoder.GetString(1409894561));
         throw new HttpException(409, StringDecoder.GetString(1409894607) + reason + StringDecoder.GetString(1410061852));
     }
 
@@ -563,9 +598,9 @@ sealed partial class DocumentController : HttpPageHost
             Channels = channels,
             AtSample = atSample,
             Samples = samples,
-            SampleIndex = info.SamplePosition,
-            BufferSize = info.Beat,
-            SampleRate = info.Bar,
+            SampleIndex = info.SampleIndex,
+            BufferSize = info.BufferSize,
+            SampleRate = info.SampleRate,
         };
     }
 
@@ -589,6 +624,15 @@ sealed partial class DocumentController : HttpPageHost
         }
     }
 
+    static void RunGuarded(Action callback)
+    {
+        RunGuarded<object>(() =>
+        {
+            callback();
+            return null;
+        });
+    }
+
     static string CleanMessage(string message)
     {
         return ParameterChecks.NormalizeLines(message);
@@ -603,8 +647,8 @@ sealed partial class DocumentController : HttpPageHost
         return levels.Select((level, index) => new ChannelMeterState
         {
             Channel = index + 1,
-            Enabled = channels[index].IsEnabled(),
-            Level = level,
+            Enabled = channels[index].IsActive(),
+            Peak = level,
         }).ToList();
     }
 }
