@@ -1,3 +1,4 @@
+global using MimeTypes = App.MimeTypes;
 using System;
 using System.Collections.Generic;
 using System.IO;
@@ -12,7 +13,7 @@ static class StaticFileExtensions
     public static async Task WriteFileAsync(this HttpExchange context, string filename, bool conditional)
     {
         using (FileStream stream = File.OpenRead(filename))
-            await context.WriteStreamAsync(stream, File.GetLastWriteTime(filename), MimeTypes.FromFileName(filename), conditional);
+            await context.WriteStreamAsync(stream, File.GetLastWriteTime(filename), MimeTypes.GetMimeType(filename), conditional);
     }
 
     /// <summary>
