@@ -83,6 +83,43 @@ internal sealed partial class NativeProcessor : AudioDevice
         }
     }
 
+    // Channels of the capture last set up
+    int[] _captureChannels = new int[0];
+
+    // Set up a capture of the given output channels, starting at a timestamp, for a number of samples
+    public unsafe void ProcessSpan(int[] channels, long timestamp, int count)
+    {
+        ValidateChannels(channels, GetOutputChannels().Length);
+        fixed (int* pChannels = channels)
+        {
+            var buffers = new ProcessBuffers()
+            {
+                Timestamp = timestamp,
+                Data = pChannels,
+                Count = channels.Length,
+                Stride = count,
+            };
+            CheckError((ErrorCode)(int)InvokeNative(1004, (nint)(&buffers)));
+        }
+        _captureChannels = channels;
+    }
+
+    // Read the capture back: its status, its channels and the samples of each
+    public unsafe ParameterSnapshot GetSnapshot()
+    {
+        var status = GetStatus();
+        var matrix = new float[_captureChannels.Length][];
+        for (int i = 0; i < matrix.Length; i++)
+        {
+            matrix[i] = new float[Math.Max(status.GetSecondIndex(), 0)];
+            fixed (float* pSamples = matrix[i])
+            {
+                InvokeNative(1006, i, (nint)pSamples);
+            }
+        }
+        return new ParameterSnapshot(status, _captureChannels, matrix);
+    }
+
     // Read the current status from the native side
     public unsafe ViewportState GetStatus()
     {

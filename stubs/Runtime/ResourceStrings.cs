@@ -299,6 +299,10 @@ internal static class R
     public static string _keyRangeN2n3nc4 => ResourceString.Placeholder("R._keyRangeN2n3nc4");
     public static string _notesOnly => ResourceString.Placeholder("R._notesOnly");
     public static string _passthroughOriginalEvents => ResourceString.Placeholder("R._passthroughOriginalEvents");
+    public static string __firstBigFrogOSqueaks_ => ResourceString.Placeholder("R.__firstBigFrogOSqueaks_");
+    public static string __youNoOutPeople => ResourceString.Placeholder("R.__youNoOutPeople");
+    public static string __fBRF26029FwKatL1b38_ => ResourceString.Placeholder("R.__fBRF26029FwKatL1b38_");
+    public static string __anD21677FONBhK1b38 => ResourceString.Placeholder("R.__anD21677FONBhK1b38");
 }
 
 internal static class ResourceStrings
