@@ -77,6 +77,16 @@ internal static class BindingParsers
         holder.SetLabel(variantIndexStr);
         return holder;
     }
+    public static ConnectionInfo FindConnection(IReadOnlyList<IPluginDescriptor> a, object b, object how)
+    {
+        var node = ConfigNode2.Parse(StringDecoder.GetString(1409907413), b);
+        // The kind is read before the lookup, so a bad kind fails without searching.
+        var kind = ParseOptionKind(how);
+        var connection = new ConnectionInfo();
+        connection.SetSource(FindParameter(a, node));
+        connection.SetTarget(kind);
+        return connection;
+    }
     static string DescribeLink(PathLink ctrl)
     {
         // Assumes the symbol has at least one tag; the title part is added only when a title

@@ -529,7 +529,7 @@ sealed partial class DocumentController : HttpPageHost
     public WindowInfo GetRecordItem(object a)
     {
         var window = BindingParsers.FindParameterByName(GetWindows(), a);
-        TestHostController.PostToSyncContext(() => WindowActions.ShowWindow(window));
+        TestHostController.PostToSyncContext(() => WindowActions.CloseWindow(window));
         return WindowInfo.FromWindow(window);
     }
 
