@@ -6,16 +6,6 @@ using Cantabile;
 // The rest of AppHost: members its own code and its callers use that no file defined.
 public sealed partial class AppHost
 {
-    private NodeBase globalPreRack;
-    private NodeBase globalPostRack;
-
-    /// <summary>
-    /// The options pages read and write the application's options on the application object.
-    /// </summary>
-    public static AppHost GetOptions()
-    {
-        return GetInstance();
-    }
 
     public PerformanceSession GetEngine()
     {
@@ -95,27 +85,31 @@ public sealed partial class AppHost
     }
 
     /// <summary>
-    /// The global racks are made on first use from their files; a missing file gives an empty
-    /// rack that saves to that file.
+    /// The global racks (the pre-song rack, whose outputs feed every rack's inputs, and the
+    /// post-song rack, fed by every rack's outputs) are made on first use from their files; a
+    /// missing file gives an empty rack that saves to that file. Each is suspended into the
+    /// session as it is made, the pairing ReleaseSongRecordingEntry and ReleaseRackRecordingEntry
+    /// undo.
     /// </summary>
-    public NodeBase GetGlobalPreRack()
+    public BoundedList GetGlobalPreRack()
     {
-        if (globalPreRack == null)
-            globalPreRack = LoadGlobalRack(GetGlobalPreRackFile());
-        return globalPreRack;
+        if (songRecordingEntry == null)
+            SetSongRecordingEntry(LoadGlobalRack<BoundedList>(GetGlobalPreRackFile()));
+        return songRecordingEntry;
     }
 
-    public NodeBase GetGlobalPostRack()
+    public MetronomePlugin GetGlobalPostRack()
     {
-        if (globalPostRack == null)
-            globalPostRack = LoadGlobalRack(GetGlobalPostRackFile());
-        return globalPostRack;
+        if (rackRecordingEntry == null)
+            SetRackRecordingEntry(LoadGlobalRack<MetronomePlugin>(GetGlobalPostRackFile()));
+        return rackRecordingEntry;
     }
 
-    private NodeBase LoadGlobalRack(string file)
+    private T LoadGlobalRack<T>(string file) where T : RackDocument, new()
     {
-        NodeBase rack = itemManager.GetOrCreate<NodeBase>(SafeIo.FileExists(file) ? file : null, null, null);
+        T rack = itemManager.GetOrCreate<T>(SafeIo.FileExists(file) ? file : null, null, null);
         rack.SetFilePath(file);
+        itemManager.SuspendItem(rack);
         return rack;
     }
 

@@ -1,10 +1,10 @@
-global using MimeTypes = App.MimeTypes;
 using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
+using App;
 using Cantabile.Core;
 using Topten.GuiKit;
 

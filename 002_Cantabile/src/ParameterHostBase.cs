@@ -3,7 +3,6 @@ using System.Collections.Generic;
 using System.Linq;
 using Cantabile;
 using Cantabile.Bindings;
-using BindingPointKind = Cantabile.Bindings.BindingPointKind;
 using Topten.JsonKit;
 
 internal abstract class ParameterHostBase : PrefixedLookupProvider
@@ -119,7 +118,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
     {
         var binding = new PointBinding(this);
         binding.SetPointKind(BindingPointKind.Switch);
-        binding.ValueSetter = value => RequireTarget().GetDocument().SetSelectionForObject(RequireTarget(), ValueBinding.IsAboveHalf(value));
+        binding.ValueSetter = value => RequireTarget().GetDocument().SetSoloExclusive(RequireTarget(), ValueBinding.IsAboveHalf(value));
         binding.ValueGetter = () => RequireTarget().IsSelected() ? 1 : 0;
         return binding;
     }
@@ -1054,7 +1053,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
                 _binding = binding;
             }
 
-            public object GetPreset()
+            public override object GetSelectedValue()
             {
                 return _binding.Preset;
             }
@@ -1064,7 +1063,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
                 _binding.Preset = (int)value;
             }
 
-            public IEnumerable<(object, string)> GetPresetOptions()
+            public override IEnumerable<(object, string)> GetChoices()
             {
                 var instance = _binding.owner.RequireTarget()?.GetPluginInstance();
                 if (instance == null)

@@ -31,9 +31,9 @@ internal sealed class PlaybackChannel : MediaBinding
 
 		// Rack gain and track gain multiply, e.g. 0.5 * 0.8 gives 0.4; SetGain later reapplies the
 		// same product.
-		mixer.SetVolume(GetOwner().GetRack().Gain * b.GetGain());
-		mixer.SetPan(GetOwner().GetRack().GetStepGain() * b.GetSpeed());
-		mixer.SetResendControllers(GetOwner().GetRack().IsResendControllers());
+		mixer.SetVolume(GetOwner().GetOwner().Gain * b.GetGain());
+		mixer.SetPan(GetOwner().GetOwner().GetStepGain() * b.GetSpeed());
+		mixer.SetResendControllers(GetOwner().GetOwner().IsResendControllers());
 	}
 
 	// Highest indicator state of all slots
@@ -72,16 +72,16 @@ internal sealed class PlaybackChannel : MediaBinding
 	{
 		// One slot host per mixer source, kept in source order so indexes match.
 		slots = new List<ChildSlotHost>();
-		for (int i = 0; i < mixer.GetSources().Count; i++)
+		for (int i = 0; i < mixer.GetTracks().Count; i++)
 		{
 			ChildSlotHost h = new ChildSlotHost();
-			h.SetParent(mixer.GetSources()[i]);
+			h.SetParent(mixer.GetTracks()[i]);
 			h.Register();
 			slots.Add(h);
 		}
 
 		// Hook up inputs
-		int maxSource = mixer.GetSources().Count;
+		int maxSource = mixer.GetTracks().Count;
 		if (track.MidiPortAssignments != null)
 		{
 			foreach (var j in track.MidiPortAssignments)
@@ -91,10 +91,10 @@ internal sealed class PlaybackChannel : MediaBinding
 				if (j.SourceTrack < 0 || j.SourceTrack >= maxSource)
 					continue;
 
-				var source = GetOwner().FindMidiOutput(j.PortName);
+				var source = GetOwner().FindMidiPortTarget(j.PortName);
 				if (source != null)
 				{
-					j.GetMidiFilter().SetTarget(mixer.GetSources()[j.SourceTrack]);
+					j.GetMidiFilter().SetOutput(mixer.GetTracks()[j.SourceTrack]);
 					source.GetChildren().Add(j.GetMidiFilter());
 				}
 			}
@@ -121,11 +121,11 @@ internal sealed class PlaybackChannel : MediaBinding
 			foreach (var j in track.MidiPortAssignments)
 			{
 				// Only assignments whose port is still found are unhooked.
-				var source = GetOwner().FindMidiOutput(j.PortName);
+				var source = GetOwner().FindMidiPortTarget(j.PortName);
 				if (source != null)
 				{
 					source.GetChildren().Remove(j.GetMidiFilter());
-					j.GetMidiFilter().SetTarget(null);
+					j.GetMidiFilter().SetOutput(null);
 				}
 			}
 		}

@@ -22,9 +22,9 @@ internal sealed class SliderView : View
         _beatsLight = new MeterView();
         _overlay = new GainSlider()
         {
-            RenderAlignment = Gravity.Stretch,
+            RenderAlignment = Gravity.Fill,
         };
-        _overlay.SetActivationMode(ActivationMode2.Drag);
+        _overlay.SetKind(ActivationMode2.Volume);
         _overlay.TakesFocus = true;
         _overlayDraw = new SliderOverlay(this);
         // Order matters: later subviews draw above earlier ones, so the overlay must be added last

@@ -1,7 +1,6 @@
 using System;
 using Cantabile.Core;
 using Topten.JsonKit;
-using BindingPointKind = Cantabile.Bindings.BindingPointKind;
 
 /// <summary>
 /// Binding provider that exposes the host's transport controller and current clip as bindable
