@@ -176,8 +176,8 @@ internal sealed class DocumentSyncController : HttpRouter
     public object GetDocumentNames()
     {
         if (_documents == null)
-            return new ValueHolder2<string[]>(null);
-        return new ValueHolder2<string[]>(_documents.GetDocumentNames().ToArray());
+            return new ValueBox4<string[]>(null);
+        return new ValueBox4<string[]>(_documents.GetDocumentNames().ToArray());
     }
 
     [PlaylistLabel]
