@@ -96,7 +96,7 @@ internal sealed class ConnectionRegistry : IDocumentOpener
         if (kind != NativeCallback.Session)
         {
             var canvas = new NativeCanvas();
-            canvas.SetFlags(settings.Flags);
+            canvas.SetPath(settings.Flags);
             canvas.SetLineWidth(settings.Inputs);
             canvas.SetLineCap(settings.Outputs);
             processor = canvas;
@@ -104,7 +104,7 @@ internal sealed class ConnectionRegistry : IDocumentOpener
         else
         {
             var session = new NativeSession();
-            session.SetFlags(settings.Flags);
+            session.SetPath(settings.Flags);
             session.SetGapX(settings.Inputs);
             session.SetGapY(settings.Outputs);
             processor = session;
@@ -358,7 +358,7 @@ internal sealed class ConnectionRegistry : IDocumentOpener
         /// </summary>
         public List<string> GetNames()
         {
-            _names.AddRange(GetProcessor().GetMessages());
+            _names.AddRange(GetProcessor().GetNames());
             return _names.ToList();
         }
     }
