@@ -102,7 +102,7 @@ internal sealed class CommandNames : ScriptCommands.ICommandSource
     {
         // Validity depends on the main window's current state, not on whether the id is listed
         // here.
-        return MainWindow2.Instance.IsCommandAvailable(id);
+        return MainWindow2.Instance.GetMainCommandTarget().IsCommandEnabled(id);
     }
 
     string ScriptCommands.ICommandSource.CommandLabel(string id) => GetDisplayName(id);
