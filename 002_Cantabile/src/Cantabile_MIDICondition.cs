@@ -147,7 +147,7 @@ class ThrottledDispatcher : IVolumeControl
         uint ticks = allocator.ReserveTicks(tickOffset, tickCount);
         // The scheduled flag is reset both by the action and by the second callback, so a new
         // dispatch can start either way.
-        AppHost.GetInstance().ScheduleAction(flag, ticks, action, () =>
+        AppHost.GetInstance().ScheduleCallback(flag, ticks, action, () =>
         {
             scheduled = false;
         });
