@@ -16,7 +16,7 @@ public sealed partial class OfflineRenderDialog : Dialog
 
         durationField = new NumericTextField();
         durationField.WriteValue(0);
-        durationField.Enabled = !(AppHost.GetInstance().GetSongManager().GetCurrentSong().GetTimelineSource() is MediaPlayerRack);
+        durationField.Enabled = !(AppHost.GetInstance().GetCurrentSong().GetRouter().GetActiveItem() is MediaPlayerRack);
 
         normalizeLevel = new ChannelSelector();
         normalizeLevel.SetStepSize(1);
