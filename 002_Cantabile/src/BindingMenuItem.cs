@@ -187,7 +187,7 @@ internal sealed class BindingMenuItem : MenuItem
 			if (rack == null)
 				return null;
 
-			bindable = rack.GetBindableObject(key);
+			bindable = ((IBindableObjectProvider)rack).GetBindableObject(key);
 			if (bindable == null)
 				return null;
 

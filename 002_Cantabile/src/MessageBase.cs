@@ -180,7 +180,7 @@ internal abstract class MessageBase : BindingPanelBase
 	{
 		// The list is rebuilt on every call, so the index always refers to the current routes.
 		// OfType skips entries that are not RouteConfig, so only those entries are counted.
-		List<RouteConfig> routes = ((IEnumerable)GetHost().GetRack().GetRoutes(GetHost())).OfType<RouteConfig>().ToList();
+		List<RouteConfig> routes = ((IEnumerable)GetHost().GetRoutes()).OfType<RouteConfig>().ToList();
 		if (index < 0 || index >= routes.Count)
 			throw new ConfigurationException2();
 

@@ -125,7 +125,7 @@ public sealed class NameMatcher
 
     public void RegisterDocument(AudioMidiRack rack, ValueContext context)
     {
-        using (AppLogger.Scope(StringDecoder.GetString(1409914996) + rack.__nc4e1a74734d2e0bfce305d64() + StringDecoder.GetString(1410061592)))
+        using (AppLogger.Scope(StringDecoder.GetString(1409914996) + rack.GetDisplayFilePath() + StringDecoder.GetString(1410061592)))
         {
             // Find existing item
             var cs = _entries.FirstOrDefault(x => x.Document == rack);

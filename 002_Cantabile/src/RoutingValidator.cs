@@ -562,7 +562,7 @@ internal sealed partial class RoutingValidator
             // An empty state name refers to no particular state and is not checked.
             if (!string.IsNullOrEmpty(rackRef.StateName) && item.FindState(rackRef.StateName) == null)
             {
-                validator.LogError(StringDecoder.GetString(1409876950), new object[] { rackRef.StateName, item.DisplayName });
+                validator.LogError(StringDecoder.GetString(1409876950), new object[] { rackRef.StateName, item.GetDisplayName() });
             }
         }
     }
