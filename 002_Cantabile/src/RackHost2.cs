@@ -220,18 +220,6 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     public bool IsEnabled() => _soloControl;
     public void SetEnabled(bool value) => SetSoloControl(value);
 
-    /// <summary>
-    /// The path FindObjectByPath takes: the unique ids of the rack hosts from the outermost
-    /// document down to this one.
-    /// </summary>
-    public string GetObjectPath()
-    {
-        var outer = (GetDocument() as AudioMidiRack)?.GetParentRack();
-        if (outer == null)
-            return StringDecoder.GetString2(1410057067) + UniqueId;
-        return outer.GetObjectPath() + "." + UniqueId;
-    }
-
     public override RunMode GetRunMode() => _runMode;
     public RunMode GetCurrentRunMode() => _runMode;
 

@@ -335,6 +335,18 @@ public abstract class RoutableObject : IJsonWriting, IColored
 
     public bool IsRunning() => _running;
 
+    /// <summary>
+    /// The path FindObjectByPath takes: the unique ids of the rack hosts from the outermost
+    /// document down, then this object's own.
+    /// </summary>
+    public string GetObjectPath()
+    {
+        var outer = (GetDocument() as AudioMidiRack)?.GetParentRack();
+        if (outer == null)
+            return StringDecoder.GetString2(1410057067) + UniqueId;
+        return outer.GetObjectPath() + "." + UniqueId;
+    }
+
     public bool GetIsExpanded() => _isExpanded;
 
     public void SetIsExpanded(bool value)
