@@ -347,6 +347,23 @@ public abstract class RoutableObject : IJsonWriting, IColored
         return outer.GetObjectPath() + "." + UniqueId;
     }
 
+    /// <summary>
+    /// What the object's select button shows: checked while it is selected, hidden while it takes
+    /// no part in selection (inactive), unchecked otherwise.
+    /// </summary>
+    public filterState GetSelectionState()
+    {
+        switch (_activity)
+        {
+            case ObjectActivity.Selected:
+                return filterState.Checked;
+            case ObjectActivity.Inactive:
+                return filterState.Unset;
+            default:
+                return filterState.Unchecked;
+        }
+    }
+
     public bool GetIsExpanded() => _isExpanded;
 
     public void SetIsExpanded(bool value)
