@@ -313,7 +313,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
     {
         if (host != null)
         {
-            host.GetChangeNotifier().Remove(OnHostChanged);
+            host.GetChangedEvent().RemoveAction(OnHostChanged);
             host = null;
             commands.SetHost(null);
             meter.SetSource(null);
@@ -398,7 +398,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
         outputIndicator.StateProvider = host.GetOutputState;
 
         // Monitor for changes to update view
-        host.GetChangeNotifier().Add(OnHostChanged, 0);
+        host.GetChangedEvent().AddAction(OnHostChanged, 0);
 
         // Get initial view state
         OnHostChanged();
