@@ -303,6 +303,12 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
         yield return new IdNamePair(StateGain, Localizer.Translate("Gain", null));
     }
 
+    /// <summary>
+    /// The rack state the song's current state names for this host (shown while no rack is
+    /// loaded to take it).
+    /// </summary>
+    public string RackState;
+
     string IObjectState<RackRef>.ObjectKindName => "RackHost";
 
     RackRef IObjectState<RackRef>.SaveState(StateFlags flags)
@@ -327,6 +333,8 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
             _soloControl = state.soloControl;
         if (flags.Contains(StateGain))
             Gain = state.gain;
+        if (flags.Contains(StateRackState))
+            RackState = state.StateName;
         if (flags.Contains(StateRackState) && !string.IsNullOrEmpty(state.StateName) && GetRack() != null)
         {
             var rackState = GetRack().FindState(state.StateName);
