@@ -42,6 +42,9 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     [Json("userNotes")]
     string _notes;
 
+    [Json("caption")]
+    string _caption;
+
     [Json("stateManager", KeepInstance = true)]
     ObjectStateCache<RackRef> _stateManager;
 
@@ -271,6 +274,20 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
             MarkModified(_stateManager.IsHidden(StateGain), ModifySource.RackParentNotify);
             Notify();
         }
+    }
+
+    /// <summary>
+    /// The user's caption for the host, shown on its song panel.
+    /// </summary>
+    public string GetCaption() => _caption;
+
+    public void SetCaption(string value)
+    {
+        if (_caption == value)
+            return;
+        _caption = value;
+        MarkModified(true, ModifySource.RackParentNotify);
+        Notify();
     }
 
     public string GetNotes() => _notes;
