@@ -45,6 +45,9 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     [Json("caption")]
     string _caption;
 
+    [Json("songController")]
+    bool _songController;
+
     [Json("stateManager", KeepInstance = true)]
     ObjectStateCache<RackRef> _stateManager;
 
@@ -286,6 +289,20 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
         if (_caption == value)
             return;
         _caption = value;
+        MarkModified(true, ModifySource.RackParentNotify);
+        Notify();
+    }
+
+    /// <summary>
+    /// Whether this host is the song's controller (its song panel marks a song-controlled rack).
+    /// </summary>
+    public bool IsSongController() => _songController;
+
+    public void SetSongController(bool value)
+    {
+        if (_songController == value)
+            return;
+        _songController = value;
         MarkModified(true, ModifySource.RackParentNotify);
         Notify();
     }
