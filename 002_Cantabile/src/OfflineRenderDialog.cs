@@ -20,7 +20,7 @@ public sealed partial class OfflineRenderDialog : Dialog
 
         normalizeLevel = new ChannelSelector();
         normalizeLevel.SetStepSize(1);
-        normalizeLevel.SetValue(1);
+        normalizeLevel.WriteValue(1);
         normalizeLevel.Enabled = false;
 
         Content = new LinearLayout(Orientation.Vertical)
@@ -127,7 +127,7 @@ public sealed partial class OfflineRenderDialog : Dialog
 
     void UpdateChannelCount()
     {
-        int channelCount = selectedPorts.Sum(a => a.GetAssignments().Count);
+        int channelCount = selectedPorts.Sum(a => a.GetChannels().Count);
         if (channelCount == 1)
             channelCountView.Text = string.Format(Localizer.Translate(StringDecoder.GetString(1409997056), null), channelCount);
         else
@@ -205,7 +205,7 @@ public sealed partial class OfflineRenderDialog : Dialog
             int channelCount = 0;
             foreach (var channel in host.GetAudioOutputPorts().Where(a => a.Enabled))
             {
-                foreach (var port in channel.GetAssignments())
+                foreach (var port in channel.GetChannels())
                 {
                     // Render channels are numbered one after another across all enabled ports in
                     // enumeration order. For example, two ports with 2 assignments each map to
@@ -373,7 +373,7 @@ public sealed partial class OfflineRenderDialog : Dialog
         });
         // 0 means no normalisation. This uses the same convention as NormalizeLevel in the saved
         // settings.
-        renderer.SetTimeScale(normalizeCheckBox.Checked ? normalizeLevel.GetValue() : 0);
+        renderer.SetTimeScale(normalizeCheckBox.Checked ? normalizeLevel.ReadValue() : 0);
 
         // Set loop end time?
         if (durationField.Enabled)
@@ -385,7 +385,7 @@ public sealed partial class OfflineRenderDialog : Dialog
     {
         foreach (var channel in AppHost.GetInstance().GetAudioOutputPorts())
         {
-            foreach (var port in channel.GetAssignments())
+            foreach (var port in channel.GetChannels())
             {
                 port.RemoveAssignments(folder);
             }
@@ -442,7 +442,7 @@ public sealed partial class OfflineRenderDialog : Dialog
         {
             // Counts the assignments on the chosen ports rather than the ports themselves, so
             // selected ports with no assignments still fail this check.
-            if (selectedPorts.Sum(a => a.GetAssignments().Count) == 0)
+            if (selectedPorts.Sum(a => a.GetChannels().Count) == 0)
                 throw new InvalidOperationException(Localizer.Translate(StringDecoder.GetString(1409997310), null));
 
             if (durationField.Enabled && durationField.ReadValue() == 0)
@@ -636,7 +636,7 @@ public sealed partial class OfflineRenderDialog : Dialog
         scp.LeadOut = leadOutField.Value;
         // A level of 0 records that normalisation is off. LoadSettings turns this back into an
         // unchecked box with the level reset to 1.
-        scp.NormalizeLevel = normalizeCheckBox.Checked ? normalizeLevel.GetValue() : 0;
+        scp.NormalizeLevel = normalizeCheckBox.Checked ? normalizeLevel.ReadValue() : 0;
         scp.DisableLoopRanges = disableLoopRangesCheckBox.Checked;
         scp.Ports = selectedPorts.Select(a => a.GetName()).ToList();
 
@@ -654,7 +654,7 @@ public sealed partial class OfflineRenderDialog : Dialog
         sampleFormatCombo.SelectedItem = scp.SampleFormat;
         leadInField.Value = scp.LeadIn;
         leadOutField.Value = scp.LeadOut;
-        normalizeLevel.SetValue(scp.NormalizeLevel == 0 ? 1 : scp.NormalizeLevel);
+        normalizeLevel.WriteValue(scp.NormalizeLevel == 0 ? 1 : scp.NormalizeLevel);
         normalizeCheckBox.Checked = scp.NormalizeLevel != 0;
         disableLoopRangesCheckBox.Checked = scp.DisableLoopRanges;
         // Ports are matched by name, so saved ports that no longer exist are dropped, and ports

@@ -285,11 +285,11 @@ internal sealed partial class TimeSignatureMap : NativeHandleObject, IJsonLoadin
 		}
 		public double GetTime()
 		{
-			return data.Time;
+			return data.Value;
 		}
 		internal void SetTime(double a)
 		{
-			data.Time = a;
+			data.Value = a;
 		}
 	}
 }
