@@ -1026,7 +1026,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         ChangeNotifier.Instance.SetValue(GetCurrentSong() == null ? 0 : GetCurrentSong().GetMainInput().GetTranspose());
     }
 
-    public BoundedList GetSongRecordingEntry()
+    public BoundedList GetMasterRack()
     {
         return songRecordingEntry;
     }
