@@ -185,7 +185,7 @@ public sealed class SetListEditor : IColored
             return SaveSetListAs(false);
         }
 
-        return AppHost.GetInstance().SaveCurrentSetList(null, false);
+        return AppHost.GetInstance().SaveRack(null, false);
     }
 
     /// <summary>
@@ -204,7 +204,7 @@ public sealed class SetListEditor : IColored
         // if it does not exist. Otherwise the dialog opens at the existing file.
         if (string.IsNullOrEmpty(dlg.FileName))
         {
-            dlg.Directory = DirectoryHelper.EnsureDirectory(AppHost.GetInstance().GetSetListDirectory());
+            dlg.Directory = DirectoryHelper.EnsureDirectory(AppHost.GetInstance().GetSetListsFolder());
         }
 
         // Repeats the prompt until the chosen file is of the set-list kind. Cancelling the dialog
@@ -224,7 +224,7 @@ public sealed class SetListEditor : IColored
             MessageBox.Error(string.Format(Localizer.Translate(StringDecoder.GetString(1409909029), null), AppEnvironment.transcodeExtension));
         }
 
-        return AppHost.GetInstance().SaveCurrentSetList(dlg.FileName, copy);
+        return AppHost.GetInstance().SaveRack(dlg.FileName, copy);
     }
 
     public void AddSongsToSetList(IEnumerable<string> filenames)
@@ -1055,7 +1055,7 @@ public sealed class SetListEditor : IColored
 
         var dlg = new FileDialog()
         {
-            Directory = AppHost.GetInstance().GetSongDirectory(),
+            Directory = AppHost.GetInstance().GetSongsFolder(),
             LoadFileTypes = new string[] { Localizer.Translate(StringDecoder.GetString(1409993081), null), StringDecoder.GetString(1410021846) + AppEnvironment.GetDefaultExtension() },
             MultiSelect = true,
         };
@@ -1108,7 +1108,7 @@ public sealed class SetListEditor : IColored
                 return;
             }
 
-            AppHost.GetInstance().NewSetList(chooser.GetSelected());
+            AppHost.GetInstance().LoadRackFromName(chooser.GetSelected());
         }
     }
 
@@ -1171,7 +1171,7 @@ public sealed class SetListEditor : IColored
         // Template save errors are shown to the user rather than propagated.
         try
         {
-            AppHost.GetInstance().SaveCurrentSetList(win.BuildTargetPath(), true);
+            AppHost.GetInstance().SaveRack(win.BuildTargetPath(), true);
         }
         catch (Exception ex)
         {
@@ -1224,7 +1224,7 @@ public sealed class SetListEditor : IColored
                 return;
             }
 
-            AppHost.GetInstance().LoadSetList(CurrentSetList.GetSourcePath());
+            AppHost.GetInstance().OpenRack(CurrentSetList.GetSourcePath());
         }
     }
 
