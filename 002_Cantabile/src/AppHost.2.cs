@@ -75,6 +75,18 @@ public sealed partial class AppHost
     }
 
     /// <summary>
+    /// The current song is dropped (so the item manager lets it go) and opened again from its file,
+    /// in the state it was in.
+    /// </summary>
+    public void RevertSong()
+    {
+        string path = currentSong.GetFilePath();
+        string state = currentSong.GetCurrentState()?.GetName();
+        SetCurrentSong(null, true);
+        OpenSong(path, state);
+    }
+
+    /// <summary>
     /// A pending delayed load is cancelled: its callback gets false.
     /// </summary>
     public void CancelFileOpen()
@@ -147,6 +159,25 @@ public sealed partial class AppHost
     public string GetCommonPluginFolder()
     {
         return Path.Combine(GetAppDataFolder(), "plugins.json");
+    }
+
+    /// <summary>
+    /// The network server, when it is enabled, serves while the services run.
+    /// </summary>
+    public void StartServices()
+    {
+        if (networkServer != null && networkServer.Enabled)
+            networkServer.Start();
+    }
+
+    public void StopServices()
+    {
+        networkServer?.Stop3();
+    }
+
+    public bool IsServerRunning()
+    {
+        return networkServer != null && networkServer.IsRunning();
     }
 
     /// <summary>
@@ -224,6 +255,15 @@ public sealed partial class AppHost
     private void OnRackStateChanged()
     {
         SetCurrentSetName(currentRack?.GetDisplayName());
+    }
+
+    /// <summary>
+    /// The selection CurrentSelectionProvider hands out changed: the variables read from it are
+    /// refreshed.
+    /// </summary>
+    public void NotifySelectionChanged()
+    {
+        variableStore.Refresh();
     }
 
     private void OnRackSelectionChanged()

@@ -221,7 +221,7 @@ public sealed class ApplicationView : Window, IProvideCommandTarget
             _midiMonitor.EndQuery(_monitorEventHandlers);
             _midiMonitor.GetPortChangedEvent().RemoveHandler(UpdateWindowTitle);
             _midiMonitor.GetPortsChangedEvent().RemoveHandler(OnPortsChanged);
-            AppHost.GetInstance().Locked.RemoveHandler(OnLocked);
+            AppHost.GetInstance().allSoundsOffEvent.RemoveAction(OnLocked);
         }
 
         _midiMonitor = midiMonitor;
@@ -232,7 +232,7 @@ public sealed class ApplicationView : Window, IProvideCommandTarget
             _midiMonitor.GetPortChangedEvent().AddHandler(UpdateWindowTitle, 0);
             _midiMonitor.GetPortsChangedEvent().AddHandler(OnPortsChanged, 0);
             _monitorEventHandlers = _midiMonitor.BeginQuery(_midiMonitor.GetCount(), OnEventNoPause);
-            AppHost.GetInstance().Locked.AddHandler(OnLocked, 0);
+            AppHost.GetInstance().allSoundsOffEvent.AddAction(OnLocked, 0);
             UpdateWindowTitle();
             UpdatePortButtonTitle();
         }

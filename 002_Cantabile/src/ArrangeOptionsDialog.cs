@@ -14,7 +14,7 @@ internal class ArrangeOptionsDialog : Dialog
 		var options = MainWindow2.Instance.ArrangePortOptions;
 		// When this host check fails, the two path-related options are hidden whatever the caller
 		// asked for.
-		if (!AppHost.GetInstance().aexk())
+		if (!AppHost.GetInstance().InPanelEditMode())
 			allowRelativePaths = false;
 
 		Content = new LinearLayout(Orientation.Vertical)

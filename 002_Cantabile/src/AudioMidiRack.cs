@@ -90,7 +90,7 @@ public class AudioMidiRack : RackDocument
 	{
 		if (this is NodeBase)
 			return true;
-		return AppHost.GetInstance().IsUndoAvailable();
+		return AppHost.GetInstance().GetShowEnvironmentPorts();
 	}
 
 	public override bool AllowsEmbeddedRacks()

@@ -14,7 +14,7 @@ public sealed class CollapsiblePanel : StatePanel
 		// Drops the first LinkPanel of the base layout and throws if there is none.
 		AllSubViews(false).OfType<LinkPanel>().First().RemoveFromSuperview();
 		// Each song change re-syncs the panel with the host's log-panel visibility.
-		AppHost.GetInstance().SongManager.Subscribe(OnSongChanged, 0);
+		AppHost.GetInstance().songChangedHandler.AddHandler(OnSongChanged, 0);
 		headerBar.SetChecked(false);
 		headerBar.StateAlternate = true;
 	}

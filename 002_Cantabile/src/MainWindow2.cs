@@ -1265,7 +1265,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
 
             // Legacy presets are recognised by file kind or by their fixed file name.
             if (kind == LegacyFileKind || filename == LegacyFileName)
-                return app.OpenPresetFile(filename, false);
+                return app.LoadSongFile(filename);
 
             // After a set list loads, its first track loads at once.
             if (AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists) && kind == SetListFileKind)

@@ -216,8 +216,8 @@ internal sealed class MidiClockOptionsPage : OptionsPage
         }
 
         host.SetMidiClockSensitivity(_clockSensitivity.SelectedItem);
-        host.SetSequencerClockForDrums(_sequencerClockForDrums.Checked);
-        host.SetSendDrumClockToAllOutputs(_sendDrumClockToAllOutputs.Checked);
+        host.SetMidiClockIgnoreStartIfAlreadyPlaying(_sequencerClockForDrums.Checked);
+        host.SetMidiClockWhileStopped(_sendDrumClockToAllOutputs.Checked);
 
         // The send set only takes names. isInput on rows in the output list has no effect here.
         host.GetClockSendPorts().Clear();
@@ -227,6 +227,6 @@ internal sealed class MidiClockOptionsPage : OptionsPage
         }
 
         // This is the raw combo value (0, 1 or 3), passed through unchanged.
-        host.SetPortRefreshInterval(_portRefreshInterval.SelectedItem);
+        host.SetMidiMtcFrameRateFormat(_portRefreshInterval.SelectedItem);
     }
 }

@@ -194,7 +194,7 @@ sealed class MidiEventTrigger : BindingPoint, IValueLookup, INameHolder, IString
 
     public void SetText(string value)
     {
-        AppHost.GetInstance().SetSetting(_label, value);
+        AppHost.GetInstance().SetPatchListEntry(_label, value);
         _patchFile = DataDirectory.ToRootRelativePath(value);
         NotifyChanged();
     }

@@ -142,7 +142,7 @@ internal sealed class MidiOptionsPage : OptionsPage, RoutingListPanel.IRoutingHo
 
         if (_searchPaths != null)
         {
-            AppHost.GetInstance().SetSearchPaths(_searchPaths);
+            AppHost.GetInstance().SetSearchPath(string.Join(System.IO.Path.PathSeparator, _searchPaths));
         }
 
         if (!_hadMatchingDevice)

@@ -57,8 +57,8 @@ public sealed class MidiPanel : LinearLayout, IVirtualListProvider, IProvideComm
 
         // Device changes and group changes both rebuild the whole list. The call below fills it
         // once at construction.
-        AppHost.GetInstance().MonitoringDevicesChanged.Add(ThisMonitoringDevicesChanged, 0);
-        AppHost.GetInstance().MonitoringGroupsChanged.Add(ThisMonitoringDevicesChanged, 0);
+        AppHost.GetInstance().PortsActivated.AddAction(ThisMonitoringDevicesChanged, 0);
+        AppHost.GetInstance().PortsDeactivated.AddAction(ThisMonitoringDevicesChanged, 0);
         ThisMonitoringDevicesChanged();
     }
 

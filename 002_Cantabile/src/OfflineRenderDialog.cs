@@ -224,7 +224,7 @@ public sealed partial class OfflineRenderDialog : Dialog
 
 
             // Create/rebuild
-            host.Rebuild(host.GetAudioDriver(), new AudioSettings()
+            host.SetAudioDriverSettings(host.GetAudioDriver(), new AudioSettings()
             {
                 BufferSize = 256,
                 SampleRate = sampleRateCombo.SelectedItem,

@@ -33,7 +33,7 @@ sealed class OptionsWindow : OptionsDialog
         };
         if (dlg.DoModal())
         {
-            AppHost.GetInstance().ReloadSettings();
+            AppHost.GetInstance().RefreshRackState();
             // Settings are reloaded before they are applied, so the reporter and host see the
             // values just saved.
             CrashReporting.Configure(false);

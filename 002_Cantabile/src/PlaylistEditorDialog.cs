@@ -90,7 +90,7 @@ internal sealed class PlaylistEditorDialog : Dialog
                                 {
                                     FileDialog dlg = new FileDialog()
                                     {
-                                        Directory = AppHost.Instance.UserMidiFilePath,
+                                        Directory = AppHost.Instance.GetMediaFilesFolder(),
                                         LoadFileTypes = new string[]
                                         {
                                             Localizer.Translate("AllMidiFiles", null), string.Join(";", MediaPlayerRack.AllFileExtensions.Select(x => "*" + x)),

@@ -310,7 +310,7 @@ public sealed partial class QuickController
                 {
                     // The user types a one-based number. For example, typing 3 selects index 2.
                     int igIndex = PromptInt(1, null) - 1;
-                    var ig = AppHost.GetInstance().aequ() as IIndexedList;
+                    var ig = AppHost.GetInstance().CurrentSelectionProvider() as IIndexedList;
                     if (ig == null) { ShowWarning(Localizer.Translate(StringDecoder.GetString(1409940030), null)); return; }
                     // Index values from GetCurrentIndex() upward are rejected as out of range.
                     if (igIndex < 0 || igIndex >= ig.GetCurrentIndex()) { ShowWarning(Localizer.Translate(StringDecoder.GetString(1409940129), null)); return; }

@@ -34,7 +34,7 @@ public sealed class RackWiringController
         if (rack == null)
             return;
 
-        AppHost.GetInstance().PortsChanged.Subscribe(AppHost_PortsChanged, 0);
+        AppHost.GetInstance().PortsActivated.AddAction(AppHost_PortsChanged, 0);
         MainWindow2.Instance.PortWiringDirty.AddAction(MainWindow_PortWiringDirty, 0);
         _rack.GetUndoStack().ChangingHistory.AddAction(UndoStack_UndoRedoStarting, 0);
         _rack.GetUndoStack().ChangedHistory.AddAction(UndoStack_UndoRedoFinished, 0);
@@ -232,7 +232,7 @@ public sealed class RackWiringController
         // way, so the method can be called repeatedly.
         if (_rack != null)
         {
-            AppHost.GetInstance().PortsChanged.Unsubscribe(AppHost_PortsChanged);
+            AppHost.GetInstance().PortsActivated.RemoveAction(AppHost_PortsChanged);
             MainWindow2.Instance.PortWiringDirty.RemoveAction(MainWindow_PortWiringDirty);
             _rack.GetUndoStack().ChangingHistory.RemoveAction(UndoStack_UndoRedoStarting);
             _rack.GetUndoStack().ChangedHistory.RemoveAction(UndoStack_UndoRedoFinished);

@@ -21,7 +21,7 @@ internal sealed class RecordingBindings : ValueBinding
 	/// </summary>
 	void RunDeferred(Action a)
 	{
-		if (AppHost.GetInstance().IsProcessing())
+		if (AppHost.GetInstance().IsUpdateRunning())
 		{
 			Action callback = null;
 			callback = () =>

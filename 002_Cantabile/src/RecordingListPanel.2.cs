@@ -140,7 +140,7 @@ public sealed partial class RecordingListPanel
 			settings.Save(fd.FileName);
 
 			// Switch to this recording set
-			AppHost.GetInstance().SetRecordingSet(settings);
+			AppHost.GetInstance().SetActiveRecordingSet(settings);
 		}
 		catch (Exception x)
 		{
@@ -162,7 +162,7 @@ public sealed partial class RecordingListPanel
 			return;
 		try
 		{
-			AppHost.GetInstance().LoadRecordingSet(fd.FileName, false);
+			AppHost.GetInstance().CreateRecordingSet(fd.FileName, false);
 		}
 		catch (Exception x)
 		{
@@ -228,7 +228,7 @@ public sealed partial class RecordingListPanel
 		// create a set for that song.
 		if (AppHost.GetInstance().GetCurrentRecordingSet() == null)
 		{
-			if (AppHost.GetInstance().IsRecordingSetLoading())
+			if (AppHost.GetInstance().IsAutoRecordSongs())
 			{
 				MessageBox.Information(Localizer.Translate("AUTOADDINFORMATION_RECORDINGSET", null));
 			}

@@ -120,7 +120,7 @@ public sealed partial class RecordingListPanel : LinearLayout, IVirtualListProvi
         // Update header text
         if (recordingSet != null)
             headerRow.SetLabelText(recordingSet.GetFileStem());
-        else if (AppHost.GetInstance().IsRecordingSetLoading() && AppHost.GetInstance().GetCurrentSong() != null && String.IsNullOrEmpty(AppHost.GetInstance().GetCurrentSong().GetName()))
+        else if (AppHost.GetInstance().IsAutoRecordSongs() && AppHost.GetInstance().GetCurrentSong() != null && String.IsNullOrEmpty(AppHost.GetInstance().GetCurrentSong().GetName()))
             headerRow.SetLabelText(Localizer.Translate("NOSONGERROR_RECORDINGSET", null));
         else
             headerRow.SetLabelText(Localizer.Translate("NORECORDINGSETWARNING", null));

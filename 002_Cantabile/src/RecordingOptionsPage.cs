@@ -47,7 +47,7 @@ internal sealed class RecordingOptionsPage : OptionsPage
             {
                 // Master enable
                 new OffsetLabel(Localizer.Translate("Master", null)),
-                (m_enableRecording = new CheckBox(Localizer.Translate("Enable Recording", null)) { Checked = settings.IsRecordingEnabled() }),
+                (m_enableRecording = new CheckBox(Localizer.Translate("Enable Recording", null)) { Checked = settings.DefaultRecordingSet.IsEnabled() }),
 
                 // Files
                 new OffsetLabel(Localizer.Translate("Files", null)),
@@ -326,7 +326,7 @@ internal sealed class RecordingOptionsPage : OptionsPage
         var settings = AppHost.GetInstance();
         var recordingSet = settings.GetRecordingSettings();
 
-        settings.SetRecordingEnabled(m_enableRecording.Checked);
+        settings.DefaultRecordingSet.SetEnabled(m_enableRecording.Checked);
         settings.DefaultRecordingSet.SetRecordingFolder(m_recordingFolder.Text);
         settings.DefaultRecordingSet.RecordingFileNameFormat = m_recordingFileNameTemplate.Text;
         recordingSet.MidiTimeFormat = m_midiFileTimeFormat.SelectedItem;

@@ -71,7 +71,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
 
         // Register to load new set lists when changed
         AppHost.GetInstance().CurrentSetListChanged.Register(OnSetListChanged, 0);
-        AppHost.GetInstance().SetListFileChanged.Register(OnSetListFileChanged, 0);
+        AppHost.GetInstance().rackStateEvent.AddAction(OnSetListFileChanged, 0);
 
         Tag = new KeyedValues(StringDecoder.GetString(1410067877), new string[]
             {
@@ -81,7 +81,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
                 StringDecoder.GetString(1410048658)
             });
 
-        AppHost.GetInstance().SetListLoadFilter = ResolveMissingFiles;
+        AppHost.GetInstance().canLoadRack = ResolveMissingFiles;
     }
 
     protected override void OnLoadTheme()

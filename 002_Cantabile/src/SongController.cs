@@ -48,7 +48,9 @@ class SongController : HttpRouter
 
         // A song without a file path reports a null name instead of failing.
         string name = _currentSelectedSong.GetFilePath() == null ? null : Path.GetFileNameWithoutExtension(_currentSelectedSong.GetFilePath());
-        int? index = AppHost.Instance.LoadedSetList?.FindSong(_currentSelectedSong.GetFilePath())?.SetListSongIndex;
+        Playlist setList = AppHost.Instance.GetCurrentRack();
+        SongPerformance track = setList?.FindTrackByName(_currentSelectedSong.GetFilePath());
+        int? index = track == null ? null : setList.GetSongs().IndexOf(track);
         // Index is -1 when no set list is loaded or the song is not in it.
         return new NamedState<string, int, string>(name, index.GetValueOrDefault(-1), _currentSelectedSong?.GetCurrentState()?.GetName());
     }

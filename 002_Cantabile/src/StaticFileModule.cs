@@ -49,6 +49,11 @@ public sealed class StaticFileModule : HttpPageHost
         set { SetAssetPaths(DataDirectory.ExpandPaths(value)?.ToArray()); }
     }
 
+    public bool IsRunning()
+    {
+        return _running;
+    }
+
     public void Start()
     {
         if (AppEnvironment.IsFormatEnabled(FeatureFlag.OnboardApi))

@@ -51,7 +51,7 @@ sealed class GainLevelBinding : IGainSetter
         // Start listening to source
         if (m_LiveSource != null)
         {
-            AppHost.GetInstance().LiveScanThread.StartWatching(m_LiveSource, this);
+            AppHost.GetInstance().tempoTapState.Add(m_LiveSource, this);
         }
     }
 
@@ -62,7 +62,7 @@ sealed class GainLevelBinding : IGainSetter
             return;
 
         // Stop watching
-        AppHost.GetInstance().LiveScanThread.StopWatching(this);
+        AppHost.GetInstance().tempoTapState.RemoveByTarget(this);
         m_LiveSource = null;
         // The published level falls back to 0 once nothing is watched.
         m_Level = 0f;

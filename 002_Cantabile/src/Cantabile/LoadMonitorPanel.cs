@@ -57,7 +57,7 @@ namespace Cantabile
 
             // The list is rebuilt whenever settings change. The handler is never removed here, so
             // the app instance keeps this panel alive.
-            CantabileApp.Instance.SettingsChanged += BuildMetricsList;
+            CantabileApp.Instance.persistedStateLoaded.AddAction(BuildMetricsList, 0);
             BuildMetricsList();
         }
 
