@@ -187,7 +187,7 @@ public sealed class RoutingListPanel
 
                         MenuOpening = menu =>
                         {
-                            menu.ItemById("duplicate").Enabled = ItemList.SelectedItem != null;
+                            ((Menu)menu).ItemById("duplicate").Enabled = ItemList.SelectedItem != null;
                         }
                     }
                 },

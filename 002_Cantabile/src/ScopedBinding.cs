@@ -15,7 +15,7 @@ sealed class ScopedBinding : UndoableAction<RackDocument>
 	/// The qualified block name is read before and after the rename so bindings can be moved from
 	/// the old name to the new one.
 	/// </summary>
-	private string GetBlockName() => ((IBlockProvider)_target)?.GetBlock()?.GetQualifiedName();
+	private string GetBlockName() => ((IBlockProvider)_target)?.GetBlock()?.Title();
 
 	public override void Redo(RackDocument document)
 	{
@@ -25,13 +25,13 @@ sealed class ScopedBinding : UndoableAction<RackDocument>
 		// Undo restores.
 		if (!string.IsNullOrEmpty(_target.GetName()))
 		{
-			_bindingState = document.GetBindingManager().RenameBindings(v, GetBlockName());
+			_bindingState = document.GetBindingManager().FindClipMatches(v, GetBlockName());
 		}
 	}
 
 	public override void Undo(RackDocument document)
 	{
 		_target.SetName(_oldName);
-		document.GetBindingManager().RestoreBindings(_bindingState);
+		document.GetBindingManager().ApplyClipMatches(_bindingState);
 	}
 }

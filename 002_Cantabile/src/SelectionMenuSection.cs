@@ -46,7 +46,7 @@ internal sealed class SelectionMenuSection : ThemedControl
 			return;
 
 		// Add the new item
-		SuperviewOfType<BindingsView>().GetDocument().GetBindingManager().ChangeItem(-1, item);
+		SuperviewOfType<BindingsView>().GetDocument().GetBindingManager().InsertTrack(-1, item);
 	}
 
 	public static ConfigurableNode PickItem()

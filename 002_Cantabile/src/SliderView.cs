@@ -111,9 +111,9 @@ internal sealed class SliderView : View
         public SliderOverlay(SliderView owner)
         {
             _owner = owner;
-            // Drawn on the main thread because its drawing reads the owner's live frame and slider
-            // position.
-            RenderMode = RenderMode.OnMainThread;
+            // Drawn directly (not from a raster cache) because its drawing reads the owner's live
+            // frame and slider position.
+            RenderMode = RenderMode.Direct;
         }
 
         protected override void OnDraw(DrawingContext dc)

@@ -499,7 +499,7 @@ public sealed class SplitRackView : LinearLayout, IProvideCommandTarget
             // A plugin can give two entries, one for an external GUI editor window and one for the
             // parameter editor. Embedded editors are not stored because they go back with the
             // panel layout.
-            if (plugin.HasGuiEditor() && !plugin.GetPluginInstance()!.GetEditorHost().IsEmbedded())
+            if (plugin.HasGuiEditor() && !plugin.GetPluginInstance()!.IsEditorAttached())
             {
                 yield return new PluginEditorState()
                 {

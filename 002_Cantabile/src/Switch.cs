@@ -48,7 +48,7 @@ sealed partial class SwitchToSwitchAction : BindingPointBase
         }
     }
 
-    public override string GetDescription()
+    public override string GetName()
     {
         return Inverted
             ? Labels.Global.SignalTypes.SwitchToSwitchInverted
@@ -370,7 +370,7 @@ public sealed class FindRoutableDialog : Dialog
         // Add additional items
         if (AppHost.GetInstance().GetCurrentRack() != null)
         {
-            allItems.AddRange(AppHost.GetInstance().GetCurrentRack().GetSongs().Select(x => new SetListResultItem(x)));
+            allItems.AddRange(AppHost.GetInstance().GetCurrentRack().GetSongs().OfType<SongPerformance>().Select(x => new SetListResultItem(x)));
         }
     }
 
@@ -447,7 +447,7 @@ public sealed class FindRoutableDialog : Dialog
         {
             MainWindow2.Instance.GetRackCommandHandler(_state.GetOwner(), true);
             MainWindow2.Instance.SetSidePanelTab(SidePanelTab.States);
-            MainWindow2.Instance.GetSidePanelView().GetStatesPanel().SelectState(_state);
+            MainWindow2.Instance.GetSidePanelView().GetPendingPanel().ScrollToState(_state);
         }
 
         public override bool CanExecute()
@@ -477,7 +477,7 @@ public sealed class FindRoutableDialog : Dialog
 
         public override void Reveal()
         {
-            MainWindow2.Instance.GetRackCommandHandler(routable.GetDocument(), true).RevealObject(routable);
+            MainWindow2.Instance.GetRackCommandHandler(routable.GetDocument(), true).AddPluginInstance(routable);
         }
 
         public override string GetFullPath()
@@ -533,7 +533,7 @@ public sealed class FindRoutableDialog : Dialog
         public override void Reveal()
         {
             MainWindow2.Instance.SetSidePanelTab(SidePanelTab.SetList);
-            MainWindow2.Instance.GetSidePanelView().GetSetListPanel().SelectSetListItem(_set);
+            MainWindow2.Instance.GetSidePanelView().GetMonitorPanel().SelectSong(_set);
         }
 
         public override bool CanExecute()
@@ -647,7 +647,7 @@ public sealed class FindRoutableDialog : Dialog
 
         public override void Reveal()
         {
-            MainWindow2.Instance.GetRackCommandHandler(_conn.GetRoute().GetDocument(), true).RevealWire(_conn);
+            MainWindow2.Instance.GetRackCommandHandler(_conn.GetRoute().GetDocument(), true).AddRackItem(_conn);
         }
 
         public override bool CanExecute()
