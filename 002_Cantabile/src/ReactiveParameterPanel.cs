@@ -246,7 +246,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 	{
 		var binding = new ParameterBinding(this);
 		binding.SetPointKind(BindingPointKind.Object);
-		binding.ObjectGetter = () => GetTarget().__n1c4d7b26a0bc98afabf7291f();
+		binding.ObjectGetter = () => GetTarget().GetLabel();
 		return binding;
 	}
 

@@ -195,6 +195,27 @@ internal sealed partial class TimeSignatureMap : NativeHandleObject, IJsonLoadin
 	{
 		return entries;
 	}
+	/// <summary>
+	/// The entry's descriptor is handed to the native map by pointer for the length of the call,
+	/// the reverse of OnItemRemoved.
+	/// </summary>
+	unsafe void OnItemAdded(int a, TimeSignatureMap.BeatMapEntry b)
+	{
+		b.SetOwner(this);
+		fixed (SlotDescriptor* p = &b.data)
+		{
+			SetPointerValue(a, (IntPtr)p);
+		}
+		Refresh();
+	}
+	internal unsafe void OnEntryChanged(TimeSignatureMap.BeatMapEntry b)
+	{
+		fixed (SlotDescriptor* p = &b.data)
+		{
+			SetPointerHook(entries.IndexOf(b), (IntPtr)p);
+		}
+		Refresh();
+	}
 	void OnItemRemoved(int a, TimeSignatureMap.BeatMapEntry b)
 	{
 		// The native slot pointer is cleared and the entry detached before refresh, so later edits
