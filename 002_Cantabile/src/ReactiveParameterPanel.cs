@@ -362,7 +362,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 	/// </summary>
 	internal RackDocument akhh()
 	{
-		RackDocument current = AppHost.GetInstance().aeyf();
+		RackDocument current = AppHost.GetInstance().GetCurrentSong();
 		if (current == null)
 			return null;
 
