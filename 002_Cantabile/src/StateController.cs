@@ -48,7 +48,7 @@ class StateController : HttpRouter
         if (state==null)
             return null;
         // Each state is sent as its name, program number and kind as an integer.
-        return new NamedTriple<string, int, int>(state.GetName(), state.GetBankedProgramNumber(), (int)state.GetKind());
+        return new NamedTriple<string, int, int>(state.GetName(), state.GetBankedProgramNumber(), (int)state.GetColor());
     }
 
     protected object GetStateList()
