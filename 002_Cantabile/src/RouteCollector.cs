@@ -21,20 +21,20 @@ internal sealed class RouteCollector
         var removableAudioPorts = new HashSet<ChannelGroup>();
         var hiddenAudioPorts = new HashSet<ChannelGroup>();
 
-        // Each port goes into exactly one of two sets, split on CanRemove, so later striking can
-        // treat the sets apart.
+        // Each port goes into exactly one of two sets, inputs and outputs, so a route's target
+        // strikes only inputs and its source only outputs.
         foreach (var host in document.GetObjects().OfType<PluginHost>().Where(predicate))
         {
             foreach (var port in host.GetAudioPorts())
             {
-                if (port.CanRemove())
+                if (port.IsInput())
                     removableAudioPorts.Add(port);
                 else
                     hiddenAudioPorts.Add(port);
             }
             foreach (var port in host.GetMidiPorts())
             {
-                if (port.CanRemove())
+                if (port.IsInput())
                     removableEventPorts.Add(port);
                 else
                     hiddenEventPorts.Add(port);
@@ -71,8 +71,6 @@ internal sealed class RouteCollector
             var target = document.FindObject(kind, name) as PluginHost;
             if (target == null)
                 return;
-            // Only the removable set is struck here, so a port that cannot be removed stays in the
-            // result even when a route targets it.
             var folder = target.FindAudioFolderByName(target.ResolveAudioPortName(portName));
             if (folder != null)
                 removableAudioPorts.Remove(folder);
@@ -84,8 +82,6 @@ internal sealed class RouteCollector
             if (host == null)
                 return;
             var port = host.FindAudioPortByName(portName);
-            // Only the hidden set is struck here, so a removable audio port named as a route
-            // source stays in the result.
             if (port != null)
                 hiddenAudioPorts.Remove(port);
         }
