@@ -573,7 +573,7 @@ internal sealed partial class RoutingValidator
 
         internal bool Matches(RackDocument document)
         {
-            return NameMatcher.IsMatch(document.GetFilePath(), expectedName);
+            return NameMatcher.NameEquals(document.GetFilePath(), expectedName);
         }
     }
 }
