@@ -140,7 +140,7 @@ public sealed partial class RecordingListPanel
 			settings.Save(fd.FileName);
 
 			// Switch to this recording set
-			AppHost.GetInstance().SetRecordingSet(settings);
+			AppHost.GetInstance().SetActiveRecordingSet(settings);
 		}
 		catch (Exception x)
 		{
@@ -162,7 +162,7 @@ public sealed partial class RecordingListPanel
 			return;
 		try
 		{
-			AppHost.GetInstance().LoadRecordingSet(fd.FileName, false);
+			AppHost.GetInstance().CreateRecordingSet(fd.FileName, false);
 		}
 		catch (Exception x)
 		{
@@ -226,7 +226,7 @@ public sealed partial class RecordingListPanel
 	{
 		// With no set, the user is told why and the add-current-song command runs, so the host can
 		// create a set for that song.
-		if (AppHost.GetInstance().GetCurrentRecordingSet() == null)
+		if (AppHost.GetInstance().GetActiveRecordingSet() == null)
 		{
 			if (AppHost.GetInstance().IsRecordingSetLoading())
 			{
