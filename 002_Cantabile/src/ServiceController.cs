@@ -42,7 +42,7 @@ sealed class ServiceController : HttpRouter
     [Name("/restart")]
     private void Restart()
     {
-        AppHost.GetInstance().GetEngine().Restart();
+        AppHost.GetInstance().RestartEngine();
     }
 
     [SwitchToCommandDescriptor]
