@@ -172,6 +172,11 @@ internal sealed class ScriptCommands : ValueBinding
         }
         string _command;
 
+        string INameHolder.GetName()
+        {
+            return StringDecoder.GetString(1410066263) + _command + StringDecoder.GetString(1410066290);
+        }
+
         /// <summary>
         /// Only the single schema key for the command list is supported; any other key throws.
         /// </summary>
