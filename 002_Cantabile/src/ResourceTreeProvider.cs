@@ -113,6 +113,15 @@ internal sealed partial class ResourceTreeProvider : ValueBinding
         return null;
     }
 
+    /// <summary>
+    /// The router of the MIDI output port marked as the default one (null when none is), as the
+    /// default audio output port is found.
+    /// </summary>
+    MidiOutputNode GetDefaultOutputNode()
+    {
+        return _host.GetMidiOutputPorts().FirstOrDefault(x => x.Default)?.GetRouter();
+    }
+
     public override IBindingTarget FindTarget(string key)
     {
         if (string.IsNullOrEmpty(key))
