@@ -243,7 +243,7 @@ public sealed class RackView : Topten.GuiKit.View
 			{
 			case ItemKind2.Block:
 			{
-				if (!keepPositions || current.IsAutoPlaced())
+				if (!keepPositions || !current.IsFixed())
 					break;
 				int column = (int)((current.GetPosition().X - leftWidth - ColumnGap) / (this.nodeSize.Width + this.ColumnGap));
 				int row = (int)((current.GetPosition().Y - this.RowGap) / (this.nodeSize.Height + this.RowGap));
@@ -2312,7 +2312,7 @@ public sealed class RackView : Topten.GuiKit.View
 					themeDataComponent = this.colorThemes[(int)node.GetColor()];
 					if (themeDataComponent == null)
 					{
-						this.colorThemes[(int)node.GetColor()] = (themeDataComponent = base.Theme.GetClass<RackView.ThemeDataComponent>(base.ResolvedThemeClass + StringDecoder.GetString(1409889714), ColorScheme.ClassNames[(int)node.GetColor()]));
+						this.colorThemes[(int)node.GetColor()] = (themeDataComponent = base.Theme.GetClass<RackView.ThemeDataComponent>(base.ResolvedThemeClass + StringDecoder.GetString(1409889714), ColorScheme.fadedColors[(int)node.GetColor()]));
 					}
 				}
 				context.DrawDrawable(themeDataComponent.Background, bounds, state);
