@@ -1,4 +1,5 @@
 using System;
+using System.Linq;
 using Cantabile.Core;
 using Topten.GuiKit;
 using Topten.JsonKit;
@@ -45,6 +46,14 @@ public sealed class MidiFilter : NativeHandleObject, IHandleSource, IWindowHandl
     public ObservableList<FilterItemBase> GetItems()
     {
         return _items;
+    }
+
+    /// <summary>
+    /// Whether the filter does anything: some item of it is enabled.
+    /// </summary>
+    public bool IsActive()
+    {
+        return _items.Any(x => x.Enabled);
     }
 
     internal void OnSettingsChanged()
