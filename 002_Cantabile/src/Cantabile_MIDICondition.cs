@@ -4,6 +4,7 @@ using System.IO;
 using System.Security.Cryptography;
 using System.Text;
 using System.Threading.Tasks;
+using App;
 using Cantabile.Core;
 using Topten.GuiKit;
 
@@ -12,7 +13,7 @@ static class StaticFileExtensions
     public static async Task WriteFileAsync(this HttpExchange context, string filename, bool conditional)
     {
         using (FileStream stream = File.OpenRead(filename))
-            await context.WriteStreamAsync(stream, File.GetLastWriteTime(filename), MimeTypes.FromFileName(filename), conditional);
+            await context.WriteStreamAsync(stream, File.GetLastWriteTime(filename), MimeTypes.GetMimeType(filename), conditional);
     }
 
     /// <summary>
@@ -146,7 +147,7 @@ class ThrottledDispatcher : IVolumeControl
         uint ticks = allocator.ReserveTicks(tickOffset, tickCount);
         // The scheduled flag is reset both by the action and by the second callback, so a new
         // dispatch can start either way.
-        AppHost.GetInstance().ScheduleAction(flag, ticks, action, () =>
+        AppHost.GetInstance().ScheduleCallback(flag, ticks, action, () =>
         {
             scheduled = false;
         });

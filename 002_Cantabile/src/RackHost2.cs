@@ -42,6 +42,12 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     [Json("userNotes")]
     string _notes;
 
+    [Json("caption")]
+    string _caption;
+
+    [Json("songController")]
+    bool _songController;
+
     [Json("stateManager", KeepInstance = true)]
     ObjectStateCache<RackRef> _stateManager;
 
@@ -220,18 +226,6 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     public bool IsEnabled() => _soloControl;
     public void SetEnabled(bool value) => SetSoloControl(value);
 
-    /// <summary>
-    /// The path FindObjectByPath takes: the unique ids of the rack hosts from the outermost
-    /// document down to this one.
-    /// </summary>
-    public string GetObjectPath()
-    {
-        var outer = (GetDocument() as AudioMidiRack)?.GetParentRack();
-        if (outer == null)
-            return StringDecoder.GetString2(1410057067) + UniqueId;
-        return outer.GetObjectPath() + "." + UniqueId;
-    }
-
     public override RunMode GetRunMode() => _runMode;
     public RunMode GetCurrentRunMode() => _runMode;
 
@@ -285,6 +279,34 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
         }
     }
 
+    /// <summary>
+    /// The user's caption for the host, shown on its song panel.
+    /// </summary>
+    public string GetCaption() => _caption;
+
+    public void SetCaption(string value)
+    {
+        if (_caption == value)
+            return;
+        _caption = value;
+        MarkModified(true, ModifySource.RackParentNotify);
+        Notify();
+    }
+
+    /// <summary>
+    /// Whether this host is the song's controller (its song panel marks a song-controlled rack).
+    /// </summary>
+    public bool IsSongController() => _songController;
+
+    public void SetSongController(bool value)
+    {
+        if (_songController == value)
+            return;
+        _songController = value;
+        MarkModified(true, ModifySource.RackParentNotify);
+        Notify();
+    }
+
     public string GetNotes() => _notes;
 
     public PrioritizedEvent GetChangedEvent() => Changed;
@@ -315,6 +337,12 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
         yield return new IdNamePair(StateGain, Localizer.Translate("Gain", null));
     }
 
+    /// <summary>
+    /// The rack state the song's current state names for this host (shown while no rack is
+    /// loaded to take it).
+    /// </summary>
+    public string RackState;
+
     string IObjectState<RackRef>.ObjectKindName => "RackHost";
 
     RackRef IObjectState<RackRef>.SaveState(StateFlags flags)
@@ -339,6 +367,8 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
             _soloControl = state.soloControl;
         if (flags.Contains(StateGain))
             Gain = state.gain;
+        if (flags.Contains(StateRackState))
+            RackState = state.StateName;
         if (flags.Contains(StateRackState) && !string.IsNullOrEmpty(state.StateName) && GetRack() != null)
         {
             var rackState = GetRack().FindState(state.StateName);
