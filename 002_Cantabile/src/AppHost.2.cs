@@ -8,6 +8,42 @@ public sealed partial class AppHost
 {
     private NodeBase globalPreRack;
     private NodeBase globalPostRack;
+    public PrioritizedEvent allSoundsOffEvent = new PrioritizedEvent();
+    public PrioritizedEvent resetAllEvent = new PrioritizedEvent();
+    public PrioritizedEvent shutdownEvent = new PrioritizedEvent();
+    public PriorityEvent<int> userTriggerEvent = new PriorityEvent<int>();
+
+    /// <summary>
+    /// The engine is stopped and started again, so changed device settings are taken up.
+    /// </summary>
+    public void RestartEngine()
+    {
+        StopEngine();
+        StartEngine();
+    }
+
+    /// <summary>
+    /// The output devices are reset (those not in the no-panic list), then the listeners hear of it.
+    /// </summary>
+    public void AllSoundsOff()
+    {
+        ResetAudioOutputs();
+        allSoundsOffEvent.Invoke();
+    }
+
+    public void ResetAll()
+    {
+        ResetAudioOutputs();
+        resetAllEvent.Invoke();
+    }
+
+    /// <summary>
+    /// A user trigger (by number) goes to everything listening for user triggers.
+    /// </summary>
+    public void FireUserTrigger(int number)
+    {
+        userTriggerEvent.Raise(number);
+    }
 
     /// <summary>
     /// The options pages read and write the application's options on the application object.

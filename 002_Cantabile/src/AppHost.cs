@@ -381,13 +381,14 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     }
 
     /// <summary>
-    /// Tears the host down. The engine callback is released first so nothing calls back during
-    /// shutdown. Dispose runs last, and the host must not be used afterwards.
+    /// Tears the host down. Its listeners hear of the shutdown first; then the engine callback is
+    /// released so nothing calls back during shutdown. Dispose runs last, and the host must not be used afterwards.
     /// </summary>
     public void StopSession()
     {
         using (AppLogger.Scope(StringDecoder.GetString(1410043689)))
         {
+            shutdownEvent.Invoke();
             if (engineCallbackHandle != IntPtr.Zero)
             {
                 NativeHost.Current.ReleaseHandle(engineCallbackHandle);

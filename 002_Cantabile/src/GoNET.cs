@@ -104,38 +104,38 @@ internal sealed class SoundControlBindings: ValueBinding
     AppHost host;
     PrioritizedEvent keyRangeChanged = new();
     byte[]? keyRangeData;
-    public SoundControlBindings(AppHost appHost) : base(StringDecoder.GetString(1410069306), Localizer.Translate(StringDecoder.GetString(1410066318), null)) { host = appHost; host.aetw.ahko(this.OnRoutesChanged, 0); }
-    [ActionAttribute("restartEngine", "Restart Engine")] private IBindingTarget CreateRestartEngine() { BindingPoint point; point = new(); point.SetPointKind(Cantabile.Bindings.BindingPointKind.Command); point.ValueSetter = value => host.aewo(); return point; }
+    public SoundControlBindings(AppHost appHost) : base(StringDecoder.GetString(1410069306), Localizer.Translate(StringDecoder.GetString(1410066318), null)) { host = appHost; host.setListSongsChanged.AddHandler(this.OnRoutesChanged, 0); }
+    [ActionAttribute("restartEngine", "Restart Engine")] private IBindingTarget CreateRestartEngine() { BindingPoint point; point = new(); point.SetPointKind(Cantabile.Bindings.BindingPointKind.Command); point.ValueSetter = value => host.RestartEngine(); return point; }
 
     /// <summary>
     /// The priority setter subscribes Fire to the host event, and the reset handler removes that
     /// same local function, so both lambdas must keep sharing it.
     /// </summary>
-    [ActionAttribute("allSoundsOff", "All Sounds Off")] private BindingHandle CreateAllSoundsOff() { BindingPoint point = new(); point.SetPointKind(Cantabile.Bindings.BindingPointKind.Command); point.ValueSetter = value => host.aews(); point.IndexSetter = priority => host.aern.AddAction(Fire, priority); point.ResetHandler = () => host.aern.RemoveAction(Fire); void Fire() => point.PublishValue(1); return point; }
+    [ActionAttribute("allSoundsOff", "All Sounds Off")] private BindingHandle CreateAllSoundsOff() { BindingPoint point = new(); point.SetPointKind(Cantabile.Bindings.BindingPointKind.Command); point.ValueSetter = value => host.AllSoundsOff(); point.IndexSetter = priority => host.allSoundsOffEvent.AddAction(Fire, priority); point.ResetHandler = () => host.allSoundsOffEvent.RemoveAction(Fire); void Fire() => point.PublishValue(1); return point; }
 
-    [ActionAttribute("resetAll", "Reset All")] private BindingHandle CreateResetAll() { BindingPoint point = new(); point.SetPointKind(Cantabile.Bindings.BindingPointKind.Command); point.ValueSetter = value => host.aewt(); point.IndexSetter = priority => host.aero.AddAction(Fire, priority); point.ResetHandler = () => host.aero.RemoveAction(Fire); void Fire() => point.PublishValue(1); return point; }
+    [ActionAttribute("resetAll", "Reset All")] private BindingHandle CreateResetAll() { BindingPoint point = new(); point.SetPointKind(Cantabile.Bindings.BindingPointKind.Command); point.ValueSetter = value => host.ResetAll(); point.IndexSetter = priority => host.resetAllEvent.AddAction(Fire, priority); point.ResetHandler = () => host.resetAllEvent.RemoveAction(Fire); void Fire() => point.PublishValue(1); return point; }
 
     /// <summary>
     /// The object point hands back the latest key-range bytes, which may be null before any routes
     /// arrive, and publishes again whenever keyRangeChanged fires.
     /// </summary>
-    [ActionAttribute("keyRangeData", "Key Range Data")] private IBindingSource CreateKeyRangeData() { BindingPoint point = new(); point.SetPointKind(Cantabile.Bindings.BindingPointKind.Object); point.afgs = () => keyRangeData; point.IndexSetter = priority => keyRangeChanged.AddAction(point.PublishObject, priority); point.ResetHandler = () => keyRangeChanged.RemoveAction(point.PublishObject); return point; }
+    [ActionAttribute("keyRangeData", "Key Range Data")] private IBindingSource CreateKeyRangeData() { BindingPoint point = new(); point.SetPointKind(Cantabile.Bindings.BindingPointKind.Object); point.ObjectGetter = () => keyRangeData; point.IndexSetter = priority => keyRangeChanged.AddAction(point.PublishObject, priority); point.ResetHandler = () => keyRangeChanged.RemoveAction(point.PublishObject); return point; }
 
     [ActionAttribute("stringExpression", "String Expression")] private IBindingSource CreateStringExpression() => new StringExpressionPoint();
-    [ActionAttribute("applicationStart", "Application Start")] private IBindingSource CreateApplicationStart() { BindingPoint point = new(); point.SetPointKind(Cantabile.Bindings.BindingPointKind.Command); point.IndexSetter = priority => host.aerj.AddAction(point.PublishOne, priority); point.ResetHandler = () => host.aerj.RemoveAction(point.PublishOne); return point; }
+    [ActionAttribute("applicationStart", "Application Start")] private IBindingSource CreateApplicationStart() { BindingPoint point = new(); point.SetPointKind(Cantabile.Bindings.BindingPointKind.Command); point.IndexSetter = priority => host.startupEvent.AddAction(point.PublishOne, priority); point.ResetHandler = () => host.startupEvent.RemoveAction(point.PublishOne); return point; }
 
-    [ActionAttribute("applicationStop", "Application Stop")] private IBindingSource CreateApplicationStop() { BindingPoint point = new(); point.SetPointKind(Cantabile.Bindings.BindingPointKind.Command); point.IndexSetter = priority => host.aerk.AddAction(point.PublishOne, priority); point.ResetHandler = () => host.aerk.RemoveAction(point.PublishOne); return point; }
+    [ActionAttribute("applicationStop", "Application Stop")] private IBindingSource CreateApplicationStop() { BindingPoint point = new(); point.SetPointKind(Cantabile.Bindings.BindingPointKind.Command); point.IndexSetter = priority => host.shutdownEvent.AddAction(point.PublishOne, priority); point.ResetHandler = () => host.shutdownEvent.RemoveAction(point.PublishOne); return point; }
 
-    [ActionAttribute("engineStart", "Engine Start")] private IBindingSource CreateEngineStart() { BindingPoint point = new(); point.SetPointKind(Cantabile.Bindings.BindingPointKind.Command); point.IndexSetter = priority => host.aerh.AddAction(point.PublishOne, priority); point.ResetHandler = () => host.aerh.RemoveAction(point.PublishOne); return point; }
+    [ActionAttribute("engineStart", "Engine Start")] private IBindingSource CreateEngineStart() { BindingPoint point = new(); point.SetPointKind(Cantabile.Bindings.BindingPointKind.Command); point.IndexSetter = priority => host.PortsActivated.AddAction(point.PublishOne, priority); point.ResetHandler = () => host.PortsActivated.RemoveAction(point.PublishOne); return point; }
 
-    [ActionAttribute("engineStop", "Engine Stop")] private IBindingSource CreateEngineStop() { BindingPoint point = new(); point.SetPointKind(Cantabile.Bindings.BindingPointKind.Command); point.IndexSetter = priority => host.aeri.AddAction(point.PublishOne, priority); point.ResetHandler = () => host.aeri.RemoveAction(point.PublishOne); return point; }
+    [ActionAttribute("engineStop", "Engine Stop")] private IBindingSource CreateEngineStop() { BindingPoint point = new(); point.SetPointKind(Cantabile.Bindings.BindingPointKind.Command); point.IndexSetter = priority => host.PortsDeactivated.AddAction(point.PublishOne, priority); point.ResetHandler = () => host.PortsDeactivated.RemoveAction(point.PublishOne); return point; }
 
     /// <summary>
     /// Each route adds three bytes: colour, lowest key, highest key. Two routes give six bytes, for
     /// example [colour, 36, 59, colour, 60, 96]. An empty route list gives an empty array, which
     /// still counts as a change the first time, because the previous data was null.
     /// </summary>
-    private void OnRoutesChanged(List<RouteConfig> routes) { List<byte> bytes = new(); foreach(RouteConfig route in routes) { if(route.GetKeyRangeColor() == Cantabile.BasicColor.Auto) { RoutableObject? target = route.GetRoute().lsq().jkl(route.GetTargetKind(), route.GetTargetName()); if(target != null) { bytes.Add((byte)target.Color); } else { bytes.Add(0); } } else { bytes.Add((byte)route.GetKeyRangeColor()); } bytes.Add((byte)route.KeyRangeMin); bytes.Add((byte)route.KeyRangeMax); } byte[]? previous = keyRangeData; keyRangeData = bytes.ToArray(); if(!ArraysEqual(keyRangeData, previous)) { keyRangeChanged.Invoke(); } }
+    private void OnRoutesChanged(List<RouteConfig> routes) { List<byte> bytes = new(); foreach(RouteConfig route in routes) { if(route.GetKeyRangeColor() == Cantabile.BasicColor.Auto) { RoutableObject? target = route.GetRoute().GetDocument().FindObject(route.GetTargetKind(), route.GetTargetName()); if(target != null) { bytes.Add((byte)target.Color); } else { bytes.Add(0); } } else { bytes.Add((byte)route.GetKeyRangeColor()); } bytes.Add((byte)route.KeyRangeMin); bytes.Add((byte)route.KeyRangeMax); } byte[]? previous = keyRangeData; keyRangeData = bytes.ToArray(); if(!ArraysEqual(keyRangeData, previous)) { keyRangeChanged.Invoke(); } }
 
     private bool ArraysEqual(byte[]? first, byte[]? second) { if(first == null && second == null) { return true; } if(first == null || second == null) { return false; } if(first.Length != second.Length) { return false; } for(int i = 0; i < first.Length; i++) { if(first[i] != second[i]) { return false; } } return true; }
 
@@ -153,11 +153,11 @@ internal sealed class SoundControlBindings: ValueBinding
         public override double GetValue() => ((int)NativeHost.Current.GetMode() & 1 << modifier) == 0 ? 0 : 1;
         /// <summary>
         /// The mode listener is registered before the base class handles the priority;
-        /// StopListening removes it with the same handler, so both must keep passing the same
+        /// RaiseReset removes it with the same handler, so both must keep passing the same
         /// method.
         /// </summary>
-        public override void RaiseIndexChanged(int priority) { NativeHost.Current.modeChanges.akek(OnModeChanged, priority); base.RaiseIndexChanged(priority); }
-        public override void StopListening() { NativeHost.Current.modeChanges.akel(OnModeChanged); base.StopListening(); }
+        public override void RaiseIndexChanged(int priority) { NativeHost.Current.modeChanges.AddHandler(OnModeChanged, priority); base.RaiseIndexChanged(priority); }
+        public override void RaiseReset() { NativeHost.Current.modeChanges.RemoveHandler(OnModeChanged); base.RaiseReset(); }
         /// <summary>
         /// Only a change in this modifier's own bit publishes a value, so changes to other
         /// modifiers stay silent here.
@@ -194,9 +194,9 @@ internal sealed class SoundControlBindings: ValueBinding
         /// With no fixed trigger, the incoming value is cast to int and used as the trigger number;
         /// otherwise the fixed number is fired and the value is ignored.
         /// </summary>
-        public override void SetValue(double value) { if(triggerNumber < 0) { AppHost.GetInstance().afar((int)value); } else { AppHost.GetInstance().afar(triggerNumber); } }
-        public override void RaiseIndexChanged(int priority) { AppHost.GetInstance().aeuo.ahko(OnUserTrigger, priority); base.RaiseIndexChanged(priority); }
-        public override void StopListening() { AppHost.GetInstance().aeuo.ahkp(OnUserTrigger); base.StopListening(); }
+        public override void SetValue(double value) { if(triggerNumber < 0) { AppHost.GetInstance().FireUserTrigger((int)value); } else { AppHost.GetInstance().FireUserTrigger(triggerNumber); } }
+        public override void RaiseIndexChanged(int priority) { AppHost.GetInstance().userTriggerEvent.AddHandler(OnUserTrigger, priority); base.RaiseIndexChanged(priority); }
+        public override void RaiseReset() { AppHost.GetInstance().userTriggerEvent.RemoveHandler(OnUserTrigger); base.RaiseReset(); }
         /// <summary>
         /// Only -1 acts as the catch-all here, while GetKind and SetValue test for any negative
         /// number, so other negative values match no trigger at all.
@@ -252,7 +252,7 @@ internal sealed class SoundControlBindings: ValueBinding
         string? value;
         object? context;
         public StringExpressionPoint() => this.SetPointKind(Cantabile.Bindings.BindingPointKind.Object);
-        public override object? GetObject() => value;
+        public override object? GetObjectValue() => value;
         string INameHolder.GetDescription() => StringDecoder.GetString(1410066263) + expression + StringDecoder.GetString(1410066290);
     }
 

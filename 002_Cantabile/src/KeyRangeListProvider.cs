@@ -17,13 +17,13 @@ internal sealed class KeyRangeListProvider : HttpRouter
     public override void OnEnter()
     {
         // Subscribed only while clients are attached; OnClose must unsubscribe the same delegate.
-        AppHost.GetInstance().Routes.Subscribe(OnRoutesChanged, 0);
+        AppHost.GetInstance().setListSongsChanged.AddHandler(OnRoutesChanged, 0);
         base.OnEnter();
     }
 
     public override void OnClose()
     {
-        AppHost.GetInstance().Routes.Unsubscribe(OnRoutesChanged);
+        AppHost.GetInstance().setListSongsChanged.RemoveHandler(OnRoutesChanged);
         base.OnClose();
     }
 

@@ -322,7 +322,7 @@ public sealed partial class QuickController
                 {
                     // The mask is limited to 21 bits, 0 to 0x1FFFFF.
                     int mask = PromptInt(0, 0x1FFFFF);
-                    AppHost.GetInstance().afar(mask);
+                    AppHost.GetInstance().FireUserTrigger(mask);
                     ShowInfo(string.Format(Localizer.Translate(StringDecoder.GetString(1409940184), null), mask));
                     break;
                 }
