@@ -41,6 +41,12 @@ namespace Topten.GuiKit
         }
 
         /// <summary>
+        /// Shown as a submenu even while it has no items (a submenu without items is left out
+        /// unless this is set, as for one that fills itself when it opens)
+        /// </summary>
+        public bool KeepEvenIfEmpty { get; set; }
+
+        /// <summary>
         /// The view showing this menu, told of each change to its items
         /// </summary>
         public IMenuSite Implementation { get; set; }

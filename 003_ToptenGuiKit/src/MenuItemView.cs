@@ -23,7 +23,7 @@ namespace Topten.GuiKit
 
 		/// <summary>
 		/// Links the model item to this view. Hidden, checked and enabled state are read only once,
-		/// at creation.
+		/// at creation; a submenu with no items is left out unless it is kept even if empty.
 		/// </summary>
 		public MenuItemView(MenuBase item)
         {
@@ -34,7 +34,7 @@ namespace Topten.GuiKit
 
 			if( item is MenuItem mi)
 			{
-				Gone = mi.Hidden;
+				Gone = mi.Hidden || (mi is Menu m && m.Items.Count == 0 && !m.KeepEvenIfEmpty);
 				StateChecked = mi.Checked;
 				StateInactive = !mi.Enabled;
 			}
