@@ -508,6 +508,6 @@ public sealed class PluginChooserDialog : Dialog {
   }
 
   private static void OpenFolder () {
-    Platform.OpenFolderInShell(AppHost.GetSession().GetDataFolder());
+    Platform.OpenFolderInShell(AppHost.GetInstance().GetAppDataFolder());
   }
 }

@@ -182,7 +182,7 @@ public sealed class MidiFilterDialog : Dialog
             _instance.Owner = MainWindow2.Instance;
             _instance.Open();
             // Closing the song closes the dialog, which drops its source.
-            AppHost.GetInstance().SongClosing.AddHandler(song => _instance.OnClose(), 0);
+            AppHost.GetInstance().songUnloadedHandler.AddHandler(song => _instance.OnClose(), 0);
         }
 
         _instance.SetSource(source);

@@ -32,7 +32,7 @@ public sealed class NameMatcher
         // The file path is the lookup key, so the entry is found under newName from now on.
         cs.Document.SetFilePath(newName);
 
-        _host.aexy(cs.Document as Song);
+        _host.NotifySongLoaded(cs.Document as Song);
     }
 
     public bool Contains(string name)
@@ -125,7 +125,7 @@ public sealed class NameMatcher
 
     public void RegisterDocument(AudioMidiRack rack, ValueContext context)
     {
-        using (AppLogger.Scope(StringDecoder.GetString(1409914996) + rack.__nc4e1a74734d2e0bfce305d64() + StringDecoder.GetString(1410061592)))
+        using (AppLogger.Scope(StringDecoder.GetString(1409914996) + rack.GetDisplayName() + StringDecoder.GetString(1410061592)))
         {
             // Find existing item
             var cs = _entries.FirstOrDefault(x => x.Document == rack);
@@ -490,7 +490,7 @@ public sealed class NameMatcher
     {
         foreach (var i in _entries)
         {
-            i.Document.GetBindingManager().akrn();
+            i.Document.Shutdown();
         }
     }
 
