@@ -103,7 +103,7 @@ public sealed class InputFilterPage : ViewUpdater
     /// Copies the filter's current values into the controls created by CreateView, so CreateView
     /// must have run first.
     /// </summary>
-    protected override void OnRefresh()
+    protected override void UpdateView()
     {
         _channelMaskBitsEditor.SetChannelMask(_view.ChannelMask);
         _minNoteEdit.SetIntValue(_view.MinNote);

@@ -91,7 +91,7 @@ public sealed class MidiEventEditor : ViewUpdater
     /// Model-to-UI order mirrors ApplyChanges, so a field added to one should also be added to the
     /// other.
     /// </summary>
-    protected override void OnRefresh()
+    protected override void UpdateView()
     {
         _selector.SetChannelMask(_model.ChannelMask);
         _txtControllers.Text = _model.Controllers;

@@ -149,7 +149,7 @@ public sealed class MidiEventMapEditor : ViewUpdater
 		};
 	}
 
-	protected override void OnRefresh()
+	protected override void UpdateView()
 	{
 		// Setting controls below fires their change callbacks; this flag makes ApplyChanges ignore
 		// them so a half-loaded view is never written back into the filter.

@@ -77,7 +77,7 @@ public sealed class MidiEventPage : ViewUpdater
     /// The inputs field holds bank A's controllers and the outputs field holds bank B's. The field
     /// names do not match the item's property names.
     /// </summary>
-    protected override void OnRefresh()
+    protected override void UpdateView()
     {
         m_channelsField.SetChannelMask(m_item.ChannelMask);
 

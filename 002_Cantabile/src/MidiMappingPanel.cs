@@ -75,7 +75,7 @@ public sealed class MidiMappingPanel : ViewUpdater
 	/// Loads the model into the controls, and ApplyChanges writes them back in the same field
 	/// order.
 	/// </summary>
-	protected override void OnRefresh()
+	protected override void UpdateView()
 	{
 		channelMask.SetChannelMask(m.ChannelMask);
 		sourceKind.SelectedItem = m.SourceKind;

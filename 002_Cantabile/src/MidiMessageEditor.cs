@@ -109,7 +109,7 @@ public sealed class MidiMessageEditor : ViewUpdater
     /// The kind is pushed into both fields before their values are shown, so each value is
     /// displayed using the matching controller kind.
     /// </summary>
-    protected override void OnRefresh()
+    protected override void UpdateView()
     {
         _channelMask.SetChannelMask(_rangeClauseData.ChannelMask);
         _controllerKind.SelectedItem=_rangeClauseData.ControllerKind;
@@ -123,7 +123,7 @@ public sealed class MidiMessageEditor : ViewUpdater
     }
 
     /// <summary>
-    /// The order mirrors OnRefresh. The current-value label is refreshed afterwards because
+    /// The order mirrors UpdateView. The current-value label is refreshed afterwards because
     /// its text comes from the mapping's updated state.
     /// </summary>
     protected override void ApplyChanges()
