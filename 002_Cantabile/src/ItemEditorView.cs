@@ -31,7 +31,7 @@ public sealed class ItemEditorView : ThemedControl, IBooleanState, IProvideComma
             _menuButton = new DropDownButton(string.Empty)
             {
                 InternalId = 6,
-                MenuFactory = BuildMenu,
+                ContextMenu = BuildMenu,
             },
             _optionsButton = new DropDownButton(string.Empty)
             {
@@ -95,13 +95,13 @@ public sealed class ItemEditorView : ThemedControl, IBooleanState, IProvideComma
         _gainSlider.SetKind(ActivationMode2.Volume);
     }
 
-    protected override void OnStyleChanged()
+    protected override void OnShowBorderChanged()
     {
         _viewSelectButton.Gone = !showBorder;
         // The pass-through view is the first one in the left layout; it hides and shows together
         // with the view toggle so the border style controls both.
         AllSubViews(false).OfType<PassThroughView>().First().Gone = !showBorder;
-        base.OnStyleChanged();
+        base.OnShowBorderChanged();
     }
 
     public override string OnGetClassName()

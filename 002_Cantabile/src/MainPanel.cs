@@ -47,7 +47,7 @@ public sealed class MainPanel : ThemedControl, IProvideCommandTarget, IBooleanSt
                 Id = StringDecoder.GetString(1410057692),
                 Width = -1,
                 InternalId = 8,
-                MenuGenerator = NameMenuGenerator,
+                ContextMenu = NameMenuGenerator,
             },
             new View()
             {

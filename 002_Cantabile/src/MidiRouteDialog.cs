@@ -631,7 +631,7 @@ public sealed class MidiRouteDialog : Dialog
             _dlg.Open();
             // Loading a song closes the dialog, which restores the route if the dialog was still
             // open.
-            AppHost.GetInstance().SongLoaded.Subscribe(song => _dlg.OnClose(), 0);
+            AppHost.GetInstance().songChangedHandler.AddHandler(song => _dlg.OnClose(), 0);
         }
 
         _dlg.RouteToSettingsUi(route);
