@@ -15,6 +15,20 @@ abstract partial class FileCommandHandler : CommandDispatcher
         AddTarget(this, typeof(FileCommandHandler));
     }
 
+    /// <summary>
+    /// Asks for the file to save a rack to, starting at its current file; null if cancelled.
+    /// </summary>
+    string PromptForFileName(string fileName)
+    {
+        var dlg = new FileDialog()
+        {
+            FileName = fileName,
+        };
+        if (!DialogHelpers.PromptForFileWithOption(dlg))
+            return null;
+        return dlg.FileName;
+    }
+
     // ------- File Menu ------
 
     [CommandText("file.options")]
@@ -128,7 +142,7 @@ abstract partial class FileCommandHandler : CommandDispatcher
         var song = GetDocument() as Song;
         if (song != null)
         {
-            SafeOperations.SaveSongAs(song, false, false);
+            SafeOperations.ExportAs(song, false, false);
             return;
         }
 
@@ -159,7 +173,7 @@ abstract partial class FileCommandHandler : CommandDispatcher
         // The layout is captured before the rack is replaced, because replacement rebuilds the
         // tabs that refer to it.
         var layout = workspace.SaveState(string.Empty, false);
-        string oldTabKey = host.GetTabKey();
+        string oldTabKey = host.GetId();
 
         try
         {
@@ -191,7 +205,7 @@ abstract partial class FileCommandHandler : CommandDispatcher
         // Update tabs that referred to the old rack
         var tabPattern = new Regex(StringDecoder.GetString(1409976008), RegexOptions.Singleline);
         var prefixPattern = new Regex(StringDecoder.GetString(1409937815), RegexOptions.Singleline);
-        string newTabKey = host.GetTabKey();
+        string newTabKey = host.GetId();
         // Tab keys are rewritten only when the host's key changed; each tab may match either the
         // full pattern or the prefix pattern and is checked against both in turn.
         if (newTabKey != oldTabKey)
@@ -226,7 +240,7 @@ abstract partial class FileCommandHandler : CommandDispatcher
         var song = GetDocument() as Song;
         if (song != null)
         {
-            SafeOperations.SaveSongAs(song, true, false);
+            SafeOperations.ExportAs(song, true, false);
             return;
         }
 

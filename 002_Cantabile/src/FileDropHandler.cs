@@ -26,7 +26,7 @@ public sealed class FileDropHandler : IDropHandler
         var files = e.DataBundle.GetData<FileList>(DataFormats.FileList);
         // Copy is offered if at least one dropped file has a known media kind, so files of unknown
         // kind don't block the drop.
-        if (files.Any(x => MediaPlayerRack.GetMediaKind(x) != MidiFileType.Unknown))
+        if (files.Any(x => MediaPlayerRack.GetMediaKind(x) != MediaKind.Unknown))
             return DragAction.Copy;
 
         // Ignore weird ones...

@@ -286,7 +286,7 @@ public sealed class ItemPickerDialog3 : Dialog
 		processingCommand = true;
 		
 		// Add the selected files
-		MainWindow2.Instance.GetSidePanelView().GetSetListView().GetSetList().AddSongs(fileList.SelectedItems.Select(a => a.GetPath()));
+		MainWindow2.Instance.GetSidePanelView().GetMonitorPanel().GetSetList().AddSongs(fileList.SelectedItems.Select(a => a.GetPath()));
 		
 		processingCommand = false;
 		
@@ -348,7 +348,7 @@ public sealed class ItemPickerDialog3 : Dialog
 	void OnRefresh()
 	{
 		// Refresh
-		var b = MainWindow2.Instance.GetSidePanelView().GetSetListView().GetCommandTarget(StringDecoder.GetString(1409994460));
+		var b = MainWindow2.Instance.GetSidePanelView().GetMonitorPanel().GetCommandTarget(StringDecoder.GetString(1409994460));
 		// The command runs only when the target reports it as supported.
 		if (b.GetCommandState(StringDecoder.GetString(1409994460)) == CommandState.Supported)
 			b.ExecuteCommand(StringDecoder.GetString(1409994460), null);
@@ -357,7 +357,7 @@ public sealed class ItemPickerDialog3 : Dialog
 	void OnHelp()
 	{
 		// Help
-		MainWindow2.Instance.GetSidePanelView().GetSetListView().GetCommandTarget(StringDecoder.GetString(1410041242)).ExecuteCommand(StringDecoder.GetString(1410041242), null);
+		MainWindow2.Instance.GetSidePanelView().GetMonitorPanel().GetCommandTarget(StringDecoder.GetString(1410041242)).ExecuteCommand(StringDecoder.GetString(1410041242), null);
 	}
 	
 	void ResetFolder()
@@ -397,7 +397,7 @@ public sealed class ItemPickerDialog3 : Dialog
 	
 	void UpdateRefreshButton()
 	{
-		var b = MainWindow2.Instance.GetSidePanelView().GetSetListView().GetCommandTarget(StringDecoder.GetString(1409994460));
+		var b = MainWindow2.Instance.GetSidePanelView().GetMonitorPanel().GetCommandTarget(StringDecoder.GetString(1409994460));
 		// Refresh is enabled only while the set list reports the refresh command as supported.
 		refreshButton.Enabled = b.GetCommandState(StringDecoder.GetString(1409994460)) == CommandState.Supported;
 	}
