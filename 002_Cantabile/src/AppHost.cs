@@ -205,6 +205,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         DefaultSoloControlOn = true;
         MouseWheelMode = MouseWheelMode.OnlyWithKey;
         this.RegisterExtension<Registry2>(new Registry2(), null);
+        this.RegisterExtension<OnscreenKeyboardDevice>(new OnscreenKeyboardDevice(this), null);
     }
 
     public static AppHost GetInstance()

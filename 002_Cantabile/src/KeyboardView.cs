@@ -10,6 +10,47 @@ using Cantabile;
 
 public sealed partial class KeyboardView : LinearLayout, IBooleanState
 {
+    public KeyboardView() : base(Orientation.Vertical)
+    {
+        Width = -1;
+        Height = 70;
+        MinHeight = GetExpandedMinHeight();
+        MaxHeight = 350;
+        Padding = new EdgeInsets(0);
+        _CompactHeight = 30;
+
+        _ButtonContainer = new ControlBar();
+        _View = _ButtonContainer.GetKeyboard();
+        SubViews.Add(_ButtonContainer);
+
+        // What reaches the on-screen keyboard device lights its keys; an engine stop or all sounds
+        // off releases them all.
+        AppHost.GetInstance().GetExtension<OnscreenKeyboardDevice>(null).MidiEventReceived += OnMidiShortMessageSent;
+        AppHost.GetInstance().PortsDeactivated.AddAction(OnMidiShortMessageOut, 0);
+        AppHost.GetInstance().allSoundsOffEvent.AddAction(ClearKeyRangeHighlights, 0);
+
+        _View.NoteOn = PressNote;
+        _View.NoteOff = PressNoteDefaultVelocity;
+        _View.SustainOn = SustainOn;
+        _View.SustainOff = SustainOff;
+        _View.AddViewChanged(SetOctaveRange);
+
+        // A range is moved and transposed live while it is dragged; the key range listeners hear
+        // of it once, when the drag ends.
+        _View.NoteMoved = (tag, startKey, endKey) =>
+        {
+            ((RouteConfig)tag).KeyRangeMin = startKey;
+            ((RouteConfig)tag).KeyRangeMax = endKey;
+        };
+        _View.NoteLengthChanged = (tag, length) => ((RouteConfig)tag).Transpose = length;
+        _View.NoteEditFinished = tag => AppHost.GetInstance().ScheduleDeferredUpdate();
+        _View.NoteActivated = tag => MidiRouteDialog.Show((RouteConfig)tag);
+
+        AppHost.GetInstance().setListSongsChanged.AddHandler(LoadKeyRanges, 0);
+
+        _CommandDispatcher = new CommandDispatcher(this);
+    }
+
     public ICommandTarget GetCommandTarget(string cmd)
     {
         return _CommandDispatcher;
@@ -383,6 +424,14 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
     void PressNoteDefaultVelocity(int note)
     {
         SendMidiMessage(MidiMessage.CreateNoteOnDefaultVelocity(GetChannel(), note, 0u));
+    }
+
+    /// <summary>
+    /// Played notes go into the on-screen keyboard device, as if from a MIDI keyboard.
+    /// </summary>
+    void SendMidiMessage(MidiMessage message)
+    {
+        AppHost.GetInstance().GetExtension<OnscreenKeyboardDevice>(null).Injector.SendMessage(message);
     }
 
     void SustainOn()

@@ -20,6 +20,37 @@ namespace Cantabile
         MidiOutputNode _muxer;
         MidiEventSubscriber _decoder;
 
+        /// <summary>
+        /// The keyboard's messages go through the muxer into the session's input device of this
+        /// name, and what the session sends to its output device of this name comes back through
+        /// the input interface; both are attached only while the session's ports are active.
+        /// </summary>
+        public OnscreenKeyboardDevice(PerformanceSession env)
+        {
+            _env = env;
+            _scope = new BusyTracker();
+            _decoder = new MidiEventSubscriber();
+            _muxer = CreateMuxer();
+            _deviceIn = new Subscription(env, DeviceId, _muxer);
+            _deviceOut = new global::PluginSlot(env, DeviceId, CreateInputInterface, null);
+
+            _lowestNoteValueMap = new ValueMap();
+            _noteValueMap = new ValueMap();
+            _ccValueMap = new ValueMap();
+            _programValueMap = new ValueMap();
+            _bankedProgramValueMap = new ValueMap();
+            _fineCCValueMap = new ValueMap();
+            _pitchBendValueMap = new ValueMap();
+            _channelPressureValueMap = new ValueMap();
+            _rpnCoarseValueMap = new ValueMap();
+            _rpnFineValueMap = new ValueMap();
+            _nrpnCoarseValueMap = new ValueMap();
+            _nrpnFineValueMap = new ValueMap();
+
+            env.PortsActivated.AddAction(StartRunning, 0);
+            env.PortsDeactivated.AddAction(StopRunning, 0);
+        }
+
         public MidiOutputNode Muxer { get { return _muxer; } }
 
         public MidiEventSender Injector
