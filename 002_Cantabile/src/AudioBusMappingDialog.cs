@@ -26,7 +26,7 @@ public sealed class AudioBusMappingDialog : PagedDialog.DialogPage, PresetPanel.
         channelGroups = host.GetAudioPorts() == null ? new List<ChannelGroup>() : Json.Clone(host.GetAudioPorts());
         // Bus configuration is only copied when the plugin reports buses; otherwise it stays null
         // and channels come from plain input/output counts.
-        if (host.GetPluginInstance().GetBusCount() > 0 )
+        if (host.GetPluginInstance().GetChannelCount() > 0 )
         {
             busConfiguration = Json.Clone(host.AudioBusConfiguration);
         }
@@ -71,10 +71,10 @@ public sealed class AudioBusMappingDialog : PagedDialog.DialogPage, PresetPanel.
             var keys = RouteCollector.CollectRoutes(host.GetDocument(), xd => xd == host);
             // The snapshot is taken with ToArray before removal so the preset collection is not
             // changed while it is being enumerated.
-            var toRemove = presetPanel.EnumeratePresets().ToList().Where(q => keys.FirstOrDefault(d => d.HasKey() == q.HasKey() && d.GetName() == q.GetName()) == null).ToArray();
+            var toRemove = presetPanel.EnumeratePresets().ToList().Where(q => keys.FirstOrDefault(d => d.IsInput() == q.IsInput() && d.GetName() == q.GetName()) == null).ToArray();
             foreach (var d in toRemove)
             {
-                presetPanel.RemovePresetByKey(d.HasKey(), d.GetName());
+                presetPanel.RemovePresetByKey(d.IsInput(), d.GetName());
             }
         });
         // Rebuilds the list from the bus layout when one exists, else from the host's plain
@@ -108,9 +108,9 @@ public sealed class AudioBusMappingDialog : PagedDialog.DialogPage, PresetPanel.
 
     public bool IsDefaultAllowed(bool value) => false;
 
-    public bool AllowsReordering() => false;
+    public bool HasExtraOption() => false;
 
-    public bool AllowsImport() => false;
+    public bool HasSecondaryOption() => false;
 
     public bool AllowsEditing() => true;
 
@@ -192,20 +192,20 @@ public sealed class AudioBusMappingDialog : PagedDialog.DialogPage, PresetPanel.
         {
             if (forInputs)
             {
-                for (int i = 0; i < host.GetPluginInstance().GetInputCount(); i++)
+                for (int i = 0; i < host.GetPluginInstance().GetBusCount(true); i++)
                 {
-                    yield return new StringPair(string.Format(StringDecoder.GetString(1410066233), i), host.GetPluginInstance().GetInputName(i));
+                    yield return new StringPair(string.Format(StringDecoder.GetString(1410066233), i), host.GetPluginInstance().GetAudioPortInfo(true, i).Name);
                 }
             }
             else
             {
-                for (int i = 0; i < host.GetPluginInstance().GetOutputCount(); i++)
+                for (int i = 0; i < host.GetPluginInstance().GetBusCount(false); i++)
                 {
-                    yield return new StringPair(string.Format(StringDecoder.GetString(1409997728), i), string.Format(Localizer.Translate(StringDecoder.GetString(1409997802), null), host.GetPluginInstance().GetOutputName(i)));
+                    yield return new StringPair(string.Format(StringDecoder.GetString(1409997728), i), string.Format(Localizer.Translate(StringDecoder.GetString(1409997802), null), host.GetPluginInstance().GetAudioPortInfo(false, i).Name));
                 }
-                for (int i = 0; i < host.GetPluginInstance().GetInputCount(); i++)
+                for (int i = 0; i < host.GetPluginInstance().GetBusCount(true); i++)
                 {
-                    yield return new StringPair(string.Format(StringDecoder.GetString(1409997752), i), string.Format(Localizer.Translate(StringDecoder.GetString(1409997312), null), host.GetPluginInstance().GetInputName(i)));
+                    yield return new StringPair(string.Format(StringDecoder.GetString(1409997752), i), string.Format(Localizer.Translate(StringDecoder.GetString(1409997312), null), host.GetPluginInstance().GetAudioPortInfo(true, i).Name));
                 }
             }
         }
@@ -214,7 +214,7 @@ public sealed class AudioBusMappingDialog : PagedDialog.DialogPage, PresetPanel.
         // contain a backslash are skipped.
         if (forInputs)
         {
-            foreach (var j in presetPanel.EnumeratePresets().Where(q => q.HasKey()))
+            foreach (var j in presetPanel.EnumeratePresets().Where(q => q.IsInput()))
             {
                 if (j.GetName().Contains('\\'))
                     continue;
@@ -224,7 +224,7 @@ public sealed class AudioBusMappingDialog : PagedDialog.DialogPage, PresetPanel.
         }
     }
 
-    public bool IsChannelListVisible() => true;
+    public bool TracksChannelChanges() => true;
 
     public bool HasChannelSupport() => false;
 

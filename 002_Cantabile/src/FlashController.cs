@@ -75,7 +75,7 @@ public sealed class FlashController : IAnimationTimerListener, FlashSource
         Song song = AppHost.GetInstance().GetCurrentSong();
         if (song != null)
         {
-            TempoDetector detector = AppHost.GetInstance().TapTempo;
+            TempoDetector detector = AppHost.GetInstance().tempoDetector;
             detector.AddBeat(Clock.GetTickCount() / 1000d);
             if (detector.HasMultipleBeats())
             {
@@ -182,8 +182,8 @@ public sealed class FlashController : IAnimationTimerListener, FlashSource
         // This is set during playback so stopped-mode timing starts fresh the next time the
         // transport stops.
         resetTempoTiming = true;
-        int beat = (int)transport.GetSongPosition().BarsBeatsTicks.Stride;
-        bool withinTapWindow = AppHost.GetInstance().TapTempo.IsWithinBeatWindow(Clock.GetTickCount() / 1000d);
+        int beat = (int)transport.GetSongPosition().position.Column;
+        bool withinTapWindow = AppHost.GetInstance().tempoDetector.IsWithinBeatWindow(Clock.GetTickCount() / 1000d);
         if (lastBeat != beat)
         {
             if (!flashing)

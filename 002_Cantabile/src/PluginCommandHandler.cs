@@ -86,13 +86,13 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 	[Command("edit.showEditor")]
 	void _cmd_showPlugin()
 	{
-		AppHost.GetInstance().ShowPluginEditor(_session, false, null, true);
+		AppHost.GetInstance().OpenPluginEditor(_session, false, null, true);
 	}
 
 	[Command("edit.parameters")]
 	void _cmd_showParameters()
 	{
-		AppHost.GetInstance().ShowPluginEditor(_session, true, null, true);
+		AppHost.GetInstance().OpenPluginEditor(_session, true, null, true);
 	}
 
 	/// <summary>
@@ -130,7 +130,7 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 	{
 		try
 		{
-			var dlg = new PluginSelectorDialog(AppHost.GetInstance().GetPluginLibrary());
+			var dlg = new PluginSelectorDialog(AppHost.GetInstance().GetPluginCache());
 			dlg.SetPendingSelectionId(_session.PluginId);
 			if (!dlg.DoModal())
 				return;
@@ -172,8 +172,8 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 
 		// This repeats the lookup done by the upgrade command, so the menu item is enabled only
 		// when that command would find a target.
-		string pluginId = _session.GetPluginInstance().GetPluginId();
-		var newPlugin = AppHost.GetInstance().GetPluginLibrary().GetByNameOrGuid(pluginId, null);
+		string pluginId = _session.GetPluginInstance().GetSubCategories();
+		var newPlugin = AppHost.GetInstance().GetPluginCache().FindPlugin(pluginId, null);
 		if (newPlugin == null)
 			return CommandState.Disabled;
 
@@ -186,8 +186,8 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 		try
 		{
 			// Look up
-			string pluginId = _session.GetPluginInstance().GetPluginId();
-			var newPlugin = AppHost.GetInstance().GetPluginLibrary().GetByNameOrGuid(pluginId, null);
+			string pluginId = _session.GetPluginInstance().GetSubCategories();
+			var newPlugin = AppHost.GetInstance().GetPluginCache().FindPlugin(pluginId, null);
 			if (newPlugin == null)
 			{
 				MessageBox.Information("SessionCommands.noNewVersion");
@@ -258,7 +258,7 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 	}
 
 
-	public override Menu getContextMenu(bool secondary, object args = null)
+	public override Menu CreateMenu(bool secondary, object args = null)
 	{
 		// Node-tree and aliased-channel arguments get a short single-item menu instead of the full
 		// plugin menu.
@@ -319,7 +319,7 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 
 						new ListMenu<ISearchable>(Localizer.Translate("RackCommands.strip", null), Localizer.Translate(StringDecoder.GetString2(1409974978), null), _session)
 						{
-							ItemClicked = (item) => ApplicationView.NavigateTo(item),
+							ItemSelected = (item) => ApplicationView.NavigateTo(item),
 							KeepEvenIfEmpty = true,
 							ShowFilter = true,
 						},

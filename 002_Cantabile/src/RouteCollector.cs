@@ -100,11 +100,11 @@ internal sealed class RouteCollector
                 {
                     RemoveEventLink(route.GetTargetKind(), route.GetTargetName(), route.GetTargetPort());
                     RemoveEventPort(obj, route.GetSourcePort());
-                    var flags = ((ISourceBundle)route).GetStateValues();
-                    // One saved state per document state, looked up by the state's index; states
+                    var flags = ((ISourceBundle)route).GetSequence();
+                    // One saved state per document state, looked up by the state's id; states
                     // the route holds nothing for come back null and are dropped.
                     var states = document.GetStateList()
-                        .Select(s => (RouteConfig.SavedState)flags.GetValue(s.GetIndex()))
+                        .Select(s => (RouteConfig.SavedState)flags.GetValue(s.GetId()))
                         .Where(s => s != null);
                     foreach (var state in states)
                     {
@@ -121,16 +121,16 @@ internal sealed class RouteCollector
                 {
                     RemoveAudioLink(route.GetTargetKind(), route.GetTargetName(), route.GetTargetPort());
                     RemoveAudioPort(obj, route.GetSourcePort());
-                    var flags = ((ISourceBundle)route).GetStateValues();
+                    var flags = ((ISourceBundle)route).GetSequence();
                     var states = document.GetStateList()
-                        .Select(s => (AudioRouteObject.RouteState)flags.GetValue(s.GetIndex()))
+                        .Select(s => (AudioRouteObject.RouteState)flags.GetValue(s.GetId()))
                         .Where(s => s != null);
                     foreach (var state in states)
                     {
                         if (flags.HasFlag(4L))
-                            RemoveAudioLink(state.TargetKind, state.TargetName, state.TargetPort);
+                            RemoveAudioLink(state.targetKind, state.targetName, state.TargetPort);
                         if (flags.HasFlag(2L))
-                            RemoveAudioPort(obj, state.SourcePort);
+                            RemoveAudioPort(obj, state.sourcePort);
                     }
                 }
             }
@@ -202,9 +202,9 @@ internal sealed class RouteCollector
                 {
                     AddEventLink(route.GetTargetKind(), route.GetTargetName(), route.GetTargetPort());
                     AddEventPort(obj, route.GetSourcePort());
-                    var flags = ((ISourceBundle)route).GetStateValues();
+                    var flags = ((ISourceBundle)route).GetSequence();
                     var states = document.GetStateList()
-                        .Select(s => (RouteConfig.SavedState)flags.GetValue(s.GetIndex()))
+                        .Select(s => (RouteConfig.SavedState)flags.GetValue(s.GetId()))
                         .Where(s => s != null);
                     foreach (var state in states)
                     {
@@ -218,16 +218,16 @@ internal sealed class RouteCollector
                 {
                     AddAudioLink(route.GetTargetKind(), route.GetTargetName(), route.GetTargetPort());
                     AddAudioPort(obj, route.GetSourcePort());
-                    var flags = ((ISourceBundle)route).GetStateValues();
+                    var flags = ((ISourceBundle)route).GetSequence();
                     var states = document.GetStateList()
-                        .Select(s => (AudioRouteObject.RouteState)flags.GetValue(s.GetIndex()))
+                        .Select(s => (AudioRouteObject.RouteState)flags.GetValue(s.GetId()))
                         .Where(s => s != null);
                     foreach (var state in states)
                     {
                         if (flags.HasFlag(4L))
-                            AddAudioLink(state.TargetKind, state.TargetName, state.TargetPort);
+                            AddAudioLink(state.targetKind, state.targetName, state.TargetPort);
                         if (flags.HasFlag(2L))
-                            AddAudioPort(obj, state.SourcePort);
+                            AddAudioPort(obj, state.sourcePort);
                     }
                 }
             }

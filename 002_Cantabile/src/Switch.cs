@@ -9,6 +9,9 @@ using Topten.JsonKit;
 [DualName("switchToSwitch", "Switch to Switch")]
 sealed partial class SwitchToSwitchAction : BindingPointBase
 {
+    StreamHandle.StreamConfig _settings;
+    StreamHandle _handle;
+
     public SwitchToSwitchAction()
     {
         _handle = new StreamHandle(_settings);
@@ -356,7 +359,7 @@ public sealed class FindRoutableDialog : Dialog
         allItems = new List<SearchResultItem>();
 
         // Add rack content
-        AddItemsFrom(allItems, (RackDocument)AppHost.GetInstance().GetActiveRack());
+        AddItemsFrom(allItems, (RackDocument)AppHost.GetInstance().GetCurrentSong());
 
         // Add child items
         for (int i = 0; i < allItems.Count; i++)
@@ -365,9 +368,9 @@ public sealed class FindRoutableDialog : Dialog
         }
 
         // Add additional items
-        if (AppHost.GetInstance().GetSetList() != null)
+        if (AppHost.GetInstance().GetCurrentRack() != null)
         {
-            allItems.AddRange(AppHost.GetInstance().GetSetList().GetSongs().Select(x => new SetListResultItem(x)));
+            allItems.AddRange(AppHost.GetInstance().GetCurrentRack().GetSongs().Select(x => new SetListResultItem(x)));
         }
     }
 
@@ -425,14 +428,14 @@ public sealed class FindRoutableDialog : Dialog
 
         public override string GetKind()
         {
-            return _state.GetDocument().IsSong()
+            return _state.GetOwner().IsSong()
                 ? Labels.Global.SPR.ItemSongState
                 : Labels.Global.SPR.ItemPreset;
         }
 
         public override string GetFullPath()
         {
-            return GetPathFrom(GetPath(_state.GetDocument()), _state.GetName());
+            return GetPathFrom(GetPath(_state.GetOwner()), _state.GetName());
         }
 
         public override string GetName()
@@ -442,7 +445,7 @@ public sealed class FindRoutableDialog : Dialog
 
         public override void Reveal()
         {
-            MainWindow2.Instance.GetRackCommandHandler(_state.GetDocument(), true);
+            MainWindow2.Instance.GetRackCommandHandler(_state.GetOwner(), true);
             MainWindow2.Instance.SetSidePanelTab(SidePanelTab.States);
             MainWindow2.Instance.GetSidePanelView().GetStatesPanel().SelectState(_state);
         }
@@ -454,7 +457,7 @@ public sealed class FindRoutableDialog : Dialog
 
         public override void Play()
         {
-            _state.GetDocument().LoadState(_state, LoadMode.Instant, null);
+            _state.GetOwner().LoadState(_state, LoadMode.Instant, null);
         }
     }
 
@@ -504,7 +507,7 @@ public sealed class FindRoutableDialog : Dialog
         public override void Play()
         {
             var plugin = routable as PluginHost;
-            AppHost.GetInstance().EditPlugin(plugin, false, null, true);
+            AppHost.GetInstance().OpenPluginEditor(plugin, false, null, true);
         }
     }
 

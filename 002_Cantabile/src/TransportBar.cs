@@ -255,8 +255,8 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 		m_UpperMeter.SetSource(AppHost.GetInstance().GetUpperMeterSource());
 		m_LowerMeter.SetSource(AppHost.GetInstance().GetLowerMeterSource());
 
-		m_LowerSlider.SetActivationMode(ActivationMode2.Focused);
-		m_UpperSlider.SetActivationMode(ActivationMode2.Focused);
+		m_LowerSlider.SetKind(ActivationMode2.Volume);
+		m_UpperSlider.SetKind(ActivationMode2.Volume);
 
 		AppHost.GetInstance().LowerGainChanged.Subscribe(OnLowerGainChanged, 0);
 		AppHost.GetInstance().UpperGainChanged.Subscribe(OnUpperGainChanged, 0);
@@ -669,8 +669,8 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 	/// </summary>
 	private void OnAudioEngineStateChanged()
 	{
-		m_EngineButton.StateChecked = AppHost.GetInstance().IsAudioEngineActive();
-		m_EngineButton.StateIndeterminate = AppHost.GetInstance().IsAudioEngineActive() && AppHost.GetInstance().GetAudioEngine().GetBackendKind() == AudioBackendKind.Null;
+		m_EngineButton.StateChecked = AppHost.GetInstance().IsEngineRunning();
+		m_EngineButton.StateIndeterminate = AppHost.GetInstance().IsEngineRunning() && AppHost.GetInstance().GetAudioEngine().GetBackendKind() == AudioBackendKind.Null;
 	}
 
 	/// <summary>
