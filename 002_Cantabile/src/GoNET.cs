@@ -175,7 +175,7 @@ internal sealed class SoundControlBindings: ValueBinding
             IEnumerable<object> IKeyedItems.GetItems() { for(int i = 0; i < 4; i++) { yield return i; } }
             string IKeyedItems.GetItemKey(object item) => string.Format(StringDecoder.GetString(1410066233), (int)item + 1);
         }
-        string INameHolder.GetDescription() { string text = $"{StringDecoder.GetString(1410057067)}{modifier + 1}"; return StringDecoder.GetString(1410071374) + text; }
+        string INameHolder.GetName() { string text = $"{StringDecoder.GetString(1410057067)}{modifier + 1}"; return StringDecoder.GetString(1410071374) + text; }
     }
 
     [ActionAttribute("userTrigger", "User Trigger")] private BindingHandle CreateUserTrigger() => new TriggerNumberPoint();
@@ -202,7 +202,7 @@ internal sealed class SoundControlBindings: ValueBinding
         /// number, so other negative values match no trigger at all.
         /// </summary>
         private void OnUserTrigger(int number) { if(triggerNumber == -1 || triggerNumber == number) { PublishValue(number); } }
-        string INameHolder.GetDescription() { string text = triggerNumber < 0 ? this.IsReady() ? Localizer.Translate(StringDecoder.GetString(1410065437), null) : Localizer.Translate(StringDecoder.GetString(1410066298), null) : StringDecoder.GetString(1410057067) + triggerNumber.ToString(); return StringDecoder.GetString(1410071374) + text; }
+        string INameHolder.GetName() { string text = triggerNumber < 0 ? this.IsReady() ? Localizer.Translate(StringDecoder.GetString(1410065437), null) : Localizer.Translate(StringDecoder.GetString(1410066298), null) : StringDecoder.GetString(1410057067) + triggerNumber.ToString(); return StringDecoder.GetString(1410071374) + text; }
     }
 
     [ActionAttribute("manualInvoke", "Manual Invoke")] private IBindingSource CreateManualInvoke() => new DataKindPoint();
@@ -242,7 +242,7 @@ internal sealed class SoundControlBindings: ValueBinding
  name = Localizer.Translate(StringDecoder.GetString(1410066205), null); break; default:
  throw new NotImplementedException(); } return name; }
         }
-        string INameHolder.GetDescription() => StringDecoder.GetString(1410071374) + dataKind;
+        string INameHolder.GetName() => StringDecoder.GetString(1410071374) + dataKind;
     }
 
     private sealed class StringExpressionPoint: BindingPoint, INameHolder
@@ -253,7 +253,7 @@ internal sealed class SoundControlBindings: ValueBinding
         object? context;
         public StringExpressionPoint() => this.SetPointKind(Cantabile.Bindings.BindingPointKind.Object);
         public override object? GetObjectValue() => value;
-        string INameHolder.GetDescription() => StringDecoder.GetString(1410066263) + expression + StringDecoder.GetString(1410066290);
+        string INameHolder.GetName() => StringDecoder.GetString(1410066263) + expression + StringDecoder.GetString(1410066290);
     }
 
 

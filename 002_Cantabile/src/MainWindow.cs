@@ -66,7 +66,7 @@ static class MainMenu
                         // Recent songs
                         new Topten.GuiKit.Menu(Label(1409980415))
                         {
-                            MenuOpening = m => MenuExtensions.AddRecentFileItems(MainWindow2.Instance.GetRecentSongs(), m, null, f => MainWindow2.Instance.OpenFile(f, null)),
+                            MenuOpening = m => MenuExtensions.AddRecentFileItems(MainWindow2.Instance.GetRecentSongs(), (Topten.GuiKit.Menu)m, null, f => MainWindow2.Instance.OpenFile(f, null)),
                             KeepEvenIfEmpty = true,
                         },
                         new MenuSeparator(),
@@ -76,7 +76,7 @@ static class MainMenu
                         // Recent set lists
                         setListsMenu = new Topten.GuiKit.Menu(Label(1409979944))
                         {
-                            MenuOpening = m => MenuExtensions.AddRecentFileItems(MainWindow2.Instance.GetRecentSetLists(), m, null, f => MainWindow2.Instance.OpenFile(f, null)),
+                            MenuOpening = m => MenuExtensions.AddRecentFileItems(MainWindow2.Instance.GetRecentSetLists(), (Topten.GuiKit.Menu)m, null, f => MainWindow2.Instance.OpenFile(f, null)),
                             KeepEvenIfEmpty = AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists),
                         },
 
@@ -237,7 +237,7 @@ static class MainMenu
                                 new MenuItem(Label(1409978173), Command(1409978188)),
                                 new MenuItem(Label(1409978212), Command(1409978235)),
                             }),
-                            MenuOpening = m => MainWindow2.Instance.PopulateLayoutMenu(m),
+                            MenuOpening = m => MainWindow2.Instance.PopulateLayoutMenu((Topten.GuiKit.Menu)m),
                         },
 
                         // Tab sets
@@ -249,7 +249,7 @@ static class MainMenu
                                 new MenuItem(Label(1409978173), Command(1409978293)),
                                 new MenuItem(Label(1409978212), Command(1409978317)),
                             }),
-                            MenuOpening = m => MainWindow2.Instance.PopulateTabSetMenu(m),
+                            MenuOpening = m => MainWindow2.Instance.PopulateTabSetMenu((Topten.GuiKit.Menu)m),
                         },
                         new MenuSeparator(),
                         new MenuItem(Label(1409978340), Command(1409978363)),
@@ -404,7 +404,7 @@ static class MainMenu
                         toolsInsertPoint = new MenuSeparator(),
                         new MenuItem(Label(1409975711), Command(1410002543)),
                     },
-                    MenuOpening = m => ToolMenuEntry.InsertIntoMenu(m, toolsInsertPoint, MainWindow2.Instance.ExternalTools.Where(x => x.ShowInToolsMenu)),
+                    MenuOpening = m => ToolMenuEntry.InsertIntoMenu((Topten.GuiKit.Menu)m, toolsInsertPoint, MainWindow2.Instance.ExternalTools.Where(x => x.ShowInToolsMenu)),
                 },
 
                 new Topten.GuiKit.Menu(Label(1410021908))
