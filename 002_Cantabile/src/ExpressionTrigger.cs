@@ -264,7 +264,7 @@ internal sealed class ExpressionTrigger : BindingPointBase, IValueLookup
     }
 
     [SpecialName]
-    public override string GetDisplayName()
+    public override string GetName()
     {
         // Joins the result and condition parts with a separator only when both are present; with
         // neither, it returns an empty string.

@@ -4,6 +4,9 @@ using Topten.JsonKit;
 [DualName("switchToValue", "Switch to Value")]
 internal sealed partial class SwitchToValueAction : BindingPointBase
 {
+    TimerHandle.TimerArgs valueData;
+    TimerHandle valueBinding;
+
     public SwitchToValueAction()
     {
         // The handle is created once from valueData and is returned by every CreateHandle call.
@@ -52,7 +55,7 @@ internal sealed partial class SwitchToValueAction : BindingPointBase
         }
     }
 
-    public override string GetDescription()
+    public override string GetName()
     {
         ParameterValueType? valueType = GetSink()?.GetParameter()?.GetValueType();
         // With no sink or parameter, the type falls back to its default value and the text

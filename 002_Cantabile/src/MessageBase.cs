@@ -377,7 +377,7 @@ internal abstract class MessageBase : BindingPanelBase
 			}
 		}
 
-		string INameHolder.GetDisplayName()
+		string INameHolder.GetName()
 		{
 			return $"{StringDecoder.GetString(1410066117)}{_routeNumber + 1}";
 		}
