@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using Cantabile;
 using Topten.GuiKit;
 using Topten.JsonKit;
 
