@@ -975,7 +975,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         if (!ConfirmSaveSongs(LoadTarget.User))
             return false;
 
-        if (AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists) && !m_View.GetBrowserView().GetMonitorPanel().GetEditor().ConfirmSave())
+        if (AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists) && !m_View.GetBrowserView().GetMonitorPanel().GetSelectionState().ConfirmCloseSetList())
             return false;
 
         // The restart flag is restored only once every save prompt has agreed to close, so
@@ -1250,7 +1250,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         }
         else if (kind == SetListFileKind)
         {
-            if (AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists) && !m_View.GetBrowserView().GetMonitorPanel().GetEditor().ConfirmSave())
+            if (AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists) && !m_View.GetBrowserView().GetMonitorPanel().GetSelectionState().ConfirmCloseSetList())
                 return false;
         }
 
@@ -1376,7 +1376,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
 
             // Save set list
             var sl = app.GetCurrentRack();
-            if (sl != null && sl.GetSongs().Count > 0 && !m_View.GetBrowserView().GetMonitorPanel().GetEditor().SaveIfNeeded())
+            if (sl != null && sl.GetSongs().Count > 0 && !m_View.GetBrowserView().GetMonitorPanel().GetSelectionState().SaveSetList())
                 return;
 
             // Save global racks
