@@ -286,7 +286,7 @@ public sealed class ItemPickerDialog3 : Dialog
 		processingCommand = true;
 		
 		// Add the selected files
-		MainWindow2.Instance.GetSidePanelView().GetMonitorPanel().GetSetList().AddSongs(fileList.SelectedItems.Select(a => a.GetPath()));
+		MainWindow2.Instance.GetSidePanelView().GetMonitorPanel().GetSelectionState().AddSongsToSetList(fileList.SelectedItems.Select(a => a.GetPath()));
 		
 		processingCommand = false;
 		

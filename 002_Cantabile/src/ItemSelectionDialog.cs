@@ -49,7 +49,7 @@ public sealed class ItemSelectionDialog : Dialog
 						// Column 0 shows the file name without its extension. Column 1 shows the
 						// item's name.
 						if (index == 0)
-							return item.GetDocument().FileNameWithoutExtension();
+							return System.IO.Path.GetFileNameWithoutExtension(item.GetDocument().GetPluginPath());
 						else
 							return item.GetName();
 					},

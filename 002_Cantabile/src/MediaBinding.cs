@@ -49,9 +49,9 @@ public abstract class MediaBinding
     /// </summary>
     internal virtual void Attach()
     {
-        GetEngine().SetName(_host.GetSession().GetTitle());
+        GetEngine().SetName(_host.GetOwner().GetTitle());
         _sessionHandle = GetEngine().GetHandle3();
-        ProfilerReader.RegisterSession(_sessionHandle, _host.GetSession());
+        ProfilerReader.RegisterSession(_sessionHandle, _host.GetOwner());
 
         GetStream().AddRangeChangedHandler(OnRangeChanged);
         GetStream().AddLoopCountChangedHandler(OnLoopCountChanged);

@@ -265,7 +265,7 @@ sealed class MediaPlayerCommands : MenuCommandDispatcher
 
             // A tool is listed only when its flag matches the file kind: audio tools for audio
             // files, MIDI tools for MIDI files.
-            ToolMenuEntry.InsertIntoMenu(m, separator, MainWindow2.Instance.ExternalTools.Where(x =>
+            ToolMenuEntry.InsertIntoMenu((Menu)m, separator, MainWindow2.Instance.ExternalTools.Where(x =>
                 fileKind == MediaKind.Audio && x.ShowOnAudioFiles || fileKind == MediaKind.Midi && x.ShowOnMidiFiles));
         };
 

@@ -14,7 +14,7 @@ internal sealed class MenuBuilder : PropertyListControl
             yield break;
         yield return new PropertyListControl.PropertyItem(string.Empty, new ActionButton(GetSource()), -1001);
         yield return new PropertyListControl.PropertyItem(Localizer.Translate(StringDecoder.GetString(1409921943), null), new ChannelMaskSelector(GetSource()), 1001);
-        // Combo boxes are cached across enumerations and dropped in OnReset so they are rebuilt
+        // Combo boxes are cached across enumerations and dropped in OnCleared so they are rebuilt
         // for a new source.
         if (this._targetComboBox == null)
         {
@@ -44,14 +44,14 @@ internal sealed class MenuBuilder : PropertyListControl
         }
     }
 
-    protected override void OnReset()
+    protected override void OnCleared()
     {
         this._targetComboBox = null;
         this._filteredComboBox = null;
 
-        // Caches are cleared before the base reset so any rebuild it triggers creates new combo
-        // boxes.
-        base.OnReset();
+        // The combo boxes went with the cleared child views, so the next enumeration creates new
+        // ones.
+        base.OnCleared();
     }
 
     protected override IStringResolver CreateTransformer()
