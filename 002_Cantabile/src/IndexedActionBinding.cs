@@ -89,5 +89,12 @@ internal sealed class IndexedActionBinding : MidiLoadBehavior, INameHolder
         {
             return ParameterValueType.Index;
         }
+        /// <summary>
+        /// An index has choices, not a range (as the parameter hosts' index descriptors).
+        /// </summary>
+        public Range2 GetRoute()
+        {
+            throw new NotSupportedException();
+        }
     }
 }

@@ -120,7 +120,7 @@ public sealed class MappingSelection
 		}
 		else
 		{
-			entry.Handle.Activate(new TransportController(), true);
+			entry.Handle.SetTransport(new TransportController(), true);
 		}
 
 		entry.Handle.Register();
@@ -149,7 +149,7 @@ public sealed class MappingSelection
 		}
 		else
 		{
-			entry.Handle.Deactivate();
+			entry.Handle.SetTransport(null, false);
 		}
 
 		entry.Handle.Unregister();
