@@ -464,6 +464,42 @@ public sealed class PluginChooserDialog : Dialog {
   private string selected;
   public static string lastPlacement;
 
+  /// <summary>
+  /// Lists the templates in the templates folder that match the pattern, sorted by name, after a
+  /// null entry for a blank document, which starts selected. The keep box opens the chosen
+  /// template itself for editing.
+  /// </summary>
+  public PluginChooserDialog (string title, string pattern) {
+    this.Title = title;
+    this.Resizeable = true;
+    this.Content = new LinearLayout(Orientation.Vertical) {
+      Padding = new EdgeInsets(10.0),
+      Spacing = 5.0,
+      InitSubViews = new View[3]{ (this.list = new ListBox<string>() {
+          Width = -1.0,
+          Height = -1.0,
+          MinHeight = new double?(180.0),
+          MinWidth = new double?(300.0),
+          FormatSubItem = new Func<string, int, string>(PluginChooserDialog.GetDisplayName)
+        }), (this.keepChoiceCheckBox = new CheckBox(Localizer.Translate("Open file for editing", null))), new LinearLayout(Orientation.Horizontal) {
+          Width = -1.0,
+          Height = -2.0,
+          InitSubViews = new View[2]{ new Button(Localizer.Translate("Open Folder", null)) {
+              Click = new Action(PluginChooserDialog.OpenFolder)
+            }, new OKCancelButtons(Orientation.Horizontal) {
+              Width = -1.0
+            }
+          }
+        }
+      }
+    };
+    this.list.Items.AddRange(Directory.EnumerateFiles(AppHost.GetInstance().GetTemplatesFolder(), pattern).OrderBy(x => x, StringComparer.InvariantCultureIgnoreCase));
+    this.list.Items.Insert(0, null);
+    this.list.SelectedIndex = 0;
+    if (PluginChooserDialog.lastPlacement != null)
+      this.Placement = PluginChooserDialog.lastPlacement;
+  }
+
   public bool ShowChooser () {
     // With fewer than two entries there is nothing to choose, so the dialog is disposed and
     // reports success without being shown. GetSelected then returns null.
@@ -508,6 +544,6 @@ public sealed class PluginChooserDialog : Dialog {
   }
 
   private static void OpenFolder () {
-    Platform.OpenFolderInShell(AppHost.GetInstance().GetAppDataFolder());
+    Platform.OpenFolderInShell(AppHost.GetInstance().GetTemplatesFolder());
   }
 }
