@@ -389,6 +389,12 @@ public sealed class SystemInfoPanel : LinearLayout, IVirtualListProvider {
     return reusableView;
   }
 
+  Size IVirtualListProvider.GetItemSize (int index) {
+    // Rows use the fixed item height set in the constructor, so the list never asks for a
+    // per-item size.
+    throw new NotSupportedException();
+  }
+
   string IVirtualListProvider.GetItemAutomationText (int index) {
     return null;
   }
