@@ -13,7 +13,7 @@ internal sealed partial class SlotSelection : ParameterHostBase, IValueLookup
 	}
 
 	/// <summary>
-	/// Subscribes to app events so the dropdowns and check text follow document changes; Refresh
+	/// Subscribes to app events so the dropdowns and the description follow document changes; Refresh
 	/// removes this subscription, so each instance built here must be refreshed or it stays
 	/// subscribed.
 	/// </summary>
@@ -88,19 +88,65 @@ internal sealed partial class SlotSelection : ParameterHostBase, IValueLookup
 	}
 	object _pluginIndex = 0;
 
-	// Describe the current selection
-	public override string Check()
+	/// <summary>
+	/// The rack the selection points at in the current song: 0 is the song itself, a number the
+	/// embedded rack at that position (from 1), a name the embedded rack of that name.
+	/// </summary>
+	internal RackDocument GetTargetRack()
 	{
-		// Without an editor there is no selection to describe, so the base text is used.
-		if (_editor != null)
+		var song = AppHost.GetInstance().GetCurrentSong();
+		if (song == null)
+			return null;
+
+		var hosts = song.GetObjects().OfType<RackHost2>().ToList();
+		if (_rackIndex is string name)
+			return hosts.FirstOrDefault(x => x.GetDisplayName() == name)?.GetHostedRack();
+
+		if (_rackIndex is int index)
 		{
-			return LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410065984), null), _rackIndex, Localizer.Translate(StringDecoder.GetString(1410065979), null), 0, false)
-				+ StringDecoder.GetString(1410068699)
-				+ LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410070278), null), _pluginIndex, 1, false);
+			if (index == 0)
+				return song;
+			if (index <= hosts.Count)
+				return hosts[index - 1].GetHostedRack();
 		}
-		else
+		return null;
+	}
+
+	/// <summary>
+	/// Resolves the target again from the rack and plugin settings: a name picks the plugin of that
+	/// name, a number the plugin at that position (from 0) in the rack; with none, no target.
+	/// </summary>
+	void UpdateState()
+	{
+		PluginHost target = null;
+		var rack = GetTargetRack();
+		if (rack != null)
 		{
-			return base.Check();
+			var plugins = rack.GetObjects().OfType<PluginHost>().ToList();
+			if (_pluginIndex is string name)
+				target = plugins.FirstOrDefault(x => x.GetDisplayName() == name);
+			else if (_pluginIndex is int index && index >= 0 && index < plugins.Count)
+				target = plugins[index];
+		}
+		SetTarget(target);
+	}
+
+	// Describe the current selection
+	public override string DisplayValue
+	{
+		get
+		{
+			// Without an editor there is no selection to describe, so the base text is used.
+			if (_editor != null)
+			{
+				return LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410065984), null), _rackIndex, Localizer.Translate(StringDecoder.GetString(1410065979), null), 0, false)
+					+ StringDecoder.GetString(1410068699)
+					+ LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410070278), null), _pluginIndex, 1, false);
+			}
+			else
+			{
+				return base.DisplayValue;
+			}
 		}
 	}
 
