@@ -36,7 +36,7 @@ internal abstract class MessageBase : BindingPanelBase
 		// _host must be assigned before UpdateLevelTarget, because GetAudioBuffer reads _host and
 		// returns null when no channel is set.
 		_host = host;
-		SetBindingObject(_host?.GetBindingTarget());
+		SetHost(_host?.GetHostedRack());
 		UpdateLevelTarget();
 
 		if (_host != null)
@@ -49,13 +49,13 @@ internal abstract class MessageBase : BindingPanelBase
 
 	private void OnTargetAttached()
 	{
-		SetBindingObject(_host?.GetBindingTarget());
+		SetHost(_host?.GetHostedRack());
 		UpdateLevelTarget();
 	}
 
 	private void OnTargetDetached()
 	{
-		SetBindingObject(null);
+		SetHost(null);
 		UpdateLevelTarget();
 	}
 
