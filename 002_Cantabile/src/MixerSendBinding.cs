@@ -19,14 +19,14 @@ internal sealed class MixerSendBinding : MediaBinding
             _clip.SetTempo(track.GetTempo().Value);
 
         // Both the constructor and SetPan scale the value by the track's speed.
-        _clip.SetPan(host.GetRack().GetStepGain() * track.GetSpeed());
+        _clip.SetPan(host.GetOwner().GetStepGain() * track.GetSpeed());
         _clip.SetChannelCount(GetCurrentIndex());
 
         _sink = new MainSink();
         _sink.SetName(StringDecoder.GetString(1409935815));
         _sink.SetInput(_clip);
         // Both here and in SetGain, the sink gain is scaled by the track gain.
-        _sink.SetGain(host.GetRack().Gain * _track.GetGain());
+        _sink.SetGain(host.GetOwner().Gain * _track.GetGain());
     }
 
     MainSink _sink;
@@ -53,7 +53,7 @@ internal sealed class MixerSendBinding : MediaBinding
                 continue;
 
             // Find the target port
-            var port = GetOwner().GetRack().GetAudioPorts().FirstOrDefault(x => x.GetName() == route.PortName);
+            var port = GetOwner().GetOwner().GetAudioPorts().FirstOrDefault(x => x.GetName() == route.PortName);
             if (port == null)
                 continue;
 
