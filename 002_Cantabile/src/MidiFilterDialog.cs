@@ -374,7 +374,7 @@ public sealed class MidiFilterDialog : Dialog
     {
         if (!_monitoring)
         {
-            _forwarder.SetSource(_filter.GetHandleSource());
+            _forwarder.SetSource(_filter);
             // While monitoring, the filter is told which item is selected; selection changes
             // update this too.
             _filter.SetActiveItem(_selectedItem);

@@ -262,7 +262,7 @@ internal sealed class MidiHookBinding : BindingPoint, IValueLookup, INameHolder,
         hook.SetRoutingMode(routingMode);
         // Every hook setting, including the device id, is applied before the hook is added to the
         // host, so the first observed event sees a fully configured hook.
-        hook.SetDeviceId(GetEditor().GetDeviceId());
+        hook.SetDeviceId(GetEditor().GetWindowId());
 
         var host = appHostFunc();
         // A null host leaves the hook unattached, but the binding is still marked active.
@@ -296,7 +296,7 @@ internal sealed class MidiHookBinding : BindingPoint, IValueLookup, INameHolder,
         var mode = routingMode;
         // Suppress is promoted to Blocking when the target has a binding source, so routing waits
         // on the target's completion action (see GetCompletionAction).
-        if ((GetEditor().GetBindingTarget()?.HasBindingSource() ?? false) && mode == MidiHookRoutingMode.Suppress)
+        if ((GetEditor().GetTarget()?.HasBindingSource() ?? false) && mode == MidiHookRoutingMode.Suppress)
             mode = MidiHookRoutingMode.Blocking;
 
         StartObserving(priority, mode, WatcherCallback, 0L);
