@@ -53,12 +53,12 @@ internal sealed class ExpressionTrigger : BindingPointBase, IValueLookup
                     return null;
                 }
 
-                if (!this.GetSink().GetVolumeControl().IsAvailable())
+                if (!this.GetSink().GetTarget().CanRead())
                 {
                     return null;
                 }
 
-                return this.GetSink().GetVolumeControl().GetVolume();
+                return this.GetSink().GetTarget().GetVolume();
             }));
         try
         {
@@ -83,12 +83,12 @@ internal sealed class ExpressionTrigger : BindingPointBase, IValueLookup
                     }
                     catch (TargetInvocationException ex)
                     {
-                        this.GetSink()?.SetError(true,
+                        this.GetSink()?.SetStatus(true,
                             string.Format(StringDecoder.GetString(1410064753), ex.InnerException.Message));
                     }
                     catch (Exception ex2)
                     {
-                        this.GetSink()?.SetError(true,
+                        this.GetSink()?.SetStatus(true,
                             string.Format(StringDecoder.GetString(1410064753), ex2.Message));
                     }
                 }
@@ -106,12 +106,12 @@ internal sealed class ExpressionTrigger : BindingPointBase, IValueLookup
                 }
                 catch (TargetInvocationException ex3)
                 {
-                    this.GetSink()?.SetError(true,
+                    this.GetSink()?.SetStatus(true,
                         string.Format(StringDecoder.GetString(1410064795), ex3.InnerException.Message));
                 }
                 catch (Exception ex4)
                 {
-                    this.GetSink()?.SetError(true,
+                    this.GetSink()?.SetStatus(true,
                         string.Format(StringDecoder.GetString(1410064795), ex4.Message));
                 }
             }

@@ -57,11 +57,11 @@ internal sealed partial class SwitchToValueAction : BindingPointBase
 
     public override string GetName()
     {
-        ParameterValueType? valueType = GetSink()?.GetParameter()?.GetValueType();
+        ParameterValueType? valueType = GetSink()?.GetTarget()?.GetValueType();
         // With no sink or parameter, the type falls back to its default value and the text
         // property is null.
         ParameterValueType type = valueType.GetValueOrDefault();
-        ITextProperty textProperty = GetSink()?.GetParameter() as ITextProperty;
+        ITextProperty textProperty = GetSink()?.GetTarget() as ITextProperty;
         return string.Format(Localizer.Translate(StringDecoder.GetString(1410064571), null),
             ParameterValueConverter.FormatValueWithBank(OffValue, type, textProperty),
             ParameterValueConverter.FormatValueWithBank(OnValue, type, textProperty));
