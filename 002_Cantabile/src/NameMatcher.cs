@@ -125,7 +125,7 @@ public sealed class NameMatcher
 
     public void RegisterDocument(AudioMidiRack rack, ValueContext context)
     {
-        using (AppLogger.Scope(StringDecoder.GetString(1409914996) + rack.GetDisplayName() + StringDecoder.GetString(1410061592)))
+        using (AppLogger.Scope(StringDecoder.GetString(1409914996) + rack.GetDisplayFilePath() + StringDecoder.GetString(1410061592)))
         {
             // Find existing item
             var cs = _entries.FirstOrDefault(x => x.Document == rack);

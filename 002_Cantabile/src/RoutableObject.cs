@@ -335,6 +335,35 @@ public abstract class RoutableObject : IJsonWriting, IColored
 
     public bool IsRunning() => _running;
 
+    /// <summary>
+    /// The path FindObjectByPath takes: the unique ids of the rack hosts from the outermost
+    /// document down, then this object's own.
+    /// </summary>
+    public string GetObjectPath()
+    {
+        var outer = (GetDocument() as AudioMidiRack)?.GetParentRack();
+        if (outer == null)
+            return StringDecoder.GetString2(1410057067) + UniqueId;
+        return outer.GetObjectPath() + "." + UniqueId;
+    }
+
+    /// <summary>
+    /// What the object's select button shows: checked while it is selected, hidden while it takes
+    /// no part in selection (inactive), unchecked otherwise.
+    /// </summary>
+    public filterState GetSelectionState()
+    {
+        switch (_activity)
+        {
+            case ObjectActivity.Selected:
+                return filterState.Checked;
+            case ObjectActivity.Inactive:
+                return filterState.Unset;
+            default:
+                return filterState.Unchecked;
+        }
+    }
+
     public bool GetIsExpanded() => _isExpanded;
 
     public void SetIsExpanded(bool value)
