@@ -24,7 +24,7 @@ public sealed class MidiOutputPage : PluginItemBase, ISearchable, INamedItem, IR
 
     public MidiOutputPage()
     {
-        midiFilter.ModifiedHandler = OnFilterModified;
+        midiFilter.AnythingChanged = OnFilterModified;
         midiFilter.ProgramChanged.AddAction(OnProgramChanged, 0);
         _lookup = new FallbackLookup(midiFilter);
         _entries.AddChild(_commandMap);
