@@ -4,6 +4,9 @@ using Topten.JsonKit;
 [DualName("switchToValue", "Switch to Value")]
 internal sealed partial class SwitchToValueAction : BindingPointBase
 {
+    TimerHandle.TimerArgs valueData;
+    TimerHandle valueBinding;
+
     public SwitchToValueAction()
     {
         // The handle is created once from valueData and is returned by every CreateHandle call.
@@ -52,13 +55,13 @@ internal sealed partial class SwitchToValueAction : BindingPointBase
         }
     }
 
-    public override string GetDescription()
+    public override string GetName()
     {
-        ParameterValueType? valueType = GetSink()?.GetParameter()?.GetValueType();
+        ParameterValueType? valueType = GetSink()?.GetTarget()?.GetValueType();
         // With no sink or parameter, the type falls back to its default value and the text
         // property is null.
         ParameterValueType type = valueType.GetValueOrDefault();
-        ITextProperty textProperty = GetSink()?.GetParameter() as ITextProperty;
+        ITextProperty textProperty = GetSink()?.GetTarget() as ITextProperty;
         return string.Format(Localizer.Translate(StringDecoder.GetString(1410064571), null),
             ParameterValueConverter.FormatValueWithBank(OffValue, type, textProperty),
             ParameterValueConverter.FormatValueWithBank(OnValue, type, textProperty));
