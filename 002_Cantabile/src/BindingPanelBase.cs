@@ -286,7 +286,7 @@ internal abstract class BindingPanelBase : RackStateBinder
             }
         }
 
-        string INameHolder.GetDescription()
+        string INameHolder.GetName()
         {
             // Shown numbered from one, so button 0 appears as 1.
             return StringDecoder.GetString(1410066117) + (_button + 1);
