@@ -27,7 +27,7 @@ internal sealed class BindingMenuItem : MenuItem
 			// being scanned twice.
 			foreach (var rack in context.Sources.Distinct())
 			{
-				foreach (var t in rack.GetBindingManager().GetBindings())
+				foreach (var t in rack.GetBindingManager().GetAllClips())
 				{
 					foreach (var entry in context.RoutingTable.Values)
 					{
@@ -178,7 +178,7 @@ internal sealed class BindingMenuItem : MenuItem
 		if (key == null)
 			return null;
 
-		var bindable = AppHost.GetSession().GetBindableObject(key);
+		var bindable = ((IBindableObjectProvider)AppHost.GetInstance()).GetBindableObject(key);
 		bool includeScriptEntries = true;
 		// Session-level bindables come first; a rack-level one is used only when the session has
 		// none, and then the session's fixed racks are left out of the sources.
@@ -187,7 +187,7 @@ internal sealed class BindingMenuItem : MenuItem
 			if (rack == null)
 				return null;
 
-			bindable = rack.GetBindableObject(key);
+			bindable = ((IBindableObjectProvider)rack).GetBindableObject(key);
 			if (bindable == null)
 				return null;
 
@@ -204,7 +204,7 @@ internal sealed class BindingMenuItem : MenuItem
 
 		if (includeScriptEntries)
 		{
-			retv.Sources.Add((RackDocument)AppHost.GetSession().GetSong());
+			retv.Sources.Add(AppHost.GetInstance().GetCurrentSong());
 			retv.Sources.Add((RackDocument)AppHost.GetSession().GetControlSurfaceRack());
 			retv.Sources.Add((RackDocument)AppHost.GetSession().GetKeyboardRack());
 		}
