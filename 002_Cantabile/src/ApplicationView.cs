@@ -219,8 +219,8 @@ public sealed class ApplicationView : Window, IProvideCommandTarget
         if (_midiMonitor != null)
         {
             _midiMonitor.EndQuery(_monitorEventHandlers);
-            _midiMonitor.GetPortChangedEvent().RemoveHandler(UpdateWindowTitle);
-            _midiMonitor.GetPortsChangedEvent().RemoveHandler(OnPortsChanged);
+            _midiMonitor.GetPrimaryImage().RemoveAction(UpdateWindowTitle);
+            _midiMonitor.GetSecondaryImage().RemoveAction(OnPortsChanged);
             AppHost.GetInstance().Locked.RemoveHandler(OnLocked);
         }
 
@@ -229,8 +229,8 @@ public sealed class ApplicationView : Window, IProvideCommandTarget
         if (_midiMonitor != null)
         {
             _selectedIndex = _midiMonitor.GetCount();
-            _midiMonitor.GetPortChangedEvent().AddHandler(UpdateWindowTitle, 0);
-            _midiMonitor.GetPortsChangedEvent().AddHandler(OnPortsChanged, 0);
+            _midiMonitor.GetPrimaryImage().AddAction(UpdateWindowTitle, 0);
+            _midiMonitor.GetSecondaryImage().AddAction(OnPortsChanged, 0);
             _monitorEventHandlers = _midiMonitor.BeginQuery(_midiMonitor.GetCount(), OnEventNoPause);
             AppHost.GetInstance().Locked.AddHandler(OnLocked, 0);
             UpdateWindowTitle();
@@ -292,7 +292,7 @@ public sealed class ApplicationView : Window, IProvideCommandTarget
 
     void UpdateWindowTitle()
     {
-        Title = string.Format(Localizer.Translate(StringCatalog.MidiMonitorWindow_TitlePort, null), _midiMonitor.GetPortName());
+        Title = string.Format(Localizer.Translate(StringCatalog.MidiMonitorWindow_TitlePort, null), _midiMonitor.GetName());
     }
 
     void OnPortsChanged()
