@@ -251,7 +251,7 @@ namespace Cantabile.Options
                                         // The VST2 and VST3 default path lists are merged, and
                                         // only folders that exist are offered. A null default
                                         // counts as empty.
-                                        foreach (var p in ((PluginUtils.DefaultVst2PluginPath  ?? "").Split(';')).Concat((PluginUtils.DefaultVst3PluginPath  ?? "").Split(';')).ToArray().Where(x => SafeFileSystem.DirectoryExists(x)))
+                                        foreach (var p in ((ChannelNaming.GetDefaultVstPath()  ?? "").Split(';')).Concat((ChannelNaming.GetRequiredVstPath()  ?? "").Split(';')).ToArray().Where(x => SafeFileSystem.DirectoryExists(x)))
                                         {
                                             // Folders already in the list are left out, compared
                                             // ignoring case. The separator is added only when at
