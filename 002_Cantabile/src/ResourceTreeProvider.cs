@@ -46,9 +46,9 @@ internal sealed partial class ResourceTreeProvider : ValueBinding
             };
         }
 
-        // Loopback entries appear only when the host supports loopback, and only for routes that
+        // Loopback entries appear only while the host shows loopback ports, and only for routes that
         // have it turned on.
-        if (_host.HasLoopback())
+        if (_host.GetShowLoopbackPorts())
         {
             foreach (var route in _host.GetMidiInputPorts().Where(x => x.Enabled && x.EnableLoopback))
             {
@@ -111,6 +111,15 @@ internal sealed partial class ResourceTreeProvider : ValueBinding
         }
 
         return null;
+    }
+
+    /// <summary>
+    /// The router of the MIDI output port marked as the default one (null when none is), as the
+    /// default audio output port is found.
+    /// </summary>
+    MidiOutputNode GetDefaultOutputNode()
+    {
+        return _host.GetMidiOutputPorts().FirstOrDefault(x => x.Default)?.GetRouter();
     }
 
     public override IBindingTarget FindTarget(string key)
