@@ -239,8 +239,8 @@ public sealed class ApplicationView : Window, IProvideCommandTarget
     }
 
     /// <summary>
-    /// When all sounds are turned off, the displayed keys are released and the log's active-note display is
-    /// refreshed, because the note-offs may never be seen.
+    /// When all sounds are turned off, the displayed keys are released and the log's active-note
+    /// display is refreshed, because the note-offs may never be seen.
     /// </summary>
     void OnLocked()
     {
