@@ -25,7 +25,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 	public ReactiveParameterPanel(IPluginEditor editor) : this()
 	{
 		_editor = editor;
-		AppHost.GetInstance().aeub.AddAction(akhg, 0);
+		AppHost.GetInstance().songLoadedEvent.AddAction(akhg, 0);
 		akhg();
 	}
 
@@ -62,7 +62,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 
 	public override void Refresh()
 	{
-		AppHost.GetInstance().aeub.RemoveAction(akhg);
+		AppHost.GetInstance().songLoadedEvent.RemoveAction(akhg);
 		base.Refresh();
 	}
 

@@ -12,7 +12,7 @@ internal sealed class SourceChangeWatcher : BindingPanelBase
         _host = host;
         // Subscribe before the first read so the panel picks up every later change; the initial
         // source is set right after.
-        _host.songLoadedEvent.AddAction(new Action(OnSourceChanged), 0);
+        _host.SourceChanged.Add(new Action(OnSourceChanged), 0);
         SetHost(_host.GetSource());
     }
 
