@@ -18,9 +18,9 @@ internal sealed partial class RackIndexModule : MessageBase, IValueLookup
     public RackIndexModule(IPluginEditor rackHeadController) : this()
     {
         _rackHeadController = rackHeadController;
-        // Only the editor-bound instance listens for rack index changes; Refresh removes the
+        // Only the editor-bound instance listens for song loads; Refresh removes the
         // handler.
-        AppHost.GetInstance().RackIndexChanged.Notifying(InvalidateIndex, 0);
+        AppHost.GetInstance().songLoadedEvent.AddAction(InvalidateIndex, 0);
         InvalidateIndex();
     }
 
@@ -31,7 +31,7 @@ internal sealed partial class RackIndexModule : MessageBase, IValueLookup
 
     public override void Refresh()
     {
-        AppHost.GetInstance().RackIndexChanged.RemoveNotifying(InvalidateIndex);
+        AppHost.GetInstance().songLoadedEvent.RemoveAction(InvalidateIndex);
         base.Refresh();
     }
     
