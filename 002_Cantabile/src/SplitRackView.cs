@@ -167,9 +167,9 @@ public sealed class SplitRackView : LinearLayout, IProvideCommandTarget
     // Handle animation timer for constantly updating UI
     protected override void OnAnimationTimer()
     {
-        AppHost.GetInstance().RequestRender(); // Constantly repaint
-        // The tick is removed after each timer call, so every tick asks for just one render.
-        AppHost.GetInstance().AnimationTimers.Remove(AnimationTimer.TickID);
+        // Variables and peak meters refresh at the frame rate.
+        AppHost.GetInstance().GetVariableStore().Refresh();
+        AppHost.GetInstance().tempoTapState.Update(AnimationTimer.TickID);
     }
 
     // Command handling
