@@ -1,5 +1,6 @@
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Topten.GuiKit;
 
 internal sealed class FileRemapDialog : Dialog
@@ -9,6 +10,41 @@ internal sealed class FileRemapDialog : Dialog
     public List<string?> ResolvedPaths;
 
     ListBox<int> m_lb=null!;
+
+    // One row per missing file, all unresolved at first; a double click on a row relinks it. The
+    // column titles are left blank (their texts are not known here).
+    public FileRemapDialog(IEnumerable<string> sourcePaths, string rootDirectory)
+    {
+        SourcePaths = sourcePaths.ToList();
+        RootDirectory = rootDirectory;
+        ResolvedPaths = SourcePaths.Select(x => (string?)null).ToList();
+        Resizeable = true;
+
+        Content = new LinearLayout(Orientation.Vertical)
+        {
+            Padding = new EdgeInsets(10),
+            Spacing = 8,
+            InitSubViews =
+            [
+                m_lb = new ListBox<int>()
+                {
+                    Width = -1,
+                    Height = -1,
+                    MinHeight = 120,
+                    MinWidth = 510,
+                    Columns =
+                    [
+                        new ColumnHeaders.Column() { Width = 250 },
+                        new ColumnHeaders.Column() { Width = 250 },
+                    ],
+                    FormatSubItem = GetItemText,
+                    DoubleClick = DoRelink,
+                    LoadItems = Enumerable.Range(0, SourcePaths.Count),
+                },
+                new OKCancelButtons(Orientation.Horizontal),
+            ],
+        };
+    }
 
     /// <summary>
     /// Lets the user pick a replacement for the selected missing file, then relinks other

@@ -70,8 +70,8 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
         _songList.Provider = this;
 
         // Register to load new set lists when changed
-        AppHost.GetInstance().CurrentSetListChanged.Register(OnSetListChanged, 0);
-        AppHost.GetInstance().SetListFileChanged.Register(OnSetListFileChanged, 0);
+        AppHost.GetInstance().currentRackChanged.AddHandler(OnSetListChanged, 0);
+        AppHost.GetInstance().rackStateEvent.AddAction(OnSetListFileChanged, 0);
 
         Tag = new KeyedValues(StringDecoder.GetString(1410067877), new string[]
             {
@@ -81,7 +81,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
                 StringDecoder.GetString(1410048658)
             });
 
-        AppHost.GetInstance().SetListLoadFilter = ResolveMissingFiles;
+        AppHost.GetInstance().canLoadRack = ResolveMissingFiles;
     }
 
     protected override void OnLoadTheme()
@@ -142,7 +142,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
     {
         if (k.IsPress)
         {
-            if (k.KeyCode == Keys.Enter)
+            if (k.KeyCode == KeyCode.Return)
             {
                 if (_songList.SelectedItems.Count() == 1)
                 {
@@ -175,7 +175,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
 
             // Select all is only handled unfiltered because it selects by set list indices; the
             // placeholder row is left out by stopping at Count - 1.
-            if (_filteredSongs == null && k.CharCode == 'A' && Topten.GuiKit.Keyboard.IsKeyPressed(Topten.GuiKit.Keys.Control) && _setList != null && _setList.GetSongs().Count > 0)
+            if (_filteredSongs == null && k.CharCode == 'A' && Topten.GuiKit.Keyboard.IsKeyPressed(Topten.GuiKit.KeyCode.Control) && _setList != null && _setList.GetSongs().Count > 0)
             {
                 _songList.MoveCurrentItem(0, SelectMode.Set);
                 _songList.MoveCurrentItem(_setList.GetSongs().Count - 1, SelectMode.Add);
@@ -483,7 +483,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
         }
     }
 
-    public bool AssignProgramNumber(string text)
+    public bool IsValidPath(string text)
     {
         int index = GetSelectionState().GetSingleSelectionIndex();
         if (index < 0)
@@ -641,7 +641,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
         // submenu captured above.
         MenuExtensions.AddRecentFileItems(MainWindow2.Instance.GetRecentSetLists(), recentMenu, null, x => MainWindow2.Instance.OpenFile(x, null));
 
-        _toolbar.GetDropdownButton().TrackPopupMenu(menu, Gravity.Bottom, PointerKind.Unknown);
+        _toolbar.GetDropdownButton().TrackPopupMenu(menu, Gravity.Bottom, PointerKind.None);
     }
 
     public void BuildHeader()
@@ -691,7 +691,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
                 // is not opened.
                 if (!GetSelectionState().ConfirmCloseSetList())
                     return;
-                AppHost.GetInstance().LoadSetList(path);
+                AppHost.GetInstance().OpenRack(path);
             }
             catch (Exception ex)
             {
@@ -766,7 +766,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
         // Several songs moving at once are grouped into one history transaction so a single undo
         // restores them all; a single move needs no grouping.
         if (items.Count > 1)
-            _setList.GetCommandHistory().BeginTransaction(Localizer.Translate(StringDecoder.GetString(1409923079), null));
+            _setList.GetCommandHistory().BeginGroup(Localizer.Translate(StringDecoder.GetString(1409923079), null));
 
         foreach (var item in items)
         {
@@ -788,7 +788,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
         }
 
         if (items.Count > 1)
-            _setList.GetCommandHistory().EndTransaction();
+            _setList.GetCommandHistory().EndGroup();
     }
 
     public Cantabile.AutoScrollBehaviour GetBehaviour()
@@ -849,7 +849,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
 
     RackDocument IStreamProvider.GetStream()
     {
-        return AppHost.GetInstance().GetCurrentRack();
+        return AppHost.GetInstance().GetCurrentSong();
     }
 
     void OnSetListChanged(Playlist oldSetList)
@@ -858,30 +858,30 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
         // view.
         if (oldSetList != null)
         {
-            oldSetList.AddedItems.Unregister(OnInsertItem);
-            oldSetList.RemovedItems.Unregister(OnDeleteItem);
-            oldSetList.MovedIndices.Unregister(OnMoveItem);
-            oldSetList.ChangedItems.Unregister(OnUpdateItem);
-            oldSetList.ItemsRefreshed.Unregister(OnItemModified);
-            oldSetList.OrderChanged.Unregister(OnCollectionChanged);
-            oldSetList.ReorderedItems.Unregister(OnItemSelectionChanged);
-            oldSetList.GetCommandHistory().UpdateStarted.Unregister(OnSetListBeginUpdate);
-            oldSetList.GetCommandHistory().UpdateFinished.Unregister(OnSetListEndUpdate);
+            oldSetList.AddedItems.RemoveHandler(OnInsertItem);
+            oldSetList.RemovedItems.RemoveHandler(OnDeleteItem);
+            oldSetList.MovedIndices.RemoveHandler(OnMoveItem);
+            oldSetList.ChangedItems.RemoveHandler(OnUpdateItem);
+            oldSetList.ItemsRefreshed.RemoveAction(OnItemModified);
+            oldSetList.OrderChanged.RemoveAction(OnCollectionChanged);
+            oldSetList.ReorderedItems.RemoveHandler(OnItemSelectionChanged);
+            oldSetList.GetCommandHistory().ChangingHistory.RemoveAction(OnSetListBeginUpdate);
+            oldSetList.GetCommandHistory().ChangedHistory.RemoveAction(OnSetListEndUpdate);
         }
 
-        _setList = AppHost.GetInstance().GetCurrentSetList();
+        _setList = AppHost.GetInstance().GetCurrentRack();
 
         if (_setList != null)
         {
-            _setList.AddedItems.Register(OnInsertItem, 0);
-            _setList.RemovedItems.Register(OnDeleteItem, 0);
-            _setList.MovedIndices.Register(OnMoveItem, 0);
-            _setList.ChangedItems.Register(OnUpdateItem, 0);
-            _setList.ItemsRefreshed.Register(OnItemModified, 0);
-            _setList.OrderChanged.Register(OnCollectionChanged, 0);
-            _setList.ReorderedItems.Register(OnItemSelectionChanged, 0);
-            _setList.GetCommandHistory().UpdateStarted.Register(OnSetListBeginUpdate, 0);
-            _setList.GetCommandHistory().UpdateFinished.Register(OnSetListEndUpdate, 0);
+            _setList.AddedItems.AddHandler(OnInsertItem, 0);
+            _setList.RemovedItems.AddHandler(OnDeleteItem, 0);
+            _setList.MovedIndices.AddHandler(OnMoveItem, 0);
+            _setList.ChangedItems.AddHandler(OnUpdateItem, 0);
+            _setList.ItemsRefreshed.AddAction(OnItemModified, 0);
+            _setList.OrderChanged.AddAction(OnCollectionChanged, 0);
+            _setList.ReorderedItems.AddHandler(OnItemSelectionChanged, 0);
+            _setList.GetCommandHistory().ChangingHistory.AddAction(OnSetListBeginUpdate, 0);
+            _setList.GetCommandHistory().ChangedHistory.AddAction(OnSetListEndUpdate, 0);
         }
 
         // Reloading after the swap makes row counts come from the new set list; the first row is
@@ -897,7 +897,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
 
     private void OnSetListFileChanged()
     {
-        var sl = AppHost.GetInstance().GetCurrentSetList();
+        var sl = AppHost.GetInstance().GetCurrentRack();
         // A set list loaded from a file shows its name; an unsaved one gets the default label.
         if (sl != null && sl.GetSourcePath() != null)
         {
@@ -941,7 +941,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
         protected override void OnTouch(Touch touch)
         {
             // A double tap on the row loads the song, the same as its play button.
-            if (touch.IsPrimary && touch.State == TouchState.Pressed && touch.TapCount == 2)
+            if (touch.IsPrimary && touch.State == TouchState.Down && touch.TapCount == 2)
             {
                 PlaySong();
             }
@@ -975,7 +975,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
             // Colour 0 means no colour, so the row falls back to the default background.
             if (_song != null && (int)_song.GetColor() != 0)
             {
-                Background = ColorScheme.Backgrounds[(int)_song.GetColor()];
+                Background = ColorScheme.fadedColors[(int)_song.GetColor()];
                 return;
             }
             Background = null;
@@ -1008,6 +1008,18 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
             _playButton.StateChecked = highlighted;
             UpdateText();
             UpdateBackground(highlighted);
+        }
+
+        // The row shows the song as its load is labelled: the program number prefix, then the name.
+        public void UpdateText()
+        {
+            if (_song == null)
+                return;
+
+            string prefix = ProgramNumbers.Format(_song.GetBankedProgramNumber());
+            if (!string.IsNullOrWhiteSpace(prefix))
+                prefix = string.Format(StringDecoder.GetString(1409934470), prefix);
+            _text.Text = prefix + _song.GetSongName();
         }
     }
 
@@ -1049,7 +1061,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
             // Only positive colour values set a background.
             if ((int)_title.GetColor() > 0)
             {
-                Background = ColorScheme.Backgrounds[(int)_title.GetColor()];
+                Background = ColorScheme.fadedColors[(int)_title.GetColor()];
                 return;
             }
             Background = null;

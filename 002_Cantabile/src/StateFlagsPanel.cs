@@ -80,7 +80,7 @@ public sealed class StateFlagsPanel : LinearLayout, IVirtualListProvider, IProvi
     {
         if (e.IsPress)
         {
-            if (e.KeyCode == KeyCodes.Return)
+            if (e.KeyCode == KeyCode.Return)
             {
                 if (_selectedPlugin != null && _displayItems != null)
                 {
@@ -90,7 +90,7 @@ public sealed class StateFlagsPanel : LinearLayout, IVirtualListProvider, IProvi
                         bool linkedClones = false;
                         // Control+Return toggles the linked-clone flag, but only for plugins that
                         // support linked clones; otherwise it falls back to the capture flag.
-                        if (Keyboard.IsKeyPressed(KeyCodes.Control))
+                        if (Keyboard.IsKeyPressed(KeyCode.Control))
                             linkedClones = FlagRowView.SupportsLinkedClones(_selectedPlugin);
 
                         bool newState;
@@ -121,7 +121,7 @@ public sealed class StateFlagsPanel : LinearLayout, IVirtualListProvider, IProvi
 
             // Control+A selects from the first to the last row by moving the current item twice,
             // then scrolls back to the top.
-            if (e.CharCode == 'A' && _displayItems != null && _displayItems.Count > 0 && Keyboard.IsKeyPressed(KeyCodes.Control))
+            if (e.CharCode == 'A' && _displayItems != null && _displayItems.Count > 0 && Keyboard.IsKeyPressed(KeyCode.Control))
             {
                 // Select all
                 _list.MoveCurrentItem(0, SelectMode.SetSelection, true, true);

@@ -209,7 +209,7 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
             bool processed=false;
             List<int> SelectedItems;
 
-            if (key.KeyCode==Topten.GuiKit.KeyCodes.Return)
+            if (key.KeyCode==Topten.GuiKit.KeyCode.Return)
             {
                 // This returns without calling base.OnPreviewKey, so Return is swallowed when
                 // editing is not allowed.
@@ -218,7 +218,7 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
                 SelectedItems=this.list.SelectedItems.ToList();
                 if (SelectedItems.Count>0)
                 {
-                    if (Keyboard.IsKeyPressed(Topten.GuiKit.KeyCodes.Control))
+                    if (Keyboard.IsKeyPressed(Topten.GuiKit.KeyCode.Control))
                     {
                         // Ctrl+Enter - toggles auto record for the selected ports
                         bool? first=null;
@@ -272,13 +272,13 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
                 }
             }
 
-            if (key.CharCode=='A' && Topten.GuiKit.Keyboard.IsKeyPressed(Topten.GuiKit.KeyCodes.Control))
+            if (key.CharCode=='A' && Topten.GuiKit.Keyboard.IsKeyPressed(Topten.GuiKit.KeyCode.Control))
             {
                 // Ctrl+A - select all
                 if (this.indicators.Count>0)
                 {
                     list.MoveCurrentItem(0, SelectMode.Unselect);
-                    list.MoveCurrentItem(this.indicators.Count-1, SelectMode.Select);
+                    list.MoveCurrentItem(this.indicators.Count-1, SelectMode.Extend);
                     list.EnsureItemVisible(0);
                     processed=true;
                 }

@@ -14,5 +14,12 @@ namespace Topten.GuiKit
 
         // Other names used for the same modes
         Single = Default,
+        Set = Default,
+        Replace = Default,
+        SetSelection = Default,
+        New = Default,
+        Unselect = Default,
+        Add = Extend,
+        ExtendSelection = Extend,
     }
 }
