@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using Topten.JsonKit;
+using Cantabile;
 using Cantabile.Core;
 
 [DualName("commandToSwitch", "Command to Switch")]

@@ -25,7 +25,7 @@ public sealed class ButtonEditDialog : Dialog
 		// order.
 		choices.Add(new DefaultChoice());
 		choices.AddRange(MidiCompositeEventKindNames.Select(x => new MidiEventChoice(x)));
-		choices.AddRange(commandNames.GetOrderedKeys().Select(x => new NamedChoice(x, commandNames[x])));
+		choices.AddRange(commandNames.GetOrderedKeys().Select(x => new NamedChoice(x, commandNames.GetDisplayName(x))));
 
 		// Setup the controls
 		Content = new LinearLayout(Orientation.Vertical)
@@ -230,7 +230,7 @@ public sealed class ButtonEditDialog : Dialog
 		// && binds tighter than ?:, so a value is kept only when the slider style is active and
 		// the box is ticked. Otherwise null is stored.
 		_ctrl.AutoHomeValue = _editAutoHome.Enabled && _chkAutoHome.Checked ? _editAutoHome.Value : (int?)null;
-		_ctrl.colorNotifier?.Notify();
+		_ctrl.colorNotifier?.Invoke();
 
 	}
 

@@ -16,7 +16,7 @@ public sealed class ChannelSettingsView2 : ViewUpdater
 		{
 			Spacing = 5,
 		};
-		// _picker is assigned here, so OnRefresh and ApplyChanges rely on CreateView having run
+		// _picker is assigned here, so UpdateView and ApplyChanges rely on CreateView having run
 		// first.
 		layout.InitSubViews = new View[]
 		{
@@ -29,7 +29,7 @@ public sealed class ChannelSettingsView2 : ViewUpdater
 		return layout;
 	}
 
-	protected override void OnRefresh()
+	protected override void UpdateView()
 	{
 		_picker.SetChannelMask(_filter.SourceChannels);
 	}

@@ -9,7 +9,7 @@ static class MonitorState
         if(!options.HasListenPort())
             return false;
 
-        AudioDevice.SetMonitorEnabled(true);
+        AudioDevice.SetLogEnabled(true);
         PluginHost.HostObserver = new ConnectionRegistry();
 
         VariableEventHub.Create(host, 2, 2);
@@ -22,7 +22,7 @@ static class MonitorState
     /// </summary>
     public static void Stop()
     {
-        AudioDevice.SetMonitorEnabled(false);
+        AudioDevice.SetLogEnabled(false);
 
         (PluginHost.HostObserver as ConnectionRegistry)?.DisconnectAll();
         PluginHost.HostObserver = null;

@@ -102,7 +102,7 @@ public sealed partial class NoteListPanel
             if (note.TextColor == BasicColor.Default)
                 style.TextColor = owner.themeData.TextColor.ToSK();
             else
-                style.TextColor = ColorScheme.TextColors[(int)note.TextColor].ToSK();
+                style.TextColor = ColorScheme.colors[(int)note.TextColor].ToSK();
 
             // Create block
             textBlock.Clear();

@@ -92,7 +92,7 @@ public sealed class VelocityScaleEditor : ViewUpdater
         };
     }
 
-    protected override void OnRefresh()
+    protected override void UpdateView()
     {
         _channelPicker.SetChannelMask(_item.ChannelMask);
         _keyRangeMin.SetIntValue(_item.KeyRangeMin);

@@ -1,3 +1,6 @@
+using System;
+using System.Collections.Generic;
+
 /// <summary>
 /// List of entries whose keys are held weakly; lookups compare by reference, and dead entries are
 /// purged only when Add runs.

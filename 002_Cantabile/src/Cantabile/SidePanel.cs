@@ -148,7 +148,7 @@ namespace Cantabile
 		{
 			// Tabs are matched by InternalId, not by position, because tabs left out for the
 			// edition shift the positions; an id with no tab leaves the selection unchanged.
-			int index = TabBar.CenterContainer.SubViews.OfType<TabBar.Button>().IndexWhere(x => (int)value == x.InternalId);
+			int index = TabBar.CenterContainer.SubViews.OfType<TabBar.Button>().FindIndex(x => (int)value == x.InternalId);
 			if (index >= 0)
 			{
 				TabBar.SelectedTabIndex = index;

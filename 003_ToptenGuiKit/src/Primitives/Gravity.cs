@@ -56,6 +56,7 @@ namespace Topten.GuiKit
         BottomLeft = Bottom | Left,
         BottomRight = Bottom | Right,
         BottomEnd = Bottom | End,
+        StartEnd = Start | End,
         BottomCenter = Bottom | Center,
         TopStretch = Top | FillHorizontal,
         LeftCenter = Left | Middle,
