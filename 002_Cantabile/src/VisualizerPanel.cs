@@ -42,9 +42,9 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
             },
         };
         list.Provider = this;
-        indicators = AppHost.GetInstance().GetIndicators().Where(a => a.Enabled).ToList();
-        AppHost.GetInstance().IndicatorsChanged.AddHandler(OnIndicatorsChanged, 0);
-        AppHost.GetInstance().GetRecordingSettings().RecordStateChanged.AddHandler(OnRecordStateChanged, 0);
+        indicators = AppHost.GetInstance().GetAllPorts().Where(a => a.Enabled).ToList();
+        AppHost.GetInstance().PortsActivated.AddAction(OnIndicatorsChanged, 0);
+        AppHost.GetInstance().GetRecordingSettings().RecordPortsChanged.AddAction(OnRecordStateChanged, 0);
         commandDispatcher = new Topten.GuiKit.CommandDispatcher(this);
     }
     protected override void OnLoadTheme()
@@ -183,7 +183,7 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
         }
 
         // Show the popup
-        presetsRow.GetDropdownButton().TrackPopupMenu(presetMenu, Gravity.CenterVertical);
+        presetsRow.GetDropdownButton().TrackPopupMenu(presetMenu, Gravity.CenterVertical, PointerKind.Mouse);
     }
     /// <summary>
     /// Only a missing active recording set shows a message. A recording in progress blocks edits
@@ -197,7 +197,7 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
             return false;
         }
 
-        if (AppHost.GetInstance().GetRecordingSettings().IsRecordingInProgress())
+        if (AppHost.GetInstance().GetRecordingSettings().IsBusy())
             return false;
 
         return true;
@@ -233,35 +233,35 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
                             // Selection indices map straight into indicators, so this list must
                             // match the rows the VirtualList shows.
                             var port=this.indicators[SelectedItems[i]];
-                            if (AppHost.GetInstance().GetRecordingSettings().IsRecordEnabled(port))
+                            if (AppHost.GetInstance().GetRecordingSettings().IsRecordPortEnabled(port))
                             {
                                 if (!first.HasValue)
                                 {
-                                    first=!AppHost.GetInstance().GetRecordingSettings().IsAutoRecordEnabled(port);
+                                    first=!AppHost.GetInstance().GetRecordingSettings().IsAutoRecordPortEnabled(port);
                                 }
-                                AppHost.GetInstance().GetRecordingSettings().SetAutoRecordEnabled(port, first.Value);
+                                AppHost.GetInstance().GetRecordingSettings().SetAutoRecordPortEnabled(port, first.Value);
                             }
                         }
                     }
                     else
                     {
                         // Enter - toggles ports to default record
-                        bool bRecord=!AppHost.GetInstance().GetRecordingSettings().IsRecordEnabled(this.indicators[SelectedItems[0]]);
+                        bool bRecord=!AppHost.GetInstance().GetRecordingSettings().IsRecordPortEnabled(this.indicators[SelectedItems[0]]);
                         // The first selected item decides whether all selected items are switched
                         // on or off. Switching off also clears auto-record. Switching on sets each
                         // indicator back to its own auto-record default rather than keeping its
                         // previous auto state.
                         for (int i=0; i<SelectedItems.Count; i++)
                         {
-                            AppHost.GetInstance().GetRecordingSettings().SetRecordEnabled(this.indicators[SelectedItems[i]], bRecord);
+                            AppHost.GetInstance().GetRecordingSettings().SetRecordPortEnabled(this.indicators[SelectedItems[i]], bRecord);
                             if (!bRecord)
                             {
-                                AppHost.GetInstance().GetRecordingSettings().SetAutoRecordEnabled(this.indicators[SelectedItems[i]], false);
+                                AppHost.GetInstance().GetRecordingSettings().SetAutoRecordPortEnabled(this.indicators[SelectedItems[i]], false);
                             }
                             else
                             {
-                                AppHost.GetInstance().GetRecordingSettings().SetAutoRecordEnabled(this.indicators[SelectedItems[i]],
-                                    this.indicators[SelectedItems[i]].GetAutoRecordDefault());
+                                AppHost.GetInstance().GetRecordingSettings().SetAutoRecordPortEnabled(this.indicators[SelectedItems[i]],
+                                    this.indicators[SelectedItems[i]].IsInput());
                             }
                         }
                     }
@@ -343,7 +343,7 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
                         if(!CanEditPorts())
                             return;
                         autoRecordButton.StateChecked=!autoRecordButton.StateChecked;
-                        AppHost.GetInstance().GetRecordingSettings().SetAutoRecordEnabled(indicator,autoRecordButton.StateChecked);
+                        AppHost.GetInstance().GetRecordingSettings().SetAutoRecordPortEnabled(indicator,autoRecordButton.StateChecked);
                     },
                     TooltipInfo=new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409916776), null), Localizer.Translate(StringDecoder.GetString(1409916806), null)),
                 },
@@ -373,32 +373,32 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
             autoRecordButton.StateDisabled=!enableButton.StateChecked;
             // Auto-record is only ever on while recording is enabled. Turning recording on applies
             // the indicator's auto-record default.
-            bool auto=enableButton.StateChecked && indicator.GetAutoRecordDefault();
+            bool auto=enableButton.StateChecked && indicator.IsInput();
             autoRecordButton.StateChecked=auto;
             autoRecordButton.Visible=enableButton.StateChecked;
             // Recording is set before auto-record, the same order the Enter key uses.
-            AppHost.GetInstance().GetRecordingSettings().SetRecordEnabled(indicator, enableButton.StateChecked);
-            AppHost.GetInstance().GetRecordingSettings().SetAutoRecordEnabled(indicator, auto);
+            AppHost.GetInstance().GetRecordingSettings().SetRecordPortEnabled(indicator, enableButton.StateChecked);
+            AppHost.GetInstance().GetRecordingSettings().SetAutoRecordPortEnabled(indicator, auto);
         }
         public void OnAutoRecordClicked()
         {
             if (!CanEditPorts())
                 return;
             autoRecordButton.StateChecked=!autoRecordButton.StateChecked;
-            AppHost.GetInstance().GetRecordingSettings().SetAutoRecordEnabled(indicator, autoRecordButton.StateChecked);
+            AppHost.GetInstance().GetRecordingSettings().SetAutoRecordPortEnabled(indicator, autoRecordButton.StateChecked);
         }
         public void Bind(IndicatorDefinition a)
         {
             indicator=a;
             string caption=string.Format(StringDecoder.GetString(1409916469), a.GetName(),
                 a.IsActive() ? Localizer.Translate(StringDecoder.GetString(1410011599), null) : Localizer.Translate(StringDecoder.GetString(1409916307), null),
-                a.GetAutoRecordDefault() ? Localizer.Translate(StringDecoder.GetString(1410057523), null) : Localizer.Translate(StringDecoder.GetString(1410047824), null));
+                a.IsInput() ? Localizer.Translate(StringDecoder.GetString(1410057523), null) : Localizer.Translate(StringDecoder.GetString(1410047824), null));
             captionText.Text=caption;
             // The auto-record button is disabled and hidden whenever the indicator is not set to
             // record.
-            enableButton.StateChecked=AppHost.GetInstance().GetRecordingSettings().IsRecordEnabled(indicator);
+            enableButton.StateChecked=AppHost.GetInstance().GetRecordingSettings().IsRecordPortEnabled(indicator);
             autoRecordButton.StateDisabled=!enableButton.StateChecked;
-            autoRecordButton.StateChecked=AppHost.GetInstance().GetRecordingSettings().IsAutoRecordEnabled(indicator);
+            autoRecordButton.StateChecked=AppHost.GetInstance().GetRecordingSettings().IsAutoRecordPortEnabled(indicator);
             autoRecordButton.Visible=enableButton.StateChecked;
         }
     }
@@ -410,7 +410,7 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
     {
         // Only enabled indicators are listed. The list is replaced and then reloaded together, so
         // indices stay in step.
-        this.indicators=AppHost.GetInstance().GetIndicators().Where(a => a.Enabled).ToList();
+        this.indicators=AppHost.GetInstance().GetAllPorts().Where(a => a.Enabled).ToList();
         this.list.ReloadData();
     }
     private void OnRecordStateChanged()
