@@ -13,9 +13,9 @@ public sealed class CollapsiblePanel : StatePanel
 		this.MaxHeight = 400;
 		// Drops the first LinkPanel of the base layout and throws if there is none.
 		AllSubViews(false).OfType<LinkPanel>().First().RemoveFromSuperview();
-		// Each song change re-syncs the panel with the host's log-panel visibility.
-		AppHost.GetInstance().SongManager.Subscribe(OnSongChanged, 0);
-		headerBar.SetChecked(false);
+		// Each song change shows the states of the song now loaded.
+		AppHost.GetInstance().songChangedHandler.AddHandler(OnSongChanged, 0);
+		headerBar.SetDropdownVisible(false);
 		headerBar.StateAlternate = true;
 	}
 
@@ -26,6 +26,6 @@ public sealed class CollapsiblePanel : StatePanel
 
 	void OnSongChanged(Song song)
 	{
-		UpdateLayout(AppHost.GetInstance().IsLogPanelVisible());
+		ShowRack(AppHost.GetInstance().GetCurrentSong());
 	}
 }

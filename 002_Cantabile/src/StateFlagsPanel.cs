@@ -56,9 +56,9 @@ public sealed class StateFlagsPanel : LinearLayout, IVirtualListProvider, IProvi
 		];
 
 		_list.Provider = this;
-		_list.ListLayout.As<VirtualListVerticalLayout>().FixedItemHeight = 28;
+		((VirtualListVerticalLayout)_list.ListLayout).FixedItemHeight = 28;
 
-		MainWindow2.Instance.SelectionChanged.Subscribe(OnSelectionChanged, 0);
+		MainWindow2.Instance.SelectionChanged.AddAction(OnSelectionChanged, 0);
 
         // Command dispatcher
         _dispatcher = new(this);
@@ -215,6 +215,8 @@ public sealed class StateFlagsPanel : LinearLayout, IVirtualListProvider, IProvi
     void IVirtualListProvider.SetList(VirtualList list) { }
     int IVirtualListProvider.GetItemCount() => _displayItems?.Count ?? 0;
     bool IVirtualListProvider.IsHeaderItem(int index) => false;
+    // Rows have the fixed height set in the constructor, so no per-item size is asked for.
+    Size IVirtualListProvider.GetItemSize(int index) => throw new NotSupportedException();
 
 	View IVirtualListProvider.GetItemView(int index)
 	{
