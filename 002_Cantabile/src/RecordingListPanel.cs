@@ -56,9 +56,9 @@ public sealed partial class RecordingListPanel : LinearLayout, IVirtualListProvi
 
         list.Provider = this;
 
-        AppHost.GetInstance().CurrentRecordingSetChanged.Add(recordingSet_Changed, 0);
-        AppHost.GetInstance().CurrentSongChanged.Add(updateHeaderText, 0);
-        MainWindow2.Instance.MidiRouteChanged.Add(updateHeaderText, 0);
+        AppHost.GetInstance().recordingSetChanged.AddHandler(recordingSet_Changed, 0);
+        AppHost.GetInstance().songLoadedEvent.AddAction(updateHeaderText, 0);
+        MainWindow2.Instance.MidiRouteChanged.AddAction(updateHeaderText, 0);
 
         recordingSet_Changed(null);
         updateHeaderText();
@@ -83,19 +83,19 @@ public sealed partial class RecordingListPanel : LinearLayout, IVirtualListProvi
     /// </summary>
     void recordingSet_Changed(RecordingSet prev)
     {
-        // The old set gets its handlers before the field moves on, so it must be handled while the
+        // The old set drops its handlers before the field moves on, so it must be handled while the
         // field still points at it.
         if (recordingSet != null)
         {
-            recordingSet.SubscribeItemAdded(recordingSet_ItemAdded);
-            recordingSet.SubscribeItemRemoved(recordingSet_ItemRemoved);
-            recordingSet.SubscribeItemMoved(recordingSet_ItemMoved);
-            recordingSet.SubscribeItemUpdated(recordingSet_ItemUpdated);
-            recordingSet.SubscribeChanged(recordingSet_Reloaded);
+            recordingSet.UnsubscribeItemAdded(recordingSet_ItemAdded);
+            recordingSet.UnsubscribeItemRemoved(recordingSet_ItemRemoved);
+            recordingSet.UnsubscribeItemMoved(recordingSet_ItemMoved);
+            recordingSet.UnsubscribeItemUpdated(recordingSet_ItemUpdated);
+            recordingSet.UnsubscribeChanged(recordingSet_Reloaded);
         }
 
         // Update current recording set
-        recordingSet = AppHost.GetInstance().GetCurrentRecordingSet();
+        recordingSet = AppHost.GetInstance().GetActiveRecordingSet();
 
         // A null current set leaves the list empty, since GetItemCount returns 0 for it.
         if (recordingSet != null)
@@ -120,7 +120,7 @@ public sealed partial class RecordingListPanel : LinearLayout, IVirtualListProvi
         // Update header text
         if (recordingSet != null)
             headerRow.SetLabelText(recordingSet.GetFileStem());
-        else if (AppHost.GetInstance().IsRecordingSetLoading() && AppHost.GetInstance().GetCurrentSong() != null && String.IsNullOrEmpty(AppHost.GetInstance().GetCurrentSong().GetName()))
+        else if (AppHost.GetInstance().IsAutoRecordSongs() && AppHost.GetInstance().GetCurrentSong() != null && String.IsNullOrEmpty(AppHost.GetInstance().GetCurrentSong().GetName()))
             headerRow.SetLabelText(Localizer.Translate("NOSONGERROR_RECORDINGSET", null));
         else
             headerRow.SetLabelText(Localizer.Translate("NORECORDINGSETWARNING", null));
