@@ -37,13 +37,7 @@ public sealed class AudioPortDialog : Dialog
 			{
 				new GridLayout
 				{
-					Columns =
-					{
-						GridMetrics.AutoColumn,
-						GridMetrics.AutoColumn,
-						GridMetrics.AutoColumn,
-						GridMetrics.AutoColumn,
-					},
+					Columns = GridMetrics.Repeat(4, GridMetrics.Auto),
 					RowSpacing = 10,
 					ColumnSpacing = 10,
 					Height = -2,
@@ -54,13 +48,13 @@ public sealed class AudioPortDialog : Dialog
 							Width=180,
 							ColumnSpan=3, 
 							FormatItem = (a) => string.Format(Strings.ChannelNumFormat, a+1), 
-							LoadItems = Enumerable.Range(0, _routingService.GetIndex()),
+							LoadItems = Enumerable.Range(0, _routingService.GetChannelCount()),
 							SelectedItem = o.SourceChannel,
 						},
 
 						new Label(){Text=Strings.AmpResponsePortDevice},
 						cbDevices = new ComboBox<string>(){Width=180, ColumnSpan=3, FormatItem=(a)=>a,
-							LoadItems = _devices.GetAudioPorts().Select(x=>x.Name),
+							LoadItems = _devices.GetAudioPorts().Select(x=>x.GetName()),
 							SelectedItem = o.PortName,
 							SelectionChanged = () => OnDeviceChanged(cbPorts.SelectedItem),
 						},
@@ -140,7 +134,7 @@ public sealed class AudioPortDialog : Dialog
 	{
 		// Devices are matched by name. A saved name that no longer matches any port leaves the
 		// channel list empty.
-		var device = _devices.GetAudioPorts().FirstOrDefault(x => x.Name == cbDevices.SelectedItem);
+		var device = _devices.GetAudioPorts().FirstOrDefault(x => x.GetName() == cbDevices.SelectedItem);
 		if (device == null)
 		{
 			cbPorts.Items.Clear();
