@@ -173,10 +173,10 @@ public sealed partial class RecordingListPanel : LinearLayout, IVirtualListProvi
             new MenuItem(Localizer.Translate(StringDecoder.GetString(1409925267), null), StringDecoder.GetString(1410054898)),
             new Menu(Localizer.Translate(StringDecoder.GetString(1409914229), null))
             {
-                MenuOpening = item =>
+                MenuOpening = opening =>
                 {
                     // The handler is set on the submenu, so the item opening is that menu
-                    var menu = (Menu)item;
+                    var menu = (Menu)opening;
                     MenuExtensions.AddRecentFileItems(MainWindow2.Instance.GetRecentRecordingSets(), menu, null, x => MainWindow2.Instance.OpenFile(x, null));
                     // Recent-file items are added fresh on each opening and greyed out while
                     // recording settings are busy, so no set switch can start during that time.
