@@ -1,6 +1,3 @@
-using Cantabile.Ports;
-using Cantabile.Runtime;
-using Sledge.Scripting;
 using System;
 using System.Collections.Generic;
 using Topten.GuiKit;
@@ -12,7 +9,7 @@ namespace Cantabile
     /// </summary>
     public class LoadMonitorPanel : LinearLayout, IVirtualListProvider
     {
-        PanelTitle _title;
+        DropdownRow _title;
         VirtualList _list;
         List<Metric> _metrics;
 
@@ -21,8 +18,8 @@ namespace Cantabile
             _metrics = new List<Metric>();
             Id = "LoadMonitorPanel";
             ThemeClass = "LoadMonitorPanel";
-            Width = View.FillParent;
-            Height = View.FillParent;
+            Width = AutoSize.FillParent;
+            Height = AutoSize.FillParent;
             // This overrides the FillParent height set just above, so the panel starts at 242
             // points and is then held between 20 and 400.
             Height = 242;
@@ -32,11 +29,9 @@ namespace Cantabile
             // Init controls
             InitSubViews = new View[] 
             {
-                _title = new PanelTitle
+                _title = new DropdownRow
                 { 
                     StateAlternate=true,
-                    Text = Translation.T("Load && Info"),
-                    HasMenuButton = false
                 },
 
                 new ScrollView() 
@@ -44,20 +39,24 @@ namespace Cantabile
                     ThemeClass = null,
                     ContentView= _list = new VirtualList()
                     {
-                        Width = View.FillParent,
-                        Height = View.FillParent,
+                        Width = AutoSize.FillParent,
+                        Height = AutoSize.FillParent,
                         MultiSelect=true
                     } 
                 }
             };
 
+            _title.SetLabelText(Translation.T("Load && Info"));
+            _title.SetDropdownVisible(false);
+
             _list.Provider = this;
             // The 22 point fixed height matches the value GetItemSize returns.
-            _list.ListLayout.FixedItemHeight = 22;
+            ((VirtualListVerticalLayout)_list.ListLayout).FixedItemHeight = 22;
 
-            // The list is rebuilt whenever settings change. The handler is never removed here, so
-            // the app instance keeps this panel alive.
-            CantabileApp.Instance.SettingsChanged += BuildMetricsList;
+            // The list is rebuilt whenever the engine's ports come up again (a settings change
+            // restarts the engine). The handler is never removed here, so the app instance keeps
+            // this panel alive.
+            CantabileApp.Instance.PortsActivated.AddAction(BuildMetricsList, 0);
             BuildMetricsList();
         }
 
@@ -79,14 +78,14 @@ namespace Cantabile
             _metrics.Add(new StringMetric(Translation.T("Running/Loaded Racks"), "$(RunningRackCount) / $(LoadedRackCount)"));
             // With no audio driver a placeholder title takes the driver row. The row count stays
             // the same either way.
-            if (CantabileApp.Instance.Environment.AudioDriverSpec != null)
-                _metrics.Add(new StringMetric(CantabileApp.Instance.Environment.AudioDriverSpec.DisplayName, null));
+            if (CantabileApp.Instance.GetAudioDriver() != null)
+                _metrics.Add(new StringMetric(CantabileApp.Instance.GetAudioDriver().GetDisplayName(), null));
             else
                 _metrics.Add(new StringMetric(Translation.T("No audio driver"), null));
             // Rows with a null value have their text in the title itself, so the value label is
             // hidden.
             _metrics.Add(new StringMetric(Translation.T("$(bufferSize) samples @ $(sampleRate)Hz $(DoubleBuffered)"), null));
-            _metrics.Add(new StringMetric($"{Edition.ApplicationName} ({(System.Environment.Is64BitProcess ? "x64" : "x86")}) {Edition.FullVersion}", null));
+            _metrics.Add(new StringMetric(CantabileApp.Instance.BuildAppInfo(), null));
 
             // ReloadData must run after the list is rebuilt so the VirtualList asks again for the
             // count and the row views.
@@ -184,8 +183,8 @@ namespace Cantabile
                     {
                         ThemeClass = ".Text",
                         MinWidth = 0,
-                        Width = View.FillParent,
-                        Height = View.WrapContent,
+                        Width = AutoSize.FillParent,
+                        Height = AutoSize.WrapContent,
                         MaxLines = 1,
                         MarginLeft = 5,
                     },
@@ -193,7 +192,7 @@ namespace Cantabile
                     _labelValue = new DynamicLabel(null)
                     {
                         ThemeClass = ".Value",
-                        Width = View.FillParent,
+                        Width = AutoSize.FillParent,
                         MaxWidth=100,
                         Gravity = Gravity.Right | Gravity.CenterVertical,
                         MarginRight = 5,
