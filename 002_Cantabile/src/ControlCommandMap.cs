@@ -73,7 +73,7 @@ public sealed class ControlCommandMap : DelegateHostBase, IKeyLabelMap
                 break;
             case ControlId.OutputGain:
                 // Maps a fader position to decibels through the mixer model before applying gain.
-                GetTarget2().SetGain((float)AppHost.Current.MixerModel.PositionToDb(value));
+                GetTarget2().SetGain((float)AppHost.Instance.MixerModel.PositionToDb(value));
                 break;
             case ControlId.Gain:
                 // The raw value is passed through unscaled, unlike OutputGain.

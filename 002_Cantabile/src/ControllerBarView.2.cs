@@ -222,7 +222,7 @@ public sealed partial class ControllerBarView : LockableSplitter
         AppHost.GetInstance().GetTransport().itemChanged.AddAction(OnScoreLoopChanged, 0);
         AppHost.GetInstance().GetTransport().stateChanged.AddAction(OnTransportStateChanged, 0);
         AppHost.GetInstance().GetTransport().loopModeChanged.AddAction(OnLoopModeChanged, 0);
-        AppHost.GetInstance().GetRecorder().StateChanged.Subscribe(OnRecordingChanged, 0);
+        AppHost.GetInstance().GetRecordingSettings().StateChanged.AddAction(OnRecordingChanged, 0);
         RefreshTransportState();
         RefreshLoopMode();
     }
@@ -980,7 +980,7 @@ public sealed partial class ControllerBarView : LockableSplitter
 
     void OnRecordingChanged()
     {
-        _buttonRecord.GetActionButton().StateChecked = AppHost.GetInstance().GetRecorder().IsRecording();
+        _buttonRecord.GetActionButton().StateChecked = AppHost.GetInstance().GetRecordingSettings().IsBusy();
     }
 
     bool LayoutExists(string name)

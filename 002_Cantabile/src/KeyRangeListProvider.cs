@@ -87,7 +87,7 @@ internal sealed class KeyRangeListProvider : HttpRouter
     {
         // A direct request also resets the baseline, so the next change event is compared against
         // what this client received.
-        _keyRanges = BuildKeyRanges(AppHost.GetInstance().GetRouteConfigs());
+        _keyRanges = BuildKeyRanges(AppHost.GetInstance().GetEnabledPlugins());
         return new ResponseData<List<KeyRangeEntry>>(_keyRanges);
     }
 

@@ -253,7 +253,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
         if (AppHost.GetInstance().GetOutputPorts().FirstOrDefault(x => x.ConnectToMetronome)!=null)
             return true;
 
-        if (AppHost.GetInstance().GetPlaybackTracks().FirstOrDefault(x => x.ConnectToMetronome) != null)
+        if (AppHost.GetInstance().GetAudioInputPorts().FirstOrDefault(x => x.ConnectToMetronome) != null)
             return true;
 
         MessageBox.Information(Localizer.Localize("The metronome needs to be sent to a plugin that includes a visual metronome.\nPlease go to the Configuration page and check the 'Receive Metronome' box on the visual metronome plugin you want to use.", null));

@@ -188,7 +188,7 @@ sealed class MidiEventTrigger : BindingPoint, IValueLookup, INameHolder, IString
         // Loaded lazily from the host setting named by the label and kept root-relative, so it is
         // expanded on each read.
         if (_patchFile == null)
-            _patchFile = DataDirectory.ToRootRelativePath(AppHost.GetInstance().GetSetting(_label));
+            _patchFile = DataDirectory.ToRootRelativePath(AppHost.GetInstance().GetPatchListEntry(_label));
         return DataDirectory.ExpandRootToken(_patchFile);
     }
 

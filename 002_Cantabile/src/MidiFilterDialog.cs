@@ -326,8 +326,8 @@ public sealed class MidiFilterDialog : Dialog
             _okButton.Gone = true;
             _cancelButton.Text = Localizer.Translate(StringDecoder.GetString(1409995408), null);
         }
-        AppHost.GetInstance().EngineStopping.Subscribe(OnEngineStopping, 0);
-        AppHost.GetInstance().EngineStarted.Subscribe(OnEngineStarted, 0);
+        AppHost.GetInstance().PortsDeactivated.AddAction(OnEngineStopping, 0);
+        AppHost.GetInstance().PortsActivated.AddAction(OnEngineStarted, 0);
         base.OnWillOpen();
     }
 
@@ -337,8 +337,8 @@ public sealed class MidiFilterDialog : Dialog
         // subscriptions are released too.
         SetSource(null);
         StopMonitoring();
-        AppHost.GetInstance().EngineStopping.Unsubscribe(OnEngineStopping);
-        AppHost.GetInstance().EngineStarted.Unsubscribe(OnEngineStarted);
+        AppHost.GetInstance().PortsDeactivated.RemoveAction(OnEngineStopping);
+        AppHost.GetInstance().PortsActivated.RemoveAction(OnEngineStarted);
         base.OnWillClose();
     }
 

@@ -262,8 +262,8 @@ public sealed partial class OfflineRenderDialog : Dialog
             }
             // The subscription must exist before Activate below, because creating the device is
             // what fills in renderer and applies the file, format and channel settings.
-            host.DeviceCreated.Subscribe(deviceCreatedHandler, 0);
-            cleanupActions.Push(() => host.DeviceCreated.Unsubscribe(deviceCreatedHandler));
+            host.AudioDeviceCreated.AddHandler(deviceCreatedHandler, 0);
+            cleanupActions.Push(() => host.AudioDeviceCreated.RemoveHandler(deviceCreatedHandler));
 
 
 

@@ -166,7 +166,7 @@ public sealed class ProfilerHost : Dialog
 
         // Must come after every panel exists, because SetProfileData hands the provider to the
         // timeline, tree and side panel.
-        SetProfileData(new SnapshotCollection(AppHost.GetInstance().GetRenderEngine()));
+        SetProfileData(new SnapshotCollection(AppHost.GetInstance().GetProfiler()));
 
         MinimumSize = new Size(800, 460);
     }
@@ -400,7 +400,7 @@ public sealed class ProfilerHost : Dialog
     /// </summary>
     public void ResetProfile()
     {
-        SetProfileData(new SnapshotCollection(AppHost.GetInstance().GetRenderEngine()));
+        SetProfileData(new SnapshotCollection(AppHost.GetInstance().GetProfiler()));
         _path = null;
         UpdateTitle();
     }

@@ -226,7 +226,7 @@ public sealed partial class RecordingListPanel
 	{
 		// With no set, the user is told why and the add-current-song command runs, so the host can
 		// create a set for that song.
-		if (AppHost.GetInstance().GetCurrentRecordingSet() == null)
+		if (AppHost.GetInstance().GetActiveRecordingSet() == null)
 		{
 			if (AppHost.GetInstance().IsRecordingSetLoading())
 			{

@@ -56,8 +56,8 @@ public sealed partial class RecordingListPanel : LinearLayout, IVirtualListProvi
 
         list.Provider = this;
 
-        AppHost.GetInstance().CurrentRecordingSetChanged.Add(recordingSet_Changed, 0);
-        AppHost.GetInstance().CurrentSongChanged.Add(updateHeaderText, 0);
+        AppHost.GetInstance().recordingSetChanged.AddHandler(recordingSet_Changed, 0);
+        AppHost.GetInstance().songChanged.AddAction(updateHeaderText, 0);
         MainWindow2.Instance.MidiRouteChanged.Add(updateHeaderText, 0);
 
         recordingSet_Changed(null);
@@ -95,7 +95,7 @@ public sealed partial class RecordingListPanel : LinearLayout, IVirtualListProvi
         }
 
         // Update current recording set
-        recordingSet = AppHost.GetInstance().GetCurrentRecordingSet();
+        recordingSet = AppHost.GetInstance().GetActiveRecordingSet();
 
         // A null current set leaves the list empty, since GetItemCount returns 0 for it.
         if (recordingSet != null)

@@ -48,7 +48,7 @@ internal sealed partial class ResourceTreeProvider : ValueBinding
 
         // Loopback entries appear only when the host supports loopback, and only for routes that
         // have it turned on.
-        if (_host.HasLoopback())
+        if (_host.GetShowLoopbackPorts())
         {
             foreach (var route in _host.GetMidiInputPorts().Where(x => x.Enabled && x.EnableLoopback))
             {

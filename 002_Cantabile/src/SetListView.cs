@@ -70,7 +70,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
         _songList.Provider = this;
 
         // Register to load new set lists when changed
-        AppHost.GetInstance().CurrentSetListChanged.Register(OnSetListChanged, 0);
+        AppHost.GetInstance().currentRackChanged.AddHandler(OnSetListChanged, 0);
         AppHost.GetInstance().SetListFileChanged.Register(OnSetListFileChanged, 0);
 
         Tag = new KeyedValues(StringDecoder.GetString(1410067877), new string[]

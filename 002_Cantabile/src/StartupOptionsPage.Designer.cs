@@ -29,11 +29,11 @@ partial class StartupOptionsPage
                         new LinearLayout(Orientation.Vertical) { Width = -1, Spacing = 5, InitSubViews = new View[] {
                             StartupSongFilePath = new TextField { Width = -1, MarginLeft=-50, TextChanged = () => { StartupSong.SelectedIndex = 0; } },
                             new LinearLayout(Orientation.Horizontal) { Width = -2, Height = -2, Spacing = 5, GravityOverride = Gravity.Right, InitSubViews = new View[] {
-                                new Button(Localizer.Translate("Set to _Current Song", null)) { Click = () => { StartupSongFilePath.Text = AppHost.GetSongDatabase().GetCurrentSong().GetAbsoluteFilePath(); StartupSong.SelectedIndex = 0; }, Enabled = AppHost.GetSongDatabase().GetCurrentSong() != null && !string.IsNullOrEmpty(AppHost.GetSongDatabase().GetCurrentSong().GetAbsoluteFilePath()) },
+                                new Button(Localizer.Translate("Set to _Current Song", null)) { Click = () => { StartupSongFilePath.Text = AppHost.GetInstance().GetCurrentSong().GetAbsoluteFilePath(); StartupSong.SelectedIndex = 0; }, Enabled = AppHost.GetInstance().GetCurrentSong() != null && !string.IsNullOrEmpty(AppHost.GetInstance().GetCurrentSong().GetAbsoluteFilePath()) },
                                 new Button(Localizer.Translate("_Browse", null)) { 
                                     Click = () => {
                                         var dlg = new FileDialog() { 
-                                            Directory = AppHost.GetSongDatabase().GetCurrentSongSetsPath(), 
+                                            Directory = AppHost.GetInstance().GetSongsFolder(), 
                                             LoadFileTypes = new[] { Localizer.Translate("Song Files", null), "*" + AppEnvironment.GetDefaultExtension() }
                                         };
                                         if (!DialogHelpers.PromptForFile(dlg))

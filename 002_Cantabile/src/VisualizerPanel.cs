@@ -42,8 +42,8 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
             },
         };
         list.Provider = this;
-        indicators = AppHost.GetInstance().GetIndicators().Where(a => a.Enabled).ToList();
-        AppHost.GetInstance().IndicatorsChanged.AddHandler(OnIndicatorsChanged, 0);
+        indicators = AppHost.GetInstance().GetAllPorts().Where(a => a.Enabled).ToList();
+        AppHost.GetInstance().PortsActivated.AddAction(OnIndicatorsChanged, 0);
         AppHost.GetInstance().GetRecordingSettings().RecordStateChanged.AddHandler(OnRecordStateChanged, 0);
         commandDispatcher = new Topten.GuiKit.CommandDispatcher(this);
     }
@@ -410,7 +410,7 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
     {
         // Only enabled indicators are listed. The list is replaced and then reloaded together, so
         // indices stay in step.
-        this.indicators=AppHost.GetInstance().GetIndicators().Where(a => a.Enabled).ToList();
+        this.indicators=AppHost.GetInstance().GetAllPorts().Where(a => a.Enabled).ToList();
         this.list.ReloadData();
     }
     private void OnRecordStateChanged()

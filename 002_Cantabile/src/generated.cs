@@ -220,7 +220,7 @@ internal sealed class CommandPanel : ToolbarPanel
             StringDecoder.GetString(1409989270),
         });
 
-        AppHost.GetInstance().GetRecorder().StateChanged.Subscribe(UpdateButtonState, 0);
+        AppHost.GetInstance().GetRecordingSettings().StateChanged.AddAction(UpdateButtonState, 0);
     }
 
     protected override void OnContextMenu(PointerKind kind, View view, Vector? position)
@@ -252,7 +252,7 @@ internal sealed class CommandPanel : ToolbarPanel
 
     private void UpdateButtonState()
     {
-        actionButton.StateSelected = AppHost.GetInstance().GetRecorder().IsRecording();
+        actionButton.StateSelected = AppHost.GetInstance().GetRecordingSettings().IsBusy();
     }
 }
 
