@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Cantabile;
+using Topten.JsonKit;
 
 // The rest of AppHost: members its own code and its callers use that no file defined.
 public sealed partial class AppHost
@@ -10,6 +11,38 @@ public sealed partial class AppHost
     public PerformanceSession GetEngine()
     {
         return this;
+    }
+
+    /// <summary>
+    /// The engine's start error message after each start (null when it started), and null after a
+    /// stop.
+    /// </summary>
+    public PriorityEvent<string> AudioEngineErrorChanged = new PriorityEvent<string>();
+
+    [Json("switchAfterCompletedEdit")]
+    private bool switchAfterCompletedEdit;
+
+    [Json("gigModeOnStartUp")]
+    private bool gigModeOnStartUp;
+
+    public bool GetSwitchAfterCompletedEdit()
+    {
+        return switchAfterCompletedEdit;
+    }
+
+    public void SetSwitchAfterCompletedEdit(bool value)
+    {
+        switchAfterCompletedEdit = value;
+    }
+
+    public bool GetGigModeOnStartUp()
+    {
+        return gigModeOnStartUp;
+    }
+
+    public void SetGigModeOnStartUp(bool value)
+    {
+        gigModeOnStartUp = value;
     }
 
     public SystemVariableStore GetVariableStore()

@@ -430,12 +430,14 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         {
             engineStartupException = x;
         }
+        AudioEngineErrorChanged.Raise(engineStartupException?.Message);
     }
 
     public void StopEngine()
     {
         engineStartupException = null;
         Stop();
+        AudioEngineErrorChanged.Raise(null);
     }
 
     /// <summary>

@@ -205,12 +205,12 @@ internal sealed class MidiClockOptionsPage : OptionsPage
         var host = AppHost.GetInstance();
         // The input list can hold both kinds of row. isInput decides whether a checked row goes to
         // the receive-input set or the receive-output set.
-        host.GetClockReceiveInputPorts().Clear();
+        host.GetMidiInputClockDevices().Clear();
         host.GetClockReceiveOutputPorts().Clear();
         foreach (var item in _inputsPortList.Items.Where(a => a.isChecked))
         {
             if (item.isInput)
-                host.GetClockReceiveInputPorts().Add(item.name);
+                host.GetMidiInputClockDevices().Add(item.name);
             else
                 host.GetClockReceiveOutputPorts().Add(item.name);
         }
@@ -220,10 +220,10 @@ internal sealed class MidiClockOptionsPage : OptionsPage
         host.SetSendDrumClockToAllOutputs(_sendDrumClockToAllOutputs.Checked);
 
         // The send set only takes names. isInput on rows in the output list has no effect here.
-        host.GetClockSendPorts().Clear();
+        host.GetMidiOutputClockDevices().Clear();
         foreach (var item in _outputsPortList.Items.Where(a => a.isChecked))
         {
-            host.GetClockSendPorts().Add(item.name);
+            host.GetMidiOutputClockDevices().Add(item.name);
         }
 
         // This is the raw combo value (0, 1 or 3), passed through unchanged.

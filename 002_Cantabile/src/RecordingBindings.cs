@@ -26,10 +26,10 @@ internal sealed class RecordingBindings : ValueBinding
 			Action callback = null;
 			callback = () =>
 			{
-				AppHost.GetInstance().DeferredActions.Unsubscribe(callback);
+				AppHost.GetInstance().startupEvent.RemoveAction(callback);
 				a();
 			};
-			AppHost.GetInstance().DeferredActions.Subscribe(callback, int.MaxValue);
+			AppHost.GetInstance().startupEvent.AddAction(callback, int.MaxValue);
 			return;
 		}
 		a();

@@ -40,7 +40,7 @@ public static partial class SafeOperations
         catch (Exception ex)
         {
             AppLogger.LogError("Failed to export item", ex);
-            AppHost.GetInstance().AlertDialog(ex.Message);
+            AppHost.GetInstance().ErrorReported(ex.Message);
             return false;
         }
     }

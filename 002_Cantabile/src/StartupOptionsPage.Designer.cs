@@ -29,7 +29,7 @@ partial class StartupOptionsPage
                         new LinearLayout(Orientation.Vertical) { Width = -1, Spacing = 5, InitSubViews = new View[] {
                             StartupSongFilePath = new TextField { Width = -1, MarginLeft=-50, TextChanged = () => { StartupSong.SelectedIndex = 0; } },
                             new LinearLayout(Orientation.Horizontal) { Width = -2, Height = -2, Spacing = 5, GravityOverride = Gravity.Right, InitSubViews = new View[] {
-                                new Button(Localizer.Translate("Set to _Current Song", null)) { Click = () => { StartupSongFilePath.Text = AppHost.GetInstance().GetCurrentSong().GetAbsoluteFilePath(); StartupSong.SelectedIndex = 0; }, Enabled = AppHost.GetInstance().GetCurrentSong() != null && !string.IsNullOrEmpty(AppHost.GetInstance().GetCurrentSong().GetAbsoluteFilePath()) },
+                                new Button(Localizer.Translate("Set to _Current Song", null)) { Click = () => { StartupSongFilePath.Text = AppHost.GetInstance().GetCurrentSong().GetFilePath(); StartupSong.SelectedIndex = 0; }, Enabled = AppHost.GetInstance().GetCurrentSong() != null && !string.IsNullOrEmpty(AppHost.GetInstance().GetCurrentSong().GetFilePath()) },
                                 new Button(Localizer.Translate("_Browse", null)) { 
                                     Click = () => {
                                         var dlg = new FileDialog() { 

@@ -262,7 +262,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 		AppHost.GetInstance().MasterInputGainChanged.AddAction(OnUpperGainChanged, 0);
 		AppHost.GetInstance().RunningChanged.AddAction(OnAudioEngineStateChanged, 0);
 		AppHost.GetInstance().CountdownTimer.AddStateChangedHandler(UpdateCountdownState);
-		AppHost.GetInstance().AudioEngineErrorChanged.Subscribe(OnAudioEngineError, 0);
+		AppHost.GetInstance().AudioEngineErrorChanged.AddHandler(OnAudioEngineError, 0);
 		AppHost.GetInstance().GetTransport().itemChanged.AddAction(OnTransportItemChanged, 0);
 		AppHost.GetInstance().GetTransport().stateChanged.AddAction(OnTransportStateChanged, 0);
 		AppHost.GetInstance().GetTransport().loopModeChanged.AddAction(OnLoopModeChanged, 0);
