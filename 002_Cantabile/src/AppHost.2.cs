@@ -7,6 +7,42 @@ using Topten.JsonKit;
 // The rest of AppHost: members its own code and its callers use that no file defined.
 public sealed partial class AppHost
 {
+    public PrioritizedEvent allSoundsOffEvent = new PrioritizedEvent();
+    public PrioritizedEvent resetAllEvent = new PrioritizedEvent();
+    public PrioritizedEvent shutdownEvent = new PrioritizedEvent();
+    public PriorityEvent<int> userTriggerEvent = new PriorityEvent<int>();
+
+    /// <summary>
+    /// The engine is stopped and started again, so changed device settings are taken up.
+    /// </summary>
+    public void RestartEngine()
+    {
+        StopEngine();
+        StartEngine();
+    }
+
+    /// <summary>
+    /// The output devices are reset (those not in the no-panic list), then the listeners hear of it.
+    /// </summary>
+    public void AllSoundsOff()
+    {
+        ResetAudioOutputs();
+        allSoundsOffEvent.Invoke();
+    }
+
+    public void ResetAll()
+    {
+        ResetAudioOutputs();
+        resetAllEvent.Invoke();
+    }
+
+    /// <summary>
+    /// A user trigger (by number) goes to everything listening for user triggers.
+    /// </summary>
+    public void FireUserTrigger(int number)
+    {
+        userTriggerEvent.Raise(number);
+    }
 
     public PerformanceSession GetEngine()
     {

@@ -250,7 +250,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
     {
         // One output port or playback track flagged ConnectToMetronome is enough. Otherwise the
         // user is told how to route it.
-        if (AppHost.GetInstance().GetOutputPorts().FirstOrDefault(x => x.ConnectToMetronome)!=null)
+        if (AppHost.GetInstance().GetAudioOutputPorts().FirstOrDefault(x => x.ConnectToMetronome)!=null)
             return true;
 
         if (AppHost.GetInstance().GetAudioInputPorts().FirstOrDefault(x => x.ConnectToMetronome) != null)

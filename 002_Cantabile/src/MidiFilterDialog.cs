@@ -182,7 +182,7 @@ public sealed class MidiFilterDialog : Dialog
             _instance.Owner = MainWindow2.Instance;
             _instance.Open();
             // Closing the song closes the dialog, which drops its source.
-            AppHost.GetInstance().SongClosing.AddHandler(song => _instance.OnClose(), 0);
+            AppHost.GetInstance().songUnloadedHandler.AddHandler(song => _instance.OnClose(), 0);
         }
 
         _instance.SetSource(source);
@@ -374,7 +374,7 @@ public sealed class MidiFilterDialog : Dialog
     {
         if (!_monitoring)
         {
-            _forwarder.SetSource(_filter.GetHandleSource());
+            _forwarder.SetSource(_filter);
             // While monitoring, the filter is told which item is selected; selection changes
             // update this too.
             _filter.SetActiveItem(_selectedItem);
