@@ -22,7 +22,7 @@ internal sealed partial class SlotSelection : ParameterHostBase, IValueLookup
 		_editor = editor;
 		// UpdateState runs on every event, so it must tolerate being called before any selection
 		// is made.
-		AppHost.GetInstance().Events.Subscribe(UpdateState, 0);
+		AppHost.GetInstance().songLoadedEvent.AddAction(UpdateState, 0);
 		UpdateState();
 	}
 
@@ -35,7 +35,7 @@ internal sealed partial class SlotSelection : ParameterHostBase, IValueLookup
 	{
 		// Unsubscribe comes before base.Refresh so no event can reach UpdateState while the base
 		// is being reset.
-		AppHost.GetInstance().Events.Unsubscribe(UpdateState);
+		AppHost.GetInstance().songLoadedEvent.RemoveAction(UpdateState);
 		base.Refresh();
 	}
 

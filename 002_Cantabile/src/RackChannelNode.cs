@@ -18,7 +18,7 @@ internal sealed partial class RackChannelNode : TransportBindingBase, IValueLook
         _editor = editor;
         // Only nodes built with an editor subscribe to host events; Refresh removes the
         // subscription.
-        AppHost.GetInstance().Events.Subscribe(new Action(UpdateTarget), 0);
+        AppHost.GetInstance().songLoadedEvent.AddAction(new Action(UpdateTarget), 0);
         UpdateTarget();
     }
 
@@ -30,7 +30,7 @@ internal sealed partial class RackChannelNode : TransportBindingBase, IValueLook
     public override void Refresh()
     {
         // Unsubscribes before the base refresh so this node stops reacting to host events.
-        AppHost.GetInstance().Events.Unsubscribe(new Action(UpdateTarget));
+        AppHost.GetInstance().songLoadedEvent.RemoveAction(new Action(UpdateTarget));
         base.Refresh();
     }
 

@@ -9,12 +9,12 @@ internal sealed class SettingsPage : BindingPanelBase
 	{
 		host = a;
 		// The listener is added and never removed here, so the host keeps this page alive.
-		host.Events.AddListener(OnSettingsChanged, 0);
-		SetHost(host.GetCurrentSettings());
+		host.rackRecordingEntryChanged.AddAction(OnSettingsChanged, 0);
+		SetHost(host.GetRackRecordingEntry());
 	}
 
 	private void OnSettingsChanged()
 	{
-		SetHost(host.GetCurrentSettings());
+		SetHost(host.GetRackRecordingEntry());
 	}
 }

@@ -12,12 +12,12 @@ internal sealed class SourceChangeWatcher : BindingPanelBase
         _host = host;
         // Subscribe before the first read so the panel picks up every later change; the initial
         // source is set right after.
-        _host.SourceChanged.Add(new Action(OnSourceChanged), 0);
-        SetHost(_host.GetSource());
+        _host.recordingSongChanged.AddAction(new Action(OnSourceChanged), 0);
+        SetHost(_host.GetMasterRack());
     }
 
     void OnSourceChanged()
     {
-        SetHost(_host.GetSource());
+        SetHost(_host.GetMasterRack());
     }
 }

@@ -12,13 +12,13 @@ namespace Cantabile
         public DynamicButton(string formatString = null)
             : base("")
         {
-            _vr = CantabileApp.Instance.Environment.VariableResolver;
+            _vr = CantabileApp.Instance.GetVariableStore().GetBindings();
             FormatString = formatString;
         }
 
         string _formatString;
         object _tokens;
-        VariableResolver _vr;
+        Expression2 _vr;
         bool _monitoring;
 
         /// <summary>
@@ -37,12 +37,12 @@ namespace Cantabile
                 _formatString = value;
 
                 if (_monitoring)
-                    _vr.StopMonitoring(_tokens, null);
+                    _vr.Unsubscribe(_tokens, null);
 
-                _tokens = _vr.TokenizeString(value);
+                _tokens = _vr.Parse(value);
 
                 if (_monitoring)
-                    _vr.StartMonitoring(_tokens, UpdateText);
+                    _vr.Subscribe(_tokens, UpdateText);
 
                 UpdateText();
             }
@@ -55,7 +55,7 @@ namespace Cantabile
         /// </summary>
         void UpdateText()
         {
-            Text = _vr.ResolveTokenizedString(_tokens);
+            Text = _vr.RenderNodes(_tokens, null);
             TextUpdated?.Invoke();
         }
 
@@ -74,14 +74,14 @@ namespace Cantabile
 
             if (visible)
             {
-                _vr.StartMonitoring(_tokens, UpdateText);
+                _vr.Subscribe(_tokens, UpdateText);
                 // The text is resolved again on showing because variable changes while hidden were
                 // not tracked.
                 UpdateText();
             }
             else
             {
-                _vr.StopMonitoring(_tokens);
+                _vr.Unsubscribe(_tokens, null);
             }
             _monitoring = visible;
         }

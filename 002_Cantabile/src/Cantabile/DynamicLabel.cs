@@ -12,13 +12,13 @@ namespace Cantabile
         public DynamicLabel(string formatString = null)
             : base()
         {
-            _vr = CantabileApp.Instance.Environment.VariableResolver;
+            _vr = CantabileApp.Instance.GetVariableStore().GetBindings();
             FormatString = formatString;
         }
 
         string _formatString;
         object _tokens;
-        VariableResolver _vr;
+        Expression2 _vr;
         bool _monitoring;
 
         public string FormatString
@@ -39,12 +39,12 @@ namespace Cantabile
                 // The old tokens stop being monitored before they are replaced, so the resolver
                 // does not keep watching tokens this label no longer holds.
                 if (_monitoring)
-                    _vr.StopMonitoring(_tokens, null);
+                    _vr.Unsubscribe(_tokens, null);
 
-                _tokens = _vr.TokenizeString(value);
+                _tokens = _vr.Parse(value);
 
                 if (_monitoring)
-                    _vr.StartMonitoring(_tokens, UpdateText);
+                    _vr.Subscribe(_tokens, UpdateText);
 
 
                 UpdateText();
@@ -54,7 +54,7 @@ namespace Cantabile
 
         void UpdateText()
         {
-            Text = _vr.ResolveTokenizedString(_tokens);
+            Text = _vr.RenderNodes(_tokens, null);
         }
 
         /// <summary>
@@ -79,14 +79,14 @@ namespace Cantabile
 
             if (visible)
             {
-                _vr.StartMonitoring(_tokens, UpdateText);
+                _vr.Subscribe(_tokens, UpdateText);
                 // Resolve again on becoming visible, because changes made while monitoring was off
                 // were not applied.
                 UpdateText();
             }
             else
             {
-                _vr.StopMonitoring(_tokens);
+                _vr.Unsubscribe(_tokens, null);
             }
             _monitoring = visible;
         }

@@ -79,8 +79,8 @@ namespace Cantabile
             _metrics.Add(new StringMetric(Translation.T("Running/Loaded Racks"), "$(RunningRackCount) / $(LoadedRackCount)"));
             // With no audio driver a placeholder title takes the driver row. The row count stays
             // the same either way.
-            if (CantabileApp.Instance.Environment.AudioDriverSpec != null)
-                _metrics.Add(new StringMetric(CantabileApp.Instance.Environment.AudioDriverSpec.DisplayName, null));
+            if (CantabileApp.Instance.GetAudioDriver() != null)
+                _metrics.Add(new StringMetric(CantabileApp.Instance.GetAudioDriver().GetDisplayName(), null));
             else
                 _metrics.Add(new StringMetric(Translation.T("No audio driver"), null));
             // Rows with a null value have their text in the title itself, so the value label is
