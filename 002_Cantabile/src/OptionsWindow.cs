@@ -37,7 +37,7 @@ sealed class OptionsWindow : OptionsDialog
             // Settings are reloaded before they are applied, so the reporter and host see the
             // values just saved.
             CrashReporting.Configure(false);
-            AppHost.GetInstance().ApplySettings();
+            AppHost.GetInstance().RefreshRackState();
 
             if (catalog.GetSearchPaths() != searchPaths)
             {

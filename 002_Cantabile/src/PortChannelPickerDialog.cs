@@ -80,7 +80,7 @@ public sealed class FolderChooserDialog : Dialog
 
 	void HandleDefaultFolder()
 	{
-		_folder = AppHost.GetInstance().GetDefaultFolder();
+		_folder = AppHost.GetInstance().GetRacksFolder();
 		// The filter is cleared on a folder change so entries in the new folder aren't hidden by
 		// old search text.
 		_filterEditor.Text = string.Empty;

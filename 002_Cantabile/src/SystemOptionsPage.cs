@@ -47,14 +47,14 @@ internal sealed class SystemOptionsPage : OptionsPage
 		{
 			// Empty text still yields one empty entry, since Split always returns at least one
 			// element.
-			AppHost.GetInstance().GetExtensions().SetUserDefinedPaths(_newEXTPath.Text.Split(';'));
+			AppHost.GetInstance().GetNetworkServer().SetAssetPaths(_newEXTPath.Text.Split(';'));
 			// This just avoids the tree being invalidated every time the options dialog is opened and
 			// closed for any reason.
-			if (String.Join(";", AppHost.GetInstance().GetExtensions().Prefixes ?? new string[0]) != _customEXTs.Text
-				|| _includePersonal.Checked != AppHost.GetInstance().GetExtensions().Enabled)
+			if (String.Join(";", AppHost.GetInstance().GetNetworkServer().Prefixes ?? new string[0]) != _customEXTs.Text
+				|| _includePersonal.Checked != AppHost.GetInstance().GetNetworkServer().Enabled)
 			{
-				AppHost.GetInstance().GetExtensions().Enabled = _includePersonal.Checked;
-				AppHost.GetInstance().GetExtensions().Prefixes = _customEXTs.Text.Split(';');
+				AppHost.GetInstance().GetNetworkServer().Enabled = _includePersonal.Checked;
+				AppHost.GetInstance().GetNetworkServer().Prefixes = _customEXTs.Text.Split(';');
 			}
 		}
 	}
@@ -105,7 +105,7 @@ internal sealed class SystemOptionsPage : OptionsPage
 					InitSubViews = [
 						_includePersonal = new CheckBox(Localizer.Localize("Include personal data in search path", null))
 						{
-							Checked = AppHost.GetInstance().GetExtensions().Enabled
+							Checked = AppHost.GetInstance().GetNetworkServer().Enabled
 						},
 						new View() { Width = -1 },
 						new Hyperlink(Localizer.Localize("Extension API Reference", null), null)
@@ -126,7 +126,7 @@ internal sealed class SystemOptionsPage : OptionsPage
 				_customEXTs = new TextField()
 				{
 					Gone = !isExtensionsSupported,
-					Text = String.Join(";", AppHost.GetInstance().GetExtensions().Prefixes ?? new string[0]),
+					Text = String.Join(";", AppHost.GetInstance().GetNetworkServer().Prefixes ?? new string[0]),
 					Width = -1
 				},
 				new Label(Localizer.Localize("Add new extensions to:", null))
@@ -139,7 +139,7 @@ internal sealed class SystemOptionsPage : OptionsPage
 				_newEXTPath = new TextField()
 				{
 					Gone = !isExtensionsSupported,
-					Text = String.Join(";", AppHost.GetInstance().GetExtensions().GetUserDefinedPaths() ?? new string[0]),
+					Text = String.Join(";", AppHost.GetInstance().GetNetworkServer().GetAssetPaths() ?? new string[0]),
 					Width = -1
 				},
 				new Button(Localizer.Localize("&Browse...", null))
