@@ -1389,7 +1389,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
                 rack.SaveFile(rack.GetFilePath(), true);
 
             // Save settings
-            app.GetSettings().Save();
+            app.SavePersistedState();
         }
         catch (Exception x)
         {

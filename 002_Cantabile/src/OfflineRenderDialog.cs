@@ -249,9 +249,9 @@ public sealed partial class OfflineRenderDialog : Dialog
                 cleanupActions.Push(() => actionToInvoke(valueToPass));
             }
 
-            capture(() => host.GetPortNames(), a => host.SetPortNames(a));
-            capture(() => host.GetTrackNames(), a => host.SetTrackNames(a));
-            capture(() => host.GetMarkerNames(), a => host.SetMarkerNames(a));
+            capture(() => host.GetMidiInputClockDevices(), a => host.SetMidiInputClockDevices(a));
+            capture(() => host.GetMidiOutputClockDevices(), a => host.SetMidiOutputClockDevices(a));
+            capture(() => host.GetMidiOutputMtcDevices(), a => host.SetMidiOutputMtcDevices(a));
 
             // Listen for the offline render device
             if (deviceCreatedHandler == null)

@@ -31,6 +31,6 @@ internal sealed class RootApiController : HttpRouter
     private object GetAvailableCommands()
     {
         // Returns an array snapshot of the commands the host currently offers.
-        return AppHost.GetInstance().AvailableCommands().ToArray();
+        return CommandNames.GetInstance().GetCommandIds().ToArray();
     }
 }
