@@ -233,6 +233,12 @@ public sealed partial class AppHost
         CommandQueue.Instance.WaitForFlush();
     }
 
+    /// <summary>
+    /// Raised after each update run, once the update flag is clear: actions held back while the
+    /// update ran subscribe here.
+    /// </summary>
+    public PrioritizedEvent DeferredActions = new PrioritizedEvent();
+
     private void ProcessEngineCallback()
     {
         ProcessClock();

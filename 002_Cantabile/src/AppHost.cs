@@ -632,6 +632,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         finally
         {
             isUpdating = false;
+            DeferredActions.Invoke();
         }
     }
 

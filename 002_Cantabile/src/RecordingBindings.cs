@@ -26,10 +26,10 @@ internal sealed class RecordingBindings : ValueBinding
 			Action callback = null;
 			callback = () =>
 			{
-				AppHost.GetInstance().startupEvent.RemoveAction(callback);
+				AppHost.GetInstance().DeferredActions.RemoveAction(callback);
 				a();
 			};
-			AppHost.GetInstance().startupEvent.AddAction(callback, int.MaxValue);
+			AppHost.GetInstance().DeferredActions.AddAction(callback, int.MaxValue);
 			return;
 		}
 		a();
