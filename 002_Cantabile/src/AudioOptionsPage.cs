@@ -59,7 +59,7 @@ sealed partial class AudioOptionsPage : OptionsPage
                      MarginTop = 15,
                      Click = () =>
                      {
-                         Platform.OpenFolderInShell(AppHost.GetInstance().GetPluginSettingsFolder());
+                         Platform.OpenFolderInShell(AppHost.GetInstance().GetPluginCache().GetPresetsFolder());
                      }
                 },
 

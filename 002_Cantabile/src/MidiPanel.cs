@@ -100,7 +100,7 @@ public sealed class MidiPanel : LinearLayout, IVirtualListProvider, IProvideComm
         }
 
         // Add groups
-        foreach (var g in AppHost.GetInstance().GetAllGroups().Where(a => a.Enabled && a.ShowInMonitor).GroupBy(a => a.GetName()))
+        foreach (var g in AppHost.GetInstance().GetAudioPorts().Where(a => a.Enabled && a.ShowInMonitor).GroupBy(a => a.GetName()))
         {
             var entry = new ListEntry();
             entry.IsHeader = true;
