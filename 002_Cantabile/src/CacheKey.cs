@@ -4,16 +4,16 @@ using System;
 /// Equality is by value for the timestamp and count but by reference for the array, so two keys
 /// with equal contents in separate arrays differ.
 /// </summary>
-sealed class CacheKey : IEquatable<CacheKey>
+sealed class CaptureRequest : IEquatable<CaptureRequest>
 {
-    public CacheKey(int[] values, long timestamp, int count)
+    public CaptureRequest(int[] values, long timestamp, int count)
     {
         this.values = values;
         this.timestamp = timestamp;
         this.count = count;
     }
 
-    CacheKey(CacheKey other)
+    CaptureRequest(CaptureRequest other)
     {
         values = other.values;
         timestamp = other.timestamp;
@@ -24,7 +24,7 @@ sealed class CacheKey : IEquatable<CacheKey>
     /// Folding the type into hash and equality keeps keys of another contract type from comparing
     /// equal.
     /// </summary>
-    Type EqualityContract => typeof(CacheKey);
+    Type EqualityContract => typeof(CaptureRequest);
 
     int[] values;
     long timestamp;
@@ -64,9 +64,9 @@ sealed class CacheKey : IEquatable<CacheKey>
     /// Count must be between 1 and 480000; timestamp must not be negative; each check reports under
     /// the name "CacheKey".
     /// </summary>
-    public static CacheKey Create(object values, object timestamp, object count)
+    public static CaptureRequest Create(object values, object timestamp, object count)
     {
-        return new CacheKey(
+        return new CaptureRequest(
             IndexParser2.ParseIndices("CacheKey", values),
             ParameterChecks.ParseNonNegativeLong("CacheKey", timestamp),
             ParameterChecks.ParseIntInRange("CacheKey", "Count", count, 1, 480000));
@@ -100,9 +100,9 @@ sealed class CacheKey : IEquatable<CacheKey>
     /// <summary>
     /// Both operators handle nulls: two nulls are equal, and a null never equals a key.
     /// </summary>
-    public static bool operator !=(CacheKey t1, CacheKey t2) => !(t1 == t2);
+    public static bool operator !=(CaptureRequest t1, CaptureRequest t2) => !(t1 == t2);
 
-    public static bool operator ==(CacheKey t1, CacheKey t2) => (object)t1 == (object)t2 || (object)t1 != null && t1.Equals(t2);
+    public static bool operator ==(CaptureRequest t1, CaptureRequest t2) => (object)t1 == (object)t2 || (object)t1 != null && t1.Equals(t2);
 
     /// <summary>
     /// Setters change the hash, so a key mutated while held in a dictionary or set can no longer be
@@ -116,14 +116,14 @@ sealed class CacheKey : IEquatable<CacheKey>
         return hash * -1521134295 + System.Collections.Generic.EqualityComparer<int>.Default.GetHashCode(count);
     }
 
-    public override bool Equals(object obj) => Equals(obj as CacheKey);
+    public override bool Equals(object obj) => Equals(obj as CaptureRequest);
 
-    public bool Equals(CacheKey other) => (object)this == (object)other || (object)other != null && EqualityContract == other.EqualityContract && System.Collections.Generic.EqualityComparer<int[]>.Default.Equals(values, other.values) && System.Collections.Generic.EqualityComparer<long>.Default.Equals(timestamp, other.timestamp) && System.Collections.Generic.EqualityComparer<int>.Default.Equals(count, other.count);
+    public bool Equals(CaptureRequest other) => (object)this == (object)other || (object)other != null && EqualityContract == other.EqualityContract && System.Collections.Generic.EqualityComparer<int[]>.Default.Equals(values, other.values) && System.Collections.Generic.EqualityComparer<long>.Default.Equals(timestamp, other.timestamp) && System.Collections.Generic.EqualityComparer<int>.Default.Equals(count, other.count);
 
     /// <summary>
     /// Shallow: the clone shares the same array, so changing its elements affects both.
     /// </summary>
-    public CacheKey Clone() => new CacheKey(this);
+    public CaptureRequest Clone() => new CaptureRequest(this);
 
     public void Deconstruct(out int[] values, out long timestamp, out int count)
     {

@@ -368,7 +368,7 @@ sealed partial class DocumentController : HttpPageHost
     public PlaybackState LoadMediaTrack(object a, object b, object c)
     {
         CheckAudioAvailable();
-        var request = CacheKey.Create(a, b, c);
+        var request = CaptureRequest.Create(a, b, c);
         var processor = GetProcessor();
         var channels = IndexParser2.ToZeroBasedIndices(request.GetValues(), processor.GetOutputChannels().Length, StringDecoder.GetString(1410047813));
         var info = BuildInfo();
