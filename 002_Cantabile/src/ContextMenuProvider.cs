@@ -71,7 +71,7 @@ sealed class ContextMenuProvider : CommandTarget
                 {
                     ItemSelected = item => ApplicationView.ShowForSource(item),
                     KeepEvenIfEmpty = true,
-                    AllowFiltering = true,
+                    PreferText = true,
                 },
             });
 

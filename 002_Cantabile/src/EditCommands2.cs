@@ -261,7 +261,7 @@ sealed class EditCommands2 : MenuCommandDispatcher
                 {
                     InitItems = new MenuBase[]
                     {
-                        new ListMenu<ISearchable>(Localizer.Translate("Running", null), Localizer.Translate("Compiled Source Code & Ready to Perform.", null), m_Dock) { ItemSelected = x => ApplicationView.ShowForSource(x), KeepEvenIfEmpty=true, ShowAllocation=true},
+                        new ListMenu<ISearchable>(Localizer.Translate("Running", null), Localizer.Translate("Compiled Source Code & Ready to Perform.", null), m_Dock) { ItemSelected = x => ApplicationView.ShowForSource(x), KeepEvenIfEmpty=true, PreferText=true},
                         new MenuSeparator() { Hidden=!AppEnvironment.IsFormatEnabled(FeatureFlag.Debug)},
                         new MenuItem(Localizer.Translate(StringDecoder.GetString(1409952698), null), StringDecoder.GetString(1410056154)) { Hidden=!AppEnvironment.IsFormatEnabled(FeatureFlag.Debug)},
                         new MenuItem(Localizer.Translate(StringDecoder.GetString(1409952723), null), StringDecoder.GetString(1410056179)) { Hidden=!AppEnvironment.IsFormatEnabled(FeatureFlag.Debug)},

@@ -120,6 +120,19 @@ internal sealed partial class NativeProcessor : AudioDevice
         return new ParameterSnapshot(status, _captureChannels, matrix);
     }
 
+    // Read the peak level of each input and output channel
+    public unsafe FloatArrayPair GetLevels()
+    {
+        var inputs = new float[GetInputChannels().Length];
+        var outputs = new float[GetOutputChannels().Length];
+        fixed (float* pInputs = inputs)
+        fixed (float* pOutputs = outputs)
+        {
+            InvokeNative(1007, (nint)pInputs, (nint)pOutputs);
+        }
+        return new FloatArrayPair(inputs, outputs);
+    }
+
     // Read the current status from the native side
     public unsafe ViewportState GetStatus()
     {

@@ -321,7 +321,7 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 						{
 							ItemSelected = (item) => ApplicationView.ShowForSource(item),
 							KeepEvenIfEmpty = true,
-							ShowFilter = true,
+							PreferText = true,
 						},
 
 						new MenuSeparator() { Hidden = !AppEnvironment.IsFormatEnabled(FeatureFlag.ExtendedSelectors) },
