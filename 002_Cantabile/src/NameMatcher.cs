@@ -32,7 +32,7 @@ public sealed class NameMatcher
         // The file path is the lookup key, so the entry is found under newName from now on.
         cs.Document.SetFilePath(newName);
 
-        _host.aexy(cs.Document as Song);
+        _host.NotifySongLoaded(cs.Document as Song);
     }
 
     public bool Contains(string name)
@@ -490,7 +490,7 @@ public sealed class NameMatcher
     {
         foreach (var i in _entries)
         {
-            i.Document.GetBindingManager().akrn();
+            i.Document.Shutdown();
         }
     }
 
