@@ -7,6 +7,7 @@ using System.Security.Cryptography;
 using System.Text;
 using System.Text.RegularExpressions;
 using System.Threading.Tasks;
+using App;
 using Topten.JsonKit;
 
 internal sealed partial class PdfInfoHandler : IAsyncCommand, IEventSource
@@ -73,7 +74,7 @@ internal sealed partial class PdfInfoHandler : IAsyncCommand, IEventSource
                 ctx.GetResponse().Headers[StringDecoder.GetString(1409973906)] = StringDecoder.GetString(1409973943);
                 ctx.GetResponse().Headers[StringDecoder.GetString(1409973966)] = StringDecoder.GetString(1410059537);
 
-                await StaticFileExtensions.WriteStreamAsync(ctx, input, modified, MimeTypes.FromFilename(file), true);
+                await StaticFileExtensions.WriteStreamAsync(ctx, input, modified, MimeTypes.GetMimeType(file), true);
                 return;
             }
         }
