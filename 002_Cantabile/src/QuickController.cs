@@ -628,6 +628,12 @@ public sealed partial class QuickController
         return _commandTable;
     }
 
+    // Sent messages go into the on-screen keyboard device, as if from a MIDI keyboard
+    void SendMidiMessage(MidiMessage message)
+    {
+        AppHost.GetInstance().GetExtension<OnscreenKeyboardDevice>(null).Injector.SendMessage(message);
+    }
+
     // Display getters
     private object GetEntryTextValue() => GetEntryText();
     /// <summary>
