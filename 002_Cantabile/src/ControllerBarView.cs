@@ -207,6 +207,32 @@ public sealed partial class ControllerBarView : LockableSplitter
         }
 
         /// <summary>
+        /// Shows a value (checked only on the maximum, or the slider position) and, when send is
+        /// set, sends it through the on-screen keyboard device. Its echo is dropped while
+        /// _blockMidiFeedback is set.
+        /// </summary>
+        public void SetControlValue(int value, bool send)
+        {
+            _slotIndex = value;
+            _blockMidiFeedback = true;
+            try
+            {
+                if (InteractionStyle == CustomButtonStyle.MomentaryButton || InteractionStyle == CustomButtonStyle.ToggleButton)
+                    _button.StateChecked = value == MidiValueMax;
+                else if (InteractionStyle == CustomButtonStyle.Slider)
+                    _slider.Value = value;
+
+                if (send)
+                    AppHost.GetInstance().GetExtension<OnscreenKeyboardDevice>(null).Injector.SendMessage(MidiEventKind, MidiChannel, MidiController, -1, value, 0);
+            }
+            finally
+            {
+                _blockMidiFeedback = false;
+            }
+            valueNotifier.Invoke();
+        }
+
+        /// <summary>
         /// Slider moves that round to the value sent last time are dropped, so a drag sends each
         /// whole value only once.
         /// </summary>

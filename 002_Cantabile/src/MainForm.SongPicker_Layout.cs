@@ -104,8 +104,8 @@ internal sealed class ControllerBindings : ValueBinding
         binding.SetPointKind(BindingPointKind.Value);
         binding.SetParameterKind(ParameterValueType.Integer);
         binding.ValueGetter = () => binding.FindBinding()?.GetSlotIndex() ?? 0;
-        // Value is a slot index; the true argument is passed through to SetSlotIndex.
-        binding.ValueSetter = value => binding.RequireBinding().SetSlotIndex((int)value, true);
+        // Value is a slot index; the true argument sends it as MIDI.
+        binding.ValueSetter = value => binding.RequireBinding().SetControlValue((int)value, true);
         binding.OnAttach = (button, priority) => button.valueNotifier.AddAction(binding.PublishIfChanged, priority);
         binding.OnDetach = button => button.valueNotifier.RemoveAction(binding.PublishIfChanged);
         return binding;
