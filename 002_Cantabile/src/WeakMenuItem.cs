@@ -21,6 +21,6 @@ sealed class WeakMenuItem : MenuItem
         if (!_slot.TryGetTarget(out var slot))
             return;
 
-        slot.GetRack().SelectBinding(slot);
+        slot.GetRack().RemoveClip(slot);
     }
 }
