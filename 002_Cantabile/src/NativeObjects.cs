@@ -20,6 +20,7 @@ internal enum NativeObjectType
     Command,
     Stream,
     Device,
+    Session,
 }
 
 /// <summary>

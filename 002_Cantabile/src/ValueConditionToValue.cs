@@ -6,6 +6,9 @@ using Cantabile.Core;
 [DualName("valueConditionToValue", "Value Condition")]
 internal sealed partial class ValueConditionToValue : ComparisonConditionBase
 {
+    SessionHandle.ConditionArgs _processor;
+    SessionHandle _base;
+
     /// <summary>
     /// New instances start edge-sensitive with the previous state taken as false. The mode is set
     /// before the SessionHandle is built around the processor.
@@ -17,20 +20,20 @@ internal sealed partial class ValueConditionToValue : ComparisonConditionBase
     }
 
     /// <summary>
-    /// The four condition parameters must be on the processor before Modified is called, or the
-    /// handle is notified with stale values. The base push runs last.
+    /// The four condition parameters must be on the processor before SetValue is called, or the
+    /// handle is given stale values. The base connect step runs last.
     /// </summary>
-    protected override void PushSettings()
+    protected override void OnConnected()
     {
-        _processor.Param1 = GetCondition().Param1;
-        _processor.Param2 = GetCondition().Param2;
-        _processor.Param3 = GetCondition().Param3;
-        _processor.Param4 = GetCondition().Param4;
-        _base.Modified(_processor);
-        base.PushSettings();
+        _processor.Param1 = GetCondition().FirstOperator;
+        _processor.Param2 = GetCondition().FirstOperand;
+        _processor.Param3 = GetCondition().SecondOperator;
+        _processor.Param4 = GetCondition().SecondOperand;
+        _base.SetValue(_processor);
+        base.OnConnected();
     }
 
-    protected override NativeValueControl GetProcessor()
+    protected override NativeValueControl CreateHandle()
     {
         return _base;
     }
@@ -39,35 +42,32 @@ internal sealed partial class ValueConditionToValue : ComparisonConditionBase
     {
         // Both changedTo keys resolve to the node's value type, or null when there is no node.
         if (key == "param1.changedTo" || key == "param2.changedTo")
-            return GetNode()?.ValueType;
+            return GetSink()?.GetTarget()?.GetValueType();
         if (key == StringDecoder.GetString(1410065325))
             return new EnumLabelProvider(this);
         return base.LookupValue(key);
     }
 
     [Json("offValue"), SourceLine("False Value", 50, Scope = ParameterEditorKind.Numeric)]
-    public double OffValue { get => _processor.OffValue; set { _processor.OffValue = value; RaisePropertyChanged(); } }
+    public double OffValue { get => _processor.OffValue; set { _processor.OffValue = value; Complete(); } }
 
     [Json("onValue"), SourceLine("True Value", 61, Scope = ParameterEditorKind.Numeric)]
-    public double OnValue { get => _processor.OnValue; set { _processor.OnValue = value; RaisePropertyChanged(); } }
+    public double OnValue { get => _processor.OnValue; set { _processor.OnValue = value; Complete(); } }
 
     [Json("edgeSensitive"), SourceLine("Edge Sensitive", 72, Scope = ParameterEditorKind.Popup)]
-    public EdgeSensitiveMode EdgeSensitive { get => _processor.EdgeSensitive; set { _processor.EdgeSensitive = value; RaisePropertyChanged(); } }
+    public EdgeSensitiveMode EdgeSensitive { get => _processor.EdgeSensitive; set { _processor.EdgeSensitive = value; Complete(); } }
 
-    public override string Description
+    public override string GetName()
     {
-        get
-        {
-            // With no node, valueType falls back to the default for its type, and textProperty is
-            // null for formatting both outputs.
-            var resultValueType = GetNode()?.ValueType?.Type;
-            var valueType = resultValueType.GetValueOrDefault();
-            var textProperty = GetNode()?.ValueType as ITextProperty;
-            return string.Format(Localizer.Translate(StringDecoder.GetString(1410065345), null),
-                GetDisplayText(),
-                ParameterValueConverter.FormatValueWithBank(OffValue, valueType, textProperty),
-                ParameterValueConverter.FormatValueWithBank(OnValue, valueType, textProperty));
-        }
+        // With no target, valueType falls back to the default for its type, and textProperty is
+        // null for formatting both outputs.
+        var resultValueType = GetSink()?.GetTarget()?.GetValueType();
+        var valueType = resultValueType.GetValueOrDefault();
+        var textProperty = GetSink()?.GetTarget() as ITextProperty;
+        return string.Format(Localizer.Translate(StringDecoder.GetString(1410065345), null),
+            GetDisplayText(),
+            ParameterValueConverter.FormatValueWithBank(OffValue, valueType, textProperty),
+            ParameterValueConverter.FormatValueWithBank(OnValue, valueType, textProperty));
     }
 
     /// <summary>
