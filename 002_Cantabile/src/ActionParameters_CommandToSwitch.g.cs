@@ -14,7 +14,7 @@ internal sealed partial class Action_CommandToSwitch : BindingPointBase, IValueL
 
 	protected override void ResetCore()
 	{
-		if (this.LatchMode == LatchMode.Toggle && !GetSink().GetTarget().IsCommand())
+		if (this.LatchMode == LatchMode.Toggle && !GetSink().GetTarget().CanRead())
 			throw new ValidationException(Localizer.Translate(StringDecoder.GetString(1410068202), null));
 
 		base.ResetCore();
@@ -57,12 +57,9 @@ internal sealed partial class Action_CommandToSwitch : BindingPointBase, IValueL
 		}
 	}
 
-	public override string FriendlyName
+	public override string GetName()
 	{
-		get
-		{
-			return Action_CommandToSwitch.GetFriendlyName(this.LatchMode);
-		}
+		return Action_CommandToSwitch.GetFriendlyName(this.LatchMode);
 	}
 
 	private static string GetFriendlyName(LatchMode value)
