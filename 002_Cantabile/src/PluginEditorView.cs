@@ -501,7 +501,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 					: new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409950337), null), Localizer.Translate(StringDecoder.GetString(1409951158), null)),
 			},
 
-			editorToggleSpacer = new Spacer(),
+			editorToggleSpacer = new SeparatorView(),
 
 			// Previous program
 			previousProgramButton = new Button(string.Empty)
@@ -582,7 +582,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 				TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409951668), null), Localizer.Translate(StringDecoder.GetString(1409951699), null)),
 			},
 
-			new Spacer(),
+			new SeparatorView(),
 
 			// Selection
 			selectButton = new TriStateCheckButton()
@@ -742,7 +742,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 					TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409931492), null), Localizer.Translate(StringDecoder.GetString(1409932033), null)),
 				},
 
-				new Spacer(),
+				new SeparatorView(),
 
 				// Randomize
 				randomizeButton = new Button(string.Empty)
