@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using Cantabile;
+using Topten.JsonKit;
 
 // The rest of AppHost: members its own code and its callers use that no file defined.
 public sealed partial class AppHost
@@ -46,6 +47,38 @@ public sealed partial class AppHost
     public PerformanceSession GetEngine()
     {
         return this;
+    }
+
+    /// <summary>
+    /// The engine's start error message after each start (null when it started), and null after a
+    /// stop.
+    /// </summary>
+    public PriorityEvent<string> AudioEngineErrorChanged = new PriorityEvent<string>();
+
+    [Json("switchAfterCompletedEdit")]
+    private bool switchAfterCompletedEdit;
+
+    [Json("gigModeOnStartUp")]
+    private bool gigModeOnStartUp;
+
+    public bool GetSwitchAfterCompletedEdit()
+    {
+        return switchAfterCompletedEdit;
+    }
+
+    public void SetSwitchAfterCompletedEdit(bool value)
+    {
+        switchAfterCompletedEdit = value;
+    }
+
+    public bool GetGigModeOnStartUp()
+    {
+        return gigModeOnStartUp;
+    }
+
+    public void SetGigModeOnStartUp(bool value)
+    {
+        gigModeOnStartUp = value;
     }
 
     public SystemVariableStore GetVariableStore()
@@ -108,6 +141,18 @@ public sealed partial class AppHost
             ErrorReported(string.Format(Localizer.Translate(StringDecoder.GetString(1410040016), null), path, ex.Message));
             return false;
         }
+    }
+
+    /// <summary>
+    /// The current song is dropped (so the item manager lets it go) and opened again from its file,
+    /// in the state it was in.
+    /// </summary>
+    public void RevertSong()
+    {
+        string path = currentSong.GetFilePath();
+        string state = currentSong.GetCurrentState()?.GetName();
+        SetCurrentSong(null, true);
+        OpenSong(path, state);
     }
 
     /// <summary>
@@ -186,6 +231,25 @@ public sealed partial class AppHost
     }
 
     /// <summary>
+    /// The network server, when it is enabled, serves while the services run.
+    /// </summary>
+    public void StartServices()
+    {
+        if (networkServer != null && networkServer.Enabled)
+            networkServer.Start();
+    }
+
+    public void StopServices()
+    {
+        networkServer?.Stop3();
+    }
+
+    public bool IsServerRunning()
+    {
+        return networkServer != null && networkServer.IsRunning();
+    }
+
+    /// <summary>
     /// Hooks the one-shot flush handlers, so the next command queue flush raises the session and
     /// startup events.
     /// </summary>
@@ -199,6 +263,12 @@ public sealed partial class AppHost
     {
         CommandQueue.Instance.WaitForFlush();
     }
+
+    /// <summary>
+    /// Raised after each update run, once the update flag is clear: actions held back while the
+    /// update ran subscribe here.
+    /// </summary>
+    public PrioritizedEvent DeferredActions = new PrioritizedEvent();
 
     private void ProcessEngineCallback()
     {
@@ -260,6 +330,15 @@ public sealed partial class AppHost
     private void OnRackStateChanged()
     {
         SetCurrentSetName(currentRack?.GetDisplayName());
+    }
+
+    /// <summary>
+    /// The selection CurrentSelectionProvider hands out changed: the variables read from it are
+    /// refreshed.
+    /// </summary>
+    public void NotifySelectionChanged()
+    {
+        variableStore.Refresh();
     }
 
     private void OnRackSelectionChanged()

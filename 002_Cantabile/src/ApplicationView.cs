@@ -221,7 +221,7 @@ public sealed class ApplicationView : Window, IProvideCommandTarget
             _midiMonitor.EndQuery(_monitorEventHandlers);
             _midiMonitor.GetPrimaryImage().RemoveAction(UpdateWindowTitle);
             _midiMonitor.GetSecondaryImage().RemoveAction(OnPortsChanged);
-            AppHost.GetInstance().Locked.RemoveHandler(OnLocked);
+            AppHost.GetInstance().allSoundsOffEvent.RemoveAction(OnLocked);
         }
 
         _midiMonitor = midiMonitor;
@@ -232,15 +232,15 @@ public sealed class ApplicationView : Window, IProvideCommandTarget
             _midiMonitor.GetPrimaryImage().AddAction(UpdateWindowTitle, 0);
             _midiMonitor.GetSecondaryImage().AddAction(OnPortsChanged, 0);
             _monitorEventHandlers = _midiMonitor.BeginQuery(_midiMonitor.GetCount(), OnEventNoPause);
-            AppHost.GetInstance().Locked.AddHandler(OnLocked, 0);
+            AppHost.GetInstance().allSoundsOffEvent.AddAction(OnLocked, 0);
             UpdateWindowTitle();
             UpdatePortButtonTitle();
         }
     }
 
     /// <summary>
-    /// When the app locks, the displayed keys are released and the log's active-note display is
-    /// refreshed, because the note-offs may never be seen.
+    /// When all sounds are turned off, the displayed keys are released and the log's active-note
+    /// display is refreshed, because the note-offs may never be seen.
     /// </summary>
     void OnLocked()
     {

@@ -33,11 +33,11 @@ sealed class OptionsWindow : OptionsDialog
         };
         if (dlg.DoModal())
         {
-            AppHost.GetInstance().ReloadSettings();
+            AppHost.GetInstance().RefreshRackState();
             // Settings are reloaded before they are applied, so the reporter and host see the
             // values just saved.
             CrashReporting.Configure(false);
-            AppHost.GetInstance().ApplySettings();
+            AppHost.GetInstance().RefreshRackState();
 
             if (catalog.GetSearchPaths() != searchPaths)
             {

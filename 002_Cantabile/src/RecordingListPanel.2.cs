@@ -228,7 +228,7 @@ public sealed partial class RecordingListPanel
 		// create a set for that song.
 		if (AppHost.GetInstance().GetActiveRecordingSet() == null)
 		{
-			if (AppHost.GetInstance().IsRecordingSetLoading())
+			if (AppHost.GetInstance().IsAutoRecordSongs())
 			{
 				MessageBox.Information(Localizer.Translate("AUTOADDINFORMATION_RECORDINGSET", null));
 			}
