@@ -13,6 +13,8 @@ internal abstract class Declaration
     public abstract TooltipData GetTooltip();
     public abstract bool IsGone();
     public abstract bool IsHidden();
+    public abstract bool IsEnabled();
+    public abstract bool IsStateDisabled();
     public abstract bool IsStateChecked();
     public abstract IReadOnlyList<string> GetControlStates();
     public abstract FrameRect GetFrame();

@@ -85,9 +85,9 @@ internal sealed class ViewWrapper : Declaration
 
 	public override bool IsHidden() => GetView().Hidden;
 
-	public bool IsEnabled() => GetView().Enabled;
+	public override bool IsEnabled() => GetView().Enabled;
 
-	public bool IsStateDisabled() => GetView().StateDisabled;
+	public override bool IsStateDisabled() => GetView().StateDisabled;
 
 	public override bool IsStateChecked() => GetView().StateChecked;
 
