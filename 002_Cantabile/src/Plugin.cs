@@ -907,7 +907,7 @@ public sealed class PluginInstance : RegisteredListItem, IIndexedHandle, IKeyLab
         IntPtr handle = InvokeNative(38);
         if (handle == IntPtr.Zero)
             return null;
-        return new NativeHandle(this, handle);
+        return new NativeHandle(NativeObjectType.Plugin, handle);
     }
 
     public bool IsEditorAttached() => InvokeNative(39).ToInt32() != 0;
