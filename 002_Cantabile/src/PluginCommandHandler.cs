@@ -399,12 +399,12 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 	}
 
 	/// <summary>
-	/// Returns the rack selection scoped to this session; the key range and transpose commands act
-	/// only on the enabled RouteConfig entries in it.
+	/// Returns the routes that feed this plugin; the key range and transpose commands act only on
+	/// the enabled RouteConfig entries among them.
 	/// </summary>
 	IEnumerable<RoutableObject2> getSelectedChildModules()
 	{
-		return _session.GetDocument().GetSelection(_session);
+		return _session.GetDocument().EnumerateWiresFrom(_session);
 	}
 
 	RouteConfig getFirstSelectedChildModule()
