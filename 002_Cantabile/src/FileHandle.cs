@@ -3,10 +3,25 @@ using System;
 internal sealed partial class FileHandle : TypedHandle<FileHandle.FileConfig>
 {
     /// <summary>
-    /// The host is created first with no context, then every file function is installed on it.
+    /// The host is created first with no context, then its settings are applied.
     /// </summary>
-    public FileHandle(FileHandle.FileConfig functions) : base(NativeApi.CreateHost(HandleKind.File, IntPtr.Zero))
+    public FileHandle(FileHandle.FileConfig functions) : base(NativeObjects.Create(NativeObjectType.File, IntPtr.Zero))
     {
-        SetAll(functions);
+        SetValue(functions);
+    }
+
+    /// <summary>
+    /// The value-to-command settings (ValueToCommandItem): the invoke mode, the comparison's two
+    /// operators and operands, and the two repeat delays in ms.
+    /// </summary>
+    internal struct FileConfig
+    {
+        public Cantabile.Core.SwitchToCommandMode mode;
+        public Cantabile.Core.ComparisonOperator type;
+        public double args;
+        public Cantabile.Core.ComparisonOperator icon;
+        public double title;
+        public int delay1;
+        public int delay2;
     }
 }

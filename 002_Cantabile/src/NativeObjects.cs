@@ -21,6 +21,8 @@ internal enum NativeObjectType
     Stream,
     Device,
     Session,
+    File,
+    SwitchMode,
 }
 
 /// <summary>

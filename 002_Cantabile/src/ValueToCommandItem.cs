@@ -14,6 +14,9 @@ internal sealed class ValueToCommandItem : ComparisonConditionBase, ISwitchModeH
     /// </summary>
     private bool __guard__;
 
+    FileHandle.FileConfig button;
+    FileHandle _cmdSwitch;
+
     public ValueToCommandItem()
     {
         _cmdSwitch = new FileHandle(button);
@@ -22,20 +25,20 @@ internal sealed class ValueToCommandItem : ComparisonConditionBase, ISwitchModeH
     protected override void OnConnected()
     {
         if (__guard__) return;
-        // With no command type yet, the mode defaults to IfTrue so a newly chosen command fires on
-        // a true comparison.
-        if (GetCondition().type == UserCommandButtonType.None)
+        // With no first comparison yet, the mode defaults to IfTrue so a newly chosen comparison
+        // fires when true.
+        if (GetCondition().FirstOperator == ComparisonOperator.None)
         {
             button.mode = SwitchToCommandMode.IfTrue;
         }
 
-        button.type = GetCondition().type;
-        button.args = GetCondition().args;
-        button.icon = GetCondition().icon;
-        button.title = GetCondition().title;
+        button.type = GetCondition().FirstOperator;
+        button.args = GetCondition().FirstOperand;
+        button.icon = GetCondition().SecondOperator;
+        button.title = GetCondition().SecondOperand;
 
-        // Pushes the updated button into the native handle after every field has been copied, so
-        // it never sees a half-filled button.
+        // Pushes the updated settings into the native handle after every field has been copied, so
+        // it never sees them half-filled.
         _cmdSwitch.SetValue(button);
 
         base.OnConnected();
@@ -50,13 +53,13 @@ internal sealed class ValueToCommandItem : ComparisonConditionBase, ISwitchModeH
     {
         if (name == nameof(Mode))
         {
-            return button.type != UserCommandButtonType.None;
+            return button.type != ComparisonOperator.None;
         }
         // Repeat delays are only editable for the two repeat modes, and only once a command type
         // is set.
         if (name == nameof(RepeatTimeA) || name == nameof(RepeatTimeB))
         {
-            if (button.type != UserCommandButtonType.None)
+            if (button.type != ComparisonOperator.None)
             {
                 return Mode == SwitchToCommandMode.RepeatWhileFalse || Mode == SwitchToCommandMode.RepeatWhileTrue;
             }
@@ -116,19 +119,32 @@ internal sealed class ValueToCommandItem : ComparisonConditionBase, ISwitchModeH
         set { button.delay2 = (int)value; Complete(); }
     }
 
-    public override string Description
+    public override string GetName()
     {
-        get
-        {
-            if (GetCondition().type == UserCommandButtonType.None)
-                return Localizer.Translate(StringDecoder.GetString(1410064892), null);
+        if (GetCondition().FirstOperator == ComparisonOperator.None)
+            return Localizer.Translate(StringDecoder.GetString(1410064892), null);
 
-            return string.Concat(
-                SwitchCommandModeText.GetSwitchModeHint(Mode),
-                StringDecoder.GetString(1410057319),
-                GetDisplayText(),
-                StringDecoder.GetString(1410061852));
-        }
+        return string.Concat(
+            SwitchModeText.GetModeTooltip(Mode),
+            StringDecoder.GetString(1410057319),
+            GetDisplayText(),
+            StringDecoder.GetString(1410061852));
+    }
+
+    /// <summary>
+    /// A comparison cannot be run backwards, so there is no reverse mapping.
+    /// </summary>
+    public override IPluginSlot GetParent()
+    {
+        return null;
+    }
+
+    /// <summary>
+    /// The current value is the target's.
+    /// </summary>
+    public override double GetVolume()
+    {
+        return ((IPluginSlot)this).GetPreset()?.GetVolume() ?? 0;
     }
 
     /// <summary>
