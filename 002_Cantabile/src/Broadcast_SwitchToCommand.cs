@@ -5,6 +5,9 @@ using Cantabile.Core;
 [DualName("switchToCommand", "Switch to Command")]
 internal sealed partial class SwitchToCommandSettings : BindingPointBase, IValueLookup, ISwitchModeHolder, FilterHost
 {
+    SwitchModeText.ModeConfig data;
+    SwitchModeText settings;
+
     /// <summary>
     /// Holds a trigger command's settings, exposing the invoke mode and two repeat delays as
     /// editable parameters.
@@ -15,7 +18,7 @@ internal sealed partial class SwitchToCommandSettings : BindingPointBase, IValue
         // repeats.
         data.repeatTimeA = 500;
         data.repeatTimeB = 30;
-        settings = new SwitchCommandModeText(data);
+        settings = new SwitchModeText(data);
     }
 
     /// <summary>
@@ -39,15 +42,12 @@ internal sealed partial class SwitchToCommandSettings : BindingPointBase, IValue
     /// </summary>
     object IValueLookup.LookupValue(string propertyName)
     {
-        switch (propertyName)
-        {
-            case Cantabile.Strings.CoreModel.References.SwitchToCommand:
-                return new SwitchModeProvider(this);
+        if (propertyName == Strings.CoreModel.References.SwitchToCommand)
+            return new SwitchModeProvider(this);
 
-            case Cantabile.Strings.CoreModel.References.RepeatTimeA:
-            case Cantabile.Strings.CoreModel.References.RepeatTimeB:
-                return new RepeatParameterSpec();
-        }
+        if (propertyName == Strings.CoreModel.References.RepeatTimeA
+            || propertyName == Strings.CoreModel.References.RepeatTimeB)
+            return new RepeatParameterSpec();
 
         return null;
     }
@@ -58,7 +58,7 @@ internal sealed partial class SwitchToCommandSettings : BindingPointBase, IValue
     /// </summary>
     bool FilterHost.DisplayProperty(string name)
     {
-        return name != Cantabile.Strings.CoreModel.References.RepeatTimeA && name != Cantabile.Strings.CoreModel.References.RepeatTimeB
+        return name != Strings.CoreModel.References.RepeatTimeA && name != Strings.CoreModel.References.RepeatTimeB
             || Mode == SwitchToCommandMode.RepeatWhileTrue
             || Mode == SwitchToCommandMode.RepeatWhileFalse;
     }
@@ -89,9 +89,25 @@ internal sealed partial class SwitchToCommandSettings : BindingPointBase, IValue
         set { data.repeatTimeB = (int)value; Complete(); }
     }
 
-    public override string GetStripTitlePrefix()
+    public override string GetName()
     {
-        return SwitchCommandModeText.GetSwitchModeLabel(Mode);
+        return SwitchModeText.GetModeDescription(Mode);
+    }
+
+    /// <summary>
+    /// A command cannot be turned back into a switch, so there is no reverse mapping.
+    /// </summary>
+    public override IPluginSlot GetParent()
+    {
+        return null;
+    }
+
+    /// <summary>
+    /// The current value is the target's.
+    /// </summary>
+    public override double GetVolume()
+    {
+        return ((IPluginSlot)this).GetPreset()?.GetVolume() ?? 0;
     }
 
     internal sealed class SwitchModeProvider : IKeyedItems
@@ -116,7 +132,7 @@ internal sealed partial class SwitchToCommandSettings : BindingPointBase, IValue
 
         string IKeyedItems.GetItemKey(object item)
         {
-            return SwitchCommandModeText.GetSwitchModeLabel((SwitchToCommandMode)item);
+            return SwitchModeText.GetModeDescription((SwitchToCommandMode)item);
         }
     }
 
