@@ -5,6 +5,9 @@ using Topten.JsonKit;
 [DualName("commandToValue", "Command to Value")]
 internal sealed partial class CommandToValueMapping : BindingPointBase, IValueLookup
 {
+    ParameterHandle.ParameterArgs m_varValues;
+    ParameterHandle m_vars;
+
     public CommandToValueMapping()
     {
         // The handle wraps m_varValues, so changes to Values reach it without replacing the
@@ -51,6 +54,22 @@ internal sealed partial class CommandToValueMapping : BindingPointBase, IValueLo
         var unit = (Values.Length == 1 ? (GetSink()?.GetHost() as ITextProperty) : null);
 
         return string.Join(", ", Values.Select(x => ParameterValueConverter.FormatValueWithBank(x, style, unit)));
+    }
+
+    /// <summary>
+    /// A command cannot be made from a value, so there is no reverse mapping.
+    /// </summary>
+    public override IPluginSlot GetParent()
+    {
+        return null;
+    }
+
+    /// <summary>
+    /// The current value is the target's.
+    /// </summary>
+    public override double GetVolume()
+    {
+        return ((IPluginSlot)this).GetPreset()?.GetVolume() ?? 0;
     }
 
     // IValueLookup

@@ -23,6 +23,7 @@ internal enum NativeObjectType
     Session,
     File,
     SwitchMode,
+    Parameter,
 }
 
 /// <summary>
