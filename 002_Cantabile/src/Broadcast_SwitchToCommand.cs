@@ -5,8 +5,8 @@ using Cantabile.Core;
 [DualName("switchToCommand", "Switch to Command")]
 internal sealed partial class SwitchToCommandSettings : BindingPointBase, IValueLookup, ISwitchModeHolder, FilterHost
 {
-    SwitchModeText.ModeConfig data;
-    SwitchModeText settings;
+    CommandHandle.CommandArgs data;
+    CommandHandle settings;
 
     /// <summary>
     /// Holds a trigger command's settings, exposing the invoke mode and two repeat delays as
@@ -18,7 +18,7 @@ internal sealed partial class SwitchToCommandSettings : BindingPointBase, IValue
         // repeats.
         data.repeatTimeA = 500;
         data.repeatTimeB = 30;
-        settings = new SwitchModeText(data);
+        settings = new CommandHandle(data);
     }
 
     /// <summary>
@@ -91,7 +91,7 @@ internal sealed partial class SwitchToCommandSettings : BindingPointBase, IValue
 
     public override string GetName()
     {
-        return SwitchModeText.GetModeDescription(Mode);
+        return CommandHandle.GetModeDisplayName(Mode);
     }
 
     /// <summary>
@@ -132,7 +132,7 @@ internal sealed partial class SwitchToCommandSettings : BindingPointBase, IValue
 
         string IKeyedItems.GetItemKey(object item)
         {
-            return SwitchModeText.GetModeDescription((SwitchToCommandMode)item);
+            return CommandHandle.GetModeDisplayName((SwitchToCommandMode)item);
         }
     }
 

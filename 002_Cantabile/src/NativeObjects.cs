@@ -22,7 +22,6 @@ internal enum NativeObjectType
     Device,
     Session,
     File,
-    SwitchMode,
     Parameter,
 }
 

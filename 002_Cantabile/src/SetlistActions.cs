@@ -213,10 +213,14 @@ internal sealed partial class CommandHandle : HandleBase<CommandHandle.CommandAr
     }
 
     /// <summary>
-    /// No caller sets any of its settings.
+    /// The switch-to-command settings (SwitchToCommandSettings): the invoke mode and the two repeat
+    /// delays in ms.
     /// </summary>
     internal struct CommandArgs
     {
+        public Cantabile.Core.SwitchToCommandMode mode;
+        public int repeatTimeA;
+        public int repeatTimeB;
     }
 	
 	/// <summary>

@@ -3,20 +3,9 @@ using Cantabile.Core;
 
 internal sealed partial class SwitchModeText : TypedHandle<SwitchModeText.ModeConfig>
 {
-    public SwitchModeText(ModeConfig functions) : base(NativeObjects.Create(NativeObjectType.SwitchMode, IntPtr.Zero))
+    public SwitchModeText(ModeConfig functions) : base(NativeApi.CreateHost(HandleKind.SwitchMode, IntPtr.Zero))
     {
-        SetValue(functions);
-    }
-
-    /// <summary>
-    /// The switch-to-command settings (SwitchToCommandSettings): the invoke mode and the two repeat
-    /// delays in ms.
-    /// </summary>
-    internal struct ModeConfig
-    {
-        public SwitchToCommandMode mode;
-        public int repeatTimeA;
-        public int repeatTimeB;
+        SetAll(functions);
     }
 
     /// <summary>

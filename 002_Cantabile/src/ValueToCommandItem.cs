@@ -125,7 +125,7 @@ internal sealed class ValueToCommandItem : ComparisonConditionBase, ISwitchModeH
             return Localizer.Translate(StringDecoder.GetString(1410064892), null);
 
         return string.Concat(
-            SwitchModeText.GetModeTooltip(Mode),
+            CommandHandle.GetModeDescription(Mode),
             StringDecoder.GetString(1410057319),
             GetDisplayText(),
             StringDecoder.GetString(1410061852));
