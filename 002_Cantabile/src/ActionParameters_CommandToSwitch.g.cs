@@ -7,6 +7,9 @@ using Cantabile.Core;
 [DualName("commandToSwitch", "Command to Switch")]
 internal sealed partial class Action_CommandToSwitch : BindingPointBase, IValueLookup
 {
+	ViewHandle.cff _parameters;
+	ViewHandle ParameterList;
+
 	public Action_CommandToSwitch()
 	{
 		this.ParameterList = new ViewHandle(_parameters);
@@ -22,7 +25,7 @@ internal sealed partial class Action_CommandToSwitch : BindingPointBase, IValueL
 
 	protected override void OnConnected()
 	{
-		this.ParameterList.Terminate(_parameters);
+		this.ParameterList.SetValue(_parameters);
 		base.OnConnected();
 	}
 
@@ -60,6 +63,22 @@ internal sealed partial class Action_CommandToSwitch : BindingPointBase, IValueL
 	public override string GetName()
 	{
 		return Action_CommandToSwitch.GetFriendlyName(this.LatchMode);
+	}
+
+	/// <summary>
+	/// A switch cannot be turned back into a command, so there is no reverse mapping.
+	/// </summary>
+	public override IPluginSlot GetParent()
+	{
+		return null;
+	}
+
+	/// <summary>
+	/// The current value is the target's.
+	/// </summary>
+	public override double GetVolume()
+	{
+		return ((IPluginSlot)this).GetPreset()?.GetVolume() ?? 0;
 	}
 
 	private static string GetFriendlyName(LatchMode value)
