@@ -57,7 +57,7 @@ internal sealed class MixerSendBinding : MediaBinding
             if (port == null)
                 continue;
 
-            var group = GetOwner().GetVolumeGroup(port);
+            var group = GetOwner().FindAudioPortTarget(port);
             if (group == null)
                 continue;
 
@@ -80,7 +80,7 @@ internal sealed class MixerSendBinding : MediaBinding
             fader.SetVolume(route.MixLevel * _track.GetGain());
             fader.SetTrim(1f);
 
-            group.GetItems()[channelIndex].GetFaders().Add(fader);
+            group.GetItems()[channelIndex].GetItems().Add(fader);
             _faders.Add(fader);
         }
 
@@ -95,7 +95,7 @@ internal sealed class MixerSendBinding : MediaBinding
         {
             // Takes out the faders that Attach added, before the sink is unregistered and the clip
             // disposed.
-            fader.GetDestination().GetFaders().Remove(fader);
+            fader.GetDestination().GetItems().Remove(fader);
         }
 
         _sink.Unregister();
