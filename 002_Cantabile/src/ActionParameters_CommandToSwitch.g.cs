@@ -14,7 +14,7 @@ internal sealed partial class Action_CommandToSwitch : BindingPointBase, IValueL
 
 	protected override void ResetCore()
 	{
-		if (this.LatchMode == LatchMode.Toggle && !GetSink().GetTarget().IsCommand())
+		if (this.LatchMode == LatchMode.Toggle && GetSink().GetTarget().GetKind() != Cantabile.Bindings.BindingPointKind.Command)
 			throw new ValidationException(Localizer.Translate(StringDecoder.GetString(1410068202), null));
 
 		base.ResetCore();

@@ -74,6 +74,11 @@ internal static class AppEnvironment
         return string.Format(StringDecoder.GetString(1410056990), GetMajorMinorVersion(), GetBuildNumber());
     }
 
+    public static string GetCopyright()
+    {
+        return Assembly.GetEntryAssembly().GetCustomAttribute<AssemblyCopyrightAttribute>()?.Copyright ?? string.Empty;
+    }
+
     public static string GetEditionName()
     {
         if (Settings != null)

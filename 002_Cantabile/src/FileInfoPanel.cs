@@ -202,7 +202,7 @@ sealed class FileInfoPanel : LinearLayout, IVirtualListProvider
 
     string GetUsedMemoryText()
     {
-        return FormatMegabytes(_file.Primary.UsedBytes);
+        return FormatMegabytes(_file.Primary.WorkingSetSize);
     }
 
     string GetPeakMemoryText()

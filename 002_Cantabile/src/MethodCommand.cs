@@ -38,7 +38,7 @@ sealed partial class MethodCommand : IAsyncCommand, IEventSource
         if (!_runOnUIThread)
             return null;
 
-        return exchange.GetOwner().GetScheduler();
+        return exchange.GetOwner().GetUiScheduler();
     }
 
     // Convert a string parameter into the correct type for the function parameter

@@ -79,8 +79,8 @@ public sealed class MidiEventEditor2 : LinearLayout, IOptionBound
 		else
 		{
 			// Update value
-			textField.SetText(composite.Text);
-			textField.SetKind(composite.Kind);
+			textField.SetDefaultText(composite.Text);
+			textField.SetEventKind(composite.Kind);
 			textField.SetValue(composite.FirstData);
 			dataType.SetIncludeNone(composite.IsFlagged);
 			dataType.SelectedItem = composite.SecondData;
@@ -111,7 +111,7 @@ public sealed class MidiEventEditor2 : LinearLayout, IOptionBound
 		// with the event kind.
 		if (sysEx.Gone)
 		{
-			prop.SetValue(target, new MidiCompositeEvent(textField.GetValue(), dataType.SelectedItem));
+			prop.SetValue(target, new MidiCompositeEvent(textField.ReadValue(), dataType.SelectedItem));
 		}
 		else
 		{

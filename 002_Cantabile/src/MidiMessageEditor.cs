@@ -142,8 +142,8 @@ public sealed class MidiMessageEditor : ViewUpdater
         // The preferred text is appended only when the mapping supplies one; otherwise the label
         // shows just the no-value text.
         string retv = Strings.AssistantView.CurrentControllerValueNone;
-        if (_rangeClauseData.GetPreferredText() != null)
-            retv += string.Format(Strings.AssistantView.CurrentControllerValueUary, _rangeClauseData.GetPreferredText());
+        if (_rangeClauseData.GetPatternText() != null)
+            retv += string.Format(Strings.AssistantView.CurrentControllerValueUary, _rangeClauseData.GetPatternText());
         _currentValue.Text = retv;
     }
 

@@ -18,12 +18,11 @@ internal sealed class PathLink
 		_index = index;
 		// Top-level links have depth 0, and each child is one deeper than its parent.
 		_depth = parent == null ? 0 : parent.GetDepth() + 1;
-		// An effect symbol is never filtered. Otherwise the flag is inherited from the parent, and
-		// at top level it is set when the scope is an instrument and not an effect.
-		_filtered = !symbol.IsEffect() && (parent?.GetFiltered() ?? (scope.IsInstrument() && !scope.IsEffect()));
-		// Only true when this symbol and every ancestor are multi-output, ending in a multi-output
-		// scope.
-		_multiOutput = symbol.IsMultiOutput() && (parent != null ? parent._multiOutput : scope.IsMultiOutput());
+		// A gone view is never filtered. Otherwise the flag is inherited from the parent, and at
+		// top level it is set when the window is open and not hidden.
+		_filtered = !symbol.IsGone() && (parent?.GetFiltered() ?? (scope.IsInstrument() && !scope.IsEffect()));
+		// Only true when this view and every ancestor are enabled, ending in an enabled window.
+		_multiOutput = symbol.IsEnabled() && (parent != null ? parent._multiOutput : scope.IsMultiOutput());
 	}
 
 	public IPluginDescriptor GetScope()
@@ -65,13 +64,13 @@ internal sealed class PathLink
 	{
 		// Recursion builds the path from the root down, so its cost grows with depth.
 		string prefix = GetParent() == null ? string.Empty : GetParent().BuildPath() + StringDecoder.GetString(1410052225);
-		// Uses the first tag only, so a symbol with no tags throws here.
-		return prefix + $"{GetSymbol().GetTags()[0]}{StringDecoder.GetString(1409983271)}{GetIndex()}{StringDecoder.GetString(1409983279)}";
+		// Uses the first type name only, so a symbol with no type chain throws here.
+		return prefix + $"{GetSymbol().GetTypeChain()[0]}{StringDecoder.GetString(1409983271)}{GetIndex()}{StringDecoder.GetString(1409983279)}";
 	}
 
 	public IEnumerable<PathLink> GetChildren()
 	{
-		IReadOnlyList<Declaration> members = GetSymbol().GetMembers();
+		IReadOnlyList<Declaration> members = GetSymbol().GetSubViews();
 		for (int i = 0; i < members.Count; i++)
 		{
 			yield return new PathLink(GetScope(), members[i], this, i);

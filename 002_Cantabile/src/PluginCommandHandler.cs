@@ -426,7 +426,7 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 			sel.KeyRangeMin = 48;
 			sel.KeyRangeMax = 72;
 		}
-		MainWindow2.Instance.GetKeyboardPanel().CleanUpnRPNControlChanges(sel);
+		MainWindow2.Instance.GetKeyboardPanel().ShowForKeyRange(sel);
 	}
 
 	[CommandState("edit.SetKeyRange")]

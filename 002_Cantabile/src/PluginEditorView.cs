@@ -1231,7 +1231,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 		if (listMode)
 		{
 			if (visibilityChanged)
-				panel.AdjustSize(0, footer.Height * (footer.Gone ? -1 : 1));
+				panel.SetSize(0, footer.Height * (footer.Gone ? -1 : 1));
 			parameterList!.ReloadItems();
 		}
 		else if (currentSize.X != 0 && currentSize.Y != 0)

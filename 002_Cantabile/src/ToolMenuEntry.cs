@@ -98,6 +98,28 @@ public sealed partial class ToolMenuEntry
     }
 
     /// <summary>
+    /// Runs the command line in the stored initial directory, after asking first when
+    /// PromptBeforeExecuting is set. Does nothing when the external tools feature is off.
+    /// </summary>
+    public void Execute()
+    {
+        if (!AppEnvironment.IsFormatEnabled(FeatureFlag.ExternalTools))
+            return;
+
+        if (PromptBeforeExecuting)
+        {
+            var msg = string.Format("{0}\n", Command ?? "");
+            if (!string.IsNullOrEmpty(GetStoredDirectory()))
+                msg += string.Format(Localizer.Translate("In folder: {0}\n", null), GetStoredDirectory());
+            msg += "\n" + Localizer.Translate("Are you sure you want to execute this command?", null);
+            if (!MessageBox.PromptYesNo(msg))
+                return;
+        }
+
+        Platform.Exec(Command, GetStoredDirectory());
+    }
+
+    /// <summary>
     /// Populates a <see cref="Menu"/> with tool menu items, inserting a separator and the tools at the position of the specified menu item.
     /// </summary>
     /// <param name="menu"></param>
