@@ -160,9 +160,9 @@ public sealed class ProfilerHost : Dialog
         // that assignment.
         ShortcutKeys.UpdateMenu(_moreMenu, false);
 
-        // The tree's summary view is detached, leaving the side panel and timeline beside the
-        // tree.
-        _profilerPanel.GetSummaryView().RemoveFromSuperview();
+        // The panel above the tree's column headers is detached, leaving the side panel and
+        // timeline beside the tree.
+        _profilerPanel.GetSpacer().RemoveFromSuperview();
 
         // Must come after every panel exists, because SetProfileData hands the provider to the
         // timeline, tree and side panel.
