@@ -22,17 +22,17 @@ internal sealed class ValueToCommandItem : ComparisonConditionBase, ISwitchModeH
     protected override void OnConnected()
     {
         if (__guard__) return;
-        // With no command type yet, the mode defaults to IfTrue so a newly chosen command fires on
-        // a true comparison.
-        if (GetCondition().type == UserCommandButtonType.None)
+        // With no first operator yet, the mode defaults to IfTrue so a newly chosen condition fires
+        // its command on a true comparison.
+        if (GetCondition().FirstOperator == ComparisonOperator.None)
         {
             button.mode = SwitchToCommandMode.IfTrue;
         }
 
-        button.type = GetCondition().type;
-        button.args = GetCondition().args;
-        button.icon = GetCondition().icon;
-        button.title = GetCondition().title;
+        button.type = GetCondition().FirstOperator;
+        button.args = GetCondition().FirstOperand;
+        button.icon = GetCondition().SecondOperator;
+        button.title = GetCondition().SecondOperand;
 
         // Pushes the updated button into the native handle after every field has been copied, so
         // it never sees a half-filled button.
@@ -120,7 +120,7 @@ internal sealed class ValueToCommandItem : ComparisonConditionBase, ISwitchModeH
     {
         get
         {
-            if (GetCondition().type == UserCommandButtonType.None)
+            if (GetCondition().FirstOperator == ComparisonOperator.None)
                 return Localizer.Translate(StringDecoder.GetString(1410064892), null);
 
             return string.Concat(
