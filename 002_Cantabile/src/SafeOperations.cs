@@ -58,7 +58,7 @@ public static partial class SafeOperations
         var app = AppHost.GetInstance();
         var dlg = new FileDialog()
         {
-            LoadFileTypes = new string[] { Localizer.Translate("Song Files", null), "*" + AppEnvironment.GetDefaultExtension() },
+            LoadFileTypes = new string[] { Localizer.Translate("Song Files", null), StringDecoder.GetString(1410021846) + AppEnvironment.GetDefaultExtension() },
             FileName = song.GetFilePath(),
         };
 
