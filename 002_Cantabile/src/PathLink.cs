@@ -18,9 +18,9 @@ internal sealed class PathLink
 		_index = index;
 		// Top-level links have depth 0, and each child is one deeper than its parent.
 		_depth = parent == null ? 0 : parent.GetDepth() + 1;
-		// A gone view is never filtered. Otherwise the flag is inherited from the parent, and at
+		// A hidden view is never filtered. Otherwise the flag is inherited from the parent, and at
 		// top level it is set when the window is open and not hidden.
-		_filtered = !symbol.IsGone() && (parent?.GetFiltered() ?? (scope.IsInstrument() && !scope.IsEffect()));
+		_filtered = !symbol.IsHidden() && (parent?.GetFiltered() ?? (scope.IsInstrument() && !scope.IsEffect()));
 		// Only true when this view and every ancestor are enabled, ending in an enabled window.
 		_multiOutput = symbol.IsEnabled() && (parent != null ? parent._multiOutput : scope.IsMultiOutput());
 	}
@@ -57,14 +57,14 @@ internal sealed class PathLink
 
 	public bool IsBoundary()
 	{
-		return _multiOutput && !GetSymbol().IsHidden();
+		return _multiOutput && !GetSymbol().IsStateDisabled();
 	}
 
 	public string BuildPath()
 	{
 		// Recursion builds the path from the root down, so its cost grows with depth.
 		string prefix = GetParent() == null ? string.Empty : GetParent().BuildPath() + StringDecoder.GetString(1410052225);
-		// Uses the first type name only, so a symbol with no type chain throws here.
+		// Uses the first type name only, so a view with an empty type chain throws here.
 		return prefix + $"{GetSymbol().GetTypeChain()[0]}{StringDecoder.GetString(1409983271)}{GetIndex()}{StringDecoder.GetString(1409983279)}";
 	}
 
