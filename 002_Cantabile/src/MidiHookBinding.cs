@@ -487,9 +487,9 @@ internal sealed class MidiHookBinding : BindingPoint, IValueLookup, INameHolder,
 
     bool FilterHost.DisplayProperty(string name)
     {
-        // The bi-di property is enabled only when the editor supports bi-di. All other properties
-        // are always enabled.
-        return name != StringDecoder.GetString(1410070445) || GetEditor().SupportsBidi();
+        // The bi-di property is enabled only when the binding slot editing it is bidirectional. All
+        // other properties are always enabled.
+        return name != StringDecoder.GetString(1410070445) || (GetEditor() is BindingSlot slot && slot.GetBidirectional());
     }
 
     private void LearnCallback(MidiMessage message)
