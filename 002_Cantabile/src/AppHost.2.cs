@@ -81,6 +81,93 @@ public sealed partial class AppHost
         gigModeOnStartUp = value;
     }
 
+    /// <summary>
+    /// The path options (options window's paths page) are AppHost's own settings, saved with its
+    /// JSON like the others.
+    /// </summary>
+    public static AppHost GetOptions()
+    {
+        return current;
+    }
+
+    [Json("defaultResourcePath")]
+    private string defaultResourcePath;
+
+    [Json("winFormsResourcePath")]
+    private string winFormsResourcePath;
+
+    [Json("wpfResourcePath")]
+    private string wpfResourcePath;
+
+    [Json("vst2IndexPath")]
+    private string vst2IndexPath;
+
+    [Json("vst3IndexPath")]
+    private string vst3IndexPath;
+
+    [Json("libraryPath")]
+    private string libraryPath;
+
+    public string GetDefaultResourcePath()
+    {
+        return defaultResourcePath;
+    }
+
+    public void SetDefaultResourcePath(string value)
+    {
+        defaultResourcePath = value;
+    }
+
+    public string GetWinFormsResourcePath()
+    {
+        return winFormsResourcePath;
+    }
+
+    public void SetWinFormsResourcePath(string value)
+    {
+        winFormsResourcePath = value;
+    }
+
+    public string GetWpfResourcePath()
+    {
+        return wpfResourcePath;
+    }
+
+    public void SetWpfResourcePath(string value)
+    {
+        wpfResourcePath = value;
+    }
+
+    public string GetVst2IndexPath()
+    {
+        return vst2IndexPath;
+    }
+
+    public void SetVst2IndexPath(string value)
+    {
+        vst2IndexPath = value;
+    }
+
+    public string GetVst3IndexPath()
+    {
+        return vst3IndexPath;
+    }
+
+    public void SetVst3IndexPath(string value)
+    {
+        vst3IndexPath = value;
+    }
+
+    public string GetLibraryPath()
+    {
+        return libraryPath;
+    }
+
+    public void SetLibraryPath(string value)
+    {
+        libraryPath = value;
+    }
+
     public SystemVariableStore GetVariableStore()
     {
         return variableStore;

@@ -23,7 +23,7 @@ sealed class PathsOptionsPage : OptionsPage
 
         AppHost.GetOptions().SetWinFormsResourcePath(winFormsResourcePathField.Text);
         AppHost.GetOptions().SetWpfResourcePath(wpfResourcePathField.Text);
-        AppHost.GetOptions().SetResourcePath(resourcePathField.Text);
+        AppHost.GetOptions().SetResourceFolder(resourcePathField.Text);
 
         // The index paths may already have been stored by the load buttons. Those buttons also
         // update the fields, so the value written here matches.
@@ -50,7 +50,7 @@ sealed class PathsOptionsPage : OptionsPage
                 new OffsetLabel(Localizer.Translate(StringDecoder.GetString(1409946120), null)),
 
                 new Label(Localizer.Translate(StringDecoder.GetString(1409946147), null)),
-                resourcePathField = new TextField { Width=-1, MarginTop = 5, Text = AppHost.GetOptions().GetResourcePath() },
+                resourcePathField = new TextField { Width=-1, MarginTop = 5, Text = AppHost.GetOptions().GetResourceFolder() },
                 new LinearLayout(Orientation.Horizontal)
                 {
                     Width = -2, Height = -2, Spacing = 5, GravityOverride = Gravity.Right, MarginTop = 5,

@@ -94,7 +94,7 @@ internal sealed class PlaylistEditorDialog : Dialog
                                         LoadFileTypes = new string[]
                                         {
                                             Localizer.Translate("AllMidiFiles", null), string.Join(";", MediaPlayerRack.AllFileExtensions.Select(x => "*" + x)),
-                                            Localizer.Translate("MidiFiles", null), string.Join(";", MediaPlayerRack.MidiExtensions.Select(x => "*" + x)),
+                                            Localizer.Translate("MidiFiles", null), string.Join(";", MediaPlayerRack.MidiFileExtensions.Select(x => "*" + x)),
                                             Localizer.Translate("MusicXmlFiles", null), string.Join(";", MediaPlayerRack.MidiFileExtensions.Select(x => "*" + x)),
                                             Localizer.Translate("AllFiles", null), "*.*",
                                         },

@@ -179,6 +179,18 @@ public sealed partial class RecordingSettings
         set { m_minimumRecordingLength = value; }
     }
 
+    /// <summary>
+    /// The MIDI file options of the recording page; like the minimum length, only stored here.
+    /// </summary>
+    [Json("enableMidiLooping")]
+    public bool EnableMidiLooping;
+
+    [Json("recordingTimeAheadMs")]
+    public int RecordingTimeAheadMs;
+
+    [Json("recordingUserLatencyMs")]
+    public int RecordingUserLatencyMs;
+
     public bool IsAutoRecordArmed()
     {
         return m_autoRecordArmed;

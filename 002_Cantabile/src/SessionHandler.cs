@@ -19,15 +19,15 @@ internal sealed class SessionHandler : UndoableGroup<RackDocument>
     /// </summary>
     public override void OnBeforeTraversal(RackDocument document, bool isUndo)
     {
-        AppHost.GetInstance().GetEngine().BeginUpdate();
+        AppHost.GetInstance().SuspendEngine();
     }
 
     /// <summary>
-    /// Pairs with the BeginUpdate call in OnBeforeTraversal, so the two must stay balanced.
+    /// Pairs with the SuspendEngine call in OnBeforeTraversal, so the two must stay balanced.
     /// </summary>
     public override void OnAfterTraversal(RackDocument document, bool isUndo)
     {
-        AppHost.GetInstance().GetEngine().EndUpdate();
+        AppHost.GetInstance().ResumeEngine();
     }
 
     // Use own description, else the first child's, else a default

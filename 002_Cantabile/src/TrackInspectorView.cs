@@ -305,7 +305,7 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
         _nameButton.Text = _rack.GetName();
         _fileButton.Text = label;
         _gainSlider.Value = _rack.Gain;
-        _mixKnob.SetValue(_rack.GetMix());
+        _mixKnob.SetValue(_rack.GetSendBalance());
         _stepGainKnob.SetValue(_rack.GetStepGain());
         _maxGainKnob.SetValue(_rack.GetMaxGain());
         _defaultGainKnob.SetValue(_rack.GetDefaultGain2());
@@ -562,7 +562,7 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
 
     void OnMixChanged(double value)
     {
-        _rack.SetMix((float)value);
+        _rack.SetSendBalance((float)value);
     }
 
     void OnStepGainChanged(double value)
