@@ -12,9 +12,9 @@ internal class ArrangeOptionsDialog : Dialog
 		Title = Localizer.Translate(StringDecoder.GetString(1410011869), null);
 
 		var options = MainWindow2.Instance.ArrangePortOptions;
-		// When this host check fails, the two path-related options are hidden whatever the caller
+		// When racks do not show the environment ports, the two path-related options are hidden whatever the caller
 		// asked for.
-		if (!AppHost.GetInstance().InPanelEditMode())
+		if (!AppHost.GetInstance().GetShowEnvironmentPorts())
 			allowRelativePaths = false;
 
 		Content = new LinearLayout(Orientation.Vertical)

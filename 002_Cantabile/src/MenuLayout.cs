@@ -24,8 +24,8 @@ public static class MenuLayout
         if (rt.GetUseSharedWiringLayout())
         {
             // Shared ports are arranged for songs always, and otherwise only when
-            // ArrangeSharedPorts is set in panel edit mode.
-            if (rt.IsSong() || (wop.ArrangeSharedPorts && AppHost.GetInstance().InPanelEditMode()))
+            // ArrangeSharedPorts is set and racks show the environment ports.
+            if (rt.IsSong() || (wop.ArrangeSharedPorts && AppHost.GetInstance().GetShowEnvironmentPorts()))
             {
                 LayoutPorts(new MidiPortProvider(true), wop);
             }
@@ -45,7 +45,7 @@ public static class MenuLayout
     {
         if (rt.GetUseSharedWiringLayout())
         {
-            if (rt.IsSong() || (wop.ArrangeSharedPorts && AppHost.GetInstance().InPanelEditMode()))
+            if (rt.IsSong() || (wop.ArrangeSharedPorts && AppHost.GetInstance().GetShowEnvironmentPorts()))
             {
                 LayoutPorts(new MidiPortProvider(false), wop);
             }

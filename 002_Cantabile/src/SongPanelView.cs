@@ -238,9 +238,9 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
             PunchOut.TooltipInfo = new ValueTooltipInfo(Localizer.Translate("Punch Out", null), Localizer.Translate("Click to reveal the actions of the currently active song", null));
 
         ShowSongOutputs.SetState(host.GetSelectionState());
-        SetHighlighted(host.IsHighlighted());
+        SetHighlighted(host.IsSuspended());
         SetBackgroundColor(host.Color);
-        viewSelectButton.StateChecked = host.IsViewSelected();
+        viewSelectButton.StateChecked = host.IsActive();
 
         PunchOutHandle.Text = displayName;
 
@@ -274,7 +274,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
         // Only Running is passed through. Any other run mode shows as Suspended.
         runModeButton.SetRunMode(host.GetRunMode() == RunMode.Running ? RunMode.Running : RunMode.Suspended);
         runModeButton.StateDisabled = !host.CanGoLive();
-        runModeButton.SetStateError(host.HasRunModeError());
+        runModeButton.SetStateError(host.HasLoadError());
 
         meter.SetSource(host.GetMeterSource());
 

@@ -315,10 +315,10 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
         SetHighlighted(m_Model.IsSuspended());
         SetBackgroundColor(m_Model.Color);
         m_RunModeButton.SetRunMode(m_Model.GetCurrentRunMode());
-        m_SelectionButton.SetState(m_Model.lta());
+        m_SelectionButton.SetState(m_Model.GetSelectionState());
         m_RunModeButton.SetStateError(m_Model.HasLoadError());
         m_BypassButton.StateChecked = m_Model.IsAudioBypassed();
-        m_SelectButton.StateChecked = m_Model.lsu();
+        m_SelectButton.StateChecked = m_Model.IsActive();
         m_NameButton.Text = m_Model.GetName();
 
         // A load error overrides the program text, because the instance cannot give a program
@@ -326,7 +326,7 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
         if (m_Model.HasLoadError())
             m_ProgramButton.Text = Localizer.Translate(StringDecoder.GetString(1409928620), null);
         else
-            m_ProgramButton.Text = m_Model.GetPluginInstance() != null ? string.Format(StringDecoder.GetString(1410046516), m_Model.GetPluginInstance().GetCurrentProgram() + OneBasedValueFormatter.DisplayOffset, m_Model.GetPluginInstance().aoeh()) : StringDecoder.GetString(1410057326);
+            m_ProgramButton.Text = m_Model.GetPluginInstance() != null ? string.Format(StringDecoder.GetString(1410046516), m_Model.GetPluginInstance().GetCurrentProgram() + OneBasedValueFormatter.DisplayOffset, m_Model.GetPluginInstance().GetLastErrorMessage()) : StringDecoder.GetString(1410057326);
 
         m_GainSlider.Value = m_Model.GetGain();
         m_BalanceKnob.SetValue(m_Model.GetSendBalance());
@@ -336,7 +336,7 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
 
         m_NotesButton.Text = string.IsNullOrEmpty(m_Model.GetUserNotes()) ? StringDecoder.GetString(1410057326) : m_Model.GetUserNotes();
         // The reset button lights when any node of the model reports that state.
-        m_ResetButton.StateChecked = m_Model.EnumerateNodes().Any(x => x.goh());
+        m_ResetButton.StateChecked = m_Model.EnumerateNodes().Any(x => x.IsActive());
     }
 
     /// <summary>
@@ -417,7 +417,7 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
             Spacing = 5,
             InitSubViews =
             [
-                new TextView(string.Format(Localizer.Translate(StringDecoder.GetString(1409932563), null), ChannelNaming.aohy(m_Model.GetPluginInstance().aocj())))
+                new TextView(string.Format(Localizer.Translate(StringDecoder.GetString(1409932563), null), ChannelNaming.GetDisplayName(m_Model.GetPluginInstance().GetProcessPrecision())))
                 {
                     Padding = new EdgeInsets(0, 2, 0, 0),
                     Width = -1,
@@ -480,23 +480,23 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
 
     void OnRenameProgram()
     {
-        if (m_Model.GetPluginInstance() == null || !m_Model.GetPluginInstance().aoek())
+        if (m_Model.GetPluginInstance() == null || !m_Model.GetPluginInstance().IsEffect())
             return;
 
-        var dialog = new TextInputDialog4(Localizer.Translate(StringDecoder.GetString(1409932705), null), m_Model.GetPluginInstance().aoeh(), _ => { });
+        var dialog = new TextInputDialog4(Localizer.Translate(StringDecoder.GetString(1409932705), null), m_Model.GetPluginInstance().GetLastErrorMessage(), _ => { });
         if (dialog.DoModal())
         {
             // An empty name resets the program name (null, false) instead of storing an empty
             // string, but only when that value is not its default.
-            if (string.IsNullOrEmpty(dialog.GetResultText()) && m_Model.GetPluginInstance().aocj() != default)
+            if (string.IsNullOrEmpty(dialog.GetResultText()) && m_Model.GetPluginInstance().GetProcessPrecision() != default)
             {
-                m_Model.GetPluginInstance().aoei(null, false);
+                m_Model.GetPluginInstance().ApplySettings(null, false);
                 return;
             }
             // Writes only when the name actually changed, so cancelling an edit or leaving it
             // unchanged causes no update.
-            if (dialog.GetResultText() != m_Model.GetPluginInstance().aoeh())
-                m_Model.GetPluginInstance().aoei(dialog.GetResultText(), true);
+            if (dialog.GetResultText() != m_Model.GetPluginInstance().GetLastErrorMessage())
+                m_Model.GetPluginInstance().ApplySettings(dialog.GetResultText(), true);
         }
     }
 
