@@ -185,7 +185,7 @@ internal abstract class MessageBase : BindingPanelBase
 			throw new ConfigurationException2();
 
 		RouteConfig route = routes[index];
-		if (!route.IsValid())
+		if (!route.IsActive())
 			throw new ConfigurationException2();
 		return route;
 	}

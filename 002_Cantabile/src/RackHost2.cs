@@ -180,6 +180,13 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     public bool IsRackLoaded() => GetRack() != null;
     public bool IsRackActive() => _rackActive && GetRack() != null;
 
+    // A linked rack keeps its own file, so its edits are unsaved until that file is saved
+    public bool HasUnsavedChanges() => _linkedRack != null && _linkedRack.IsModified();
+
+    // The hosted rack's output: its audio for meters and level bindings, and its peak level
+    public IAudioBuffer GetAudioBuffer() => GetRack()?.GetMainOutput().GetRoutingGraph();
+    public IndicatorState GetOutputState() => GetRack()?.GetMainOutput().GetMaxOutputLevel() ?? default(IndicatorState);
+
     /// <summary>
     /// A linked rack is loaded when its host first becomes active.
     /// </summary>

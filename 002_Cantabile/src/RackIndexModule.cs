@@ -55,11 +55,11 @@ internal sealed partial class RackIndexModule : MessageBase, IValueLookup
 
     /// <summary>
     /// Points the bindings at the rack view RackIndex names (by name, or numbered from 0 among the
-    /// current layout's rack views), or at none, and lets the editor show the new choice.
+    /// current song's rack hosts), or at none, and lets the editor show the new choice.
     /// </summary>
     void InvalidateIndex()
     {
-        var racks = AppHost.GetInstance().GetCurrentLayout()?.GetAllViews().OfType<RackHost2>();
+        var racks = AppHost.GetInstance().GetCurrentSong()?.GetObjects().OfType<RackHost2>();
         RackHost2 rack = null;
         if (racks != null)
         {
@@ -110,11 +110,11 @@ internal sealed partial class RackIndexModule : MessageBase, IValueLookup
         /// </summary>
         public IEnumerable<(string, string)> GetEntries()
         {
-            var layout = AppHost.GetInstance().GetCurrentLayout();
-            if (layout != null)
+            var song = AppHost.GetInstance().GetCurrentSong();
+            if (song != null)
             {
                 bool any = false;
-                foreach (var rack in layout.GetAllViews().OfType<RackHost2>())
+                foreach (var rack in song.GetObjects().OfType<RackHost2>())
                 {
                     yield return (rack.GetName(), rack.GetName());
                     any = true;

@@ -276,7 +276,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
         runModeButton.StateDisabled = !host.CanGoLive();
         runModeButton.SetStateError(host.HasLoadError());
 
-        meter.SetSource(host.GetMeterSource());
+        meter.SetSource(host.GetAudioBuffer());
 
         balanceKnob.SetValue(host.GetSendBalance());
         gainSlider.Value = host.Gain;
