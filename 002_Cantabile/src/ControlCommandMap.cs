@@ -72,8 +72,9 @@ public sealed class ControlCommandMap : DelegateHostBase, IKeyLabelMap
                 GetTarget2().SetSoloControlOn(value >= 0.5);
                 break;
             case ControlId.OutputGain:
-                // Maps a fader position to decibels through the mixer model before applying gain.
-                GetTarget2().SetGain((float)AppHost.Instance.MixerModel.PositionToDb(value));
+                // Maps the control's position to a gain through the MIDI gain curve, as gain
+                // bindings do, before applying it.
+                GetTarget2().SetGain((float)AppHost.Instance.GetMidiGainCurve().ScaleMax(value));
                 break;
             case ControlId.Gain:
                 // The raw value is passed through unscaled, unlike OutputGain.

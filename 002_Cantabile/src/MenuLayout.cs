@@ -15,8 +15,8 @@ public static class MenuLayout
         if (!bInputs || wop.ArrangeInputsAndOutput)
             LayoutOutputs(rt, wop);
 
-        rt.GetMainInput().Sort();
-        rt.GetMainOutput().Sort();
+        rt.GetMainInput().NotifyStructureChanged();
+        rt.GetMainOutput().NotifyStructureChanged();
     }
 
     public static void LayoutInputs(RackDocument rt, LayoutSettings wop)

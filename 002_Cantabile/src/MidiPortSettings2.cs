@@ -91,7 +91,7 @@ public sealed partial class MidiPortSettings2 : IAliasedChannel, IAudioDevice, I
     {
         if (GetDevice() == null)
             return string.Empty;
-        return string.Format(StringDecoder.GetString2(1410009744), GetDevice().GetQualifiedName(), GetName());
+        return string.Format(StringDecoder.GetString2(1410009744), GetDevice().GetDisplayName(), GetName());
     }
 
     public PrioritizedEvent GetPrimaryImage()

@@ -1054,7 +1054,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 				Spacing = 5,
 				InitSubViews =
 				[
-					new TextView(string.Format(Localizer.Translate(StringDecoder.GetString(1409932563), null), ChannelNaming.GetDisplayName(host.GetPluginInstance().GetProcessPrecision())))
+					new TextView(string.Format(Localizer.Translate(StringDecoder.GetString(1409932563), null), PluginInstance.GetProcessPrecisionName(host.GetPluginInstance().GetProcessPrecision())))
 					{
 						Padding = new EdgeInsets(0, 2, 0, 0),
 						Width = -1,

@@ -417,7 +417,7 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
             Spacing = 5,
             InitSubViews =
             [
-                new TextView(string.Format(Localizer.Translate(StringDecoder.GetString(1409932563), null), ChannelNaming.GetDisplayName(m_Model.GetPluginInstance().GetProcessPrecision())))
+                new TextView(string.Format(Localizer.Translate(StringDecoder.GetString(1409932563), null), PluginInstance.GetProcessPrecisionName(m_Model.GetPluginInstance().GetProcessPrecision())))
                 {
                     Padding = new EdgeInsets(0, 2, 0, 0),
                     Width = -1,
