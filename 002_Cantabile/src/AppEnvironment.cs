@@ -204,6 +204,13 @@ internal static class AppEnvironment
 
     public static string SetListExtension => transcodeExtension;
 
+    // The rack definition's extension is the one the rack files are saved with; the patch bay's two
+    // extensions are hidden strings whose ids no file holds, so the string stand-in's placeholders
+    // stand for them.
+    public static string RackDefExt => StringDecoder.GetString(1409970168);
+    public static string PatchBayExt => ResourceString.Placeholder("AppEnvironment.PatchBayExt");
+    public static string PatchBayDefExt => ResourceString.Placeholder("AppEnvironment.PatchBayDefExt");
+
     public static string ExtensionKind(string fileName) => GetFileKind(fileName);
 
     public static string GetDocumentsFolder()
