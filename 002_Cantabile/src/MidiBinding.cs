@@ -668,7 +668,7 @@ public sealed class MidiBinding
         // replay cannot collide with the adds below.
         slot.MapperData = new Dictionary<string, object>();
 
-        if (mapperType == typeof(SwitchToLatchAction))
+        if (mapperType == typeof(Action_CommandToSwitch))
         {
             AddMapperParam(StringDecoder.GetString(1410071091), LatchMode);
             return;

@@ -169,7 +169,7 @@ public sealed class MidiPanel : LinearLayout, IVirtualListProvider, IProvideComm
         if (!d.IsHeader)
         {
             double minHeight = 0;
-            var dev = d.InputItem as cat ?? d.OutputItem as cat;
+            var dev = d.InputItem as AudioPort ?? d.OutputItem as AudioPort;
             if (dev != null)
             {
                 // Each channel takes 6 units, less 1 for the last one, plus 12 of padding. For
@@ -180,7 +180,7 @@ public sealed class MidiPanel : LinearLayout, IVirtualListProvider, IProvideComm
             if (minHeight < 20)
                 minHeight = 20;
             // Any result of 22 or less, including the 20 floor, falls through to 22, so 22 is the
-            // real minimum height. Rows whose device is not a cat also get 22.
+            // real minimum height. Rows whose device is not an AudioPort also get 22.
             if (minHeight > 22)
             {
                 return new Size(0, minHeight);
@@ -217,7 +217,7 @@ public sealed class MidiPanel : LinearLayout, IVirtualListProvider, IProvideComm
     {
         TextView Label;
         SliderView Slider;
-        cat Dev;
+        AudioPort Dev;
 
         public TrackItemView() : base(Orientation.Horizontal)
         {
@@ -257,9 +257,9 @@ public sealed class MidiPanel : LinearLayout, IVirtualListProvider, IProvideComm
             Label.Text = d.Label + ":";
             Slider.TooltipInfo = new ValueTooltipInfo(null, d.Label + " (From/To)");
 
-            // Non-header rows must carry a cat device, because the cast throws otherwise.
-            Dev = (cat)(d.InputItem ?? d.OutputItem);
-            Slider.SetContentStyle(Dev.GetSendController());
+            // Non-header rows must carry an AudioPort device, because the cast throws otherwise.
+            Dev = (AudioPort)(d.InputItem ?? d.OutputItem);
+            Slider.SetContentStyle(Dev.GetMixer());
 
             // This matches the row height rule but adds the slider insets instead of a fixed 12.
             // For example, 2 channels give 11+4+insets, and the result is never below 20.
@@ -267,7 +267,7 @@ public sealed class MidiPanel : LinearLayout, IVirtualListProvider, IProvideComm
             Slider.SetValue(Dev.GetGain());
             // The row assumes OnRetireView has removed the previous device's handler before a
             // reused view is bound again.
-            Dev.Changed.Add(ThisDevChanged, 0);
+            Dev.Changed.AddHandler(ThisDevChanged, 0);
             Rebuild();
         }
 
@@ -287,14 +287,14 @@ public sealed class MidiPanel : LinearLayout, IVirtualListProvider, IProvideComm
         {
             if (Dev != null)
             {
-                Dev.Changed.Remove(ThisDevChanged);
+                Dev.Changed.RemoveHandler(ThisDevChanged);
                 Dev = null;
             }
 
             base.OnRetireView();
         }
 
-        void ThisDevChanged(cat a)
+        void ThisDevChanged(AudioPort a)
         {
             // The handler reads the bound Dev rather than its argument.
             Slider.SetValue(Dev.GetGain());
