@@ -51,6 +51,20 @@ internal sealed class ChannelTracker : ValueContext, IRunObserver, FrameArgs
         }
     }
 
+    void ValueContext.RunDocument(RackDocument document)
+    {
+        ValueContext context = this;
+        context.AddDocument(document);
+        // The tracker watches the objects start, and cancels the run once its progress entry is gone.
+        document.Run(_app, this);
+        context.OnDocumentLoaded(document);
+    }
+
+    void ValueContext.StopDocument(RackDocument document)
+    {
+        document.Stop();
+    }
+
     void IRunObserver.OnObjectStarting(RoutableObject obj)
     {
         if (obj is PluginHost)

@@ -158,7 +158,7 @@ public sealed class NameMatcher
             {
                 if (context != null)
                 {
-                    context.__nac7c3d2c98c51dbe21d32176(entry.Document);
+                    context.RunDocument(entry.Document);
                 }
                 else
                 {
@@ -206,7 +206,7 @@ public sealed class NameMatcher
 
             if (context != null)
             {
-                context.__n6599e3cb9eea53b6b48fcdcd(cs.Document);
+                context.StopDocument(cs.Document);
             }
             else
             {
@@ -222,7 +222,7 @@ public sealed class NameMatcher
 
             if (context != null)
             {
-                context.__nac7c3d2c98c51dbe21d32176(cs.Document);
+                context.RunDocument(cs.Document);
             }
             else
             {
@@ -298,7 +298,7 @@ public sealed class NameMatcher
 
         if (context != null)
         {
-            context.__n6599e3cb9eea53b6b48fcdcd(entry.Document);
+            context.StopDocument(entry.Document);
         }
         else
         {

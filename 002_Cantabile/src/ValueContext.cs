@@ -6,4 +6,9 @@ public interface ValueContext
 {
     void AddDocument(RackDocument document);
     void OnDocumentLoaded(RackDocument document);
+    /// <summary>
+    /// Sets a document up in the session: added, run with the session watching, told it loaded.
+    /// </summary>
+    void RunDocument(RackDocument document);
+    void StopDocument(RackDocument document);
 }
