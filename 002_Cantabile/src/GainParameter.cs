@@ -31,10 +31,10 @@ internal sealed class GainParameter : RoutableObjectViewModel
         binding.SetParameterKind(ParameterValueType.GainLevel);
         binding.ValueSetter = value => GetAudioRoute().SetGainLevel((float)value);
         binding.ValueGetter = () => GetAudioRoute().GetGainLevel();
-        // Polling is tied to the item's scheduler so the value is published only when it changes;
-        // the reset handler below must unschedule the same delegate.
-        binding.IndexSetter = period => Item.Scheduler.Schedule(binding.PublishIfChanged, period);
-        binding.ResetHandler = () => Item.Scheduler.Unschedule(binding.PublishIfChanged);
+        // Publishing is tied to the item's change event so the value is published only when it
+        // changes; the reset handler below must remove the same delegate.
+        binding.IndexSetter = priority => Item.Changed.AddAction(binding.PublishIfChanged, priority);
+        binding.ResetHandler = () => Item.Changed.RemoveAction(binding.PublishIfChanged);
         return binding;
     }
 }
