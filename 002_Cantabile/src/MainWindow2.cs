@@ -4676,7 +4676,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         if (floating && instance.GetSecondaryObserver() != null)
         {
             if (takeFocus)
-                instance.GetSecondaryObserver().Show();
+                instance.GetSecondaryObserver().OnAttached();
             return;
         }
 
@@ -4684,13 +4684,13 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         {
             if (docked != instance.GetPrimaryObserver().IsVisible())
             {
-                instance.GetPrimaryObserver().SetExpanded(false);
+                instance.GetPrimaryObserver().OnActiveChanged(false);
             }
             else if (takeFocus)
             {
                 // The docked editor is already in the requested state, so it only needs to come
                 // forward.
-                instance.GetPrimaryObserver().Show();
+                instance.GetPrimaryObserver().OnAttached();
                 return;
             }
         }
