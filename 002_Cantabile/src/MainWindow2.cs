@@ -2083,11 +2083,11 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     {
         get
         {
-            return MediaPlayerRack.BuiltinPresets;
+            return MediaPlayerRack.Presets;
         }
         set
         {
-            MediaPlayerRack.BuiltinPresets = value;
+            MediaPlayerRack.Presets = value;
         }
     }
 
