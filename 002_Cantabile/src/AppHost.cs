@@ -432,12 +432,14 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         {
             engineStartupException = x;
         }
+        AudioEngineErrorChanged.Raise(engineStartupException?.Message);
     }
 
     public void StopEngine()
     {
         engineStartupException = null;
         Stop();
+        AudioEngineErrorChanged.Raise(null);
     }
 
     /// <summary>
@@ -630,6 +632,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         finally
         {
             isUpdating = false;
+            DeferredActions.Invoke();
         }
     }
 

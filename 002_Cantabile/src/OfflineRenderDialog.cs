@@ -224,7 +224,7 @@ public sealed partial class OfflineRenderDialog : Dialog
 
 
             // Create/rebuild
-            host.Rebuild(host.GetAudioDriver(), new AudioSettings()
+            host.SetAudioDriverSettings(host.GetAudioDriver(), new AudioSettings()
             {
                 BufferSize = 256,
                 SampleRate = sampleRateCombo.SelectedItem,
@@ -249,9 +249,9 @@ public sealed partial class OfflineRenderDialog : Dialog
                 cleanupActions.Push(() => actionToInvoke(valueToPass));
             }
 
-            capture(() => host.GetPortNames(), a => host.SetPortNames(a));
-            capture(() => host.GetTrackNames(), a => host.SetTrackNames(a));
-            capture(() => host.GetMarkerNames(), a => host.SetMarkerNames(a));
+            capture(() => host.GetMidiInputClockDevices(), a => host.SetMidiInputClockDevices(a));
+            capture(() => host.GetMidiOutputClockDevices(), a => host.SetMidiOutputClockDevices(a));
+            capture(() => host.GetMidiOutputMtcDevices(), a => host.SetMidiOutputMtcDevices(a));
 
             // Listen for the offline render device
             if (deviceCreatedHandler == null)
@@ -262,8 +262,8 @@ public sealed partial class OfflineRenderDialog : Dialog
             }
             // The subscription must exist before Activate below, because creating the device is
             // what fills in renderer and applies the file, format and channel settings.
-            host.DeviceCreated.Subscribe(deviceCreatedHandler, 0);
-            cleanupActions.Push(() => host.DeviceCreated.Unsubscribe(deviceCreatedHandler));
+            host.AudioDeviceCreated.AddHandler(deviceCreatedHandler, 0);
+            cleanupActions.Push(() => host.AudioDeviceCreated.RemoveHandler(deviceCreatedHandler));
 
 
 

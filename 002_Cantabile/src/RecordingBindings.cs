@@ -21,15 +21,15 @@ internal sealed class RecordingBindings : ValueBinding
 	/// </summary>
 	void RunDeferred(Action a)
 	{
-		if (AppHost.GetInstance().IsProcessing())
+		if (AppHost.GetInstance().IsUpdateRunning())
 		{
 			Action callback = null;
 			callback = () =>
 			{
-				AppHost.GetInstance().DeferredActions.Unsubscribe(callback);
+				AppHost.GetInstance().DeferredActions.RemoveAction(callback);
 				a();
 			};
-			AppHost.GetInstance().DeferredActions.Subscribe(callback, int.MaxValue);
+			AppHost.GetInstance().DeferredActions.AddAction(callback, int.MaxValue);
 			return;
 		}
 		a();
