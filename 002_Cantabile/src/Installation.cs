@@ -461,7 +461,7 @@ public abstract class PluginItemBase : IJsonWriting, IAliasedChannel, IAudioDevi
             // With no parent the name is empty, so the format below never sees a null document.
             if (GetDocument() == null)
                 return string.Empty;
-            return string.Format(StringDecoder.GetString(1409934786 == 0 ? 0 : 1410009744), GetDocument().DescriptiveName, GetName());
+            return string.Format(StringDecoder.GetString(1409934786 == 0 ? 0 : 1410009744), GetDocument().GetDisplayName(), GetName());
         }
     }
 

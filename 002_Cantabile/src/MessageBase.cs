@@ -323,7 +323,7 @@ internal abstract class MessageBase : BindingPanelBase
 		BindingPoint point = new BindingPoint();
 		point.SetPointKind(BindingPointKind.Command);
 		// If no select handler is registered, the command does nothing.
-		point.ValueSetter = value => PrefixedLookupProvider.SelectHandler?.Invoke((RoutableObject)GetHost());
+		point.ValueSetter = value => PrefixedLookupProvider.SourceRegistered?.Invoke((RoutableObject)GetHost());
 		return point;
 	}
 
