@@ -128,7 +128,7 @@ public sealed class ItemEditorView : ThemedControl, IBooleanState, IProvideComma
         {
             // Unsubscribe before clearing the field, otherwise a late change event would run
             // UpdateFromPorts against a null _outputPorts.
-            _outputPorts.GetChangeEvent().Unsubscribe(UpdateFromPorts);
+            _outputPorts.Changed.RemoveAction(UpdateFromPorts);
             _meter.SetSource(null);
             _indicator.StateProvider = null;
             _outputPorts = null;
@@ -144,7 +144,7 @@ public sealed class ItemEditorView : ThemedControl, IBooleanState, IProvideComma
         _menuProvider.SetHost(ports);
         // Subscribes so the strip refreshes whenever the outputs change; OnRetireView removes this
         // same handler, so both must stay paired.
-        _outputPorts.GetChangeEvent().Subscribe(UpdateFromPorts, 0);
+        _outputPorts.Changed.AddAction(UpdateFromPorts, 0);
         _meter.SetSource(ports.GetRoutingGraph());
         _indicator.StateProvider = ports.GetMaxOutputLevel;
         // Runs once immediately so the controls show current values before any change event fires.
