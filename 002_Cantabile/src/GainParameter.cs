@@ -31,8 +31,8 @@ internal sealed class GainParameter : RoutableObjectViewModel
         binding.SetParameterKind(ParameterValueType.GainLevel);
         binding.ValueSetter = value => GetAudioRoute().SetGainLevel((float)value);
         binding.ValueGetter = () => GetAudioRoute().GetGainLevel();
-        // Publishing is tied to the item's change event so the value is published only when it
-        // changes; the reset handler below must remove the same delegate.
+        // Publishing is tied to the item's change event, and the value is published only when it
+        // changed; the reset handler below must remove the same delegate.
         binding.IndexSetter = priority => Item.Changed.AddAction(binding.PublishIfChanged, priority);
         binding.ResetHandler = () => Item.Changed.RemoveAction(binding.PublishIfChanged);
         return binding;

@@ -112,7 +112,7 @@ public sealed class ItemEditorView : ThemedControl, IBooleanState, IProvideComma
     private void UpdateFromPorts()
     {
         SetBackgroundColor(_outputPorts.Color);
-        _viewSelectButton.StateChecked = _outputPorts.IsSelected();
+        _viewSelectButton.StateChecked = _outputPorts.IsActive();
         _menuButton.Text = Localizer.Translate(StringDecoder.GetString(1409955350), null);
         _gainSlider.Value = _outputPorts.GetGain();
         // Falls back to a fixed label when the notes are null or empty, so the button never shows
