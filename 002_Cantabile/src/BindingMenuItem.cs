@@ -205,8 +205,8 @@ internal sealed class BindingMenuItem : MenuItem
 		if (includeScriptEntries)
 		{
 			retv.Sources.Add(AppHost.GetInstance().GetCurrentSong());
-			retv.Sources.Add((RackDocument)AppHost.GetSession().GetControlSurfaceRack());
-			retv.Sources.Add((RackDocument)AppHost.GetSession().GetKeyboardRack());
+			retv.Sources.Add(AppHost.GetInstance().GetMasterRack());
+			retv.Sources.Add(AppHost.GetInstance().GetRackRecordingEntry());
 		}
 		if (retv.Sources.IndexOf(rack) < 0)
 			retv.Sources.Add(rack);
