@@ -1,6 +1,9 @@
 using System;
 using System.IO;
+using System.Collections.Generic;
 using System.Linq;
+using System.Threading;
+using System.Threading.Tasks;
 using Cantabile;
 using Topten.JsonKit;
 
@@ -432,5 +435,111 @@ public sealed partial class AppHost
     {
         currentSetIndex = currentRack == null ? -1 : currentRack.GetSongs().IndexOf(currentRack.GetCurrentTrack());
         UpdateSetIndex();
+    }
+
+    /// <summary>
+    /// Calls posted to run on the GUI thread after a delay; a call cancelled before its time does
+    /// not run.
+    /// </summary>
+    public readonly DelayedCalls GuiSyncContext = new DelayedCalls();
+
+    /// <summary>
+    /// Raised when the main window comes to the foreground and when it leaves it.
+    /// </summary>
+    public readonly AppEvent Activated = new AppEvent();
+    public readonly AppEvent Deactivated = new AppEvent();
+
+    /// <summary>
+    /// Operations that run, by priority, each time the application comes to the foreground.
+    /// </summary>
+    public readonly ForegroundOperations ForegroundTracker = new ForegroundOperations();
+
+    public void OnAppActivated()
+    {
+        Activated.Invoke();
+        ForegroundTracker.Run();
+    }
+
+    public void OnAppDeactivated()
+    {
+        Deactivated.Invoke();
+    }
+
+    [Json("maxPluginRetries")]
+    private int maxPluginRetries;
+
+    [Json("pluginRetryDelay")]
+    private int pluginRetryDelay;
+
+    public int GetMaxPluginRetries()
+    {
+        return maxPluginRetries;
+    }
+
+    /// <summary>
+    /// In seconds.
+    /// </summary>
+    public int GetPluginRetryDelay()
+    {
+        return pluginRetryDelay;
+    }
+
+    public sealed class DelayedCalls
+    {
+        // Only touched on the GUI thread: posts come from it and the timed call goes back to it.
+        readonly List<Action> pending = new List<Action>();
+
+        public void PostDelayed(Action callback, int milliseconds)
+        {
+            pending.Add(callback);
+            SynchronizationContext context = SynchronizationContext.Current;
+            Task.Delay(milliseconds).ContinueWith(t => context.Post(state => Run(callback), null));
+        }
+
+        public void CancelDelayed(Action callback)
+        {
+            pending.Remove(callback);
+        }
+
+        void Run(Action callback)
+        {
+            if (pending.Remove(callback))
+                callback();
+        }
+    }
+
+    public sealed class AppEvent
+    {
+        readonly PrioritizedEvent handlers = new PrioritizedEvent();
+
+        public void Subscribe(Action handler, int priority)
+        {
+            handlers.AddAction(handler, priority);
+        }
+
+        internal void Invoke()
+        {
+            handlers.Invoke();
+        }
+    }
+
+    public sealed class ForegroundOperations
+    {
+        readonly PrioritizedEvent operations = new PrioritizedEvent();
+
+        public void PushForegroundOperation(Action operation, int priority)
+        {
+            operations.AddAction(operation, priority);
+        }
+
+        public void PopForegroundOperation(Action operation)
+        {
+            operations.RemoveAction(operation);
+        }
+
+        internal void Run()
+        {
+            operations.Invoke();
+        }
     }
 }

@@ -1076,6 +1076,18 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             m_notifyIcon.Icon = BusyIndicator.IsBusy() ? m_notifyIconTheme.IconStoppedBusy : m_notifyIconTheme.IconStopped;
     }
 
+    protected override void OnActivate()
+    {
+        base.OnActivate();
+        AppHost.GetInstance().OnAppActivated();
+    }
+
+    protected override void OnDeactivate()
+    {
+        base.OnDeactivate();
+        AppHost.GetInstance().OnAppDeactivated();
+    }
+
     protected override void OnWillOpen()
     {
         ColorScheme.RefreshColors();
