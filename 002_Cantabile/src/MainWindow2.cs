@@ -1076,6 +1076,18 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             m_notifyIcon.Icon = BusyIndicator.IsBusy() ? m_notifyIconTheme.IconStoppedBusy : m_notifyIconTheme.IconStopped;
     }
 
+    protected override void OnActivate()
+    {
+        base.OnActivate();
+        AppHost.GetInstance().OnAppActivated();
+    }
+
+    protected override void OnDeactivate()
+    {
+        base.OnDeactivate();
+        AppHost.GetInstance().OnAppDeactivated();
+    }
+
     protected override void OnWillOpen()
     {
         ColorScheme.RefreshColors();
@@ -2083,11 +2095,11 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     {
         get
         {
-            return MediaPlayerRack.BuiltinPresets;
+            return MediaPlayerRack.Presets;
         }
         set
         {
-            MediaPlayerRack.BuiltinPresets = value;
+            MediaPlayerRack.Presets = value;
         }
     }
 
@@ -4676,7 +4688,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         if (floating && instance.GetSecondaryObserver() != null)
         {
             if (takeFocus)
-                instance.GetSecondaryObserver().Show();
+                instance.GetSecondaryObserver().OnAttached();
             return;
         }
 
@@ -4684,13 +4696,13 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         {
             if (docked != instance.GetPrimaryObserver().IsVisible())
             {
-                instance.GetPrimaryObserver().SetExpanded(false);
+                instance.GetPrimaryObserver().OnActiveChanged(false);
             }
             else if (takeFocus)
             {
                 // The docked editor is already in the requested state, so it only needs to come
                 // forward.
-                instance.GetPrimaryObserver().Show();
+                instance.GetPrimaryObserver().OnAttached();
                 return;
             }
         }
