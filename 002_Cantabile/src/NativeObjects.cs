@@ -23,6 +23,7 @@ internal enum NativeObjectType
     Session,
     File,
     Parameter,
+    View,
 }
 
 /// <summary>

@@ -103,6 +103,22 @@ internal sealed partial class PluginHandle : HandleBase<PluginHandle.PluginArgs>
     }
 }
 
+internal sealed partial class ViewHandle : HandleBase<ViewHandle.cff>
+{
+    public ViewHandle(ViewHandle.cff a) : base(NativeObjects.Create(NativeObjectType.View, System.IntPtr.Zero))
+    {
+        SetValue(a);
+    }
+
+    /// <summary>
+    /// The command-to-switch settings (Action_CommandToSwitch): what the command does to the switch.
+    /// </summary>
+    internal struct cff
+    {
+        public Cantabile.LatchMode Mode;
+    }
+}
+
 /// <summary>
 /// Shared base for the handles that take a raw native pointer; it only forwards that pointer to
 /// NativeHandleBase.

@@ -5,12 +5,4 @@ internal sealed partial class ViewHandle : NativeHandle<ViewHandle.cff>
     /// types.
     /// </summary>
     public ViewHandle(ViewHandle.cff state) : base(dje_zL9FRPW3W9NNMHEL42EPHKCXUNWTQ_ejd.dje_zCW44H22E_ejd((dje_zQNA8ZVN5JNS9YDVW37LGCE9YWG9Q_ejd)50, System.IntPtr.Zero)) { mye(state); }
-
-    /// <summary>
-    /// The command-to-switch settings (Action_CommandToSwitch): what the command does to the switch.
-    /// </summary>
-    internal struct cff
-    {
-        public Cantabile.LatchMode Mode;
-    }
 }
