@@ -55,7 +55,7 @@ internal sealed class ValueToCommandItem : ComparisonConditionBase, ISwitchModeH
         {
             return button.type != ComparisonOperator.None;
         }
-        // Repeat delays are only editable for the two repeat modes, and only once a command type
+        // Repeat delays are only editable for the two repeat modes, and only once a comparison
         // is set.
         if (name == nameof(RepeatTimeA) || name == nameof(RepeatTimeB))
         {
