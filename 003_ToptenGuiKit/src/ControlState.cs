@@ -3,7 +3,7 @@ using System;
 namespace Topten.GuiKit
 {
     /// <summary>
-    /// State bits used when drawing controls; bits 10 and 19 are unassigned.
+    /// State bits used when drawing controls.
     /// </summary>
     [Flags]
     public enum ControlState : uint
@@ -34,6 +34,11 @@ namespace Topten.GuiKit
         ContainsInactiveFocus = (1U<<8),
 
         ContainerFocused = (1u<<9),
+
+        /// <summary>
+        /// A status waiting on the user (the rack status dialog's unsaved-rack tip)
+        /// </summary>
+        kStatePending = (1u<<10),
 
         /// <summary>
         /// ShowFocus and ShowMnemonics sit inside SharedMask, so shared drawing code owns them.
