@@ -484,6 +484,19 @@ public sealed partial class AppHost
         return pluginRetryDelay;
     }
 
+    private MetronomeSettings timeSignatureTarget;
+
+    /// <summary>
+    /// The engine object a song's time signature item (TimeSignatureSync) copies the metronome's
+    /// signature to, the way the metronome item has its own settings object; made on first use.
+    /// </summary>
+    internal MetronomeSettings GetTimeSignatureTarget()
+    {
+        if (timeSignatureTarget == null)
+            timeSignatureTarget = new MetronomeSettings();
+        return timeSignatureTarget;
+    }
+
     public sealed class DelayedCalls
     {
         // Only touched on the GUI thread: posts come from it and the timed call goes back to it.
