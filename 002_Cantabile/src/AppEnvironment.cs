@@ -211,6 +211,10 @@ internal static class AppEnvironment
     public static string PatchBayExt => ResourceString.Placeholder("AppEnvironment.PatchBayExt");
     public static string PatchBayDefExt => ResourceString.Placeholder("AppEnvironment.PatchBayDefExt");
 
+    // The separator between an endpoint's kind label, or its owner's path, and its name is a hidden
+    // string whose id no file holds; the string stand-in's placeholder stands for it.
+    public static string tanner => ResourceString.Placeholder("AppEnvironment.tanner");
+
     public static string ExtensionKind(string fileName) => GetFileKind(fileName);
 
     public static string GetDocumentsFolder()
