@@ -23,6 +23,13 @@ namespace Topten.GuiKit.DataTransfer
         public const string FileList = "filelist";
 
         /// <summary>
+        /// The play list editor's entries (JSON text). Like the program's other clipboard formats its
+        /// name is a hidden string whose id no file holds; the string stand-in's placeholder stands
+        /// for it.
+        /// </summary>
+        public static string MidiFileLibraryItems => ResourceString.Placeholder("DataFormats.MidiFileLibraryItems");
+
+        /// <summary>
         /// The parser giving data of a type from bytes
         /// </summary>
         internal static IDataParser FindParser(Type type)
