@@ -57,7 +57,7 @@ internal sealed class MixerSendBinding : MediaBinding
             if (port == null)
                 continue;
 
-            var group = GetOwner().GetVolumeGroup(port);
+            var group = GetOwner().FindAudioPortTarget(port);
             if (group == null)
                 continue;
 
@@ -80,7 +80,7 @@ internal sealed class MixerSendBinding : MediaBinding
             fader.SetVolume(route.MixLevel * _track.GetGain());
             fader.SetTrim(1f);
 
-            group.GetItems()[channelIndex].GetFaders().Add(fader);
+            group.GetItems()[channelIndex].GetItems().Add(fader);
             _faders.Add(fader);
         }
 
