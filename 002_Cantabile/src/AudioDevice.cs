@@ -227,6 +227,22 @@ public partial class AudioDevice : NativeHandleObject
         InvokeNative(9);
     }
 
+    /// <summary>
+    /// Only an ASIO driver brings its own settings dialog (opened through SetParentWindow).
+    /// </summary>
+    public bool HasSettingsDialog()
+    {
+        return _kind == AudioBackendKind.Asio;
+    }
+
+    /// <summary>
+    /// Shared mode is a choice of the WASAPI backend only.
+    /// </summary>
+    public bool CanWasapiSharedMode()
+    {
+        return _kind == AudioBackendKind.WASAPIOut;
+    }
+
     public bool IsSharedMode()
     {
         return _enabled;

@@ -202,12 +202,12 @@ sealed class FileInfoPanel : LinearLayout, IVirtualListProvider
 
     string GetUsedMemoryText()
     {
-        return FormatMegabytes(_file.Primary.UsedBytes);
+        return FormatMegabytes(_file.Primary.WorkingSetSize);
     }
 
     string GetPeakMemoryText()
     {
-        return FormatMegabytes(_file.Primary.PeakBytes);
+        return FormatMegabytes(_file.Primary.PeakWorkingSetSize);
     }
 
     string GetChecksumText()

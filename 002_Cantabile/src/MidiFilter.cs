@@ -1,4 +1,5 @@
 using System;
+using System.Collections.Generic;
 using System.Linq;
 using Cantabile.Core;
 using Topten.GuiKit;
@@ -37,11 +38,20 @@ public sealed class MidiFilter : NativeHandleObject, IHandleSource, IWindowHandl
     FilterItemBase _activeItem;
     NativeHandleObject _output;
     MidiFilter _inputSource;
+    IKeyLabelMap _automationTarget;
+    uint _indicatorRevision;
+    IndicatorState _indicatorState;
 
     /// <summary>
     /// Called whenever the items or any item's settings change.
     /// </summary>
     public Action AnythingChanged;
+
+    /// <summary>
+    /// Raised when a program change has passed through the filter, so its owner can follow it.
+    /// Nothing raises it yet: no file names the engine's report of a program change.
+    /// </summary>
+    public PrioritizedEvent ProgramChanged = new PrioritizedEvent();
 
     public ObservableList<FilterItemBase> GetItems()
     {
@@ -116,6 +126,69 @@ public sealed class MidiFilter : NativeHandleObject, IHandleSource, IWindowHandl
     }
 
     public nint GetHandle2() => InvokeNative(0);
+
+    /// <summary>
+    /// The parameters a parameter automation item can drive (null when the filter's owner has
+    /// none, and no such item can be added).
+    /// </summary>
+    public IKeyLabelMap GetAutomationTarget()
+    {
+        return _automationTarget;
+    }
+
+    public void SetEntryLookup(IKeyLabelMap target)
+    {
+        _automationTarget = target;
+    }
+
+    /// <summary>
+    /// The channels (0 to 15) the filter's enabled channel-select items let through, in order; empty
+    /// when no such item restricts them, so every channel passes.
+    /// </summary>
+    public List<int> GetChannels()
+    {
+        var channels = new List<int>();
+        var selects = _items.OfType<ChannelSelectFilter>().Where(x => x.Enabled).ToList();
+        if (selects.Count == 0)
+            return channels;
+
+        // Items pass events on in turn, so a channel gets through only if every item passes it.
+        uint mask = 0xFFFF;
+        foreach (var item in selects)
+            mask &= item.SourceChannels;
+        for (int i = 0; i < 16; i++)
+        {
+            if ((mask & (1U << i)) != 0)
+                channels.Add(i);
+        }
+        return channels;
+    }
+
+    /// <summary>
+    /// The light of the filter's output, read from the engine only when its values have changed.
+    /// The native slot is picked here: no file names it.
+    /// </summary>
+    public IndicatorState GetIndicatorState()
+    {
+        if (NativeHost.Current.TryGetRevision(ref _indicatorRevision))
+            _indicatorState = (IndicatorState)(int)InvokeNative(4);
+        return _indicatorState;
+    }
+
+    /// <summary>
+    /// Hands this filter's place in the node's chain to a copy of it that sends where this one
+    /// sends, so a route path kept running while its replacement starts filters with a filter of
+    /// its own, and this one is free for the new path. Returns the copy.
+    /// </summary>
+    public MidiFilter Rebind(MidiOutputNode node)
+    {
+        var copy = Json.Clone(this);
+        copy.SetOutput(_output);
+        node.GetChildren().Remove(this);
+        node.GetChildren().Add(copy);
+        SetOutput(null);
+        return copy;
+    }
 
     void OnItemAdded(int index, FilterItemBase item)
     {

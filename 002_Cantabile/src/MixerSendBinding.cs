@@ -24,9 +24,9 @@ internal sealed class MixerSendBinding : MediaBinding
 
         _sink = new MainSink();
         _sink.SetName(StringDecoder.GetString(1409935815));
-        _sink.SetInput(_clip);
+        _sink.SetTarget(_clip);
         // Both here and in SetGain, the sink gain is scaled by the track gain.
-        _sink.SetGain(host.GetOwner().Gain * _track.GetGain());
+        _sink.SetScale(host.GetOwner().Gain * _track.GetGain());
     }
 
     MainSink _sink;
@@ -111,7 +111,7 @@ internal sealed class MixerSendBinding : MediaBinding
 
     public override void SetGain(float gain)
     {
-        _sink.SetGain(gain * _track.GetGain());
+        _sink.SetScale(gain * _track.GetGain());
     }
 
     public override void SetPan(float value)

@@ -12,6 +12,10 @@ public struct MemoryCounters
     public uint Total;
     public ulong WorkingSetSize;
     public ulong PagefileUsage;
+    /// <summary>
+    /// The largest working set the process has had (the file panel shows it as the peak memory).
+    /// </summary>
+    public ulong PeakWorkingSetSize;
 
     public void WriteTo(BinaryWriter writer)
     {
@@ -19,6 +23,7 @@ public struct MemoryCounters
         writer.Write(Total);
         writer.Write(WorkingSetSize);
         writer.Write(PagefileUsage);
+        writer.Write(PeakWorkingSetSize);
     }
 
     public void ReadFrom(BinaryReader reader, int version)
@@ -27,6 +32,7 @@ public struct MemoryCounters
         Total = reader.ReadUInt32();
         WorkingSetSize = reader.ReadUInt64();
         PagefileUsage = reader.ReadUInt64();
+        PeakWorkingSetSize = reader.ReadUInt64();
     }
 }
 

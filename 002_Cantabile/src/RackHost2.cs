@@ -52,6 +52,7 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     ObjectStateCache<RackRef> _stateManager;
 
     bool _rackActive;
+    bool _poppedOut;
     int _songIndex = -1;
     string _loadError;
 
@@ -186,6 +187,14 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     // The hosted rack's output: its audio for meters and level bindings, and its peak level
     public IAudioBuffer GetAudioBuffer() => GetRack()?.GetMainOutput().GetRoutingGraph();
     public IndicatorState GetOutputState() => GetRack()?.GetMainOutput().GetMaxOutputLevel() ?? default(IndicatorState);
+    // The hosted rack's input side: the state of its MIDI input ports
+    public IndicatorState GetInputState() => GetRack()?.GetMaxInputChannels() ?? IndicatorState.None;
+
+    // Only a host with a rack (embedded, or a rack file to load) has anything to run
+    public bool CanGoLive() => _embeddedRack != null || _rackFile != null;
+
+    // Whether the host's panel is shown popped out of the song panel (nothing pops it out yet)
+    public bool IsPoppedOut() => _poppedOut;
 
     /// <summary>
     /// A linked rack is loaded when its host first becomes active.

@@ -405,7 +405,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
         // This check runs after OnHostChanged so the initial state is already applied. Without a
         // border, visibility is left to PrimReloadLayout.
         if (showBorder)
-            viewSelectButton.Visible = host.CanSelectView();
+            viewSelectButton.Visible = host.CanExpand();
 
         // Show/hide set list gain depending on whether perofrmance is song controlled
         gainSlider.Visible = host.GetRack() != null && host.GetRack().SongControlled;
