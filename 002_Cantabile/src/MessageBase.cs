@@ -69,8 +69,8 @@ internal abstract class MessageBase : BindingPanelBase
 			// Substring(9) assumes the decoded prefix is exactly nine characters. The path is
 			// resolved once here, but the node is looked up again on every call, so it is found
 			// again after the route tree changes.
-			string path = _host.ResolveRoutePath(name.Substring(9));
-			return new MidiHookBinding(() => (ObservableItemHost)_host?.GetRootNode()?.FindNode(NodeKind.Route, path));
+			string path = _host.FindMidiPortName(name.Substring(9));
+			return new MidiHookBinding(() => (ObservableItemHost)_host?.GetWiringPath()?.ResolveValue(NodeKind.Route, path));
 		}
 
 		return base.FindBinding(name);
@@ -85,8 +85,8 @@ internal abstract class MessageBase : BindingPanelBase
 		{
 			// This works without a host. The path is then null, and the lookup yields null until a
 			// host exists.
-			string path = _host?.ResolveChildPath(name.Substring(8));
-			return new MidiEventTrigger(null, () => _host?.GetRootNode()?.FindNode(NodeKind.MidiOutput, path) as MidiOutputNode);
+			string path = _host?.ResolveMidiFolderName(name.Substring(8));
+			return new MidiEventTrigger(null, () => _host?.GetWiringPath()?.ResolveValue(NodeKind.MidiOutput, path) as MidiOutputNode);
 		}
 
 		return base.FindTarget(name);

@@ -37,7 +37,7 @@ internal abstract class PrefixedLookupProvider : ValueBinding
             yield break;
         }
 
-        foreach (var s in remoteRoot.GetSetNames(true))
+        foreach (var s in remoteRoot.GetMidiFolderNames(true))
         {
             yield return new ResourceEntry
             {
@@ -48,7 +48,7 @@ internal abstract class PrefixedLookupProvider : ValueBinding
         }
 
         // Live sets that IsAvailable rejects are left out, while every set name is listed.
-        foreach (var s in from x in remoteRoot.GetLiveSetNames(true) where IsAvailable(x) select x)
+        foreach (var s in from x in remoteRoot.GetMidiPortNames(true) where IsAvailable(x) select x)
         {
             yield return new ResourceEntry
             {
@@ -93,11 +93,11 @@ internal abstract class PrefixedLookupProvider : ValueBinding
         // null when there is no session or the node is missing.
         if (remoteRoot != null && s.StartsWith("livesets:"))
         {
-            var uid = remoteRoot.ResolveLiveSetId(s.Substring(9));
+            var uid = remoteRoot.FindMidiPortName(s.Substring(9));
             return new MidiHookBinding(() =>
             {
-                var session = remoteRoot.GetSession();
-                return (ObservableItemHost)session?.FindNode(NodeKind.Application, uid);
+                var session = remoteRoot.GetWiringPath();
+                return (ObservableItemHost)session?.ResolveValue(NodeKind.Application, uid);
             });
         }
 
@@ -114,11 +114,11 @@ internal abstract class PrefixedLookupProvider : ValueBinding
         // Without a remote root, prefixed names fall through to the base lookup.
         if (remoteRoot != null && s.StartsWith("setlist:"))
         {
-            var uid = remoteRoot.ResolveSetId(s.Substring(8));
+            var uid = remoteRoot.ResolveMidiFolderName(s.Substring(8));
             return new MidiEventTrigger(null, () =>
             {
-                var session = remoteRoot.GetSession();
-                return session?.FindNode(NodeKind.Live, uid) as MidiOutputNode;
+                var session = remoteRoot.GetWiringPath();
+                return session?.ResolveValue(NodeKind.Live, uid) as MidiOutputNode;
             });
         }
 
@@ -127,6 +127,6 @@ internal abstract class PrefixedLookupProvider : ValueBinding
 
     private bool IsAvailable(string x)
     {
-        return remoteRoot.IsLiveSetAvailable(x);
+        return remoteRoot.IsNameVisible(x);
     }
 }
