@@ -95,7 +95,7 @@ internal sealed class MixerSendBinding : MediaBinding
         {
             // Takes out the faders that Attach added, before the sink is unregistered and the clip
             // disposed.
-            fader.GetDestination().GetFaders().Remove(fader);
+            fader.GetDestination().GetItems().Remove(fader);
         }
 
         _sink.Unregister();

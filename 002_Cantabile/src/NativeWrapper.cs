@@ -2,8 +2,7 @@ using System;
 
 /// <summary>
 /// The clip that plays an audio file (a MIDI file plays through AudioMixer). The native kind
-/// number is picked here: no file names the audio clip's kind. A sink takes the clip as its
-/// target (MixerSendBinding), so its faders read the clip's channels.
+/// number is picked here: no file names the audio clip's kind.
 /// </summary>
 public sealed class NativeWrapper : TransportClip, IIndexedHandle
 {
@@ -13,8 +12,9 @@ public sealed class NativeWrapper : TransportClip, IIndexedHandle
     {
     }
 
-    nint IIndexedHandle.GetHandle2()
-    {
-        return ((IWindowHandleSource)this).GetHandle2();
-    }
+    // A sink fed by the clip reads it through the same source handle the waveform window uses;
+    // its channel count is the clip's.
+    nint IIndexedHandle.GetHandle2() => ((IWindowHandleSource)this).GetHandle2();
+
+    public int GetIndex() => GetChannelCount();
 }
