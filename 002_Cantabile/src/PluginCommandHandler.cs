@@ -221,7 +221,7 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 	[Command("view.information")]
 	public void ShowInformation()
 	{
-		MessageBox.Information(_session.GetDescription());
+		MessageBox.Information(_session.GetPluginDescriptor()?.BuildDisplayText());
 	}
 
 	[CommandState("edit.SoloControl")]
