@@ -207,7 +207,7 @@ sealed class FileInfoPanel : LinearLayout, IVirtualListProvider
 
     string GetPeakMemoryText()
     {
-        return FormatMegabytes(_file.Primary.PeakBytes);
+        return FormatMegabytes(_file.Primary.PeakWorkingSetSize);
     }
 
     string GetChecksumText()
