@@ -263,6 +263,19 @@ internal sealed class ExpressionTrigger : BindingPointBase, IValueLookup
         return false;
     }
 
+    public override IPluginSlot GetParent()
+    {
+        return null;
+    }
+
+    /// <summary>
+    /// The current value is the target's.
+    /// </summary>
+    public override double GetVolume()
+    {
+        return ((IPluginSlot)this).GetPreset()?.GetVolume() ?? 0;
+    }
+
     [SpecialName]
     public override string GetName()
     {

@@ -55,6 +55,19 @@ internal sealed partial class SwitchToValueAction : BindingPointBase
         }
     }
 
+    public override IPluginSlot GetParent()
+    {
+        return null;
+    }
+
+    /// <summary>
+    /// The current value is the target's.
+    /// </summary>
+    public override double GetVolume()
+    {
+        return ((IPluginSlot)this).GetPreset()?.GetVolume() ?? 0;
+    }
+
     public override string GetName()
     {
         ParameterValueType? valueType = GetSink()?.GetTarget()?.GetValueType();

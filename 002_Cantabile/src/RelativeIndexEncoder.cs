@@ -147,6 +147,19 @@ internal sealed partial class RelativeIndexEncoder : BindingPointBase, IValueLoo
         return StringDecoder.GetString(1410071859);
     }
 
+    public override IPluginSlot GetParent()
+    {
+        return null;
+    }
+
+    /// <summary>
+    /// The current value is the target's.
+    /// </summary>
+    public override double GetVolume()
+    {
+        return ((IPluginSlot)this).GetPreset()?.GetVolume() ?? 0;
+    }
+
     public override string GetName()
     {
         return string.Format(Localizer.Translate(StringDecoder.GetString(1410064982), null));

@@ -57,6 +57,19 @@ internal sealed partial class ValueConditionToValue : ComparisonConditionBase
     [Json("edgeSensitive"), SourceLine("Edge Sensitive", 72, Scope = ParameterEditorKind.Popup)]
     public EdgeSensitiveMode EdgeSensitive { get => _processor.EdgeSensitive; set { _processor.EdgeSensitive = value; Complete(); } }
 
+    public override IPluginSlot GetParent()
+    {
+        return null;
+    }
+
+    /// <summary>
+    /// The current value is the target's.
+    /// </summary>
+    public override double GetVolume()
+    {
+        return ((IPluginSlot)this).GetPreset()?.GetVolume() ?? 0;
+    }
+
     public override string GetName()
     {
         // With no target, valueType falls back to the default for its type, and textProperty is
