@@ -276,7 +276,7 @@ internal sealed class TrackMenuProvider : CommandTarget {
       if (this.host.GetDocument().IsRackDocument()) {
         menu.Items.AddRange(new MenuBase[2]{ new MenuItem(Localizer.Translate(StringDecoder.GetString(1409955601), null), StringDecoder.GetString(1410057984)), new MenuSeparator() });
       }
-      menu.Items.AddRange(new MenuBase[6]{ new MenuItem(Localizer.Translate(StringDecoder.GetString(1410002605), null), StringDecoder.GetString(1410002633)), new MenuItem(Localizer.Translate(StringDecoder.GetString(1410002658), null), StringDecoder.GetString(1410002687)), new MenuSeparator(), new ListMenu<ISearchable>(Localizer.Translate(StringDecoder.GetString(1409999121), null), Localizer.Translate(StringDecoder.GetString(1409999141), null), this.host){ ItemSelected = item => ApplicationView.ShowForSource(item), KeepEvenIfEmpty = true, ShowFilter = true }, new MenuSeparator(), new ColorMenu(this.host, null, false, null) });
+      menu.Items.AddRange(new MenuBase[6]{ new MenuItem(Localizer.Translate(StringDecoder.GetString(1410002605), null), StringDecoder.GetString(1410002633)), new MenuItem(Localizer.Translate(StringDecoder.GetString(1410002658), null), StringDecoder.GetString(1410002687)), new MenuSeparator(), new ListMenu<ISearchable>(Localizer.Translate(StringDecoder.GetString(1409999121), null), Localizer.Translate(StringDecoder.GetString(1409999141), null), this.host){ ItemSelected = item => ApplicationView.ShowForSource(item), KeepEvenIfEmpty = true, PreferText = true }, new MenuSeparator(), new ColorMenu(this.host, null, false, null) });
       if (withToolbar) {
         // The checkmark is read when the menu is built, and the click flips the document's current
         // value, so a stale menu still toggles correctly.

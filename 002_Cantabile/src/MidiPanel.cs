@@ -396,7 +396,7 @@ public sealed class MidiPanel : LinearLayout, IVirtualListProvider, IProvideComm
             // Only groups with both an input and an output get the SysEx test list.
             if (Data.InputItem != null && Data.OutputItem != null)
             {
-                menu.Items.Add(new ListMenu<ISearchable>(Localizer.Translate("Test SysEx", null), Localizer.Translate("Test SysEx", null), this) { ItemSelected = item => ApplicationView.ShowForSource(item), KeepEvenIfEmpty = true, AutoClose = true });
+                menu.Items.Add(new ListMenu<ISearchable>(Localizer.Translate("Test SysEx", null), Localizer.Translate("Test SysEx", null), this) { ItemSelected = item => ApplicationView.ShowForSource(item), KeepEvenIfEmpty = true, PreferText = true });
             }
             else
             {

@@ -424,3 +424,8 @@ internal static class TR
         }
     }
 }
+
+internal static class CantabileTheme
+{
+    public static string General_Aux => ResourceString.Placeholder("CantabileTheme.General_Aux");
+}
