@@ -126,6 +126,37 @@ public sealed partial class MidiPortSettings2 : IAliasedChannel, IAudioDevice, I
     public bool Default
     {
         get { return false; }
+        set { }
+    }
+
+    // A media player port has no aliases, metronome or loopback: its page (ItemSelectionDialog4)
+    // shows none of them.
+    string IAudioDevice.Aliases
+    {
+        get => null;
+        set { }
+    }
+
+    bool IAudioDevice.ConnectToMetronome
+    {
+        get => false;
+        set { }
+    }
+
+    bool IAudioDevice.EnableLoopback
+    {
+        get => false;
+        set { }
+    }
+
+    List<string> IAliasedChannel.GetAliasList(object owner)
+    {
+        throw new NotSupportedException();
+    }
+
+    void IAliasedChannel.SetAliasList(object owner, List<string> aliases)
+    {
+        throw new NotSupportedException();
     }
 
     public ushort ChannelMask
