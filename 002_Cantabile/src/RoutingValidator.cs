@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.IO;
+using System.Linq;
 using Cantabile.Racks;
 
 // Checks songs and racks for missing files, plugins, ports and binding targets
@@ -403,6 +404,25 @@ internal sealed partial class RoutingValidator
         {
             LogError(StringDecoder.GetString(1409876491), new object[] { saved.TargetBindableID, saved.TargetBindingPointID });
         }
+    }
+
+    /// <summary>
+    /// Checks every song of a set list: each song file is loaded on its own, without running it,
+    /// and visited; a missing file is logged.
+    /// </summary>
+    public void Validate(Playlist setList)
+    {
+        foreach (var performance in setList.GetSongs().OfType<SongPerformance>())
+        {
+            var path = performance.GetSongFilePath();
+            if (path == null || !CheckFileExists(path))
+                continue;
+
+            var song = new Song();
+            song.LoadFile(path, null);
+            Visit(song);
+        }
+        FlushRackHosts();
     }
 
     /// <summary>
