@@ -3,25 +3,26 @@ using Topten.GuiKit;
 using Topten.GuiKit.Primitives;
 
 /// <summary>
-/// Supplies two message texts, each formatting one encoded template with Locale.lsk().
+/// A rack host's bindable block (RackHost2.GetBlock): its title and description each format one
+/// encoded template with the host's name.
 /// </summary>
 internal sealed class LocalizedMessages : MessageBase
 {
     public LocalizedMessages( RackHost2 host ) : base( null, null )
     {
-        ahab( host );
+        SetChannel( host );
     }
 
-    public override string FormattedMessage()
+    public override string Title
     {
-        return string.Format(
-StringDecoder.GetString(1409915253), Locale.lsk());
+        get { return string.Format(
+StringDecoder.GetString(1409915253), _host.GetName()); }
     }
 
-    public override string GetUpgradeResponseUpgradeMessage()
+    public override string DisplayValue
     {
         // Only this text passes its template through Localizer.Translate before formatting.
-        return string.Format(
-            Localizer.Translate(StringDecoder.GetString(1409915303), null), Locale.lsk());
+        get { return string.Format(
+            Localizer.Translate(StringDecoder.GetString(1409915303), null), _host.GetName()); }
     }
 }

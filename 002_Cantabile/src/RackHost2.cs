@@ -10,7 +10,7 @@ using Topten.JsonKit;
 /// each state of the document it keeps a RackRef: the rack state to load, and the host's run mode,
 /// solo and gain.
 /// </summary>
-public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObjectState<RackHost2.RackRef>, IJsonLoaded
+public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObjectState<RackHost2.RackRef>, IJsonLoaded, IBlockProvider
 {
     const long StateRackState = 1;
     const long StateRunMode = 2;
@@ -54,6 +54,7 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     bool _rackActive;
     int _songIndex = -1;
     string _loadError;
+    LocalizedMessages _block;
 
     public PrioritizedEvent TargetAttached = new PrioritizedEvent();
     public PrioritizedEvent TargetDetached = new PrioritizedEvent();
@@ -64,6 +65,14 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     }
 
     public override RoutableObjectKind GetObjectKind() => RoutableObjectKind.RackHost;
+
+    IAliasable IBlockProvider.GetBlock()
+    {
+        // Made on first request; the same block is returned from then on.
+        if (_block == null)
+            _block = new LocalizedMessages(this);
+        return _block;
+    }
 
     void IJsonLoaded.OnJsonLoaded(IJsonReader r)
     {
