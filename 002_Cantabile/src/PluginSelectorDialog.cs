@@ -799,7 +799,7 @@ public sealed class PluginSelectorDialog : Dialog
         if (plugins.Count == 0)
             return;
 
-        var dlg = new BulkEditDialog(plugins);
+        var dlg = new PluginTagsDialog(plugins);
         if (dlg.DoModal())
         {
             // Edited rows are redrawn so changed tags show in the category column.
@@ -812,7 +812,7 @@ public sealed class PluginSelectorDialog : Dialog
         // The tag list is dropped even when the edit is cancelled, so it is rebuilt from the
         // catalog next time.
         _tagList = null;
-        if (_selectedTag != null && dlg.IsRemoved(_selectedTag.Name))
+        if (_selectedTag != null && dlg.DidRemoveTag(_selectedTag.Name))
         {
             // If the open tag was removed, it is cleared first so OpenTag re-expands it rather
             // than collapsing. The list then shows its current plugins.

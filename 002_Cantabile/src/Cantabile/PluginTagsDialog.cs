@@ -1,8 +1,6 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
-using Cantabile.Plugins;
-using Cantabile.Utils;
 
 using Topten.GuiKit;
 
@@ -14,7 +12,7 @@ namespace Cantabile
     /// </summary>
     class PluginTagsDialog : Dialog
     {
-        public PluginTagsDialog(IEnumerable<PluginInfo> plugins)
+        public PluginTagsDialog(IEnumerable<PluginInfo2> plugins)
         {
             tagsToAdd = new List<string>();
             tagsToRemove = new List<string>();
@@ -31,7 +29,7 @@ namespace Cantabile
 
             // Get tag database
             _plugins = plugins.ToList();
-            _tags = CantabileApp.Instance.PluginDatabase.GetUserTags(_plugins);
+            _tags = CantabileApp.Instance.GetPluginCache().GetTagStates(_plugins);
             // Snapshot of the starting check states, compared in OnOK so only tags the user
             // actually toggled are applied.
             _originalTags = _tags.ToDictionary(x => x.Key, x => x.Value);
@@ -84,7 +82,7 @@ namespace Cantabile
 
         protected override void OnOK()
         {
-            var database = CantabileApp.Instance.PluginDatabase;
+            var database = CantabileApp.Instance.GetPluginCache();
 
             // Rebuilt on every OK so a retried OK does not accumulate entries from an earlier
             // pass.
@@ -92,7 +90,7 @@ namespace Cantabile
             tagsToRemove = new List<string>();
 
             // Add tags specified in text field
-            tagsToAdd.AddRange(TagsString.Parse(_createTagsField.Text));
+            tagsToAdd.AddRange(DelimitedListUtil.Split(_createTagsField.Text));
 
             // Get changed tags
             foreach (var tag in _originalTags.Keys)
@@ -113,20 +111,20 @@ namespace Cantabile
             {
                 // Removal runs before addition, so a tag both typed into the field and unchecked
                 // ends up present.
-                var updatedTags = TagsString.Add(TagsString.Remove(database.GetUserTags(plugin), tagsToRemove), tagsToAdd);
+                var updatedTags = DelimitedListUtil.Union(DelimitedListUtil.Except(database.GetPluginTags(plugin), tagsToRemove), tagsToAdd);
                 // Each plugin keeps its own other tags; only the toggled and typed tags are
                 // applied, which a mixed selection needs.
-                database.SetUserTags(plugin, updatedTags);
+                database.SetPluginTags(plugin, updatedTags);
             }
 
             // Save it
-            database.SaveUserData();
+            database.WriteSettingsFile();
 
             // Done
             base.OnOK();
         }
 
-        List<PluginInfo> _plugins;
+        List<PluginInfo2> _plugins;
         Dictionary<string, bool?> _originalTags;
         Dictionary<string, bool?> _tags;
         TextField _createTagsField;
