@@ -337,6 +337,11 @@ public abstract class PluginItemBase : IJsonWriting, IAliasedChannel, IAudioDevi
     private string pluginPortName;
     private readonly PrioritizedEvent routingNegotiator = new();
     private readonly PrioritizedEvent midiMappingNegotiator = new();
+    private ushort channelMask;
+    private string aliases;
+    private bool enabled = true;
+    private bool enableLoopback;
+    private readonly Dictionary<object, List<string>> aliasLists = new();
 
     public abstract bool IsInput();
 
@@ -466,6 +471,61 @@ public abstract class PluginItemBase : IJsonWriting, IAliasedChannel, IAudioDevi
     }
 
     string INamedText.GetText() => GetName();
+
+    bool IAudioDevice.Enabled
+    {
+        get => enabled;
+        set => enabled = value;
+    }
+
+    bool IAudioDevice.Default
+    {
+        // A plugin port never serves as a default device, as for a MIDI channel endpoint.
+        get => throw new NotSupportedException();
+        set => throw new NotSupportedException();
+    }
+
+    bool IAudioDevice.ConnectToMetronome
+    {
+        // A plugin port carries no metronome sound.
+        get => false;
+        set { }
+    }
+
+    bool IAudioDevice.EnableLoopback
+    {
+        get => enableLoopback;
+        set => enableLoopback = value;
+    }
+
+    string IAudioDevice.Aliases
+    {
+        get => aliases;
+        set => aliases = value;
+    }
+
+    ushort IAliasedChannel.ChannelMask
+    {
+        get => channelMask;
+        set => channelMask = value;
+    }
+
+    // Pad assignments are kept per owner (the routing list that edits them).
+    List<string> IAliasedChannel.GetAliasList(object owner)
+    {
+        return aliasLists.TryGetValue(owner, out var list) ? list : null;
+    }
+
+    void IAliasedChannel.SetAliasList(object owner, List<string> list)
+    {
+        aliasLists[owner] = list;
+    }
+
+    // Only a port that owns a MIDI filter (an input page) has one to give.
+    MidiFilter IAliasedChannel.GetMidiFilter()
+    {
+        return (this as IRootedCommandSource)?.GetMidiFilter();
+    }
 
     public PrioritizedEvent GetPrimaryImage() => routingNegotiator;
     public PrioritizedEvent GetSecondaryImage() => midiMappingNegotiator;

@@ -162,6 +162,24 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
         }
         return true;
     }
+    public override string GetName()
+    {
+        var targetModule = GetSink()?.GetTarget();
+        var valueType = targetModule == null ? default(ParameterValueType) : targetModule.GetValueType();
+        // Only the target range appears in the summary, as in the relative encoder.
+        return string.Format(Localizer.Translate(StringDecoder.GetString(1410065011), null),
+            ParameterValueConverter.FormatValue(this.targetRange.Min, valueType),
+            ParameterValueConverter.FormatValue(this.targetRange.Max, valueType));
+    }
+
+    /// <summary>
+    /// The current value is the target's.
+    /// </summary>
+    public override double GetVolume()
+    {
+        return ((IPluginSlot)this).GetPreset()?.GetVolume() ?? 0;
+    }
+
     /// <summary>
     /// Builds the reverse mapping: source and target ranges are swapped and the curve kind is
     /// inverted. Jump prevention is off and out-of-range values are discarded.

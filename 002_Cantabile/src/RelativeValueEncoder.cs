@@ -367,6 +367,14 @@ sealed partial class RelativeValueEncoder : BindingPointBase, IValueLookup, Filt
             ParameterValueConverter.FormatValue(_targetRange.Max, targetValueType));
     }
 
+    /// <summary>
+    /// The current value is the target's.
+    /// </summary>
+    public override double GetVolume()
+    {
+        return ((IPluginSlot)this).GetPreset()?.GetVolume() ?? 0;
+    }
+
     // Curve
     [Json("curveKind")]
     [SourceLine("Curve Kind", 446, Scope = ParameterEditorKind.Popup)]

@@ -39,6 +39,21 @@ internal sealed partial class SettingsPanel : ComparisonConditionBase
             return GetDisplayText();
     }
 
+    /// <summary>
+    /// A comparison cannot be run backwards, so there is no reverse mapping.
+    /// </summary>
+    public override IPluginSlot GetParent()
+    {
+        return null;
+    }
+    /// <summary>
+    /// The current value is the target's.
+    /// </summary>
+    public override double GetVolume()
+    {
+        return ((IPluginSlot)this).GetPreset()?.GetVolume() ?? 0;
+    }
+
     [Json("inverted")]
     [SourceLine("Inverted", 47, Scope = ParameterEditorKind.Boolean)]
     public bool Inverted

@@ -61,6 +61,14 @@ sealed partial class SwitchToSwitchAction : BindingPointBase
     }
 
     /// <summary>
+    /// The current value is the target's.
+    /// </summary>
+    public override double GetVolume()
+    {
+        return ((IPluginSlot)this).GetPreset()?.GetVolume() ?? 0;
+    }
+
+    /// <summary>
     /// Returns a fresh instance with the same Inverted value, not a shared one.
     /// </summary>
     public override IPluginSlot GetParent()
