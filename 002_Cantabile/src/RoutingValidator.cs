@@ -274,6 +274,71 @@ internal sealed partial class RoutingValidator
         }
     }
 
+    // Validate one document's objects and bindings, with the document on the stack so messages
+    // name the chain of documents that led to it
+    private void ValidateDocument(RackDocument document)
+    {
+        _documents.Add(document);
+        _documentStack.Push(document);
+        try
+        {
+            foreach (RoutableObject obj in document.GetObjects())
+            {
+                ValidateContainer(obj);
+            }
+
+            int index = 0;
+            foreach (BindingSlot slot in document.GetBindingManager().GetAllClips())
+            {
+                ValidateLane(slot, index++);
+            }
+        }
+        finally
+        {
+            _documentStack.Pop();
+        }
+    }
+
+    /// <summary>
+    /// A linked rack that is not loaded is loaded for the check and let go again by
+    /// FlushRackHosts. The states of the containing document are checked against the rack's
+    /// states before the rack itself is visited.
+    /// </summary>
+    public void ValidateRackHost(RackHost2 host)
+    {
+        _rackHosts.Add(host);
+        var file = host.GetRackFile();
+        if (!host.HasEmbeddedRack() && file != null)
+        {
+            bool exists = host.GetRack() != null || CheckFileExists(file);
+            if (!_rackLogs.TryGetValue(file, out var rackLog))
+            {
+                rackLog = new RackLog(file);
+                rackLog.SetMissing(!exists);
+                _rackLogs.Add(file, rackLog);
+            }
+            rackLog.AddMessage(GetDocumentPath());
+            if (exists && host.GetRack() == null)
+            {
+                host.LoadRack(file);
+            }
+        }
+
+        var rack = host.GetRack();
+        if (rack == null)
+            return;
+
+        var context = new HostValidationContext()
+        {
+            resolver = ((ISourceBundle)host).GetSequence(),
+            item = rack,
+            validator = this,
+        };
+        ForEachState(context.ValidateFwTarget);
+
+        Visit(rack);
+    }
+
     // Describe the chain of documents currently being validated
     private string GetDocumentPath()
     {
