@@ -12,6 +12,52 @@ public sealed class HexEditDialog : Dialog
     TextArea _outputEditor;
     byte[] _bytes;
 
+    public HexEditDialog(string code, IScriptRunner format)
+    {
+        _initialCode = code;
+        _format = format;
+        Title = ResourceString.Placeholder("HexEditDialog.Title");
+        Resizeable = true;
+
+        Content = new LinearLayout(Orientation.Vertical)
+        {
+            Padding = 10,
+            Spacing = 10,
+            MinWidth = 680,
+            MinHeight = 360,
+            InitSubViews = new View[]
+            {
+                new Label(ResourceString.Placeholder("HexEditDialog.InputLabel")) { MarginBottom = -7 },
+                _inputEditor = new TextArea()
+                {
+                    ThemeClass = ThemeClasses.FixedPitchTextEditor,
+                    Width = -1,
+                    Height = -1,
+                    TextChanged = BuildOutput,
+                },
+                new Label(ResourceString.Placeholder("HexEditDialog.OutputLabel")) { MarginBottom = -7 },
+                _outputEditor = new TextArea()
+                {
+                    ThemeClass = ThemeClasses.FixedPitchTextEditor,
+                    ReadOnly = true,
+                    Width = -1,
+                    Height = -1,
+                },
+                new LinearLayout(Orientation.Horizontal)
+                {
+                    Height = -2,
+                    Spacing = 5,
+                    InitSubViews = new View[]
+                    {
+                        new Button(ResourceString.Placeholder("HexEditDialog.Open")) { Click = Open },
+                        new Button(ResourceString.Placeholder("HexEditDialog.Save")) { Click = Save },
+                        new OKCancelButtons(Orientation.Horizontal)
+                    }
+                }
+            }
+        };
+    }
+
     protected override void OnWillOpen()
     {
         base.OnWillOpen();

@@ -377,6 +377,42 @@ public partial class HttpRouter
         }
     }
 
+    /// <summary>
+    /// Fills the handler's parameters by name: a named part of the route first, then the request's
+    /// arguments (text through ConvertStringArg, other JSON values read again as the parameter's
+    /// type); a parameter given neither takes its default. No route gives no arguments.
+    /// </summary>
+    object[] ConvertArgs(RouteEntry route, ExportJob routeArgs, Dictionary<string, object> args)
+    {
+        if (route == null)
+            return null;
+
+        var parameters = route.handler.GetParameters();
+        var converted = new object[parameters.Length];
+        for (int i = 0; i < parameters.Length; i++)
+        {
+            var p = parameters[i];
+            object value;
+            if (routeArgs != null && routeArgs.Options.HasKey(p.Name))
+            {
+                converted[i] = ConvertStringArg(p, routeArgs.Options.Get<string>(p.Name));
+            }
+            else if (args != null && args.TryGetValue(p.Name, out value) && value != null)
+            {
+                converted[i] = value is string str ? ConvertStringArg(p, str) : Json.Parse(Json.Format(value), p.ParameterType);
+            }
+            else if (p.HasDefaultValue)
+            {
+                converted[i] = p.DefaultValue;
+            }
+            else
+            {
+                converted[i] = p.ParameterType.IsValueType ? Activator.CreateInstance(p.ParameterType) : null;
+            }
+        }
+        return converted;
+    }
+
     object ConvertStringArg(ParameterInfo parameterInfo, string value)
     {
         // Uses the current culture, so "1.5" may parse differently across locales.
@@ -392,4 +428,20 @@ public partial class HttpRouter
 
 
     bool m_bClosed;
+}
+
+/// <summary>
+/// An event sent to a client: the id of the endpoint that sends it (RpcMessage's key), the event's
+/// name and its data.
+/// </summary>
+internal sealed class EventRecord<TEndpointId, TKey, TData>(TEndpointId endpointId, TKey key, TData data)
+{
+    [Json("epid")]
+    public TEndpointId EndpointId { get; } = endpointId;
+
+    [Json("key")]
+    public TKey Key { get; } = key;
+
+    [Json("data")]
+    public TData Data { get; } = data;
 }

@@ -47,3 +47,22 @@ internal sealed class IfNode : CompositeNode
         reporter.Report(this, scope, value);
     }
 }
+
+/// <summary>
+/// Takes an if node's evaluated condition and runs the branch it selects: the true branch when
+/// the value is truthy (falsy when the node is negated), otherwise the false branch if there is one.
+/// </summary>
+internal sealed class ErrorReporter
+{
+    internal void Report(IfNode node, ScopeStack scope, object value)
+    {
+        if (ValueHelpers.IsTruthy(value) != node.isNegated)
+        {
+            node.trueBody.Accept(scope);
+        }
+        else
+        {
+            node.falseBody?.Accept(scope);
+        }
+    }
+}

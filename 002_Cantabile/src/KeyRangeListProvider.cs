@@ -109,3 +109,11 @@ internal sealed class KeyRangeListProvider : HttpRouter
         }
     }
 }
+
+/// <summary>
+/// The key ranges reply and change event; the property is the JSON key.
+/// </summary>
+internal sealed class ResponseData<TKeyRanges>(TKeyRanges keyRanges)
+{
+    public TKeyRanges keyRanges { get; } = keyRanges;
+}

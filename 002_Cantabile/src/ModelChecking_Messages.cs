@@ -156,6 +156,11 @@ sealed class Snapshot : IEquatable<Snapshot>
 
 }
 
+// The kind of a recorded fault; stored with the report and read back as it was written
+enum ErrorKind
+{
+}
+
 sealed class ErrorReport
 {
     [Json("kind")]

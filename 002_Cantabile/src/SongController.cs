@@ -154,3 +154,33 @@ class SongController : HttpRouter
 
 
 }
+
+// The shapes of this controller's replies and events; each property is a JSON key.
+
+/// <summary>
+/// The current song: its name, its index in the set list (-1 when not in it) and its state's name.
+/// </summary>
+internal sealed class NamedState<TName, TIndex, TState>(TName name, TIndex index, TState state)
+{
+    public TName name { get; } = name;
+
+    public TIndex index { get; } = index;
+
+    public TState state { get; } = state;
+}
+
+/// <summary>
+/// A state change event: the new state's name.
+/// </summary>
+internal sealed class ContentValue<TState>(TState state)
+{
+    public TState state { get; } = state;
+}
+
+/// <summary>
+/// The song files available to load.
+/// </summary>
+internal sealed class ValueHolder3<TSongs>(TSongs songs)
+{
+    public TSongs songs { get; } = songs;
+}

@@ -1,5 +1,10 @@
 internal static class ValidationHelper
 {
+    // The native fault handler's state, as the raw code the native side reports
+    public enum Session
+    {
+    }
+
     public static bool Validate( string t )
     {
         return NativeInterop.Testing_installFaultHandler( t );
