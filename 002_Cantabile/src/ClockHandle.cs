@@ -5,15 +5,4 @@ internal sealed partial class ClockHandle : NativeHandle<ClockHandle.chp>
     /// types.
     /// </summary>
     public ClockHandle(ClockHandle.chp state) : base(dje_zL9FRPW3W9NNMHEL42EPHKCXUNWTQ_ejd.dje_zCW44H22E_ejd((dje_zQNA8ZVN5JNS9YDVW37LGCE9YWG9Q_ejd)49, System.IntPtr.Zero)) { mye(state); }
-
-    /// <summary>
-    /// The relative index encoder's settings (RelativeIndexEncoder): encoding, scaling and whether
-    /// the source sends 14-bit values.
-    /// </summary>
-    internal struct chp
-    {
-        public RelativeEncodingMode Mode;
-        public double Scaling;
-        public bool IsHighResolution;
-    }
 }

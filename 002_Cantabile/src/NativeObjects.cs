@@ -24,6 +24,7 @@ internal enum NativeObjectType
     File,
     Parameter,
     View,
+    Clock,
 }
 
 /// <summary>

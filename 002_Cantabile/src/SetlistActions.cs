@@ -119,6 +119,25 @@ internal sealed partial class ViewHandle : HandleBase<ViewHandle.cff>
     }
 }
 
+internal sealed partial class ClockHandle : HandleBase<ClockHandle.chp>
+{
+    public ClockHandle(ClockHandle.chp a) : base(NativeObjects.Create(NativeObjectType.Clock, System.IntPtr.Zero))
+    {
+        SetValue(a);
+    }
+
+    /// <summary>
+    /// The relative index encoder's settings (RelativeIndexEncoder): encoding, scaling and whether
+    /// the source sends 14-bit values.
+    /// </summary>
+    internal struct chp
+    {
+        public RelativeEncodingMode Mode;
+        public double Scaling;
+        public bool IsHighResolution;
+    }
+}
+
 /// <summary>
 /// Shared base for the handles that take a raw native pointer; it only forwards that pointer to
 /// NativeHandleBase.
