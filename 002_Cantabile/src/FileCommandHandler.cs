@@ -231,7 +231,7 @@ abstract partial class FileCommandHandler : CommandDispatcher
 
         // Restore runs even after a failed save so the workspace is never left without its layout.
         workspace.RestoreState(layout);
-        workspace.GetBrowserView().GetSelection().Select(host.GetDocument());
+        workspace.GetBrowserView().GetPendingPanel().ShowRack(host.GetDocument());
     }
 
     [Command("file.saveCopyAs")]
@@ -392,6 +392,6 @@ abstract partial class FileCommandHandler : CommandDispatcher
         }
 
         workspace.RestoreState(layout);
-        workspace.GetBrowserView().GetSelection().Select(rack);
+        workspace.GetBrowserView().GetPendingPanel().ShowRack(rack);
     }
 }

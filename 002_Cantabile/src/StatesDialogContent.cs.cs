@@ -816,7 +816,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
         }
     };
 
-    public bool HandleEditProgramNo(string value)
+    public bool IsValidPath(string value)
     {
         int index = SingleSelectedItemIndex();
         if (index < 0)
