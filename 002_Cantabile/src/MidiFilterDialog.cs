@@ -1086,3 +1086,258 @@ public sealed class MidiFilterDialog : Dialog
         }
     }
 }
+
+/// <summary>
+/// Editor panel for a channel map filter: the source and the target channel masks.
+/// </summary>
+public sealed class ChannelRoutingEditor : ViewUpdater
+{
+	ChannelMapFilterItem _item;
+	ChannelMaskPicker _sourceChannels;
+	ChannelMaskPicker _targetChannels;
+
+	public ChannelRoutingEditor(FilterItemBase item) : base(item)
+	{
+		_item = (ChannelMapFilterItem)item;
+	}
+
+	public override View CreateView()
+	{
+		return new LinearLayout(Orientation.Vertical)
+		{
+			Spacing = 5,
+			InitSubViews = new View[]
+			{
+				new Label(Localizer.Translate(ResourceString.Placeholder("ChannelRoutingEditor.SourceChannel"), null)),
+				_sourceChannels = new ChannelMaskPicker() { ChangedCallback = SafeApply },
+				new Label(Localizer.Translate(ResourceString.Placeholder("ChannelRoutingEditor.TargetChannel"), null)),
+				_targetChannels = new ChannelMaskPicker() { ChangedCallback = SafeApply },
+			}
+		};
+	}
+
+	protected override void UpdateView()
+	{
+		_sourceChannels.SetChannelMask(_item.SourceChannels);
+		_targetChannels.SetChannelMask(_item.TargetChannels);
+	}
+
+	protected override void ApplyChanges()
+	{
+		_item.SourceChannels = _sourceChannels.GetChannelMask();
+		_item.TargetChannels = _targetChannels.GetChannelMask();
+	}
+
+	public override void ApplyViewState(View view, MidiMessage message)
+	{
+		// Incoming MIDI picks the source channel only; the target is chosen by hand.
+		if (view == _targetChannels)
+			return;
+
+		base.ApplyViewState(view, message);
+	}
+}
+
+/// <summary>
+/// Editor panel for a key range filter: the channels it applies to, the span of notes, the
+/// transpose and new channel, and the notes-only, suppress and passthrough options.
+/// </summary>
+public sealed class MidiRemapView : ViewUpdater
+{
+	KeyRangeFilter _item;
+	ChannelMaskPicker _channelMask;
+	IntegerSpinnerField2 _keyRangeLow;
+	IntegerSpinnerField2 _keyRangeHigh;
+	NumericField _transpose;
+	ChannelComboBox _newChannel;
+	CheckBox _notesOnly;
+	CheckBox _suppress;
+	CheckBox _passthrough;
+
+	public MidiRemapView(FilterItemBase item) : base(item)
+	{
+		_item = (KeyRangeFilter)item;
+	}
+
+	public override View CreateView()
+	{
+		return new LinearLayout(Orientation.Vertical)
+		{
+			Spacing = 5,
+			InitSubViews = new View[]
+			{
+				new Label(Localizer.Translate(ResourceString.Placeholder("MidiRemapView.ApplyToChannel"), null)),
+				_channelMask = new ChannelMaskPicker() { ChangedCallback = SafeApply },
+				new GridLayout()
+				{
+					MarginTop = 10,
+					Columns = GridMetrics.Repeat(4, -2),
+					ColumnSpacing = 10,
+					RowSpacing = 5,
+					InitSubViews = new View[]
+					{
+						new Label(Localizer.Translate(ResourceString.Placeholder("MidiRemapView.KeyRange"), null)),
+						_keyRangeLow = new IntegerSpinnerField2() { TextChanged = SafeApply },
+						new Label(Localizer.Translate(ResourceString.Placeholder("MidiRemapView.To"), null)),
+						_keyRangeHigh = new IntegerSpinnerField2() { TextChanged = SafeApply },
+
+						new Label(Localizer.Translate(ResourceString.Placeholder("MidiRemapView.Transpose"), null)),
+						_transpose = new NumericField() { Width = 160, TextChanged = SafeApply },
+						new Label(Localizer.Translate(ResourceString.Placeholder("MidiRemapView.Channel"), null)),
+						_newChannel = new ChannelComboBox() { SelectionChanged = SafeApply },
+					}
+				},
+				new LinearLayout(Orientation.Horizontal)
+				{
+					Spacing = 8,
+					Height = -2,
+					InitSubViews = new View[]
+					{
+						_notesOnly = new CheckBox(Localizer.Translate(ResourceString.Placeholder("MidiRemapView.NotesOnly"), null)) { Click = SafeApply },
+						_suppress = new CheckBox(Localizer.Translate(ResourceString.Placeholder("MidiRemapView.Suppress"), null)) { Click = SafeApply },
+						_passthrough = new CheckBox(Localizer.Translate(ResourceString.Placeholder("MidiRemapView.Passthrough"), null)) { Click = SafeApply },
+					}
+				},
+			}
+		};
+	}
+
+	protected override void UpdateView()
+	{
+		_channelMask.SetChannelMask(_item.ChannelMask);
+		_keyRangeLow.SetIntValue(_item.KeyRangeLow);
+		_keyRangeHigh.SetIntValue(_item.KeyRangeHigh);
+		_transpose.SetValue(_item.Transpose);
+		_newChannel.SelectedItem = _item.NewChannel;
+		_notesOnly.Checked = _item.NotesOnly;
+		_suppress.Checked = _item.SuppressOutOfRangeNotes;
+		_passthrough.Checked = _item.PassthroughOriginalEvent;
+	}
+
+	/// <summary>
+	/// The low and high keys are stored as entered; an inverted range is written back unchanged.
+	/// </summary>
+	protected override void ApplyChanges()
+	{
+		_item.ChannelMask = _channelMask.GetChannelMask();
+		_item.KeyRangeLow = _keyRangeLow.ParseValue();
+		_item.KeyRangeHigh = _keyRangeHigh.ParseValue();
+		_item.Transpose = _transpose.GetValue();
+		_item.NewChannel = _newChannel.SelectedItem;
+		_item.NotesOnly = _notesOnly.Checked;
+		_item.SuppressOutOfRangeNotes = _suppress.Checked;
+		_item.PassthroughOriginalEvent = _passthrough.Checked;
+	}
+}
+
+/// <summary>
+/// Editor panel for a parameter automation filter: the channels it applies to, the source
+/// controller and its value range, and the target parameter with its range from 0 to 1.
+/// </summary>
+public sealed class ParamMappingView : ViewUpdater
+{
+	ParameterAutomationFilterItem _item;
+	ChannelMaskPicker _channelMask;
+	ControllerValueField _sourceController;
+	ValueSpinnerField _sourceMin;
+	ValueSpinnerField _sourceMax;
+	ComboBox<long> _param;
+	DoubleField _paramMin;
+	DoubleField _paramMax;
+
+	public ParamMappingView(FilterItemBase item) : base(item)
+	{
+		_item = (ParameterAutomationFilterItem)item;
+	}
+
+	public override View CreateView()
+	{
+		// Without an automation target every field is disabled and the parameter list stays empty.
+		var target = host.GetParent().GetAutomationTarget();
+
+		var root = new LinearLayout(Orientation.Vertical)
+		{
+			Spacing = 5,
+			InitSubViews = new View[]
+			{
+				new Label(Localizer.Translate(ResourceString.Placeholder("ParamMappingView.ApplyToChannel"), null)),
+				_channelMask = new ChannelMaskPicker() { ChangedCallback = SafeApply },
+				new GridLayout()
+				{
+					Columns = GridMetrics.Repeat(6, -2),
+					ColumnSpacing = 5,
+					RowSpacing = 5,
+					InitSubViews = new View[]
+					{
+						new Label(Localizer.Translate(ResourceString.Placeholder("ParamMappingView.SourceController"), null)),
+						_sourceController = new ControllerValueField() { TextChanged = SafeApply },
+						new Label(Localizer.Translate(ResourceString.Placeholder("ParamMappingView.Range"), null)),
+						_sourceMin = new ValueSpinnerField() { TextChanged = SafeApply, Width = 55 },
+						new Label(Localizer.Translate(ResourceString.Placeholder("ParamMappingView.To"), null)),
+						_sourceMax = new ValueSpinnerField() { TextChanged = SafeApply, Width = 55 },
+
+						new Label(Localizer.Translate(ResourceString.Placeholder("ParamMappingView.TargetParameter"), null)),
+						_param = new ComboBox<long>()
+						{
+							SelectionChanged = SafeApply,
+							FormatItem = (id) => target.GetLabel(id),
+						},
+						new Label(Localizer.Translate(ResourceString.Placeholder("ParamMappingView.Range"), null)),
+						_paramMin = new DoubleField() { TextChanged = SafeApply, Step = 0.01, MinValue = 0, MaxValue = 1, Width = 55 },
+						new Label(Localizer.Translate(ResourceString.Placeholder("ParamMappingView.To"), null)),
+						_paramMax = new DoubleField() { TextChanged = SafeApply, Step = 0.01, MinValue = 0, MaxValue = 1, Width = 55 },
+					},
+				},
+			},
+		};
+
+		if (target == null)
+		{
+			foreach (var v in root.AllSubViews(false))
+				v.Enabled = false;
+		}
+		else
+		{
+			_param.Items.AddRange(target.GetLabels().Select(x => x.Key));
+		}
+
+		return root;
+	}
+
+	protected override void UpdateView()
+	{
+		_channelMask.SetChannelMask(_item.ChannelMask);
+		_sourceController.DisplayValue(_item.SourceController);
+		_sourceMin.WriteValue(_item.SourceMin);
+		_sourceMax.WriteValue(_item.SourceMax);
+		_param.SelectedItem = _item.Param;
+		_paramMin.Value = _item.ParamMin;
+		_paramMax.Value = _item.ParamMax;
+	}
+
+	protected override void ApplyChanges()
+	{
+		_item.ChannelMask = _channelMask.GetChannelMask();
+		_item.SourceController = _sourceController.ParseValue();
+		_item.SourceMin = _sourceMin.ReadValue();
+		_item.SourceMax = _sourceMax.ReadValue();
+		_item.Param = _param.SelectedItem;
+		// The fields hold doubles and the item floats.
+		_item.ParamMin = (float)_paramMin.Value;
+		_item.ParamMax = (float)_paramMax.Value;
+	}
+
+	/// <summary>
+	/// A range field takes a controller message's value only when it comes from the chosen
+	/// source controller; the base handling still runs.
+	/// </summary>
+	public override void ApplyViewState(View view, MidiMessage message)
+	{
+		if ((view == _sourceMin || view == _sourceMax) && message.IsControlChange() && message.RequireControllerNumber() == _sourceController.ParseValue())
+		{
+			((ValueSpinnerField)view).WriteValue(message.GetData2Value());
+		}
+
+		base.ApplyViewState(view, message);
+	}
+}
