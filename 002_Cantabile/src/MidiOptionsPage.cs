@@ -12,7 +12,7 @@ internal sealed class MidiOptionsPage : OptionsPage, RoutingListPanel.IRoutingHo
 {
     private bool _hadMatchingDevice;
     private RoutingListPanel _list = new RoutingListPanel();
-    private List<string> _searchPaths = AppHost.GetInstance().GetSearchPathValue()?.Split(System.IO.Path.PathSeparator, StringSplitOptions.RemoveEmptyEntries).ToList();
+    private List<string> _searchPaths = (AppHost.GetInstance().GetSearchPathValue() ?? AppHost.GetDefaultSearchRoot()).Split(System.IO.Path.PathSeparator, StringSplitOptions.RemoveEmptyEntries).ToList();
 
     public MidiOptionsPage()
         : base(Localizer.Translate(StringDecoder.GetString(1410065927), null))
