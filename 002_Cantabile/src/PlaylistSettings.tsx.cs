@@ -241,8 +241,8 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
 
         if (childIndex == item.GetRoutes().Count)
         {
-            var row = GetVirtualList().GetReusableView<AddRouteView>() ?? new AddRouteView();
-            row.SetObject(item);
+            var row = GetVirtualList().GetReusableView<CategoryPopupView>() ?? new CategoryPopupView();
+            row.SetProjectSource(item);
             return row;
         }
 
