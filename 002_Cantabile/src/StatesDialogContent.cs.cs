@@ -816,7 +816,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
         }
     };
 
-    public bool HandleEditProgramNo(string value)
+    public bool IsValidPath(string value)
     {
         int index = SingleSelectedItemIndex();
         if (index < 0)
@@ -1391,5 +1391,22 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
     private class ThemeData
     {
         public IDrawable Selection;
+    }
+}
+
+namespace Cantabile.ReportingShims
+{
+    /// <summary>
+    /// The rack a printable report is made from, as the report template's root object. What the
+    /// template reads of it is not shown by any caller, so it holds only the rack.
+    /// </summary>
+    internal sealed class RackBaseShim
+    {
+        readonly RackDocument _rack;
+
+        public RackBaseShim(RackDocument rack)
+        {
+            _rack = rack;
+        }
     }
 }
