@@ -52,6 +52,16 @@ public sealed partial class AppHost
         return this;
     }
 
+    readonly LogController logController = new LogController();
+
+    /// <summary>
+    /// The log file and console flags (the diagnostics options page).
+    /// </summary>
+    public LogController GetLogController()
+    {
+        return logController;
+    }
+
     /// <summary>
     /// The engine's start error message after each start (null when it started), and null after a
     /// stop.

@@ -1,3 +1,4 @@
+using System.Linq;
 using Topten.GuiKit;
 
 sealed partial class AudioOptionsPage : OptionsPage
@@ -93,7 +94,7 @@ sealed partial class AudioOptionsPage : OptionsPage
                                 }
                             },
                             LoadItems = new int[] { 0, 1, 2, 3 },
-                            SelectedItem = AppHost.GetInstance().GetMaxPluginRetries(),
+                            SelectedItem = AppHost.GetInstance().GetProfilerLevel(),
                         },
                         new Label(Localizer.Translate("options.audio_plugin_tabs.retry_delay", null)),
                         cboRetryDelay = new ComboBox<int>()
@@ -113,7 +114,7 @@ sealed partial class AudioOptionsPage : OptionsPage
                                 }
                             },
                             LoadItems = new int[] { 300, 900, 1800, 3600, 7200 },
-                            SelectedItem = AppHost.GetInstance().GetPluginRetryDelay(),
+                            SelectedItem = AppHost.GetInstance().GetProfilerHistoryLength(),
                         }
                     }
                 },
@@ -129,10 +130,28 @@ sealed partial class AudioOptionsPage : OptionsPage
         };
     }
 
+    public override void ApplyChanges()
+    {
+        // Flags are rebuilt only from the check boxes on this page
+        var flags = RootView.AllSubViews(false).OfType<ConditionalCheckBox>().Select(x => x.GetSelectedValue()).Where(x => x != null);
+        AppHost.GetInstance().GetLogController().SetEnabledFlags(string.Join(";", flags));
+
+        AppHost.GetInstance().SetProfilerLevel(cboMaxRetries.SelectedItem);
+        AppHost.GetInstance().SetProfilerHistoryLength(cboRetryDelay.SelectedItem);
+    }
+
     sealed partial class ConditionalCheckBox : CheckBox
     {
         string _content;
         bool _reverse;
+
+        public ConditionalCheckBox(string caption, string content, bool reverse) : base(caption)
+        {
+            _content = content;
+            _reverse = reverse;
+            bool enabled = AppHost.GetInstance().GetLogController().IsFlagEnabled(content);
+            Checked = _reverse ? !enabled : enabled;
+        }
 
         /// <summary>
         /// With _reverse set, a checked box yields null and an unchecked one yields the stored
