@@ -70,40 +70,7 @@ abstract class BindingPointBase : IPluginSlot, IVolumeControl, INameHolder
         {
             var cb=new HandlerHost();
 
-            // The bracketed forward below raises the parent's recursion guard so a value echoed
-            // back from the target is dropped instead of looping.
-            cb.SetErrorHandler((enabled, value) =>
-                {
-                    _emitted = true;
-
-                    GetChild()?.Close();
-                    try
-                    {
-                        // Depth is raised inside the try and lowered in finally, so a throwing
-                        // target still leaves the count balanced.
-                        _dispatchDepth++;
-                        _target.SetVolume(enabled, value);
-                    }
-                    finally
-                    {
-                        GetChild()?.Refresh();
-                        _dispatchDepth--;
-                    }
-
-                    // The sink is only told about the outgoing value when enabled; the pending
-                    // double wins over the pending object when both could apply.
-                    if (enabled)
-                    {
-                        if (_pendingDouble.HasValue)
-                        {
-                            _sink?.SetRange(_pendingDouble.Value, false, value);
-                        }
-                        else
-                        {
-                            _sink?.SetObjectRange(_pendingValue, false, value);
-                        }
-                    }
-                });
+            cb.SetErrorHandler(EmitDouble);
 
             cb.SetCompletedHandler(() =>
             {
@@ -121,6 +88,41 @@ abstract class BindingPointBase : IPluginSlot, IVolumeControl, INameHolder
             // The handle is fetched again on each call, so subclasses that return a new handle
             // each time get the host attached to that one.
             prop.SetHost(cb);
+        }
+    }
+
+    // The bracketed forward below raises the parent's recursion guard so a value echoed
+    // back from the target is dropped instead of looping.
+    protected void EmitDouble(bool enabled, double value)
+    {
+        _emitted = true;
+
+        GetChild()?.Close();
+        try
+        {
+            // Depth is raised inside the try and lowered in finally, so a throwing
+            // target still leaves the count balanced.
+            _dispatchDepth++;
+            _target.SetVolume(enabled, value);
+        }
+        finally
+        {
+            GetChild()?.Refresh();
+            _dispatchDepth--;
+        }
+
+        // The sink is only told about the outgoing value when enabled; the pending
+        // double wins over the pending object when both could apply.
+        if (enabled)
+        {
+            if (_pendingDouble.HasValue)
+            {
+                _sink?.SetRange(_pendingDouble.Value, false, value);
+            }
+            else
+            {
+                _sink?.SetObjectRange(_pendingValue, false, value);
+            }
         }
     }
 
