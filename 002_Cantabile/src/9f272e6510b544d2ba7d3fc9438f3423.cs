@@ -505,9 +505,9 @@ sealed class ItemPropertiesDialog : Dialog
             InitSubViews = new View[] {
                 new Label(Localizer.Translate(StringDecoder.GetString(1410012568), null)),
                 _aliasName = new TextField() { Width = -1 },
-                new Label(Localizer.Translate(StringDecoder.GetString(1410012936), null)) { Gone = !_devicePath.HasAliases() },
-                _aliasMaxOccurs = new TextField() { Width = -1, Gone = !_devicePath.HasAliases() },
-                _chkEnabled = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410012977), null)) { MarginTop = -3, Gone = !_devicePath.CanDisable() },
+                new Label(Localizer.Translate(StringDecoder.GetString(1410012936), null)) { Gone = !_devicePath.HasExtraOption() },
+                _aliasMaxOccurs = new TextField() { Width = -1, Gone = !_devicePath.HasExtraOption() },
+                _chkEnabled = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410012977), null)) { MarginTop = -3, Gone = !_devicePath.HasSecondaryOption() },
                 _chkDefault = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410012994), null)) { MarginTop = -3, Gone = !_devicePath.IsDefaultAllowed(_alias.IsInput()) },
                 _chkRespondsToMasterGain = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410013056), null)) { Width = -1, MarginTop = -3, Gone = !(_alias is AudioPort) },
                 _chkRespondsToSongGain = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410013089), null)) { Width = -1, MarginTop = -3, Gone = !(_alias is AudioPort) },
@@ -521,7 +521,7 @@ sealed class ItemPropertiesDialog : Dialog
 
         _aliasName.Text = _alias.GetName();
 
-        if (_devicePath.CanDisable())
+        if (_devicePath.HasSecondaryOption())
         {
             _chkEnabled.Checked = _alias.Enabled;
         }
@@ -531,7 +531,7 @@ sealed class ItemPropertiesDialog : Dialog
             _chkDefault.Checked = _alias.Default;
         }
 
-        if (_devicePath.HasAliases())
+        if (_devicePath.HasExtraOption())
         {
             _aliasMaxOccurs.Text = _alias.Aliases;
         }
@@ -575,7 +575,7 @@ sealed class ItemPropertiesDialog : Dialog
         _alias.SetName(_aliasName.Text.Trim());
         // Each setting is written back only under the same condition that showed its control, so
         // hidden options keep their values.
-        if (_devicePath.CanDisable())
+        if (_devicePath.HasSecondaryOption())
         {
             _alias.Enabled = _chkEnabled.Checked;
         }
@@ -585,7 +585,7 @@ sealed class ItemPropertiesDialog : Dialog
             _alias.Default = _chkDefault.Checked;
         }
 
-        if (_devicePath.HasAliases())
+        if (_devicePath.HasExtraOption())
         {
             _alias.Aliases = _aliasMaxOccurs.Text;
         }
