@@ -301,7 +301,7 @@ public class AudioMidiRack : RackDocument
 			if (!port.IsInput)
 				continue;
 
-			var latency = port.GetState().GetLatency();
+			var latency = port.GetState().GetOutputSource();
 			if (latency > total)
 			{
 				total = latency;
