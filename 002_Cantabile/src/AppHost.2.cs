@@ -507,6 +507,19 @@ public sealed partial class AppHost
         return timeSignatureTarget;
     }
 
+    private NativeItem midiEventDispatcher;
+
+    /// <summary>
+    /// The engine's dispatcher of MIDI events to their current target (its owner): a song refreshes
+    /// it after a state change and clears its target when it stops processing; made on first use.
+    /// </summary>
+    internal NativeItem GetMidiEventDispatcher()
+    {
+        if (midiEventDispatcher == null)
+            midiEventDispatcher = new NativeItem();
+        return midiEventDispatcher;
+    }
+
     public sealed class DelayedCalls
     {
         // Only touched on the GUI thread: posts come from it and the timed call goes back to it.

@@ -343,7 +343,7 @@ public sealed class Song : RackDocument
 	protected internal override void OnPlayStopping()
 	{
 		// The MIDI target is cleared before the router detaches all items.
-		AppHost.GetInstance().GetMidiEventDispatcher().SetTarget(null);
+		AppHost.GetInstance().GetMidiEventDispatcher().SetOwner(null);
 		_metronome.OnStateLoaded();
 		_router.DetachAll();
 	}
