@@ -57,7 +57,7 @@ public sealed partial class AppHost
     /// <summary>
     /// The log file and console flags (the diagnostics options page).
     /// </summary>
-    public LogController GetLogController()
+    internal LogController GetLogController()
     {
         return logController;
     }
