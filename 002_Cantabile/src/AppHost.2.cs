@@ -520,6 +520,86 @@ public sealed partial class AppHost
         return midiEventDispatcher;
     }
 
+    private readonly ScriptConsole scriptConsole = new ScriptConsole();
+
+    public ScriptConsole GetScriptConsole()
+    {
+        return scriptConsole;
+    }
+
+    private readonly ControlCurveHost controlCurveHost = new ControlCurveHost();
+
+    public ControlCurveHost GetControlCurveHost()
+    {
+        return controlCurveHost;
+    }
+
+    public sealed class ControlCurveHost
+    {
+        bool enabled;
+        bool selected;
+        public readonly AppEvent EnabledChanged = new AppEvent();
+        public readonly AppEvent SelectedChanged = new AppEvent();
+
+        public bool IsEnabled()
+        {
+            return enabled;
+        }
+
+        public bool IsSelected()
+        {
+            return selected;
+        }
+    }
+
+    private readonly AppSettings settings = new AppSettings();
+
+    public AppSettings GetSettings()
+    {
+        return settings;
+    }
+
+    public sealed class AppSettings
+    {
+        readonly List<string> musicFolders = new List<string>();
+
+        public IEnumerable<string> GetMusicFolders()
+        {
+            return musicFolders;
+        }
+    }
+
+    public enum PackageTypes
+    {
+        Theme,
+    }
+
+    private readonly Dictionary<PackageTypes, Dictionary<string, string>> knownPackages = new Dictionary<PackageTypes, Dictionary<string, string>>();
+
+    public Dictionary<string, string> KnownPackages(PackageTypes type)
+    {
+        if (!knownPackages.TryGetValue(type, out var packages))
+            knownPackages[type] = packages = new Dictionary<string, string>();
+        return packages;
+    }
+
+    public sealed class ScriptConsole
+    {
+        bool shown;
+
+        public bool Enabled { get; set; }
+
+        public void Show()
+        {
+            shown = true;
+        }
+
+        public void Hide()
+        {
+            shown = false;
+        }
+    }
+
     public sealed class DelayedCalls
     {
         // Only touched on the GUI thread: posts come from it and the timed call goes back to it.
@@ -551,6 +631,11 @@ public sealed partial class AppHost
         public void Subscribe(Action handler, int priority)
         {
             handlers.AddAction(handler, priority);
+        }
+
+        public void Unsubscribe(Action handler)
+        {
+            handlers.RemoveAction(handler);
         }
 
         internal void Invoke()

@@ -49,6 +49,23 @@ public sealed class RouteConfig : RoutableObject2,
     public static Action<RouteConfig> InstanceAdded;
     public static Action<RouteConfig> InstanceRemoved;
     public PrioritizedEvent ChangeTracker = new PrioritizedEvent();
+    private readonly RouteMonitor _monitor = new RouteMonitor();
+
+    public RouteMonitor GetMonitor()
+    {
+        return _monitor;
+    }
+
+    public sealed class RouteMonitor
+    {
+        bool _active;
+        public readonly AppHost.AppEvent Changed = new AppHost.AppEvent();
+
+        public bool IsActive()
+        {
+            return _active;
+        }
+    }
 
     /// <summary>
     /// The filter callback and lookup are wired here, so changes to the filter refresh the route
