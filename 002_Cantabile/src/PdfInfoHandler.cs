@@ -303,6 +303,56 @@ internal sealed partial class PdfInfoHandler : IAsyncCommand, IEventSource
         return _cachedPopplerUtils = bestPath;
     }
 
+    static async Task<PdfInfo> GetPdfInfoAsync(string pdfTool, string file)
+    {
+        // The info tool is looked for beside the tool FindPdfToolPath found.
+        var psi = new System.Diagnostics.ProcessStartInfo();
+        psi.FileName = System.IO.Path.Combine(System.IO.Path.GetDirectoryName(pdfTool), ResourceString.Placeholder("PdfInfoHandler.InfoTool"));
+        psi.Arguments = $"{ResourceString.Placeholder("PdfInfoHandler.InfoArguments")} \"{file}\"";
+        psi.UseShellExecute = false;
+        psi.RedirectStandardOutput = true;
+        psi.RedirectStandardError = true;
+        psi.CreateNoWindow = true;
+        using (var process = System.Diagnostics.Process.Start(psi))
+        {
+            if (process == null)
+                throw new System.Exception("Failed to start pdfinfo process");
+
+            _ = process.StandardError.BaseStream.CopyToAsync(System.IO.Stream.Null);
+            var output = await process.StandardOutput.ReadToEndAsync();
+            await process.WaitForExitAsync();
+            if (process.ExitCode != 0)
+                throw new Exception($"PDFInfo process failed with exit code {process.ExitCode}");
+
+            var info = new PdfInfo();
+            int.TryParse(ExtractMatch(output, ResourceString.Placeholder("PdfInfoHandler.PagesPattern")), out info.PageCount);
+            info.Title = ExtractMatch(output, ResourceString.Placeholder("PdfInfoHandler.TitlePattern"));
+            info.Author = ExtractMatch(output, ResourceString.Placeholder("PdfInfoHandler.AuthorPattern"));
+            info.Subject = ExtractMatch(output, ResourceString.Placeholder("PdfInfoHandler.SubjectPattern"));
+            info.Keywords = ExtractMatch(output, ResourceString.Placeholder("PdfInfoHandler.KeywordsPattern"));
+            info.Creator = ExtractMatch(output, ResourceString.Placeholder("PdfInfoHandler.CreatorPattern"));
+            info.Producer = ExtractMatch(output, ResourceString.Placeholder("PdfInfoHandler.ProducerPattern"));
+            info.CreationDate = ExtractMatch(output, ResourceString.Placeholder("PdfInfoHandler.CreationDatePattern"));
+            info.ModDate = ExtractMatch(output, ResourceString.Placeholder("PdfInfoHandler.ModDatePattern"));
+
+            // One size line (width, height) and one rotation line per page, in page order.
+            var sizes = Regex.Matches(output, ResourceString.Placeholder("PdfInfoHandler.PageSizePattern"), RegexOptions.IgnoreCase | RegexOptions.Multiline);
+            var rotations = Regex.Matches(output, ResourceString.Placeholder("PdfInfoHandler.PageRotationPattern"), RegexOptions.IgnoreCase | RegexOptions.Multiline);
+            var pageSizes = new List<PageSize>();
+            for (int i = 0; i < sizes.Count; i++)
+            {
+                var size = new PageSize();
+                double.TryParse(sizes[i].Groups[1].Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out size.Width);
+                double.TryParse(sizes[i].Groups[2].Value, System.Globalization.NumberStyles.Float, System.Globalization.CultureInfo.InvariantCulture, out size.Height);
+                if (i < rotations.Count)
+                    int.TryParse(rotations[i].Groups[1].Value, out size.Rotation);
+                pageSizes.Add(size);
+            }
+            info.PageSizes = pageSizes;
+            return info;
+        }
+    }
+
     internal static string ExtractMatch(string input, string pattern)
     {
         var match = Regex.Match(input, pattern, RegexOptions.IgnoreCase | RegexOptions.Multiline);
