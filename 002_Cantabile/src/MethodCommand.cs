@@ -30,6 +30,51 @@ sealed partial class MethodCommand : IAsyncCommand, IEventSource
         _runOnUIThread = coreInfo.Flag;
     }
 
+    /// <summary>
+    /// Runs the method when the exchange's path matches its name. Each parameter takes the route
+    /// variable, else the query value of its name (else its default); an HttpExchange parameter
+    /// takes the exchange. A result (or a task's result) is written back as JSON.
+    /// </summary>
+    public async Task ExecuteAsync(HttpExchange exchange)
+    {
+        if (!exchange.ApplyRoute(_name) || !exchange.IsRootPath())
+            return;
+
+        var parameters = _method.GetParameters();
+        var args = new object[parameters.Length];
+        for (int i = 0; i < parameters.Length; i++)
+        {
+            var p = parameters[i];
+            if (p.ParameterType == typeof(HttpExchange))
+                args[i] = exchange;
+            else if (exchange.RouteVariables.HasKey(p.Name))
+                args[i] = ConvertParameter(p, Convert.ToString(exchange.RouteVariables.Get<object>(p.Name)));
+            else if (exchange.QueryParameters != null && exchange.QueryParameters[p.Name] != null)
+                args[i] = ConvertParameter(p, exchange.QueryParameters[p.Name]);
+            else if (p.HasDefaultValue)
+                args[i] = p.DefaultValue;
+            else
+                throw new HttpException(400, $"Missing parameter '{p.Name}'");
+        }
+
+        var scheduler = GetTaskScheduler(exchange);
+        object result = scheduler == null
+            ? _method.Invoke(_instance, args)
+            : await Task.Factory.StartNew(() => _method.Invoke(_instance, args), System.Threading.CancellationToken.None, TaskCreationOptions.None, scheduler);
+
+        if (result is Task task)
+        {
+            await task;
+            var resultProperty = task.GetType().GetProperty("Result");
+            result = task.GetType().IsGenericType ? resultProperty.GetValue(task) : null;
+        }
+
+        if (result != null)
+            await exchange.WriteAsync(Topten.JsonKit.Json.Format(result), ProtocolUtils.ContentType);
+        else
+            exchange.Close2();
+    }
+
     // Scheduler
     protected TaskScheduler GetTaskScheduler(HttpExchange exchange)
     {

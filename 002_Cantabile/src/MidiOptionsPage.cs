@@ -55,6 +55,17 @@ internal sealed class MidiOptionsPage : OptionsPage, RoutingListPanel.IRoutingHo
 
     public string ClipboardFormat() => StringDecoder.GetString(1409941603);
 
+    /// <summary>
+    /// The MIDI devices the session's ports of that direction are bound to; a device id is its own label.
+    /// </summary>
+    public IEnumerable<string> GetPadNames(bool isInput)
+    {
+        var ports = isInput ? AppHost.GetInstance().GetMidiInputPorts().Cast<MidiDeviceBase>() : AppHost.GetInstance().GetMidiOutputPorts().Cast<MidiDeviceBase>();
+        return ports.SelectMany(x => x.GetMidiDevices()).Distinct();
+    }
+
+    public string GetAliasLabel(bool isInput, string alias) => alias;
+
     public Type GetItemType() => typeof(MidiDeviceBase);
 
     public override void OnDidLoad()

@@ -233,6 +233,24 @@ public abstract class TransportClip : ActivatableHandle, IWindowHandleSource
         InvokeNative(2014);
     }
 
+    /// <summary>
+    /// A native handle on the open clip's data, held until ReleaseHandle.
+    /// </summary>
+    public nint AcquireHandle()
+    {
+        return InvokeNative(2018);
+    }
+
+    public long GetDuration(nint handle)
+    {
+        return (long)InvokeNative(2019, handle);
+    }
+
+    public void ReleaseHandle(nint handle)
+    {
+        InvokeNative(2020, handle);
+    }
+
     public Cantabile.Core.LoopMode GetLoopMode()
     {
         return (Cantabile.Core.LoopMode)(int)InvokeNative(2016);
