@@ -1059,6 +1059,19 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     }
 
     /// <summary>
+    /// Objects a binding names are looked up in the current song first, then in the master rack.
+    /// </summary>
+    public IBindableObjectProvider GetActiveBindableProvider()
+    {
+        return currentSong;
+    }
+
+    public IBindableObjectProvider GetFallbackBindableProvider()
+    {
+        return GetMasterRack();
+    }
+
+    /// <summary>
     /// Swaps the current song in a fixed order. The transport is reset and the outgoing song's
     /// state handled first. The old song is then resumed in the item manager, and the command queue
     /// and engine are allowed to settle before its handlers are detached and its wiring batch

@@ -35,6 +35,10 @@ public sealed class AudioMixer : TransportClip {
         public bool HasEvents() {
             return !(InvokeNative(4) == System.IntPtr.Zero);
         }
+
+        public string GetDetails() {
+            return GetStringValue(5, 0);
+        }
         #endregion
     }
     #endregion

@@ -152,7 +152,7 @@ internal sealed class TransportBindings : ValueBinding
         var binding = new BindingPoint();
         binding.SetPointKind(BindingPointKind.Value);
         binding.SetParameterKind(ParameterValueType.Integer);
-        binding.ValueGetter = () => GetCurrentClip().fko().lqk.aita;
+        binding.ValueGetter = () => GetCurrentClip().GetLoopIteration();
         binding.IndexSetter = index => AppHost.GetInstance().GetTransport().loopModeChanged.AddAction(binding.PublishIfChanged, index);
         binding.ResetHandler = () => AppHost.GetInstance().GetTransport().loopModeChanged.RemoveAction(binding.PublishIfChanged);
         return binding;

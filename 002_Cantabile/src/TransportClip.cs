@@ -251,6 +251,14 @@ public abstract class TransportClip : ActivatableHandle, IWindowHandleSource
         InvokeNative(2020, handle);
     }
 
+    /// <summary>
+    /// How many times playback has passed the loop so far.
+    /// </summary>
+    public int GetLoopIteration()
+    {
+        return (int)InvokeNative(2021);
+    }
+
     public Cantabile.Core.LoopMode GetLoopMode()
     {
         return (Cantabile.Core.LoopMode)(int)InvokeNative(2016);
