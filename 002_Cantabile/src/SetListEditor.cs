@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using Cantabile;
+using Cantabile.ReportingShims;
 using Topten.GuiKit;
 using Topten.GuiKit.DataTransfer;
 using Topten.JsonKit;

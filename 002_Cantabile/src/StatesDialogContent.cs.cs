@@ -1409,4 +1409,18 @@ namespace Cantabile.ReportingShims
             _rack = rack;
         }
     }
+
+    /// <summary>
+    /// The set list a printable set list is made from, as the template's root object; like
+    /// RackBaseShim it holds only the set list, as no caller shows what the template reads.
+    /// </summary>
+    internal sealed class SetListShim
+    {
+        readonly Playlist _setList;
+
+        public SetListShim(Playlist setList)
+        {
+            _setList = setList;
+        }
+    }
 }
