@@ -140,7 +140,7 @@ public class PatchEndpoint : INamedItem, INamedText, IJsonLoading
     public string GetFullPath()
     {
         // Throws if no owner has been set yet.
-        return GetOwner().GetPath() + AppEnvironment.tanner + Name;
+        return GetOwner().GetFilePath() + AppEnvironment.tanner + Name;
     }
 
     string INamedItem.GetName() => Name;
