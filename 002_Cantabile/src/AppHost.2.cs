@@ -151,6 +151,20 @@ public sealed partial class AppHost
         wpfResourcePath = value;
     }
 
+    readonly PluginIndex vst2Index = new PluginIndex();
+
+    readonly PluginIndex vst3Index = new PluginIndex();
+
+    public PluginIndex GetVst2Index()
+    {
+        return vst2Index;
+    }
+
+    public PluginIndex GetVst3Index()
+    {
+        return vst3Index;
+    }
+
     public string GetVst2IndexPath()
     {
         return vst2IndexPath;
