@@ -56,6 +56,17 @@ public sealed class RouteConfig : RoutableObject2,
         return _monitor;
     }
 
+    private readonly RouteMonitor _endpoint = new RouteMonitor();
+
+    /// <summary>
+    /// The route's endpoint state, of the same kind as its monitor: the link views follow its changes
+    /// and mark the route while it is active.
+    /// </summary>
+    public RouteMonitor GetEndpoint()
+    {
+        return _endpoint;
+    }
+
     public sealed class RouteMonitor
     {
         bool _active;
