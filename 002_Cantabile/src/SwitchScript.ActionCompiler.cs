@@ -36,16 +36,16 @@ sealed class TemplateParser
 
                 case TokenKind.openIf:
                     {
-                        var cmd = new IfCommand( _t.SaveState() );
+                        var cmd = new IfNode( _t.SaveState() );
                         _t.Advance();
-                        cmd.Condition = ParseExpression();
+                        cmd.condition = ParseExpression();
                         _t.ExpectCloseBrace();
-                        cmd.IfTrue = ParseBlock();
+                        cmd.trueBody = ParseBlock();
                         // Else is optional; the same ParseBlock stops at it, so nested ifs each
                         // take the nearest else before their own close.
                         if ( _t.Accept( TokenKind.Else ) )
                         {
-                            cmd.IfFalse = ParseBlock();
+                            cmd.falseBody = ParseBlock();
                         }
                         _t.ExpectAndAdvance( TokenKind.closeIf );
                         res.AddChild( cmd );
