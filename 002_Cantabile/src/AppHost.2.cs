@@ -470,8 +470,8 @@ public sealed partial class AppHost
     /// <summary>
     /// Raised when the main window comes to the foreground and when it leaves it.
     /// </summary>
-    public readonly AppEvent Activated = new AppEvent();
-    public readonly AppEvent Deactivated = new AppEvent();
+    public readonly PrioritizedEvent Activated = new PrioritizedEvent();
+    public readonly PrioritizedEvent Deactivated = new PrioritizedEvent();
 
     /// <summary>
     /// Operations that run, by priority, each time the application comes to the foreground.
@@ -552,8 +552,8 @@ public sealed partial class AppHost
     {
         bool enabled;
         bool selected;
-        public readonly AppEvent EnabledChanged = new AppEvent();
-        public readonly AppEvent SelectedChanged = new AppEvent();
+        public readonly PrioritizedEvent EnabledChanged = new PrioritizedEvent();
+        public readonly PrioritizedEvent SelectedChanged = new PrioritizedEvent();
 
         public bool IsEnabled()
         {
@@ -635,26 +635,6 @@ public sealed partial class AppHost
         {
             if (pending.Remove(callback))
                 callback();
-        }
-    }
-
-    public sealed class AppEvent
-    {
-        readonly PrioritizedEvent handlers = new PrioritizedEvent();
-
-        public void Subscribe(Action handler, int priority)
-        {
-            handlers.AddAction(handler, priority);
-        }
-
-        public void Unsubscribe(Action handler)
-        {
-            handlers.RemoveAction(handler);
-        }
-
-        internal void Invoke()
-        {
-            handlers.Invoke();
         }
     }
 

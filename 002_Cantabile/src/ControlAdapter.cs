@@ -19,7 +19,7 @@ public sealed class ControlAdapter : LinkConfig
         {
             // Only routes with an endpoint are subscribed, so the link view refreshes on endpoint
             // changes; Detach must be called to remove the subscription.
-            config.GetEndpoint().Changed.Subscribe(OnChanged, 0);
+            config.GetEndpoint().Changed.AddAction(OnChanged, 0);
         }
     }
 
@@ -27,7 +27,7 @@ public sealed class ControlAdapter : LinkConfig
     {
         if (_route is RouteConfig config)
         {
-            config.GetEndpoint().Changed.Unsubscribe(OnChanged);
+            config.GetEndpoint().Changed.RemoveAction(OnChanged);
         }
     }
 

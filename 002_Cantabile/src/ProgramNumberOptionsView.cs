@@ -40,8 +40,8 @@ public sealed class ProgramNumberOptionsView : LinearLayout
             _showStateListView,
         };
 
-        AppHost.GetInstance().Deactivated.Subscribe(OnAppDeactivated, 0);
-        AppHost.GetInstance().Activated.Subscribe(OnAppActivated, 0);
+        AppHost.GetInstance().Deactivated.AddAction(OnAppDeactivated, 0);
+        AppHost.GetInstance().Activated.AddAction(OnAppActivated, 0);
     }
 
     public bool IsSongPanelShown() => !_showSongListView.Gone;

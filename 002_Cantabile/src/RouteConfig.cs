@@ -70,7 +70,7 @@ public sealed class RouteConfig : RoutableObject2,
     public sealed class RouteMonitor
     {
         bool _active;
-        public readonly AppHost.AppEvent Changed = new AppHost.AppEvent();
+        public readonly PrioritizedEvent Changed = new PrioritizedEvent();
 
         public bool IsActive()
         {

@@ -214,7 +214,7 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 			// RouteConfig subscriptions are undone here because BindTrack adds them only when the
 			// route is a RouteConfig.
 			config.ChangeTracker.RemoveAction(RefreshKeyRange);
-			config.GetMonitor().Changed.Unsubscribe(RefreshDisplay);
+			config.GetMonitor().Changed.RemoveAction(RefreshDisplay);
 		}
 
 		_targetIndicator.StateProvider = null;
@@ -266,7 +266,7 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 			// RefreshKeyRange is subscribed to the config's ChangeTracker, so edits to key range,
 			// transpose or details update the row without a full refresh.
 			config.ChangeTracker.AddAction(RefreshKeyRange, 0);
-			config.GetMonitor().Changed.Subscribe(RefreshDisplay, 0);
+			config.GetMonitor().Changed.AddAction(RefreshDisplay, 0);
 			// This explicit call fills the details text and key range before the first
 			// RefreshDisplay; RefreshDisplay also calls it again at its end.
 			RefreshKeyRange();

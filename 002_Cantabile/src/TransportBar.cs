@@ -288,7 +288,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 		}, 0);
 		UpdateSongName();
 
-		AppHost.GetInstance().GetControlCurveHost().EnabledChanged.Subscribe(OnMetronomeEnabledChanged, 0);
+		AppHost.GetInstance().GetControlCurveHost().EnabledChanged.AddAction(OnMetronomeEnabledChanged, 0);
 		MainWindow2.Instance.LiveModeChanged.AddHandler(SetFirstToggleChecked, 0);
 		MainWindow2.Instance.PointerLockChanged.AddHandler(SetSecondToggleState, 0);
 		MainWindow2.Instance.PointerLockDirty.AddAction(StartBlink, 0);
@@ -805,7 +805,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 		{
 			Id = StringDecoder.GetString(1409989085);
 			MarginRight = 3;
-			AppHost.GetInstance().GetControlCurveHost().SelectedChanged.Subscribe(OnSelectedChanged, 0);
+			AppHost.GetInstance().GetControlCurveHost().SelectedChanged.AddAction(OnSelectedChanged, 0);
 			TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409989106), null), Localizer.Translate(StringDecoder.GetString(1409989117), null));
 		}
 
