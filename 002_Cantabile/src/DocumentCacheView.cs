@@ -109,7 +109,7 @@ sealed class DocumentCacheView : HttpRouter
 
     public override void OnEnter()
     {
-        AppHost.GetInstance().songChangedHandler.Add(OnSongChanged, 0);
+        AppHost.GetInstance().songChangedHandler.AddHandler(OnSongChanged, 0);
         SetSong(AppHost.GetInstance().GetCurrentSong(), true);
         base.OnEnter();
     }
@@ -117,7 +117,7 @@ sealed class DocumentCacheView : HttpRouter
     public override void OnClose()
     {
         SetSong(null, false);
-        AppHost.GetInstance().songChangedHandler.Remove(OnSongChanged);
+        AppHost.GetInstance().songChangedHandler.RemoveHandler(OnSongChanged);
         base.OnClose();
     }
 
@@ -189,7 +189,7 @@ sealed class DocumentCacheView : HttpRouter
             return null;
 
         current.GetNotes().ApplyDocumentDirectory();
-        return new NotesStatePair<INoteList, ObservableList<RackState>>(current.GetNotes(), current.GetRacks());
+        return new NotesStatePair<INoteList, ObservableList<RackState>>(current.GetNotes(), current.GetStateList());
     }
 
     sealed class ValueWatcher : IDisposable
@@ -242,4 +242,45 @@ sealed class DocumentCacheView : HttpRouter
         Debouncer updateThrottle;
         const double _ThrottleInterval = 0.25;      // 250ms
     }
+}
+
+/// <summary>
+/// One show note as the web API describes it (written from DocumentCacheView.Describe): its style,
+/// the id its image is served under with the image's scale and pixel size, and its text.
+/// </summary>
+internal sealed class TextStyle<TBackColor, TBold, TFixedPitch, TFontSize, THidden, TImage, TImageScale, TImageWidth, TImageHeight, TText, TAlignment, TTextColor>(TBackColor backgroundColor, TBold bold, TFixedPitch fixedPitch, TFontSize fontSize, THidden hidden, TImage image, TImageScale imageScale, TImageWidth imageWidth, TImageHeight imageHeight, TText text, TAlignment alignment, TTextColor textColor)
+{
+	public TBackColor backgroundColor { get; } = backgroundColor;
+
+	public TBold bold { get; } = bold;
+
+	public TFixedPitch fixedPitch { get; } = fixedPitch;
+
+	public TFontSize fontSize { get; } = fontSize;
+
+	public THidden hidden { get; } = hidden;
+
+	public TImage image { get; } = image;
+
+	public TImageScale imageScale { get; } = imageScale;
+
+	public TImageWidth imageWidth { get; } = imageWidth;
+
+	public TImageHeight imageHeight { get; } = imageHeight;
+
+	public TText text { get; } = text;
+
+	public TAlignment alignment { get; } = alignment;
+
+	public TTextColor textColor { get; } = textColor;
+}
+
+/// <summary>
+/// The current song's notes and states, unconverted (the /v1raw reply).
+/// </summary>
+internal sealed class NotesStatePair<TNotes, TStates>(TNotes notes, TStates states)
+{
+	public TNotes notes { get; } = notes;
+
+	public TStates states { get; } = states;
 }

@@ -14,8 +14,8 @@ internal sealed class RemoteControlHandler : HttpRouter
     /// </summary>
     public override void OnEnter()
     {
-        AppHost.GetInstance().currentRackChangedEvent.Add(OnCurrentRackChanged, 0);
-        AppHost.GetInstance().rackStateEvent.Add(OnRackStateChanged, 0);
+        AppHost.GetInstance().currentRackChanged.AddHandler(OnCurrentRackChanged, 0);
+        AppHost.GetInstance().rackStateEvent.AddAction(OnRackStateChanged, 0);
         AttachPlaylist(AppHost.GetInstance().GetCurrentRack());
         base.OnEnter();
     }
@@ -23,12 +23,12 @@ internal sealed class RemoteControlHandler : HttpRouter
     /// <summary>
     /// Teardown mirrors OnEnter: the playlist handlers go first, then the host subscriptions.
     /// </summary>
-    public override void Terminate()
+    public override void OnClose()
     {
         DetachPlaylist();
-        AppHost.GetInstance().currentRackChangedEvent.Remove(OnCurrentRackChanged);
-        AppHost.GetInstance().rackStateEvent.Remove(OnRackStateChanged);
-        base.Terminate();
+        AppHost.GetInstance().currentRackChanged.RemoveHandler(OnCurrentRackChanged);
+        AppHost.GetInstance().rackStateEvent.RemoveAction(OnRackStateChanged);
+        base.OnClose();
     }
 
     /// <summary>
@@ -41,14 +41,14 @@ internal sealed class RemoteControlHandler : HttpRouter
         _playlist = playlist;
         if (_playlist != null)
         {
-            _playlist.AddedItems.Add(OnItemAdded, 0);
-            _playlist.RemovedItems.Add(OnItemRemoved, 0);
-            _playlist.MovedIndices.Add(OnItemMoved, 0);
-            _playlist.ChangedItems.Add(OnItemChanged, 0);
-            _playlist.OrderChanged.Add(OnOrderChanged, 0);
-            _playlist.ReorderedItems.Add(OnItemsReordered, 0);
-            _playlist.ItemsRefreshed.Add(OnItemsRefreshed, 0);
-            _playlist.ActiveChanged.Add(OnActiveChanged, 0);
+            _playlist.AddedItems.AddHandler(OnItemAdded, 0);
+            _playlist.RemovedItems.AddHandler(OnItemRemoved, 0);
+            _playlist.MovedIndices.AddHandler(OnItemMoved, 0);
+            _playlist.ChangedItems.AddHandler(OnItemChanged, 0);
+            _playlist.OrderChanged.AddAction(OnOrderChanged, 0);
+            _playlist.ReorderedItems.AddHandler(OnItemsReordered, 0);
+            _playlist.ItemsRefreshed.AddAction(OnItemsRefreshed, 0);
+            _playlist.ActiveChanged.AddAction(OnActiveChanged, 0);
         }
     }
 
@@ -56,14 +56,14 @@ internal sealed class RemoteControlHandler : HttpRouter
     {
         if (_playlist != null)
         {
-            _playlist.AddedItems.Remove(OnItemAdded);
-            _playlist.RemovedItems.Remove(OnItemRemoved);
-            _playlist.MovedIndices.Remove(OnItemMoved);
-            _playlist.ChangedItems.Remove(OnItemChanged);
-            _playlist.OrderChanged.Remove(OnOrderChanged);
-            _playlist.ReorderedItems.Remove(OnItemsReordered);
-            _playlist.ItemsRefreshed.Remove(OnItemsRefreshed);
-            _playlist.ActiveChanged.Remove(OnActiveChanged);
+            _playlist.AddedItems.RemoveHandler(OnItemAdded);
+            _playlist.RemovedItems.RemoveHandler(OnItemRemoved);
+            _playlist.MovedIndices.RemoveHandler(OnItemMoved);
+            _playlist.ChangedItems.RemoveHandler(OnItemChanged);
+            _playlist.OrderChanged.RemoveAction(OnOrderChanged);
+            _playlist.ReorderedItems.RemoveHandler(OnItemsReordered);
+            _playlist.ItemsRefreshed.RemoveAction(OnItemsRefreshed);
+            _playlist.ActiveChanged.RemoveAction(OnActiveChanged);
         }
         _playlist = null;
     }
@@ -158,8 +158,8 @@ internal sealed class RemoteControlHandler : HttpRouter
 
         SendEvent(StringDecoder.GetString(1409969015), new
         {
-            index = song.GetStates().IndexOf(song.GetCurrentState()),
-            count = song.GetStates().Count
+            index = song.GetStateList().IndexOf(song.GetCurrentState()),
+            count = song.GetStateList().Count
         });
     }
 
@@ -254,9 +254,9 @@ internal sealed class RemoteControlHandler : HttpRouter
         var performance = playlist.GetSongs()[index] as SongPerformance;
         if (performance != null)
         {
-            // delayed selects Smooth and otherwise Instant, the same mapping every load endpoint
+            // delayed selects Delayed and otherwise Instant, the same mapping every load endpoint
             // uses.
-            playlist.LoadTrack(LoadTarget.Api, performance, delayed ? Cantabile.LoadMode.Smooth : Cantabile.LoadMode.Instant, StringDecoder.GetString(1410044173), null);
+            playlist.LoadTrack(LoadTarget.Api, performance, delayed ? Cantabile.LoadMode.Delayed : Cantabile.LoadMode.Instant, StringDecoder.GetString(1410044173), null);
         }
     }
 
@@ -278,7 +278,7 @@ internal sealed class RemoteControlHandler : HttpRouter
         if (performance == null)
             throw new HttpException(400, $"No song found for program {pr}");
 
-        playlist.LoadTrack(LoadTarget.Api, performance, delayed ? Cantabile.LoadMode.Smooth : Cantabile.LoadMode.Instant, StringDecoder.GetString(1410044173), null);
+        playlist.LoadTrack(LoadTarget.Api, performance, delayed ? Cantabile.LoadMode.Delayed : Cantabile.LoadMode.Instant, StringDecoder.GetString(1410044173), null);
     }
 
     /// <summary>
@@ -292,7 +292,7 @@ internal sealed class RemoteControlHandler : HttpRouter
         var playlist = AppHost.GetInstance().GetCurrentRack();
         if (playlist == null)
             return;
-        playlist.LoadFirstTrack(LoadTarget.Api, delayed ? Cantabile.LoadMode.Smooth : Cantabile.LoadMode.Instant, null);
+        playlist.LoadFirstTrack(LoadTarget.Api, delayed ? Cantabile.LoadMode.Delayed : Cantabile.LoadMode.Instant, null);
     }
 
     /// <summary>
@@ -306,7 +306,7 @@ internal sealed class RemoteControlHandler : HttpRouter
         var playlist = AppHost.GetInstance().GetCurrentRack();
         if (playlist == null)
             return;
-        playlist.LoadLastTrack(LoadTarget.Api, delayed ? Cantabile.LoadMode.Smooth : Cantabile.LoadMode.Instant, null);
+        playlist.LoadLastTrack(LoadTarget.Api, delayed ? Cantabile.LoadMode.Delayed : Cantabile.LoadMode.Instant, null);
     }
 
     /// <summary>
@@ -322,7 +322,7 @@ internal sealed class RemoteControlHandler : HttpRouter
             return;
         // direction is passed through as-is, with 1 as the default. wrap decides whether stepping
         // past either end continues at the other.
-        playlist.LoadAdjacentTrack(LoadTarget.Api, direction, delayed ? Cantabile.LoadMode.Smooth : Cantabile.LoadMode.Instant, wrap, StringDecoder.GetString(1410044173), null);
+        playlist.LoadAdjacentTrack(LoadTarget.Api, direction, delayed ? Cantabile.LoadMode.Delayed : Cantabile.LoadMode.Instant, wrap, StringDecoder.GetString(1410044173), null);
     }
 
 
