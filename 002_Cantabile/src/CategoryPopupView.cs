@@ -17,14 +17,14 @@ public sealed class CategoryPopupView : ThemedControl
         {
             new LinearLayout(Orientation.Horizontal)
             {
-                Gravity = Gravity.Left | Gravity.ExpandY,
+                Gravity = Gravity.Left | Gravity.FillVertical,
                 InitSubViews = new View[] { new PassThroughView() },
             },
             _addButton = new DropDownButton(Localizer.Translate(StringDecoder.GetString(1410059974), null))
             {
                 InternalId = 6,
                 TrackPopup = ShowChoices,
-                MenuFactory = GetContextMenu,
+                ContextMenu = GetContextMenu,
                 TooltipInfo = new ValueTooltipInfo(
                     Localizer.Translate(StringDecoder.GetString(1410059974), null),
                     Localizer.Translate(StringDecoder.GetString(1410059990), null)),
@@ -59,7 +59,7 @@ public sealed class CategoryPopupView : ThemedControl
         {
             var config = new RouteConfig();
             target = config;
-            config.SetSharedTransposeIgnored(_source.IsTransposeIgnored(choice.label));
+            config.SetSharedTransposeIgnored(_source.HasInputPort(choice.label));
         }
         else
         {
@@ -77,8 +77,8 @@ public sealed class CategoryPopupView : ThemedControl
         popup.SelectIndex(-1);
         // New names are listed before existing ones, and each PopupChoice records which list it
         // came from.
-        popup.GetItems().AddRange(_source.GetNewSourceNames(true).Select(x => new PopupChoice { createsNew = true, label = x }));
-        popup.GetItems().AddRange(_source.GetExistingSourceNames(true).Select(x => new PopupChoice { createsNew = false, label = x }));
+        popup.GetItems().AddRange(_source.GetMidiPortNames(true).Select(x => new PopupChoice { createsNew = true, label = x }));
+        popup.GetItems().AddRange(_source.GetAudioPortNames(true).Select(x => new PopupChoice { createsNew = false, label = x }));
         popup.Track(_addButton, Gravity.Right);
     }
 

@@ -63,10 +63,10 @@ public sealed class ControlCommandMap : DelegateHostBase, IKeyLabelMap
                 GetTarget2().SetAudioBypass(value >= 0.5);
                 break;
             case ControlId.Lock:
-                GetTarget2().SetLocked(value >= 0.5);
+                GetTarget2().SetSelected(value >= 0.5);
                 break;
             case ControlId.Pin:
-                GetTarget2().CurrentSong.TogglePinned(GetTarget2(), value >= 0.5);
+                GetTarget2().GetDocument().SetSoloExclusive(GetTarget2(), value >= 0.5);
                 break;
             case ControlId.SoloControl:
                 GetTarget2().SetSoloControlOn(value >= 0.5);

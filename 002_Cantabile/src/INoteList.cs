@@ -98,7 +98,7 @@ public sealed class INoteList : ObservableList<ShowNote>
         {
             foreach (var s in this)
             {
-                s.RestoreIfUnrestored();
+                s.NotifyLineChanged();
             }
         }
     }
@@ -115,7 +115,7 @@ public sealed class INoteList : ObservableList<ShowNote>
         {
             foreach (var s in this)
             {
-                s.RestoreIfUnrestored();
+                s.NotifyLineChanged();
             }
         }
     }

@@ -499,7 +499,7 @@ public sealed class NameMatcher
         // Iterates a copy, so entries removed during the call do not break the loop.
         foreach (var i in _entries.ToList() )
         {
-            i.Document.GetBindingManager().akro();
+            i.Document.GetBindingManager().RefreshClips();
         }
     }
 

@@ -217,13 +217,13 @@ public sealed class QuickControlBar : View, ICounterRange
 
     int ICounterRange.GetMinimum()
     {
-        return AppHost.GetInstance().GetEngine().GetCounterSettings().Minimum.Value;
+        return AppHost.GetInstance().GetEngine().GetTransport().GetSongPosition().BarsBeatsTicks.Level;
     }
 
     int ICounterRange.GetMaximum()
     {
         // Maximum is cast to int. Minimum is used as it is returned.
-        return (int)AppHost.GetInstance().GetEngine().GetCounterSettings().Maximum.Value;
+        return (int)AppHost.GetInstance().GetEngine().GetTransport().GetSongPosition().position.Column;
     }
 
     public void ShowCommandList()

@@ -529,7 +529,7 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 		return null;
 	}
 
-	private void NotifyLineChanged()
+	internal void NotifyLineChanged()
 	{
 		GetOwner()?.NotifyItemChanged(this);
 	}
