@@ -657,4 +657,17 @@ public sealed partial class AppHost
             operations.Invoke();
         }
     }
+
+    /// <summary>
+    /// A rack file opens as a new song holding that rack, linked to its file.
+    /// </summary>
+    public bool OpenScriptFile(string path)
+    {
+        using (BusyIndicator.BeginBusy())
+        {
+            CreateNewSong(null);
+            GetCurrentSong().CreateEmbeddedRack(path, null);
+        }
+        return true;
+    }
 }

@@ -339,8 +339,8 @@ public sealed class SystemInfoPanel : LinearLayout, IVirtualListProvider {
     };
     this.list.Provider = this;
     ((VirtualListVerticalLayout) this.list.ListLayout).FixedItemHeight = 22.0;
-    // Every session change rebuilds the whole list, so items must stay cheap to create.
-    AppHost.GetSession().Changed.Subscribe(new Action(this.Reload), 0);
+    // Every settings change rebuilds the whole list, so items must stay cheap to create.
+    AppHost.GetInstance().persistedStateLoaded.AddAction(new Action(this.Reload), 0);
     this.Reload();
   }
 

@@ -803,7 +803,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         m_RefreshingState = true;
         try
         {
-            ReloadDocuments();
+            OnStart();
         }
         finally
         {
@@ -1301,7 +1301,8 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
 
     /// <summary>
     /// Returns true when the caller may go on replacing or closing the song. There is nothing to do
-    /// without a song, when it is unmodified, or when settings say it cannot be saved.
+    /// without a song, when it is unmodified, or when it is still loaded elsewhere (not its last
+    /// reference in the session).
     /// </summary>
     public bool ConfirmSaveSongs(LoadTarget source)
     {
@@ -1313,7 +1314,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         if (!song.IsModified())
             return true;
 
-        if (!app.GetSettings().IsSaveable(song))
+        if (!app.GetSession().IsActive(song))
             return true;
 
         // The auto-save rule depends on what triggered the load: MIDI, the set list, or otherwise
@@ -1349,11 +1350,11 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
                 song.ClearModified();
                 return true;
 
-            // Cancel, or a closed prompt, aborts any pending file open or close on the app side as
-            // well.
+            // Cancel, or a closed prompt, aborts any pending file open on the app side and
+            // announces the song and state again.
             default:
                 app.CancelFileOpen();
-                app.CancelFileClose();
+                app.RefreshSongState();
                 return false;
         }
     }
@@ -3790,8 +3791,8 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             foreach (var kv in _deprecatedRecorderPortSets)
             {
                 var names = kv.Value.Split(';');
-                // A port counts as selected only when an enabled MIDI input with that description
-                // exists and has a recorder. Names with no matching input stay in RecordPorts but
+                // A port counts as selected only when an enabled MIDI port with that description
+                // exists and is an input. Names with no matching input stay in RecordPorts but
                 // not in AutoRecordPorts.
                 var enabledPorts = names.Where(a =>
                 {
@@ -3800,7 +3801,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
                     if (source == null)
                         return false;
                     else
-                        return source.HasRecorder();
+                        return source.IsInput();
                 }).ToArray();
 
                 m_RecorderPortSets2.Add(kv.Key, new PortRecordingOptions

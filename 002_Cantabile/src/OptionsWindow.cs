@@ -16,7 +16,7 @@ sealed class OptionsWindow : OptionsDialog
         AppHost.GetInstance().StopEngine();
 
         // Recorded before StopServices, since that call would otherwise change the answer.
-        bool wasRunning = AppHost.GetInstance().IsServerRunning() || AppHost.GetInstance().GetNotifier() != null;
+        bool wasRunning = AppHost.GetInstance().IsServerRunning() || AppHost.GetInstance().GetEngineStartupException() != null;
 
         AppHost.GetInstance().StopServices();
 
