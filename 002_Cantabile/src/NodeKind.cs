@@ -15,3 +15,8 @@ public enum NodeKind
     Application,
     Live,
 }
+
+public static class NodeKindExtensions
+{
+    public static bool IsAudio(this NodeKind kind) => kind == NodeKind.AudioOutput || kind == NodeKind.AudioInput;
+}

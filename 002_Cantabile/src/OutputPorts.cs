@@ -475,7 +475,19 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
     public override bool IsRoutingBound()
     {
         AudioMidiRack rack = GetDocument() as AudioMidiRack;
-        return rack != null && rack.GetParentRack() != null && rack.GetParentRack().lta() == aho.Detect;
+        return rack != null && rack.GetParentRack() != null && rack.GetParentRack().GetRoutingMode() == RackHost2.RoutingMode.Detect;
+    }
+
+    /// <summary>
+    /// Audio outputs while the owner (the rack, or the application's ports for a song) has any
+    /// audio output port; MIDI outputs otherwise.
+    /// </summary>
+    public NodeKind GetKind()
+    {
+        bool audio = GetDocument().IsRackDocument()
+            ? ((AudioMidiRack)GetDocument()).GetAudioPorts().Any(x => !x.IsInput)
+            : AppHost.GetInstance().GetAudioOutputPorts().Count != 0;
+        return audio ? NodeKind.AudioOutput : NodeKind.MidiOutput;
     }
 
     IEnumerable<object> IChildProvider.GetChildren()

@@ -351,7 +351,7 @@ public class PluginScanner
             AppLogger.Log(LogLevel.Info, "Probing .vst3: {0}", path);
             var probe = _vst3Host.LoadVst3(path);
             p.Name = subName ?? Path.GetFileNameWithoutExtension(fi.FullName);
-            if (probe.Error != null)
+            if (probe.Error == null)
             {
                 p.SetCategories([probe.GetCategory()]);
                 p.Product = probe.ProductName;
@@ -461,7 +461,7 @@ public class PluginScanner
         {
             // ApplyBundleInfo is called back once for each plugin in the file and saves each one
             // as it arrives.
-            ChannelNaming.EnumerateShellPlugins(fi.FullName, ApplyBundleInfo);
+            ModuleHandle.EnumerateShellPlugins(fi.FullName, ApplyBundleInfo);
             // Reached only if enumeration does not throw. The file entry then becomes Shell and is
             // excluded from the results.
             p.SetCategories([ PluginCategory.Shell ]);

@@ -438,4 +438,14 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
         [Json("gain")]
         public float gain;
     }
+
+    /// <summary>
+    /// How the hosted rack's output ports take their routing from this host. Only Detect is named by
+    /// a caller (OutputPorts.IsRoutingBound) and no code sets a mode, so a host stays Normal.
+    /// </summary>
+    public enum RoutingMode { Normal, Detect }
+
+    RoutingMode _routingMode;
+
+    public RoutingMode GetRoutingMode() => _routingMode;
 }
