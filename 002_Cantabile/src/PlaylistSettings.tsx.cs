@@ -793,3 +793,127 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         SetItemSelected(item, false);
     }
 }
+
+/// <summary>
+/// Row for a rack's input ports, the counterpart of ItemEditorView for the outputs: the input
+/// gain and the notes, with the ports' command menu. Bind subscribes to the ports' Changed event
+/// and OnRetireView undoes it.
+/// </summary>
+public sealed class RackInputPortsView : ThemedControl, IBooleanState, IProvideCommandTarget
+{
+    private RackInputPorts _inputPorts;
+    private ViewSelectButton _viewSelectButton;
+    private DropDownButton _menuButton;
+    private GainSlider _gainSlider;
+    private DropDownButton _notesButton;
+    private ContextMenuProvider _menuProvider;
+
+    public RackInputPortsView() : base(StringDecoder.GetString(1410057566))
+    {
+        _menuProvider = new ContextMenuProvider(null);
+        InitSubViews = new View[]
+        {
+            new LinearLayout(Orientation.Horizontal)
+            {
+                Gravity = Gravity.Left | Gravity.CenterVertical,
+                InitSubViews = new View[]
+                {
+                    new PassThroughView(),
+                    _viewSelectButton = new ViewSelectButton() { Visible = false },
+                },
+            },
+            _menuButton = new DropDownButton(string.Empty)
+            {
+                InternalId = 6,
+                ContextMenu = () => _menuProvider.CreateMenu(false, null),
+            },
+            new LinearLayout(Orientation.Horizontal)
+            {
+                Gravity = Gravity.Left | Gravity.CenterVertical,
+                Spacing = 3,
+                MarginLeft = 27,
+                InitSubViews = new View[]
+                {
+                    _gainSlider = new GainSlider()
+                    {
+                        Title = ResourceString.Placeholder("RackInputPortsView.GainTitle"),
+                        InternalId = 9,
+                        ValueChanged = () => _inputPorts.SetGain((float)_gainSlider.Value),
+                        TooltipInfo = new ValueTooltipInfo(
+                            ResourceString.Placeholder("RackInputPortsView.GainTitle"),
+                            ResourceString.Placeholder("RackInputPortsView.GainTooltip")),
+                        PointerLock = MainWindow2.Instance.TryReleasePointerLock,
+                    },
+                },
+            },
+            _notesButton = new DropDownButton(string.Empty)
+            {
+                InternalId = 13,
+                Click = OnNotesClicked,
+                TooltipInfo = new ValueTooltipInfo(
+                    Localizer.Translate(StringDecoder.GetString(1410057224), null),
+                    Localizer.Translate(StringDecoder.GetString(1410057241), null)),
+                PointerLock = MainWindow2.Instance.TryReleasePointerLock,
+            },
+        };
+        _gainSlider.SetKind(ActivationMode2.Volume);
+    }
+
+    public override string OnGetClassName()
+    {
+        return ResourceString.Placeholder("RackInputPortsView.ClassName");
+    }
+
+    private void UpdateFromPorts()
+    {
+        SetBackgroundColor(_inputPorts.Color);
+        _viewSelectButton.StateChecked = _inputPorts.IsActive();
+        _menuButton.Text = _inputPorts.GetTitle();
+        _gainSlider.Value = _inputPorts.GetGain();
+        _notesButton.Text = string.IsNullOrEmpty(_inputPorts.GetUserNotes()) ? StringDecoder.GetString(1410057326) : _inputPorts.GetUserNotes();
+    }
+
+    protected override void OnRetireView()
+    {
+        if (_inputPorts != null)
+        {
+            _inputPorts.Changed.RemoveAction(UpdateFromPorts);
+            _inputPorts = null;
+            _menuProvider.SetContext(null);
+        }
+        base.OnRetireView();
+    }
+
+    public void Bind(RackInputPorts ports)
+    {
+        _inputPorts = ports;
+        _menuProvider.SetContext(ports);
+        // Gain and transpose changes both reach Changed through the ports' Notify.
+        _inputPorts.Changed.AddAction(UpdateFromPorts, 0);
+        UpdateFromPorts();
+    }
+
+    bool IBooleanState.IsReady()
+    {
+        return false;
+    }
+
+    object IBooleanState.GetState()
+    {
+        return _inputPorts;
+    }
+
+    ICommandTarget IProvideCommandTarget.GetCommandTarget(string name)
+    {
+        return _menuProvider;
+    }
+
+    private void OnNotesClicked()
+    {
+        var dialog = new TextInputDialog(_inputPorts.GetUserNotes());
+        if (dialog.DoModal())
+        {
+            _inputPorts.SetUserNotes(dialog.GetText());
+        }
+    }
+}

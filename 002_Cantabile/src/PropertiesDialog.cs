@@ -1,5 +1,7 @@
 using System.Collections.Generic;
+using System.Linq;
 using Topten.GuiKit;
+using Topten.JsonKit;
 
 public sealed class PropertiesDialog : PagedDialog
 {
@@ -38,4 +40,56 @@ public sealed class PropertiesDialog : PagedDialog
 	}
 
 	PluginHost _host;
+}
+
+/// <summary>
+/// Page that turns the plugin's audio buses on and off, inputs then outputs, one check box each. It
+/// edits a copy of the host's bus configuration: each change is sent to the other pages (the bus
+/// mapping page rebuilds its channels from it), and Apply writes the copy back to the host.
+/// </summary>
+public sealed class AudioBusDialog : PagedDialog.DialogPage
+{
+	PluginHost _host;
+	List<PluginHost.AudioBusEntry> _busConfiguration;
+
+	public AudioBusDialog(PluginHost host) : base(null, null)
+	{
+		_host = host;
+		_busConfiguration = Json.Clone(host.AudioBusConfiguration);
+		SetName(ResourceString.Placeholder("AudioBusDialog.Name"));
+		var views = new List<View>();
+		views.Add(new Label(ResourceString.Placeholder("AudioBusDialog.Inputs")));
+		views.AddRange(_busConfiguration.Where(x => x.isInput).Select(CreateBusCheckBox));
+		views.Add(new Label(ResourceString.Placeholder("AudioBusDialog.Outputs")) { MarginTop = 10 });
+		views.AddRange(_busConfiguration.Where(x => !x.isInput).Select(CreateBusCheckBox));
+		SetView(new LinearLayout(Orientation.Vertical)
+		{
+			MinWidth = 540,
+			MinHeight = 300,
+			Spacing = 4,
+			InitSubViews = views.ToArray(),
+		});
+	}
+
+	View CreateBusCheckBox(PluginHost.AudioBusEntry bus)
+	{
+		CheckBox checkBox = null;
+		checkBox = new CheckBox(bus.busName)
+		{
+			MarginLeft = 10,
+			Checked = bus.isActive,
+			Click = () =>
+			{
+				bus.isActive = checkBox.Checked;
+				NotifyOwner(StringDecoder.GetString(1409997638), _busConfiguration);
+			},
+		};
+		return checkBox;
+	}
+
+	public override void Apply()
+	{
+		_host.AudioBusConfiguration = _busConfiguration;
+		base.Apply();
+	}
 }
