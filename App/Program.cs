@@ -5,8 +5,8 @@ using Topten.GuiKit;
 
 namespace Cantabile
 {
-    // The program's start. The classes it creates (command line, crash handling, the application
-    // object, the main window) come into it as their parts come into the build.
+    // The program's start: the command line, crash handling, the application object, then the
+    // main window on the toolkit's message loop.
     static class Program
     {
         /// <summary>
@@ -53,11 +53,26 @@ namespace Cantabile
             // The DPI mode is fixed once, before the first window: the toolkit's own choice
             SystemMetrics.DpiMode = SystemMetrics.DpiMode;
 
+            // The application object: the session, its settings and documents
+            var host = new AppHost(new SessionOptions { DeviceHandle = new WindowDeviceHandle() });
+            AppHost.SetCurrent(host);
+            MonitorState.TryStart(host, CommandLineOptions.Instance);
+
             return Application.Run(() =>
             {
-                Console.Error.WriteLine("The start is not there yet: the main window's parts are still held out of the build.");
-                Shutdown();
-                return 1;
+                // The last run didn't end cleanly: the crash check is asked first
+                if (!OptionsDialog2.Start())
+                {
+                    Shutdown();
+                    return 0;
+                }
+
+                // The main window: settings, first-run options, the engine, the set list and song
+                var window = new MainWindow2();
+                window.OnStart();
+                s_initializing = false;
+                window.CloseIfAllowed();
+                return window;
             });
         }
 
@@ -66,7 +81,44 @@ namespace Cantabile
         /// </summary>
         public static void Shutdown()
         {
+            OptionsDialog2.DeleteCachedFile();
+            MonitorState.Stop();
+            AppHost.GetInstance()?.ShutdownEngine();
             CrashReporting.Uninstall();
         }
+    }
+
+    // The session's device handle in the windowed program: the driver is given the main window's
+    // handle, the engine's requests are taken on the UI thread, and its timed callbacks (a delay in
+    // milliseconds, repeating or once) run on the UI thread's timers.
+    sealed class WindowDeviceHandle : PerformanceSession.IAudioDeviceHandle
+    {
+        readonly System.Collections.Generic.Dictionary<nint, Timer> _timers = new System.Collections.Generic.Dictionary<nint, Timer>();
+        nint _lastHandle;
+
+        public nint GetWindowHandle() => MainWindow2.Instance?.Handle ?? 0;
+        public void OnActivateRequested() => UIThread.Callback(() => NativeHost.Current?.Activate());
+        public void OnTickRequested() { }
+
+        public nint RegisterNativeCallback(int count, bool enabled, Action<nint> callback)
+        {
+            nint handle = ++_lastHandle;
+            _timers[handle] = new Timer(count / 1000.0, () =>
+            {
+                if (!enabled)
+                    ReleaseNativeHandle(handle);
+                callback(handle);
+            });
+            return handle;
+        }
+
+        public void ReleaseNativeHandle(nint handle)
+        {
+            if (_timers.Remove(handle, out var timer))
+                timer.Stop();
+        }
+
+        public void OnPlayRequested() => UIThread.Callback(() => AppHost.GetInstance().GetTransport().Play());
+        public void OnStopRequested() => UIThread.Callback(() => AppHost.GetInstance().GetTransport().Stop());
     }
 }
