@@ -2,24 +2,83 @@ using System;
 using System.IO;
 using System.Linq;
 using Cantabile;
+using Topten.JsonKit;
 
 // The rest of AppHost: members its own code and its callers use that no file defined.
 public sealed partial class AppHost
 {
-    private NodeBase globalPreRack;
-    private NodeBase globalPostRack;
+    public PrioritizedEvent allSoundsOffEvent = new PrioritizedEvent();
+    public PrioritizedEvent resetAllEvent = new PrioritizedEvent();
+    public PrioritizedEvent shutdownEvent = new PrioritizedEvent();
+    public PriorityEvent<int> userTriggerEvent = new PriorityEvent<int>();
 
     /// <summary>
-    /// The options pages read and write the application's options on the application object.
+    /// The engine is stopped and started again, so changed device settings are taken up.
     /// </summary>
-    public static AppHost GetOptions()
+    public void RestartEngine()
     {
-        return GetInstance();
+        StopEngine();
+        StartEngine();
+    }
+
+    /// <summary>
+    /// The output devices are reset (those not in the no-panic list), then the listeners hear of it.
+    /// </summary>
+    public void AllSoundsOff()
+    {
+        ResetAudioOutputs();
+        allSoundsOffEvent.Invoke();
+    }
+
+    public void ResetAll()
+    {
+        ResetAudioOutputs();
+        resetAllEvent.Invoke();
+    }
+
+    /// <summary>
+    /// A user trigger (by number) goes to everything listening for user triggers.
+    /// </summary>
+    public void FireUserTrigger(int number)
+    {
+        userTriggerEvent.Raise(number);
     }
 
     public PerformanceSession GetEngine()
     {
         return this;
+    }
+
+    /// <summary>
+    /// The engine's start error message after each start (null when it started), and null after a
+    /// stop.
+    /// </summary>
+    public PriorityEvent<string> AudioEngineErrorChanged = new PriorityEvent<string>();
+
+    [Json("switchAfterCompletedEdit")]
+    private bool switchAfterCompletedEdit;
+
+    [Json("gigModeOnStartUp")]
+    private bool gigModeOnStartUp;
+
+    public bool GetSwitchAfterCompletedEdit()
+    {
+        return switchAfterCompletedEdit;
+    }
+
+    public void SetSwitchAfterCompletedEdit(bool value)
+    {
+        switchAfterCompletedEdit = value;
+    }
+
+    public bool GetGigModeOnStartUp()
+    {
+        return gigModeOnStartUp;
+    }
+
+    public void SetGigModeOnStartUp(bool value)
+    {
+        gigModeOnStartUp = value;
     }
 
     public SystemVariableStore GetVariableStore()
@@ -85,6 +144,18 @@ public sealed partial class AppHost
     }
 
     /// <summary>
+    /// The current song is dropped (so the item manager lets it go) and opened again from its file,
+    /// in the state it was in.
+    /// </summary>
+    public void RevertSong()
+    {
+        string path = currentSong.GetFilePath();
+        string state = currentSong.GetCurrentState()?.GetName();
+        SetCurrentSong(null, true);
+        OpenSong(path, state);
+    }
+
+    /// <summary>
     /// A pending delayed load is cancelled: its callback gets false.
     /// </summary>
     public void CancelFileOpen()
@@ -95,27 +166,31 @@ public sealed partial class AppHost
     }
 
     /// <summary>
-    /// The global racks are made on first use from their files; a missing file gives an empty
-    /// rack that saves to that file.
+    /// The global racks (the pre-song rack, whose outputs feed every rack's inputs, and the
+    /// post-song rack, fed by every rack's outputs) are made on first use from their files; a
+    /// missing file gives an empty rack that saves to that file. Each is suspended into the
+    /// session as it is made, the pairing ReleaseSongRecordingEntry and ReleaseRackRecordingEntry
+    /// undo.
     /// </summary>
-    public NodeBase GetGlobalPreRack()
+    public BoundedList GetGlobalPreRack()
     {
-        if (globalPreRack == null)
-            globalPreRack = LoadGlobalRack(GetGlobalPreRackFile());
-        return globalPreRack;
+        if (songRecordingEntry == null)
+            SetSongRecordingEntry(LoadGlobalRack<BoundedList>(GetGlobalPreRackFile()));
+        return songRecordingEntry;
     }
 
-    public NodeBase GetGlobalPostRack()
+    public MetronomePlugin GetGlobalPostRack()
     {
-        if (globalPostRack == null)
-            globalPostRack = LoadGlobalRack(GetGlobalPostRackFile());
-        return globalPostRack;
+        if (rackRecordingEntry == null)
+            SetRackRecordingEntry(LoadGlobalRack<MetronomePlugin>(GetGlobalPostRackFile()));
+        return rackRecordingEntry;
     }
 
-    private NodeBase LoadGlobalRack(string file)
+    private T LoadGlobalRack<T>(string file) where T : RackDocument, new()
     {
-        NodeBase rack = itemManager.GetOrCreate<NodeBase>(SafeIo.FileExists(file) ? file : null, null, null);
+        T rack = itemManager.GetOrCreate<T>(SafeIo.FileExists(file) ? file : null, null, null);
         rack.SetFilePath(file);
+        itemManager.SuspendItem(rack);
         return rack;
     }
 
@@ -156,6 +231,25 @@ public sealed partial class AppHost
     }
 
     /// <summary>
+    /// The network server, when it is enabled, serves while the services run.
+    /// </summary>
+    public void StartServices()
+    {
+        if (networkServer != null && networkServer.Enabled)
+            networkServer.Start();
+    }
+
+    public void StopServices()
+    {
+        networkServer?.Stop3();
+    }
+
+    public bool IsServerRunning()
+    {
+        return networkServer != null && networkServer.IsRunning();
+    }
+
+    /// <summary>
     /// Hooks the one-shot flush handlers, so the next command queue flush raises the session and
     /// startup events.
     /// </summary>
@@ -169,6 +263,12 @@ public sealed partial class AppHost
     {
         CommandQueue.Instance.WaitForFlush();
     }
+
+    /// <summary>
+    /// Raised after each update run, once the update flag is clear: actions held back while the
+    /// update ran subscribe here.
+    /// </summary>
+    public PrioritizedEvent DeferredActions = new PrioritizedEvent();
 
     private void ProcessEngineCallback()
     {
@@ -230,6 +330,15 @@ public sealed partial class AppHost
     private void OnRackStateChanged()
     {
         SetCurrentSetName(currentRack?.GetDisplayName());
+    }
+
+    /// <summary>
+    /// The selection CurrentSelectionProvider hands out changed: the variables read from it are
+    /// refreshed.
+    /// </summary>
+    public void NotifySelectionChanged()
+    {
+        variableStore.Refresh();
     }
 
     private void OnRackSelectionChanged()

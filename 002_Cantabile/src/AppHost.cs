@@ -205,6 +205,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         DefaultSoloControlOn = true;
         MouseWheelMode = MouseWheelMode.OnlyWithKey;
         this.RegisterExtension<Registry2>(new Registry2(), null);
+        this.RegisterExtension<OnscreenKeyboardDevice>(new OnscreenKeyboardDevice(this), null);
     }
 
     public static AppHost GetInstance()
@@ -381,13 +382,14 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     }
 
     /// <summary>
-    /// Tears the host down. The engine callback is released first so nothing calls back during
-    /// shutdown. Dispose runs last, and the host must not be used afterwards.
+    /// Tears the host down. Its listeners hear of the shutdown first; then the engine callback is
+    /// released so nothing calls back during shutdown. Dispose runs last, and the host must not be used afterwards.
     /// </summary>
     public void StopSession()
     {
         using (AppLogger.Scope(StringDecoder.GetString(1410043689)))
         {
+            shutdownEvent.Invoke();
             if (engineCallbackHandle != IntPtr.Zero)
             {
                 NativeHost.Current.ReleaseHandle(engineCallbackHandle);
@@ -430,12 +432,14 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         {
             engineStartupException = x;
         }
+        AudioEngineErrorChanged.Raise(engineStartupException?.Message);
     }
 
     public void StopEngine()
     {
         engineStartupException = null;
         Stop();
+        AudioEngineErrorChanged.Raise(null);
     }
 
     /// <summary>
@@ -628,6 +632,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         finally
         {
             isUpdating = false;
+            DeferredActions.Invoke();
         }
     }
 

@@ -56,8 +56,8 @@ internal sealed class ConnectionRegistry : IDocumentOpener
 
         // The result always carries both current settings, whichever one was changed.
         var settings = new VstPairSettings();
-        settings.SessionSettings = _sessionSettings;
-        settings.CanvasSettings = _canvasSettings;
+        settings.Vst2 = _sessionSettings;
+        settings.Vst3 = _canvasSettings;
         return settings;
     }
 
@@ -96,7 +96,7 @@ internal sealed class ConnectionRegistry : IDocumentOpener
         if (kind != NativeCallback.Session)
         {
             var canvas = new NativeCanvas();
-            canvas.SetFlags(settings.Flags);
+            canvas.SetPath(settings.Flags);
             canvas.SetLineWidth(settings.Inputs);
             canvas.SetLineCap(settings.Outputs);
             processor = canvas;
@@ -104,7 +104,7 @@ internal sealed class ConnectionRegistry : IDocumentOpener
         else
         {
             var session = new NativeSession();
-            session.SetFlags(settings.Flags);
+            session.SetPath(settings.Flags);
             session.SetGapX(settings.Inputs);
             session.SetGapY(settings.Outputs);
             processor = session;
@@ -136,7 +136,7 @@ internal sealed class ConnectionRegistry : IDocumentOpener
             }
 
             var host = candidate as PluginHost;
-            if (host == null || !ChannelNaming.IsSupportedPath(host.GetPluginPath()))
+            if (host == null || !ChannelNaming.IsShellPath(host.GetPluginPath()))
                 throw new HttpException(409, StringDecoder.GetString(1410061592) + name + StringDecoder.GetString(1409894127));
 
             // The candidate exists but has no entry here, so it is reported as not running.
@@ -358,7 +358,7 @@ internal sealed class ConnectionRegistry : IDocumentOpener
         /// </summary>
         public List<string> GetNames()
         {
-            _names.AddRange(GetProcessor().GetMessages());
+            _names.AddRange(GetProcessor().GetNames());
             return _names.ToList();
         }
     }

@@ -18,7 +18,7 @@ internal sealed class ControllerPanel : PropertyListControl
         if (GetSource() == null)
             yield break;
 
-        // The combo boxes are created once and reused across enumerations; OnReset clears them so
+        // The combo boxes are created once and reused across enumerations; OnCleared clears them so
         // the next enumeration builds them for the new source.
         if (_targetComboBox == null)
             _targetComboBox = new TargetComboBox(GetSource(), ItemKind.Controller);
@@ -48,10 +48,10 @@ internal sealed class ControllerPanel : PropertyListControl
         return GetSource()?.GetTargetBindingPoint() as IStringResolver;
     }
 
-    protected override void OnReset()
+    protected override void OnCleared()
     {
         _targetComboBox = null;
         _filterComboBox = null;
-        base.OnReset();
+        base.OnCleared();
     }
 }

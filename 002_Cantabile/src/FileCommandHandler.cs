@@ -15,6 +15,20 @@ abstract partial class FileCommandHandler : CommandDispatcher
         AddTarget(this, typeof(FileCommandHandler));
     }
 
+    /// <summary>
+    /// Asks for the file to save a rack to, starting at its current file; null if cancelled.
+    /// </summary>
+    string PromptForFileName(string fileName)
+    {
+        var dlg = new FileDialog()
+        {
+            FileName = fileName,
+        };
+        if (!DialogHelpers.PromptForFileWithOption(dlg))
+            return null;
+        return dlg.FileName;
+    }
+
     // ------- File Menu ------
 
     [CommandText("file.options")]
@@ -128,7 +142,7 @@ abstract partial class FileCommandHandler : CommandDispatcher
         var song = GetDocument() as Song;
         if (song != null)
         {
-            SafeOperations.SaveSongAs(song, false, false);
+            SafeOperations.ExportAs(song, false, false);
             return;
         }
 
@@ -159,7 +173,7 @@ abstract partial class FileCommandHandler : CommandDispatcher
         // The layout is captured before the rack is replaced, because replacement rebuilds the
         // tabs that refer to it.
         var layout = workspace.SaveState(string.Empty, false);
-        string oldTabKey = host.GetTabKey();
+        string oldTabKey = host.GetId();
 
         try
         {
@@ -191,7 +205,7 @@ abstract partial class FileCommandHandler : CommandDispatcher
         // Update tabs that referred to the old rack
         var tabPattern = new Regex(StringDecoder.GetString(1409976008), RegexOptions.Singleline);
         var prefixPattern = new Regex(StringDecoder.GetString(1409937815), RegexOptions.Singleline);
-        string newTabKey = host.GetTabKey();
+        string newTabKey = host.GetId();
         // Tab keys are rewritten only when the host's key changed; each tab may match either the
         // full pattern or the prefix pattern and is checked against both in turn.
         if (newTabKey != oldTabKey)
@@ -226,7 +240,7 @@ abstract partial class FileCommandHandler : CommandDispatcher
         var song = GetDocument() as Song;
         if (song != null)
         {
-            SafeOperations.SaveSongAs(song, true, false);
+            SafeOperations.ExportAs(song, true, false);
             return;
         }
 
@@ -278,17 +292,17 @@ abstract partial class FileCommandHandler : CommandDispatcher
         {
             // Overwriting a template file that is open as a document is refused, since that file
             // is in use.
-            if (AppHost.GetInstance().GetDocuments().IsFileOpen(dlg.GetFileName()))
+            if (AppHost.GetInstance().GetSession().Contains(dlg.BuildTargetPath()))
             {
-                MessageBox.Error(string.Format(Localizer.Translate("You can't overwrite '{0}' because the template is in use.", null), dlg.GetFileName()));
+                MessageBox.Error(string.Format(Localizer.Translate("You can't overwrite '{0}' because the template is in use.", null), dlg.BuildTargetPath()));
                 return;
             }
 
-            GetDocument().SaveFile(dlg.GetFileName(), false);
+            GetDocument().SaveFile(dlg.BuildTargetPath(), false);
         }
         catch (Exception x)
         {
-            MessageBox.Error(string.Format(Localizer.Translate("Failed to save '{0}'", null), dlg.GetFileName()), x);
+            MessageBox.Error(string.Format(Localizer.Translate("Failed to save '{0}'", null), dlg.BuildTargetPath()), x);
         }
     }
 
@@ -363,10 +377,11 @@ abstract partial class FileCommandHandler : CommandDispatcher
         var layout = workspace.SaveState(string.Empty, false);
         try
         {
-            // The batch groups the release and reload so the document list sees a single change.
-            using (AppHost.GetInstance().GetDocuments().BeginBatch())
+            // The scope holds the session's racks, so the rack file is not unloaded between the
+            // release and the reload.
+            using (AppHost.GetInstance().GetSession().BeginScope())
             {
-                host.ReplaceRack(true, () => AppHost.GetInstance().GetDocuments().ReleaseDocument(rack, null));
+                host.ReplaceRack(true, () => AppHost.GetInstance().GetSession().ReleaseItem(rack, null));
             }
             // The released rack object is set back as the document after the host reloads it.
             SetDocument(rack);

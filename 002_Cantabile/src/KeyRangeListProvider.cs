@@ -17,13 +17,13 @@ internal sealed class KeyRangeListProvider : HttpRouter
     public override void OnEnter()
     {
         // Subscribed only while clients are attached; OnClose must unsubscribe the same delegate.
-        AppHost.GetInstance().Routes.Subscribe(OnRoutesChanged, 0);
+        AppHost.GetInstance().setListSongsChanged.AddHandler(OnRoutesChanged, 0);
         base.OnEnter();
     }
 
     public override void OnClose()
     {
-        AppHost.GetInstance().Routes.Unsubscribe(OnRoutesChanged);
+        AppHost.GetInstance().setListSongsChanged.RemoveHandler(OnRoutesChanged);
         base.OnClose();
     }
 
@@ -87,7 +87,7 @@ internal sealed class KeyRangeListProvider : HttpRouter
     {
         // A direct request also resets the baseline, so the next change event is compared against
         // what this client received.
-        _keyRanges = BuildKeyRanges(AppHost.GetInstance().GetRouteConfigs());
+        _keyRanges = BuildKeyRanges(AppHost.GetInstance().GetEnabledPlugins());
         return new ResponseData<List<KeyRangeEntry>>(_keyRanges);
     }
 

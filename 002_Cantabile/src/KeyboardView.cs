@@ -10,6 +10,47 @@ using Cantabile;
 
 public sealed partial class KeyboardView : LinearLayout, IBooleanState
 {
+    public KeyboardView() : base(Orientation.Vertical)
+    {
+        Width = -1;
+        Height = 70;
+        MinHeight = GetExpandedMinHeight();
+        MaxHeight = 350;
+        Padding = new EdgeInsets(0);
+        _CompactHeight = 30;
+
+        _ButtonContainer = new ControlBar();
+        _View = _ButtonContainer.GetKeyboard();
+        SubViews.Add(_ButtonContainer);
+
+        // What reaches the on-screen keyboard device lights its keys; an engine stop or all sounds
+        // off releases them all.
+        AppHost.GetInstance().GetExtension<OnscreenKeyboardDevice>(null).MidiEventReceived += OnMidiShortMessageSent;
+        AppHost.GetInstance().PortsDeactivated.AddAction(OnMidiShortMessageOut, 0);
+        AppHost.GetInstance().allSoundsOffEvent.AddAction(ClearKeyRangeHighlights, 0);
+
+        _View.NoteOn = PressNote;
+        _View.NoteOff = PressNoteDefaultVelocity;
+        _View.SustainOn = SustainOn;
+        _View.SustainOff = SustainOff;
+        _View.AddViewChanged(SetOctaveRange);
+
+        // A range is moved and transposed live while it is dragged; the key range listeners hear
+        // of it once, when the drag ends.
+        _View.NoteMoved = (tag, startKey, endKey) =>
+        {
+            ((RouteConfig)tag).KeyRangeMin = startKey;
+            ((RouteConfig)tag).KeyRangeMax = endKey;
+        };
+        _View.NoteLengthChanged = (tag, length) => ((RouteConfig)tag).Transpose = length;
+        _View.NoteEditFinished = tag => AppHost.GetInstance().ScheduleDeferredUpdate();
+        _View.NoteActivated = tag => MidiRouteDialog.Show((RouteConfig)tag);
+
+        AppHost.GetInstance().setListSongsChanged.AddHandler(LoadKeyRanges, 0);
+
+        _CommandDispatcher = new CommandDispatcher(this);
+    }
+
     public ICommandTarget GetCommandTarget(string cmd)
     {
         return _CommandDispatcher;
@@ -92,7 +133,7 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
 
     private int GetChannel()
     {
-         return MainWindow2.Instance.QuickController.GetCurrentBank();
+         return MainWindow2.Instance.QuickController.GetMidiChannel();
     }
 
 
@@ -385,6 +426,14 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
         SendMidiMessage(MidiMessage.CreateNoteOnDefaultVelocity(GetChannel(), note, 0u));
     }
 
+    /// <summary>
+    /// Played notes go into the on-screen keyboard device, as if from a MIDI keyboard.
+    /// </summary>
+    void SendMidiMessage(MidiMessage message)
+    {
+        AppHost.GetInstance().GetExtension<OnscreenKeyboardDevice>(null).Injector.SendMessage(message);
+    }
+
     void SustainOn()
     {
         // Controller 64 is the sustain pedal; 127 presses it and 0 releases it.
@@ -450,8 +499,8 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
 
             CurrentBankChanged();
             // Called once first so the button shows the bank before any change event arrives.
-            MainWindow2.Instance.QuickController.CurrentBankChanged.Subscribe(CurrentBankChanged, 0);
-            MainWindow2.Instance.SettingsDirty.Subscribe(UpdateCaptureButton, 0);
+            MainWindow2.Instance.QuickController.ChannelChanged.AddAction(CurrentBankChanged, 0);
+            MainWindow2.Instance.SettingsDirty.AddAction(UpdateCaptureButton, 0);
         }
 
         public PianoRollView GetKeyboard() => _Keyboard;
@@ -472,7 +521,7 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
             // The keyboard fills the whole bar; the button strip is laid over its bottom-right
             // corner at its natural size.
             _Keyboard.FramePixels = VisibleBoundsPixels;
-            var sz = _Container.Measure(DpiContent, MeasureKind.Unspecified, int.MaxValue, int.MaxValue);
+            var sz = _Container.Measure(DpiContent, MeasureKind.Preferred, int.MaxValue, int.MaxValue);
             _Container.Layout(new RectangleI(VisibleBoundsPixels.Width - sz.Width, VisibleBoundsPixels.Height - sz.Height, sz.Width, sz.Height), Gravity.BottomRight);
             base.OnLayoutSubviews();
         }
@@ -482,16 +531,16 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
             var m = new ListPopup<int>(Localizer.Translate("SelectBank", null));
             // Banks are held 0 to 15 but shown 1 to 16.
             m.SetFormatter((x) => string.Format(Localizer.Translate("BankX", null), x + 1));
-            m.SetItemChosen((x) => MainWindow2.Instance.QuickController.SetCurrentBank(x));
+            m.SetItemChosen((x) => MainWindow2.Instance.QuickController.SetMidiChannel2(x));
             m.AddItems(Enumerable.Range(0, 16));
-            m.SelectIndex(MainWindow2.Instance.QuickController.GetCurrentBank());
+            m.SelectIndex(MainWindow2.Instance.QuickController.GetMidiChannel());
 
             m.Track(_BankButton, Gravity.Top);
         }
 
         void CurrentBankChanged()
         {
-            _BankButton.Text = string.Format(Localizer.Translate("BankX", null), MainWindow2.Instance.QuickController.GetCurrentBank() + 1);
+            _BankButton.Text = string.Format(Localizer.Translate("BankX", null), MainWindow2.Instance.QuickController.GetMidiChannel() + 1);
         }
 
         void UpdateCaptureButton()

@@ -47,7 +47,7 @@ public sealed class MainPanel : ThemedControl, IProvideCommandTarget, IBooleanSt
                 Id = StringDecoder.GetString(1410057692),
                 Width = -1,
                 InternalId = 8,
-                MenuGenerator = NameMenuGenerator,
+                ContextMenu = NameMenuGenerator,
             },
             new View()
             {
@@ -161,7 +161,7 @@ public sealed class MainPanel : ThemedControl, IProvideCommandTarget, IBooleanSt
             return;
 
         // Update the name
-        _node.GetOwner().RenameNode(_node, dlg.GetResultText());
+        _node.GetOwner().RenameTrack(_node, dlg.GetResultText());
     }
 
     void EnableButton_Clicked()

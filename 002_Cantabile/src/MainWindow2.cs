@@ -975,7 +975,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         if (!ConfirmSaveSongs(LoadTarget.User))
             return false;
 
-        if (AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists) && !m_View.GetBrowserView().GetMonitorPanel().GetEditor().ConfirmSave())
+        if (AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists) && !m_View.GetBrowserView().GetMonitorPanel().GetSelectionState().ConfirmCloseSetList())
             return false;
 
         // The restart flag is restored only once every save prompt has agreed to close, so
@@ -1250,7 +1250,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         }
         else if (kind == SetListFileKind)
         {
-            if (AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists) && !m_View.GetBrowserView().GetMonitorPanel().GetEditor().ConfirmSave())
+            if (AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists) && !m_View.GetBrowserView().GetMonitorPanel().GetSelectionState().ConfirmCloseSetList())
                 return false;
         }
 
@@ -1265,7 +1265,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
 
             // Legacy presets are recognised by file kind or by their fixed file name.
             if (kind == LegacyFileKind || filename == LegacyFileName)
-                return app.OpenPresetFile(filename, false);
+                return app.LoadSongFile(filename);
 
             // After a set list loads, its first track loads at once.
             if (AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists) && kind == SetListFileKind)
@@ -1376,7 +1376,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
 
             // Save set list
             var sl = app.GetCurrentRack();
-            if (sl != null && sl.GetSongs().Count > 0 && !m_View.GetBrowserView().GetMonitorPanel().GetEditor().SaveIfNeeded())
+            if (sl != null && sl.GetSongs().Count > 0 && !m_View.GetBrowserView().GetMonitorPanel().GetSelectionState().SaveSetList())
                 return;
 
             // Save global racks
@@ -1389,7 +1389,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
                 rack.SaveFile(rack.GetFilePath(), true);
 
             // Save settings
-            app.GetSettings().Save();
+            app.SavePersistedState();
         }
         catch (Exception x)
         {
@@ -2676,13 +2676,13 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     [Command("tools.scanPluginsQuick")]
     void CommandToolsScanPluginsQuick()
     {
-        AppHost.GetInstance().GetPluginCache().BeginUpdate(true);
+        AppHost.GetInstance().GetPluginCache().ScanPlugins(true);
     }
 
     [Command("tools.scanPluginsFull")]
     void CommandToolsScanPluginsFull()
     {
-        AppHost.GetInstance().GetPluginCache().BeginUpdate(false);
+        AppHost.GetInstance().GetPluginCache().ScanPlugins(false);
     }
 
     [CommandState("tools.startStopEngine")]

@@ -14,7 +14,7 @@ internal sealed class MenuBuilder : PropertyListControl
             yield break;
         yield return new PropertyListControl.PropertyItem(string.Empty, new ActionButton(GetSource()), -1001);
         yield return new PropertyListControl.PropertyItem(Localizer.Translate(StringDecoder.GetString(1409921943), null), new ChannelMaskSelector(GetSource()), 1001);
-        // Combo boxes are cached across enumerations and dropped in OnReset so they are rebuilt
+        // Combo boxes are cached across enumerations and dropped in OnCleared so they are rebuilt
         // for a new source.
         if (this._targetComboBox == null)
         {
@@ -25,7 +25,7 @@ internal sealed class MenuBuilder : PropertyListControl
         // Generated rows start at -999, after the target row at -1000 and before the filter row at
         // -900.
         int i = -999;
-        foreach (var source in GetPropertyItems(GetSource().xlk()))
+        foreach (var source in GetPropertyItems(GetSource().GetTargetBindable()))
         {
             source.Order = i++;
             yield return source;
@@ -38,24 +38,24 @@ internal sealed class MenuBuilder : PropertyListControl
         yield return new PropertyListControl.PropertyItem(Localizer.Translate(StringDecoder.GetString(1409921959), null), this._filteredComboBox, -900);
 
         // These rows keep the order values they already have.
-        foreach (var source in GetPropertyItems(GetSource().xll()))
+        foreach (var source in GetPropertyItems(GetSource().GetTargetBindingPoint()))
         {
             yield return source;
         }
     }
 
-    protected override void OnReset()
+    protected override void OnCleared()
     {
         this._targetComboBox = null;
         this._filteredComboBox = null;
 
-        // Caches are cleared before the base reset so any rebuild it triggers creates new combo
-        // boxes.
-        base.OnReset();
+        // The combo boxes went with the cleared child views, so the next enumeration creates new
+        // ones.
+        base.OnCleared();
     }
 
     protected override IStringResolver CreateTransformer()
     {
-        return this.GetSource()?.xll() as IStringResolver;
+        return this.GetSource()?.GetTargetBindingPoint() as IStringResolver;
     }
 }

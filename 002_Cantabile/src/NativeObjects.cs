@@ -18,6 +18,9 @@ internal enum NativeObjectType
     Timer,
     Window,
     Command,
+    Stream,
+    Device,
+    Session,
 }
 
 /// <summary>

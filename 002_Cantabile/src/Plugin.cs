@@ -907,7 +907,7 @@ public sealed class PluginInstance : RegisteredListItem, IIndexedHandle, IKeyLab
         IntPtr handle = InvokeNative(38);
         if (handle == IntPtr.Zero)
             return null;
-        return new NativeHandle(this, handle);
+        return new NativeHandle(NativeObjectType.Plugin, handle);
     }
 
     public bool IsEditorAttached() => InvokeNative(39).ToInt32() != 0;
@@ -1160,6 +1160,18 @@ public sealed class PluginInstance : RegisteredListItem, IIndexedHandle, IKeyLab
     {
         public int Index;
         public double Value;
+    }
+
+    /// <summary>
+    /// What the engine reports of a loaded VST2 plugin: its category, vendor and product names.
+    /// </summary>
+    public struct PluginInfo
+    {
+        public PluginCategory Category;
+        [MarshalAs(UnmanagedType.LPUTF8Str)]
+        public string Vendor;
+        [MarshalAs(UnmanagedType.LPUTF8Str)]
+        public string Product;
     }
 
     public delegate void PluginInfoCallback(PluginInfo info);

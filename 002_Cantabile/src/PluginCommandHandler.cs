@@ -86,13 +86,13 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 	[Command("edit.showEditor")]
 	void _cmd_showPlugin()
 	{
-		AppHost.GetInstance().ShowPluginEditor(_session, false, null, true);
+		AppHost.GetInstance().OpenPluginEditor(_session, false, null, true);
 	}
 
 	[Command("edit.parameters")]
 	void _cmd_showParameters()
 	{
-		AppHost.GetInstance().ShowPluginEditor(_session, true, null, true);
+		AppHost.GetInstance().OpenPluginEditor(_session, true, null, true);
 	}
 
 	/// <summary>
@@ -130,7 +130,7 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 	{
 		try
 		{
-			var dlg = new PluginSelectorDialog(AppHost.GetInstance().GetPluginLibrary());
+			var dlg = new PluginSelectorDialog(AppHost.GetInstance().GetPluginCache());
 			dlg.SetPendingSelectionId(_session.PluginId);
 			if (!dlg.DoModal())
 				return;
@@ -172,8 +172,8 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 
 		// This repeats the lookup done by the upgrade command, so the menu item is enabled only
 		// when that command would find a target.
-		string pluginId = _session.GetPluginInstance().GetPluginId();
-		var newPlugin = AppHost.GetInstance().GetPluginLibrary().GetByNameOrGuid(pluginId, null);
+		string pluginId = _session.GetPluginInstance().GetSubCategories();
+		var newPlugin = AppHost.GetInstance().GetPluginCache().FindPlugin(pluginId, null);
 		if (newPlugin == null)
 			return CommandState.Disabled;
 
@@ -186,8 +186,8 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 		try
 		{
 			// Look up
-			string pluginId = _session.GetPluginInstance().GetPluginId();
-			var newPlugin = AppHost.GetInstance().GetPluginLibrary().GetByNameOrGuid(pluginId, null);
+			string pluginId = _session.GetPluginInstance().GetSubCategories();
+			var newPlugin = AppHost.GetInstance().GetPluginCache().FindPlugin(pluginId, null);
 			if (newPlugin == null)
 			{
 				MessageBox.Information("SessionCommands.noNewVersion");
@@ -258,7 +258,7 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 	}
 
 
-	public override Menu getContextMenu(bool secondary, object args = null)
+	public override Menu CreateMenu(bool secondary, object args = null)
 	{
 		// Node-tree and aliased-channel arguments get a short single-item menu instead of the full
 		// plugin menu.
@@ -286,7 +286,7 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 					{
 						Clicked = (x) =>
 						{
-							ApplicationView.NavigateTo(args as ISearchable);
+							ApplicationView.ShowForSource(args as ISearchable);
 						}
 					}
 				]
@@ -300,8 +300,8 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 		{
 			InitItems =
 			[
-				new MenuItem(Localizer.Translate("MenuCommands.showPluginEditor", null), Constants.CommandIds.ShowEditor),
-				new MenuItem(Localizer.Translate("MenuCommands.showPluginParameters", null), Constants.CommandIds.ShowParameters),
+				new MenuItem(Localizer.Translate("MenuCommands.showPluginEditor", null), Cantabile.EditCommands.ShowEditor),
+				new MenuItem(Localizer.Translate("MenuCommands.showPluginParameters", null), Cantabile.EditCommands.Parameters),
 
 				new MenuSeparator(),
 
@@ -319,9 +319,9 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 
 						new ListMenu<ISearchable>(Localizer.Translate("RackCommands.strip", null), Localizer.Translate(StringDecoder.GetString2(1409974978), null), _session)
 						{
-							ItemClicked = (item) => ApplicationView.NavigateTo(item),
+							ItemSelected = (item) => ApplicationView.ShowForSource(item),
 							KeepEvenIfEmpty = true,
-							ShowFilter = true,
+							PreferText = true,
 						},
 
 						new MenuSeparator() { Hidden = !AppEnvironment.IsFormatEnabled(FeatureFlag.ExtendedSelectors) },
@@ -357,8 +357,8 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 
 				new MenuSeparator(),
 
-				new MenuItem(Localizer.Translate("RackCommands.replaceWith", null), Constants.CommandIds.ReplaceWith),
-				new MenuItem(Localizer.Translate("RackCommands.upgrade", null), Constants.CommandIds.UpgradePlugin),
+				new MenuItem(Localizer.Translate("RackCommands.replaceWith", null), Cantabile.EditCommands.Replace),
+				new MenuItem(Localizer.Translate("RackCommands.upgrade", null), Cantabile.EditCommands.Upgrade),
 
 				new MenuSeparator(),
 
@@ -374,9 +374,9 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 	{
 		// Holding Ctrl opens the parameters view instead of the plugin editor.
 		if (Keyboard.IsKeyPressed(VK_CONTROL))
-			ExecuteCommand(Constants.CommandIds.ShowParameters, null);
+			ExecuteCommand(Cantabile.EditCommands.Parameters, null);
 		else
-			ExecuteCommand(Constants.CommandIds.ShowEditor, null);
+			ExecuteCommand(Cantabile.EditCommands.ShowEditor, null);
 	}
 
 	[Command("edit.changePresetModel")]
@@ -399,12 +399,12 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 	}
 
 	/// <summary>
-	/// Returns the rack selection scoped to this session; the key range and transpose commands act
-	/// only on the enabled RouteConfig entries in it.
+	/// Returns the routes that feed this plugin; the key range and transpose commands act only on
+	/// the enabled RouteConfig entries among them.
 	/// </summary>
 	IEnumerable<RoutableObject2> getSelectedChildModules()
 	{
-		return _session.GetDocument().GetSelection(_session);
+		return _session.GetDocument().EnumerateWiresFrom(_session);
 	}
 
 	RouteConfig getFirstSelectedChildModule()
@@ -426,7 +426,7 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 			sel.KeyRangeMin = 48;
 			sel.KeyRangeMax = 72;
 		}
-		MainWindow2.Instance.GetKeyboardPanel().CleanUpnRPNControlChanges(sel);
+		MainWindow2.Instance.GetKeyboardPanel().ShowForKeyRange(sel);
 	}
 
 	[CommandState("edit.SetKeyRange")]

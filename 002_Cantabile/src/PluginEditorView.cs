@@ -501,7 +501,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 					: new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409950337), null), Localizer.Translate(StringDecoder.GetString(1409951158), null)),
 			},
 
-			editorToggleSpacer = new Spacer(),
+			editorToggleSpacer = new SeparatorView(),
 
 			// Previous program
 			previousProgramButton = new Button(string.Empty)
@@ -582,7 +582,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 				TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409951668), null), Localizer.Translate(StringDecoder.GetString(1409951699), null)),
 			},
 
-			new Spacer(),
+			new SeparatorView(),
 
 			// Selection
 			selectButton = new TriStateCheckButton()
@@ -597,7 +597,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 						host!.SetSelected(!host.IsSelected());
 						return;
 					}
-					host!.GetDocument().SetSelectionForObject(host, !host.IsSelected());
+					host!.GetDocument().SetSoloExclusive(host, !host.IsSelected());
 				},
 				TakesFocus = false,
 				InternalId = 5,
@@ -637,7 +637,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 		];
 		selectButton.SetHideWhenUnset(true);
 
-		gainSlider.SetActivationMode(ActivationMode2.Popup);
+		gainSlider.SetKind(ActivationMode2.Volume);
 		// These subscriptions are mirrored one for one by the unsubscribes in Unbind.
 		host!.GetIcon().AddAction(UpdateState, 0);
 		host.MorphChangedSignal.AddAction(OnMorphChanged, 0);
@@ -742,7 +742,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 					TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409931492), null), Localizer.Translate(StringDecoder.GetString(1409932033), null)),
 				},
 
-				new Spacer(),
+				new SeparatorView(),
 
 				// Randomize
 				randomizeButton = new Button(string.Empty)
@@ -1307,6 +1307,8 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 		return row;
 	}
 
+	public Size GetItemSize(int index) => default(Size);
+
 	public void HandleItemPointer(int index, PointerKind kind)
 	{
 	}
@@ -1357,7 +1359,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 
 		var dlg = new FileDialog();
 		dlg.LoadFileTypes = fileTypes.ToArray();
-		dlg.Directory = AppHost.GetInstance().GetSettings().GetPresetsFolder();
+		dlg.Directory = AppHost.GetInstance().GetPluginCache().GetPresetsFolder();
 		if (!DialogHelpers.PromptForFile(dlg))
 			return;
 
@@ -1404,7 +1406,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 	public void ExportProgramFile(PluginHost pluginHost)
 	{
 		var dlg = new FileDialog();
-		dlg.Directory = AppHost.GetInstance().GetSettings().GetPresetsFolder();
+		dlg.Directory = AppHost.GetInstance().GetPluginCache().GetPresetsFolder();
 
 		var fileTypes = new List<string>();
 		fileTypes.Add(Localizer.Translate(StringDecoder.GetString(1409933158), null));
@@ -1448,7 +1450,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 	public void ExportBankFile(PluginHost pluginHost)
 	{
 		var dlg = new FileDialog();
-		dlg.Directory = AppHost.GetInstance().GetSettings().GetPresetsFolder();
+		dlg.Directory = AppHost.GetInstance().GetPluginCache().GetPresetsFolder();
 
 		var fileTypes = new List<string>();
 		fileTypes.Add(Localizer.Translate(StringDecoder.GetString(1409933276), null));

@@ -80,7 +80,7 @@ public sealed class FolderChooserDialog : Dialog
 
 	void HandleDefaultFolder()
 	{
-		_folder = AppHost.GetInstance().GetDefaultFolder();
+		_folder = AppHost.GetInstance().GetRacksFolder();
 		// The filter is cleared on a folder change so entries in the new folder aren't hidden by
 		// old search text.
 		_filterEditor.Text = string.Empty;
@@ -120,7 +120,7 @@ public sealed class FolderChooserDialog : Dialog
 	protected override void OnOK()
 	{
 		// A null path leaves the dialog open instead of accepting.
-		_selection = _list.SelectedItem.GetFilePath();
+		_selection = _list.SelectedItem.GetPath();
 		if (_selection == null)
 			return;
 

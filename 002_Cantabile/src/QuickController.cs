@@ -310,7 +310,7 @@ public sealed partial class QuickController
                 {
                     // The user types a one-based number. For example, typing 3 selects index 2.
                     int igIndex = PromptInt(1, null) - 1;
-                    var ig = AppHost.GetInstance().aequ() as IIndexedList;
+                    var ig = AppHost.GetInstance().CurrentSelectionProvider() as IIndexedList;
                     if (ig == null) { ShowWarning(Localizer.Translate(StringDecoder.GetString(1409940030), null)); return; }
                     // Index values from GetCurrentIndex() upward are rejected as out of range.
                     if (igIndex < 0 || igIndex >= ig.GetCurrentIndex()) { ShowWarning(Localizer.Translate(StringDecoder.GetString(1409940129), null)); return; }
@@ -322,7 +322,7 @@ public sealed partial class QuickController
                 {
                     // The mask is limited to 21 bits, 0 to 0x1FFFFF.
                     int mask = PromptInt(0, 0x1FFFFF);
-                    AppHost.GetInstance().afar(mask);
+                    AppHost.GetInstance().FireUserTrigger(mask);
                     ShowInfo(string.Format(Localizer.Translate(StringDecoder.GetString(1409940184), null), mask));
                     break;
                 }
@@ -337,7 +337,7 @@ public sealed partial class QuickController
                     // and the program in bits 0 to 7. A byte equal to 0x80 marks that part as not
                     // given. For example, 0x800005 sends only program change 5.
                     int programNumber = ProgramNumberText.ParseProgram(GetEntryText());
-                    uint time = Clock.dje_z76RMWUD66NLNUF2_ejd();
+                    uint time = Clock.GetTickCount();
                     // The messages go in the order bank MSB (CC 0), bank LSB (CC 32), then
                     // program. Each later message is stamped 20 units after the previous one, so
                     // the bank arrives before the program that depends on it.
@@ -361,7 +361,7 @@ public sealed partial class QuickController
             case Command.SendCCButton:
                 {
                     int num = PromptInt(0, 127);
-                    uint time = Clock.dje_z76RMWUD66NLNUF2_ejd();
+                    uint time = Clock.GetTickCount();
                     // A button press is sent as 127 followed 20 units later by a release of 0 on
                     // the same controller.
                     SendMidiMessage(MidiMessage.CreateControlChange(GetMidiChannel(), num, 127, time));
@@ -437,7 +437,7 @@ public sealed partial class QuickController
                     {
                         // Tempo is limited to 30 to 300. When there is no engine, nothing happens
                         // and no message is shown.
-                        engine.Metronome.aegt(PromptDouble(30, 300));
+                        engine.Metronome.SetTempo(PromptDouble(30, 300));
                     }
                     break;
                 }
@@ -626,6 +626,12 @@ public sealed partial class QuickController
             _commandTable = list.ToArray();
         }
         return _commandTable;
+    }
+
+    // Sent messages go into the on-screen keyboard device, as if from a MIDI keyboard
+    void SendMidiMessage(MidiMessage message)
+    {
+        AppHost.GetInstance().GetExtension<OnscreenKeyboardDevice>(null).Injector.SendMessage(message);
     }
 
     // Display getters

@@ -18,7 +18,7 @@ internal sealed partial class RackChannelNode : TransportBindingBase, IValueLook
         _editor = editor;
         // Only nodes built with an editor subscribe to host events; Refresh removes the
         // subscription.
-        AppHost.GetInstance().Events.Subscribe(new Action(UpdateTarget), 0);
+        AppHost.GetInstance().songLoadedEvent.AddAction(new Action(UpdateTarget), 0);
         UpdateTarget();
     }
 
@@ -30,7 +30,7 @@ internal sealed partial class RackChannelNode : TransportBindingBase, IValueLook
     public override void Refresh()
     {
         // Unsubscribes before the base refresh so this node stops reacting to host events.
-        AppHost.GetInstance().Events.Unsubscribe(new Action(UpdateTarget));
+        AppHost.GetInstance().songLoadedEvent.RemoveAction(new Action(UpdateTarget));
         base.Refresh();
     }
 
@@ -76,7 +76,7 @@ internal sealed partial class RackChannelNode : TransportBindingBase, IValueLook
         }
     }
 
-    public override string Summary
+    public override string DisplayValue
     {
         get
         {
@@ -88,8 +88,43 @@ internal sealed partial class RackChannelNode : TransportBindingBase, IValueLook
                     + StringDecoder.GetString(1410068699)
                     + LabelFormatter.Format(Localizer.Translate(StringDecoder.GetString(1410059942), null), _mediaPlayerIndex, 1, false);
             }
-            return base.Summary;
+            return base.DisplayValue;
         }
+    }
+
+    /// <summary>
+    /// The document the media player is picked from: the current song for rack 0, else the song's
+    /// rack named by RackIndex or numbered from 1 in the song's rack list; null when there is none.
+    /// </summary>
+    RackDocument GetRackDocument()
+    {
+        var song = AppHost.GetInstance().GetCurrentSong();
+        if (song == null)
+            return null;
+
+        var racks = song.GetObjects().OfType<RackHost2>();
+        if (_rackIndex is int index)
+            return index == 0 ? song : racks.ElementAtOrDefault(index - 1)?.GetRack();
+
+        return racks.FirstOrDefault(x => x.GetName() == _rackIndex as string)?.GetRack();
+    }
+
+    /// <summary>
+    /// Points the bindings at the media player MediaPlayerIndex names (by name, or numbered from 0)
+    /// in the chosen document, or at none.
+    /// </summary>
+    void UpdateTarget()
+    {
+        var players = GetRackDocument()?.GetObjects().OfType<MediaPlayerRack>();
+        MediaPlayerRack player = null;
+        if (players != null)
+        {
+            if (_mediaPlayerIndex is int index)
+                player = players.ElementAtOrDefault(index);
+            else
+                player = players.FirstOrDefault(x => x.GetName() == _mediaPlayerIndex as string);
+        }
+        SetEngine(player);
     }
 
     object IValueLookup.LookupValue(string key)
@@ -130,10 +165,10 @@ internal sealed partial class RackChannelNode : TransportBindingBase, IValueLook
             // The same fixed entry also closes the rack-name group below, acting as a separator.
             yield return (StringDecoder.GetString(1410057326), StringDecoder.GetString(1410057326));
 
-            if (AppHost.GetInstance().GetActiveDocument() != null)
+            if (AppHost.GetInstance().GetCurrentSong() != null)
             {
                 bool any = false;
-                foreach (var rack in AppHost.GetInstance().GetActiveDocument().GetObjects().OfType<RackHost2>())
+                foreach (var rack in AppHost.GetInstance().GetCurrentSong().GetObjects().OfType<RackHost2>())
                 {
                     yield return (rack.GetName(), rack.GetName());
                     any = true;

@@ -18,21 +18,21 @@ internal sealed partial class RackIndexModule : MessageBase, IValueLookup
     public RackIndexModule(IPluginEditor rackHeadController) : this()
     {
         _rackHeadController = rackHeadController;
-        // Only the editor-bound instance listens for rack index changes; Detach removes the
+        // Only the editor-bound instance listens for song loads; Refresh removes the
         // handler.
-        AppHost.GetInstance().RackIndexChanged.Notifying(InvalidateIndex, 0);
+        AppHost.GetInstance().songLoadedEvent.AddAction(InvalidateIndex, 0);
         InvalidateIndex();
     }
 
-    public override IAliasable CreateCopy(IPluginEditor editor, bool forLayout)
+    public override IAliasable WithOptions(IPluginEditor editor, bool forLayout)
     {
         return new RackIndexModule(editor);
     }
 
-    public override void Detach()
+    public override void Refresh()
     {
-        AppHost.GetInstance().RackIndexChanged.RemoveNotifying(InvalidateIndex);
-        base.Detach();
+        AppHost.GetInstance().songLoadedEvent.RemoveAction(InvalidateIndex);
+        base.Refresh();
     }
     
     [Json("rackIndex")]
@@ -53,7 +53,26 @@ internal sealed partial class RackIndexModule : MessageBase, IValueLookup
         }
     }
 
-    public override string DisplayName
+    /// <summary>
+    /// Points the bindings at the rack view RackIndex names (by name, or numbered from 0 among the
+    /// current layout's rack views), or at none, and lets the editor show the new choice.
+    /// </summary>
+    void InvalidateIndex()
+    {
+        var racks = AppHost.GetInstance().GetCurrentLayout()?.GetAllViews().OfType<RackHost2>();
+        RackHost2 rack = null;
+        if (racks != null)
+        {
+            if (_rackIndex is int index)
+                rack = racks.ElementAtOrDefault(index);
+            else
+                rack = racks.FirstOrDefault(x => x.GetName() == _rackIndex as string);
+        }
+        SetChannel(rack);
+        _rackHeadController?.SetValue(this, true);
+    }
+
+    public override string Title
     {
         get
         {
@@ -63,7 +82,7 @@ internal sealed partial class RackIndexModule : MessageBase, IValueLookup
                 return LabelFormatter.Format(Localizer.Translate("RackViewFiedls", null), _rackIndex, 1, false);
             }
 
-            return base.DisplayName;
+            return base.Title;
         }
     }
 

@@ -21,15 +21,15 @@ internal sealed class RecordingBindings : ValueBinding
 	/// </summary>
 	void RunDeferred(Action a)
 	{
-		if (AppHost.GetInstance().IsProcessing())
+		if (AppHost.GetInstance().IsUpdateRunning())
 		{
 			Action callback = null;
 			callback = () =>
 			{
-				AppHost.GetInstance().DeferredActions.Unsubscribe(callback);
+				AppHost.GetInstance().DeferredActions.RemoveAction(callback);
 				a();
 			};
-			AppHost.GetInstance().DeferredActions.Subscribe(callback, int.MaxValue);
+			AppHost.GetInstance().DeferredActions.AddAction(callback, int.MaxValue);
 			return;
 		}
 		a();
@@ -70,11 +70,11 @@ internal sealed class RecordingBindings : ValueBinding
 		// removes that subscription so a discarded binding stops receiving events.
 		binding.IndexSetter = channel =>
 		{
-			GetRecordingSettings().RecordingStateChanged.Subscribe(binding.PublishIfChanged, channel);
+			GetRecordingSettings().StateChanged.AddAction(binding.PublishIfChanged, channel);
 		};
 		binding.ResetHandler = () =>
 		{
-			GetRecordingSettings().RecordingStateChanged.Unsubscribe(binding.PublishIfChanged);
+			GetRecordingSettings().StateChanged.RemoveAction(binding.PublishIfChanged);
 		};
 		return binding;
 	}
@@ -91,7 +91,7 @@ internal sealed class RecordingBindings : ValueBinding
 		{
 			RunDeferred(() =>
 			{
-				GetRecordingSettings().SetAutoRecord(ValueBinding.IsAboveHalf(a));
+				GetRecordingSettings().SetAutoRecordArmed(ValueBinding.IsAboveHalf(a));
 			});
 		};
 		binding.IndexSetter = channel =>
@@ -195,6 +195,27 @@ internal sealed partial class TimeSignatureMap : NativeHandleObject, IJsonLoadin
 	{
 		return entries;
 	}
+	/// <summary>
+	/// The entry's descriptor is handed to the native map by pointer for the length of the call,
+	/// the reverse of OnItemRemoved.
+	/// </summary>
+	unsafe void OnItemAdded(int a, TimeSignatureMap.BeatMapEntry b)
+	{
+		b.SetOwner(this);
+		fixed (SlotDescriptor* p = &b.data)
+		{
+			SetPointerValue(a, (IntPtr)p);
+		}
+		Refresh();
+	}
+	internal unsafe void OnEntryChanged(TimeSignatureMap.BeatMapEntry b)
+	{
+		fixed (SlotDescriptor* p = &b.data)
+		{
+			SetPointerHook(entries.IndexOf(b), (IntPtr)p);
+		}
+		Refresh();
+	}
 	void OnItemRemoved(int a, TimeSignatureMap.BeatMapEntry b)
 	{
 		// The native slot pointer is cleared and the entry detached before refresh, so later edits
@@ -285,11 +306,11 @@ internal sealed partial class TimeSignatureMap : NativeHandleObject, IJsonLoadin
 		}
 		public double GetTime()
 		{
-			return data.Time;
+			return data.Value;
 		}
 		internal void SetTime(double a)
 		{
-			data.Time = a;
+			data.Value = a;
 		}
 	}
 }

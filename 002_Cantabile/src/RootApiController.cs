@@ -11,9 +11,9 @@ internal sealed class RootApiController : HttpRouter
         base.OnEnter();
     }
 
-    public override void OnLeave()
+    public override void OnClose()
     {
-        base.OnLeave();
+        base.OnClose();
     }
 
     /// <summary>
@@ -31,6 +31,6 @@ internal sealed class RootApiController : HttpRouter
     private object GetAvailableCommands()
     {
         // Returns an array snapshot of the commands the host currently offers.
-        return AppHost.GetInstance().AvailableCommands().ToArray();
+        return CommandNames.GetInstance().GetCommandIds().ToArray();
     }
 }

@@ -21,20 +21,20 @@ internal sealed class RouteCollector
         var removableAudioPorts = new HashSet<ChannelGroup>();
         var hiddenAudioPorts = new HashSet<ChannelGroup>();
 
-        // Each port goes into exactly one of two sets, split on CanRemove, so later striking can
-        // treat the sets apart.
+        // Each port goes into exactly one of two sets, inputs and outputs, so a route's target
+        // strikes only inputs and its source only outputs.
         foreach (var host in document.GetObjects().OfType<PluginHost>().Where(predicate))
         {
             foreach (var port in host.GetAudioPorts())
             {
-                if (port.CanRemove())
+                if (port.IsInput())
                     removableAudioPorts.Add(port);
                 else
                     hiddenAudioPorts.Add(port);
             }
             foreach (var port in host.GetMidiPorts())
             {
-                if (port.CanRemove())
+                if (port.IsInput())
                     removableEventPorts.Add(port);
                 else
                     hiddenEventPorts.Add(port);
@@ -71,8 +71,6 @@ internal sealed class RouteCollector
             var target = document.FindObject(kind, name) as PluginHost;
             if (target == null)
                 return;
-            // Only the removable set is struck here, so a port that cannot be removed stays in the
-            // result even when a route targets it.
             var folder = target.FindAudioFolderByName(target.ResolveAudioPortName(portName));
             if (folder != null)
                 removableAudioPorts.Remove(folder);
@@ -84,8 +82,6 @@ internal sealed class RouteCollector
             if (host == null)
                 return;
             var port = host.FindAudioPortByName(portName);
-            // Only the hidden set is struck here, so a removable audio port named as a route
-            // source stays in the result.
             if (port != null)
                 hiddenAudioPorts.Remove(port);
         }
@@ -100,11 +96,11 @@ internal sealed class RouteCollector
                 {
                     RemoveEventLink(route.GetTargetKind(), route.GetTargetName(), route.GetTargetPort());
                     RemoveEventPort(obj, route.GetSourcePort());
-                    var flags = ((ISourceBundle)route).GetStateValues();
-                    // One saved state per document state, looked up by the state's index; states
+                    var flags = ((ISourceBundle)route).GetSequence();
+                    // One saved state per document state, looked up by the state's id; states
                     // the route holds nothing for come back null and are dropped.
                     var states = document.GetStateList()
-                        .Select(s => (RouteConfig.SavedState)flags.GetValue(s.GetIndex()))
+                        .Select(s => (RouteConfig.SavedState)flags.GetValue(s.GetId()))
                         .Where(s => s != null);
                     foreach (var state in states)
                     {
@@ -121,16 +117,16 @@ internal sealed class RouteCollector
                 {
                     RemoveAudioLink(route.GetTargetKind(), route.GetTargetName(), route.GetTargetPort());
                     RemoveAudioPort(obj, route.GetSourcePort());
-                    var flags = ((ISourceBundle)route).GetStateValues();
+                    var flags = ((ISourceBundle)route).GetSequence();
                     var states = document.GetStateList()
-                        .Select(s => (AudioRouteObject.RouteState)flags.GetValue(s.GetIndex()))
+                        .Select(s => (AudioRouteObject.RouteState)flags.GetValue(s.GetId()))
                         .Where(s => s != null);
                     foreach (var state in states)
                     {
                         if (flags.HasFlag(4L))
-                            RemoveAudioLink(state.TargetKind, state.TargetName, state.TargetPort);
+                            RemoveAudioLink(state.targetKind, state.targetName, state.TargetPort);
                         if (flags.HasFlag(2L))
-                            RemoveAudioPort(obj, state.SourcePort);
+                            RemoveAudioPort(obj, state.sourcePort);
                     }
                 }
             }
@@ -202,9 +198,9 @@ internal sealed class RouteCollector
                 {
                     AddEventLink(route.GetTargetKind(), route.GetTargetName(), route.GetTargetPort());
                     AddEventPort(obj, route.GetSourcePort());
-                    var flags = ((ISourceBundle)route).GetStateValues();
+                    var flags = ((ISourceBundle)route).GetSequence();
                     var states = document.GetStateList()
-                        .Select(s => (RouteConfig.SavedState)flags.GetValue(s.GetIndex()))
+                        .Select(s => (RouteConfig.SavedState)flags.GetValue(s.GetId()))
                         .Where(s => s != null);
                     foreach (var state in states)
                     {
@@ -218,16 +214,16 @@ internal sealed class RouteCollector
                 {
                     AddAudioLink(route.GetTargetKind(), route.GetTargetName(), route.GetTargetPort());
                     AddAudioPort(obj, route.GetSourcePort());
-                    var flags = ((ISourceBundle)route).GetStateValues();
+                    var flags = ((ISourceBundle)route).GetSequence();
                     var states = document.GetStateList()
-                        .Select(s => (AudioRouteObject.RouteState)flags.GetValue(s.GetIndex()))
+                        .Select(s => (AudioRouteObject.RouteState)flags.GetValue(s.GetId()))
                         .Where(s => s != null);
                     foreach (var state in states)
                     {
                         if (flags.HasFlag(4L))
-                            AddAudioLink(state.TargetKind, state.TargetName, state.TargetPort);
+                            AddAudioLink(state.targetKind, state.targetName, state.TargetPort);
                         if (flags.HasFlag(2L))
-                            AddAudioPort(obj, state.SourcePort);
+                            AddAudioPort(obj, state.sourcePort);
                     }
                 }
             }

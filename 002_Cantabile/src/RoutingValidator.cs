@@ -199,7 +199,7 @@ internal sealed partial class RoutingValidator
         }
 
         // Check the saved states
-        var states = ((ISourceBundle)route).GetStates();
+        var states = ((ISourceBundle)route).GetSequence();
         // Routes other than RouteConfig have their saved states read as audio route states.
         if (route is RouteConfig)
         {
@@ -250,20 +250,20 @@ internal sealed partial class RoutingValidator
         if (saved == null)
             return;
 
-        if ((!route.IsEnabled() && !states.HasFlag(1)) || !saved.Enabled)
+        if ((!route.IsEnabled() && !states.HasFlag(1)) || !saved.enabled)
             return;
 
-        if (states.HasFlag(2) && route.GetRoute().FindAudioPortName(saved.SourcePort) == null)
+        if (states.HasFlag(2) && route.GetRoute().FindAudioPortName(saved.sourcePort) == null)
         {
-            LogError(StringDecoder.GetString(1409876839), new object[] { saved.SourcePort });
+            LogError(StringDecoder.GetString(1409876839), new object[] { saved.sourcePort });
         }
 
         if (states.HasFlag(4))
         {
-            var target = route.GetRoute().GetDocument().FindObject(saved.TargetKind, saved.TargetName);
+            var target = route.GetRoute().GetDocument().FindObject(saved.targetKind, saved.targetName);
             if (target == null)
             {
-                LogError(StringDecoder.GetString(1409876215), new object[] { saved.TargetKind.ToString(), saved.TargetName });
+                LogError(StringDecoder.GetString(1409876215), new object[] { saved.targetKind.ToString(), saved.targetName });
                 return;
             }
 
@@ -374,7 +374,7 @@ internal sealed partial class RoutingValidator
             // Saved slot targets are checked only when flag 8 is set on the states.
             if (AppEnvironment.IsFormatEnabled(FeatureFlag.RackStates))
             {
-                var states = ((ISourceBundle)slot).GetStates();
+                var states = ((ISourceBundle)slot).GetSequence();
                 if (states.HasFlag(8))
                 {
                     ForEachState(state => ValidateTrackTarget(slot, states, state));
@@ -399,9 +399,9 @@ internal sealed partial class RoutingValidator
         if ((!slot.IsEnabled() && !states.HasFlag(1)) || !saved.Enabled)
             return;
 
-        if (!slot.CanBind(saved.TargetBindableId, saved.TargetBindingPointId, false))
+        if (!slot.CanBind(saved.TargetBindableID, saved.TargetBindingPointID, false))
         {
-            LogError(StringDecoder.GetString(1409876491), new object[] { saved.TargetBindableId, saved.TargetBindingPointId });
+            LogError(StringDecoder.GetString(1409876491), new object[] { saved.TargetBindableID, saved.TargetBindingPointID });
         }
     }
 
@@ -562,7 +562,7 @@ internal sealed partial class RoutingValidator
             // An empty state name refers to no particular state and is not checked.
             if (!string.IsNullOrEmpty(rackRef.StateName) && item.FindState(rackRef.StateName) == null)
             {
-                validator.LogError(StringDecoder.GetString(1409876950), new object[] { rackRef.StateName, item.DisplayName });
+                validator.LogError(StringDecoder.GetString(1409876950), new object[] { rackRef.StateName, item.GetDisplayName() });
             }
         }
     }
@@ -573,7 +573,7 @@ internal sealed partial class RoutingValidator
 
         internal bool Matches(RackDocument document)
         {
-            return NameMatcher.IsMatch(document.GetFilePath(), expectedName);
+            return NameMatcher.NameEquals(document.GetFilePath(), expectedName);
         }
     }
 }

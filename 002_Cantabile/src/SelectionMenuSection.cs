@@ -25,7 +25,7 @@ internal sealed class SelectionMenuSection : ThemedControl
 			{
 				InternalId = 8,
 				Click = OnClick,
-				MenuProvider = GetMenu,
+				ContextMenu = GetMenu,
 				TooltipInfo = new ValueTooltipInfo(
 					Localizer.Translate(StringDecoder.GetString(1410059449), null),
 					Localizer.Translate(StringDecoder.GetString(1410059465), null)),
@@ -46,7 +46,7 @@ internal sealed class SelectionMenuSection : ThemedControl
 			return;
 
 		// Add the new item
-		SuperviewOfType<BindingsView>().GetDocument().GetBindingManager().ChangeItem(-1, item);
+		SuperviewOfType<BindingsView>().GetDocument().GetBindingManager().InsertTrack(-1, item);
 	}
 
 	public static ConfigurableNode PickItem()

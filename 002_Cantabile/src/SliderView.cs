@@ -22,9 +22,9 @@ internal sealed class SliderView : View
         _beatsLight = new MeterView();
         _overlay = new GainSlider()
         {
-            RenderAlignment = Gravity.Stretch,
+            RenderAlignment = Gravity.Fill,
         };
-        _overlay.SetActivationMode(ActivationMode2.Drag);
+        _overlay.SetKind(ActivationMode2.Volume);
         _overlay.TakesFocus = true;
         _overlayDraw = new SliderOverlay(this);
         // Order matters: later subviews draw above earlier ones, so the overlay must be added last
@@ -111,9 +111,9 @@ internal sealed class SliderView : View
         public SliderOverlay(SliderView owner)
         {
             _owner = owner;
-            // Drawn on the main thread because its drawing reads the owner's live frame and slider
-            // position.
-            RenderMode = RenderMode.OnMainThread;
+            // Drawn directly (not from a raster cache) because its drawing reads the owner's live
+            // frame and slider position.
+            RenderMode = RenderMode.Direct;
         }
 
         protected override void OnDraw(DrawingContext dc)

@@ -15,11 +15,11 @@ internal sealed class SongBindings : ValueBinding
         this.service = service;
         // One handler follows set list switches and the other forwards song changes, so each
         // published value below refreshes in both cases.
-        this.service.PlaylistChanged.AddAction(OnSetListChanged, 0);
-        this.service.ActiveSongChanged.AddAction(OnSongListChanged, 0);
-        // Links the starting set list by hand, since PlaylistChanged only fires on later switches.
+        this.service.currentRackChanged.AddHandler(OnSetListChanged, 0);
+        this.service.songChanged.AddAction(OnSongListChanged, 0);
+        // Links the starting set list by hand, since currentRackChanged only fires on later switches.
         // There is no previous list to unlink.
-        SwitchPlaylist(this.service.GetActivePlaylist(), null);
+        SwitchPlaylist(this.service.GetCurrentRack(), null);
     }
 
     protected void SwitchPlaylist(Playlist newSetList, Playlist oldSetList)
@@ -45,7 +45,7 @@ internal sealed class SongBindings : ValueBinding
             // Each access reads the host's active set list afresh instead of caching it, so
             // bindings always act on the list in use at the time. Having no active list is
             // reported as a configuration error.
-            var setList = service.GetActivePlaylist();
+            var setList = service.GetCurrentRack();
             if (setList == null)
                 throw new ConfigurationException2();
             return setList;
@@ -106,11 +106,11 @@ internal sealed class SongBindings : ValueBinding
     IBindingTarget NextSong()
     {
         var binding = new WrapOption();
-        binding.Invoked = (mode, value, cleanup) =>
+        binding.Triggered = (mode, value, cleanup) =>
         {
             // An explicit wrap choice on the binding wins; a null choice falls back to the host's
             // setting for wrapping at the end of the set list.
-            SetList.LoadAdjacentTrack(LoadTarget.OnDemand, 1, mode, value ?? AppHost.GetSettings().WrapAtEndOfSetList, StringDecoder.GetString(1410044173), cleanup());
+            SetList.LoadAdjacentTrack(LoadTarget.OnDemand, 1, mode, value ?? AppHost.GetInstance().WrapAtEndOfSetList, StringDecoder.GetString(1410044173), cleanup());
         };
         return binding;
     }
@@ -119,9 +119,9 @@ internal sealed class SongBindings : ValueBinding
     IBindingTarget PreviousSong()
     {
         var binding = new WrapOption();
-        binding.Invoked = (mode, value, cleanup) =>
+        binding.Triggered = (mode, value, cleanup) =>
         {
-            SetList.LoadAdjacentTrack(LoadTarget.OnDemand, -1, mode, value ?? AppHost.GetSettings().WrapAtEndOfSetList, StringDecoder.GetString(1410044173), cleanup());
+            SetList.LoadAdjacentTrack(LoadTarget.OnDemand, -1, mode, value ?? AppHost.GetInstance().WrapAtEndOfSetList, StringDecoder.GetString(1410044173), cleanup());
         };
         return binding;
     }
@@ -155,11 +155,11 @@ internal sealed class SongBindings : ValueBinding
     {
         var binding = new WrapOption();
         binding.SetPointKind(BindingPointKind.Command);
-        binding.Invoked = (mode, value, cleanup) =>
+        binding.Triggered = (mode, value, cleanup) =>
         {
             // Static step through parts, moving on to the adjacent song at a boundary; the wrap
             // choice falls back to the host setting as above.
-            Playlist.RequestTrackStep(LoadTarget.OnDemand, 1, mode, value ?? AppHost.GetSettings().WrapAtEndOfSetList, cleanup());
+            Playlist.RequestTrackStep(LoadTarget.OnDemand, 1, mode, value ?? AppHost.GetInstance().WrapAtEndOfSetList, cleanup());
         };
         return binding;
     }
@@ -169,9 +169,9 @@ internal sealed class SongBindings : ValueBinding
     {
         var binding = new WrapOption();
         binding.SetPointKind(BindingPointKind.Command);
-        binding.Invoked = (mode, value, cleanup) =>
+        binding.Triggered = (mode, value, cleanup) =>
         {
-            Playlist.RequestTrackStep(LoadTarget.OnDemand, -1, mode, value ?? AppHost.GetSettings().WrapAtEndOfSetList, cleanup());
+            Playlist.RequestTrackStep(LoadTarget.OnDemand, -1, mode, value ?? AppHost.GetInstance().WrapAtEndOfSetList, cleanup());
         };
         return binding;
     }
@@ -231,7 +231,7 @@ internal sealed class SongBindings : ValueBinding
         var point = new BindingPoint();
         point.SetPointKind(BindingPointKind.Value);
         point.SetParameterKind(ParameterValueType.Index);
-        point.ValueProvider = () => Songs.IndexOf(SetList.GetCurrentTrack());
+        point.ValueGetter = () => Songs.IndexOf(SetList.GetCurrentTrack());
         // Subscribes at the caller's priority when the source becomes active; the reset handler
         // removes the same delegate, so both must name the same Publish method.
         point.IndexSetter = (priority) => songListChanged.AddAction(point.PublishIfChanged, priority);
@@ -246,7 +246,7 @@ internal sealed class SongBindings : ValueBinding
         point.SetPointKind(BindingPointKind.Value);
         point.SetParameterKind(ParameterValueType.Float);
         point.RangeProvider = () => new Range2(0d, 1d);
-        point.ValueProvider = () =>
+        point.ValueGetter = () =>
         {
             var songs = Songs;
             // Inverse of the scaled load, so a scaled binding can echo the current position back.
@@ -264,7 +264,7 @@ internal sealed class SongBindings : ValueBinding
         var point = new BindingPoint();
         point.SetPointKind(BindingPointKind.Value);
         point.SetParameterKind(ParameterValueType.BankedProgramNumber);
-        point.ValueProvider = () =>
+        point.ValueGetter = () =>
         {
             var song = SetList.GetCurrentTrack();
             // Same fixed value as the load-by-program binding reports when no song resolves, so
@@ -283,7 +283,7 @@ internal sealed class SongBindings : ValueBinding
     {
         var point = new BindingPoint();
         point.SetPointKind(BindingPointKind.Object);
-        point.ObjectProvider = () =>
+        point.ObjectGetter = () =>
         {
             var song = SetList.GetCurrentTrack();
             if (song == null)
@@ -302,7 +302,7 @@ internal sealed class SongBindings : ValueBinding
     {
         var point = new BindingPoint();
         point.SetPointKind(BindingPointKind.Object);
-        point.ObjectProvider = () => SetList.GetDisplayName();
+        point.ObjectGetter = () => SetList.GetDisplayName();
         point.IndexSetter = (priority) => songListChanged.AddAction(point.PublishObjectIfChanged, priority);
         point.ResetHandler = () => songListChanged.RemoveAction(point.PublishObjectIfChanged);
         return point;
@@ -310,7 +310,7 @@ internal sealed class SongBindings : ValueBinding
 
     void OnSetListChanged(Playlist oldSetList)
     {
-        SwitchPlaylist(service.GetActivePlaylist(), oldSetList);
+        SwitchPlaylist(service.GetCurrentRack(), oldSetList);
     }
 
     void OnSongListChanged()

@@ -14,17 +14,17 @@ class SongController : HttpRouter
     public override void OnEnter()
     {
         // Register
-        AppHost.Instance.SongChanged.Register(OnSongChanged, 0);
+        AppHost.Instance.songChangedHandler.AddHandler(OnSongChanged, 0);
         LoadSong(AppHost.Instance.GetCurrentSong(), true);
         base.OnEnter();
     }
 
 
-    public override void OnDetach()
+    public override void OnClose()
     {
         LoadSong(null, false);
-        AppHost.Instance.SongChanged.Unregister(OnSongChanged);
-        base.OnDetach();
+        AppHost.Instance.songChangedHandler.RemoveHandler(OnSongChanged);
+        base.OnClose();
     }
 
     /// <summary>
@@ -48,9 +48,11 @@ class SongController : HttpRouter
 
         // A song without a file path reports a null name instead of failing.
         string name = _currentSelectedSong.GetFilePath() == null ? null : Path.GetFileNameWithoutExtension(_currentSelectedSong.GetFilePath());
-        int? index = AppHost.Instance.LoadedSetList?.FindSong(_currentSelectedSong.GetFilePath())?.SetListSongIndex;
+        Playlist setList = AppHost.Instance.GetCurrentRack();
+        SongPerformance track = setList?.FindTrackByName(_currentSelectedSong.GetFilePath());
+        int? index = track == null ? null : setList.GetSongs().IndexOf(track);
         // Index is -1 when no set list is loaded or the song is not in it.
-        return new NamedState<string, int, string>(name, index.GetValueOrDefault(-1), _currentSelectedSong?.GetCurrentState()?.Name);
+        return new NamedState<string, int, string>(name, index.GetValueOrDefault(-1), _currentSelectedSong?.GetCurrentState()?.GetName());
     }
 
     /// <summary>
@@ -87,7 +89,7 @@ class SongController : HttpRouter
 
     void OnStateChanged(RackState state)
     {
-        SendEvent(StringDecoder.GetString(1409969174), new ContentValue<string>(_currentSelectedSong?.GetCurrentState()?.Name));
+        SendEvent(StringDecoder.GetString(1409969174), new ContentValue<string>(_currentSelectedSong?.GetCurrentState()?.GetName()));
     }
 
     [PlaylistLabel]

@@ -83,18 +83,18 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
             }
         };
         // There is only one page, so it is selected at once.
-        GetPanel().SelectPage(0);
+        GetPanel().SelectIndex(0);
 
         _virtualList.Provider = this;
         _virtualList.ItemPadding = new EdgeInsets(5);
 
         // Subscribe to changes of the current song list
 
-        AppHost.GetInstance().PlaylistChanged.Subscribe(OnCurrentSongChanged, 0);
+        AppHost.GetInstance().currentRackChanged.AddHandler(OnCurrentSongChanged, 0);
 
         // And changes to sets and programs
 
-        OnSongChanged(AppHost.GetInstance().GetPlaylist());
+        OnSongChanged(AppHost.GetInstance().GetCurrentRack());
     }
 
     void OnSongChanged(Playlist newSong)
@@ -113,7 +113,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
 
         // The playlist is read again from the host instead of taking the argument, so the panel
         // always tracks the host's current playlist.
-        _song = AppHost.GetInstance().GetPlaylist();
+        _song = AppHost.GetInstance().GetCurrentRack();
 
         if (_song != null)
         {
@@ -202,7 +202,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
             {
                 // With a filter active the top result becomes current, so confirming the entry
                 // acts on the best match. An empty result leaves the current item alone.
-                _virtualList.MoveCurrentItem(0, SelectMode.None, true, true);
+                _virtualList.MoveCurrentItem(0, SelectMode.MoveOnly, true, true);
             }
         }
         else
@@ -311,7 +311,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
             var row = _virtualList.FindActiveItem<SongItemView>(index);
             if (row != null)
                 row.SetActive(true);
-            _virtualList.MoveCurrentItem(index, SelectMode.Replace, true, true);
+            _virtualList.MoveCurrentItem(index, SelectMode.Select, true, true);
         }
     }
 
@@ -346,7 +346,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
         {
             _itemBackgroundOptions[(int)color] = background = Theme.GetClass<ThemeDataItemBackground>(
                 ResolvedThemeClass + StringDecoder.GetString(1409909925),
-                new object[] { ColorScheme.ColorNames[(int)color] });
+                new object[] { ColorScheme.names[(int)color] });
         }
         // A theme may define no background for a color; in that case nothing is drawn.
         if (background != null)
@@ -367,8 +367,8 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
         _song.ItemsRefreshed.RemoveAction(this.OnProgramsChanging);
         _song.OrderChanged.RemoveAction(this.OnProgramsChanged);
         _song.ReorderedItems.RemoveHandler(this.OnCurrentProgramChanged);
-        _song.GetCommandHistory().OperationStarting.Unsubscribe(this.OnHistoryOperationStarting);
-        _song.GetCommandHistory().OperationFinished.Unsubscribe(this.OnHistoryOperationFinished);
+        _song.GetCommandHistory().ChangingHistory.RemoveAction(this.OnHistoryOperationStarting);
+        _song.GetCommandHistory().ChangedHistory.RemoveAction(this.OnHistoryOperationFinished);
     }
 
     void Subscribe()
@@ -380,8 +380,8 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
         _song.ItemsRefreshed.AddAction(this.OnProgramsChanging, 0);
         _song.OrderChanged.AddAction(this.OnProgramsChanged, 0);
         _song.ReorderedItems.AddHandler(this.OnCurrentProgramChanged, 0);
-        _song.GetCommandHistory().OperationStarting.Subscribe(this.OnHistoryOperationStarting, 0);
-        _song.GetCommandHistory().OperationFinished.Subscribe(this.OnHistoryOperationFinished, 0);
+        _song.GetCommandHistory().ChangingHistory.AddAction(this.OnHistoryOperationStarting, 0);
+        _song.GetCommandHistory().ChangedHistory.AddAction(this.OnHistoryOperationFinished, 0);
     }
 
     [Json("pinned")]
@@ -408,7 +408,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
 
     void OnCurrentSongChanged(Playlist song)
     {
-        OnSongChanged(AppHost.GetInstance().GetPlaylist());
+        OnSongChanged(AppHost.GetInstance().GetCurrentRack());
     }
 
     void IVirtualListProvider.SetList(VirtualList list)
@@ -767,7 +767,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
             // inside.
             _overridesText.FramePixels = VisibleBoundsPixels;
 
-            int statusIconWidth = _programIcon.Measure(DpiContent, MeasureKind.AtMost, int.MaxValue, int.MaxValue).Width;
+            int statusIconWidth = _programIcon.Measure(DpiContent, MeasureKind.Preferred, int.MaxValue, int.MaxValue).Width;
             _programIcon.FramePixels = VisibleBoundsPixels.IntrudeLeft(statusIconWidth);
 
             if (_programIcon.Visible)
@@ -894,7 +894,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
         [Json("linesPerItem")] 
         public int LinesPerItem;
         [Json("layoutDirection")] 
-        public GridLayoutDirection LayoutDirection = GridLayoutDirection.ColumnsThenRows;
+        public GridLayoutDirection LayoutDirection = GridLayoutDirection.AcrossThenDown;
 
         /// <summary>
         /// One shared instance is used as the default. It is only replaced as a whole, never
@@ -912,7 +912,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
             OverridesFontSize = 9,
             OverridesFontBold = false,
             LinesPerItem = 2,
-            LayoutDirection = GridLayoutDirection.ColumnsThenRows,
+            LayoutDirection = GridLayoutDirection.AcrossThenDown,
         };
     }
 

@@ -43,7 +43,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
             ThemeClass = StringDecoder.GetString(1409937963),
             InternalId = 7,
             TrackPopup = ShowStatePopup,
-            TextEntered = OnStateNumberEntered,
+            QuickEntry = OnStateNumberEntered,
             TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409937978), null), Localizer.Translate(StringDecoder.GetString(1409937997), null)),
             Tag = new KeyedValues(null, new string[] { StringDecoder.GetString(1410066884), StringDecoder.GetString(1410066838), StringDecoder.GetString(1410049385), StringDecoder.GetString(1410049446) }),
         };
@@ -60,10 +60,10 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
         balanceKnob.SetDefaultValue(0);
         balanceKnob.SetLabel(null);
         balanceKnob.InternalId = 10;
-        balanceKnob.ValueChanged = OnBalanceChanged;
+        balanceKnob.ValueCommittedInternal = OnBalanceChanged;
         balanceKnob.SetMeasurementText(Localizer.Translate(StringDecoder.GetString(1409999357), null));
-        balanceKnob.FormatValue = FormatBalance;
-        balanceKnob.ParseValue = ParseBalance;
+        balanceKnob.TextFormFunc = FormatBalance;
+        balanceKnob.TextParseFunc = ParseBalance;
         balanceKnob.TooltipInfo = new ValueTooltipInfo(Localizer.Translate("Set List Gain", null), Localizer.Translate("Drag to adjust set list gain. Double click to reset.", null));
         balanceKnob.Tag = new KeyedValues(null, new string[] { StringDecoder.GetString(1409963336) });
         balanceKnob.SetTouchGuard(MainWindow2.Instance.TryReleasePointerLock);
@@ -104,7 +104,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
                 {
                     InternalId=6,
                     ActsLikeMoveHandle=true,
-                    ContextMenuProvider = GetContextMenu,
+                    ContextMenu = GetContextMenu,
                     KeyClick = OnHandleKeyClick,
                     DoubleClick = OnHandleDoubleClick,
                     TooltipInfo=new ValueTooltipInfo(Localizer.Translate("Performance Name", null), Localizer.Translate("Move view to reveal the set list or song selector", null))
@@ -193,22 +193,22 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
                 },
             };
 
-        // The slider exists only once InitSubViews has been assigned, so its activation mode is
+        // The slider exists only once InitSubViews has been assigned, so its kind is
         // set after the tree is built.
-        gainSlider.SetActivationMode(ActivationMode2.Immediate);
+        gainSlider.SetKind(ActivationMode2.Volume);
     }
 
     public static TooltipInfo DefaultTooltip = new ValueTooltipInfo(Localizer.Translate("Status", null), Localizer.Translate("Contains the song and set list load/save buttons, open recent button and midi panic button.", null));
 
     public override string OnGetClassName() => "StatusBar";
 
-    protected override void PrimReloadLayout()
+    protected override void OnShowBorderChanged()
     {
         // The view-select button and the first PassThroughView are shown or hidden together with
         // the border. First() throws if the tree has no PassThroughView.
         viewSelectButton.Gone = !showBorder;
         AllSubViews(false).OfType<PassThroughView>().First().Gone = !showBorder;
-        base.PrimReloadLayout();
+        base.OnShowBorderChanged();
     }
 
 
@@ -248,7 +248,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
         // "program: name", then the stored RackState string, then empty.
         if (host.GetRack() != null && host.GetRack().GetCurrentState() != null)
         {
-            ShowSetListSongs.Text = string.Format("{0}: {1}", ProgramNumbers.Format(host.GetRack().GetCurrentState().GetProgram()), host.GetRack().GetCurrentState().GetName());
+            ShowSetListSongs.Text = string.Format("{0}: {1}", ProgramNumbers.Format(host.GetRack().GetCurrentState().GetBankedProgramNumber()), host.GetRack().GetCurrentState().GetName());
         }
         else if (!string.IsNullOrEmpty(host.RackState))
         {
@@ -271,8 +271,8 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
             ShowSetListSongs.ThemeClass = StringDecoder.GetString(1409937963);
         }
 
-        // Only Running is passed through. Any other run mode shows as Editing.
-        runModeButton.SetRunMode(host.GetRunMode() == RunMode.Running ? RunMode.Running : RunMode.Editing);
+        // Only Running is passed through. Any other run mode shows as Suspended.
+        runModeButton.SetRunMode(host.GetRunMode() == RunMode.Running ? RunMode.Running : RunMode.Suspended);
         runModeButton.StateDisabled = !host.CanGoLive();
         runModeButton.SetStateError(host.HasRunModeError());
 
@@ -301,7 +301,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
         // Throws if no rack is loaded. It is reached only from the custom buttons'
         // selection-changed handlers.
         host.GetRack().SetCustomButton(index, button);
-        host.MarkModified();
+        host.MarkModified(false, Cantabile.Racks.ModifySource.RackCustomButton);
     }
 
     /// <summary>
@@ -313,7 +313,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
     {
         if (host != null)
         {
-            host.GetChangeNotifier().Remove(OnHostChanged);
+            host.GetChangedEvent().RemoveAction(OnHostChanged);
             host = null;
             commands.SetHost(null);
             meter.SetSource(null);
@@ -398,7 +398,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
         outputIndicator.StateProvider = host.GetOutputState;
 
         // Monitor for changes to update view
-        host.GetChangeNotifier().Add(OnHostChanged, 0);
+        host.GetChangedEvent().AddAction(OnHostChanged, 0);
 
         // Get initial view state
         OnHostChanged();
@@ -483,7 +483,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
 
     private void ToggleRunMode()
     {
-        commands.SetRunMode(host.GetRunMode() == RunMode.Running ? RunMode.Editing : RunMode.Running);
+        commands.SetRunMode(host.GetRunMode() == RunMode.Running ? RunMode.Suspended : RunMode.Running);
     }
 
     /// <summary>
@@ -505,12 +505,12 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
             return;
         }
 
-        host.GetDocument().SetSelectionForObject(host, !host.IsSelected());
+        host.GetDocument().SetSoloExclusive(host, !host.IsSelected());
     }
 
     private Menu GetContextMenu()
     {
-        return commands.BuildContextMenu(false, null);
+        return commands.CreateMenu(false, null);
     }
 
     private void ShowStatePopup()
@@ -522,7 +522,7 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
         var popup = new ListPopup<int>(Localizer.Translate(StringDecoder.GetString(1409939265), null));
         popup.SetFormatter(index =>
         {
-            return string.Format("{0}: {1}", ProgramNumbers.Format(host.GetRack().GetStateList()[index].GetProgram()), host.GetRack().GetStateList()[index].GetName());
+            return string.Format("{0}: {1}", ProgramNumbers.Format(host.GetRack().GetStateList()[index].GetBankedProgramNumber()), host.GetRack().GetStateList()[index].GetName());
         });
         popup.SetItemChosen(OnStateChosen);
         // Popup items are state indexes, not states. The formatter and OnStateChosen look each one

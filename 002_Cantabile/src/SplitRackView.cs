@@ -167,9 +167,9 @@ public sealed class SplitRackView : LinearLayout, IProvideCommandTarget
     // Handle animation timer for constantly updating UI
     protected override void OnAnimationTimer()
     {
-        AppHost.GetInstance().RequestRender(); // Constantly repaint
-        // The tick is removed after each timer call, so every tick asks for just one render.
-        AppHost.GetInstance().AnimationTimers.Remove(AnimationTimer.TickID);
+        // Variables and peak meters refresh at the frame rate.
+        AppHost.GetInstance().GetVariableStore().Refresh();
+        AppHost.GetInstance().tempoTapState.Update(AnimationTimer.TickID);
     }
 
     // Command handling
@@ -280,7 +280,7 @@ public sealed class SplitRackView : LinearLayout, IProvideCommandTarget
 
     public void UpdateActiveRackView()
     {
-        var rack = GetActivePanel()?.GetActiveRackSource() ?? AppHost.GetInstance().GetCurrentDocument();
+        var rack = GetActivePanel()?.GetActiveRackSource() ?? AppHost.GetInstance().GetCurrentSong();
         GetBrowserView().GetPendingPanel()?.ShowRack(rack);
     }
 
@@ -480,12 +480,12 @@ public sealed class SplitRackView : LinearLayout, IProvideCommandTarget
 #region Save / Restore
     public IEnumerable<PluginHost> GetPluginEditors()
     {
-        if (AppHost.GetInstance().GetCurrentDocument() == null)
+        if (AppHost.GetInstance().GetCurrentSong() == null)
             return [];
 
         // Only plugins with a live instance are included. In foundation mode, plugins with the GUI
         // state flag are left out as well.
-        var rv = AppHost.GetInstance().GetCurrentDocument()!.CollectPlugins().Where(x => x.GetPluginInstance() != null);
+        var rv = AppHost.GetInstance().GetCurrentSong()!.CollectPlugins().Where(x => x.GetPluginInstance() != null);
         if (AppEnvironment.IsFormatEnabled(FeatureFlag.FoundationMode))
             rv = rv.Where(x => !x.HasGuiStateFlag());
 
@@ -499,7 +499,7 @@ public sealed class SplitRackView : LinearLayout, IProvideCommandTarget
             // A plugin can give two entries, one for an external GUI editor window and one for the
             // parameter editor. Embedded editors are not stored because they go back with the
             // panel layout.
-            if (plugin.HasGuiEditor() && !plugin.GetPluginInstance()!.GetEditorHost().IsEmbedded())
+            if (plugin.HasGuiEditor() && !plugin.GetPluginInstance()!.IsEditorAttached())
             {
                 yield return new PluginEditorState()
                 {
@@ -571,7 +571,7 @@ public sealed class SplitRackView : LinearLayout, IProvideCommandTarget
 
 
         // Check for empty panels
-        if (AppHost.GetInstance().GetCurrentDocument() != null)
+        if (AppHost.GetInstance().GetCurrentSong() != null)
         {
             // When a document is loaded but no panel has a tab, the first panel is given one, so
             // the view is never empty.

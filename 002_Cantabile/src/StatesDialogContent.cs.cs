@@ -21,7 +21,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
     {
         Id = ThemeClass = "States_List";               // For theming
 
-        Width = Height = LinearLayout.MatchParent;
+        Width = Height = AutoSize.FillParent;
 
         _Commands = new CommandDispatcher(this, typeof(StatePanel));
 
@@ -44,8 +44,8 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
                 ThemeClass = null,
 
                 ContentView = StatesListView = new VirtualList() {
-                    Width = LinearLayout.MatchParent,
-                    Height = LinearLayout.MatchParent,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.FillParent,
                     ListLayout = new VirtualListVerticalLayout() {
                         FixedItemHeight = 28,
                     },
@@ -69,6 +69,46 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
     public void UpdateHeader()
     {
         headerBar.SetLabelText(Rack == null || Rack.IsSong() ? Localizer.Translate(StringDecoder.GetString(1409919813), null) : Localizer.Translate(string.Format(StringDecoder.GetString(1409919789), Rack.GetName()), null));
+    }
+
+    /// <summary>
+    /// Shows the states of a rack, or none for null: the list follows the rack's states (added,
+    /// removed, moved, updated, locked, reordered), its current state and its name.
+    /// </summary>
+    public void ShowRack(RackDocument rack)
+    {
+        if (Rack == rack)
+            return;
+
+        if (Rack != null)
+        {
+            Rack.stateAddedAt.RemoveHandler(OnItemsChanged_StatesChanged_ItemInserted);
+            Rack.stateRemovedAt.RemoveHandler(OnItemsChanged_StatesChanged_ItemDeleted);
+            Rack.stateMovedAt.RemoveHandler(OnItemsChanged_StatesChanged_ItemMoved);
+            Rack.stateInsertedAt.RemoveHandler(OnItemsChanged_StatesChanged_ItemUpdated);
+            Rack.stateLockChangedAt.RemoveHandler(OnItemsChanged_StatesChanged_ItemLocked);
+            Rack.stateHistory.RemoveHandler(OnActiveStateChanged);
+            Rack.stateOrderChanged.RemoveAction(OnItemsChanged_StatesChanged_ItemsReloaded);
+            Rack.nameChanged.RemoveAction(UpdateHeader);
+        }
+
+        Rack = rack;
+
+        if (Rack != null)
+        {
+            Rack.stateAddedAt.AddHandler(OnItemsChanged_StatesChanged_ItemInserted, 0);
+            Rack.stateRemovedAt.AddHandler(OnItemsChanged_StatesChanged_ItemDeleted, 0);
+            Rack.stateMovedAt.AddHandler(OnItemsChanged_StatesChanged_ItemMoved, 0);
+            Rack.stateInsertedAt.AddHandler(OnItemsChanged_StatesChanged_ItemUpdated, 0);
+            Rack.stateLockChangedAt.AddHandler(OnItemsChanged_StatesChanged_ItemLocked, 0);
+            Rack.stateHistory.AddHandler(OnActiveStateChanged, 0);
+            Rack.stateOrderChanged.AddAction(OnItemsChanged_StatesChanged_ItemsReloaded, 0);
+            Rack.nameChanged.AddAction(UpdateHeader, 0);
+        }
+
+        StatesListView.ReloadData();
+        UpdateHeader();
+        UpdateIsCurrentInAllItems();
     }
 
     protected virtual string GetThemeClassName() => "States_List";
@@ -102,8 +142,8 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
             if (ev.CharCode == 'A' && Keyboard.IsKeyPressed(17) && Rack.GetStateList().Count > 0)
             {
                 // Select all
-                StatesListView.MoveCurrentItem(0, SelectMode.Set, true, true);
-                StatesListView.MoveCurrentItem(Rack.GetStateList().Count - 1, SelectMode.SelectRange, true, true);
+                StatesListView.MoveCurrentItem(0, SelectMode.Select, true, true);
+                StatesListView.MoveCurrentItem(Rack.GetStateList().Count - 1, SelectMode.Extend, true, true);
                 StatesListView.EnsureItemVisible(0, 0);
                 return;
             }
@@ -196,7 +236,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
             }
 
             // Selection follows the active state, which replaces any multi-selection the user had.
-            StatesListView.MoveCurrentItem(index, SelectMode.Set, true, true);
+            StatesListView.MoveCurrentItem(index, SelectMode.Select, true, true);
         }
         UpdateIsCurrentInAllItems();
     }
@@ -233,6 +273,12 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
         // The extra item is a trailing row that offers to create a new state. Every index equal to
         // the state count refers to it, not to a RackState.
         return Rack == null ? 0 : Rack.GetStateList().Count + 1;
+    }
+
+    Size IVirtualListProvider.GetItemSize(int index)
+    {
+        // Never called while FixedItemHeight is set on the layout.
+        throw new NotSupportedException();
     }
 
     bool IVirtualListProvider.IsHeaderItem(int index)
@@ -291,7 +337,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
         // each one below the previous. Program numbers start at the next free number and count
         // upward, clamped by AddClamped.
         int pos = GetSelectedIndices().Max() + 1;
-        int programNo = ProgramNumbers.NextIndex(Rack.GetStateList().Select(x => x.GetProgramNumber()));
+        int programNo = ProgramNumbers.NextIndex(Rack.GetStateList().Select(x => x.GetBankedProgramNumber()));
         using (Rack.GetUndoStack().BeginGroup(Localizer.Translate(StringDecoder.GetString(1409919862), null)))
         {
             foreach (var state in GetSelectedStates())
@@ -563,8 +609,8 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
     {
         var dlg = new EditMappingDialog(false);
         dlg.SetName(item.GetName());
-        dlg.SetNumber(item.GetProgramNumber());
-        dlg.SetEnabled(item.IsReset());
+        dlg.SetNumber(item.GetBankedProgramNumber());
+        dlg.SetEnabled(item.IsResetOnLoad());
         dlg.SetAutoFlag(item.IsLocked());
         dlg.SetColor(item.GetColor());
         dlg.Confirmed = () =>
@@ -617,7 +663,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
         var states = GetSelectedStates().ToList();
 
         // Unlink just 1 linked clone only when 1 linked clone selected
-        if (states.Count == 1 && states[0].IsLinkedClone())
+        if (states.Count == 1 && states[0].IsReferenced())
             return CommandState.Enabled;
 
         return CommandState.Invisible;
@@ -676,7 +722,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
             {
                 // Each selected state is shifted on its own, with clamping, so states near a range
                 // edge can end up sharing a number.
-                Rack.SetStateOrder(state, ProgramNumbers.AddClamped(state.GetProgramNumber(), offset));
+                Rack.SetStateOrder(state, ProgramNumbers.AddClamped(state.GetBankedProgramNumber(), offset));
             }
         }
     }
@@ -696,7 +742,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
             return;
         // A subtraction comparer is fine here only because program numbers are small ints, so it
         // cannot overflow.
-        Rack.SortStates((a, b) => a.GetProgramNumber() - b.GetProgramNumber());
+        Rack.SortStates((a, b) => a.GetBankedProgramNumber() - b.GetBankedProgramNumber());
     }
 
     [Command("edit.reassignProgramNumbers")]
@@ -708,7 +754,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
 
         // With the first choice, numbering restarts from the chosen value across every state in
         // list order, not just the selected ones.
-        var dlg = new RadioChoiceDialog(selected.Count > 1, selected[0].GetProgramNumber());
+        var dlg = new RadioChoiceDialog(selected.Count > 1, selected[0].GetBankedProgramNumber());
         if (!dlg.DoModal())
             return;
 
@@ -727,7 +773,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
                 Rack.SetStateOrder(state, newProgramNo);
                 // The next number follows the value actually stored, which can differ from the
                 // requested one if SetStateOrder adjusts it, not the number that was requested.
-                newProgramNo = ProgramNumbers.AddClamped(state.GetProgramNumber(), 1);
+                newProgramNo = ProgramNumbers.AddClamped(state.GetBankedProgramNumber(), 1);
             }
         }
     }
@@ -801,8 +847,8 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
 
         // Suggest name
         if (specifiedOrigin != null)
-            dlg.SetName(NameGenerator.GenerateUniqueName(specifiedOrigin.GetName(), n => Rack.FindState(n) == null));
-        dlg.SetNumber(ProgramNumbers.NextIndex(Rack.GetStateList().Select(x => x.GetProgramNumber())));
+            dlg.SetName(UniqueNameGenerator.GenerateUniqueName(specifiedOrigin.GetName(), n => Rack.FindState(n) == null));
+        dlg.SetNumber(ProgramNumbers.NextIndex(Rack.GetStateList().Select(x => x.GetBankedProgramNumber())));
         dlg.Confirmed = () =>
         {
             // Check it's unique
@@ -834,7 +880,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
         }
         else
         {
-            Rack.GetCurrentState().Update();
+            Rack.GetCurrentState().Capture();
         }
     }
 
@@ -981,7 +1027,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
         if (Rack == null || Rack.GetCurrentState() == null)
             return;
 
-        Rack.GetCurrentState().Update();
+        Rack.GetCurrentState().Capture();
     }
 
     [Command("state.delete")]
@@ -1138,7 +1184,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
 
         try
         {
-            var templateFile = AppHost.GetInstance().GetStockFilePath(StringDecoder.GetString(1409919741));
+            var templateFile = AppHost.GetInstance().FindResourceFile(StringDecoder.GetString(1409919741));
             if (templateFile == null)
                 throw new InvalidOperationException("Couldn't find state list template file");
 
@@ -1167,8 +1213,8 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
         var index = Rack.GetStateList().IndexOf(state);
         if (index >= 0)
         {
-            // This only scrolls and focuses; SelectMode.None leaves the selection unchanged.
-            StatesListView.MoveCurrentItem(index, SelectMode.None, true, true);
+            // This only scrolls and focuses; SelectMode.MoveOnly leaves the selection unchanged.
+            StatesListView.MoveCurrentItem(index, SelectMode.MoveOnly, true, true);
         }
 
         StatesListView.TakeFocus(true);
@@ -1199,7 +1245,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
                 _currentButton = new Button(string.Empty) {
                     ThemeClass = StringDecoder.GetString(1410052093),
                     Width = 24,
-                    Height = LinearLayout.MatchParent,
+                    Height = AutoSize.FillParent,
                     TakesFocus = false,
                     Click = EditRequested,
                 },
@@ -1207,7 +1253,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
                 _label = new TextView() {
                     ThemeClass = StringDecoder.GetString(1410007798),
                     Text = string.Empty,
-                    Width = LinearLayout.MatchParent,
+                    Width = AutoSize.FillParent,
                     Height = -2,
                     MinWidth = 0,
                     MaxLines = 1,
@@ -1216,7 +1262,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
                 _resetMarker = new Button(string.Empty) {
                     ThemeClass = StringDecoder.GetString(1409921726),
                     Width = 20,
-                    Height = LinearLayout.MatchParent,
+                    Height = AutoSize.FillParent,
                     TakesFocus = false,
                     StateChecked = true,
                     Visibility = Visibility.Gone,
@@ -1226,7 +1272,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
                 _linkedMarker = new Button(string.Empty) {
                     ThemeClass = StringDecoder.GetString(1409919404),
                     Width = 20,
-                    Height = LinearLayout.MatchParent,
+                    Height = AutoSize.FillParent,
                     TakesFocus = false,
                     StateChecked = true,
                     Visibility = Visibility.Gone,
@@ -1236,7 +1282,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
                 _lockMarker = new Button(string.Empty) {
                     ThemeClass = StringDecoder.GetString(1409919483),
                     Width = 20,
-                    Height = LinearLayout.MatchParent,
+                    Height = AutoSize.FillParent,
                     TakesFocus = false,
                     StateChecked = true,
                     TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409918985), null), Localizer.Translate(StringDecoder.GetString(1409918996), null)),
@@ -1261,7 +1307,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
 
         public void Bind(RackState state, bool current)
         {
-            string programNo = ProgramNumbers.Format(state.GetProgramNumber());
+            string programNo = ProgramNumbers.Format(state.GetBankedProgramNumber());
             if (!string.IsNullOrWhiteSpace(programNo))
                 programNo = string.Format(StringDecoder.GetString(1409934470), programNo);
 
@@ -1270,7 +1316,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
             _label.StateInactive = false;
             _linkedMarker.Visibility = Visibility.Gone;
             _lockMarker.Visibility = state.IsLocked() ? Visibility.Visible : Visibility.Gone;
-            _resetMarker.Visibility = state.IsReset() ? Visibility.Visible : Visibility.Gone;
+            _resetMarker.Visibility = state.IsResetOnLoad() ? Visibility.Visible : Visibility.Gone;
             SetChecked(current);
         }
 
@@ -1278,7 +1324,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
         {
             // _state must be set here. Rows shown by ShowEmpty have a null _state, and callers
             // only reach this after Bind.
-            _linkedMarker.Visibility = shared && _state.GetRack().GetCurrentState() != null && _state.GetRack().GetCurrentState().GetId() == _state.GetId() ? Visibility.Visible : Visibility.Gone;
+            _linkedMarker.Visibility = shared && _state.GetOwner().GetCurrentState() != null && _state.GetOwner().GetCurrentState().GetId() == _state.GetId() ? Visibility.Visible : Visibility.Gone;
         }
 
         public void SetLockVisible(bool visible)
@@ -1319,7 +1365,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
             // The row tint follows the state's colour; Auto and the empty row have no background.
             if (_state != null && _state.GetColor() != BasicColor.Auto)
             {
-                Background = ColorScheme.Backgrounds[(int)_state.GetColor()];
+                Background = ColorScheme.fadedColors[(int)_state.GetColor()];
                 return;
             }
             Background = null;
@@ -1336,7 +1382,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
         {
             // Only a primary double-tap or click activates the row; single taps are left to list
             // selection.
-            if (touch.IsPrimary && touch.State == TouchState.Pressed && touch.TapCount == 2)
+            if (touch.IsPrimary && touch.State == TouchState.Down && touch.TapCount == 2)
                 EditRequested();
             base.OnTouch(touch);
         }

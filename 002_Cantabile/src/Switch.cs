@@ -9,6 +9,9 @@ using Topten.JsonKit;
 [DualName("switchToSwitch", "Switch to Switch")]
 sealed partial class SwitchToSwitchAction : BindingPointBase
 {
+    StreamHandle.StreamConfig _settings;
+    StreamHandle _handle;
+
     public SwitchToSwitchAction()
     {
         _handle = new StreamHandle(_settings);
@@ -45,7 +48,7 @@ sealed partial class SwitchToSwitchAction : BindingPointBase
         }
     }
 
-    public override string GetDescription()
+    public override string GetName()
     {
         return Inverted
             ? Labels.Global.SignalTypes.SwitchToSwitchInverted
@@ -356,7 +359,7 @@ public sealed class FindRoutableDialog : Dialog
         allItems = new List<SearchResultItem>();
 
         // Add rack content
-        AddItemsFrom(allItems, (RackDocument)AppHost.GetInstance().GetActiveRack());
+        AddItemsFrom(allItems, (RackDocument)AppHost.GetInstance().GetCurrentSong());
 
         // Add child items
         for (int i = 0; i < allItems.Count; i++)
@@ -365,9 +368,9 @@ public sealed class FindRoutableDialog : Dialog
         }
 
         // Add additional items
-        if (AppHost.GetInstance().GetSetList() != null)
+        if (AppHost.GetInstance().GetCurrentRack() != null)
         {
-            allItems.AddRange(AppHost.GetInstance().GetSetList().GetSongs().Select(x => new SetListResultItem(x)));
+            allItems.AddRange(AppHost.GetInstance().GetCurrentRack().GetSongs().OfType<SongPerformance>().Select(x => new SetListResultItem(x)));
         }
     }
 
@@ -425,14 +428,14 @@ public sealed class FindRoutableDialog : Dialog
 
         public override string GetKind()
         {
-            return _state.GetDocument().IsSong()
+            return _state.GetOwner().IsSong()
                 ? Labels.Global.SPR.ItemSongState
                 : Labels.Global.SPR.ItemPreset;
         }
 
         public override string GetFullPath()
         {
-            return GetPathFrom(GetPath(_state.GetDocument()), _state.GetName());
+            return GetPathFrom(GetPath(_state.GetOwner()), _state.GetName());
         }
 
         public override string GetName()
@@ -442,9 +445,9 @@ public sealed class FindRoutableDialog : Dialog
 
         public override void Reveal()
         {
-            MainWindow2.Instance.GetRackCommandHandler(_state.GetDocument(), true);
+            MainWindow2.Instance.GetRackCommandHandler(_state.GetOwner(), true);
             MainWindow2.Instance.SetSidePanelTab(SidePanelTab.States);
-            MainWindow2.Instance.GetSidePanelView().GetStatesPanel().SelectState(_state);
+            MainWindow2.Instance.GetSidePanelView().GetPendingPanel().ScrollToState(_state);
         }
 
         public override bool CanExecute()
@@ -454,7 +457,7 @@ public sealed class FindRoutableDialog : Dialog
 
         public override void Play()
         {
-            _state.GetDocument().LoadState(_state, LoadMode.Instant, null);
+            _state.GetOwner().LoadState(_state, LoadMode.Instant, null);
         }
     }
 
@@ -474,7 +477,7 @@ public sealed class FindRoutableDialog : Dialog
 
         public override void Reveal()
         {
-            MainWindow2.Instance.GetRackCommandHandler(routable.GetDocument(), true).RevealObject(routable);
+            MainWindow2.Instance.GetRackCommandHandler(routable.GetDocument(), true).AddPluginInstance(routable);
         }
 
         public override string GetFullPath()
@@ -504,7 +507,7 @@ public sealed class FindRoutableDialog : Dialog
         public override void Play()
         {
             var plugin = routable as PluginHost;
-            AppHost.GetInstance().EditPlugin(plugin, false, null, true);
+            AppHost.GetInstance().OpenPluginEditor(plugin, false, null, true);
         }
     }
 
@@ -530,7 +533,7 @@ public sealed class FindRoutableDialog : Dialog
         public override void Reveal()
         {
             MainWindow2.Instance.SetSidePanelTab(SidePanelTab.SetList);
-            MainWindow2.Instance.GetSidePanelView().GetSetListPanel().SelectSetListItem(_set);
+            MainWindow2.Instance.GetSidePanelView().GetMonitorPanel().SelectSong(_set);
         }
 
         public override bool CanExecute()
@@ -644,7 +647,7 @@ public sealed class FindRoutableDialog : Dialog
 
         public override void Reveal()
         {
-            MainWindow2.Instance.GetRackCommandHandler(_conn.GetRoute().GetDocument(), true).RevealWire(_conn);
+            MainWindow2.Instance.GetRackCommandHandler(_conn.GetRoute().GetDocument(), true).AddRackItem(_conn);
         }
 
         public override bool CanExecute()

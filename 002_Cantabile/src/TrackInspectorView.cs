@@ -41,7 +41,7 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
         {
             InternalId = 7,
             TrackPopup = ShowFilePopup,
-            CommitText = OnFileTextEntered,
+            QuickEntry = OnFileTextEntered,
             TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1410021881), null), Localizer.Translate(StringDecoder.GetString(1409962659), null)),
             Tag = new KeyedValues(null, new string[] { StringDecoder.GetString(1410066946), StringDecoder.GetString(1409962704), StringDecoder.GetString(1409962721) }),
         };
@@ -186,7 +186,7 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
                     {
                         Title = Localizer.Translate(StringDecoder.GetString(1409962742), null),
                         InternalId = 9,
-                        ValueCommittedInternal = OnGainChanged,
+                        ValueChanged = OnGainChanged,
                         TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409963279), null), Localizer.Translate(StringDecoder.GetString(1409963284), null)),
                         Tag = new KeyedValues(null, new string[] { StringDecoder.GetString(1410072500) }),
                         PointerLock = MainWindow2.Instance.TryReleasePointerLock,
@@ -243,7 +243,7 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
 
         // This runs after InitSubViews, because _gainSlider is only assigned inside that
         // initializer.
-        _gainSlider.SetActivationMode(ActivationMode2.Immediate);
+        _gainSlider.SetKind(ActivationMode2.Volume);
     }
 
     public static TooltipInfo PlayTooltip = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1410053286), null), Localizer.Translate(StringDecoder.GetString(1409963963), null));
@@ -280,7 +280,7 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
             var engine = _rack?.GetActiveInstance()?.GetEngine();
             if (engine != null)
             {
-                var marker = _rack.GetActiveInstance()?.GetStream().GetMarkers().FirstOrDefault(x => x.GetPosition() == engine.GetSelection().Id);
+                var marker = _rack.GetActiveInstance()?.GetStream().GetMarkers().FirstOrDefault(x => x.GetPosition() == engine.GetPosition());
                 if (marker != null)
                 {
                     label = label + StringDecoder.GetString(1410057319) + marker.GetNumber().ToString();
@@ -539,7 +539,7 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
 
     Menu CreateMenu()
     {
-        return _commands.BuildMenu(false, null);
+        return _commands.CreateMenu(false, null);
     }
 
     void OnNameKeyClick()

@@ -4,7 +4,6 @@ using Topten.JsonKit;
 using Cantabile;
 using Cantabile.Bindings;
 using Cantabile.Core;
-using BindingPointKind = Cantabile.Bindings.BindingPointKind;
 
 /// <summary>
 /// This class is used internally to expose music file transport functions

@@ -20,7 +20,7 @@ public sealed partial class TextPropertyBinding : SpinnerNumberField, IOptionBou
         this.target = target;
         this.property = property;
         this.sourceLine = sourceLine;
-        LoadFromProperty();
+        Refresh();
     }
 
     protected override void OnTextChanged()
@@ -35,7 +35,7 @@ public sealed partial class TextPropertyBinding : SpinnerNumberField, IOptionBou
         }
     }
 
-    void LoadFromProperty()
+    public void Refresh()
     {
         // Set while the field shows the property's value, so the text change does not write it
         // back.
@@ -220,7 +220,7 @@ internal sealed class CommandPanel : ToolbarPanel
             StringDecoder.GetString(1409989270),
         });
 
-        AppHost.GetInstance().GetRecorder().StateChanged.Subscribe(UpdateButtonState, 0);
+        AppHost.GetInstance().GetRecordingSettings().StateChanged.AddAction(UpdateButtonState, 0);
     }
 
     protected override void OnContextMenu(PointerKind kind, View view, Vector? position)
@@ -252,7 +252,7 @@ internal sealed class CommandPanel : ToolbarPanel
 
     private void UpdateButtonState()
     {
-        actionButton.StateSelected = AppHost.GetInstance().GetRecorder().IsRecording();
+        actionButton.StateSelected = AppHost.GetInstance().GetRecordingSettings().IsBusy();
     }
 }
 
