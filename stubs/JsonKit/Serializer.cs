@@ -155,6 +155,12 @@ namespace Topten.JsonKit
                     n.Kind = '"';
                     n.Text = String();
                 }
+                else if (Word("NaN") || Word("Infinity") || Word("-Infinity"))
+                {
+                    // Doubles that aren't finite are written as these words
+                    n.Kind = '0';
+                    n.Text = _s[_pos - 1] == 'N' ? "NaN" : c == '-' ? "-Infinity" : "Infinity";
+                }
                 else if (c == '-' || char.IsDigit(c))
                 {
                     int start = _pos;

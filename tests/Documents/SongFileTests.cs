@@ -27,13 +27,14 @@ namespace Tests.Documents
         public SongFileTests()
         {
             Directory.CreateDirectory(_folder);
-            AppLogger.SetDefault(new AppLogger { Writer = (logger, level, message) => { } });
             _host = new AppHost(new SessionOptions { DeviceHandle = new DeviceHandle() });
             AppHost.SetCurrent(_host);
+            AppLogger.SetDefault(new AppLogger { Writer = (logger, level, message) => { } });
         }
 
         public void Dispose()
         {
+            _host.Dispose();
             AppHost.SetCurrent(null);
             Directory.Delete(_folder, true);
         }

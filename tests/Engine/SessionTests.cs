@@ -5,6 +5,7 @@ using Xunit;
 namespace Tests.Engine
 {
     // The program's session class on the engine stand-in (stubs/Engine).
+    [Collection("AppHost")]
     public class SessionTests
     {
         sealed class DeviceHandle : PerformanceSession.IAudioDeviceHandle
