@@ -56,6 +56,7 @@ namespace Cantabile
             // The application object: the session, its settings and documents
             var host = new AppHost(new SessionOptions { DeviceHandle = new WindowDeviceHandle() });
             AppHost.SetCurrent(host);
+            UpdateChecker.Instance = new UpdateChecker();
             MonitorState.TryStart(host, CommandLineOptions.Instance);
 
             return Application.Run(() =>

@@ -94,7 +94,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     private RecordingSet defaultRecordingSet;
     private RecordingSet activeRecordingSet;
     private bool autoOpenPlugins;
-    private CountdownTimerService countdownTimer;
+    private CountdownTimerService countdownTimer = new CountdownTimerService();
     private Exception engineStartupException;
 
     /// <summary>
@@ -201,6 +201,9 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         songLoadedEvent.AddAction(OnSongLoaded, 0);
         songLoadedEvent.AddAction(UpdatePerSongRecordingSet, 0);
         ChangeNotifier.Instance.AddChangedHandler(OnChangeNotifierChanged);
+        // The meters draw on the level meter's curve; the curves load before the settings name theirs
+        levelMeterCurveEvent.AddAction(() => MeterView.SetSharedScale(levelMeterCurve), 0);
+        LoadControlCurves();
         // Constructor defaults; persisted settings loaded later override them.
         DefaultSoloControlOn = true;
         MouseWheelMode = MouseWheelMode.OnlyWithKey;

@@ -24,16 +24,16 @@ public sealed class UiScaleConfig : IJsonLoaded, Expression3.IFunctionResolver
     Expression3 _curveScalarBeignWritten;
 
     /// <summary>
-    /// The factory default is never loaded from JSON. Its unit curves come only from parsing
-    /// signatures "0" and "1", and its Definitions stay empty.
+    /// The factory default is never loaded from JSON. Its unit curves are the identity of one
+    /// parameter (a signature needs a name: a number isn't one), and its Definitions stay empty.
     /// </summary>
     static UiScaleConfig()
     {
         FactoryDefault = new UiScaleConfig();
-        FactoryDefault._unitInput = new Expression3(string.Empty);
-        FactoryDefault._unitOutput = new Expression3(string.Empty);
-        FactoryDefault._unitInput.ParseSignature("0");
-        FactoryDefault._unitOutput.ParseSignature("1");
+        FactoryDefault._unitInput = new Expression3("x");
+        FactoryDefault._unitOutput = new Expression3("x");
+        FactoryDefault._unitInput.ParseSignature("input(x)");
+        FactoryDefault._unitOutput.ParseSignature("out(x)");
     }
 
     public UiScaleConfig()
