@@ -176,8 +176,9 @@ sealed class AudioSettingsPage : OptionsPage
         _comboSrcQual.SelectedIndex = (int)AppHost.GetInstance().GetSrcQuality();
         _checkFadeOutStop.Checked = AppHost.GetInstance().GetEnableAudioLimiter();
         // The step is stored as a fraction and shown as a rounded percent. For example, 0.05 * 100
-        // + 0.5 = 5.5, which truncates to 5.
-        _tbVolumeCtrlStep.Text = string.Format("General.VolumeControlStepFmt", (int)(AppHost.GetInstance().GetAudioLimiterThreshold() * 100 + 0.5f));
+        // + 0.5 = 5.5, which truncates to 5. The text is read back as a whole number, so it holds
+        // the number alone (a resource key used as the format gave text that never read back).
+        _tbVolumeCtrlStep.Text = ((int)(AppHost.GetInstance().GetAudioLimiterThreshold() * 100 + 0.5f)).ToString();
         _checkAutoResample.Checked = AppHost.GetInstance().GetDoublePrecisionAudio();
 
         // Runs after InitializeAudioSystem so the enabled states and lists reflect the opened

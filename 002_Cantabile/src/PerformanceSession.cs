@@ -1823,7 +1823,7 @@ public partial class PerformanceSession : IDisposable
     ThreadAffinityMode _threadAffinityMode;
     SrcQuality _srcQuality;
     bool _enableAudioLimiter = false;
-    float _audioLimiterThreshold = 0;
+    float _audioLimiterThreshold = 0.05f;    // the options page takes 1 to 99 percent; its comment gives 0.05
     string _powerPlan = null;
     int _profilerLevel;
     int _profilerHistoryLength;

@@ -196,7 +196,7 @@ public sealed class PluginCatalog : IJsonLoaded, IJsonWriting
     }
 
     [JsonAttribute("recent")]
-    private List<string> _recent;
+    private List<string> _recent = new List<string>();
 
     [JsonAttribute("hiddenPlugins", Deprecated = true)]
     private List<string> _hiddens

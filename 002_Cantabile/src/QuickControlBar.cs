@@ -25,6 +25,46 @@ public sealed class QuickControlBar : View, ICounterRange
 
     string m_savedFilter;
 
+    /// <summary>
+    /// The bar's labels, buttons and beat bar, and the events that keep them current: the update
+    /// checker's release and promo, the quick controller's mode, the host's status messages and
+    /// saved files. The primary and secondary labels start on the first two of their choices.
+    /// </summary>
+    public QuickControlBar()
+    {
+        Height = 50;
+        Width = -1;
+        RenderMode = RenderMode.Rasterized;
+
+        SubViews.Add(m_lblIncompleteCommand = new BoundTextView(ResourceString.Placeholder("QuickControlBar.IncompleteCommand")));
+        SubViews.Add(m_lblExpression = new BoundTextView(ResourceString.Placeholder("QuickControlBar.Expression")));
+        SubViews.Add(m_lblCommandResult = new TextView());
+        SubViews.Add(m_lblHeaderStatus = new TextView());
+        SubViews.Add(m_lblPrimaryCommand = new BoundTextView(StringDecoder.GetString(1409994231)));
+        SubViews.Add(m_noAggregateCommands = new BoundTextView(ResourceString.Placeholder("QuickControlBar.LoadMeter")));
+        SubViews.Add(m_lblSecondaryCommand = new BoundTextView(StringDecoder.GetString(1409920018)));
+        SubViews.Add(m_btnUpdate = new Button(string.Empty) { Click = () => MainWindow2.Instance.ShowReleaseInfo() });
+        SubViews.Add(m_btnBlog = new Button(string.Empty) { Click = () => MainWindow2.Instance.OpenBlog() });
+        SubViews.Add(m_btnPromo = new Button(string.Empty) { Click = () => UpdateChecker.Instance.SetPromoAcknowledged(false) });
+        SubViews.Add(m_beatBar = new BeatBarView());
+        m_beatBar.SetCounter(this);
+
+        UpdateChecker.Instance.AddReleaseChangedHandler(OnGlobalUIUpdated);
+        UpdateChecker.Instance.AddPromoChangedHandler(OnPromoInfoUpdated);
+        m_btnUpdate.Visible = UpdateChecker.Instance.IsUpdateAvailable();
+        m_btnBlog.Visible = UpdateChecker.Instance.HasNewBlog();
+        UpdatePromo();
+
+        m_quickController = MainWindow2.Instance.QuickController;
+        m_quickController.ModeChanged.AddAction(OnUITouch, 0);
+
+        var app = AppHost.GetInstance();
+        app.GetExtension<Registry2>(null).entries.AddHandler(SetCommandResult, 0);
+        var saved = new DroppedFileNotifier { owner = this };
+        app.pathChanged.AddHandler(saved.Queue, 0);
+        UpdateStatusText();
+    }
+
     static string GetFileExtension(string path)
     {
         if (path == null)

@@ -158,7 +158,7 @@ public sealed class RoutingListPanel
                 Gravity = Gravity.Right | Gravity.CenterVertical,
                 Height = AutoSize.WrapContent,
                 Spacing = 5,
-                Id = "__buttons",
+                Id = StringDecoder.GetString(1410015475),
                 InitSubViews =
                 {
                 new Button(Localizer.Translate("Add...", null))

@@ -19,7 +19,7 @@ namespace Topten.GuiKit
         {
             // This assumes InnerException is non-null, which holds because the only constructor
             // takes it.
-            return $"{Message}. {InnerException}";
+            return $"{Message}. {InnerException.Message}";
         }
     }
 

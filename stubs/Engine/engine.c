@@ -574,7 +574,8 @@ API void Interop_GetErrorString(int code, void (*cb)(const char *))
 
 /* ---------------------------------------------------------------- the stand-in audio driver */
 
-enum { KIND_MOCK = 5 };
+/* Listed as a WASAPI output device: the kind the program takes when no driver is chosen */
+enum { KIND_WASAPI_OUT = 4 };
 static const char *g_inputs[] = { "Input 1", "Input 2" };
 static const char *g_outputs[] = { "Output 1", "Output 2" };
 static const int g_sampleRates[] = { 44100, 48000, 96000 };
@@ -584,7 +585,7 @@ static const int g_bufferSizes[] = { 64, 128, 256, 512, 1024 };
 API void EnumerateAudioDrivers(void (*cb)(int kind, const char *id, const char *name, const char *instanceId))
 {
     if (cb)
-        cb(KIND_MOCK, "standin", "Stand-in driver (no sound)", "0");
+        cb(KIND_WASAPI_OUT, "standin", "Stand-in driver (no sound)", "0");
 }
 
 API intptr_t AudioDriver_construct(intptr_t host, int kind, const char *id, const char *name, const char *instanceId)

@@ -59,7 +59,7 @@ namespace Tests.Engine
                 // The list starts with the Null entry, then the drivers the engine reports.
                 var infos = AudioDevice.GetAvailableDrivers();
                 Assert.Equal(AudioBackendKind.Null, infos[0].GetDeviceType());
-                var info = infos.Single(i => i.GetDeviceType() == AudioBackendKind.Mock);
+                var info = infos.Single(i => i.GetDeviceType() == AudioBackendKind.WASAPIOut);
 
                 var device = new AudioDevice(0, info);
                 Assert.True(device.IsActive());

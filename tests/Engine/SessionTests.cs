@@ -26,7 +26,7 @@ namespace Tests.Engine
             var session = new PerformanceSession(new SessionOptions { DeviceHandle = new DeviceHandle() });
             try
             {
-                session.SetAudioDriver(AudioDevice.GetAvailableDrivers().Single(d => d.GetDeviceType() == AudioBackendKind.Mock));
+                session.SetAudioDriver(AudioDevice.GetAvailableDrivers().Single(d => d.GetDeviceType() == AudioBackendKind.WASAPIOut));
                 session.Start();
                 Assert.True(session.IsRunning());
 
