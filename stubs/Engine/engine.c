@@ -591,8 +591,8 @@ API void EnumerateAudioDrivers(void (*cb)(int kind, const char *id, const char *
 API intptr_t AudioDriver_construct(intptr_t host, int kind, const char *id, const char *name, const char *instanceId)
 {
     (void)name; (void)instanceId;
-    /* No ASIO (3) or WASAPI (4) device is here; the other kinds open on the stand-in. */
-    if (kind == 3 || kind == 4)
+    /* No ASIO (3) or WASAPI (4) device is here but the stand-in's own; the other kinds open on it. */
+    if ((kind == 3 || kind == 4) && (!id || strcmp(id, "standin") != 0))
         return 0;
     Object *o = newObject(F_DRIVER, host);
     o->driverKind = kind;
