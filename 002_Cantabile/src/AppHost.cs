@@ -611,7 +611,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     {
         if (GetEngine() == null)
             return;
-        NativeHost.Current.Run(new ConditionCallback(() => !GetEngine().IsIdle()));
+        NativeHost.Current.Run(new ConditionCallback(() => GetEngine().IsIdle()));
     }
 
     public bool IsUpdateRunning()
