@@ -352,14 +352,14 @@ internal sealed class ControllerBindings : ValueBinding
             base.RaiseIndexChanged(priority);
         }
 
-        public override void Unbind()
+        public override void RaiseReset()
         {
             // Unsubscribe
             _subscribed = false;
             _UnsubscribeController();
             MainWindow2.Instance.ControllerBar.ChangeNotifier.RemoveAction(_UpdateController);
 
-            base.Unbind();
+            base.RaiseReset();
         }
 
         object IValueLookup.LookupValue(string name)

@@ -12,7 +12,7 @@ internal static class MenuBuilderExtensions
 	/// </summary>
 	public static void AddItem(this MenuContainer menu, string path, string verb, Action<HttpExchange> handler, bool flag)
 	{
-		menu.AddRoute(new RouteHandler(path, verb, handler, flag));
+		menu.Add(new RouteHandler(path, verb, handler, flag));
 	}
 
 	public static void AddFirstItem(this MenuContainer menu, string path, Action<HttpExchange> handler, bool flag)
@@ -41,7 +41,7 @@ internal static class MenuBuilderExtensions
 	/// </summary>
 	public static void AddItem(this MenuContainer menu, string path, string verb, Func<HttpExchange, Task> handler, bool flag)
 	{
-		menu.AddRoute(new RouteHandler(path, verb, handler, flag));
+		menu.Add(new RouteHandler(path, verb, handler, flag));
 	}
 
 	public static void AddFirstItem(this MenuContainer menu, string path, Func<HttpExchange, Task> handler, bool flag)

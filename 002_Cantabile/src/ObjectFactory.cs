@@ -3,7 +3,7 @@
 /// </summary>
 internal sealed class ObjectFactory<T> : ObjectFactoryBase where T : WebSocketSession, new()
 {
-    protected override WebSocketSession CreateObject()
+    protected override WebSocketSession CreateConnection()
     {
         return new T();
     }

@@ -38,8 +38,8 @@ sealed class ProgramListDialog : Dialog
                 new Label(Localizer.Translate("Use this dialog to map notes from a selected MIDI instrument to Cantabile sounds:", null)),
                 _events = new()
                 {
-                    Width = Size.Fill,
-                    Height = Size.Fill,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.FillParent,
                     MinHeight = 120,
                     MinWidth = 510,
                     Columns = 
@@ -53,7 +53,7 @@ sealed class ProgramListDialog : Dialog
 
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = Size.Wrap,
+                    Height = AutoSize.WrapContent,
                     Gravity = Gravity.CenterVertical | Gravity.Left,
                     Spacing = 5,
                     InitSubViews =
@@ -67,7 +67,7 @@ sealed class ProgramListDialog : Dialog
 
                 new GroupBox(Localizer.Translate("Mapping", null))
                 {
-                    Height = Size.Wrap,
+                    Height = AutoSize.WrapContent,
                     ContentView = new LinearLayout(Orientation.Vertical)
                         {
                             InitSubViews =
@@ -78,8 +78,8 @@ sealed class ProgramListDialog : Dialog
                                     ColumnSpacing = 8,
                                     Columns = 
                                     [
-                                        new GridMetrics(Size.Wrap) { size = Size.Wrap },
-                                        new GridMetrics(Size.Wrap) { size = Size.Wrap },
+                                        new GridMetrics(AutoSize.WrapContent) { size = AutoSize.WrapContent },
+                                        new GridMetrics(AutoSize.WrapContent) { size = AutoSize.WrapContent },
                                     ],
 
                                     InitSubViews =
@@ -118,7 +118,7 @@ sealed class ProgramListDialog : Dialog
                                                     // and the entry number the low seven, e.g. key 3 and
                                                     // entry 5 give 3 << 7 | 5 = 389; an entry number
                                                     // above 127 would run into the key bits.
-                                                    _noteNumberEditor.SetNumber(group.Key << 7 | entry.Number);
+                                                    _noteNumberEditor.WriteValue(group.Key << 7 | entry.Number);
                                                     ContentModified();
                                                 }
                                             }
@@ -131,11 +131,11 @@ sealed class ProgramListDialog : Dialog
 
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = Size.Wrap,
+                    Height = AutoSize.WrapContent,
                     Spacing = 5,
                     InitSubViews =
                     [
-                        _databaseStatus = new TextView(Localizer.Translate("No database selected", null)){ Width = Size.Fill },
+                        _databaseStatus = new TextView(Localizer.Translate("No database selected", null)){ Width = AutoSize.FillParent },
                         new Button(Localizer.Translate("Select", null))
                         {
                             Click = SelectDatabase,
@@ -199,7 +199,7 @@ sealed class ProgramListDialog : Dialog
             return;
 
         _updating = true;
-        _noteNumberEditor.SetNumber(_events.SelectedItem);
+        _noteNumberEditor.WriteValue(_events.SelectedItem);
         // Runs inside the guard because setting the combo selections fires their own handlers.
         SelectedMappingChanged(_events.SelectedItem);
         _updating = false;
@@ -215,7 +215,7 @@ sealed class ProgramListDialog : Dialog
         _updating = true;
         // Writes the edited number back into the selected row, then re-syncs the pickers to match
         // it.
-        _events.Items[_events.SelectedIndex] = _noteNumberEditor.GetNumber();
+        _events.Items[_events.SelectedIndex] = _noteNumberEditor.ReadValue();
         SelectedMappingChanged(_events.SelectedItem);
         _updating = false;
     }
@@ -367,7 +367,7 @@ sealed class ProgramListDialog : Dialog
             _instrument.Items.AddRange(_mid.Groups);
             // Re-syncs the pickers to the number being edited now that group and entry lookups are
             // possible.
-            SelectedMappingChanged(_noteNumberEditor.GetNumber());
+            SelectedMappingChanged(_noteNumberEditor.ReadValue());
 
             // Redraws every row so the instrument column picks up names from the new database.
             _events.UpdateAllItems();

@@ -43,19 +43,19 @@ internal sealed class RouteHandler : IAsyncCommand, IEventSource
             return;
 
         if (RunInScheduler)
-            context.GetOwner().GetScheduler();
+            context.GetOwner().GetUiScheduler();
 
         if (_action != null)
         {
             if (RunInScheduler)
-                await Task.Factory.StartNew(() => _action(context), CancellationToken.None, TaskCreationOptions.None, context.GetOwner().GetScheduler());
+                await Task.Factory.StartNew(() => _action(context), CancellationToken.None, TaskCreationOptions.None, context.GetOwner().GetUiScheduler());
             else
                 _action(context);
         }
         else
         {
             if (RunInScheduler)
-                await Task.Factory.StartNew(() => _asyncAction(context), CancellationToken.None, TaskCreationOptions.None, context.GetOwner().GetScheduler()).Unwrap();
+                await Task.Factory.StartNew(() => _asyncAction(context), CancellationToken.None, TaskCreationOptions.None, context.GetOwner().GetUiScheduler()).Unwrap();
             else
                 await _asyncAction(context);
         }

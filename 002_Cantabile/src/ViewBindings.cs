@@ -30,7 +30,7 @@ internal sealed class ViewBindings : ValueBinding
     {
         var bp = new BindingPoint();
         bp.SetPointKind(BindingPointKind.Switch);
-        bp.Getter = () => GetMainWindow().IsLiveMode() ? 1 : 0;
+        bp.ValueGetter = () => GetMainWindow().IsLiveMode() ? 1 : 0;
         // Values above half turn the switch on and the rest turn it off, so both 0/1 and 0/127
         // style controllers work when normalized.
         bp.ValueSetter = (double a) => GetMainWindow().SetLiveMode(ValueBinding.IsAboveHalf(a));
@@ -87,7 +87,7 @@ internal sealed class ViewBindings : ValueBinding
     {
         var bp = new BindingPoint();
         bp.SetPointKind(BindingPointKind.Switch);
-        bp.Getter = () => GetMainWindow().IsPointerLockEnabled() ? 1 : 0;
+        bp.ValueGetter = () => GetMainWindow().IsPointerLockEnabled() ? 1 : 0;
         bp.ValueSetter = (double a) => GetMainWindow().SetPointerLockEnabled(ValueBinding.IsAboveHalf(a));
         bp.IndexSetter = (int order) => GetMainWindow().PointerLockChanged.AddHandler(OnPointerLockChanged, order);
         bp.ResetHandler = () => GetMainWindow().PointerLockChanged.RemoveHandler(OnPointerLockChanged);
@@ -150,7 +150,7 @@ internal sealed class ViewBindings : ValueBinding
                 return;
             }
             // The null check skips routing when no rack tab content is returned.
-            panel.ShowRackTabContent()?.ShowRouting();
+            panel.ShowRackTabContent()?.GetActiveView();
         };
         return bp;
     }
@@ -166,7 +166,7 @@ internal sealed class ViewBindings : ValueBinding
     {
         var bp = new BindingPoint();
         bp.SetPointKind(BindingPointKind.Switch);
-        bp.Getter = () => GetMainWindow().IsToolbarVisible() ? 1 : 0;
+        bp.ValueGetter = () => GetMainWindow().IsToolbarVisible() ? 1 : 0;
         bp.ValueSetter = (double a) => GetMainWindow().SetToolbarVisible(ValueBinding.IsAboveHalf(a));
         return bp;
     }
@@ -176,7 +176,7 @@ internal sealed class ViewBindings : ValueBinding
     {
         var bp = new BindingPoint();
         bp.SetPointKind(BindingPointKind.Switch);
-        bp.Getter = () => GetMainWindow().IsControllerBarVisible() ? 1 : 0;
+        bp.ValueGetter = () => GetMainWindow().IsControllerBarVisible() ? 1 : 0;
         bp.ValueSetter = (double a) => GetMainWindow().SetControllerBarVisible(ValueBinding.IsAboveHalf(a));
         return bp;
     }
@@ -186,7 +186,7 @@ internal sealed class ViewBindings : ValueBinding
     {
         var bp = new BindingPoint();
         bp.SetPointKind(BindingPointKind.Switch);
-        bp.Getter = () => GetMainWindow().IsMetronomeVisible() ? 1 : 0;
+        bp.ValueGetter = () => GetMainWindow().IsMetronomeVisible() ? 1 : 0;
         bp.ValueSetter = (double a) => GetMainWindow().SetMetronomeVisible(ValueBinding.IsAboveHalf(a));
         return bp;
     }
@@ -196,7 +196,7 @@ internal sealed class ViewBindings : ValueBinding
     {
         var bp = new BindingPoint();
         bp.SetPointKind(BindingPointKind.Switch);
-        bp.Getter = () => GetMainWindow().IsTickerBarVisible() ? 1 : 0;
+        bp.ValueGetter = () => GetMainWindow().IsTickerBarVisible() ? 1 : 0;
         bp.ValueSetter = (double a) => GetMainWindow().SetTickerBarVisible(ValueBinding.IsAboveHalf(a));
         return bp;
     }
@@ -206,7 +206,7 @@ internal sealed class ViewBindings : ValueBinding
     {
         var bp = new BindingPoint();
         bp.SetPointKind(BindingPointKind.Switch);
-        bp.Getter = () => GetMainWindow().IsTimelineVisible() ? 1 : 0;
+        bp.ValueGetter = () => GetMainWindow().IsTimelineVisible() ? 1 : 0;
         bp.ValueSetter = (double a) => GetMainWindow().SetTimelineVisible(ValueBinding.IsAboveHalf(a));
         return bp;
     }
@@ -217,7 +217,7 @@ internal sealed class ViewBindings : ValueBinding
     {
         var bp = new BindingPoint();
         bp.SetPointKind(BindingPointKind.Switch);
-        bp.Getter = () => GetMainWindow().IsKeyboardPanelVisible() ? 1 : 0;
+        bp.ValueGetter = () => GetMainWindow().IsKeyboardPanelVisible() ? 1 : 0;
         bp.ValueSetter = (double a) => GetMainWindow().SetKeyboardPanelVisible(ValueBinding.IsAboveHalf(a));
         return bp;
     }
@@ -227,7 +227,7 @@ internal sealed class ViewBindings : ValueBinding
     {
         var bp = new BindingPoint();
         bp.SetPointKind(BindingPointKind.Switch);
-        bp.Getter = () => GetMainWindow().IsKeyboardOptionOne() ? 1 : 0;
+        bp.ValueGetter = () => GetMainWindow().IsKeyboardOptionOne() ? 1 : 0;
         bp.ValueSetter = (double a) => GetMainWindow().SetKeyboardOptionOne(ValueBinding.IsAboveHalf(a));
         return bp;
     }
@@ -237,7 +237,7 @@ internal sealed class ViewBindings : ValueBinding
     {
         var bp = new BindingPoint();
         bp.SetPointKind(BindingPointKind.Switch);
-        bp.Getter = () => GetMainWindow().IsKeyboardOptionTwo() ? 1 : 0;
+        bp.ValueGetter = () => GetMainWindow().IsKeyboardOptionTwo() ? 1 : 0;
         bp.ValueSetter = (double a) => GetMainWindow().SetKeyboardOptionTwo(ValueBinding.IsAboveHalf(a));
         return bp;
     }
@@ -247,7 +247,7 @@ internal sealed class ViewBindings : ValueBinding
     {
         var bp = new ShowNotesBinding();
         bp.SetPointKind(BindingPointKind.Command);
-        bp.ValueSetter2 = (RackTabsPanel panel, double a) => panel.GetShowNotesView().GetVerticalScrollBar().InvokeScrollAction(Scrollbar.Action.PreviousStep);
+        bp.ValueSetter2 = (RackTabsPanel panel, double a) => panel.GetShowNotesView().GetVerticalScrollbar().InvokeScrollAction(Scrollbar.Action.LineUp);
         return bp;
     }
 
@@ -256,7 +256,7 @@ internal sealed class ViewBindings : ValueBinding
     {
         var bp = new ShowNotesBinding();
         bp.SetPointKind(BindingPointKind.Command);
-        bp.ValueSetter2 = (RackTabsPanel panel, double a) => panel.GetShowNotesView().GetVerticalScrollBar().InvokeScrollAction(Scrollbar.Action.NextStep);
+        bp.ValueSetter2 = (RackTabsPanel panel, double a) => panel.GetShowNotesView().GetVerticalScrollbar().InvokeScrollAction(Scrollbar.Action.LineDown);
         return bp;
     }
 
@@ -265,7 +265,7 @@ internal sealed class ViewBindings : ValueBinding
     {
         var bp = new ShowNotesBinding();
         bp.SetPointKind(BindingPointKind.Command);
-        bp.ValueSetter2 = (RackTabsPanel panel, double a) => panel.GetShowNotesView().GetVerticalScrollBar().InvokeScrollAction(Scrollbar.Action.PreviousPage);
+        bp.ValueSetter2 = (RackTabsPanel panel, double a) => panel.GetShowNotesView().GetVerticalScrollbar().InvokeScrollAction(Scrollbar.Action.PageUp);
         return bp;
     }
 
@@ -274,7 +274,7 @@ internal sealed class ViewBindings : ValueBinding
     {
         var bp = new ShowNotesBinding();
         bp.SetPointKind(BindingPointKind.Command);
-        bp.ValueSetter2 = (RackTabsPanel panel, double a) => panel.GetShowNotesView().GetVerticalScrollBar().InvokeScrollAction(Scrollbar.Action.NextPage);
+        bp.ValueSetter2 = (RackTabsPanel panel, double a) => panel.GetShowNotesView().GetVerticalScrollbar().InvokeScrollAction(Scrollbar.Action.PageDown);
         return bp;
     }
 
@@ -289,19 +289,19 @@ internal sealed class ViewBindings : ValueBinding
         bp.RangeProvider = () => new Range2(0, 1);
         bp.ValueGetter = (RackTabsPanel panel) =>
         {
-            double max = panel.GetShowNotesView().GetVerticalScrollBar().MaxPosition;
+            double max = panel.GetShowNotesView().GetVerticalScrollbar().MaxPosition;
             // A note that fits without scrolling has a max position of zero; returning 0 here
             // avoids dividing by zero.
             if (max == 0)
                 return 0;
             // Worked example: position 150 with max 600 reports 0.25.
-            return (float)(panel.GetShowNotesView().GetVerticalScrollBar().Position / max);
+            return (float)(panel.GetShowNotesView().GetVerticalScrollbar().Position / max);
         };
         bp.ValueSetter2 = (RackTabsPanel panel, double a) =>
         {
             // The incoming fraction is scaled back to scroll units, so 0.25 with a max of 600
             // scrolls to 150.
-            panel.GetShowNotesView().GetVerticalScrollBar().SetScrollPosition(panel.GetShowNotesView().GetVerticalScrollBar().MaxPosition * a, true);
+            panel.GetShowNotesView().GetVerticalScrollbar().SetScrollPosition(panel.GetShowNotesView().GetVerticalScrollbar().MaxPosition * a, true);
         };
         return bp;
     }
@@ -312,7 +312,7 @@ internal sealed class ViewBindings : ValueBinding
         var bp = new PanelBinding();
         bp.SetPointKind(BindingPointKind.Command);
         // Does nothing when the panel has no current rack content.
-        bp.ValueSetter2 = (RackTabsPanel panel, double a) => panel.GetCurrentRackContent()?.ShowRouting();
+        bp.ValueSetter2 = (RackTabsPanel panel, double a) => panel.GetCurrentRackContent()?.GetActiveView();
         return bp;
     }
 
@@ -321,7 +321,7 @@ internal sealed class ViewBindings : ValueBinding
     {
         var bp = new PanelBinding();
         bp.SetPointKind(BindingPointKind.Command);
-        bp.ValueSetter2 = (RackTabsPanel panel, double a) => panel.GetCurrentRackContent()?.ShowBindings();
+        bp.ValueSetter2 = (RackTabsPanel panel, double a) => panel.GetCurrentRackContent()?.GetBindingsView();
         return bp;
     }
 
@@ -330,7 +330,7 @@ internal sealed class ViewBindings : ValueBinding
     {
         var bp = new BindingPoint();
         bp.SetPointKind(BindingPointKind.Switch);
-        bp.Getter = () => GetMainWindow().IsSidePanelVisible() ? 1 : 0;
+        bp.ValueGetter = () => GetMainWindow().IsSidePanelVisible() ? 1 : 0;
         bp.ValueSetter = (double a) => GetMainWindow().SetSidePanelVisible(ValueBinding.IsAboveHalf(a));
         return bp;
     }
