@@ -927,6 +927,8 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
                 bindableObjects.Add(new RackChannelNode());
                 bindableObjects.Add(new ReactiveParameterPanel());
                 bindableObjects.Add(new RackIndexModule());
+                bindableObjects.Add(new ViewBindings());
+                bindableObjects.Add(new ControllerBindings());
                 if (AppEnvironment.IsFormatEnabled(FeatureFlag.Recording))
                     bindableObjects.Add(new RecordingBindings(this));
                 if (AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists))
