@@ -1,5 +1,4 @@
 using Topten.GuiKit;
-using Cantabile.Plugins;
 
 namespace Cantabile
 {
@@ -18,7 +17,7 @@ namespace Cantabile
             {
                 Padding = new EdgeInsets(10),
                 Spacing = 10,
-                InitSubViews =
+                InitSubViews = new View[]
                 {
                     _filename = new TextView(" ")
                     {
@@ -49,22 +48,22 @@ namespace Cantabile
             };
         }
 
-        public void Update(Cantabile.Plugins.PluginScanner.ScanProgress progress)
+        public void Update(PluginScanner.ScanProgress progress)
         {
-            _filename.Text = progress.CurrentPlugin;
-            if (progress.ShellCount == 0)
+            _filename.Text = progress.currentPath;
+            if (progress.subCount == 0)
             {
-                _counter.Text = string.Format(Translation.T("{0} of {1}"), progress.Current, progress.Total);
+                _counter.Text = string.Format(Translation.T("{0} of {1}"), progress.FileIndex, progress.TotalFiles);
             }
             else
             {
-                // ShellCurrent is zero-based, so one is added for display; with ShellCurrent 0 and
-                // ShellCount 3 it reads "Shell 1 of 3".
-                _counter.Text = string.Format(Translation.T("{0} of {1} (Shell {2} of {3})"), progress.Current, progress.Total, progress.ShellCurrent + 1, progress.ShellCount);
+                // subIndex is zero-based, so one is added for display; with subIndex 0 and
+                // subCount 3 it reads "Shell 1 of 3".
+                _counter.Text = string.Format(Translation.T("{0} of {1} (Shell {2} of {3})"), progress.FileIndex, progress.TotalFiles, progress.subIndex + 1, progress.subCount);
             }
-            // With Total zero this divides by zero as a float, giving NaN or infinity rather than
+            // With TotalFiles zero this divides by zero as a float, giving NaN or infinity rather than
             // an exception.
-            _progressBar.Position = ((float)progress.Current) / ((float)progress.Total);
+            _progressBar.Position = ((float)progress.FileIndex) / ((float)progress.TotalFiles);
         }
 
         public void Complete()
@@ -74,12 +73,12 @@ namespace Cantabile
             _progressBar.Position = 1.0;
         }
 
-        public static void Init(PluginDatabase db)
+        public static void Init(PluginCatalog db)
         {
             // Create and manage a modal progress window
             PluginScanProgressDialog dlg = null;
             ModalSession modalSession = null;
-            db.OnScanProgress = (progress) =>
+            db.ScanFilter = (progress) =>
             {
                 // The dialog is created lazily on the first progress report, so a scan that
                 // reports nothing never shows a window.
@@ -94,7 +93,7 @@ namespace Cantabile
                 // Cancel click back to the scanner.
                 return !modalSession.IsCancelled;
             };
-            db.OnScanComplete = () =>
+            db.ScanFinished = () =>
             {
                 // Guards against a completion that arrives with no progress before it, when no
                 // dialog was ever created.

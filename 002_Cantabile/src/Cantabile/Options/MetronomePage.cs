@@ -83,7 +83,7 @@ namespace Cantabile.Options
                             new ComboBox<string>() 
                             {
                                 Width=250,
-                                LoadItems = 
+                                LoadItems = new[]
                                 {
                                     "Sensitive (but less stable)",
                                     "Balanced",
