@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.IO;
 using System.Linq;
 using System.Text;
+using Cantabile;
 
 /// <summary>
 /// Reads a standard MIDI file into an EncodedValue holding the format, the timebase and one
