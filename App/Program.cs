@@ -68,6 +68,9 @@ namespace Cantabile
                     return 0;
                 }
 
+                // Plugin scans show their progress in a window of their own
+                Cantabile.PluginScanProgressDialog.Init(host.GetPluginCache());
+
                 // The main window: settings, first-run options, the engine, the set list and song
                 var window = new MainWindow2();
                 window.OnStart();
