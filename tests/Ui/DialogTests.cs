@@ -14,20 +14,15 @@ namespace Tests.Ui
         public void OkWithTheReplaceNameEmptyShowsTheNameRequiredMessage()
         {
             Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            Toolkit.EnsureRun();
+            var dialog = new TextAndChoiceDialog(true, true);
             string shown = null;
-            // Windows are made inside the toolkit's Run, as the program makes them.
-            Topten.GuiKit.Application.Id = AppEnvironment.installFolderName;
-            Topten.GuiKit.Application.Run(() =>
-            {
-                var dialog = new TextAndChoiceDialog(true, true);
-                var reader = new Thread(() => shown = ReadAndCloseMessageBox());
-                reader.Start();
+            var reader = new Thread(() => shown = ReadAndCloseMessageBox());
+            reader.Start();
 
-                dialog.InvokeOK();
+            dialog.InvokeOK();
 
-                reader.Join();
-                return 0;
-            });
+            reader.Join();
             Assert.Equal(TextIDs.T0G_REPLACE_NAME_REQUIRED.ManagedText(), shown);
         }
 
