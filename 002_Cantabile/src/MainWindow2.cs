@@ -307,6 +307,9 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         // Errors the host reports
         app.ErrorReported = message => MessageBox.Error(message);
 
+        // Delayed loads show their popup; the load completes when it closes
+        app.loadRequested = text => MessagePopup.ShowMessage(text, app.CompleteDelayedLoad);
+
         // Update time based variables once a second
         m_ServicesTimer = new Timer(1, t => app.GetVariableStore().Refresh());
         m_ServicesTimer.Start();
