@@ -1,0 +1,109 @@
+using System;
+using System.IO;
+using System.Linq;
+using Topten.GuiKit;
+using Xunit;
+
+namespace Tests.Ui
+{
+    // The main window's menu commands on a song, run as its menus run them, with the window
+    // started as the program starts it (Program.Main) on the engine stand-in. An audio driver and a
+    // last run version are set on the application object, the settings it reads, so the first-run
+    // options do not open. Win32 windows: runs under Wine (.ci/run), skipped here.
+    [Collection("AppHost")]
+    public class MainWindowCommandTests : IDisposable
+    {
+        // The main window is started once a process, as the program starts it once, and stays
+        // open: its close ends the toolkit's animation timer for good (Program's end).
+        static readonly string s_folder = Path.Combine(Path.GetTempPath(), "main-window-tests-" + Guid.NewGuid().ToString("N"));
+        static AppHost s_host;
+        static MainWindow2 s_window;
+
+        static MainWindow2 StartOnASongWithThreeStates()
+        {
+            if (s_window != null)
+            {
+                AppHost.SetCurrent(s_host);
+                return s_window;
+            }
+
+            Toolkit.EnsureRun();
+            SystemMetrics.DpiMode = SystemMetrics.DpiMode;
+            DataDirectory.SetDataRoot(s_folder);
+            AppLogger.SetDefault(new AppLogger { Writer = (logger, level, message) => { } });
+
+            s_host = new AppHost(new SessionOptions { DeviceHandle = new Cantabile.WindowDeviceHandle() });
+            AppHost.SetCurrent(s_host);
+            UpdateChecker.Instance = new UpdateChecker();
+            s_host.SetAudioDriver(AudioDevice.GetAvailableDrivers().Single(d => d.GetDeviceType() == AudioBackendKind.WASAPIOut));
+            s_host.RunningVersion = AppEnvironment.GetFullVersion();
+
+            var song = new Song();
+            song.InsertState("Verse", 1, null, false, false);
+            song.InsertState("Chorus", 2, null, false, false);
+            song.InsertState("Bridge", 3, null, false, false);
+            var path = Path.Combine(s_folder, "Song." + AppEnvironment.GetDefaultExtension());
+            song.SaveFile(path, true);
+            var options = CommandLineOptions.Instance;
+            CommandLineOptions.Instance = new CommandLineOptions();
+            CommandLineOptions.Instance.ParseArguments(new[] { path });
+
+            Assert.True(OptionsDialog2.Start());
+            CommandAuthSetup.ConfigureCommandAuth();
+            s_window = new MainWindow2();
+            s_window.OnStart();
+
+            CommandLineOptions.Instance = options;
+            DataDirectory.ResetDataRoot();
+            return s_window;
+        }
+
+        public void Dispose()
+        {
+            AppHost.SetCurrent(null);
+        }
+
+        [Fact, Trait("Win32", "Wine")]
+        public void TheToolbarMenuCommandHidesAndShowsTheToolbarAndItsCheck()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            var window = StartOnASongWithThreeStates();
+            var target = window.GetMainCommandTarget();
+            var toolbar = window.GetViewLayout().GetMasterGainLevelsView();
+            Assert.False(toolbar.Gone);
+            Assert.True((target.GetCommandState("view.toggleToolbar") & CommandState.Checked) != 0);
+
+            Assert.True(target.ExecuteCommand("view.toggleToolbar", null));
+            Assert.True(toolbar.Gone);
+            Assert.True((target.GetCommandState("view.toggleToolbar") & CommandState.Checked) == 0);
+
+            Assert.True(target.ExecuteCommand("view.toggleToolbar", null));
+            Assert.False(toolbar.Gone);
+            Assert.True((target.GetCommandState("view.toggleToolbar") & CommandState.Checked) != 0);
+        }
+
+        // A step to another state is a delayed load: its popup shows the pending state, and the load
+        // completes when the popup closes (a second later). Without a licence the song then stays
+        // in its state (the state change checks the licence), but nothing is left pending.
+        [Fact, Trait("Win32", "Wine")]
+        public void ThePreviousStateMenuCommandLoadsWhenItsPopupCloses()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            var window = StartOnASongWithThreeStates();
+            var song = AppHost.GetInstance().GetCurrentSong();
+            var current = song.GetCurrentState();
+            var previous = song.GetStateList()[song.GetStateList().IndexOf(current) - 1];
+
+            Assert.True(window.GetMainCommandTarget().ExecuteCommand("control.previousState", null));
+            Assert.Same(previous, song.GetPendingOrCurrentState());
+
+            var wait = System.Diagnostics.Stopwatch.StartNew();
+            while (song.GetPendingOrCurrentState() != current && wait.Elapsed.TotalSeconds < 10)
+            {
+                Application.ProcessEvents(false);
+                System.Threading.Thread.Sleep(10);
+            }
+            Assert.Same(current, song.GetPendingOrCurrentState());
+        }
+    }
+}
