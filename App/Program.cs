@@ -68,6 +68,9 @@ namespace Cantabile
                     return 0;
                 }
 
+                // The commands of the features the edition lacks are turned off before any menu is built
+                CantabileCommandAuth.Init();
+
                 // Plugin scans show their progress in a window of their own
                 Cantabile.PluginScanProgressDialog.Init(host.GetPluginCache());
 

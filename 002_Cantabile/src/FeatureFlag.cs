@@ -105,6 +105,13 @@ public enum FeatureFlag : long
     RackFiles = Racks,
     FileMultipleRack = Racks,
     PropertyControlDisable = AdvancedBindings,
+    SetListEdit = SetLists,
+    SetListCueTabs = Preloading,
+    SongStates = States,
+    RecordingsSession = Recording,
+    LiveControllerBar = ControllerBar,
+    MidiTranspose = KeyRanges,
+    BackgroundRacks = Racks,
 
     // Editions: each includes the one below it
     Basic = Racks | Bindings | MediaPlayer | Metronome | Transport | Backups | Sequencing | Loopback,
