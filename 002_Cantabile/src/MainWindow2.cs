@@ -244,7 +244,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         // Main menu
         m_MenuBar = new MenuBarView
         {
-            Menu = MainMenu.CreateMenu(),
+            Menu = Cantabile.MainMenu.Create(),
         };
         ((ViewHost)Client).MenuBarView = m_MenuBar;
 

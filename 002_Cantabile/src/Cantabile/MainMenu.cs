@@ -33,7 +33,7 @@ namespace Cantabile
 							new MenuItem(Translation.T("&Open Song...") ,"file.open"),
 							new Menu(Translation.T("Open &Recent Song"))
 							{
-								MenuOpening = (m)=>MainWindow.Instance.RecentSongs.UpdateMenu(m, null, (filename) => MainWindow.Instance.OpenFile(filename)),
+								MenuOpening = (m)=>MenuExtensions.AddRecentFileItems(MainWindow.Instance.GetRecentSongs(), (Menu)m, null, (filename) => MainWindow.Instance.OpenFile(filename, null)),
 								KeepEvenIfEmpty = true,
 							},
 							new MenuSeparator(),
@@ -41,7 +41,7 @@ namespace Cantabile
 							new MenuItem(Translation.T("Open Set List..."), "file.openSetList"),
 							recentSetListsMenu = new Menu(Translation.T("Open &Recent Set List"))
 							{
-								MenuOpening = (m)=>MainWindow.Instance.RecentSetLists.UpdateMenu(m, null, (filename) => MainWindow.Instance.OpenFile(filename)),
+								MenuOpening = (m)=>MenuExtensions.AddRecentFileItems(MainWindow.Instance.GetRecentSetLists(), (Menu)m, null, (filename) => MainWindow.Instance.OpenFile(filename, null)),
 								KeepEvenIfEmpty = Edition.Has(Feature.SetLists),
 							},
 							new Menu(Translation.T("Se&t List"))
@@ -185,12 +185,12 @@ namespace Cantabile
 							new MenuItem(Translation.T("Back&ground Rack"), "view.backgroundRack"),
 							new MenuSeparator(),
 							new MenuItem(Translation.T("P&rofiler"), "view.profiler"),
-							new ChooseObjectMenu<IObjectWithMidiMonitor>(
+							new ListMenu<ISearchable>(
 								Translation.T("MIDI Mo&nitor"),
-								Translation.T("No suitable object selected"))
+								Translation.T("No suitable object selected"), null)
 							{
-								ResolveSelectedObject = () => MainWindow.Instance.ActiveObject,
-								ItemSelected = (item) => MidiMonitorWindow.Show(item),
+								ArgumentProvider = () => MainWindow.Instance.GetSelection(),
+								ItemSelected = (item) => ApplicationView.ShowForSource(item),
 								KeepEvenIfEmpty = true,
 							},
 							new MenuSeparator(),
@@ -329,7 +329,7 @@ namespace Cantabile
 							_toolInsertPos = new MenuSeparator(),
 							new MenuItem(Translation.T("&Options..."), "tools.options"),
 						},
-						MenuOpening = (m) => ExternalTool.UpdateMenu(m, _toolInsertPos, MainWindow.Instance.ExternalTools.Where(x => x.ShowInToolsMenu))
+						MenuOpening = (m) => ToolMenuEntry.InsertIntoMenu((Menu)m, _toolInsertPos, MainWindow.Instance.ExternalTools.Where(x => x.ShowInToolsMenu))
 					},
 					new Menu(Translation.T("&Help"))
 					{
@@ -378,7 +378,7 @@ namespace Cantabile
 
 			// A branding with no help links falls back to the plain online links at the top level,
 			// so the menu never shows an empty branded submenu.
-			if (Edition.Branding == null || Edition.Branding.HelpLinks.Length==0)
+			if (Edition.Settings == null || Edition.Settings.HelpLinks.Length==0)
 			{ 
 				foreach (var x in OnlineLinks())
 					yield return x;
@@ -387,9 +387,9 @@ namespace Cantabile
 			{
 				// Each branded link becomes a menu item opening its target. A missing title shows
 				// "-", and a missing target passes "-" to OpenURL instead of null.
-				yield return new Menu(Edition.Branding.HelpLinksTitle)
+				yield return new Menu(Edition.Settings.HelpLinksTitle)
 				{
-					InitItems = Edition.Branding.HelpLinks.Select(x => new MenuItem(x.Title ?? "-") 
+					InitItems = Edition.Settings.HelpLinks.Select(x => new MenuItem(x.Title ?? "-") 
 					{ 
 						Clicked = (mi) => 
 						{
@@ -411,7 +411,7 @@ namespace Cantabile
 			// License changes and the user portal are offered only in unbranded editions; the
 			// trailing separator is added only with them, so About follows the earlier separator
 			// directly when branded.
-			if (Edition.Branding == null)
+			if (Edition.Settings == null)
 			{
 				yield return new MenuItem(Translation.T("Change &License..."), "help.changeLicense");
 				yield return new MenuItem(Translation.T("Cantabile &User Portal"), "help.userPortal");
