@@ -24,5 +24,15 @@ namespace Tests.Ui
                 Assert.False(AppEnvironment.IsFormatEnabled(FeatureFlag.Basic));
             }
         }
+
+        // Without a licence the commands of the features the edition lacks are off from the start.
+        [Fact]
+        public void WithoutALicenceTheRackCommandsAreTurnedOff()
+        {
+            Cantabile.CantabileCommandAuth.Init();
+
+            Assert.False(Topten.GuiKit.CommandAuth.IsCommandAuthorized("insert.newRack"));
+            Assert.True(Topten.GuiKit.CommandAuth.IsCommandAuthorized("file.newSong"));
+        }
     }
 }
