@@ -74,9 +74,6 @@ namespace Cantabile
                 // Plugin scans show their progress in a window of their own
                 Cantabile.PluginScanProgressDialog.Init(host.GetPluginCache());
 
-                // The commands of the features the licence lacks are switched off before the menus are made
-                CommandAuthSetup.ConfigureCommandAuth();
-
                 // The main window: settings, first-run options, the engine, the set list and song
                 var window = new MainWindow2();
                 window.OnStart();

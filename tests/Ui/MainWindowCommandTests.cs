@@ -49,7 +49,7 @@ namespace Tests.Ui
             CommandLineOptions.Instance.ParseArguments(new[] { path });
 
             Assert.True(OptionsDialog2.Start());
-            CommandAuthSetup.ConfigureCommandAuth();
+            Cantabile.CantabileCommandAuth.Init();
             s_window = new MainWindow2();
             s_window.OnStart();
 
@@ -82,19 +82,21 @@ namespace Tests.Ui
             Assert.True((target.GetCommandState("view.toggleToolbar") & CommandState.Checked) != 0);
         }
 
-        // A step to another state is a delayed load: its popup shows the pending state, and the load
-        // completes when the popup closes (a second later). Without a licence the song then stays
-        // in its state (the state change checks the licence), but nothing is left pending.
+        // A step to another state (control.previousState and the other state and song part
+        // commands, which without a licence are off) is a delayed load: its popup shows the pending
+        // state, and the load completes when the popup closes (a second later). Without a licence
+        // the song then stays in its state (the state change checks the licence), but nothing is
+        // left pending.
         [Fact, Trait("Win32", "Wine")]
-        public void ThePreviousStateMenuCommandLoadsWhenItsPopupCloses()
+        public void AStepToThePreviousStateLoadsWhenItsPopupCloses()
         {
             Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
-            var window = StartOnASongWithThreeStates();
+            StartOnASongWithThreeStates();
             var song = AppHost.GetInstance().GetCurrentSong();
             var current = song.GetCurrentState();
             var previous = song.GetStateList()[song.GetStateList().IndexOf(current) - 1];
 
-            Assert.True(window.GetMainCommandTarget().ExecuteCommand("control.previousState", null));
+            Assert.True(song.LoadAdjacentState(-1, Cantabile.LoadMode.Delayed, false, null));
             Assert.Same(previous, song.GetPendingOrCurrentState());
 
             var wait = System.Diagnostics.Stopwatch.StartNew();
