@@ -304,6 +304,9 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         // Show plugin editor handler
         app.trackSelectionHandler = OnEditorPanelVisibilitySet;
 
+        // The host's selection (the preset commands' list) is this window's
+        app.CurrentSelectionProvider = GetSelection;
+
         // Errors the host reports
         app.ErrorReported = message => MessageBox.Error(message);
 
