@@ -57,7 +57,7 @@ typedef struct Object {
     int flag;
     int driverKind;            /* stand-in driver only */
     int channelEnabled[2][8];
-    int state;                 /* host: open; clock: open; transport: 0 stopped, 1 playing, 2 paused */
+    int state;                 /* host: open; clock: open; transport: playing */
     struct Object *owner;      /* transport item: the transport it is current on */
     int running;               /* host: running; clock: started */
     void (**posted)(void);     /* host: actions posted to its loop */
@@ -253,7 +253,7 @@ static int behaviour(Object *o, int prop, int hasValue, intptr_t value, intptr_t
 {
     *result = 0;
     if (prop == 1001 && !hasValue) {                                        /* item: transport state */
-        *result = o->owner ? o->owner->state : 0;                            /* Stopped, Playing, Paused */
+        *result = o->owner && o->owner->state ? 1 : 0;                       /* Playing, else Stopped */
         return 1;
     }
     switch (o->function) {
@@ -319,10 +319,7 @@ static int behaviour(Object *o, int prop, int hasValue, intptr_t value, intptr_t
         switch (prop) {
         case 1: *result = o->state; return 1;                               /* is playing */
         case 2: o->state = 1; return 1;                                     /* play */
-        case 3: if (o->state) o->state = 2; return 1;                       /* pause */
-        case 4: o->state = 0; return 1;                                     /* stop */
-        case 5: o->state = o->state == 1 ? 2 : 1; return 1;                 /* play/pause */
-        case 6: o->state = o->state == 1 ? 0 : 1; return 1;                 /* play/stop */
+        case 3: case 6: o->state = 0; return 1;                             /* pause, stop */
         case 0: {                                                           /* current item: stored too */
             Object *old = (Object *)storedPtr(o, 0);
             if (old && old->owner == o)
