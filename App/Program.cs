@@ -93,8 +93,9 @@ namespace Cantabile
     }
 
     // The session's device handle in the windowed program: the driver is given the main window's
-    // handle, the engine's requests are taken on the UI thread, and its timed callbacks (a delay in
-    // milliseconds, repeating or once) run on the UI thread's timers.
+    // handle, the engine's requests are taken on the UI thread, its ticks while the UI thread waits
+    // on it (NativeHost.Run) carry on the UI thread's pending work (input held back), and its timed
+    // callbacks (a delay in milliseconds, repeating or once) run on the UI thread's timers.
     sealed class WindowDeviceHandle : PerformanceSession.IAudioDeviceHandle
     {
         readonly System.Collections.Generic.Dictionary<nint, Timer> _timers = new System.Collections.Generic.Dictionary<nint, Timer>();
@@ -102,7 +103,7 @@ namespace Cantabile
 
         public nint GetWindowHandle() => MainWindow2.Instance?.Handle ?? 0;
         public void OnActivateRequested() => UIThread.Callback(() => NativeHost.Current?.Activate());
-        public void OnTickRequested() { }
+        public void OnTickRequested() => Application.ProcessEvents(true);
 
         public nint RegisterNativeCallback(int count, bool enabled, Action<nint> callback)
         {
@@ -123,6 +124,6 @@ namespace Cantabile
         }
 
         public void OnPlayRequested() => UIThread.Callback(() => AppHost.GetInstance().GetTransport().Play());
-        public void OnStopRequested() => UIThread.Callback(() => AppHost.GetInstance().GetTransport().Stop());
+        public void OnStopRequested() => UIThread.Callback(() => AppHost.GetInstance().GetTransport().Next());
     }
 }

@@ -446,6 +446,28 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     }
 
     /// <summary>
+    /// The documents in use process while the engine runs: they start after the engine has
+    /// started and, if it ran, stop before it stops (the clock must hold no items then), as a batch
+    /// (NameMatcher.RunBatched) stops and restarts them.
+    /// </summary>
+    public override void Start()
+    {
+        base.Start();
+        itemManager.SuspendAll();
+        CommandQueue.Instance.WaitForFlush();
+    }
+
+    public override void Stop()
+    {
+        if (IsRunning())
+        {
+            itemManager.ResumeAll();
+            CommandQueue.Instance.WaitForFlush();
+        }
+        base.Stop();
+    }
+
+    /// <summary>
     /// At the main window's close: the engine stops and the host is torn down (StopSession).
     /// </summary>
     public void ShutdownEngine()

@@ -319,7 +319,8 @@ static int behaviour(Object *o, int prop, int hasValue, intptr_t value, intptr_t
         switch (prop) {
         case 1: *result = o->state; return 1;                               /* is playing */
         case 2: o->state = 1; return 1;                                     /* play */
-        case 3: case 6: o->state = 0; return 1;                             /* pause, stop */
+        case 3: case 4: o->state = 0; return 1;                             /* pause, stop */
+        case 5: case 6: o->state = !o->state; return 1;                     /* toggle play/pause, play/stop */
         case 0: {                                                           /* current item: stored too */
             Object *old = (Object *)storedPtr(o, 0);
             if (old && old->owner == o)

@@ -1,0 +1,88 @@
+using System;
+using System.Collections.Concurrent;
+using System.Linq;
+using System.Threading;
+using Xunit;
+
+namespace Tests.Transport
+{
+    // The metronome and the transport as the program runs them: the application object on the
+    // engine stand-in, its engine started, a new song current.
+    [Collection("AppHost")]
+    public class TransportTests : IDisposable
+    {
+        // The test thread's loop: what is posted to it runs when the engine ticks while the thread
+        // waits on it (NativeHost.Run), as the window's messages do in the program.
+        sealed class Loop : SynchronizationContext
+        {
+            readonly ConcurrentQueue<(SendOrPostCallback, object)> _posted = new ConcurrentQueue<(SendOrPostCallback, object)>();
+            public override void Post(SendOrPostCallback d, object state) => _posted.Enqueue((d, state));
+            public void Drain()
+            {
+                while (_posted.TryDequeue(out var p))
+                    p.Item1(p.Item2);
+            }
+        }
+
+        sealed class DeviceHandle : PerformanceSession.IAudioDeviceHandle
+        {
+            public Loop Loop;
+            public nint GetWindowHandle() => 0;
+            public void OnActivateRequested() { }
+            public void OnTickRequested() => Loop.Drain();
+            public nint RegisterNativeCallback(int count, bool enabled, Action<nint> callback) => 0;
+            public void ReleaseNativeHandle(nint handle) { }
+            public void OnPlayRequested() { }
+            public void OnStopRequested() { }
+        }
+
+        readonly Loop _loop = new Loop();
+        readonly AppHost _host;
+
+        public TransportTests()
+        {
+            SynchronizationContext.SetSynchronizationContext(_loop);
+            _host = new AppHost(new SessionOptions { DeviceHandle = new DeviceHandle { Loop = _loop } });
+            AppHost.SetCurrent(_host);
+            AppLogger.SetDefault(new AppLogger { Writer = (logger, level, message) => { } });
+        }
+
+        public void Dispose()
+        {
+            _host.Dispose();
+            AppHost.SetCurrent(null);
+            SynchronizationContext.SetSynchronizationContext(null);
+        }
+
+        [Fact]
+        public void TheSongsMetronomeDrivesTheTransportsTempoAndTheTransportPlaysAndStops()
+        {
+            _host.SetAudioDriver(AudioDevice.GetAvailableDrivers().Single(d => d.GetDeviceType() == AudioBackendKind.WASAPIOut));
+            _host.StartEngine();
+            Assert.Null(_host.GetEngineStartupException());
+            _host.CreateNewSong(null);
+            CommandQueue.Instance.WaitForFlush();
+
+            // The song processes while the engine runs: its metronome is the transport's item.
+            var song = _host.GetCurrentSong();
+            var transport = _host.GetTransport();
+            Assert.IsType<MetronomeSettings>(transport.GetCurrentItem());
+
+            // The tempo the metronome panel sets on the song is the transport's.
+            song.Metronome.SetTempo(121);
+            Assert.Equal(121, transport.GetSongPosition().Tempo);
+
+            // control.play, control.stop, control.togglePlayStop as the main window's commands call them
+            transport.Play();
+            Assert.Equal(Cantabile.Core.TransportState.Playing, transport.GetTransportState());
+            transport.Next();
+            Assert.Equal(Cantabile.Core.TransportState.Stopped, transport.GetTransportState());
+            transport.Stop();
+            Assert.Equal(Cantabile.Core.TransportState.Playing, transport.GetTransportState());
+
+            // The engine stops only after the song has stopped processing and left the transport.
+            _host.StopEngine();
+            Assert.Null(transport.GetCurrentItem());
+        }
+    }
+}
