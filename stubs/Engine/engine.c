@@ -317,7 +317,7 @@ static int behaviour(Object *o, int prop, int hasValue, intptr_t value, intptr_t
         return prop == 2;                                                   /* take next event: none routed in */
     case F_TRANSPORT:
         switch (prop) {
-        case 1: *result = o->state; return 1;                               /* is playing */
+        case 1: *result = storedPtr(o, 0) != 0; return 1;                   /* can be controlled: has a current item */
         case 2: o->state = 1; return 1;                                     /* play */
         case 3: case 4: o->state = 0; return 1;                             /* pause, stop */
         case 5: case 6: o->state = !o->state; return 1;                     /* toggle play/pause, play/stop */

@@ -77,12 +77,15 @@ namespace Tests.Transport
             Assert.Equal(Cantabile.Core.TransportState.Playing, transport.GetTransportState());
             transport.Next();
             Assert.Equal(Cantabile.Core.TransportState.Stopped, transport.GetTransportState());
+            // Stopped, the transport commands stay enabled (their state reads IsPlaying: an item to control)
+            Assert.True(transport.IsPlaying());
             transport.Stop();
             Assert.Equal(Cantabile.Core.TransportState.Playing, transport.GetTransportState());
 
             // The engine stops only after the song has stopped processing and left the transport.
             _host.StopEngine();
             Assert.Null(transport.GetCurrentItem());
+            Assert.False(transport.IsPlaying());
         }
     }
 }
