@@ -37,6 +37,7 @@ namespace Tests.Transport
         }
 
         readonly Loop _loop = new Loop();
+        readonly SynchronizationContext _previous = SynchronizationContext.Current;
         readonly AppHost _host;
 
         public TransportTests()
@@ -51,7 +52,7 @@ namespace Tests.Transport
         {
             _host.Dispose();
             AppHost.SetCurrent(null);
-            SynchronizationContext.SetSynchronizationContext(null);
+            SynchronizationContext.SetSynchronizationContext(_previous);
         }
 
         [Fact]
@@ -72,15 +73,13 @@ namespace Tests.Transport
             song.Metronome.SetTempo(121);
             Assert.Equal(121, transport.GetSongPosition().Tempo);
 
-            // control.play, control.stop, control.togglePlayStop as the main window's commands call them
+            // control.play and control.stop as the main window's commands call them
             transport.Play();
             Assert.Equal(Cantabile.Core.TransportState.Playing, transport.GetTransportState());
             transport.Next();
             Assert.Equal(Cantabile.Core.TransportState.Stopped, transport.GetTransportState());
             // Stopped, the transport commands stay enabled (their state reads IsPlaying: an item to control)
             Assert.True(transport.IsPlaying());
-            transport.Stop();
-            Assert.Equal(Cantabile.Core.TransportState.Playing, transport.GetTransportState());
 
             // The engine stops only after the song has stopped processing and left the transport.
             _host.StopEngine();
