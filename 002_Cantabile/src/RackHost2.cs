@@ -48,6 +48,9 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     [Json("songController")]
     bool _songController;
 
+    [Json("resetRackState")]
+    bool _resetRackState;
+
     [Json("stateManager", KeepInstance = true)]
     ObjectStateCache<RackRef> _stateManager;
 
@@ -108,7 +111,9 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     {
         if (rack == null)
             return;
-        rack.SetOwner(this);
+        // Only the embedded rack is owned (saved with the document); a linked rack keeps its file
+        if (rack == _embeddedRack)
+            rack.SetOwner(this);
         rack.SetParentRack(this);
         TargetAttached.Invoke();
     }
@@ -117,6 +122,17 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     {
         if (rack == null)
             return;
+        if (rack == _linkedRack)
+        {
+            // The session's shared rack: this host's use of it ends (saved and stopped by the
+            // session once no document uses it)
+            if (_rackActive)
+                AppHost.GetInstance().GetSession().ResumeItem(rack);
+            rack.SetParentRack(null);
+            AppHost.GetInstance().GetSession().ReleaseItem(rack, null);
+            TargetDetached.Invoke();
+            return;
+        }
         if (rack.IsActive())
             rack.Deactivate();
         rack.SetParentRack(null);
@@ -142,7 +158,8 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     }
 
     /// <summary>
-    /// Loads the linked rack from its file; a failure is kept as the host's load error.
+    /// Loads the linked rack from its file through the session, which shares one rack among all
+    /// the documents linking that file; a failure is kept as the host's load error.
     /// </summary>
     public void LoadRack(string path)
     {
@@ -152,11 +169,11 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
         _loadError = null;
         try
         {
-            var rack = new AudioMidiRack();
-            rack.LoadFile(path, null);
-            rack.SetFilePath(path);
+            var rack = AppHost.GetInstance().GetSession().GetOrCreate<AudioMidiRack>(path, null, null);
             _linkedRack = rack;
             Attach(rack);
+            if (_rackActive)
+                AppHost.GetInstance().GetSession().SuspendItem(rack);
         }
         catch (Exception x)
         {
@@ -172,9 +189,9 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     public void ReplaceRack(bool significant, Action change)
     {
         bool active = _rackActive;
-        SetRackActive(false);
+        ActivateRack(false);
         change();
-        SetRackActive(active);
+        ActivateRack(active);
         MarkModified(significant, ModifySource.RackParentNotify);
     }
 
@@ -206,12 +223,24 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     public bool IsPoppedOut() => _poppedOut;
 
     /// <summary>
-    /// A linked rack is loaded when its host first becomes active.
+    /// A linked rack is loaded when its host first becomes active, and is active (in the session)
+    /// while any host using it is.
     /// </summary>
-    public void SetRackActive(bool active)
+    public void ActivateRack(bool active)
     {
         if (active && GetRack() == null && _rackFile != null)
             LoadRack(_rackFile);
+        if (_linkedRack != null)
+        {
+            if (_rackActive == active)
+                return;
+            _rackActive = active;
+            if (active)
+                AppHost.GetInstance().GetSession().SuspendItem(_linkedRack);
+            else
+                AppHost.GetInstance().GetSession().ResumeItem(_linkedRack);
+            return;
+        }
         _rackActive = active;
         var rack = GetRack();
         if (rack == null || rack.IsActive() == active)
@@ -221,6 +250,21 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
         else
             rack.Deactivate();
     }
+
+    // The hosted rack is active while its document is, and a linked one is let go with it
+    public override void OnRestoreUiState() => ActivateRack(true);
+
+    public override void OnPreparingState()
+    {
+        ActivateRack(false);
+        Flush();
+    }
+
+    /// <summary>
+    /// Whether loading a state of the document also resets the rack, reloading its state even when
+    /// it is already the current one (the state commands set or clear it on all racks).
+    /// </summary>
+    public void SetRackActive(bool reset) => _resetRackState = reset;
 
     /// <summary>
     /// Lets go of a linked rack that is loaded but not active.
@@ -397,7 +441,9 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
         if (flags.Contains(StateRackState) && !string.IsNullOrEmpty(state.StateName) && GetRack() != null)
         {
             var rackState = GetRack().FindState(state.StateName);
-            if (rackState != null)
+            if (rackState != null && _resetRackState)
+                GetRack().ChangeState(rackState, StateChangeFlags.Reload);
+            else if (rackState != null)
                 GetRack().LoadState(rackState, LoadMode.Instant, null);
         }
         Notify();

@@ -1,0 +1,74 @@
+using System;
+using System.IO;
+using System.Linq;
+using Cantabile.Racks;
+using Xunit;
+
+namespace Tests.Racks
+{
+    [Collection("AppHost")]
+    public class RackTests : IDisposable
+    {
+        sealed class DeviceHandle : PerformanceSession.IAudioDeviceHandle
+        {
+            public nint GetWindowHandle() => 0;
+            public void OnActivateRequested() { }
+            public void OnTickRequested() { }
+            public nint RegisterNativeCallback(int count, bool enabled, Action<nint> callback) => 0;
+            public void ReleaseNativeHandle(nint handle) { }
+            public void OnPlayRequested() { }
+            public void OnStopRequested() { }
+        }
+
+        readonly string _folder = Path.Combine(Path.GetTempPath(), "rack-tests-" + Guid.NewGuid().ToString("N"));
+        readonly AppHost _host;
+
+        public RackTests()
+        {
+            Directory.CreateDirectory(_folder);
+            _host = new AppHost(new SessionOptions { DeviceHandle = new DeviceHandle() });
+            AppHost.SetCurrent(_host);
+            AppLogger.SetDefault(new AppLogger { Writer = (logger, level, message) => { } });
+        }
+
+        public void Dispose()
+        {
+            _host.Dispose();
+            AppHost.SetCurrent(null);
+            Directory.Delete(_folder, true);
+        }
+
+        // A song linking a rack file: opened, the rack is loaded from its file through the session
+        // (one rack for every host linking that file), and when the song is let go the rack's
+        // edits are saved to its own file.
+        [Fact]
+        public void ASongsLinkedRackIsLoadedFromItsFileAndItsEditsAreSavedBackToIt()
+        {
+            var rackPath = Path.Combine(_folder, "Piano" + AppEnvironment.RackDefExt);
+            var rack = new AudioMidiRack();
+            rack.InsertState("Soft", 1, null, false, false);
+            rack.SaveFile(rackPath, true);
+            _host.CreateNewSong(null);
+            var song = _host.GetCurrentSong();
+            song.CreateEmbeddedRack(rackPath, null);
+            song.CreateEmbeddedRack(rackPath, null);
+            var songPath = Path.Combine(_folder, "a.song");
+            song.SaveFile(songPath, true);
+
+            Assert.True(_host.OpenSong(songPath, null));
+            var hosts = _host.GetCurrentSong().GetObjects().OfType<RackHost2>().ToList();
+            var linked = hosts[0].GetRack();
+            Assert.NotNull(linked);
+            Assert.Same(linked, hosts[1].GetRack());
+            Assert.Equal(new[] { "Soft" }, linked.GetStateList().Select(s => s.GetName()));
+            linked.InsertState("Loud", 2, null, false, false);
+            Assert.True(linked.IsModified());
+
+            _host.CreateNewSong(null);
+
+            var back = new AudioMidiRack();
+            back.LoadFile(rackPath, null);
+            Assert.Equal(new[] { "Soft", "Loud" }, back.GetStateList().Select(s => s.GetName()));
+        }
+    }
+}
