@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Cantabile;
 using Cantabile.Racks;
 using Topten.JsonKit;
@@ -387,6 +388,27 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
 
     public override bool CanRoute() => true;
     public override bool AcceptsInput() => true;
+
+    // The hosted rack's ports, named as inside the rack: its outputs are the sources of the
+    // host's routes and its inputs the targets of routes into the host
+    IEnumerable<string> PortNames(bool midi, bool input)
+    {
+        var rack = GetRack();
+        if (rack == null)
+            return Enumerable.Empty<string>();
+        if (midi)
+            return rack.GetMidiPorts().Where(x => x.IsInput == input).Select(x => x.GetDisplayName());
+        return rack.GetAudioPorts().Where(x => x.IsInput == input).Select(x => x.GetDisplayName());
+    }
+
+    public override IEnumerable<string> GetMidiPortNames(bool includePending) => PortNames(true, false);
+    public override IEnumerable<string> GetMidiFolderNames(bool includePending) => PortNames(true, true);
+    public override IEnumerable<string> GetAudioPortNames(bool includePending) => PortNames(false, false);
+    public override IEnumerable<string> GetAudioFolderNames(bool includePending) => PortNames(false, true);
+    public override string FindMidiPortName(string name) => PortNames(true, false).FirstOrDefault(x => x == name);
+    public override string FindAudioPortName(string name) => PortNames(false, false).FirstOrDefault(x => x == name);
+    public override string ResolveMidiFolderName(string name) => PortNames(true, true).FirstOrDefault(x => x == name);
+    public override string ResolveAudioPortName(string name) => PortNames(false, true).FirstOrDefault(x => x == name);
 
     // States
     public string GetId() => _rackFile ?? string.Format("rackHost{0}", UniqueId);

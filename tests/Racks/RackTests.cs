@@ -70,5 +70,23 @@ namespace Tests.Racks
             back.LoadFile(rackPath, null);
             Assert.Equal(new[] { "Soft", "Loud" }, back.GetStateList().Select(s => s.GetName()));
         }
+
+        // A rack added to a rack is wired in from the outer rack's MIDI input to the added rack's
+        // MIDI input, and out from its audio output to the outer rack's audio output.
+        [Fact]
+        public void ARackAddedToARackIsRoutedInAndOutThroughItsPorts()
+        {
+            var outer = new AudioMidiRack();
+            var added = new AudioMidiRack();
+            outer.AddEmbeddedRack(added, null);
+
+            var host = outer.GetObjects().OfType<RackHost2>().Single();
+            var into = outer.GetMainInput().GetWires().Single();
+            Assert.Equal(host.GetName(), into.GetTargetName());
+            Assert.Equal(added.GetMidiPorts().Single(x => x.IsInput).GetDisplayName(), into.GetTargetPort());
+            var outOf = host.GetWires().Single();
+            Assert.Equal(added.GetAudioPorts().Single(x => !x.IsInput).GetDisplayName(), outOf.GetSourcePort());
+            Assert.Equal(outer.GetMainOutput().GetName(), outOf.GetTargetName());
+        }
     }
 }
