@@ -116,6 +116,8 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
         if (rack == _embeddedRack)
             rack.SetOwner(this);
         rack.SetParentRack(this);
+        if (_rackActive)
+            Use(rack, true);
         TargetAttached.Invoke();
     }
 
@@ -123,22 +125,37 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     {
         if (rack == null)
             return;
+        if (_rackActive)
+            Use(rack, false);
+        // The session's shared rack: this host's hold on it ends (the session saves and stops it
+        // once no document uses it)
         if (rack == _linkedRack)
-        {
-            // The session's shared rack: this host's use of it ends (saved and stopped by the
-            // session once no document uses it)
-            if (_rackActive)
-                AppHost.GetInstance().GetSession().ResumeItem(rack);
-            rack.SetParentRack(null);
             AppHost.GetInstance().GetSession().ReleaseItem(rack, null);
-            TargetDetached.Invoke();
-            return;
-        }
-        if (rack.IsActive())
-            rack.Deactivate();
         rack.SetParentRack(null);
-        rack.SetOwner(null);
+        if (rack == _embeddedRack)
+            rack.SetOwner(null);
         TargetDetached.Invoke();
+    }
+
+    /// <summary>
+    /// The rack runs and is active in the session while its host is active: a linked rack is
+    /// already the session's, an embedded one is registered with it for that time.
+    /// </summary>
+    void Use(AudioMidiRack rack, bool active)
+    {
+        var session = AppHost.GetInstance().GetSession();
+        if (active)
+        {
+            if (rack == _embeddedRack)
+                session.RegisterDocument(rack, null);
+            session.SuspendItem(rack);
+        }
+        else
+        {
+            session.ResumeItem(rack);
+            if (rack == _embeddedRack)
+                session.ReleaseItem(rack, null);
+        }
     }
 
     public string GetRackFile() => _rackFile;
@@ -173,8 +190,6 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
             var rack = AppHost.GetInstance().GetSession().GetOrCreate<AudioMidiRack>(path, null, null);
             _linkedRack = rack;
             Attach(rack);
-            if (_rackActive)
-                AppHost.GetInstance().GetSession().SuspendItem(rack);
         }
         catch (Exception x)
         {
@@ -224,32 +239,18 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     public bool IsPoppedOut() => _poppedOut;
 
     /// <summary>
-    /// A linked rack is loaded when its host first becomes active, and is active (in the session)
-    /// while any host using it is.
+    /// A linked rack is loaded when its host first becomes active; the rack is active (in the
+    /// session) while any host using it is.
     /// </summary>
     public void ActivateRack(bool active)
     {
         if (active && GetRack() == null && _rackFile != null)
             LoadRack(_rackFile);
-        if (_linkedRack != null)
-        {
-            if (_rackActive == active)
-                return;
-            _rackActive = active;
-            if (active)
-                AppHost.GetInstance().GetSession().SuspendItem(_linkedRack);
-            else
-                AppHost.GetInstance().GetSession().ResumeItem(_linkedRack);
+        if (_rackActive == active)
             return;
-        }
         _rackActive = active;
-        var rack = GetRack();
-        if (rack == null || rack.IsActive() == active)
-            return;
-        if (active)
-            rack.Activate();
-        else
-            rack.Deactivate();
+        if (GetRack() != null)
+            Use(GetRack(), active);
     }
 
     // The hosted rack is active while its document is, and a linked one is let go with it

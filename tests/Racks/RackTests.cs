@@ -60,6 +60,7 @@ namespace Tests.Racks
             var linked = hosts[0].GetRack();
             Assert.NotNull(linked);
             Assert.Same(linked, hosts[1].GetRack());
+            Assert.True(linked.IsRunning() && linked.IsActive());
             Assert.Equal(new[] { "Soft" }, linked.GetStateList().Select(s => s.GetName()));
             linked.InsertState("Loud", 2, null, false, false);
             Assert.True(linked.IsModified());
