@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Linq;
 using Cantabile;
 using Cantabile.Racks;
 using Topten.JsonKit;
@@ -47,6 +48,9 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
 
     [Json("songController")]
     bool _songController;
+
+    [Json("resetRackState")]
+    bool _resetRackState;
 
     [Json("stateManager", KeepInstance = true)]
     ObjectStateCache<RackRef> _stateManager;
@@ -108,8 +112,12 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     {
         if (rack == null)
             return;
-        rack.SetOwner(this);
+        // Only the embedded rack is owned (saved with the document); a linked rack keeps its file
+        if (rack == _embeddedRack)
+            rack.SetOwner(this);
         rack.SetParentRack(this);
+        if (_rackActive)
+            Use(rack, true);
         TargetAttached.Invoke();
     }
 
@@ -117,11 +125,37 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     {
         if (rack == null)
             return;
-        if (rack.IsActive())
-            rack.Deactivate();
+        if (_rackActive)
+            Use(rack, false);
+        // The session's shared rack: this host's hold on it ends (the session saves and stops it
+        // once no document uses it)
+        if (rack == _linkedRack)
+            AppHost.GetInstance().GetSession().ReleaseItem(rack, null);
         rack.SetParentRack(null);
-        rack.SetOwner(null);
+        if (rack == _embeddedRack)
+            rack.SetOwner(null);
         TargetDetached.Invoke();
+    }
+
+    /// <summary>
+    /// The rack runs and is active in the session while its host is active: a linked rack is
+    /// already the session's, an embedded one is registered with it for that time.
+    /// </summary>
+    void Use(AudioMidiRack rack, bool active)
+    {
+        var session = AppHost.GetInstance().GetSession();
+        if (active)
+        {
+            if (rack == _embeddedRack)
+                session.RegisterDocument(rack, null);
+            session.SuspendItem(rack);
+        }
+        else
+        {
+            session.ResumeItem(rack);
+            if (rack == _embeddedRack)
+                session.ReleaseItem(rack, null);
+        }
     }
 
     public string GetRackFile() => _rackFile;
@@ -142,7 +176,8 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     }
 
     /// <summary>
-    /// Loads the linked rack from its file; a failure is kept as the host's load error.
+    /// Loads the linked rack from its file through the session, which shares one rack among all
+    /// the documents linking that file; a failure is kept as the host's load error.
     /// </summary>
     public void LoadRack(string path)
     {
@@ -152,9 +187,7 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
         _loadError = null;
         try
         {
-            var rack = new AudioMidiRack();
-            rack.LoadFile(path, null);
-            rack.SetFilePath(path);
+            var rack = AppHost.GetInstance().GetSession().GetOrCreate<AudioMidiRack>(path, null, null);
             _linkedRack = rack;
             Attach(rack);
         }
@@ -172,9 +205,9 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     public void ReplaceRack(bool significant, Action change)
     {
         bool active = _rackActive;
-        SetRackActive(false);
+        ActivateRack(false);
         change();
-        SetRackActive(active);
+        ActivateRack(active);
         MarkModified(significant, ModifySource.RackParentNotify);
     }
 
@@ -206,21 +239,34 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     public bool IsPoppedOut() => _poppedOut;
 
     /// <summary>
-    /// A linked rack is loaded when its host first becomes active.
+    /// A linked rack is loaded when its host first becomes active; the rack is active (in the
+    /// session) while any host using it is.
     /// </summary>
-    public void SetRackActive(bool active)
+    public void ActivateRack(bool active)
     {
         if (active && GetRack() == null && _rackFile != null)
             LoadRack(_rackFile);
-        _rackActive = active;
-        var rack = GetRack();
-        if (rack == null || rack.IsActive() == active)
+        if (_rackActive == active)
             return;
-        if (active)
-            rack.Activate();
-        else
-            rack.Deactivate();
+        _rackActive = active;
+        if (GetRack() != null)
+            Use(GetRack(), active);
     }
+
+    // The hosted rack is active while its document is, and a linked one is let go with it
+    public override void OnRestoreUiState() => ActivateRack(true);
+
+    public override void OnPreparingState()
+    {
+        ActivateRack(false);
+        Flush();
+    }
+
+    /// <summary>
+    /// Whether loading a state of the document also resets the rack, reloading its state even when
+    /// it is already the current one (the state commands set or clear it on all racks).
+    /// </summary>
+    public void SetRackActive(bool reset) => _resetRackState = reset;
 
     /// <summary>
     /// Lets go of a linked rack that is loaded but not active.
@@ -344,6 +390,27 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     public override bool CanRoute() => true;
     public override bool AcceptsInput() => true;
 
+    // The hosted rack's ports, named as inside the rack: its outputs are the sources of the
+    // host's routes and its inputs the targets of routes into the host
+    IEnumerable<string> PortNames(bool midi, bool input)
+    {
+        var rack = GetRack();
+        if (rack == null)
+            return Enumerable.Empty<string>();
+        if (midi)
+            return rack.GetMidiPorts().Where(x => x.IsInput == input).Select(x => x.GetDisplayName());
+        return rack.GetAudioPorts().Where(x => x.IsInput == input).Select(x => x.GetDisplayName());
+    }
+
+    public override IEnumerable<string> GetMidiPortNames(bool includePending) => PortNames(true, false);
+    public override IEnumerable<string> GetMidiFolderNames(bool includePending) => PortNames(true, true);
+    public override IEnumerable<string> GetAudioPortNames(bool includePending) => PortNames(false, false);
+    public override IEnumerable<string> GetAudioFolderNames(bool includePending) => PortNames(false, true);
+    public override string FindMidiPortName(string name) => PortNames(true, false).FirstOrDefault(x => x == name);
+    public override string FindAudioPortName(string name) => PortNames(false, false).FirstOrDefault(x => x == name);
+    public override string ResolveMidiFolderName(string name) => PortNames(true, true).FirstOrDefault(x => x == name);
+    public override string ResolveAudioPortName(string name) => PortNames(false, true).FirstOrDefault(x => x == name);
+
     // States
     public string GetId() => _rackFile ?? string.Format("rackHost{0}", UniqueId);
 
@@ -397,7 +464,9 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
         if (flags.Contains(StateRackState) && !string.IsNullOrEmpty(state.StateName) && GetRack() != null)
         {
             var rackState = GetRack().FindState(state.StateName);
-            if (rackState != null)
+            if (rackState != null && _resetRackState)
+                GetRack().ChangeState(rackState, StateChangeFlags.Reload);
+            else if (rackState != null)
                 GetRack().LoadState(rackState, LoadMode.Instant, null);
         }
         Notify();
