@@ -97,23 +97,5 @@ namespace Tests.Documents
             Assert.Same(tracks[0], back.GetAdjacentTrack(tracks[2], 1, true));
             Assert.Same(tracks[2], back.GetAdjacentTrack(tracks[0], -1, true));
         }
-
-        // The states panel's "sort by name" menu command, run through the panel's command target.
-        // The panel's rows are Win32 windows' views: this runs under Wine (.ci/run), skipped here.
-        [Fact, Trait("Win32", "Wine")]
-        public void TheStatesPanelsSortByNameCommandReordersTheSongsStates()
-        {
-            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
-            var song = new Song();
-            song.InsertState("Verse", 1, null, false, false);
-            song.InsertState("chorus", 2, null, false, false);
-            song.InsertState("Bridge", 3, null, false, false);
-            var panel = new StatePanel();
-            panel.ShowRack(song);
-
-            Assert.True(panel.GetCommandTarget(null).ExecuteCommand("edit.sortByName", null));
-
-            Assert.Equal(new[] { "Bridge", "chorus", "Verse" }, song.GetStateList().Select(s => s.GetName()));
-        }
     }
 }

@@ -107,5 +107,24 @@ namespace Tests.Ui
             }
             Assert.Same(current, song.GetPendingOrCurrentState());
         }
+
+        // The states panel's "sort by name" menu command on a song, run through the panel's
+        // command target.
+        [Fact, Trait("Win32", "Wine")]
+        public void TheStatesPanelsSortByNameCommandReordersTheSongsStates()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            StartOnASongWithThreeStates();
+            var song = new Song();
+            song.InsertState("Verse", 1, null, false, false);
+            song.InsertState("chorus", 2, null, false, false);
+            song.InsertState("Bridge", 3, null, false, false);
+            var panel = new StatePanel();
+            panel.ShowRack(song);
+
+            Assert.True(panel.GetCommandTarget(null).ExecuteCommand("edit.sortByName", null));
+
+            Assert.Equal(new[] { "Bridge", "chorus", "Verse" }, song.GetStateList().Select(s => s.GetName()));
+        }
     }
 }
