@@ -2,6 +2,7 @@ using System;
 using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 
 namespace Topten.GuiKit.Gtl
 {
@@ -11,7 +12,7 @@ namespace Topten.GuiKit.Gtl
     /// <remarks>
     /// Stand-in: the theme language's interpreter isn't part of the source, so a package's text is
     /// loaded but defines no classes; every class comes back as a new default instance of the
-    /// requested type (once per class name and arguments).
+    /// requested type (once per class name and arguments), its unset fonts the toolkit's default font.
     /// </remarks>
     public class Context : IResourceProvider
     {
@@ -70,6 +71,9 @@ namespace Topten.GuiKit.Gtl
                 return (T)instance;
 
             var created = new T();
+            // The package would give each font the class draws with: an unset one is the toolkit's default font.
+            foreach (var field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance).Where(x => x.FieldType == typeof(Font) && x.GetValue(created) == null))
+                field.SetValue(created, SystemMetrics.DefaultFont);
             _classInstances[key] = created;
             return created;
         }

@@ -82,6 +82,20 @@ namespace Tests.Ui
             Assert.True((target.GetCommandState("view.toggleToolbar") & CommandState.Checked) != 0);
         }
 
+        // The global pre-song rack opens in a tab of the active rack panel, selected, with its
+        // rack view made.
+        [Fact, Trait("Win32", "Wine")]
+        public void TheGlobalPreRackCommandShowsTheGlobalRacksTab()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            var window = StartOnASongWithThreeStates();
+
+            Assert.True(window.GetMainCommandTarget().ExecuteCommand("view.globalPreRack", null));
+            var panel = window.GetActiveRack();
+            Assert.Same(AppHost.GetInstance().GetGlobalPreRack(), panel.GetActiveRackSource());
+            Assert.NotNull(panel.GetActiveRackView());
+        }
+
         // A step to another state (control.previousState and the other state and song part
         // commands, which without a licence are off) is a delayed load: its popup shows the pending
         // state, and the load completes when the popup closes (a second later). Without a licence
