@@ -29,6 +29,9 @@ sealed class AboutPage : OptionsPage
     void UpdateVersionText()
     {
         var pl = AppEnvironment.GetCurrentDocument();
+        // No licence yet (unlicensed run): there is no licence line to show
+        if (pl == null)
+            return;
 
         // Try to guess license type
         string licenceType = "Commercial";

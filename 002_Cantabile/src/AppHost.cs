@@ -190,6 +190,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         AddPersistedValue(StringDecoder.GetString(1410045403), this);
         pluginCatalog = new PluginCatalog(this);
         AddPersistedValue(StringDecoder.GetString(1410045417), pluginCatalog);
+        networkServer = new StaticFileModule(this);
         AddPersistedValue(StringDecoder.GetString(1410047985), GetRecordingSettings());
         PluginHost.PluginResolver = new Func<string, string, PluginInfo2>(pluginCatalog.FindPlugin);
         // These static dictionaries back DefaultStateBehaviours. Clearing them gives each host an

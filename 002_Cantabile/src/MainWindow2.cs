@@ -121,7 +121,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     public FormattingSettings Formatting;
     [Json("tempoIndicator", KeepInstance = true)]
     public FlashController TempoIndicator;
-    DpiMode m_AppDpiMode;
+    DpiMode m_AppDpiMode = SystemMetrics.DpiMode;
     bool m_EnableOpenGLRendering;
     AutoScrollBehaviour m_AutoScrollSetList;
     AutoScrollBehaviour m_AutoScrollSongParts;

@@ -33,8 +33,8 @@ sealed class OptionsWindow : OptionsDialog
         };
         if (dlg.DoModal())
         {
-            AppHost.GetInstance().RefreshRackState();
-            // Settings are reloaded before they are applied, so the reporter and host see the
+            AppHost.GetInstance().SavePersistedState();
+            // Settings are saved before they are applied, so the reporter and host see the
             // values just saved.
             CrashReporting.Configure(false);
             AppHost.GetInstance().RefreshRackState();

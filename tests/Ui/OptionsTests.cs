@@ -1,0 +1,187 @@
+using System;
+using System.IO;
+using System.Linq;
+using System.Runtime.InteropServices;
+using System.Text;
+using System.Threading;
+using Topten.GuiKit;
+using Xunit;
+
+namespace Tests.Ui
+{
+    // Tools > Options as the main window opens it, on the engine stand-in, with the settings in a
+    // folder of the test's own. Win32 windows: this runs under Wine (.ci/run) and is skipped here.
+    [Collection("AppHost")]
+    public class OptionsTests
+    {
+        sealed class DeviceHandle : PerformanceSession.IAudioDeviceHandle
+        {
+            public nint GetWindowHandle() => 0;
+            public void OnActivateRequested() { }
+            public void OnTickRequested() { }
+            public nint RegisterNativeCallback(int count, bool enabled, Action<nint> callback) => 0;
+            public void ReleaseNativeHandle(nint handle) { }
+            public void OnPlayRequested() { }
+            public void OnStopRequested() { }
+        }
+
+        // Opens the options as Tools > Options does and, once the window is up, runs the action on
+        // it; the window is then closed (Cancel) if the action left it open. True if it ended with
+        // OK; shown: the first message other than the restart question.
+        static bool ShowOptions(Action<OptionsWindow> action, out string shown)
+        {
+            Exception error = null;
+            bool accepted = false;
+            bool done = false;
+            string message = null;
+            var reader = new Thread(() => message = ReadAndCloseMessageBoxes(() => Volatile.Read(ref done)));
+            reader.IsBackground = true;
+            reader.Start();
+            Topten.GuiKit.Timer.OneShot(0.2, () =>
+            {
+                var window = Window.AllWindows.OfType<OptionsWindow>().Single();
+                try
+                {
+                    action(window);
+                }
+                catch (Exception x)
+                {
+                    error = x;
+                }
+                accepted = error == null && window._modalSession.IsCancelled;
+                if (!accepted)
+                    window.InvokeClose();
+            });
+            OptionsWindow.ShowOptions(null, null, false);
+            Volatile.Write(ref done, true);
+            reader.Join();
+            shown = message;
+            if (error != null)
+                throw new Exception("in the options window", error);
+            return accepted;
+        }
+
+        // The program's start as far as the main window: the settings in a folder of their own
+        static AppHost Start(string folder)
+        {
+            Toolkit.EnsureRun();
+            DataDirectory.SetDataRoot(folder);
+            CommandLineOptions.Instance ??= new CommandLineOptions();
+            var host = new AppHost(new SessionOptions { DeviceHandle = new DeviceHandle() });
+            AppHost.SetCurrent(host);
+            UpdateChecker.Instance ??= new UpdateChecker();
+            new MainWindow2();
+            host.LoadPersistedState();
+            return host;
+        }
+
+        static void Stop(AppHost host, string folder)
+        {
+            host.Dispose();
+            AppHost.SetCurrent(null);
+            DataDirectory.ResetDataRoot();
+            Directory.Delete(folder, true);
+        }
+
+        // A setting changed on the page the options open at (General), OK: it is in the settings
+        // file and a load of the settings reads it back.
+        [Fact, Trait("Win32", "Wine")]
+        public void ASettingChangedOnTheGeneralPageIsSavedAndLoadsBack()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            var folder = Path.Combine(Path.GetTempPath(), "options-tests-" + Guid.NewGuid().ToString("N"));
+            var host = Start(folder);
+            try
+            {
+                var main = MainWindow2.Instance;
+                bool before = main.MinimizeToTray;
+                Assert.True(ShowOptions(window =>
+                {
+                    var page = window.Pages[window.SelectedPageIndex];
+                    Assert.IsType<AppOptionsPage>(page);
+                    var box = page.RootView.AllSubViews(true).OfType<CheckBox>().Single(x => x.Text == Cantabile.Resources.Localisation.OptionsMinimizeToTray);
+                    box.Checked = !before;
+                    window.InvokeOK();
+                }, out string shown));
+                Assert.Null(shown);
+
+                Assert.Equal(!before, main.MinimizeToTray);
+                Assert.True(File.Exists(host.GetSessionStatePath()));
+                main.MinimizeToTray = before;
+                host.LoadPersistedState();
+                Assert.Equal(!before, main.MinimizeToTray);
+            }
+            finally
+            {
+                Stop(host, folder);
+            }
+        }
+
+        // Every page built (its controls filled from the settings), then OK: every page takes its
+        // controls back without a message. The shortcut keys are one of the user's own: the
+        // built-in ones are hidden strings here, which name no key.
+        [Fact, Trait("Win32", "Wine")]
+        public void EveryPageBuildsAndOkAppliesThemAll()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            var folder = Path.Combine(Path.GetTempPath(), "options-tests-" + Guid.NewGuid().ToString("N"));
+            var host = Start(folder);
+            try
+            {
+                MainWindow2.Instance.ShortcutKeys.Clear();
+                MainWindow2.Instance.ShortcutKeys.Add(new ShortcutKey("Ctrl+Shift+O", "tools.options"));
+                bool accepted = ShowOptions(window =>
+                {
+                    for (int i = 0; i < window.Pages.Length; i++)
+                        window.EnsurePageLoaded(i);
+                    window.InvokeOK();
+                }, out string shown);
+                Assert.Null(shown);
+                Assert.True(accepted);
+            }
+            finally
+            {
+                Stop(host, folder);
+            }
+        }
+
+        // Until done, waits for message boxes, notes their texts and closes them: the question
+        // whether to restart now is answered No, any other message is closed with OK.
+        static string ReadAndCloseMessageBoxes(Func<bool> done)
+        {
+            string restart = Localizer.Translate(StringDecoder.GetString(1409956277), null);
+            string shown = null;
+            while (!done())
+            {
+                for (var box = FindWindowExW(IntPtr.Zero, IntPtr.Zero, "#32770", null); box != IntPtr.Zero; box = FindWindowExW(IntPtr.Zero, box, "#32770", null))
+                {
+                    string longest = "";
+                    for (var child = FindWindowExW(box, IntPtr.Zero, "Static", null); child != IntPtr.Zero; child = FindWindowExW(box, child, "Static", null))
+                    {
+                        var text = new StringBuilder(1024);
+                        GetWindowTextW(child, text, text.Capacity);
+                        if (text.Length > longest.Length)
+                            longest = text.ToString();
+                    }
+                    if (longest.Length > 0)
+                    {
+                        PostMessageW(box, 0x0111, longest == restart ? 7 : 1, IntPtr.Zero);
+                        if (longest != restart)
+                            shown ??= longest;
+                    }
+                }
+                Thread.Sleep(50);
+            }
+            return shown;
+        }
+
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        static extern IntPtr FindWindowExW(IntPtr parent, IntPtr after, string className, string title);
+
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        static extern int GetWindowTextW(IntPtr window, StringBuilder text, int capacity);
+
+        [DllImport("user32.dll")]
+        static extern bool PostMessageW(IntPtr window, int message, nint wParam, IntPtr lParam);
+    }
+}
