@@ -244,7 +244,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         // Main menu
         m_MenuBar = new MenuBarView
         {
-            Menu = MainMenu.CreateMenu(),
+            Menu = Cantabile.MainMenu.Create(),
         };
         ((ViewHost)Client).MenuBarView = m_MenuBar;
 
@@ -304,8 +304,14 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         // Show plugin editor handler
         app.trackSelectionHandler = OnEditorPanelVisibilitySet;
 
+        // The host's selection (the preset commands' list) is this window's
+        app.CurrentSelectionProvider = GetSelection;
+
         // Errors the host reports
         app.ErrorReported = message => MessageBox.Error(message);
+
+        // Delayed loads show their popup; the load completes when it closes
+        app.loadRequested = text => MessagePopup.ShowMessage(text, app.CompleteDelayedLoad);
 
         // Update time based variables once a second
         m_ServicesTimer = new Timer(1, t => app.GetVariableStore().Refresh());
