@@ -10,7 +10,9 @@ using Xunit;
 namespace Tests.Ui
 {
     // Tools > Options as the main window opens it, on the engine stand-in, with the settings in a
-    // folder of the test's own. Win32 windows: this runs under Wine (.ci/run) and is skipped here.
+    // folder of the test's own. Win32 windows: runs under Wine in a process of its own
+    // (Tests.exe -trait Win32=WineAlone): after the other Wine tests' main window the options
+    // window's modal loop never runs the test's action (not found yet); skipped here.
     [Collection("AppHost")]
     public class OptionsTests
     {
@@ -61,9 +63,12 @@ namespace Tests.Ui
             return accepted;
         }
 
-        // The program's start as far as the main window: the settings in a folder of their own
+        // The program's start as far as the main window, with the settings in a folder of their
+        // own. The engine host is one a thread: where another test's program holds it, this is
+        // skipped.
         static AppHost Start(string folder)
         {
+            Assert.SkipWhen(NativeHost.Current != null, "another test's program holds this thread's engine host");
             Toolkit.EnsureRun();
             DataDirectory.SetDataRoot(folder);
             CommandLineOptions.Instance ??= new CommandLineOptions();
@@ -72,20 +77,20 @@ namespace Tests.Ui
             UpdateChecker.Instance ??= new UpdateChecker();
             new MainWindow2();
             host.LoadPersistedState();
+            DataDirectory.ResetDataRoot();
             return host;
         }
 
         static void Stop(AppHost host, string folder)
         {
-            host.Dispose();
             AppHost.SetCurrent(null);
-            DataDirectory.ResetDataRoot();
+            host.Dispose();
             Directory.Delete(folder, true);
         }
 
         // A setting changed on the page the options open at (General), OK: it is in the settings
         // file and a load of the settings reads it back.
-        [Fact, Trait("Win32", "Wine")]
+        [Fact, Trait("Win32", "WineAlone")]
         public void ASettingChangedOnTheGeneralPageIsSavedAndLoadsBack()
         {
             Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
@@ -95,6 +100,7 @@ namespace Tests.Ui
             {
                 var main = MainWindow2.Instance;
                 bool before = main.MinimizeToTray;
+                File.Delete(host.GetSessionStatePath());
                 Assert.True(ShowOptions(window =>
                 {
                     var page = window.Pages[window.SelectedPageIndex];
@@ -110,6 +116,7 @@ namespace Tests.Ui
                 main.MinimizeToTray = before;
                 host.LoadPersistedState();
                 Assert.Equal(!before, main.MinimizeToTray);
+                main.MinimizeToTray = before;
             }
             finally
             {
@@ -120,7 +127,7 @@ namespace Tests.Ui
         // Every page built (its controls filled from the settings), then OK: every page takes its
         // controls back without a message. The shortcut keys are one of the user's own: the
         // built-in ones are hidden strings here, which name no key.
-        [Fact, Trait("Win32", "Wine")]
+        [Fact, Trait("Win32", "WineAlone")]
         public void EveryPageBuildsAndOkAppliesThemAll()
         {
             Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
@@ -128,6 +135,8 @@ namespace Tests.Ui
             var host = Start(folder);
             try
             {
+                host.ShownUserWarnings |= Cantabile.UserWarnings.WasapiIsInputOnly;
+                var keys = MainWindow2.Instance.ShortcutKeys.ToList();
                 MainWindow2.Instance.ShortcutKeys.Clear();
                 MainWindow2.Instance.ShortcutKeys.Add(new ShortcutKey("Ctrl+Shift+O", "tools.options"));
                 bool accepted = ShowOptions(window =>
@@ -136,6 +145,8 @@ namespace Tests.Ui
                         window.EnsurePageLoaded(i);
                     window.InvokeOK();
                 }, out string shown);
+                MainWindow2.Instance.ShortcutKeys.Clear();
+                MainWindow2.Instance.ShortcutKeys.AddRange(keys);
                 Assert.Null(shown);
                 Assert.True(accepted);
             }
