@@ -469,10 +469,12 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     }
 
     /// <summary>
-    /// At the main window's close: the engine stops and the host is torn down (StopSession).
+    /// At the main window's close: the settings are saved and the song, rack and recording set
+    /// closed (StartSession), then the engine stops and the host is torn down (StopSession).
     /// </summary>
     public void ShutdownEngine()
     {
+        StartSession();
         StopEngine();
         StopSession();
     }

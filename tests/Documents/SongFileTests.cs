@@ -10,7 +10,7 @@ namespace Tests.Documents
     [Collection("AppHost")]
     public class SongFileTests : IDisposable
     {
-        sealed class DeviceHandle : PerformanceSession.IAudioDeviceHandle
+        internal sealed class DeviceHandle : PerformanceSession.IAudioDeviceHandle
         {
             public nint GetWindowHandle() => 0;
             public void OnActivateRequested() { }
