@@ -9,24 +9,13 @@ namespace Tests.Racks
     [Collection("AppHost")]
     public class RackTests : IDisposable
     {
-        sealed class DeviceHandle : PerformanceSession.IAudioDeviceHandle
-        {
-            public nint GetWindowHandle() => 0;
-            public void OnActivateRequested() { }
-            public void OnTickRequested() { }
-            public nint RegisterNativeCallback(int count, bool enabled, Action<nint> callback) => 0;
-            public void ReleaseNativeHandle(nint handle) { }
-            public void OnPlayRequested() { }
-            public void OnStopRequested() { }
-        }
-
         readonly string _folder = Path.Combine(Path.GetTempPath(), "rack-tests-" + Guid.NewGuid().ToString("N"));
         readonly AppHost _host;
 
         public RackTests()
         {
             Directory.CreateDirectory(_folder);
-            _host = new AppHost(new SessionOptions { DeviceHandle = new DeviceHandle() });
+            _host = new AppHost(new SessionOptions { DeviceHandle = new Documents.SongFileTests.DeviceHandle() });
             AppHost.SetCurrent(_host);
             AppLogger.SetDefault(new AppLogger { Writer = (logger, level, message) => { } });
         }

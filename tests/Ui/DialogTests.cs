@@ -34,14 +34,7 @@ namespace Tests.Ui
             {
                 for (var box = FindWindowExW(IntPtr.Zero, IntPtr.Zero, "#32770", null); box != IntPtr.Zero; box = FindWindowExW(IntPtr.Zero, box, "#32770", null))
                 {
-                    string longest = "";
-                    for (var child = FindWindowExW(box, IntPtr.Zero, "Static", null); child != IntPtr.Zero; child = FindWindowExW(box, child, "Static", null))
-                    {
-                        var text = new StringBuilder(1024);
-                        GetWindowTextW(child, text, text.Capacity);
-                        if (text.Length > longest.Length)
-                            longest = text.ToString();
-                    }
+                    string longest = MessageText(box);
                     if (longest.Length > 0)
                     {
                         PostMessageW(box, 0x0111, 1, IntPtr.Zero);
@@ -53,13 +46,27 @@ namespace Tests.Ui
             return null;
         }
 
-        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
-        static extern IntPtr FindWindowExW(IntPtr parent, IntPtr after, string className, string title);
+        // A message box's text: the longest static text in it.
+        internal static string MessageText(IntPtr box)
+        {
+            string longest = "";
+            for (var child = FindWindowExW(box, IntPtr.Zero, "Static", null); child != IntPtr.Zero; child = FindWindowExW(box, child, "Static", null))
+            {
+                var text = new StringBuilder(1024);
+                GetWindowTextW(child, text, text.Capacity);
+                if (text.Length > longest.Length)
+                    longest = text.ToString();
+            }
+            return longest;
+        }
 
         [DllImport("user32.dll", CharSet = CharSet.Unicode)]
-        static extern int GetWindowTextW(IntPtr window, StringBuilder text, int capacity);
+        internal static extern IntPtr FindWindowExW(IntPtr parent, IntPtr after, string className, string title);
+
+        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
+        internal static extern int GetWindowTextW(IntPtr window, StringBuilder text, int capacity);
 
         [DllImport("user32.dll")]
-        static extern bool PostMessageW(IntPtr window, int message, nint wParam, IntPtr lParam);
+        internal static extern bool PostMessageW(IntPtr window, int message, nint wParam, IntPtr lParam);
     }
 }

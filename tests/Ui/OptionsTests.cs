@@ -16,17 +16,6 @@ namespace Tests.Ui
     [Collection("AppHost")]
     public class OptionsTests
     {
-        sealed class DeviceHandle : PerformanceSession.IAudioDeviceHandle
-        {
-            public nint GetWindowHandle() => 0;
-            public void OnActivateRequested() { }
-            public void OnTickRequested() { }
-            public nint RegisterNativeCallback(int count, bool enabled, Action<nint> callback) => 0;
-            public void ReleaseNativeHandle(nint handle) { }
-            public void OnPlayRequested() { }
-            public void OnStopRequested() { }
-        }
-
         // Opens the options as Tools > Options does and, once the window is up, runs the action on
         // it; the window is then closed (Cancel) if the action left it open. True if it ended with
         // OK; shown: the first message other than the restart question.
@@ -72,7 +61,7 @@ namespace Tests.Ui
             Toolkit.EnsureRun();
             DataDirectory.SetDataRoot(folder);
             CommandLineOptions.Instance ??= new CommandLineOptions();
-            var host = new AppHost(new SessionOptions { DeviceHandle = new DeviceHandle() });
+            var host = new AppHost(new SessionOptions { DeviceHandle = new Documents.SongFileTests.DeviceHandle() });
             AppHost.SetCurrent(host);
             UpdateChecker.Instance ??= new UpdateChecker();
             new MainWindow2();
@@ -164,19 +153,12 @@ namespace Tests.Ui
             string shown = null;
             while (!done())
             {
-                for (var box = FindWindowExW(IntPtr.Zero, IntPtr.Zero, "#32770", null); box != IntPtr.Zero; box = FindWindowExW(IntPtr.Zero, box, "#32770", null))
+                for (var box = DialogTests.FindWindowExW(IntPtr.Zero, IntPtr.Zero, "#32770", null); box != IntPtr.Zero; box = DialogTests.FindWindowExW(IntPtr.Zero, box, "#32770", null))
                 {
-                    string longest = "";
-                    for (var child = FindWindowExW(box, IntPtr.Zero, "Static", null); child != IntPtr.Zero; child = FindWindowExW(box, child, "Static", null))
-                    {
-                        var text = new StringBuilder(1024);
-                        GetWindowTextW(child, text, text.Capacity);
-                        if (text.Length > longest.Length)
-                            longest = text.ToString();
-                    }
+                    string longest = DialogTests.MessageText(box);
                     if (longest.Length > 0)
                     {
-                        PostMessageW(box, 0x0111, longest == restart ? 7 : 1, IntPtr.Zero);
+                        DialogTests.PostMessageW(box, 0x0111, longest == restart ? 7 : 1, IntPtr.Zero);
                         if (longest != restart)
                             shown ??= longest;
                     }
@@ -185,14 +167,5 @@ namespace Tests.Ui
             }
             return shown;
         }
-
-        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
-        static extern IntPtr FindWindowExW(IntPtr parent, IntPtr after, string className, string title);
-
-        [DllImport("user32.dll", CharSet = CharSet.Unicode)]
-        static extern int GetWindowTextW(IntPtr window, StringBuilder text, int capacity);
-
-        [DllImport("user32.dll")]
-        static extern bool PostMessageW(IntPtr window, int message, nint wParam, IntPtr lParam);
     }
 }
