@@ -15,9 +15,15 @@ namespace Topten.GuiKit
         public ViewHost(View rootView)
         {
             _rootView = rootView;
+            _topView = rootView;
         }
 
         readonly View _rootView;
+
+        // The view the host lays out, draws and hit-tests: the root, or a frame with the menu bar
+        // above it
+        View _topView;
+        View _menuBarView;
 
         /// <summary>
         /// The view filling the window
@@ -27,7 +33,46 @@ namespace Topten.GuiKit
         /// <summary>
         /// The window's menu bar, if it has one
         /// </summary>
-        public View MenuBarView { get; set; }
+        public View MenuBarView
+        {
+            get => _menuBarView;
+            set
+            {
+                var host = _topView.Host;
+                _topView.Host = null;
+                if (_topView != _rootView)
+                    _topView.SubViews.Clear();
+                _menuBarView = value;
+                _topView = value == null ? _rootView : new MenuBarFrame(value, _rootView);
+                _topView.Host = host;
+                UpdateRootFrame();
+            }
+        }
+
+        /// <summary>
+        /// Holds the menu bar above the root view: the bar as tall as it measures, the root in the
+        /// rest (in all of it while the bar is gone, or shown over it excluded from layout)
+        /// </summary>
+        class MenuBarFrame : View
+        {
+            public MenuBarFrame(View menuBar, View rootView)
+            {
+                // The root stays the navigation root it was (Tab moves among its views)
+                rootView.IsNavigationRoot = rootView.IsNavigationRoot;
+                IsNavigationRoot = false;
+                SubViews.Add(rootView);
+                SubViews.Add(menuBar);
+            }
+
+            protected override void OnLayoutSubviews()
+            {
+                var bounds = ContentBoundsPixels;
+                var bar = SubViews[1];
+                var height = bar.Measure(DpiContent, MeasureKind.Preferred, bounds.Width, bounds.Height).Height;
+                bar.FramePixels = new RectangleI(bounds.Left, bounds.Top, bounds.Width, height);
+                SubViews[0].FramePixels = bar.Gone ? bounds : new RectangleI(bounds.Left, bounds.Top + height, bounds.Width, bounds.Height - height);
+            }
+        }
 
         /// <summary>
         /// Set to tint each redrawn area (red: rasterized this frame, green: reused)
@@ -43,22 +88,22 @@ namespace Topten.GuiKit
         protected override void OnAttachWindow()
         {
             base.OnAttachWindow();
-            _rootView.Host = this;
+            _topView.Host = this;
             UpdateRootFrame();
         }
 
         protected override void OnDetachWindow()
         {
             CancelTouches();
-            _rootView.Host = null;
+            _topView.Host = null;
             base.OnDetachWindow();
         }
 
         protected override void OnThemeChanged()
         {
             base.OnThemeChanged();
-            if (_rootView.Host == this)
-                _rootView.BroadcastThemeChanged(GetTheme());
+            if (_topView.Host == this)
+                _topView.BroadcastThemeChanged(GetTheme());
         }
 
         protected override void OnSizeChanged()
@@ -70,7 +115,7 @@ namespace Topten.GuiKit
         protected override void OnScaleChanged()
         {
             base.OnScaleChanged();
-            _rootView.HandleGeometryChange(View.GeometryFlag.Scale);
+            _topView.HandleGeometryChange(View.GeometryFlag.Scale);
             UpdateRootFrame();
         }
 
@@ -78,8 +123,8 @@ namespace Topten.GuiKit
         {
             if (WindowCore == null)
                 return;
-            _rootView.FramePixels = new RectangleI(VectorI.Zero, DpiScale.ToPixels(Size));
-            _rootView.InvalidateLayout();
+            _topView.FramePixels = new RectangleI(VectorI.Zero, DpiScale.ToPixels(Size));
+            _topView.InvalidateLayout();
         }
 
         /// <summary>
@@ -137,7 +182,7 @@ namespace Topten.GuiKit
             for (int pass = 0; _layoutRequested && pass < 10; pass++)
             {
                 _layoutRequested = false;
-                _rootView.LayoutSubviews();
+                _topView.LayoutSubviews();
             }
 
             if (_postLayoutCallbacks.Count > 0)
@@ -168,7 +213,7 @@ namespace Topten.GuiKit
             using (var rc = new RenderContext(ctx, new RectangleI(VectorI.Zero, dpi.ToPixels(Size)), dpi, HighlightRedraws))
             {
                 rc.IsRectDirty = r => IsRectDirty(dpi.ToPoints(r));
-                rc.RenderView(_rootView, RenderContext.RenderCycle.Draw);
+                rc.RenderView(_topView, RenderContext.RenderCycle.Draw);
             }
 
             // The tap overlay is drawn over every view, centred on its touch
@@ -243,8 +288,8 @@ namespace Topten.GuiKit
                 return;
             var old = _sharedControlState;
             _sharedControlState = state;
-            if (_rootView.Host == this)
-                _rootView.BroadcastHostControlStateChanged(old);
+            if (_topView.Host == this)
+                _topView.BroadcastHostControlStateChanged(old);
         }
 
         #endregion
@@ -400,7 +445,7 @@ namespace Topten.GuiKit
 
         View HitTest(PointerKind kind, VectorI pixels)
         {
-            return _rootView.HitTest(kind, pixels, true);
+            return _topView.HitTest(kind, pixels, true);
         }
 
         protected override void OnPointerEvent(PointerEvent pev, int pointerId, Vector pt)

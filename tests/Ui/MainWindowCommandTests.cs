@@ -82,6 +82,20 @@ namespace Tests.Ui
             Assert.True((target.GetCommandState("view.toggleToolbar") & CommandState.Checked) != 0);
         }
 
+        // The main menu's bar is among the window's views, laid out above its root view.
+        [Fact, Trait("Win32", "Wine")]
+        public void TheMenuBarStandsAboveTheWindowsViews()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            var host = (ViewHost)StartOnASongWithThreeStates().Client;
+            host.UpdateLayout();
+
+            var bar = (MenuBarView)host.MenuBarView;
+            Assert.Same(host, bar.ViewHost);
+            Assert.True(bar.FramePixels.Height > 0);
+            Assert.Equal(bar.FramePixels.Bottom, host.RootView.FramePixels.Top);
+        }
+
         // The global pre-song rack opens in a tab of the active rack panel, selected, with its
         // rack view made.
         [Fact, Trait("Win32", "Wine")]
