@@ -249,7 +249,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         ((ViewHost)Client).MenuBarView = m_MenuBar;
 
         // Global shortcut keys
-        ShortcutKeys = new CantabileShortcutKeys(GetShortcutScheme());
+        ShortcutKeys = new MainWindowShortcutKeys();
 
         // Init stuff
         ExternalTools = new List<ToolMenuEntry>();
@@ -1728,7 +1728,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             return new UserHotKeysData
             {
                 scheme = GetShortcutScheme(),
-                userKeys = ShortcutKey.FindDifferences(new CantabileShortcutKeys(GetShortcutScheme()), ShortcutKeys).Select(x => UserShortcutKeyEntry.FromShortcutKey(x)).ToList(),
+                userKeys = ShortcutKey.FindDifferences(new MainWindowShortcutKeys(), ShortcutKeys).Select(x => UserShortcutKeyEntry.FromShortcutKey(x)).ToList(),
             };
         }
         set
@@ -1737,7 +1737,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             // value.scheme.
             SetShortcutScheme(value.scheme);
             ShortcutKeys.Clear();
-            ShortcutKeys.AddRange(ShortcutKey.MergeDifferences(new CantabileShortcutKeys(value.scheme), value.userKeys.Select(a => a.ToShortcutKey()).ToList()));
+            ShortcutKeys.AddRange(ShortcutKey.MergeDifferences(new MainWindowShortcutKeys(), value.userKeys.Select(a => a.ToShortcutKey()).ToList()));
             // Old ids are renamed after merging. Afterwards the menu is refreshed so its
             // accelerator text matches.
             ResolveShortcutKeys();
@@ -1755,7 +1755,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         set
         {
             ShortcutKeys.Clear();
-            ShortcutKeys.AddRange(ShortcutKey.MergeDifferences(new CantabileShortcutKeys(ShortcutKeyScheme.Classic), value.Select(a => a.ToShortcutKey()).ToList()));
+            ShortcutKeys.AddRange(ShortcutKey.MergeDifferences(new MainWindowShortcutKeys(), value.Select(a => a.ToShortcutKey()).ToList()));
             SetShortcutScheme(ShortcutKeyScheme.Classic);
             ResolveShortcutKeys();
             ShortcutKeys.UpdateMenu(m_MenuBar.Menu, false);

@@ -18,7 +18,7 @@ internal sealed class ShortcutKeysPage : OptionsPage
 		_currentScheme = MainWindow2.Instance.GetShortcutScheme();
 		// Keys in the scheme's default set show in normal weight. Any key not in it (added or
 		// changed by the user) is drawn bold.
-		_systemKeys = new HashSet<ShortcutKey>(new CantabileShortcutKeys(_currentScheme));
+		_systemKeys = new HashSet<ShortcutKey>(new MainWindowShortcutKeys());
 		// Only commands the user is authorized for are listed, sorted by display name.
 		// FindNewSortOrder relies on this order.
 		ShortcutKeysList.Items.AddRange(MainWindow2.Instance.ShortcutKeys.Where(x => CommandAuth.IsCommandAuthorized(x.id)).Select(x => new ShortcutKey(x)).OrderBy(FormatName));
@@ -62,7 +62,7 @@ internal sealed class ShortcutKeysPage : OptionsPage
 		var ck = MainWindow2.Instance.ShortcutKeys;
 		// The list never showed keys for commands the user isn't authorized for. They are taken
 		// from the scheme defaults and added back so applying doesn't drop them.
-		var authorized = new CantabileShortcutKeys(_currentScheme).Where(x => !CommandAuth.IsCommandAuthorized(x.id)).ToList();
+		var authorized = new MainWindowShortcutKeys().Where(x => !CommandAuth.IsCommandAuthorized(x.id)).ToList();
 		ck.Clear();
 		ck.AddRange(ShortcutKeysList.Items);
 		ck.AddRange(authorized);
@@ -152,9 +152,9 @@ internal sealed class ShortcutKeysPage : OptionsPage
 			return;
 
 		_currentScheme = scheme;
-		_systemKeys = new HashSet<ShortcutKey>(new CantabileShortcutKeys(scheme));
+		_systemKeys = new HashSet<ShortcutKey>(new MainWindowShortcutKeys());
 		ShortcutKeysList.Items.Clear();
-		ShortcutKeysList.Items.AddRange(new CantabileShortcutKeys(scheme).Where(x => CommandAuth.IsCommandAuthorized(x.id)));
+		ShortcutKeysList.Items.AddRange(new MainWindowShortcutKeys().Where(x => CommandAuth.IsCommandAuthorized(x.id)));
 	}
 
 

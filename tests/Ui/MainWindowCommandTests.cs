@@ -96,6 +96,23 @@ namespace Tests.Ui
             Assert.Equal(bar.FramePixels.Bottom, host.RootView.FramePixels.Top);
         }
 
+        // A key of the readable key table, pressed on the window, runs its command: F12 switches the
+        // keyboard capture on, and again off.
+        [Fact, Trait("Win32", "Wine")]
+        public void F12RunsTheKeyboardCaptureCommand()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            var window = StartOnASongWithThreeStates();
+            var before = window.IsKeyboardCaptureActive();
+
+            foreach (var expected in new[] { !before, before })
+            {
+                Topten.GuiKit.Interop.WinApi.PostMessage(window.Handle, Topten.GuiKit.Interop.WinApi.WM_KEYDOWN, KeyCode.F12, 1);
+                Application.ProcessEvents(false);
+                Assert.Equal(expected, window.IsKeyboardCaptureActive());
+            }
+        }
+
         // The global pre-song rack opens in a tab of the active rack panel, selected, with its
         // rack view made.
         [Fact, Trait("Win32", "Wine")]
