@@ -112,8 +112,9 @@ namespace Topten.GuiKit
 
 		void Invoke(PointerKind pointerKind)
 		{
-			// Disabled items do nothing. Submenus open in place instead of invoking.
-			if (_menuItem is MenuItem mi)
+			// Disabled items do nothing. Submenus (a Menu is a MenuItem too) open in place instead
+			// of invoking.
+			if (_menuItem is MenuItem mi && !(mi is Menu))
 			{
 				if (mi.Enabled)
 				{
@@ -317,7 +318,7 @@ namespace Topten.GuiKit
 		{ 
             get
 			{
-				if (_menuItem is MenuItem mi)
+				if (_menuItem is MenuItem mi && !(mi is Menu))
 				{
 					if (mi.Shortcut != null)
 					{

@@ -96,6 +96,25 @@ namespace Tests.Ui
             Assert.Equal(bar.FramePixels.Bottom, host.RootView.FramePixels.Top);
         }
 
+        // Alt+F, as the window's keys reach its views, opens the File menu, listing New Song.
+        [Fact, Trait("Win32", "Wine")]
+        public void AltFOpensTheFileMenu()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            var host = (ViewHost)StartOnASongWithThreeStates().Client;
+            ((IInputHandler)host).OnKeyEvent(new Key { EventKind = KeyEventKind.Characters, Characters = "f", Modifiers = KeyModifier.Alt });
+            try
+            {
+                var popup = (PopupWindow)PopupTracking.Instance.ActivePopup;
+                var items = ((ScrollView)popup.Content).ContentView.SubViews.OfType<MenuItemView>();
+                Assert.Contains(items, v => v.MenuItem.Id == "file.newSong");
+            }
+            finally
+            {
+                PopupWindow.EndTrackAll();
+            }
+        }
+
         // A key of the readable key table, pressed on the window, runs its command: F12 switches the
         // keyboard capture on, and again off.
         [Fact, Trait("Win32", "Wine")]
