@@ -496,7 +496,13 @@ namespace Topten.GuiKit
                     if (_touches.TryGetValue(pointerId, out var upTouch))
                     {
                         _touches.Remove(pointerId);
+                        var captured = upTouch.IsCaptured;
                         upTouch.Update(TouchState.Up, pixels);
+
+                        // A release that no gesture took goes to the view under it, as its press
+                        // did (a menu item runs on it)
+                        if (!captured)
+                            HitTest(pointerKind, pixels)?.DispatchTouchEvent(upTouch);
                     }
                     break;
 

@@ -115,6 +115,29 @@ namespace Tests.Ui
             }
         }
 
+        // A click (press and release) on a menu's item runs its command: View > Toolbar hides the
+        // toolbar.
+        [Fact, Trait("Win32", "Wine")]
+        public void ClickingViewToolbarHidesTheToolbar()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            var window = StartOnASongWithThreeStates();
+            ((IInputHandler)window.Client).OnKeyEvent(new Key { EventKind = KeyEventKind.Characters, Characters = "v", Modifiers = KeyModifier.Alt });
+            var popup = (PopupWindow)PopupTracking.Instance.ActivePopup;
+            var host = (ViewHost)popup.Client;
+            var item = ((ScrollView)popup.Content).ContentView.SubViews.OfType<MenuItemView>().Single(v => v.MenuItem.Id == "view.toggleToolbar");
+            var at = new ScreenCoord(host, host.DpiScale.ToPixels(item.ToHost(item.VisibleBounds).Center));
+
+            ((IInputHandler)host).OnPointerEvent(PointerEvent.PrimaryDown, PointerId.Mouse, at);
+            ((IInputHandler)host).OnPointerEvent(PointerEvent.PrimaryUp, PointerId.Mouse, at);
+            var toolbar = window.GetViewLayout().GetMasterGainLevelsView();
+            for (var wait = System.Diagnostics.Stopwatch.StartNew(); !toolbar.Gone && wait.Elapsed.TotalSeconds < 5;)
+                Application.ProcessEvents(false);
+
+            Assert.True(toolbar.Gone);
+            window.GetMainCommandTarget().ExecuteCommand("view.toggleToolbar", null);
+        }
+
         // A key of the readable key table, pressed on the window, runs its command: F12 switches the
         // keyboard capture on, and again off.
         [Fact, Trait("Win32", "Wine")]
@@ -127,6 +150,7 @@ namespace Tests.Ui
             foreach (var expected in new[] { !before, before })
             {
                 Topten.GuiKit.Interop.WinApi.PostMessage(window.Handle, Topten.GuiKit.Interop.WinApi.WM_KEYDOWN, KeyCode.F12, 1);
+                Topten.GuiKit.Interop.WinApi.PostMessage(window.Handle, Topten.GuiKit.Interop.WinApi.WM_KEYUP, KeyCode.F12, unchecked((int)0xC0000001));
                 Application.ProcessEvents(false);
                 Assert.Equal(expected, window.IsKeyboardCaptureActive());
             }
