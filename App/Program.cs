@@ -54,10 +54,12 @@ namespace Cantabile
             SystemMetrics.DpiMode = SystemMetrics.DpiMode;
 
             // The application object: the session, its settings and documents
+            SetDataRoot(CommandLineOptions.Instance);
             var host = new AppHost(new SessionOptions { DeviceHandle = new WindowDeviceHandle() });
             AppHost.SetCurrent(host);
             UpdateChecker.Instance = new UpdateChecker();
             MonitorState.TryStart(host, CommandLineOptions.Instance);
+            LoadControlServer(host, CommandLineOptions.Instance);
 
             return Application.Run(() =>
             {
@@ -74,13 +76,36 @@ namespace Cantabile
                 // Plugin scans show their progress in a window of their own
                 Cantabile.PluginScanProgressDialog.Init(host.GetPluginCache());
 
-                // The main window: settings, first-run options, the engine, the set list and song
+                // The main window: settings, first-run options, the engine, the set list and song;
+                // then the control server is started and a close asked for meanwhile is carried out
                 var window = new MainWindow2();
-                window.OnStart();
                 s_initializing = false;
-                window.CloseIfAllowed();
+                window.RefreshState();
                 return window;
             });
+        }
+
+        /// <summary>
+        /// The data root the command line names: set before the application object reads its
+        /// folders, it holds the settings and the plugin folders.
+        /// </summary>
+        internal static void SetDataRoot(CommandLineOptions options)
+        {
+            if (options.GetRootDirectory() != null)
+                DataDirectory.SetDataRoot(options.GetRootDirectory());
+        }
+
+        /// <summary>
+        /// With a listen port, the local control server on that port's page is made current and
+        /// listens; the main window's start marks it started, the close unloads it.
+        /// </summary>
+        internal static void LoadControlServer(AppHost host, CommandLineOptions options)
+        {
+            if (!options.HasListenPort())
+                return;
+
+            DocumentController.SetCurrent(new DocumentController(host, options.GetListenPort().Value));
+            DocumentController.GetCurrent().Load();
         }
 
         /// <summary>
@@ -89,6 +114,7 @@ namespace Cantabile
         public static void Shutdown()
         {
             OptionsDialog2.DeleteCachedFile();
+            DocumentController.GetCurrent()?.Unload();
             MonitorState.Stop();
             AppHost.GetInstance()?.ShutdownEngine();
             CrashReporting.Uninstall();

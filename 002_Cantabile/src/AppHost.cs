@@ -202,8 +202,11 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         songLoadedEvent.AddAction(OnSongLoaded, 0);
         songLoadedEvent.AddAction(UpdatePerSongRecordingSet, 0);
         ChangeNotifier.Instance.AddChangedHandler(OnChangeNotifierChanged);
-        // The meters draw on the level meter's curve; the curves load before the settings name theirs
+        // The meters draw on the level meter's curve and the volume sliders on the primary gain
+        // curve; the curves load before the settings name theirs
         levelMeterCurveEvent.AddAction(() => MeterView.SetSharedScale(levelMeterCurve), 0);
+        primaryGainCurveChanged.AddAction(() => GainSlider.SetScaleConfig(primaryGainCurve), 0);
+        GetProfiler().FrameCompleted = PopulateStatus;
         LoadControlCurves();
         // Constructor defaults; persisted settings loaded later override them.
         DefaultSoloControlOn = true;

@@ -7,7 +7,7 @@ using System;
 /// number where they are used. AppEnvironment works out the current edition from the licence.
 /// </summary>
 [Flags]
-public enum FeatureFlag : long
+public enum FeatureFlag : ulong
 {
     None = 0,
 
@@ -69,7 +69,7 @@ public enum FeatureFlag : long
     Transport = 1L << 60,
     Triggers = 1L << 61,
     Unload = 1L << 62,
-    WpfDesigner = 1L << 63,
+    WpfDesigner = 1UL << 63,
 
     MediaPlayers = MediaPlayer,
     MediaStop = MediaPlayer,
