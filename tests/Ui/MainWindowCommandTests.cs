@@ -50,8 +50,10 @@ namespace Tests.Ui
 
             Assert.True(OptionsDialog2.Start());
             Cantabile.CantabileCommandAuth.Init();
+            // A control server, as a listen port makes it (unloaded: the stand-in's page name is no address)
+            DocumentController.SetCurrent(new DocumentController(s_host, 1));
             s_window = new MainWindow2();
-            s_window.OnStart();
+            s_window.RefreshState();
 
             CommandLineOptions.Instance = options;
             DataDirectory.ResetDataRoot();
@@ -80,6 +82,15 @@ namespace Tests.Ui
             Assert.True(target.ExecuteCommand("view.toggleToolbar", null));
             Assert.False(toolbar.Gone);
             Assert.True((target.GetCommandState("view.toggleToolbar") & CommandState.Checked) != 0);
+        }
+
+        // The main window's start marks the control server started: its status reports ready.
+        [Fact, Trait("Win32", "Wine")]
+        public void TheControlServerIsReadyOnceTheMainWindowHasStarted()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            StartOnASongWithThreeStates();
+            Assert.True(DocumentController.GetCurrent().BuildStatus().IsReady);
         }
 
         // The global pre-song rack opens in a tab of the active rack panel, selected, with its
