@@ -12,7 +12,10 @@ public abstract class CommandTarget : MenuCommandDispatcher
         base.AddTarget(this);
     }
 
+    // The rack's audio and MIDI ports are pages of its properties window.
     [Command("edit.properties")]
+    [Command("edit.audioPorts")]
+    [Command("edit.midiPorts")]
     private void OnEditProperties(string command, object param)
     {
         var rack = GetRack();

@@ -3470,7 +3470,9 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         return CommandState.Enabled;
     }
 
+    // The background rack is the global pre-song rack (its settings file is read as this one's).
     [Command("view.globalPreRack")]
+    [Command("view.backgroundRack")]
     void CommandGlobalPreRack()
     {
         GetActiveRack().GetOrCreateRackTab(AppHost.GetInstance().GetGlobalPreRack(), RackViewMode.Any);

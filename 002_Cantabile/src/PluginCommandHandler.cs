@@ -39,6 +39,7 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 	}
 	[CommandState("edit.showEditor")]
 	[CommandState("edit.parameters")]
+	[CommandState("edit.audioPorts")]
 	CommandState _cmd_Parameter_RequireAuxPlugin()
 	{
 		// The editor and parameter commands stay disabled until a plugin instance exists, for
@@ -518,8 +519,26 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 	}
 
 
+	[Command("edit.trimPluginOfUnusedPorts")]
+	void OnTrimPorts()
+	{
+		// Unused-port detection is limited to this plugin by the predicate, and it looks
+		// within the rack that owns the plugin.
+		var unused = RouteCollector.CollectFilteredRoutes(_session.GetDocument(), o => o == _session);
+		if (unused.Count == 0)
+		{
+			MessageBox.Show(Translation.T("No unused plugins ports"), MessageBox.Button.Ok, MessageBox.Icon.Information);
+			return;
+		}
+
+		var dlg = new ItemSelectionDialog(_session.GetDocument(), unused);
+		dlg.DoModal();
+	}
+
+	// The plugin's audio ports are a page of its properties dialog.
 	[Command("edit.properties")]
 	[Command("edit.rename")]
+	[Command("edit.audioPorts")]
 	void _cmd_EditElementProperties()
 	{
 		PropertiesDialog dlg = new PropertiesDialog(_session, null);

@@ -671,6 +671,13 @@ public sealed class RackViewHost : FrameLayout, IProvideCommandTarget, IStreamPr
 		GetBindingsView().TakeFocus(true);
 	}
 
+	// The routing view: the preferred routing mode when the bindings show.
+	[Command("view.Main")]
+	private void _CommandViewMain()
+	{
+		GetActiveView().TakeFocus(true);
+	}
+
 	[CommandState("view.routingViewTable")]
 	private CommandState _CommandStateViewRoutingViewTable()
 	{

@@ -4,6 +4,7 @@ using Xunit;
 
 namespace Tests.Ui
 {
+    [Collection("CommandAuth")]
     public class LicensingTests
     {
         // The licence server stand-in refuses: activating a licence fails with the server's status,
