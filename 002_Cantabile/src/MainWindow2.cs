@@ -3299,6 +3299,31 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         AppHost.GetInstance().ResetAll();
     }
 
+    [Command("tools.showHeldNotes")]
+    void CommandShowHeldNotes()
+    {
+        // Build a list of all held notes and controllers
+        var sb = new System.Text.StringBuilder();
+        foreach (var md in AppHost.GetInstance().GetAudioInputDevices())
+        {
+            md.EnumHeldEvents((channel, noteOrController, isController) =>
+            {
+                if (isController)
+                    sb.Append(String.Format("{0} - Channel {1} Controller {2}\n", md.GetLabel(), channel, noteOrController));
+                else
+                    sb.Append(String.Format("{0} - Channel {1} Note {2}\n", md.GetLabel(), channel, NoteNumbers.FormatNumbered(noteOrController)));
+            });
+        }
+
+        if (sb.Length == 0)
+        {
+            MessageBox.Information("No currently held notes");
+            return;
+        }
+
+        MessageBox.Information(sb.ToString());
+    }
+
     [Command("edit.setTranspose")]
     void CommandSetTranspose()
     {

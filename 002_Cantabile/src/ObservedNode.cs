@@ -95,6 +95,17 @@ public sealed class ObservedNode : RegisteredListItem, IHandleSource
         InvokeNative(8, isLocked = value);
     }
 
+    /// <summary>
+    /// The notes and controllers held on this input device, as the engine lists them: three bytes
+    /// each (channel, note or controller number, 1 for a controller).
+    /// </summary>
+    public void EnumHeldEvents(Action<int, int, bool> callback)
+    {
+        var held = GetByteArray(9);
+        for (int i = 0; i + 2 < held.Length; i += 3)
+            callback(held[i], held[i + 1], held[i + 2] != 0);
+    }
+
     IntPtr IHandleSource.GetHandle2()
     {
         return InvokeNative(6);

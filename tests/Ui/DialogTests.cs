@@ -28,7 +28,7 @@ namespace Tests.Ui
 
         // Waits for the message box (a dialog window of class #32770 with a static text in it),
         // reads its text (the longest static text) and presses its OK button.
-        static string ReadAndCloseMessageBox()
+        internal static string ReadAndCloseMessageBox()
         {
             for (int i = 0; i < 200; i++)
             {

@@ -96,6 +96,23 @@ namespace Tests.Ui
             Assert.NotNull(panel.GetActiveRackView());
         }
 
+        // Show Externally Held Notes: with no note or controller held on an input device, its
+        // message box says so.
+        [Fact, Trait("Win32", "Wine")]
+        public void TheHeldNotesCommandShowsItsMessage()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            var window = StartOnASongWithThreeStates();
+            string shown = null;
+            var reader = new System.Threading.Thread(() => shown = DialogTests.ReadAndCloseMessageBox());
+            reader.Start();
+
+            Assert.True(window.GetMainCommandTarget().ExecuteCommand("tools.showHeldNotes", null));
+
+            reader.Join();
+            Assert.Equal("No currently held notes", shown);
+        }
+
         // A step to another state (control.previousState and the other state and song part
         // commands, which without a licence are off) is a delayed load: its popup shows the pending
         // state, and the load completes when the popup closes (a second later). Without a licence
