@@ -101,9 +101,9 @@ public sealed class ApplicationView : Window, IProvideCommandTarget
                 new MenuItem(Localizer.Translate(StringCatalog.MidiMonitorWindow_ClearLogAndReset, null), "midiMonitorWindow.clearLogAndReset"),
                 new MenuSeparator(),
                 new MenuItem(Localizer.Translate(StringCatalog.MidiMonitorWindow_Settings, null), "midiMonitorWindow.settings"),
-                new MenuItem(Localizer.Translate(StringCatalog.Global_Copy, null), "edit.copy"),
+                new MenuItem(Localizer.Translate(StringCatalog.Global_Copy, null), "midiMonitorWindow.copy"),
                 new MenuSeparator(),
-                new MenuItem(Localizer.Translate(StringCatalog.Global_SelectAll, null), "edit.selectAll"),
+                new MenuItem(Localizer.Translate(StringCatalog.Global_SelectAll, null), "midiMonitorWindow.selectAll"),
                 new MenuSeparator(),
                 new MenuItem(Localizer.Translate(StringCatalog.Global_Close, null), "midiMonitorWindow.close"),
             };
@@ -115,9 +115,9 @@ public sealed class ApplicationView : Window, IProvideCommandTarget
         {
             new ShortcutKey("$w", "midiMonitorWindow.close"),
             new ShortcutKey("$n", "midiMonitorWindow.settings"),
-            new ShortcutKey("$c", "edit.copy"),
+            new ShortcutKey("$c", "midiMonitorWindow.copy"),
             new ShortcutKey("$x", "edit.cut"),
-            new ShortcutKey("$a", "edit.selectAll"),
+            new ShortcutKey("$a", "midiMonitorWindow.selectAll"),
             new ShortcutKey("$k", "midiMonitorWindow.clearLogAndReset"),
             new ShortcutKey("alt$p", "midiMonitorWindow.paused"),
         });

@@ -129,17 +129,17 @@ public sealed class ProfilerHost : Dialog
         _moreMenu = new Menu()
         {
             InitItems = [
-                new MenuItem(Localizer.Localize("_Open", null), "profiler.open"),
+                new MenuItem(Localizer.Localize("_Open", null), "profilerWindow.open"),
                 new MenuSeparator(),
-                new MenuItem(Localizer.Localize("_Live Profiler", null), "profiler.live"),
+                new MenuItem(Localizer.Localize("_Live Profiler", null), "profilerWindow.paused"),
                 new MenuItem(Localizer.Localize("_Untitled", null), "profiler.untitled"),
                 new MenuSeparator(),
-                new MenuItem(Localizer.Localize("Show _Top Nodes Only", null), "profiler.topnodes"),
+                new MenuItem(Localizer.Localize("Show _Top Nodes Only", null), "profilerWindow.topNodes"),
                 new MenuSeparator(),
-                new MenuItem(Localizer.Localize("_Next Interval", null), "profiler.nextInterval"),
-                new MenuItem(Localizer.Localize("_Previous Interval", null), "profiler.previousInterval"),
+                new MenuItem(Localizer.Localize("_Next Interval", null), "profilerWindow.nextInterval"),
+                new MenuItem(Localizer.Localize("_Previous Interval", null), "profilerWindow.previousInterval"),
                 new MenuSeparator(),
-                new MenuItem(Localizer.Localize("Save _Snapshot", null), "profiler.save"),
+                new MenuItem(Localizer.Localize("Save _Snapshot", null), "profilerWindow.save"),
                 ],
         };
 
@@ -148,13 +148,13 @@ public sealed class ProfilerHost : Dialog
         // Always handle command keys here
         ShortcutKeys =
         [
-            new ShortcutKey("CmdOrCtrl+S", "profiler.save"),
-            new ShortcutKey("CmdOrCtrl+Right", "profiler.nextInterval"),
-            new ShortcutKey("CmdOrCtrl+Left", "profiler.previousInterval"),
-            new ShortcutKey("CmdOrCtrl+L", "profiler.live"),
+            new ShortcutKey("CmdOrCtrl+S", "profilerWindow.save"),
+            new ShortcutKey("CmdOrCtrl+Right", "profilerWindow.nextInterval"),
+            new ShortcutKey("CmdOrCtrl+Left", "profilerWindow.previousInterval"),
+            new ShortcutKey("CmdOrCtrl+L", "profilerWindow.paused"),
             new ShortcutKey("CmdOrCtrl+U", "profiler.untitled"),
-            new ShortcutKey("CmdOrCtrl+O", "profiler.open"),
-            new ShortcutKey("CmdOrCtrl+T", "profiler.topnodes"),
+            new ShortcutKey("CmdOrCtrl+O", "profilerWindow.open"),
+            new ShortcutKey("CmdOrCtrl+T", "profilerWindow.topNodes"),
         ];
         // Brings the More menu in line with the shortcut keys just assigned, so it must follow
         // that assignment.
