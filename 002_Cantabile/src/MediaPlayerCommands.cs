@@ -43,6 +43,8 @@ sealed class MediaPlayerCommands : MenuCommandDispatcher
 
     [CommandState("edit.showEditor")]
     [CommandState("edit.preset")]
+    [CommandState("edit.audioPorts")]
+    [CommandState("edit.midiPorts")]
     CommandState GetShowEditorState()
     {
         if (!AppEnvironment.IsFormatEnabled(FeatureFlag.MediaPlayerEditor))
@@ -283,8 +285,11 @@ sealed class MediaPlayerCommands : MenuCommandDispatcher
         ExecuteCommand(StringDecoder.GetString(1409991087), null);
     }
 
+    // The player's audio and MIDI ports are pages of its properties dialog.
     [Command("edit.properties")]
     [Command("edit.rename")]
+    [Command("edit.audioPorts")]
+    [Command("edit.midiPorts")]
     void EditProperties()
     {
         var dlg = new ItemEditor(_rack, null);
