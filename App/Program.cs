@@ -84,13 +84,13 @@ namespace Cantabile
         }
 
         /// <summary>
-        /// Undoes what the start set going, on the main window's close.
+        /// Undoes what the start set going, on the main window's close (whose OnWillClose has
+        /// already saved the settings and shut the engine down).
         /// </summary>
         public static void Shutdown()
         {
             OptionsDialog2.DeleteCachedFile();
             MonitorState.Stop();
-            AppHost.GetInstance()?.ShutdownEngine();
             CrashReporting.Uninstall();
         }
     }

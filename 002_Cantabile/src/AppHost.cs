@@ -192,6 +192,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         AddPersistedValue(StringDecoder.GetString(1410045417), pluginCatalog);
         networkServer = new StaticFileModule(this);
         AddPersistedValue(StringDecoder.GetString(1410047985), GetRecordingSettings());
+        AddPersistedValue("engine", GetSettingsJsonProxy());
         PluginHost.PluginResolver = new Func<string, string, PluginInfo2>(pluginCatalog.FindPlugin);
         // These static dictionaries back DefaultStateBehaviours. Clearing them gives each host an
         // empty start before persisted values are read into them.

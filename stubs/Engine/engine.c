@@ -586,14 +586,16 @@ static const int g_bufferSizes[] = { 64, 128, 256, 512, 1024 };
 API void EnumerateAudioDrivers(void (*cb)(int kind, const char *id, const char *name, const char *instanceId))
 {
     if (cb)
-        cb(KIND_WASAPI_OUT, "standin", "Stand-in driver (no sound)", "0");
+        cb(KIND_WASAPI_OUT, "", "Stand-in driver (no sound)", "standin");
 }
 
 API intptr_t AudioDriver_construct(intptr_t host, int kind, const char *id, const char *name, const char *instanceId)
 {
-    (void)name; (void)instanceId;
-    /* No ASIO (3) or WASAPI (4) device is here but the stand-in's own; the other kinds open on it. */
-    if ((kind == 3 || kind == 4) && (!id || strcmp(id, "standin") != 0))
+    (void)name;
+    /* No ASIO (3) or WASAPI (4) device is here but the stand-in's own; the other kinds open on it.
+       A WASAPI output device has an empty id and its device id last (as the settings load it). */
+    const char *device = kind == KIND_WASAPI_OUT ? instanceId : id;
+    if ((kind == 3 || kind == 4) && (!device || strcmp(device, "standin") != 0))
         return 0;
     Object *o = newObject(F_DRIVER, host);
     o->driverKind = kind;
