@@ -5,8 +5,8 @@ using Xunit;
 
 namespace Tests.Host
 {
-    // What the application object hands on: the primary gain curve the settings name to the
-    // volume sliders, and the profiler's completed frames the current song and its item counts.
+    // What the application object hands on: the profiler's completed frames the current song and
+    // its item counts (the primary gain curve's, a toolkit view's, is in the main window's tests).
     [Collection("AppHost")]
     public class HostListenerTests : IDisposable
     {
@@ -22,21 +22,6 @@ namespace Tests.Host
         {
             _host.Dispose();
             AppHost.SetCurrent(null);
-        }
-
-        // A slider is a toolkit view: runs under Wine (.ci/run), skipped here.
-        [Fact, Trait("Win32", "Wine")]
-        public void ThePrimaryGainCurveNamedInTheSettingsReachesAVolumeSlider()
-        {
-            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
-            var slider = new GainSlider();
-            slider.SetKind(ActivationMode2.Volume);
-
-            _host.PrimaryGainControlCurveName = _host.PrimaryGainControlCurveName;
-
-            Assert.Same(_host.GetPrimaryGainCurve(), GainSlider.GetScaleConfig());
-            // The slider now takes its typed value in decibels: 0 dB is unity gain
-            Assert.Equal(1.0, slider.InlineEditValueToPosition("0"));
         }
 
         [Fact]

@@ -93,6 +93,22 @@ namespace Tests.Ui
             Assert.True(DocumentController.GetCurrent().BuildStatus().IsReady);
         }
 
+        // The primary gain curve named in the settings reaches the volume sliders.
+        [Fact, Trait("Win32", "Wine")]
+        public void ThePrimaryGainCurveNamedInTheSettingsReachesAVolumeSlider()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            StartOnASongWithThreeStates();
+            var slider = new GainSlider();
+            slider.SetKind(ActivationMode2.Volume);
+
+            s_host.PrimaryGainControlCurveName = s_host.PrimaryGainControlCurveName;
+
+            Assert.Same(s_host.GetPrimaryGainCurve(), GainSlider.GetScaleConfig());
+            // The slider now takes its typed value in decibels: 0 dB is unity gain
+            Assert.Equal(1.0, slider.InlineEditValueToPosition("0"));
+        }
+
         // The global pre-song rack opens in a tab of the active rack panel, selected, with its
         // rack view made.
         [Fact, Trait("Win32", "Wine")]
