@@ -449,19 +449,22 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     /// <summary>
     /// The documents in use process while the engine runs: they start after the engine has
     /// started and, if it ran, stop before it stops (the clock must hold no items then), as a batch
-    /// (NameMatcher.RunBatched) stops and restarts them.
+    /// (NameMatcher.RunBatched) stops and restarts them. The recorder is registered with the
+    /// engine's clock once it runs and unregistered before it stops, as are the documents.
     /// </summary>
     public override void Start()
     {
         base.Start();
         itemManager.SuspendAll();
         CommandQueue.Instance.WaitForFlush();
+        recordingSettings.StartRecording();
     }
 
     public override void Stop()
     {
         if (IsRunning())
         {
+            recordingSettings.StopRecording();
             itemManager.ResumeAll();
             CommandQueue.Instance.WaitForFlush();
         }
