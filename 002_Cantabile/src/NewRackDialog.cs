@@ -12,6 +12,51 @@ public sealed class NewRackDialog : Dialog
     string m_TemplateName;
     public static string PlacementKey;
 
+    /// <summary>
+    /// The rack templates in the templates folder, sorted by name, after a null entry for a blank
+    /// rack, which starts selected; the new rack's name under its label; a button opening the
+    /// templates folder.
+    /// Texts whose ids no file holds are the string stand-in's placeholders.
+    /// </summary>
+    public NewRackDialog()
+    {
+        Title = ResourceString.Placeholder("NewRackDialog.Title");
+        Resizeable = true;
+        Content = new LinearLayout(Orientation.Vertical)
+        {
+            Padding = new EdgeInsets(10),
+            Spacing = 5,
+            InitSubViews = new View[]
+            {
+                templateList = new ListBox<string>()
+                {
+                    Width = -1,
+                    Height = -1,
+                    MinHeight = 180,
+                    MinWidth = 300,
+                    FormatSubItem = GetBaseName,
+                },
+                descriptionText = new TextView(ResourceString.Placeholder("NewRackDialog.Name")),
+                nameField = new TextField() { Width = -1 },
+                new LinearLayout(Orientation.Horizontal)
+                {
+                    Width = -1,
+                    Height = -2,
+                    InitSubViews = new View[]
+                    {
+                        new Button(ResourceString.Placeholder("NewRackDialog.OpenFolder")) { Click = OpenFolder },
+                        new OKCancelButtons(Orientation.Horizontal) { Width = -1 },
+                    }
+                },
+            }
+        };
+        templateList.Items.AddRange(SafeIo.SafeEnumerateFiles(AppHost.GetInstance().GetTemplatesFolder(), "*" + AppEnvironment.RackDefExt).OrderBy(x => x, StringComparer.InvariantCultureIgnoreCase));
+        templateList.Items.Insert(0, null);
+        templateList.SelectedIndex = 0;
+        if (PlacementKey != null)
+            Placement = PlacementKey;
+    }
+
     protected override void OnWillClose()
     {
         PlacementKey = Placement;

@@ -44,6 +44,76 @@ public sealed class FolderChooserDialog : Dialog
 	public static Dictionary<int, double> ColumnWidths;
 	public static FileListBox.SortMode SavedSelection;
 
+	/// <summary>
+	/// The rack files of the racks folder (the folder named above the list), filtered by the text
+	/// typed, with OK, Cancel, a browse button and a folder button (default folder, choose folder),
+	/// in the last placement, column widths and sort order. Texts whose ids no file holds are the
+	/// string stand-in's placeholders.
+	/// </summary>
+	public FolderChooserDialog()
+	{
+		_folder = AppHost.GetInstance().GetRacksFolder();
+		Title = ResourceString.Placeholder("FolderChooserDialog.Title");
+		Resizeable = true;
+		OKCancelButtons buttons;
+		Content = new LinearLayout(Orientation.Vertical)
+		{
+			MinWidth = 615,
+			Padding = new EdgeInsets(10),
+			Spacing = 5,
+			InitSubViews = new View[]
+			{
+				_textLabel = new Label() { Width = -1 },
+				_filterEditor = new TextField
+				{
+					PlaceholderText = ResourceString.Placeholder("FolderChooserDialog.Filter"),
+					TextChanged = OnFilterChanged,
+					Width = -1,
+				},
+				_list = new FileListBox
+				{
+					Width = -1,
+					Height = -1,
+					MinHeight = 220,
+					DoubleClick = InvokeOK,
+					SelectionChanged = OnListSelChange,
+				},
+				new LinearLayout(Orientation.Horizontal)
+				{
+					Width = -1,
+					Height = -2,
+					Spacing = 5,
+					InitSubViews = new View[]
+					{
+						new Button(ResourceString.Placeholder("FolderChooserDialog.Browse")) { Click = HandleBrowse },
+						new Button(ResourceString.Placeholder("FolderChooserDialog.Folder"))
+						{
+							HasDropArrow = true,
+							PopupMenu = new Menu
+							{
+								InitItems = new MenuItem[]
+								{
+									new MenuItem(ResourceString.Placeholder("FolderChooserDialog.DefaultFolder")) { Clicked = HandleDefaultFolderClick },
+									new MenuItem(ResourceString.Placeholder("FolderChooserDialog.ChooseFolder")) { Clicked = HandleChooseFolderClick },
+								}
+							}
+						},
+						buttons = new OKCancelButtons(Orientation.Horizontal) { Width = -1 },
+					}
+				},
+			},
+		};
+		_okbutton = buttons.OKButton;
+		_list.SetSearchPattern("*" + AppEnvironment.RackDefExt);
+		if (SavedPlacement != null)
+			Placement = SavedPlacement;
+		if (ColumnWidths != null)
+			_list.ColumnWidthsByPosition = ColumnWidths;
+		_list.ApplySortMode(SavedSelection);
+		SetLabelText();
+		UpdateList();
+	}
+
 	protected override void OnWillClose()
 	{
 		// Captured while closing, before the base close runs, so the list view is still available
