@@ -1,5 +1,4 @@
 using System;
-using System.IO;
 using System.Runtime.InteropServices;
 using System.Text;
 using System.Threading;
@@ -9,7 +8,6 @@ namespace Tests.Ui
 {
     // A dialog's OK with its required field empty: the dialog's own message is shown in a message
     // box. Win32 windows: this runs under Wine (.ci/run) and is skipped here.
-    [Collection("AppHost")]
     public class DialogTests
     {
         [Fact, Trait("Win32", "Wine")]
@@ -28,69 +26,9 @@ namespace Tests.Ui
             Assert.Equal(TextIDs.T0G_REPLACE_NAME_REQUIRED.ManagedText(), shown);
         }
 
-        // The new-rack dialog (insert.newRack) on its own view: its OK with the name empty shows its
-        // message and the dialog stays open.
-        [Fact, Trait("Win32", "Wine")]
-        public void NewRackOkWithTheNameEmptyShowsItsMessageAndStaysOpen()
-        {
-            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
-            Toolkit.EnsureRun();
-            var host = new AppHost(new SessionOptions { DeviceHandle = new Documents.SongFileTests.DeviceHandle() });
-            AppHost.SetCurrent(host);
-            try
-            {
-                var dialog = new NewRackDialog();
-                dialog.Open();
-                string shown = null;
-                var reader = new Thread(() => shown = ReadAndCloseMessageBox());
-                reader.Start();
-
-                dialog.InvokeOK();
-
-                reader.Join();
-                Assert.Equal(Localizer.Translate(StringDecoder.GetString(1409969683), null), shown);
-                Assert.True(dialog.IsOpen);
-                dialog.Close();
-            }
-            finally
-            {
-                host.Dispose();
-                AppHost.SetCurrent(null);
-            }
-        }
-
-        // The choose-rack dialog (insert.existingRack) lists the racks folder's rack files; its OK
-        // takes the selected one.
-        [Fact, Trait("Win32", "Wine")]
-        public void ChooseRackOkTakesTheRackFileListedFromTheRacksFolder()
-        {
-            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
-            Toolkit.EnsureRun();
-            var folder = Directory.CreateTempSubdirectory().FullName;
-            var rack = Path.Combine(folder, "Piano" + AppEnvironment.RackDefExt);
-            File.WriteAllText(rack, "{}");
-            var host = new AppHost(new SessionOptions { DeviceHandle = new Documents.SongFileTests.DeviceHandle() });
-            AppHost.SetCurrent(host);
-            try
-            {
-                host.SetRacksFolder(folder);
-                var dialog = new FolderChooserDialog();
-
-                dialog.InvokeOK();
-
-                Assert.Equal(rack, dialog.GetSelectedFolder());
-            }
-            finally
-            {
-                host.Dispose();
-                AppHost.SetCurrent(null);
-                Directory.Delete(folder, true);
-            }
-        }
-
         // Waits for the message box (a dialog window of class #32770 with a static text in it),
         // reads its text (the longest static text) and presses its OK button.
-        static string ReadAndCloseMessageBox()
+        internal static string ReadAndCloseMessageBox()
         {
             for (int i = 0; i < 200; i++)
             {

@@ -122,6 +122,54 @@ namespace Tests.Ui
             Assert.Same(current, song.GetPendingOrCurrentState());
         }
 
+        // The new-rack dialog (insert.newRack, which without a licence is off) on its own view: its
+        // OK with the name empty shows its message and the dialog stays open.
+        [Fact, Trait("Win32", "Wine")]
+        public void NewRackOkWithTheNameEmptyShowsItsMessageAndStaysOpen()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            StartOnASongWithThreeStates();
+            var dialog = new NewRackDialog();
+            dialog.Open();
+            string shown = null;
+            var reader = new System.Threading.Thread(() => shown = DialogTests.ReadAndCloseMessageBox());
+            reader.Start();
+
+            dialog.InvokeOK();
+
+            reader.Join();
+            Assert.Equal(Localizer.Translate(StringDecoder.GetString(1409969683), null), shown);
+            Assert.True(dialog.IsOpen);
+            dialog.Close();
+        }
+
+        // The choose-rack dialog (insert.existingRack, off without a licence too) lists the racks
+        // folder's rack files; its OK takes the selected one.
+        [Fact, Trait("Win32", "Wine")]
+        public void ChooseRackOkTakesTheRackFileListedFromTheRacksFolder()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            StartOnASongWithThreeStates();
+            var racks = AppHost.GetInstance().GetRacksFolder();
+            var folder = Directory.CreateTempSubdirectory().FullName;
+            var rack = Path.Combine(folder, "Piano" + AppEnvironment.RackDefExt);
+            File.WriteAllText(rack, "{}");
+            AppHost.GetInstance().SetRacksFolder(folder);
+            try
+            {
+                var dialog = new FolderChooserDialog();
+
+                dialog.InvokeOK();
+
+                Assert.Equal(rack, dialog.GetSelectedFolder());
+            }
+            finally
+            {
+                AppHost.GetInstance().SetRacksFolder(racks);
+                Directory.Delete(folder, true);
+            }
+        }
+
         // The states panel's "sort by name" menu command on a song, run through the panel's
         // command target.
         [Fact, Trait("Win32", "Wine")]
