@@ -92,6 +92,9 @@ namespace Topten.GuiKit
 
         protected override Size? OnMeasureSize(ScaleFactor dpi, MeasureKind measureKind)
         {
+            // The root view fills its window: it limits the window's size only by a maximum of its own
+            if (measureKind == MeasureKind.Maximum && _rootView.MaxWidth == null && _rootView.MaxHeight == null)
+                return null;
             var size = _rootView.Measure(dpi, measureKind, int.MaxValue, int.MaxValue);
             return dpi.ToPoints(size);
         }

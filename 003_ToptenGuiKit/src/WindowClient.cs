@@ -397,7 +397,8 @@ namespace Topten.GuiKit
 
         protected virtual void OnDraw(DrawingContext ctx)
         {
-            ctx.Clear(BackgroundColor);
+            // A window that is not layered has an opaque ground (white, unless a colour is set) where no view draws one
+            ctx.Clear(BackgroundColor == Color.Clear && !_layeredRendering ? Color.White : BackgroundColor);
 
         }
 

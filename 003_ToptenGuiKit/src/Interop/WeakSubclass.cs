@@ -79,12 +79,19 @@ namespace Topten.GuiKit.Interop
 
         IntPtr WndProc(IntPtr hWnd, uint msg, IntPtr wParam, IntPtr lParam)
         {
-            IntPtr ret;
+            IntPtr ret = IntPtr.Zero;
             var target = (IWndProc)_target.Target;
-            if (target != null)
-                ret = target.WndProc(hWnd, msg, wParam, lParam);
-            else
-                ret = DefWndProc(hWnd, msg, wParam, lParam);
+            // An exception must not escape into the native frames: the toolkit handles it as its message loop does
+            try
+            {
+                if (target != null)
+                    ret = target.WndProc(hWnd, msg, wParam, lParam);
+                else
+                    ret = DefWndProc(hWnd, msg, wParam, lParam);
+            }
+            catch (Exception x) when (!Application.ExceptionFilter(x))
+            {
+            }
 
             // The window is gone, unhook and let the subclass go
             if (msg == WinMsgs.WM_NCDESTROY)
