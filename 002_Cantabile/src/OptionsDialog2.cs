@@ -116,6 +116,7 @@ internal sealed class OptionsDialog2 : global::Topten.GuiKit.Dialog {
     /// throws otherwise.
     /// </summary>
     protected override void OnWillOpen() {
+        base.OnWillOpen();
         (Content as View).AllSubViews(false).OfType<Button>().First().TakeFocus(false);
     }
 
