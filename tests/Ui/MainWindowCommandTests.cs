@@ -19,7 +19,7 @@ namespace Tests.Ui
         static AppHost s_host;
         static MainWindow2 s_window;
 
-        static MainWindow2 StartOnASongWithThreeStates()
+        internal static MainWindow2 StartOnASongWithThreeStates()
         {
             if (s_window != null)
             {
