@@ -192,6 +192,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         AddPersistedValue(StringDecoder.GetString(1410045417), pluginCatalog);
         networkServer = new StaticFileModule(this);
         AddPersistedValue(StringDecoder.GetString(1410047985), GetRecordingSettings());
+        AddPersistedValue("engine", GetSettingsJsonProxy());
         PluginHost.PluginResolver = new Func<string, string, PluginInfo2>(pluginCatalog.FindPlugin);
         // These static dictionaries back DefaultStateBehaviours. Clearing them gives each host an
         // empty start before persisted values are read into them.
@@ -202,8 +203,11 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         songLoadedEvent.AddAction(OnSongLoaded, 0);
         songLoadedEvent.AddAction(UpdatePerSongRecordingSet, 0);
         ChangeNotifier.Instance.AddChangedHandler(OnChangeNotifierChanged);
-        // The meters draw on the level meter's curve; the curves load before the settings name theirs
+        // The meters draw on the level meter's curve and the volume sliders on the primary gain
+        // curve; the curves load before the settings name theirs
         levelMeterCurveEvent.AddAction(() => MeterView.SetSharedScale(levelMeterCurve), 0);
+        primaryGainCurveChanged.AddAction(() => GainSlider.SetScaleConfig(primaryGainCurve), 0);
+        GetProfiler().FrameCompleted = PopulateStatus;
         LoadControlCurves();
         // Constructor defaults; persisted settings loaded later override them.
         DefaultSoloControlOn = true;
@@ -449,19 +453,22 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
     /// <summary>
     /// The documents in use process while the engine runs: they start after the engine has
     /// started and, if it ran, stop before it stops (the clock must hold no items then), as a batch
-    /// (NameMatcher.RunBatched) stops and restarts them.
+    /// (NameMatcher.RunBatched) stops and restarts them. The recorder is registered with the
+    /// engine's clock once it runs and unregistered before it stops, as are the documents.
     /// </summary>
     public override void Start()
     {
         base.Start();
         itemManager.SuspendAll();
         CommandQueue.Instance.WaitForFlush();
+        recordingSettings.StartRecording();
     }
 
     public override void Stop()
     {
         if (IsRunning())
         {
+            recordingSettings.StopRecording();
             itemManager.ResumeAll();
             CommandQueue.Instance.WaitForFlush();
         }

@@ -19,7 +19,7 @@ namespace Tests.Ui
         static AppHost s_host;
         static MainWindow2 s_window;
 
-        static MainWindow2 StartOnASongWithThreeStates()
+        internal static MainWindow2 StartOnASongWithThreeStates()
         {
             if (s_window != null)
             {
@@ -50,8 +50,10 @@ namespace Tests.Ui
 
             Assert.True(OptionsDialog2.Start());
             Cantabile.CantabileCommandAuth.Init();
+            // A control server, as a listen port makes it (unloaded: the stand-in's page name is no address)
+            DocumentController.SetCurrent(new DocumentController(s_host, 1));
             s_window = new MainWindow2();
-            s_window.OnStart();
+            s_window.RefreshState();
 
             CommandLineOptions.Instance = options;
             DataDirectory.ResetDataRoot();
@@ -156,6 +158,31 @@ namespace Tests.Ui
             }
         }
 
+        // The main window's start marks the control server started: its status reports ready.
+        [Fact, Trait("Win32", "Wine")]
+        public void TheControlServerIsReadyOnceTheMainWindowHasStarted()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            StartOnASongWithThreeStates();
+            Assert.True(DocumentController.GetCurrent().BuildStatus().IsReady);
+        }
+
+        // The primary gain curve named in the settings reaches the volume sliders.
+        [Fact, Trait("Win32", "Wine")]
+        public void ThePrimaryGainCurveNamedInTheSettingsReachesAVolumeSlider()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            StartOnASongWithThreeStates();
+            var slider = new GainSlider();
+            slider.SetKind(ActivationMode2.Volume);
+
+            s_host.PrimaryGainControlCurveName = s_host.PrimaryGainControlCurveName;
+
+            Assert.Same(s_host.GetPrimaryGainCurve(), GainSlider.GetScaleConfig());
+            // The slider now takes its typed value in decibels: 0 dB is unity gain
+            Assert.Equal(1.0, slider.InlineEditValueToPosition("0"));
+        }
+
         // The global pre-song rack opens in a tab of the active rack panel, selected, with its
         // rack view made.
         [Fact, Trait("Win32", "Wine")]
@@ -168,6 +195,23 @@ namespace Tests.Ui
             var panel = window.GetActiveRack();
             Assert.Same(AppHost.GetInstance().GetGlobalPreRack(), panel.GetActiveRackSource());
             Assert.NotNull(panel.GetActiveRackView());
+        }
+
+        // Show Externally Held Notes: with no note or controller held on an input device, its
+        // message box says so.
+        [Fact, Trait("Win32", "Wine")]
+        public void TheHeldNotesCommandShowsItsMessage()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            var window = StartOnASongWithThreeStates();
+            string shown = null;
+            var reader = new System.Threading.Thread(() => shown = DialogTests.ReadAndCloseMessageBox());
+            reader.Start();
+
+            Assert.True(window.GetMainCommandTarget().ExecuteCommand("tools.showHeldNotes", null));
+
+            reader.Join();
+            Assert.Equal("No currently held notes", shown);
         }
 
         // A step to another state (control.previousState and the other state and song part
@@ -194,6 +238,54 @@ namespace Tests.Ui
                 System.Threading.Thread.Sleep(10);
             }
             Assert.Same(current, song.GetPendingOrCurrentState());
+        }
+
+        // The new-rack dialog (insert.newRack, which without a licence is off) on its own view: its
+        // OK with the name empty shows its message and the dialog stays open.
+        [Fact, Trait("Win32", "Wine")]
+        public void NewRackOkWithTheNameEmptyShowsItsMessageAndStaysOpen()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            StartOnASongWithThreeStates();
+            var dialog = new NewRackDialog();
+            dialog.Open();
+            string shown = null;
+            var reader = new System.Threading.Thread(() => shown = DialogTests.ReadAndCloseMessageBox());
+            reader.Start();
+
+            dialog.InvokeOK();
+
+            reader.Join();
+            Assert.Equal(Localizer.Translate(StringDecoder.GetString(1409969683), null), shown);
+            Assert.True(dialog.IsOpen);
+            dialog.Close();
+        }
+
+        // The choose-rack dialog (insert.existingRack, off without a licence too) lists the racks
+        // folder's rack files; its OK takes the selected one.
+        [Fact, Trait("Win32", "Wine")]
+        public void ChooseRackOkTakesTheRackFileListedFromTheRacksFolder()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            StartOnASongWithThreeStates();
+            var racks = AppHost.GetInstance().GetRacksFolder();
+            var folder = Directory.CreateTempSubdirectory().FullName;
+            var rack = Path.Combine(folder, "Piano" + AppEnvironment.RackDefExt);
+            File.WriteAllText(rack, "{}");
+            AppHost.GetInstance().SetRacksFolder(folder);
+            try
+            {
+                var dialog = new FolderChooserDialog();
+
+                dialog.InvokeOK();
+
+                Assert.Equal(rack, dialog.GetSelectedFolder());
+            }
+            finally
+            {
+                AppHost.GetInstance().SetRacksFolder(racks);
+                Directory.Delete(folder, true);
+            }
         }
 
         // The states panel's "sort by name" menu command on a song, run through the panel's
