@@ -499,7 +499,7 @@ public sealed class PluginChooserDialog : Dialog {
         }
       }
     };
-    this.list.Items.AddRange(Directory.EnumerateFiles(AppHost.GetInstance().GetTemplatesFolder(), pattern).OrderBy(x => x, StringComparer.InvariantCultureIgnoreCase));
+    this.list.Items.AddRange(SafeIo.SafeEnumerateFiles(AppHost.GetInstance().GetTemplatesFolder(), pattern).OrderBy(x => x, StringComparer.InvariantCultureIgnoreCase));
     this.list.Items.Insert(0, null);
     this.list.SelectedIndex = 0;
     if (PluginChooserDialog.lastPlacement != null)
