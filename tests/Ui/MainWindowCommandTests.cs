@@ -11,10 +11,12 @@ namespace Tests.Ui
     // last run version are set on the application object, the settings it reads, so the first-run
     // options do not open. Win32 windows: runs under Wine (.ci/run), skipped here.
     [Collection("AppHost")]
-    public class MainWindowCommandTests : IDisposable
+    public class MainWindowCommandTests
     {
         // The main window is started once a process, as the program starts it once, and stays
-        // open: its close ends the toolkit's animation timer for good (Program's end).
+        // open: its close ends the toolkit's animation timer for good (Program's end). Its
+        // application object stays current as long, as in the program (the window's activation
+        // and deactivation call it while later tests open windows of their own).
         static readonly string s_folder = Path.Combine(Path.GetTempPath(), "main-window-tests-" + Guid.NewGuid().ToString("N"));
         static AppHost s_host;
         static MainWindow2 s_window;
@@ -58,11 +60,6 @@ namespace Tests.Ui
             CommandLineOptions.Instance = options;
             DataDirectory.ResetDataRoot();
             return s_window;
-        }
-
-        public void Dispose()
-        {
-            AppHost.SetCurrent(null);
         }
 
         [Fact, Trait("Win32", "Wine")]
