@@ -1144,6 +1144,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
 
         // Shut down the singletons
         Cantabile.Program.Shutdown();
+        RestartApplication();
 
         // Release Notifyicon
         m_notifyIcon?.Dispose();

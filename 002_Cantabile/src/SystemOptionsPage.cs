@@ -144,6 +144,7 @@ internal sealed class SystemOptionsPage : OptionsPage
 				},
 				new Button(Localizer.Localize("&Browse...", null))
 				{
+					Gone = !isExtensionsSupported,
 					MarginTop = 10,
 					GravityOverride = Gravity.Right | Gravity.CenterY,
 					Click = ChangeNewExtensionFolder
