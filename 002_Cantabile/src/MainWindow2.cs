@@ -2472,6 +2472,9 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         OnClose();
     }
 
+    // Starts a program from its command line: the platform's (a test watches the restart here)
+    internal static Action<string, string> Exec = Platform.Exec;
+
     /// <summary>
     /// Relaunches the same executable with the current command-line options rebuilt. It does
     /// nothing unless a restart was requested and the close went through.
@@ -2481,7 +2484,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         if (m_RestartRequested)
         {
             var mainExePath = Process.GetCurrentProcess().MainModule.FileName;
-            Platform.Exec(CommandLineQuoting.JoinArguments(new[] { CommandLineQuoting.QuoteArgument(mainExePath), CommandLineOptions.Instance.BuildSummary(true) }), null);
+            Exec(CommandLineQuoting.JoinArguments(new[] { CommandLineQuoting.QuoteArgument(mainExePath), CommandLineOptions.Instance.BuildSummary(true) }), null);
         }
     }
 
