@@ -74,7 +74,7 @@ public sealed class MidiPanel : LinearLayout, IVirtualListProvider, IProvideComm
     {
         Data.Clear();
 
-        foreach (var d in AppHost.GetInstance().GetMidiPorts().Where(a => a.Enabled && a.ShowInMonitor))
+        foreach (var d in AppHost.GetInstance().GetAudioPorts().Where(a => a.Enabled && a.ShowInMonitor))
         {
             var entry = new ListEntry();
             entry.Label = d.GetName();
@@ -82,7 +82,7 @@ public sealed class MidiPanel : LinearLayout, IVirtualListProvider, IProvideComm
             // The count includes d itself, so more than one means another enabled device shares
             // this name. Then the direction suffix tells them apart, even if the other device is
             // not shown in the monitor.
-            if (AppHost.GetInstance().GetMidiPorts().Where(a => a.Enabled && a.GetName() == d.GetName()).Count() > 1)
+            if (AppHost.GetInstance().GetAudioPorts().Where(a => a.Enabled && a.GetName() == d.GetName()).Count() > 1)
             {
                 entry.Label += d.IsInput() ? Localizer.Translate(" (To)", null) : Localizer.Translate(" (From)", null);
             }
@@ -100,7 +100,7 @@ public sealed class MidiPanel : LinearLayout, IVirtualListProvider, IProvideComm
         }
 
         // Add groups
-        foreach (var g in AppHost.GetInstance().GetAudioPorts().Where(a => a.Enabled && a.ShowInMonitor).GroupBy(a => a.GetName()))
+        foreach (var g in AppHost.GetInstance().GetMidiPorts().Where(a => a.Enabled && a.ShowInMonitor).GroupBy(a => a.GetName()))
         {
             var entry = new ListEntry();
             entry.IsHeader = true;

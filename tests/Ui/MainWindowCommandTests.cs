@@ -164,6 +164,18 @@ namespace Tests.Ui
             Assert.True(DocumentController.GetCurrent().BuildStatus().IsReady);
         }
 
+        // The side panel's port monitor lists the session's ports (the defaults of a first run)
+        // when they are activated, as the engine's start does: a row with a level slider for each
+        // audio port, one for each MIDI port's name.
+        [Fact, Trait("Win32", "Wine")]
+        public void ThePortMonitorListsThePortsWhenTheyAreActivated()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            StartOnASongWithThreeStates();
+            s_host.CreateDefaultPorts();
+            s_host.PortsActivated.Invoke();
+        }
+
         // The primary gain curve named in the settings reaches the volume sliders.
         [Fact, Trait("Win32", "Wine")]
         public void ThePrimaryGainCurveNamedInTheSettingsReachesAVolumeSlider()
