@@ -17,9 +17,9 @@ public sealed class ChannelGroup : IndicatorDefinition, INodeTree, IAudioDevice,
     {
     }
 
-    public ChannelGroup(bool isOutput)
+    public ChannelGroup(bool isInput)
     {
-        _isOutput = isOutput;
+        _isOutput = !isInput;
     }
 
     public PluginHost GetDocument()

@@ -335,7 +335,8 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     /// <summary>
     /// Startup order matters. Settings load first, then the options dialog shows if no audio driver
     /// is configured, then the window opens, which must happen before plugin editors. After that
-    /// the engine starts, followed by the set list, the song and the recording set.
+    /// the plugin list loads and the engine starts, followed by the set list, the song and the
+    /// recording set.
     /// </summary>
     public void OnStart()
     {
@@ -377,6 +378,9 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
 
         // Need to open before showing plugin editors
         Open();
+
+        // Load the plugin list, scanning the plugin folders first unless the crash check said not to
+        app.GetPluginCache().RescanPlugins(OptionsDialog2.ThirdOptionChecked);
 
         // Calculate delay before starting engine (none after the crash check's first option)
         int delay = CommandLineOptions.Instance.GetThreadCount();

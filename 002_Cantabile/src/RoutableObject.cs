@@ -400,7 +400,8 @@ public abstract class RoutableObject : IJsonWriting, IColored
 
     // The object's part in the document's life: load, save, states, reset and removal
     public virtual void OnLoad() { }
-    public virtual void OnAfterLoad() { }
+    // The document resolves its objects after its file is read (RackDocument): each loads then
+    public virtual void OnAfterLoad() { OnLoad(); }
     public virtual void OnSaving() { }
     public virtual void OnReset() { }
     public virtual void OnRemoved() { }

@@ -6,7 +6,8 @@
  * what is inserted), calls back at once where the caller waits for a callback, lists one
  * stand-in audio driver with its channels, sample rates and buffer sizes, keeps blobs and the
  * real-time heap, and evaluates the expressions and curves the program compiles for it.
- * No plugin loads here: the plugin constructors fail with an error code.
+ * A plugin file is any file named *.vst3: of it the stand-in makes a plain pass-through plugin
+ * (see "plugins" below); other files are refused with an error code.
  *
  * Built with gcc as libCantabileCore.so (tests on Linux) and with x86_64-w64-mingw32-gcc as
  * CantabileCore.dll (the program under Wine); see build.sh.
@@ -15,6 +16,7 @@
 #include <stdio.h>
 #include <stdlib.h>
 #include <string.h>
+#include <ctype.h>
 #include <math.h>
 #include <time.h>
 
@@ -164,6 +166,13 @@ static void freeObject(Object *o)
 
 /* Numbers of NativeFunction (002_Cantabile/src/NativeFunction.cs) and the transport's bare 54. */
 enum { F_DRIVER = -1, F_CLOCK = 1, F_CURVEMAPPING = 7, F_HOST = 9, F_METRONOME = 29, F_CLIP = 38, F_PROXY = 52, F_TRANSPORT = 54, F_EVENTSINK = 71 };
+/* A plugin (made by Vst2Plugin_construct) and the scanner's module object (NativeObjectType.Module). */
+enum { F_PLUGIN = -2, F_MODULE = 104 };
+static int pluginBehaviour(Object *o, int prop, int hasValue, intptr_t value, intptr_t *result);
+static intptr_t moduleLoad(Object *o, const char *path);
+static void pluginValueText(Object *o, int index, char *text, size_t cap);
+static void pluginSaveState(Object *o, void (*cb)(int, const void *));
+static void pluginLoadState(Object *o, int len, const void *buffer);
 
 /* The stand-in driver reports itself active and selectable (DeviceFlags). */
 #define DRIVER_FLAGS (1 | 4)
@@ -314,7 +323,9 @@ static int behaviour(Object *o, int prop, int hasValue, intptr_t value, intptr_t
         }
         return 0;
     case F_EVENTSINK:
-        return prop == 2;                                                   /* take next event: none routed in */
+        return prop == 2;
+    case F_PLUGIN:
+        return pluginBehaviour(o, prop, hasValue, value, result);                                                   /* take next event: none routed in */
     case F_TRANSPORT:
         switch (prop) {
         case 1: *result = storedPtr(o, 0) != 0; return 1;                   /* can be controlled: has a current item */
@@ -399,6 +410,8 @@ API intptr_t Interop_InvokeString(Object *o, int prop, const char *value)
 {
     if (!o)
         return 0;
+    if (o->function == F_MODULE && prop == 1)
+        return moduleLoad(o, value);
     Value *v = writeValue(o, prop, 0, V_STRING);
     v->s = dupstr(value);
     return 0;
@@ -423,6 +436,12 @@ API intptr_t Interop_InvokePtrPtr(Object *o, int prop, intptr_t objectId, intptr
 
 API void Interop_GetString(Object *o, int prop, int index, void (*cb)(const char *))
 {
+    char text[32];
+    if (o && o->function == F_PLUGIN && prop == 68 && cb) {
+        pluginValueText(o, index, text, sizeof(text));
+        cb(text);
+        return;
+    }
     Value *v = readValue(o, prop, index);
     if (cb)
         cb(v && v->s ? v->s : "");
@@ -463,6 +482,10 @@ API int64_t Interop_GetInt64(Object *o, int prop, int64_t key)
 API int Interop_GetByteArray(Object *o, int prop, void (*cb)(int, const void *))
 {
     static unsigned char empty;
+    if (o && o->function == F_PLUGIN && (prop == 23 || prop == 24) && cb) {
+        pluginSaveState(o, cb);
+        return 0;
+    }
     Value *v = readValue(o, prop, 0);
     if (cb) {
         if (v && v->kind == V_BYTES && v->nbytes > 0)
@@ -477,6 +500,10 @@ API int Interop_SetByteArray(Object *o, int prop, int len, const void *buffer)
 {
     if (!o)
         return 1;
+    if (o->function == F_PLUGIN && (prop == 27 || prop == 28)) {
+        pluginLoadState(o, len, buffer);
+        return 0;
+    }
     Value *v = writeValue(o, prop, 0, V_BYTES);
     if (len > 0 && buffer) {
         v->bytes = malloc(len);
@@ -560,14 +587,14 @@ API void Interop_SetTitle(const char *title)
     g_title = dupstr(title);
 }
 
-/* Error codes: 0 none; 1 the stand-in loads no plugins; 2 unknown driver. */
+/* Error codes: 0 none; 1 not a plugin file of the stand-in's (a .vst3 file); 2 unknown driver. */
 API void Interop_GetErrorString(int code, void (*cb)(const char *))
 {
     if (!cb)
         return;
     switch (code) {
     case 0: cb("No error"); break;
-    case 1: cb("The stand-in engine loads no plugins"); break;
+    case 1: cb("Not a plugin file: the stand-in engine loads files named *.vst3"); break;
     case 2: cb("Unknown audio driver"); break;
     default: cb("Error"); break;
     }
@@ -999,14 +1026,202 @@ API void DeleteReapeaksFile(const char *path)
     free(peaks);
 }
 
-/* ---------------------------------------------------------------- plugins: none load here */
+/* ---------------------------------------------------------------- plugins: a plain pass-through */
 
-API intptr_t Vst2Plugin_construct(const char *path, int *error) { (void)path; if (error) *error = 1; return 0; }
+/*
+ * A plugin file is any file whose name ends in .vst3 (what is in it is not read): the scanner's
+ * module object loads it, and Vst2Plugin_construct makes of it a plugin that passes its audio
+ * through, named after the file: a VST3 effect with one stereo bus in and out, one MIDI port in
+ * and out, one program and PLUGIN_PARAMS parameters (values 0 to 1) that read back as set. Its
+ * state (the program and the values) is saved and loaded as bytes. Other files are refused
+ * (error 1).
+ */
+#define PLUGIN_PARAMS 4
+#define PARAM_DEFAULT 0.5
+#define PLUGIN_VENDOR "Stand-in engine"
+
+typedef struct { int index; double value; } ParameterValue;        /* PluginInstance.ParameterValue */
+typedef struct { const char *name; } ItemName;                     /* PluginInstance.ItemName */
+typedef struct { const char *name; int channelCount; uint64_t arrangement; int flags; } AudioPortInfo;
+typedef struct { int32_t program; int32_t count; double values[PLUGIN_PARAMS]; } PluginState;
+
+static int isPluginFile(const char *path)
+{
+    static const char ext[] = ".vst3";
+    size_t n = path ? strlen(path) : 0;
+    if (n < sizeof(ext) - 1)
+        return 0;
+    for (size_t i = 0; i < sizeof(ext) - 1; i++)
+        if (tolower((unsigned char)path[n - 5 + i]) != ext[i])
+            return 0;
+    FILE *f = fopen(path, "rb");
+    if (f)
+        fclose(f);
+    return f != NULL;
+}
+
+/* The file's name without its folder and extension: the plugin's name and id. */
+static void baseName(const char *path, char *name, size_t cap)
+{
+    const char *start = path;
+    for (const char *p = path; *p; p++)
+        if (*p == '/' || *p == '\\')
+            start = p + 1;
+    const char *dot = strrchr(start, '.');
+    size_t n = dot ? (size_t)(dot - start) : strlen(start);
+    if (n >= cap)
+        n = cap - 1;
+    memcpy(name, start, n);
+    name[n] = 0;
+}
+
+static void keepString(Object *o, int prop, intptr_t key, const char *s) { writeValue(o, prop, key, V_STRING)->s = dupstr(s); }
+static void keepInt(Object *o, int prop, int64_t n) { Value *v = writeValue(o, prop, 0, V_INT); v->i = n; v->d = (double)n; }
+static void keepParameter(Object *o, int index, double d) { writeValue(o, 16, index, V_DOUBLE)->d = d; }
+
+static double parameterValue(Object *o, int index)
+{
+    Value *v = findValue(o, 16, index);
+    return v ? v->d : 0;
+}
+
+/* The module object's load (slot 1, ModuleHandle.cs): 0 and what it reports, or error 1. */
+static intptr_t moduleLoad(Object *o, const char *path)
+{
+    if (!isPluginFile(path))
+        return 1;
+    char name[256];
+    baseName(path, name, sizeof(name));
+    keepString(o, 2, 0, name);                                          /* product */
+    keepString(o, 3, 0, "1.0");                                         /* version */
+    keepString(o, 4, 0, PLUGIN_VENDOR);                                 /* company */
+    keepString(o, 5, 0, name);                                          /* id */
+    keepString(o, 6, 0, sizeof(void *) == 8 ? "64bit" : "32bit");       /* platform */
+    keepInt(o, 7, 1);                                                   /* category: effect */
+    keepInt(o, 9, 1);                                                   /* MIDI inputs */
+    keepInt(o, 10, 1);                                                  /* MIDI outputs */
+    keepInt(o, 11, 1);                                                  /* audio inputs */
+    keepInt(o, 12, 1);                                                  /* sends MIDI */
+    return 0;
+}
+
+API intptr_t Vst2Plugin_construct(const char *path, int *error)
+{
+    /* What PluginInstance reads by slot: 7 and 8 its audio input and output channels, 10 its
+       programs, 14 its parameters, 32 its format (VST3), 36/37 takes and makes MIDI, 44 an effect,
+       52/53 MIDI ports in and out, 54/55 audio buses in and out. */
+    static const int counts[][2] = {
+        { 7, 2 }, { 8, 2 }, { 10, 1 }, { 14, PLUGIN_PARAMS }, { 32, 1 }, { 36, 1 }, { 37, 1 },
+        { 44, 1 }, { 52, 1 }, { 53, 1 }, { 54, 1 }, { 55, 1 },
+    };
+    if (!isPluginFile(path)) {
+        if (error)
+            *error = 1;
+        return 0;
+    }
+    if (error)
+        *error = 0;
+    Object *o = newObject(F_PLUGIN, 0);
+    char name[256], text[32];
+    baseName(path, name, sizeof(name));
+    for (int i = 0; i < COUNT(counts); i++)
+        keepInt(o, counts[i][0], counts[i][1]);
+    keepString(o, 29, 0, path);                                         /* file */
+    keepString(o, 30, 0, name);                                         /* id, as the module's */
+    keepString(o, 31, 0, "1.0");                                        /* version */
+    keepString(o, 64, 0, "Default");                                    /* program 0's name */
+    keepString(o, 71, 0, PLUGIN_VENDOR);
+    keepString(o, 72, 0, name);                                         /* product */
+    for (int i = 0; i < PLUGIN_PARAMS; i++) {
+        snprintf(text, sizeof(text), "Parameter %d", i + 1);
+        keepString(o, 65, i, text);                                     /* parameter names */
+        keepParameter(o, i, PARAM_DEFAULT);
+    }
+    return (intptr_t)o;
+}
+
+/* Plugin calls that do more than keep a value (the slots of PluginInstance in Plugin.cs). */
+static int pluginBehaviour(Object *o, int prop, int hasValue, intptr_t value, intptr_t *result)
+{
+    int index = (int)value;
+    switch (prop) {
+    case 13: case 45: if (hasValue) keepInt(o, 12, value); return 1;    /* choose the program */
+    case 15: *result = value; return 1;                                 /* parameter id: its index */
+    case 17:                                                            /* set a parameter */
+        if (value && ((ParameterValue *)value)->index >= 0 && ((ParameterValue *)value)->index < PLUGIN_PARAMS)
+            keepParameter(o, ((ParameterValue *)value)->index, ((ParameterValue *)value)->value);
+        return 1;
+    case 18: if (index >= 0 && index < PLUGIN_PARAMS) keepParameter(o, index, PARAM_DEFAULT); return 1;  /* reset */
+    case 19: *result = index >= 0 && index < PLUGIN_PARAMS; return 1;   /* has the parameter */
+    case 20: return 1;                                                  /* parameter flags: none */
+    case 46: *result = index >= 0 && index < storedPtr(o, 10); return 1;    /* has the program */
+    case 47: *result = storedPtr(o, 48) != 0; return 1;                 /* bypassed, as set at 48 */
+    case 73: *result = storedPtr(o, 74); return 1;                      /* precision, as set at 74 */
+    }
+    return 0;
+}
+
+/* A parameter's value as text (slot 68). */
+static void pluginValueText(Object *o, int index, char *text, size_t cap)
+{
+    snprintf(text, cap, "%.2f", parameterValue(o, index));
+}
+
+/* The state (slots 23 and 24: the program's and the bank's, one here) and its load (27 and 28). */
+static void pluginSaveState(Object *o, void (*cb)(int, const void *))
+{
+    PluginState state;
+    memset(&state, 0, sizeof(state));
+    state.program = (int32_t)storedPtr(o, 12);
+    state.count = PLUGIN_PARAMS;
+    for (int i = 0; i < PLUGIN_PARAMS; i++)
+        state.values[i] = parameterValue(o, i);
+    cb((int)sizeof(state), &state);
+}
+
+static void pluginLoadState(Object *o, int len, const void *buffer)
+{
+    PluginState state;
+    if (len != (int)sizeof(state) || !buffer)
+        return;
+    memcpy(&state, buffer, sizeof(state));
+    keepInt(o, 12, state.program);
+    for (int i = 0; i < PLUGIN_PARAMS && i < state.count; i++)
+        keepParameter(o, i, state.values[i]);
+}
+
 API intptr_t Vst3Plugin_construct(const char *path, const void *classId, int *error) { (void)path; (void)classId; if (error) *error = 1; return 0; }
-API BOOL8 Plugin_GetMidiPortInfo(void *plugin, BOOL32 direction, int index, void *cb) { return 0; }
-API BOOL8 Plugin_GetAudioPortInfo(void *plugin, BOOL32 direction, int index, void *cb) { return 0; }
+
+API BOOL8 Plugin_GetMidiPortInfo(Object *plugin, BOOL32 direction, int index, void (*cb)(ItemName))
+{
+    if (!plugin || index < 0 || index >= storedPtr(plugin, direction ? 52 : 53) || !cb)
+        return 0;
+    ItemName info = { direction ? "MIDI In" : "MIDI Out" };
+    cb(info);
+    return 1;
+}
+
+API BOOL8 Plugin_GetAudioPortInfo(Object *plugin, BOOL32 input, int index, void (*cb)(AudioPortInfo))
+{
+    if (!plugin || index < 0 || index >= storedPtr(plugin, input ? 54 : 55) || !cb)
+        return 0;
+    AudioPortInfo info = { "Main", 2, 3, 0 };                           /* stereo: left and right */
+    cb(info);
+    return 1;
+}
+
+API void Plugin_GetAllParametersForProgram(Object *plugin, int program, int count, ParameterValue *values)
+{
+    (void)program;
+    for (int i = 0; plugin && values && i < count && i < PLUGIN_PARAMS; i++) {
+        values[i].index = i;
+        values[i].value = parameterValue(plugin, i);
+    }
+}
+
+/* The audio ports come as port info (slot 56, the VST3 bus list, reads 0), and no VST2 plugin is
+   made here (a .vst3 file reports the VST3 format), so no bus, shell or VST2 info is given. */
 API BOOL8 Plugin_GetAudioBusInfo(void *plugin, int portIndex, void *cb) { return 0; }
-API void Plugin_GetAllParametersForProgram(void *plugin, int program, int count, void *values) { }
 API BOOL8 Vst2Plugin_GetPluginInfo(void *plugin, void *cb) { return 0; }
 API BOOL8 Vst2Plugin_EnumShellPlugins(void *plugin, void *cb) { return 0; }
 API int Testing_pluginSaveBankToFailingStream(void *plugin, int failAfter) { return 1; }
