@@ -323,9 +323,9 @@ static int behaviour(Object *o, int prop, int hasValue, intptr_t value, intptr_t
         }
         return 0;
     case F_EVENTSINK:
-        return prop == 2;
+        return prop == 2;                                                   /* take next event: none routed in */
     case F_PLUGIN:
-        return pluginBehaviour(o, prop, hasValue, value, result);                                                   /* take next event: none routed in */
+        return pluginBehaviour(o, prop, hasValue, value, result);
     case F_TRANSPORT:
         switch (prop) {
         case 1: *result = storedPtr(o, 0) != 0; return 1;                   /* can be controlled: has a current item */
@@ -1052,7 +1052,7 @@ static int isPluginFile(const char *path)
     if (n < sizeof(ext) - 1)
         return 0;
     for (size_t i = 0; i < sizeof(ext) - 1; i++)
-        if (tolower((unsigned char)path[n - 5 + i]) != ext[i])
+        if (tolower((unsigned char)path[n - (sizeof(ext) - 1) + i]) != ext[i])
             return 0;
     FILE *f = fopen(path, "rb");
     if (f)
