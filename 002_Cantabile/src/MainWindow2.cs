@@ -383,6 +383,9 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         if (OptionsDialog2.FirstOptionChecked)
             delay = -1;
 
+        // Load the plugin list, scanning first unless the crash check's third option says not to
+        app.GetPluginCache().RescanPlugins(OptionsDialog2.ThirdOptionChecked);
+
         // Start the audio engine now or after a delay
         if (delay == 0)
         {
@@ -4498,7 +4501,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
 
     /// <summary>
     /// Only in normal mode. Brings back the panel arrangement SaveTabSetToSong stored on the song;
-    /// with none stored the panels are left as they are.
+    /// with none stored, an empty one: a single panel, given the song's tab (RestoreState).
     /// </summary>
     void RestoreNormalTabSet()
     {
@@ -4506,8 +4509,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             return;
 
         var ts = AppHost.GetInstance().GetCurrentSong()?.ViewState.GetValueAs<SplitRackView.SplitLayoutState>(StringDecoder.GetString(1409982925));
-        if (ts != null)
-            m_View.RestoreState(ts);
+        m_View.RestoreState(ts ?? new SplitRackView.SplitLayoutState());
     }
 
     public SplitRackView GetViewLayout()

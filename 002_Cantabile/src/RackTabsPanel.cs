@@ -125,8 +125,10 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
             return;
         }
 
-        // Falls back to a new tab whose view mode follows the host's routing diagram preference.
-        AddItem(new RackTab(AppHost.GetInstance().GetCurrentSong(), AppHost.GetInstance().PreferRoutingDiagram ? RackViewMode.Wiring : RackViewMode.Table));
+        // Falls back to a new tab whose view mode follows the host's routing diagram preference,
+        // selected as a taken one is.
+        AddItem(tab = new RackTab(AppHost.GetInstance().GetCurrentSong(), AppHost.GetInstance().PreferRoutingDiagram ? RackViewMode.Wiring : RackViewMode.Table));
+        SelectItem(tab);
     }
 
     /// <summary>

@@ -154,7 +154,7 @@ public sealed class SplitRackView : LinearLayout, IProvideCommandTarget
     {
         var v = _splitterPanel.SubViews.OfType<RackTabsPanel>().SelectMany(x => x.GetRackTabItems())
                         .Where(x => ReferenceEquals(x.GetRackSource(), rack))
-                        .OrderBy(x => (x.GetViewMode() == RackViewMode.View || x.GetViewMode() == RackViewMode.Wiring) == wantManual) // manual cues have same value for these two modes
+                        .OrderBy(x => (x.GetViewMode() == RackViewMode.View || x.GetViewMode() == RackViewMode.Wiring) == wantManual) // View is the table: the two routing views rank alike
                         .ThenBy(x => x.IsActive())
                         .LastOrDefault();
 

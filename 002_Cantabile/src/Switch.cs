@@ -455,7 +455,7 @@ public sealed class FindRoutableDialog : Dialog
         {
             MainWindow2.Instance.GetRackCommandHandler(_state.GetOwner(), true);
             MainWindow2.Instance.SetSidePanelTab(SidePanelTab.States);
-            MainWindow2.Instance.GetSidePanelView().GetPendingPanel().ScrollToState(_state);
+            MainWindow2.Instance.GetSidePanelView().GetPendingPanel()?.ScrollToState(_state);
         }
 
         public override bool CanExecute()

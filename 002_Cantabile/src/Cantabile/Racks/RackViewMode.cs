@@ -2,6 +2,8 @@ namespace Cantabile.Racks;
 
 /// <summary>
 /// The views a rack is shown in (Count of them, cycled in this order); Any matches each of them.
+/// View and Manual name the table and the routing diagram where a rack is revealed
+/// (SplitRackView.ShowRackView, as GetOrCreateRackTab picks them by IsRoutingDiagramView).
 /// </summary>
 public enum RackViewMode
 {
@@ -10,6 +12,6 @@ public enum RackViewMode
     Bindings,
     Count,
     Any,
-    View,
-    Manual,
+    View = Table,
+    Manual = Wiring,
 }
