@@ -197,6 +197,55 @@ namespace Tests.Ui
             Assert.NotNull(panel.GetActiveRackView());
         }
 
+        // The window started on a song with no saved panel arrangement (a new song's) holds the
+        // song's tab; file.save, which the song's rack view handles (through the focus), writes
+        // the song's file.
+        [Fact, Trait("Win32", "Wine")]
+        public void TheStartedSongWithNoSavedArrangementHasItsTabAndFileSaveWritesIt()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            var window = StartOnASongWithThreeStates();
+            var song = AppHost.GetInstance().GetCurrentSong();
+            // Selected, as another test may have opened another tab over it
+            window.GetViewLayout().GetActivePanel().GetRackTabItems().Single(t => t.GetRackSource() == song).Activate2();
+            File.Delete(song.GetFilePath());
+
+            Assert.True(window.GetMainCommandTarget().ExecuteCommand("file.save", null));
+
+            Assert.True(File.Exists(song.GetFilePath()));
+        }
+
+        // Edit > Find's OK on a song's state, with no tab showing the song (its tab closed), opens
+        // the song's tab, with no error box.
+        [Fact, Trait("Win32", "Wine")]
+        public void FindsOkOnAStateOpensTheSongsTabWithNoErrorBox()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            var window = StartOnASongWithThreeStates();
+            var song = AppHost.GetInstance().GetCurrentSong();
+            var panel = window.GetViewLayout().GetActivePanel();
+            foreach (var tab in panel.GetRackTabItems().Where(t => t.GetRackSource() == song).ToList())
+                panel.RemoveItem((IPluginView)tab);
+            string shown = null;
+            var reader = new System.Threading.Thread(() => shown = DialogTests.ReadAndCloseMessageBox());
+            Timer.OneShot(0.2, () =>
+            {
+                var dialog = Window.AllWindows.OfType<FindRoutableDialog>().Single();
+                var root = ((ViewHost)dialog.Client).RootView;
+                ((TextField)root.FindViewById("searchText")).Text = "Verse";
+                var results = root.FindViewById("results");
+                results.GetType().GetProperty("SelectedIndex").SetValue(results, 0);
+                reader.Start();
+                dialog.InvokeOK();
+            });
+
+            Assert.True(window.GetMainCommandTarget().ExecuteCommand("edit.globalFind", null));
+
+            reader.Join();
+            Assert.Null(shown);
+            Assert.Same(song, panel.GetActiveRackSource());
+        }
+
         // Show Externally Held Notes: with no note or controller held on an input device, its
         // message box says so.
         [Fact, Trait("Win32", "Wine")]
