@@ -4506,7 +4506,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
 
     /// <summary>
     /// Only in normal mode. Brings back the panel arrangement SaveTabSetToSong stored on the song;
-    /// with none stored the panels are left as they are.
+    /// with none stored, an empty one: a single panel, given the song's tab (RestoreState).
     /// </summary>
     void RestoreNormalTabSet()
     {
@@ -4514,8 +4514,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             return;
 
         var ts = AppHost.GetInstance().GetCurrentSong()?.ViewState.GetValueAs<SplitRackView.SplitLayoutState>(StringDecoder.GetString(1409982925));
-        if (ts != null)
-            m_View.RestoreState(ts);
+        m_View.RestoreState(ts ?? new SplitRackView.SplitLayoutState());
     }
 
     public SplitRackView GetViewLayout()
