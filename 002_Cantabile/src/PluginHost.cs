@@ -2383,7 +2383,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		private List<ChannelFader> fadeRoutes;
 		private Dictionary<MidiOutputPage, InputPortBinding> inputBindings;
 		private Dictionary<EmptyDataProvider, OutputPortBinding> outputBindings;
-		private MainSink mainRoute;
+		private MainSink mainRoute = new MainSink();
 
 		public ProcessorSession(PluginHost owner)
 		{

@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Concurrent;
+using System.IO;
 using System.Linq;
 using System.Threading;
 using Xunit;
@@ -86,5 +87,27 @@ namespace Tests.Transport
             Assert.Null(transport.GetCurrentItem());
             Assert.False(transport.IsPlaying());
         }
-    }
+        // A plugin slot in the song (any *.vst3 file on the engine stand-in) is started when the
+        // song processes, its output joined to the song, and stopped with the engine.
+        [Fact]
+        public void APluginSlotInTheSongRunsWhileTheEngineRuns()
+        {
+            var file = Path.Combine(Path.GetTempPath(), "transport-" + Guid.NewGuid().ToString("N") + ".vst3");
+            File.WriteAllBytes(file, new byte[0]);
+            _host.SetAudioDriver(AudioDevice.GetAvailableDrivers().Single(d => d.GetDeviceType() == AudioBackendKind.WASAPIOut));
+            _host.StartEngine();
+            _host.CreateNewSong(null);
+            var slot = new PluginHost();
+            slot.SetPluginPath(file);
+            slot.SetRunMode(Cantabile.RunMode.Running);
+            slot.LoadPlugin();
+            _host.GetCurrentSong().InsertObject(-1, slot);
+            CommandQueue.Instance.WaitForFlush();
+
+            Assert.NotNull(slot.GetWiringPath());
+            _host.StopEngine();
+            Assert.Null(slot.GetWiringPath());
+            File.Delete(file);
+        }
+}
 }
