@@ -12,7 +12,8 @@ namespace Topten.GuiKit.Gtl
     /// <remarks>
     /// Stand-in: the theme language's interpreter isn't part of the source, so a package's text is
     /// loaded but defines no classes; every class comes back as a new default instance of the
-    /// requested type (once per class name and arguments), its unset fonts the toolkit's default font.
+    /// requested type (once per class name and arguments), its unset fonts the toolkit's default font
+    /// and its unset tables empty.
     /// </remarks>
     public class Context : IResourceProvider
     {
@@ -74,6 +75,9 @@ namespace Topten.GuiKit.Gtl
             // The package would give each font the class draws with: an unset one is the toolkit's default font.
             foreach (var field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance).Where(x => x.FieldType == typeof(Font) && x.GetValue(created) == null))
                 field.SetValue(created, SystemMetrics.DefaultFont);
+            // Each table it gives (the rack view's wire colours by kind) is there, with no entry.
+            foreach (var field in typeof(T).GetFields(BindingFlags.Public | BindingFlags.Instance).Where(x => x.FieldType.IsGenericType && x.FieldType.GetGenericTypeDefinition() == typeof(Dictionary<,>) && x.GetValue(created) == null))
+                field.SetValue(created, Activator.CreateInstance(field.FieldType));
             _classInstances[key] = created;
             return created;
         }
