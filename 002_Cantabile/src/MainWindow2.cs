@@ -43,7 +43,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     string m_filenameAwaitingDrop;
     string m_UserResourceFolder;
     [Json("defaultWiringScale")]
-    public float DefaultWiringScale;
+    public float DefaultWiringScale = 1f;
     public PriorityEvent<bool> LiveModeChanged;
     [Json("pointerLock")]
     bool m_PointerLockMode;

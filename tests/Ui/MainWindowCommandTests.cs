@@ -224,6 +224,18 @@ namespace Tests.Ui
             Assert.True(File.Exists(song.GetFilePath()));
         }
 
+        // A rack's routing diagram, with no zoom saved in the settings, is at full scale (it was
+        // at the settings' unset 0, which drew nothing).
+        [Fact, Trait("Win32", "Wine")]
+        public void TheRoutingDiagramWithNoSavedZoomIsAtFullScale()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            var host = StartOnASongWithThreeStates().GetActiveRack().GetActiveRackView();
+            host.SetViewMode(Cantabile.Racks.RackViewMode.Wiring);
+
+            Assert.Equal(1.0, (double)((DiagramView)host.GetActiveView()).GetContentView().ContentScale);
+        }
+
         // Edit > Find's OK on a song's state, with no tab showing the song (its tab closed), opens
         // the song's tab, with no error box.
         [Fact, Trait("Win32", "Wine")]
