@@ -1151,7 +1151,7 @@ static int pluginBehaviour(Object *o, int prop, int hasValue, intptr_t value, in
         if (value && ((ParameterValue *)value)->index >= 0 && ((ParameterValue *)value)->index < PLUGIN_PARAMS)
             keepParameter(o, ((ParameterValue *)value)->index, ((ParameterValue *)value)->value);
         return 1;
-    case 18: if (index >= 0 && index < PLUGIN_PARAMS) keepParameter(o, index, PARAM_DEFAULT); return 1;  /* reset */
+    case 18: return 1;                                                  /* follows each set: keeps the value set */
     case 19: *result = index >= 0 && index < PLUGIN_PARAMS; return 1;   /* has the parameter */
     case 20: return 1;                                                  /* parameter flags: none */
     case 46: *result = index >= 0 && index < storedPtr(o, 10); return 1;    /* has the program */

@@ -31,7 +31,8 @@ namespace Tests.Racks
         // A plugin file in a folder the catalogue scans is listed (and kept in its cache file; a
         // .dll the engine does not load is not); inserted into a song as Insert > Plugin does
         // (RackViewHost.InsertPluginFromFile), it has its ports, parameters and routes, and a value
-        // set on it is saved with the song and back when the song is opened again.
+        // set on it as the parameter window's slider sets it (PluginEditorView.OnSliderValueChanged:
+        // SetDouble, then Reset) is saved with the song and back when the song is opened again.
         [Fact]
         public void APluginFileInAScannedFolderIsListedInsertedAndKeptBySaveAndOpen()
         {
@@ -69,6 +70,7 @@ namespace Tests.Racks
             Assert.Equal(4, plugin.GetParameterCount());
             Assert.Equal("Parameter 2", plugin.GetParameterAt(1).GetText());
             plugin.GetParameterAt(1).SetDouble(0.25);
+            plugin.GetParameterAt(1).Reset();
 
             var path = Path.Combine(_folder, "a.song");
             song.SaveFile(path, true);
