@@ -94,8 +94,11 @@ public abstract class RoutableObject : IJsonWriting, IColored
 
     protected RoutableObject()
     {
-        _wires.onItemAdded = (index, wire) => { wire.SetRoute(this); _host?.MarkObjectChanged(this); };
-        _wires.onItemRemoved = (index, wire) => { wire.SetRoute(null); _host?.MarkObjectChanged(this); };
+        // The document's hooks as its listeners read them: OnWireAdding for a route added,
+        // OnWireAdded for one removed (after OnWireDiscarded, while the route still has its owner)
+        _wires.onItemAdded = (index, wire) => { wire.SetRoute(this); _host?.OnWireAdding(this, index, wire); };
+        _wires.onItemRemoved = (index, wire) => { _host?.OnWireDiscarded(wire); wire.SetRoute(null); _host?.OnWireAdded(this, index, wire); };
+        _wires.onItemMoved = (from, to) => _host?.OnWireMoved(this, from, to);
     }
 
     public abstract RoutableObjectKind GetObjectKind();
