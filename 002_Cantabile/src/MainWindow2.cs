@@ -126,7 +126,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     AutoScrollBehaviour m_AutoScrollSetList;
     AutoScrollBehaviour m_AutoScrollSongParts;
     AutoScrollBehaviour m_AutoScrollRackStates;
-    MidiMonitorFilter m_MidiMonitorSettings;
+    MidiMonitorFilter m_MidiMonitorSettings = new MidiMonitorFilter();
     Dictionary<string, string> m_RecorderPortSets;
     [Json("recorderPortSets2", KeepInstance = true)]
     Dictionary<string, PortRecordingOptions> m_RecorderPortSets2;

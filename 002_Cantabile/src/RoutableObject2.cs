@@ -420,6 +420,10 @@ public abstract class RoutableObject2 : IJsonWriting, INamedItem, IBlockProvider
         return _name;
     }
 
+    // A new route has no name (it is named only by a rename): lists and windows title it by its
+    // name, or else by its ends, as the routes' status key does
+    string INamedItem.GetName() => SessionInfo.BuildSessionKey(this);
+
     public void SetName(string name)
     {
         _name = name;
