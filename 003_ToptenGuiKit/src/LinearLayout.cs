@@ -12,7 +12,8 @@ namespace Topten.GuiKit;
 /// (or its own GravityOverride). Children sized to fill (-1) along the orientation share the space
 /// the others leave, in proportion to their Weight. The layout's gravity along the orientation
 /// places the run of children as a whole: at the start, centered or at the end. Gone children
-/// take no slot.
+/// take no slot. Like a FrameLayout, a linear layout fills its parent both ways (-1) unless its
+/// Width or Height is set (-2 sizes it to its content).
 /// </remarks>
 public class LinearLayout : LayoutContainer
 {
@@ -24,6 +25,8 @@ public class LinearLayout : LayoutContainer
 	public LinearLayout(Orientation orientation)
 	{
 		_orientation = orientation;
+		Width = -1;
+		Height = -1;
 	}
 
 	Orientation _orientation;

@@ -35,5 +35,47 @@ namespace Tests.Toolkit
             Assert.Equal(new RectangleI(145, 30, 30, 40), b.FramePixels);
             Assert.Equal(new RectangleI(180, 47, 10, 10), c.FramePixels);
         }
+
+        [Fact]
+        public void AColumnWithNoSizeBesideAFixedWidthViewTakesTheWidthItsRowLeaves()
+        {
+            // The plugin picker's shape: a fixed-width list, then a column with no size of its own
+            // whose children fill; a column sized to its content (-2) keeps its content's width
+            View field, plugins, button;
+            LinearLayout column, buttons;
+            var row = new LinearLayout(Orientation.Horizontal)
+            {
+                Spacing = 10,
+                InitSubViews = new View[]
+                {
+                    new View() { Width = 140, Height = -1 },
+                    column = new LinearLayout(Orientation.Vertical)
+                    {
+                        Spacing = 10,
+                        InitSubViews = new View[]
+                        {
+                            field = new View() { Width = -1, Height = 20 },
+                            plugins = new View() { Width = -1, Height = -1 },
+                        },
+                    },
+                    buttons = new LinearLayout(Orientation.Vertical)
+                    {
+                        Width = -2,
+                        InitSubViews = new View[] { button = new View() { Width = -1, Height = 20, MinWidth = 80 } },
+                    },
+                },
+            };
+
+            row.FramePixels = new RectangleI(0, 0, 714, 390);
+            row.LayoutSubviewsImmediate();
+            column.LayoutSubviewsImmediate();
+            buttons.LayoutSubviewsImmediate();
+
+            Assert.Equal(new RectangleI(150, 0, 474, 390), column.FramePixels);
+            Assert.Equal(new RectangleI(0, 0, 474, 20), field.FramePixels);
+            Assert.Equal(new RectangleI(0, 30, 474, 360), plugins.FramePixels);
+            Assert.Equal(new RectangleI(634, 0, 80, 390), buttons.FramePixels);
+            Assert.Equal(new RectangleI(0, 0, 80, 20), button.FramePixels);
+        }
     }
 }
