@@ -1024,10 +1024,11 @@ namespace Topten.GuiKit
 
 		protected override void OnLayoutContentChanged()
 		{
+			// The content is laid out at its measured size, so a new measure needs a new layout
+			InvalidateLayout();
 			if (UseMinSizeAsContentSize)
 			{
 				InvalidateMeasure();
-				InvalidateLayout();
 				_contentSizeChangedDuringLayout = true;
 			}
 			base.OnLayoutContentChanged();
