@@ -18,7 +18,7 @@ namespace Topten.GuiKit;
 public class LinearLayout : LayoutContainer
 {
 	public LinearLayout()
-		: this(Orientation.Horizontal)
+		: this(Orientation.Vertical)
 	{
 	}
 

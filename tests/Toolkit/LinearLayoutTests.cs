@@ -77,5 +77,29 @@ namespace Tests.Toolkit
             Assert.Equal(new RectangleI(634, 0, 80, 390), buttons.FramePixels);
             Assert.Equal(new RectangleI(0, 0, 80, 20), button.FramePixels);
         }
+
+        [Fact]
+        public void ALayoutGivenNoOrientationStacksItsChildrenOneUnderAnother()
+        {
+            // The Edit Shortcut Key box's shape: a label, a field as wide as the box, a button row
+            View label, field, buttons;
+            var layout = new LinearLayout()
+            {
+                Spacing = 8,
+                InitSubViews = new View[]
+                {
+                    label = new View() { Width = 60, Height = 15 },
+                    field = new View() { Width = -1, Height = 20 },
+                    buttons = new View() { Width = 100, Height = 25 },
+                },
+            };
+
+            layout.FramePixels = new RectangleI(0, 0, 300, 200);
+            layout.LayoutSubviewsImmediate();
+
+            Assert.Equal(new RectangleI(0, 0, 60, 15), label.FramePixels);
+            Assert.Equal(new RectangleI(0, 23, 300, 20), field.FramePixels);
+            Assert.Equal(new RectangleI(0, 51, 100, 25), buttons.FramePixels);
+        }
     }
 }
