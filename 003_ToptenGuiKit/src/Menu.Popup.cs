@@ -161,6 +161,21 @@ namespace Topten.GuiKit
         /// </remarks>
         public PopupWindow TrackPopup(ITrackablePopupWindow parentPopup, IAnchorContainer anchorContainer, Rectangle anchorRect, Gravity anchorPoint, PointerKind pointerKind)
         {
+            // A popped-up menu that routes its items nowhere of its own takes its command items
+            // (those with an id: others, passed up by menus that handle them, name no command) to
+            // the command target of the window it pops up over, as the menu bar does; on opening
+            // it asks there for their checks and titles, not for enabled and hidden states, which
+            // its makers set (feature gates) and that target would clear
+            if (Owner == null && ContainedItemClicked == null && anchorContainer is Window w)
+            {
+                ContainedMenuOpening = m => w.GetCommandTarget()?.UpdateMenu(m, false);
+                ContainedItemClicked = i =>
+                {
+                    if (i.Id != null)
+                        w.GetCommandTarget()?.ExecuteCommand(i.Id, i.Param);
+                };
+            }
+
             // Let the menus know it's opening
             OnMenuOpening();
             for (var m = this; m != null; m = m.Owner)
