@@ -467,6 +467,7 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
 
             _Container = new LinearLayout()
             {
+                Orientation = Orientation.Horizontal,
                 RenderMode = RenderMode.Rasterized,
                 ThemeClass = nameof(_Container),
                 Padding = new EdgeInsets(5, 0, 0, 0),

@@ -376,5 +376,22 @@ namespace Tests.Ui
 
             Assert.Equal(new[] { "Bridge", "chorus", "Verse" }, song.GetStateList().Select(s => s.GetName()));
         }
+
+        // The on-screen keyboard's strip at its bottom-right: the bank button and the show/hide
+        // button, each as tall as the strip, stand side by side.
+        [Fact, Trait("Win32", "Wine")]
+        public void TheKeyboardsBankAndHideButtonsStandSideBySide()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            var bar = StartOnASongWithThreeStates().GetKeyboardPanel().SubViews[0];
+            var strip = bar.SubViews[1];
+            bar.LayoutSubviewsImmediate();
+            strip.LayoutSubviewsImmediate();
+
+            var bank = strip.SubViews[0].FramePixels;
+            var hide = strip.SubViews[1].FramePixels;
+            Assert.Equal(bank.Top, hide.Top);
+            Assert.True(hide.Left >= bank.Right, $"bank {bank}, hide {hide}");
+        }
     }
 }
