@@ -1,6 +1,7 @@
 using System;
 using System.Collections.Generic;
 using System.Linq;
+using System.Threading.Tasks;
 using Cantabile;
 using Cantabile.Racks;
 using Topten.JsonKit;
@@ -410,6 +411,29 @@ public sealed class RackHost2 : RoutableObject, IToggleable, ISourceBundle, IObj
     public override string FindAudioPortName(string name) => PortNames(false, false).FirstOrDefault(x => x == name);
     public override string ResolveMidiFolderName(string name) => PortNames(true, true).FirstOrDefault(x => x == name);
     public override string ResolveAudioPortName(string name) => PortNames(false, true).FirstOrDefault(x => x == name);
+
+    // Running, the host is its hosted rack's ports (the rack runs as a document of its own):
+    // routes into the host feed its input ports, routes out of it take its output ports
+    internal override ModuleBase CreateWiringPath() => new HostedPorts(this);
+
+    sealed class HostedPorts : ModuleBase
+    {
+        readonly RackHost2 _owner;
+        public HostedPorts(RackHost2 owner) => _owner = owner;
+        public override RoutableObject CreateContext() => _owner;
+        public override void Reset() { }
+        public override Task InitializeAsync() => Task.CompletedTask;
+        public override void Release() { }
+
+        public override object ResolveValue(NodeKind kind, string name)
+        {
+            bool input = kind == NodeKind.MidiInput || kind == NodeKind.AudioInput;
+            if (kind.IsAudio())
+                return _owner.GetRack()?.GetAudioPorts().FirstOrDefault(x => x.IsInput == input && x.GetDisplayName() == name)?.GetRouter().GetMainBus();
+            var port = _owner.GetRack()?.GetMidiPorts().FirstOrDefault(x => x.IsInput == input && x.GetDisplayName() == name)?.GetState();
+            return input ? port?.GetInputChain() : port?.GetProcessor();
+        }
+    }
 
     // States
     public string GetId() => _rackFile ?? string.Format("rackHost{0}", UniqueId);

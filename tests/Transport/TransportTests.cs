@@ -109,5 +109,28 @@ namespace Tests.Transport
             Assert.Null(slot.GetWiringPath());
             File.Delete(file);
         }
+
+        // A song holding a rack, with routes into and out of its host, opened while the engine
+        // runs: the host runs with the song and so do the routes through it (the host gave no
+        // running part: the song's start ended the program).
+        [Fact]
+        public void ASongWithARackOpenedWhileTheEngineRunsRunsTheRoutesThroughItsHost()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "transport-" + Guid.NewGuid().ToString("N") + ".song");
+            var song = new Song();
+            song.AddEmbeddedRack(new AudioMidiRack(), null);
+            song.SaveFile(path, true);
+            _host.SetAudioDriver(AudioDevice.GetAvailableDrivers().Single(d => d.GetDeviceType() == AudioBackendKind.WASAPIOut));
+            _host.StartEngine();
+            Assert.True(_host.OpenSong(path, null));
+            CommandQueue.Instance.WaitForFlush();
+
+            song = _host.GetCurrentSong();
+            var host = song.GetObjects().OfType<RackHost2>().Single();
+            Assert.NotNull(host.GetWiringPath());
+            Assert.All(song.GetMainInput().GetWires().Concat(host.GetWires()), w => Assert.NotNull(w.GetWiringPath()));
+            _host.StopEngine();
+            File.Delete(path);
+        }
 }
 }
