@@ -50,6 +50,13 @@ public class AudioMidiRack : RackDocument
 		}
 	}
 
+	// An embedded rack (no file, no name of its own) goes by its host's name, as its document name
+	// does
+	public override string GetName()
+	{
+		return base.GetName() ?? GetParentRack()?.GetName();
+	}
+
 	// Title
 	public override string GetDisplayName()
 	{

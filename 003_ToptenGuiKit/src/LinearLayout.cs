@@ -156,6 +156,13 @@ public class LinearLayout : LayoutContainer
 	/// </summary>
 	protected virtual RectangleI OnGetLayoutBounds()
 	{
+		// A layout whose content is not its frame (a scroll view's content) is as large as its
+		// children measure, and at least its frame
+		if (!UseFrameForContentSize)
+		{
+			var measured = DpiContent.ToPoints(OnMeasureContent(DpiContent, MeasureKind.Preferred, FramePixels.Width, FramePixels.Height));
+			ContentSize = new Size(System.Math.Max(measured.Width, AvailableContentSize.Width), System.Math.Max(measured.Height, AvailableContentSize.Height));
+		}
 		return ContentBoundsPixels;
 	}
 

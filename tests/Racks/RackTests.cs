@@ -78,5 +78,22 @@ namespace Tests.Racks
             Assert.Equal(added.GetAudioPorts().Single(x => !x.IsInput).GetDisplayName(), outOf.GetSourcePort());
             Assert.Equal(outer.GetMainOutput().GetName(), outOf.GetTargetName());
         }
+
+        // A song's embedded rack, saved inside the song with no name of its own, goes by its host's
+        // name (its rack tab's title) when the song is opened again.
+        [Fact]
+        public void ASongsEmbeddedRackOpenedAgainGoesByItsHostsName()
+        {
+            var rack = new AudioMidiRack();
+            rack.SetCustomName("Strings");
+            var song = new Song();
+            song.AddEmbeddedRack(rack, null);
+            var songPath = Path.Combine(_folder, "a.song");
+            song.SaveFile(songPath, true);
+
+            var back = new Song();
+            back.LoadFile(songPath, null);
+            Assert.Equal("Strings", back.GetObjects().OfType<RackHost2>().Single().GetRack().GetName());
+        }
     }
 }

@@ -393,5 +393,23 @@ namespace Tests.Ui
             Assert.Equal(bank.Top, hide.Top);
             Assert.True(hide.Left >= bank.Right, $"bank {bank}, hide {hide}");
         }
+
+        // The song's tab, the first in the active panel's tab strip (its header row's scroll view
+        // holds the row of tabs as its content, not its frame), has a width.
+        [Fact, Trait("Win32", "Wine")]
+        public void TheSongsTabInTheTabStripHasAWidth()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            var panel = StartOnASongWithThreeStates().GetViewLayout().GetActivePanel();
+            var header = panel.SubViews[0];
+            var strip = (ScrollView)header.SubViews[0];
+            panel.LayoutSubviewsImmediate();
+            header.LayoutSubviewsImmediate();
+            strip.LayoutSubviewsImmediate();
+            strip.ContentView.LayoutSubviewsImmediate();
+
+            var tab = strip.ContentView.SubViews[0].FramePixels;
+            Assert.True(tab.Width > 0 && tab.Height > 0, $"strip {strip.FramePixels}, tab {tab}");
+        }
     }
 }
