@@ -14,6 +14,9 @@ sealed class AuthenticatedDecryptStream : CryptoStream
     private int m_encData_start;
     private int m_encData_end;
     private int m_macDataLen;
+    private byte[] m_plain = new byte[16];
+    private int m_plain_start;
+    private int m_plain_end;
 
     public AuthenticatedDecryptStream(Stream baseStream, CipherTransform decryptor, CryptoStreamMode mode)
         : base(baseStream, decryptor, mode)
@@ -37,6 +40,16 @@ sealed class AuthenticatedDecryptStream : CryptoStream
         int bytesRead, decrypted;
         while (res < length)
         {
+            // Hand out plaintext left over from a previous block first
+            if (this.m_plain_start < this.m_plain_end)
+            {
+                int n = Math.Min(this.m_plain_end - this.m_plain_start, length - res);
+                Buffer.BlockCopy(this.m_plain, this.m_plain_start, data, offset, n);
+                this.m_plain_start += n;
+                res += n;
+                offset += n;
+                continue;
+            }
             int bytesAvail = this.m_encData_end - this.m_encData_start;
             // Do we need to move the buffer to get more room
             int minBytesNeeded = this.m_macDataLen - bytesAvail;
@@ -57,16 +70,20 @@ sealed class AuthenticatedDecryptStream : CryptoStream
             bytesRead = this.baseStream.Read(this.m_encData, this.m_encData_end, minBytesNeeded);
             this.m_encData_end += bytesRead;
             bytesAvail = this.m_encData_end - this.m_encData_start;
+            if (bytesAvail < this.m_macDataLen && bytesRead > 0)
+            {
+                continue;
+            }
 
             // With 26 bytes available, the first 16 cannot belong to the trailing MAC, so they can
             // be decrypted safely.
             if (bytesAvail >= this.m_macDataLen)
             {
                 // We have enough data to do some decryption
-                m_decryptor.TransformBlock(this.m_encData, this.m_encData_start, 16, data, offset);
+                m_decryptor.TransformBlock(this.m_encData, this.m_encData_start, 16, this.m_plain, 0);
                 
-                res += 16;
-                offset += 16;
+                this.m_plain_start = 0;
+                this.m_plain_end = 16;
                 this.m_encData_start += 16;
                 continue;
             }
@@ -74,9 +91,11 @@ sealed class AuthenticatedDecryptStream : CryptoStream
             if (bytesAvail > 10)
             {
                 decrypted = bytesAvail - 10;
-                this.m_decryptor.TransformBlock(this.m_encData, this.m_encData_start, decrypted, data, offset);
-                res += decrypted;
+                this.m_decryptor.TransformBlock(this.m_encData, this.m_encData_start, decrypted, this.m_plain, 0);
+                this.m_plain_start = 0;
+                this.m_plain_end = decrypted;
                 this.m_encData_start += decrypted;
+                continue;
             }
             else if (bytesAvail < 10)
             {
