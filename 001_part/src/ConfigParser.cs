@@ -37,6 +37,7 @@ internal sealed class ConfigParser {
     private void ParseRoot() {
         this.SetRoot(new ConfigNode(string.Empty));
         this.ParseBody(this.GetRoot());
+        this.Require(TokenKind.EOF);
     }
 
     private void ParseBlock(ConfigNode node) {

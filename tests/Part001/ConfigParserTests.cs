@@ -31,6 +31,7 @@ namespace Tests.Part001
         [InlineData("block { a = 1;")]
         [InlineData("name = \"bad \\q escape\";")]
         [InlineData("name = #;")]
+        [InlineData("a = 1; } b = 2;")]
         public void MalformedTextRaisesInvalidDataException(string text)
         {
             Assert.Throws<InvalidDataException>(() => new ConfigParser(text));
