@@ -28,8 +28,11 @@ static partial class IdleDispatcher
     /// </summary>
     public static void QueueDelayed(double DelayInSeconds, Action a)
     {
-        DispatchTimer timer = new DispatchTimer((int)(1000 * DelayInSeconds), t =>
+        DispatchTimer timer = null;
+        timer = new DispatchTimer((int)(1000 * DelayInSeconds), t =>
         {
+            timer.Stop();
+            _active.Remove(timer);
             a();
         });
         timer.Start();
