@@ -155,7 +155,7 @@ static class StreamUtilities
                 progressReportInfo = new ProgressEventArgs(operation, totalBytesCopied, totalBytes);
                 callback(obj, progressReportInfo);
                 // The copy stops early once IsEnabled() returns false after a report.
-                flag = progressReportInfo.IsEnabled();
+                flag = flag && progressReportInfo.IsEnabled();
             }
         }
         // Sends a last report only if bytes were copied after the previous one, so the final count
