@@ -19,7 +19,7 @@ internal struct TextPosition2 : IComparable<TextPosition2>
     internal TextPosition2 ShiftForInsertedLine(int line)
     {
         TextPosition2 result;
-        if (line < this.Line)
+        if (line > this.Line)
         {
             result = this;
         }
