@@ -1123,7 +1123,7 @@ public sealed partial class AppHost : PerformanceSession, IBindableObjectProvide
         Song oldSong = currentSong;
         using (AppLogger.Scope(StringDecoder.GetString(1410040059) + (song == null ? StringDecoder.GetString(1410071402) : song.GetDocumentName()) + StringDecoder.GetString(1410061592)))
         {
-            songUnloadedHandler?.Raise(song);
+            songUnloadedHandler?.Raise(oldSong);
             GetTransport().Reset();
             using (BusyIndicator.BeginBusy())
             using (oldSong?.BeginLoadScope())
