@@ -104,7 +104,7 @@ internal sealed class AppLogger : NativeHandleObject
 
     public static void Log(string message)
     {
-        Log(LogLevel.Info, message);
+        GetCurrent().Write(LogLevel.Info, message);
     }
 
     public static void Log(string format, params object[] args)
