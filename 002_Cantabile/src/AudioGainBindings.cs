@@ -158,12 +158,12 @@ sealed class AudioGainBindings : ValueBinding
 		if (subCommand.StartsWith("send-level-"))
 		{
 			ports = _audio.GetAudioInputPorts();
-			name = subCommand.Substring(13);
+			name = subCommand.Substring(11);
 		}
 		else if (subCommand.StartsWith("return-level-"))
 		{
 			ports = _audio.GetAudioOutputPorts();
-			name = subCommand.Substring(14);
+			name = subCommand.Substring(13);
 		}
 		else
 		{
