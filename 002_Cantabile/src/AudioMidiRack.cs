@@ -128,9 +128,13 @@ public class AudioMidiRack : RackDocument
 		RunWhenIdle(() =>
 		{
 			// Null-conditional because undo or redo may hand back a null list.
+			if (portBinder != null)
+				audioPorts?.ForEach(x => x.Detach());
 			audioPorts?.ForEach(x => x.SetOwner(null));
 			audioPorts = value;
 			audioPorts?.ForEach(x => x.SetOwner(this));
+			if (portBinder != null)
+				audioPorts?.ForEach(x => x.Attach(portBinder));
 
 			// Notify change
 			AudioPortsChanged.Invoke();
@@ -158,9 +162,13 @@ public class AudioMidiRack : RackDocument
 	{
 		RunWhenIdle(() =>
 		{
+			if (portBinder != null)
+				midiPorts?.ForEach(x => x.Close());
 			midiPorts?.ForEach(x => x.SetOwner(null));
 			midiPorts = value;
 			midiPorts?.ForEach(x => x.SetOwner(this));
+			if (portBinder != null)
+				midiPorts?.ForEach(x => x.Open(portBinder));
 
 			// Notify change
 			MidiPortsNotifier.Invoke();
@@ -610,7 +618,7 @@ public class AudioMidiRack : RackDocument
 
 	/// <summary>
 	/// Attaches and opens every current port while playback runs; a port list swapped during play
-	/// is not rebound here.
+	/// is rebound by InternalSetAudioPorts and InternalSetMidiPorts.
 	/// </summary>
 	internal sealed class PortBinder
 	{

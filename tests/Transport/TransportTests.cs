@@ -132,5 +132,31 @@ namespace Tests.Transport
             _host.StopEngine();
             File.Delete(path);
         }
+
+        // A MIDI port taken out of a rack's ports while the rack plays is closed, and the ports
+        // kept stay open.
+        [Fact]
+        public void AMidiPortRemovedFromAPlayingRackIsClosed()
+        {
+            var path = Path.Combine(Path.GetTempPath(), "transport-" + Guid.NewGuid().ToString("N") + ".song");
+            var song = new Song();
+            song.AddEmbeddedRack(new AudioMidiRack(), null);
+            song.SaveFile(path, true);
+            _host.SetAudioDriver(AudioDevice.GetAvailableDrivers().Single(d => d.GetDeviceType() == AudioBackendKind.WASAPIOut));
+            _host.StartEngine();
+            Assert.True(_host.OpenSong(path, null));
+            CommandQueue.Instance.WaitForFlush();
+            var rack = _host.GetCurrentSong().GetObjects().OfType<RackHost2>().Single().GetRack();
+            var removed = rack.GetMidiPorts().First(x => x.IsInput);
+            Assert.NotNull(removed.GetState());
+
+            rack.SetMidiPorts(rack.GetMidiPorts().Where(x => x != removed).ToList());
+            _host.GetNativeHost().Run(() => !rack.GetMidiPorts().Contains(removed));
+
+            Assert.Null(removed.GetState());
+            Assert.All(rack.GetMidiPorts(), x => Assert.NotNull(x.GetState()));
+            _host.StopEngine();
+            File.Delete(path);
+        }
 }
 }
