@@ -22,9 +22,9 @@ public sealed class AudioOutputPort : AudioPort {
             foreach (ChannelSettings3 assignment in group.GetOrCreateAssignments(page)) {
                 channelIndex = IndexParser.ParseIndex(assignment.AssignedChannel);
                 if (channelIndex < 0 || channelIndex >= device.GetOutputChannels().Length) {
-                    // The first out-of-range index ends the whole pass, so later assignments and
-                    // groups stay unhighlighted.
-                    return;
+                    // An out-of-range index is skipped, so later assignments and groups are still
+                    // highlighted.
+                    continue;
                 }
                 device.GetOutputChannels()[channelIndex].SetActive(true);
                 string message = $"{StringDecoder.GetString(1410007029)}{GetName()}{StringDecoder.GetString(1410006901)}{groupIndex}{StringDecoder.GetString(1410071983)}{group.Name}{StringDecoder.GetString(1410006923)}{channelIndex}{StringDecoder.GetString(1410071983)}{device.GetOutputChannels()[channelIndex].GetName()}{StringDecoder.GetString(1410061592)}";

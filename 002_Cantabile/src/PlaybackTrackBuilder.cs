@@ -32,10 +32,10 @@ public sealed class PlaybackTrackBuilder : AudioPort
             foreach (ChannelSettings3 assignment in group.GetOrCreateAssignments(key))
             {
                 int channelIndex = IndexParser.ParseIndex(assignment.AssignedChannel);
-                // An unparsable or out-of-range channel returns from the whole method, so any
-                // assignments and groups after it are skipped, not just this one.
+                // An unparsable or out-of-range channel is skipped, so later assignments and
+                // groups are still highlighted.
                 if (channelIndex < 0 || channelIndex >= device.GetInputChannels().Length)
-                    return;
+                    continue;
 
                 device.GetInputChannels()[channelIndex].SetActive(true);
 
@@ -90,8 +90,8 @@ public sealed class PlaybackTrackBuilder : AudioPort
             foreach (ChannelSettings3 assignment in assignmentGroup.GetOrCreateAssignments(session.GetAudioDriver().Key()))
             {
                 int channelIndex = IndexParser.ParseIndex(assignment.AssignedChannel);
-                // As in ActivateChannels, a bad channel index returns early. The sink and loopback
-                // wrapper are then never registered for this build.
+                // A bad channel index returns early. The sink and loopback wrapper are then never
+                // registered for this build.
                 if (channelIndex < 0 || channelIndex >= channels.Length)
                     return;
 
