@@ -149,8 +149,9 @@ public sealed class AudioPortDialog : Dialog
 
 	protected override void OnOK()
 	{
-		float mixLevel = 100;
-		float.TryParse(tbMixLevel.Text, out mixLevel);
+		float mixLevel;
+		if (!float.TryParse(tbMixLevel.Text, out mixLevel))
+			mixLevel = 100;
 
 		_item.SourceChannel = cbChannel.SelectedItem;
 		_item.PortName = cbDevices.SelectedItem;
