@@ -1499,6 +1499,13 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
             to.CurrentMapperID = from.CurrentMapperID;
             to.MapperData = from.MapperData;
         }
+        if (ctx.WillMerge(16L))
+        {
+            to.SchedulerKind = from.SchedulerKind;
+            to.PreDelay = from.PreDelay;
+            to.PostDelay = from.PostDelay;
+            to.BlockingDelay = from.BlockingDelay;
+        }
     }
 
     void IObjectState<SlotState>.SetModified(bool commitToRecentsList)

@@ -63,5 +63,23 @@ namespace Tests.Documents
             Assert.Equal(0.75f, obj.Gain);
             Assert.True(states.Contains(3));
         }
+
+        // A binding's scheduling values (behaviour 16) pushed into a saved state, as the states
+        // panel's Update All does (ReplaceRange), come back when that state is loaded.
+        [Fact]
+        public void ABindingsDelayUpdatedIntoAStateLoadsBack()
+        {
+            var slot = new BindingSlot();
+            var states = slot.GetStateManager();
+            states.SetFlag(16, true);
+            states.SaveState(1);
+
+            slot.SetPreDelay(100);
+            states.ReplaceRange(new[] { 1L }, new[] { 16L });
+            slot.SetPreDelay(5);
+            states.Insert(1, 0, null);
+
+            Assert.Equal(100, slot.GetPreDelay());
+        }
     }
 }
