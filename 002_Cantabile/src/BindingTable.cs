@@ -106,11 +106,11 @@ internal sealed partial class BindingTable
         table.Add(schema.Source156.GetKey(), new TableEntry(schema.Source156, BindingCache.Slot153 ??= new Binding(Handler134)));
         table.Add(schema.Source159.GetKey(), new TableEntry(schema.Source159, BindingCache.Slot197 ??= new Binding(Handler037)));
         table.Add(schema.Source107.GetKey(), new TableEntry(schema.Source107, BindingCache.Slot178 ??= new Binding(Handler125)));
-        // The key and the stored element are taken from different schema properties on this line.
+        // The key and the stored element are taken from the same schema property on this line.
         // The dictionary stores whatever is passed and never checks that the entry's element
         // matches the key it sits under. A lookup by this key therefore returns the element given
         // here as the entry's first argument.
-        table.Add(schema.Source030.GetKey(), new TableEntry(schema.Source195, BindingCache.Slot203 ??= new Binding(Handler024)));
+        table.Add(schema.Source030.GetKey(), new TableEntry(schema.Source030, BindingCache.Slot203 ??= new Binding(Handler024)));
         table.Add(schema.Source086.GetKey(), new TableEntry(schema.Source086, BindingCache.Slot077 ??= new Binding(Handler316)));
         table.Add(schema.Source121.GetKey(), new TableEntry(schema.Source121, BindingCache.Slot157 ??= new Binding(Handler062)));
         table.Add(schema.Source110.GetKey(), new TableEntry(schema.Source110, BindingCache.Slot017 ??= new Binding(Handler085)));
@@ -189,7 +189,7 @@ internal sealed partial class BindingTable
         table.Add(schema.Source152.GetKey(), new TableEntry(schema.Source152, BindingCache.Slot136 ??= new Binding(Handler100)));
         table.Add(schema.Source140.GetKey(), new TableEntry(schema.Source140, BindingCache.Slot139 ??= new Binding(Handler341)));
         table.Add(schema.Source085.GetKey(), new TableEntry(schema.Source085, BindingCache.Slot107 ??= new Binding(Handler111)));
-        // This element also appears as the entry value of another line, under a different key. Any
+        // This element appears as an entry value only on this line, under its own key. Any
         // one element can be reached through more than one key, because only the keys must be
         // unique, not the values. The Add here succeeds as long as this element's own key is not
         // already present.
