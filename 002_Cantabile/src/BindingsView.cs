@@ -999,6 +999,7 @@ public sealed class BindingsView : GroupedVirtualList, IProvideCommandTarget, IV
                     groupIndex--;
 
                 _bindingGroups.MoveTrack(index, groupIndex);
+                groupIndex++;
             }
 
             if (selectedGroups.Count > 1)
