@@ -112,7 +112,8 @@ public sealed class ButtonEditDialog : Dialog
 		// Setup initial values of things
 		if (_ctrl.Command != null)
 		{
-			_actionCombo.SelectedItem = _actionCombo.Items.FirstOrDefault(x => x != null && x.CommandId == _ctrl.Command);
+			_actionCombo.SelectedItem = _actionCombo.Items.FirstOrDefault(x => x != null && x.CommandId == _ctrl.Command)
+				?? _actionCombo.Items.OfType<DefaultChoice>().First();
 			// Commands disable the style combo, so OnOK stores Button whatever this is.
 			_interactionCombo.SelectedItem = CustomButtonStyle.Button;		// Don't care this will be ignored
 		}
