@@ -413,7 +413,7 @@ internal sealed partial class CacheHost
 
             {
                 source.eit.dop(),
-                new(source.egb, CacheSlots.akys ??= new(akpm))
+                new(source.eit, CacheSlots.akys ??= new(akpm))
             },
 
             {
