@@ -445,6 +445,8 @@ internal sealed class OperatorDispatch
     return  System.Convert.ToUInt64(a) + System.Convert.ToUInt64(b);
       case   System.TypeCode.Double   :
     return  System.Convert.ToDouble(a) + System.Convert.ToDouble(b);
+      case   System.TypeCode.Single   :
+    return  System.Convert.ToSingle(a) + System.Convert.ToSingle(b);
       case   System.TypeCode.Decimal   :
     return  System.Convert.ToDecimal(a) + System.Convert.ToDecimal(b);
       case   System.TypeCode.String   :
@@ -467,6 +469,8 @@ internal sealed class OperatorDispatch
     return  System.Convert.ToUInt64(a) - System.Convert.ToUInt64(b);
       case   System.TypeCode.Double   :
     return  System.Convert.ToDouble(a) - System.Convert.ToDouble(b);
+      case   System.TypeCode.Single   :
+    return  System.Convert.ToSingle(a) - System.Convert.ToSingle(b);
       case   System.TypeCode.Decimal   :
     return  System.Convert.ToDecimal(a) - System.Convert.ToDecimal(b);
     }
@@ -487,6 +491,8 @@ internal sealed class OperatorDispatch
     return  System.Convert.ToUInt64(a) * System.Convert.ToUInt64(b);
       case   System.TypeCode.Double   :
     return  System.Convert.ToDouble(a) * System.Convert.ToDouble(b);
+      case   System.TypeCode.Single   :
+    return  System.Convert.ToSingle(a) * System.Convert.ToSingle(b);
       case   System.TypeCode.Decimal   :
     return  System.Convert.ToDecimal(a) * System.Convert.ToDecimal(b);
     }
@@ -511,6 +517,8 @@ internal sealed class OperatorDispatch
     return  System.Convert.ToUInt64(a) / System.Convert.ToUInt64(b);
       case   System.TypeCode.Double   :
     return  System.Convert.ToDouble(a) / System.Convert.ToDouble(b);
+      case   System.TypeCode.Single   :
+    return  System.Convert.ToSingle(a) / System.Convert.ToSingle(b);
       case   System.TypeCode.Decimal   :
     return  System.Convert.ToDecimal(a) / System.Convert.ToDecimal(b);
     }
@@ -531,6 +539,8 @@ internal sealed class OperatorDispatch
     return  System.Convert.ToUInt64(a) % System.Convert.ToUInt64(b);
       case   System.TypeCode.Double   :
     return  System.Convert.ToDouble(a) % System.Convert.ToDouble(b);
+      case   System.TypeCode.Single   :
+    return  System.Convert.ToSingle(a) % System.Convert.ToSingle(b);
       case   System.TypeCode.Decimal   :
     return  System.Convert.ToDecimal(a) % System.Convert.ToDecimal(b);
     }
@@ -555,6 +565,8 @@ internal sealed class OperatorDispatch
     return - System.Convert.ToInt64(a);
       case   System.TypeCode.Double   :
     return - System.Convert.ToDouble(a);
+      case   System.TypeCode.Single   :
+    return - System.Convert.ToSingle(a);
       case   System.TypeCode.Decimal   :
     return - System.Convert.ToDecimal(a);
     }
@@ -579,6 +591,8 @@ internal sealed class OperatorDispatch
     return  System.Convert.ToUInt64(a).CompareTo(System.Convert.ToUInt64(b));
       case   System.TypeCode.Double   :
     return  System.Convert.ToDouble(a).CompareTo(System.Convert.ToDouble(b));
+      case   System.TypeCode.Single   :
+    return  System.Convert.ToSingle(a).CompareTo(System.Convert.ToSingle(b));
       case   System.TypeCode.Decimal   :
     return  System.Convert.ToDecimal(a).CompareTo(System.Convert.ToDecimal(b));
       case   System.TypeCode.Boolean   :

@@ -16,6 +16,13 @@ namespace Tests.Logic
         }
 
         [Fact]
+        public void AReportTemplateAddsToAFloatValue()
+        {
+            var report = new ScopeStack(TemplateParser.ParseTemplate("t", "{x + 1}"), new { x = 0.5f });
+            Assert.Equal((1.5f).ToString(), report.RenderToString());
+        }
+
+        [Fact]
         public void TheFunctionLibraryIsCalledFromAnExpression()
         {
             var expression = new ExpressionEvaluator("hi7(1000) * 1000 + lo7(1000)");
