@@ -208,7 +208,7 @@ internal sealed partial class MessageDispatcher
 		table.Add(catalog.dei.ejn(), new DispatchEntry(catalog.dei, new CommandHandler(ahpy)));
 		table.Add(catalog.dff.ejn(), new DispatchEntry(catalog.dff, new CommandHandler(ahqs)));
 		table.Add(catalog.dgf.ejn(), new DispatchEntry(catalog.dgf, new CommandHandler(ahsz)));
-		table.Add(catalog.dec.ejn(), new DispatchEntry(catalog.dig, new CommandHandler(ahuo)));
+		table.Add(catalog.dec.ejn(), new DispatchEntry(catalog.dec, new CommandHandler(ahuo)));
 		table.Add(catalog.dfn.ejn(), new DispatchEntry(catalog.dfn, new CommandHandler(ahwr)));
 		table.Add(catalog.djr.ejn(), new DispatchEntry(catalog.djr, new CommandHandler(ahtz)));
 		table.Add(catalog.dee.ejn(), new DispatchEntry(catalog.dee, new CommandHandler(ahod)));
