@@ -656,11 +656,10 @@ namespace Cantabile
 			var points=source.GetBindingPoints(true, false).ToList();
 
 			var idx = IntegerText.Parse(str, 0, points.Count-1);
-			// The parsed number becomes a channel name rather than an index into the point list: 0
-			// maps to "omni" and n maps to "Ch{n}". The list's count only bounds the accepted
-			// range. For example, with 17 points, input 3 gives "Ch3" and input 17 is rejected by
-			// the parse.
-			_binding.SourceBindingPoint = idx==0 ? "omni" : $"Ch{idx}";
+			// The parsed number is an index into the point list, and the list's count bounds the
+			// accepted range. For example, with 17 points, input 3 picks the fourth point and input
+			// 17 is rejected by the parse.
+			_binding.SourceBindingPoint = points[idx].UniqueName;
 			return true;
 		}
 
