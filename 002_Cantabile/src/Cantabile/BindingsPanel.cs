@@ -884,6 +884,7 @@ namespace Cantabile
                     if (targetGroup > pos)
                         targetGroup--;
                     _bindings.MoveGroup(pos, targetGroup);
+                    targetGroup++;
                 }
 
                 if (groups.Count > 1)
