@@ -76,12 +76,14 @@ namespace Cantabile
 
 
         /// <summary>
-        /// Only LiveMode and PointerLock announce changes. Other switches such as Toolbar or
-        /// SidePanel can be read and set, but their changes are not announced from here.
+        /// Only LiveMode (with its enter/leave triggers) and PointerLock announce changes. Other
+        /// switches such as Toolbar or SidePanel can be read and set, but their changes are not
+        /// announced from here.
         /// </summary>
         void LiveModeChanged(bool liveMode)
         {
             _valueChangeSource.Fire((long)ID.LiveMode);
+            _valueChangeSource.Fire((long)(liveMode ? ID.OnEnterLiveMode : ID.OnLeaveLiveMode));
         }
 
         void PointerLockChanged(PointerLockState state)
