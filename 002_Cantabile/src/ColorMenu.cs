@@ -20,7 +20,7 @@ public sealed class ColorMenu : Menu
 	public ColorMenu(IColored target, string title, bool hasAuto, string autoTitle) : base(title ?? Localizer.Translate("Set C&olor", null))
 	{
 		SetTarget(target);
-		InitItems = Enumerable.Range(hasAuto ? -1 : 0, ColorScheme.names.Length + (hasAuto ? 1 : 0)).Select(x => (BasicColor)x).Select(x => new ColorMenuItem(x, x == BasicColor.Auto ? autoTitle : null));
+		InitItems = Enumerable.Range(hasAuto ? -1 : 0, ColorScheme.names.Length + (hasAuto ? 1 : 0)).Select(x => (BasicColor)x).Select(x => new ColorMenuItem(x, x == BasicColor.Auto ? (autoTitle ?? Localizer.Translate("Auto", null)) : null));
 	}
 
 	public IColored GetTarget()

@@ -13,7 +13,7 @@ namespace Cantabile
 
             // With hasAuto the range starts at -1, the Auto colour; e.g. 8 names gives -1..7, nine
             // items. Only Auto takes autoName.
-            InitItems = Enumerable.Range(hasAuto ? -1 : 0, BasicColors.Names.Length + (hasAuto ? 1 : 0)).Select(x=>(BasicColor)x).Select(x => new ColorMenuItem(x, x==BasicColor.Auto ? autoName : null));
+            InitItems = Enumerable.Range(hasAuto ? -1 : 0, BasicColors.Names.Length + (hasAuto ? 1 : 0)).Select(x=>(BasicColor)x).Select(x => new ColorMenuItem(x, x==BasicColor.Auto ? (autoName ?? Translation.T("Auto")) : null));
         }
 
         public IObjectWithBasicColor TargetObject
