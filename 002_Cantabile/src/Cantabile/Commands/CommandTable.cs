@@ -7,8 +7,8 @@ internal sealed partial class CommandTable {
 	/// <summary>
 	/// Maps each command's numeric code to an Entry that pairs a descriptor with the routine that
 	/// carries the command out. Each code gets at most one entry, and a code that no command
-	/// reports is simply absent from the table. The descriptor and the routine are normally the
-	/// same-numbered pair, with one exception noted at its entry. Source must not be null, and each
+	/// reports is simply absent from the table. The descriptor and the routine are always the
+	/// same-numbered pair. Source must not be null, and each
 	/// command property read from it must be non-null, since GetCode is called on every one of
 	/// them.
 	/// </summary>
@@ -20,8 +20,7 @@ internal sealed partial class CommandTable {
 
 		// Every entry goes through Dictionary.Add, so two commands that report the same code make
 		// the build throw an ArgumentException rather than one silently replacing the other. The
-		// codes from GetCode must therefore be unique across the whole set. The single
-		// hand-written entry for Command005 uses table.Add directly and obeys the same rule.
+		// codes from GetCode must therefore be unique across the whole set.
 		void Add(CommandInfo command, Handler handler) {
 			table.Add(command.GetCode(), new Entry(command, handler));
 		}
@@ -33,12 +32,7 @@ internal sealed partial class CommandTable {
 		Add(source.Command002, Handle002);
 		Add(source.Command003, Handle003);
 		Add(source.Command004, Handle004);
-		// This entry is keyed by Command005's code but carries Command086's descriptor, while its
-		// routine stays Handle005. A lookup of Command005's code therefore reports Command086's
-		// descriptor yet runs Handle005. Command086 gets its own entry further down, so the two
-		// codes share one descriptor object. Because the key comes from Command005 rather than
-		// Command086, the two entries do not collide unless both commands return the same code.
-		table.Add(source.Command005.GetCode(), new Entry(source.Command086, Handle005));
+		Add(source.Command005, Handle005);
 		Add(source.Command006, Handle006);
 		Add(source.Command007, Handle007);
 		Add(source.Command008, Handle008);
