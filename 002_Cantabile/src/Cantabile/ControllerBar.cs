@@ -250,6 +250,9 @@ namespace Cantabile
             LoadStandardTimeButton();
             LoadStandardCCButtons();
 
+            // Add spacer at end
+            _leftContent.SubViews.Add(new View { Width = -1 });
+
             _tempoIndicator = MainWindow.Instance.TempoIndicator;
             _tempoIndicator.OnStateChanged += UpdateTempoIndicator;
 
