@@ -118,9 +118,7 @@ namespace Cantabile
 
             // Look for the closest binding creatable object
             var current = View.LastClickedView;
-            // This check only stops the search when there is no last-clicked view. It does not
-            // require that view to be inside the given view.
-            if (current == null && !view.IsSuperviewOf(current))
+            if (current == null || !view.IsSuperviewOf(current))
                 return false;
 
             // Walks up from the last-clicked view until it reaches a view tagged with binding
@@ -149,7 +147,7 @@ namespace Cantabile
 
             // Look for the closest binding creatable object
             var current = View.LastClickedView;
-            if (current == null && !view.IsSuperviewOf(current))
+            if (current == null || !view.IsSuperviewOf(current))
                 return null;
 
             // Gather data
