@@ -321,10 +321,10 @@ namespace Cantabile.Dialogs
             {
                 _list.Items.RemoveAt(sel);
                 // After removing the last row, sel equals the new count, which is one past the
-                // end.
+                // end, so the selection moves to the new last row.
                 if (sel <= _list.Items.Count)
                 {
-                    _list.SelectedIndex = sel;
+                    _list.SelectedIndex = Math.Min(sel, _list.Items.Count - 1);
                 }
             }
             EnableButtons();
