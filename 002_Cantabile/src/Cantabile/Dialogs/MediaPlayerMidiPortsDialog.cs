@@ -84,6 +84,6 @@ namespace Cantabile.Dialogs
 
         public string ClipboardFormatName => "MediaPlayerMidiPorts";
 
-        public Type PortType => typeof(RackMidiPort);
+        public Type PortType => typeof(MediaPlayerMidiPort);
     }
 }
