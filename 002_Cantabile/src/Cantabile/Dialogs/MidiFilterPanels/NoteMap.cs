@@ -173,11 +173,11 @@ namespace Cantabile.Dialogs.MidiFilterPanels
                                                         if (!db.QueryFormat(ClipboardFormat))
                                                             return;
 
-                                                        // If parsing gives null, the current map is left
-                                                        // unchanged. The array's length is not checked here,
-                                                        // but the list and editor index up to 127.
+                                                        // If parsing gives null or fewer than 128 entries,
+                                                        // the current map is left unchanged, because the list
+                                                        // and editor index up to 127.
                                                         var items = Json.Parse<byte[]>(db.GetData<string>(ClipboardFormat));
-                                                        if (items == null)
+                                                        if (items == null || items.Length < 128)
                                                             return;
 
                                                         _item.NoteMap = items;
@@ -206,10 +206,10 @@ namespace Cantabile.Dialogs.MidiFilterPanels
                                                             if (!dlg.PromptOpen())
                                                                 return;
 
-                                                            // A null parse result leaves the map untouched, just
-                                                            // as Paste does.
+                                                            // A null or short parse result leaves the map
+                                                            // untouched, just as Paste does.
                                                             var items = Json.ParseFile<byte[]>(dlg.FileName);
-                                                            if (items == null)
+                                                            if (items == null || items.Length < 128)
                                                                 return;
 
                                                             _item.NoteMap = items;
