@@ -9,7 +9,7 @@ namespace Cantabile.Dialogs
 
 	public partial class MidiRouteSettingsDialog : Dialog
 	{
-		int _lastTransposeNote;
+		int _lastTransposeNote = 60;
 
 		/// <summary>
 		/// Learn mode handler: a note-on fills whichever key range or transpose field has focus.
@@ -38,7 +38,7 @@ namespace Cantabile.Dialogs
 				if (f == _transpose)
 				{
 					// Transpose learns the interval between this note and the previous learned
-					// note, e.g. playing 60 then 67 sets 7.
+					// note, which starts at 60, e.g. playing 64 sets 4 and a following 62 sets -2.
 					_transpose.SetValue(e.NoteNumber - _lastTransposeNote, true);
 					_lastTransposeNote = e.NoteNumber;
 				}
