@@ -124,7 +124,7 @@ namespace Cantabile.Dialogs
 
         public Type PortType
         {
-            get { return typeof(MediaPlayerMidiPort); }
+            get { return typeof(RackMidiPort); }
         }
 
         #endregion
