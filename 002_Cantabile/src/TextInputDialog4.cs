@@ -61,11 +61,11 @@ internal sealed class TextInputDialog4 : Dialog
         try
         {
             m_value = m_textField.Text.Trim();
-            // The empty check uses the trimmed value, but the handler receives the untrimmed text.
+            // The empty check and the handler both use the trimmed value.
             if (!IsConfirmed() && string.IsNullOrEmpty(m_value))
                 throw new InvalidOperationException(Localizer.Translate(StringDecoder.GetString(1410021658), null));
 
-            m_handler(m_textField.Text);
+            m_handler(m_value);
         }
         catch (OperationCanceledException)
         {

@@ -87,8 +87,8 @@ namespace Cantabile.Dialogs
                 if (!AllowBlank && string.IsNullOrEmpty(_newName))
                     throw new InvalidOperationException(Translation.T("Please enter a name."));
 
-                // Receives the untrimmed text, not _newName.
-                _validateCallback(_textField.Text);
+                // Receives the trimmed text held in _newName.
+                _validateCallback(_newName);
             }
             catch (OperationCanceledException)
             {
