@@ -584,7 +584,7 @@ namespace Cantabile
         {
             switch (ro.Kind)
             {
-                case RoutableObjectKind.MidiPlayer:
+                case RoutableObjectKind.MediaPlayer:
                     return new MediaPlayerFindTarget(ro as MediaPlayer);
                 case RoutableObjectKind.Plugin:
                     return new PluginFindTarget(ro as Plugin);
