@@ -101,7 +101,7 @@ public sealed class MidiMonitorView : VirtualListHost, IProvideCommandTarget
                 int noteKey = GetNoteKey(message);
                 // A second note-on for the same key supersedes the earlier one, which is marked
                 // unpaired and its row refreshed if it is on screen.
-                if (_activeNotes.TryGetValue(noteKey, out var previous))
+                if (_activeNotes.TryGetValue(noteKey, out var previous) && previous != key)
                 {
                     previous.SetPaired(false);
                     GetVirtualList().FindActiveItem<MidiMonitorRow>(_filtered.IndexOf(previous))?.Bind(previous, _lastMessageTimestamp);

@@ -249,7 +249,7 @@ namespace Cantabile
 
                     var key = KeyOfNoteEvent(me);
                     MidiMonitorEvent prev;
-                    if (_heldNotes.TryGetValue(key, out prev))
+                    if (_heldNotes.TryGetValue(key, out prev) && prev != mev)
                     {
                         prev.Held = false;
 
