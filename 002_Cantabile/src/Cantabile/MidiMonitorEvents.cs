@@ -244,6 +244,7 @@ namespace Cantabile
 
             switch (_ce.Kind)
             {
+                case MidiControllerEventKind.ControlChange:
                 case MidiControllerEventKind.FineController:
                 case MidiControllerEventKind.RPNCoarse:
                 case MidiControllerEventKind.RPNFine:
