@@ -373,8 +373,7 @@ public sealed class VirtualListPanel : LinearLayout, IVirtualListProvider
     {
         MidiMessage _event;
         /// <summary>
-        /// Starts at 1, so the first raw message counts itself. CompositeEventRow starts its count
-        /// at 0.
+        /// Starts at 1, so the first raw message counts itself, as in CompositeEventRow.
         /// </summary>
         int _count = 1;
 
@@ -460,7 +459,7 @@ public sealed class VirtualListPanel : LinearLayout, IVirtualListProvider
     sealed class CompositeEventRow : ListRow
     {
         MidiCompositeEvent2 _event;
-        int _count;
+        int _count = 1;
 
         public CompositeEventRow(MidiCompositeEvent2 ev)
         {

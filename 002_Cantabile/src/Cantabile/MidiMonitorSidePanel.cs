@@ -561,9 +561,9 @@ namespace Cantabile
 
             MidiControllerEvent _me;
             /// <summary>
-            /// Starts at 0, unlike MidiStateEntryMidi, and is passed as is to SelectEventsMatching.
+            /// Starts at 1, like MidiStateEntryMidi, and is passed as is to SelectEventsMatching.
             /// </summary>
-            int _refCount = 0;
+            int _refCount = 1;
 
             public MidiControllerEvent Event { get { return _me; } }
             public int RefCount { get { return _refCount; } }
