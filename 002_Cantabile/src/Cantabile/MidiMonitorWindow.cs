@@ -273,7 +273,7 @@ namespace Cantabile
             if (_object != null)
             {
                 // Stop Monitoring
-                _object.StopMonitoring(0);
+                _object.StopMonitoring(_selectedProbePoint);
 
                 // Unhook object events
                 _object.DescriptionChanged -= OnObjectDescriptionChanged;
