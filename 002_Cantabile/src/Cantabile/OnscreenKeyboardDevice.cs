@@ -78,7 +78,7 @@ namespace Cantabile
 
             // Listeners run before DecodeEvent, so they still see the held-note and lowest-note
             // values from before this message.
-            MidiEventReceived(me);
+            MidiEventReceived?.Invoke(me);
 
             DecodeEvent(me);
         }
@@ -223,9 +223,9 @@ namespace Cantabile
 
         void checkParameterNumber(int parameterNumber)
         {
-            // 16383 is the largest 14-bit parameter number. 0 is rejected.
-            if (parameterNumber < 1 || parameterNumber > 16383)
-                throw new InvalidOperationException("MIDI parameter number should be between 1 and 16383");
+            // 16383 is the largest 14-bit parameter number. 0 is accepted.
+            if (parameterNumber < 0 || parameterNumber > 16383)
+                throw new InvalidOperationException("MIDI parameter number should be between 0 and 16383");
         }
 
 
