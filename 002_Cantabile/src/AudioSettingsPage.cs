@@ -378,20 +378,20 @@ sealed class AudioSettingsPage : OptionsPage
     public override void ApplyChanges()
     {
         var settings = AppHost.GetInstance();
-        settings.SetAudioDriver(_selectedDevice);
+        settings.SetAudioDriver(GetSelectedDevice());
 
         // Buffer size and rate are saved only while a driver is open. With no driver the combos
         // were emptied and hold no valid values.
         if (_portAudio != null)
         {
-            settings.SetAudioDriverSettings(_selectedDevice, new AudioSettings()
+            settings.SetAudioDriverSettings(GetSelectedDevice(), new AudioSettings()
             {
                 BufferSize = _comboBufferingCount.SelectedItem,
                 SampleRate = _comboLatency.SelectedItem,
                 SharedMode = _checkSharedMode.Checked,
             });
 
-            if (_selectedDevice.GetDeviceType() == AudioBackendKind.WASAPIOut &&
+            if (GetSelectedDevice().GetDeviceType() == AudioBackendKind.WASAPIOut &&
                 (AppHost.GetInstance().ShownUserWarnings & UserWarnings.WasapiIsInputOnly) != UserWarnings.WasapiIsInputOnly)
             {
                 MessageBox.Warning(Localizer.Translate(StringDecoder.GetString(1409947689), null));

@@ -339,12 +339,12 @@ namespace Cantabile.Options
 
 
             // Save settings
-            env.AudioDriverSpec = _selectedAudioDriver;
+            env.AudioDriverSpec = SelectedAudioDriver;
             // Driver settings are written only when a driver was created, so a failed or missing
             // driver never stores rates or buffer sizes.
             if (_driver != null)
             {
-                env.SetDriverSettings(_selectedAudioDriver, new AudioDriverSettings()
+                env.SetDriverSettings(SelectedAudioDriver, new AudioDriverSettings()
                 {
                     BufferSize = _bufferSize.SelectedItem,
                     SampleRate = _sampleRate.SelectedItem,
@@ -352,7 +352,7 @@ namespace Cantabile.Options
                 });
 
                 // A flag set in ShownUserWarnings makes this warning show at most once.
-                if (_selectedAudioDriver.Type == AudioDriverType.Wasapi && !CantabileApp.Instance.ShownUserWarnings.HasFlag(UserWarnings.WasapiEngine))
+                if (SelectedAudioDriver.Type == AudioDriverType.Wasapi && !CantabileApp.Instance.ShownUserWarnings.HasFlag(UserWarnings.WasapiEngine))
                 {
                     MessageBox.Warning(Translation.T("You've selected to use a WASAPI audio driver. Cantabile only supports audio output via WASAPI. For audio input support please select an ASIO driver.\n\nThis warning won't be shown again."));
                     CantabileApp.Instance.ShownUserWarnings |= UserWarnings.WasapiEngine;
@@ -421,7 +421,7 @@ namespace Cantabile.Options
                                     // This makes OnWillDisappear recreate the driver.
                                     _controlPanelWasShown = true;
                                 }
-                                else if (CantabileApp.Instance.Environment.GetAudioDriverConfigData(_selectedAudioDriver) is Drivers.MultiDriverConfig mc)
+                                else if (CantabileApp.Instance.Environment.GetAudioDriverConfigData(SelectedAudioDriver) is Drivers.MultiDriverConfig mc)
                                 {
                                     var dlg = new MultiDriverConfigDialog(mc);
                                     dlg.DoModal();
