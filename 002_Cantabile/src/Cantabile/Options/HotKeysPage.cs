@@ -174,9 +174,9 @@ namespace Cantabile.Options
 				return;
 
 			_list.Items.Clear();
-			// The default set is not filtered by authorization, unlike the list built in
+			// The default set is filtered by authorization, like the list built in
 			// OnDidLoad.
-			_list.Items.AddRange(new MainWindowShortcutKeys());
+			_list.Items.AddRange(new MainWindowShortcutKeys().Where(x => CommandAuth.IsCommandAuthorized(x.id)));
 		}
 
 
