@@ -1499,7 +1499,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 
 	protected override void OnWheel(Vector position, Vector delta)
 	{
-		if (delta.Y != 0 && nativeView is not null)
+		if (delta.Y != 0 && nativeView is not null && nativeHandle is not null)
 		{
 			var pt = ConvertCoordsTo(nativeView, position);
 			if (nativeView.VisibleBounds.Contains(pt))

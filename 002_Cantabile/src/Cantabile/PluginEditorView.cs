@@ -46,11 +46,10 @@ namespace Cantabile
                 {
                     // Fall back to parameter editor
                     useParameterEditor = true;
+                    _parameterEditor = true;
                 }
-                // When CreateView returns null, the line above has only set a local flag.
-                // _parameterEditor is still false and _pluginView is still null, so this line
-                // dereferences null on the fallback path.
-                Resizeable = _pluginView.CanResize;
+                // When CreateView returns null, the parameter editor is used and stays resizeable.
+                Resizeable = _pluginView?.CanResize ?? true;
             }
             else
             {
@@ -2014,7 +2013,7 @@ namespace Cantabile
         protected override void OnWheel(Vector point, Vector delta)
         {
             // Send mouse wheel events to the plugin view
-            if (delta.Y != 0)
+            if (delta.Y != 0 && _pluginNativeView != null && _pluginView != null)
             {
                 var pt = ConvertCoordsTo(_pluginNativeView, point);
                 if (_pluginNativeView.VisibleBounds.Contains(pt))
