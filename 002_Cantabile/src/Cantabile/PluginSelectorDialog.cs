@@ -553,12 +553,14 @@ namespace Cantabile
                 {
                     _catList.SelectedIndex = _preSearchCategory;
                 }
-
-                // Build new list
-                _pluginList.Items.Clear();
-                // The list is filled only after the category has been restored, so the contents of
-                // _db.Everything end up on screen.
-                _pluginList.Items.AddRange(_db.Everything);
+                else
+                {
+                    // Build new list
+                    _pluginList.Items.Clear();
+                    // With no category to restore, the contents of _db.Everything end up on
+                    // screen.
+                    _pluginList.Items.AddRange(_db.Everything);
+                }
             }
             else
             {
