@@ -447,9 +447,10 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
         if (m_Model.GetPluginInstance() == null)
             return false;
 
-        // Typed numbers are one-based. The range check uses the display bounds, and subtracting 1
-        // turns the value back into a zero-based index; with 8 programs, typing 8 selects index 7.
-        int index = RangeParser.ParseIntInRange(text, OneBasedValueFormatter.DisplayOffset, m_Model.GetPluginInstance().GetEditorWidth() + OneBasedValueFormatter.DisplayOffset) - 1;
+        // Typed numbers are in the displayed numbering. The range check uses the display bounds,
+        // and subtracting the display offset turns the value back into a zero-based index; with an
+        // offset of 1 and 8 programs, typing 8 selects index 7.
+        int index = RangeParser.ParseIntInRange(text, OneBasedValueFormatter.DisplayOffset, m_Model.GetPluginInstance().GetEditorWidth() + OneBasedValueFormatter.DisplayOffset) - OneBasedValueFormatter.DisplayOffset;
         m_Model.GetPluginInstance().SetCurrentProgram(index);
         return true;
     }

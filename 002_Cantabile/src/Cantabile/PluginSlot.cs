@@ -498,9 +498,9 @@ namespace Cantabile
 			// Accepts only numbers from BaseProgram up to ProgramCount + BaseProgram, so typed
 			// numbers are in the displayed numbering rather than zero-based indexes.
 			int preset = Cantabile.Utils.IntegerText.Parse(str, (int?)((int)ProgramNumber.BaseProgram), (int?)(_plugin.PluginHost.ProgramCount + ProgramNumber.BaseProgram));
-			// Converts the displayed number back to a zero-based program index. This assumes
-			// BaseProgram is 1; with a base of 1, typing "1" selects index 0.
-			preset--;
+			// Converts the displayed number back to a zero-based program index by removing
+			// BaseProgram; with a base of 1, typing "1" selects index 0.
+			preset -= (int)ProgramNumber.BaseProgram;
 			_plugin.PluginHost.SelectedProgram = preset;
 			return true;
 		}
