@@ -250,9 +250,8 @@ namespace Cantabile
                 else
                 {
                     _indicatorInput.Port = null;
-                    // Only the input port is read here. A row that has only an output port leaves
-                    // this indicator with no port.
-                    _indicatorOutput.Port = pi._inputPort as EnvironmentMidiPort;
+                    // The input port is used if present, otherwise the output port.
+                    _indicatorOutput.Port = (pi._inputPort ?? pi._outputPort) as EnvironmentMidiPort;
                     _indicatorOutput.DirectionArrow = MidiActivityIndicator.Arrow.InOutArrow;
                 }
             }
