@@ -39,6 +39,7 @@ namespace Cantabile
                 {
                     _interval = null;
                     _rootItem.SubItems.Clear();
+                    _rootItem.Range = null;
                     RebuildItemMap();
                     VirtualList.ReloadData();
                     return;
