@@ -167,8 +167,9 @@ public sealed partial class QuickController
                 case 27: // Escape
                     // SetMode(Inactive) runs first and reports an empty text and then null to the
                     // callback. The extra callback call below comes after those.
+                    var callback = _textEntryCallback;
                     SetMode(InputMode.Inactive);
-                    _textEntryCallback?.Invoke(StringDecoder.GetString(1409939974));
+                    callback?.Invoke(StringDecoder.GetString(1409939974));
                     return true;
                 case 8: // Backspace
                     // In this mode the entry has no placeholder, so removing the very last
@@ -484,7 +485,9 @@ public sealed partial class QuickController
             case InputMode.Inactive:
                 SetFallbackText(string.Empty); SetEntryText(string.Empty); SetSuppressed(false);
                 // A null value tells the text-entry callback that entry has ended.
-                _textEntryCallback?.Invoke(null);
+                var endedCallback = _textEntryCallback;
+                _textEntryCallback = null;
+                endedCallback?.Invoke(null);
                 break;
             case InputMode.Display:
                 SetEntryText(string.Empty);
@@ -570,6 +573,7 @@ public sealed partial class QuickController
     // DisplayAssign
     public void BeginTextEntry(Action<string> a, string b)
     {
+        SetMode(InputMode.Inactive);
         SetFallbackText(b);
         _textEntryCallback = a;
         SetMode(InputMode.Display);

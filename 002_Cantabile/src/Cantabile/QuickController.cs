@@ -302,10 +302,11 @@ namespace Cantabile
                     case VK.ESCAPE:
                     case VK.CONTROL:
                     case VK.MENU:
+                        var filterHandler = _textFilterHandler;
                         CurrentMode = Mode.Inactive;
                         // Escape, Ctrl or Alt cancels the filter and sends the ESC character to
                         // the handler as a cancel signal.
-                        _textFilterHandler?.Invoke("\x1b");
+                        filterHandler?.Invoke("\x1b");
                         return true;
 
                     case VK.BACK:
@@ -745,7 +746,9 @@ namespace Cantabile
                         Text = "";
                         ShowNumberPad = false;
                         // A null value tells the filter handler that filtering has ended.
-                        _textFilterHandler?.Invoke(null);
+                        var endedHandler = _textFilterHandler;
+                        _textFilterHandler = null;
+                        endedHandler?.Invoke(null);
                         break;
 
                     case Mode.TextFilter:
@@ -897,6 +900,7 @@ namespace Cantabile
         /// </summary>
         public void EnterText(Action<string> handler, string placeholder)
         {
+            CurrentMode = Mode.Inactive;
             Placeholder = placeholder;
             _textFilterHandler = handler;
             CurrentMode = Mode.TextFilter;
