@@ -180,6 +180,7 @@ namespace Cantabile
 
                 // Remove the tab
                 Button.RemoveFromSuperview();
+                Owner._pluginViews.Remove(this);
             }
 
 
