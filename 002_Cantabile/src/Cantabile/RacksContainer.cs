@@ -216,7 +216,7 @@ namespace Cantabile
         /// </summary>
         public ICommandTarget GetCommandTarget(string id)
         {
-            if (_commandDispatcher.GetCommandState(id) != CommandState.Normal)
+            if (_commandDispatcher.GetCommandState(id) == CommandState.Normal)
                 return _commandDispatcher;
             else
                 return ActiveRackPanel.GetCommandTarget(id);
