@@ -148,7 +148,7 @@ namespace Cantabile
                 {
                     // With no recordings the key falls through to the base handler instead of
                     // being consumed.
-                    if (_recordingSet.Recordings.Count > 0)
+                    if (_recordingSet != null && _recordingSet.Recordings.Count > 0)
                     { 
                         // Ctrl+A selects everything by making the first row current, then
                         // extending the selection to the last row. The list is then scrolled back
