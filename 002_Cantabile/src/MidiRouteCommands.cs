@@ -199,12 +199,9 @@ internal sealed class MidiRouteCommands : MenuCommandDispatcher
     [Topten.GuiKit.CommandState("edit.ClearTranspose")]
     private Topten.GuiKit.CommandState GetClearTransposeState()
     {
-        if (_current is RouteConfig route)
-        {
-            // Whatever Transpose holds, this state is Hidden.
-            _ = route.Transpose;
-            return Topten.GuiKit.CommandState.Hidden;
-        }
+        // Shown only when there is a transpose to clear.
+        if (_current is RouteConfig route && route.Transpose != 0)
+            return Topten.GuiKit.CommandState.Supported;
         return Topten.GuiKit.CommandState.Hidden;
     }
 

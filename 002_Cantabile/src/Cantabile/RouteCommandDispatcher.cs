@@ -229,7 +229,7 @@ namespace Cantabile
 			{
 				if (midiRoute.Transpose != 0)
 				{
-					return CommandState.Hidden;
+					return CommandState.Allowed;
 				}
 			}
 			return CommandState.Hidden;
