@@ -884,9 +884,9 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
             _setList.GetCommandHistory().ChangedHistory.AddAction(OnSetListEndUpdate, 0);
         }
 
-        // Reloading after the swap makes row counts come from the new set list; the first row is
-        // selected when it has songs.
-        _songList.ReloadData();
+        // Reloading after the swap, with the old filter dropped, makes row counts come from the new
+        // set list; the first row is selected when it has songs.
+        ResetFilter();
         if (_setList != null && _setList.GetSongs().Count > 0)
         {
             _songList.MoveCurrentItem(0, SelectMode.Set);

@@ -105,7 +105,7 @@ namespace Cantabile
 
                 // Reload before selecting so the row count matches the new list. An empty list
                 // gets no selection.
-                _list.ReloadData();
+                ReloadData();
 
                 // Select first item
                 if (_setList != null && _setList.Entries.Count > 0)
