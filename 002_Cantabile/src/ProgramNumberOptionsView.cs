@@ -496,6 +496,7 @@ public sealed class ProgramNumberOptionsView : LinearLayout
         private void OnItemMoved(int index, int dest)
         {
             GetItemList().ReloadData();
+            SelectItem(_playlist.GetSongs().IndexOf(_playlist.GetCurrentTrack()));
         }
 
         private void OnOrderChanged()

@@ -318,6 +318,7 @@ namespace Cantabile
             private void OnEntryMoved(int from, int to)
             {
                 List.ReloadData();
+                SelectedItem = _setList.Entries.IndexOf(_setList.CurrentSong);
             }
 
             private void OnEntryOrderChanged()
