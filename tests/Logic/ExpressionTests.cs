@@ -30,6 +30,15 @@ namespace Tests.Logic
         }
 
         [Fact]
+        public void MidivarlenOfANegativeValueEnds()
+        {
+            var expression = new ExpressionEvaluator("midivarlen(-1)");
+            var run = System.Threading.Tasks.Task.Run(() => expression.Evaluate(new BusyTracker()));
+            Assert.True(run.Wait(10000));
+            Assert.Equal(10, ((byte[])run.Result).Length);
+        }
+
+        [Fact]
         public void ASyntaxErrorIsReportedWithTheTokenFound()
         {
             var ex = Assert.Throws<InvalidDataException>(() => new ExpressionEvaluator("1 + * 2"));

@@ -213,7 +213,7 @@ internal static class FunctionLibrary
     /// </summary>
     public static byte[] midivarlen(double val)
     {
-        long x = (long)val;
+        ulong x = (ulong)(long)val;
         var b = new System.Collections.Generic.List<byte>();
         while (x != 0)
         {
