@@ -156,11 +156,10 @@ namespace Cantabile
                     // expression.
                     p2 += 2;
 
-                    // Finds the first ")" after the opener, not the matching one. For a nested
-                    // call such as "$(cc(controller,channel))" this stops at the inner ")". The
-                    // outer ")" is then treated as trailing literal text. If no ")" exists, p3 is
-                    // -1 and Substring throws.
-                    var p3 = result.IndexOf(")", p2);
+                    // Finds the ")" that matches the opener, skipping nested pairs. For a nested
+                    // call such as "$(cc(controller,channel))" this stops at the outer ")". If no
+                    // matching ")" exists, p3 is -1 and Substring throws.
+                    var p3 = FindMatchingParen(result, p2);
                     sb.Append(result.Substring(p2, p3 - p2));
                     sb.Append(" ");
 
@@ -178,6 +177,26 @@ namespace Cantabile
             }
 
             return result;
+        }
+
+        // Returns the index of the ")" that closes a "(" just before start, or -1 if none.
+        static int FindMatchingParen(string s, int start)
+        {
+            int depth = 0;
+            for (int i = start; i < s.Length; i++)
+            {
+                if (s[i] == '(')
+                {
+                    depth++;
+                }
+                else if (s[i] == ')')
+                {
+                    if (depth == 0)
+                        return i;
+                    depth--;
+                }
+            }
+            return -1;
         }
 
         /// <summary>
