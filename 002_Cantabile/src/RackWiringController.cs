@@ -135,7 +135,7 @@ public sealed class RackWiringController
             _host.SelectSingle(null);
             foreach (var obj in _selectedRoutableObjects)
             {
-                var view = GetRoutableView(obj);
+                var view = TryGetRoutableView(obj);
                 if (view != null)
                 {
                     _host.SetSelected(view, true);

@@ -117,7 +117,7 @@ namespace Cantabile.Wiring
 
                 foreach (var o in _objectsToSelect)
                 {
-                    var obj = GetObjectProxy(o);
+                    var obj = TryGetObjectProxy(o);
                     if (obj != null)
                     {
                         _wiringView.SetSelected(obj, true);
