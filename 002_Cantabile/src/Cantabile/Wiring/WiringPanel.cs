@@ -286,7 +286,7 @@ namespace Cantabile.Wiring
                     // The click point is in panel coordinates and must be converted to the wiring
                     // view's content space, which is scrolled and zoomed, before it is stored on
                     // the object.
-                    var wiringPt = ConvertCoordsTo(WiringView, pt.Value);
+                    var wiringPt = ConvertCoordsTo(WiringView, pt.HasValue ? pt.Value : new Vector(5.0, 5.0));
                     obj.WiringPositionX = wiringPt.X;
                     obj.WiringPositionY = wiringPt.Y;
                 };
@@ -300,7 +300,7 @@ namespace Cantabile.Wiring
             };
 
             // If the menu opened from the keyboard (pt null), the fallback position is used here,
-            // but InsertAtMouse reads pt.Value and will throw if an insert command adds an object.
+            // and InsertAtMouse uses the same fallback position for inserted objects.
             TrackPopupMenu(menu, pt.HasValue ? pt.Value : new Vector(5.0, 5.0), pointerKind);
         }
 
