@@ -68,9 +68,9 @@ internal sealed partial class dje_q3ACJ8BEVQQC65E6TB3LQLDW2VJQAT74JY6L9BCTQGRCC3
         o.Add(a.egh.duj(), new dlo(a.egh, dlx.aktz ?? (dlx.aktz = new dlw(akqf))));
         o.Add(a.efz.duj(), new dlo(a.efz, dlx.albd ?? (dlx.albd = new dlw(aklg))));
         o.Add(a.ebu.duj(), new dlo(a.ebu, dlx.akwa ?? (dlx.akwa = new dlw(akmg))));
-        // On this line the key comes from a.ebr, while the item stored in the dlo is a.edj. The
+        // On this line both the key and the item stored in the dlo come from a.ebr. The
         // cached delegate in albg is separate from the one in albf used with a.edj above.
-        o.Add(a.ebr.duj(), new dlo(a.edj, dlx.albg ?? (dlx.albg = new dlw(akli))));
+        o.Add(a.ebr.duj(), new dlo(a.ebr, dlx.albg ?? (dlx.albg = new dlw(akli))));
         o.Add(a.eic.duj(), new dlo(a.eic, dlx.akya ?? (dlx.akya = new dlw(aklo))));
         o.Add(a.edy.duj(), new dlo(a.edy, dlx.akuw ?? (dlx.akuw = new dlw(akfe))));
         o.Add(a.ecq.duj(), new dlo(a.ecq, dlx.akwg ?? (dlx.akwg = new dlw(akmj))));
