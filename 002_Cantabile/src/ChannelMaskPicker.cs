@@ -125,8 +125,8 @@ sealed class ChannelMaskPicker : LinearLayout
 		if (_allowMultiple)
 			throw new InvalidOperationException("Not valid in multiple select mode");
 
-		_buttonZero.StateChecked = index == -1;
-		_buttonAll.StateChecked = index == -1;
+		_buttonZero.StateChecked = index == -1 && !_allOrZeroVisible;
+		_buttonAll.StateChecked = index == -1 && _allOrZeroVisible;
 
 		for (short i = 0; i < 16; i++)
 		{

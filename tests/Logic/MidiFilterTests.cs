@@ -55,5 +55,20 @@ namespace Tests.Logic
             item.KeyRangeHigh = 100;
             Assert.Equal(0, changes);
         }
+
+        // The voice allocator page's source picker (one channel, no All button): clicking Zero
+        // gives the filter no channel, not all sixteen.
+        [Fact]
+        public void ClickingZeroOnTheSingleChannelPickerGivesNoChannel()
+        {
+            var picker = new ChannelMaskPicker();
+            picker.SetMultiSelect(false);
+            picker.SetAllowsAll(false);
+            picker.SetChannelMask(1);
+
+            ((Topten.GuiKit.Button)picker.SubViews[0]).OnClick();
+
+            Assert.Equal(0u, picker.GetChannelMask());
+        }
     }
 }
