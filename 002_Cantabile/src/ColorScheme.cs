@@ -49,8 +49,7 @@ internal static class ColorScheme
         }
 
         var recolored = c.Recolor(opaque ? ColorScheme.colors[(int)color] : ColorScheme.fadedColors[(int)color]);
-        // Entries stay cached after the scheme changes, so later calls keep returning icons in the
-        // old colours for keys already seen.
+        // Entries are dropped when the scheme changes, so later calls recolour with the new colours.
         ColorScheme.recolorCache[new global::System.ValueTuple<global::Topten.GuiKit.IDrawable, global::Cantabile.BasicColor, bool>(drawable, color, opaque)] = recolored;
         return recolored;
     }
@@ -94,6 +93,8 @@ internal static class ColorScheme
         {
             ColorScheme.fadedColors[i] = ColorScheme.colors[i].WithAlpha(ColorScheme.fadeAlpha);
         }
+
+        ColorScheme.recolorCache.Clear();
 
         global::System.Collections.Generic.IEnumerable<global::Topten.GuiKit.Window> windows = global::Topten.GuiKit.Window.AllWindows;
         foreach (var window in windows)
