@@ -87,9 +87,9 @@ internal sealed partial class ColumnIndex
             bindings.Add(column.dnq(), new ColumnBinding(schema.eba, new ColumnAccessor(ajdy)));
             // The entries from here on compute the key inline instead of going through the local.
             // The effect is the same: the key and the column come from one schema field on each
-            // line, unless the line itself names two different fields.
+            // line.
             bindings.Add(schema.dzt.dnq(), new ColumnBinding(schema.dzt, new ColumnAccessor(aixb)));
-            bindings.Add(schema.ebm.dnq(), new ColumnBinding(schema.eao, new ColumnAccessor(ajdf)));
+            bindings.Add(schema.ebm.dnq(), new ColumnBinding(schema.ebm, new ColumnAccessor(ajdf)));
             bindings.Add(schema.dwe.dnq(), new ColumnBinding(schema.dwe, new ColumnAccessor(ajcz)));
             bindings.Add(schema.dzn.dnq(), new ColumnBinding(schema.dzn, new ColumnAccessor(aixe)));
             bindings.Add(schema.ebv.dnq(), new ColumnBinding(schema.ebv, new ColumnAccessor(aisa)));
