@@ -33,7 +33,7 @@ internal sealed partial class ColumnMapBuilder
             { layout.Column184.GetId(), new ColumnEntry(layout.Column184, Handler329) },
             { layout.Column055.GetId(), new ColumnEntry(layout.Column055, Handler284) },
             { layout.Column135.GetId(), new ColumnEntry(layout.Column135, Handler036) },
-            { layout.Column145.GetId(), new ColumnEntry(layout.Column093, Handler031) },
+            { layout.Column145.GetId(), new ColumnEntry(layout.Column145, Handler031) },
             { layout.Column061.GetId(), new ColumnEntry(layout.Column061, Handler162) },
             { layout.Column211.GetId(), new ColumnEntry(layout.Column211, Handler220) },
             { layout.Column193.GetId(), new ColumnEntry(layout.Column193, Handler027) },
