@@ -126,6 +126,8 @@ sealed class CommandQueue
             {
                 // Cleared even on failure so later enqueues can start a new flush.
                 flushing = false;
+                if (pending.Count > 0 || deferred != null)
+                    Sync();
             }
         }
     }
