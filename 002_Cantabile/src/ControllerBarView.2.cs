@@ -530,7 +530,7 @@ public sealed partial class ControllerBarView : LockableSplitter
     {
         // The custom button that holds the clicked view, or null when the click was on empty bar
         // space. A null value picks the bar menu instead of the button menu.
-        var custombutton = sender.SuperviewOfType<CustomButton>();
+        var custombutton = sender?.SuperviewOfType<CustomButton>();
         var menu = BuildContextMenu(custombutton);
         TrackPopupMenu(menu, position ?? new Vector(10, 10), kind);
     }

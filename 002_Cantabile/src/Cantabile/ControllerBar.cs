@@ -1280,9 +1280,9 @@ namespace Cantabile
 
         protected override void OnContextMenu(PointerKind pointerKind, View subView, Vector? pt)
         {
-            // subView is dereferenced without a null check. cb is null when the click was outside
-            // any custom button, and that produces the strip-level menu.
-            var cb = subView.SuperviewOfType<CustomButton>();
+            // cb is null when there is no subView or the click was outside any custom button, and
+            // that produces the strip-level menu.
+            var cb = subView?.SuperviewOfType<CustomButton>();
             var menu = GetContextMenu(cb);
 
             // For keyboard-invoked menus with no pointer position, the menu is placed at a fixed
