@@ -87,7 +87,7 @@ sealed partial class DescriptorTableBuilder
         // the field used for the key and the field stored in the entry refer to the same
         // descriptor, because the Add call does not check this.
         entries.Add(context.ehq.emr(), new DescriptorEntry(context.ehq, new MemberAccessor(aixc)));
-        entries.Add(context.ejj.emr(), new DescriptorEntry(context.eil, new MemberAccessor(ajdg)));
+        entries.Add(context.ejj.emr(), new DescriptorEntry(context.ejj, new MemberAccessor(ajdg)));
         entries.Add(context.eeb.emr(), new DescriptorEntry(context.eeb, new MemberAccessor(ajda)));
         entries.Add(context.ehk.emr(), new DescriptorEntry(context.ehk, new MemberAccessor(aixf)));
         entries.Add(context.ejs.emr(), new DescriptorEntry(context.ejs, new MemberAccessor(aisb)));
