@@ -1081,14 +1081,13 @@ sealed partial class DispatchTableBuilder
                 new(ahmh)
             )
         );
-        // This registration must stay consistent with the dus registration further down. Both
-        // entries store context.dus, one under dww's edv() value and one under dus's own value. If
-        // a refactor derives the key from the entry, both entries would land on dus's value and
-        // the second Add would throw.
+        // This registration must stay consistent with the dus registration further down. Each
+        // entry stores its own member, dww under dww's edv() value and dus under dus's own value,
+        // so the two entries land on different values.
         table.Add(
             context.dww.edv(),
             new(
-                context.dus,
+                context.dww,
                 new(ahsv)
             )
         );
