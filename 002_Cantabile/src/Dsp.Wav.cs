@@ -119,6 +119,7 @@ internal sealed class WaveFile
       writer.Write(Encoding.ASCII.GetBytes("RIFF"));
       writer.Write((uint)(36 + dataSize + (dataSize & 1)));
       writer.Write(Encoding.ASCII.GetBytes("WAVE"));
+      writer.Write(Encoding.ASCII.GetBytes("fmt "));
       // Length of a plain fmt chunk with no extension; the tag 3 marks IEEE float and 1 marks
       // integer PCM.
       writer.Write(16);
