@@ -24,14 +24,14 @@ public class EditorMenu : Menu
 			if (item != null)
 			{
 				// The selection is captured before the replace so the caret can be placed relative
-				// to its old end; ReplaceSelection changes the selection.
+				// to its old start; ReplaceSelection changes the selection.
 				var range = GetEditor().Selection;
 				var text = GetItemText(item);
 				GetEditor().ReplaceSelection(text);
 				GetEditor().TakeFocus(false);
 				// Places the caret after the inserted text, computed from the old selection's
-				// maximum plus the inserted length.
-				GetEditor().Selection = new Topten.RichTextKit.TextRange(range.Maximum + text.Length, false);
+				// minimum plus the inserted length.
+				GetEditor().Selection = new Topten.RichTextKit.TextRange(range.Minimum + text.Length, false);
 			}
 		}
 		base.OnContainedItemClicked(menuItem);
