@@ -21,7 +21,7 @@ internal sealed partial class EntryTableBuilder
             // Dictionary.Add throws ArgumentException when two keys give the same ehp() value. Any
             // collision, whether two equal keys or two different keys with equal hashes, stops the
             // whole build, and no table is returned.
-            entries.Add(key.ehp(), new Entry(context.doe, new EntryFactory(ajdw)));
+            entries.Add(key.ehp(), new Entry(context.dms, new EntryFactory(ajdw)));
         }
         {
             RecordKey key = context.dlj;
