@@ -28,6 +28,7 @@ internal sealed class EventMatch : TimeRangeItem
 
 		switch (_event.Kind)
 		{
+			case MidiCompositeEventKind.Controller:
 			case MidiCompositeEventKind.FineController:
 			case MidiCompositeEventKind.RpnCoarse:
 			case MidiCompositeEventKind.RpnFine:
