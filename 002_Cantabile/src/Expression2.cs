@@ -103,6 +103,10 @@ public sealed class Expression2
 	public string Render(string str)
 	{
 		SegmentList segmentList = Parse(str) as SegmentList;
+		if (segmentList == null)
+		{
+			return null;
+		}
 		StringBuilder stringBuilder = new StringBuilder();
 		// Only literal text is emitted; expression segments are left out.
 		foreach (Segment item in segmentList)
