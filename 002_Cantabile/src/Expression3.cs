@@ -820,8 +820,9 @@ public sealed class Expression3
 				return new ConstantNode(0);
 			}
 
-			// If final calculcated literal isn't same as the initial value, insert it first
-			if (calcLiteral != _identityValue)
+			// If final calculcated literal isn't same as the initial value, or the first remaining term
+			// subtracts or divides, insert it first
+			if (calcLiteral != _identityValue || (_terms[0].operation != Add2 && _terms[0].operation != Multiply2))
 			{
 				// The folded constant goes first with no operator. Evaluate and Emit never apply
 				// the operator of term 0. For example, "a / 2" becomes 0.5 first, then a (×).
@@ -1170,7 +1171,7 @@ public sealed class Expression3
 					break;
 			}
 
-			if (replacementFunction != null)
+			if (replacementFunction != null && replacementFunction == _resolvedFunction)
 			{
 				bool argsAreLiterals = true;
 				for (int i=0; i<_args.Length; i++)

@@ -74,6 +74,15 @@ namespace Tests.Engine
         }
 
         [Fact]
+        public void ALeadingLiteralKeepsTheDivideOfTheTermAfterIt()
+        {
+            var e = new Expression3("1 / x");
+            e.scopes.Add(Expression3.GetStandardFunctions());
+            e.ParseSignature("f(x)");
+            Assert.Equal(0.25, e.Evaluate(new[] { 4.0 }));
+        }
+
+        [Fact]
         public void UnknownParameterCannotBeCompiled()
         {
             var e = new Expression3("x + z");
