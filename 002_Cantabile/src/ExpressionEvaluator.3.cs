@@ -502,7 +502,7 @@ partial class ExpressionEvaluator
 							}
 							else
 							{
-								Unget(_cval);
+								Unget('.');
 								readingNumbers = false;
 							}
 						}
