@@ -10,6 +10,7 @@ sealed partial class ExpressionEvaluator : IValueVisitor, IObservableValue
 	Lexer _lexer;
 	bool _allowVariableDeclarations;
 	IScriptRunner _context;
+	IScriptRunner _lastContext;
 	List<IObservableValue> _observers;
 	WeakReferenceList<IValueVisitor> _observableObservers;
 
@@ -62,6 +63,7 @@ sealed partial class ExpressionEvaluator : IValueVisitor, IObservableValue
 			// The finally clears it and the context again.
 			_hasError = true;
 			_context = context;
+			_lastContext = context;
 			// Observed values are collected afresh on each run, since a conditional or a
 			// short-circuit may reach different values each time.
 			ResetObservables();
@@ -177,7 +179,7 @@ sealed partial class ExpressionEvaluator : IValueVisitor, IObservableValue
 		}
 	}
 
-	object IObservableValue.Value => Evaluate(_context);
+	object IObservableValue.Value => Evaluate(_lastContext);
 
 	void IObservableValue.Attach(IValueVisitor observer)
 	{
