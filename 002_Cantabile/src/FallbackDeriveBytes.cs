@@ -55,11 +55,12 @@ internal sealed class FallbackDeriveBytes : DeriveBytes
             }
         }
 
-        // Reached when the flag was already set or the call above threw; a fresh managed instance
-        // restarts from the stored password, salt and iteration count.
+        // Reached when the flag was already set or the call above threw; unless a managed instance
+        // is already in use, a fresh one starts from the stored password, salt and iteration count.
         if (rc == null)
         {
-            _impl = new ManagedDeriveBytes(_password, _salt, _iterations);
+            if (!(_impl is ManagedDeriveBytes))
+                _impl = new ManagedDeriveBytes(_password, _salt, _iterations);
             rc = _impl.GetBytes(cb);
         }
 
