@@ -144,7 +144,7 @@ internal sealed partial class FieldIndexBuilder
         // rules above still apply to every line: each dpj() key must be unique, and each schema
         // member must be non-null when this runs.
         p.Add(schema.ecz.dpj(), new FieldEntry(schema.ecz, new FieldHandler(airn)));
-        p.Add(schema.ees.dpj(), new FieldEntry(schema.edu, new FieldHandler(aixr)));
+        p.Add(schema.ees.dpj(), new FieldEntry(schema.ees, new FieldHandler(aixr)));
         p.Add(schema.dzk.dpj(), new FieldEntry(schema.dzk, new FieldHandler(aixl)));
         p.Add(schema.ect.dpj(), new FieldEntry(schema.ect, new FieldHandler(airq)));
         p.Add(schema.efb.dpj(), new FieldEntry(schema.efb, new FieldHandler(aimm)));
