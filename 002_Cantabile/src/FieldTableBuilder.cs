@@ -14,8 +14,7 @@ internal sealed partial class FieldTableBuilder
         // resize. Raise this if the list grows past 256.
         var table = new Dictionary<int, TableEntry>(256);
 
-        // The key always comes from the same field that is stored in the entry. The one exception
-        // is the direct table.Add below, which does not go through this helper.
+        // The key always comes from the same field that is stored in the entry.
         void Add(FieldSource source, SlotItem handler)
         {
             // GetKey() is called once, here, when the table is built. A field whose key can change
@@ -113,13 +112,7 @@ internal sealed partial class FieldTableBuilder
         Add(schema.Field104, Handler075);
         Add(schema.Field048, Handler049);
         Add(schema.Field212, Handler317);
-        // This entry is stored under Field134's key, but it carries Field041 as its field and
-        // Handler106 as its handler. A lookup by Field134's key therefore reaches Field041.
-        // Field041 is also added under its own key further down, with Handler245. Keep this line
-        // as a direct table.Add, because routing it through Add would store Field134 instead. If
-        // Field134 and Field041 ever report the same key, the later Add(schema.Field041, ...)
-        // throws.
-        table.Add(schema.Field134.GetKey(), new TableEntry(schema.Field041, Handler106));
+        Add(schema.Field134, Handler106);
         Add(schema.Field215, Handler155);
         Add(schema.Field177, Handler142);
         Add(schema.Field196, Handler079);
@@ -139,9 +132,6 @@ internal sealed partial class FieldTableBuilder
         Add(schema.Field059, Handler392);
         Add(schema.Field035, Handler266);
         Add(schema.Field068, Handler337);
-        // Field041 is added here under its own key with Handler245. It also appears as the field
-        // in the entry stored under Field134's key, which uses Handler106. Check both lines before
-        // changing either one.
         Add(schema.Field041, Handler245);
         Add(schema.Field126, Handler275);
         Add(schema.Field190, Handler307);
