@@ -34,10 +34,6 @@ abstract partial class FileCommandHandler : CommandDispatcher
     [CommandText("file.options")]
     public string GetOptionsText()
     {
-        if (GetDocument() is AudioMidiRack)
-        {
-            return Localizer.Translate("&Show File in Explorer", null);
-        }
         return Localizer.Translate("File Prop&erties...", null);
     }
 
@@ -76,6 +72,9 @@ abstract partial class FileCommandHandler : CommandDispatcher
     {
         var rack = GetDocument() as AudioMidiRack;
         if (rack != null && rack.HasOwner())
+            return null;
+
+        if (GetDocument() == null)
             return null;
 
         // The {0} placeholder is left in the returned text for the menu system to fill in.
