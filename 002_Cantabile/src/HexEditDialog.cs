@@ -228,17 +228,17 @@ public sealed class HexEditDialog : Dialog
     // Create a CSharp string constant from a byte array
     static string FormatHexDump(byte[] bytes, string linePrefix)
     {
-        // Under 16 bytes the result is a single line with no 0x prefixes.
+        // Under 16 bytes the result is a single line.
         if (bytes.Length < 16)
-            return $"new byte[] {{ {string.Join(", ", bytes.Select(x => x.ToString("x2")))} }}";
+            return $"string\"{string.Join(" ", bytes.Select(x => x.ToString("x2")))}\"";
 
-        StringBuilder sb = new StringBuilder($"new byte[] {{");
+        StringBuilder sb = new StringBuilder("string\"");
         sb.Append(Environment.NewLine);
         for (int i = 0; i < bytes.Length; i++)
         {
             if ((i % 16) == 0 && i != 0)
                 sb.Append(Environment.NewLine);
-            sb.AppendFormat("{0}0x{1:x2}, ", linePrefix, bytes[i]);
+            sb.AppendFormat("{0}{1:x2} ", linePrefix, bytes[i]);
         }
         sb.Append(Environment.NewLine);
         sb.Append('"');
