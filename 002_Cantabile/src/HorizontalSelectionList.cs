@@ -171,6 +171,8 @@ internal class HorizontalSelectionList : Topten.GuiKit.ScrollView
 	/// </summary>
 	void ScheduleScrollIfNotActive()
 	{
+		if (!m_scrollOnUserInput)
+			return;
 		if (m_scrollResetTimer == null)
 			m_scrollResetTimer = new Topten.GuiKit.Timer(6, t => ScrollCurrentIntoView(t));
 		m_scrollResetTimer.Restart();
