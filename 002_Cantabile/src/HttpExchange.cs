@@ -163,7 +163,7 @@ public sealed class HttpExchange
 			throw new InvalidOperationException("Can't send status code response after response has been sent");
 
 		if (appendRequestQuery && !string.IsNullOrEmpty(GetRequest().Url.Query))
-			path = path + "&" + GetRequest().Url.Query;
+			path = path + (path.Contains("?") ? "&" + GetRequest().Url.Query.Substring(1) : GetRequest().Url.Query);
 
 		// Clears any recorded error, so the redirect is not treated as a failure.
 		this.Error = null;

@@ -1,4 +1,5 @@
 using System;
+using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
@@ -44,6 +45,44 @@ namespace Tests.Web
             finally
             {
                 host.Stop();
+            }
+        }
+
+        static HttpHost StartHost(MenuContainer menu, out int port)
+        {
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+
+            var host = new HttpHost($"http://127.0.0.1:{port}/") { Handler = menu.ExecuteAsync };
+            var context = SynchronizationContext.Current;
+            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
+            host.Start();
+            SynchronizationContext.SetSynchronizationContext(context);
+            return host;
+        }
+
+        [Fact]
+        public async Task AFolderAskedWithoutItsSlashIsRedirectedWithItsQuery()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "web-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(Path.Combine(folder, "docs"));
+            var menu = new MenuContainer();
+            menu.Add(new StaticFileHandler(folder));
+            var host = StartHost(menu, out int port);
+            try
+            {
+                using var client = new HttpClient(new HttpClientHandler { AllowAutoRedirect = false }) { Timeout = TimeSpan.FromSeconds(10) };
+                var response = await client.GetAsync($"http://127.0.0.1:{port}/docs?page=2", TestContext.Current.CancellationToken);
+
+                Assert.Equal(HttpStatusCode.MovedPermanently, response.StatusCode);
+                Assert.Equal("/docs/?page=2", response.Headers.Location.OriginalString);
+            }
+            finally
+            {
+                host.Stop();
+                Directory.Delete(folder, true);
             }
         }
     }
