@@ -124,8 +124,8 @@ public sealed class HttpHost
                     }
 
                     // Not awaited, so requests run concurrently and a slow handler does not hold
-                    // up the next accept. HandleContextAsync catches every exception.
-                    _ = HandleContextAsync(ctx);
+                    // up the next accept. HandleContextGuardedAsync catches every exception.
+                    _ = HandleContextGuardedAsync(ctx);
                 }
             }
             finally
@@ -135,6 +135,19 @@ public sealed class HttpHost
                 stoppedEvent.Set();
             }
         });
+    }
+
+    private async Task HandleContextGuardedAsync(HttpListenerContext ctx)
+    {
+        try
+        {
+            await HandleContextAsync(ctx);
+        }
+        catch(Exception)
+        {
+            // The status can no longer be set once the body has started, so the connection is dropped.
+            ctx.Response.Abort();
+        }
     }
 
     private async Task HandleContextAsync(HttpListenerContext ctx)
