@@ -185,9 +185,11 @@ public class SpinnerNumberField : TextField
             return;
         }
 
-        // Values outside 0..127 become 127, so a spinner step down from 0 (to -1) gives 127, and
-        // 128 also gives 127.
-        if (id < 0 || id > 127)
+        // Values outside 0..127 are clamped, so a spinner step down from 0 (to -1) gives 0, and
+        // 128 gives 127.
+        if (id < 0)
+            id = 0;
+        else if (id > 127)
             id = 127;
 
         Text = id.ToString();
