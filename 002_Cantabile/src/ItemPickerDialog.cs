@@ -41,7 +41,7 @@ public sealed class ItemPickerDialog : Dialog
                                 _defaultSet.Remove(item);
                         },
                         FormatSubItem = (item, col) => string.IsNullOrEmpty(item.GetFilePath()) 
-                            ? string.Format(Localizer.Translate("({0}): Matrix", null))
+                            ? string.Format(Localizer.Translate("({0}): Matrix", null), item.GetName())
                             : string.Format("{0}", Path.GetFileNameWithoutExtension(item.GetFilePath())),
                         LoadItems = exporters.Distinct(),
                     },
