@@ -174,7 +174,7 @@ internal sealed partial class LookupTableBuilder
         table.Add(records.elz.dpv(), new TableEntry(records.elz, AccessorCache.RegistrySlot171 ??= new Accessor(akdb)));
         table.Add(records.egq.dpv(), new TableEntry(records.egq, AccessorCache.RegistrySlot035 ??= new Accessor(ajwm)));
         table.Add(records.eer.dpv(), new TableEntry(records.eer, AccessorCache.RegistrySlot016 ??= new Accessor(akdj)));
-        table.Add(records.elw.dpv(), new TableEntry(records.elf, AccessorCache.RegistrySlot203 ??= new Accessor(ajyl)));
+        table.Add(records.elw.dpv(), new TableEntry(records.elw, AccessorCache.RegistrySlot203 ??= new Accessor(ajyl)));
         table.Add(records.emd.dpv(), new TableEntry(records.emd, AccessorCache.RegistrySlot132 ??= new Accessor(akik)));
         table.Add(records.egb.dpv(), new TableEntry(records.egb, AccessorCache.RegistrySlot043 ??= new Accessor(akdp)));
         table.Add(records.elp.dpv(), new TableEntry(records.elp, AccessorCache.RegistrySlot083 ??= new Accessor(ajvv)));
