@@ -47,6 +47,8 @@ public sealed class MappingSelection
 		var previous = _activeItem;
 		if (item == null)
 			item = GetDefaultItem();
+		if (_activeItem == item && item != null)
+			return;
 
 		// Both entries are detached before the active item changes, because attach and detach
 		// branch on whether the item is active; detaching after the swap would take the wrong

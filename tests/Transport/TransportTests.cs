@@ -87,6 +87,25 @@ namespace Tests.Transport
             Assert.Null(transport.GetCurrentItem());
             Assert.False(transport.IsPlaying());
         }
+        // Turning the song's transport name override off with no item of that name keeps the
+        // metronome (the default item, already active) the transport's item, listed once.
+        [Fact]
+        public void TurningTheNameOverrideOffKeepsTheMetronomeListedOnce()
+        {
+            _host.SetAudioDriver(AudioDevice.GetAvailableDrivers().Single(d => d.GetDeviceType() == AudioBackendKind.WASAPIOut));
+            _host.StartEngine();
+            _host.CreateNewSong(null);
+            CommandQueue.Instance.WaitForFlush();
+            var transport = _host.GetTransport();
+            var metronome = transport.GetCurrentItem();
+
+            _host.GetCurrentSong().GetRouter().SetNameOverrideEnabled(false);
+
+            Assert.Same(metronome, transport.GetCurrentItem());
+            Assert.Single(transport.GetItems(), x => x == metronome);
+            _host.StopEngine();
+        }
+
         // A plugin slot in the song (any *.vst3 file on the engine stand-in) is started when the
         // song processes, its output joined to the song, and stopped with the engine.
         [Fact]
