@@ -66,6 +66,7 @@ public abstract class MediaBinding
         // mismatched way.
         if (!GetStream().GetIgnoreGlobalTranspose())
             ChangeNotifier.Instance.AddChangedHandler(OnGlobalTransposeChanged);
+        OnGlobalTransposeChanged();
     }
 
     internal virtual Task AttachAsync()
