@@ -222,6 +222,8 @@ public sealed partial class MediaTrack : IJsonLoaded
             LoopMarker range = m_currentPlayRange;
             SetCurrentPlayRange(null);
             PlayRanges.Remove(range);
+            if (PlayRangeListChanged != null)
+                PlayRangeListChanged();
             NotifyModified();
         }
     }
