@@ -140,7 +140,7 @@ internal sealed partial class MessageDispatcher
         Register(messages.Message115, HandleMessage115);
         Register(messages.Message116, HandleMessage116);
         Register(messages.Message117, HandleMessage117);
-        table.Add(messages.Message118.GetTypeId(), new Handler(messages.Message094, HandleMessage118));
+        Register(messages.Message118, HandleMessage118);
         Register(messages.Message119, HandleMessage119);
         Register(messages.Message120, HandleMessage120);
         Register(messages.Message121, HandleMessage121);
