@@ -1393,6 +1393,7 @@ public sealed class MidiBinding
                         value = BidiMode == BindingBidiMode.Full;
                         break;
 
+                    case SpecialParam.MidiChannel:
                     case SpecialParam.MidiSysex:
                         break;
 
@@ -1436,8 +1437,8 @@ public sealed class MidiBinding
     }
 
     /// <summary>
-    /// Same as MergeSourceParamsInto but for the target fields. RoutingMode and FullBidiMode stay
-    /// placeholders here, so they are left out of target data.
+    /// Same as MergeSourceParamsInto but for the target fields. MidiChannel, RoutingMode and FullBidiMode
+    /// stay placeholders here, so they are left out of target data.
     /// </summary>
     private void MergeTargetParamsInto(Dictionary<string, object> dest, Dictionary<string, object> src)
     {
@@ -1475,6 +1476,7 @@ public sealed class MidiBinding
                         value = TargetParameter;
                         break;
 
+                    case SpecialParam.MidiChannel:
                     case SpecialParam.RoutingMode:
                     case SpecialParam.FullBidiMode:
                         break;
