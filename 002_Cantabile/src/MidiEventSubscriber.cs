@@ -10,6 +10,7 @@ using System.Runtime.Versioning;
 /// </summary>
 internal sealed class MidiEventSubscriber : NativeHandleObject
 {
+    private MidiEventCallback _callback;
     public MidiEventSubscriber()
         : base(NativeInterop.Interop_Construct(NativeFunction.MidiEventSubscriber, 0))
     {
@@ -28,9 +29,9 @@ internal sealed class MidiEventSubscriber : NativeHandleObject
         MidiEventPacket data = mm.ToNative();
         try
         {
-            // The delegate behind this pointer is referenced only here. Passing it to native code
-            // does not keep it from being collected once Subscribe returns.
-            var methodPointer = Marshal.GetFunctionPointerForDelegate<MidiEventCallback>((ek, i1, i2, i3) =>
+            // The delegate behind this pointer is kept in _callback until the next Subscribe. Passing
+            // it to native code alone would not keep it from being collected.
+            MidiEventCallback callback = (ek, i1, i2, i3) =>
             {
                 MidiCompositeEvent2 e;
                 e.Kind = ek;
@@ -40,7 +41,9 @@ internal sealed class MidiEventSubscriber : NativeHandleObject
                 // Every event delivered to cb carries the message it was subscribed with.
                 e.Details = mm;
                 cb(e);
-            });
+            };
+            _callback = callback;
+            var methodPointer = Marshal.GetFunctionPointerForDelegate<MidiEventCallback>(callback);
             InvokeNative(1, (nint)(&data), (nint)methodPointer);
         }
         finally
