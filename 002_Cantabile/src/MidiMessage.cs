@@ -268,11 +268,11 @@ public struct MidiMessage
     }
 
     /// <summary>
-    /// Returns true if this message is a system message
+    /// Returns true if this message is a system real-time message
     /// </summary>
     public bool IsRealTime()
     {
-        return (Status >= 0xF1 && Status <= 0xF6) || (Status >= 0xF8 && Status <= 0xFE);
+        return Status >= 0xF8;
     }
 
     public int GetChannel()
