@@ -336,9 +336,9 @@ sealed class EditCommands2 : MenuCommandDispatcher
         // disabling the command otherwise.
         var c=KeyRangeControl;
         c.SetKeyRangeVisible(true);
-        // Keys 0 and 127 are the full MIDI range, so a range still open at either end is replaced
+        // Keys 0 and 127 are the full MIDI range, so a range still covering all of it is replaced
         // with 48–72, two octaves, when first shown.
-        if (c.KeyRangeMin == 0 || c.KeyRangeMax == 127)
+        if (c.KeyRangeMin == 0 && c.KeyRangeMax == 127)
         {
             c.KeyRangeMin = 48;
             c.KeyRangeMax = 72;

@@ -61,9 +61,9 @@ internal sealed class MidiRouteCommands : MenuCommandDispatcher
     {
         if (!(_current is RouteConfig bnd))
             return;
-        // A range already at 0 or 127 at either end is replaced by a starting range of 48 to 72
+        // A range covering the full 0 to 127 is replaced by a starting range of 48 to 72
         // before it is shown for editing.
-        if (bnd.KeyRangeMin == 0 || bnd.KeyRangeMax == 127)
+        if (bnd.KeyRangeMin == 0 && bnd.KeyRangeMax == 127)
         {
             bnd.KeyRangeMin = 48;
             bnd.KeyRangeMax = 72;

@@ -420,9 +420,9 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 		// when no enabled route is selected.
 		var sel = getFirstSelectedChildModule();
 		sel.SetKeyRangeVisible(true);
-		// If either bound is still at the full-range default (0 or 127), the range is set to a
-		// starting window of 48 to 72, which spans two octaves.
-		if (sel.KeyRangeMin == 0 || sel.KeyRangeMax == 127)
+		// If the range is still the full-range default (0 to 127), it is set to a starting
+		// window of 48 to 72, which spans two octaves.
+		if (sel.KeyRangeMin == 0 && sel.KeyRangeMax == 127)
 		{
 			sel.KeyRangeMin = 48;
 			sel.KeyRangeMax = 72;
