@@ -104,7 +104,7 @@ sealed class MidiSuppressEventsFilter : FilterItemBase
             int a;
             if (int.TryParse(value, out a))
             {
-                _suppressMode = (SuppressNotesMode)a;
+                SetSuppressNotesMode((SuppressNotesMode)a);
             }
         }
     }
