@@ -76,8 +76,8 @@ internal sealed class MixerSendBinding : MediaBinding
             fader.SetFadePlacement(route.FadePlacement);
             fader.SetPanPlacement(route.PanPlacement);
             fader.SetSource(_sink);
-            // The fader volume is the route mix level times the track gain.
-            fader.SetVolume(route.MixLevel * _track.GetGain());
+            // The fader volume is the route mix level; the track gain is applied on the sink.
+            fader.SetVolume(route.MixLevel);
             fader.SetTrim(1f);
 
             group.GetItems()[channelIndex].GetItems().Add(fader);
