@@ -558,7 +558,7 @@ public sealed class NameMatcher
     public void DeferSuspend(RackDocument document)
     {
         var cs = _entries.FirstOrDefault(x => x.Document == document);
-        if (cs == null || cs.SuspendCount==0)
+        if (cs == null || cs.SuspendCount==0 || cs.Deferred)
             return;
         AppLogger.LogVerbose(StringDecoder.GetString(1409915536) + document.GetDisplayFilePath() + StringDecoder.GetString(1410061592));
         SuspendItem(cs.Document);
