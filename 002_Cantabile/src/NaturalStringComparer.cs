@@ -35,9 +35,21 @@ internal sealed class NaturalStringComparer : IComparer<string>
 			position++;
 		}
 		String @int = input.Substring(begins, position - begins);
-		// A digit run too large for Int32 makes Parse throw OverflowException.
-		var val = Int32.Parse(@int);
+		// A digit run too large for Int32 is reported as Int32.MaxValue.
+		int val;
+		if (!Int32.TryParse(@int, out val))
+			val = Int32.MaxValue;
 		return val;
+	}
+
+	// Compares two digit runs by numeric value without converting them to a number
+	private static int CompareDigitRuns(string a, string b)
+	{
+		a = a.TrimStart('0');
+		b = b.TrimStart('0');
+		if (a.Length != b.Length)
+			return a.Length < b.Length ? -1 : 1;
+		return Math.Sign(string.CompareOrdinal(a, b));
 	}
 
 	public int Compare(string x, string y)
@@ -125,6 +137,13 @@ internal sealed class NaturalStringComparer : IComparer<string>
 				return 1;
 			else if (yInt > xInt)
 				return -1;
+			else if (xInt == Int32.MaxValue)
+			{
+				int d = CompareDigitRuns(x.Substring(xIntStart, xMarker - xIntStart), y.Substring(yIntStart, yMarker - yIntStart));
+				if (d != 0)
+					return d;
+				continue;
+			}
 			else
 				continue;
 		}

@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Linq;
 using Cantabile.Core;
 using Topten.JsonKit;
 using Xunit;
@@ -19,6 +20,13 @@ namespace Tests.Logic
 
             Assert.Equal(new[] { LoopMode.Auto, LoopMode.LoopOnce }, sent);
             Assert.Contains("\"loopMode\"", Json.Format(point));
+        }
+
+        [Fact]
+        public void NamesWithANumberTooLargeForAnIntSortInNumberOrder()
+        {
+            var names = new[] { "Song 99999999999", "Song 10", "Song 2" };
+            Assert.Equal(new[] { "Song 2", "Song 10", "Song 99999999999" }, names.OrderBy(x => x, NaturalStringComparer.CaseInsensitive));
         }
     }
 }
