@@ -233,7 +233,7 @@ public sealed class NoteMappingPage : ViewUpdater
     void MoveUp()
     {
         int index = _list.SelectedIndex;
-        if (index > 0)
+        if (index > 0 && index < _list.Items.Count - 1)
             _list.Items.Move(index, index - 1);
         SafeApply();
     }
