@@ -24,7 +24,10 @@ internal sealed class NumericField : TextField
 	public void SetValueAndNotify(int value, bool notify)
 	{
 		SetValue(value);
-		OnTextChanged();
+		if (notify)
+		{
+			OnTextChanged();
+		}
 	}
 
 	protected override void OnFocusPresenceChanged()
