@@ -121,9 +121,9 @@ public sealed class NumericSpinTextField : Topten.GuiKit.TextField
 			if (string.Compare(s.Substring(i, sep.Length), sep, true) == 0)
 			{
 				yield return i;
-				// Together with the loop's own increment this steps one past the separator's end,
-				// so a match can't overlap or start right after another.
-				i += sep.Length;
+				// Together with the loop's own increment this steps to the separator's end, so a
+				// match can't overlap but may start right after another.
+				i += sep.Length - 1;
 			}
 		}
 	}

@@ -128,7 +128,7 @@ namespace Cantabile
 				if (string.Compare(str.Substring(i, substr.Length), substr, true) == 0)
 				{
 					yield return i;
-					i += substr.Length;
+					i += substr.Length - 1;
 				}
 			}
 			yield break;
