@@ -213,8 +213,11 @@ internal sealed class ObjectStateCache<T> : LongValueRegistry, ISequence where T
             if (!states.TryGetValue(destId, out var dest))
             {
                 dest = target.SaveState(behaviours);
-                dest.SavedBehaviour = savedBehaviour;
-                states.Add(destId, dest);
+                if (dest != null)
+                {
+                    dest.SavedBehaviour = savedBehaviour;
+                    states.Add(destId, dest);
+                }
             }
             if (dest != null)
                 HandleMergeState(dest, behaviours, ref merge);
@@ -378,6 +381,8 @@ internal sealed class ObjectStateCache<T> : LongValueRegistry, ISequence where T
                 if (!states.TryGetValue(i, out var dest))
                 {
                     dest = target.SaveState(behaviours);
+                    if (dest == null)
+                        continue;
                     dest.SavedBehaviour = savedBehaviour;
                     states.Add(i, dest);
                 }
