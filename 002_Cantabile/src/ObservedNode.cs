@@ -14,6 +14,7 @@ public sealed class ObservedNode : RegisteredListItem, IHandleSource
     private string currentTag;
     private IHandleSource parent;
     private bool isLocked;
+    private PackedHeaderCallback subscribedCallback;
     
     public ObservedNode(FlagStore flags, string name) : base(NativeInterop.Interop_Construct(NativeFunction.ObservedNode_Create, 0))
     {
@@ -58,9 +59,9 @@ public sealed class ObservedNode : RegisteredListItem, IHandleSource
     public void Subscribe(Action<MidiMessage> handler)
     {
         // The delegate wraps each packet into a MidiMessage before calling the handler.
-        var __callback__ = new PackedHeaderCallback(Forward);
+        var __callback__ = subscribedCallback = new PackedHeaderCallback(Forward);
         Subscribe(__callback__);
-        // KeepAlive only spans this call; the native side may still hold the delegate afterwards.
+        // The field keeps the delegate reachable while the native side may still hold it.
         GC.KeepAlive(__callback__);
 
         #region void Forward(MidiEventPacket packet)
