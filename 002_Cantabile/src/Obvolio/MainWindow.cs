@@ -3171,7 +3171,7 @@ namespace Obvolio
 		[Command("view.pointerLockOff")]
 		void onPointerLockOff()
 		{
-			LiveMode = false;
+			PointerLock = false;
 		}
 
         [Command("view.togglePointerLock")]
