@@ -364,6 +364,9 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
             // Runs after the move, so the note now sits at 'to' in the full list; both indices are
             // recomputed in visible terms from that.
             var item = _itemList[to];
+            // Hidden notes are not in the view
+            if (item.Hidden)
+                return;
             from = _visibleItems.IndexOf(item);
             to = _itemList.VisibleIndexOf(item);
             _visibleItems.RemoveAt(from);
@@ -646,7 +649,7 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
 
     public bool CanPaste()
     {
-        return DataBundle.QueryClipboardFormat(StringDecoder.GetString2(1409924237));
+        return _itemList != null && DataBundle.QueryClipboardFormat(StringDecoder.GetString2(1409924237));
     }
 
     public int GetInsertIndex()
@@ -1005,7 +1008,7 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
             _itemList.MoveItem(oldIn, newIn);
 
             // Check next insert position
-            if (oldIn >= newIn)
+            if (oldIn >= insertPos)
                 insertPos++;
         }
     }

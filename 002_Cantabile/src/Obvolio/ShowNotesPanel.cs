@@ -356,6 +356,10 @@ namespace Obvolio
 				// notes that the view does not show.
 				var item = _manager[to];
 
+				// Hidden notes are not in the view
+				if (item.Hidden)
+					return;
+
 				// Fix from and to positions
 				from = _viewItems.IndexOf(item);
 				to = _manager.FilteredIndexOf(item);
@@ -706,7 +710,7 @@ namespace Obvolio
 		{
 			get
 			{
-				return DataBundle.QueryClipboardFormat(ShowNotesClipboardFormat);
+				return _manager != null && DataBundle.QueryClipboardFormat(ShowNotesClipboardFormat);
 			}
 		}
 
@@ -1033,12 +1037,12 @@ namespace Obvolio
 				// A note taken from before the target moves out from below it, so the target
 				// shifts down one; notes taken from at or after the target keep the target in
 				// place and the next note goes after it, which is why targetItem advances only
-				// when from >= to.
+				// when from >= targetItem.
 				int to = targetItem > from ? targetItem - 1 : targetItem;
 
 				_manager.MoveShowNote(from, to);
 
-				if (from >= to)
+				if (from >= targetItem)
 					targetItem++;
 			}
 
