@@ -337,12 +337,12 @@ public sealed partial class OfflineRenderDialog : Dialog
             });
 
             // Polls about 30 times a second. The value passed on is the rendered count divided by
-            // 1000, and ProgressDialog compares it with renderLength in seconds.
+            // the sample rate, and ProgressDialog compares it with renderLength in seconds.
             progressTimer = new Timer(
                 1.0 / 30,
                 () =>
                 {
-                    double pos = (double)renderer.GetRenderedSamples() / 1000.0;
+                    double pos = (double)renderer.GetRenderedSamples() / sampleRateCombo.SelectedItem;
                     progressDialog.UpdateProgress(pos);                        
                 },
                 true);
