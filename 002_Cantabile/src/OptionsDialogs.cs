@@ -31,10 +31,10 @@ internal class SearchPathDialog : Dialog
 
 		// Setup list
 		_list.FormatItem = (x) => x.Path;
-		// The list box check state is the inverse of IsChecked, so a ticked row means the path is
-		// not kept; both delegates must flip together.
-		_list.GetItemCheck = (x) => !x.IsChecked;
-		_list.SetItemCheck = (x, state) => x.IsChecked = !state;
+		// The list box check state mirrors IsChecked, so a ticked row means the path is kept;
+		// both delegates must agree.
+		_list.GetItemCheck = (x) => x.IsChecked;
+		_list.SetItemCheck = (x, state) => x.IsChecked = state;
 		// Reserved names are never shown, so they can't be unticked here; OnOK carries them over
 		// untouched.
 		_list.Items.AddRange(paths.Where(x => !MidiClockOptionsPage.IsReservedName(x)).Select(x => new PathEntry(x, SelectedPaths.Contains(x))).OrderBy(x => x.Path));
