@@ -669,8 +669,10 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
             _owner.routingGraph.SetInner(null);
             EnumerableExtensions2.ForEachItem(connections.Values, x => x.Release());
             EnumerableExtensions2.ForEachItem(routes.Values, x => x.Release());
-            // The meter group is emptied but the dictionaries are not, so a later Reset overwrites
-            // entries keyed by the same port objects.
+            connections.Clear();
+            routes.Clear();
+            // The meter group and the dictionaries are emptied, so a later Reset builds every
+            // entry afresh.
             meters.GetChildren().Clear();
         }
 
