@@ -204,12 +204,12 @@ public class PagedDialog : Dialog {
 		foreach (DialogPage item in pages)
 		{
 			// Remember the focused view only for the page now on screen, so it can be restored
-			// when the page is shown again; other pages lose any stored focus.
+			// when the page is shown again; hidden pages keep the focus they stored earlier.
 			if (!item.GetView().Hidden && inactiveFocusedView != null && inactiveFocusedView.IsSubviewOf(item.GetView()))
 			{
 				item.focusedView = inactiveFocusedView;
 			}
-			else
+			else if (!item.GetView().Hidden)
 			{
 				item.focusedView = null;
 			}
