@@ -53,7 +53,7 @@ internal sealed partial class PdfInfoHandler : IAsyncCommand, IEventSource
         if (ctx.Path.Contains(".."))
             throw new HttpException(400, "Bad path");
 
-        string file = _FindFile(ctx.Path.Substring(1));
+        string file = _FindFile(ctx.Path.Substring(3));
         var modified = File.GetLastWriteTimeUtc(file);
         // The ETag covers the file time and every query parameter, so each page and scale of one
         // PDF is cached on its own and a saved edit changes all of them.

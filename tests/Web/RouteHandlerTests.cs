@@ -10,6 +10,7 @@ using Xunit;
 namespace Tests.Web
 {
     // The web server's route handlers, on a listener of this machine.
+    [Collection("AppHost")]
     public class RouteHandlerTests
     {
         [Fact]
@@ -82,6 +83,38 @@ namespace Tests.Web
             finally
             {
                 host.Stop();
+                Directory.Delete(folder, true);
+            }
+        }
+
+        [Fact]
+        public void AFileUnderTheSharedPrefixIsServedFromASearchFolder()
+        {
+            var folder = Path.Combine(Path.GetTempPath(), "web-tests-" + Guid.NewGuid().ToString("N"));
+            Directory.CreateDirectory(folder);
+            File.WriteAllText(Path.Combine(folder, "notes.txt"), "la la");
+            AppLogger.SetDefault(new AppLogger { Writer = (logger, level, message) => { } });
+            var app = new AppHost(new SessionOptions { DeviceHandle = new Documents.SongFileTests.DeviceHandle() });
+            AppHost.SetCurrent(app);
+            var menu = new MenuContainer();
+            menu.Add(new PdfInfoHandler(new[] { folder }));
+            menu.Add(MenuContainer.NotFound);
+            menu.Add((Action<HttpExchange, Exception>)MenuContainer.HandleError);
+            var host = StartHost(menu, out int port);
+            try
+            {
+                using var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
+                // Waited for on this thread: the host made above is this thread's current host until disposed.
+                var response = client.GetAsync($"http://127.0.0.1:{port}/:/notes.txt", TestContext.Current.CancellationToken).GetAwaiter().GetResult();
+
+                Assert.Equal(HttpStatusCode.OK, response.StatusCode);
+                Assert.Equal("la la", response.Content.ReadAsStringAsync(TestContext.Current.CancellationToken).GetAwaiter().GetResult());
+            }
+            finally
+            {
+                host.Stop();
+                app.Dispose();
+                AppHost.SetCurrent(null);
                 Directory.Delete(folder, true);
             }
         }
