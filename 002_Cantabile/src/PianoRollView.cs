@@ -160,6 +160,8 @@ public sealed class PianoRollView : View
     public void SetZoom(double value)
     {
         _zoom = value;
+        InvalidateKeyboard();
+        Invalidate();
     }
     double _zoom;
 
@@ -241,11 +243,9 @@ public sealed class PianoRollView : View
 
         _notes.Sort((a, b) =>
         {
-            if (a.StartKey < b.StartKey)
-                return 1;
-            if (a.EndKey < b.EndKey)
-                return 1;
-            return 0;
+            if (a.StartKey != b.StartKey)
+                return a.StartKey.CompareTo(b.StartKey);
+            return a.EndKey.CompareTo(b.EndKey);
         });
 
         if (resetLanes && _notes != null)
@@ -1593,6 +1593,8 @@ public sealed class PianoRollView : View
                 // The hit test is repeated at drag start, because the press point and the drag
                 // start can differ.
                 HitTestNote(startPoint, out target, out zone);
+                if (target == null)
+                    return;
                 if (target != _selectedNote)
                 {
                     _selectedNote = target;
@@ -1615,6 +1617,8 @@ public sealed class PianoRollView : View
             },
             ContinueDrag = t =>
             {
+                if (target == null)
+                    return;
                 Vector pt = t.ViewPoint(this);
                 var selected = _selectedNote!;
                 int start = selected.StartKey;
@@ -1664,6 +1668,8 @@ public sealed class PianoRollView : View
             },
             FinishDrag = t =>
             {
+                if (target == null)
+                    return;
                 _dragging = false;
                 NoteEditFinished?.Invoke(_selectedNote!.Tag);
             },
@@ -1851,7 +1857,7 @@ public sealed class PianoRollView : View
         {
             var note = _notes[i];
             if (note.Lane != -1)
-                return;
+                continue;
 
             int lane = 0;
             // Ranges that only touch at an end key are not counted as overlapping, so they can
