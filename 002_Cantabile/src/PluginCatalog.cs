@@ -311,6 +311,9 @@ public sealed class PluginCatalog : IJsonLoaded, IJsonWriting
         SaveSettings();
         _cachedHiddenPlugins = null;
         _cachedPluginsForDisplay = null;
+        _cachedEffects = null;
+        _cachedSynths = null;
+        _cachedInstruments = null;
         InvalidateTagIndex();
     }
 
@@ -822,6 +825,8 @@ public sealed class PluginCatalog : IJsonLoaded, IJsonWriting
         _cachedSynths = null;
         _cachedInstruments = null;
         _cachedPluginsForDisplay = null;
+        _cachedFavourites = null;
+        _cachedHiddenPlugins = null;
         InvalidateTagIndex();
     }
 

@@ -81,5 +81,24 @@ namespace Tests.Racks
             Assert.False(back.HasLoadError());
             Assert.Equal(0.25, back.GetPluginInstance().GetParameterAt(1).GetDouble());
         }
+
+        // A plugin hidden as the selector's Hidden box hides it (PluginCatalog.SetHidden) leaves
+        // the selector's Effects, Instruments and Other lists too.
+        [Fact]
+        public void AHiddenPluginLeavesTheCategoryLists()
+        {
+            var plugins = Path.Combine(_folder, "Plugins");
+            Directory.CreateDirectory(plugins);
+            File.WriteAllBytes(Path.Combine(plugins, "Echo.vst3"), new byte[0]);
+            var catalog = _host.GetPluginCache();
+            catalog.SetVstPluginPath(plugins);
+            Assert.True(catalog.ScanPlugins(true));
+            var info = catalog.GetVisiblePlugins().Single();
+            Assert.Contains(info, catalog.GetEffectPlugins().Concat(catalog.GetSynthPlugins()).Concat(catalog.GetInstrumentPlugins()));
+
+            catalog.SetHidden(info, true);
+
+            Assert.DoesNotContain(info, catalog.GetEffectPlugins().Concat(catalog.GetSynthPlugins()).Concat(catalog.GetInstrumentPlugins()));
+        }
     }
 }
