@@ -308,7 +308,7 @@ internal sealed class PluginCommandHandler : MenuCommandDispatcher
 
 				new MenuItem(Localizer.Translate("RackCommands.enabled", null))
 				{
-					Checked = _session.IsAudioBypassed(),
+					Checked = !_session.IsAudioBypassed(),
 					Clicked = (x) => _session.SetAudioBypass(!_session.IsAudioBypassed())
 				},
 
