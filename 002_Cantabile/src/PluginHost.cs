@@ -935,7 +935,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		_fade = value;
 		(GetWiringPath() as ProcessorSession)?.SetFadeOnRoutes(value);
 		Notify();
-		MarkModified(_stateManager.HasFlag(StatePanFade), ModifySource.PluginFade);
+		MarkModified(_stateManager.IsHidden(StatePanFade), ModifySource.PluginFade);
 	}
 
 	public int GetInputChannelCount()
@@ -2820,6 +2820,13 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 				inputMeter.Unregister();
 				if (inputPortIndex >= 0)
 					sessionOwner2.instance.GetInputPorts()[inputPortIndex].SetConnection(null);
+				if (midiHook != null)
+				{
+					inputGainRoute.GetItems().Remove(midiHook);
+					midiHook.Dispose();
+					midiHook = null;
+				}
+				inputGainRoute.SetParentItem(null);
 			}
 
 			public IndicatorState GetMaxInputLevel22()
