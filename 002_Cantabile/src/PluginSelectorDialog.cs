@@ -464,10 +464,11 @@ public sealed class PluginSelectorDialog : Dialog
             if (_previousGroupListSelectionIndex > 0)
             {
                 _ctlGroupList.SelectedIndex = _previousGroupListSelectionIndex;
+                return;
             }
 
-            // This reloads the full list. If a group was restored above, its own selection change
-            // has already filled the list, and this replaces it.
+            // This reloads the full list. A restored group has already filled the list through its
+            // own selection change, so this only runs when no group was restored.
             _ctlList.Items.Clear();
             _ctlList.Items.AddRange(_editingHost.GetAllPlugins());
 
