@@ -924,7 +924,8 @@ public sealed class PresetPanel
 
         if (m.Tag == null)
         {
-            SetConcreteChannel(src.Modulation, _context, null);
+            StartControllerToParameterMap(GetSelectedController(), src.Modulation);
+            return;
         }
         else
         {
@@ -995,10 +996,16 @@ public sealed class PresetPanel
                     PasteFromClipboard();
                     return false;
                 case '\uF726':
-                    MoveSelectedUp();
+                    if (IsEnabled_MoveSelectedUp())
+                    {
+                        MoveSelectedUp();
+                    }
                     return false;
                 case '\uF728':
-                    MoveSelectedDown();
+                    if (IsEnabled_MoveSelectedDown())
+                    {
+                        MoveSelectedDown();
+                    }
                     return false;
             }
         }
