@@ -277,8 +277,8 @@ sealed class ProgramListDialog : Dialog
         var index = _events.SelectedIndex;
         if (index < 0)
         {
-            // Needs at least one row; on an empty list this index is out of range.
-            _events.Items.Add(_events.Items[_events.Items.Count - 1]);
+            // On an empty list the number currently in the editor is added instead.
+            _events.Items.Add(_events.Items.Count > 0 ? _events.Items[_events.Items.Count - 1] : _noteNumberEditor.ReadValue());
             _events.SelectedIndex = _events.Items.Count - 1;
         }
         else

@@ -300,9 +300,9 @@ namespace Cantabile.Dialogs
             var sel = _list.SelectedIndex;
             if (sel < 0)
             {
-                // With nothing selected, the last entry is duplicated; this relies on the list
-                // holding at least one item.
-                _list.Items.Add(_list.Items[_list.Items.Count - 1]);
+                // With nothing selected, the last entry is duplicated; on an empty list the
+                // number currently in the editor is added instead.
+                _list.Items.Add(_list.Items.Count > 0 ? _list.Items[_list.Items.Count - 1] : _programNumber.Value);
                 _list.SelectedIndex = _list.Items.Count - 1;
             }
             else
