@@ -609,10 +609,10 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                     return channel.GetRouter().GetMainBus();
                 }
                 var track = (PlaybackTrackBuilder)IndicatorDefinition.FindByName(AppHost.GetInstance().GetAudioInputPorts(), name);
-                // The pluginGroups indexer throws if this global output was not enabled when Reset
-                // ran, because only enabled outputs get a group.
-                if (track != null)
-                    return this.pluginGroups[track].GetPortGroup();
+                // Only outputs that were enabled when Reset ran get a group, so an output without
+                // one resolves to null.
+                if (track != null && this.pluginGroups.TryGetValue(track, out PluginPortGroup pluginGroup))
+                    return pluginGroup.GetPortGroup();
                 return null;
             }
             return null;
