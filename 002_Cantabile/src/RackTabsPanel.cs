@@ -151,6 +151,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
         {
             _showNotesTab = new ShowNotesTab(song);
             AddItem(_showNotesTab);
+            SetItemOrder(GetItems().Where(x => IsSpecialTab(x)).Concat(GetItems().Where(x => !IsSpecialTab(x))).ToList());
             _fixedChildCount++;
         }
     }
@@ -1199,7 +1200,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
         public View GetHeaderView()
         {
             // Returns null if the content view has not been created yet.
-            return _panel.GetPinButton();
+            return _panel?.GetPinButton();
         }
 
         public void Refresh()
@@ -1403,10 +1404,13 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
 
         public Button GetActionButton()
         {
-            var button = new RackTabButton(GetTitle(), _viewMode);
-            button.IconClicked = OnCloseClicked;
-            _button = button;
-            return button;
+            if (_button == null)
+            {
+                var button = new RackTabButton(GetTitle(), _viewMode);
+                button.IconClicked = OnCloseClicked;
+                _button = button;
+            }
+            return _button;
         }
 
         public View GetContentView()
