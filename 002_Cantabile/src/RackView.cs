@@ -245,7 +245,7 @@ public sealed class RackView : Topten.GuiKit.View
 			{
 				if (!keepPositions || !current.IsFixed())
 					break;
-				int column = (int)((current.GetPosition().X - leftWidth - ColumnGap) / (this.nodeSize.Width + this.ColumnGap));
+				int column = (int)((current.GetPosition().X - leftWidth - ColumnGap) / (this.nodeSize.Width + this.ColumnGap)) + 1;
 				int row = (int)((current.GetPosition().Y - this.RowGap) / (this.nodeSize.Height + this.RowGap));
 				solver.SetPosition(current, System.Math.Max(column, 1), System.Math.Max(row, 0));
 				break;
