@@ -327,7 +327,7 @@ public sealed class RackViewHost : FrameLayout, IProvideCommandTarget, IStreamPr
 			SetViewMode((RackViewMode)((((int)_currentViewMode) + 3 + dir) % 3));
 		}
 
-		base.OnKey(key);
+		base.OnPreviewKey(key);
 	}
 
 	#region Undo/Redo
