@@ -176,7 +176,7 @@ internal sealed partial class RecordTableBuilder
         entries.Add(record.egr.eot(), new Entry(record.egr, SharedProviders.Slot193 ??= new(ajjy)));
         entries.Add(record.ekn.eot(), new Entry(record.ekn, SharedProviders.Slot180 ??= new(ajpn)));
         entries.Add(record.eln.eot(), new Entry(record.eln, SharedProviders.Slot191 ??= new(ajor)));
-        entries.Add(record.eel.eot(), new Entry(record.eff, SharedProviders.Slot203 ??= new(ajfd)));
+        entries.Add(record.eel.eot(), new Entry(record.eel, SharedProviders.Slot203 ??= new(ajfd)));
         entries.Add(record.eew.eot(), new Entry(record.eew, SharedProviders.Slot024 ??= new(ajjk)));
         entries.Add(record.ejz.eot(), new Entry(record.ejz, SharedProviders.Slot041 ??= new(ajhn)));
         entries.Add(record.eho.eot(), new Entry(record.eho, SharedProviders.Slot134 ??= new(ajhz)));
