@@ -109,6 +109,7 @@ public sealed partial class RecordingListPanel : LinearLayout, IVirtualListProvi
 
         // Reload
         recordingSet_Reloaded();
+        updateHeaderText();
     }
 
     /// <summary>
