@@ -136,6 +136,7 @@ internal sealed class ResourceIndex
     private void ReadInstrumentFile(string path)
     {
         var sections = new Dictionary<string, Section>();
+        var visiting = new HashSet<string>();
         var separator = new char[] { '=' };
         string sectionName = null;
         var state = ParseState.None;
@@ -242,14 +243,16 @@ internal sealed class ResourceIndex
             }
         }
 
-        // No guard against cycles: a section that is its own ancestor recurses until the stack
-        // overflows, which TryLoad catches only if the runtime allows it.
+        // A section that is its own ancestor makes the file invalid, so TryLoad returns null.
         void Collect(Dictionary<int, Entry> result, string name)
         {
             if (sections.TryGetValue(name, out var found))
             {
+                if (!visiting.Add(name))
+                    throw new InvalidDataException(string.Format(Localizer.Translate("Circular BasedOn: {0}", null), name));
                 if (found.ParentName != null)
                     Collect(result, found.ParentName);
+                visiting.Remove(name);
 
                 for (int i = 0; i < found.Entries.Count; i++)
                 {

@@ -28,5 +28,20 @@ namespace Tests.Logic
             Assert.Equal(133, number);
             Assert.False(MidiCompositeEvent2.TryParseValue(MidiCompositeEventKind.RpnFine, "1.200", out number));
         }
+
+        [Fact]
+        public void AnInstrumentFileWhoseSectionsAreBasedOnEachOtherDoesNotLoad()
+        {
+            var path = System.IO.Path.Combine(System.IO.Path.GetTempPath(), System.Guid.NewGuid() + ".ins");
+            System.IO.File.WriteAllText(path, ".Patch Names\n[A]\nBasedOn=B\n0=Piano\n[B]\nBasedOn=A\n.Instrument Definitions\n[Synth]\nPatch[0]=A\n");
+            try
+            {
+                Assert.Null(ResourceIndex.TryLoad(path));
+            }
+            finally
+            {
+                System.IO.File.Delete(path);
+            }
+        }
     }
 }
