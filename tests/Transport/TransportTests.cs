@@ -87,6 +87,7 @@ namespace Tests.Transport
             Assert.Null(transport.GetCurrentItem());
             Assert.False(transport.IsPlaying());
         }
+
         // Turning the song's transport name override off with no item of that name keeps the
         // metronome (the default item, already active) the transport's item, listed once.
         [Fact]
@@ -129,11 +130,8 @@ namespace Tests.Transport
             File.Delete(file);
         }
 
-        // A song holding a rack, with routes into and out of its host, opened while the engine
-        // runs: the host runs with the song and so do the routes through it (the host gave no
-        // running part: the song's start ended the program).
-        [Fact]
-        public void ASongWithARackOpenedWhileTheEngineRunsRunsTheRoutesThroughItsHost()
+        // A song holding a rack, saved to a file and opened while the engine runs; gives the file.
+        string OpenASongWithARackWhileTheEngineRuns()
         {
             var path = Path.Combine(Path.GetTempPath(), "transport-" + Guid.NewGuid().ToString("N") + ".song");
             var song = new Song();
@@ -143,8 +141,18 @@ namespace Tests.Transport
             _host.StartEngine();
             Assert.True(_host.OpenSong(path, null));
             CommandQueue.Instance.WaitForFlush();
+            return path;
+        }
 
-            song = _host.GetCurrentSong();
+        // A song holding a rack, with routes into and out of its host, opened while the engine
+        // runs: the host runs with the song and so do the routes through it (the host gave no
+        // running part: the song's start ended the program).
+        [Fact]
+        public void ASongWithARackOpenedWhileTheEngineRunsRunsTheRoutesThroughItsHost()
+        {
+            var path = OpenASongWithARackWhileTheEngineRuns();
+
+            var song = _host.GetCurrentSong();
             var host = song.GetObjects().OfType<RackHost2>().Single();
             Assert.NotNull(host.GetWiringPath());
             Assert.All(song.GetMainInput().GetWires().Concat(host.GetWires()), w => Assert.NotNull(w.GetWiringPath()));
@@ -157,14 +165,7 @@ namespace Tests.Transport
         [Fact]
         public void AMidiPortRemovedFromAPlayingRackIsClosed()
         {
-            var path = Path.Combine(Path.GetTempPath(), "transport-" + Guid.NewGuid().ToString("N") + ".song");
-            var song = new Song();
-            song.AddEmbeddedRack(new AudioMidiRack(), null);
-            song.SaveFile(path, true);
-            _host.SetAudioDriver(AudioDevice.GetAvailableDrivers().Single(d => d.GetDeviceType() == AudioBackendKind.WASAPIOut));
-            _host.StartEngine();
-            Assert.True(_host.OpenSong(path, null));
-            CommandQueue.Instance.WaitForFlush();
+            var path = OpenASongWithARackWhileTheEngineRuns();
             var rack = _host.GetCurrentSong().GetObjects().OfType<RackHost2>().Single().GetRack();
             var removed = rack.GetMidiPorts().First(x => x.IsInput);
             Assert.NotNull(removed.GetState());

@@ -21,16 +21,7 @@ namespace Tests.Web
             menu.Add(MenuContainer.NotFound);
             menu.Add((Action<HttpExchange, Exception>)MenuContainer.HandleError);
 
-            var probe = new TcpListener(IPAddress.Loopback, 0);
-            probe.Start();
-            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
-            probe.Stop();
-
-            var host = new HttpHost($"http://127.0.0.1:{port}/") { Handler = menu.ExecuteAsync };
-            var context = SynchronizationContext.Current;
-            SynchronizationContext.SetSynchronizationContext(new SynchronizationContext());
-            host.Start();
-            SynchronizationContext.SetSynchronizationContext(context);
+            var host = StartHost(menu, out int port);
             try
             {
                 using var client = new HttpClient { Timeout = TimeSpan.FromSeconds(10) };
