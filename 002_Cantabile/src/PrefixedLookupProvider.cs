@@ -65,18 +65,18 @@ internal abstract class PrefixedLookupProvider : ValueBinding
     }
 
     /// <summary>
-    /// Swaps the set and live-set prefixes. The lengths 8 and 9 match "setlist:" and "livesets:".
+    /// Keeps the set and live-set prefixes. The lengths 8 and 9 match "setlist:" and "livesets:".
     /// </summary>
     public override string Format(string value)
     {
         if (value.StartsWith("setlist:"))
         {
-            return "livesets:" + value.Substring(8);
+            return "setlist:" + value.Substring(8);
         }
 
         if (value.StartsWith("livesets:"))
         {
-            return "setlist:" + value.Substring(9);
+            return "livesets:" + value.Substring(9);
         }
 
         return base.Format(value);

@@ -78,12 +78,12 @@ internal sealed partial class ResourceTreeProvider : ValueBinding
 
     public override string Format(string key)
     {
-        // Swaps each prefix for the other one while keeping the name that follows.
+        // Keeps each prefix together with the name that follows.
         if (key.StartsWith(RoutePrefix))
-            return RouterPrefix + key.Substring(3);
+            return RoutePrefix + key.Substring(3);
 
         if (key.StartsWith(RouterPrefix))
-            return RoutePrefix + key.Substring(4);
+            return RouterPrefix + key.Substring(4);
 
         return base.Format(key);
     }
