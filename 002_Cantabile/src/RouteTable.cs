@@ -27,9 +27,9 @@ internal sealed partial class RouteTable
         // aborts the whole build, and no partial map is ever returned. Check any new or renamed
         // key for collisions against every other entry before adding it.
         id = services.dsh;
-        // The key and the first Route argument are read from separate members. A lookup by
-        // id.ehf() yields whatever Route is stored here, whichever RouteKey that Route was given.
-        map.Add(id.ehf(), new Route(services.dtt, new RouteHandler(ajal)));
+        // The key and the first Route argument are read from the same member. A lookup by
+        // id.ehf() yields the Route stored here, which carries that same RouteKey.
+        map.Add(id.ehf(), new Route(services.dsh, new RouteHandler(ajal)));
 
         // Registration order does not affect dispatch. Dictionary lookup depends only on the key,
         // so pairs can be reordered freely as long as no int key repeats. Order only decides which
@@ -631,8 +631,8 @@ internal sealed partial class RouteTable
         id = services.dvx;
         map.Add(id.ehf(), new Route(services.dvx, new RouteHandler(ajfl)));
 
-        // This member also supplies the Route argument of the first pair. Its ehf() value becomes
-        // a key only here, so that value must not equal the key produced by the first pair's id.
+        // This member's ehf() value becomes a key only here, so that value must not equal the key
+        // produced by the first pair's id.
         id = services.dtt;
         map.Add(id.ehf(), new Route(services.dtt, new RouteHandler(ajfw)));
 
