@@ -58,8 +58,7 @@ internal static class RouteTemplate
                 i--;
             }
 
-            sb.Append('\\');
-            sb.Append(ch);
+            sb.Append(Regex.Escape(ch.ToString()));
         }
 
         return new Regex(sb.ToString(), RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline);

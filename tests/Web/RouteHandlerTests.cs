@@ -79,6 +79,15 @@ namespace Tests.Web
         }
 
         [Fact]
+        public void ARouteWithAnUnderscoreMatchesItsPath()
+        {
+            var match = RouteTemplate.MatchRoute("/set_list", "/set_list/3");
+
+            Assert.Equal("/set_list", match.Source);
+            Assert.Equal("/3", match.Destination);
+        }
+
+        [Fact]
         public void AFileUnderTheSharedPrefixIsServedFromASearchFolder()
         {
             var folder = Path.Combine(Path.GetTempPath(), "web-tests-" + Guid.NewGuid().ToString("N"));
