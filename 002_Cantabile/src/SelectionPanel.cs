@@ -321,8 +321,8 @@ public class SelectionPanel : LinearLayout
             }
         }
 
-        // Unhandled keys go to the normal key handling.
-        base.OnKey(ev);
+        // Unhandled keys go to the base preview handling.
+        base.OnPreviewKey(ev);
     }
 
     void Button_Click()
