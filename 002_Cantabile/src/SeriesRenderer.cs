@@ -246,11 +246,11 @@ public sealed class SeriesRenderer : IDrawSession, IDisposable
 
     private void OnTimer(Timer a)
     {
-        // Reading the field twice lets a concurrent removal between the check and the call leave
-        // it null.
-        if (callbacks != null)
+        // Reading the field once into a local keeps the check and the call on the same value.
+        var handlers = callbacks;
+        if (handlers != null)
         {
-            callbacks();
+            handlers();
         }
 
         // Re-checking after each tick stops the timer once the window handle is gone and keeps it
