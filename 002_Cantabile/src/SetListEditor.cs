@@ -413,9 +413,9 @@ public sealed class SetListEditor : IColored
             return;
         }
 
-        // The value is true when at least one selected item is already excluded. In that case all
+        // The value is true when every selected item is already excluded. In that case all
         // are switched to preload; otherwise all are excluded.
-        var preload = !items.All(x => x.GetShouldPreload());
+        var preload = items.All(x => !x.GetShouldPreload());
 
         if (!preload)
         {

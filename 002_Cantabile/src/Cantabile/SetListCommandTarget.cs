@@ -396,7 +396,7 @@ namespace Cantabile
                 return;
 
             // Update
-            var shouldPreload = !selection.All(x => x.ShouldPreload);
+            var shouldPreload = selection.All(x => !x.ShouldPreload);
             if (!shouldPreload)
             {
                 // Check for modified songs
