@@ -295,8 +295,9 @@ public sealed class Clock : NativeHandleObject
 
         using (var process = System.Diagnostics.Process.Start(psi))
         {
+            var errorTask = process.StandardError.ReadToEndAsync();
             process.StandardOutput.ReadToEnd();
-            string error = process.StandardError.ReadToEnd();
+            string error = errorTask.Result;
             process.WaitForExit();
             if (process.ExitCode != 0)
             {
