@@ -304,7 +304,7 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 		var activeStates = stateMap.Values.ToList();
 
 		// Common props
-		if (_stateManager.HasFlag(FieldHidden) == false || activeStates.All(x => x.Hidden2))
+		if (_stateManager.HasFlag(FieldHidden) == false || activeStates.All(x => x.Hidden2 == Hidden))
 		{
 			if (Hidden)
 				wr.WriteLine($"    hidden true");
