@@ -54,10 +54,10 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
 
         balanceKnob = new KnobControl();
         balanceKnob.Id = StringDecoder.GetString(1409999339);
-        // Balance runs from 0 to 1. Its value and its double-click default are both set to 0, so a
-        // reset returns it to the 0 end.
-        balanceKnob.SetValue(0);
-        balanceKnob.SetDefaultValue(0);
+        // Balance runs from 0 to 1. Its value and its double-click default are both set to 1, the
+        // balance a new object starts with, so a reset returns it there.
+        balanceKnob.SetValue(1);
+        balanceKnob.SetDefaultValue(1);
         balanceKnob.SetLabel(null);
         balanceKnob.InternalId = 10;
         balanceKnob.ValueCommittedInternal = OnBalanceChanged;
@@ -354,17 +354,17 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
 
     private void OnCustomButton1Click()
     {
-        host.GetRack().PressButton(0);
+        host.GetRack()?.PressButton(0);
     }
 
     private void OnCustomButton2Click()
     {
-        host.GetRack().PressButton(1);
+        host.GetRack()?.PressButton(1);
     }
 
     private void OnCustomButton3Click()
     {
-        host.GetRack().PressButton(2);
+        host.GetRack()?.PressButton(2);
     }
 
     private void OnCustomButton1Changed()

@@ -51,8 +51,8 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
         // Mix knob
         var mixKnob = new KnobControl();
         mixKnob.Id = StringDecoder.GetString(1409999339);
-        mixKnob.SetValue(0);
-        mixKnob.SetDefaultValue(0);
+        mixKnob.SetValue(1);
+        mixKnob.SetDefaultValue(1);
         mixKnob.SetLabel(null);
         mixKnob.InternalId = 10;
         mixKnob.ValueCommittedInternal = OnMixChanged;

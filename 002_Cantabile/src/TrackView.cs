@@ -30,8 +30,8 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
             TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409998866), null), Localizer.Translate(StringDecoder.GetString(1409998891), null)),
             Tag = new KeyedValues(null, new[] { StringDecoder.GetString(1409963336) }),
         };
-        m_BalanceKnob.SetValue(0);
-        m_BalanceKnob.SetDefaultValue(0);
+        m_BalanceKnob.SetValue(1);
+        m_BalanceKnob.SetDefaultValue(1);
         m_BalanceKnob.SetLabel(null);
         m_BalanceKnob.ValueCommittedInternal = OnBalanceChanged;
         m_BalanceKnob.SetMeasurementText(Localizer.Translate(StringDecoder.GetString(1409999357), null));
