@@ -80,7 +80,7 @@ class StateController : HttpRouter
 
     void NotifyStateNamesChanged()
     {
-        SendEvent("/list", GetStateList());
+        SendEvent("/", GetStateList());
     }
 
     void NotifyStateMoved(int from, int to)
