@@ -206,8 +206,8 @@ public sealed class StateFlagsPanel : LinearLayout, IVirtualListProvider, IProvi
             }
         };
 
-        // position.Value throws when no position is given.
-        TrackPopupMenu(menu, position.Value, kind);
+        // With no position given (keyboard), the menu opens at the view's origin.
+        TrackPopupMenu(menu, position.GetValueOrDefault(), kind);
     }
     #endregion
 
@@ -387,10 +387,9 @@ public sealed class StateFlagsPanel : LinearLayout, IVirtualListProvider, IProvi
 		try
 		{
             _lastLoaded[_selectedPlugin.GetSequence().GetTitle()] = name;
-			// The token is parsed as an int, so a token above int.MaxValue throws here and is
-			// reported through the error box; the int is widened to long for the mask test, so
-			// bits above 31 of an id never match.
-			int set = int.Parse(capToken);
+			// The token is parsed as a long, the same width it is built with, so every id bit
+			// takes part in the mask test.
+			long set = long.Parse(capToken);
 			foreach (var prop in _selectedPlugin.GetEntries().Where(x => (x.Id & ExcludedFlag) == 0))
             {
 				// Every non-excluded entry is set, so entries absent from the token are turned
@@ -430,11 +429,11 @@ public sealed class StateFlagsPanel : LinearLayout, IVirtualListProvider, IProvi
 
         var behaviours = GetStatePropertySetBehaviours();
         Menu? behaviourMenu = null;
-        // The "Use Behaviour" submenu only exists when a set is saved; it lists delete entries for
+        // The "Delete Behaviour" submenu only exists when a set is saved; it lists delete entries for
         // each set.
         if (behaviours.Count > 0)
         {
-            behaviourMenu = new Menu("Use Behaviour");
+            behaviourMenu = new Menu("Delete Behaviour");
             stateBehaviourMenu.Items.Add(behaviourMenu);
             stateBehaviourMenu.Items.Add(new MenuSeparator());
         }

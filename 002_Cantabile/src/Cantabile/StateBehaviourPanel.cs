@@ -613,8 +613,8 @@ namespace Cantabile
                 new MenuSeparator(),
                 new MenuItem(Translation.T("Exclude from Link Clones"), "state.excludeFromLinkedClones")
             );
-            // pt must have a value; a context menu with no position would throw here.
-            TrackPopupMenu(menu, pt.Value, pointerKind);
+            // With no position given (keyboard), the menu opens at the view's origin.
+            TrackPopupMenu(menu, pt.GetValueOrDefault(), pointerKind);
         }
 
 
