@@ -47,9 +47,9 @@ internal sealed class KeypadLayout : LinearLayout
             if (!oldState.HasFlag(ControlState.Pressed) && ControlState.HasFlag(ControlState.Pressed))
             {
                 var keyboard = SuperviewOfType<KeypadLayout>()!;
-                // Single-character captions are submitted as typed text; a longer caption only
-                // acts if it equals the translated return arrow.
-                if (Text.Length == 1)
+                // Single-character captions other than the translated return arrow are submitted as
+                // typed text; the translated return arrow sends the Enter key.
+                if (Text.Length == 1 && Text != Localizer.Translate("\u21B5", null))
                 {
                     keyboard.RaiseKeyPressed(new Key { EventKind = KeyEventKind.Characters, Characters = Text });
                 }
