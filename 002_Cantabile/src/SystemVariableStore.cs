@@ -247,9 +247,9 @@ public sealed class SystemVariableStore : IScriptRunner
                 NotifyChanged("currentD");
                 NotifyChanged("currentDD");
 
-                // Week of month is notified only when the week of year changes. It also shifts on
-                // the first of a month, which this test does not catch.
-                if (WeekOfYear(dtNow) != WeekOfYear(_dtLast))
+                // Week of month is notified when the week of year changes and also on the first
+                // of a month, where it shifts as well.
+                if (WeekOfYear(dtNow) != WeekOfYear(_dtLast) || dtNow.Month != _dtLast.Month)
                 {
                     NotifyChanged("currentWeek");
                     NotifyChanged("currentWeekIso");
