@@ -75,6 +75,7 @@ internal sealed class TextCursor
             start = text.Length;
 
         _text = text;
+        _lineStarts = null;
         _pos = start;
         _tokenStart = start;
         _end = start + length;
