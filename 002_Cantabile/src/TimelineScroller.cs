@@ -132,7 +132,7 @@ internal sealed class TimelineScroller : Topten.GuiKit.ScrollView
                 return;
 
             // Scroll the selected item into view
-            Rectangle rect = new Rectangle(_selectedIndex * 10, VisibleBounds.Top, (_selectedIndex + 1) * 10, VisibleBounds.Height);
+            Rectangle rect = new Rectangle(_selectedIndex * 10, VisibleBounds.Top, 10, VisibleBounds.Height);
             EnsureVisible(rect);
         }
 
@@ -174,7 +174,7 @@ internal sealed class TimelineScroller : Topten.GuiKit.ScrollView
 
                 ItemTree e = items.GetItems()[i];
                 // A zero Index2 is drawn as a gap. It is also the divisor in the height formula
-                // below, which then yields infinity or NaN.
+                // below, which then yields infinity or NaN, so no bar is drawn for it.
                 if (e.Index2 == 0)
                 {
                     dc.DrawDrawable(Theme.GapFill, new Rectangle(tx, 20, 10, h).Snap(DpiContent));
@@ -206,7 +206,8 @@ internal sealed class TimelineScroller : Topten.GuiKit.ScrollView
                     fh |= ControlState.Hover;
 
                 double wd = h - (h - 20) * f;
-                dc.DrawDrawable(Theme.Bar, new Rectangle(tx + 1, wd, 8, h - wd), fh);
+                if (e.Index2 != 0)
+                    dc.DrawDrawable(Theme.Bar, new Rectangle(tx + 1, wd, 8, h - wd), fh);
 
                 if (i == _selectedIndex)
                     dc.DrawDrawable(Theme.SelectionHighlight, new Rectangle(tx, 20, 10, h).Snap(DpiContent));

@@ -608,7 +608,7 @@ namespace Cantabile
                     return;
 
                 // Bar n takes up the x range from n × 10 to (n + 1) × 10.
-                EnsureVisible(new Rectangle(_selectedItem * BarSeparation, VisibleBounds.Top, (_selectedItem + 1) * BarSeparation, VisibleBounds.Height));
+                EnsureVisible(new Rectangle(_selectedItem * BarSeparation, VisibleBounds.Top, BarSeparation, VisibleBounds.Height));
             }
 
             protected override void OnDraw(DrawingContext ctx)
@@ -696,7 +696,8 @@ namespace Cantabile
                     if (i == _selectedItem)
                         state |= ControlState.Selected;
                     double ybar = bottom - (bottom - 20) * percentageOfCycle;
-                    ctx.DrawDrawable(_themeData.Bar, new Rectangle(xbar + 1, ybar, BarWidth, bottom - ybar), state);
+                    if (interval.bufferSize != 0)
+                        ctx.DrawDrawable(_themeData.Bar, new Rectangle(xbar + 1, ybar, BarWidth, bottom - ybar), state);
 
                     // Selected?
                     if (i == _selectedItem)
