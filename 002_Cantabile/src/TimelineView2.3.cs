@@ -461,7 +461,7 @@ internal sealed partial class TimelineView2 : LinearLayout, IViewWithCustomZoom
             long span = GetVisibleEnd() - GetVisibleStart();
             long leftEdge = GetVisibleStart() + span * 5 / 100;
             long rightEdge = GetVisibleStart() + span * 95 / 100;
-            if ((GetPlayPosition() > GetVisibleStart() && position <= leftEdge) || (GetPlayPosition() > GetVisibleEnd() && position >= rightEdge))
+            if ((GetPlayPosition() > GetVisibleStart() && position <= leftEdge) || (GetPlayPosition() < GetVisibleEnd() && position >= rightEdge))
             {
                 long start = position - span * 5 / 100;
                 if (start < 0)
