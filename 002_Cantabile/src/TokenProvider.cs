@@ -104,7 +104,7 @@ sealed class TokenProvider : IScriptRunner
             RaiseToken(StringDecoder.GetString(1409879124));
             RaiseToken(StringDecoder.GetString(1409879132));
 
-            if (WeekOfYear(now) != WeekOfYear(_lastRefresh))
+            if (WeekOfYear(now) != WeekOfYear(_lastRefresh) || now.Month != _lastRefresh.Month)
             {
                 RaiseToken(StringDecoder.GetString(1409879265));
                 RaiseToken(StringDecoder.GetString(1409879294));
