@@ -443,9 +443,9 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
         if (_rack == null)
             return false;
 
-        // Typed numbers are one-based with 0 meaning no file. The parsed 0..Count+1 becomes
-        // -1..Count, and Count is one past the last file.
-        int index = RangeParser.ParseIntInRange(text, 0, _rack.GetFiles().Count + 1) - 1;
+        // Typed numbers are one-based with 0 meaning no file. The parsed 0..Count becomes
+        // -1..Count-1, and Count-1 is the last file.
+        int index = RangeParser.ParseIntInRange(text, 0, _rack.GetFiles().Count) - 1;
         _rack.SetSelectedFileIndex(index);
         return true;
     }
