@@ -34,9 +34,8 @@ public sealed class ValueTooltipInfo : TooltipInfo
             int equalsPos = Description?.IndexOf("value=", StringComparison.OrdinalIgnoreCase) ?? -1;
             if (equalsPos < 0)
                 return null;
-            // Takes at most 8 characters from "value=", so with only 6 for the prefix,
-            // "value=0.5566" shows as "value=0." and longer numbers get cut too.
-            string value = Description.Substring(equalsPos, Math.Min(8, Description.Length - equalsPos));
+            // Takes everything from "value=" onwards, so the whole number is shown.
+            string value = Description.Substring(equalsPos);
 
             // Prepend title
             return new TooltipInfo(null, Title != null ? $"{Title} - {value}" : Description) { GetPlaceholder = GetPlaceholder }.Resolve(anchorView);
