@@ -175,10 +175,10 @@ internal sealed partial class VirtualMachine
         Add(opCodes.dia, ahst);
         Add(opCodes.dix, ahtn);
         Add(opCodes.djx, ahvu);
-        // This line skips the Add helper on purpose. The key is the code of dhu, but the stored
-        // entry carries dly and ahxj, so looking up dhu's code yields an entry whose OpCode is
-        // dly. Code that reads the entry's OpCode therefore sees dly, not dhu.
-        table.Add(opCodes.dhu.GetCode(), new HandlerEntry(opCodes.dly, ahxj));
+        // This line calls table.Add directly rather than the Add helper. The key is the code of
+        // dhu, and the stored entry carries dhu and ahxj, so looking up dhu's code yields an
+        // entry whose OpCode is dhu.
+        table.Add(opCodes.dhu.GetCode(), new HandlerEntry(opCodes.dhu, ahxj));
         Add(opCodes.djf, ahzm);
         Add(opCodes.dnj, ahwu);
         Add(opCodes.dhw, ahqy);
@@ -215,9 +215,8 @@ internal sealed partial class VirtualMachine
         Add(opCodes.doa, ahwf);
         Add(opCodes.dna, ahuu);
         Add(opCodes.dim, ahwo);
-        // dly also gets an entry of its own under its own code, paired with ahxk. The two dly
-        // entries coexist only while the codes of dhu and dly differ. If they match, this Add
-        // throws.
+        // dly gets its entry under its own code, paired with ahxk. If the codes of dhu and dly
+        // match, this Add throws.
         Add(opCodes.dly, ahxk);
         Add(opCodes.dkg, ahxv);
         Add(opCodes.dhb, ahmq);
