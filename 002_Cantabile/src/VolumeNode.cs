@@ -8,7 +8,7 @@ sealed class VolumeNode : RegisteredListItem, IIndexedHandle
 {
     IIndexedHandle _Source;
     float _Volume = 1f;
-    float _Balance = 0.8f;
+    float _Balance = 0f;
 
     public VolumeNode() : base(NativeInterop.Interop_Construct(NativeFunction.CreateVolumeNode, IntPtr.Zero))
     {
