@@ -6,6 +6,7 @@ using System.Runtime.ExceptionServices;
 using System.Text;
 using System.Threading;
 using System.Collections.Concurrent;
+using System.IO;
 
 /// <summary>
 /// WebSocket session: a dedicated thread drains queued text messages while RunAsync receives and
@@ -31,7 +32,7 @@ public class WebSocketSession
 		}
 	}
 
-	private async void SendLoop()
+	private void SendLoop()
 	{
 		try
 		{
@@ -48,11 +49,11 @@ public class WebSocketSession
 				while (sendQueue.TryDequeue(out var m))
 				{
 					byte[] buffer = Encoding.UTF8.GetBytes(m);
-					await socket!.SendAsync(
+					socket!.SendAsync(
 						new ArraySegment<byte>(buffer),
 						WebSocketMessageType.Text,
 						true,
-						linkedCancelSource!.Token);
+						linkedCancelSource!.Token).GetAwaiter().GetResult();
 				}
 			}
 		}
@@ -100,6 +101,14 @@ public class WebSocketSession
 			{
 				var incoming = await socket.ReceiveAsync(
 					new ArraySegment<byte>(sendChunk), linkedCancelSource!.Token);
+				var message = new MemoryStream();
+				message.Write(sendChunk, 0, incoming.Count);
+				while (!incoming.EndOfMessage && incoming.MessageType != WebSocketMessageType.Close)
+				{
+					incoming = await socket.ReceiveAsync(
+						new ArraySegment<byte>(sendChunk), linkedCancelSource!.Token);
+					message.Write(sendChunk, 0, incoming.Count);
+				}
 
 				// Process the request
 				switch (incoming.MessageType)
@@ -113,11 +122,11 @@ public class WebSocketSession
 							CancellationToken.None);
 						break;
 					case WebSocketMessageType.Binary: 
-						await OnBinaryReceivedAsync(new ArraySegment<byte>(sendChunk, 0, incoming.Count));
+						await OnBinaryReceivedAsync(new ArraySegment<byte>(message.GetBuffer(), 0, (int)message.Length));
 						break;
 
 					case WebSocketMessageType.Text:
-						var incomingString = Encoding.UTF8.GetString(sendChunk, 0, incoming.Count);
+						var incomingString = Encoding.UTF8.GetString(message.GetBuffer(), 0, (int)message.Length);
 						await OnTextReceivedAsync(incomingString);
 						break;
 				}

@@ -3,6 +3,8 @@ using System.IO;
 using System.Net;
 using System.Net.Http;
 using System.Net.Sockets;
+using System.Net.WebSockets;
+using System.Text;
 using System.Threading;
 using System.Threading.Tasks;
 using Xunit;
@@ -37,6 +39,48 @@ namespace Tests.Web
             finally
             {
                 host.Stop();
+            }
+        }
+
+        [Fact]
+        public async Task AWebSocketTextMessageLongerThanTheBufferReachesTheSessionWhole()
+        {
+            var factory = new TextSessionFactory();
+            factory.SetBufferSize(16);
+            var menu = new MenuContainer();
+            menu.Add(factory);
+            var host = StartHost(menu, out int port);
+            try
+            {
+                using var client = new ClientWebSocket();
+                await client.ConnectAsync(new Uri($"ws://127.0.0.1:{port}/"), TestContext.Current.CancellationToken);
+                var text = new string('\u00e9', 20) + " end";
+                await client.SendAsync(Encoding.UTF8.GetBytes(text), WebSocketMessageType.Text, true, TestContext.Current.CancellationToken);
+
+                Assert.Equal(text, await factory.Received.Task.WaitAsync(TimeSpan.FromSeconds(10), TestContext.Current.CancellationToken));
+                await client.CloseAsync(WebSocketCloseStatus.NormalClosure, "", TestContext.Current.CancellationToken);
+            }
+            finally
+            {
+                host.Stop();
+            }
+        }
+
+        sealed class TextSessionFactory : ObjectFactoryBase
+        {
+            public readonly TaskCompletionSource<string> Received = new(TaskCreationOptions.RunContinuationsAsynchronously);
+
+            protected override WebSocketSession CreateConnection() => new TextSession { Factory = this };
+
+            sealed class TextSession : WebSocketSession
+            {
+                public TextSessionFactory Factory;
+
+                protected override Task OnTextReceivedAsync(string a)
+                {
+                    Factory.Received.TrySetResult(a);
+                    return Task.CompletedTask;
+                }
             }
         }
 
