@@ -73,9 +73,8 @@ internal sealed class WrapOption : MidiLoadBehavior
 
     public void SetValue(object value)
     {
-      // The cast rejects null, so this setter cannot restore the default state; only the Wrap
-      // property can.
-      _owner.Wrap = (bool)value;
+      // The cast accepts null, so this setter can also restore the default state.
+      _owner.Wrap = (bool?)value;
     }
 
     /// <summary>
