@@ -94,7 +94,7 @@ internal sealed partial class dje_q6PUJD6KGF2S8FERLB9D5UKYZPDJVSZW4BG9RR4R8PNSQA
         o.Add(a.dvg.enx(), new dlv(a.dvg, new dme(akid)));
         o.Add(a.dwg.enx(), new dlv(a.dwg, new dme(akll)));
         o.Add(a.dsk.enx(), new dlv(a.dsk, new dme(aken)));
-        o.Add(a.dwn.enx(), new dlv(a.dtv, new dme(akpe)));
+        o.Add(a.dwn.enx(), new dlv(a.dwn, new dme(akpe)));
         o.Add(a.dye.enx(), new dlv(a.dye, new dme(akgh)));
         o.Add(a.dui.enx(), new dlv(a.dui, new dme(akhx)));
         o.Add(a.dtj.enx(), new dlv(a.dtj, new dme(aklb)));
