@@ -25,7 +25,7 @@ internal sealed partial class dje_q88YLGQRNS2UK6XZ5E9B9YUQUQQN88VQJ4SKYLEFAVW3QL
 		// The key value comes from the field read into key on the line above. The CommandEntry
 		// stores the field named in its own constructor. A lookup by a key's eda() value returns
 		// whatever command was stored with it, even when that is a different field.
-		map.Add(key.eda(), new CommandEntry(commands.dqa, new CommandHandler(ajeq)));
+		map.Add(key.eda(), new CommandEntry(commands.doo, new CommandHandler(ajeq)));
 		key = commands.dnf;
 		map.Add(key.eda(), new CommandEntry(commands.dnf, new CommandHandler(ajgh)));
 		key = commands.dtg;
@@ -256,9 +256,8 @@ internal sealed partial class dje_q88YLGQRNS2UK6XZ5E9B9YUQUQQN88VQJ4SKYLEFAVW3QL
 		map.Add(commands.dng.eda(), new CommandEntry(commands.dng, new CommandHandler(aizy)));
 		map.Add(commands.dqp.eda(), new CommandEntry(commands.dqp, new CommandHandler(ajan)));
 		map.Add(commands.dse.eda(), new CommandEntry(commands.dse, new CommandHandler(ajjq)));
-		// This key is added in addition to the entry stored near the top of the map. Both Adds
-		// succeed only if this field's eda() value differs from every other key already in the
-		// map.
+		// This key is added like every other entry. The Add succeeds only if this field's eda()
+		// value differs from every other key already in the map.
 		map.Add(commands.dqa.eda(), new CommandEntry(commands.dqa, new CommandHandler(ajkb)));
 		map.Add(commands.dmd.eda(), new CommandEntry(commands.dmd, new CommandHandler(ajkt)));
 		map.Add(commands.drj.eda(), new CommandEntry(commands.drj, new CommandHandler(ajcv)));
