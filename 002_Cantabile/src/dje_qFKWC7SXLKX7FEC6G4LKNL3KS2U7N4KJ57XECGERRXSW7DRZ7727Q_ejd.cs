@@ -104,7 +104,7 @@ internal sealed partial class dje_qFKWC7SXLKX7FEC6G4LKNL3KS2U7N4KJ57XECGERRXSW7D
             accessors.Add(source.eez.dsv(), new dip(source.eez, dhp.ajxg ?? (dhp.ajxg = new dhm(ajnr))));
             accessors.Add(source.eik.dsv(), new dip(source.eik, dhp.akae ?? (dhp.akae = new dhm(ajhj))));
             accessors.Add(source.eje.dsv(), new dip(source.eje, dhp.ajzz ?? (dhp.ajzz = new dhm(ajfz))));
-            accessors.Add(source.ebg.dsv(), new dip(source.ecb, dhp.akbb ?? (dhp.akbb = new dhm(ajnh))));
+            accessors.Add(source.ebg.dsv(), new dip(source.ebg, dhp.akbb ?? (dhp.akbb = new dhm(ajnh))));
             accessors.Add(source.edp.dsv(), new dip(source.edp, dhp.ajvn ?? (dhp.ajvn = new dhm(ajsd))));
             accessors.Add(source.ecm.dsv(), new dip(source.ecm, dhp.ajwn ?? (dhp.ajwn = new dhm(ajpy))));
             accessors.Add(source.egq.dsv(), new dip(source.egq, dhp.ajyo ?? (dhp.ajyo = new dhm(ajku))));
