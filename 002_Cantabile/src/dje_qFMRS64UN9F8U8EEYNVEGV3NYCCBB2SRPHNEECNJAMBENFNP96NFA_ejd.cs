@@ -29,7 +29,7 @@ internal sealed partial class dje_qFMRS64UN9F8U8EEYNVEGV3NYCCBB2SRPHNEECNJAMBENF
 		// value must therefore be distinct across the whole list. A collision stops the build at
 		// that line, and the table built so far is never returned. Each item read here must also
 		// be non-null, or the duq() call throws before anything is added.
-		member = registry.dzm; table.Add(member.duq(), new dft(registry.eay, ajal));
+		member = registry.dzm; table.Add(member.duq(), new dft(registry.dzm, ajal));
 		member = registry.dyd; table.Add(member.duq(), new dft(registry.dyd, ajcc));
 		member = registry.eee; table.Add(member.duq(), new dft(registry.eee, ajcw));
 		member = registry.eap; table.Add(member.duq(), new dft(registry.eap, ajgp));
@@ -232,9 +232,8 @@ internal sealed partial class dje_qFMRS64UN9F8U8EEYNVEGV3NYCCBB2SRPHNEECNJAMBENF
 		table.Add(registry.dye.duq(), new dft(registry.dye, aivt));
 		table.Add(registry.ebn.duq(), new dft(registry.ebn, aiwi));
 		table.Add(registry.edc.duq(), new dft(registry.edc, ajfl));
-		// This item is also passed as the stored item of the first entry. Keys come from duq()
-		// alone, so the table holds two entries carrying this item, under the keys of dzm and eay.
-		// Those keys must still differ, or Add throws here.
+		// This item is stored only in its own entry. Keys come from duq() alone, so the keys of
+		// dzm and eay must still differ, or Add throws here.
 		table.Add(registry.eay.duq(), new dft(registry.eay, ajfw));
 		table.Add(registry.dxb.duq(), new dft(registry.dxb, ajgo));
 		table.Add(registry.ech.duq(), new dft(registry.ech, aiyq));
