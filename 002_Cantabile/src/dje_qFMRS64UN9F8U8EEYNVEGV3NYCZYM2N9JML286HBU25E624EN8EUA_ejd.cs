@@ -153,10 +153,10 @@ internal sealed partial class dje_qFMRS64UN9F8U8EEYNVEGV3NYCZYM2N9JML286HBU25E62
         handlers.Add(source.dvj.eob(), new dkf(source.dvj, dlh.akqg ?? (dlh.akqg = new dli(akdl))));
         handlers.Add(source.dre.eob(), new dkf(source.dre, dlh.akjt ?? (dlh.akjt = new dli(ajuu))));
         handlers.Add(source.dtu.eob(), new dkf(source.dtu, dlh.akjs ?? (dlh.akjs = new dli(akcj))));
-        // In this entry the key is taken from one command, while the dkf is built from a different
-        // one. A lookup by this key therefore gets that other command together with this entry's
+        // In this entry the key and the dkf are taken from the same command. A lookup by this key
+        // therefore gets that command together with this entry's
         // handler.
-        handlers.Add(source.dwc.eob(), new dkf(source.dth, dlh.akre ?? (dlh.akre = new dli(akae))));
+        handlers.Add(source.dwc.eob(), new dkf(source.dwc, dlh.akre ?? (dlh.akre = new dli(akae))));
         handlers.Add(source.dtn.eob(), new dkf(source.dtn, dlh.akqb ?? (dlh.akqb = new dli(akfq))));
         handlers.Add(source.dsq.eob(), new dkf(source.dsq, dlh.akox ?? (dlh.akox = new dli(akio))));
         handlers.Add(source.dwi.eob(), new dkf(source.dwi, dlh.aknz ?? (dlh.aknz = new dli(ajwi))));
