@@ -242,7 +242,7 @@ internal sealed partial class dje_qYNWPNLD57P652JLPY26WSKE8378DFKVACQDNKHRFUNDP9
             // In this block the key comes from item, while the descriptor and the handler are
             // given separately in the dgu constructor. Any edit to one of the three should be
             // checked against the other two.
-            var item = source.drh; map.Add(item.dyu(), new dgu(source.dlq, new dgq(aizh)));
+            var item = source.drh; map.Add(item.dyu(), new dgu(source.drh, new dgq(aizh)));
         }
         {
             var item = source.dmb; map.Add(item.dyu(), new dgu(source.dmb, new dgq(aixl)));
