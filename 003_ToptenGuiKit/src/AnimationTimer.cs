@@ -25,7 +25,11 @@ namespace Topten.GuiKit
 		{
 			_handlers.Add(new WeakReference(listener));
 			if (_handlers.Count+_callbacks.Count == 1)
+			{
+				if (_timer == null)
+					_timer = CreateTimer();
 				_timer.Start();
+			}
 		}
 
 		/// <summary>
@@ -68,7 +72,11 @@ namespace Topten.GuiKit
 		{
 			_callbacks.Add(action);
 			if (_handlers.Count + _callbacks.Count == 1)
+			{
+				if (_timer == null)
+					_timer = CreateTimer();
 				_timer.Start();
+			}
 			return action;
 		}
 
@@ -173,7 +181,11 @@ namespace Topten.GuiKit
 		static List<WeakReference>	_handlers = new List<WeakReference>();
 		static List<Action>	_callbacks = new List<Action>();
 
-		static Timer _timer = new Timer(FramePeriod(), (t) =>
+		static Timer _timer = CreateTimer();
+
+		static Timer CreateTimer()
+		{
+			return new Timer(FramePeriod(), (t) =>
 		{
 			_inTimerDispatch = true;
 
@@ -208,6 +220,7 @@ namespace Topten.GuiKit
 			_inTimerDispatch = false;
 
 		});
+		}
 
 		// The animation frame period, in seconds
 		static double FramePeriod()
