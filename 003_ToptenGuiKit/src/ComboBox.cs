@@ -597,9 +597,8 @@ namespace Topten.GuiKit
 					return;
 				for (int i=0; i<combo.Items.Count; i++)
 				{
-					// This compares against FormatItem directly, not OnFormatItem, so it needs a
-					// FormatItem delegate; the first match wins.
-					if (combo.FormatItem(combo.Items[i])==value)
+					// This compares against the combo's own item formatting; the first match wins.
+					if (combo.OnFormatItem(combo.Items[i])==value)
 					{
 						combo.SelectedIndex = i;
 						return;
@@ -726,7 +725,7 @@ namespace Topten.GuiKit
 
 			protected override string GetName()
 			{
-				return Owner.FormatItem(Owner.Items[_itemIndex]);
+				return Owner.OnFormatItem(Owner.Items[_itemIndex]);
 			}
 
 			protected override bool GetCanTakeFocus()
