@@ -37,11 +37,15 @@ namespace Topten.GuiKit
 
         public void AddTarget(object target, Type targetType)
         {
-            // Walks from the most derived type to its bases. A later registration for the same id
-            // overwrites the earlier delegate.
-            while (targetType != null)
+            // Walks from the base types to the most derived. A later registration for the same id
+            // overwrites the earlier delegate, so a derived method wins over a base method.
+            var types = new Stack<Type>();
+            for (; targetType != null; targetType = targetType.BaseType)
+                types.Push(targetType);
+            while (types.Count != 0)
             {
-                foreach (var method in targetType.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
+                targetType = types.Pop();
+                foreach (var method in targetType.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly))
                 {
                     // Command handlers
                     foreach (CommandAttribute attr in method.GetCustomAttributes(typeof(CommandAttribute), true))
@@ -113,8 +117,6 @@ namespace Topten.GuiKit
                         }
                     }
                 }
-
-                targetType = targetType.BaseType;
             }
         }
 
