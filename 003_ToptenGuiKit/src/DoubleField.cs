@@ -28,8 +28,8 @@ namespace Topten.GuiKit
 			get
 			{
 				double val;
-				// IsValid uses OnParse and the limits, but Value below uses double.TryParse
-				// directly. An overridden parser therefore affects only IsValid.
+				// IsValid uses OnParse and the limits, and Value below uses OnParse too.
+				// An overridden parser therefore affects both.
 				if (!OnParse(Text, out val))
 					return false;
 
@@ -52,7 +52,7 @@ namespace Topten.GuiKit
 			get
 			{
 				double val;
-				if (!double.TryParse(Text, out val))
+				if (!OnParse(Text, out val))
 					return DefaultValue;
 				// Out-of-range text reads as the nearest limit. For example, with MaxValue 10,
 				// text of 25 reads as 10.
