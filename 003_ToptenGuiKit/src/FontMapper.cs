@@ -85,7 +85,7 @@ public class FontMapper : RichTextKit.FontMapper
         if (font.FamilyName == ".AppleSystemUIFont" && !font.Bold)
             familyName = "San Francisco";
 
-        return SkiaSharp.SKTypeface.FromFamilyName(familyName, (SkiaSharp.SKFontStyleWeight)font.Weight, default(SkiaSharp.SKFontStyleWidth), SkiaSharp.SKFontStyleSlant.Upright);
+        return SkiaSharp.SKTypeface.FromFamilyName(familyName, (SkiaSharp.SKFontStyleWeight)font.Weight, SkiaSharp.SKFontStyleWidth.Normal, SkiaSharp.SKFontStyleSlant.Upright);
     }
 
     static FontMapper()
