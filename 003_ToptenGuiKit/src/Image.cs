@@ -76,7 +76,7 @@ namespace Topten.GuiKit
         /// </summary>
         protected override ImageBase OnClone()
         {
-            var c = new Image(_provider, _resourceName);
+            var c = _bitmap != null ? new Image(_bitmap) : new Image(_provider, _resourceName);
             c.ScaleMatchMode = this.ScaleMatchMode;
             return c;
         }
@@ -137,8 +137,9 @@ namespace Topten.GuiKit
             if (_bitmap != null)
                 return _bitmap;
 
-            // Resolve scale
-            scale = resolveScale(scale);
+            // Return a bitmap already made at the requested scale
+            if (_cache.TryGetValue(CacheKey(scale), out var cached))
+                return cached;
 
 
             if (_bitmap != null)
@@ -149,7 +150,7 @@ namespace Topten.GuiKit
             // Get the actual bitmap scale
             var bitmapScale = resolveScale(scale);
 
-            if (_cache.TryGetValue(CacheKey(bitmapScale), out var bmp))
+            if (_cache.TryGetValue(CacheKey(bitmapScale), out var bmp) && scale == bmp.Scale)
             {
                 return bmp;
             }
@@ -164,8 +165,8 @@ namespace Topten.GuiKit
                 bmp.SetScale(bitmapScale);
             }
 
-            // Add throws if the key is already present.
-            _cache.Add(CacheKey(bitmapScale), bmp);
+            // Stores the bitmap at its resource scale, replacing any earlier entry.
+            _cache[CacheKey(bitmapScale)] = bmp;
 
             // Resize to match requested scale
             if (scale != bmp.Scale)
