@@ -11,7 +11,7 @@ namespace Topten.GuiKit
             _previous = previous;
         }
 
-        public virtual string Key => "/";
+        public virtual string Key => _previous?.Key ?? "/";
 
         public virtual void Apply(Bitmap bitmap)
         {
