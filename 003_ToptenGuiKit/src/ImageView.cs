@@ -134,9 +134,8 @@ namespace Topten.GuiKit
         /// </remarks>
         protected override SizeI OnMeasureContent(ScaleFactor dpi, MeasureKind measureKind, int parentWidth, int parentHeight)
         {
-            // The natural size is the image's point size converted to pixels. The padding is not
-            // included in this measurement.
-            return dpi.ToPixels(_image.PointSize);
+            // The natural size is the image's point size converted to pixels, plus the padding.
+            return dpi.ToPixels(_image.PointSize) + dpi.TotalSize(_padding);
         }
 
         /// <summary>
