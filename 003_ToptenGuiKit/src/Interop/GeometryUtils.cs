@@ -28,7 +28,7 @@ namespace Topten.GuiKit.Interop
 
 
         // Convert a Rect to Win32 rect
-        public static WinApi.RECT ToWin32Encompasing(this Rectangle r, double scale) => new WinApi.RECT((int)Math.Round(r.Left * scale), (int)Math.Round(r.Top * scale), (int)Math.Ceiling(r.Right * scale), (int)Math.Ceiling(r.Bottom * scale));
+        public static WinApi.RECT ToWin32Encompasing(this Rectangle r, double scale) => new WinApi.RECT((int)Math.Floor(r.Left * scale), (int)Math.Floor(r.Top * scale), (int)Math.Ceiling(r.Right * scale), (int)Math.Ceiling(r.Bottom * scale));
 
         // Convert a Rect to Win32 rect
         public static WinApi.RECT ToWin32(this Rectangle r, double scale) => new WinApi.RECT((int)Math.Round(r.Left * scale), (int)Math.Round(r.Top * scale), (int)Math.Round(r.Right * scale, 0), (int)Math.Round(r.Bottom * scale, 0));
