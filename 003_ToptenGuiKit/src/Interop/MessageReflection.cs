@@ -80,9 +80,9 @@ namespace Topten.GuiKit.Interop
             // Reflect the message?
             if (hWndTarget != IntPtr.Zero)
             {
-                // The reflected message number is the original plus 0x1C00, which keeps it apart
-                // from the original message.
-                retv = WinApi.SendMessage(hWndTarget, 0x1C00u + message, wParam, lParam);
+                // The reflected message number is the original plus WM_USER + 0x1C00 (0x2000),
+                // which keeps it apart from the original message.
+                retv = WinApi.SendMessage(hWndTarget, 0x2000u + message, wParam, lParam);
 
                 // Handled?
                 if (reflectAlways)
