@@ -77,7 +77,7 @@ namespace Topten.GuiKit
 			// absolute coords (see: Layout()), so we can just let the control get repositioned when
 			// this control moves.
 			// We do, however, still need to layout and changes to the contentOffset.
-			if (flags!=GeometryFlag.ContentOffset)
+			if (flags!=GeometryFlag.FramePosition)
 			{
 				InvalidateLayout();
 			}
