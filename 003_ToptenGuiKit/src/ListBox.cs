@@ -1166,8 +1166,7 @@ namespace Topten.GuiKit
                     var imageVisibility = owner.OnGetItemImageVisibility(_item);
                     if (imageVisibility != Visibility.Gone)
                         padding.Left += owner.ImageSize.Width + owner._themeData.ItemPadding.Left;
-                    if (imageVisibility == Visibility.Visible)
-                        _image = owner.OnGetItemImage(_item);
+                    _image = imageVisibility == Visibility.Visible ? owner.OnGetItemImage(_item) : null;
                 }
                 else
                 {
@@ -1300,10 +1299,13 @@ namespace Topten.GuiKit
                 void IAutomationPatternToggle.Toggle()
                 {
                     var o = Owner;
-                    // Unlike the touch path, this toggle changes only the cell's displayed state.
-                    // It does not call SetItemCheck.
+                    // Like the touch path, this toggle changes the cell's displayed state and
+                    // calls SetItemCheck.
                     if (o.IsInteractive)
+                    {
                         o.UpdateItemCheck(!o._isChecked);
+                        o._owner.OnSetItemCheck(o._item, o._isChecked);
+                    }
                 }
 
                 int IAutomationPatternGridItem.GetColumn()
