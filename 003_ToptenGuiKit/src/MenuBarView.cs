@@ -133,6 +133,9 @@ namespace Topten.GuiKit
 					_altKeyPressed = false;
 					return;
 				}
+
+				// Any other key pressed while Alt is held also cancels menu enter
+				_altKeyPressed = false;
 			}
 			
 			// On release of an armed Alt, start tracking, select the first item and swallow the
