@@ -65,6 +65,8 @@ namespace Topten.GuiKit.OpenGL
 			// Unlike ReserveBits, this uploads a freshly zeroed array so the texture starts as
 			// transparent black. At 4 bytes per pixel, 256x256 needs 65,536 uints, which is 256
 			// KiB.
+			width = Math.Max(textureWidth, width);
+			height = Math.Max(textureHeight, height);
 			fixed (uint* p = new uint[width * height])
 			{
 				AllocateTexture(width, height, PixelFormat.Bgra, (nint)p);
@@ -217,6 +219,7 @@ namespace Topten.GuiKit.OpenGL
 		internal void AllocateTexture(int w, int h, PixelFormat pixelFormat, IntPtr p)
 		{
 			// Widen texture if needed
+			int srcW = w, srcH = h;
 			w = Math.Max(textureWidth, w);
 			h = Math.Max(textureHeight, h);
 
@@ -224,7 +227,10 @@ namespace Topten.GuiKit.OpenGL
 			// when p is null.
 			Gl.BindBuffer(BufferTarget.PixelUnpackBuffer, 0);
 			Bind();
-			Gl.TexImage2D(TextureTarget.Texture2d, 0, InternalFormat.Rgba, w, h, 0, pixelFormat, PixelType.UnsignedByte, p);
+			bool widened = p != IntPtr.Zero && (w != srcW || h != srcH);
+			Gl.TexImage2D(TextureTarget.Texture2d, 0, InternalFormat.Rgba, w, h, 0, pixelFormat, PixelType.UnsignedByte, widened ? IntPtr.Zero : p);
+			if (widened)
+				Gl.TexSubImage2D(TextureTarget.Texture2d, 0, 0, 0, srcW, srcH, pixelFormat, PixelType.UnsignedByte, p);
 			Unbind();
 			textureWidth = w;
 			textureHeight = h;
