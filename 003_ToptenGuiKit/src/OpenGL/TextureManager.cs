@@ -127,7 +127,7 @@ namespace Topten.GuiKit.OpenGL
 		public SubTexture Allocate(int width, int height)
 		{
 			// Allocation only records the size; no texture space is taken until Commit.
-			if (width > MaxTextureSize || height > MaxTextureSize)
+			if (width + Padding * 2 > MaxTextureSize || height + Padding * 2 > MaxTextureSize)
 			{
 				throw new ArgumentException("Sub-texture size exceeds max texture size");
 			}
@@ -245,7 +245,7 @@ namespace Topten.GuiKit.OpenGL
 			}
 
 			// Fix new size to fit the allocation
-			while (newSize < st.Width || newSize < st.Height)
+			while (newSize < st.Width + Padding * 2 || newSize < st.Height + Padding * 2)
 			{
 				newSize = newSize * 2;
 			}
