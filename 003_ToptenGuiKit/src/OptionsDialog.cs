@@ -136,7 +136,10 @@ namespace Topten.GuiKit
             set
             {
                 if (_listLoaded)
+                {
                     _list.SelectedIndex = value;
+                    OnListSelectionChanged();
+                }
                 else
                     _selectedPageIndex = value;
             }
