@@ -180,7 +180,7 @@ namespace Topten.GuiKit
 
                 case WM_NCHITTEST:
                     if (_clickThrough)
-                        return IntPtr.Zero;
+                        return new IntPtr(-1);      // HTTRANSPARENT
                     break;
             }
 
