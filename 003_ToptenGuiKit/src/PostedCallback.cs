@@ -25,9 +25,18 @@ namespace Topten.GuiKit
                 {
                     var cb = _callbacks[0];
                     _callbacks.RemoveAt(0);
-                    // An exception here leaves later callbacks queued, with the timer stopped
-                    // until the next Invoke.
-                    cb();
+                    // An exception here leaves later callbacks queued; the timer is restarted
+                    // so they run on the next timer pass.
+                    try
+                    {
+                        cb();
+                    }
+                    catch
+                    {
+                        if (_callbacks.Count > 0)
+                            _timer.Start();
+                        throw;
+                    }
                 }
 
             }));
