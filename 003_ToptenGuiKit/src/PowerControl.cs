@@ -91,7 +91,7 @@ namespace Topten.GuiKit
         /// </summary>
         public void Dispose()
         {
-            // Resetting both flags clears the execution state and stops the shared wake timer.
+            // Resetting both flags releases this instance's hold on the execution state and the shared wake timer.
             AllowPowerSuspend = true;
             AllowDisplaySuspend = true;
             impl_Dispose(true);
@@ -139,8 +139,8 @@ namespace Topten.GuiKit
         bool _suspended;
 
         /// <summary>
-        /// There is one wake timer shared by every instance. Any instance allowing display suspend
-        /// stops it, even if another still forbids it.
+        /// There is one wake timer shared by every instance. It is stopped only once no instance
+        /// still forbids display suspend.
         /// </summary>
         static Timer _screenPreventTimer;
 
@@ -178,7 +178,7 @@ namespace Topten.GuiKit
             }
             else
             {
-                if (_screenPreventTimer != null)
+                if (_screenPreventTimer != null && !impl_PreventDisplaySuspend())
                 {
                     _screenPreventTimer.Stop();
                     _screenPreventTimer.Dispose();
@@ -190,12 +190,12 @@ namespace Topten.GuiKit
         void UpdateThreadExecutionState()
         {
             // ES_CONTINUOUS makes the state persist for the calling thread until it is changed
-            // again. Each call replaces the thread's previous flags, so the last instance to
-            // change wins.
+            // again. Each call replaces the thread's previous flags, so the flags are computed
+            // from all live instances.
             WinApi.SetThreadExecutionState(
                 WinApi.EXECUTION_STATE.ES_CONTINUOUS |
-                (AllowDisplaySuspend ? 0 : WinApi.EXECUTION_STATE.ES_DISPLAY_REQUIRED) |
-                (AllowPowerSuspend ? 0 : WinApi.EXECUTION_STATE.ES_SYSTEM_REQUIRED));
+                (impl_PreventDisplaySuspend() ? WinApi.EXECUTION_STATE.ES_DISPLAY_REQUIRED : 0) |
+                (ShouldPreventPowerSuspend() ? WinApi.EXECUTION_STATE.ES_SYSTEM_REQUIRED : 0));
         }
 
 
