@@ -114,8 +114,8 @@ namespace Topten.GuiKit
                          if (v.ResolvedRenderMode == RenderMode.Composited && !v.HasUnrasterizedSubViews)
                               return;
                          rasterized = v.ResolvedRenderMode == RenderMode.Rasterized;
-                         draw = !rasterized;
-                         cycle = rasterized ? RenderCycle.NonComposite : RenderCycle.Draw;
+                         draw = !rasterized && v.ResolvedRenderMode != RenderMode.Composited;
+                         cycle = (rasterized || v.ResolvedRenderMode == RenderMode.Composited) ? RenderCycle.NonComposite : RenderCycle.Draw;
                          break;
                }
 
