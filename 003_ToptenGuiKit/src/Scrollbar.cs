@@ -96,9 +96,9 @@ namespace Topten.GuiKit
 
             set
             {
-                if (_pageSize != value)
+                if (_requestedPageSize != value)
                 {
-                    _pageSize = value;
+                    _requestedPageSize = value;
                     CheckAndInvalidate();
                 }
             }
@@ -126,10 +126,10 @@ namespace Topten.GuiKit
         /// </summary>
         public void SetRangeAndPageSize(double range, double pageSize)
         {
-            if (_range != range || _pageSize != pageSize)
+            if (_range != range || _requestedPageSize != pageSize)
             {
                 _range = range;
-                _pageSize = pageSize;
+                _requestedPageSize = pageSize;
                 CheckAndInvalidate();
             }
         }
@@ -500,6 +500,7 @@ namespace Topten.GuiKit
         void CheckAndInvalidate()
         {
             // The page size is capped at the range so that MaxPosition never goes negative.
+            _pageSize = _requestedPageSize;
             if (_pageSize >= _range)
                 _pageSize = _range;
             _position = ConstrainPosition(_position);
@@ -667,6 +668,7 @@ namespace Topten.GuiKit
         private double _range;
         private double _lineSize;
         private double _pageSize;
+        private double _requestedPageSize;
         private double _trackThickness;
         private double _minThumbSize;
         private Action _pressedButton;
