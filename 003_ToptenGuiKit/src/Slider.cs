@@ -693,6 +693,7 @@ namespace Topten.GuiKit
 		void TrackPopup(Touch touch)
 		{
 			_popup = new PopupPanel(this, touch);
+			FireTrackingEvents();
 		}
 
 		void MoveToTick(int direction)
