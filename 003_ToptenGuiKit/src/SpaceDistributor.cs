@@ -73,7 +73,9 @@ namespace Topten.GuiKit
 				{
 					// Example: 100 left, weight 1 of a sum of 4 gives 25. Truncation can leave a
 					// few pixels unused, which later rounds pick up.
-					x.growth = (int)(((available - usedSpace) * x.weight) / weightSum);
+					x.growth = weightSum > 0
+						? (int)(((available - usedSpace) * x.weight) / weightSum)
+						: (available - usedSpace) / remaining.Count;
 					// At least one pixel, so that small weights or tiny leftovers still make
 					// progress and the loop ends.
 					if (x.growth == 0)
