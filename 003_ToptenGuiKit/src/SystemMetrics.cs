@@ -315,9 +315,9 @@ namespace Topten.GuiKit
 
 		internal static void FirePowerSettingsChanged()
 		{
-			// A handler that unsubscribes during the callback changes the list while ForEach is
-			// running over it.
-			_powerSettingsChangeListeners?.ForEach(x => x());
+			// The list is copied first, so a handler that unsubscribes during the callback does
+			// not change the list being run over.
+			_powerSettingsChangeListeners?.ToList().ForEach(x => x());
 		}
 
 		/// <summary>
