@@ -91,7 +91,7 @@ namespace Topten.GuiKit
                }
 
                // Create a new touch
-               var hostPixels = ViewHost.DpiScale.ToPixels(cursorPos);
+               var hostPixels = newHost.DpiScale.ToPixels(cursorPos);
                // The new touch keeps the same Id, Kind and TapCount, so a double click can
                // continue across windows.
                Touch newTouch = new Touch(newHost, Kind, Id);
@@ -301,7 +301,7 @@ namespace Topten.GuiKit
                               continue;
 
                          CancelGesture(t);
-                         _trackedBy.Remove(t);
+                         Untrack(t);
                     }
                }
 
