@@ -55,9 +55,26 @@ namespace Topten.GuiKit
 			// Process queue
 			while (queue.TryDequeue(out var item))
 			{
-				// An exception thrown here stops the loop and leaves the remaining items in this
-				// queue until a later drain swaps back to it.
-				item();
+				// An exception thrown here stops the loop; the remaining items are moved ahead of
+				// anything newer in the active queue so a later drain still runs them.
+				try
+				{
+					item();
+				}
+				catch
+				{
+					lock (_lock)
+					{
+						var pending = _callbackQueueActive.Count;
+						while (queue.TryDequeue(out var rest))
+							_callbackQueueActive.Enqueue(rest);
+						for (int i = 0; i < pending; i++)
+							_callbackQueueActive.Enqueue(_callbackQueueActive.Dequeue());
+						if (pending == 0 && _callbackQueueActive.Count > 0)
+							impl_NeedsDrain();
+					}
+					throw;
+				}
 			}
 		}
 	}
