@@ -77,7 +77,7 @@ namespace Topten.GuiKit
 				}
 				
 				// Check for finished (ie: don't just wrap back to zero)
-				if (AnimationTime >= TotalTime)
+				if (RepeatCount > 0 && AnimationTime >= TotalTime)
 					return 1.0;
 
 				return EasingFunction((AnimationTime % _period) / _period);
