@@ -2167,13 +2167,13 @@ namespace Topten.GuiKit
         {
             if (includeSelf)
             {
-                // The predicate is applied only to children found by recursion. Top-level
-                // subviews, and this view, are always included.
-                return Enumerable.Repeat(this, 1).Concat(_subViews.SelectRecursive(x => x._subViews.Where(predicate)));
+                // The predicate is applied to every subview, top-level ones included. This view
+                // is always included.
+                return Enumerable.Repeat(this, 1).Concat(_subViews.Where(predicate).SelectRecursive(x => x._subViews.Where(predicate)));
             }
             else
             {
-                return _subViews.SelectRecursive(x => x._subViews.Where(predicate));
+                return _subViews.Where(predicate).SelectRecursive(x => x._subViews.Where(predicate));
             }
         }
 
