@@ -157,7 +157,7 @@ namespace Topten.GuiKit
 				}
 				// The last item has no trailing spacing. For example, widths 10 and 20 with
 				// spacing 5 give offsets 0, 15, 35 and a total of 35 - 5 = 30.
-				if (_itemCount > 1)
+				if (_itemCount > 0)
 					_totalWidth -= spacing;
 				_itemOffsets.Add(_totalWidth);
 			}
@@ -172,9 +172,11 @@ namespace Topten.GuiKit
 				var pixelScale = _site.PixelScale;
 
 				var newWidth = pixelScale.ToPixels(_site.Provider.GetItemSize(index).Width);
-				// This difference includes the spacing while newWidth does not. Only the total is
-				// adjusted when they differ, and the shift below applies to later offsets.
+				// The span includes the spacing for all but the last item, so that spacing is taken
+				// off before comparing with newWidth. The shift below applies to later offsets.
 				var currentWidth = _itemOffsets[index + 1] - _itemOffsets[index];
+				if (index < _itemCount - 1)
+					currentWidth -= pixelScale.ToPixels(Spacing);
 				if (newWidth != currentWidth)
 				{
 					for (int i = index + 1; i < _itemOffsets.Count; i++)
@@ -258,7 +260,7 @@ namespace Topten.GuiKit
 				if (index == _itemOffsets.Count-1)
 				{
 					// Last item, remove spacing from the previous item
-					if (_itemOffsets.Count > 0)
+					if (_itemOffsets.Count > 1)
 					{
 						_itemOffsets[_itemOffsets.Count - 1] -= spacing;
 						_totalWidth -= spacing;
@@ -577,7 +579,10 @@ namespace Topten.GuiKit
 			if (item + 1 >= _itemOffsets.Count)
 				return 0;
 
-			return _itemOffsets[item + 1] - _itemOffsets[item] - _site.PixelScale.ToPixels(Spacing);
+			var width = _itemOffsets[item + 1] - _itemOffsets[item];
+			if (item < _itemCount - 1)
+				width -= _site.PixelScale.ToPixels(Spacing);
+			return width;
 		}
 
 		int ItemFromXOffset(int x)
