@@ -63,6 +63,8 @@ namespace Topten.GuiKit
 			if (!Initialized)
 			{
 	            var icex = new Topten.GuiKit.Interop.WinApi.INITCOMMONCONTROLSEX();
+				icex.dwSize = System.Runtime.InteropServices.Marshal.SizeOf(typeof(Topten.GuiKit.Interop.WinApi.INITCOMMONCONTROLSEX));
+				icex.dwICC = 0x000000FF;	// ICC_WIN95_CLASSES
 				Topten.GuiKit.Interop.WinApi.InitCommonControlsEx(ref icex);
 				Initialized = true;
 			}
