@@ -301,6 +301,7 @@ namespace Topten.GuiKit
                 // Restore position
                 if (_preFullScreenState.placement.showCmd == 0)
                     _preFullScreenState.placement.showCmd = 1;
+                WinApi.SetWindowPlacement(Handle, ref _preFullScreenState.placement);
 
                 // The placement's showCmd decides how the window comes back. A showCmd of 0
                 // becomes 1 (SW_SHOWNORMAL) so that an empty placement still restores as normal.
@@ -706,7 +707,7 @@ namespace Topten.GuiKit
         /// <remarks>
         /// The value is recorded in <see cref="WndProc"/> when
         /// <c>WM_ACTIVATE</c> reports the window as being deactivated
-        /// (<c>wParam == 0</c>) and the current focus is captured via
+        /// (low word of <c>wParam</c> is 0) and the current focus is captured via
         /// <see cref="WinApi.GetFocus"/>.
         ///<br/><br/>
         /// When accessed, the method first checks whether this window is still
@@ -782,7 +783,7 @@ namespace Topten.GuiKit
 
                         // When activated, remember top level window handle
                         // When deactivated, remember focused control in this window
-                        if (wParam != IntPtr.Zero)
+                        if (((long)wParam & 0xFFFF) != 0)
                         {
                             _lastActiveWindow = Handle;
                         }
@@ -792,7 +793,7 @@ namespace Topten.GuiKit
                         }
 
                         // Broadcast?
-                        if (wParam != IntPtr.Zero)
+                        if (((long)wParam & 0xFFFF) != 0)
                         {
                             OnActivate();
 
