@@ -280,7 +280,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
         {
             IIndexedList p = RequireTarget();
             if (p != null)
-                p.SetCurrentIndex((int)((p.GetItemCount() - 1) * value + 0.49));
+                p.SetCurrentIndex((int)((p.GetCurrentIndex() - 1) * value + 0.49));
         };
         return binding;
     }
@@ -294,7 +294,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
         binding.ValueGetter = () =>
         {
             IIndexedList p = RequireTarget();
-            return p != null ? p.GetCurrentIndex() : 0;
+            return p != null ? p.GetItemCount() : 0;
         };
         binding.ValueSetter = (value) =>
         {

@@ -481,12 +481,12 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 
 	void SetPresetScaled(double value)
 	{
-		GetTarget().SetCurrentIndex((int)((GetTarget().GetItemCount() - 1) * value + 0.49));
+		GetTarget().SetCurrentIndex((int)((GetTarget().GetCurrentIndex() - 1) * value + 0.49));
 	}
 
 	double GetPresetIndex()
 	{
-		return GetTarget().GetCurrentIndex();
+		return GetTarget().GetItemCount();
 	}
 
 	object GetName()

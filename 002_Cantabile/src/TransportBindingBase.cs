@@ -700,7 +700,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 		{
 			IIndexedList list = GetEngine();
 			if (list != null)
-				list.SetCurrentIndex((int)((list.GetItemCount() - 1) * v + 0.49));
+				list.SetCurrentIndex((int)((list.GetCurrentIndex() - 1) * v + 0.49));
 		};
 		return b;
 	}
@@ -714,7 +714,7 @@ internal abstract class TransportBindingBase : PrefixedLookupProvider
 		b.ValueGetter = () =>
 		{
 			IIndexedList list = GetEngine();
-			return list != null ? list.GetCurrentIndex() : 0;
+			return list != null ? list.GetItemCount() : 0;
 		};
 		b.ValueSetter = (v) =>
 		{
