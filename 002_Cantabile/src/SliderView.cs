@@ -94,7 +94,7 @@ internal sealed class SliderView : View
     {
         // Redraws only when the theme's handle drawable reports a visual difference between the
         // old and new state.
-        if (_theme.Handle != null && _theme.Handle.DoesNeedRedraw(oldState, ControlState))
+        if (_theme.Handle.DoesNeedRedraw(oldState, ControlState))
             Invalidate();
 
         base.OnControlStateChanged(oldState);
