@@ -12,7 +12,7 @@ internal sealed class Adler32
 	/// </summary>
 	public long cga()
 	{
-		return (long)(b << 16 | a);
+		return b << 16 | a;
 	}
 
 	public void cga(byte[] data, int offset, int count)

@@ -36,6 +36,6 @@ internal sealed class ChecksumState
 	public void Crc(long value) {
 	  // Only the low 32 bits are kept, so a sign-extended int is stored as unsigned. -1 becomes
 	  // 0xFFFFFFFF (4294967295).
-	  crc = (value & (unchecked((long)0xFFFFFFFF)) );
+	  crc = value & 0xFFFFFFFF;
 	}	
 }

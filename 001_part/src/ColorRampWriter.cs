@@ -33,7 +33,7 @@ static class ColorRampWriter
         // Pinned so the vertex array cannot move while the native call reads its address.
         GCHandle pinned = GCHandle.Alloc( vertices, GCHandleType.Pinned );
         // The final argument picks vertical when true, horizontal when false.
-        IdHasher.buv( target, pinned.AddrOfPinnedObject(), 2, ref rampParams, 1, vertical ? (uint)1 : (uint)0 );
+        IdHasher.buv( target, pinned.AddrOfPinnedObject(), 2, ref rampParams, 1, vertical ? 1u : 0u );
         pinned.Free();
     }
 }

@@ -10,7 +10,7 @@ internal sealed class EncodableSource
   }
 
   public override string ToString() {
-    return string.Format(StringTable.GetString(-695667590), (object) this.text);
+    return string.Format(StringTable.GetString(-695667590), text);
   }
 
   public string GetText() {

@@ -55,7 +55,7 @@ internal sealed class ProgressEventArgs : EventArgs
 	{
 		// A total of zero or less returns 0 instead of dividing. Current is not clamped, so 250 of
 		// 200 gives 125, and 25 of 200 gives 12.5.
-		return TotalProgress > 0 ? (float)CurrentProgress / (float)TotalProgress * 100f : 0f;
+		return TotalProgress > 0 ? CurrentProgress / (float)TotalProgress * 100f : 0f;
 	}
 
 	/// <summary>

@@ -88,11 +88,11 @@ internal sealed class RegexFilter : FilterBase
         ++index1;
         if (index1 >= a.Length)
         {
-          arrayList.Add((object) stringBuilder.ToString());
+          arrayList.Add(stringBuilder.ToString());
         }
         else
         {
-          if ((int) a[index1] == (int) ch)
+          if (a[index1] == ch)
           {
             ++index1;
             if (index1 >= a.Length)
@@ -103,7 +103,7 @@ internal sealed class RegexFilter : FilterBase
           }
           else if (Array.IndexOf<char>(chArray, a[index1]) >= 0)
           {
-            arrayList.Add((object) stringBuilder.ToString());
+            arrayList.Add(stringBuilder.ToString());
             stringBuilder.Length = 0;
           }
           else
@@ -163,9 +163,9 @@ internal sealed class RegexFilter : FilterBase
         else
           pattern = a1;
         if (num != 0)
-          this.includes.Add((object) new Regex(pattern, RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline));
+          this.includes.Add(new Regex(pattern, RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline));
         else
-          this.excludes.Add((object) new Regex(pattern, RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline));
+          this.excludes.Add(new Regex(pattern, RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline));
       }
     }
   }

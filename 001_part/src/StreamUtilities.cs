@@ -137,7 +137,7 @@ static class StreamUtilities
             int num = inStream.Read(buffer, 0, buffer.Length);
             if (num > 0)
             {
-                totalBytesCopied += (long)num;
+                totalBytesCopied += num;
                 flag2 = false;
                 outStream.Write(buffer, 0, num);
             }

@@ -302,7 +302,7 @@ public sealed class PluginEditorWindow : Dialog, IPanelController
         _bubblingTarget = new BubblingCommandTarget<object>()
         {
             GetContext = () => _view.InactiveFocusedView,
-            GetOuterContext = (o) => o == this ? null : (o == _view || o == null) ? (object)this : ((View)o).Superview
+            GetOuterContext = (o) => o == this ? null : (o == _view || o == null) ? this : ((View)o).Superview
         };
 
         _lastSize = Size;

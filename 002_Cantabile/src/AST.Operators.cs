@@ -203,7 +203,7 @@ sealed class DynamicOperators
             case TypeCode.Int32: return -Convert.ToInt32(value);
             // UInt32 is widened to Int64 first so that negating 5u gives -5L instead of wrapping.
             // UInt64 has no case and is rejected.
-            case TypeCode.UInt32: return -(long)Convert.ToUInt32(value);
+            case TypeCode.UInt32: return -Convert.ToUInt32(value);
             case TypeCode.Int64: return -Convert.ToInt64(value);
             case TypeCode.Double: return -Convert.ToDouble(value);
             case TypeCode.Single: return -Convert.ToSingle(value);

@@ -22,6 +22,6 @@ public sealed class ActionButton : Topten.GuiKit.Button
 	public override void OnClick()
 	{
 		// Passes a null node, so the dialog works from the slot's rack session alone.
-		LearnBindingDialog.Show(_slot.GetRackSession(), (ConfigurableNode)null, _slot);
+		LearnBindingDialog.Show(_slot.GetRackSession(), null, _slot);
 	}
 }

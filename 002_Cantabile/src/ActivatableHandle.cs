@@ -106,12 +106,12 @@ public class ActivatableHandle : RegisteredListItem
 
     public long GetPosition()
     {
-        return (long)InvokeNative(1002);
+        return InvokeNative(1002);
     }
 
     public long GetTotalLength()
     {
-        return (long)InvokeNative(1003);
+        return InvokeNative(1003);
     }
 
     public long PositionToMicroseconds(long position)
@@ -127,7 +127,7 @@ public class ActivatableHandle : RegisteredListItem
     public unsafe long MusicalTimeToPosition(CellPosition position)
     {
         // The native side reads the position through its address during the call.
-        return (long)InvokeNative(1006, (IntPtr)(&position));
+        return InvokeNative(1006, (IntPtr)(&position));
     }
 
     public unsafe CellPosition PositionToMusicalTime(long position)

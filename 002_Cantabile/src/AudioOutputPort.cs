@@ -52,7 +52,7 @@ public sealed class AudioOutputPort : AudioPort {
             _volumeGroup.GetItems().Add(owner);
             if (ConnectToMetronome) {
                 _metronome = session.GetMetronome();
-                owner.GetItems().Add(new ChannelFader((IIndexedHandle)session.GetMetronome(), 0, 1f));
+                owner.GetItems().Add(new ChannelFader(session.GetMetronome(), 0, 1f));
             }
             foreach (ChannelSettings3 assignment in group.GetOrCreateAssignments(session.GetAudioDriver().Key())) {
                 channelIndex = IndexParser.ParseIndex(assignment.AssignedChannel);
@@ -67,7 +67,7 @@ public sealed class AudioOutputPort : AudioPort {
                         // The owner for this group was added just before the assignments loop, so
                         // Count - 1 is its index, and every fader from this group feeds that
                         // owner.
-                        ChannelFader newFader = new ChannelFader((IIndexedHandle)_volumeGroup, _volumeGroup.GetItems().Count - 1, assignment.MixLevel);
+                        ChannelFader newFader = new ChannelFader(_volumeGroup, _volumeGroup.GetItems().Count - 1, assignment.MixLevel);
                         newFader.SetTrim(1f);
                         newFader.SetSoloed(RespondsToMasterGain);
                         newFader.SetMonitored(RespondsToSongGain);
@@ -100,7 +100,7 @@ public sealed class AudioOutputPort : AudioPort {
         }
         // This throws while any group owner still holds items. The sink is already unregistered at
         // that point, but the volume group is kept, so the call can be repeated.
-        if (((IEnumerable<ItemListOwner>)_volumeGroup.GetItems()).Any(owner => owner.GetItems().Count != 0)) {
+        if (_volumeGroup.GetItems().Any(owner => owner.GetItems().Count != 0)) {
             throw new InvalidOperationException(StringDecoder.GetString(1410006546));
         }
         _volumeGroup.Dispose();

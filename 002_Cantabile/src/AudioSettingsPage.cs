@@ -141,7 +141,7 @@ sealed class AudioSettingsPage : OptionsPage
                 menu.Items.Add(new MenuSeparator());
             }
 
-            var menuItem = new MenuItem(device.GetDisplayName(), (string)null);
+            var menuItem = new MenuItem(device.GetDisplayName(), null);
             menuItem.Tag = device;
             menuItem.Checked = device.IsSameAs(AppHost.GetInstance().GetAudioDriver());
             menuItem.Clicked = OnSelectDevice;

@@ -24,7 +24,7 @@ public static class AutoScrollHelper
             case AutoScrollBehaviour.NearMiddle:
                 // The offset is half the visible height, so the item ends up near the vertical
                 // middle.
-                list.ScrollItemTo(index, (Gravity)36, ((View)list).VisibleBounds.Height / 2);
+                list.ScrollItemTo(index, (Gravity)36, list.VisibleBounds.Height / 2);
                 break;
 
             case AutoScrollBehaviour.AwayFromEdges:

@@ -1729,7 +1729,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
 
         // A change coming from the mapper itself cannot alter which mapper types fit, so only a
         // source or target change re-checks the mapper.
-        if (sender != (object)mMapper)
+        if (sender != mMapper)
         {
             var validTypes = GetCompatibleTypes();
             if (validTypes != null && validTypes.Contains(mMapperType))
@@ -1762,7 +1762,7 @@ public sealed partial class BindingSlot : ISourceBundle, IObjectState<BindingSlo
         {
             // The change is written back to the recents list only when the target itself changed
             // and the target/mapper state group (flag 8) is hidden in the state cache.
-            bool writeBack = sender == (object)_bindingPointTarget && _stateManager.IsHidden(8L);
+            bool writeBack = sender == _bindingPointTarget && _stateManager.IsHidden(8L);
             NotifyChanged(writeBack);
         }
     }

@@ -34,15 +34,15 @@ internal static class BindingMenus
             case BindingPointKind.Switch:
             {
                 // Two items that send 1 and 0.
-                var menu = new Menu((string)null)
+                var menu = new Menu(null)
                 {
                     InitItems = new MenuBase[]
                     {
-                        new MenuItem(Localizer.Translate(StringDecoder.GetString(1410058043), null), (string)null)
+                        new MenuItem(Localizer.Translate(StringDecoder.GetString(1410058043), null), null)
                         {
                             Clicked = (item) => slot.SendValue(1),
                         },
-                        new MenuItem(Localizer.Translate(StringDecoder.GetString(1410058053), null), (string)null)
+                        new MenuItem(Localizer.Translate(StringDecoder.GetString(1410058053), null), null)
                         {
                             Clicked = (item) => slot.SendValue(0),
                         },
@@ -60,26 +60,26 @@ internal static class BindingMenus
                 var valueType = bindingPoint.GetValueType();
                 var range = bindingPoint.GetRoute();
 
-                var menu = new Menu((string)null);
-                menu.Items.Add(new MenuItem(string.Format(Localizer.Translate(StringDecoder.GetString(1410058070), null), ParameterValueConverter.FormatValue(range.Min, valueType)), (string)null)
+                var menu = new Menu(null);
+                menu.Items.Add(new MenuItem(string.Format(Localizer.Translate(StringDecoder.GetString(1410058070), null), ParameterValueConverter.FormatValue(range.Min, valueType)), null)
                 {
                     Clicked = (item) => slot.SendValue(range.Min),
                 });
 
                 if (valueType == ParameterValueType.GainLevel)
                 {
-                    menu.Items.Add(new MenuItem(string.Format(Localizer.Translate(StringDecoder.GetString(1410058070), null), ParameterValueConverter.FormatValue(1, valueType)), (string)null)
+                    menu.Items.Add(new MenuItem(string.Format(Localizer.Translate(StringDecoder.GetString(1410058070), null), ParameterValueConverter.FormatValue(1, valueType)), null)
                     {
                         Clicked = (item) => slot.SendValue(1),
                     });
                 }
 
-                menu.Items.Add(new MenuItem(string.Format(Localizer.Translate(StringDecoder.GetString(1410058070), null), ParameterValueConverter.FormatValue(range.Max, valueType)), (string)null)
+                menu.Items.Add(new MenuItem(string.Format(Localizer.Translate(StringDecoder.GetString(1410058070), null), ParameterValueConverter.FormatValue(range.Max, valueType)), null)
                 {
                     Clicked = (item) => slot.SendValue(range.Max),
                 });
                 menu.Items.Add(new MenuSeparator());
-                menu.Items.Add(new MenuItem(Localizer.Translate(StringDecoder.GetString(1410058087), null), (string)null)
+                menu.Items.Add(new MenuItem(Localizer.Translate(StringDecoder.GetString(1410058087), null), null)
                 {
                     Clicked = (item) =>
                     {

@@ -237,7 +237,7 @@ internal sealed class TriggerSpec : IEquatable<TriggerSpec>
 		a.Append(StringDecoder.GetString(1409898446));
 		a.Append(GetKind().ToString());
 		a.Append(StringDecoder.GetString(1409892470));
-		a.Append((object)GetPayload());
+		a.Append(GetPayload());
 		return true;
 	}
 

@@ -279,7 +279,7 @@ abstract class BindingPointBase : IPluginSlot, IVolumeControl, INameHolder
 
         // Reads the pending value, so this is only meaningful while SetValue or SetVolume is
         // on the stack.
-        _sink?.SetObjectRange(_pendingDouble.HasValue ? (object)_pendingDouble.Value : _pendingValue, false, value);
+        _sink?.SetObjectRange(_pendingDouble.HasValue ? _pendingDouble.Value : _pendingValue, false, value);
     }
 
     protected void Complete()

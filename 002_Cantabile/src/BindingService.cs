@@ -541,7 +541,7 @@ internal sealed class BindingService : HttpRouter, BindingService.IUpdateSink
 
         public void SetVolume(bool rate, double value)
         {
-            SetValue(rate, (object)value);
+            SetValue(rate, value);
         }
 
         public void SetValue(bool rate, object value)

@@ -47,7 +47,7 @@ public sealed class BindingsView : GroupedVirtualList, IProvideCommandTarget, IV
 
     public void RefreshFromServer()
     {
-        LearnBindingDialog.Show(GetDocument(), (ConfigurableNode)null, (BindingSlot)null);
+        LearnBindingDialog.Show(GetDocument(), null, null);
     }
 
     #endregion

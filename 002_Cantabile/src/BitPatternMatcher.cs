@@ -423,13 +423,13 @@ internal class BitPatternMatcher
                 if (imask == 0xFF)
                 {
                     stm.WriteByte((byte)PatternOpcode.LiteralNoMask);
-                    stm.WriteByte((byte)value);
+                    stm.WriteByte(value);
                 }
                 else
                 {
                     stm.WriteByte((byte)PatternOpcode.LiteralWithMask);
-                    stm.WriteByte((byte)value);
-                    stm.WriteByte((byte)imask);
+                    stm.WriteByte(value);
+                    stm.WriteByte(imask);
                 }
 
                 nFields++;

@@ -230,7 +230,7 @@ public sealed class ButtonEditDialog : Dialog
 		}
 		// && binds tighter than ?:, so a value is kept only when the slider style is active and
 		// the box is ticked. Otherwise null is stored.
-		_ctrl.AutoHomeValue = _editAutoHome.Enabled && _chkAutoHome.Checked ? _editAutoHome.Value : (int?)null;
+		_ctrl.AutoHomeValue = _editAutoHome.Enabled && _chkAutoHome.Checked ? _editAutoHome.Value : null;
 		_ctrl.colorNotifier?.Invoke();
 
 	}

@@ -20,7 +20,7 @@ class ByteSequenceBuilder
                 continue;
             }
 
-            var currentPayload = new ExpressionEvaluator((string)null);
+            var currentPayload = new ExpressionEvaluator(null);
             currentPayload.SetAllowVariables(true);
             // TryParse moves l past the parsed expression, which ends the loop.
             currentPayload.TryParse(csv, ref l);

@@ -89,7 +89,7 @@ sealed class CaptureRequest : IEquatable<CaptureRequest>
         System.Runtime.CompilerServices.RuntimeHelpers.EnsureSufficientExecutionStack();
         builder.Append("Array = ");
         // Appends the array's type name, not its elements.
-        builder.Append((object)GetValues());
+        builder.Append(GetValues());
         builder.Append(", Length = ");
         builder.Append(GetTimestamp().ToString());
         builder.Append(", Rank = ");
@@ -102,7 +102,7 @@ sealed class CaptureRequest : IEquatable<CaptureRequest>
     /// </summary>
     public static bool operator !=(CaptureRequest t1, CaptureRequest t2) => !(t1 == t2);
 
-    public static bool operator ==(CaptureRequest t1, CaptureRequest t2) => (object)t1 == (object)t2 || (object)t1 != null && t1.Equals(t2);
+    public static bool operator ==(CaptureRequest t1, CaptureRequest t2) => t1 == (object)t2 || (object)t1 != null && t1.Equals(t2);
 
     /// <summary>
     /// Setters change the hash, so a key mutated while held in a dictionary or set can no longer be
@@ -118,7 +118,7 @@ sealed class CaptureRequest : IEquatable<CaptureRequest>
 
     public override bool Equals(object obj) => Equals(obj as CaptureRequest);
 
-    public bool Equals(CaptureRequest other) => (object)this == (object)other || (object)other != null && EqualityContract == other.EqualityContract && System.Collections.Generic.EqualityComparer<int[]>.Default.Equals(values, other.values) && System.Collections.Generic.EqualityComparer<long>.Default.Equals(timestamp, other.timestamp) && System.Collections.Generic.EqualityComparer<int>.Default.Equals(count, other.count);
+    public bool Equals(CaptureRequest other) => this == (object)other || (object)other != null && EqualityContract == other.EqualityContract && System.Collections.Generic.EqualityComparer<int[]>.Default.Equals(values, other.values) && System.Collections.Generic.EqualityComparer<long>.Default.Equals(timestamp, other.timestamp) && System.Collections.Generic.EqualityComparer<int>.Default.Equals(count, other.count);
 
     /// <summary>
     /// Shallow: the clone shares the same array, so changing its elements affects both.

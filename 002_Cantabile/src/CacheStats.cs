@@ -16,12 +16,12 @@ public struct CacheStats
 	{
 		// Promotions count as hits. Example: 30 hits, 10 promotions, 80 lookups, 20 writes give
 		// 40. No lookups or writes gives NaN.
-		return (double)(HitCount + PromotedCount) * 100.0 / (double)(LookupCount + WriteCount);
+		return (HitCount + PromotedCount) * 100.0 / (LookupCount + WriteCount);
 	}
 
 	public double MissRate()
 	{
-		return (double)(WriteCount + LookupCount - EvictionCount) * 100.0 / (double)(LookupCount + WriteCount);
+		return (WriteCount + LookupCount - EvictionCount) * 100.0 / (LookupCount + WriteCount);
 	}
 
 	/// <summary>

@@ -496,7 +496,7 @@ internal sealed class ValueHolder4<T0>
 	public override bool Equals(object obj)
 	{
 		ValueHolder4<T0> other = obj as ValueHolder4<T0>;
-		return (object)this == (object)other || (other != null && EqualityComparer<T0>.Default.Equals(value, other.value));
+		return this == other || (other != null && EqualityComparer<T0>.Default.Equals(value, other.value));
 	}
 
 	[DebuggerHidden]
@@ -569,13 +569,13 @@ public sealed class OptionPicker : LinearLayout, IOptionBound
 		{
 			return null;
 		}
-		Menu menu = new Menu((string)null);
+		Menu menu = new Menu(null);
 		try
 		{
 			object current = choices.GetSelectedValue();
 			foreach (var (tag, name) in choices.GetChoices())
 			{
-				menu.Items.Add(new MenuItem(name, (string)null)
+				menu.Items.Add(new MenuItem(name, null)
 				{
 					Tag = tag,
 					Clicked = delegate(MenuItem item)
@@ -592,7 +592,7 @@ public sealed class OptionPicker : LinearLayout, IOptionBound
 		// An empty or failed choice list still yields a menu, with a single disabled entry.
 		if (menu.Items.Count == 0)
 		{
-			menu.Items.Add(new MenuItem(Localizer.Translate(StringDecoder.GetString(1409939925), null), (string)null)
+			menu.Items.Add(new MenuItem(Localizer.Translate(StringDecoder.GetString(1409939925), null), null)
 			{
 				Enabled = false
 			});

@@ -409,11 +409,11 @@ internal sealed class OperatorDispatch
   }
   private static void ThrowInvalidOperands (object a, object b, string o)
   {
-    throw new  System.InvalidCastException(string.Format(StringDecoder.GetString(1409880842), (object)o, (object)a.GetType(), (object)b.GetType()));
+    throw new  System.InvalidCastException(string.Format(StringDecoder.GetString(1409880842), o, a.GetType(), b.GetType()));
   }
   private static void ThrowInvalidOperands (object a, string b)
   {
-    throw new  System.InvalidCastException(string.Format(StringDecoder.GetString(1409880886), (object)b, (object)a.GetType()));
+    throw new  System.InvalidCastException(string.Format(StringDecoder.GetString(1409880886), b, a.GetType()));
   }
   /// <summary>
   /// Looks up the promoted result type from the two operands' runtime TypeCodes. A null operand

@@ -257,13 +257,13 @@ public sealed class MidiFilterEditor : ViewUpdater
         filter.ChannelMask = channelMaskPicker.GetChannelMask();
         // The event mask is rebuilt from all six check boxes; any kind that has no check box here
         // is cleared.
-        filter.EventMask = (MidiSuppressEventsFilter.EventKinds)
-            ( (notesCheck.Checked ? MidiSuppressEventsFilter.EventKinds.Notes : 0) |
+        filter.EventMask =
+            (notesCheck.Checked ? MidiSuppressEventsFilter.EventKinds.Notes : 0) |
             (afterTouchCheck.Checked ? MidiSuppressEventsFilter.EventKinds.AfterTouch : 0) |
             (programChangeCheck.Checked ? MidiSuppressEventsFilter.EventKinds.ProgramChange : 0) |
             (channelPressureCheck.Checked ? MidiSuppressEventsFilter.EventKinds.ChannelPressure : 0) |
             (pitchBendCheck.Checked ? MidiSuppressEventsFilter.EventKinds.PitchBend : 0) |
-            (sysexCheck.Checked ? MidiSuppressEventsFilter.EventKinds.Sysex : 0) );
+            (sysexCheck.Checked ? MidiSuppressEventsFilter.EventKinds.Sysex : 0);
         filter.SuppressMidiClockEvents = suppressClockCheck.Checked;
         filter.AllowControllers = allowControllersCombo.SelectedItem;
         // The selected combo entry sets two filter values, AllowNotes and the suppress mode,

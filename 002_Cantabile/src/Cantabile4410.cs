@@ -20,8 +20,8 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
         base.Topmost = true;
 
         var layout = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Vertical) {
-            MinWidth = new System.Nullable<double>((double)480),
-            MinHeight = new System.Nullable<double>((double)270),
+            MinWidth = new System.Nullable<double>(480),
+            MinHeight = new System.Nullable<double>(270),
             Padding = new Topten.GuiKit.EdgeInsets(10d),
             Spacing = 5d
         };

@@ -42,7 +42,7 @@ public sealed class ChangeNotifier
         do
         {
             oldHandler = Changed;
-            newHandler = (Action)(oldHandler+handler);
+            newHandler = oldHandler + handler;
         }
         while(Interlocked.CompareExchange<Action>(ref Changed, newHandler, oldHandler) != oldHandler);
     }
@@ -54,7 +54,7 @@ public sealed class ChangeNotifier
         do 
         {
             oldHandler = Changed;
-            newHandler = (Action)(oldHandler-handler);
+            newHandler = oldHandler - handler;
         }
         while(Interlocked.CompareExchange<Action>(ref Changed, newHandler, oldHandler) != oldHandler);
     }

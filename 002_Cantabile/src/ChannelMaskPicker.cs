@@ -223,7 +223,7 @@ sealed class ChannelMaskPicker : LinearLayout
 		// Multi-select shows both Zero and All; single-select shows only one, chosen by AllowsAll.
 		_buttonZero.Visible = _allowMultiple || !_allOrZeroVisible;
 		_buttonAll.Visible = _allowMultiple ||  _allOrZeroVisible;
-		(_buttonAll as TextView).Text = _allowMultiple ? Locale.All : Localizer.Translate(StringDecoder.GetString(1410044615), null);
+		_buttonAll.Text = _allowMultiple ? Locale.All : Localizer.Translate(StringDecoder.GetString(1410044615), null);
 	}
 
 	/// <summary>
@@ -250,12 +250,12 @@ sealed class ChannelMaskPicker : LinearLayout
 				{
 					// Ctrl-click flips one bit, e.g. mask 0b101 with channel 2 clicked gives
 					// 0b111.
-					SetChannelMask(GetChannelMask() ^ (1U << ((View)clicked).InternalId - 1000));
+					SetChannelMask(GetChannelMask() ^ (1U << clicked.InternalId - 1000));
 				}
 				else
 				{
 					// A plain click selects only the clicked channel.
-					SetChannelMask(1U << ((View)clicked).InternalId - 1000);
+					SetChannelMask(1U << clicked.InternalId - 1000);
 				}
 			}
 
@@ -277,7 +277,7 @@ sealed class ChannelMaskPicker : LinearLayout
 			}
 			else
 			{
-				SetSelectedIndex(((View)clicked).InternalId - 1000);
+				SetSelectedIndex(clicked.InternalId - 1000);
 			}
 
 			if (GetSelectedIndex() != oldValue)

@@ -99,7 +99,7 @@ internal static class ColorScheme
         global::System.Collections.Generic.IEnumerable<global::Topten.GuiKit.Window> windows = global::Topten.GuiKit.Window.AllWindows;
         foreach (var window in windows)
         {
-            var host = ((global::Topten.GuiKit.WindowCore)window).Client as global::Topten.GuiKit.ViewHost;
+            var host = window.Client as global::Topten.GuiKit.ViewHost;
             if (host != null)
             {
                 host.RootView.Broadcast(1);

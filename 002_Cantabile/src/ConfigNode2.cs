@@ -152,7 +152,7 @@ sealed class ConfigNode2
         // positional pick.
         node.SetLimit(GetValue(StringDecoder.GetString(1410067701)) != null
             ? ParameterChecks.ParseIntInRange(source, path + StringDecoder.GetString(1410067701), GetValue(StringDecoder.GetString(1410067701)), 0, int.MaxValue)
-            : (int?)null);
+            : null);
         node.SetSelection(selection);
         return node;
 

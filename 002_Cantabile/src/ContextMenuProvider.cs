@@ -26,7 +26,7 @@ sealed class ContextMenuProvider : CommandTarget
 
     public override Menu CreateMenu(bool showLayoutOptions, object target = null)
     {
-        var menu = new Menu((string)null);
+        var menu = new Menu(null);
 
         // Audio-device targets get a device menu whose first item has a different command for
         // patch endpoints; everything else gets the rack-wide menu.
@@ -43,7 +43,7 @@ sealed class ContextMenuProvider : CommandTarget
 
             if (target is ISearchable)
             {
-                menu.Items.Add(new MenuItem(Localizer.Translate(StringDecoder.GetString(1410002563), null), (string)null)
+                menu.Items.Add(new MenuItem(Localizer.Translate(StringDecoder.GetString(1410002563), null), null)
                 {
                     Clicked = item => ApplicationView.ShowForSource(target as ISearchable),
                 });
@@ -87,7 +87,7 @@ sealed class ContextMenuProvider : CommandTarget
                 menu.Items.AddRange(new MenuBase[]
                 {
                     new MenuSeparator(),
-                    new MenuItem(Localizer.Translate(StringDecoder.GetString(1409999161), null), (string)null)
+                    new MenuItem(Localizer.Translate(StringDecoder.GetString(1409999161), null), null)
                     {
                         Checked = _context.GetDocument().GetUseSharedWiringLayout(),
                         Clicked = item =>
@@ -96,7 +96,7 @@ sealed class ContextMenuProvider : CommandTarget
                             doc.SetUseSharedWiringLayout(!doc.GetUseSharedWiringLayout());
                         },
                     },
-                    new MenuItem(Localizer.Translate(StringDecoder.GetString(1410011869), null), (string)null)
+                    new MenuItem(Localizer.Translate(StringDecoder.GetString(1410011869), null), null)
                     {
                         Clicked = item =>
                         {

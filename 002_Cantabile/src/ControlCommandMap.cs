@@ -43,7 +43,7 @@ public sealed class ControlCommandMap : DelegateHostBase, IKeyLabelMap
         // Yields exactly the ten ids -1 down to -10, matching ControlId.
         for (int i = -1; i>-11; i--)
         {
-            yield return new KeyValuePair<long, string>(i, ((IKeyLabelMap)this).GetLabel((long)i));
+            yield return new KeyValuePair<long, string>(i, ((IKeyLabelMap)this).GetLabel(i));
         }
     }
 

@@ -541,7 +541,7 @@ public sealed partial class ControllerBarView : LockableSplitter
         var clipboard = DataBundle.FromClipboard();
         var clipboardFormat = StringDecoder.GetString(1410051895);
 
-        Menu menu = new Menu((string)null);
+        Menu menu = new Menu(null);
         menu.Items.Add(new MenuItem(Localizer.Translate(StringDecoder.GetString(1410049195), null), null)
         {
             Clicked = (s) =>

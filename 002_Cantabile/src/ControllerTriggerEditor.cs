@@ -86,7 +86,7 @@ public sealed class ControllerTriggerEditor : ViewUpdater
 	{
 		// The target controller is skipped when view state is applied from an incoming MIDI
 		// message, so only the source field can be filled by learning from input.
-		if ((object)a == (object)targetField)
+		if (a == targetField)
 		{
 			return;
 		}

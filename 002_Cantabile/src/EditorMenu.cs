@@ -11,7 +11,7 @@ public class EditorMenu : Menu
 	///     Initializes a new instance of <see cref="EditorMenu"/>
 	/// </summary>
 	/// <param name="editorProvider">A callback delegate to return the associated text editor instance</param>
-	public EditorMenu(Func<TextEditor>? editorProvider = null) : base((string?)null)
+	public EditorMenu(Func<TextEditor>? editorProvider = null) : base(null)
 	{
 		this.editorProvider = editorProvider;
 	}
@@ -130,7 +130,7 @@ public class EditorMenu : Menu
 		/// </summary>
 		/// <param name="title">The already formatted title of this item</param>
 		/// <param name="dummy">Dummy parameter indicating the title has been formatted in a specific way</param>
-		public TemplateMenuItem(string title, bool dummy) : base(title, (string?)null)
+		public TemplateMenuItem(string title, bool dummy) : base(title, null)
 		{
 		}
 
@@ -138,15 +138,15 @@ public class EditorMenu : Menu
 		///     Initializes a new instance of <see cref="TemplateMenuItem"/>
 		/// </summary>
 		/// <param name="title">The name of the template that represents this item</param>
-		public TemplateMenuItem(string title) : base($"<{title}>\t{title}", (string?)null)
+		public TemplateMenuItem(string title) : base($"<{title}>\t{title}", null)
 		{
 		}
 
-		public TemplateMenuItem(string title, string templateName) : base($"<{title}>\t{templateName}", (string?)null)
+		public TemplateMenuItem(string title, string templateName) : base($"<{title}>\t{templateName}", null)
 		{
 		}
 
-		public TemplateMenuItem(string title, string templateName, bool dummy) : base($"<{title}>\t{templateName}", (string?)null)
+		public TemplateMenuItem(string title, string templateName, bool dummy) : base($"<{title}>\t{templateName}", null)
 		{
 		}
 	}

@@ -45,7 +45,7 @@ public sealed class Expression2
 				{
 					ex = ((TargetInvocationException)ex).InnerException;
 				}
-				return string.Format(StringDecoder.GetString(1409876454), (object)ex.Message);
+				return string.Format(StringDecoder.GetString(1409876454), ex.Message);
 			}
 		}
 	}
@@ -97,7 +97,7 @@ public sealed class Expression2
 	public Expression2(BusyTracker busyTracker)
 	{
 		this.busyTracker = busyTracker;
-		this.busyTracker.AddBusyEnded((Action)OnBusyEnded);
+		this.busyTracker.AddBusyEnded(OnBusyEnded);
 	}
 
 	public string Render(string str)
@@ -146,7 +146,7 @@ public sealed class Expression2
 			{
 				// The expression must be followed by ')'. A parse that throws, or a missing ')',
 				// puts the opening marker back as literal text and rescans from just after it.
-				ExpressionEvaluator expression = new ExpressionEvaluator((string)null);
+				ExpressionEvaluator expression = new ExpressionEvaluator(null);
 				if (expression.TryParse(str, ref position))
 				{
 					stringPointer.Position = position;
@@ -252,7 +252,7 @@ public sealed class Expression2
 		{
 			return;
 		}
-		foreach (ExpressionSegment item in Enumerable.OfType<ExpressionSegment>((IEnumerable)segmentList))
+		foreach (ExpressionSegment item in Enumerable.OfType<ExpressionSegment>(segmentList))
 		{
 			IObservableValue val = item.expression;
 			val.Attach(segmentList);
@@ -277,7 +277,7 @@ public sealed class Expression2
 			{
 				return;
 			}
-			foreach (ExpressionSegment item in Enumerable.OfType<ExpressionSegment>((IEnumerable)segmentList))
+			foreach (ExpressionSegment item in Enumerable.OfType<ExpressionSegment>(segmentList))
 			{
 				IObservableValue val = item.expression;
 				val.Detach(segmentList);

@@ -74,7 +74,7 @@ sealed class FileInfoPanel : LinearLayout, IVirtualListProvider
                 return StringDecoder.GetString(1410057326);
             // Computed in double so the product of MaxTime, start ticks and Level cannot overflow;
             // the result is scaled by 100 when formatted.
-            double ratio = (double)_file.MaxTime * (double)GetSession().GetStartTicks() * _file.Level / (GetSession().GetEndTicks() * _file.Index2);
+            double ratio = _file.MaxTime * (double)GetSession().GetStartTicks() * _file.Level / (GetSession().GetEndTicks() * _file.Index2);
             return string.Format(StringDecoder.GetString(1409929071), ratio * 100);
         }));
         _items.Add(new FileInfoItem(Localizer.Translate(StringDecoder.GetString(1409979700), null), GetAverageText));

@@ -228,7 +228,7 @@ public abstract class FilterItemBase : NativeHandleObject, IJsonWriting
     {
         // Widened to long so large masks keep their value: 0xFFFFFFFF goes across as 4294967295,
         // not -1.
-        InvokeNative(id, (long)value);
+        InvokeNative(id, value);
         NotifyChanged();
     }
     protected void SetAndNotify(int id, bool value)

@@ -32,7 +32,7 @@ public sealed class FlagStore : NativeHandleObject
         // The delegate is passed to native code but not stored here, so nothing in this class
         // keeps it alive for the collector.
         var callback = new EntryCallback(OnEntryChanged);
-        InvokeNative(bListenToAll ? 1 : 0, (Delegate)callback);
+        InvokeNative(bListenToAll ? 1 : 0, callback);
     }
 
     public bool IsEnabled()

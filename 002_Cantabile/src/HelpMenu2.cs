@@ -21,7 +21,7 @@ public sealed class HelpMenu2 : EditorMenu
                     new TemplateMenuItem(StringDecoder.GetString(1410056892), Localizer.Translate(StringDecoder.GetString(1410056907), null), true),
                     new TemplateMenuItem(StringDecoder.GetString(1410056927), Localizer.Translate(StringDecoder.GetString(1410056942), null), true),
                     new MenuSeparator(),
-                    new MenuItem(Localizer.Translate(StringDecoder.GetString(1410057486), null), (string)null)
+                    new MenuItem(Localizer.Translate(StringDecoder.GetString(1410057486), null), null)
                     {
                         // The last item opens an external page through the platform; it is the
                         // only entry that does more than load a template.

@@ -85,13 +85,13 @@ internal class HorizontalSelectionList : Topten.GuiKit.ScrollView
 		if (val < 0)
 			return;
 		var rc = m_list.GetItemRect(val);
-		var rcVisible = ((Topten.GuiKit.View)m_list).VisibleBounds;
-		var x = ((Topten.GuiKit.View)m_list).ContentOffset.X + rcVisible.Center.X - rc.Center.X;
-		var toPoint = new Topten.GuiKit.Vector(x, ((Topten.GuiKit.View)m_list).ContentOffset.Y);
+		var rcVisible = m_list.VisibleBounds;
+		var x = m_list.ContentOffset.X + rcVisible.Center.X - rc.Center.X;
+		var toPoint = new Topten.GuiKit.Vector(x, m_list.ContentOffset.Y);
 		if (bAnimate)
 			AnimatedScrollTo(toPoint);
 		else
-			((Topten.GuiKit.View)m_list).ContentOffset = toPoint;
+            m_list.ContentOffset = toPoint;
 	}
 
 	public int GetSelectedIndex()

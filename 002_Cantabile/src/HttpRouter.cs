@@ -297,7 +297,7 @@ public partial class HttpRouter
             throw new System.InvalidOperationException(StringDecoder.GetString(1409972104));
 
         var record = new EventRecord<int, string, object>(messageId, key, value);
-        ((WebSocketSession)m_WebServer).LogObject(record);
+        m_WebServer.LogObject(record);
     }
 
 

@@ -17,7 +17,7 @@ public sealed class InfoButton : Button
 
     protected override void OnContextMenu(PointerKind kind, View view, Vector? position)
     {
-        var menu = new Menu((string)null)
+        var menu = new Menu(null)
         {
             InitItems = new MenuItem[]
             {

@@ -119,7 +119,7 @@ sealed class UpdateNoticeView : ThemedLinearLayout
         // The license becomes the current document before the modal ends, so whatever follows the
         // modal sees it.
         AppEnvironment.SetCurrentDocument(license);
-        ((Window)content).EndModal(false);
+        content.EndModal(false);
     }
 
     void OnGotIt()

@@ -80,12 +80,12 @@ public sealed class ItemSelectionDialog2 : Dialog
 		// Everything starts selected, so pressing OK at once picks all listed items.
 		PopulateList();
 		listBox.SelectAll(true);
-		((View)listBox).TakeFocus(true);
+        listBox.TakeFocus(true);
 	}
 
 	private void PopulateList()
 	{
-		((ICollection<ColoredItem>)listBox.Items).Clear();
+        listBox.Items.Clear();
 		if (excludeUsedCheckBox.Checked)
 		{
 			// Songs are compared by file path against the tracks of the app's current playlist,
@@ -123,6 +123,6 @@ public sealed class ItemSelectionDialog2 : Dialog
 	private void SelectAllItems()
 	{
 		listBox.SelectAll(true);
-		((View)listBox).TakeFocus(true);
+        listBox.TakeFocus(true);
 	}
 }

@@ -70,7 +70,7 @@ public sealed class LinkPanel : LinearLayout
         foreach (var i in _instances.Enumerate())
         {
             // Flags of 0 never overlap, so such a panel stays visible whatever the shared level.
-            i.Gone = (uint)(s_resetLevel & i.GetMask())!=0;
+            i.Gone = (s_resetLevel & i.GetMask()) != 0;
         }
     }
 

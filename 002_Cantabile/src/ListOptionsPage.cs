@@ -72,7 +72,7 @@ sealed class ListOptionsPage : OptionsPage, PresetPanel.IPresetHost
         base.OnDidLoad();
         // Binds the panel to the selected device key, which is null when no device is selected.
         _presetPanel.BindContext(GetDeviceKey(), ((OptionsWindow)OptionsDialog).target as INodeTree);
-        ((View)_presetPanel.GetEmptyHint()).Gone = false;
+        _presetPanel.GetEmptyHint().Gone = false;
         UpdateHint();
     }
 

@@ -26,7 +26,7 @@ internal sealed class ValueBox3<T0> {
     ValueBox3<T0> other = obj as ValueBox3<T0>;
     // Reference equality covers the case where both are the same object. Otherwise the other
     // object must be this exact generic type with an equal value, and null is never equal.
-    return (object) this == (object) other || other != null && EqualityComparer<T0>.Default.Equals(this.indexValue, other.indexValue);
+    return this == other || other != null && EqualityComparer<T0>.Default.Equals(this.indexValue, other.indexValue);
   }
 
   [DebuggerHidden]
@@ -38,7 +38,7 @@ internal sealed class ValueBox3<T0> {
   [DebuggerHidden]
   public override string ToString () {
     T0 obj = this.indexValue;
-    return string.Format((IFormatProvider) null, StringDecoder.GetString(1410062445), new object[] { (object) obj != null ? obj.ToString() : null });
+    return string.Format(null, StringDecoder.GetString(1410062445), new object[] { obj != null ? obj.ToString() : null });
   }
 }
 
@@ -57,7 +57,7 @@ internal static class Percent {
     // Both branches pass 1.0 - |val| to GainToDb, so the sign only picks the message; for example
     // 0.5 and -0.5 both give the gain for 0.5 (about -6 dB), and 0.25 gives 0.75 (about -2.5 dB).
     // A magnitude of 1.0 gives a gain of zero.
-    return val < 0.0 ? string.Format(Localizer.Translate(StringDecoder.GetString(1409962082), null), (object) DecibelConverter.FormatDecibels(DecibelConverter.GainToDb(1.0 - -val), StringDecoder.GetString(1410065903))) : string.Format(Localizer.Translate(StringDecoder.GetString(1409962097), null), (object) DecibelConverter.FormatDecibels(DecibelConverter.GainToDb(1.0 - val), StringDecoder.GetString(1410065903)));
+    return val < 0.0 ? string.Format(Localizer.Translate(StringDecoder.GetString(1409962082), null), DecibelConverter.FormatDecibels(DecibelConverter.GainToDb(1.0 - -val), StringDecoder.GetString(1410065903))) : string.Format(Localizer.Translate(StringDecoder.GetString(1409962097), null), DecibelConverter.FormatDecibels(DecibelConverter.GainToDb(1.0 - val), StringDecoder.GetString(1410065903)));
   }
 }
 
@@ -222,7 +222,7 @@ internal sealed class SongScore<T0, T1> {
   public override bool Equals (object obj) {
     SongScore<T0, T1> other = obj as SongScore<T0, T1>;
     // Two instances are equal only when both Song and Score are equal under the default comparers.
-    return (object) this == (object) other || other != null && EqualityComparer<T0>.Default.Equals(this.song, other.song) && EqualityComparer<T1>.Default.Equals(this.score, other.score);
+    return this == other || other != null && EqualityComparer<T0>.Default.Equals(this.song, other.song) && EqualityComparer<T1>.Default.Equals(this.score, other.score);
   }
 
   [DebuggerHidden]
@@ -236,7 +236,7 @@ internal sealed class SongScore<T0, T1> {
   public override string ToString () {
     T0 obj1 = this.song;
     T1 obj2 = this.score;
-    return string.Format((IFormatProvider) null, StringDecoder.GetString(1410062494), new object[] { (object) obj1 != null ? obj1.ToString() : null, (object) obj2 != null ? obj2.ToString() : null });
+    return string.Format(null, StringDecoder.GetString(1410062494), new object[] { obj1 != null ? obj1.ToString() : null, obj2 != null ? obj2.ToString() : null });
   }
 }
 
@@ -256,7 +256,7 @@ internal sealed class TrackMenuProvider : CommandTarget {
   }
 
   public override Topten.GuiKit.Menu CreateMenu (bool withToolbar, object param = null) {
-    Topten.GuiKit.Menu menu = new Topten.GuiKit.Menu((string) null);
+    Topten.GuiKit.Menu menu = new Topten.GuiKit.Menu(null);
     // Device items get a menu of their own, and the branch for an endpoint adds a different
     // command. The open item only appears when the device is also searchable.
     if (param is IAudioDevice) {
@@ -267,7 +267,7 @@ internal sealed class TrackMenuProvider : CommandTarget {
         menu.Items.Add(new MenuItem(Localizer.Translate(StringDecoder.GetString(1410002519), null), StringDecoder.GetString(1410002543)){ Param = param });
       }
       if (param is ISearchable) {
-        menu.Items.Add(new MenuItem(Localizer.Translate(StringDecoder.GetString(1410002563), null), (string) null){ Clicked = _ => ApplicationView.ShowForSource(param as ISearchable) });
+        menu.Items.Add(new MenuItem(Localizer.Translate(StringDecoder.GetString(1410002563), null), null) { Clicked = _ => ApplicationView.ShowForSource(param as ISearchable) });
       }
     }
     else {
@@ -280,10 +280,10 @@ internal sealed class TrackMenuProvider : CommandTarget {
       if (withToolbar) {
         // The checkmark is read when the menu is built, and the click flips the document's current
         // value, so a stale menu still toggles correctly.
-        menu.Items.AddRange(new MenuBase[3]{ new MenuSeparator(), new MenuItem(Localizer.Translate(StringDecoder.GetString(1409999161), null), (string) null){ Checked = this.host.GetDocument().GetUseSharedWiringLayout(), Clicked = _ => {
+        menu.Items.AddRange(new MenuBase[3]{ new MenuSeparator(), new MenuItem(Localizer.Translate(StringDecoder.GetString(1409999161), null),  null){ Checked = this.host.GetDocument().GetUseSharedWiringLayout(), Clicked = _ => {
           RackDocument document = this.host.GetDocument();
           document.SetUseSharedWiringLayout(!document.GetUseSharedWiringLayout());
-        } }, new MenuItem(Localizer.Translate(StringDecoder.GetString(1410011869), null), (string) null){ Clicked = _ => {
+        } }, new MenuItem(Localizer.Translate(StringDecoder.GetString(1410011869), null),  null){ Clicked = _ => {
           // Documents that are not an AudioMidiRack start the dialog with shared layout off. The
           // rack is only laid out again when the dialog is confirmed.
           ArrangeOptionsDialog dialog = new ArrangeOptionsDialog(((object) this.host.GetDocument() as AudioMidiRack)?.GetUseSharedWiringLayout() ?? false);
@@ -329,7 +329,7 @@ public sealed class SystemInfoPanel : LinearLayout, IVirtualListProvider {
     this.header.SetLabelText(Localizer.Translate(StringDecoder.GetString(1409979654), null));
     this.header.SetDropdownVisible(false);
     this.InitSubViews = new View[2]{ this.header, new ScrollView() {
-        ThemeClass = (string) null,
+        ThemeClass =  null,
         ContentView = (this.list = new VirtualList() {
           Width = -1.0,
           Height = -1.0,
@@ -362,11 +362,11 @@ public sealed class SystemInfoPanel : LinearLayout, IVirtualListProvider {
     this.items.Add(new SystemInfoPanel.InfoItem(Localizer.Translate(StringDecoder.GetString(1409979416), null), StringDecoder.GetString(1409979445)));
     this.items.Add(new SystemInfoPanel.InfoItem(StringDecoder.GetString(1409979494), null));
     this.items.Add(new SystemInfoPanel.InfoItem(Localizer.Translate(StringDecoder.GetString(1409979513), null), null));
-    this.items.Add(new SystemInfoPanel.InfoItem(string.Format(StringDecoder.GetString(1410058243), (object) AppEnvironment.documentsFolderName, (object) AppEnvironment.GetFullVersion()), null));
+    this.items.Add(new SystemInfoPanel.InfoItem(string.Format(StringDecoder.GetString(1410058243), Edition.documentsFolderName, AppEnvironment.GetFullVersion()), null));
     // The data root row is only added when a data root exists, so the number of items can change
     // from one reload to the next.
     if (DataDirectory.HasDataRoot())
-      this.items.Add(new SystemInfoPanel.InfoItem(string.Format(Localizer.Translate(StringDecoder.GetString(1409979577), null), (object) DataDirectory.GetDataRoot()), null));
+      this.items.Add(new SystemInfoPanel.InfoItem(string.Format(Localizer.Translate(StringDecoder.GetString(1409979577), null), DataDirectory.GetDataRoot()), null));
     this.list.ReloadData();
   }
 
@@ -447,7 +447,7 @@ public sealed class SystemInfoPanel : LinearLayout, IVirtualListProvider {
       this.item = item;
       this.labelView.SetText(item.GetLabel());
       this.valueView.SetText(item.GetValue());
-      ((View) this.valueView).Gone = this.valueView.GetText() == null;
+            valueView.Gone = this.valueView.GetText() == null;
     }
   }
 

@@ -1182,7 +1182,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
             case PointerEvent.AltUp:
 
                 // Show the context menu
-                var popup = new Menu((string)null)
+                var popup = new Menu(null)
                 {
                     InitItems = new MenuBase[]
                     {

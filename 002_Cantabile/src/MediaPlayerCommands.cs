@@ -150,7 +150,7 @@ sealed class MediaPlayerCommands : MenuCommandDispatcher
         // full rack menu below.
         if (item is INodeTree)
         {
-            return new Menu((string)null)
+            return new Menu(null)
             {
                 InitItems = new MenuBase[]
                 {
@@ -164,7 +164,7 @@ sealed class MediaPlayerCommands : MenuCommandDispatcher
 
         if (item is IAliasedChannel)
         {
-            return new Menu((string)null)
+            return new Menu(null)
             {
                 InitItems = new MenuBase[]
                 {
@@ -199,7 +199,7 @@ sealed class MediaPlayerCommands : MenuCommandDispatcher
         // Kept as a reference so external tool entries can be inserted at this separator each time
         // the menu opens.
         MenuSeparator separator;
-        var menu = new Menu((string)null)
+        var menu = new Menu(null)
         {
             InitItems = new MenuBase[]
             {

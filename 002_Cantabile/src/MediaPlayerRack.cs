@@ -1111,7 +1111,7 @@ public sealed class MediaPlayerRack :
     [Json("stateBehaviour", Deprecated = true)]
     int UpdatedStateBehaviour
     {
-        set { stateManager.SetBehaviour((long)value); }
+        set { stateManager.SetBehaviour(value); }
     }
 
     string IObjectState<StateSnapshot>.ObjectKindName => StringDecoder.GetString(1410070289);

@@ -180,7 +180,7 @@ internal abstract class MessageBase : BindingPanelBase
 	{
 		// The list is rebuilt on every call, so the index always refers to the current routes.
 		// OfType skips entries that are not RouteConfig, so only those entries are counted.
-		List<RouteConfig> routes = ((IEnumerable)GetHost().GetRoutes()).OfType<RouteConfig>().ToList();
+		List<RouteConfig> routes = GetHost().GetRoutes().OfType<RouteConfig>().ToList();
 		if (index < 0 || index >= routes.Count)
 			throw new ConfigurationException2();
 
@@ -323,7 +323,7 @@ internal abstract class MessageBase : BindingPanelBase
 		BindingPoint point = new BindingPoint();
 		point.SetPointKind(BindingPointKind.Command);
 		// If no select handler is registered, the command does nothing.
-		point.ValueSetter = value => PrefixedLookupProvider.SourceRegistered?.Invoke((RoutableObject)GetHost());
+		point.ValueSetter = value => PrefixedLookupProvider.SourceRegistered?.Invoke(GetHost());
 		return point;
 	}
 

@@ -19,7 +19,7 @@ internal static class MethodAttributeScanner
         {
             foreach (MethodInfo method in type.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
-                ActionAttribute attribute = Enumerable.FirstOrDefault<ActionAttribute>(Enumerable.OfType<ActionAttribute>((IEnumerable)method.GetCustomAttributes(true)));
+                ActionAttribute attribute = Enumerable.FirstOrDefault<ActionAttribute>(Enumerable.OfType<ActionAttribute>(method.GetCustomAttributes(true)));
                 // A group of 0 means ungated; any other group must be enabled as well, or the
                 // method is skipped.
                 if (attribute == null || (attribute.Group != 0 && !AppEnvironment.IsFormatEnabled(attribute.Group)))
@@ -74,7 +74,7 @@ internal static class MethodAttributeScanner
         {
             foreach (MethodInfo method in baseType.GetMethods(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic))
             {
-                ActionAttribute attribute = Enumerable.FirstOrDefault<ActionAttribute>(Enumerable.OfType<ActionAttribute>((IEnumerable)method.GetCustomAttributes(true)));
+                ActionAttribute attribute = Enumerable.FirstOrDefault<ActionAttribute>(Enumerable.OfType<ActionAttribute>(method.GetCustomAttributes(true)));
                 if (attribute != null && attribute.GetName() == name && (returningSource && method.ReturnType.IsAssignableTo(typeof(IBindingSource)) || !returningSource && method.ReturnType.IsAssignableTo(typeof(IBindingTarget))))
                     return method;
             }

@@ -195,7 +195,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
         m.InitItems = new MenuBase[]
             {
                 new MenuItem(Localizer.Localize("Show Help...", null), "help.search?q=metronome"),
-                new MenuItem(Localizer.Localize("Toggle Metronome Pane", null), (string)null)
+                new MenuItem(Localizer.Localize("Toggle Metronome Pane", null), null)
                     {
                         Enabled = _metronome!=null,
                         Checked = AppHost.GetInstance().GetMetronomePerSongSounds(),

@@ -236,7 +236,7 @@ public sealed class MidiEventMapEditor : ViewUpdater
 	/// </summary>
 	public override void ApplyViewState(View view, MidiMessage message)
 	{
-		if ((object)view == m_inputMin || (object)view == m_inputMax)
+		if (view == m_inputMin || view == m_inputMax)
 		{
 			if (message.IsNoteOn())
 			{

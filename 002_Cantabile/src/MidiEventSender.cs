@@ -87,7 +87,7 @@ public sealed partial class MidiEventSender : RegisteredListItem, IHandleSource
         if (n >= 0)
             return (byte)(n & 127);
         else
-            return (byte)(127);
+            return 127;
     }
 
     public void SendMessage(MidiCompositeEventKind kind, int channel, int number, int velocity, int value, uint sampleOffset)
@@ -233,7 +233,7 @@ public sealed partial class MidiEventSender : RegisteredListItem, IHandleSource
                     var msg = new byte[]{
                         0xf0, 0x7f,
                         SysexDeviceId(number), 4, (byte)msgIndex, (byte)(value & 127), (byte)((value >> 7) & 127),
-                        (byte)0xf7,
+                        0xf7,
                     };
                     SendMessage(MidiMessage.CreateSysEx(msg, sampleOffset));
                     break;
@@ -257,7 +257,7 @@ public sealed partial class MidiEventSender : RegisteredListItem, IHandleSource
                 var _msg = new byte[]{
                     0xf0, 0x7f,
                     SysexDeviceId(number), 6, (byte)which,
-                    (byte)0xf7,
+                    0xf7,
                 };
                 SendMessage(MidiMessage.CreateSysEx(_msg, sampleOffset));
                 break;

@@ -44,7 +44,7 @@ internal sealed class MidiEventSubscriber : NativeHandleObject
             };
             _callback = callback;
             var methodPointer = Marshal.GetFunctionPointerForDelegate<MidiEventCallback>(callback);
-            InvokeNative(1, (nint)(&data), (nint)methodPointer);
+            InvokeNative(1, (nint)(&data), methodPointer);
         }
         finally
         {

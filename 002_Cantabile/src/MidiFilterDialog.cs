@@ -42,7 +42,7 @@ public sealed class MidiFilterDialog : Dialog
         Resizeable = false;
         _contextMenu = CreateEditMenu();
 
-        var addMenu = new Menu((string)null);
+        var addMenu = new Menu(null);
         addMenu.InitItems = new MenuItem[]
         {
             new FilterTypeMenuItem(MidiFilterItemType.ChannelMap),
@@ -627,20 +627,20 @@ public sealed class MidiFilterDialog : Dialog
 
     private Menu CreateFileMenu()
     {
-        var menu = new Menu((string)null);
+        var menu = new Menu(null);
         menu.InitItems = new MenuBase[]
         {
-            new MenuItem(Localizer.Translate(StringDecoder.GetString(1410049848), null), (string)null)
+            new MenuItem(Localizer.Translate(StringDecoder.GetString(1410049848), null), null)
             {
                 Clicked = item => Import(),
             },
             new MenuSeparator(),
-            new MenuItem(Localizer.Translate(StringDecoder.GetString(1409958373), null), (string)null)
+            new MenuItem(Localizer.Translate(StringDecoder.GetString(1409958373), null), null)
             {
                 MenuOpening = item => item.Enabled = AllItems().Any(),
                 Clicked = item => Export(AllItems()),
             },
-            new MenuItem(Localizer.Translate(StringDecoder.GetString(1409958392), null), (string)null)
+            new MenuItem(Localizer.Translate(StringDecoder.GetString(1409958392), null), null)
             {
                 MenuOpening = item => item.Enabled = HasSelection(),
                 Clicked = item => Export(SelectedItems()),
@@ -651,57 +651,57 @@ public sealed class MidiFilterDialog : Dialog
 
     private Menu CreateEditMenu()
     {
-        var menu = new Menu((string)null);
+        var menu = new Menu(null);
         menu.InitItems = new MenuBase[]
         {
-            new MenuItem(Localizer.Translate(StringDecoder.GetString(1409957910), null), (string)null)
+            new MenuItem(Localizer.Translate(StringDecoder.GetString(1409957910), null), null)
             {
                 MenuOpening = OnUndoMenuOpening,
                 Clicked = item => _undo.Undo(),
             },
-            new MenuItem(Localizer.Translate(StringDecoder.GetString(1409957922), null), (string)null)
+            new MenuItem(Localizer.Translate(StringDecoder.GetString(1409957922), null), null)
             {
                 MenuOpening = OnRedoMenuOpening,
                 Clicked = item => _undo.Redo(),
             },
-            new MenuItem(Localizer.Translate(StringDecoder.GetString(1409957934), null), (string)null)
+            new MenuItem(Localizer.Translate(StringDecoder.GetString(1409957934), null), null)
             {
                 Clicked = item => Revert(),
             },
             new MenuSeparator(),
-            new MenuItem(Localizer.Translate(StringDecoder.GetString(1410057334), null), (string)null)
+            new MenuItem(Localizer.Translate(StringDecoder.GetString(1410057334), null), null)
             {
                 MenuOpening = item => item.Enabled = HasSelection(),
                 Clicked = item => Cut(),
             },
-            new MenuItem(Localizer.Translate(StringDecoder.GetString(1410057356), null), (string)null)
+            new MenuItem(Localizer.Translate(StringDecoder.GetString(1410057356), null), null)
             {
                 MenuOpening = item => item.Enabled = HasSelection(),
                 Clicked = item => Copy(),
             },
-            new MenuItem(Localizer.Translate(StringDecoder.GetString(1410059389), null), (string)null)
+            new MenuItem(Localizer.Translate(StringDecoder.GetString(1410059389), null), null)
             {
                 MenuOpening = item => item.Enabled = DataBundle.QueryClipboardFormat(StringDecoder.GetString(1409961500)),
                 Clicked = item => Paste(),
             },
-            new MenuItem(Localizer.Translate(StringDecoder.GetString(1410057384), null), (string)null)
+            new MenuItem(Localizer.Translate(StringDecoder.GetString(1410057384), null), null)
             {
                 MenuOpening = item => item.Enabled = HasSelection(),
                 Clicked = item => Delete(),
             },
             new MenuSeparator(),
-            new MenuItem(Localizer.Translate(StringDecoder.GetString(1410019637), null), (string)null)
+            new MenuItem(Localizer.Translate(StringDecoder.GetString(1410019637), null), null)
             {
                 MenuOpening = item => item.Enabled = HasSingleSelection(),
                 Clicked = item => Duplicate(),
             },
             new MenuSeparator(),
-            new MenuItem(Localizer.Translate(StringDecoder.GetString(1410019652), null), (string)null)
+            new MenuItem(Localizer.Translate(StringDecoder.GetString(1410019652), null), null)
             {
                 MenuOpening = item => item.Enabled = CanMoveUp(),
                 Clicked = item => MoveUp(),
             },
-            new MenuItem(Localizer.Translate(StringDecoder.GetString(1410019669), null), (string)null)
+            new MenuItem(Localizer.Translate(StringDecoder.GetString(1410019669), null), null)
             {
                 MenuOpening = item => item.Enabled = CanMoveDown(),
                 Clicked = item => MoveDown(),
@@ -1075,7 +1075,7 @@ public sealed class MidiFilterDialog : Dialog
     {
         private MidiFilterItemType _filterType;
 
-        public FilterTypeMenuItem(MidiFilterItemType filterType) : base(FilterItemBase.GetDisplayName(filterType), (string)null)
+        public FilterTypeMenuItem(MidiFilterItemType filterType) : base(FilterItemBase.GetDisplayName(filterType), null)
         {
             _filterType = filterType;
         }

@@ -334,7 +334,7 @@ internal sealed class MidiHookBinding : BindingPoint, IValueLookup, INameHolder,
         {
             m_Updating = true;
             m_weBlocked = false;
-            PublishValue((double)message.Value);
+            PublishValue(message.Value);
         }
         finally
         {

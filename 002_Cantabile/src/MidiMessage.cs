@@ -495,7 +495,7 @@ public struct MidiMessage
             Timestamp = timeStamp,
             Status = (byte)((byte)MidiStatus.ProgramChange | (channel & 0x0F)),
             Data1 = (byte)(number & 0x7F),
-            Data2 = (byte)0,
+            Data2 = 0,
         };
     }
 
@@ -554,9 +554,9 @@ public struct MidiMessage
         return new MidiMessage
         {
             Timestamp = timeStamp,
-            Status = (byte)0xF3,
+            Status = 0xF3,
             Data1 = (byte)(number & 0x7F),
-            Data2 = (byte)0,
+            Data2 = 0,
         };
     }
 

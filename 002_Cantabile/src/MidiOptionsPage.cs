@@ -135,7 +135,7 @@ internal sealed class MidiOptionsPage : OptionsPage, RoutingListPanel.IRoutingHo
         {
             throw new ValidationError(string.Format(Localizer.Translate(StringDecoder.GetString(1409942313), null),
                 midi ? Localizer.Translate(StringDecoder.GetString(1410064721), null) : Localizer.Translate(StringDecoder.GetString(1410047813), null),
-                duplicate.First()), (View)null);
+                duplicate.First()), null);
         }
     }
 

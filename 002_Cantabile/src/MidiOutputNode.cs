@@ -41,7 +41,7 @@ public sealed class MidiOutputNode : RegisteredListItem, IHandleSource
         if (channel < 0 || channel > 15 || controller < 0 || controller > 127)
             return 0;
 
-        return (int)InvokeNative(2, channel, (nint)controller);
+        return (int)InvokeNative(2, channel, controller);
     }
 
     public double SendCompositeEvent(MidiCompositeEventKind kind, int data1, int data2)

@@ -100,12 +100,12 @@ sealed class Snapshot : IEquatable<Snapshot>
         RuntimeHelpers.EnsureSufficientExecutionStack();
         stringBuilder.Append("indexes = ");
         // Appending the array as object prints its type name, not its elements.
-        stringBuilder.Append((object)GetValues());
+        stringBuilder.Append(GetValues());
         stringBuilder.Append(", reference = ");
         // A null limit prints as an empty string.
         stringBuilder.Append(GetLimit().ToString());
         stringBuilder.Append(", subscriber = ");
-        stringBuilder.Append((object)GetOwner());
+        stringBuilder.Append(GetOwner());
         return true;
     }
 
@@ -118,7 +118,7 @@ sealed class Snapshot : IEquatable<Snapshot>
     {
         // Reference check first handles both-null and same-instance; a null left operand is equal
         // only to null, and Equals is never called on it.
-        return (object)@this == (object)x || (!((object)@this == null) && @this.Equals(x));
+        return @this == (object)x || (!((object)@this == null) && @this.Equals(x));
     }
 
     public override int GetHashCode()
@@ -139,7 +139,7 @@ sealed class Snapshot : IEquatable<Snapshot>
         // Arrays compare by reference, not by element: two snapshots built from separately parsed
         // but identical inputs are not equal. Equality also requires the same EqualityContract, so
         // only exact Snapshot instances match.
-        return (object)this == (object)x || (!((object)x == null) && EqualityContract == x.EqualityContract && EqualityComparer<int[]>.Default.Equals(indexes, x.indexes) && EqualityComparer<long?>.Default.Equals(reference, x.reference) && EqualityComparer<SignalSpec>.Default.Equals(subscriber, x.subscriber));
+        return this == (object)x || (!((object)x == null) && EqualityContract == x.EqualityContract && EqualityComparer<int[]>.Default.Equals(indexes, x.indexes) && EqualityComparer<long?>.Default.Equals(reference, x.reference) && EqualityComparer<SignalSpec>.Default.Equals(subscriber, x.subscriber));
     }
 
     public Snapshot Clone()

@@ -16,7 +16,7 @@ public sealed class NativeHandle : NativeHandleObject
             if (PositionChanged != null)
                 PositionChanged(ReadPosition());
         });
-        InvokeNative(16, (Delegate)_Callback);
+        InvokeNative(16, _Callback);
     }
 
     public void SetHandle(nint handle)

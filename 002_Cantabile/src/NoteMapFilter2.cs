@@ -39,7 +39,7 @@ internal sealed class NoteMapFilter2 : FilterItemBase
                         | ((sbyte)range.Channel << 16)
                         | ((sbyte)entry.TargetChannel << 24)
                         | (entry.StopFlag ? 0x80 : 0));
-                    InvokeNative(103, (long)packed);
+                    InvokeNative(103, packed);
                 }
             }
             InvokeNative(104);

@@ -207,22 +207,22 @@ public sealed class NoteMappingPage : ViewUpdater
         int index = _list.SelectedIndex;
         int count = _list.Items.Count;
 
-        return new Menu((string)null)
+        return new Menu(null)
         {
             InitItems = new MenuBase[]
             {
-                new MenuItem(StringDecoder.GetString(1410017806), (string)null)
+                new MenuItem(StringDecoder.GetString(1410017806), null)
                 {
                     Enabled = index > 0,
                     Clicked = (item) => MoveUp(),
                 },
-                new MenuItem(StringDecoder.GetString(1410017831), (string)null)
+                new MenuItem(StringDecoder.GetString(1410017831), null)
                 {
                     Enabled = index + 1 < count - 1,
                     Clicked = (item) => MoveDown(),
                 },
                 new MenuSeparator(),
-                new MenuItem(StringDecoder.GetString(1410017852), (string)null)
+                new MenuItem(StringDecoder.GetString(1410017852), null)
                 {
                     Clicked = (item) => DeleteSelected(),
                 },

@@ -123,7 +123,7 @@ sealed class OfflineRenderer : AudioDevice
         _Completed = value;
         // The callback is passed to the device as a delegate, so replacing it here also replaces
         // what the device calls.
-        InvokeNative(1009, (Delegate)_Completed);
+        InvokeNative(1009, _Completed);
     }
 
     public long GetRenderedSamples()

@@ -45,7 +45,7 @@ public sealed class OnscreenKeyboardState : ISourceBundle, IObjectState<Onscreen
             System.Action value = (System.Action)System.Delegate.Combine(comparand, act);
             prior = System.Threading.Interlocked.CompareExchange(ref this.changed, value, comparand);
         }
-        while ((object)prior != (object)comparand);
+        while (prior != (object)comparand);
     }
 
     public void RemoveChangedHandler(Action act)
@@ -60,7 +60,7 @@ public sealed class OnscreenKeyboardState : ISourceBundle, IObjectState<Onscreen
             System.Action value = (System.Action)System.Delegate.Remove(comparand, act);
             prior = System.Threading.Interlocked.CompareExchange(ref this.changed, value, comparand);
         }
-        while ((object)prior != (object)comparand);
+        while (prior != (object)comparand);
     }
 
     private sealed class KeyboardStateData : BehaviourSettings
@@ -83,7 +83,7 @@ public sealed class OnscreenKeyboardState : ISourceBundle, IObjectState<Onscreen
     /// The same applies to the older "stateBehaviour" key, which is widened to long for the cache.
     /// </summary>
     [Json("stateBehaviour", Deprecated = true)]
-    private int UpdatedStateBehaviour { set { stateCache.SetBehaviour((long)value); } }
+    private int UpdatedStateBehaviour { set { stateCache.SetBehaviour(value); } }
 
     string IObjectState<KeyboardStateData>.ObjectKindName
     {

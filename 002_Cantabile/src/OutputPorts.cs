@@ -393,7 +393,7 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
     {
         set
         {
-            stateManager.SetBehaviour((long)value);
+            stateManager.SetBehaviour(value);
         }
     }
 

@@ -136,7 +136,7 @@ public class PagedDialog : Dialog {
 		View[] subViews = new View[3];
 		selector = new ItemSelectorPanel
 		{
-			CenterContainer = new LinearLayout((Orientation)0)
+			CenterContainer = new LinearLayout(0)
 			{
 				Height = -2.0,
 				Weight = 3.0
@@ -150,7 +150,7 @@ public class PagedDialog : Dialog {
 			Height = -2.0
 		};
 		subViews[1] = pageContainer;
-		subViews[2] = new OKCancelButtons((Orientation)0);
+		subViews[2] = new OKCancelButtons(0);
 		layout.InitSubViews = subViews;
 		Content = layout;
 	}

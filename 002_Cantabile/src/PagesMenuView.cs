@@ -9,7 +9,7 @@ internal sealed class PagesMenuView : ThemedControl {
 	public PagesMenuView() : base("component.TrackManagerHeader")
 	{
 		Topten.GuiKit.View[] subViews = new Topten.GuiKit.View[2];
-		Topten.GuiKit.LinearLayout linearLayout = new Topten.GuiKit.LinearLayout((Topten.GuiKit.Orientation)0);
+		Topten.GuiKit.LinearLayout linearLayout = new Topten.GuiKit.LinearLayout(0);
 		linearLayout.Gravity = (Topten.GuiKit.Gravity)33;
 		linearLayout.InitSubViews = new Topten.GuiKit.View[1] { new PassThroughView() };
 		subViews[0] = linearLayout;
@@ -105,7 +105,7 @@ internal sealed class PagesMenuView : ThemedControl {
 		// Not synchronized; this assumes a single UI thread.
 		if (filterMenu == null)
 		{
-			Topten.GuiKit.Menu menu = new Topten.GuiKit.Menu((string)null);
+			Topten.GuiKit.Menu menu = new Topten.GuiKit.Menu(null);
 			menu.InitItems = new Topten.GuiKit.MenuBase[]
 			{
 				new Topten.GuiKit.MenuItem(Localizer.Translate(StringDecoder.GetString(1410059389), null), StringDecoder.GetString(1410059400))

@@ -1073,7 +1073,7 @@ internal abstract class ParameterHostBase : PrefixedLookupProvider
                 // offset number and channel layout.
                 for (int i = 0; i < instance.GetEditorWidth(); i++)
                 {
-                    yield return ((object)i, string.Format(StringDecoder.GetString(1410071865), i + OneBasedValueFormatter.DisplayOffset, instance.GetChannelLayout(i)));
+                    yield return (i, string.Format(StringDecoder.GetString(1410071865), i + OneBasedValueFormatter.DisplayOffset, instance.GetChannelLayout(i)));
                 }
             }
 

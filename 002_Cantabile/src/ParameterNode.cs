@@ -30,7 +30,7 @@ internal sealed class ParameterNode : RegisteredListItem, IWindowHandleHolder
 
 	public void SetId(uint a)
 	{
-		InvokeNative(4, (long)(id = a));
+		InvokeNative(4, id = a);
 	}
 
 	public IHandleSource4 GetParent()

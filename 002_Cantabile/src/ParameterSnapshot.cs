@@ -65,9 +65,9 @@ internal sealed class ParameterSnapshot : IEquatable<ParameterSnapshot>
         builder.Append(StringDecoder.GetString(1410030255));
         builder.Append(this.GetHandle().ToString());
         builder.Append(StringDecoder.GetString(1410030265));
-        builder.Append((object)this.GetIndices());
+        builder.Append(this.GetIndices());
         builder.Append(StringDecoder.GetString(1410030285));
-        builder.Append((object)this.GetMatrix());
+        builder.Append(this.GetMatrix());
         builder.Append(StringDecoder.GetString(1410030301));
         builder.Append(this.GetHandleFlagA());
         builder.Append(StringDecoder.GetString(1410030316));

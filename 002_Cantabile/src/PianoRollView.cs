@@ -1883,7 +1883,7 @@ public sealed class PianoRollView : View
             }
             else
             {
-                _rangeBarDrawables[index] = (IDrawable)ColorScheme.colors[index];
+                _rangeBarDrawables[index] = ColorScheme.colors[index];
             }
         }
         return _rangeBarDrawables[index]!;

@@ -427,7 +427,7 @@ sealed class PlaybackOptionsPage : OptionsPage
     Menu CreatePresetsMenu()
     {
         // The menu has no title; it only opens from the range button's popup.
-        var menu = new Menu((string)null);
+        var menu = new Menu(null);
         menu.InitItems = new MenuBase[]
         {
             new RangePresetMenuItem(this, Localizer.Translate(StringDecoder.GetString(1409945343), null), 21, 108),
@@ -452,7 +452,7 @@ sealed class PlaybackOptionsPage : OptionsPage
         int _minNote;
         int _maxNote;
 
-        public RangePresetMenuItem(PlaybackOptionsPage page, string title, int minNote, int maxNote) : base(title, (string)null)
+        public RangePresetMenuItem(PlaybackOptionsPage page, string title, int minNote, int maxNote) : base(title, null)
         {
             // The click handler uses the constructor arguments rather than the stored fields, and
             // only sets the two key fields; nothing is applied until ApplyChanges runs.

@@ -358,16 +358,16 @@ internal sealed class PlaylistEditorDialog : Dialog
             {
                 switch (key.CharCode)
                 {
-                    case (char)'X':
+                    case 'X':
                         Cut();
                         return false;
-                    case (char)'C':
+                    case 'C':
                         Copy();
                         return false;
-                    case (char)'V':
+                    case 'V':
                         Paste();
                         return false;
-                    case (char)'D':
+                    case 'D':
                         Duplicate();
                         return false;
                 }

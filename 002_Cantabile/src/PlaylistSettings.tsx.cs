@@ -710,7 +710,7 @@ public sealed class RouteListProvider : GroupedVirtualList, IProvideCommandTarge
         if (BindingMenuItem.ShowMenuAt(this, kind, v, position))
             return;
 
-        var m = new Menu((string)null)
+        var m = new Menu(null)
         {
             InitItems = new MenuBase[]
             {

@@ -1096,7 +1096,7 @@ public sealed class PluginInstance : RegisteredListItem, IIndexedHandle, IKeyLab
         ItemName _info;
 
         internal OutputPort(PluginInstance host, int index, ItemName info)
-            : base((RegisteredListItem)host, index)
+            : base(host, index)
         {
             _host = host;
             _index = index;

@@ -1253,7 +1253,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 	{
 		set
 		{
-			_stateManager.SetBehaviour((long)value);
+			_stateManager.SetBehaviour(value);
 		}
 	}
 

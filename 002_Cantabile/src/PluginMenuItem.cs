@@ -9,7 +9,7 @@ public sealed class PluginMenuItem : MenuItem
     /// it.
     /// </summary>
     public PluginMenuItem(ConfigurableNode plugin)
-        : base(plugin.GetName3(), (string)null)
+        : base(plugin.GetName3(), null)
     {
         _plugin = plugin;
     }

@@ -418,7 +418,7 @@ public sealed class PresetPanel
             d.IsNameUnique = nm =>
             {
                 return !_uiControlList.Items.OfType<PresetRow>().Any(a =>
-                    (object)a != editControl
+                    a != editControl
                     && string.Compare(a.Data.GetName(), nm, true) == 0
                     && a.Data.IsInput() == editControl.Data.IsInput());
             };
@@ -432,7 +432,7 @@ public sealed class PresetPanel
         // If it's the default, clear default on all others of the same kind
         if (editControl.Data.Default)
         {
-            foreach (var i in existingTypes.Where(a => a.Data.GetType() == editControl.Data.GetType() && (object)a.Data != editControl.Data && a.Data.Default))
+            foreach (var i in existingTypes.Where(a => a.Data.GetType() == editControl.Data.GetType() && a.Data != editControl.Data && a.Data.Default))
             {
                 i.Data.Default = false;
                 _uiControlList.UpdateItem(i);

@@ -300,7 +300,7 @@ public sealed class ProfilerReader : IEventSequence, IDisposable
                         _frameStartTick = tick;
                         _currentFrame = new ItemTree()
                         {
-                            Timestamp = DateTime.Now - TimeSpan.FromMilliseconds((long)(now - tick)),
+                            Timestamp = DateTime.Now - TimeSpan.FromMilliseconds(now - tick),
                             Level = _level,
                             Index2 = _index,
                             Sequence = 0,

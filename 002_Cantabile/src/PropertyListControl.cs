@@ -40,7 +40,7 @@ public abstract class PropertyListControl : ComponentBase
 			if (other == null)
 				return false;
 			else
-				return other.Text == Text && (object)other.GuiView == (object)GuiView && other.Order == Order && other.Target == Target && other.Property == Property;
+				return other.Text == Text && other.GuiView == GuiView && other.Order == Order && other.Target == Target && other.Property == Property;
 		}
 
 		public override int GetHashCode()
@@ -63,7 +63,7 @@ public abstract class PropertyListControl : ComponentBase
 	public void SetSource(BindingSlot o)
 	{
 		// Compared by reference, so setting the same slot again does not rebuild the rows.
-		if ((object)_editableObject != (object)o)
+		if (_editableObject != o)
 		{
 			_editableObject = o;
 			Invalidate();

@@ -123,7 +123,7 @@ public sealed class QuickControlBar : View, ICounterRange
 
         // The translated titles are built every time the menu opens, so the labels reflect the
         // current language.
-        var menu = new Menu((string)null);
+        var menu = new Menu(null);
         menu.InitItems = new MenuBase[]
         {
             new ChoiceMenu(Localizer.Translate(StringDecoder.GetString(1409917066), null), m_lblPrimaryCommand),

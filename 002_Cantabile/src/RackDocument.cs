@@ -2280,7 +2280,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 	public virtual void MarkModified(bool significantChanges, ModifySource source)
 	{
 		// Do nothing while loading or disabled
-		if (_disableMarkModified>0 || (int)GetModifiedBehaviour() == 0)
+		if (_disableMarkModified>0 || GetModifiedBehaviour() == 0)
 			return;
 
 		// Already modified?

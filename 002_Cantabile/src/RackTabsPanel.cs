@@ -1528,7 +1528,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
 
             protected override void OnContextMenu(PointerKind kind, View view, Vector? position)
             {
-                var menu = new Menu((string)null);
+                var menu = new Menu(null);
                 menu.InitItems = new ReadOnlyArray<MenuBase>(new MenuBase[]
                 {
                     new MenuItem(Localizer.Translate(StringDecoder.GetString(1409975310), null), StringDecoder.GetString(1409975326)),
@@ -1538,7 +1538,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
                     new MenuItem(Localizer.Translate(StringDecoder.GetString(1410044437), null), StringDecoder.GetString(1409975492)),
                     new MenuItem(Localizer.Translate(StringDecoder.GetString(1409975516), null), StringDecoder.GetString(1409975549)),
                     new MenuSeparator(),
-                    new MenuItem(Localizer.Translate(StringDecoder.GetString(1409995408), null), (string)null) { Clicked = OnCloseMenuItemClicked },
+                    new MenuItem(Localizer.Translate(StringDecoder.GetString(1409995408), null), null) { Clicked = OnCloseMenuItemClicked },
                 });
                 TrackPopupMenu(menu, position ?? new Vector(10, 10), kind);
             }
@@ -1699,7 +1699,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
 
             protected override void OnContextMenu(PointerKind kind, View view, Vector? position)
             {
-                var menu = new Menu((string)null);
+                var menu = new Menu(null);
                 menu.InitItems = new ReadOnlyArray<MenuBase>(new MenuBase[]
                 {
                     new MenuItem(Localizer.Translate(StringDecoder.GetString(1409975767), null), StringDecoder.GetString(1409975789)),
@@ -1707,7 +1707,7 @@ public sealed class RackTabsPanel : SelectionPanel, IProvideCommandTarget, IJson
                     new MenuItem(Localizer.Translate(StringDecoder.GetString(1409975310), null), StringDecoder.GetString(1409975326)),
                     new MenuItem(Localizer.Translate(StringDecoder.GetString(1409975351), null), StringDecoder.GetString(1409975366)),
                     new MenuSeparator(),
-                    new MenuItem(Localizer.Translate(StringDecoder.GetString(1409995408), null), (string)null) { Clicked = item => IconClicked?.Invoke() },
+                    new MenuItem(Localizer.Translate(StringDecoder.GetString(1409995408), null), null) { Clicked = item => IconClicked?.Invoke() },
                 });
                 TrackPopupMenu(menu, position ?? new Vector(10, 10), kind);
             }

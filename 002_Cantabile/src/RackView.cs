@@ -11,7 +11,7 @@ public sealed class RackView : Topten.GuiKit.View
 		Width = -1.0;
 		Height = -1.0;
 		base.RenderMode = Topten.GuiKit.RenderMode.Rasterized;
-		base.Background = (Topten.GuiKit.IDrawable)Topten.GuiKit.Color.White;
+		base.Background = Color.White;
 		base.TakesFocus = true;
 		// One shared disposable serves every BeginUpdate. The depth counter is what makes nested
 		// scopes work.
@@ -318,7 +318,7 @@ public sealed class RackView : Topten.GuiKit.View
 					// A block is placed at its cell center. With leftWidth 100, column 1 lands at
 					// X 100 + 150 + 0 + 75 = 325 and column 2 at 625, so the pitch is width plus
 					// gap (300). Row 0 lands at Y 100 + 0 + 25 = 125.
-					current.SetPosition(new Topten.GuiKit.Vector(leftWidth + this.ColumnGap * (double)column + this.nodeSize.Width * (double)(column - 1) + this.nodeSize.Width / 2.0, this.RowGap + (this.RowGap + this.nodeSize.Height) * (double)row + this.nodeSize.Height / 2.0));
+					current.SetPosition(new Topten.GuiKit.Vector(leftWidth + this.ColumnGap * column + this.nodeSize.Width * (column - 1) + this.nodeSize.Width / 2.0, this.RowGap + (this.RowGap + this.nodeSize.Height) * row + this.nodeSize.Height / 2.0));
 				}
 				break;
 			case ItemKind2.LeftEnv:
@@ -531,7 +531,7 @@ public sealed class RackView : Topten.GuiKit.View
 			{
 				Topten.GuiKit.Rectangle rectangle = this.GetNodeBounds(current, false);
 				size.Width = System.Math.Max(size.Width, rectangle.Right);
-				size.Height = System.Math.Max(size.Height, rectangle.Bottom + this.outputPortsTheme.Padding.Height + (double)current.GetSecondaryCount() * this.outputPortsTheme.PortHeight);
+				size.Height = System.Math.Max(size.Height, rectangle.Bottom + this.outputPortsTheme.Padding.Height + current.GetSecondaryCount() * this.outputPortsTheme.PortHeight);
 				break;
 			}
 			}
@@ -571,8 +571,8 @@ public sealed class RackView : Topten.GuiKit.View
 			Topten.GuiKit.Rectangle result = new Topten.GuiKit.Rectangle(node.GetPosition() - this.nodeSize / 2.0, this.nodeSize);
 			if (includePorts)
 			{
-				double above = this.ShouldShowPorts(node) ? ((double)node.GetCount() * this.inputPortsTheme.PortHeight + this.inputPortsTheme.Padding.Height) : 0.0;
-				double below = this.ShouldShowPorts(node) ? ((double)node.GetSecondaryCount() * this.inputPortsTheme.PortHeight + this.outputPortsTheme.Padding.Height) : 0.0;
+				double above = this.ShouldShowPorts(node) ? (node.GetCount() * this.inputPortsTheme.PortHeight + this.inputPortsTheme.Padding.Height) : 0.0;
+				double below = this.ShouldShowPorts(node) ? (node.GetSecondaryCount() * this.inputPortsTheme.PortHeight + this.outputPortsTheme.Padding.Height) : 0.0;
 				result.Top -= above;
 				result.Bottom += above + below;
 			}
@@ -596,7 +596,7 @@ public sealed class RackView : Topten.GuiKit.View
 					// Input ports stack above the block, and index 0 is the farthest from it. With
 					// 3 inputs, index 0 sits 3 port heights above the padding and index 2 sits 1
 					// port height above it.
-					rectangle.Top -= this.inputPortsTheme.Padding.Bottom + (double)(node.GetCount() - index) * this.inputPortsTheme.PortHeight;
+					rectangle.Top -= this.inputPortsTheme.Padding.Bottom + (node.GetCount() - index) * this.inputPortsTheme.PortHeight;
 					rectangle.Height = this.inputPortsTheme.PortHeight;
 					return rectangle;
 				}
@@ -606,7 +606,7 @@ public sealed class RackView : Topten.GuiKit.View
 				if (this.ShouldShowPorts(node) && index >= 0 && index < node.GetSecondaryCount())
 				{
 					// Output ports stack below the block, and index 0 is the nearest to it.
-					rectangle.Top = rectangle.Bottom + this.outputPortsTheme.Padding.Top + (double)index * this.outputPortsTheme.PortHeight;
+					rectangle.Top = rectangle.Bottom + this.outputPortsTheme.Padding.Top + index * this.outputPortsTheme.PortHeight;
 					rectangle.Height = this.outputPortsTheme.PortHeight;
 					return rectangle;
 				}
@@ -664,7 +664,7 @@ public sealed class RackView : Topten.GuiKit.View
 				// Expanded ports attach WireIntrude inside the block's edge, at the vertical
 				// center of the port row.
 				if (index >= 0)
-					return new Topten.GuiKit.Vector(value.Left + themeDataComponentPorts.WireIntrude, value.Top - themeDataComponentPorts.Padding.Bottom - (double)(node.GetCount() - index) * themeDataComponentPorts.PortHeight + themeDataComponentPorts.PortHeight / 2.0);
+					return new Topten.GuiKit.Vector(value.Left + themeDataComponentPorts.WireIntrude, value.Top - themeDataComponentPorts.Padding.Bottom - (node.GetCount() - index) * themeDataComponentPorts.PortHeight + themeDataComponentPorts.PortHeight / 2.0);
 			}
 			else
 			{
@@ -672,7 +672,7 @@ public sealed class RackView : Topten.GuiKit.View
 					return new Topten.GuiKit.Vector(value.Right, value.Center.Y);
 				RackView.ThemeDataComponentPorts themeDataComponentPorts2 = this.outputPortsTheme;
 				if (index >= 0)
-					return new Topten.GuiKit.Vector(value.Right - themeDataComponentPorts2.WireIntrude, value.Bottom + themeDataComponentPorts2.Padding.Top + (double)index * themeDataComponentPorts2.PortHeight + themeDataComponentPorts2.PortHeight / 2.0);
+					return new Topten.GuiKit.Vector(value.Right - themeDataComponentPorts2.WireIntrude, value.Bottom + themeDataComponentPorts2.Padding.Top + index * themeDataComponentPorts2.PortHeight + themeDataComponentPorts2.PortHeight / 2.0);
 			}
 			return null;
 		default:
@@ -809,10 +809,10 @@ public sealed class RackView : Topten.GuiKit.View
 		// Buttons are 16 wide with a gap of 2 and are centered. For example, 3 buttons with center
 		// 100 start at 74, 92 and 110, a 52-wide row from 74 to 126. They sit 4 above the block's
 		// bottom.
-		result.Left = nodeBounds.Center.X - (double)count * 16.0 / 2.0;
+		result.Left = nodeBounds.Center.X - count * 16.0 / 2.0;
 		if (count > 1)
-			result.Left -= (double)(count - 1) * 2.0 / 2.0;
-		result.Left += (double)index * 18.0;
+			result.Left -= (count - 1) * 2.0 / 2.0;
+		result.Left += index * 18.0;
 		result.Top = result.Bottom - 16.0 - 4.0;
 		result.Width = 16.0;
 		result.Height = 16.0;
@@ -887,15 +887,15 @@ public sealed class RackView : Topten.GuiKit.View
 			if (this.GetWireEnds(current, out vector, out vector2))
 			{
 				int inset = (pointerKind == Topten.GuiKit.PointerKind.Mouse) ? 0 : 10;
-				Topten.GuiKit.Vector vector3 = vector - new Topten.GuiKit.Vector((double)inset, 0.0) - point;
-				if ((double)vector3.Magnitude < (double)radius)
+				Topten.GuiKit.Vector vector3 = vector - new Topten.GuiKit.Vector(inset, 0.0) - point;
+				if ((double)vector3.Magnitude < radius)
 				{
 					isStart = true;
 					isHandle = false;
 					return current;
 				}
-				vector3 = vector2 + new Topten.GuiKit.Vector((double)inset, 0.0) - point;
-				if ((double)vector3.Magnitude < (double)radius)
+				vector3 = vector2 + new Topten.GuiKit.Vector(inset, 0.0) - point;
+				if ((double)vector3.Magnitude < radius)
 				{
 					isStart = false;
 					isHandle = false;
@@ -904,7 +904,7 @@ public sealed class RackView : Topten.GuiKit.View
 				double bend = GetShowAllPorts() ? current.GetOffset() : current.GetScale();
 				vector += new Topten.GuiKit.Vector(current.GetSpacing(), bend);
 				vector3 = vector - point;
-				if ((double)vector3.Magnitude < (double)radius)
+				if ((double)vector3.Magnitude < radius)
 				{
 					isStart = true;
 					isHandle = true;
@@ -912,7 +912,7 @@ public sealed class RackView : Topten.GuiKit.View
 				}
 				vector2 -= new Topten.GuiKit.Vector(current.GetPadding(), -bend);
 				vector3 = vector2 - point;
-				if ((double)vector3.Magnitude < (double)radius)
+				if ((double)vector3.Magnitude < radius)
 				{
 					isStart = false;
 					isHandle = true;
@@ -1221,7 +1221,7 @@ public sealed class RackView : Topten.GuiKit.View
 		int y = (int)((point.Y - this.RowGap) / (this.nodeSize.Height + this.RowGap));
 		if (x < 0 || y < 0)
 			return null;
-		Topten.GuiKit.Rectangle rectangle = new Topten.GuiKit.Rectangle(left + this.ColumnGap + (double)x * (this.nodeSize.Width + this.ColumnGap), this.RowGap + (double)y * (this.nodeSize.Height + this.RowGap), this.nodeSize.Width, this.nodeSize.Height);
+		Topten.GuiKit.Rectangle rectangle = new Topten.GuiKit.Rectangle(left + this.ColumnGap + x * (this.nodeSize.Width + this.ColumnGap), this.RowGap + y * (this.nodeSize.Height + this.RowGap), this.nodeSize.Width, this.nodeSize.Height);
 		ItemSource first = System.Linq.Enumerable.FirstOrDefault(this.nodes, (ItemSource node) => node.GetKind() == ItemKind2.RightEnv);
 		// A slot is offered only if it ends left of the right column and is clear of every block's
 		// bounds, including the block's ports.
@@ -2240,8 +2240,8 @@ public sealed class RackView : Topten.GuiKit.View
 				{
 					RackView.ThemeDataComponentPorts themeDataComponentPorts = this.inputPortsTheme;
 					Topten.GuiKit.Rectangle rectangle2 = bounds;
-					rectangle2.Top = bounds.Top - (double)node.GetCount() * themeDataComponentPorts.PortHeight - themeDataComponentPorts.Padding.Height;
-					rectangle2.Height = (double)node.GetCount() * themeDataComponentPorts.PortHeight + themeDataComponentPorts.Padding.Height;
+					rectangle2.Top = bounds.Top - node.GetCount() * themeDataComponentPorts.PortHeight - themeDataComponentPorts.Padding.Height;
+					rectangle2.Height = node.GetCount() * themeDataComponentPorts.PortHeight + themeDataComponentPorts.Padding.Height;
 					context.DrawDrawable(themeDataComponentPorts.Background, rectangle2);
 					Topten.GuiKit.Rectangle child = rectangle2.ApplyInsets(themeDataComponentPorts.Padding);
 					child.Height = themeDataComponentPorts.PortHeight;
@@ -2270,7 +2270,7 @@ public sealed class RackView : Topten.GuiKit.View
 					RackView.ThemeDataComponentPorts themeDataComponentPorts2 = this.outputPortsTheme;
 					Topten.GuiKit.Rectangle rectangle3 = bounds;
 					rectangle3.Top = bounds.Bottom;
-					rectangle3.Height = (double)node.GetSecondaryCount() * themeDataComponentPorts2.PortHeight + themeDataComponentPorts2.Padding.Height;
+					rectangle3.Height = node.GetSecondaryCount() * themeDataComponentPorts2.PortHeight + themeDataComponentPorts2.Padding.Height;
 					context.DrawDrawable(themeDataComponentPorts2.Background, rectangle3);
 					Topten.GuiKit.Rectangle child = rectangle3.ApplyInsets(themeDataComponentPorts2.Padding);
 					child.Height = themeDataComponentPorts2.PortHeight;

@@ -61,7 +61,7 @@ public struct Range2
 
     public static bool operator ==(Range2 a, Range2 b)
     {
-        return a.Equals((object)b);
+        return a.Equals(b);
     }
 
     public static bool operator !=(Range2 a, Range2 b)

@@ -24,7 +24,7 @@ sealed class ReadOnlyArray<T> : IEnumerable, ICollection, IList, IEnumerable<T>,
 
     IEnumerator IEnumerable.GetEnumerator()
     {
-        return ((IEnumerable)_items).GetEnumerator();
+        return _items.GetEnumerator();
     }
 
     int ICollection.Count => _items.Length;
@@ -39,7 +39,7 @@ sealed class ReadOnlyArray<T> : IEnumerable, ICollection, IList, IEnumerable<T>,
 
     void ICollection.CopyTo(Array array, int index)
     {
-        ((ICollection)_items).CopyTo(array, index);
+        _items.CopyTo(array, index);
     }
 
     object? IList.this[int index]

@@ -18,7 +18,7 @@ internal sealed class ReadOnlyArrayList<T> :
     System.Collections.IEnumerator System.Collections.IEnumerable.GetEnumerator()
 	{
 		// Enumeration, Contains, IndexOf and CopyTo all delegate to the wrapped array.
-		return ((System.Collections.IEnumerable)_items).GetEnumerator();
+		return _items.GetEnumerator();
 	}
 
 	int System.Collections.ICollection.Count
@@ -48,7 +48,7 @@ internal sealed class ReadOnlyArrayList<T> :
 
 	void System.Collections.ICollection.CopyTo(System.Array array, int index)
 	{
-		((System.Collections.ICollection)_items).CopyTo(array, index);
+        _items.CopyTo(array, index);
 	}
 
 	/// <summary>

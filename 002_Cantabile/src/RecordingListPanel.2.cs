@@ -261,7 +261,7 @@ public sealed partial class RecordingListPanel
 		/// </summary>
 		List<string> files;
 
-		public ExportMenuItem(List<string> files, MediaPlayerRack rack) : base(string.Format(Localizer.Translate(StringDecoder.GetString(1409913807), null), rack.GetName()), (string)null)
+		public ExportMenuItem(List<string> files, MediaPlayerRack rack) : base(string.Format(Localizer.Translate(StringDecoder.GetString(1409913807), null), rack.GetName()), null)
 		{
 			this.rack = rack;
 			this.files = files;

@@ -511,7 +511,7 @@ public sealed partial class RecordingSettings
 
             set.AutoRecordPorts = autoRecordPorts.ToArray();
 
-            Json.ParseFileInto(recordingsFile, (object)set.GetRecordings(), JsonOptions.None);
+            Json.ParseFileInto(recordingsFile, set.GetRecordings(), JsonOptions.None);
             // Entry paths are rebuilt against the old list file's location.
             EnumerableExtensions2.ForEachItem<RecentFileEntry>(set.GetRecordings(), x => x.SetPathFromName(recordingsFile));
 

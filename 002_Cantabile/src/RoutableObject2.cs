@@ -609,8 +609,8 @@ public abstract class RoutableObject2 : IJsonWriting, INamedItem, IBlockProvider
         /// </summary>
         public bool SameAs(ResolvedState other)
         {
-            return (object)Source == (object)other.Source
-                && (object)Target == (object)other.Target
+            return Source == other.Source
+                && Target == other.Target
                 && SourceName == other.SourceName
                 && TargetName == other.TargetName;
         }

@@ -19,7 +19,7 @@ internal sealed class RoutableRenameAction : UndoableAction<RackDocument>
         SetName(Localizer.Translate(StringDecoder.GetString(1409935112), null));
         _target = target;
         _newName = obj != null ? obj.GetName() : null;
-        _newKind = (Cantabile.Racks.RoutableObjectKind)(obj != null ? obj.GetObjectKind() : 0);
+        _newKind = obj != null ? obj.GetObjectKind() : 0;
         _newPort = newPort;
 
         // The old target is captured at construction, so the action must be created before the

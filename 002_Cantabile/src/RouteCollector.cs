@@ -50,7 +50,7 @@ internal sealed class RouteCollector
                 return;
             var folder = target.FindMidiFolderByName(target.ResolveMidiFolderName(portName));
             if (folder != null)
-                removableEventPorts.Remove((PluginItemBase)folder);
+                removableEventPorts.Remove(folder);
         }
 
         void RemoveEventPort(RoutableObject owner, string portName)
@@ -157,7 +157,7 @@ internal sealed class RouteCollector
                 return;
             var folder = target.FindMidiFolderByName(target.ResolveMidiFolderName(portName));
             if (folder != null)
-                collected.Add((IDocumentRef)folder);
+                collected.Add(folder);
         }
 
         void AddEventPort(RoutableObject owner, string portName)
@@ -167,7 +167,7 @@ internal sealed class RouteCollector
                 return;
             var port = host.FindMidiPortByName(portName);
             if (port != null)
-                collected.Add((IDocumentRef)port);
+                collected.Add(port);
         }
 
         void AddAudioLink(RoutableObjectKind kind, string name, string portName)
@@ -177,7 +177,7 @@ internal sealed class RouteCollector
                 return;
             var folder = target.FindAudioFolderByName(target.ResolveAudioPortName(portName));
             if (folder != null)
-                collected.Add((IDocumentRef)folder);
+                collected.Add(folder);
         }
 
         void AddAudioPort(RoutableObject owner, string portName)
@@ -187,7 +187,7 @@ internal sealed class RouteCollector
                 return;
             var port = host.FindAudioPortByName(portName);
             if (port != null)
-                collected.Add((IDocumentRef)port);
+                collected.Add(port);
         }
 
         foreach (RoutableObject obj in document.GetObjects())
@@ -257,7 +257,7 @@ internal sealed class RouteCollector
             bool midiChanged = false;
             bool audioChanged = false;
             // Compared by reference, matching the grouping above.
-            foreach (var route in routes.Where(x => (object)x.GetDocument() == (object)owner))
+            foreach (var route in routes.Where(x => x.GetDocument() == owner))
             {
                 // IsActive decides which list a ref is taken from: true means a MIDI port, false
                 // an audio port.

@@ -33,7 +33,7 @@ internal sealed class RouteSettings : RegisteredListItem, IHandleSource
     public void SetMask(uint value)
     {
         // Widened to long so the full 32-bit mask passes unsigned.
-        InvokeNative(2, (long)(mask = value));
+        InvokeNative(2, mask = value);
     }
 
     public bool GetActive()

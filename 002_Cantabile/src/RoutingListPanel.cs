@@ -405,7 +405,7 @@ public sealed class RoutingListPanel
                 // A mask of all bits set means all channels and is not shown. Any narrower mask is
                 // appended, for example "Pad1 [mask]".
                 if (s.ChannelMask != ushort.MaxValue && AppEnvironment.IsFormatEnabled(FeatureFlag.ChannelMasks))
-                    mapped += string.Format(" [{0}]", ChannelMaskFormatter.Format((uint)s.ChannelMask));
+                    mapped += string.Format(" [{0}]", ChannelMaskFormatter.Format(s.ChannelMask));
 
                 return mapped;
             }

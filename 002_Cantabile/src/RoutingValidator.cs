@@ -74,19 +74,19 @@ internal sealed partial class RoutingValidator
     /// </summary>
     public void Visit(Song song)
     {
-        if (_visited.Contains((RackDocument)song))
+        if (_visited.Contains(song))
             return;
 
-        _visited.Add((RackDocument)song);
+        _visited.Add(song);
         ValidateDocument(song);
     }
 
     public void Visit(AudioMidiRack rack)
     {
-        if (_visited.Contains((RackDocument)rack))
+        if (_visited.Contains(rack))
             return;
 
-        _visited.Add((RackDocument)rack);
+        _visited.Add(rack);
         ValidateDocument(rack);
     }
 

@@ -67,7 +67,7 @@ internal sealed class SelectionMenuSection : ThemedControl
 		// One menu is built on first use and then shared by every instance.
 		if (menu == null)
 		{
-			menu = new Menu((string)null)
+			menu = new Menu(null)
 			{
 				InitItems = new MenuBase[]
 				{

@@ -33,7 +33,7 @@ public sealed class SelectorView : TextField
         {
             _maxValue = 0;
             Enabled = false;
-            Text = ((int)0).ToString();
+            Text = 0.ToString();
         }
         else
         {

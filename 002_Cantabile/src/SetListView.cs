@@ -973,7 +973,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
         public void UpdateBackground(bool highlighted)
         {
             // Colour 0 means no colour, so the row falls back to the default background.
-            if (_song != null && (int)_song.GetColor() != 0)
+            if (_song != null && _song.GetColor() != 0)
             {
                 Background = ColorScheme.fadedColors[(int)_song.GetColor()];
                 return;

@@ -191,7 +191,7 @@ public sealed class Clock : NativeHandleObject
             if (!_isOpen)
                 throw new ProgramException(NativeHost.Current.GetStatus());
             // Buffer length in seconds. For example, 512 samples at 48000 Hz is about 0.0107 s.
-            _bufferDuration = (double)GetAudioDevice().GetBufferSize() / (double)GetAudioDevice().GetSampleRate();
+            _bufferDuration = GetAudioDevice().GetBufferSize() / (double)GetAudioDevice().GetSampleRate();
         }
     }
 

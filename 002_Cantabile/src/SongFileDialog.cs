@@ -177,8 +177,8 @@ public sealed class SongFileDialog : Dialog
     {
         _song.SetBankedProgramNumber(_programPicker.ReadValue());
         _song.SetSongFile(_filename.SelectedItem);
-        _song.SetTempoOverride(_tempoOverride.Checked ? _tempo.Value : (double?)null);
-        _song.SetTransposeOverride(_transposeOverride.Checked ? _transpose.GetValue() : (int?)null);
+        _song.SetTempoOverride(_tempoOverride.Checked ? _tempo.Value : null);
+        _song.SetTransposeOverride(_transposeOverride.Checked ? _transpose.GetValue() : null);
 
         // Preloading is written only when the feature is on, so a hidden checkbox never overwrites
         // the stored setting. The checkbox is the inverse of the stored flag.

@@ -313,7 +313,7 @@ public sealed class SongPerformance : ColoredItem, IDoubleValue, IIntegerHolder
 
     bool IsCurrentItem()
     {
-        return (object)AppHost.GetInstance().GetCurrentRack()?.GetCurrentTrack() == (object)this;
+        return (AppHost.GetInstance().GetCurrentRack()?.GetCurrentTrack()) == this;
     }
 
     public void ClearBinding()
@@ -336,7 +336,7 @@ public sealed class SongPerformance : ColoredItem, IDoubleValue, IIntegerHolder
 
         // Releases overrides on a previously bound song so it does not keep reading from this
         // item.
-        if ((object)m_boundSong != (object)song)
+        if (m_boundSong != song)
             ClearBinding();
 
         m_boundSong = song;

@@ -59,7 +59,7 @@ class StateController : HttpRouter
         return new Triple<string, int, IEnumerable<object>>(
             _session.GetDisplayName(),
             _session.GetCurrentState() == null ? -1 : _session.GetStateList().IndexOf(_session.GetCurrentState()),
-            ((IEnumerable<RackState>)_session.GetStateList()).Select(x => GetStateInfo(x)));
+            _session.GetStateList().Select(x => GetStateInfo(x)));
     }
 
     protected void NotifyStateList()

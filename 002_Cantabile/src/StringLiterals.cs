@@ -387,7 +387,7 @@ internal sealed class ValueSpec : System.IEquatable<ValueSpec>
     public static bool operator ==(ValueSpec a, ValueSpec b)
     {
         // Reference check first so that null == null is true without calling Equals on null.
-        return (((object)a == (object)b) 
+        return ((a == (object)b) 
                     || (((object)a != null) 
                     && a.Equals(b)));
     }
@@ -406,7 +406,7 @@ internal sealed class ValueSpec : System.IEquatable<ValueSpec>
     
     public bool Equals(ValueSpec other)
     {
-        return ((object)this == (object)other) 
+        return (this == (object)other) 
                     || (((object)other != null) 
                     && (this.EqualityContract == other.EqualityContract) 
                     && System.Collections.Generic.EqualityComparer<string>.Default.Equals(this.label, other.label) 
@@ -460,7 +460,7 @@ internal sealed class PortInfo2
     public static PortInfo2 Create(NativeCallback callback)
     {
         return new PortInfo2() {
-                Flags = ((int)(callback) == 0 
+                Flags = (callback == 0 
                             ? StringDecoder.GetString(1409892490)
                             : string.Empty), 
                 Inputs = 2, 

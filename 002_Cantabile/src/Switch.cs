@@ -367,7 +367,7 @@ public sealed class FindRoutableDialog : Dialog
         allItems = new List<SearchResultItem>();
 
         // Add rack content
-        AddItemsFrom(allItems, (RackDocument)AppHost.GetInstance().GetCurrentSong());
+        AddItemsFrom(allItems, AppHost.GetInstance().GetCurrentSong());
 
         // Add child items
         for (int i = 0; i < allItems.Count; i++)

@@ -1370,18 +1370,18 @@ internal sealed class TemplateLexer
     {
         if (value >= '0' && value <= '9')
         {
-            return (int)(value - '0');
+            return value - '0';
         }
 
         // Both cases are accepted, so 'F' and 'f' both give 15.
         if (value >= 'A' && value <= 'F')
         {
-            return 10 + (int)(value - 'A');
+            return 10 + (value - 'A');
         }
 
         if (value >= 'a' && value <= 'f')
         {
-            return 10 + (int)(value - 'a');
+            return 10 + (value - 'a');
         }
 
         return -1;
@@ -1397,7 +1397,7 @@ internal sealed class TemplateLexer
     {
         if (value >= '0' && value <= '7')
         {
-            return (int)(value - '0');
+            return value - '0';
         }
 
         return -1;
@@ -1413,7 +1413,7 @@ internal sealed class TemplateLexer
     {
         if (value >= '0' && value <= '9')
         {
-            return (int)(value - '0');
+            return value - '0';
         }
 
         return -1;

@@ -33,7 +33,7 @@ internal sealed class TextInputDialog3 : Dialog
 
 	public string GetText()
 	{
-		return ((TextEditor)textField).Text;
+		return textField.Text;
 	}
 
 	protected override void OnOK()

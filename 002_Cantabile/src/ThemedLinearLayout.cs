@@ -15,7 +15,7 @@ internal abstract class ThemedLinearLayout : LinearLayout
 
     public sealed class ThemedImageView : ImageView
     {
-        public ThemedImageView() : base((string)null, Gravity.Center)
+        public ThemedImageView() : base(null, Gravity.Center)
         {
             // Fills the width and sizes the height to the image.
             this.Width = -1d;

@@ -26,7 +26,7 @@ public class ThemedLinearLayout2 : LinearLayout
 	{
 		// The name is built from the text of direct TextView children only; other subviews add
 		// nothing.
-		return string.Join(StringDecoder.GetString(1410044274), Enumerable.Select<TextView, string>(Enumerable.OfType<TextView>((IEnumerable)SubViews), (Func<TextView, string>)((TextView a) => a.Text)));
+		return string.Join(StringDecoder.GetString(1410044274), Enumerable.Select<TextView, string>(Enumerable.OfType<TextView>(SubViews), (TextView a) => a.Text));
 	}
 
 	protected override void OnDraw(DrawingContext dc)

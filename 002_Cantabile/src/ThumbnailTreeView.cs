@@ -132,7 +132,7 @@ sealed class ThumbnailTreeView : VirtualListHost
             // Scales value by the ratios GetStartTicks/GetEndTicks and Level/Index2. Results under
             // 0.001 get the separate short text; the rest are formatted multiplied by 100, so
             // 0.125 shows as 12.5.
-            double share = (double)value * (double)totals.GetStartTicks() * tree.Level / (totals.GetEndTicks() * tree.Index2);
+            double share = value * (double)totals.GetStartTicks() * tree.Level / (totals.GetEndTicks() * tree.Index2);
             if ( share < 0.001 )
                 return StringDecoder.GetString(1410057326);
 

@@ -69,7 +69,7 @@ public sealed class TimeEntryDialog : Dialog
         else
         {
             // Integer division truncates to whole seconds, so 2,750,000 microseconds shows as 2.
-            m_DurationField.SetParsedValue(new ObjectOrNumber((double)(db.PositionToMicroseconds(source.GetPosition()) / 1000000L)));
+            m_DurationField.SetParsedValue(new ObjectOrNumber(db.PositionToMicroseconds(source.GetPosition()) / 1000000L));
         }
         // Saved so OKing an untouched field keeps the exact stored position rather than rounding
         // it to whole seconds.

@@ -73,8 +73,8 @@ public sealed class TimeRangeDialog : Dialog
         {
             // Integer division by 1,000,000 truncates to whole seconds before converting to
             // double, e.g. 2,750,000 µs shows as 2.
-            _StartField.SetParsedValue(new ObjectOrNumber((double)(_TempoMap.PositionToMicroseconds(_Region.GetStartPosition()) / 1000000L)));
-            _EndField.SetParsedValue(new ObjectOrNumber((double)(_TempoMap.PositionToMicroseconds(_Region.GetEndPosition()) / 1000000L)));
+            _StartField.SetParsedValue(new ObjectOrNumber(_TempoMap.PositionToMicroseconds(_Region.GetStartPosition()) / 1000000L));
+            _EndField.SetParsedValue(new ObjectOrNumber(_TempoMap.PositionToMicroseconds(_Region.GetEndPosition()) / 1000000L));
         }
 
         // Remember the original text so unedited values aren't re-parsed

@@ -146,7 +146,7 @@ internal sealed class TimeRuler : View {
         foreach (var region in regions) {
             double x1 = _timeline.TimeToPixel(region.Start);
             double x2 = _timeline.TimeToPixel(region.End);
-            var background = GetSelectedRange() != region ? (IDrawable)ColorScheme.fadedColors[(int)region.Color] : _theme.SelectedLabelBackground;
+            var background = GetSelectedRange() != region ? ColorScheme.fadedColors[(int)region.Color] : _theme.SelectedLabelBackground;
             string text = region.Label;
             var size = _theme.LabelFont.MeasureString(text);
             // Falls back to the short name when the full name does not fit with 20 pixels to
@@ -176,7 +176,7 @@ internal sealed class TimeRuler : View {
             var size = _theme.LabelFont.MeasureString(marker.Label);
             Rectangle labelRect = new Rectangle(x, markerBounds.Top, size.Width + 2, markerBounds.Height);
             var state = (GetSelectedMarker() == marker ? ControlState.Focused : ControlState.Normal);
-            ctx.DrawDrawable((GetSelectedMarker() != marker ? (IDrawable)ColorScheme.fadedColors[(int)marker.Color] : _theme.SelectedLabelBackground), labelRect);
+            ctx.DrawDrawable((GetSelectedMarker() != marker ? ColorScheme.fadedColors[(int)marker.Color] : _theme.SelectedLabelBackground), labelRect);
             ctx.DrawText(marker.Label, labelRect, _theme.LabelFont, _theme.LabelTextColor.Resolve(state), Gravity.Center, 1, MnemonicTextStyle.None);
             // The tick is twice the marker band height, so it runs down through the region band.
             ctx.FillRectangle(new Rectangle(x, markerBounds.Top, 1, markerBounds.Height * 2).Snap(DpiContent), _theme.LabelTickColor.Resolve(state));

@@ -192,7 +192,7 @@ internal sealed class TimelineScroller : Topten.GuiKit.ScrollView
                 }
 
                 // Calculate bar height
-                double f = (double)e.MaxTime * (double)items.GetStartTicks() * e.Level / (items.GetEndTicks() * e.Index2);
+                double f = e.MaxTime * (double)items.GetStartTicks() * e.Level / (items.GetEndTicks() * e.Index2);
                 var fh = ControlState.None;
                 // Heights above full scale are capped at the top and drawn in the error state.
                 if (f > 1)

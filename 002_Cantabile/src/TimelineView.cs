@@ -307,7 +307,7 @@ internal sealed class TimelineView : View
 	{
 		long capturedStartTime = startTime;
 		long capturedEndTime = endTime;
-		Menu curMenu = new Menu((string)null)
+		Menu curMenu = new Menu(null)
 		{
 			InitItems = new MenuItem[2]
 			{

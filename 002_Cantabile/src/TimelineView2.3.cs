@@ -338,7 +338,7 @@ internal sealed partial class TimelineView2 : LinearLayout, IViewWithCustomZoom
         _suppressNotify = true;
         // For example, with a length of 1000, 500 visible pixels and a range of 200 .. 400, the
         // width is 2500 and the offset is 500.
-        double width = (double)_totalLength * ((VisibleBounds.Width - ContentInsets.Width) / (end - start));
+        double width = _totalLength * ((VisibleBounds.Width - ContentInsets.Width) / (end - start));
         double offset = start * width / _totalLength;
         SetContentGeometry(null, new Size(width, 0), new Vector(-offset, 0), null);
         _suppressNotify = false;

@@ -195,9 +195,9 @@ public sealed class TrackActionsView : ThemedControl, IProvideCommandTarget, IBo
     {
         // The tail items carry command names rather than click handlers, so they reach their
         // handlers through the command routing this view provides.
-        var menu = new Menu((string)null);
+        var menu = new Menu(null);
         menu.InitItems = new MenuBase[] {
-            new MenuItem(Localizer.Translate(StringDecoder.GetString(1410071343), null), (string)null) {
+            new MenuItem(Localizer.Translate(StringDecoder.GetString(1410071343), null), null) {
                 Clicked = OnProperties,
             },
             new MenuSeparator(),

@@ -49,8 +49,8 @@ internal sealed class PaletteOptionsPage : OptionsPage
 
     void UpdateButtonsEnablement(bool enable)
     {
-        ((View)ColorStopPosition).Enabled = enable;
-        ((View)ColorStopColor).Enabled = enable;
+        ColorStopPosition.Enabled = enable;
+        ColorStopColor.Enabled = enable;
     }
 
     void ColorStops_SelectionChanged()
@@ -72,7 +72,7 @@ internal sealed class PaletteOptionsPage : OptionsPage
         UpdateButtonsEnablement(item != null);
         if (item != null)
         {
-            ((TextEditor)ColorStopPosition).Text = item.name;
+            ColorStopPosition.Text = item.name;
             ColorStopColor.Value = item.color;
         }
     }
@@ -86,7 +86,7 @@ internal sealed class PaletteOptionsPage : OptionsPage
         var item = _selectedEntry;
         if (item == null)
             return;
-        item.name = ((TextEditor)ColorStopPosition).Text;
+        item.name = ColorStopPosition.Text;
         item.color = ColorStopColor.Value;
     }
 
@@ -97,7 +97,7 @@ internal sealed class PaletteOptionsPage : OptionsPage
     {
         if (_selectedEntry != null)
         {
-            _selectedEntry.name = ((TextEditor)ColorStopPosition).Text;
+            _selectedEntry.name = ColorStopPosition.Text;
             ColorStops.UpdateItemAt(ColorStops.SelectedIndex);
         }
     }

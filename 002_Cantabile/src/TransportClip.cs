@@ -243,7 +243,7 @@ public abstract class TransportClip : ActivatableHandle, IWindowHandleSource
 
     public long GetDuration(nint handle)
     {
-        return (long)InvokeNative(2019, handle);
+        return InvokeNative(2019, handle);
     }
 
     public void ReleaseHandle(nint handle)
@@ -320,7 +320,7 @@ public abstract class TransportClip : ActivatableHandle, IWindowHandleSource
                     return double.PositiveInfinity;
 
                 time += PositionToMicroseconds(t.Start) - PositionToMicroseconds(prevx);
-                time += (PositionToMicroseconds(t.End) - PositionToMicroseconds(t.Start)) * (long)t.Rate;
+                time += (PositionToMicroseconds(t.End) - PositionToMicroseconds(t.Start)) * t.Rate;
                 prevx = t.End;
             }
         }

@@ -65,7 +65,7 @@ public sealed partial class TransportController : RegisteredListItem
     public void SetCurrentItem(ActivatableHandle item)
     {
         // Check no change
-        if ((object)this.GetCurrentItem() == (object)item)
+        if (this.GetCurrentItem() == item)
         {
             return;
         }
@@ -479,7 +479,7 @@ public sealed partial class TransportController : RegisteredListItem
     void OnItemRemoved(int index, ActivatableHandle item)
     {
         // Another safeguard just for util extra safe
-        if ((object)item == (object)this.GetCurrentItem())
+        if (item == this.GetCurrentItem())
         {
             throw new global::System.InvalidOperationException(StringDecoder.GetString(1410013426));
         }

@@ -124,7 +124,7 @@ static class TreeRenderer
         {
             sb.Append(StringDecoder.GetString(1409904891)).Append(string.Join(StringDecoder.GetString(1409970651), declaration.GetControlStates()));
         }
-        sb.Append(StringDecoder.GetString(1409905413)).Append((object)declaration.GetFrame());
+        sb.Append(StringDecoder.GetString(1409905413)).Append(declaration.GetFrame());
         return sb.ToString();
     }
 

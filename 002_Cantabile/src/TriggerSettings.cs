@@ -77,7 +77,7 @@ internal sealed class TriggerSettings : RegisteredListItem, IHandleSource
 
     public void SetMinValue(uint value)
     {
-        InvokeNative(2, (long)(_minValue = value));
+        InvokeNative(2, _minValue = value);
     }
 
     public uint GetMaxValue()
@@ -87,7 +87,7 @@ internal sealed class TriggerSettings : RegisteredListItem, IHandleSource
 
     public void SetMaxValue(uint value)
     {
-        InvokeNative(3, (long)(_maxValue = value));
+        InvokeNative(3, _maxValue = value);
     }
 
     public int GetChannelFilter()

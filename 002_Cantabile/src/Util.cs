@@ -40,7 +40,7 @@ sealed class GainLevelBinding : IGainSetter
         var newSource = m_Actions != null ? m_GetLiveSource() : null;
 
         // Anything changed?
-        if ((object)newSource == (object)m_LiveSource)
+        if (newSource == m_LiveSource)
             return;
 
         // Stop listening to old source

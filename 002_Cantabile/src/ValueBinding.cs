@@ -108,7 +108,7 @@ public class ValueBinding : IAliasable
             return 0f;
         if (index < 0)
             return 0f;
-        return (float)index / (float)(count - 1);
+        return index / (float)(count - 1);
     }
 
     class BindingSubscription : IPluginEditor, IVolumeControl

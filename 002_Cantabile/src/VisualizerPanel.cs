@@ -136,7 +136,7 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
     {
         // Create menu
         var presetMenu = new Menu {
-                InitItems=(IEnumerable<MenuBase>)
+                InitItems=
                 [
                     new MenuItem(Localizer.Translate(StringDecoder.GetString(1409913131), null), null)
                     {

@@ -29,7 +29,7 @@ internal sealed class WelcomePage : ThemedLinearLayout
 				Text = Localizer.Translate(StringDecoder.GetString(1409981671), null),
 				MarginTop = 10d,
 			},
-			new Hyperlink((string)null, StringDecoder.GetString(1409982285))
+			new Hyperlink(null, StringDecoder.GetString(1409982285))
 			{
 				MarginTop = 10d,
 			},

@@ -176,7 +176,7 @@ public sealed class WindowLayoutSettings
         prefs.ControllerBar.SwitchLayout(ControllerBarLayout);
         prefs.SetPointerLockEnabled(PointerLock);
         prefs.SetKeepSessionAlive(RequireLongPressToPowerOff);
-        (((Topten.GuiKit.WindowCore)prefs).Content as SplitRackView).FocusActivePanel(false);
+        (prefs.Content as SplitRackView).FocusActivePanel(false);
         prefs.SetStatusText(HiddenMainToolbarControls);
     }
 

@@ -86,7 +86,7 @@ public sealed class MenuProvider : CommandTarget
     /// </summary>
     public override Topten.GuiKit.Menu CreateMenu(bool forContext, object target)
     {
-        return new Topten.GuiKit.Menu((string)null);
+        return new Topten.GuiKit.Menu(null);
     }
 
     public override void RefreshMenu()

@@ -227,7 +227,7 @@ internal sealed class CommandPanel : ToolbarPanel
     {
         if (contextMenu == null)
         {
-            contextMenu = new Menu((string)null)
+            contextMenu = new Menu(null)
             {
                 InitItems = new MenuBase[]
                 {

@@ -164,7 +164,7 @@ namespace Topten.GuiKit
 
         public IntPtr GetPixels(out IntPtr length)
         {
-            length = (IntPtr)_bitmap.ByteCount;
+            length = _bitmap.ByteCount;
             return _bitmap.GetPixels();
         }
 

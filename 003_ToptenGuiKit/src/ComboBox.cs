@@ -813,13 +813,13 @@ namespace Topten.GuiKit
 		/// </summary>
 		private void HandleItemAdded(int index, T item)
 		{
-			((IList<T>)_listbox.Items).Insert(index, item);
+            _listbox.Items.Insert(index, item);
 			(AutomationPeerOrNull as AutomationComboBox)?.InsertItem(index);
 			UpdateContentView();
 		}
 		private void HandleItemRemoved(int index, T item)
 		{
-			((IList<T>)_listbox.Items).RemoveAt(index);
+            _listbox.Items.RemoveAt(index);
 			(AutomationPeerOrNull as AutomationComboBox)?.DeleteItem(index);
 			UpdateContentView();
 		}

@@ -32,7 +32,7 @@ namespace Topten.GuiKit
             if (hShared == IntPtr.Zero)
                 return false;
 
-            var pShared = WinApi.MapViewOfFile(hShared, WinApi.FILE_MAP_ALL_ACCESS, 0, 0, (UIntPtr)SharedMemSize);
+            var pShared = WinApi.MapViewOfFile(hShared, WinApi.FILE_MAP_ALL_ACCESS, 0, 0, SharedMemSize);
             try
             {
                 if (pShared == IntPtr.Zero)

@@ -37,7 +37,7 @@ namespace Topten.GuiKit
         {
             // If we're not per-window aware, that's the answer
             if (SystemMetrics.DpiMode != DpiMode.Window)
-                return (DpiMode)SystemMetrics.DpiMode;
+                return SystemMetrics.DpiMode;
 
             // Get the current context
             return ModeFromContext(WinApi.GetThreadDpiAwarenessContext());
@@ -67,7 +67,7 @@ namespace Topten.GuiKit
         {
             // If we're not per-monitor aware, that's the answer
             if (SystemMetrics.DpiMode != DpiMode.Window)
-                return (DpiMode)SystemMetrics.DpiMode;
+                return SystemMetrics.DpiMode;
 
             // Get the dpi mode of the specified window
             return ModeFromContext(WinApi.GetWindowDpiAwarenessContext(hWnd));

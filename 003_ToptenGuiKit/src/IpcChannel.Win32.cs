@@ -147,7 +147,7 @@ namespace Topten.GuiKit
 					var message_str = (cds.cbData > 0 && cds.lpData != IntPtr.Zero) ? Marshal.PtrToStringUTF8(cds.lpData, cds.cbData) : string.Empty;
 					_owner.OnMessageReceived(message_str);
 					// A non-zero return is what the sender's Post reports as success.
-					return (IntPtr)1;
+					return 1;
 				}
 				return base.WndProc(message, wParam, lParam);
 			}

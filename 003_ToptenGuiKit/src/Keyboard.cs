@@ -56,7 +56,7 @@ namespace Topten.GuiKit
         /// </summary>
         public static Key KeyFromMessage(uint message, IntPtr wParam, IntPtr lParam, ref object state)
         {
-            long lp = (long)lParam;
+            long lp = lParam;
             switch (message)
             {
                 case WM_KEYDOWN:

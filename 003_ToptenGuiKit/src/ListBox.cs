@@ -911,7 +911,7 @@ namespace Topten.GuiKit
             }
 
             // Handle a space keypress
-            if (key.IsPress && key.KeyCode == (int)KeyCode.Space && key.Modifiers == KeyModifier.None)
+            if (key.IsPress && key.KeyCode == KeyCode.Space && key.Modifiers == KeyModifier.None)
             {
                 // A space press toggles check marks only when a selected item shows one. Otherwise
                 // the space goes on to the base handling, for example for selection.

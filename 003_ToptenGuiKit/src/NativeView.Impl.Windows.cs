@@ -339,14 +339,14 @@ namespace Topten.GuiKit
                     WinApi.GetClientRect(_croppingWrapper.Handle, out var rcClient);
                     // The colour is packed as a Win32 COLORREF, with red in the low byte, then
                     // green and blue; alpha is ignored.
-                    var hBrush = WinApi.CreateSolidBrush(((uint)BackgroundColor.R | ((uint)BackgroundColor.G << 8) | ((uint)BackgroundColor.B << 16)));
+                    var hBrush = WinApi.CreateSolidBrush((BackgroundColor.R | ((uint)BackgroundColor.G << 8) | ((uint)BackgroundColor.B << 16)));
                     WinApi.FillRect(wParam, ref rcClient, hBrush);
                     // The brush is deleted right after use so each erase does not leak a GDI
                     // object.
                     WinApi.DeleteObject(hBrush);
                     // Returning nonzero marks the background as erased, so the message is not
                     // passed to the default handler.
-                    return (IntPtr)1;
+                    return 1;
             }
             return _croppingWrapper.WndProc(message, wParam, lParam);
         }

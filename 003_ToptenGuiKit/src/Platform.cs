@@ -300,7 +300,7 @@ namespace Topten.GuiKit
 				return;
 
 			// Return error message
-			switch ((int)result)
+			switch (result)
 			{
 				case 0:
 					throw new ArgumentException("Out of memory or resources");

@@ -85,7 +85,7 @@ namespace Topten.GuiKit
 				// The DIB is selected into a temporary memory DC so BitBlt can copy it; the old
 				// bitmap is put back before the DC is deleted.
 				var hMemoryDC = WinApi.CreateCompatibleDC(_hDC);
-				var hOldBitmap = (IntPtr)WinApi.SelectObject(hMemoryDC, _offscreenDib);
+				var hOldBitmap = WinApi.SelectObject(hMemoryDC, _offscreenDib);
 				// SRCCOPY
 				WinApi.BitBlt(_hDC, 0, 0, rect.Width, rect.Height, hMemoryDC, 0, 0, 0x00CC0020);
 				WinApi.SelectObject(hMemoryDC, hOldBitmap);

@@ -263,10 +263,10 @@ namespace Topten.GuiKit
 			{
 				// The window is created with zero size and never shown; it exists only to have a
 				// handle that can receive timer and power broadcast messages.
-				Attach(Interop.WinApi.CreateWindowEx(0, Interop.GenericWindow.ClassName, null, WindowStyles.WS_OVERLAPPEDWINDOW, 0, 0, 0, 0, Interop.WinApi.GetDesktopWindow(), (System.IntPtr)0, (System.IntPtr)0, (System.IntPtr)0));
+				Attach(Interop.WinApi.CreateWindowEx(0, Interop.GenericWindow.ClassName, null, WindowStyles.WS_OVERLAPPEDWINDOW, 0, 0, 0, 0, Interop.WinApi.GetDesktopWindow(), 0, 0, 0));
 
 				// Create a periodic timer to pick up battery state changes (ie: battery levels change)
-				Interop.WinApi.SetTimer(Handle, (System.IntPtr)0, 1000, null);
+				Interop.WinApi.SetTimer(Handle, 0, 1000, null);
 
 				// Register for power setting changes
 				Interop.WinApi.RegisterPowerSettingNotification(Handle, ref Interop.WinApi.GUID_ACDC_POWER_SOURCE, 0);
@@ -491,7 +491,7 @@ namespace Topten.GuiKit
 			Interop.WinApi.SystemParametersInfo(Interop.WinApi.SPI_GETKEYBOARDDELAY, 0, ref t, 0);
 			// The setting runs from 0 to 3 and maps linearly onto 250 to 1000 ms: 0 gives 0.25 s
 			// and 3 gives 1.0 s.
-			return (250 + t * 750 / (double)3) / (double)1000;
+			return (250 + t * 750 / (double)3) / 1000;
 		}
 
 		private static double impl_GetKeyboardAutoRepeatInterval()

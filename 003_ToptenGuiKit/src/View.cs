@@ -3286,7 +3286,7 @@ namespace Topten.GuiKit
                                 _dpiContent.ToPixels(_margins.Bottom));
 
             // Resolve gravity
-            var gravity = (int)GravityOverride == 0 ? parentGravity : GravityOverride;
+            var gravity = GravityOverride == 0 ? parentGravity : GravityOverride;
 
             // Calculate size
             SizeI size = MeasureContent(DpiContent, MeasureKind.Preferred, newPosition.Width, newPosition.Height);
@@ -3315,7 +3315,7 @@ namespace Topten.GuiKit
             var m_margins = dpi.ToPixels(_margins.Size);
 
             // Calculate size
-            parentWidth = DimMath.Sub(parentWidth, (int)m_margins.Width);
+            parentWidth = DimMath.Sub(parentWidth, m_margins.Width);
             // DimMath handles unbounded sizes, so a constraint that is already unbounded stays
             // that way after the margins are subtracted.
             parentHeight = DimMath.Sub(parentHeight, m_margins.Height);
@@ -3461,7 +3461,7 @@ namespace Topten.GuiKit
 
         internal void DispatchContextMenu(PointerKind pointerKind, View subView, VectorI? hostPixelPos)
         {
-            OnContextMenu(pointerKind, subView, hostPixelPos == null ? null : (Vector?)FromHostPixels(hostPixelPos.Value));
+            OnContextMenu(pointerKind, subView, hostPixelPos == null ? null : FromHostPixels(hostPixelPos.Value));
         }
 
         /// <summary>

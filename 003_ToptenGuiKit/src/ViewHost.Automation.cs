@@ -117,7 +117,7 @@ namespace Topten.GuiKit
             {
                 var pt = Interop.GeometryUtils.ScreenToClient(new Vector(x, y), _host.Handle);
                 var view = _host.RootView.HitTest(PointerKind.Mouse, new VectorI((int)pt.X, (int)pt.Y), false);
-                return view?.HitTestAutomation(new VectorI((int)pt.X, (int)pt.Y)) ?? (AutomationPeer)this;
+                return view?.HitTestAutomation(new VectorI((int)pt.X, (int)pt.Y)) ?? this;
             }
 
             public override UIA.IRawElementProviderFragment GetFocus()

@@ -374,7 +374,7 @@ namespace Topten.GuiKit
                     OnSetCursor(pt);
                     // Returning 1 stops DefWindowProc from resetting the cursor that OnSetCursor
                     // just chose.
-                    return (IntPtr)1;
+                    return 1;
                 }
 
                 case WinApi.WM_ERASEBKGND:
@@ -389,7 +389,7 @@ namespace Topten.GuiKit
                         var brush = WinApi.CreateSolidBrush(_backgroundColor.Value & 0x00ffffff);
                         WinApi.FillRect(wParam, ref r, brush);
                         WinApi.DeleteObject(brush);
-                        return (nint)1;
+                        return 1;
                     }
                     // Returning zero for a Clear background leaves the erase undone, so the
                     // renderer paints every pixel.
@@ -399,7 +399,7 @@ namespace Topten.GuiKit
                 case 0x0087:    // WM_GETDLGCODE
                     // All keys are requested so dialog navigation doesn't take Tab, Enter or arrow
                     // keys from this control.
-                    return (nint)4;     // DLGC_WANTALLKEYS
+                    return 4;     // DLGC_WANTALLKEYS
 
                 case WinApi.WM_PAINT:
                     OnWmPaint();

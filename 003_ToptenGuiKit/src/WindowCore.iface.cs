@@ -303,7 +303,7 @@ namespace Topten.GuiKit
 
 		IAnchorContainer impl_GetMonitorContainer()
 		{
-			return (IAnchorContainer)MonitorUtils.GetMonitorInfo(WinApi.MonitorFromWindow(this.Handle, WinApi.MONITOR_DEFAULTTONEAREST));
+			return MonitorUtils.GetMonitorInfo(WinApi.MonitorFromWindow(this.Handle, WinApi.MONITOR_DEFAULTTONEAREST));
 		}
 
 		internal Rectangle impl_GetScreenPosition()

@@ -23,7 +23,7 @@ namespace Topten.GuiKit
             // and the minimize box follows CanMinimize, so these properties must hold their final
             // values before the handle is created or the matching impl_ setter must be called
             // afterwards.
-            UInt32 flags = (uint)(
+            UInt32 flags =
                 WinApi.WS_POPUP |
                 WinApi.WS_BORDER |
                 WinApi.WS_DLGFRAME |
@@ -34,7 +34,7 @@ namespace Topten.GuiKit
                 WinApi.WS_SYSMENU |
                 0x0004 |    // DS_3DLOOK
                 0x0080      // DS_MODALFRAME
-            );
+            ;
             // WS_EX_CONTROLPARENT lets dialog-style keyboard navigation descend into child windows
             // such as the client view.
             UInt32 exstyle = WinApi.WS_EX_DLGMODALFRAME | WinApi.WS_EX_WINDOWEDGE | WinApi.WS_EX_CONTROLPARENT;
@@ -409,8 +409,8 @@ namespace Topten.GuiKit
 
 
             var hIcon = WinApi.LoadImage(IntPtr.Zero, filename, WinApi.IMAGE_ICON, 64, 64, WinApi.LR_LOADFROMFILE);
-            WinApi.SendMessage(Handle, WinApi.WM_SETICON, (IntPtr)WinApi.ICON_BIG, hIcon);
-            WinApi.SendMessage(Handle, WinApi.WM_SETICON, (IntPtr)WinApi.ICON_SMALL, hIcon);
+            WinApi.SendMessage(Handle, WinApi.WM_SETICON, WinApi.ICON_BIG, hIcon);
+            WinApi.SendMessage(Handle, WinApi.WM_SETICON, WinApi.ICON_SMALL, hIcon);
 
             // Deletion is best-effort. A leftover temporary file does not affect the loaded icon.
             try
@@ -1224,7 +1224,7 @@ namespace Topten.GuiKit
 
         void impl_SetIcon(bool large, IntPtr hIcon)
         {
-            WinApi.SendMessage(Handle, WinApi.WM_SETICON, (IntPtr)(large ? WinApi.ICON_BIG : WinApi.ICON_SMALL), hIcon);
+            WinApi.SendMessage(Handle, WinApi.WM_SETICON, large ? WinApi.ICON_BIG : WinApi.ICON_SMALL, hIcon);
         }
 
         /// <summary>
@@ -1258,8 +1258,8 @@ namespace Topten.GuiKit
             else
             {
                 var hIcon = WinApi.LoadImage(IntPtr.Zero, iconfile, WinApi.IMAGE_ICON, 64, 64, WinApi.LR_LOADFROMFILE);
-                WinApi.SendMessage(Handle, WinApi.WM_SETICON, (IntPtr)WinApi.ICON_BIG, hIcon);
-                WinApi.SendMessage(Handle, WinApi.WM_SETICON, (IntPtr)WinApi.ICON_SMALL, hIcon);
+                WinApi.SendMessage(Handle, WinApi.WM_SETICON, WinApi.ICON_BIG, hIcon);
+                WinApi.SendMessage(Handle, WinApi.WM_SETICON, WinApi.ICON_SMALL, hIcon);
             }
         }
 

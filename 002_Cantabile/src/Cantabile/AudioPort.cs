@@ -96,11 +96,11 @@ public abstract class AudioPort : IndicatorDefinition, INodeTree, IAudioDevice, 
 				string text = (string)type;
 				if (text == StringDecoder.GetString(1410006604))
 				{
-					return (object)new PlaybackTrackBuilder();
+					return new PlaybackTrackBuilder();
 				}
 				if (text == StringDecoder.GetString(1410006620))
 				{
-					return (object)new AudioOutputPort();
+					return new AudioOutputPort();
 				}
 				throw new InvalidDataException(string.Format(StringDecoder.GetString(1410006643), type));
 			});

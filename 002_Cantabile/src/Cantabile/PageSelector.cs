@@ -431,7 +431,7 @@ namespace Cantabile
 
                 // Auto-home is stored as null when the checkbox is unchecked, matching how the
                 // constructor reads it back.
-                _button.AutoHomeValue = _autoHomeCheckbox.Checked ? _autoHomeValue.Value : (int?)null;
+                _button.AutoHomeValue = _autoHomeCheckbox.Checked ? _autoHomeValue.Value : null;
             }
         }
 

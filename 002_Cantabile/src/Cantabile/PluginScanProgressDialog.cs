@@ -63,7 +63,7 @@ namespace Cantabile
             }
             // With TotalFiles zero this divides by zero as a float, giving NaN or infinity rather than
             // an exception.
-            _progressBar.Position = ((float)progress.FileIndex) / ((float)progress.TotalFiles);
+            _progressBar.Position = progress.FileIndex / ((float)progress.TotalFiles);
         }
 
         public void Complete()

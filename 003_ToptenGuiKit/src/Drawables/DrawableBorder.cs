@@ -46,7 +46,7 @@ namespace Topten.GuiKit
 
         public bool DoesNeedRedraw(ControlState oldState, ControlState newState)
         {
-            return Background.DoesNeedRedraw(oldState, newState) || (Color as IDrawable).DoesNeedRedraw(oldState, newState);
+            return Background.DoesNeedRedraw(oldState, newState) || Color.DoesNeedRedraw(oldState, newState);
         }
     }
 }

@@ -19,12 +19,12 @@ namespace Topten.GuiKit.Interop
 
 
         // Convert from Win32 size
-        public static Size FromWin32(this WinApi.SIZE size, double scale) => new Size((double)size.Width / scale, (double)size.Height / scale);
+        public static Size FromWin32(this WinApi.SIZE size, double scale) => new Size(size.Width / scale, size.Height / scale);
 
         public static SizeI FromWin32I(this WinApi.SIZE size) => new SizeI(size.Width, size.Height);
 
         // Convert from Win32 POINT structure
-        public static Vector FromWin32(this WinApi.POINT point, double scale) => new Vector((double)point.X / scale, (double)point.Y / scale);
+        public static Vector FromWin32(this WinApi.POINT point, double scale) => new Vector(point.X / scale, point.Y / scale);
 
 
         // Convert a Rect to Win32 rect

@@ -44,7 +44,7 @@ namespace Topten.GuiKit.OpenGL
                 // such as glClear or glViewport, so those fall through to the plain export lookup.
                 // It resolves newer entry points only while a rendering context is current.
                 // Some drivers give 1, 2, 3 or -1 instead of zero, which are treated the same way.
-                if (fn == IntPtr.Zero || fn == (IntPtr)1 || fn == (IntPtr)2 || fn == (IntPtr)3 || fn == (IntPtr)(-1))
+                if (fn == IntPtr.Zero || fn == 1 || fn == 2 || fn == 3 || fn == -1)
                 {
                     fn = WinApi.GetProcAddress(mod, fi.Name);
                     if (fn == IntPtr.Zero)

@@ -665,7 +665,7 @@ namespace Topten.GuiKit.OpenGL
 				font = font,
 				color = color.Value,
 				maxLines = maxLines,
-				align = align & (Gravity)Gravity.HorzMask,
+				align = align & Gravity.HorzMask,
 				pixelScale = (double)PixelScale,
 				revision = text.Revision,
 				hinting = TextPaintOptions.Hinting,
@@ -689,7 +689,7 @@ namespace Topten.GuiKit.OpenGL
 						double offscreen = (float)(sprite_border / 2);
 						if (text.MaxWidth != null)
 						{
-							switch (align & (Gravity)(Gravity.HorzMask))
+							switch (align & Gravity.HorzMask)
 							{
 								case Gravity.Right:
 									offscreen -= (text.MaxWidth.Value - text.MeasuredWidth);
@@ -729,12 +729,12 @@ namespace Topten.GuiKit.OpenGL
 				_owner = owner;
 				// Enclose the bounds in whole pixels so the offscreen bitmap covers every touched
 				// pixel.
-				_pixelBounds = ((ScaleFactor)owner.PixelScale).ToPixelsEnclosing(bounds);
+				_pixelBounds = owner.PixelScale.ToPixelsEnclosing(bounds);
 				_bitmap = new GpuBitmap(owner.PixelScale, _pixelBounds.Width, _pixelBounds.Height);
 				_ctx = _bitmap.CreateDrawingContext();
 				// Convert the pixel bounds back to points and translate by their origin, so
 				// callers draw in the context's coordinates.
-				bounds = ((ScaleFactor)owner.PixelScale).ToPoints(_pixelBounds);
+				bounds = owner.PixelScale.ToPoints(_pixelBounds);
 				_ctx.Translate(-bounds.TopLeft);
 			}
 
@@ -752,7 +752,7 @@ namespace Topten.GuiKit.OpenGL
 				// the pixel-aligned origin and released.
 				_ctx.Dispose();
 				_ctx = null;
-				_owner.DrawBitmap(_bitmap, ((ScaleFactor)_owner.PixelScale).ToPoints(_pixelBounds.TopLeft));
+				_owner.DrawBitmap(_bitmap, _owner.PixelScale.ToPoints(_pixelBounds.TopLeft));
 				_bitmap.Dispose();
 			}
 		}
@@ -964,8 +964,8 @@ namespace Topten.GuiKit.OpenGL
 					sub.Owner = new System.WeakReference<BitmapBase>(bitmap);
 					// UVs skip a one-pixel margin and span PixelWidth by PixelHeight. The region
 					// itself is sized by ActualPixelWidth and ActualPixelHeight.
-					sub.TextureUV = Rectangle.FromCoords((double)(sub.Region.x + 1) / (double)sub.TextureInfo._atlas.Width, (double)(sub.Region.y + 1) / (double)sub.TextureInfo._atlas.Height,
-						(double)(sub.Region.x + 1 + bitmap.PixelWidth) / (double)sub.TextureInfo._atlas.Width, (double)(sub.Region.y + 1 + bitmap.PixelHeight) / (double)sub.TextureInfo._atlas.Height);
+					sub.TextureUV = Rectangle.FromCoords((sub.Region.x + 1) / (double)sub.TextureInfo._atlas.Width, (sub.Region.y + 1) / (double)sub.TextureInfo._atlas.Height,
+                        (sub.Region.x + 1 + bitmap.PixelWidth) / (double)sub.TextureInfo._atlas.Width, (sub.Region.y + 1 + bitmap.PixelHeight) / (double)sub.TextureInfo._atlas.Height);
 				}
 
 				// Upload pixels only when the bitmap's revision differs from the last upload.
@@ -995,8 +995,8 @@ namespace Topten.GuiKit.OpenGL
 
 				_subTextureMap.Add(img.uniqueId, sub2);
 				sub2.Owner = new System.WeakReference<BitmapBase>(img);
-				sub2.TextureUV = Rectangle.FromCoords((double)(sub2.Region.x+1) / (double)sub2.TextureInfo._atlas.Width, (double)(sub2.Region.y + 1) / (double)sub2.TextureInfo._atlas.Height, 
-					(double)(sub2.Region.x + 1 + img.PixelWidth) / (double)sub2.TextureInfo._atlas.Width, (double)(sub2.Region.y + 1 + img.PixelHeight) / (double)sub2.TextureInfo._atlas.Height);
+				sub2.TextureUV = Rectangle.FromCoords((sub2.Region.x + 1) / (double)sub2.TextureInfo._atlas.Width, (sub2.Region.y + 1) / (double)sub2.TextureInfo._atlas.Height,
+                    (sub2.Region.x + 1 + img.PixelWidth) / (double)sub2.TextureInfo._atlas.Width, (sub2.Region.y + 1 + img.PixelHeight) / (double)sub2.TextureInfo._atlas.Height);
 			}
 
 			if (sub2.Revision != img.revision)

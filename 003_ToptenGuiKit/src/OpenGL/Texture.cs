@@ -281,7 +281,7 @@ namespace Topten.GuiKit.OpenGL
 		{
 			// Texture unit enums are consecutive, so unit n is Texture0 + n. That unit stays
 			// active afterwards.
-			Gl.ActiveTexture((TextureUnit)(TextureUnit.Texture0 + textureUnit));
+			Gl.ActiveTexture(TextureUnit.Texture0 + textureUnit);
 			Gl.BindTexture(TextureTarget.Texture2d, Handle);
 		}
 
