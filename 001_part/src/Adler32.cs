@@ -10,12 +10,12 @@ internal sealed class Adler32
 	/// <summary>
 	/// The checksum of the data so far.
 	/// </summary>
-	public long cga()
+	public long GetValue()
 	{
 		return b << 16 | a;
 	}
 
-	public void cga(byte[] data, int offset, int count)
+	public void Update(byte[] data, int offset, int count)
 	{
 		for (int i = offset; i < offset + count; i++)
 		{

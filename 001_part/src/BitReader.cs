@@ -15,7 +15,7 @@ internal sealed class BitReader
 	/// <summary>
 	/// Peeks the next count bits (at most 16), or -1 if the input holds fewer.
 	/// </summary>
-	public int bpr(int count)
+	public int PeekBits(int count)
 	{
 		while (bitsInBuffer < count)
 		{
@@ -32,7 +32,7 @@ internal sealed class BitReader
 	/// <summary>
 	/// Drops count bits that were peeked.
 	/// </summary>
-	public void fws(int count)
+	public void DropBits(int count)
 	{
 		buffer >>= count;
 		bitsInBuffer -= count;
@@ -41,20 +41,20 @@ internal sealed class BitReader
 	/// <summary>
 	/// Drops the bits left in the current byte.
 	/// </summary>
-	public void fwt()
+	public void SkipToByteBoundary()
 	{
-		fws(bitsInBuffer & 7);
+		DropBits(bitsInBuffer & 7);
 	}
 
 	/// <summary>
 	/// True when every appended byte has been taken in (bits may still wait in the buffer).
 	/// </summary>
-	public bool fwu()
+	public bool IsWindowEmpty()
 	{
 		return windowStart == windowEnd;
 	}
 
-	public void fwv()
+	public void Reset()
 	{
 		windowStart = windowEnd = 0;
 		buffer = 0;
@@ -64,7 +64,7 @@ internal sealed class BitReader
 	/// <summary>
 	/// Appends input; bytes not yet read are kept ahead of it.
 	/// </summary>
-	public void fww(byte[] b, int off, int len)
+	public void AppendInput(byte[] b, int off, int len)
 	{
 		int left = windowEnd - windowStart;
 		byte[] joined = new byte[left + len];
@@ -78,7 +78,7 @@ internal sealed class BitReader
 	/// <summary>
 	/// The whole bytes not yet read.
 	/// </summary>
-	public int bps()
+	public int GetAvailableBytes()
 	{
 		return windowEnd - windowStart + (bitsInBuffer >> 3);
 	}
@@ -100,7 +100,7 @@ internal sealed class BitReader
 		while (bitsInBuffer >= 8 && count < length)
 		{
 			output[offset + count++] = (byte)buffer;
-			fws(8);
+			DropBits(8);
 		}
 		int fromWindow = Math.Min(length - count, windowEnd - windowStart);
 		Array.Copy(window, windowStart, output, offset + count, fromWindow);

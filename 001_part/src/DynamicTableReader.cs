@@ -27,39 +27,39 @@ internal sealed class DynamicTableReader
 	/// <summary>
 	/// Reads as much of the header as the input holds; true once it is complete.
 	/// </summary>
-	public bool dpd(BitReader input)
+	public bool Decode(BitReader input)
 	{
 		while (true)
 		{
 			switch (state)
 			{
 				case LiteralCount:
-					literalCount = input.bpr(5);
+					literalCount = input.PeekBits(5);
 					if (literalCount < 0)
 					{
 						return false;
 					}
-					input.fws(5);
+					input.DropBits(5);
 					literalCount += 257;
 					state = DistanceCount;
 					goto case DistanceCount;
 				case DistanceCount:
-					distanceCount = input.bpr(5);
+					distanceCount = input.PeekBits(5);
 					if (distanceCount < 0)
 					{
 						return false;
 					}
-					input.fws(5);
+					input.DropBits(5);
 					distanceCount += 1;
 					state = CodeLengthCount;
 					goto case CodeLengthCount;
 				case CodeLengthCount:
-					codeLengthCount = input.bpr(4);
+					codeLengthCount = input.PeekBits(4);
 					if (codeLengthCount < 0)
 					{
 						return false;
 					}
-					input.fws(4);
+					input.DropBits(4);
 					codeLengthCount += 4;
 					index = 0;
 					state = CodeLengthLengths;
@@ -67,12 +67,12 @@ internal sealed class DynamicTableReader
 				case CodeLengthLengths:
 					while (index < codeLengthCount)
 					{
-						int length = input.bpr(3);
+						int length = input.PeekBits(3);
 						if (length < 0)
 						{
 							return false;
 						}
-						input.fws(3);
+						input.DropBits(3);
 						codeLengthLengths[CodeLengthOrder[index++]] = (byte)length;
 					}
 					codeLengthTable = new HuffmanTable(codeLengthLengths);
@@ -83,7 +83,7 @@ internal sealed class DynamicTableReader
 				case Lengths:
 					while (index < lengths.Length)
 					{
-						int symbol = codeLengthTable.exc(input);
+						int symbol = codeLengthTable.ReadSymbol(input);
 						if (symbol < 0)
 						{
 							return false;
@@ -105,12 +105,12 @@ internal sealed class DynamicTableReader
 				case Repeat:
 					// 16 repeats the previous length 3-6 times, 17 gives 3-10 zeros, 18 gives 11-138.
 					int extraBits = repeatSymbol == 16 ? 2 : repeatSymbol == 17 ? 3 : 7;
-					int extra = input.bpr(extraBits);
+					int extra = input.PeekBits(extraBits);
 					if (extra < 0)
 					{
 						return false;
 					}
-					input.fws(extraBits);
+					input.DropBits(extraBits);
 					int count = extra + (repeatSymbol == 18 ? 11 : 3);
 					if (index + count > lengths.Length)
 					{
@@ -130,7 +130,7 @@ internal sealed class DynamicTableReader
 	/// <summary>
 	/// The literal/length table of a complete header.
 	/// </summary>
-	public HuffmanTable dpd()
+	public HuffmanTable BuildLiteralTable()
 	{
 		return new HuffmanTable(lengths[..literalCount]);
 	}
@@ -138,7 +138,7 @@ internal sealed class DynamicTableReader
 	/// <summary>
 	/// The distance table of a complete header.
 	/// </summary>
-	public HuffmanTable dpe()
+	public HuffmanTable BuildDistanceTable()
 	{
 		return new HuffmanTable(lengths[literalCount..]);
 	}

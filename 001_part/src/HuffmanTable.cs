@@ -6,12 +6,12 @@ internal sealed class HuffmanTable
 	/// <summary>
 	/// The fixed literal/length table of block type 1.
 	/// </summary>
-	public static readonly HuffmanTable exa;
+	public static readonly HuffmanTable FixedLiteralTable;
 
 	/// <summary>
 	/// The fixed distance table of block type 1.
 	/// </summary>
-	public static readonly HuffmanTable exb;
+	public static readonly HuffmanTable FixedDistanceTable;
 
 	// Each entry holds symbol << 4 | code length; 0 where no code leads.
 	private readonly int[] table;
@@ -24,13 +24,13 @@ internal sealed class HuffmanTable
 		{
 			lengths[i] = (byte)(i < 144 ? 8 : i < 256 ? 9 : i < 280 ? 7 : 8);
 		}
-		exa = new HuffmanTable(lengths);
+		FixedLiteralTable = new HuffmanTable(lengths);
 		lengths = new byte[32];
 		for (int i = 0; i < 32; i++)
 		{
 			lengths[i] = 5;
 		}
-		exb = new HuffmanTable(lengths);
+		FixedDistanceTable = new HuffmanTable(lengths);
 	}
 
 	public HuffmanTable(byte[] codeLengths)
@@ -84,9 +84,9 @@ internal sealed class HuffmanTable
 	/// <summary>
 	/// Reads the next symbol, or gives -1 (consuming nothing) if the input ends inside its code.
 	/// </summary>
-	public int exc(BitReader input)
+	public int ReadSymbol(BitReader input)
 	{
-		int bits = input.bpr(maxLength);
+		int bits = input.PeekBits(maxLength);
 		if (bits >= 0)
 		{
 			int entry = table[bits];
@@ -94,18 +94,18 @@ internal sealed class HuffmanTable
 			{
 				throw new InflateException("invalid Huffman code");
 			}
-			input.fws(entry & 15);
+			input.DropBits(entry & 15);
 			return entry >> 4;
 		}
 		// Near the end of the input the last code may be shorter than the longest.
 		int available = input.AvailableBits;
-		bits = input.bpr(available);
+		bits = input.PeekBits(available);
 		int last = table[bits];
 		if (last == 0 || (last & 15) > available)
 		{
 			return -1;
 		}
-		input.fws(last & 15);
+		input.DropBits(last & 15);
 		return last >> 4;
 	}
 }

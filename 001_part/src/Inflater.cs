@@ -98,8 +98,8 @@ internal sealed class Inflater {
 		mode = noHeader ? Z_BLOCKS : Z_METHOD;
 		totalIn = 0;
 		totalOut = 0;
-		input.fwv();
-		outputWindow.fvf();
+		input.Reset();
+		outputWindow.Reset();
 		dynamicHeader=null;
 		literalTree=null;
 		distanceTree=null;
@@ -114,13 +114,13 @@ internal sealed class Inflater {
 	/// <returns></returns>
 	private bool DecodeHeader() {
 		// Fewer than 16 bits available returns a negative value, and nothing is consumed.
-		int header=input.bpr(16);
+		int header=input.PeekBits(16);
 		if(header<0) {
 			// Not enough data yet; the decompression process should wait
 			// until more data is available
 			return false;
 		}
-		input.fws(16);
+		input.DropBits(16);
 		// The swap puts the first stream byte in the high half. The zlib check needs that order:
 		// first byte * 256 + second byte must be a multiple of 31.
 		header=((header<<8)|(header>>8)) & 0xffff;
@@ -148,11 +148,11 @@ internal sealed class Inflater {
 	/// <returns></returns>
 	private bool DecodeDictionary() {
 		while(neededBits>0) {
-			int dictByte=input.bpr(8);
+			int dictByte=input.PeekBits(8);
 			if(dictByte<0) {
 				return false;
 			}
-			input.fws(8);
+			input.DropBits(8);
 			readAdler=(readAdler<<8)|dictByte;
 			neededBits-=8;
 		}
@@ -161,15 +161,15 @@ internal sealed class Inflater {
 
 	private bool DecodeHuffman() {
 		int symbol;
-		int free=outputWindow.awy();
+		int free=outputWindow.GetFreeSpace();
 		// At least 258 free bytes are kept because 258 is the longest copy one length code can
 		// produce (LengthBase's last entry). This way a whole copy always fits in the window.
 		while(free>=258) {
 			if(mode==Z_CODES) {
 				// Symbols 0..255 are literal bytes. 256 ends the block. 257 and above are length
 				// codes. A negative value means the input ran out part-way through a code.
-				while(((symbol=literalTree.exc(input)) & ~0xff)==0) {
-					outputWindow.awy(symbol);
+				while(((symbol=literalTree.ReadSymbol(input)) & ~0xff)==0) {
+					outputWindow.Write(symbol);
 					if(--free<258) {
 						return true;
 					}
@@ -195,17 +195,17 @@ internal sealed class Inflater {
 			}
 			if(mode==Z_LEN) {
 				if(neededBits>0) {
-					int extraBits = input.bpr(neededBits);
+					int extraBits = input.PeekBits(neededBits);
 					if(extraBits<0) {
 						return false; // wait for more input
 					}
-					input.fws(neededBits);
+					input.DropBits(neededBits);
 					repLength+=extraBits;
 				}
 				mode=Z_DIST;
 			}
 			if(mode==Z_DIST) {
-				symbol=distanceTree.exc(input);
+				symbol=distanceTree.ReadSymbol(input);
 				if(symbol<0) {
 					return false; // wait for more input
 				}
@@ -219,16 +219,16 @@ internal sealed class Inflater {
 			}
 			if(mode==Z_DIST_2) {
 				if(neededBits>0) {
-					int extraBits = input.bpr(neededBits);
+					int extraBits = input.PeekBits(neededBits);
 					if(extraBits<0) {
 						return false; // wait for more input
 					}
-					input.fws(neededBits);
+					input.DropBits(neededBits);
 					repDist+=extraBits;
 				}
 				// Example: length code 266 gives 13 + 1 extra bit. Distance code 4 gives 5 + 1
 				// extra bit. So the copy is 13..14 bytes from 5..6 bytes back.
-				outputWindow.awy(repLength, repDist);
+				outputWindow.Repeat(repLength, repDist);
 				free-=repLength;
 				mode=Z_CODES;
 			} else {
@@ -240,17 +240,17 @@ internal sealed class Inflater {
 
 	private bool DecodeChecksum() {
 		while(neededBits>0) {
-			int i=input.bpr(8);
+			int i=input.PeekBits(8);
 			if(i<0) {
 				return false;
 			}
-			input.fws(8);
+			input.DropBits(8);
 			readAdler=(readAdler<<8)|i;
 			neededBits-=8;
 		}
 		// The trailer is read most-significant byte first, the way zlib stores the Adler-32.
-		if((int)adler.cga()!=readAdler) {
-			throw new InflateException("incorrect data check (expected "+(int)adler.cga()+" but was "+readAdler);
+		if((int)adler.GetValue()!=readAdler) {
+			throw new InflateException("incorrect data check (expected "+(int)adler.GetValue()+" but was "+readAdler);
 		}
 		mode=Z_DONE;
 		return false; // decompression is done
@@ -269,17 +269,17 @@ internal sealed class Inflater {
 						return false;
 					}
 					// The Adler-32 trailer starts on a byte boundary after the last block.
-					input.fwt(); // skip to byte boundary
+					input.SkipToByteBoundary(); // skip to byte boundary
 					neededBits=32;
 					mode = Z_CHECK;
 					return true;
 				}
 				// Bit 0 marks the last block. Bits 1-2 give the block type.
-				header=input.bpr(3); // read the 3 bits of the block header
+				header=input.PeekBits(3); // read the 3 bits of the block header
 				if(header<0) {
 					return false;
 				}
-				input.fws(3);
+				input.DropBits(3);
 				if((header&1)!=0) {
 					isLastBlock = true; // this is the last block of the stream
 				}
@@ -287,12 +287,12 @@ internal sealed class Inflater {
 					case 0: // stored block
 						// The lengths of a stored block start on a byte boundary, so the bits left
 						// in the current byte are dropped.
-						input.fwt(); // skip to byte boundary
+						input.SkipToByteBoundary(); // skip to byte boundary
 						mode = Z_LENS;
 						break;
 					case 1 : // fixed huffman tables
-						literalTree=HuffmanTable.exa;
-						distanceTree=HuffmanTable.exb;
+						literalTree=HuffmanTable.FixedLiteralTable;
+						distanceTree=HuffmanTable.FixedDistanceTable;
 						mode=Z_CODES;
 						break;
 					case 2 : // dynamic huffman tables
@@ -309,11 +309,11 @@ internal sealed class Inflater {
 			case Z_STORED2:
 				break;
 			case Z_TREE:
-				if(!dynamicHeader.dpd(input)) {
+				if(!dynamicHeader.Decode(input)) {
 					return false;
 				}
-				literalTree=dynamicHeader.dpd();
-				distanceTree=dynamicHeader.dpe();
+				literalTree=dynamicHeader.BuildLiteralTable();
+				distanceTree=dynamicHeader.BuildDistanceTable();
 				mode=Z_CODES;
 				return DecodeHuffman();
 			case Z_CODES:
@@ -327,18 +327,18 @@ internal sealed class Inflater {
 				throw new InflateException("data format error");
 		}
 		if(mode==Z_LENS) {
-			if((storedLength=input.bpr(16))<0) {
+			if((storedLength=input.PeekBits(16))<0) {
 				return false;
 			}
-			input.fws(16);
+			input.DropBits(16);
 			mode=Z_STORED;
 		}
 		if(mode==Z_STORED) {
-			int storedComplement = input.bpr(16);
+			int storedComplement = input.PeekBits(16);
 			if(storedComplement < 0) {
 				return false;
 			}
-			input.fws(16);
+			input.DropBits(16);
 			// NLEN must be the one's complement of LEN. For example, LEN 5 (0x0005) needs NLEN
 			// 0xFFFA.
 			if(storedComplement != (storedLength ^ 0xffff)) {
@@ -348,14 +348,14 @@ internal sealed class Inflater {
 		}
 		// Each call copies at most what both the input and the window space allow. A stored block
 		// can therefore take several calls.
-		int stored=outputWindow.awy(input, storedLength);
+		int stored=outputWindow.CopyStored(input, storedLength);
 		storedLength -= stored;
 		if(storedLength==0) { // is the stored block complete ?
 			mode=Z_BLOCKS;
 			return true;
 		}
 		// more data can be copied only if input is available
-		return !input.fwu();
+		return !input.IsWindowEmpty();
 	}
 
 	/// <summary>
@@ -387,14 +387,14 @@ internal sealed class Inflater {
 		if(!IsDictionaryNeeded()) {
 			throw new System.InvalidOperationException("call not valid for non-compression method");
 		}
-		adler.cga(b, off, len);
-		if((int)adler.cga()!=readAdler) {
+		adler.Update(b, off, len);
+		if((int)adler.GetValue()!=readAdler) {
 			throw new InflateException(StringTable.cud(-695677748));
 		}
 		adler.Reset();
 		// The dictionary goes into the window so that the first back-references in the stream can
 		// reach into it.
-		outputWindow.awy(b, off, len);
+		outputWindow.SetDictionary(b, off, len);
 		mode=Z_BLOCKS;
 	}
 
@@ -413,7 +413,7 @@ internal sealed class Inflater {
 	/// <param name="off">index of first byte to put into the input buffer</param>
 	/// <param name="len">count of bytes to put into the input buffer</param>
 	public void AppendInput(byte[] b, int off, int len) {
-		input.fww(b, off, len);
+		input.AppendInput(b, off, len);
 		// totalIn counts bytes that were appended, not bytes consumed. GetTotalInput subtracts the
 		// part still unread.
 		totalIn+=len;
@@ -457,11 +457,11 @@ internal sealed class Inflater {
 		int count=0;
 		do{
 			if(mode!=Z_CHECK) {
-				int getBytes=outputWindow.fve(b, off, len);
+				int getBytes=outputWindow.CopyOutput(b, off, len);
 				if(getBytes > 0) {
 					// The checksum is updated over bytes as they leave the window. It therefore
 					// covers exactly the output handed to callers.
-					adler.cga(b, off, getBytes);
+					adler.Update(b, off, getBytes);
 					off += getBytes;
 					count += getBytes;
 					totalOut += getBytes;
@@ -472,7 +472,7 @@ internal sealed class Inflater {
 					}
 				}
 			}
-		} while(Decode() || outputWindow.awz()>0 && mode!=Z_CHECK);
+		} while(Decode() || outputWindow.GetAvailableBytes()>0 && mode!=Z_CHECK);
 
 		return count;
 	}
@@ -482,7 +482,7 @@ internal sealed class Inflater {
 	/// </summary>
 	/// <returns></returns>
 	public bool NeedsInput() {
-		return input.fwu();
+		return input.IsWindowEmpty();
 	}
 
 	/// <summary>
@@ -499,7 +499,7 @@ internal sealed class Inflater {
 	/// </summary>
 	/// <returns></returns>
 	public bool IsFinished() {
-		return mode==Z_DONE && outputWindow.awz()==0;
+		return mode==Z_DONE && outputWindow.GetAvailableBytes()==0;
 	}
 
 	/// <summary>
@@ -511,7 +511,7 @@ internal sealed class Inflater {
 		if(IsDictionaryNeeded()) {
 			return readAdler;
 		}
-		return unchecked((int)adler.cga());
+		return unchecked((int)adler.GetValue());
 	}
 	
 	/// <summary>
@@ -536,6 +536,6 @@ internal sealed class Inflater {
 	/// </summary>
 	/// <returns></returns>
 	public int GetInputAvailable() {
-		return input.bps();
+		return input.GetAvailableBytes();
 	}
 }

@@ -16,7 +16,7 @@ internal sealed class OutputWindow
 	/// <summary>
 	/// Writes one byte.
 	/// </summary>
-	public void awy(int value)
+	public void Write(int value)
 	{
 		window[windowEnd++] = (byte)value;
 		windowEnd &= WindowMask;
@@ -26,7 +26,7 @@ internal sealed class OutputWindow
 	/// <summary>
 	/// Repeats length bytes that start distance bytes back.
 	/// </summary>
-	public void awy(int length, int distance)
+	public void Repeat(int length, int distance)
 	{
 		int from = windowEnd - distance;
 		for (int i = 0; i < length; i++)
@@ -41,9 +41,9 @@ internal sealed class OutputWindow
 	/// Copies up to length bytes of a stored block from the input, as far as input and free space
 	/// allow; gives the count copied.
 	/// </summary>
-	public int awy(BitReader input, int length)
+	public int CopyStored(BitReader input, int length)
 	{
-		length = Math.Min(Math.Min(length, WindowSize - windowFilled), input.bps());
+		length = Math.Min(Math.Min(length, WindowSize - windowFilled), input.GetAvailableBytes());
 		int copied;
 		int tail = WindowSize - windowEnd;
 		if (length > tail)
@@ -66,7 +66,7 @@ internal sealed class OutputWindow
 	/// <summary>
 	/// Puts a preset dictionary into the window, for back-references only.
 	/// </summary>
-	public void awy(byte[] dict, int offset, int length)
+	public void SetDictionary(byte[] dict, int offset, int length)
 	{
 		if (length > WindowSize)
 		{
@@ -80,7 +80,7 @@ internal sealed class OutputWindow
 	/// <summary>
 	/// The free space left.
 	/// </summary>
-	public int awy()
+	public int GetFreeSpace()
 	{
 		return WindowSize - windowFilled;
 	}
@@ -88,7 +88,7 @@ internal sealed class OutputWindow
 	/// <summary>
 	/// The bytes decoded and not yet copied out.
 	/// </summary>
-	public int awz()
+	public int GetAvailableBytes()
 	{
 		return windowFilled;
 	}
@@ -96,7 +96,7 @@ internal sealed class OutputWindow
 	/// <summary>
 	/// Copies up to len decoded bytes out; gives the count copied.
 	/// </summary>
-	public int fve(byte[] output, int offset, int len)
+	public int CopyOutput(byte[] output, int offset, int len)
 	{
 		len = Math.Min(len, windowFilled);
 		int start = (windowEnd - windowFilled) & WindowMask;
@@ -107,7 +107,7 @@ internal sealed class OutputWindow
 		return len;
 	}
 
-	public void fvf()
+	public void Reset()
 	{
 		windowEnd = windowFilled = 0;
 	}
