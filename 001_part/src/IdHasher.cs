@@ -18,10 +18,10 @@ internal static class IdHasher
         public int Right;
         public int Bottom;
 
-        public int ceb() { return Left; }
-        public int cec() { return Top; }
-        public int ced() { return Right; }
-        public int cee() { return Bottom; }
+        public int GetLeft() { return Left; }
+        public int GetTop() { return Top; }
+        public int GetRight() { return Right; }
+        public int GetBottom() { return Bottom; }
     }
 
     /// <summary>
@@ -30,11 +30,11 @@ internal static class IdHasher
     [StructLayout(LayoutKind.Sequential)]
     public struct RampEntry
     {
-        public int cfd;
-        public int cfe;
-        public ushort cff;
-        public ushort cfg;
-        public ushort cfh;
+        public int X;
+        public int Y;
+        public ushort Red;
+        public ushort Green;
+        public ushort Blue;
         public ushort Alpha;
     }
 
@@ -44,10 +44,10 @@ internal static class IdHasher
     [StructLayout(LayoutKind.Sequential)]
     public struct TransferParams
     {
-        public uint cbs;
-        public uint cbt;
+        public uint UpperLeft;
+        public uint LowerRight;
     }
 
     [DllImport("msimg32.dll", EntryPoint = "GradientFill")]
-    public static extern bool buv(IntPtr hdc, IntPtr vertices, uint vertexCount, ref TransferParams mesh, uint meshCount, uint mode);
+    public static extern bool GradientFill(IntPtr hdc, IntPtr vertices, uint vertexCount, ref TransferParams mesh, uint meshCount, uint mode);
 }
