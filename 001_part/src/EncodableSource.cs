@@ -5,8 +5,8 @@ internal sealed class EncodableSource
 {
   private string text;
 
-  public EncodableSource(string a) {
-    this.text = a;
+  public EncodableSource(string text) {
+    this.text = text;
   }
 
   public override string ToString() {

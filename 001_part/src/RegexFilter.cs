@@ -14,59 +14,59 @@ internal sealed class RegexFilter : FilterBase
   private ArrayList includes;
   private ArrayList excludes;
 
-  public RegexFilter(string a)
+  public RegexFilter(string patternText)
   {
-    this.patternText = a;
+    this.patternText = patternText;
     this.includes = new ArrayList();
     this.excludes = new ArrayList();
     this.BuildRegexes();
   }
 
-  public static bool IsValidRegex(string a)
+  public static bool IsValidRegex(string pattern)
   {
-    bool flag = true;
+    bool isValid = true;
     try
     {
-      new Regex(a, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+      new Regex(pattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
     }
     catch (ArgumentException ex)
     {
-      flag = false;
+      isValid = false;
     }
-    return flag;
+    return isValid;
   }
 
   /// <summary>
   /// Null throws before the try. A trailing lone backslash is rejected by SplitPatterns and caught
   /// here, so it gives false.
   /// </summary>
-  public static bool AreValidPatterns(string a)
+  public static bool AreValidPatterns(string patternText)
   {
-    if (a == null)
+    if (patternText == null)
       throw new ArgumentNullException(StringTable.GetString(-695673134));
-    bool flag = true;
+    bool isValid = true;
     try
     {
-      foreach (string a1 in RegexFilter.SplitPatterns(a))
+      foreach (string segment in RegexFilter.SplitPatterns(patternText))
       {
-        if (a1 != null&&a1.Length>0)
+        if (segment != null&&segment.Length>0)
         {
-          string a2;
-          if (a1[0] == '+')
-            a2 = a1.Substring(1, a1.Length - 1);
-          else if (a1[0] == '-')
-            a2 = a1.Substring(1, a1.Length - 1);
+          string pattern;
+          if (segment[0] == '+')
+            pattern = segment.Substring(1, segment.Length - 1);
+          else if (segment[0] == '-')
+            pattern = segment.Substring(1, segment.Length - 1);
           else
-            a2 = a1;
-          new Regex(a2, RegexOptions.IgnoreCase | RegexOptions.Singleline);
+            pattern = segment;
+          new Regex(pattern, RegexOptions.IgnoreCase | RegexOptions.Singleline);
         }
       }
     }
     catch (ArgumentException ex)
     {
-      flag = false;
+      isValid = false;
     }
-    return flag;
+    return isValid;
   }
 
   /// <summary>
@@ -74,73 +74,73 @@ internal sealed class RegexFilter : FilterBase
   /// survives. For example "a\;b;-c\d" gives ["a;b", "-c\d"], and "a;" gives ["a", ""]. Null or
   /// empty input gives an empty array.
   /// </summary>
-  public static string[] SplitPatterns(string a)
+  public static string[] SplitPatterns(string text)
   {
-    int index1 = -1;
-    char ch = '\\';
-    var chArray = new char[1] { ';' };
-    var arrayList = new ArrayList();
-    if (a != null && a.Length > 0)
+    int index = -1;
+    char escapeChar = '\\';
+    var separators = new char[1] { ';' };
+    var segments = new ArrayList();
+    if (text != null && text.Length > 0)
     {
       var stringBuilder = new StringBuilder();
-      while (index1 < a.Length)
+      while (index < text.Length)
       {
-        ++index1;
-        if (index1 >= a.Length)
+        ++index;
+        if (index >= text.Length)
         {
-          arrayList.Add(stringBuilder.ToString());
+          segments.Add(stringBuilder.ToString());
         }
         else
         {
-          if (a[index1] == ch)
+          if (text[index] == escapeChar)
           {
-            ++index1;
-            if (index1 >= a.Length)
+            ++index;
+            if (index >= text.Length)
               throw new ArgumentException(StringTable.GetString(-695673051), StringTable.GetString(-695673064));
-            if (Array.IndexOf<char>(chArray, a[index1]) < 0)
-              stringBuilder.Append(ch);
-            stringBuilder.Append(a[index1]);
+            if (Array.IndexOf<char>(separators, text[index]) < 0)
+              stringBuilder.Append(escapeChar);
+            stringBuilder.Append(text[index]);
           }
-          else if (Array.IndexOf<char>(chArray, a[index1]) >= 0)
+          else if (Array.IndexOf<char>(separators, text[index]) >= 0)
           {
-            arrayList.Add(stringBuilder.ToString());
+            segments.Add(stringBuilder.ToString());
             stringBuilder.Length = 0;
           }
           else
-            stringBuilder.Append(a[index1]);
+            stringBuilder.Append(text[index]);
         }
       }
     }
-    return (string[]) arrayList.ToArray(typeof (string));
+    return (string[]) segments.ToArray(typeof (string));
   }
 
   public override string ToString() {
     return this.patternText;
   }
 
-  public bool IsIncluded(string a)
+  public bool IsIncluded(string name)
   {
-    bool flag = false;
+    bool isIncluded = false;
     // With no include patterns every string counts as included, so "-x" alone matches everything
     // except x.
     if (this.includes.Count == 0)
-      flag = true;
-    else if (this.includes.Cast<Regex>().Any<Regex>(r => r.IsMatch(a)))
-      flag = true;
-    return flag;
+      isIncluded = true;
+    else if (this.includes.Cast<Regex>().Any<Regex>(r => r.IsMatch(name)))
+      isIncluded = true;
+    return isIncluded;
   }
 
-  public bool IsExcluded(string a)
+  public bool IsExcluded(string name)
   {
-    bool flag = false;
-    if (this.excludes.Cast<Regex>().Any<Regex>(r => r.IsMatch(a)))
-      flag = true;
-    return flag;
+    bool isExcluded = false;
+    if (this.excludes.Cast<Regex>().Any<Regex>(r => r.IsMatch(name)))
+      isExcluded = true;
+    return isExcluded;
   }
 
-  public bool IsMatch(string a) {
+  public bool IsMatch(string name) {
         // An exclude wins over an include.
-        return this.IsIncluded(a) && !this.IsExcluded(a);
+        return this.IsIncluded(name) && !this.IsExcluded(name);
     }
 
     private void BuildRegexes()
@@ -148,21 +148,21 @@ internal sealed class RegexFilter : FilterBase
     // Null text builds no regexes, so every string matches.
     if (this.patternText == null)
       return;
-    foreach (string a1 in RegexFilter.SplitPatterns(this.patternText))
+    foreach (string segment in RegexFilter.SplitPatterns(this.patternText))
     {
-      if (a1 != null&&a1.Length >0)
+      if (segment != null&&segment.Length >0)
       {
         // Any segment not starting with '-' is an include. A bare "-" becomes an empty pattern
         // that excludes everything.
-        int num = a1[0] != '-' ? 1 : 0;
+        int isInclude = segment[0] != '-' ? 1 : 0;
         string pattern;
-        if (a1[0] == '+')
-          pattern = a1.Substring(1, a1.Length - 1);
-        else if (a1[0] == '-')
-          pattern = a1.Substring(1, a1.Length - 1);
+        if (segment[0] == '+')
+          pattern = segment.Substring(1, segment.Length - 1);
+        else if (segment[0] == '-')
+          pattern = segment.Substring(1, segment.Length - 1);
         else
-          pattern = a1;
-        if (num != 0)
+          pattern = segment;
+        if (isInclude != 0)
           this.includes.Add(new Regex(pattern, RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline));
         else
           this.excludes.Add(new Regex(pattern, RegexOptions.IgnoreCase | RegexOptions.Compiled | RegexOptions.Singleline));

@@ -33,15 +33,15 @@ static class StreamUtilities
         }
         while (length > 0)
         {
-            int num = stream.Read(buffer, offset, length);
+            int bytesRead = stream.Read(buffer, offset, length);
             // A zero result means the stream ended before length bytes arrived. Throwing here also
             // keeps the loop from spinning forever.
-            if (num <= 0)
+            if (bytesRead <= 0)
             {
                 throw new EndOfStreamException();
             }
-            offset += num;
-            length -= num;
+            offset += bytesRead;
+            length -= bytesRead;
         }
     }
 
@@ -113,7 +113,7 @@ static class StreamUtilities
         {
             throw new ArgumentNullException("callback");
         }
-        bool flag = true;
+        bool moreData = true;
         DateTime start = DateTime.Now;
         long totalBytesCopied = 0L;
         long totalBytes = 0L;
@@ -131,36 +131,36 @@ static class StreamUtilities
         callback(obj, progressReportInfo);
         // True while the latest count has already been reported. Each write clears it and each
         // report sets it.
-        bool flag2 = true;
-        while (flag)
+        bool countReported = true;
+        while (moreData)
         {
-            int num = inStream.Read(buffer, 0, buffer.Length);
-            if (num > 0)
+            int bytesRead = inStream.Read(buffer, 0, buffer.Length);
+            if (bytesRead > 0)
             {
-                totalBytesCopied += num;
-                flag2 = false;
-                outStream.Write(buffer, 0, num);
+                totalBytesCopied += bytesRead;
+                countReported = false;
+                outStream.Write(buffer, 0, bytesRead);
             }
             else
             {
                 outStream.Flush();
-                flag = false;
+                moreData = false;
             }
             // Reports at most once per minSleepGap. This check also runs after the final empty
             // read.
             if (DateTime.Now - start > minSleepGap)
             {
-                flag2 = true;
+                countReported = true;
                 start = DateTime.Now;
                 progressReportInfo = new ProgressEventArgs(operation, totalBytesCopied, totalBytes);
                 callback(obj, progressReportInfo);
                 // The copy stops early once IsEnabled() returns false after a report.
-                flag = flag && progressReportInfo.IsEnabled();
+                moreData = moreData && progressReportInfo.IsEnabled();
             }
         }
         // Sends a last report only if bytes were copied after the previous one, so the final count
         // is always delivered.
-        if (!flag2)
+        if (!countReported)
         {
             progressReportInfo = new ProgressEventArgs(operation, totalBytesCopied, totalBytes);
             callback(obj, progressReportInfo);

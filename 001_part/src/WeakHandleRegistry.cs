@@ -17,11 +17,11 @@ internal static class WeakHandleRegistry
 			if(!_dic.ContainsKey(_cnt)) break;
 			_cnt++;
 		}
-		short rt = _cnt++;
+		short handle = _cnt++;
 		// A weak reference does not keep obj alive. Resolve returns null once obj has been
 		// collected.
-		_dic.Add(rt, new WeakReference(obj));
-		return rt;			
+		_dic.Add(handle, new WeakReference(obj));
+		return handle;			
 	}
 
 	public static void Unregister(short i) {
@@ -29,7 +29,7 @@ internal static class WeakHandleRegistry
 	}
 
 	public static Object Resolve(short i) {
-		WeakReference rt;
-		return _dic.TryGetValue(i, out rt) ? rt.Target : null;
+		WeakReference reference;
+		return _dic.TryGetValue(i, out reference) ? reference.Target : null;
 	}
 }
