@@ -338,8 +338,7 @@ namespace Topten.GuiKit
 
         IRawElementProviderSimple[] ISelectionProvider.GetSelection()
         {
-            var o = ((IAutomationPatternSelection)this).GetSelection();
-            return o;
+            return ((IAutomationPatternSelection)this).GetSelection();
         }
 
         bool ISelectionProvider.CanSelectMultiple => ((IAutomationPatternSelection)this).GetCanSelectMultiple();
@@ -590,14 +589,12 @@ namespace Topten.GuiKit
 
         IRawElementProviderSimple[] ITableItemProvider.GetColumnHeaderItems()
         {
-            var o = ((IAutomationPatternTableItem)this).GetColumnHeaderItems();
-            return o;
+            return ((IAutomationPatternTableItem)this).GetColumnHeaderItems();
         }
 
         IRawElementProviderSimple[] ITableItemProvider.GetRowHeaderItems()
         {
-            var o = ((IAutomationPatternTableItem)this).GetRowHeaderItems();
-            return o;
+            return ((IAutomationPatternTableItem)this).GetRowHeaderItems();
         }
 
         #endregion
@@ -606,14 +603,12 @@ namespace Topten.GuiKit
 
         IRawElementProviderSimple[] ITableProvider.GetColumnHeaders()
         {
-            var o = ((IAutomationPatternTable)this).GetColumnHeaders();
-            return o;
+            return ((IAutomationPatternTable)this).GetColumnHeaders();
         }
 
         IRawElementProviderSimple[] ITableProvider.GetRowHeaders()
         {
-            var o = ((IAutomationPatternTable)this).GetRowHeaders();
-            return o;
+            return ((IAutomationPatternTable)this).GetRowHeaders();
         }
 
         RowOrColumnMajor ITableProvider.RowOrColumnMajor

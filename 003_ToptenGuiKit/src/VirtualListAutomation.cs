@@ -173,8 +173,7 @@ namespace Topten.GuiKit
         {
             // Each selected index is realized as a peer; an index outside the slot range gives a
             // null entry.
-            var r = Owner.SelectedItems.Select(x => RealizeItemPeer(x)).ToArray();
-            return r;
+            return Owner.SelectedItems.Select(x => RealizeItemPeer(x)).ToArray();
         }
     }
 }
