@@ -103,7 +103,7 @@ namespace Topten.GuiKit
 				Attach(WinApi.CreateWindowEx(0,
 						  _wndClass.lpszClassName,
 						  owner.Name,
-						  0x00CF0000 /* WS_OVERLAPPEDWINDOW */,
+						  WindowStyles.WS_OVERLAPPEDWINDOW,
 						  0, 0, 0, 0,
 						  WinApi.GetDesktopWindow(),
 						  IntPtr.Zero,

@@ -161,7 +161,7 @@ namespace Topten.GuiKit
 			{
 				switch (key.KeyCode)
 				{
-					case 27:										// Escape
+					case KeyCode.Escape:
 						// Escape closes the top popup and falls back to its owner. A null owner
 						// closes every popup.
 						Track(ActivePopup.Owner);

@@ -204,7 +204,7 @@ namespace Topten.GuiKit
 		private void impl_UISynchronizationContext()
 		{
 			// Create our phantom hWnd
-			_hWnd = WinApi.CreateWindowEx(0, "#32770", "", 0x40000000, 0, 0, 0, 0, WinApi.GetDesktopWindow(), 0, 0, 0);
+			_hWnd = WinApi.CreateWindowEx(0, "#32770", "", WinApi.WS_CHILD, 0, 0, 0, 0, WinApi.GetDesktopWindow(), 0, 0, 0);
 
 			// Subclass it
 			_subClass = new WeakSubclass(_hWnd, this);

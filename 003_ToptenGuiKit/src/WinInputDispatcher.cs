@@ -363,7 +363,7 @@ namespace Topten.GuiKit
 		public static bool IsPointerMessage(UInt32 msg)
 		{
 			// WM_POINTERUPDATE .. WM_POINTERLEAVE
-			if (msg >= 0x0245 && msg <= 0x024A)
+			if (msg >= Interop.WinApi.WM_POINTERUPDATE && msg <= 0x024A)
 				return true;
 
 			// WM_NCPOINTERUPDATE .. WM_NCPOINTERUP

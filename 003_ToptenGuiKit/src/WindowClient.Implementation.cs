@@ -49,7 +49,7 @@ namespace Topten.GuiKit
                                     0,
                                     GenericWindow.ClassName,
                                     "",
-                                    0x46000000u,    // WS_CHILD | WS_CLIPSIBLINGS | WS_CLIPCHILDREN
+                                    WinApi.WS_CHILD | WinApi.WS_CLIPSIBLINGS | WinApi.WS_CLIPCHILDREN,
                                     100,100,
                                     800,600,
                                     WinApi.GetDesktopWindow(),
@@ -396,7 +396,7 @@ namespace Topten.GuiKit
                     return IntPtr.Zero;
                 }
 
-                case 0x0087:    // WM_GETDLGCODE
+                case WinApi.WM_GETDLGCODE:
                     // All keys are requested so dialog navigation doesn't take Tab, Enter or arrow
                     // keys from this control.
                     return 4;     // DLGC_WANTALLKEYS

@@ -112,7 +112,7 @@ namespace Topten.GuiKit
 			}
 
 			// Hide/show window to allow changing owner
-			WinApi.ShowWindow(this.Handle, 0);
+			WinApi.ShowWindow(this.Handle, WinApi.SW_HIDE);
 			WinApi.GetWindowPlacement(this.Handle, out var wp);
 			WinApi.GetWindowRect(this.Handle, out var curPos);
 			WinApi.SetWindowLongPtr(this.Handle, WinApi.GWL_HWNDPARENT, w==null ? IntPtr.Zero : w.Handle);
@@ -588,8 +588,8 @@ namespace Topten.GuiKit
 					impl_PositionChildWindows();
 					break;
 
-				// Windows 10 WM_DPICHANGED
-				case 0x2e0:
+				// Windows 10
+				case WinApi.WM_DPICHANGED:
 					if (DpiContext.IsWindowDpiAware(this.Handle))
 					{
 						_client?.WindowDidChangeScale();
