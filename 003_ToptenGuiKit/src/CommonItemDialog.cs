@@ -141,7 +141,7 @@ namespace Topten.GuiKit
 				{
 					hwndOwner = Interop.WinApi.GetActiveWindow();
 				}
-				Interop.WinApi.MessageBox(hwndOwner, $"Please choose a location inside \"{_rootFolder}\".", string.IsNullOrEmpty(_title) ? "Invalid location" : _title, 0x30);
+				Interop.WinApi.MessageBox(hwndOwner, $"Please choose a location inside \"{_rootFolder}\".", string.IsNullOrEmpty(_title) ? "Invalid location" : _title, (int)MessageBox.Icon.Warning);
 				// S_FALSE keeps the dialog open so the user can pick again.
 				return Interop.WinApi.S_FALSE;
 			}

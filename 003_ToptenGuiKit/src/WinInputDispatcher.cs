@@ -281,14 +281,14 @@ namespace Topten.GuiKit
 				// Shift turns a vertical wheel into horizontal scrolling. For example, a delta of
 				// -240 gives a scroll of -2.
 				if ((msg.wParam.ToInt64() & Interop.WinApi.MK_SHIFT) != 0)
-					scrollAmount = new Vector(Interop.WinApi.WheelDeltaFromWParam(msg.wParam) / 120.0, 0);
+					scrollAmount = new Vector(Interop.WinApi.WheelDeltaFromWParam(msg.wParam) / (double)Interop.WinApi.WHEEL_DELTA, 0);
 				else
-					scrollAmount = new Vector(0, Interop.WinApi.WheelDeltaFromWParam(msg.wParam) / 120.0);
+					scrollAmount = new Vector(0, Interop.WinApi.WheelDeltaFromWParam(msg.wParam) / (double)Interop.WinApi.WHEEL_DELTA);
 			}
 			else
 			{
 				// Horizontal wheel messages change sign!
-				scrollAmount = new Vector(-Interop.WinApi.WheelDeltaFromWParam(msg.wParam) / 120.0, 0);
+				scrollAmount = new Vector(-Interop.WinApi.WheelDeltaFromWParam(msg.wParam) / (double)Interop.WinApi.WHEEL_DELTA, 0);
 			}
 
 			return _target.OnWheelEvent(new ScreenCoord(msg.hWnd,  pt), scrollAmount);
