@@ -417,8 +417,8 @@ namespace Topten.GuiKit
                 }
 
                 // Then pre-translate just to windows involved in the event
-                var ch2 = Window.FromHandle(TopLevelWindow(msg.hWnd));
-                if (ch2 != null && ch2.CallPreTranslateMessage(ref msg, key))
+                var window = Window.FromHandle(TopLevelWindow(msg.hWnd));
+                if (window != null && window.CallPreTranslateMessage(ref msg, key))
                     return true;
             }
 

@@ -297,11 +297,11 @@ namespace Topten.GuiKit
 			for (int i = 0; i < _columns.Count; i++)
 			{
 				// If we're pressing or hovering over this column... 
-				var cs2 = cs;
+				var columnState = cs;
 				if (i == _pressedItem)
-					cs2 |= ControlState.Pressed;
+					columnState |= ControlState.Pressed;
 				if (i == _hoverItem)
-					cs2 |= ControlState.Hover;
+					columnState |= ControlState.Hover;
 
 				// Column rect
 				rcColumn.Width = _columns[i].Width;
@@ -312,10 +312,10 @@ namespace Topten.GuiKit
 				// If there is a next column and it has an Empty Title then we're a minor column - so use minor background & bevel.
 				// This makes the design consistent with how Vista's Explorer handles Major/Minor grid column headers.
 				bool bMajorColumn = i + 1 >= _columns.Count || !string.IsNullOrEmpty(_columns[i + 1].Title);
-				ctx.DrawDrawable(bMajorColumn ? _themeData.MajorItemBackground : _themeData.MinorItemBackground, rcColumn, cs2);
+				ctx.DrawDrawable(bMajorColumn ? _themeData.MajorItemBackground : _themeData.MinorItemBackground, rcColumn, columnState);
 
 				// Title
-				var textColor = _themeData.TextColor.Resolve(cs2);
+				var textColor = _themeData.TextColor.Resolve(columnState);
 				if (!string.IsNullOrEmpty(_columns[i].Title))
 				{
 					// The title is inset 5 points on each side. A sort indicator takes the last 10

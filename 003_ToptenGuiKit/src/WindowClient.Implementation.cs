@@ -275,12 +275,12 @@ namespace Topten.GuiKit
             {
                 // No position is set, so the IME falls back to its own default composition
                 // placement.
-                WinApi.COMPOSITIONFORM comp2 = new WinApi.COMPOSITIONFORM()
+                WinApi.COMPOSITIONFORM comp = new WinApi.COMPOSITIONFORM()
                 {
                     dwStyle = WinApi.CFS_DEFAULT,
                     rcArea = new WinApi.RECT()
                 };
-                WinApi.ImmSetCompositionWindow(hIMC, ref comp2);
+                WinApi.ImmSetCompositionWindow(hIMC, ref comp);
             }
 			WinApi.ImmReleaseContext(_handle, hIMC);
         }

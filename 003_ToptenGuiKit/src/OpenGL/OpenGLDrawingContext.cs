@@ -574,17 +574,17 @@ namespace Topten.GuiKit.OpenGL
 				// text's own width, which keeps the sprite tight.
 				tb.MaxWidth = tb.MeasuredWidth;
 
-				var bitmap2 = new GpuBitmap(tb.MeasuredWidth + sprite_border, tb.MeasuredHeight, PixelScale);
-				bitmap = bitmap2;
+				var gpuBitmap = new GpuBitmap(tb.MeasuredWidth + sprite_border, tb.MeasuredHeight, PixelScale);
+				bitmap = gpuBitmap;
 
-				bitmap2.AutoClear = true;
+				gpuBitmap.AutoClear = true;
 
-				using (var surface = bitmap2.MapSurface())
+				using (var surface = gpuBitmap.MapSurface())
 				{
 					surface.Canvas.Translate((float)(sprite_border / 2), 0);
 					tb.Paint(surface.Canvas, TextPaintOptions);
 				}
-				bitmap2.UnmapSurface();
+				gpuBitmap.UnmapSurface();
 
 				_textSprites.Add(key, bitmap);
 			}
@@ -627,16 +627,16 @@ namespace Topten.GuiKit.OpenGL
 
 			if (!_textSprites.TryGetValue(key, out BitmapBase bitmap))
 			{
-				var bitmap2 = new GpuBitmap(text.MeasuredWidth + sprite_border, text.MeasuredHeight, (double)PixelScale);
-				bitmap = bitmap2;
+				var gpuBitmap = new GpuBitmap(text.MeasuredWidth + sprite_border, text.MeasuredHeight, (double)PixelScale);
+				bitmap = gpuBitmap;
 
-				bitmap2.AutoClear = true;
-				using (var surface = bitmap2.MapSurface())
+				gpuBitmap.AutoClear = true;
+				using (var surface = gpuBitmap.MapSurface())
 				{
 					surface.Canvas.Translate((float)(sprite_border / 2), 0);
 					text.Paint(surface.Canvas, TextPaintOptions);
 				}
-				bitmap2.UnmapSurface();
+				gpuBitmap.UnmapSurface();
 
 				_textSprites.Add(key, bitmap);
 			}
@@ -675,10 +675,10 @@ namespace Topten.GuiKit.OpenGL
 
 			if (!_textSprites.TryGetValue(key, out BitmapBase bitmap))
 			{
-				var bitmap2 = new GpuBitmap(text.MeasuredWidth + sprite_border, text.MeasuredHeight, PixelScale);
-				bitmap = bitmap2;
-				bitmap2.AutoClear = true;
-				using (var surface = bitmap2.MapSurface())
+				var gpuBitmap = new GpuBitmap(text.MeasuredWidth + sprite_border, text.MeasuredHeight, PixelScale);
+				bitmap = gpuBitmap;
+				gpuBitmap.AutoClear = true;
+				using (var surface = gpuBitmap.MapSurface())
 				{
 					if (surface!=null)
 					  { 
@@ -703,7 +703,7 @@ namespace Topten.GuiKit.OpenGL
 						text.Paint(surface.Canvas, TextPaintOptions);
 					}
 				}
-				bitmap2.UnmapSurface();
+				gpuBitmap.UnmapSurface();
 
 				_textSprites.Add(key, bitmap);
 			}
@@ -885,9 +885,9 @@ namespace Topten.GuiKit.OpenGL
 			{
 				if (i != _currentTextureInfo)
 				{ 
-					var s2 = AllocInTexture(i, width, height);
-					if (s2 != null)
-						return s2;
+					var s = AllocInTexture(i, width, height);
+					if (s != null)
+						return s;
 				}
 			}
 
@@ -925,12 +925,12 @@ namespace Topten.GuiKit.OpenGL
 				new_height = _minTextureSize;
 
 			// Create new texture
-			var ti3 = CreateTexture(new_width, new_height);
-			if (ti3 == null)
+			var newTexture = CreateTexture(new_width, new_height);
+			if (newTexture == null)
 				return null;
 
 			// Should succeed on the new texture
-			return AllocInTexture(ti3, width, height);
+			return AllocInTexture(newTexture, width, height);
 		}
 
 		void FreeSubTexture(SubTexture sub)
@@ -982,33 +982,33 @@ namespace Topten.GuiKit.OpenGL
 			var img = bitmapOrImage.GetBitmap(finalScale);
 
 			// Allocate a texture?
-			if (!_subTextureMap.TryGetValue( img.uniqueId, out SubTexture sub2))
+			if (!_subTextureMap.TryGetValue( img.uniqueId, out SubTexture imageSub))
 			{
 				// Reserve a one-pixel border on every side so linear sampling at the image edge
 				// reads the cleared margin, not a neighbouring atlas entry. For example, a 30x20
 				// image takes a 32x22 region.
-				sub2 = AllocSubTexture(img.PixelWidth + 2, img.PixelHeight + 2);
-				if (sub2 == null)
+				imageSub = AllocSubTexture(img.PixelWidth + 2, img.PixelHeight + 2);
+				if (imageSub == null)
 				{
 					return null;
 				}
 
-				_subTextureMap.Add(img.uniqueId, sub2);
-				sub2.Owner = new System.WeakReference<BitmapBase>(img);
-				sub2.TextureUV = Rectangle.FromCoords((sub2.Region.x + 1) / (double)sub2.TextureInfo._atlas.Width, (sub2.Region.y + 1) / (double)sub2.TextureInfo._atlas.Height,
-                    (sub2.Region.x + 1 + img.PixelWidth) / (double)sub2.TextureInfo._atlas.Width, (sub2.Region.y + 1 + img.PixelHeight) / (double)sub2.TextureInfo._atlas.Height);
+				_subTextureMap.Add(img.uniqueId, imageSub);
+				imageSub.Owner = new System.WeakReference<BitmapBase>(img);
+				imageSub.TextureUV = Rectangle.FromCoords((imageSub.Region.x + 1) / (double)imageSub.TextureInfo._atlas.Width, (imageSub.Region.y + 1) / (double)imageSub.TextureInfo._atlas.Height,
+                    (imageSub.Region.x + 1 + img.PixelWidth) / (double)imageSub.TextureInfo._atlas.Width, (imageSub.Region.y + 1 + img.PixelHeight) / (double)imageSub.TextureInfo._atlas.Height);
 			}
 
-			if (sub2.Revision != img.revision)
+			if (imageSub.Revision != img.revision)
 			{
 				// Clear the whole region, border included, before uploading at +1,+1, so the
 				// margin stays transparent after a revision change.
-				sub2.Texture.Clear(sub2.Region.x, sub2.Region.y, sub2.Region.w, sub2.Region.h);
-				sub2.Texture.SetBits(sub2.Region.x+1, sub2.Region.y+1, img.SKBitmap);
-				sub2.Revision = img.revision;
+				imageSub.Texture.Clear(imageSub.Region.x, imageSub.Region.y, imageSub.Region.w, imageSub.Region.h);
+				imageSub.Texture.SetBits(imageSub.Region.x+1, imageSub.Region.y+1, img.SKBitmap);
+				imageSub.Revision = img.revision;
 			}
-            sub2.LastUsedRenderCycle = _renderCycle;
-            return sub2;
+            imageSub.LastUsedRenderCycle = _renderCycle;
+            return imageSub;
 		}
 
 		Rectangle CalculateUV(Rectangle uv, Rectangle rcImage, Rectangle rcSrc)
