@@ -787,7 +787,7 @@ namespace Topten.GuiKit
 							rowPos[r + cell.originView.RowSpan - 1].bottom);
 
 						// Work out alignment
-						var alignment = (Gravity)(((int)cells.colMetrics[c].alignment & 0x07) | ((int)cells.rowMetrics[r].alignment & 0x38));
+						var alignment = (Gravity)(((int)cells.colMetrics[c].alignment & (int)Gravity.MaskH) | ((int)cells.rowMetrics[r].alignment & (int)Gravity.MaskV));
 
 						// Layout
 						cell.originView.Layout(bounds, alignment);
