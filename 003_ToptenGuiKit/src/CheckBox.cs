@@ -171,7 +171,7 @@ namespace Topten.GuiKit
 			{
 				// Space only marks the box as pressed. The toggle happens on release, and only if
 				// the press was seen here. All other keys go to the base handler.
-				if (key.KeyCode == 32)
+				if (key.KeyCode == KeyCode.Space)
 				{
 					StatePressed = true;
 					return;
@@ -179,7 +179,7 @@ namespace Topten.GuiKit
 			}
 			else if (key.IsRelease)
 			{
-				if (key.KeyCode == 32 && StatePressed)
+				if (key.KeyCode == KeyCode.Space && StatePressed)
 				{
 					OnClick();
 					StatePressed = false;
