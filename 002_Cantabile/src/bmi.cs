@@ -4,38 +4,38 @@ using Topten.JsonKit;
 
 public sealed class ChannelSet : IndicatorDefinition, INodeTree, IAudioDevice
 {
-    string vom;
-    MediaPlayerRack von;
+    string _label;
+    MediaPlayerRack _source;
     /// <summary>
     /// Only this field carries a Json key, so the label and source rack are not saved with the
     /// channels.
     /// </summary>
     [Json("channels")]
-    List<ChannelItem> voo = new List<ChannelItem>();
+    List<ChannelItem> _channels = new List<ChannelItem>();
 
     public string GetLabel()
     {
-        return vom;
+        return _label;
     }
 
     public void SetLabel(string name)
     {
-        vom = name;
+        _label = name;
     }
 
     public MediaPlayerRack GetSource()
     {
-        return von;
+        return _source;
     }
 
     public void SetSource(MediaPlayerRack collection)
     {
-        von = collection;
+        _source = collection;
     }
 
     public List<ChannelItem> GetChannels()
     {
-        return voo;
+        return _channels;
     }
 
     public override bool IsActive() => false;
@@ -57,28 +57,28 @@ public sealed class ChannelSet : IndicatorDefinition, INodeTree, IAudioDevice
 
     IEnumerable<INamedNode> INodeTree.GetNodes()
     {
-        return voo;
+        return _channels;
     }
 
     void INodeTree.SetNodes(IEnumerable<INamedNode> value)
     {
-        voo.Clear();
+        _channels.Clear();
         // Clear runs before the cast, so a node that is not a ChannelItem throws midway and leaves
         // the list empty or partly filled. Passing the list's own enumeration here would also
         // clear it first, leaving it empty.
-        voo.AddRange(value.Cast<ChannelItem>());
+        _channels.AddRange(value.Cast<ChannelItem>());
     }
 }
 
 public sealed class MenuProvider : CommandTarget
 {
-    AudioMidiRack vow;
+    AudioMidiRack _rack;
 
-    protected override AudioMidiRack GetRack() => vow;
+    protected override AudioMidiRack GetRack() => _rack;
 
     public void SetConfig(AudioMidiRack patch)
     {
-        vow = patch;
+        _rack = patch;
     }
 
     /// <summary>
