@@ -175,9 +175,9 @@ abstract class BindingPointBase : IPluginSlot, IVolumeControl, INameHolder
     /// <summary>
     /// Passing null detaches the sink; attach also runs OnConnected, detach does not.
     /// </summary>
-    public void SetEditor(IPluginEditor icn)
+    public void SetEditor(IPluginEditor sink)
     {
-        _sink = icn;
+        _sink = sink;
         if (_sink != null)
         {
             OnSinkAttached();
@@ -485,9 +485,9 @@ abstract class BindingPointBase : IPluginSlot, IVolumeControl, INameHolder
         if (type == null)
             return null;
 
-        DualNameAttribute ja;
-        if (_attributesByType.TryGetValue(type, out ja))
-            return ja.GetFirst();
+        DualNameAttribute attribute;
+        if (_attributesByType.TryGetValue(type, out attribute))
+            return attribute.GetFirst();
 
         return null;
     }
@@ -501,10 +501,10 @@ abstract class BindingPointBase : IPluginSlot, IVolumeControl, INameHolder
     // Get display name for type
     public static string GetDisplayName(Type type)
     {
-        DualNameAttribute ja;
-        if (type != null && _attributesByType.TryGetValue(type, out ja))
+        DualNameAttribute attribute;
+        if (type != null && _attributesByType.TryGetValue(type, out attribute))
         {
-            return ja.GetSecond();
+            return attribute.GetSecond();
         }
         // Unregistered or null types show a localized placeholder.
         return Localizer.Translate("Unknown", null);

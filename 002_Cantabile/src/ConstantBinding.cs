@@ -14,9 +14,9 @@ sealed class ConstantBinding : MatchRuleBase
         return constValue;
     }
 
-    internal override void Dump(int jo)
+    internal override void Dump(int indent)
     {
         // A null constant would throw here on ToString.
-        TreeDumper.WriteIndented(jo, Strings.Binding_Const, new object[] { constValue.ToString() });
+        TreeDumper.WriteIndented(indent, Strings.Binding_Const, new object[] { constValue.ToString() });
     }
 }
