@@ -36,95 +36,94 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
         };
         entryList = bindingsList;
 
-        var layout1 = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Horizontal) {
+        var objectLayout = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Horizontal) {
             Spacing = 5d,
             Height = -2d,
             Width = -1d,
             Gravity = Topten.GuiKit.Gravity.CenterVertical
         };
-        Topten.GuiKit.View[] array = new Topten.GuiKit.View[2] {
+        Topten.GuiKit.View[] objectRowViews = new Topten.GuiKit.View[2] {
             new Topten.GuiKit.Label(Localizer.Translate(StringDecoder.GetString(1410008495), null)) {
                 Width = 120d
             },
             null
         };
-        var combo1 = new Topten.GuiKit.ComboBox<IAliasable>() {
+        var objectComboBox = new Topten.GuiKit.ComboBox<IAliasable>() {
             Width = -1d
         };
-        combo1.FormatItem = new System.Func<IAliasable, string>((IAliasable a) => {
+        objectComboBox.FormatItem = new System.Func<IAliasable, string>((IAliasable a) => {
             if (a != null) {
                 return a.Description();
             }
             return Localizer.Translate(StringDecoder.GetString(1410008456), null);
         });
-        var combo2 = combo1;
-        objectCombo = combo1;
-        array[1] = combo2;
-        layout1.InitSubViews = array;
+        objectCombo = objectComboBox;
+        objectRowViews[1] = objectComboBox;
+        objectLayout.InitSubViews = objectRowViews;
 
-        var layout2 = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Horizontal) {
+        var propertyLayout = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Horizontal) {
             Spacing = 5d,
             Height = -2d,
             Width = -1d,
             Gravity = Topten.GuiKit.Gravity.CenterVertical
         };
-        Topten.GuiKit.View[] array1 = new Topten.GuiKit.View[2] {
+        Topten.GuiKit.View[] propertyRowViews = new Topten.GuiKit.View[2] {
             new Topten.GuiKit.Label(Localizer.Translate(StringDecoder.GetString(1410008508), null)) {
                 Width = 120d
             },
             null
         };
-        var combo3 = (propertyCombo = new Topten.GuiKit.ComboBox<LearnBindingDialog.PropertyChoice>() {
+        var propertyComboBox = (propertyCombo = new Topten.GuiKit.ComboBox<LearnBindingDialog.PropertyChoice>() {
             Width = -1d,
             FormatItem = FormatProperty
         });
-        array1[1] = combo3;
-        layout2.InitSubViews = array1;
-        propertyRow = layout2;
+        propertyRowViews[1] = propertyComboBox;
+        propertyLayout.InitSubViews = propertyRowViews;
+        propertyRow = propertyLayout;
 
-        var label2 = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Horizontal) {
+        var sourceLayout = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Horizontal) {
             Spacing = 5d,
             Height = -2d,
             Width = -1d,
             Gravity = Topten.GuiKit.Gravity.CenterVertical
         };
-        Topten.GuiKit.View[] array2 = new Topten.GuiKit.View[2] {
+        Topten.GuiKit.View[] sourceRowViews = new Topten.GuiKit.View[2] {
             new Topten.GuiKit.Label(Localizer.Translate(StringDecoder.GetString(1410008524), null)) {
                 Width = 120d
             },
             null
         };
-        var combo4 = new Topten.GuiKit.ComboBox<RackDocument>() {
+        var sourceComboBox = new Topten.GuiKit.ComboBox<RackDocument>() {
             Width = -1d,
             FormatItem = LearnBindingDialog.Formatters.formatSourceCache ?? (LearnBindingDialog.Formatters.formatSourceCache = new System.Func<RackDocument, string>(LearnBindingDialog.Formatters.Instance.FormatSource)),
             SelectionChanged = () => SelectSource(sourceCombo.SelectedItem)
         };
-        sourceCombo = combo4;
-        array2[1] = combo4;
-        label2.InitSubViews = array2;
-        sourceRow = label2;
+        sourceCombo = sourceComboBox;
+        sourceRowViews[1] = sourceComboBox;
+        sourceLayout.InitSubViews = sourceRowViews;
+        sourceRow = sourceLayout;
 
         layout.InitSubViews = new Topten.GuiKit.View[6] {
             label1,
             bindingsList,
-            layout1,
-            layout2,
-            label2,
+            objectLayout,
+            propertyLayout,
+            sourceLayout,
             new Topten.GuiKit.OKCancelButtons(Topten.GuiKit.Orientation.Horizontal)
         };
         base.Content = layout;
     }
 
-    public static void Show(RackDocument a, ConfigurableNode b, BindingSlot o) {
-        var a1 = new SessionState() {
-            Model = b,
-            Sources = new System.Collections.Generic.List<RackDocument>() { a },
-            PatchStore = o
+    public static void Show(RackDocument source, ConfigurableNode model, BindingSlot patchStore) {
+        var sessionState = new SessionState() {
+            Model = model,
+            Sources = new System.Collections.Generic.List<RackDocument>() { source },
+            PatchStore = patchStore
         };
-        Show(a1);
+        Show(sessionState);
     }
 
-    public static void Show(SessionState a) {
+    public static void Show(SessionState newState) {
         // Only one dialog exists at a time. A second Show reuses it and replaces its state.
         if (instance != null) {
             instance.Open();
@@ -136,7 +135,7 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
             // The saved placement is applied after Open. OnWillClose writes it back.
             instance.Placement = MainWindow2.Instance.LearnBindingDialogPlacement;
         }
-        instance.SetState(a);
+        instance.SetState(newState);
     }
 
     public static void CloseIfOpen() {
@@ -156,15 +155,15 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
             // Splits each routing key into a base key and a JSON brace suffix. Only keys whose
             // base matches a child name appear in the list.
             var valueTuple = KeyedValues.SplitBraceSuffix(key);
-            var item = valueTuple.Item1;
-            var item2 = valueTuple.Item2;
+            var baseKey = valueTuple.Item1;
+            var jsonSuffix = valueTuple.Item2;
             var choice = new LearnBindingDialog.PropertyChoice();
-            if (items.TryGetValue(item, out choice.property)) {
-                choice.key = item;
+            if (items.TryGetValue(baseKey, out choice.property)) {
+                choice.key = baseKey;
                 choice.displayName = choice.property.path;
-                choice.valueJson = item2;
-                if (item2 != null) {
-                    var parsed = state.ProjectContext.ResolveHandler(item);
+                choice.valueJson = jsonSuffix;
+                if (jsonSuffix != null) {
+                    var parsed = state.ProjectContext.ResolveHandler(baseKey);
                     // The suffix is parsed into the resolved handler so a name format on it can
                     // replace the placeholder in the property path.
                     Topten.JsonKit.Json.ParseInto(choice.valueJson, parsed);
@@ -178,13 +177,13 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
         propertyCombo.SelectedIndex = 0;
     }
 
-    private void SetState(SessionState a) {
+    private void SetState(SessionState newState) {
         if (state != null && state.RoutingTable != null) {
             // Detaches the change callback from the previous routing table so it no longer reloads
             // this dialog's property list.
             state.RoutingTable.Changed = null;
         }
-        state = a;
+        state = newState;
         sourceCombo.Items.Clear();
         propertyCombo.Items.Clear();
         // With no sources, the old subscriptions are dropped and both combos stay empty.
@@ -210,27 +209,27 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
         sourceCombo.SelectedItem = currentSource;
     }
 
-    private void OnBindingEvent(IBindingSource a) {
-        var item = new LearnBindingDialog.BindingEntry(a);
+    private void OnBindingEvent(IBindingSource source) {
+        var item = new LearnBindingDialog.BindingEntry(source);
         AddEntry(item);
     }
 
-    private void SelectSource(RackDocument a) {
+    private void SelectSource(RackDocument source) {
         // Reselecting the same source keeps the existing subscriptions and the object list as they
         // are.
-        if (currentSource == a) {
+        if (currentSource == source) {
             return;
         }
         // The old source's subscriptions are released before the new ones are added. Each
         // Subscribe returns the action that undoes it.
         Unsubscribe();
-        currentSource = a;
+        currentSource = source;
         var hashSet = new System.Collections.Generic.HashSet<IAliasable>();
         IBindableObjectProvider provider = currentSource;
         if (provider != null) {
-            foreach (var a2 in provider.BindableObjects()) {
-                System.Action a3 = a2.Subscribe(OnBindingEvent);
-                subscriptions.Add(a3);
+            foreach (var bindable in provider.BindableObjects()) {
+                System.Action unsubscribe = bindable.Subscribe(OnBindingEvent);
+                subscriptions.Add(unsubscribe);
             }
         }
         objectCombo.Items.Clear();
@@ -326,16 +325,16 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
         instance = null;
     }
 
-    private string FormatProperty(LearnBindingDialog.PropertyChoice a) {
+    private string FormatProperty(LearnBindingDialog.PropertyChoice choice) {
         if (state.ProjectContext == null) {
             return StringDecoder.GetString(1410034335);
         }
-        return state.ProjectContext.Description() + StringDecoder.GetString(1410044274) + a.displayName;
+        return state.ProjectContext.Description() + StringDecoder.GetString(1410044274) + choice.displayName;
     }
 
-    private void AddEntry(LearnBindingDialog.BindingEntry a) {
+    private void AddEntry(LearnBindingDialog.BindingEntry newEntry) {
         var matcher = new LearnBindingDialog.EntryMatcher() {
-            entry = a
+            entry = newEntry
         };
         // An entry equal on source id, source JSON, property name and value JSON is not added
         // twice. Matches refreshes its tick count instead.
@@ -360,14 +359,14 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
 
         public string displayText;
 
-        public BindingEntry(IBindingSource a) {
+        public BindingEntry(IBindingSource source) {
             createdTicks = Clock.GetTickCount();
-            sourceId = a.GetTarget().Title();
-            sourceJson = Topten.JsonKit.Json.Format(a.GetTarget(), Topten.JsonKit.JsonOptions.None);
-            propertyName = a.GetName();
-            valueJson = Topten.JsonKit.Json.Format(a, Topten.JsonKit.JsonOptions.None);
+            sourceId = source.GetTarget().Title();
+            sourceJson = Topten.JsonKit.Json.Format(source.GetTarget(), Topten.JsonKit.JsonOptions.None);
+            propertyName = source.GetName();
+            valueJson = Topten.JsonKit.Json.Format(source, Topten.JsonKit.JsonOptions.None);
             // First throws unless the target has a Property child named after the source.
-            string text = a.GetTarget().GetChildren().First(delegate (ResourceEntry entry)
+            string text = source.GetTarget().GetChildren().First(delegate (ResourceEntry entry)
             {
                 if ((entry.data & ItemKind.Property) == ItemKind.Property) {
                     return entry.name == propertyName;
@@ -375,33 +374,33 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
                 return false;
             })
             .path;
-            if (a is INameHolder nameHolder) {
+            if (source is INameHolder nameHolder) {
                 text = nameHolder.GetName().Replace(StringDecoder.GetString(1410071829), text);
             }
-            displayText = a.GetTarget().Description() + StringDecoder.GetString(1410044274) + text;
+            displayText = source.GetTarget().Description() + StringDecoder.GetString(1410044274) + text;
         }
 
-        public bool Matches(LearnBindingDialog.BindingEntry a) {
-            if (sourceId != a.sourceId) {
+        public bool Matches(LearnBindingDialog.BindingEntry other) {
+            if (sourceId != other.sourceId) {
                 return false;
             }
-            if (sourceJson != a.sourceJson) {
+            if (sourceJson != other.sourceJson) {
                 return false;
             }
-            if (propertyName != a.propertyName) {
+            if (propertyName != other.propertyName) {
                 return false;
             }
-            if (valueJson != a.valueJson) {
+            if (valueJson != other.valueJson) {
                 return false;
             }
             // A match also takes the newer entry's tick count, so an event that keeps repeating
             // stays in the list and is not aged out by IsStale.
-            createdTicks = a.createdTicks;
+            createdTicks = other.createdTicks;
             return true;
         }
 
-        public void ApplyTo(BindingSlot a) {
-            a.LoadSource(sourceId, sourceJson, propertyName, valueJson);
+        public void ApplyTo(BindingSlot slot) {
+            slot.LoadSource(sourceId, sourceJson, propertyName, valueJson);
         }
 
         public override string ToString() {
@@ -412,15 +411,15 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
     private sealed class EntryMatcher {
         public LearnBindingDialog.BindingEntry entry;
 
-        internal bool MatchesEntry(LearnBindingDialog.BindingEntry a) {
-            return a != null && a.Matches(entry);
+        internal bool MatchesEntry(LearnBindingDialog.BindingEntry other) {
+            return other != null && other.Matches(entry);
         }
 
-        internal bool IsStale(LearnBindingDialog.BindingEntry a) {
+        internal bool IsStale(LearnBindingDialog.BindingEntry other) {
             // Keeps null (the placeholder row) out and drops entries more than 2000 ticks older
             // than the newest one. The subtraction is unsigned, so a wrap of the tick counter
             // still gives the right gap: 5 minus 4294967290 is 11.
-            return a == null || entry.createdTicks - a.createdTicks > 2000u;
+            return other == null || entry.createdTicks - other.createdTicks > 2000u;
         }
     }
 
@@ -448,40 +447,40 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
 
         public static System.Action<System.Action> invokeAction;
 
-        public string FormatEntry(LearnBindingDialog.BindingEntry a) {
-            if (a != null) {
-                return a.ToString();
+        public string FormatEntry(LearnBindingDialog.BindingEntry entry) {
+            if (entry != null) {
+                return entry.ToString();
             }
             return Localizer.Translate(StringDecoder.GetString(1410008396), null);
         }
 
-        public string FormatMember(IAliasable a) {
-            if (a != null) {
-                return a.Description();
+        public string FormatMember(IAliasable member) {
+            if (member != null) {
+                return member.Description();
             }
             return Localizer.Translate(StringDecoder.GetString(1410008456), null);
         }
 
-        public string FormatSource(RackDocument a) {
-            return a.GetDisplayName();
+        public string FormatSource(RackDocument document) {
+            return document.GetDisplayName();
         }
 
-        public string FormatMemberName(IAliasable a) {
-            return a.Description();
+        public string FormatMemberName(IAliasable member) {
+            return member.Description();
         }
     }
 }
 
 internal static class TimeConverter {
-    public static System.DateTime FromUnixMilliseconds(long a) {
+    public static System.DateTime FromUnixMilliseconds(long milliseconds) {
         // The epoch is built with Kind Unspecified, so no time-zone conversion is applied. 0 gives
         // 1970-01-01 00:00.
-        return new System.DateTime(1970, 1, 1).AddMilliseconds(a);
+        return new System.DateTime(1970, 1, 1).AddMilliseconds(milliseconds);
     }
 
-    public static long ToUnixMilliseconds(System.DateTime a) {
+    public static long ToUnixMilliseconds(System.DateTime time) {
         // Truncates toward zero, so 1.9 ms becomes 1.
-        return (long)(a - new System.DateTime(1970, 1, 1)).TotalMilliseconds;
+        return (long)(time - new System.DateTime(1970, 1, 1)).TotalMilliseconds;
     }
 }
 
@@ -496,36 +495,36 @@ internal sealed class BindingNode : NativeHandleObject {
     /// The defaults of 50 and 4 are stored here only. They reach native code only when the setters
     /// are called.
     /// </summary>
-    public BindingNode(IHandleHolder a, RegisteredListItem b) : base(NativeInterop.Interop_Construct(NativeFunction.CreateBindingNode, 0)) {
-        owner = a;
-        InvokeNative(0, a.GetHandle());
-        InvokeNative(1, b.GetHandle3());
+    public BindingNode(IHandleHolder holder, RegisteredListItem item) : base(NativeInterop.Interop_Construct(NativeFunction.CreateBindingNode, 0)) {
+        owner = holder;
+        InvokeNative(0, holder.GetHandle());
+        InvokeNative(1, item.GetHandle3());
     }
 
     public int GetThreshold() {
         return threshold;
     }
 
-    public void SetThreshold(int a) {
+    public void SetThreshold(int value) {
         // The cached value is updated before the native call, so the getter returns the new value
         // even if that call fails.
-        InvokeNative(2, threshold = a);
+        InvokeNative(2, threshold = value);
     }
 
     public int GetRetries() {
         return retries;
     }
 
-    public void SetRetries(int a) {
-        InvokeNative(3, retries = a);
+    public void SetRetries(int value) {
+        InvokeNative(3, retries = value);
     }
 
     public NativeCollection CreateHandle(bool a) {
-        nint b = InvokeNative(4, a);
+        nint handle = InvokeNative(4, a);
         // A zero handle from native code means failure and is never wrapped.
-        if (b == System.IntPtr.Zero) {
+        if (handle == System.IntPtr.Zero) {
             throw new System.InvalidOperationException(StringDecoder.GetString(1410027809));
         }
-        return new NativeCollection(b);
+        return new NativeCollection(handle);
     }
 }
