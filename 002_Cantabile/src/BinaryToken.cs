@@ -86,12 +86,12 @@ internal sealed class BinaryToken : IEquatable<BinaryToken>
 		{
 			throw Err(StringDecoder.GetString(1409895551));
 		}
-		byte[] data2 = ToBytes(StringDecoder.GetString(1409895616), data);
-		List<byte[]> list = SplitChunks(data2);
+		byte[] bytes = ToBytes(StringDecoder.GetString(1409895616), data);
+		List<byte[]> list = SplitChunks(bytes);
 		// The count is taken at creation; SetPayload later does not recompute it.
 		int chunkCount = list.Count;
-		long? time2 = ParameterChecks.ParseNullableLong(StringDecoder.GetString(1409895616), time, track);
-		return new BinaryToken(port, data2, time2, chunkCount);
+		long? parsedTime = ParameterChecks.ParseNullableLong(StringDecoder.GetString(1409895616), time, track);
+		return new BinaryToken(port, bytes, parsedTime, chunkCount);
 	}
 
 	public static List<byte[]> SplitChunks(byte[] data)
@@ -103,7 +103,7 @@ internal sealed class BinaryToken : IEquatable<BinaryToken>
 	/// Splits a byte stream into whole MIDI messages, throwing on any malformed byte instead of
 	/// skipping it.
 	/// </summary>
-	public static List<byte[]> SplitChunks(string k, byte[] data)
+	public static List<byte[]> SplitChunks(string name, byte[] data)
 	{
 		List<byte[]> list = new List<byte[]>();
 		for (int i = 0; i < data.Length; i++)
@@ -113,53 +113,53 @@ internal sealed class BinaryToken : IEquatable<BinaryToken>
 			// must be the end byte 247.
 			if (b == 240)
 			{
-				int num;
-				for (num = i + 1; num < data.Length && data[num] < 128; num++)
+				int end;
+				for (end = i + 1; end < data.Length && data[end] < 128; end++)
 				{
 				}
-				if (num >= data.Length)
+				if (end >= data.Length)
 				{
 					throw Err(StringDecoder.GetString(1409895638) + i + StringDecoder.GetString(1409896203));
 				}
-				if (data[num] != 247)
+				if (data[end] != 247)
 				{
-					throw Err(StringDecoder.GetString(1409896212) + data[num].ToString(StringDecoder.GetString(1410057075)) + StringDecoder.GetString(1409896251) + i);
+					throw Err(StringDecoder.GetString(1409896212) + data[end].ToString(StringDecoder.GetString(1410057075)) + StringDecoder.GetString(1409896251) + i);
 				}
 				// The range end is exclusive, so +1 keeps the terminating byte in the chunk.
-				list.Add(data[i..(num + 1)]);
-				i = num;
+				list.Add(data[i..(end + 1)]);
+				i = end;
 				continue;
 			}
 			// A length of 0 means the byte is not a status byte that starts a known message, such
 			// as a stray data byte.
-			int num2 = MidiMessage.GetMessageLength(b);
-			if (num2 == 0)
+			int length = MidiMessage.GetMessageLength(b);
+			if (length == 0)
 			{
 				throw Err(StringDecoder.GetString(1409896280) + i + StringDecoder.GetString(1409896331) + b.ToString(StringDecoder.GetString(1410057075)) + StringDecoder.GetString(1409896342));
 			}
-			if (i + num2 > data.Length)
+			if (i + length > data.Length)
 			{
-				throw Err(StringDecoder.GetString(1409896382) + i + StringDecoder.GetString(1410057319) + b.ToString(StringDecoder.GetString(1410057075)) + StringDecoder.GetString(1409896437) + num2 + StringDecoder.GetString(1409895943));
+				throw Err(StringDecoder.GetString(1409896382) + i + StringDecoder.GetString(1410057319) + b.ToString(StringDecoder.GetString(1410057075)) + StringDecoder.GetString(1409896437) + length + StringDecoder.GetString(1409895943));
 			}
 			// Every byte after the status byte must be a data byte below 128; e.g. 0x90 0x3C 0x40
 			// passes as one three-byte message.
-			for (int j = i + 1; j < i + num2; j++)
+			for (int j = i + 1; j < i + length; j++)
 			{
 				if (data[j] >= 128)
 				{
 					throw Err(StringDecoder.GetString(1409895953) + data[j].ToString(StringDecoder.GetString(1410057075)) + StringDecoder.GetString(1409895974) + i + StringDecoder.GetString(1409896010));
 				}
 			}
-			list.Add(data[i..(i + num2)]);
+			list.Add(data[i..(i + length)]);
 			// Minus one because the loop's own increment moves past the last byte.
-			i += num2 - 1;
+			i += length - 1;
 		}
 		return list;
 
-		HttpException Err(string message) => ParameterChecks.CreateError(k, message);
+		HttpException Err(string message) => ParameterChecks.CreateError(name, message);
 	}
 
-	public static byte[] ToBytes(string k, object data)
+	public static byte[] ToBytes(string name, object data)
 	{
 		// Strings and dictionaries are enumerable but rejected so only lists of numbers are
 		// accepted.
@@ -185,12 +185,12 @@ internal sealed class BinaryToken : IEquatable<BinaryToken>
 		}
 		return list.ToArray();
 
-		HttpException Err(string message) => ParameterChecks.CreateError(k, message);
+		HttpException Err(string message) => ParameterChecks.CreateError(name, message);
 	}
 
-	private static HttpException Err(string v)
+	private static HttpException Err(string message)
 	{
-		return ParameterChecks.CreateError(StringDecoder.GetString(1409895616), v);
+		return ParameterChecks.CreateError(StringDecoder.GetString(1409895616), message);
 	}
 
 	public override string ToString()
