@@ -19,14 +19,14 @@ internal sealed class ChannelRangeSet
 
     public int TotalLength()
     {
-        int num = 0;
+        int total = 0;
         foreach (ChannelRangeSet.ChannelRange item in _ranges)
         {
             // Ranges are inclusive, so a single note counts as 1, and 60-62 counts as 3.
-            num += item.End - item.Start + 1;
+            total += item.End - item.Start + 1;
         }
 
-        return num;
+        return total;
     }
 
     public IEnumerable<ChannelRangeSet.ChannelRange> GetRanges()
@@ -60,7 +60,7 @@ internal sealed class ChannelRangeSet
             return;
         }
 
-        bool flag = false;
+        bool extended = false;
         for (int i = 0; i < _ranges.Count; i += 1)
         {
             ChannelRangeSet.ChannelRange range = _ranges[i];
@@ -69,19 +69,19 @@ internal sealed class ChannelRangeSet
                 if (range.Start - 1 == note)
                 {
                     range.Start = note;
-                    flag = true;
+                    extended = true;
                     break;
                 }
                 else if (range.End + 1 == note)
                 {
                     range.End = note;
-                    flag = true;
+                    extended = true;
                     break;
                 }
             }
         }
 
-        if (!flag)
+        if (!extended)
         {
             _ranges.Add(new ChannelRange
             {
@@ -106,11 +106,11 @@ internal sealed class ChannelRangeSet
         for (int i = 0; i < _ranges.Count - 1; i++)
         {
             ChannelRangeSet.ChannelRange range = _ranges[i];
-            ChannelRangeSet.ChannelRange range2 = _ranges[i + 1];
+            ChannelRangeSet.ChannelRange nextRange = _ranges[i + 1];
             // The minus one also merges adjacent ranges, so 60-62 and 63-65 become 60-65.
-            if (range.Channel == range2.Channel && range.End >= range2.Start - 1)
+            if (range.Channel == nextRange.Channel && range.End >= nextRange.Start - 1)
             {
-                range.End = Math.Max(range.End, range2.End);
+                range.End = Math.Max(range.End, nextRange.End);
                 _ranges.RemoveAt(i + 1);
                 // Steps back so the merged range is compared again with the range that now follows
                 // it.
@@ -134,33 +134,33 @@ internal sealed class ChannelRangeSet
 
         StringPointer stringPointer = new StringPointer(text);
         // Notes that appear before any channel prefix get channel -1.
-        int num = -1;
+        int channel = -1;
         while (stringPointer[0] != '\0')
         {
             stringPointer.SkipWhiteSpace();
             if (char.IsDigit(stringPointer[0]))
             {
-                int position = stringPointer.Position;
+                int digitsStart = stringPointer.Position;
                 while (char.IsDigit(stringPointer[0]))
                 {
                     stringPointer++;
                 }
 
-                int position2 = stringPointer.Position;
+                int digitsEnd = stringPointer.Position;
                 stringPointer.SkipWhiteSpace();
                 if (stringPointer[0] == ':')
                 {
                     // Text channels count from one and are clamped to 1-16, so "0:" and "1:" both
                     // give channel 0, and "20:" gives 15.
-                    num = int.Parse(stringPointer.Extract(position, position2)) - 1;
-                    if (num < 0)
+                    channel = int.Parse(stringPointer.Extract(digitsStart, digitsEnd)) - 1;
+                    if (channel < 0)
                     {
-                        num = 0;
+                        channel = 0;
                     }
 
-                    if (num > 15)
+                    if (channel > 15)
                     {
-                        num = 15;
+                        channel = 15;
                     }
 
                     stringPointer++;
@@ -168,22 +168,22 @@ internal sealed class ChannelRangeSet
                 else
                 {
                     // Digits without a colon are rewound so the note parser can read them.
-                    stringPointer.Position = position;
+                    stringPointer.Position = digitsStart;
                 }
             }
 
             if (stringPointer[0] == '*')
             {
-                int position3 = stringPointer.Position;
+                int starPosition = stringPointer.Position;
                 stringPointer++;
                 stringPointer.SkipWhiteSpace();
                 if (stringPointer[0] == ':')
                 {
-                    num = -1;
+                    channel = -1;
                 }
                 else
                 {
-                    stringPointer.Position = position3;
+                    stringPointer.Position = starPosition;
                 }
             }
 
@@ -207,14 +207,14 @@ internal sealed class ChannelRangeSet
                 // A reversed range such as "C5-C4" is stored in ascending order.
                 if (start > end)
                 {
-                    int num2 = start;
+                    int oldStart = start;
                     start = end;
-                    end = num2;
+                    end = oldStart;
                 }
 
                 _ranges.Add(new ChannelRange
                 {
-                    Channel = num,
+                    Channel = channel,
                     Start = start,
                     End = end
                 });
@@ -233,7 +233,7 @@ internal sealed class ChannelRangeSet
     {
         System.Text.StringBuilder stringBuilder = new System.Text.StringBuilder();
         // Starts at -2, a value no range has, so the first range always writes its channel prefix.
-        int num = -2;
+        int lastChannel = -2;
         for (int i = 0; i < _ranges.Count; i += 1)
         {
             if (i > 0)
@@ -244,7 +244,7 @@ internal sealed class ChannelRangeSet
             ChannelRangeSet.ChannelRange range = _ranges[i];
             // The channel prefix is written only when the channel changes; the sort keeps each
             // channel's ranges together.
-            if (range.Channel != num)
+            if (range.Channel != lastChannel)
             {
                 if (range.Channel == -1)
                 {
@@ -258,7 +258,7 @@ internal sealed class ChannelRangeSet
                     stringBuilder.Append(':');
                 }
 
-                num = range.Channel;
+                lastChannel = range.Channel;
             }
 
             if (range.Start == range.End)
