@@ -317,40 +317,40 @@ internal sealed class CommandLineOptions
 		{
 			// Strips one or two leading prefix characters so both switch spellings reach the same
 			// name.
-			string text = arg.Substring(arg.StartsWith(StringDecoder.GetString(1410052233)) ? 2 : 1);
-			string name = null;
+			string switchText = arg.Substring(arg.StartsWith(StringDecoder.GetString(1410052233)) ? 2 : 1);
+			string value = null;
 			// Only the first colon splits name from value, so a value may itself contain colons,
 			// as in a drive path.
-			int num = text.IndexOf(':');
-			if (num >= 0)
+			int colonIndex = switchText.IndexOf(':');
+			if (colonIndex >= 0)
 			{
-				name = text.Substring(num + 1);
-				text = text.Substring(0, num);
+				value = switchText.Substring(colonIndex + 1);
+				switchText = switchText.Substring(0, colonIndex);
 			}
 			// Switch names compare case-insensitively; the value part keeps its case.
-			string option = text.ToLower();
+			string option = switchText.ToLower();
 			if (option == StringDecoder.GetString(1410052240))
 			{
-				SetConfigFile(name);
+				SetConfigFile(value);
 			}
 			else if (option == StringDecoder.GetString(1410052281))
 			{
 				// Relative paths are fixed against the current directory at parse time, so a later
 				// directory change does not move them.
-				SetRootDirectory(Path.GetFullPath(name));
+				SetRootDirectory(Path.GetFullPath(value));
 			}
 			else if (option == StringDecoder.GetString(1410052300))
 			{
-				SetLogDirectory(Path.GetFullPath(name));
+				SetLogDirectory(Path.GetFullPath(value));
 			}
 			else if (option == StringDecoder.GetString(1410052259))
 			{
-				SetUrlPrefix(name);
+				SetUrlPrefix(value);
 			}
 			else if (option == StringDecoder.GetString(1410052313))
 			{
 				// Throws unless the value is a plain decimal in 1..65535.
-				SetListenPort(ParsePort(StringDecoder.GetString(1410053049), name));
+				SetListenPort(ParsePort(StringDecoder.GetString(1410053049), value));
 			}
 			else if (option == StringDecoder.GetString(1410052349))
 			{
@@ -381,7 +381,7 @@ internal sealed class CommandLineOptions
 			}
 			else if (option == StringDecoder.GetString(1410044815))
 			{
-				SetOutputPath(name);
+				SetOutputPath(value);
 			}
 			else if (option == StringDecoder.GetString(1410052921))
 			{
@@ -395,7 +395,7 @@ internal sealed class CommandLineOptions
 			{
 				// A missing or non-numeric count stores -1 instead of failing.
 				int result;
-				if (name != null && int.TryParse(name, out result))
+				if (value != null && int.TryParse(value, out result))
 				{
 					SetThreadCount(result);
 				}
@@ -419,7 +419,7 @@ internal sealed class CommandLineOptions
 			else if (option == StringDecoder.GetString(1410053028))
 			{
 				// Throws on a missing or non-numeric value, unlike the thread count.
-				SetTimeoutTicks(uint.Parse(name));
+				SetTimeoutTicks(uint.Parse(value));
 			}
 			else
 			{
@@ -429,12 +429,12 @@ internal sealed class CommandLineOptions
 			return true;
 		}
 		// Each positional kind may appear once; a second one of the same kind throws.
-		string text2 = AppEnvironment.GetFileKind(arg);
-		if (!(text2 == StringDecoder.GetString(1410053098)))
+		string fileKind = AppEnvironment.GetFileKind(arg);
+		if (!(fileKind == StringDecoder.GetString(1410053098)))
 		{
-			if (!(text2 == StringDecoder.GetString(1410052658)))
+			if (!(fileKind == StringDecoder.GetString(1410052658)))
 			{
-				if (!(text2 == StringDecoder.GetString(1410052739)))
+				if (!(fileKind == StringDecoder.GetString(1410052739)))
 				{
 					throw new InvalidOperationException(string.Format(Localizer.Translate(StringDecoder.GetString(1410052817), null), arg));
 				}
