@@ -6,7 +6,7 @@ public sealed class AutoSizedTextView : TextView
         : base(Text)
     {
         // Sizes to fit the text height while filling the parent's width.
-        Gravity = (Gravity)36;
+        Gravity = Gravity.Fill;
         Width = -1;
         Height = -2;
         MarginTop = 20;
