@@ -45,16 +45,16 @@ internal static class BindingParsers
     {
         return new HttpException(409, $"{StringDecoder.GetString(1409907402)}{context}{StringDecoder.GetString(1410068699)}{DescribeLink(link)}{StringDecoder.GetString(1410055928)}{message}");
     }
-    public static ItemHolder CreateActionBinding(IReadOnlyList<IPluginDescriptor> a, object b, object variantIndex)
+    public static ItemHolder CreateActionBinding(IReadOnlyList<IPluginDescriptor> descriptors, object query, object variantIndex)
     {
-        var node = ConfigNode2.Parse(StringDecoder.GetString(1409907413), b);
+        var node = ConfigNode2.Parse(StringDecoder.GetString(1409907413), query);
         var variantIndexStr = variantIndex as string;
         // The variant index must be a string, and it is checked before the lookup so a bad index
         // fails without searching.
         if (variantIndexStr == null)
             throw ParameterChecks.CreateError(StringDecoder.GetString(1409907413), StringDecoder.GetString(1409907428) + ParameterChecks.DescribeValue(variantIndex) + StringDecoder.GetString(1410061852));
 
-        var ctrl = FindParameter(a, node);
+        var ctrl = FindParameter(descriptors, node);
         string errMsg = null;
         // Checks run in order and only the first failing one is reported, as a 409 error
         // describing the control.
@@ -77,13 +77,13 @@ internal static class BindingParsers
         holder.SetLabel(variantIndexStr);
         return holder;
     }
-    public static ConnectionInfo FindConnection(IReadOnlyList<IPluginDescriptor> a, object b, object how)
+    public static ConnectionInfo FindConnection(IReadOnlyList<IPluginDescriptor> descriptors, object query, object how)
     {
-        var node = ConfigNode2.Parse(StringDecoder.GetString(1409907413), b);
+        var node = ConfigNode2.Parse(StringDecoder.GetString(1409907413), query);
         // The kind is read before the lookup, so a bad kind fails without searching.
         var kind = ParseOptionKind(how);
         var connection = new ConnectionInfo();
-        connection.SetSource(FindParameter(a, node));
+        connection.SetSource(FindParameter(descriptors, node));
         connection.SetTarget(kind);
         return connection;
     }
@@ -112,13 +112,13 @@ internal static class BindingParsers
             Name = nameXlate(name),
         };
     }
-    public static IPluginDescriptor FindParameterByName(IReadOnlyList<IPluginDescriptor> a, object b)
+    public static IPluginDescriptor FindParameterByName(IReadOnlyList<IPluginDescriptor> descriptors, object value)
     {
-        if (b is not string name || name.Length == 0)
-            throw ParameterChecks.CreateError(StringDecoder.GetString(1409907875), StringDecoder.GetString(1409907884) + ParameterChecks.DescribeValue(b) + StringDecoder.GetString(1410061852));
+        if (value is not string name || name.Length == 0)
+            throw ParameterChecks.CreateError(StringDecoder.GetString(1409907875), StringDecoder.GetString(1409907884) + ParameterChecks.DescribeValue(value) + StringDecoder.GetString(1410061852));
 
         // Returns the first descriptor that matches; none gives 404 with the quoted name.
-        return a.FirstOrDefault(p => ConfigNode2.IsMatchFor(name, p)) ??
+        return descriptors.FirstOrDefault(p => ConfigNode2.IsMatchFor(name, p)) ??
             throw new HttpException(404, StringDecoder.GetString(1409908487) + ConfigNode2.Quote(name));
     }
 }
@@ -134,16 +134,16 @@ internal sealed class TriggerSpec : IEquatable<TriggerSpec>
 
 	private Type EqualityContract => typeof(TriggerSpec);
 
-	public TriggerSpec(Nullable<NativeCallback> a, PortInfo2 b)
+	public TriggerSpec(Nullable<NativeCallback> callbackKind, PortInfo2 port)
 	{
-		kind = a;
-		payload = b;
+		kind = callbackKind;
+		payload = port;
 	}
 
-	private TriggerSpec(TriggerSpec a)
+	private TriggerSpec(TriggerSpec other)
 	{
-		kind = a.kind;
-		payload = a.payload;
+		kind = other.kind;
+		payload = other.payload;
 	}
 
 	public Nullable<NativeCallback> GetKind()
@@ -151,9 +151,9 @@ internal sealed class TriggerSpec : IEquatable<TriggerSpec>
 		return kind;
 	}
 
-	public void SetKind(Nullable<NativeCallback> a)
+	public void SetKind(Nullable<NativeCallback> value)
 	{
-		kind = a;
+		kind = value;
 	}
 
 	public PortInfo2 GetPayload()
@@ -161,21 +161,21 @@ internal sealed class TriggerSpec : IEquatable<TriggerSpec>
 		return payload;
 	}
 
-	public void SetPayload(PortInfo2 a)
+	public void SetPayload(PortInfo2 value)
 	{
-		payload = a;
+		payload = value;
 	}
 
-	public static TriggerSpec Create(object a, object b, object o, object x)
+	public static TriggerSpec Create(object kindName, object flags, object inputs, object outputs)
 	{
 		// All four arguments null yields an empty spec with no kind and no payload; any other
 		// combination requires the kind argument.
-		if (a == null && b == null && o == null && x == null)
+		if (kindName == null && flags == null && inputs == null && outputs == null)
 		{
 			return new TriggerSpec(default(Nullable<NativeCallback>), null);
 		}
 
-		if (a == null)
+		if (kindName == null)
 		{
 			throw ParameterChecks.CreateError(StringDecoder.GetString(1409892666), StringDecoder.GetString(1409892695));
 		}
@@ -183,7 +183,7 @@ internal sealed class TriggerSpec : IEquatable<TriggerSpec>
 		PortInfo2 port;
 		NativeCallback callbackKind;
 
-		var str = a as string;
+		var str = kindName as string;
 		// The kind string is compared ignoring case; a non-string kind fails here too, because the
 		// cast yields null.
 		if (string.Equals(str, StringDecoder.GetString(1409892795), StringComparison.OrdinalIgnoreCase))
@@ -196,24 +196,24 @@ internal sealed class TriggerSpec : IEquatable<TriggerSpec>
 		}
 		else
 		{
-			throw ParameterChecks.CreateError(StringDecoder.GetString(1409892666), StringDecoder.GetString(1409892813) + ParameterChecks.DescribeValue(a) + StringDecoder.GetString(1410061852));
+			throw ParameterChecks.CreateError(StringDecoder.GetString(1409892666), StringDecoder.GetString(1409892813) + ParameterChecks.DescribeValue(kindName) + StringDecoder.GetString(1410061852));
 		}
 
-		if (b != null && !(b is string))
+		if (flags != null && !(flags is string))
 		{
-			throw ParameterChecks.CreateError(StringDecoder.GetString(1409892666), StringDecoder.GetString(1409892857) + ParameterChecks.DescribeValue(b) + StringDecoder.GetString(1410061852));
+			throw ParameterChecks.CreateError(StringDecoder.GetString(1409892666), StringDecoder.GetString(1409892857) + ParameterChecks.DescribeValue(flags) + StringDecoder.GetString(1410061852));
 		}
 
 		port = PortInfo2.Create(callbackKind);
-		var value = b as string;
+		var value = flags as string;
 		if (value != null)
 		{
 			port.Flags = value;
 		}
 
 		// Inputs and outputs keep the port defaults when their argument is null.
-		port.Inputs = ValueHelpers2.ParseOptionalInt(StringDecoder.GetString(1409892666), StringDecoder.GetString(1409892405), o) ?? port.Inputs;
-		port.Outputs = ValueHelpers2.ParseOptionalInt(StringDecoder.GetString(1409892666), StringDecoder.GetString(1409892416), x) ?? port.Outputs;
+		port.Inputs = ValueHelpers2.ParseOptionalInt(StringDecoder.GetString(1409892666), StringDecoder.GetString(1409892405), inputs) ?? port.Inputs;
+		port.Outputs = ValueHelpers2.ParseOptionalInt(StringDecoder.GetString(1409892666), StringDecoder.GetString(1409892416), outputs) ?? port.Outputs;
 		return new TriggerSpec(new Nullable<NativeCallback>(callbackKind), port);
 	}
 
@@ -230,25 +230,25 @@ internal sealed class TriggerSpec : IEquatable<TriggerSpec>
 		return sb.ToString();
 	}
 
-	private bool PrintMembers(StringBuilder a)
+	private bool PrintMembers(StringBuilder builder)
 	{
 		System.Runtime.CompilerServices.RuntimeHelpers.EnsureSufficientExecutionStack();
 
-		a.Append(StringDecoder.GetString(1409898446));
-		a.Append(GetKind().ToString());
-		a.Append(StringDecoder.GetString(1409892470));
-		a.Append(GetPayload());
+		builder.Append(StringDecoder.GetString(1409898446));
+		builder.Append(GetKind().ToString());
+		builder.Append(StringDecoder.GetString(1409892470));
+		builder.Append(GetPayload());
 		return true;
 	}
 
-	public static bool operator !=(TriggerSpec a, TriggerSpec b)
+	public static bool operator !=(TriggerSpec left, TriggerSpec right)
 	{
-		return !(a == b);
+		return !(left == right);
 	}
 
-	public static bool operator ==(TriggerSpec a, TriggerSpec b)
+	public static bool operator ==(TriggerSpec left, TriggerSpec right)
 	{
-		return object.ReferenceEquals(a, b) || ((object)a != null && a.Equals(b));
+		return object.ReferenceEquals(left, right) || ((object)left != null && left.Equals(right));
 	}
 
 	public override int GetHashCode()
@@ -258,15 +258,15 @@ internal sealed class TriggerSpec : IEquatable<TriggerSpec>
 		return ((EqualityComparer<Type>.Default.GetHashCode(EqualityContract) * -1521134295 + EqualityComparer<Nullable<NativeCallback>>.Default.GetHashCode(kind)) * -1521134295) + EqualityComparer<PortInfo2>.Default.GetHashCode(payload);
 	}
 
-	public override bool Equals(object a)
+	public override bool Equals(object obj)
 	{
-		return Equals(a as TriggerSpec);
+		return Equals(obj as TriggerSpec);
 	}
 
-	public bool Equals(TriggerSpec a)
+	public bool Equals(TriggerSpec other)
 	{
 		// Comparing EqualityContract keeps a spec from equalling an instance of another type.
-		return object.ReferenceEquals(this, a) || ((object)a != null && EqualityContract == a.EqualityContract && EqualityComparer<Nullable<NativeCallback>>.Default.Equals(kind, a.kind) && EqualityComparer<PortInfo2>.Default.Equals(payload, a.payload));
+		return object.ReferenceEquals(this, other) || ((object)other != null && EqualityContract == other.EqualityContract && EqualityComparer<Nullable<NativeCallback>>.Default.Equals(kind, other.kind) && EqualityComparer<PortInfo2>.Default.Equals(payload, other.payload));
 	}
 
 	public TriggerSpec Clone()
@@ -274,9 +274,9 @@ internal sealed class TriggerSpec : IEquatable<TriggerSpec>
 		return new TriggerSpec(this);
 	}
 
-	public void Deconstruct(out Nullable<NativeCallback> a, out PortInfo2 b)
+	public void Deconstruct(out Nullable<NativeCallback> callbackKind, out PortInfo2 port)
 	{
-		a = GetKind();
-		b = GetPayload();
+		callbackKind = GetKind();
+		port = GetPayload();
 	}
 }

@@ -24,8 +24,8 @@ class ContentRecord<TWatchId, TName, TContent>
     /// </summary>
     public override bool Equals(object obj)
     {
-        var ot = obj as ContentRecord<TWatchId, TName, TContent>;
-        return ReferenceEquals(this, ot) || ot != null && EqualityComparer<TWatchId>.Default.Equals(watchId, ot.watchId) && EqualityComparer<TName>.Default.Equals(name, ot.name) && EqualityComparer<TContent>.Default.Equals(content, ot.content);
+        var other = obj as ContentRecord<TWatchId, TName, TContent>;
+        return ReferenceEquals(this, other) || other != null && EqualityComparer<TWatchId>.Default.Equals(watchId, other.watchId) && EqualityComparer<TName>.Default.Equals(name, other.name) && EqualityComparer<TContent>.Default.Equals(content, other.content);
     }
 
     public override int GetHashCode()
