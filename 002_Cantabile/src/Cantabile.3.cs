@@ -403,384 +403,384 @@ internal sealed class OperatorDispatch
   /// index this array.
   /// </summary>
   private static System.Func<object,object>[] _unaryOperators = new  System.Func<object, object>[]{new  System.Func<object, object>(Negate), new  System.Func<object, object>(BitwiseNot), new  System.Func<object, object>(LogicalNot)};
-  public static bool IsLogicalOperator (ExpressionOperator a)
+  public static bool IsLogicalOperator (ExpressionOperator op)
   {
-    return  a == ExpressionOperator.logical_and || a == ExpressionOperator.logical_or || a == ExpressionOperator.logical_not;
+    return  op == ExpressionOperator.logical_and || op == ExpressionOperator.logical_or || op == ExpressionOperator.logical_not;
   }
-  private static void ThrowInvalidOperands (object a, object b, string o)
+  private static void ThrowInvalidOperands (object lhs, object rhs, string op)
   {
-    throw new  System.InvalidCastException(string.Format(StringDecoder.GetString(1409880842), o, a.GetType(), b.GetType()));
+    throw new  System.InvalidCastException(string.Format(StringDecoder.GetString(1409880842), op, lhs.GetType(), rhs.GetType()));
   }
-  private static void ThrowInvalidOperands (object a, string b)
+  private static void ThrowInvalidOperands (object value, string op)
   {
-    throw new  System.InvalidCastException(string.Format(StringDecoder.GetString(1409880886), b, a.GetType()));
+    throw new  System.InvalidCastException(string.Format(StringDecoder.GetString(1409880886), op, value.GetType()));
   }
   /// <summary>
   /// Looks up the promoted result type from the two operands' runtime TypeCodes. A null operand
   /// throws NullReferenceException here, before any InvalidCastException can be raised.
   /// </summary>
-  private static System.TypeCode GetResultType (object a, object b)
+  private static System.TypeCode GetResultType (object lhs, object rhs)
   {
-    System.TypeCode o = System.Type.GetTypeCode(a.GetType());
-         System.TypeCode x = System.Type.GetTypeCode(b.GetType());
-         return  _resultTypes[(int)o, (int)x];
+    System.TypeCode lhsType = System.Type.GetTypeCode(lhs.GetType());
+         System.TypeCode rhsType = System.Type.GetTypeCode(rhs.GetType());
+         return  _resultTypes[(int)lhsType, (int)rhsType];
   }
   /// <summary>
   /// String concatenation happens here only. The other arithmetic methods reject a String result
   /// type.
   /// </summary>
-  public static object Add (object a, object b)
+  public static object Add (object lhs, object rhs)
   {
-    switch (GetResultType(a, b))
+    switch (GetResultType(lhs, rhs))
      {
       case   System.TypeCode.Int32   :
     // Integer arithmetic runs in the default unchecked context, so an overflow wraps instead of
     // throwing.
-    return  System.Convert.ToInt32(a) + System.Convert.ToInt32(b);
+    return  System.Convert.ToInt32(lhs) + System.Convert.ToInt32(rhs);
       case   System.TypeCode.UInt32   :
-    return  System.Convert.ToUInt32(a) + System.Convert.ToUInt32(b);
+    return  System.Convert.ToUInt32(lhs) + System.Convert.ToUInt32(rhs);
       case   System.TypeCode.Int64   :
-    return  System.Convert.ToInt64(a) + System.Convert.ToInt64(b);
+    return  System.Convert.ToInt64(lhs) + System.Convert.ToInt64(rhs);
       case   System.TypeCode.UInt64   :
-    return  System.Convert.ToUInt64(a) + System.Convert.ToUInt64(b);
+    return  System.Convert.ToUInt64(lhs) + System.Convert.ToUInt64(rhs);
       case   System.TypeCode.Double   :
-    return  System.Convert.ToDouble(a) + System.Convert.ToDouble(b);
+    return  System.Convert.ToDouble(lhs) + System.Convert.ToDouble(rhs);
       case   System.TypeCode.Single   :
-    return  System.Convert.ToSingle(a) + System.Convert.ToSingle(b);
+    return  System.Convert.ToSingle(lhs) + System.Convert.ToSingle(rhs);
       case   System.TypeCode.Decimal   :
-    return  System.Convert.ToDecimal(a) + System.Convert.ToDecimal(b);
+    return  System.Convert.ToDecimal(lhs) + System.Convert.ToDecimal(rhs);
       case   System.TypeCode.String   :
-    return  System.Convert.ToString(a) + System.Convert.ToString(b);
+    return  System.Convert.ToString(lhs) + System.Convert.ToString(rhs);
     }
-   ThrowInvalidOperands(a, b, StringDecoder.GetString(1409880923));
+   ThrowInvalidOperands(lhs, rhs, StringDecoder.GetString(1409880923));
             return  null;
   }
-  public static object Subtract (object a, object b)
+  public static object Subtract (object lhs, object rhs)
   {
-    switch (GetResultType(a, b))
+    switch (GetResultType(lhs, rhs))
      {
       case   System.TypeCode.Int32   :
-    return  System.Convert.ToInt32(a) - System.Convert.ToInt32(b);
+    return  System.Convert.ToInt32(lhs) - System.Convert.ToInt32(rhs);
       case   System.TypeCode.UInt32   :
-    return  System.Convert.ToUInt32(a) - System.Convert.ToUInt32(b);
+    return  System.Convert.ToUInt32(lhs) - System.Convert.ToUInt32(rhs);
       case   System.TypeCode.Int64   :
-    return  System.Convert.ToInt64(a) - System.Convert.ToInt64(b);
+    return  System.Convert.ToInt64(lhs) - System.Convert.ToInt64(rhs);
       case   System.TypeCode.UInt64   :
-    return  System.Convert.ToUInt64(a) - System.Convert.ToUInt64(b);
+    return  System.Convert.ToUInt64(lhs) - System.Convert.ToUInt64(rhs);
       case   System.TypeCode.Double   :
-    return  System.Convert.ToDouble(a) - System.Convert.ToDouble(b);
+    return  System.Convert.ToDouble(lhs) - System.Convert.ToDouble(rhs);
       case   System.TypeCode.Single   :
-    return  System.Convert.ToSingle(a) - System.Convert.ToSingle(b);
+    return  System.Convert.ToSingle(lhs) - System.Convert.ToSingle(rhs);
       case   System.TypeCode.Decimal   :
-    return  System.Convert.ToDecimal(a) - System.Convert.ToDecimal(b);
+    return  System.Convert.ToDecimal(lhs) - System.Convert.ToDecimal(rhs);
     }
-   ThrowInvalidOperands(a, b, StringDecoder.GetString(1409880929));
+   ThrowInvalidOperands(lhs, rhs, StringDecoder.GetString(1409880929));
             return  null;
   }
-  public static object Multiply (object a, object b)
+  public static object Multiply (object lhs, object rhs)
   {
-    switch (GetResultType(a, b))
+    switch (GetResultType(lhs, rhs))
      {
       case   System.TypeCode.Int32   :
-    return  System.Convert.ToInt32(a) * System.Convert.ToInt32(b);
+    return  System.Convert.ToInt32(lhs) * System.Convert.ToInt32(rhs);
       case   System.TypeCode.UInt32   :
-    return  System.Convert.ToUInt32(a) * System.Convert.ToUInt32(b);
+    return  System.Convert.ToUInt32(lhs) * System.Convert.ToUInt32(rhs);
       case   System.TypeCode.Int64   :
-    return  System.Convert.ToInt64(a) * System.Convert.ToInt64(b);
+    return  System.Convert.ToInt64(lhs) * System.Convert.ToInt64(rhs);
       case   System.TypeCode.UInt64   :
-    return  System.Convert.ToUInt64(a) * System.Convert.ToUInt64(b);
+    return  System.Convert.ToUInt64(lhs) * System.Convert.ToUInt64(rhs);
       case   System.TypeCode.Double   :
-    return  System.Convert.ToDouble(a) * System.Convert.ToDouble(b);
+    return  System.Convert.ToDouble(lhs) * System.Convert.ToDouble(rhs);
       case   System.TypeCode.Single   :
-    return  System.Convert.ToSingle(a) * System.Convert.ToSingle(b);
+    return  System.Convert.ToSingle(lhs) * System.Convert.ToSingle(rhs);
       case   System.TypeCode.Decimal   :
-    return  System.Convert.ToDecimal(a) * System.Convert.ToDecimal(b);
+    return  System.Convert.ToDecimal(lhs) * System.Convert.ToDecimal(rhs);
     }
-   ThrowInvalidOperands(a, b, StringDecoder.GetString(1409880946));
+   ThrowInvalidOperands(lhs, rhs, StringDecoder.GetString(1409880946));
             return  null;
   }
   /// <summary>
   /// Integer and decimal division by zero throw DivideByZeroException. Double division by zero
   /// yields an infinity or NaN.
   /// </summary>
-  public static object Divide (object a, object b)
+  public static object Divide (object lhs, object rhs)
   {
-    switch (GetResultType(a, b))
+    switch (GetResultType(lhs, rhs))
      {
       case   System.TypeCode.Int32   :
-    return  System.Convert.ToInt32(a) / System.Convert.ToInt32(b);
+    return  System.Convert.ToInt32(lhs) / System.Convert.ToInt32(rhs);
       case   System.TypeCode.UInt32   :
-    return  System.Convert.ToUInt32(a) / System.Convert.ToUInt32(b);
+    return  System.Convert.ToUInt32(lhs) / System.Convert.ToUInt32(rhs);
       case   System.TypeCode.Int64   :
-    return  System.Convert.ToInt64(a) / System.Convert.ToInt64(b);
+    return  System.Convert.ToInt64(lhs) / System.Convert.ToInt64(rhs);
       case   System.TypeCode.UInt64   :
-    return  System.Convert.ToUInt64(a) / System.Convert.ToUInt64(b);
+    return  System.Convert.ToUInt64(lhs) / System.Convert.ToUInt64(rhs);
       case   System.TypeCode.Double   :
-    return  System.Convert.ToDouble(a) / System.Convert.ToDouble(b);
+    return  System.Convert.ToDouble(lhs) / System.Convert.ToDouble(rhs);
       case   System.TypeCode.Single   :
-    return  System.Convert.ToSingle(a) / System.Convert.ToSingle(b);
+    return  System.Convert.ToSingle(lhs) / System.Convert.ToSingle(rhs);
       case   System.TypeCode.Decimal   :
-    return  System.Convert.ToDecimal(a) / System.Convert.ToDecimal(b);
+    return  System.Convert.ToDecimal(lhs) / System.Convert.ToDecimal(rhs);
     }
-   ThrowInvalidOperands(a, b, StringDecoder.GetString(1409880963));
+   ThrowInvalidOperands(lhs, rhs, StringDecoder.GetString(1409880963));
             return  null;
   }
-  public static object Modulo (object a, object b)
+  public static object Modulo (object lhs, object rhs)
   {
-    switch (GetResultType(a, b))
+    switch (GetResultType(lhs, rhs))
      {
       case   System.TypeCode.Int32   :
-    return  System.Convert.ToInt32(a) % System.Convert.ToInt32(b);
+    return  System.Convert.ToInt32(lhs) % System.Convert.ToInt32(rhs);
       case   System.TypeCode.UInt32   :
-    return  System.Convert.ToUInt32(a) % System.Convert.ToUInt32(b);
+    return  System.Convert.ToUInt32(lhs) % System.Convert.ToUInt32(rhs);
       case   System.TypeCode.Int64   :
-    return  System.Convert.ToInt64(a) % System.Convert.ToInt64(b);
+    return  System.Convert.ToInt64(lhs) % System.Convert.ToInt64(rhs);
       case   System.TypeCode.UInt64   :
-    return  System.Convert.ToUInt64(a) % System.Convert.ToUInt64(b);
+    return  System.Convert.ToUInt64(lhs) % System.Convert.ToUInt64(rhs);
       case   System.TypeCode.Double   :
-    return  System.Convert.ToDouble(a) % System.Convert.ToDouble(b);
+    return  System.Convert.ToDouble(lhs) % System.Convert.ToDouble(rhs);
       case   System.TypeCode.Single   :
-    return  System.Convert.ToSingle(a) % System.Convert.ToSingle(b);
+    return  System.Convert.ToSingle(lhs) % System.Convert.ToSingle(rhs);
       case   System.TypeCode.Decimal   :
-    return  System.Convert.ToDecimal(a) % System.Convert.ToDecimal(b);
+    return  System.Convert.ToDecimal(lhs) % System.Convert.ToDecimal(rhs);
     }
-   ThrowInvalidOperands(a, b, StringDecoder.GetString(1410058875));
+   ThrowInvalidOperands(lhs, rhs, StringDecoder.GetString(1410058875));
             return  null;
   }
   /// <summary>
   /// Uses the type row for the operand paired with itself, so char and small integer types negate
   /// as Int32.
   /// </summary>
-  public static object Negate (object a)
+  public static object Negate (object value)
   {
-    switch (GetResultType(a, a))
+    switch (GetResultType(value, value))
      {
       case   System.TypeCode.Int32   :
-    return - System.Convert.ToInt32(a);
+    return - System.Convert.ToInt32(value);
       case   System.TypeCode.UInt32   :
     // In C#, negating a uint produces a long, so this returns Int64. For example, a uint 5 becomes
     // -5L.
-    return - System.Convert.ToUInt32(a);
+    return - System.Convert.ToUInt32(value);
       case   System.TypeCode.Int64   :
-    return - System.Convert.ToInt64(a);
+    return - System.Convert.ToInt64(value);
       case   System.TypeCode.Double   :
-    return - System.Convert.ToDouble(a);
+    return - System.Convert.ToDouble(value);
       case   System.TypeCode.Single   :
-    return - System.Convert.ToSingle(a);
+    return - System.Convert.ToSingle(value);
       case   System.TypeCode.Decimal   :
-    return - System.Convert.ToDecimal(a);
+    return - System.Convert.ToDecimal(value);
     }
-   ThrowInvalidOperands(a, StringDecoder.GetString(1409880974));
+   ThrowInvalidOperands(value, StringDecoder.GetString(1409880974));
             return  null;
   }
   /// <summary>
   /// Returns an int sign from CompareTo. Only numeric pairs and Boolean with Boolean are handled;
   /// any other result type throws.
   /// </summary>
-  public static object Compare (object a, object b)
+  public static object Compare (object lhs, object rhs)
   {
-    switch (GetResultType(a, b))
+    switch (GetResultType(lhs, rhs))
      {
       case   System.TypeCode.Int32   :
-    return  System.Convert.ToInt32(a).CompareTo(System.Convert.ToInt32(b));
+    return  System.Convert.ToInt32(lhs).CompareTo(System.Convert.ToInt32(rhs));
       case   System.TypeCode.UInt32   :
-    return  System.Convert.ToUInt32(a).CompareTo(System.Convert.ToUInt32(b));
+    return  System.Convert.ToUInt32(lhs).CompareTo(System.Convert.ToUInt32(rhs));
       case   System.TypeCode.Int64   :
-    return  System.Convert.ToInt64(a).CompareTo(System.Convert.ToInt64(b));
+    return  System.Convert.ToInt64(lhs).CompareTo(System.Convert.ToInt64(rhs));
       case   System.TypeCode.UInt64   :
-    return  System.Convert.ToUInt64(a).CompareTo(System.Convert.ToUInt64(b));
+    return  System.Convert.ToUInt64(lhs).CompareTo(System.Convert.ToUInt64(rhs));
       case   System.TypeCode.Double   :
-    return  System.Convert.ToDouble(a).CompareTo(System.Convert.ToDouble(b));
+    return  System.Convert.ToDouble(lhs).CompareTo(System.Convert.ToDouble(rhs));
       case   System.TypeCode.Single   :
-    return  System.Convert.ToSingle(a).CompareTo(System.Convert.ToSingle(b));
+    return  System.Convert.ToSingle(lhs).CompareTo(System.Convert.ToSingle(rhs));
       case   System.TypeCode.Decimal   :
-    return  System.Convert.ToDecimal(a).CompareTo(System.Convert.ToDecimal(b));
+    return  System.Convert.ToDecimal(lhs).CompareTo(System.Convert.ToDecimal(rhs));
       case   System.TypeCode.Boolean   :
-    return  System.Convert.ToBoolean(a).CompareTo(System.Convert.ToBoolean(b));
+    return  System.Convert.ToBoolean(lhs).CompareTo(System.Convert.ToBoolean(rhs));
     }
-   ThrowInvalidOperands(a, b, StringDecoder.GetString(1409880985));
+   ThrowInvalidOperands(lhs, rhs, StringDecoder.GetString(1409880985));
             return  null;
   }
-  public static object LessThan (object a, object b)
+  public static object LessThan (object lhs, object rhs)
   {
     // All six relational methods unbox the int from Compare, so they accept exactly the operand
     // pairs Compare accepts.
-    return (int)Compare(a, b) < 0;
+    return (int)Compare(lhs, rhs) < 0;
   }
-  public static object LessThanOrEqual (object a, object b)
+  public static object LessThanOrEqual (object lhs, object rhs)
   {
-    return (int)Compare(a, b) <= 0;
+    return (int)Compare(lhs, rhs) <= 0;
   }
-  public static object GreaterThan (object a, object b)
+  public static object GreaterThan (object lhs, object rhs)
   {
-    return (int)Compare(a, b) > 0;
+    return (int)Compare(lhs, rhs) > 0;
   }
-  public static object GreaterThanOrEqual (object a, object b)
+  public static object GreaterThanOrEqual (object lhs, object rhs)
   {
-    return (int)Compare(a, b) >= 0;
+    return (int)Compare(lhs, rhs) >= 0;
   }
-  public static object Equal (object a, object b)
+  public static object Equal (object lhs, object rhs)
   {
-    return (int)Compare(a, b) == 0;
+    return (int)Compare(lhs, rhs) == 0;
   }
-  public static object NotEqual (object a, object b)
+  public static object NotEqual (object lhs, object rhs)
   {
-    return (int)Compare(a, b) != 0;
+    return (int)Compare(lhs, rhs) != 0;
   }
   /// <summary>
   /// Bitwise operators accept only integral result types. Floating, decimal, bool and string
   /// operands throw.
   /// </summary>
-  public static object BitwiseAnd (object a, object b)
+  public static object BitwiseAnd (object lhs, object rhs)
   {
-    switch (GetResultType(a, b))
+    switch (GetResultType(lhs, rhs))
      {
       case   System.TypeCode.Int32   :
-    return  System.Convert.ToInt32(a) & System.Convert.ToInt32(b);
+    return  System.Convert.ToInt32(lhs) & System.Convert.ToInt32(rhs);
       case   System.TypeCode.UInt32   :
-    return  System.Convert.ToUInt32(a) & System.Convert.ToUInt32(b);
+    return  System.Convert.ToUInt32(lhs) & System.Convert.ToUInt32(rhs);
       case   System.TypeCode.Int64   :
-    return  System.Convert.ToInt64(a) & System.Convert.ToInt64(b);
+    return  System.Convert.ToInt64(lhs) & System.Convert.ToInt64(rhs);
       case   System.TypeCode.UInt64   :
-    return  System.Convert.ToUInt64(a) & System.Convert.ToUInt64(b);
+    return  System.Convert.ToUInt64(lhs) & System.Convert.ToUInt64(rhs);
     }
-   ThrowInvalidOperands(a, b, StringDecoder.GetString(1409881003));
+   ThrowInvalidOperands(lhs, rhs, StringDecoder.GetString(1409881003));
             return  null;
   }
-  public static object BitwiseOr (object a, object b)
+  public static object BitwiseOr (object lhs, object rhs)
   {
-    switch (GetResultType(a, b))
+    switch (GetResultType(lhs, rhs))
      {
       case   System.TypeCode.Int32   :
-    return  System.Convert.ToInt32(a) | System.Convert.ToInt32(b);
+    return  System.Convert.ToInt32(lhs) | System.Convert.ToInt32(rhs);
       case   System.TypeCode.UInt32   :
-    return  System.Convert.ToUInt32(a) | System.Convert.ToUInt32(b);
+    return  System.Convert.ToUInt32(lhs) | System.Convert.ToUInt32(rhs);
       case   System.TypeCode.Int64   :
-    return  System.Convert.ToInt64(a) | System.Convert.ToInt64(b);
+    return  System.Convert.ToInt64(lhs) | System.Convert.ToInt64(rhs);
       case   System.TypeCode.UInt64   :
-    return  System.Convert.ToUInt64(a) | System.Convert.ToUInt64(b);
+    return  System.Convert.ToUInt64(lhs) | System.Convert.ToUInt64(rhs);
     }
-   ThrowInvalidOperands(a, b, StringDecoder.GetString(1409881017));
+   ThrowInvalidOperands(lhs, rhs, StringDecoder.GetString(1409881017));
             return  null;
   }
-  public static object BitwiseXor (object a, object b)
+  public static object BitwiseXor (object lhs, object rhs)
   {
-    switch (GetResultType(a, b))
+    switch (GetResultType(lhs, rhs))
      {
       case   System.TypeCode.Int32   :
-    return  System.Convert.ToInt32(a) ^ System.Convert.ToInt32(b);
+    return  System.Convert.ToInt32(lhs) ^ System.Convert.ToInt32(rhs);
       case   System.TypeCode.UInt32   :
-    return  System.Convert.ToUInt32(a) ^ System.Convert.ToUInt32(b);
+    return  System.Convert.ToUInt32(lhs) ^ System.Convert.ToUInt32(rhs);
       case   System.TypeCode.Int64   :
-    return  System.Convert.ToInt64(a) ^ System.Convert.ToInt64(b);
+    return  System.Convert.ToInt64(lhs) ^ System.Convert.ToInt64(rhs);
       case   System.TypeCode.UInt64   :
-    return  System.Convert.ToUInt64(a) ^ System.Convert.ToUInt64(b);
+    return  System.Convert.ToUInt64(lhs) ^ System.Convert.ToUInt64(rhs);
     }
-   ThrowInvalidOperands(a, b, StringDecoder.GetString(1409881032));
+   ThrowInvalidOperands(lhs, rhs, StringDecoder.GetString(1409881032));
             return  null;
   }
-  public static object BitwiseNot (object a)
+  public static object BitwiseNot (object value)
   {
-    switch (GetResultType(a, a))
+    switch (GetResultType(value, value))
      {
       case   System.TypeCode.Int32   :
-    return  ~System.Convert.ToInt32(a);
+    return  ~System.Convert.ToInt32(value);
       case   System.TypeCode.UInt32   :
-    return  ~System.Convert.ToUInt32(a);
+    return  ~System.Convert.ToUInt32(value);
       case   System.TypeCode.Int64   :
-    return  ~System.Convert.ToInt64(a);
+    return  ~System.Convert.ToInt64(value);
       case   System.TypeCode.UInt64   :
-    return  ~System.Convert.ToUInt64(a);
+    return  ~System.Convert.ToUInt64(value);
     }
-   ThrowInvalidOperands(a, StringDecoder.GetString(1409881054));
+   ThrowInvalidOperands(value, StringDecoder.GetString(1409881054));
             return  null;
   }
   /// <summary>
   /// Both operands have already been evaluated by the caller, so nothing is short-circuited here.
   /// Both must be bool.
   /// </summary>
-  public static object LogicalAnd (object a, object b)
+  public static object LogicalAnd (object lhs, object rhs)
   {
-    if (GetResultType(a, b) == System.TypeCode.Boolean)
-         return  System.Convert.ToBoolean(a) && System.Convert.ToBoolean(b);
-   ThrowInvalidOperands(a, b, StringDecoder.GetString(1409881068));
+    if (GetResultType(lhs, rhs) == System.TypeCode.Boolean)
+         return  System.Convert.ToBoolean(lhs) && System.Convert.ToBoolean(rhs);
+   ThrowInvalidOperands(lhs, rhs, StringDecoder.GetString(1409881068));
             return  null;
   }
-  public static object LogicalOr (object a, object b)
+  public static object LogicalOr (object lhs, object rhs)
   {
-    if (GetResultType(a, b) == System.TypeCode.Boolean)
-         return  System.Convert.ToBoolean(a) || System.Convert.ToBoolean(b);
-   ThrowInvalidOperands(a, b, StringDecoder.GetString(1409880578));
+    if (GetResultType(lhs, rhs) == System.TypeCode.Boolean)
+         return  System.Convert.ToBoolean(lhs) || System.Convert.ToBoolean(rhs);
+   ThrowInvalidOperands(lhs, rhs, StringDecoder.GetString(1409880578));
             return  null;
   }
-  public static object LogicalNot (object a)
+  public static object LogicalNot (object value)
   {
-    if (GetResultType(a, a) == System.TypeCode.Boolean)
-         return !System.Convert.ToBoolean(a);
-   ThrowInvalidOperands(a, StringDecoder.GetString(1409880593));
+    if (GetResultType(value, value) == System.TypeCode.Boolean)
+         return !System.Convert.ToBoolean(value);
+   ThrowInvalidOperands(value, StringDecoder.GetString(1409880593));
             return  null;
   }
   /// <summary>
   /// The shift count must promote to Int32 with itself, which holds for Char, SByte, Int16, UInt16
   /// and Int32. The left operand sets the result type.
   /// </summary>
-  public static object ShiftLeft (object a, object b)
+  public static object ShiftLeft (object lhs, object rhs)
   {
-    if (GetResultType(b, b) == System.TypeCode.Int32)
+    if (GetResultType(rhs, rhs) == System.TypeCode.Int32)
      {
-      switch (GetResultType(a, a))
+      switch (GetResultType(lhs, lhs))
        {
         case   System.TypeCode.Int32   :
       // C# masks the shift count, to 5 bits for 32-bit values and 6 bits for 64-bit values. For
       // example, an int shifted by 33 moves by 1.
-      return  System.Convert.ToInt32(a) << System.Convert.ToInt32(b);
+      return  System.Convert.ToInt32(lhs) << System.Convert.ToInt32(rhs);
         case   System.TypeCode.UInt32   :
-      return  System.Convert.ToUInt32(a) << System.Convert.ToInt32(b);
+      return  System.Convert.ToUInt32(lhs) << System.Convert.ToInt32(rhs);
         case   System.TypeCode.Int64   :
-      return  System.Convert.ToInt64(a) << System.Convert.ToInt32(b);
+      return  System.Convert.ToInt64(lhs) << System.Convert.ToInt32(rhs);
         case   System.TypeCode.UInt64   :
-      return  System.Convert.ToUInt64(a) << System.Convert.ToInt32(b);
+      return  System.Convert.ToUInt64(lhs) << System.Convert.ToInt32(rhs);
       }
     }
-   ThrowInvalidOperands(a, b, StringDecoder.GetString(1409880615));
+   ThrowInvalidOperands(lhs, rhs, StringDecoder.GetString(1409880615));
             return  null;
   }
-  public static object ShiftRight (object a, object b)
+  public static object ShiftRight (object lhs, object rhs)
   {
-    if (GetResultType(b, b) == System.TypeCode.Int32)
+    if (GetResultType(rhs, rhs) == System.TypeCode.Int32)
      {
-      switch (GetResultType(a, a))
+      switch (GetResultType(lhs, lhs))
        {
         case   System.TypeCode.Int32   :
-      return  System.Convert.ToInt32(a) >> System.Convert.ToInt32(b);
+      return  System.Convert.ToInt32(lhs) >> System.Convert.ToInt32(rhs);
         case   System.TypeCode.UInt32   :
-      return  System.Convert.ToUInt32(a) >> System.Convert.ToInt32(b);
+      return  System.Convert.ToUInt32(lhs) >> System.Convert.ToInt32(rhs);
         case   System.TypeCode.Int64   :
-      return  System.Convert.ToInt64(a) >> System.Convert.ToInt32(b);
+      return  System.Convert.ToInt64(lhs) >> System.Convert.ToInt32(rhs);
         case   System.TypeCode.UInt64   :
-      return  System.Convert.ToUInt64(a) >> System.Convert.ToInt32(b);
+      return  System.Convert.ToUInt64(lhs) >> System.Convert.ToInt32(rhs);
       }
     }
-   ThrowInvalidOperands(a, b, StringDecoder.GetString(1409880615));
+   ThrowInvalidOperands(lhs, rhs, StringDecoder.GetString(1409880615));
             return  null;
   }
   /// <summary>
   /// Accepts only binary operator values 0 to 18. Anything else throws ArgumentException rather
   /// than IndexOutOfRangeException.
   /// </summary>
-  public static object InvokeBinary (ExpressionOperator a, object b, object o)
+  public static object InvokeBinary (ExpressionOperator op, object lhs, object rhs)
   {
-    if ((int)a >= 0 && (int)a <= 18)
-         return  _binaryOperators[(int)a](b, o);
+    if ((int)op >= 0 && (int)op <= 18)
+         return  _binaryOperators[(int)op](lhs, rhs);
     throw new  System.ArgumentException();
   }
   /// <summary>
   /// Accepts only unary operator values 19 to 21. For example, operator 20 maps to index 1.
   /// </summary>
-  public static object InvokeUnary (ExpressionOperator a, object b)
+  public static object InvokeUnary (ExpressionOperator op, object value)
   {
-    if ((int)a >= 19 && (int)a <= 21)
-         return  _unaryOperators[(int)a - 19](b);
+    if ((int)op >= 19 && (int)op <= 21)
+         return  _unaryOperators[(int)op - 19](value);
     throw new  System.ArgumentException();
   }
 }
@@ -792,18 +792,18 @@ internal sealed class MoveItemCommand2 : UndoableAction<RackDocument>
 {
   private int _from;
   private int _to;
-  public MoveItemCommand2 (int a, int b)
+  public MoveItemCommand2 (int from, int to)
   {
-    _from = a;
-    _to = b;
+    _from = from;
+    _to = to;
   }
-  public override void Redo (RackDocument a)
+  public override void Redo (RackDocument document)
   {
-    a.GetObjects().Move(_from, _to);
+    document.GetObjects().Move(_from, _to);
   }
-  public  override void Undo (RackDocument a)
+  public  override void Undo (RackDocument document)
   {
-    a.GetObjects().Move(_to, _from);
+    document.GetObjects().Move(_to, _from);
   }
 }
 /// <summary>
@@ -815,18 +815,18 @@ internal sealed class InsertItemCommand2 : UndoableAction<RackDocument>
   private INoteList _list;
   private int _index;
   private ShowNote _note;
-  public InsertItemCommand2 (INoteList a, int b, ShowNote o)
+  public InsertItemCommand2 (INoteList list, int index, ShowNote note)
   {
     SetName(Localizer.Translate(StringDecoder.GetString(1409923809), null));
-    _list = a;
-    _index = b;
-    _note = o;
+    _list = list;
+    _index = index;
+    _note = note;
   }
-  public override void Redo (RackDocument a)
+  public override void Redo (RackDocument document)
   {
     _list.Insert(_index, _note);
   }
-  public  override void Undo (RackDocument a)
+  public  override void Undo (RackDocument document)
   {
     _list.RemoveAt(_index);
   }
@@ -841,19 +841,19 @@ internal sealed class SetValueCommand : UndoableAction<RackDocument>
   /// The old name is captured when the command is built, not when it runs. A rename made between
   /// construction and Redo is overwritten by Undo.
   /// </summary>
-  public SetValueCommand (TrackCollection a, ConfigurableNode b, string o)
+  public SetValueCommand (TrackCollection tracks, ConfigurableNode node, string newName)
   {
     SetName(Localizer.Translate(StringDecoder.GetString(1410043924), null));
-    _tracks = a;
-    _node = b;
-    _oldName = b.GetName3();
-    _newName = o;
+    _tracks = tracks;
+    _node = node;
+    _oldName = node.GetName3();
+    _newName = newName;
   }
-  public override void Redo (RackDocument a)
+  public override void Redo (RackDocument document)
   {
     _node.SetName(_newName);
   }
-  public  override void Undo (RackDocument a)
+  public  override void Undo (RackDocument document)
   {
     _node.SetName(_oldName);
   }
