@@ -16,21 +16,21 @@ static class ItemResolver
     /// For a RoutableObject2, the route's document is searched for the target by kind and name;
     /// otherwise the first target is used. Returns null when there is nothing to resolve.
     /// </summary>
-    public static object ResolveValue(object a)
+    public static object ResolveValue(object item)
     {
-        if ((a is RoutableObject2 route))
+        if ((item is RoutableObject2 route))
             return route.GetRoute().GetDocument().FindObject(route.GetTargetKind(), route.GetTargetName());
-        else if ((a is RoutableObject obj) && (obj.GetRoutes().Count > 0))
+        else if ((item is RoutableObject obj) && (obj.GetRoutes().Count > 0))
             return obj.GetRoutes()[0];
 
         return null;
     }
 
-    public static object PickItem(object a)
+    public static object PickItem(object item)
     {
-        if ((a is RoutableObject2 route))
+        if ((item is RoutableObject2 route))
             return route.GetRoute();
-        else if ((a is RoutableObject obj))
+        else if ((item is RoutableObject obj))
         {
             // Only enabled wires count. With none it returns null; with one it returns that wire
             // without asking; with two or more the user picks.

@@ -29,39 +29,39 @@ public sealed class ChannelFader : RegisteredListItem
 	{
 	}
 
-	public ChannelFader(IIndexedHandle a, int b, float o = 1f) : this()
+	public ChannelFader(IIndexedHandle source, int slot, float volume = 1f) : this()
 	{
-		SetSource(a);
-		SetSlot(b);
-		SetVolume(o);
+		SetSource(source);
+		SetSlot(slot);
+		SetVolume(volume);
 	}
 
 	public ItemListOwner GetDestination() => destination;
 
-	public void SetDestination(ItemListOwner a) => destination = a;
+	public void SetDestination(ItemListOwner value) => destination = value;
 
 	public IIndexedHandle GetSource() => source;
-	public void SetSource(IIndexedHandle a) => InvokeNative(0, NativeHandleExtensions2.ToNativeHandle(source = a));
+	public void SetSource(IIndexedHandle value) => InvokeNative(0, NativeHandleExtensions2.ToNativeHandle(source = value));
 
 
 	public int GetSlot() => slot;
-	public void SetSlot(int a) => InvokeNative(1, slot = a);
+	public void SetSlot(int value) => InvokeNative(1, slot = value);
 
 	public bool IsMuted() => muted;
-	public void SetMuted(bool a) => InvokeNative(3, muted = a);
+	public void SetMuted(bool value) => InvokeNative(3, muted = value);
 
 	/// <summary>
 	/// Waits for the native ramp callback, but gives up after the timeout, two seconds by default,
 	/// without signalling which happened.
 	/// </summary>
-	public async Task WaitForRampAsync(TimeSpan? a)
+	public async Task WaitForRampAsync(TimeSpan? timeout)
 	{
 		var completion = new TaskCompletionSource();
 		rampCallback = new Action(() => completion.TrySetResult());
 		InvokeNative(4, rampCallback);
 		await Task.WhenAny(
 			completion.Task,
-			Task.Delay(a ?? TimeSpan.FromSeconds(2)));
+			Task.Delay(timeout ?? TimeSpan.FromSeconds(2)));
 	}
 
 	public bool IsActive() => active;
@@ -69,46 +69,46 @@ public sealed class ChannelFader : RegisteredListItem
 	/// Active, solo and monitor flags are stored only; none of their setters updates the native
 	/// gain.
 	/// </summary>
-	public void SetActive(bool a) => active = a;
+	public void SetActive(bool value) => active = value;
 
 	public bool IsSoloed() => soloed;
-	public void SetSoloed(bool a) => soloed = a;
+	public void SetSoloed(bool value) => soloed = value;
 
 	public bool IsMonitored() => monitored;
-	public void SetMonitored(bool a) => monitored = a;
+	public void SetMonitored(bool value) => monitored = value;
 
 	public float GetVolume() => volume;
-	public void SetVolume(float a)
+	public void SetVolume(float value)
 	{
-		volume = a;
+		volume = value;
 		UpdateGain();
 	}
 
 	public float GetGain() => gain;
-	public void SetGain(float a)
+	public void SetGain(float value)
 	{
-		gain = a;
+		gain = value;
 		UpdateGain();
 	}
 
 	public float GetTrim() => trim;
-	public void SetTrim(float a)
+	public void SetTrim(float value)
 	{
-		trim = a;
+		trim = value;
 		UpdateGain();
 	}
 
 	public PanPlacement GetPanPlacement() => panPlacement;
-	public void SetPanPlacement(PanPlacement a)
+	public void SetPanPlacement(PanPlacement value)
 	{
-		panPlacement = a;
+		panPlacement = value;
 		UpdateGain();
 	}
 
 	public FadePlacement GetFadePlacement() => fadePlacement;
-	public void SetFadePlacement(FadePlacement a)
+	public void SetFadePlacement(FadePlacement value)
 	{
-		fadePlacement = a;
+		fadePlacement = value;
 		UpdateGain();
 	}
 
@@ -120,11 +120,11 @@ public sealed class ChannelFader : RegisteredListItem
 		InvokeNative(2, combined);
 	}
 
-	internal void UpdateFromContext(VolumeGroup a)
+	internal void UpdateFromContext(VolumeGroup group)
 	{
 		// Group gain combines the group's effective volume with fade and pan gains for this
 		// fader's placements, then is applied at once.
-		groupGain = a.ComputeEffectiveVolume(IsSoloed(), IsMonitored()) * PanFadeFormatting.ComputeFadeGain(a.GetBalance(), a.GetMode(), GetFadePlacement()) * PanFadeFormatting.ComputePanGain(a.GetPan(), a.GetMode(), GetPanPlacement());
+		groupGain = group.ComputeEffectiveVolume(IsSoloed(), IsMonitored()) * PanFadeFormatting.ComputeFadeGain(group.GetBalance(), group.GetMode(), GetFadePlacement()) * PanFadeFormatting.ComputePanGain(group.GetPan(), group.GetMode(), GetPanPlacement());
 		UpdateGain();
 	}
 }
