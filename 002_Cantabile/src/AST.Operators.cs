@@ -67,9 +67,9 @@ sealed class DynamicOperators
         LogicalNot,
     };
 
-    public static bool IsBooleanOperator(OperatorKind o)
+    public static bool IsBooleanOperator(OperatorKind op)
     {
-        return o == OperatorKind.LogicalAnd || o == OperatorKind.LogicalOr || o == OperatorKind.LogicalNot;
+        return op == OperatorKind.LogicalAnd || op == OperatorKind.LogicalOr || op == OperatorKind.LogicalNot;
     }
 
     /// <summary>

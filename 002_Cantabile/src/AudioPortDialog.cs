@@ -22,9 +22,9 @@ public sealed class AudioPortDialog : Dialog
 	/// Source channels are held zero-based and shown one-based, so index 0 reads as channel 1. The
 	/// mix level is held as a fraction and edited as a percent.
 	/// </summary>
-	public AudioPortDialog(MediaPlayerRack devices, NativeWrapper routingService, ChannelRoute o)
+	public AudioPortDialog(MediaPlayerRack devices, NativeWrapper routingService, ChannelRoute route)
 	{
-		_item = o;
+		_item = route;
 		_devices = devices;
 		_routingService = routingService;
 
@@ -49,13 +49,13 @@ public sealed class AudioPortDialog : Dialog
 							ColumnSpan=3, 
 							FormatItem = (a) => string.Format(Strings.ChannelNumFormat, a+1), 
 							LoadItems = Enumerable.Range(0, _routingService.GetChannelCount()),
-							SelectedItem = o.SourceChannel,
+							SelectedItem = route.SourceChannel,
 						},
 
 						new Label(){Text=Strings.AmpResponsePortDevice},
 						cbDevices = new ComboBox<string>(){Width=180, ColumnSpan=3, FormatItem=(a)=>a,
 							LoadItems = _devices.GetAudioPorts().Select(x=>x.GetName()),
-							SelectedItem = o.PortName,
+							SelectedItem = route.PortName,
 							SelectionChanged = () => OnDeviceChanged(cbPorts.SelectedItem),
 						},
 
@@ -69,7 +69,7 @@ public sealed class AudioPortDialog : Dialog
 							ColumnSpan = 3,
 							Width = 80,
 							SpinnerFunction = TextField.CreateSpinnerFunction(1,100),
-							Text = (o.MixLevel * 100).ToString("0"),
+							Text = (route.MixLevel * 100).ToString("0"),
 						},
 
 						new Label(){Text=Strings.AmpResponseMixLevelPanPlacement},
@@ -85,7 +85,7 @@ public sealed class AudioPortDialog : Dialog
 								PanPlacement.LeftPan,
 								PanPlacement.RightPan
 							},
-							SelectedItem = o.PanPlacement,
+							SelectedItem = route.PanPlacement,
 						},
 
 						new Label(){Text=Strings.AmpResponseMixLevelFadePlacement},
@@ -101,7 +101,7 @@ public sealed class AudioPortDialog : Dialog
 								FadePlacement.FrontPan,
 								FadePlacement.RearPan
 							},
-							SelectedItem = o.FadePlacement,
+							SelectedItem = route.FadePlacement,
 						},
 					},
 				},
@@ -111,7 +111,7 @@ public sealed class AudioPortDialog : Dialog
 
 		// Runs only after the layout is built because it needs cbPorts. It fills the channel list
 		// for the saved device and reselects the saved channel.
-		OnDeviceChanged(o.PortChannel);
+		OnDeviceChanged(route.PortChannel);
 		// With no saved device, the first device is picked and its channels loaded so the dialog
 		// never opens with empty choices.
 		if (_item.PortName == null)

@@ -323,9 +323,9 @@ public sealed class ButtonEditDialog : Dialog
 		_editAutoHome.Enabled = editStyle == CustomButtonStyle.Slider;
 	}
 
-	private static string InteractionStyleName(CustomButtonStyle a)
+	private static string InteractionStyleName(CustomButtonStyle style)
 	{
-		switch (a)
+		switch (style)
 		{
 			case CustomButtonStyle.Button:
 				return Localizer.Translate("Button", null);

@@ -8,7 +8,7 @@ internal sealed class ClipCollection
 	private IReadOnlyList<Song2> items = Array.Empty<Song2>();
 
 	public IReadOnlyList<Song2> GetItems() => items;
-	public void SetItems(IReadOnlyList<Song2> a) => items = a;
+	public void SetItems(IReadOnlyList<Song2> value) => items = value;
 
 	/// <summary>
 	/// Text of the first item whose meta type is 3, or null if none.

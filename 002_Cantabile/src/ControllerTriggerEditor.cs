@@ -13,9 +13,9 @@ public sealed class ControllerTriggerEditor : ViewUpdater
 	ControllerValueField targetField;
 	CheckBox edgeTriggeredCheck;
 	TextField targetValuesField;
-	public ControllerTriggerEditor(FilterItemBase a) : base(a)
+	public ControllerTriggerEditor(FilterItemBase item) : base(item)
 	{
-		this.filter = (CcLatchFilter)a;
+		this.filter = (CcLatchFilter)item;
 	}
 	public override View CreateView()
 	{
@@ -82,14 +82,14 @@ public sealed class ControllerTriggerEditor : ViewUpdater
 		filter.EdgeTriggered = edgeTriggeredCheck.Checked;
 		filter.TargetValues = targetValuesField.Text;
 	}
-	public override void ApplyViewState(View a, MidiMessage b)
+	public override void ApplyViewState(View view, MidiMessage message)
 	{
 		// The target controller is skipped when view state is applied from an incoming MIDI
 		// message, so only the source field can be filled by learning from input.
-		if (a == targetField)
+		if (view == targetField)
 		{
 			return;
 		}
-		base.ApplyViewState(a, b);
+		base.ApplyViewState(view, message);
 	}
 }

@@ -25,28 +25,28 @@ public sealed partial class CountdownTimerService
         }
     }
 
-    public void AddPeriodChangedHandler(Action a)
+    public void AddPeriodChangedHandler(Action handler)
     {
         var oldValue = _changed;
         Action prevValue;
         do
         {
             prevValue = oldValue;
-            var newValue = (Action)Delegate.Combine(prevValue, a);
+            var newValue = (Action)Delegate.Combine(prevValue, handler);
             // Retries if another thread replaced the handler list between the read and the
             // exchange, so no concurrent add or remove is lost.
             oldValue = Interlocked.CompareExchange(ref _changed, newValue, prevValue);
         } while (!ReferenceEquals(oldValue, prevValue));
     }
 
-    public void RemovePeriodChangedHandler(Action a)
+    public void RemovePeriodChangedHandler(Action handler)
     {
         var oldValue = _changed;
         Action prevValue;
         do
         {
             prevValue = oldValue;
-            var newValue = (Action)Delegate.Remove(prevValue, a);
+            var newValue = (Action)Delegate.Remove(prevValue, handler);
             oldValue = Interlocked.CompareExchange(ref _changed, newValue, prevValue);
         } while (!ReferenceEquals(oldValue, prevValue));
     }
@@ -142,26 +142,26 @@ public sealed partial class CountdownTimerService
 
 
 
-    public void AddStateChangedHandler(Action a)
+    public void AddStateChangedHandler(Action handler)
     {
         var oldValue = _stateChanged;
         Action prevValue;
         do
         {
             prevValue = oldValue;
-            var newValue = (Action)Delegate.Combine(prevValue, a);
+            var newValue = (Action)Delegate.Combine(prevValue, handler);
             oldValue = Interlocked.CompareExchange(ref _stateChanged, newValue, prevValue);
         } while (!ReferenceEquals(oldValue, prevValue));
     }
 
-    public void RemoveStateChangedHandler(Action a)
+    public void RemoveStateChangedHandler(Action handler)
     {
         var oldValue = _stateChanged;
         Action prevValue;
         do
         {
             prevValue = oldValue;
-            var newValue = (Action)Delegate.Remove(prevValue, a);
+            var newValue = (Action)Delegate.Remove(prevValue, handler);
             oldValue = Interlocked.CompareExchange(ref _stateChanged, newValue, prevValue);
         } while (!ReferenceEquals(oldValue, prevValue));
     }

@@ -30,23 +30,23 @@ public struct CounterSnapshot
             Reserved = b.Reserved - a.Reserved
         };
     }
-    public void WriteTo(System.IO.BinaryWriter a)
+    public void WriteTo(System.IO.BinaryWriter writer)
     {
-        a.Write(Released);
-        a.Write(Allocated);
-        a.Write(Reserved);
-        a.Write(Hits);
-        a.Write(Promoted);
+        writer.Write(Released);
+        writer.Write(Allocated);
+        writer.Write(Reserved);
+        writer.Write(Hits);
+        writer.Write(Promoted);
     }
     /// <summary>
     /// Must read the fields in the same order WriteTo writes them.
     /// </summary>
-    public void ReadFrom(System.IO.BinaryReader a, int b)
+    public void ReadFrom(System.IO.BinaryReader reader, int b)
     {
-        Released = a.ReadUInt64();
-        Allocated = a.ReadUInt64();
-        Reserved = a.ReadUInt64();
-        Hits = a.ReadUInt64();
-        Promoted = a.ReadUInt64();
+        Released = reader.ReadUInt64();
+        Allocated = reader.ReadUInt64();
+        Reserved = reader.ReadUInt64();
+        Hits = reader.ReadUInt64();
+        Promoted = reader.ReadUInt64();
     }
 }
