@@ -116,17 +116,17 @@ class ThrottledDispatcher : IVolumeControl
     TickAllocator allocator;
     int tickOffset;
     int tickCount;
-    bool flag;
+    bool holdClock;
     bool scheduled;
     bool cancelled;
     IVolumeControl target;
 
-    public ThrottledDispatcher(TickAllocator allocator, int tickOffset, int tickCount, bool flag, IVolumeControl target)
+    public ThrottledDispatcher(TickAllocator allocator, int tickOffset, int tickCount, bool holdClock, IVolumeControl target)
     {
         this.allocator = allocator;
         this.tickOffset = tickOffset;
         this.tickCount = tickCount;
-        this.flag = flag;
+        this.holdClock = holdClock;
         this.target = target;
         cancelled = false;
     }
@@ -147,7 +147,7 @@ class ThrottledDispatcher : IVolumeControl
         uint ticks = allocator.ReserveTicks(tickOffset, tickCount);
         // The scheduled flag is reset both by the action and by the second callback, so a new
         // dispatch can start either way.
-        AppHost.GetInstance().ScheduleCallback(flag, ticks, action, () =>
+        AppHost.GetInstance().ScheduleCallback(holdClock, ticks, action, () =>
         {
             scheduled = false;
         });

@@ -524,10 +524,10 @@ internal sealed class CommandLineOptions
 	/// </summary>
 	public static (string, string, string)? SplitTarget(string fileName, Func<IEnumerable<DeviceInfo>> getDevices)
 	{
-		string[] array = fileName.Split(':');
-		if (array.Length == 3)
+		string[] parts = fileName.Split(':');
+		if (parts.Length == 3)
 		{
-			return (array[0], array[1], array[2]);
+			return (parts[0], parts[1], parts[2]);
 		}
 		DeviceInfo device = getDevices().FirstOrDefault((DeviceInfo candidate) => candidate.GetName() == fileName);
 		if (device == null)
