@@ -16,15 +16,15 @@ internal sealed partial class DeviceHandle : TypedHandle<DeviceHandle.DeviceConf
     /// </summary>
     internal struct DeviceConfig
     {
-        public Cantabile.Core.OutOfRangeMode sxu;
-        public Cantabile.Core.CurveKind sxv;
-        public double sxw;
-        public double sxx;
-        public double sxy;
-        public double sxz;
-        public double sya;
-        public bool syb;
-        public IntPtr syc;
-        public IntPtr syd;
+        public Cantabile.Core.OutOfRangeMode OutOfRangeMode;
+        public Cantabile.Core.CurveKind CurveKind;
+        public double CurveAmount;
+        public double SourceMin;
+        public double SourceMax;
+        public double TargetMin;
+        public double TargetMax;
+        public bool JumpPrevention;
+        public IntPtr SourceGainTable;
+        public IntPtr TargetGainTable;
     }
 }

@@ -23,11 +23,11 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     {
         get
         {
-            return this.adav.syb;
+            return this.adav.JumpPrevention;
         }
         set
         {
-            this.adav.syb = value;
+            this.adav.JumpPrevention = value;
             this.Complete();
         }
     }
@@ -93,11 +93,11 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     {
         get
         {
-            return this.adav.sxu;
+            return this.adav.OutOfRangeMode;
         }
         set
         {
-            this.adav.sxu = value;
+            this.adav.OutOfRangeMode = value;
             this.Complete();
         }
     }
@@ -107,11 +107,11 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     {
         get
         {
-            return this.adav.sxv;
+            return this.adav.CurveKind;
         }
         set
         {
-            this.adav.sxv = value;
+            this.adav.CurveKind = value;
             this.Complete();
         }
     }
@@ -120,11 +120,11 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     {
         get
         {
-            return this.adav.sxw;
+            return this.adav.CurveAmount;
         }
         set
         {
-            this.adav.sxw = value;
+            this.adav.CurveAmount = value;
             this.Complete();
         }
     }
@@ -133,12 +133,12 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     {
         get
         {
-            return new CurveSetting(this.adav.sxv, this.adav.sxw);
+            return new CurveSetting(this.adav.CurveKind, this.adav.CurveAmount);
         }
         set
         {
-            this.adav.sxv = value.Kind;
-            this.adav.sxw = value.Value;
+            this.adav.CurveKind = value.Kind;
+            this.adav.CurveAmount = value.Value;
             this.Complete();
         }
     }
@@ -217,7 +217,7 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     /// </summary>
     bool FilterHost.DisplayProperty(string a)
     {
-        return !(a == StringDecoder.GetString(1410064999)) || this.adav.sxv != CurveKind.None;
+        return !(a == StringDecoder.GetString(1410064999)) || this.adav.CurveKind != CurveKind.None;
     }
     /// <summary>
     /// Works on copies of the ranges, so the stored user values stay unconverted.
@@ -256,12 +256,12 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
         sourceRange.Max = SourceToInternal(sourceRange.Max);
         targetRange.Min = TargetToInternal(targetRange.Min);
         targetRange.Max = TargetToInternal(targetRange.Max);
-        this.adav.sxx = sourceRange.Min;
-        this.adav.sxy = sourceRange.Max;
-        this.adav.sxz = targetRange.Min;
-        this.adav.sya = targetRange.Max;
-        this.adav.syc = ReadGainPointer(this.sourceValueType);
-        this.adav.syd = ReadGainPointer(this.targetValueType);
+        this.adav.SourceMin = sourceRange.Min;
+        this.adav.SourceMax = sourceRange.Max;
+        this.adav.TargetMin = targetRange.Min;
+        this.adav.TargetMax = targetRange.Max;
+        this.adav.SourceGainTable = ReadGainPointer(this.sourceValueType);
+        this.adav.TargetGainTable = ReadGainPointer(this.targetValueType);
         // Pushes the full state to the processor before the base connect runs.
         this.processor.SetValue(this.adav);
         base.OnConnected();
@@ -309,7 +309,7 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     {
         // Jump prevention requires a readable target. Without one, this throws
         // ValidationException. The sink and its target must be non-null here.
-        if ((this.adav.syb && !this.GetSink().GetTarget().CanRead()))
+        if ((this.adav.JumpPrevention && !this.GetSink().GetTarget().CanRead()))
         {
             throw new ValidationException(Localizer.Translate(StringDecoder.GetString(1410065106), null));
         }
