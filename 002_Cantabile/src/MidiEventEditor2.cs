@@ -70,8 +70,8 @@ public sealed class MidiEventEditor2 : LinearLayout, IOptionBound
 		var composite = (MidiCompositeEvent)prop.GetValue(target);
 		// SysEx events show only the read-only text and the edit button; other kinds show the
 		// value field and data type.
-		bool gonify_sysEx = composite.Kind == MidiCompositeEventKind.SysEx;
-		if (gonify_sysEx)
+		bool isSysEx = composite.Kind == MidiCompositeEventKind.SysEx;
+		if (isSysEx)
 		{
 			sysEx.Text = composite.SysExData;
 			value = composite.SysExData;
@@ -89,12 +89,12 @@ public sealed class MidiEventEditor2 : LinearLayout, IOptionBound
 		}
 
 		// Update visibility
-		textField.Gone = gonify_sysEx;
-		dataTypeLabel.Gone = gonify_sysEx;
-		dataType.Gone = gonify_sysEx;
+		textField.Gone = isSysEx;
+		dataTypeLabel.Gone = isSysEx;
+		dataType.Gone = isSysEx;
 
-		sysEx.Gone = !gonify_sysEx;
-		sysExBtn.Gone = !gonify_sysEx;
+		sysEx.Gone = !isSysEx;
+		sysExBtn.Gone = !isSysEx;
 
 		updating = false;
 	}
