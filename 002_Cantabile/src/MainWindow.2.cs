@@ -234,9 +234,9 @@ internal sealed class SongScore<T0, T1> {
 
   [DebuggerHidden]
   public override string ToString () {
-    T0 obj1 = this.song;
-    T1 obj2 = this.score;
-    return string.Format(null, StringDecoder.GetString(1410062494), new object[] { obj1 != null ? obj1.ToString() : null, obj2 != null ? obj2.ToString() : null });
+    T0 song = this.song;
+    T1 score = this.score;
+    return string.Format(null, StringDecoder.GetString(1410062494), new object[] { song != null ? song.ToString() : null, score != null ? score.ToString() : null });
   }
 }
 
