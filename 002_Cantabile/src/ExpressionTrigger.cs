@@ -30,9 +30,9 @@ internal sealed class ExpressionTrigger : BindingPointBase, IValueLookup
         base.OnConnected();
     }
 
-    protected override void EmitDoubleCore(bool amqi, double amqj)
+    protected override void EmitDoubleCore(bool enabled, double value)
     {
-        this.EmitObjectCore(amqi, amqj);
+        this.EmitObjectCore(enabled, value);
     }
 
     /// <summary>
@@ -62,9 +62,9 @@ internal sealed class ExpressionTrigger : BindingPointBase, IValueLookup
             }));
         try
         {
-            bool value = false;
+            bool condition = false;
             object result;
-            object value2 = null;
+            object resultValue = null;
             // With no condition the condition counts as true. A non-boolean result is true when it
             // is numeric and non-zero.
             if (this._conditionEvaluator != null)
@@ -73,50 +73,50 @@ internal sealed class ExpressionTrigger : BindingPointBase, IValueLookup
                 if (result is bool)
                 {
                     bool b = (bool)result;
-                    value = b;
+                    condition = b;
                 }
                 else
                 {
                     try
                     {
-                        value = (Convert.ToDouble(result) != 0.0);
+                        condition = (Convert.ToDouble(result) != 0.0);
                     }
                     catch (TargetInvocationException ex)
                     {
                         this.GetSink()?.SetStatus(true,
                             string.Format(StringDecoder.GetString(1410064753), ex.InnerException.Message));
                     }
-                    catch (Exception ex2)
+                    catch (Exception ex)
                     {
                         this.GetSink()?.SetStatus(true,
-                            string.Format(StringDecoder.GetString(1410064753), ex2.Message));
+                            string.Format(StringDecoder.GetString(1410064753), ex.Message));
                     }
                 }
             }
             else
             {
-                value = true;
+                condition = true;
             }
 
             if (this._resultEvaluator != null)
             {
                 try
                 {
-                    value2 = this._resultEvaluator.Evaluate(this._resolver);
+                    resultValue = this._resultEvaluator.Evaluate(this._resolver);
                 }
-                catch (TargetInvocationException ex3)
+                catch (TargetInvocationException ex)
                 {
                     this.GetSink()?.SetStatus(true,
-                        string.Format(StringDecoder.GetString(1410064795), ex3.InnerException.Message));
+                        string.Format(StringDecoder.GetString(1410064795), ex.InnerException.Message));
                 }
-                catch (Exception ex4)
+                catch (Exception ex)
                 {
                     this.GetSink()?.SetStatus(true,
-                        string.Format(StringDecoder.GetString(1410064795), ex4.Message));
+                        string.Format(StringDecoder.GetString(1410064795), ex.Message));
                 }
             }
 
-            return (value2, value);
+            return (resultValue, condition);
         }
         catch (Exception)
         {
@@ -124,7 +124,7 @@ internal sealed class ExpressionTrigger : BindingPointBase, IValueLookup
         }
     }
 
-    protected override void EmitObjectCore(bool amqi, object input)
+    protected override void EmitObjectCore(bool enabled, object input)
     {
         // Without a resolver nothing is evaluated or emitted, and the last-value state is left
         // unchanged.
@@ -133,56 +133,56 @@ internal sealed class ExpressionTrigger : BindingPointBase, IValueLookup
             return;
         }
 
-        var (value, flag) = this.Evaluate(input, this._lastInput);
-        bool flag2 = false;
+        var (value, condition) = this.Evaluate(input, this._lastInput);
+        bool shouldFire = false;
         switch (this._fire)
         {
             case ExpressionTrigger.FireCondition.Always:
-                flag2 = true;
+                shouldFire = true;
                 break;
             case ExpressionTrigger.FireCondition.WhenResultChanges:
                 try
                 {
-                    flag2 = ((int)DynamicOperators.Compare(value, this._lastResult) != 0);
+                    shouldFire = ((int)DynamicOperators.Compare(value, this._lastResult) != 0);
                     break;
                 }
                 catch
                 {
-                    flag2 = true;
+                    shouldFire = true;
                     break;
                 }
             case ExpressionTrigger.FireCondition.WhenInputChanges:
                 try
                 {
-                    flag2 = ((int)DynamicOperators.Compare(input, this._lastInput) != 0);
+                    shouldFire = ((int)DynamicOperators.Compare(input, this._lastInput) != 0);
                     break;
                 }
                 catch
                 {
-                    flag2 = true;
+                    shouldFire = true;
                     break;
                 }
             case ExpressionTrigger.FireCondition.IfConditionTrue:
-                flag2 = flag;
+                shouldFire = condition;
                 break;
             case ExpressionTrigger.FireCondition.WhenConditionBecomesTrue:
                 // Fires only on the false-to-true edge, using the condition from the previous
                 // input.
-                flag2 = (!this._lastCondition & flag);
+                shouldFire = (!this._lastCondition & condition);
                 break;
             case ExpressionTrigger.FireCondition.WhenConditionChanges:
-                flag2 = (this._lastCondition != flag);
+                shouldFire = (this._lastCondition != condition);
                 break;
         }
 
         // Last-value state is updated whether or not it fires, so change detection compares
         // consecutive inputs.
-        this._lastCondition = flag;
+        this._lastCondition = condition;
         this._lastResult = value;
         this._lastInput = input;
-        if (flag2)
+        if (shouldFire)
         {
-            this.Emit(amqi, value);
+            this.Emit(enabled, value);
         }
     }
 
@@ -202,8 +202,8 @@ internal sealed class ExpressionTrigger : BindingPointBase, IValueLookup
     /// </summary>
     protected override void SetValueCore(object value)
     {
-        var (result, flag) = this.Evaluate(value, value);
-        this._lastCondition = flag;
+        var (result, condition) = this.Evaluate(value, value);
+        this._lastCondition = condition;
         this._lastResult = result;
         this._lastInput = value;
         base.SetValueCore(value);
