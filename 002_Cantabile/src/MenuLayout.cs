@@ -7,61 +7,61 @@ public static class MenuLayout
     /// <summary>
     /// bInputs selects which side is laid out; ArrangeInputsAndOutput lays out both.
     /// </summary>
-    public static void LayoutRack(RackDocument rt, bool bInputs, LayoutSettings wop)
+    public static void LayoutRack(RackDocument rt, bool bInputs, LayoutSettings settings)
     {
-        if (bInputs || wop.ArrangeInputsAndOutput)
-            LayoutInputs(rt, wop);
+        if (bInputs || settings.ArrangeInputsAndOutput)
+            LayoutInputs(rt, settings);
 
-        if (!bInputs || wop.ArrangeInputsAndOutput)
-            LayoutOutputs(rt, wop);
+        if (!bInputs || settings.ArrangeInputsAndOutput)
+            LayoutOutputs(rt, settings);
 
         rt.GetMainInput().NotifyStructureChanged();
         rt.GetMainOutput().NotifyStructureChanged();
     }
 
-    public static void LayoutInputs(RackDocument rt, LayoutSettings wop)
+    public static void LayoutInputs(RackDocument rt, LayoutSettings settings)
     {
         if (rt.GetUseSharedWiringLayout())
         {
             // Shared ports are arranged for songs always, and otherwise only when
             // ArrangeSharedPorts is set and racks show the environment ports.
-            if (rt.IsSong() || (wop.ArrangeSharedPorts && AppHost.GetInstance().GetShowEnvironmentPorts()))
+            if (rt.IsSong() || (settings.ArrangeSharedPorts && AppHost.GetInstance().GetShowEnvironmentPorts()))
             {
-                LayoutPorts(new MidiPortProvider(true), wop);
+                LayoutPorts(new MidiPortProvider(true), settings);
             }
 
-            if (wop.ArrangeRackPorts && !rt.IsSong())
+            if (settings.ArrangeRackPorts && !rt.IsSong())
             {
-                LayoutPorts(new PrefixFilteredSource(rt.GetMainInput(), true), wop);
+                LayoutPorts(new PrefixFilteredSource(rt.GetMainInput(), true), settings);
             }
         }
         else
         {
-            LayoutPorts(new PrefixFilteredSource(rt.GetMainInput(), false), wop);
+            LayoutPorts(new PrefixFilteredSource(rt.GetMainInput(), false), settings);
         }
     }
 
-    public static void LayoutOutputs(RackDocument rt, LayoutSettings wop)
+    public static void LayoutOutputs(RackDocument rt, LayoutSettings settings)
     {
         if (rt.GetUseSharedWiringLayout())
         {
-            if (rt.IsSong() || (wop.ArrangeSharedPorts && AppHost.GetInstance().GetShowEnvironmentPorts()))
+            if (rt.IsSong() || (settings.ArrangeSharedPorts && AppHost.GetInstance().GetShowEnvironmentPorts()))
             {
-                LayoutPorts(new MidiPortProvider(false), wop);
+                LayoutPorts(new MidiPortProvider(false), settings);
             }
 
-            if (wop.ArrangeRackPorts && !rt.IsSong())
+            if (settings.ArrangeRackPorts && !rt.IsSong())
             {
-                LayoutPorts(new PrefixFilteredSource(rt.GetMainOutput(), true), wop);
+                LayoutPorts(new PrefixFilteredSource(rt.GetMainOutput(), true), settings);
             }
         }
         else
         {
-            LayoutPorts(new PrefixFilteredSource(rt.GetMainOutput(), false), wop);
+            LayoutPorts(new PrefixFilteredSource(rt.GetMainOutput(), false), settings);
         }
     }
 
-    static void LayoutPorts(ILayoutTarget rt, LayoutSettings wop)
+    static void LayoutPorts(ILayoutTarget rt, LayoutSettings settings)
     {
         // Source names are flagged as MIDI and target names as not MIDI.
         var items = rt.GetSourceNames()
@@ -80,7 +80,7 @@ public static class MenuLayout
         bool gapBetweenGroups = false;
         IEnumerable<LayoutItem> newActions;
 
-        switch (wop.SortMode)
+        switch (settings.SortMode)
         {
             default:
             case LayoutSettings.SortModes.None:
@@ -102,7 +102,7 @@ public static class MenuLayout
                     .ThenBy(x => x.Label)
                     ;
 
-                gapBetweenGroups = wop.GroupGaps;
+                gapBetweenGroups = settings.GroupGaps;
                 break;
             }
 
@@ -114,8 +114,8 @@ public static class MenuLayout
                     .ThenBy(x => x.Label)
                     ;
 
-                gapBetweenKinds = wop.GroupGaps;
-                gapBetweenGroups = wop.GroupGaps;
+                gapBetweenKinds = settings.GroupGaps;
+                gapBetweenGroups = settings.GroupGaps;
                 break;
             }
 
@@ -127,8 +127,8 @@ public static class MenuLayout
                     .ThenBy(x => x.Label)
                     ;
 
-                gapBetweenKinds = wop.GroupGaps;
-                gapBetweenGroups = wop.GroupGaps;
+                gapBetweenKinds = settings.GroupGaps;
+                gapBetweenGroups = settings.GroupGaps;
                 break;
             }
         }
@@ -138,7 +138,7 @@ public static class MenuLayout
         // 140.
         double horzSpacingCol1 = 40;
         double horzSpacingColN = 25;
-        switch (wop.Spacing)
+        switch (settings.Spacing)
         {
             case LayoutSettings.Spacings.Medium:
                 horzSpacingColN = 50;
