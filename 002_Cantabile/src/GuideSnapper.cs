@@ -114,16 +114,16 @@ public sealed class GuideSnapper
     /// Both axes must snap together or neither changes, used for grid corners so a panel snaps into
     /// a cell only when near it on both axes.
     /// </summary>
-    void SnapTest(ref double distance, double targetRectVal1, double overlapRectVal1, ref double peep, double targetRectVal2, double overlapRectVal2)
+    void SnapTest(ref double distance, double targetRectVal1, double overlapRectVal1, ref double distance2, double targetRectVal2, double overlapRectVal2)
     {
         double dif = targetRectVal1 - overlapRectVal1;
         double dif2 = targetRectVal2 - overlapRectVal2;
 
         if (Math.Abs(dif) < Math.Abs(distance) && Math.Abs(dif) < GetSnapDistance() &&
-            Math.Abs(dif2) < Math.Abs(peep) && Math.Abs(dif2) < GetSnapDistance())
+            Math.Abs(dif2) < Math.Abs(distance2) && Math.Abs(dif2) < GetSnapDistance())
         {
             distance = dif;
-            peep = dif2;
+            distance2 = dif2;
         }
     }
 
@@ -131,7 +131,7 @@ public sealed class GuideSnapper
     /// targetRect is a copy, so widening it to the other rectangle's height only tests horizontal
     /// overlap.
     /// </summary>
-    bool HorizontalOverlap(Rectangle overlapRect, Rectangle targetRect, ref double peep)
+    bool HorizontalOverlap(Rectangle overlapRect, Rectangle targetRect, ref double centre)
     {
         targetRect.Top = overlapRect.Top;
         targetRect.Height = overlapRect.Height;
@@ -140,11 +140,11 @@ public sealed class GuideSnapper
             return false;
 
         // The guide coordinate is the other rectangle's centre along the overlapping axis.
-        peep = overlapRect.Center.X;
+        centre = overlapRect.Center.X;
         return true;
     }
 
-    bool VerticalOverlap(Rectangle overlapRect, Rectangle targetRect, ref double peep)
+    bool VerticalOverlap(Rectangle overlapRect, Rectangle targetRect, ref double centre)
     {
         targetRect.Left = overlapRect.Left;
         targetRect.Width = overlapRect.Width;
@@ -152,7 +152,7 @@ public sealed class GuideSnapper
         if (!overlapRect.Intersect(targetRect))
             return false;
 
-        peep = overlapRect.Center.Y;
+        centre = overlapRect.Center.Y;
         return true;
     }
 
