@@ -674,12 +674,12 @@ public sealed class MediaPlayerRack :
     {
         // The first duplicate gets number 2. The loop keeps counting until no existing track has
         // that name.
-        int num = 1;
+        int number = 1;
         string t = baseName;
         while (existing.Any(x => x.GetName() == t))
         {
-            num++;
-            t = string.Format(StringDecoder.GetString(1410009744), baseName, num);
+            number++;
+            t = string.Format(StringDecoder.GetString(1410009744), baseName, number);
         }
         return t;
     }
@@ -1542,9 +1542,9 @@ public sealed class MediaPlayerRack :
         return GetRunMode() == RunMode.Suspended;
     }
 
-    public override IAudioDevice FindPort(bool pst, bool midi, string id)
+    public override IAudioDevice FindPort(bool isInput, bool midi, string id)
     {
-        if (pst)
+        if (isInput)
             return null;
 
         if (GetMidiPorts() != null && midi)
