@@ -183,20 +183,20 @@ internal class FontSizedListView : HorizontalSelectionList, IVirtualListProvider
 	{
 		if (key.IsPress && key.Modifiers == KeyModifier.Control)
 		{
-			if (key.KeyCode == 33)
+			if (key.KeyCode == KeyCode.PageUp)
 			{
-				double num = GetFontSize();
-				SetFontSize(num + 1.0);
+				double fontSize = GetFontSize();
+				SetFontSize(fontSize + 1.0);
 				return;
 			}
-			if (key.KeyCode == 34)
+			if (key.KeyCode == KeyCode.PageDown)
 			{
 				// Steps are one point, and shrinking only runs while above 8, so from the default
 				// 18 the smallest size reached is 8.
 				if (GetFontSize() > 8.0)
 				{
-					double num2 = GetFontSize();
-					SetFontSize(num2 - 1.0);
+					double fontSize = GetFontSize();
+					SetFontSize(fontSize - 1.0);
 				}
 				return;
 			}
