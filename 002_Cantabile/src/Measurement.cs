@@ -56,27 +56,27 @@ internal struct Measurement :
 
 	public override readonly string ToString()
 	{
-		var b__s = new System.Text.StringBuilder("Cantabile.BeatTimeCore");
-		b__s.Append(" { ");
+		var builder = new System.Text.StringBuilder("Cantabile.BeatTimeCore");
+		builder.Append(" { ");
 		// The helper always returns true, so a space always precedes the closing brace.
-		if (BeatTimeCore_ToString(b__s))
+		if (BeatTimeCore_ToString(builder))
 		{
-			b__s.Append(' ');
+			builder.Append(' ');
 		}
-		b__s.Append('}');
-		return b__s.ToString();
+		builder.Append('}');
+		return builder.ToString();
 	}
 
-	readonly bool BeatTimeCore_ToString(System.Text.StringBuilder b__s)
+	readonly bool BeatTimeCore_ToString(System.Text.StringBuilder builder)
 	{
-		b__s.Append("Beats = ");
-		b__s.Append(GetTimestampTicks().ToString());
-		b__s.Append(", Ticks = ");
-		b__s.Append(GetRatio().ToString());
-		b__s.Append(", TimeSigNumerator = ");
-		b__s.Append(GetCount().ToString());
-		b__s.Append(", Looped = ");
-		b__s.Append(IsEnabled().ToString());
+		builder.Append("Beats = ");
+		builder.Append(GetTimestampTicks().ToString());
+		builder.Append(", Ticks = ");
+		builder.Append(GetRatio().ToString());
+		builder.Append(", TimeSigNumerator = ");
+		builder.Append(GetCount().ToString());
+		builder.Append(", Looped = ");
+		builder.Append(IsEnabled().ToString());
 		return true;
 	}
 
