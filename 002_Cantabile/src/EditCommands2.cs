@@ -426,7 +426,7 @@ sealed class EditCommands2 : MenuCommandDispatcher
 
     [Command("edit.properties")]
     [Command("edit.rename")]
-    void RenameCommand(string nid, object param)
+    void RenameCommand(string id, object param)
     {
         // A parameter opens item properties on the editable rack, which does nothing if there is
         // none; no parameter opens the document window.
