@@ -87,8 +87,7 @@ public static class MenuLayout
             {
                 // With no sort mode, items keep the order of their current positions.
                 newActions = items.OrderBy(x => {
-                    double n1 = rt.GetValue(x.GetDisplayName());
-                    return n1;
+                    return rt.GetValue(x.GetDisplayName());
                  });
                  break;
             }
