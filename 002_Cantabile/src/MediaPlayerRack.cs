@@ -808,7 +808,7 @@ public sealed class MediaPlayerRack :
         // index. Handing it to the undo stack applies both the assignment renames and the new port
         // list.
         var edit = new MidiPortsEdit();
-        edit.owner4 = this;
+        edit.owner = this;
         edit.oldMidiPorts = _midiPorts;
         edit.newMidiPorts = newPorts;
 
@@ -822,7 +822,7 @@ public sealed class MediaPlayerRack :
                     var m = file.MidiPortAssignments[j];
                     if (m.PortName != null && nameLookup.TryGetValue(m.PortName, out var newName))
                     {
-                        edit.changes2.Add(new MidiPortsEdit.MidiPortChange { trackIndex2 = i, portIndex2 = j, oldName = m.PortName, newName = newName });
+                        edit.changes.Add(new MidiPortsEdit.MidiPortChange { trackIndex = i, portIndex = j, oldName = m.PortName, newName = newName });
                     }
                 }
             }
@@ -882,7 +882,7 @@ public sealed class MediaPlayerRack :
         }
 
         var edit = new AudioPortsEdit();
-        edit.owner3 = this;
+        edit.owner = this;
         edit.newAudioPorts = _audioPorts;
         edit.oldAudioPorts = newPorts;
 
@@ -1567,13 +1567,13 @@ public sealed class MediaPlayerRack :
     {
         readonly Song hostRack;
         MediaBinding session;
-        MediaPlayerRack owner2;
+        MediaPlayerRack owner;
         Dictionary<MidiPortSettings2, TrackBinding> trackBindings;
         Dictionary<ChannelSet, VolumeGroup> audioBindings = new Dictionary<ChannelSet, VolumeGroup>();
 
         public PlaybackHost(MediaPlayerRack player)
         {
-            owner2 = player;
+            owner = player;
             hostRack = player.GetDocument() as Song;
         }
 
@@ -1582,31 +1582,31 @@ public sealed class MediaPlayerRack :
         /// </summary>
         public MediaPlayerRack GetOwner()
         {
-            return owner2;
+            return owner;
         }
 
         public override RoutableObject CreateContext()
         {
-            return owner2;
+            return owner;
         }
 
         public override void Reset()
         {
             // Bindings are built from the port lists as they are at Reset. The audio groups start
             // from the player's current gain, pan and fade values.
-            trackBindings = owner2._midiPorts.ToDictionary(x => x, x => CreateTrackBinding(x));
+            trackBindings = owner._midiPorts.ToDictionary(x => x, x => CreateTrackBinding(x));
 
-            foreach (var port in owner2._audioPorts)
+            foreach (var port in owner._audioPorts)
             {
                 var group = new VolumeGroup();
                 group.SetName(port.GetName());
-                group.SetVolume(owner2.Gain);
-                group.SetPan(owner2.GetMaxGain());
-                group.SetBalance(owner2.GetDefaultGain2());
+                group.SetVolume(owner.Gain);
+                group.SetPan(owner.GetMaxGain());
+                group.SetBalance(owner.GetDefaultGain2());
                 for (int i = 0; i < port.GetChannels().Count; i++)
                 {
                     var item = new ItemListOwner();
-                    item.SetName(string.Format(StringDecoder.GetString(1409936679), owner2.GetDisplayName(), port.GetName(), i));
+                    item.SetName(string.Format(StringDecoder.GetString(1409936679), owner.GetDisplayName(), port.GetName(), i));
                     group.GetItems().Add(item);
                 }
                 audioBindings.Add(port, group);
@@ -1641,7 +1641,7 @@ public sealed class MediaPlayerRack :
 
         public void RebindIfChanged()
         {
-            var selected = owner2.GetSelectedFile();
+            var selected = owner.GetSelectedFile();
             var current = session?.GetStream();
             if (selected == current)
                 return;
@@ -1652,22 +1652,22 @@ public sealed class MediaPlayerRack :
 
         void BindSession()
         {
-            if (owner2.GetSelectedFile() == null)
+            if (owner.GetSelectedFile() == null)
                 return;
 
             try
             {
                 // The previous error is cleared before trying, so a successful retry leaves no
                 // stale message.
-                owner2.SetLoadError(null);
-                session = MediaBinding.Create(this, owner2.GetSelectedFile());
+                owner.SetLoadError(null);
+                session = MediaBinding.Create(this, owner.GetSelectedFile());
             }
             catch (Exception ex)
             {
                 // On failure, the message is kept as the load error and session is left unset, so
                 // the handlers below are not attached.
-                owner2.SetLoadError(ex.Message);
-                AppLogger.LogError(StringDecoder.GetString(1409936703) + owner2.GetSelectedFile().GetFileName() + StringDecoder.GetString(1410061592), ex);
+                owner.SetLoadError(ex.Message);
+                AppLogger.LogError(StringDecoder.GetString(1409936703) + owner.GetSelectedFile().GetFileName() + StringDecoder.GetString(1410061592), ex);
                 return;
             }
 
@@ -1677,11 +1677,11 @@ public sealed class MediaPlayerRack :
             session.Attach();
             // Handlers are attached before OnInstanceLoaded raises loadedInstances. The final
             // OnPositionChanged makes listeners read the position of the new file.
-            session.GetEngine().PositionChanged.AddAction(owner2.OnPositionChanged, 0);
-            session.GetEngine().LevelChanged.AddAction(owner2.OnLevelChanged, 0);
-            session.GetEngine().StateChanged.AddAction(owner2.OnStateChanged, 0);
-            owner2.OnInstanceLoaded(session);
-            owner2.OnPositionChanged();
+            session.GetEngine().PositionChanged.AddAction(owner.OnPositionChanged, 0);
+            session.GetEngine().LevelChanged.AddAction(owner.OnLevelChanged, 0);
+            session.GetEngine().StateChanged.AddAction(owner.OnStateChanged, 0);
+            owner.OnInstanceLoaded(session);
+            owner.OnPositionChanged();
         }
 
         void UnbindSession()
@@ -1693,13 +1693,13 @@ public sealed class MediaPlayerRack :
             // last OnPositionChanged runs after session is null, so listeners see that nothing is
             // loaded.
             session.GetEngine().GetTransport()?.Next();
-            owner2.OnInstanceUnloaded(session, hostRack);
-            session.GetEngine().PositionChanged.RemoveAction(owner2.OnPositionChanged);
-            session.GetEngine().LevelChanged.RemoveAction(owner2.OnLevelChanged);
-            session.GetEngine().StateChanged.RemoveAction(owner2.OnStateChanged);
+            owner.OnInstanceUnloaded(session, hostRack);
+            session.GetEngine().PositionChanged.RemoveAction(owner.OnPositionChanged);
+            session.GetEngine().LevelChanged.RemoveAction(owner.OnLevelChanged);
+            session.GetEngine().StateChanged.RemoveAction(owner.OnStateChanged);
             session.Detach();
             session = null;
-            owner2.OnPositionChanged();
+            owner.OnPositionChanged();
         }
 
         public void ApplyGain(float value)
@@ -1728,7 +1728,7 @@ public sealed class MediaPlayerRack :
 
         internal MidiOutputNode FindMidiPortTarget(string name)
         {
-            var port = owner2.GetMidiPorts().FirstOrDefault(x => x.GetName() == name);
+            var port = owner.GetMidiPorts().FirstOrDefault(x => x.GetName() == name);
             if (port == null)
                 return null;
             return trackBindings[port].GetTargetPort();
@@ -1744,7 +1744,7 @@ public sealed class MediaPlayerRack :
         {
             if (what == NodeKind.MidiInput)
             {
-                var port = owner2.GetMidiPorts().FirstOrDefault(x => x.GetName() == name);
+                var port = owner.GetMidiPorts().FirstOrDefault(x => x.GetName() == name);
                 if (port == null)
                     return null;
                 return trackBindings[port].GetTargetRoute();
@@ -1752,7 +1752,7 @@ public sealed class MediaPlayerRack :
 
             if (what == NodeKind.MidiOutput)
             {
-                var port = owner2.GetMidiPorts().FirstOrDefault(x => x.GetName() == name);
+                var port = owner.GetMidiPorts().FirstOrDefault(x => x.GetName() == name);
                 if (port == null)
                     return null;
                 return trackBindings[port].GetTargetBus();
@@ -1761,7 +1761,7 @@ public sealed class MediaPlayerRack :
             if (what == NodeKind.AudioOutput)
             {
                 // Only channel sets that are not inputs resolve as audio outputs.
-                var port = owner2._audioPorts.FirstOrDefault(x => !x.IsInput() && x.GetName() == name);
+                var port = owner._audioPorts.FirstOrDefault(x => !x.IsInput() && x.GetName() == name);
                 if (port == null)
                     return null;
                 return audioBindings[port];
@@ -1830,7 +1830,7 @@ public sealed class MediaPlayerRack :
 
     sealed class AudioPortsEdit : UndoableAction<RackDocument>
     {
-        public MediaPlayerRack owner3;
+        public MediaPlayerRack owner;
         public List<ChannelSet> oldAudioPorts;
         public List<ChannelSet> newAudioPorts;
         public List<AudioPortChange> changes = new List<AudioPortChange>();
@@ -1839,24 +1839,24 @@ public sealed class MediaPlayerRack :
         {
             foreach (var i in changes)
             {
-                var m = owner3.GetFiles()[i.trackIndex].AudioPortAssignments[i.portIndex];
+                var m = owner.GetFiles()[i.trackIndex].AudioPortAssignments[i.portIndex];
                 m.PortName = i.newPortName;
                 m.PortChannel = i.newPortChannel;
             }
 
-            owner3.CommitAudioPorts(oldAudioPorts);
+            owner.CommitAudioPorts(oldAudioPorts);
         }
 
         public override void Undo(RackDocument document)
         {
             foreach (var i in changes)
             {
-                var m = owner3.GetFiles()[i.trackIndex].AudioPortAssignments[i.portIndex];
+                var m = owner.GetFiles()[i.trackIndex].AudioPortAssignments[i.portIndex];
                 m.PortName = i.oldPortName;
                 m.PortChannel = i.oldPortChannel;
             }
 
-            owner3.CommitAudioPorts(newAudioPorts);
+            owner.CommitAudioPorts(newAudioPorts);
         }
 
         public sealed class AudioPortChange
@@ -1872,35 +1872,35 @@ public sealed class MediaPlayerRack :
 
     sealed class MidiPortsEdit : UndoableAction<RackDocument>
     {
-        public MediaPlayerRack owner4;
+        public MediaPlayerRack owner;
         public List<MidiPortSettings2> oldMidiPorts;
         public List<MidiPortSettings2> newMidiPorts;
-        public List<MidiPortChange> changes2 = new List<MidiPortChange>();
+        public List<MidiPortChange> changes = new List<MidiPortChange>();
 
         public override void Redo(RackDocument document)
         {
-            foreach (var i in changes2)
+            foreach (var i in changes)
             {
-                owner4.GetFiles()[i.trackIndex2].MidiPortAssignments[i.portIndex2].PortName = i.newName;
+                owner.GetFiles()[i.trackIndex].MidiPortAssignments[i.portIndex].PortName = i.newName;
             }
 
-            owner4.CommitMidiPorts(newMidiPorts);
+            owner.CommitMidiPorts(newMidiPorts);
         }
 
         public override void Undo(RackDocument document)
         {
-            foreach (var i in changes2)
+            foreach (var i in changes)
             {
-                owner4.GetFiles()[i.trackIndex2].MidiPortAssignments[i.portIndex2].PortName = i.oldName;
+                owner.GetFiles()[i.trackIndex].MidiPortAssignments[i.portIndex].PortName = i.oldName;
             }
 
-            owner4.CommitMidiPorts(oldMidiPorts);
+            owner.CommitMidiPorts(oldMidiPorts);
         }
 
         public sealed class MidiPortChange
         {
-            public int trackIndex2;
-            public int portIndex2;
+            public int trackIndex;
+            public int portIndex;
             public string oldName;
             public string newName;
         }
@@ -1908,20 +1908,20 @@ public sealed class MediaPlayerRack :
 
     sealed class StateNameSwap : UndoableAction<RackDocument>
     {
-        MediaPlayerRack owner5;
+        MediaPlayerRack owner;
         long stateId;
         string savedName;
 
         public StateNameSwap(MediaPlayerRack owner, long id, string name)
         {
-            owner5 = owner;
+            this.owner = owner;
             stateId = id;
             savedName = name;
         }
 
         public override void Redo(RackDocument document)
         {
-            var state = owner5.stateManager.GetState(stateId);
+            var state = owner.stateManager.GetState(stateId);
             if (state != null)
             {
                 // The stored name and the state's file name trade places, so running Redo a second
@@ -1940,14 +1940,14 @@ public sealed class MediaPlayerRack :
 
     sealed class FileListReplace : UndoableAction<RackDocument>
     {
-        MediaPlayerRack owner6;
-        List<MediaTrack> files2;
+        MediaPlayerRack owner;
+        List<MediaTrack> files;
         int index;
 
         public FileListReplace(MediaPlayerRack owner, List<MediaTrack> files, int selectedIndex)
         {
-            owner6 = owner;
-            files2 = files;
+            this.owner = owner;
+            this.files = files;
             index = selectedIndex;
         }
 
@@ -1955,18 +1955,18 @@ public sealed class MediaPlayerRack :
         {
             // The old list is detached from this player and the new one attached. The old list and
             // index are then kept in the fields, so the next Redo swaps them back.
-            var oldFiles = owner6.GetFiles();
+            var oldFiles = owner.GetFiles();
             oldFiles.ForEach(x => x.SetProject(null));
-            int oldIndex = owner6.GetSelectedFileIndex();
-            owner6._files = files2;
-            owner6._files.ForEach(x => x.SetProject(owner6));
-            owner6.SetSelectedFileIndex(index);
-            files2 = oldFiles;
+            int oldIndex = owner.GetSelectedFileIndex();
+            owner._files = files;
+            owner._files.ForEach(x => x.SetProject(owner));
+            owner.SetSelectedFileIndex(index);
+            files = oldFiles;
             index = oldIndex;
             // OnSelectedFileChanged is called after the swap because the selected index may be
             // unchanged while the file behind it changed.
-            owner6.OnSelectedFileChanged();
-            owner6.MarkModified(false, ModifySource.MediaPlayerFiles);
+            owner.OnSelectedFileChanged();
+            owner.MarkModified(false, ModifySource.MediaPlayerFiles);
         }
 
         public override void Undo(RackDocument document)
@@ -1977,26 +1977,26 @@ public sealed class MediaPlayerRack :
 
     sealed class FileReplace : UndoableAction<RackDocument>
     {
-        MediaPlayerRack owner8;
-        int index2;
+        MediaPlayerRack owner;
+        int index;
         MediaTrack replacement;
 
         public FileReplace(MediaPlayerRack owner, int index, MediaTrack file)
         {
-            owner8 = owner;
-            index2 = index;
+            this.owner = owner;
+            this.index = index;
             replacement = file;
         }
 
         public override void Redo(RackDocument document)
         {
             // The replaced track is kept in replacement, so calling Redo again swaps it back in.
-            var o = owner8._files[index2];
-            owner8._files[index2] = replacement;
+            var o = owner._files[index];
+            owner._files[index] = replacement;
             replacement = o;
             // Called directly, because the index stays the same but the track at it changes.
-            owner8.OnSelectedFileChanged();
-            owner8.MarkModified(owner8.stateManager.IsHidden(1), ModifySource.MediaPlayerReplaceFile);
+            owner.OnSelectedFileChanged();
+            owner.MarkModified(owner.stateManager.IsHidden(1), ModifySource.MediaPlayerReplaceFile);
         }
 
         public override void Undo(RackDocument document)
