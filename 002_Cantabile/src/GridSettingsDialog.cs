@@ -138,14 +138,14 @@ internal sealed class GridSettingsDialog : Dialog
     /// </summary>
     public void AddChangedHandler(Action a)
     {
-        Action action = this.m_UpdateListener;
-        Action action2;
+        Action current = this.m_UpdateListener;
+        Action expected;
         do
         {
-            action2 = action;
-            Action value = (Action)Delegate.Combine(action2, a);
-            action = Interlocked.CompareExchange(ref this.m_UpdateListener, value, action2);
-        } while (action != action2);
+            expected = current;
+            Action value = (Action)Delegate.Combine(expected, a);
+            current = Interlocked.CompareExchange(ref this.m_UpdateListener, value, expected);
+        } while (current != expected);
     }
     /// <summary>
     /// Same retry loop as adding; removing a handler that was never added leaves the list
@@ -153,14 +153,14 @@ internal sealed class GridSettingsDialog : Dialog
     /// </summary>
     public void RemoveChangedHandler(Action a)
     {
-        Action action = this.m_UpdateListener;
-        Action action2;
+        Action current = this.m_UpdateListener;
+        Action expected;
         do
         {
-            action2 = action;
-            Action value = (Action)Delegate.Remove(action2, a);
-            action = Interlocked.CompareExchange(ref this.m_UpdateListener, value, action2);
-        } while (action != action2);
+            expected = current;
+            Action value = (Action)Delegate.Remove(expected, a);
+            current = Interlocked.CompareExchange(ref this.m_UpdateListener, value, expected);
+        } while (current != expected);
     }
     private void UpdateSong()
     {

@@ -62,20 +62,20 @@ internal sealed class ListMenu<T0> : Menu where T0 : class, INamedItem
         }
         else
         {
-            foreach (T0 t0 in list)
+            foreach (T0 item in list)
             {
-                string text = t0.GetName();
-                if (this.PreferText && t0 is INamedText)
+                string text = item.GetName();
+                if (this.PreferText && item is INamedText)
                 {
-                    text = ((INamedText) t0).GetText();
+                    text = ((INamedText) item).GetText();
                 }
 
-                ObservableList<MenuBase> items2 = base.Items;
+                ObservableList<MenuBase> items = base.Items;
                 int index;
                 this._itemCount = (index = this._itemCount) + 1;
-                items2.Insert(index, new MenuItem(text, null)
+                items.Insert(index, new MenuItem(text, null)
                 {
-                    Clicked = (MenuItem menuItem) => this.ItemSelected(t0)
+                    Clicked = (MenuItem menuItem) => this.ItemSelected(item)
                 });
             }
         }
