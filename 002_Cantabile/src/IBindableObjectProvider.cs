@@ -20,9 +20,8 @@ public interface IBindableObjectProvider
     /// </param>
     IAliasable GetBindableObject (string id)
     {
-        var id2=id;
         // Matches on Title, not an id property, and returns the first match or null when none
         // matches.
-        return BindableObjects().FirstOrDefault(o=>o.Title() == id2);
+        return BindableObjects().FirstOrDefault(o=>o.Title() == id);
     }
 }

@@ -528,7 +528,6 @@ public sealed class MidiRouteDialog : Dialog
     /// </summary>
     System.Action MakeGuardedAction(System.Action fn)
     { 
-        var fn2 = fn;
         return () =>
         {
             if (!_binding)
@@ -536,7 +535,7 @@ public sealed class MidiRouteDialog : Dialog
                 // _fIgnoreUpdates stops OnPathChanged from reloading the whole UI from the route
                 // while the user is still editing one of its fields.
                 _fIgnoreUpdates = true;
-                fn2();
+                fn();
                 _fIgnoreUpdates = false;
             }
         };
@@ -673,13 +672,12 @@ public sealed class MidiRouteDialog : Dialog
     /// </summary>
     Action MakeGuardedActionAndRefreshPlot(Action fn)
     {
-        var fn2 = fn;
         return () =>
         {
             if (!_binding)
             {
                 _fIgnoreUpdates = true;
-                fn2();
+                fn();
                 // The route is invalidated before the plot, so CurveFn reads the new curve values.
                 _route.Invalidate();
                 _curvePlot.Invalidate();
