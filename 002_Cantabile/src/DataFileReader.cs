@@ -36,9 +36,9 @@ internal static class DataFileReader
         // Header
 
         int pos = 0;
-        var me = ReadChunkHeader(data, ref pos);
-        string type = me.name;
-        int chunkLen = me.dataSizeInBytes;
+        var header = ReadChunkHeader(data, ref pos);
+        string type = header.name;
+        int chunkLen = header.dataSizeInBytes;
         if (type != "MThd")
             throw new InvalidDataException("not a MIDI file");
 
@@ -67,9 +67,9 @@ internal static class DataFileReader
         while (pos < data.Length)
         {
             // Process chunk
-            var me2 = ReadChunkHeader(data, ref pos);
-            string chunkType = me2.name;
-            int chunkSizeInBytes = me2.dataSizeInBytes;
+            var chunkHeader = ReadChunkHeader(data, ref pos);
+            string chunkType = chunkHeader.name;
+            int chunkSizeInBytes = chunkHeader.dataSizeInBytes;
 
             int chunkEnd = ComputeChunkEndPos(data, pos, chunkSizeInBytes, chunkType);
             if (chunkType == "MTrk")
