@@ -372,7 +372,7 @@ public sealed partial class DiagramView
             {
                 // Enter, with no modifier or with Control alone, runs the default action and is
                 // not passed to the base handler.
-                if (key.KeyCode == 13)
+                if (key.KeyCode == KeyCode.Return)
                 {
                     ExecuteDefaultAction();
                     return;

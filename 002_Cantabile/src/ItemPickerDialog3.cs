@@ -187,10 +187,10 @@ public sealed class ItemPickerDialog3 : Dialog
 			{
 				switch (key.KeyCode)
 				{
-					case 33:	// Page up
-					case 34:	// Page down
-					case 38:	// Up
-					case 40:	// Down
+					case KeyCode.PageUp:
+					case KeyCode.PageDown:
+					case KeyCode.Up:
+					case KeyCode.Down:
 						fileList.SendKey(key);
 						key.Cancel();
 						break;
@@ -214,10 +214,10 @@ public sealed class ItemPickerDialog3 : Dialog
 		{
 			switch (a.KeyCode)
 			{
-				case 33:	// Page up
-				case 34:	// Page down
-				case 38:	// Up
-				case 40:	// Down
+				case KeyCode.PageUp:
+				case KeyCode.PageDown:
+				case KeyCode.Up:
+				case KeyCode.Down:
 					fileList.SendKey(a);
 					a.Cancel();
 					break;

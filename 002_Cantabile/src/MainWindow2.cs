@@ -596,19 +596,19 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
     {
         switch (keyCode)
         {
-            case 8: // Back
-            case 9: // Tab
-            case 13: // Enter
-            case 27: // Esc
-            case 32: // Space
-            case 33: // PageUp
-            case 34: // PageDn
-            case 35: // End
-            case 36: // Home
-            case 37: // Left
-            case 38: // Up
-            case 39: // Right
-            case 40: // Down
+            case KeyCode.Backspace:
+            case KeyCode.Tab:
+            case KeyCode.Return:
+            case KeyCode.Escape:
+            case KeyCode.Space:
+            case KeyCode.PageUp:
+            case KeyCode.PageDown:
+            case KeyCode.End:
+            case KeyCode.Home:
+            case KeyCode.Left:
+            case KeyCode.Up:
+            case KeyCode.Right:
+            case KeyCode.Down:
                 return true;
         }
 

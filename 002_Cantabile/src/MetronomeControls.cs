@@ -575,7 +575,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
         {
             switch (a.KeyCode)
             {
-                case 38: // Up Arrow
+                case KeyCode.Up:
                 {
                     // Up and Down change the tempo only when the tempo button has focus. Either
                     // way the key is consumed and not passed to the base class. A step adds 1 and
@@ -587,7 +587,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
                     break;
                 }
 
-                case 40: // Down Arrow
+                case KeyCode.Down:
                 {
                     // A step subtracts 1 and rounds, so 120.4 becomes 119.
                     if (a.TargetView == _tempoButton && _metronome != null && _metronome.Metronome.GetTempo() > MinTempo)

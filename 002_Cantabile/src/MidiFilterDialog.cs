@@ -852,7 +852,7 @@ public sealed class MidiFilterDialog : Dialog
         {
             // The list handles Z, Y, X, C, D, V and the arrow keys only with this modifier.
             // Returning false marks the key as handled.
-            if (Keyboard.CurrentModifiers == (KeyModifier)1)
+            if (Keyboard.CurrentModifiers == KeyModifier.Control)
             {
                 switch (key.CharCode)
                 {
@@ -874,23 +874,23 @@ public sealed class MidiFilterDialog : Dialog
                     case 'V':
                         Paste();
                         return false;
-                    case '\uF726':
+                    case CharCode.Up:
                         MoveUp();
                         return false;
-                    case '\uF728':
+                    case CharCode.Down:
                         MoveDown();
                         return false;
                 }
             }
 
-            if (Keyboard.CurrentModifiers == (KeyModifier)2)
+            if (Keyboard.CurrentModifiers == KeyModifier.Alt)
             {
                 switch (key.CharCode)
                 {
-                    case '\uF726':
+                    case CharCode.Up:
                         MoveUp();
                         return false;
-                    case '\uF728':
+                    case CharCode.Down:
                         MoveDown();
                         return false;
                 }
@@ -898,7 +898,7 @@ public sealed class MidiFilterDialog : Dialog
 
             // A plain Delete key removes the selection. Any modifier leaves it to the default
             // handling.
-            if (key.KeyCode == 46 && Keyboard.CurrentModifiers == KeyModifier.None)
+            if (key.KeyCode == KeyCode.Delete && Keyboard.CurrentModifiers == KeyModifier.None)
             {
                 Delete();
                 return false;
