@@ -290,7 +290,7 @@ internal sealed class KeyboardRangeView : View
 {
 	public KeyboardRangeView()
 	{
-		RenderMode = (RenderMode)2;
+		RenderMode = RenderMode.Rasterized;
 		ThemeClass = StringDecoder.GetString(1409999532);
 		Height = 15;
 	}

@@ -97,7 +97,7 @@ public sealed class MidiFilterDialog : Dialog
                     MinHeight = 130,
                     SelectionChanged = OnSelectionChanged,
                     MultiSelect = true,
-                    GetItemCheckVisibility = item => item != null ? Visibility.Visible : (Visibility)2,
+                    GetItemCheckVisibility = item => item != null ? Visibility.Visible : Visibility.Gone,
                     GetItemCheck = item => item.Enabled,
                     SetItemCheck = OnSetItemCheck,
                     FormatSubItem = FormatItemText,
@@ -112,7 +112,7 @@ public sealed class MidiFilterDialog : Dialog
                 }),
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Gravity = (Gravity)34,
+                    Gravity = Gravity.Right | Gravity.FillVertical,
                     Height = -2,
                     Spacing = 5,
                     InitSubViews = new View[]
