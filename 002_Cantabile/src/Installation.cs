@@ -337,8 +337,8 @@ public abstract class PluginItemBase : IJsonWriting, IAliasedChannel, IAudioDevi
     [Json("name")]
     private string pluginName;
     private string pluginPortName;
-    private readonly PrioritizedEvent routingNegotiator = new();
-    private readonly PrioritizedEvent midiMappingNegotiator = new();
+    private readonly PrioritizedEvent changedEvent = new();
+    private readonly PrioritizedEvent removedEvent = new();
     private ushort channelMask;
     private string aliases;
     private bool enabled = true;
@@ -366,10 +366,10 @@ public abstract class PluginItemBase : IJsonWriting, IAliasedChannel, IAudioDevi
 
         // The primary event fires on every parent change; the secondary fires only when the parent
         // is cleared.
-        routingNegotiator.Invoke();
+        changedEvent.Invoke();
         if (parent == null)
         {
-            midiMappingNegotiator.Invoke();
+            removedEvent.Invoke();
         }
 
         // Subclasses are told after both events have fired and the new parent is already stored.
@@ -381,7 +381,7 @@ public abstract class PluginItemBase : IJsonWriting, IAliasedChannel, IAudioDevi
     /// </summary>
     public void NotifyChanged()
     {
-        routingNegotiator?.Invoke();
+        changedEvent?.Invoke();
     }
 
     /// <summary>
@@ -403,7 +403,7 @@ public abstract class PluginItemBase : IJsonWriting, IAliasedChannel, IAudioDevi
     {
         pluginName = value;
         // Setting the name raises the same event as NotifyChanged.
-        routingNegotiator.Invoke();
+        changedEvent.Invoke();
     }
 
     /// <summary>
@@ -458,7 +458,7 @@ public abstract class PluginItemBase : IJsonWriting, IAliasedChannel, IAudioDevi
 
     internal virtual void RefreshDependents()
     {
-        midiMappingNegotiator?.Invoke();
+        removedEvent?.Invoke();
     }
 
     public string DescriptiveName
@@ -529,8 +529,8 @@ public abstract class PluginItemBase : IJsonWriting, IAliasedChannel, IAudioDevi
         return (this as IRootedCommandSource)?.GetMidiFilter();
     }
 
-    public PrioritizedEvent GetPrimaryImage() => routingNegotiator;
-    public PrioritizedEvent GetSecondaryImage() => midiMappingNegotiator;
+    public PrioritizedEvent GetPrimaryImage() => changedEvent;
+    public PrioritizedEvent GetSecondaryImage() => removedEvent;
 }
 
 public sealed class AssignmentCollection : NamedItem2
