@@ -306,11 +306,11 @@ public sealed class MidiRouteDialog : Dialog
                             _limitsOperator = new ComboBox<ComparisonOperator>()
                             {
                                 Width=140,
-                                FormatItem = aveOperator =>
+                                FormatItem = comparisonOperator =>
                                 {
                                     // ComparisonOperator.None is shown as blank text. Any value
                                     // without a case falls through to "???".
-                                    switch (aveOperator)
+                                    switch (comparisonOperator)
                                     {
                                         case ComparisonOperator.None: return Localizer.Translate("", null);
                                         case ComparisonOperator.Equal: return Localizer.Translate("Equal To", null);
