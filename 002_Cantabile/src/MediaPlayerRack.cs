@@ -1411,12 +1411,12 @@ public sealed class MediaPlayerRack :
         {
             _syncMode = value;
 
-            var song2 = GetDocument() as Song;
+            var song = GetDocument() as Song;
             // Switching away from master clears this player as the router's sync master, if it
             // held that role.
-            if (song2 != null && song2.GetRouter().GetActiveItem() == this)
+            if (song != null && song.GetRouter().GetActiveItem() == this)
             {
-                song2.GetRouter().SetActiveItem(null);
+                song.GetRouter().SetActiveItem(null);
             }
 
             UpdateTransport();

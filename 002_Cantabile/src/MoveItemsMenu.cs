@@ -52,11 +52,11 @@ public sealed class MoveItemsMenu : Menu
         });
     }
 
-    protected internal override void OnContainedItemClicked(MenuItem item1)
+    protected internal override void OnContainedItemClicked(MenuItem menuItem)
     {
         // Only plugin entries carry a target; other items such as the separator fall through and
         // do nothing.
-        var item = item1 as PluginMenuItem;
+        var item = menuItem as PluginMenuItem;
         if (item != null)
         {
             _deviceSet.MoveClips(_instruments, item.GetPlugin(), -1);
