@@ -182,21 +182,18 @@ public sealed class Expression2
 		StringBuilder stringBuilder = new StringBuilder();
 		for (int i = 0; i < segmentList.Count; i++)
 		{
-			StringBuilder stringBuilder2 = stringBuilder;
-			StringBuilder stringBuilder3 = stringBuilder2;
 			Segment segment = segmentList[i];
-			IScriptRunner obj;
+			IScriptRunner scriptRunner;
 			// The busy tracker also serves as the default script runner.
 			if (runner == null)
 			{
-				IScriptRunner val = busyTracker;
-				obj = val;
+				scriptRunner = busyTracker;
 			}
 			else
 			{
-				obj = runner;
+				scriptRunner = runner;
 			}
-			stringBuilder3.Append(segment.GetText(obj));
+			stringBuilder.Append(segment.GetText(scriptRunner));
 		}
 		busyTracker.EndProgress();
 		return stringBuilder.ToString();
