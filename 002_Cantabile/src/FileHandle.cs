@@ -17,10 +17,10 @@ internal sealed partial class FileHandle : TypedHandle<FileHandle.FileConfig>
     internal struct FileConfig
     {
         public Cantabile.Core.SwitchToCommandMode mode;
-        public Cantabile.Core.ComparisonOperator type;
-        public double args;
-        public Cantabile.Core.ComparisonOperator icon;
-        public double title;
+        public Cantabile.Core.ComparisonOperator firstOperator;
+        public double firstOperand;
+        public Cantabile.Core.ComparisonOperator secondOperator;
+        public double secondOperand;
         public int delay1;
         public int delay2;
     }

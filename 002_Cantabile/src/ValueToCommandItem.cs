@@ -32,10 +32,10 @@ internal sealed class ValueToCommandItem : ComparisonConditionBase, ISwitchModeH
             button.mode = SwitchToCommandMode.IfTrue;
         }
 
-        button.type = GetCondition().FirstOperator;
-        button.args = GetCondition().FirstOperand;
-        button.icon = GetCondition().SecondOperator;
-        button.title = GetCondition().SecondOperand;
+        button.firstOperator = GetCondition().FirstOperator;
+        button.firstOperand = GetCondition().FirstOperand;
+        button.secondOperator = GetCondition().SecondOperator;
+        button.secondOperand = GetCondition().SecondOperand;
 
         // Pushes the updated settings into the native handle after every field has been copied, so
         // it never sees them half-filled.
@@ -53,13 +53,13 @@ internal sealed class ValueToCommandItem : ComparisonConditionBase, ISwitchModeH
     {
         if (name == nameof(Mode))
         {
-            return button.type != ComparisonOperator.None;
+            return button.firstOperator != ComparisonOperator.None;
         }
         // Repeat delays are only editable for the two repeat modes, and only once a comparison
         // is set.
         if (name == nameof(RepeatTimeA) || name == nameof(RepeatTimeB))
         {
-            if (button.type != ComparisonOperator.None)
+            if (button.firstOperator != ComparisonOperator.None)
             {
                 return Mode == SwitchToCommandMode.RepeatWhileFalse || Mode == SwitchToCommandMode.RepeatWhileTrue;
             }
