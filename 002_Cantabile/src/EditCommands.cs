@@ -37,8 +37,8 @@ public sealed class EditCommands
     void OnResetAllRacks(string commandId)
     {
         // Both command ids land here; any id other than the set-reset one clears the flag.
-        bool flag = commandId == Strings.CommandId.state_allRacksSetReset;
-        _app.GetModel().SetEmbeddedRacksActive(flag);
+        bool active = commandId == Strings.CommandId.state_allRacksSetReset;
+        _app.GetModel().SetEmbeddedRacksActive(active);
     }
 
     public IEnumerable<object> GetSelectableItems()
