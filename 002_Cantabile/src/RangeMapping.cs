@@ -11,11 +11,11 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     private Range2 sourceRangeFull;
     private Range2 targetRange;
     private Range2 targetRangeFull;
-    private DeviceHandle.DeviceConfig adav;
+    private DeviceHandle.DeviceConfig config;
     private DeviceHandle processor;
     public RangeMapping()
     {
-        this.processor = new DeviceHandle(this.adav);
+        this.processor = new DeviceHandle(this.config);
     }
     [JsonAttribute("jumpPrevention")]
     [SourceLine("Prevent Jumps", 172, Scope = ParameterEditorKind.Boolean)]
@@ -23,11 +23,11 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     {
         get
         {
-            return this.adav.JumpPrevention;
+            return this.config.JumpPrevention;
         }
         set
         {
-            this.adav.JumpPrevention = value;
+            this.config.JumpPrevention = value;
             this.Complete();
         }
     }
@@ -93,11 +93,11 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     {
         get
         {
-            return this.adav.OutOfRangeMode;
+            return this.config.OutOfRangeMode;
         }
         set
         {
-            this.adav.OutOfRangeMode = value;
+            this.config.OutOfRangeMode = value;
             this.Complete();
         }
     }
@@ -107,11 +107,11 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     {
         get
         {
-            return this.adav.CurveKind;
+            return this.config.CurveKind;
         }
         set
         {
-            this.adav.CurveKind = value;
+            this.config.CurveKind = value;
             this.Complete();
         }
     }
@@ -120,11 +120,11 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     {
         get
         {
-            return this.adav.CurveAmount;
+            return this.config.CurveAmount;
         }
         set
         {
-            this.adav.CurveAmount = value;
+            this.config.CurveAmount = value;
             this.Complete();
         }
     }
@@ -133,12 +133,12 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     {
         get
         {
-            return new CurveSetting(this.adav.CurveKind, this.adav.CurveAmount);
+            return new CurveSetting(this.config.CurveKind, this.config.CurveAmount);
         }
         set
         {
-            this.adav.CurveKind = value.Kind;
-            this.adav.CurveAmount = value.Value;
+            this.config.CurveKind = value.Kind;
+            this.config.CurveAmount = value.Value;
             this.Complete();
         }
     }
@@ -217,7 +217,7 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     /// </summary>
     bool FilterHost.DisplayProperty(string a)
     {
-        return !(a == StringDecoder.GetString(1410064999)) || this.adav.CurveKind != CurveKind.None;
+        return !(a == StringDecoder.GetString(1410064999)) || this.config.CurveKind != CurveKind.None;
     }
     /// <summary>
     /// Works on copies of the ranges, so the stored user values stay unconverted.
@@ -256,14 +256,14 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
         sourceRange.Max = SourceToInternal(sourceRange.Max);
         targetRange.Min = TargetToInternal(targetRange.Min);
         targetRange.Max = TargetToInternal(targetRange.Max);
-        this.adav.SourceMin = sourceRange.Min;
-        this.adav.SourceMax = sourceRange.Max;
-        this.adav.TargetMin = targetRange.Min;
-        this.adav.TargetMax = targetRange.Max;
-        this.adav.SourceGainTable = ReadGainPointer(this.sourceValueType);
-        this.adav.TargetGainTable = ReadGainPointer(this.targetValueType);
+        this.config.SourceMin = sourceRange.Min;
+        this.config.SourceMax = sourceRange.Max;
+        this.config.TargetMin = targetRange.Min;
+        this.config.TargetMax = targetRange.Max;
+        this.config.SourceGainTable = ReadGainPointer(this.sourceValueType);
+        this.config.TargetGainTable = ReadGainPointer(this.targetValueType);
         // Pushes the full state to the processor before the base connect runs.
-        this.processor.SetValue(this.adav);
+        this.processor.SetValue(this.config);
         base.OnConnected();
     }
     protected override NativeValueControl CreateHandle()
@@ -309,7 +309,7 @@ internal sealed partial class RangeMapping : BindingPointBase, IValueLookup, Fil
     {
         // Jump prevention requires a readable target. Without one, this throws
         // ValidationException. The sink and its target must be non-null here.
-        if ((this.adav.JumpPrevention && !this.GetSink().GetTarget().CanRead()))
+        if ((this.config.JumpPrevention && !this.GetSink().GetTarget().CanRead()))
         {
             throw new ValidationException(Localizer.Translate(StringDecoder.GetString(1410065106), null));
         }
