@@ -19,14 +19,14 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 	}
 
 	/// <summary>
-	/// Subscribes akhg to the host event and runs it once now, so the target is resolved without
+	/// Subscribes ResolveTarget to the host event and runs it once now, so the target is resolved without
 	/// waiting for the first host notification.
 	/// </summary>
 	public ReactiveParameterPanel(IPluginEditor editor) : this()
 	{
 		_editor = editor;
-		AppHost.GetInstance().songLoadedEvent.AddAction(akhg, 0);
-		akhg();
+		AppHost.GetInstance().songLoadedEvent.AddAction(ResolveTarget, 0);
+		ResolveTarget();
 	}
 
 	/// <summary>
@@ -62,7 +62,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 
 	public override void Refresh()
 	{
-		AppHost.GetInstance().songLoadedEvent.RemoveAction(akhg);
+		AppHost.GetInstance().songLoadedEvent.RemoveAction(ResolveTarget);
 		base.Refresh();
 	}
 
@@ -83,7 +83,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 			// assignment, even when the value is unchanged.
 			_editor?.SetValue(this, true);
 
-			akhg();
+			ResolveTarget();
 		}
 	}
 
@@ -102,7 +102,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 
 			_editor?.SetValue(this, true);
 
-			akhg();
+			ResolveTarget();
 		}
 	}
 
@@ -360,7 +360,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 	/// document itself, a name picks the rack of the rack host with that name in it, and a number
 	/// from 1 picks the rack hosts in their order. Null when nothing matches.
 	/// </summary>
-	internal RackDocument akhh()
+	internal RackDocument GetRack()
 	{
 		RackDocument current = AppHost.GetInstance().GetCurrentSong();
 		if (current == null)
@@ -384,10 +384,10 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 	/// Resolves the target again from the rack and object settings: a name picks the object of that
 	/// name, a number the object at that position among the rack's gain controls.
 	/// </summary>
-	void akhg()
+	void ResolveTarget()
 	{
 		IGainControl target = null;
-		var rack = akhh();
+		var rack = GetRack();
 		if (rack != null)
 		{
 			var objects = rack.GetObjects().OfType<IGainControl>().ToList();
@@ -579,7 +579,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 		/// </summary>
 		public IEnumerable<(string, string)> GetEntries()
 		{
-			var rack = _owner.akhh();
+			var rack = _owner.GetRack();
 			if (rack != null)
 			{
 				bool any = false;
@@ -633,7 +633,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 			yield return (current, current);
 			yield return (StringDecoder.GetString(1410057326), StringDecoder.GetString(1410057326));
 
-			// The rack list is skipped entirely when aeyf() returns null. A second separator is
+			// The rack list is skipped entirely when GetCurrentSong() returns null. A second separator is
 			// added only when at least one rack was listed.
 			if (AppHost.GetInstance().GetCurrentSong() != null)
 			{
