@@ -303,15 +303,15 @@ public sealed class NumericSpinTextField : Topten.GuiKit.TextField
 			}
 
 			// Increment the db value
-			double odb = DecibelConverter.GainToDb(d) + inc * 0.1;
+			double db = DecibelConverter.GainToDb(d) + inc * 0.1;
 			// At or below -80 dB the value snaps to zero gain, and above 30 dB to infinite gain,
 			// so both ends can be reached again.
-			if (odb <= -80)
+			if (db <= -80)
 				SetCurrentValue(0);
-			else if (odb > 30)
+			else if (db > 30)
 				SetCurrentValue(float.MaxValue);
 			else
-				SetCurrentValue(DecibelConverter.DbToGain(odb));
+				SetCurrentValue(DecibelConverter.DbToGain(db));
 		}
 		else
 		{

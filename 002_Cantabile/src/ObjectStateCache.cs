@@ -131,9 +131,9 @@ internal sealed class ObjectStateCache<T> : LongValueRegistry, ISequence where T
     {
         if (state == null)
             return;
-        if (target is IStateHolder<T> owd)
+        if (target is IStateHolder<T> holder)
         {
-            owd.RetainState(state);
+            holder.RetainState(state);
         }
     }
 
@@ -141,9 +141,9 @@ internal sealed class ObjectStateCache<T> : LongValueRegistry, ISequence where T
     {
         if (state == null)
             return;
-        if (target is IStateHolder<T> owd)
+        if (target is IStateHolder<T> holder)
         {
-            owd.ReleaseState(state);
+            holder.ReleaseState(state);
         }
     }
 
@@ -283,8 +283,8 @@ internal sealed class ObjectStateCache<T> : LongValueRegistry, ISequence where T
         if (nonLinkedBehaviours.HasNoBehaviour())
             return;
 
-        var ndd = GetValue(objectId);
-        SetValue(destWithNoData, ndd);
+        var state = GetValue(objectId);
+        SetValue(destWithNoData, state);
     }
 
     public void CopyItem(long sourceId, long destId)

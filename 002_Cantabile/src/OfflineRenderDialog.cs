@@ -633,39 +633,39 @@ public sealed partial class OfflineRenderDialog : Dialog
 
     OfflineRenderSettings CaptureSettings()
     {
-        var scp = new OfflineRenderSettings();
-        scp.SetFileName(fileNameField.Text);
-        scp.SetFolder(folderField.Text);
-        scp.SampleRate = sampleRateCombo.SelectedItem;
-        scp.SampleFormat = sampleFormatCombo.SelectedItem;
-        scp.LeadIn = leadInField.Value;
-        scp.LeadOut = leadOutField.Value;
+        var settings = new OfflineRenderSettings();
+        settings.SetFileName(fileNameField.Text);
+        settings.SetFolder(folderField.Text);
+        settings.SampleRate = sampleRateCombo.SelectedItem;
+        settings.SampleFormat = sampleFormatCombo.SelectedItem;
+        settings.LeadIn = leadInField.Value;
+        settings.LeadOut = leadOutField.Value;
         // A level of 0 records that normalisation is off. LoadSettings turns this back into an
         // unchecked box with the level reset to 1.
-        scp.NormalizeLevel = normalizeCheckBox.Checked ? normalizeLevel.ReadValue() : 0;
-        scp.DisableLoopRanges = disableLoopRangesCheckBox.Checked;
-        scp.Ports = selectedPorts.Select(a => a.GetName()).ToList();
+        settings.NormalizeLevel = normalizeCheckBox.Checked ? normalizeLevel.ReadValue() : 0;
+        settings.DisableLoopRanges = disableLoopRangesCheckBox.Checked;
+        settings.Ports = selectedPorts.Select(a => a.GetName()).ToList();
 
-        return scp;
+        return settings;
     }
 
-    void LoadSettings(OfflineRenderSettings scp)
+    void LoadSettings(OfflineRenderSettings settings)
     {
-        if (scp == null)
+        if (settings == null)
             return;
 
-        fileNameField.Text = scp.GetFileName();
-        folderField.Text = scp.GetFolder();
-        sampleRateCombo.SelectedItem = scp.SampleRate;
-        sampleFormatCombo.SelectedItem = scp.SampleFormat;
-        leadInField.Value = scp.LeadIn;
-        leadOutField.Value = scp.LeadOut;
-        normalizeLevel.WriteValue(scp.NormalizeLevel == 0 ? 1 : scp.NormalizeLevel);
-        normalizeCheckBox.Checked = scp.NormalizeLevel != 0;
-        disableLoopRangesCheckBox.Checked = scp.DisableLoopRanges;
+        fileNameField.Text = settings.GetFileName();
+        folderField.Text = settings.GetFolder();
+        sampleRateCombo.SelectedItem = settings.SampleRate;
+        sampleFormatCombo.SelectedItem = settings.SampleFormat;
+        leadInField.Value = settings.LeadIn;
+        leadOutField.Value = settings.LeadOut;
+        normalizeLevel.WriteValue(settings.NormalizeLevel == 0 ? 1 : settings.NormalizeLevel);
+        normalizeCheckBox.Checked = settings.NormalizeLevel != 0;
+        disableLoopRangesCheckBox.Checked = settings.DisableLoopRanges;
         // Ports are matched by name, so saved ports that no longer exist are dropped, and ports
         // sharing a name would all be selected.
-        selectedPorts = new HashSet<AudioOutputPort>(AppHost.GetInstance().GetAudioOutputPorts().Where(a => scp.Ports.Contains(a.GetName())));
+        selectedPorts = new HashSet<AudioOutputPort>(AppHost.GetInstance().GetAudioOutputPorts().Where(a => settings.Ports.Contains(a.GetName())));
         // Refreshes the list's checkboxes, because selectedPorts has been replaced with a new set.
         portList.UpdateAllItems();
     }

@@ -750,7 +750,7 @@ public sealed class PresetPanel
     {
         var m = new Menu(null);
         var cc = _getCoreMidiChannels(b);
-        m.InitItems = Enumerable.Select(cc, cna => new MenuItem(cna.SecondValue, null) { Tag = cna });
+        m.InitItems = Enumerable.Select(cc, channel => new MenuItem(channel.SecondValue, null) { Tag = channel });
         // Check marks are refreshed on every opening because one cached menu serves every entry of
         // that kind.
         m.MenuOpening = me =>

@@ -522,8 +522,8 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
             // Create global ouput monitors
             foreach (var i in AppHost.GetInstance().GetAudioInputPorts().Where(x => x.Enabled))
             {
-                PluginPortGroup omm = new PluginPortGroup(AppHost.GetInstance(), i);
-                this.pluginGroups[i] = omm;
+                PluginPortGroup group = new PluginPortGroup(AppHost.GetInstance(), i);
+                this.pluginGroups[i] = group;
             }
 
             // Create master rack output monitors
@@ -533,8 +533,8 @@ public sealed class RackInputPorts : WiredNodeBase, ISourceBundle, IObjectState<
                 {
                     foreach (var i in master.GetAudioPorts().Where(x => !x.IsInput))
                     {
-                        ChannelPortGroup omm = new ChannelPortGroup(i);
-                        this.channelGroups[i] = omm;
+                        ChannelPortGroup group = new ChannelPortGroup(i);
+                        this.channelGroups[i] = group;
                     }
                 }
 
