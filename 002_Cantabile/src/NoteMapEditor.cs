@@ -218,11 +218,11 @@ public sealed class NoteMapEditor : ViewUpdater
                                                         catch
                                                         {
                                                             // Try byte[] format
-                                                            var json2 = Json.ParseFile<byte[]>(dlg.FileName);
-                                                            if (json2 == null)
+                                                            var bytes = Json.ParseFile<byte[]>(dlg.FileName);
+                                                            if (bytes == null)
                                                                 return;
 
-                                                            json = json2.Select(x => new int[] { x }).ToArray();
+                                                            json = bytes.Select(x => new int[] { x }).ToArray();
                                                         }
 
                                                         // Either format goes through this assignment. Errors

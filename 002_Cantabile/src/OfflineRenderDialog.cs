@@ -421,9 +421,9 @@ public sealed partial class OfflineRenderDialog : Dialog
             {
                 a();
             }
-            catch (Exception ex1)
+            catch (Exception ex)
             {
-                AppLogger.LogError(StringDecoder.GetString(1409997263), ex1);
+                AppLogger.LogError(StringDecoder.GetString(1409997263), ex);
             }
         }
 

@@ -86,19 +86,19 @@ static class ParameterValueConverter
 
             case ParameterValueType.Index:
             case ParameterValueType.ProgramNumber:
-                int i2;
-                if (int.TryParse(str, out i2))
+                int oneBasedIndex;
+                if (int.TryParse(str, out oneBasedIndex))
                 {
-                    value = i2 - OneBasedValueFormatter.DisplayOffset;
+                    value = oneBasedIndex - OneBasedValueFormatter.DisplayOffset;
                     return true;
                 }
                 return false;
 
             case ParameterValueType.BankedProgramNumber:
-                int i3;
-                if (ProgramNumbers.TryParse(str, out i3))
+                int bankedProgram;
+                if (ProgramNumbers.TryParse(str, out bankedProgram))
                 {
-                    value = i3;
+                    value = bankedProgram;
                     return true;
                 }
                 return false;
@@ -130,10 +130,10 @@ static class ParameterValueConverter
                 return false;
 
             case ParameterValueType.PitchBend:                
-                int i4;
-                if (int.TryParse(str, out i4))
+                int signedBend;
+                if (int.TryParse(str, out signedBend))
                 {
-                    value = i4 + 8192; 
+                    value = signedBend + 8192; 
                     return true;
                 }
                 return false;

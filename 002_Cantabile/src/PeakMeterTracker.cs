@@ -85,7 +85,7 @@ public sealed class PeakMeterTracker
     /// <summary>
     /// Replaces the source of the managed peak meters that use the given source
     /// </summary>
-    public bool ReplaceSource(IAudioBuffer meter, IAudioBuffer meter2)
+    public bool ReplaceSource(IAudioBuffer meter, IAudioBuffer newSource)
     {
         bool found = false;
         for (int i = 0; i < m_peakMeters.Count; i++)
@@ -93,7 +93,7 @@ public sealed class PeakMeterTracker
             if (m_peakMeters[i].Source == meter)
             {
                 m_peakMeters[i].Source.Stop();
-                m_peakMeters[i].Source = meter2;
+                m_peakMeters[i].Source = newSource;
                 // Resetting the level forces the new source's first reading to be pushed, even if
                 // it equals the old one.
                 m_peakMeters[i].Level = -1;

@@ -107,11 +107,11 @@ internal sealed class PlaylistEditorDialog : Dialog
 
                                     // Count before and after the import so that only the newly
                                     // added entries end up selected. If ImportFiles returns
-                                    // nothing, c2 - c1 is zero and the selection is cleared.
-                                    int c1 = _itemList.Items.Count;
+                                    // nothing, countAfter - countBefore is zero and the selection is cleared.
+                                    int countBefore = _itemList.Items.Count;
                                     _itemList.Items.AddRange(MediaPlayerRack.ImportFiles(_library, _itemList.Items, dlg.FileNames));
-                                    int c2 = _itemList.Items.Count;
-                                    _itemList.SelectedIndices = Enumerable.Range(c1, c2 - c1).ToArray();
+                                    int countAfter = _itemList.Items.Count;
+                                    _itemList.SelectedIndices = Enumerable.Range(countBefore, countAfter - countBefore).ToArray();
                                     _itemList.EnsureIndexVisible(_itemList.Items.Count - 1);
                                 }
                             },

@@ -127,8 +127,8 @@ public sealed class PluginInstance : RegisteredListItem, IIndexedHandle, IKeyLab
         {
             // Message 52 counts input MIDI ports and 53 counts output ports, matching the
             // true/false order of the direction loop.
-            var num = (int)InvokeNative(direction ? 52 : 53);
-            for (int i = 0; i < num; i++)
+            var count = (int)InvokeNative(direction ? 52 : 53);
+            for (int i = 0; i < count; i++)
             {
                 ItemName info = default;
                 // The callback runs synchronously inside the native call, so info is filled before

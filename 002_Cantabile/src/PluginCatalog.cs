@@ -230,12 +230,12 @@ public sealed class PluginCatalog : IJsonLoaded, IJsonWriting
 
     private static string AbbreviatedAndNoExt(string str)
     {
-        var str2 = AbbreviatePath(str);
+        var abbreviated = AbbreviatePath(str);
         // Cuts at the first dot, so "Synth.x64.dll" becomes "Synth".
-        var n = str2.IndexOf('.');
+        var n = abbreviated.IndexOf('.');
         if (n < 0)
-            return str2;
-        return str2.Substring(0, n);
+            return abbreviated;
+        return abbreviated.Substring(0, n);
     }
 
     #region Favourites & Recent

@@ -2717,7 +2717,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 		{
 			private ProcessorSession sessionOwner;
 			private int portIndex;
-			private ChildSlotHost outputRoute2;
+			private ChildSlotHost outputSlot;
 			public ObservableItemHost OutputLevel;
 			public MessageForwarder outputFader;
 
@@ -2732,8 +2732,8 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 				{
 					var slot = new ChildSlotHost();
 					slot.SetParent(sessionOwner.instance.GetOutputPorts()[portIndex]);
-					outputRoute2 = slot;
-					OutputLevel.SetParentItem(outputRoute2);
+					outputSlot = slot;
+					OutputLevel.SetParentItem(outputSlot);
 				}
 				OutputLevel.SetName(port.GetName());
 				outputFader.SetName(port.GetName());
@@ -2744,23 +2744,23 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 			{
 				outputFader.Unregister();
 				outputFader.SetSource(null);
-				if (outputRoute2 != null)
+				if (outputSlot != null)
 				{
-					outputRoute2.SetParent(null);
-					outputRoute2 = null;
+					outputSlot.SetParent(null);
+					outputSlot = null;
 				}
 				OutputLevel.SetParentItem(null);
 			}
 
 			public IndicatorState GetMaxLevel()
 			{
-				return outputRoute2?.GetTarget() ?? default(IndicatorState);
+				return outputSlot?.GetTarget() ?? default(IndicatorState);
 			}
 		}
 
 		internal sealed class InputPortBinding
 		{
-			private ProcessorSession sessionOwner2;
+			private ProcessorSession sessionOwner;
 			private MidiOutputPage inputPort;
 			private MidiFilter inputRouteNode;
 			public MidiOutputNode InputLevel;
@@ -2774,7 +2774,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 
 			public InputPortBinding(ProcessorSession session, MidiOutputPage port)
 			{
-				sessionOwner2 = session;
+				sessionOwner = session;
 				inputPort = port;
 				inputRouteNode = port.midiFilter;
 				inputFader = port.routing;
@@ -2786,7 +2786,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 
 				inputPortIndex = session.instance.FindPortIndex(true, port.PluginPortName);
 				if (inputPortIndex >= 0)
-					sessionOwner2.instance.GetInputPorts()[inputPortIndex].SetConnection(inputGainRoute);
+					sessionOwner.instance.GetInputPorts()[inputPortIndex].SetConnection(inputGainRoute);
 
 				inputFader.SetName(inputPort.GetName());
 				inputRouteNode.SetName(inputPort.GetName());
@@ -2800,7 +2800,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 				rangeMax.SetLoopStart(0L);
 				rangeMax.SetLoopEnd(2147483647L);
 				levelRangeMax = rangeMax;
-				sessionOwner2.instance.SetTimeInfo(levelRangeMax);
+				sessionOwner.instance.SetTimeInfo(levelRangeMax);
 
 				var rangeMin = new PluginParameters();
 				rangeMin.SetHost(inputRouteNode);
@@ -2819,7 +2819,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 				levelRangeMin.SetHost(null);
 				inputMeter.Unregister();
 				if (inputPortIndex >= 0)
-					sessionOwner2.instance.GetInputPorts()[inputPortIndex].SetConnection(null);
+					sessionOwner.instance.GetInputPorts()[inputPortIndex].SetConnection(null);
 				if (midiHook != null)
 				{
 					inputGainRoute.GetItems().Remove(midiHook);
@@ -2836,7 +2836,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 
 			public void RefreshMidiHook()
 			{
-				if (sessionOwner2.owner.IsSwitchPresetOnProgramChange())
+				if (sessionOwner.owner.IsSwitchPresetOnProgramChange())
 				{
 					if (midiHook == null)
 					{
@@ -2859,7 +2859,7 @@ public sealed partial class PluginHost : RoutableObject, INamedItem, IChildProvi
 
 			private void OnProgramChangeHook(NoteEvent e)
 			{
-				PluginInstance plugin = sessionOwner2?.instance;
+				PluginInstance plugin = sessionOwner?.instance;
 				if (plugin == null)
 					return;
 

@@ -680,18 +680,18 @@ public sealed class PluginSelectorDialog : Dialog
         // Each top-level folder
         foreach (var path in _editingHost.GetSearchPaths().Split(';'))
         {
-            var f1 = new FolderNode(path);
-            _folderList.Add(f1);
+            var folder = new FolderNode(path);
+            _folderList.Add(folder);
 
             // Root stored paths end with a separator, so a root of C:\VST matches C:\VST\A.dll but
             // not C:\VST2\A.dll.
-            foreach (var item in _editingHost.GetVisiblePlugins().Where(x => x.GetStoredPath().StartsWith(f1.GetStoredPath())))
+            foreach (var item in _editingHost.GetVisiblePlugins().Where(x => x.GetStoredPath().StartsWith(folder.GetStoredPath())))
             {
                 // The path relative to the root, for example "Synths\Pad.dll" below C:\VST\, which
                 // files Pad.dll under a Synths subfolder.
-                var rest = item.GetStoredPath().Substring(f1.GetStoredPath().Length);
+                var rest = item.GetStoredPath().Substring(folder.GetStoredPath().Length);
 
-                AddPluginToFolder(f1, item, rest);
+                AddPluginToFolder(folder, item, rest);
             }
         }
 

@@ -160,20 +160,20 @@ public sealed class PresetPanel
             return;
         }
 
-        var c2 = new PresetRow(_host.GetPresetTemplate(dialog.GetChoice()));
-        c2.Data.SetName(dialog.GetText());
+        var row = new PresetRow(_host.GetPresetTemplate(dialog.GetChoice()));
+        row.Data.SetName(dialog.GetText());
 
         for (var i = 0; i < 64; i++)
         {
             if (((ulong)dialog.GetSelectedMode() & (1UL << i)) != 0)
             {
-                var cc = c2.Data.GetRootNode();
+                var cc = row.Data.GetRootNode();
                 cc.Name = BitmaskDescriber.GetSingleBitName((ChannelArrangement)(1UL << i));
-                c2.Modulations.Add(cc);
+                row.Modulations.Add(cc);
             }
         }
 
-        AddControl(c2, default);
+        AddControl(row, default);
     }
 
     private void StartCopy()
@@ -526,19 +526,19 @@ public sealed class PresetPanel
         int j;
         for (j = 0; j < a.Count; j++)
         {
-            var a2 = a[j];
+            var row = a[j];
 
-            if (!b.Data.IsInput() && a2.Data.IsInput())
+            if (!b.Data.IsInput() && row.Data.IsInput())
             {
                 break;
             }
 
-            if (b.Data.IsInput() && !a2.Data.IsInput())
+            if (b.Data.IsInput() && !row.Data.IsInput())
             {
                 continue;
             }
 
-            if (string.Compare(b.Data.GetName(), a2.Data.GetName(), true) < 0)
+            if (string.Compare(b.Data.GetName(), row.Data.GetName(), true) < 0)
             {
                 // Insert here
                 break;

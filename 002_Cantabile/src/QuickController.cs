@@ -361,14 +361,14 @@ public sealed partial class QuickController
                 }
             case Command.SendCCButton:
                 {
-                    int num = PromptInt(0, 127);
+                    int controller = PromptInt(0, 127);
                     uint time = Clock.GetTickCount();
                     // A button press is sent as 127 followed 20 units later by a release of 0 on
                     // the same controller.
-                    SendMidiMessage(MidiMessage.CreateControlChange(GetMidiChannel(), num, 127, time));
+                    SendMidiMessage(MidiMessage.CreateControlChange(GetMidiChannel(), controller, 127, time));
                     time += 20u;
-                    SendMidiMessage(MidiMessage.CreateControlChange(GetMidiChannel(), num, 0, time));
-                    ShowInfo(string.Format(Localizer.Translate(StringDecoder.GetString(1409940799), null), num));
+                    SendMidiMessage(MidiMessage.CreateControlChange(GetMidiChannel(), controller, 0, time));
+                    ShowInfo(string.Format(Localizer.Translate(StringDecoder.GetString(1409940799), null), controller));
                     break;
                 }
             case Command.ToggleCCSwitch:
@@ -387,9 +387,9 @@ public sealed partial class QuickController
                 break;
             case Command.SendCCValue:
                 {
-                    int ccValue2 = PromptInt(0, 127);
-                    SendMidiMessage(MidiMessage.CreateControlChange(GetMidiChannel(), GetCcNumber(), ccValue2, 0));
-                    ShowInfo(string.Format(Localizer.Translate(StringDecoder.GetString(1409940876), null), ccValue2, GetCcNumber()));
+                    int ccValue = PromptInt(0, 127);
+                    SendMidiMessage(MidiMessage.CreateControlChange(GetMidiChannel(), GetCcNumber(), ccValue, 0));
+                    ShowInfo(string.Format(Localizer.Translate(StringDecoder.GetString(1409940876), null), ccValue, GetCcNumber()));
                     break;
                 }
             case Command.SetNoteVelocity:
@@ -406,9 +406,9 @@ public sealed partial class QuickController
                 }
             case Command.SendNoteOff:
                 {
-                    int noteNumber2 = PromptInt(0, 127);
-                    SendMidiMessage(MidiMessage.CreateNoteOnDefaultVelocity(GetMidiChannel(), noteNumber2, 0));
-                    ShowInfo(string.Format(Localizer.Translate(StringDecoder.GetString(1409940953), null), NoteNumbers.FormatNote(noteNumber2))); break;
+                    int noteNumber = PromptInt(0, 127);
+                    SendMidiMessage(MidiMessage.CreateNoteOnDefaultVelocity(GetMidiChannel(), noteNumber, 0));
+                    ShowInfo(string.Format(Localizer.Translate(StringDecoder.GetString(1409940953), null), NoteNumbers.FormatNote(noteNumber))); break;
                 }
             case Command.SendPitchBend:
                 {

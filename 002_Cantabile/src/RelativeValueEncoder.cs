@@ -38,38 +38,38 @@ sealed partial class RelativeValueEncoder : BindingPointBase, IValueLookup, Filt
             targetSignedInteger = sourceModule.GetRoute().Max == 16383;
         }
 
-        var range = SourceRange;
-        var range2 = TargetRange;
+        var sourceRange = SourceRange;
+        var targetRange = TargetRange;
 
         if (_sourceValueType == ParameterValueType.GainLevel)
         {
             // A gain bound still at float.MaxValue is replaced by the gain level for normalised
             // 1.0, so the conversion below gets a finite value.
-            if (range.Min == float.MaxValue)
-                range.Min = (float)Engine.ScaleMax(1.0);
-            if (range.Max == float.MaxValue)
-                range.Max = (float)Engine.ScaleMax(1.0);
+            if (sourceRange.Min == float.MaxValue)
+                sourceRange.Min = (float)Engine.ScaleMax(1.0);
+            if (sourceRange.Max == float.MaxValue)
+                sourceRange.Max = (float)Engine.ScaleMax(1.0);
         }
 
         if (_targetValueType == ParameterValueType.GainLevel)
         {
-            if (range2.Min == float.MaxValue)
-                range2.Min = (float)Engine.ScaleMax(1.0);
-            if (range2.Max == float.MaxValue)
-                range2.Max = (float)Engine.ScaleMax(1.0);
+            if (targetRange.Min == float.MaxValue)
+                targetRange.Min = (float)Engine.ScaleMax(1.0);
+            if (targetRange.Max == float.MaxValue)
+                targetRange.Max = (float)Engine.ScaleMax(1.0);
         }
 
 
-        range.Min = ConvertSource(range.Min);
-        range.Max = ConvertSource(range.Max);
+        sourceRange.Min = ConvertSource(sourceRange.Min);
+        sourceRange.Max = ConvertSource(sourceRange.Max);
 
         // Gain-level target bounds are turned into normalised values before they reach _cfg. Every
         // other value type passes through unchanged.
-        range2.Min = ConvertTarget(range2.Min);
-        range2.Max = ConvertTarget(range2.Max);
+        targetRange.Min = ConvertTarget(targetRange.Min);
+        targetRange.Max = ConvertTarget(targetRange.Max);
 
-        _cfg.MinimumValue = range2.Min;
-        _cfg.MaximumValue = range2.Max;
+        _cfg.MinimumValue = targetRange.Min;
+        _cfg.MaximumValue = targetRange.Max;
         _cfg.SignedInteger = targetSignedInteger;
 
         // Only these stepped value types make the converter emit relative steps. All other types

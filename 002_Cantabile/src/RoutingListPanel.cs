@@ -636,10 +636,10 @@ public sealed class RoutingListPanel
             if (!_enableLoopback.Gone)
                 _item.EnableLoopback = _enableLoopback.Checked;
 
-            MidiRoute route2 = _item as MidiRoute;
-            if (route2 != null)
+            MidiRoute midiRoute = _item as MidiRoute;
+            if (midiRoute != null)
             {
-                route2.RouteMidiClock = _routeMidiClock.Checked;
+                midiRoute.RouteMidiClock = _routeMidiClock.Checked;
             }
             base.OnOK();
         }
