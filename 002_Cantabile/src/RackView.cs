@@ -276,31 +276,31 @@ public sealed class RackView : Topten.GuiKit.View
 				break;
 			}
 		}
-		using (System.Collections.Generic.IEnumerator<LinkConfig> enumerator2 = this.wires.GetEnumerator())
+		using (System.Collections.Generic.IEnumerator<LinkConfig> enumerator = this.wires.GetEnumerator())
 		{
-			while (enumerator2.MoveNext())
+			while (enumerator.MoveNext())
 			{
-				LinkConfig current2 = enumerator2.Current;
-				if (current2.GetLeft() != null && current2.GetRight() != null)
+				LinkConfig wire = enumerator.Current;
+				if (wire.GetLeft() != null && wire.GetRight() != null)
 				{
-					object operand1 = current2.GetLeft();
-					object operand2 = current2.GetRight();
-					if (current2.GetLeft().GetKind() == ItemKind2.LeftEnv)
+					object leftKey = wire.GetLeft();
+					object rightKey = wire.GetRight();
+					if (wire.GetLeft().GetKind() == ItemKind2.LeftEnv)
 					{
 						// Wires to a column port are matched to the port by name and unit. A wire
 						// whose port name no longer matches is left out of the layout edges.
-						int index = current2.GetLeft().IndexOfSecondaryPair(current2.GetCaption(), current2.GetUnit());
+						int index = wire.GetLeft().IndexOfSecondaryPair(wire.GetCaption(), wire.GetUnit());
 						if (index < 0)
 							continue;
-						operand1 = index+1;
+						leftKey = index+1;
 					}
-					if(current2.GetRight().GetKind()==ItemKind2.RightEnv) {
-						int index = current2.GetRight().IndexOfPair(current2.GetDescription(), current2.GetUnit());
+					if(wire.GetRight().GetKind()==ItemKind2.RightEnv) {
+						int index = wire.GetRight().IndexOfPair(wire.GetDescription(), wire.GetUnit());
 						if(index < 0)
 							continue;
-						operand2 = -(index+1);
+						rightKey = -(index+1);
 					}
-					solver.AddEdge(operand1, operand2);
+					solver.AddEdge(leftKey, rightKey);
 				}
 			}
 		}
@@ -435,9 +435,9 @@ public sealed class RackView : Topten.GuiKit.View
 			Topten.GuiKit.Vector v = geometry.PointAlong(0.5);
 			Topten.GuiKit.Vector v2 = (geometry.PointAlong(0.51) - geometry.PointAlong(0.49)).Normalized*8.0;
 			Topten.GuiKit.Vector vector = v + v2;
-			using (SkiaSharp.SKPath skpath2 = new SkiaSharp.SKPath())
+			using (SkiaSharp.SKPath arrowPath = new SkiaSharp.SKPath())
 			{
-				using (SkiaSharp.SKPaint skpaint2 = new SkiaSharp.SKPaint
+				using (SkiaSharp.SKPaint arrowPaint = new SkiaSharp.SKPaint
 				{
 					Color = color.ToSK(),
 					IsStroke = false,
@@ -445,14 +445,14 @@ public sealed class RackView : Topten.GuiKit.View
 					IsAntialias = true
 				})
 				{
-					skpath2.MoveTo(vector.ToSK());
-					skpath2.LineTo(Topten.GuiKit.Vector.Rotate(vector, v, 2.0943951023931953).ToSK());
-					skpath2.LineTo(Topten.GuiKit.Vector.Rotate(vector, v, -2.0943951023931953).ToSK());
-					skpath2.Close();
-					canvas.DrawPath(skpath2, skpaint2);
+					arrowPath.MoveTo(vector.ToSK());
+					arrowPath.LineTo(Topten.GuiKit.Vector.Rotate(vector, v, 2.0943951023931953).ToSK());
+					arrowPath.LineTo(Topten.GuiKit.Vector.Rotate(vector, v, -2.0943951023931953).ToSK());
+					arrowPath.Close();
+					canvas.DrawPath(arrowPath, arrowPaint);
 					// The mark dot sits at the tip rotated by -π/5 about the midpoint.
 					if (marked)
-						canvas.DrawOval(Topten.GuiKit.Vector.Rotate(vector, v, -0.6283185307179586).ToSK(), new SkiaSharp.SKSize(2f, 2f), skpaint2);
+						canvas.DrawOval(Topten.GuiKit.Vector.Rotate(vector, v, -0.6283185307179586).ToSK(), new SkiaSharp.SKSize(2f, 2f), arrowPaint);
 				}
 			}
 		}
@@ -660,19 +660,19 @@ public sealed class RackView : Topten.GuiKit.View
 				// or right side.
 				if (!this.ShouldShowPorts(node))
 					return new Topten.GuiKit.Vector(value.Left, value.Center.Y);
-				RackView.ThemeDataComponentPorts themeDataComponentPorts = this.inputPortsTheme;
+				RackView.ThemeDataComponentPorts inputTheme = this.inputPortsTheme;
 				// Expanded ports attach WireIntrude inside the block's edge, at the vertical
 				// center of the port row.
 				if (index >= 0)
-					return new Topten.GuiKit.Vector(value.Left + themeDataComponentPorts.WireIntrude, value.Top - themeDataComponentPorts.Padding.Bottom - (node.GetCount() - index) * themeDataComponentPorts.PortHeight + themeDataComponentPorts.PortHeight / 2.0);
+					return new Topten.GuiKit.Vector(value.Left + inputTheme.WireIntrude, value.Top - inputTheme.Padding.Bottom - (node.GetCount() - index) * inputTheme.PortHeight + inputTheme.PortHeight / 2.0);
 			}
 			else
 			{
 				if (!this.ShouldShowPorts(node))
 					return new Topten.GuiKit.Vector(value.Right, value.Center.Y);
-				RackView.ThemeDataComponentPorts themeDataComponentPorts2 = this.outputPortsTheme;
+				RackView.ThemeDataComponentPorts outputTheme = this.outputPortsTheme;
 				if (index >= 0)
-					return new Topten.GuiKit.Vector(value.Right - themeDataComponentPorts2.WireIntrude, value.Bottom + themeDataComponentPorts2.Padding.Top + index * themeDataComponentPorts2.PortHeight + themeDataComponentPorts2.PortHeight / 2.0);
+					return new Topten.GuiKit.Vector(value.Right - outputTheme.WireIntrude, value.Bottom + outputTheme.Padding.Top + index * outputTheme.PortHeight + outputTheme.PortHeight / 2.0);
 			}
 			return null;
 		default:
@@ -794,12 +794,12 @@ public sealed class RackView : Topten.GuiKit.View
 		ItemSource right = value.GetRight();
 		if (left == null || right == null)
 			return false;
-		Topten.GuiKit.Vector? vector = GetPortPosition(left, value.GetUnit(), value.GetCaption(), false);
-		Topten.GuiKit.Vector? vector2 = GetPortPosition(right, value.GetUnit(), value.GetDescription(), true);
-		if (!vector.HasValue || !vector2.HasValue)
+		Topten.GuiKit.Vector? leftPosition = GetPortPosition(left, value.GetUnit(), value.GetCaption(), false);
+		Topten.GuiKit.Vector? rightPosition = GetPortPosition(right, value.GetUnit(), value.GetDescription(), true);
+		if (!leftPosition.HasValue || !rightPosition.HasValue)
 			return false;
-		start = vector.Value;
-		end = vector2.Value;
+		start = leftPosition.Value;
+		end = rightPosition.Value;
 		return true;
 	}
 
@@ -862,8 +862,8 @@ public sealed class RackView : Topten.GuiKit.View
 				// The tolerance is 8 on the leads and on the curve.
 				if (Topten.GuiKit.Line.DistancePointToSegment(value.Value.startPoint, value.Value.curve.Start, point) < 8.0)
 					return wire;
-				RackView.WireGeometry value2 = value.Value;
-				if (value2.curve.HitTest(point, 8.0))
+				RackView.WireGeometry geometry = value.Value;
+				if (geometry.curve.HitTest(point, 8.0))
 					return wire;
 				if (Topten.GuiKit.Line.DistancePointToSegment(value.Value.curve.End, value.Value.endPoint, point) < 8.0)
 					return wire;
@@ -878,45 +878,45 @@ public sealed class RackView : Topten.GuiKit.View
 		// not cover the port.
 		int radius = (pointerKind == Topten.GuiKit.PointerKind.Mouse) ? 5 : 20;
 		// Only selected wires expose handles. End handles are tested before bend handles.
-		foreach (LinkConfig current in this.selection.OfType<LinkConfig>())
+		foreach (LinkConfig wire in this.selection.OfType<LinkConfig>())
 		{
-			Topten.GuiKit.Vector vector;
-			Topten.GuiKit.Vector vector2;
+			Topten.GuiKit.Vector start;
+			Topten.GuiKit.Vector end;
 			// Only wires whose ends resolve are returned, so geometry for a returned wire always
 			// has a value.
-			if (this.GetWireEnds(current, out vector, out vector2))
+			if (this.GetWireEnds(wire, out start, out end))
 			{
 				int inset = (pointerKind == Topten.GuiKit.PointerKind.Mouse) ? 0 : 10;
-				Topten.GuiKit.Vector vector3 = vector - new Topten.GuiKit.Vector(inset, 0.0) - point;
-				if ((double)vector3.Magnitude < radius)
+				Topten.GuiKit.Vector offset = start - new Topten.GuiKit.Vector(inset, 0.0) - point;
+				if ((double)offset.Magnitude < radius)
 				{
 					isStart = true;
 					isHandle = false;
-					return current;
+					return wire;
 				}
-				vector3 = vector2 + new Topten.GuiKit.Vector(inset, 0.0) - point;
-				if ((double)vector3.Magnitude < radius)
+				offset = end + new Topten.GuiKit.Vector(inset, 0.0) - point;
+				if ((double)offset.Magnitude < radius)
 				{
 					isStart = false;
 					isHandle = false;
-					return current;
+					return wire;
 				}
-				double bend = GetShowAllPorts() ? current.GetOffset() : current.GetScale();
-				vector += new Topten.GuiKit.Vector(current.GetSpacing(), bend);
-				vector3 = vector - point;
-				if ((double)vector3.Magnitude < radius)
+				double bend = GetShowAllPorts() ? wire.GetOffset() : wire.GetScale();
+				start += new Topten.GuiKit.Vector(wire.GetSpacing(), bend);
+				offset = start - point;
+				if ((double)offset.Magnitude < radius)
 				{
 					isStart = true;
 					isHandle = true;
-					return current;
+					return wire;
 				}
-				vector2 -= new Topten.GuiKit.Vector(current.GetPadding(), -bend);
-				vector3 = vector2 - point;
-				if ((double)vector3.Magnitude < radius)
+				end -= new Topten.GuiKit.Vector(wire.GetPadding(), -bend);
+				offset = end - point;
+				if ((double)offset.Magnitude < radius)
 				{
 					isStart = false;
 					isHandle = true;
-					return current;
+					return wire;
 				}
 			}
 		}
@@ -1038,25 +1038,25 @@ public sealed class RackView : Topten.GuiKit.View
 		for (int i = this.nodes.Count - 1; i >= 0; i--)
 		{
 			ItemSource node = this.nodes[i];
-			Topten.GuiKit.Rectangle rectangle;
-			Topten.GuiKit.Rectangle rectangle2;
+			Topten.GuiKit.Rectangle leftArea;
+			Topten.GuiKit.Rectangle rightArea;
 			switch (node.GetKind())
 			{
 			case ItemKind2.Block:
 				continue;
 			case ItemKind2.LeftEnv:
-				rectangle = this.GetNodeBounds(node, false);
+				leftArea = this.GetNodeBounds(node, false);
 				// The grab strip is 10 wide for the mouse and 40 for touch, at the column's outer
 				// edge.
-				rectangle.Width = ((pointerKind == Topten.GuiKit.PointerKind.Mouse) ? 10 : 40);
-				if (!rectangle.Contains(point))
+				leftArea.Width = ((pointerKind == Topten.GuiKit.PointerKind.Mouse) ? 10 : 40);
+				if (!leftArea.Contains(point))
 					continue;
 				for (int j = 0; j < node.GetSecondaryCount(); j++)
 				{
 
-					rectangle.Top = node.GetValue(j) - this.leftEnvTheme.PortHeight / 2.0;
-					rectangle.Height = this.leftEnvTheme.PortHeight;
-					if (rectangle.Contains(point))
+					leftArea.Top = node.GetValue(j) - this.leftEnvTheme.PortHeight / 2.0;
+					leftArea.Height = this.leftEnvTheme.PortHeight;
+					if (leftArea.Contains(point))
 					{
 						return new ItemReference
 						{
@@ -1072,17 +1072,17 @@ public sealed class RackView : Topten.GuiKit.View
 			default:
 				continue;
 			}
-			rectangle2 = this.GetNodeBounds(node, false);
-			rectangle2.Left = rectangle2.Right - ((pointerKind == Topten.GuiKit.PointerKind.Mouse) ? 10 : 40);
-			rectangle2.Width = ((pointerKind == Topten.GuiKit.PointerKind.Mouse) ? 10 : 40);
-			if (rectangle2.Contains(point))
+			rightArea = this.GetNodeBounds(node, false);
+			rightArea.Left = rightArea.Right - ((pointerKind == Topten.GuiKit.PointerKind.Mouse) ? 10 : 40);
+			rightArea.Width = ((pointerKind == Topten.GuiKit.PointerKind.Mouse) ? 10 : 40);
+			if (rightArea.Contains(point))
 			{
 				for (int k = 0; k < node.GetCount(); k++)
 				{
 
-					rectangle2.Top = node.GetValue(k) - this.rightEnvTheme.PortHeight / 2.0;
-					rectangle2.Height = this.rightEnvTheme.PortHeight;
-					if (rectangle2.Contains(point))
+					rightArea.Top = node.GetValue(k) - this.rightEnvTheme.PortHeight / 2.0;
+					rightArea.Height = this.rightEnvTheme.PortHeight;
+					if (rightArea.Contains(point))
 					{
 						return new ItemReference
 						{
@@ -1318,9 +1318,9 @@ public sealed class RackView : Topten.GuiKit.View
 			{
 				rectangle = this.GetAddSlot(point);
 			}
-			Topten.GuiKit.Rectangle? rectangle2 = this.addButtonBounds;
-			Topten.GuiKit.Rectangle? rectangle3 = rectangle;
-			if (rectangle2.HasValue != rectangle3.HasValue || (rectangle2.HasValue && rectangle2.GetValueOrDefault() != rectangle3.GetValueOrDefault()))
+			Topten.GuiKit.Rectangle? oldBounds = this.addButtonBounds;
+			Topten.GuiKit.Rectangle? newBounds = rectangle;
+			if (oldBounds.HasValue != newBounds.HasValue || (oldBounds.HasValue && oldBounds.GetValueOrDefault() != newBounds.GetValueOrDefault()))
 			{
 				this.addButtonBounds = rectangle;
 				base.Invalidate();
@@ -1488,37 +1488,37 @@ public sealed class RackView : Topten.GuiKit.View
 		double startWidth = isStartEnd ? wire.GetSpacing() : wire.GetPadding();
 		Topten.GuiKit.Vector startPoint = touch.ViewPoint(this);
 		this.draggingWire = wire;
-		this.overlayPainter = delegate(Topten.GuiKit.DrawingContext p0)
+		this.overlayPainter = delegate(Topten.GuiKit.DrawingContext dc)
 		{
 			RackView.WireGeometry? value = this.GetWireGeometry(wire);
 			if (value.HasValue)
 			{
-				this.DrawWire(p0.Canvas, value.Value, this.wireTheme.Colors.Resolve(Topten.GuiKit.ControlState.Focused), false, wire.GetActive());
-				this.DrawWireHandles(p0.Canvas, value.Value);
+				this.DrawWire(dc.Canvas, value.Value, this.wireTheme.Colors.Resolve(Topten.GuiKit.ControlState.Focused), false, wire.GetActive());
+				this.DrawWireHandles(dc.Canvas, value.Value);
 			}
 		};
 		touch.Flags |= Topten.GuiKit.TouchFlags.DragHandle;
 		return new Topten.GuiKit.GestureDrag(this)
 		{
-			ContinueDrag = delegate(Topten.GuiKit.Touch p0)
+			ContinueDrag = delegate(Topten.GuiKit.Touch t)
 			{
 				double width;
 				if (isStartEnd)
 				{
 					// The end lead shrinks as the pointer moves right, because the end bend sits
 					// left of its port. Both leads stay at least 10.
-					width = System.Math.Max(10.0, startWidth + p0.ViewPoint(this).X - startPoint.X);
+					width = System.Math.Max(10.0, startWidth + t.ViewPoint(this).X - startPoint.X);
 					wire.SetSpacing(width);
 				}
 				else
 				{
-					width = System.Math.Max(10.0, startWidth - (p0.ViewPoint(this).X - startPoint.X));
+					width = System.Math.Max(10.0, startWidth - (t.ViewPoint(this).X - startPoint.X));
 					wire.SetPadding(width);
 				}
 				this.Invalidate();
 				this.controller.EndPaint();
 			},
-			Finished = delegate(Topten.GuiKit.Touch p0)
+			Finished = delegate(Topten.GuiKit.Touch t)
 			{
 				this.overlayPainter = null;
 				this.draggingWire = null;
@@ -1542,17 +1542,17 @@ public sealed class RackView : Topten.GuiKit.View
 		return new Topten.GuiKit.GestureDrag(this)
 		{
 			DetectMovement = true,
-			StartDrag = delegate(Topten.GuiKit.Touch p0)
+			StartDrag = delegate(Topten.GuiKit.Touch t)
 			{
-				this.overlayPainter = delegate(Topten.GuiKit.DrawingContext p1)
+				this.overlayPainter = delegate(Topten.GuiKit.DrawingContext dc)
 				{
 					RackView.WireGeometry preview = this.GetDragWireGeometry(originalPort, candidatePort, dragStartPoint, wire.GetSpacing() + (isDraggingStart ? offset : 0.0), wire.GetPadding() + (isDraggingStart ? 0.0 : offset));
-					this.DrawWire(p1.Canvas, preview, this.wireTheme.Colors.Resolve(Topten.GuiKit.ControlState.Focused), false, false);
-					this.DrawWireHandles(p1.Canvas, preview);
+					this.DrawWire(dc.Canvas, preview, this.wireTheme.Colors.Resolve(Topten.GuiKit.ControlState.Focused), false, false);
+					this.DrawWireHandles(dc.Canvas, preview);
 				};
 				this.draggingWire = wire;
 			},
-			ContinueDrag = delegate(Topten.GuiKit.Touch p0)
+			ContinueDrag = delegate(Topten.GuiKit.Touch t)
 			{
 				dragStartPoint = touch.ViewPoint(this);
 				candidatePort = this.FindDropTarget(originalPort, dragStartPoint);
@@ -1584,7 +1584,7 @@ public sealed class RackView : Topten.GuiKit.View
 				this.Invalidate();
 				this.UpdateContentSize();
 			},
-			Finished = delegate(Topten.GuiKit.Touch p0)
+			Finished = delegate(Topten.GuiKit.Touch t)
 			{
 				this.overlayPainter = null;
 				this.draggingWire = null;
@@ -1621,34 +1621,34 @@ public sealed class RackView : Topten.GuiKit.View
 		return new Topten.GuiKit.GestureDrag(this)
 		{
 			DetectMovement = true,
-			StartDrag = delegate(Topten.GuiKit.Touch p0)
+			StartDrag = delegate(Topten.GuiKit.Touch t)
 			{
-				this.overlayPainter = delegate(Topten.GuiKit.DrawingContext p1)
+				this.overlayPainter = delegate(Topten.GuiKit.DrawingContext dc)
 				{
 					// The preview uses leads of 10, the same as after a full relayout.
 					RackView.WireGeometry preview = this.GetDragWireGeometry(sourcePort, candidatePort, lastPoint, 10.0, 10.0);
-					this.DrawWire(p1.Canvas, preview, this.wireTheme.Colors.Resolve(Topten.GuiKit.ControlState.Focused), false, false);
-					this.DrawWireHandles(p1.Canvas, preview);
+					this.DrawWire(dc.Canvas, preview, this.wireTheme.Colors.Resolve(Topten.GuiKit.ControlState.Focused), false, false);
+					this.DrawWireHandles(dc.Canvas, preview);
 				};
 				this.SetExpandedNode(null);
 			},
-			ContinueDrag = delegate(Topten.GuiKit.Touch p0)
+			ContinueDrag = delegate(Topten.GuiKit.Touch t)
 			{
-				lastPoint = p0.ViewPoint(this);
+				lastPoint = t.ViewPoint(this);
 				candidatePort = this.FindDropTarget(sourcePort, lastPoint);
 				this.hoveredPort = candidatePort;
 				this.StartHoverTimer(lastPoint);
 				this.Invalidate();
 				this.UpdateContentSize();
 			},
-			ReleaseDrag = delegate(Topten.GuiKit.Touch p0)
+			ReleaseDrag = delegate(Topten.GuiKit.Touch t)
 			{
 				if (candidatePort != null)
 				{
 					this.Connect(sourcePort, candidatePort);
 				}
 			},
-			Tap = delegate(Topten.GuiKit.Touch p0)
+			Tap = delegate(Topten.GuiKit.Touch t)
 			{
 				// A click without movement on a port selects every wire attached to it.
 				foreach (LinkConfig item in this.wires)
@@ -1666,7 +1666,7 @@ public sealed class RackView : Topten.GuiKit.View
 					}
 				}
 			},
-			Finished = delegate(Topten.GuiKit.Touch p0)
+			Finished = delegate(Topten.GuiKit.Touch t)
 			{
 				this.overlayPainter = null;
 				this.hoveredPort = null;
@@ -1682,7 +1682,7 @@ public sealed class RackView : Topten.GuiKit.View
 		Topten.GuiKit.GestureTap tap = new Topten.GuiKit.GestureTap(this)
 		{
 			IsInBounds = ((Topten.GuiKit.Touch t) => bounds.Contains(t.ViewPoint(this))),
-			Click = delegate(Topten.GuiKit.Touch p0)
+			Click = delegate(Topten.GuiKit.Touch t)
 			{
 				node.OnActivated(index);
 			}
@@ -1743,9 +1743,9 @@ public sealed class RackView : Topten.GuiKit.View
 		return new Topten.GuiKit.GestureDrag(this)
 		{
 			DetectMovement = true,
-			StartDrag = delegate(Topten.GuiKit.Touch p0)
+			StartDrag = delegate(Topten.GuiKit.Touch t)
 			{
-				this.underlayPainter = delegate(Topten.GuiKit.DrawingContext p1)
+				this.underlayPainter = delegate(Topten.GuiKit.DrawingContext dc)
 				{
 					if (snapper!=null)
 					{
@@ -1759,7 +1759,7 @@ public sealed class RackView : Topten.GuiKit.View
 						node.SetPosition(position);
 						Topten.GuiKit.DrawableOptions drawableOptions = new Topten.GuiKit.DrawableOptions();
 						drawableOptions.Alpha = 0.25f;
-						p1.DrawDrawable(this.componentTheme.Background, rectangle, drawableOptions);
+						dc.DrawDrawable(this.componentTheme.Background, rectangle, drawableOptions);
 						Topten.GuiKit.Rectangle aabb = this.GetNodeBounds(node, false);
 						using (SkiaSharp.SKPaint skpaint = new SkiaSharp.SKPaint
 						{
@@ -1771,29 +1771,29 @@ public sealed class RackView : Topten.GuiKit.View
 						{
 							foreach (AlignmentGuideFinder.Guide current in snapper.GetMergedGuides(aabb))
 							{
-								p1.Canvas.DrawLine((float)current.From.X, (float)current.From.Y, (float)current.End.X, (float)current.End.Y, skpaint);
+								dc.Canvas.DrawLine((float)current.From.X, (float)current.From.Y, (float)current.End.X, (float)current.End.Y, skpaint);
 							}
 						}
 					}
 				};
 				this.SetExpandedNode(null);
 			},
-			ContinueDrag = delegate(Topten.GuiKit.Touch p0)
+			ContinueDrag = delegate(Topten.GuiKit.Touch t)
 			{
 				// Positions are always anchor plus total pointer delta, so no error builds up
 				// between moves.
-				Topten.GuiKit.Vector v = p0.ViewPoint(this);
+				Topten.GuiKit.Vector v = t.ViewPoint(this);
 				double minLeft = this.GetLeftEnvWidth() + 20.0;
 
 				// Move all selected items
-				foreach (ItemSource current2 in this.selection.OfType<ItemSource>())
+				foreach (ItemSource item in this.selection.OfType<ItemSource>())
 				{
-					current2.SetPosition(current2.GetAnchor() + v - startPoint);
+					item.SetPosition(item.GetAnchor() + v - startPoint);
 
-					Topten.GuiKit.Rectangle rr = GetNodeBounds(current2, false);
+					Topten.GuiKit.Rectangle rr = GetNodeBounds(item, false);
 					if (rr.Left < minLeft)
 						v.X += minLeft - rr.Left;
-					double portsTop = rr.Top - this.inputPortsTheme.Padding.Height - current2.GetCount() * this.inputPortsTheme.PortHeight;
+					double portsTop = rr.Top - this.inputPortsTheme.Padding.Height - item.GetCount() * this.inputPortsTheme.PortHeight;
 					if (portsTop < 0.0)
 						v.Y -= portsTop;
 				}
@@ -1817,7 +1817,7 @@ public sealed class RackView : Topten.GuiKit.View
 				this.UpdateContentSize();
 				this.controller.EndPaint();
 			},
-			Finished = delegate(Topten.GuiKit.Touch p0)
+			Finished = delegate(Topten.GuiKit.Touch t)
 			{
 				this.underlayPainter = null;
 				this.activeGesture = null;
@@ -1839,9 +1839,9 @@ public sealed class RackView : Topten.GuiKit.View
 		touch.Flags |= Topten.GuiKit.TouchFlags.DragHandle;
 		return new Topten.GuiKit.GestureDrag(this)
 		{
-			ContinueDrag = delegate(Topten.GuiKit.Touch p0)
+			ContinueDrag = delegate(Topten.GuiKit.Touch t)
 			{
-				Topten.GuiKit.Vector point = p0.ViewPoint(this);
+				Topten.GuiKit.Vector point = t.ViewPoint(this);
 				double position = startOffset.Y + point.Y - pressPoint.Y;
 				// Ports cannot be placed above 40.
 				if (position < 40.0)
@@ -1906,16 +1906,16 @@ public sealed class RackView : Topten.GuiKit.View
 		double width = node.GetPosition().X;
 		Topten.GuiKit.Vector startPoint = touch.ViewPoint(this);
 		node.SetAnchor(node.GetPosition());
-		RackView.NodeBoundsHandler adjuster = delegate(ItemSource p0, ref Topten.GuiKit.Rectangle p1)
+		RackView.NodeBoundsHandler adjuster = delegate(ItemSource item, ref Topten.GuiKit.Rectangle itemBounds)
 		{
-			if(p0==node) {
+			if(item==node) {
 				// The left column grows rightward from 0. The right column keeps its right edge
 				// and grows leftward.
-				if(p0.GetKind()==ItemKind2.LeftEnv) {
-					p1.Width = width;
+				if(item.GetKind()==ItemKind2.LeftEnv) {
+					itemBounds.Width = width;
 				} else {
-					p1.Left = p1.Right - width;
-					p1.Width = width;
+					itemBounds.Left = itemBounds.Right - width;
+					itemBounds.Width = width;
 				}
 			}
 		};
@@ -1924,7 +1924,7 @@ public sealed class RackView : Topten.GuiKit.View
 		touch.Flags |= Topten.GuiKit.TouchFlags.DragHandle;
 		return new Topten.GuiKit.GestureDrag(this)
 		{
-			ContinueDrag = delegate(Topten.GuiKit.Touch p0)
+			ContinueDrag = delegate(Topten.GuiKit.Touch t)
 			{
 				// Dragging the right column's edge left widens it. Width stays between 50 and 300.
 				Topten.GuiKit.Vector delta = touch.ViewPoint(this);
@@ -1942,13 +1942,13 @@ public sealed class RackView : Topten.GuiKit.View
 				width = value;
 				this.Invalidate();
 			},
-			ReleaseDrag = delegate(Topten.GuiKit.Touch p0)
+			ReleaseDrag = delegate(Topten.GuiKit.Touch t)
 			{
 				// The width is committed only on release. Until then only drawing sees it, through
 				// boundsAdjuster. Hit tests and wires use the old width.
 				node.SetPosition(new Topten.GuiKit.Vector(width, 0.0));
 			},
-			Finished = delegate(Topten.GuiKit.Touch p0)
+			Finished = delegate(Topten.GuiKit.Touch t)
 			{
 				this.boundsAdjuster = null;
 				this.Invalidate();
@@ -1964,24 +1964,24 @@ public sealed class RackView : Topten.GuiKit.View
 			this.SelectSingle(null);
 		}
 		Topten.GuiKit.Rectangle selectionRect = new Topten.GuiKit.Rectangle(touch.ViewPoint(this), Topten.GuiKit.Size.Empty);
-		this.overlayPainter = delegate(Topten.GuiKit.DrawingContext p0)
+		this.overlayPainter = delegate(Topten.GuiKit.DrawingContext dc)
 		{
-			p0.DrawDrawable(this.theme.BoxSelectionHighlight, selectionRect);
+			dc.DrawDrawable(this.theme.BoxSelectionHighlight, selectionRect);
 		};
 		touch.Flags |= Topten.GuiKit.TouchFlags.DragHandle;
 		return new RackView.BackgroundDragGesture(this)
 		{
-			ContinueDrag = delegate(Topten.GuiKit.Touch p0)
+			ContinueDrag = delegate(Topten.GuiKit.Touch t)
 			{
 				// The start corner stays fixed, so dragging in any direction works.
-				selectionRect = Topten.GuiKit.Rectangle.FromCoords(selectionRect.TopLeft, p0.ViewPoint(this));
+				selectionRect = Topten.GuiKit.Rectangle.FromCoords(selectionRect.TopLeft, t.ViewPoint(this));
 				this.Invalidate();
 			},
-			ReleaseDrag = delegate(Topten.GuiKit.Touch p0)
+			ReleaseDrag = delegate(Topten.GuiKit.Touch t)
 			{
 				this.SelectInRectangle(selectionRect);
 			},
-			Finished = delegate(Topten.GuiKit.Touch p0)
+			Finished = delegate(Topten.GuiKit.Touch t)
 			{
 				this.overlayPainter = null;
 				this.Invalidate();
@@ -2008,16 +2008,16 @@ public sealed class RackView : Topten.GuiKit.View
 			return;
 		}
 		this.SelectSingle(null);
-		using (IEnumerator<ItemSource> enumerator2 = (from node in this.nodes
+		using (IEnumerator<ItemSource> enumerator = (from node in this.nodes
 		                                      where node.GetKind() == ItemKind2.Block
 		                                      select node).GetEnumerator())
 		{
-			while (enumerator2.MoveNext())
+			while (enumerator.MoveNext())
 			{
-				ItemSource current2 = enumerator2.Current;
-				if (this.GetNodeBounds(current2, false).IntersectsWith(area))
+				ItemSource block = enumerator.Current;
+				if (this.GetNodeBounds(block, false).IntersectsWith(area))
 				{
-					this.SetSelected(current2, true);
+					this.SetSelected(block, true);
 				}
 			}
 		}
@@ -2057,7 +2057,7 @@ public sealed class RackView : Topten.GuiKit.View
 				if (gesture != null)
 				{
 					this.activeGesture = gesture;
-					this.activeGesture.Finished = delegate(Topten.GuiKit.Touch p0)
+					this.activeGesture.Finished = delegate(Topten.GuiKit.Touch t)
 					{
 						this.activeGesture = null;
 					};
@@ -2173,32 +2173,32 @@ public sealed class RackView : Topten.GuiKit.View
 		}
 		// Selected, dragged and hovered wires are skipped here and drawn later with their own
 		// colors.
-		foreach (var current2 in this.wires.Where((LinkConfig wire) => !this.IsSelected(wire) && wire != this.draggingWire && wire != this.hoveredWire))
+		foreach (var wire in this.wires.Where((LinkConfig wire) => !this.IsSelected(wire) && wire != this.draggingWire && wire != this.hoveredWire))
 		{
 			Topten.GuiKit.Color color;
-			System.Nullable<RackView.WireGeometry> value = this.GetWireGeometry(current2);
+			System.Nullable<RackView.WireGeometry> value = this.GetWireGeometry(wire);
 			if (value.HasValue)
 			{
-				if (!this.wireTheme.TypeColors.TryGetValue(current2.GetUnit(), out color))
+				if (!this.wireTheme.TypeColors.TryGetValue(wire.GetUnit(), out color))
 				{
 					color = Topten.GuiKit.Color.Gray;
 				}
-				this.DrawWire(canvas, value.Value, color, current2.GetEnabled(), current2.GetActive());
+				this.DrawWire(canvas, value.Value, color, wire.GetEnabled(), wire.GetActive());
 			}
 		}
 		if (this.hoveredWire != null && !this.IsSelected(this.hoveredWire) && this.hoveredWire != this.draggingWire)
 		{
-			Topten.GuiKit.Color color2;
-			System.Nullable<RackView.WireGeometry> value2 = this.GetWireGeometry(this.hoveredWire);
-			if (value2.HasValue)
+			Topten.GuiKit.Color hoverColor;
+			System.Nullable<RackView.WireGeometry> hoveredGeometry = this.GetWireGeometry(this.hoveredWire);
+			if (hoveredGeometry.HasValue)
 			{
 				Topten.GuiKit.Color typeColor;
 				if (!this.wireTheme.TypeColors.TryGetValue(this.hoveredWire.GetUnit(), out typeColor))
 				{
 					typeColor = Topten.GuiKit.Color.Gray;
 				}
-				color2 = Topten.GuiKit.Color.Blend(typeColor, this.wireTheme.Colors.Resolve(Topten.GuiKit.ControlState.Selected));
-				this.DrawWire(canvas, value2.Value, color2, this.hoveredWire.GetEnabled(), this.hoveredWire.GetActive());
+				hoverColor = Topten.GuiKit.Color.Blend(typeColor, this.wireTheme.Colors.Resolve(Topten.GuiKit.ControlState.Selected));
+				this.DrawWire(canvas, hoveredGeometry.Value, hoverColor, this.hoveredWire.GetEnabled(), this.hoveredWire.GetActive());
 			}
 		}
 		// Selected blocks, then the expanded one, are drawn last so they sit on top. Hit testing
@@ -2238,13 +2238,13 @@ public sealed class RackView : Topten.GuiKit.View
 				}
 				if (isExpanded)
 				{
-					RackView.ThemeDataComponentPorts themeDataComponentPorts = this.inputPortsTheme;
-					Topten.GuiKit.Rectangle rectangle2 = bounds;
-					rectangle2.Top = bounds.Top - node.GetCount() * themeDataComponentPorts.PortHeight - themeDataComponentPorts.Padding.Height;
-					rectangle2.Height = node.GetCount() * themeDataComponentPorts.PortHeight + themeDataComponentPorts.Padding.Height;
-					context.DrawDrawable(themeDataComponentPorts.Background, rectangle2);
-					Topten.GuiKit.Rectangle child = rectangle2.ApplyInsets(themeDataComponentPorts.Padding);
-					child.Height = themeDataComponentPorts.PortHeight;
+					RackView.ThemeDataComponentPorts inputTheme = this.inputPortsTheme;
+					Topten.GuiKit.Rectangle inputArea = bounds;
+					inputArea.Top = bounds.Top - node.GetCount() * inputTheme.PortHeight - inputTheme.Padding.Height;
+					inputArea.Height = node.GetCount() * inputTheme.PortHeight + inputTheme.Padding.Height;
+					context.DrawDrawable(inputTheme.Background, inputArea);
+					Topten.GuiKit.Rectangle child = inputArea.ApplyInsets(inputTheme.Padding);
+					child.Height = inputTheme.PortHeight;
 					for (int i = 0; i < node.GetCount(); i++)
 					{
 						Topten.GuiKit.ControlState controlState = (this.IsPortHovered(node, i, true)) ? Topten.GuiKit.ControlState.Selected : Topten.GuiKit.ControlState.Normal;
@@ -2260,38 +2260,38 @@ public sealed class RackView : Topten.GuiKit.View
 						{
 							controlState |= Topten.GuiKit.ControlState.Alternate2;
 						}
-						context.DrawDrawable(themeDataComponentPorts.PortBackground, child, controlState);
-						context.DrawText(node.GetCategory(i), child.ApplyInsets(themeDataComponentPorts.PortTextPadding), themeDataComponentPorts.PortFont, themeDataComponentPorts.PortTextColor.Resolve(controlState), themeDataComponentPorts.PortTextAlign, 1, Topten.GuiKit.MnemonicTextStyle.None);
-						child.Top = child.Top + themeDataComponentPorts.PortHeight;
+						context.DrawDrawable(inputTheme.PortBackground, child, controlState);
+						context.DrawText(node.GetCategory(i), child.ApplyInsets(inputTheme.PortTextPadding), inputTheme.PortFont, inputTheme.PortTextColor.Resolve(controlState), inputTheme.PortTextAlign, 1, Topten.GuiKit.MnemonicTextStyle.None);
+						child.Top = child.Top + inputTheme.PortHeight;
 					}
 				}
 				if (isExpanded)
 				{
-					RackView.ThemeDataComponentPorts themeDataComponentPorts2 = this.outputPortsTheme;
-					Topten.GuiKit.Rectangle rectangle3 = bounds;
-					rectangle3.Top = bounds.Bottom;
-					rectangle3.Height = node.GetSecondaryCount() * themeDataComponentPorts2.PortHeight + themeDataComponentPorts2.Padding.Height;
-					context.DrawDrawable(themeDataComponentPorts2.Background, rectangle3);
-					Topten.GuiKit.Rectangle child = rectangle3.ApplyInsets(themeDataComponentPorts2.Padding);
-					child.Height = themeDataComponentPorts2.PortHeight;
+					RackView.ThemeDataComponentPorts outputTheme = this.outputPortsTheme;
+					Topten.GuiKit.Rectangle outputArea = bounds;
+					outputArea.Top = bounds.Bottom;
+					outputArea.Height = node.GetSecondaryCount() * outputTheme.PortHeight + outputTheme.Padding.Height;
+					context.DrawDrawable(outputTheme.Background, outputArea);
+					Topten.GuiKit.Rectangle child = outputArea.ApplyInsets(outputTheme.Padding);
+					child.Height = outputTheme.PortHeight;
 					for (int j = 0; j < node.GetSecondaryCount(); j++)
 					{
-						Topten.GuiKit.ControlState controlState2 = (this.IsPortHovered(node, j, false)) ? Topten.GuiKit.ControlState.Selected : Topten.GuiKit.ControlState.Normal;
+						Topten.GuiKit.ControlState controlState = (this.IsPortHovered(node, j, false)) ? Topten.GuiKit.ControlState.Selected : Topten.GuiKit.ControlState.Normal;
 						if (node.IsSelectable())
 						{
-							controlState2 |= Topten.GuiKit.ControlState.Checked;
+							controlState |= Topten.GuiKit.ControlState.Checked;
 						}
 						if (node.IsHidden())
 						{
-							controlState2 |= Topten.GuiKit.ControlState.Alternate;
+							controlState |= Topten.GuiKit.ControlState.Alternate;
 						}
 						if (node.GetSecondaryLabel(j) == markerLabel)
 						{
-							controlState2 |= Topten.GuiKit.ControlState.Alternate2;
+							controlState |= Topten.GuiKit.ControlState.Alternate2;
 						}
-						context.DrawDrawable(themeDataComponentPorts2.PortBackground, child, controlState2);
-						context.DrawText(node.GetSecondaryCategory(j), child.ApplyInsets(themeDataComponentPorts2.PortTextPadding), themeDataComponentPorts2.PortFont, themeDataComponentPorts2.PortTextColor.Resolve(controlState2), themeDataComponentPorts2.PortTextAlign, 1, Topten.GuiKit.MnemonicTextStyle.None);
-						child.Top = child.Top + themeDataComponentPorts2.PortHeight;
+						context.DrawDrawable(outputTheme.PortBackground, child, controlState);
+						context.DrawText(node.GetSecondaryCategory(j), child.ApplyInsets(outputTheme.PortTextPadding), outputTheme.PortFont, outputTheme.PortTextColor.Resolve(controlState), outputTheme.PortTextAlign, 1, Topten.GuiKit.MnemonicTextStyle.None);
+						child.Top = child.Top + outputTheme.PortHeight;
 					}
 				}
 				Topten.GuiKit.ControlState state = IsSelected(node) ? Topten.GuiKit.ControlState.Focused : Topten.GuiKit.ControlState.Normal;
@@ -2317,20 +2317,20 @@ public sealed class RackView : Topten.GuiKit.View
 				}
 				context.DrawDrawable(themeDataComponent.Background, bounds, state);
 
-				Topten.GuiKit.Rectangle child2 = bounds;
+				Topten.GuiKit.Rectangle nameBounds = bounds;
 				// 18 is held back at the bottom, the 16 button height plus 2, so the name text
 				// avoids the buttons.
-				child2.Bottom = child2.Bottom - 16.0 - 2.0;
-				context.DrawText(node.GetDisplayName(), child2, themeDataComponent.Font, themeDataComponent.TextColor.Resolve(state), Topten.GuiKit.Gravity.Center, 2, Topten.GuiKit.MnemonicTextStyle.None);
+				nameBounds.Bottom = nameBounds.Bottom - 16.0 - 2.0;
+				context.DrawText(node.GetDisplayName(), nameBounds, themeDataComponent.Font, themeDataComponent.TextColor.Resolve(state), Topten.GuiKit.Gravity.Center, 2, Topten.GuiKit.MnemonicTextStyle.None);
 				if (themeDataComponent.Icons != null)
 				{
 					int buttonCount = node.GetHintCount();
 					for (int k = 0; k < buttonCount; k++)
 					{
-						Topten.GuiKit.Rectangle rectangle4 = this.GetButtonBounds(bounds, buttonCount, k);
+						Topten.GuiKit.Rectangle buttonBounds = this.GetButtonBounds(bounds, buttonCount, k);
 						if (this.pressedButtonNode == node && this.pressedButtonIndex == k)
 						{
-							context.DrawDrawable(this.componentTheme.PressedIcon, rectangle4.Inflate(2.0, 2.0));
+							context.DrawDrawable(this.componentTheme.PressedIcon, buttonBounds.Inflate(2.0, 2.0));
 						}
 						Topten.GuiKit.IDrawable drawable;
 						string key;
@@ -2338,7 +2338,7 @@ public sealed class RackView : Topten.GuiKit.View
 						{
 							if (themeDataComponent.Icons.TryGetValue(key, out drawable))
 							{
-								context.DrawDrawable(drawable, rectangle4);
+								context.DrawDrawable(drawable, buttonBounds);
 							}
 						}
 						else
@@ -2346,7 +2346,7 @@ public sealed class RackView : Topten.GuiKit.View
 							string text;
 							if ((text = node.GetHintDescription(k)) != null)
 							{
-								context.DrawText(text, rectangle4, themeDataComponent.Font, themeDataComponent.TextColor.Resolve(Topten.GuiKit.ControlState.Normal), Topten.GuiKit.Gravity.Center, 1, Topten.GuiKit.MnemonicTextStyle.None);
+								context.DrawText(text, buttonBounds, themeDataComponent.Font, themeDataComponent.TextColor.Resolve(Topten.GuiKit.ControlState.Normal), Topten.GuiKit.Gravity.Center, 1, Topten.GuiKit.MnemonicTextStyle.None);
 							}
 						}
 					}
@@ -2364,35 +2364,35 @@ public sealed class RackView : Topten.GuiKit.View
 				{
 					this.boundsAdjuster(node, ref bounds);
 				}
-				Topten.GuiKit.ControlState state2 = IsSelected(node) ? Topten.GuiKit.ControlState.Focused : Topten.GuiKit.ControlState.Normal;
-				context.DrawDrawable(themeDataEnvPorts.Background, bounds, state2);
+				Topten.GuiKit.ControlState state = IsSelected(node) ? Topten.GuiKit.ControlState.Focused : Topten.GuiKit.ControlState.Normal;
+				context.DrawDrawable(themeDataEnvPorts.Background, bounds, state);
 				context.DrawText(node.GetDisplayName(), new Topten.GuiKit.Rectangle(bounds.Left, 0.0, bounds.Width, themeDataEnvPorts.TitleFont.Size * 2.0), themeDataEnvPorts.TitleFont, themeDataEnvPorts.TitleTextColor, Topten.GuiKit.Gravity.Center, 1, Topten.GuiKit.MnemonicTextStyle.None);
-				Topten.GuiKit.Rectangle child3 = bounds;
-				child3.Height = themeDataEnvPorts.PortHeight;
+				Topten.GuiKit.Rectangle portBounds = bounds;
+				portBounds.Height = themeDataEnvPorts.PortHeight;
 				int l = 0;
 				while (l < (isLeft ? node.GetSecondaryCount() : node.GetCount()))
 				{
-					child3.Top = node.GetValue(l) - themeDataEnvPorts.PortHeight / 2.0;
-					Topten.GuiKit.ControlState controlState3 = this.IsPortHovered(node, l, !isLeft) ? Topten.GuiKit.ControlState.Selected : Topten.GuiKit.ControlState.Normal;
+					portBounds.Top = node.GetValue(l) - themeDataEnvPorts.PortHeight / 2.0;
+					Topten.GuiKit.ControlState controlState = this.IsPortHovered(node, l, !isLeft) ? Topten.GuiKit.ControlState.Selected : Topten.GuiKit.ControlState.Normal;
 					if (isLeft)
 					{
 						if (node.GetSecondaryLabel(l) == markerLabel)
 						{
-							controlState3 |= Topten.GuiKit.ControlState.Alternate2;
+							controlState |= Topten.GuiKit.ControlState.Alternate2;
 						}
 					}
 					else if (node.GetLabel(l) == markerLabel)
 					{
-						controlState3 |= Topten.GuiKit.ControlState.Alternate2;
+						controlState |= Topten.GuiKit.ControlState.Alternate2;
 					}
-					context.DrawDrawable(themeDataEnvPorts.PortBackground, child3, controlState3);
-					Topten.GuiKit.Rectangle child4 = child3.ApplyInsets(themeDataEnvPorts.PortTextPadding);
-					string text2 = isLeft ? node.GetSecondaryCategory(l) : node.GetCategory(l);
-					context.DrawText(text2, child4, themeDataEnvPorts.PortFont, themeDataEnvPorts.PortTextColor.Resolve(controlState3), themeDataEnvPorts.PortTextAlignment, 1, Topten.GuiKit.MnemonicTextStyle.None);
-					child3.Top = child3.Top + themeDataEnvPorts.PortHeight;
+					context.DrawDrawable(themeDataEnvPorts.PortBackground, portBounds, controlState);
+					Topten.GuiKit.Rectangle textBounds = portBounds.ApplyInsets(themeDataEnvPorts.PortTextPadding);
+					string text = isLeft ? node.GetSecondaryCategory(l) : node.GetCategory(l);
+					context.DrawText(text, textBounds, themeDataEnvPorts.PortFont, themeDataEnvPorts.PortTextColor.Resolve(controlState), themeDataEnvPorts.PortTextAlignment, 1, Topten.GuiKit.MnemonicTextStyle.None);
+					portBounds.Top = portBounds.Top + themeDataEnvPorts.PortHeight;
 					l++;
 				}
-				context.DrawDrawable(themeDataEnvPorts.Overlay, bounds, state2);
+				context.DrawDrawable(themeDataEnvPorts.Overlay, bounds, state);
 				continue;
 			}
 			default:
@@ -2401,31 +2401,31 @@ public sealed class RackView : Topten.GuiKit.View
 		}
 		// Selected wires are drawn after the blocks so they stay visible over them. Handles are
 		// drawn after all wires.
-		using (IEnumerator<LinkConfig> enumerator4 = (from wire in this.selection.OfType<LinkConfig>()
+		using (IEnumerator<LinkConfig> enumerator = (from wire in this.selection.OfType<LinkConfig>()
 		                                       where wire != this.draggingWire
 		                                       select wire).GetEnumerator())
 		{
-			while (enumerator4.MoveNext())
+			while (enumerator.MoveNext())
 			{
-				LinkConfig current5 = enumerator4.Current;
-				System.Nullable<RackView.WireGeometry> value3 = this.GetWireGeometry(current5);
-				if (value3.HasValue)
+				LinkConfig selectedWire = enumerator.Current;
+				System.Nullable<RackView.WireGeometry> geometry = this.GetWireGeometry(selectedWire);
+				if (geometry.HasValue)
 				{
-					this.DrawWire(canvas, value3.Value, wireTheme.Colors.Resolve(Topten.GuiKit.ControlState.Focused), current5.GetEnabled(), current5.GetActive());
+					this.DrawWire(canvas, geometry.Value, wireTheme.Colors.Resolve(Topten.GuiKit.ControlState.Focused), selectedWire.GetEnabled(), selectedWire.GetActive());
 				}
 			}
 		}
-		using (IEnumerator<LinkConfig> enumerator5 = (from wire in this.selection.OfType<LinkConfig>()
+		using (IEnumerator<LinkConfig> enumerator = (from wire in this.selection.OfType<LinkConfig>()
 		                                       where wire != this.draggingWire
 		                                       select wire).GetEnumerator())
 		{
-			while (enumerator5.MoveNext())
+			while (enumerator.MoveNext())
 			{
-				LinkConfig current6 = enumerator5.Current;
-				System.Nullable<RackView.WireGeometry> value4 = this.GetWireGeometry(current6);
-				if (value4.HasValue)
+				LinkConfig selectedWire = enumerator.Current;
+				System.Nullable<RackView.WireGeometry> geometry = this.GetWireGeometry(selectedWire);
+				if (geometry.HasValue)
 				{
-					this.DrawWireHandles(canvas, value4.Value);
+					this.DrawWireHandles(canvas, geometry.Value);
 				}
 			}
 		}
