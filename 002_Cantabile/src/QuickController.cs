@@ -511,17 +511,17 @@ public sealed partial class QuickController
 
     // Argument
     public string GetEntryText() { return _entryText; }
-    public void SetEntryText(string a)
+    public void SetEntryText(string value)
     {
-        if (_entryText == a) return;
+        if (_entryText == value) return;
         if (!AppEnvironment.IsFormatEnabled(FeatureFlag.QuickController)) return; // has quick controller
         // True only when the text changes between empty and non-empty. In that case the prompt
         // variable is refreshed as well, because GetPromptValue shows the fallback text only while
         // the entry is empty.
-        bool flag = !(string.IsNullOrEmpty(_entryText) == string.IsNullOrEmpty(a));
-        _entryText = a;
+        bool emptinessChanged = !(string.IsNullOrEmpty(_entryText) == string.IsNullOrEmpty(value));
+        _entryText = value;
         _variables.NotifyChanged(StringDecoder.GetString(1409940330)); // ui updated
-        if (flag) _variables.NotifyChanged(StringDecoder.GetString(1409940352)); // ui updated
+        if (emptinessChanged) _variables.NotifyChanged(StringDecoder.GetString(1409940352)); // ui updated
         // The callback receives every text change in every mode, not only in Display mode.
         _textEntryCallback?.Invoke(_entryText);
     }

@@ -1848,17 +1848,17 @@ public sealed class RackView : Topten.GuiKit.View
 					position = 40.0;
 
 				// Has the alignment toggled?
-				bool flag = Topten.GuiKit.Keyboard.IsKeyPressed(Topten.GuiKit.KeyCode.Control);
+				bool multiSelect = Topten.GuiKit.Keyboard.IsKeyPressed(Topten.GuiKit.KeyCode.Control);
 				// Holding Control moves the port together with its linked ports. The layout is
 				// reapplied whenever Control changes.
-				if (flag != wasMultiSelect)
+				if (multiSelect != wasMultiSelect)
 				{
 					slider.Reapply();
 				}
-				wasMultiSelect = flag;
+				wasMultiSelect = multiSelect;
 
 				// Change the port position
-				if(flag)
+				if(multiSelect)
 				{
 					slider.MoveItem(sliderSource.GetCurrentIndex(), position);
 				} else {
