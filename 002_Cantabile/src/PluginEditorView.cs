@@ -1727,7 +1727,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 				{
 					if (nativeView is not null)
 					{
-						WinApi.RedrawWindow(nativeView.NativeHandle, IntPtr.Zero, IntPtr.Zero, 129);
+						WinApi.RedrawWindow(nativeView.NativeHandle, IntPtr.Zero, IntPtr.Zero, RedrawWindowFlags.RDW_INVALIDATE | RedrawWindowFlags.RDW_ALLCHILDREN);
 					}
 				});
 			}
