@@ -25,9 +25,9 @@ public sealed class NameEditDialog : Dialog
                             Width = 260,
                         },
                         new Button(StringDecoder.GetString(1410011404)) {
-                            GravityOverride = (Gravity)8,
+                            GravityOverride = Gravity.Top,
                             PopupMenu = EditorMenu2.CreateTitledMenu(GetEditor, null),
-                            PopupMenuAlignment = (Gravity)2,
+                            PopupMenuAlignment = Gravity.Right,
                         },
                     },
                 },

@@ -9,7 +9,7 @@ using System.Collections.Generic;
 internal sealed class NativeCanvas : NativeHandleObject, ISessionDocument, IDisposable
 {
     const NativeFunction CanvasFunction = (NativeFunction)70;
-    const NativeCallback ContextKind = (NativeCallback)1;
+    const NativeCallback ContextKind = NativeCallback.Canvas;
 
     int textAlign;
     int lineWidth = 2;

@@ -130,7 +130,7 @@ public class PagedDialog : Dialog {
 	{
 		pages = new List<DialogPage>();
 		inUserMode = true;
-		LinearLayout layout = new LinearLayout((Orientation)1);
+		LinearLayout layout = new LinearLayout(Orientation.Vertical);
 		layout.Padding = new EdgeInsets(10.0);
 		layout.Spacing = 10.0;
 		View[] subViews = new View[3];

@@ -9,8 +9,8 @@ internal sealed class PagesMenuView : ThemedControl {
 	public PagesMenuView() : base("component.TrackManagerHeader")
 	{
 		Topten.GuiKit.View[] subViews = new Topten.GuiKit.View[2];
-		Topten.GuiKit.LinearLayout linearLayout = new Topten.GuiKit.LinearLayout(0);
-		linearLayout.Gravity = (Topten.GuiKit.Gravity)33;
+		Topten.GuiKit.LinearLayout linearLayout = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Horizontal);
+		linearLayout.Gravity = Topten.GuiKit.Gravity.LeftOrFill;
 		linearLayout.InitSubViews = new Topten.GuiKit.View[1] { new PassThroughView() };
 		subViews[0] = linearLayout;
 		// The drop-down takes both a popup callback and a menu source; the click path here shows
@@ -97,7 +97,7 @@ internal sealed class PagesMenuView : ThemedControl {
 	{
 		// Rebuilt on every open so flag changes and the current rack are picked up each time; null
 		// means no range.
-		BuildPageCommands(SuperviewOfType<IRackAware>().GetDocument(), null).Track(filterButton, (Topten.GuiKit.Gravity)2);
+		BuildPageCommands(SuperviewOfType<IRackAware>().GetDocument(), null).Track(filterButton, Topten.GuiKit.Gravity.Right);
 	}
 
 	private static Topten.GuiKit.Menu GetFilterMenu()

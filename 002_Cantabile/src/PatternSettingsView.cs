@@ -31,7 +31,7 @@ public sealed class PatternSettingsView : ViewUpdater
                 new LinearLayout(Orientation.Horizontal)
                 {
                     Height = -2,
-                    Gravity = (Gravity)33,
+                    Gravity = Gravity.LeftOrFill,
                     Spacing = 5,
                     InitSubViews = new View[]
                     {
@@ -44,7 +44,7 @@ public sealed class PatternSettingsView : ViewUpdater
                         {
                             MinHeight = 22,
                             PopupMenu = new HelpMenu2(GetDecodeField),
-                            PopupMenuAlignment = (Gravity)2,
+                            PopupMenuAlignment = Gravity.Right,
                         },
                     },
                 },
@@ -56,7 +56,7 @@ public sealed class PatternSettingsView : ViewUpdater
                 new LinearLayout(Orientation.Horizontal)
                 {
                     Height = -2,
-                    Gravity = (Gravity)33,
+                    Gravity = Gravity.LeftOrFill,
                     Spacing = 5,
                     InitSubViews = new View[]
                     {
@@ -69,7 +69,7 @@ public sealed class PatternSettingsView : ViewUpdater
                         {
                             MinHeight = 22,
                             PopupMenu = new HelpMenu2(GetEncodeField),
-                            PopupMenuAlignment = (Gravity)2,
+                            PopupMenuAlignment = Gravity.Right,
                         },
                     },
                 },

@@ -19,7 +19,7 @@ public sealed class PromoBanner : LinearLayout
         ThemeClass = StringDecoder.GetString(1409939829);
         Width = -1;
         Height = -2;
-        Gravity = (Topten.GuiKit.Gravity)36;
+        Gravity = Topten.GuiKit.Gravity.Fill;
         Padding = new EdgeInsets(0, 7, 0, 7);
         Spacing = 5;
         InitSubViews = new View[]
@@ -43,7 +43,7 @@ public sealed class PromoBanner : LinearLayout
                 ThemeClass = StringDecoder.GetString(1409939877),
                 MarginLeft = 10,
                 MinWidth = 100,
-                Gravity = (Topten.GuiKit.Gravity)36,
+                Gravity = Topten.GuiKit.Gravity.Fill,
                 TakesFocus = false,
                 Click = OnCtaClick,
             },
