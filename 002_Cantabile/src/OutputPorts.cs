@@ -418,17 +418,17 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
     /// </summary>
     void IObjectState<OutputPortsState>.LoadState(OutputPortsState state, StateFlags flags)
     {
-        if (flags.pws(1L))
+        if (flags.HasBehaviour(1L))
         {
             SetGain(state.outputGain);
         }
 
-        if (flags.pws(2L))
+        if (flags.HasBehaviour(2L))
         {
             SetUserNotes(state.userNotes);
         }
 
-        if (flags.pws(4L))
+        if (flags.HasBehaviour(4L))
         {
             Color = state.slotColor;
         }
@@ -436,17 +436,17 @@ public sealed class OutputPorts : WiredNodeBase, ISourceBundle, IObjectState<Out
 
     void IObjectState<OutputPortsState>.MergeStates(OutputPortsState into, OutputPortsState from, StateFlags flags)
     {
-        if (flags.pws(1L))
+        if (flags.HasBehaviour(1L))
         {
             into.outputGain = from.outputGain;
         }
 
-        if (flags.pws(2L))
+        if (flags.HasBehaviour(2L))
         {
             into.userNotes = from.userNotes;
         }
 
-        if (flags.pws(4L))
+        if (flags.HasBehaviour(4L))
         {
             into.slotColor = from.slotColor;
         }

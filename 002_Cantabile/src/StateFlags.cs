@@ -97,5 +97,5 @@ public sealed class StateFlags
     public bool Includes(long behaviour) => Contains(behaviour);
     public bool HasFlag(long behaviour) => Contains(behaviour);
     public bool WillMerge(long behaviour) => Contains(behaviour);
-    public bool pws(long behaviour) => Contains(behaviour);
+    public bool HasBehaviour(long behaviour) => Contains(behaviour);
 }
