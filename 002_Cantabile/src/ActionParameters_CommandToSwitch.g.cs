@@ -7,7 +7,7 @@ using Cantabile.Core;
 [DualName("commandToSwitch", "Command to Switch")]
 internal sealed partial class Action_CommandToSwitch : BindingPointBase, IValueLookup
 {
-	ViewHandle.cff _parameters;
+	ViewHandle.ViewArgs _parameters;
 	ViewHandle ParameterList;
 
 	public Action_CommandToSwitch()

@@ -6,7 +6,7 @@ using Topten.JsonKit;
 [DualName("valueRelativeToIndex", "Relative Index Encoder")]
 internal sealed partial class RelativeIndexEncoder : BindingPointBase, IValueLookup, FilterHost
 {
-    ClockHandle.chp _settings;
+    ClockHandle.ClockArgs _settings;
     ClockHandle _handle;
 
     /// <summary>

@@ -103,9 +103,9 @@ internal sealed partial class PluginHandle : HandleBase<PluginHandle.PluginArgs>
     }
 }
 
-internal sealed partial class ViewHandle : HandleBase<ViewHandle.cff>
+internal sealed partial class ViewHandle : HandleBase<ViewHandle.ViewArgs>
 {
-    public ViewHandle(ViewHandle.cff a) : base(NativeObjects.Create(NativeObjectType.View, System.IntPtr.Zero))
+    public ViewHandle(ViewHandle.ViewArgs a) : base(NativeObjects.Create(NativeObjectType.View, System.IntPtr.Zero))
     {
         SetValue(a);
     }
@@ -113,15 +113,15 @@ internal sealed partial class ViewHandle : HandleBase<ViewHandle.cff>
     /// <summary>
     /// The command-to-switch settings (Action_CommandToSwitch): what the command does to the switch.
     /// </summary>
-    internal struct cff
+    internal struct ViewArgs
     {
         public Cantabile.LatchMode Mode;
     }
 }
 
-internal sealed partial class ClockHandle : HandleBase<ClockHandle.chp>
+internal sealed partial class ClockHandle : HandleBase<ClockHandle.ClockArgs>
 {
-    public ClockHandle(ClockHandle.chp a) : base(NativeObjects.Create(NativeObjectType.Clock, System.IntPtr.Zero))
+    public ClockHandle(ClockHandle.ClockArgs a) : base(NativeObjects.Create(NativeObjectType.Clock, System.IntPtr.Zero))
     {
         SetValue(a);
     }
@@ -130,7 +130,7 @@ internal sealed partial class ClockHandle : HandleBase<ClockHandle.chp>
     /// The relative index encoder's settings (RelativeIndexEncoder): encoding, scaling and whether
     /// the source sends 14-bit values.
     /// </summary>
-    internal struct chp
+    internal struct ClockArgs
     {
         public RelativeEncodingMode Mode;
         public double Scaling;
