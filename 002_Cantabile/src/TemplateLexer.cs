@@ -458,7 +458,7 @@ internal sealed class TemplateLexer
         if (_contentMode && _cursor.PeekChar() != '{')
         {
             // Remember where we are
-            lgdSet();
+            MarkTokenStart();
 
             // Scan to the next open curly
             if (!_cursor.SeekChar('{'))
@@ -840,7 +840,7 @@ internal sealed class TemplateLexer
         }
     }
 
-    private void lgdSet()
+    private void MarkTokenStart()
     {
         _tokenStart = _cursor.GetPosition();
     }
