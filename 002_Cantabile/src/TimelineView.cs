@@ -152,14 +152,14 @@ internal sealed class TimelineView : View
 		}
 		// Drawing stops at the pixel of this tempo-map time; when the visible area starts past it
 		// nothing is drawn.
-		long num = host.GetTempoMap().GetTotalLength();
-		double num2 = host.TimeToPixel(num);
+		long totalLength = host.GetTempoMap().GetTotalLength();
+		double endPixel = host.TimeToPixel(totalLength);
 		Rectangle visibleBounds = base.VisibleBounds;
-		if (!(visibleBounds.Left > num2))
+		if (!(visibleBounds.Left > endPixel))
 		{
-			if (visibleBounds.Right > num2)
+			if (visibleBounds.Right > endPixel)
 			{
-				visibleBounds.Right = num2;
+				visibleBounds.Right = endPixel;
 			}
 			drawSession.Draw(dc, theme.Color, visibleBounds, host.PixelToTime(visibleBounds.Left), host.PixelToTime(visibleBounds.Right), base.StateFocused);
 		}
@@ -352,9 +352,9 @@ internal sealed class TimelineView : View
 		}
 		if (endTime < startTime)
 		{
-			long num = startTime;
+			long oldStartTime = startTime;
 			startTime = endTime;
-			endTime = num;
+			endTime = oldStartTime;
 		}
 		selectionOverlay.Frame = Rectangle.FromCoords(host.TimeToPixel(startTime), base.VisibleBounds.Top, host.TimeToPixel(endTime), base.VisibleBounds.Bottom);
 	}
