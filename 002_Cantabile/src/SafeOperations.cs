@@ -15,7 +15,7 @@ public static partial class SafeOperations
     /// Returns true when there is nothing to save (null song) or the save succeeded; false only
     /// after a failed write has been logged and shown.
     /// </summary>
-    public static bool TryDetach(Song song, bool flag)
+    public static bool TryDetach(Song song, bool running)
     {
         if (song == null)
         {
@@ -25,13 +25,13 @@ public static partial class SafeOperations
         // A song without a path has never been saved, so it goes through the save-as route.
         if (song.GetFilePath() == null)
         {
-            return ExportAs(song, false, flag);
+            return ExportAs(song, false, running);
         }
 
         // The chalet config has its own save-as route and never takes the plain overwrite below.
         if (song == AppHost.GetInstance().GetCurrentSong())
         {
-            return AppHost.GetInstance().OpenSong(null, false, flag);
+            return AppHost.GetInstance().OpenSong(null, false, running);
         }
 
         try
