@@ -3,29 +3,29 @@ internal sealed class SequenceNode : VisitorNodeBase
 	public MatchRuleBase first;
 	public CompositeNode second;
 
-	internal SequenceNode(LocationLabel a) : base(a)
+	internal SequenceNode(LocationLabel location) : base(location)
 	{
 	}
 
-	internal override void Dump(int a)
+	internal override void Dump(int indent)
 	{
-		TreeDumper.WriteIndented(a, StringDecoder.GetString(1409886776));
-		first.Dump(a + 1);
-		TreeDumper.WriteIndented(a, StringDecoder.GetString(1409886795));
-		second.Dump(a + 1);
+		TreeDumper.WriteIndented(indent, StringDecoder.GetString(1409886776));
+		first.Dump(indent + 1);
+		TreeDumper.WriteIndented(indent, StringDecoder.GetString(1409886795));
+		second.Dump(indent + 1);
 	}
 
 	/// <summary>
 	/// Evaluates the rule first; a null result or a ConfiguredItem exception skips the body
 	/// silently.
 	/// </summary>
-	internal override void Accept(ScopeStack a)
+	internal override void Accept(ScopeStack scope)
 	{
-		object b;
+		object result;
 		try
 		{
-			b = first.Evaluate(a);
-			if (b == null)
+			result = first.Evaluate(scope);
+			if (result == null)
 				return;
 		}
 		catch (ConfiguredItem)
@@ -35,8 +35,8 @@ internal sealed class SequenceNode : VisitorNodeBase
 
 		// The result becomes the scope for the body; an exception from the body leaves the scope
 		// pushed.
-		a.PushScope(b);
-		second.Accept(a);
-		a.PopScope();
+		scope.PushScope(result);
+		second.Accept(scope);
+		scope.PopScope();
 	}
 }

@@ -244,7 +244,7 @@ public sealed class SeriesRenderer : IDrawSession, IDisposable
         }
     }
 
-    private void OnTimer(Timer a)
+    private void OnTimer(Timer sender)
     {
         // Reading the field once into a local keeps the check and the call on the same value.
         var handlers = callbacks;

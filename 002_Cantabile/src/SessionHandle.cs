@@ -4,9 +4,9 @@
 /// </summary>
 internal sealed class SessionHandle : HandleBase<SessionHandle.ConditionArgs>
 {
-    public SessionHandle(SessionHandle.ConditionArgs a) : base(NativeObjects.Create(NativeObjectType.Session, System.IntPtr.Zero))
+    public SessionHandle(SessionHandle.ConditionArgs args) : base(NativeObjects.Create(NativeObjectType.Session, System.IntPtr.Zero))
     {
-        SetValue(a);
+        SetValue(args);
     }
 
     /// <summary>

@@ -7,10 +7,10 @@ internal sealed partial class ControlHandle : HandleBase<ControlHandle.ControlAr
     /// its arguments through SetValue, so the arguments always reach an object that already
     /// exists.
     /// </summary>
-    public ControlHandle(ControlHandle.ControlArgs a) : base(NativeObjects.Create(NativeObjectType.Control, System.IntPtr.Zero))
+    public ControlHandle(ControlHandle.ControlArgs args) : base(NativeObjects.Create(NativeObjectType.Control, System.IntPtr.Zero))
 
     {
-        SetValue(a);
+        SetValue(args);
     }
 
     /// <summary>
@@ -29,9 +29,9 @@ internal sealed partial class ControlHandle : HandleBase<ControlHandle.ControlAr
 
 internal sealed partial class ClipHandle : HandleBase<ClipHandle.ClipArgs>
 {
-    public ClipHandle(ClipHandle.ClipArgs a) : base(NativeObjects.Create(NativeObjectType.Clip, System.IntPtr.Zero))
+    public ClipHandle(ClipHandle.ClipArgs args) : base(NativeObjects.Create(NativeObjectType.Clip, System.IntPtr.Zero))
     {
-        SetValue(a);
+        SetValue(args);
     }
 
     /// <summary>
@@ -44,9 +44,9 @@ internal sealed partial class ClipHandle : HandleBase<ClipHandle.ClipArgs>
 
 internal sealed partial class FilterHandle : HandleBase<FilterHandle.FilterArgs>
 {
-    public FilterHandle(FilterHandle.FilterArgs a) : base(NativeObjects.Create(NativeObjectType.Filter, System.IntPtr.Zero))
+    public FilterHandle(FilterHandle.FilterArgs args) : base(NativeObjects.Create(NativeObjectType.Filter, System.IntPtr.Zero))
     {
-        SetValue(a);
+        SetValue(args);
     }
 
     /// <summary>
@@ -59,9 +59,9 @@ internal sealed partial class FilterHandle : HandleBase<FilterHandle.FilterArgs>
 
 internal sealed partial class TrackHandle : HandleBase<TrackHandle.TrackArgs>
 {
-    public TrackHandle(TrackHandle.TrackArgs a) : base(NativeObjects.Create(NativeObjectType.Track, System.IntPtr.Zero))
+    public TrackHandle(TrackHandle.TrackArgs args) : base(NativeObjects.Create(NativeObjectType.Track, System.IntPtr.Zero))
     {
-        SetValue(a);
+        SetValue(args);
     }
 
     /// <summary>
@@ -74,10 +74,10 @@ internal sealed partial class TrackHandle : HandleBase<TrackHandle.TrackArgs>
 
 internal sealed partial class ModuleHandle : HandleBase<ModuleHandle.ModuleArgs>
 {
-    public ModuleHandle(ModuleHandle.ModuleArgs a) : base(NativeObjects.Create(NativeObjectType.Module, System.IntPtr.Zero))
+    public ModuleHandle(ModuleHandle.ModuleArgs args) : base(NativeObjects.Create(NativeObjectType.Module, System.IntPtr.Zero))
 
     {
-        SetValue(a);
+        SetValue(args);
     }
 
     /// <summary>
@@ -90,9 +90,9 @@ internal sealed partial class ModuleHandle : HandleBase<ModuleHandle.ModuleArgs>
 
 internal sealed partial class PluginHandle : HandleBase<PluginHandle.PluginArgs>
 {
-    public PluginHandle(PluginHandle.PluginArgs a) : base(NativeObjects.Create(NativeObjectType.Plugin, System.IntPtr.Zero))
+    public PluginHandle(PluginHandle.PluginArgs args) : base(NativeObjects.Create(NativeObjectType.Plugin, System.IntPtr.Zero))
     {
-        SetValue(a);
+        SetValue(args);
     }
 
     /// <summary>
@@ -105,9 +105,9 @@ internal sealed partial class PluginHandle : HandleBase<PluginHandle.PluginArgs>
 
 internal sealed partial class ViewHandle : HandleBase<ViewHandle.ViewArgs>
 {
-    public ViewHandle(ViewHandle.ViewArgs a) : base(NativeObjects.Create(NativeObjectType.View, System.IntPtr.Zero))
+    public ViewHandle(ViewHandle.ViewArgs args) : base(NativeObjects.Create(NativeObjectType.View, System.IntPtr.Zero))
     {
-        SetValue(a);
+        SetValue(args);
     }
 
     /// <summary>
@@ -121,9 +121,9 @@ internal sealed partial class ViewHandle : HandleBase<ViewHandle.ViewArgs>
 
 internal sealed partial class ClockHandle : HandleBase<ClockHandle.ClockArgs>
 {
-    public ClockHandle(ClockHandle.ClockArgs a) : base(NativeObjects.Create(NativeObjectType.Clock, System.IntPtr.Zero))
+    public ClockHandle(ClockHandle.ClockArgs args) : base(NativeObjects.Create(NativeObjectType.Clock, System.IntPtr.Zero))
     {
-        SetValue(a);
+        SetValue(args);
     }
 
     /// <summary>
@@ -145,7 +145,7 @@ internal sealed partial class ClockHandle : HandleBase<ClockHandle.ClockArgs>
 internal class HandleBase<T0>: NativeHandleBase<T0> where T0 : struct
 {
 	public
-	HandleBase(nint a) : base(a)
+	HandleBase(nint pointer) : base(pointer)
 	{
 	}
 }
@@ -156,10 +156,10 @@ internal sealed partial class MixerHandle : NativeHandleBase<MixerHandle.MixerAr
     /// Derives from NativeHandleBase directly rather than HandleBase, yet follows the same
     /// create-then-initialize order as the other handles.
     /// </summary>
-    public MixerHandle(MixerHandle.MixerArgs a) : base(NativeObjects.Create(NativeObjectType.Mixer, System.IntPtr.Zero))
+    public MixerHandle(MixerHandle.MixerArgs args) : base(NativeObjects.Create(NativeObjectType.Mixer, System.IntPtr.Zero))
 
     {
-        SetValue(a);
+        SetValue(args);
     }
 
     /// <summary>
@@ -172,9 +172,9 @@ internal sealed partial class MixerHandle : NativeHandleBase<MixerHandle.MixerAr
 
 internal sealed partial class ScriptHandle : HandleBase<ScriptHandle.ScriptArgs>
 {
-    public ScriptHandle(ScriptHandle.ScriptArgs a) : base(NativeObjects.Create(NativeObjectType.Script, System.IntPtr.Zero))
+    public ScriptHandle(ScriptHandle.ScriptArgs args) : base(NativeObjects.Create(NativeObjectType.Script, System.IntPtr.Zero))
     {
-        SetValue(a);
+        SetValue(args);
     }
 
     /// <summary>
@@ -187,9 +187,9 @@ internal sealed partial class ScriptHandle : HandleBase<ScriptHandle.ScriptArgs>
 
 internal sealed partial class SurfaceHandle : HandleBase<SurfaceHandle.SurfaceArgs>
 {
-    public SurfaceHandle(SurfaceHandle.SurfaceArgs a) : base(NativeObjects.Create(NativeObjectType.Surface, System.IntPtr.Zero))
+    public SurfaceHandle(SurfaceHandle.SurfaceArgs args) : base(NativeObjects.Create(NativeObjectType.Surface, System.IntPtr.Zero))
     {
-        SetValue(a);
+        SetValue(args);
     }
 
     /// <summary>
@@ -202,9 +202,9 @@ internal sealed partial class SurfaceHandle : HandleBase<SurfaceHandle.SurfaceAr
 
 internal sealed partial class TimerHandle : HandleBase<TimerHandle.TimerArgs>
 {
-    public TimerHandle(TimerHandle.TimerArgs a) : base(NativeObjects.Create(NativeObjectType.Timer, System.IntPtr.Zero))
+    public TimerHandle(TimerHandle.TimerArgs args) : base(NativeObjects.Create(NativeObjectType.Timer, System.IntPtr.Zero))
     {
-        SetValue(a);
+        SetValue(args);
     }
 
     /// <summary>
@@ -219,9 +219,9 @@ internal sealed partial class TimerHandle : HandleBase<TimerHandle.TimerArgs>
 
 internal sealed partial class WindowHandle : HandleBase<WindowHandle.WindowArgs>
 {
-    public WindowHandle(WindowHandle.WindowArgs a) : base(NativeObjects.Create(NativeObjectType.Window, System.IntPtr.Zero))
+    public WindowHandle(WindowHandle.WindowArgs args) : base(NativeObjects.Create(NativeObjectType.Window, System.IntPtr.Zero))
     {
-        SetValue(a);
+        SetValue(args);
     }
 
     /// <summary>
@@ -242,9 +242,9 @@ internal sealed partial class WindowHandle : HandleBase<WindowHandle.WindowArgs>
 
 internal sealed partial class CommandHandle : HandleBase<CommandHandle.CommandArgs>
 {
-    public CommandHandle(CommandHandle.CommandArgs a) : base(NativeObjects.Create(NativeObjectType.Command, System.IntPtr.Zero))
+    public CommandHandle(CommandHandle.CommandArgs args) : base(NativeObjects.Create(NativeObjectType.Command, System.IntPtr.Zero))
     {
-        SetValue(a);
+        SetValue(args);
     }
 
     /// <summary>
@@ -262,9 +262,9 @@ internal sealed partial class CommandHandle : HandleBase<CommandHandle.CommandAr
 	/// Maps each switch-to-command mode to its localized label; any value not listed, including an
 	/// undefined cast, falls through to the shared fallback string.
 	/// </summary>
-	public static string GetModeDisplayName(Cantabile.Core.SwitchToCommandMode a)
+	public static string GetModeDisplayName(Cantabile.Core.SwitchToCommandMode mode)
 	{
-		switch (a)
+		switch (mode)
 		{
 			case Cantabile.Core.SwitchToCommandMode.IfTrue:
 				// The null-forgiving operator asserts Translate returns a string here; a null
@@ -293,9 +293,9 @@ internal sealed partial class CommandHandle : HandleBase<CommandHandle.CommandAr
 	/// Gives the longer localized explanation for each mode; keep its cases in step with
 	/// GetModeDisplayName when a mode is added.
 	/// </summary>
-	public static string GetModeDescription(Cantabile.Core.SwitchToCommandMode a)
+	public static string GetModeDescription(Cantabile.Core.SwitchToCommandMode mode)
 	{
-		switch (a)
+		switch (mode)
 		{
 			case Cantabile.Core.SwitchToCommandMode.IfTrue:
 				return Localizer.Translate(StringTable.Get(983843016), null)!;

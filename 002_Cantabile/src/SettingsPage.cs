@@ -5,9 +5,9 @@ internal sealed class SettingsPage : BindingPanelBase
 {
 	private AppHost host;
 
-	public SettingsPage(AppHost a) : base(StringDecoder.GetString(1410066024), StringDecoder.GetString(1410066051))
+	public SettingsPage(AppHost appHost) : base(StringDecoder.GetString(1410066024), StringDecoder.GetString(1410066051))
 	{
-		host = a;
+		host = appHost;
 		// The listener is added and never removed here, so the host keeps this page alive.
 		host.rackRecordingEntryChanged.AddAction(OnSettingsChanged, 0);
 		SetHost(host.GetRackRecordingEntry());

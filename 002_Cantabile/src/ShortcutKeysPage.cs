@@ -175,9 +175,9 @@ internal sealed class ShortcutKeysPage : OptionsPage
 		ShortcutKeysList.SelectionChanged.Invoke();
 	}
 
-	string FormatName(ShortcutKey a)
+	string FormatName(ShortcutKey key)
 	{
-		return _commandNames.GetDisplayName(a.id);
+		return _commandNames.GetDisplayName(key.id);
 	}
 
 	ShortcutKey _currentShortcutKey;
@@ -367,9 +367,9 @@ internal sealed class ShortcutKeysPage : OptionsPage
 			base.OnOK();
 		}
 
-		string FormatName(string a)
+		string FormatName(string id)
 		{
-			return _parent._commandNames.GetDisplayName(a);
+			return _parent._commandNames.GetDisplayName(id);
 		}
 
 		void ClearKey()
@@ -393,10 +393,10 @@ internal sealed class ShortcutKeysPage : OptionsPage
 			return SelectedItem?.Action ?? QuickController.Command.RepeatLastCommand;
 		}
 
-		public void SetSelectedCommand(QuickController.Command a)
+		public void SetSelectedCommand(QuickController.Command command)
 		{
 			// No matching entry clears the selection.
-			SelectedItem = Items.FirstOrDefault(x => x.Action == a);
+			SelectedItem = Items.FirstOrDefault(x => x.Action == command);
 		}
 	}
 }

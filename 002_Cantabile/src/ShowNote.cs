@@ -204,7 +204,7 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 	}
 
 	string IObjectState<ShowNoteState>.ObjectKindName => StringDecoder.GetString(1409923940);
-	ShowNoteState IObjectState<ShowNoteState>.SaveState(StateFlags a)
+	ShowNoteState IObjectState<ShowNoteState>.SaveState(StateFlags flags)
 	{
 		var state = new ShowNoteState();
 		state.Hidden2 = Hidden;
@@ -262,10 +262,10 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 			dst.SetImageFile(src.GetImageFile());
 	}
 
-	void IObjectState<ShowNoteState>.SetModified(bool b)
+	void IObjectState<ShowNoteState>.SetModified(bool modified)
 	{
 		if (GetOwner() != null)
-			GetOwner().Document().MarkModified(b, ModifySource.ShowNotesStateManager);
+			GetOwner().Document().MarkModified(modified, ModifySource.ShowNotesStateManager);
 	}
 
 	IEnumerable<IdNamePair> ISourceBundle.GetEntries()

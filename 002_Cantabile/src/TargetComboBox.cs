@@ -51,10 +51,10 @@ public sealed class TargetComboBox : ComboBox<IAliasable>, IOptionBound
 		return Localizer.Translate(item.Description(), null);
 	}
 
-	bool Has(IAliasable a)
+	bool Has(IAliasable bindable)
 	{
 		// A bindable is listed only if one of its children carries the requested kind flag.
-		return a.GetChildren().Any(x => x.data.HasFlag(_kind));
+		return bindable.GetChildren().Any(x => x.data.HasFlag(_kind));
 	}
 
 

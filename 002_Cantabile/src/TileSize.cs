@@ -49,9 +49,9 @@ public struct TileSize
 		return Log2(Stride);
 	}
 
-	public void SetStrideFromLog2(int a)
+	public void SetStrideFromLog2(int log2)
 	{
-		Stride = 1 << a;
+		Stride = 1 << log2;
 	}
 
 	public override string ToString()

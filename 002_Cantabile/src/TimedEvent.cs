@@ -91,9 +91,9 @@ internal struct TimedEvent : System.IEquatable<TimedEvent>
         return System.Collections.Generic.EqualityComparer<long>.Default.Equals(Time, other.Time) &&
                System.Collections.Generic.EqualityComparer<MidiMessage>.Default.Equals(Message, other.Message);
     }
-    public void Deconstruct(out long a, out MidiMessage b)
+    public void Deconstruct(out long time, out MidiMessage message)
     {
-        a = GetTime();
-        b = GetMessage();
+        time = GetTime();
+        message = GetMessage();
     }
 }

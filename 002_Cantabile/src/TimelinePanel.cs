@@ -507,11 +507,11 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
     /// <summary>
     /// Labels depend on this flag, so all timeline markers are rebuilt when it changes.
     /// </summary>
-    public void SetShowMarkerNumbers(bool a)
+    public void SetShowMarkerNumbers(bool show)
     {
-        if (_ShowMarkerNumbers!=a)
+        if (_ShowMarkerNumbers!=show)
         {
-            _ShowMarkerNumbers = a;
+            _ShowMarkerNumbers = show;
             CreateTimelineMarkers();
         }
     }
@@ -642,9 +642,9 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
     /// Moves all four rack event subscriptions from the old rack to the new one. Unsubscribing
     /// first prevents callbacks arriving from a rack that is no longer shown.
     /// </summary>
-    private void SetRack(MediaPlayerRack a)
+    private void SetRack(MediaPlayerRack rack)
     {
-        if (_Rack == a)
+        if (_Rack == rack)
             return;
 
         // Unhook previous
@@ -657,9 +657,9 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         }
 
         // Store
-        _Rack = a;
+        _Rack = rack;
         // The file-drop handler is pointed at the new rack, even when that rack is null.
-        _PlaylistDropHandler.SetHandler(a);
+        _PlaylistDropHandler.SetHandler(rack);
 
         // Hook new
         if (_Rack != null)
@@ -678,16 +678,16 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         UpdateSyncState();
     }
 
-    private void OnInstanceLoaded(MediaBinding a)
+    private void OnInstanceLoaded(MediaBinding binding)
     {
-        SetBinding(a);
+        SetBinding(binding);
     }
 
     /// <summary>
     /// Clears the binding for any unloaded instance, without checking that it is the one currently
     /// bound.
     /// </summary>
-    private void OnInstanceUnloaded(MediaBinding a)
+    private void OnInstanceUnloaded(MediaBinding binding)
     {
         SetBinding(null);
     }
@@ -697,9 +697,9 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
     /// refreshes every display. The refresh calls run even when the new binding is null, so each of
     /// them has to handle a missing binding.
     /// </summary>
-    private void SetBinding(MediaBinding a)
+    private void SetBinding(MediaBinding binding)
     {
-        if (_Binding==a)
+        if (_Binding==binding)
             return;
 
         // Unhook the old one
@@ -716,7 +716,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         }
 
         // Store
-        _Binding = a;
+        _Binding = binding;
 
         // Hook the new one
         if (_Binding != null)

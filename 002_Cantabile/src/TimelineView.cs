@@ -13,19 +13,19 @@ internal sealed class TimelineView : View
 
 		public Touch touch;
 
-		internal void HandleLongTap(long a, long b)
+		internal void HandleLongTap(long startTime, long endTime)
 		{
-			owner.ShowRangeMenu(touch, a, b);
+			owner.ShowRangeMenu(touch, startTime, endTime);
 		}
 
-		internal void HandleAltDrag(long a, long b)
+		internal void HandleAltDrag(long startTime, long endTime)
 		{
-			owner.host.SetLoopRange(a, b, true);
+			owner.host.SetLoopRange(startTime, endTime, true);
 		}
 
-		internal void HandleZDrag(long a, long b)
+		internal void HandleZDrag(long startTime, long endTime)
 		{
-			owner.host.SetVisibleRange(a, b, true);
+			owner.host.SetVisibleRange(startTime, endTime, true);
 		}
 	}
 

@@ -20,39 +20,39 @@ public class TimingStatistics
     /// <summary>
     /// Field order must match ReadFrom exactly. Null children are written as a count of 0.
     /// </summary>
-    public virtual void WriteTo(System.IO.BinaryWriter a)
+    public virtual void WriteTo(System.IO.BinaryWriter writer)
     {
-        a.Write(Name ?? string.Empty);
-        a.Write(Index);
-        a.Write(CallCount);
-        a.Write(TotalTime);
-        a.Write(MinTime);
-        a.Write(MaxTime);
+        writer.Write(Name ?? string.Empty);
+        writer.Write(Index);
+        writer.Write(CallCount);
+        writer.Write(TotalTime);
+        writer.Write(MinTime);
+        writer.Write(MaxTime);
         if (Children == null)
         {
-            a.Write(0);
+            writer.Write(0);
             return;
         }
-        a.Write(Children.Count);
+        writer.Write(Children.Count);
         foreach (var child in Children)
         {
-            child.WriteTo(a);
+            child.WriteTo(writer);
         }
     }
 
     /// <summary>
-    /// A count of 0 leaves Children unchanged rather than empty. The argument b is only passed on
+    /// A count of 0 leaves Children unchanged rather than empty. The version is only passed on
     /// to the children.
     /// </summary>
-    public virtual void ReadFrom(System.IO.BinaryReader a, int b)
+    public virtual void ReadFrom(System.IO.BinaryReader reader, int version)
     {
-        Name = a.ReadString();
-        Index = a.ReadInt32();
-        CallCount = a.ReadUInt32();
-        TotalTime = a.ReadUInt32();
-        MinTime = a.ReadUInt32();
-        MaxTime = a.ReadUInt32();
-        var count = a.ReadInt32();
+        Name = reader.ReadString();
+        Index = reader.ReadInt32();
+        CallCount = reader.ReadUInt32();
+        TotalTime = reader.ReadUInt32();
+        MinTime = reader.ReadUInt32();
+        MaxTime = reader.ReadUInt32();
+        var count = reader.ReadInt32();
         if (count > 0)
         {
             Children = new List<TimingStatistics>();
@@ -60,7 +60,7 @@ public class TimingStatistics
             {
                 {
                     var child = new TimingStatistics();
-                    child.ReadFrom(a, b);
+                    child.ReadFrom(reader, version);
                     Children.Add(child);
                 }
             }
@@ -71,17 +71,17 @@ public class TimingStatistics
     /// The first call sets both min and max regardless, because MinTime starts at 0. TotalTime is a
     /// uint and wraps on overflow.
     /// </summary>
-    public void Record(uint a)
+    public void Record(uint time)
     {
         CallCount++;
-        TotalTime += a;
-        if (a < MinTime || CallCount == 1)
+        TotalTime += time;
+        if (time < MinTime || CallCount == 1)
         {
-            MinTime = a;
+            MinTime = time;
         }
-        if (a > MaxTime || CallCount == 1)
+        if (time > MaxTime || CallCount == 1)
         {
-            MaxTime = a;
+            MaxTime = time;
         }
     }
 

@@ -87,20 +87,20 @@ sealed class GainLevelBinding : IGainSetter
     }
 
     // Register a callback action
-    void EnqueueAction(Action a)
+    void EnqueueAction(Action action)
     {
         if (m_Actions == null)
             m_Actions = new List<Action>();
-        m_Actions.Add(a);
+        m_Actions.Add(action);
         UpdateTarget();
     }
 
     // Unregister a callback action
-    void DequeueAction(Action a)
+    void DequeueAction(Action action)
     {
         if (m_Actions == null)
             return;
-        m_Actions.Remove(a);
+        m_Actions.Remove(action);
         if (m_Actions.Count == 0)
         {
             // The list returns to null and not just empty, because UpdateTarget uses null to mean
@@ -119,26 +119,26 @@ sealed class GainLevelBinding : IGainSetter
 sealed class ValueSwapAction : UndoableAction<RackDocument>
 {
     ConfigurableNode m_node;
-    int m_a;
-    int m_b;
+    int m_fromIndex;
+    int m_toIndex;
 
-    public ValueSwapAction(ConfigurableNode node, int a, int b)
+    public ValueSwapAction(ConfigurableNode node, int fromIndex, int toIndex)
     {
         SetName(Localizer.Translate(StringDecoder.GetString(1410044392), null));
         m_node = node;
-        m_a = a;
-        m_b = b;
+        m_fromIndex = fromIndex;
+        m_toIndex = toIndex;
     }
 
     public override void Redo(RackDocument editable)
     {
-        m_node.MoveItem(m_a, m_b);
+        m_node.MoveItem(m_fromIndex, m_toIndex);
     }
 
     public override void Undo(RackDocument editable)
     {
-        // Undo moves the item from m_b back to m_a, which reverses Redo when MoveItem is a single
-        // move.
-        m_node.MoveItem(m_b, m_a);
+        // Undo moves the item from m_toIndex back to m_fromIndex, which reverses Redo when
+        // MoveItem is a single move.
+        m_node.MoveItem(m_toIndex, m_fromIndex);
     }
 }

@@ -387,12 +387,12 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
             autoRecordButton.StateChecked=!autoRecordButton.StateChecked;
             AppHost.GetInstance().GetRecordingSettings().SetAutoRecordPortEnabled(indicator, autoRecordButton.StateChecked);
         }
-        public void Bind(IndicatorDefinition a)
+        public void Bind(IndicatorDefinition definition)
         {
-            indicator=a;
-            string caption=string.Format(StringDecoder.GetString(1409916469), a.GetName(),
-                a.IsActive() ? Localizer.Translate(StringDecoder.GetString(1410011599), null) : Localizer.Translate(StringDecoder.GetString(1409916307), null),
-                a.IsInput() ? Localizer.Translate(StringDecoder.GetString(1410057523), null) : Localizer.Translate(StringDecoder.GetString(1410047824), null));
+            indicator=definition;
+            string caption=string.Format(StringDecoder.GetString(1409916469), definition.GetName(),
+                definition.IsActive() ? Localizer.Translate(StringDecoder.GetString(1410011599), null) : Localizer.Translate(StringDecoder.GetString(1409916307), null),
+                definition.IsInput() ? Localizer.Translate(StringDecoder.GetString(1410057523), null) : Localizer.Translate(StringDecoder.GetString(1410047824), null));
             captionText.Text=caption;
             // The auto-record button is disabled and hidden whenever the indicator is not set to
             // record.
@@ -418,11 +418,11 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
         // Record flags may change outside this panel, so all rows are rebuilt to match.
         this.list.ReloadData();
     }
-    private void OnSaveAsDefaultClicked(Topten.GuiKit.MenuItem a)
+    private void OnSaveAsDefaultClicked(Topten.GuiKit.MenuItem item)
     {
         this.SaveAsDefault();
     }
-    private void OnSaveAsPresetClicked(Topten.GuiKit.MenuItem a)
+    private void OnSaveAsPresetClicked(Topten.GuiKit.MenuItem item)
     {
         this.SaveAsPreset();
     }

@@ -22,12 +22,12 @@ public class WebSocketSession
 	public WebSocket? GetSocket() => socket;
 	public HttpListenerWebSocketContext? GetSocketContext() => socketContext;
 
-	public void Send(string a)
+	public void Send(string message)
 	{
 		// The queue is nulled at shutdown, so sends after the session ends are dropped.
 		if (sendQueue != null)
 		{
-			sendQueue.Enqueue(a);
+			sendQueue.Enqueue(message);
 			sendSignal!.Set();
 		}
 	}
@@ -177,14 +177,14 @@ public class WebSocketSession
 			ExceptionDispatchInfo.Capture(error).Throw();
 	}
 
-	internal void Initialize(ObjectFactoryBase a, HttpExchange b)
+	internal void Initialize(ObjectFactoryBase factory, HttpExchange exchange)
 	{
-		owner = a;
-		context = b;
+		owner = factory;
+		context = exchange;
 
 		cancelSource = new CancellationTokenSource();
 		// Either Close or the owner's shutdown token cancels pending sends and receives.
-		linkedCancelSource = CancellationTokenSource.CreateLinkedTokenSource(cancelSource.Token, b.GetOwner().GetCancellationToken());
+		linkedCancelSource = CancellationTokenSource.CreateLinkedTokenSource(cancelSource.Token, exchange.GetOwner().GetCancellationToken());
 
 		stoppedEvent = new ManualResetEventSlim();
 		sendSignal = new AutoResetEvent(false);
@@ -205,11 +205,11 @@ public class WebSocketSession
 	{
 		return Task.CompletedTask;
 	}
-	protected virtual Task OnBinaryReceivedAsync(ArraySegment<byte> a)
+	protected virtual Task OnBinaryReceivedAsync(ArraySegment<byte> message)
 	{
 		return Task.CompletedTask;
 	}
-	protected virtual Task OnTextReceivedAsync(string a)
+	protected virtual Task OnTextReceivedAsync(string text)
 	{
 		return Task.CompletedTask;
 	}
