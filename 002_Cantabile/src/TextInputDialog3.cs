@@ -18,16 +18,16 @@ internal sealed class TextInputDialog3 : Dialog
 			Padding = new EdgeInsets(10.0),
 			Spacing = 8.0
 		};
-		View[] array = new View[3];
-		array[0] = new Label(Localizer.Translate(StringDecoder.GetString(1410021638)));
-        array[1] = (textField = new TextField
+		View[] subViews = new View[3];
+		subViews[0] = new Label(Localizer.Translate(StringDecoder.GetString(1410021638)));
+        subViews[1] = (textField = new TextField
         {
             Text = text ?? string.Empty,
             Width = 300.0,
             MarginTop = -3.0
         });
-		array[2] = new OKCancelButtons();
-		content.InitSubViews = array;
+		subViews[2] = new OKCancelButtons();
+		content.InitSubViews = subViews;
 		base.Content = content;
 	}
 
