@@ -11,7 +11,7 @@ public class ThemedLinearLayout2 : LinearLayout
 	: base(Orientation.Vertical)
 	{
 		ThemeClass = StringDecoder.GetString(1410044572);
-		RenderMode = (RenderMode)2;
+		RenderMode = RenderMode.Rasterized;
 		Height = -1.0;
 		Padding = new EdgeInsets(3.0);
 		Spacing = 3.0;

@@ -439,7 +439,7 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
 
         // Highlights the current program and places the popup relative to the program button.
         popup.SelectItem(m_Model.SelectedProgram);
-        popup.Track(m_ProgramButton, (Gravity)2);
+        popup.Track(m_ProgramButton, Gravity.Right);
     }
 
     bool OnProgramTyped(string text)
