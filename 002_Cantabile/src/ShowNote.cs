@@ -207,11 +207,11 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 	ShowNoteState IObjectState<ShowNoteState>.SaveState(StateFlags flags)
 	{
 		var state = new ShowNoteState();
-		state.Hidden2 = Hidden;
+		state.Hidden = Hidden;
 		state.Text = GetText();
 		state.SetImageFile(GetImageFile());
-		state.TextColor2 = TextColor;
-		state.BackgroundColor2 = BackgroundColor;
+		state.TextColor = TextColor;
+		state.BackgroundColor = BackgroundColor;
 		return state;
 	}
 	void IObjectState<ShowNoteState>.LoadState(ShowNoteState state, StateFlags fields)
@@ -220,15 +220,15 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 		// new visibility.
 		var hidden = Hidden;
 		if (fields.Has(FieldHidden))
-			Hidden = state.Hidden2;
+			Hidden = state.Hidden;
 		if (fields.Has(FieldText))
 			SetText(state.Text);
 		if (fields.Has(FieldImage))
 			SetImageFile(state.GetImageFile());
 		if (fields.Has(FieldColors))
 		{
-			BackgroundColor = state.BackgroundColor2;
-			TextColor = state.TextColor2;
+			BackgroundColor = state.BackgroundColor;
+			TextColor = state.TextColor;
 		}
 		// Unlike SetImageScale this does not check for an owner, so loading a state requires the
 		// note to be attached to a list.
@@ -248,12 +248,12 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 	{
 		if (fields.Has(FieldColors))
 		{
-			dst.BackgroundColor2 = src.BackgroundColor2;
-			dst.TextColor2 = src.TextColor2;
+			dst.BackgroundColor = src.BackgroundColor;
+			dst.TextColor = src.TextColor;
 		}
 
 		if (fields.Has(FieldHidden))
-			dst.Hidden2 = src.Hidden2;
+			dst.Hidden = src.Hidden;
 
 		if (fields.Has(FieldText))
 			dst.Text = src.Text;
@@ -304,7 +304,7 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 		var activeStates = stateMap.Values.ToList();
 
 		// Common props
-		if (_stateManager.HasFlag(FieldHidden) == false || activeStates.All(x => x.Hidden2 == Hidden))
+		if (_stateManager.HasFlag(FieldHidden) == false || activeStates.All(x => x.Hidden == Hidden))
 		{
 			if (Hidden)
 				wr.WriteLine($"    hidden true");
@@ -331,7 +331,7 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 			}
 		}
 
-		if (_stateManager.HasFlag(FieldColors) == false || activeStates.All(x => x.TextColor2 == TextColor))
+		if (_stateManager.HasFlag(FieldColors) == false || activeStates.All(x => x.TextColor == TextColor))
 		{
 			// Colours and layout are written only when they differ from the previous note's,
 			// because ShowNoteFormat is shared across all notes in one export.
@@ -343,7 +343,7 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 			stateFields &= ~ExportFlagTextColor;
 		}
 
-		if (_stateManager.HasFlag(FieldColors)== false || activeStates.All(x => x.BackgroundColor2 == BackgroundColor))
+		if (_stateManager.HasFlag(FieldColors)== false || activeStates.All(x => x.BackgroundColor == BackgroundColor))
 		{
 			if (BackgroundColor != options.LastBackgroundColor)
 			{
@@ -403,7 +403,7 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 
 			if ((stateFields & ExportFlagHidden) != 0)
 			{
-				if (state.Hidden2)
+				if (state.Hidden)
 				{
 					wr.WriteLine($"    hidden true");
 					wr.WriteLine();
@@ -424,19 +424,19 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 
 			if ((stateFields & ExportFlagTextColor) != 0)
 			{
-				if (state.TextColor2 != options.LastTextColor)
+				if (state.TextColor != options.LastTextColor)
 				{
-					wr.WriteLine($"    textColor {state.TextColor2}");
-					options.LastTextColor = state.TextColor2;
+					wr.WriteLine($"    textColor {state.TextColor}");
+					options.LastTextColor = state.TextColor;
 				}
 			}
 
 			if ((stateFields & ExportFlagBackgroundColor) != 0)
 			{
-				if (state.BackgroundColor2 != options.LastBackgroundColor)
+				if (state.BackgroundColor != options.LastBackgroundColor)
 				{
-					wr.WriteLine($"    backgroundColor {state.BackgroundColor2}");
-					options.LastBackgroundColor = state.BackgroundColor2;
+					wr.WriteLine($"    backgroundColor {state.BackgroundColor}");
+					options.LastBackgroundColor = state.BackgroundColor;
 				}
 			}
 
@@ -463,7 +463,7 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 		var sb = new StringBuilder();
 		if ((options & ExportFlagHidden) != 0)
 		{
-			if (state.Hidden2)
+			if (state.Hidden)
 				return "hidden: true\0";
 		}
 
@@ -478,13 +478,13 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 		if ((options & ExportFlagTextColor) != 0)
 		{
 			sb.Append($"textColor: ");
-			sb.Append(state.TextColor2.ToString());
+			sb.Append(state.TextColor.ToString());
 			sb.Append('\0');
 		}
 		if ((options & ExportFlagBackgroundColor) != 0)
 		{
 			sb.Append($"backgroundColor: ");
-			sb.Append(state.BackgroundColor2.ToString());
+			sb.Append(state.BackgroundColor.ToString());
 			sb.Append('\0');
 		}
 
@@ -570,13 +570,13 @@ public sealed partial class ShowNote : ISourceBundle, IObjectState<ShowNote.Show
 		public string ImageFileRelative;
 
 		[Json("hidden")]
-		public bool Hidden2;
+		public bool Hidden;
 
 		[Json("backgroundColor")]
-		public BasicColor BackgroundColor2;
+		public BasicColor BackgroundColor;
 
 		[Json("textColor")]
-		public BasicColor TextColor2;
+		public BasicColor TextColor;
 
 		/// <summary>
 		/// The field stores the root-relative form and the getter expands it, so callers always see
