@@ -573,7 +573,7 @@ internal sealed class TransportBindings : ValueBinding
         trigger.Triggered = settings => settings.SetMode(OutputMode.Relative);
         // As a switch, the point reports the tracked state: -1 until the settings first report,
         // then 0 or 1. Fired republishes only when that value changes.
-        trigger.ValueGetter = () => trigger.GetValue2();
+        trigger.ValueGetter = () => trigger.GetState();
         trigger.Fired = () => trigger.PublishIfChanged();
         return trigger;
     }
@@ -597,7 +597,7 @@ internal sealed class TransportBindings : ValueBinding
         var trigger = new RangeTrigger();
         trigger.SetPointKind(BindingPointKind.Switch);
         trigger.Triggered = settings => settings.SetMode(OutputMode.InRange);
-        trigger.ValueGetter = () => trigger.GetValue2();
+        trigger.ValueGetter = () => trigger.GetState();
         trigger.Fired = () => trigger.PublishIfChanged();
         return trigger;
     }
@@ -778,7 +778,7 @@ internal sealed class TransportBindings : ValueBinding
             return settings;
         }
 
-        public int GetValue2()
+        public int GetState()
         {
             return state;
         }
