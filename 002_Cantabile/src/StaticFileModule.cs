@@ -13,10 +13,10 @@ public sealed class StaticFileModule : HttpPageHost
 {
     public static StaticFileModule Instance;
 
-    public StaticFileModule(AppHost _studio)
+    public StaticFileModule(AppHost host)
     {
         Instance = this;
-        _host = _studio;
+        _host = host;
         RegisterRoutes();
     }
 
