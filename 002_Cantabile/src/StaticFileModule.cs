@@ -35,10 +35,10 @@ public sealed class StaticFileModule : HttpPageHost
         return _storedAssetPath;
     }
 
-    public void SetAssetPaths(string[] _paths)
+    public void SetAssetPaths(string[] paths)
     {
         // Null or empty entries are dropped, so the remote-ui handler only sees real paths.
-        _storedAssetPath = _paths.Where(x => !string.IsNullOrEmpty(x)).ToArray();
+        _storedAssetPath = paths.Where(x => !string.IsNullOrEmpty(x)).ToArray();
     }
 
     [Json("assetPath")]

@@ -68,35 +68,35 @@ public sealed class PrioritizedEvent2<T1, T2>
 				child.RemoveHandler(r.handler);
 	}
 
-	public void AddHandler(Action<T1, T2> a, int priority)
+	public void AddHandler(Action<T1, T2> handler, int priority)
 	{
 		if (_registrations == null)
 		{
             _registrations = new List<HandlerEntry>();
 		}
-        _registrations.Add(new HandlerEntry() { handler = a, priority = priority });
+        _registrations.Add(new HandlerEntry() { handler = handler, priority = priority });
 		// Sorting is deferred to the next Raise; a single entry never needs ordering.
 		_needsSorting = _registrations.Count > 1;
 
 		// Add all children
 		if (_children != null)
 			foreach (var child in _children)
-				child.AddHandler(a, priority);
+				child.AddHandler(handler, priority);
 	}
 
-	public void RemoveHandler(Action<T1, T2> a)
+	public void RemoveHandler(Action<T1, T2> handler)
 	{
 		// Remove child handlers
 		if (_children != null)
 			foreach (var child in _children)
-				child.RemoveHandler(a);
+				child.RemoveHandler(handler);
 
 		if (_registrations == null)
 			return;
 
 		// Only the first matching registration is removed, so a handler added twice must be
 		// removed twice.
-		int index=_registrations.FindIndex(cc => cc.handler == a);
+		int index=_registrations.FindIndex(cc => cc.handler == handler);
 		if (index < 0)
 			return;
 
@@ -109,19 +109,19 @@ public sealed class PrioritizedEvent2<T1, T2>
 	/// Children are updated before the early return, so they change even when this event has no
 	/// registrations.
 	/// </summary>
-	public void SetHandlerPriority(Action<T1, T2> a, int priority)
+	public void SetHandlerPriority(Action<T1, T2> handler, int priority)
 	{
-		var localA = a;
+		var localHandler = handler;
 
 		// Update child handlers
 		if (_children != null)
 			foreach (var child in _children)
-				child.SetHandlerPriority(localA, priority);
+				child.SetHandlerPriority(localHandler, priority);
 
 		if (_registrations == null)
 			return;
 
-		int index = _registrations.FindIndex(cc => cc.handler == localA);
+		int index = _registrations.FindIndex(cc => cc.handler == localHandler);
 		if (index < 0)
 			return;
 
