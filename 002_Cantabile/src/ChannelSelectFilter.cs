@@ -1,4 +1,4 @@
-// Moved out of StringLiterals.cs so that it builds before the rest of that file.
+// Moved out of ValueSpec.cs so that it builds before the rest of that file.
 
 internal sealed class ChannelSelectFilter : FilterItemBase
 {

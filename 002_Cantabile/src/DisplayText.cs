@@ -1,4 +1,4 @@
-// Moved out of Installation.cs so that it builds before the rest of that file.
+// Moved out of UpdateNoticeView.cs so that it builds before the rest of that file.
 
 /// <summary>
 /// Wraps a string so it displays as itself

@@ -1,4 +1,4 @@
-// Moved out of Cantabile_MIDICondition.cs so that it builds before the rest of that file.
+// Moved out of StaticFileExtensions.cs so that it builds before the rest of that file.
 
 sealed class LocationLabel
 {

@@ -1,4 +1,4 @@
-// Moved out of framework.cs so that it builds before the rest of that file.
+// Moved out of NamedItem3.cs so that it builds before the rest of that file.
 using System;
 
 /// <summary>

@@ -1,7 +1,7 @@
 using System;
 
 /// <summary>
-/// The native object kinds the binding processors' handles are made as (SetlistActions.cs). The
+/// The native object kinds the binding processors' handles are made as (HandleBase.cs). The
 /// numbers are this project's own, above the kinds NativeFunction names.
 /// </summary>
 internal enum NativeObjectType

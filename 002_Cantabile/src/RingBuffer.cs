@@ -1,4 +1,4 @@
-// Moved out of 9f272e6510b544d2ba7d3fc9438f3423.cs so that it builds before the rest of that file.
+// Moved out of LogController.cs so that it builds before the rest of that file.
 
 using System;
 

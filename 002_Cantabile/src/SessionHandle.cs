@@ -1,6 +1,6 @@
 /// <summary>
 /// The native handle of the value-condition-to-value binding point (ValueConditionToValue), made
-/// like the handles in SetlistActions.cs: the native object first, then its settings.
+/// like the handles in HandleBase.cs: the native object first, then its settings.
 /// </summary>
 internal sealed class SessionHandle : HandleBase<SessionHandle.ConditionArgs>
 {
