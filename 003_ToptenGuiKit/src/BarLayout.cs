@@ -13,8 +13,8 @@ public class BarLayout : LayoutContainer
 
 	public BarLayout()
 	{
-		Width = -1;
-		Height = -2;
+		Width = AutoSize.FillParent;
+		Height = AutoSize.WrapContent;
 		Background = Color.Black;
 	}
 

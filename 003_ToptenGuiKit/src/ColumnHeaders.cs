@@ -32,7 +32,7 @@ namespace Topten.GuiKit
 			ThemeClass = "ColumnHeaders";
 			RenderMode = RenderMode.Rasterized;
 
-			Width = -1;
+			Width = AutoSize.FillParent;
 			Height = 22;
 
 			// Giving the column an Owner lets its Title, Width and SortIndicator setters redraw

@@ -56,11 +56,11 @@ namespace Topten.GuiKit
                                 {
                                     new Label("Uh oh... " + Application.Name + " encountered a non-recoverable error and has been terminated.")
                                     {
-                                        Width = -1,
+                                        Width = AutoSize.FillParent,
                                     },
                                     new Label("You can help fix this by sending us a diagnostic report for analysis.")
                                     {
-                                        Width = -1,
+                                        Width = AutoSize.FillParent,
                                     },
                                     new Label("The module at fault was: " + faultingModule)
                                     {
@@ -73,26 +73,26 @@ namespace Topten.GuiKit
                     (_emailLabel = new Label("Your Email: (optional but recommended)")
                     {
                         MarginTop = 5,
-                        Width = -1,
+                        Width = AutoSize.FillParent,
                     }),
                     (_email = new TextField()
                     {
-                        Width = -1,
+                        Width = AutoSize.FillParent,
                         Height = 23.5,
                     }),
                     (_userNotesLabel = new Label("Briefly describe what you were doing just before the crash: (optional)")
                     {
                         MarginTop = 5,
-                        Width = -1,
+                        Width = AutoSize.FillParent,
                     }),
                     (_userNotes = new TextArea()
                     {
-                        Width = -1,
+                        Width = AutoSize.FillParent,
                         Height = 100,
                     }),
                     new LinearLayout(Orientation.Horizontal)
                     {
-                        Width = -1,
+                        Width = AutoSize.FillParent,
                         Spacing = 10,
                         Gravity = Gravity.Bottom,
                         InitSubViews = new View[]
@@ -107,7 +107,7 @@ namespace Topten.GuiKit
                             },
                             (_progressBar = new ProgressBar()
                             {
-                                Width=-1,
+                                Width=AutoSize.FillParent,
                                 Visible=false,
                             }),
                             (_sendButton = new Button("&Send")

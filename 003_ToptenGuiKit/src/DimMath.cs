@@ -148,7 +148,7 @@ public static class DimMath
                 if (max != null)
                     return dpi.ToPixels(max.Value);
                 // A size of -2 resolves to no value, any other marker to infinity
-                if (size == -2)
+                if (size == AutoSize.WrapContent)
                     return null;
                 return int.MaxValue;
         }

@@ -9,8 +9,8 @@ public class FrameLayout : LayoutContainer
 {
 	public FrameLayout()
 	{
-		this.Width = -1;
-		this.Height = -1;
+		this.Width = AutoSize.FillParent;
+		this.Height = AutoSize.FillParent;
 	}
 
 	private View _contentView;

@@ -110,7 +110,7 @@ namespace Topten.GuiKit
 				{
 					// A size of -2 is passed with the alignment, the same value the constructor
 					// would otherwise default to.
-					_rows = value.Select(x => new GridMetrics(-2, x)).ToArray();
+					_rows = value.Select(x => new GridMetrics(AutoSize.WrapContent, x)).ToArray();
 				}
 				else
 				{
@@ -193,7 +193,7 @@ namespace Topten.GuiKit
 				{
 					// A size of -2 is passed with the alignment, the same value the constructor
 					// would otherwise default to.
-					_columns = value.Select(x => new GridMetrics(-2, x)).ToArray();
+					_columns = value.Select(x => new GridMetrics(AutoSize.WrapContent, x)).ToArray();
 				}
 				else
 				{

@@ -25,8 +25,8 @@ public class LinearLayout : LayoutContainer
 	public LinearLayout(Orientation orientation)
 	{
 		_orientation = orientation;
-		Width = -1;
-		Height = -1;
+		Width = AutoSize.FillParent;
+		Height = AutoSize.FillParent;
 	}
 
 	Orientation _orientation;

@@ -78,7 +78,7 @@ namespace Topten.GuiKit
 			base.OnSuperviewChanged();
 
 			// Make sure size corresponds to view hierarchy
-			Height = -2;
+			Height = AutoSize.WrapContent;
 			Width = InMenuBar ? -2 : -1;
 		}
 

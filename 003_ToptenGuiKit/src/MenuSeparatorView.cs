@@ -36,12 +36,12 @@ namespace Topten.GuiKit
             if (IsHorizontal)
             {
                 // In a bar: full height and 3 wide. In a popup: full width and 9 high.
-                Height = -1;
+                Height = AutoSize.FillParent;
                 Width = 3;
             }
             else
             {
-                Width = -1;
+                Width = AutoSize.FillParent;
                 Height = 9;
             }
         }

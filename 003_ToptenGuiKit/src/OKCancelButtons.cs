@@ -16,14 +16,14 @@ namespace Topten.GuiKit
         {
             if (orientation == Orientation.Horizontal)
             {
-                Width = -1;
-                Height = -2;
+                Width = AutoSize.FillParent;
+                Height = AutoSize.WrapContent;
                 Gravity = Gravity.BottomEnd;
             }
             else
             {
-                Width = -2;
-                Height = -2;
+                Width = AutoSize.WrapContent;
+                Height = AutoSize.WrapContent;
                 Gravity = Gravity.TopLeft;
             }
 

@@ -25,7 +25,7 @@ namespace Topten.GuiKit
                     new LinearLayout(Orientation.Horizontal)
                     {
                         Spacing = 5,
-                        Height = -1,
+                        Height = AutoSize.FillParent,
                         MinHeight = 0,
                         InitSubViews = new View[]
                         {
@@ -33,7 +33,7 @@ namespace Topten.GuiKit
                             {
                                 Id = "listPages",
                                 ThemeClass = "CategoryList",
-                                Height = -1,
+                                Height = AutoSize.FillParent,
                                 Width = 140,
                                 Gone = wizardMode,
                                 SelectionChanged = OnListSelectionChanged
@@ -42,8 +42,8 @@ namespace Topten.GuiKit
                             {
                                 Id = "framePage",
                                 UseMinSizeAsContentSize = true,
-                                Width = -1,
-                                Height = -1,
+                                Width = AutoSize.FillParent,
+                                Height = AutoSize.FillParent,
                                 ShouldClip = true
                             })
                         }
@@ -52,7 +52,7 @@ namespace Topten.GuiKit
                     {
                         Spacing = 5,
                         Gravity = Gravity.End,
-                        Height = -2,
+                        Height = AutoSize.WrapContent,
                         InitSubViews = new View[]
                         {
                             new Button("Cancel".T())

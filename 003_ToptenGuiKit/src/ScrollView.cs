@@ -90,8 +90,8 @@ namespace Topten.GuiKit
 		public ScrollView()
 		{
 			ThemeClass = "ScrollView";
-			Width = -1;
-			Height = -1;
+			Width = AutoSize.FillParent;
+			Height = AutoSize.FillParent;
 
 			// Scrollview is generally not AP visible, technically its a part of the
 			// real content's AP tree.

@@ -768,7 +768,7 @@ namespace Topten.GuiKit
 							new LinearLayout(orientation: Orientation.Horizontal)
 							{
 								Spacing = 5,
-								Height = -2,
+								Height = AutoSize.WrapContent,
 								Gravity = Gravity.Right | Gravity.Top,
 								InitSubViews = new View[]
 								{
@@ -781,7 +781,7 @@ namespace Topten.GuiKit
 									this._slider = new Slider()
 									{
 										ThemeClass = owner.ThemeClass,
-										Width = -1,
+										Width = AutoSize.FillParent,
 										PositionToValue = _owningSlider.PositionToValue,
 										ValueToPosition = _owningSlider.ValueToPosition,
 										ShowValueOnChange = false,
@@ -802,7 +802,7 @@ namespace Topten.GuiKit
 							this._labels = new Labels()
 							{
 								Height = 20,
-								Width = -1,
+								Width = AutoSize.FillParent,
 								Slider = _slider
 							},
 						}

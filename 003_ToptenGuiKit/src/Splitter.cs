@@ -11,8 +11,8 @@ public class Splitter : View
     public Splitter(Orientation orientation = Orientation.Horizontal)
     {
         _orientation = orientation;
-        Width = -1;
-        Height = -1;
+        Width = AutoSize.FillParent;
+        Height = AutoSize.FillParent;
         ThemeClass = "Splitter";
     }
 
@@ -74,7 +74,7 @@ public class Splitter : View
             // Panels with Height -1 share whatever the fixed-height panels and dividers leave; for
             // example 500 px minus fixed 200 and 300 minus one 1 px divider gives 299 px, clamped
             // to 0 when it goes negative.
-            var fixedHeightPixels = visibleSubViews.Where(x => x.Height != -1).Sum(x => DpiContent.ToPixels(x.Height));
+            var fixedHeightPixels = visibleSubViews.Where(x => x.Height != AutoSize.FillParent).Sum(x => DpiContent.ToPixels(x.Height));
             int yMax = VisibleBoundsPixels.Height - fixedHeightPixels - dividerCountPixels;
             if (yMax < 0) yMax = 0;
 
@@ -88,7 +88,7 @@ public class Splitter : View
                 {
                     pos.Bottom = VisibleBoundsPixels.Bottom;
                 }
-                else if (v.Height == -1)
+                else if (v.Height == AutoSize.FillParent)
                 {
                     /* Self sizing */
                     pos.Height = yMax;
@@ -116,7 +116,7 @@ public class Splitter : View
         {
             // Same rule as the vertical case, applied to widths: -1 panels take what fixed widths
             // and dividers leave.
-            var fixedWidthPixels = visibleSubViews.Where(x => x.Width != -1).Sum(x => DpiContent.ToPixels(x.Width));
+            var fixedWidthPixels = visibleSubViews.Where(x => x.Width != AutoSize.FillParent).Sum(x => DpiContent.ToPixels(x.Width));
             int xMax = VisibleBoundsPixels.Width - fixedWidthPixels - dividerCountPixels;
             if (xMax < 0) xMax = 0;
 
@@ -128,7 +128,7 @@ public class Splitter : View
                 {
                     pos.Right = VisibleBoundsPixels.Right;
                 }
-                else if (v.Width == -1)
+                else if (v.Width == AutoSize.FillParent)
                 {
                     /* Self sizing */
                     pos.Width = xMax;
@@ -378,7 +378,7 @@ public class Splitter : View
                     {
                         // Before the self-sizing panel, a divider resizes the panel above or left
                         // of it.
-                        if (v.Height == -1 || beforeFillContent)
+                        if (v.Height == AutoSize.FillParent || beforeFillContent)
                             return SubViews[i - 1];
                         else
                             return v;
@@ -388,7 +388,7 @@ public class Splitter : View
                 {
                     if (Math.Abs(ptClient.X - v.Frame.Left) < threshold)
                     {
-                        if (v.Width == -1 || beforeFillContent)
+                        if (v.Width == AutoSize.FillParent || beforeFillContent)
                             return SubViews[i - 1];
                         else
                             return v;
@@ -404,7 +404,7 @@ public class Splitter : View
                     {
                         // Past the self-sizing panel, a divider resizes the panel below or right,
                         // and the out flag records that side.
-                        if (v.Height == -1 || !beforeFillContent)
+                        if (v.Height == AutoSize.FillParent || !beforeFillContent)
                         {
                             beforeFillContent = false;
                             return SubViews[i + 1];
@@ -417,7 +417,7 @@ public class Splitter : View
                 {
                     if (Math.Abs(ptClient.X - v.Frame.Right) < threshold)
                     {
-                        if (v.Width == -1 || !beforeFillContent)
+                        if (v.Width == AutoSize.FillParent || !beforeFillContent)
                         {
                             beforeFillContent = false;
                             return SubViews[i + 1];
@@ -433,12 +433,12 @@ public class Splitter : View
             // after it.
             if (_orientation == Orientation.Vertical)
             {
-                if (v.Height == -1)
+                if (v.Height == AutoSize.FillParent)
                     beforeFillContent = false;
             }
             else
             {
-                if (v.Width == -1)
+                if (v.Width == AutoSize.FillParent)
                     beforeFillContent = false;
             }
         }
@@ -475,7 +475,7 @@ public class Splitter : View
 
             // With shift held, step forward onto the following hidden
             // view if it isn't content-sizing
-            if (shift && i + 1 < SubViews.Count && SubViews[i + 1].Gone && ViewSize(SubViews[i + 1]) != -1)
+            if (shift && i + 1 < SubViews.Count && SubViews[i + 1].Gone && ViewSize(SubViews[i + 1]) != AutoSize.FillParent)
                 i++;
 
         }

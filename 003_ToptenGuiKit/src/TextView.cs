@@ -407,7 +407,7 @@ namespace Topten.GuiKit
             var result = MeasureText(dpi, parentWidth, parentHeight);
 
             // Adjust sizes...
-            if (Height == -1)
+            if (Height == AutoSize.FillParent)
             {
                 switch (measureKind)
                 {

@@ -40,8 +40,8 @@ namespace Topten.GuiKit
 		{
 			Provider = new NullProvider();
 			ListLayout = new VirtualListVerticalLayout();
-			Width = -1;
-			Height = -1;
+			Width = AutoSize.FillParent;
+			Height = AutoSize.FillParent;
 			TakesFocus = true;
 			ShouldClip = true;
 		}
