@@ -98,7 +98,7 @@ sealed class AppOptionsPage : OptionsPage
 
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height=-2, Spacing=8,
+                    Height=AutoSize.WrapContent, Spacing=8,
                     InitSubViews = [
                         new CheckBox(Localisation.OptionsShowTrayIcon)
                         {
@@ -290,7 +290,7 @@ sealed class AppOptionsPage : OptionsPage
                         new Label(Localisation.OptionMetronomeStrongBeatWave),
                         new TextField()
                         {
-                            Width=-1,
+                            Width=AutoSize.FillParent,
                             Text = AppHost.GetInstance().GetMetronomeMeasureSound()
                         }.Assign(out _editMetronomeStrongBeat),
                         new Button(Localisation.ButtonBrowse)
@@ -301,7 +301,7 @@ sealed class AppOptionsPage : OptionsPage
                         new Label(Localisation.OptionMetronomeWeakBeatWave),
                         new TextField()
                         {
-                            Width=-1,
+                            Width=AutoSize.FillParent,
                             Text = AppHost.GetInstance().GetMetronomeBeatSound()
                         }.Assign(out _editMetronomeSubdivision),
                         new Button(Localisation.ButtonBrowse)

@@ -21,15 +21,15 @@ public sealed class ApplicationView : Window, IProvideCommandTarget
         Content = new LinearLayout(Orientation.Vertical)
         {
             ThemeClass = "window.content",
-            Width = -1,
-            Height = -1,
+            Width = AutoSize.FillParent,
+            Height = AutoSize.FillParent,
             InitSubViews = new View[]
             {
                 _toolbarView = new LinearLayout(Orientation.Horizontal)
                 {
                     Id = "toolbarView",
                     ThemeClass = "window.toolbar",
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     Height = 28,
                     Gravity = Gravity.BottomLeft,
                     InitSubViews = new View[]
@@ -39,7 +39,7 @@ public sealed class ApplicationView : Window, IProvideCommandTarget
                             Id = "pause",
                             ThemeClass = "imagebutton",
                             Width = 28,
-                            Height = -1,
+                            Height = AutoSize.FillParent,
                             Click = TogglePause,
                             TakesFocus = false,
                             TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringCatalog.PauseMidiMonitor_Caption, null), Localizer.Translate(StringCatalog.PauseMidiMonitor_Tooltip, null)),
@@ -49,7 +49,7 @@ public sealed class ApplicationView : Window, IProvideCommandTarget
                             Id = "portSelect",
                             ThemeClass = "select",
                             MaxWidth = 150,
-                            Width = -1,
+                            Width = AutoSize.FillParent,
                             Height = 24,
                             MinWidth = 50,
                             TrackPopup = TrackPortsPopup,
@@ -59,14 +59,14 @@ public sealed class ApplicationView : Window, IProvideCommandTarget
                         {
                             Id = "statusText",
                             ThemeClass = "label",
-                            Width = -1,
+                            Width = AutoSize.FillParent,
                         },
                         _btSettings = new Button("")
                         {
                             Id = "settings",
                             ThemeClass = "imagebutton",
                             Width = 28,
-                            Height = -1,
+                            Height = AutoSize.FillParent,
                             TakesFocus = false,
                             TrackPopup = TrackMenusPopup,
                         },

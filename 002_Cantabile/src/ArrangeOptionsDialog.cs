@@ -28,7 +28,7 @@ internal class ArrangeOptionsDialog : Dialog
 					Columns = GridMetrics.Repeat(2, -2),
 					ColumnSpacing = 5,
 					RowSpacing = 5,
-					Height = -2,
+					Height = AutoSize.WrapContent,
 					InitSubViews = new View[]
 					{
 						new Label(Localizer.Translate(StringDecoder.GetString(1410011889), null)),

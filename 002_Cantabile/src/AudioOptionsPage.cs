@@ -22,13 +22,13 @@ sealed partial class AudioOptionsPage : OptionsPage
                 new LinearLayout(Orientation.Horizontal)
                 {
                     MarginTop = 15,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     InitSubViews = new View[]
                     {
                         new LinearLayout(Orientation.Vertical)
                         {
-                            Height = -2,
-                            Width = -2,
+                            Height = AutoSize.WrapContent,
+                            Width = AutoSize.WrapContent,
                             InitSubViews = new View[]
                             {
                                 new ConditionalCheckBox(Localizer.Translate("options.audio_plugin_tabs.load_embedded_10_32", null), StringDecoder.GetString(1410011749), false),
@@ -39,8 +39,8 @@ sealed partial class AudioOptionsPage : OptionsPage
                         },
                         new LinearLayout(Orientation.Vertical)
                         {
-                            Height = -2,
-                            Width = -2,
+                            Height = AutoSize.WrapContent,
+                            Width = AutoSize.WrapContent,
                             MarginLeft = 15,
                             InitSubViews = new View[]
                             {
@@ -68,7 +68,7 @@ sealed partial class AudioOptionsPage : OptionsPage
 
                 new GridLayout
                 {
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     Columns = GridMetrics.Repeat(2, -2),
                     ColumnSpacing = 10,
                     RowSpacing = 5,

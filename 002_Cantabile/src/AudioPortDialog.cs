@@ -40,7 +40,7 @@ public sealed class AudioPortDialog : Dialog
 					Columns = GridMetrics.Repeat(4, GridMetrics.Auto),
 					RowSpacing = 10,
 					ColumnSpacing = 10,
-					Height = -2,
+					Height = AutoSize.WrapContent,
 					InitSubViews = new View[]
 					{
 						new Label(){Text=Strings.AmpResponseSourceChannel},

@@ -431,7 +431,7 @@ sealed class AudioSettingsPage : OptionsPage
                 new LinearLayout(Orientation.Horizontal)
                 {
                     Gravity = Gravity.CenterV,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     Spacing = 5,
                     InitSubViews = new View[]{
                         new Label(Localizer.Translate("General.OutputDevice", null)) { Width = 120 },
@@ -442,7 +442,7 @@ sealed class AudioSettingsPage : OptionsPage
                 new LinearLayout(Orientation.Horizontal)
                 {
                     Gravity = Gravity.CenterV,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     Spacing = 5,
                     Gone=OptionsDialog.WizardMode,
                     InitSubViews = new View[]{
@@ -463,7 +463,7 @@ sealed class AudioSettingsPage : OptionsPage
                 new LinearLayout(Orientation.Horizontal)
                 {
                     Gravity = Gravity.CenterV,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     Spacing = 5,
                     MarginTop = 5,
                     InitSubViews = new View[]{
@@ -499,7 +499,7 @@ sealed class AudioSettingsPage : OptionsPage
                 new LinearLayout(Orientation.Horizontal)
                 {
                     Gravity = Gravity.CenterV,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     Spacing = 5,
                     InitSubViews = new View[]{
                         new Label(Localizer.Translate("General.Buffering", null)){Width=120},
@@ -522,7 +522,7 @@ sealed class AudioSettingsPage : OptionsPage
                 new LinearLayout(Orientation.Horizontal)
                 {
                     Gravity = Gravity.CenterV,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     Spacing = 5,
                     MarginTop = 5,
                     InitSubViews = new View[]{
@@ -548,7 +548,7 @@ sealed class AudioSettingsPage : OptionsPage
                 new LinearLayout(Orientation.Horizontal)
                 {
                     Gravity = Gravity.CenterV,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     Spacing = 5,
                     InitSubViews = new View[]{
                         new TextView(Localizer.Translate("General.ApproxLatency", null)) { Width = 120 },
@@ -567,7 +567,7 @@ sealed class AudioSettingsPage : OptionsPage
                         new LinearLayout(Orientation.Horizontal)
                         {
                             Gravity = Gravity.CenterV,
-                            Height = -2,
+                            Height = AutoSize.WrapContent,
                             Spacing = 5,
                             InitSubViews = new View[]{
                                 new Label(Localizer.Translate("General.MaxSimultaneousOutputs", null)){Width=220},
@@ -586,7 +586,7 @@ sealed class AudioSettingsPage : OptionsPage
                         new LinearLayout(Orientation.Horizontal)
                         {
                             Gravity = Gravity.CenterV,
-                            Height = -2,
+                            Height = AutoSize.WrapContent,
                             Spacing = 5,
                             InitSubViews = new View[] {
                                 new Label(Localizer.Translate("General.ThreadAffinity", null)) { Width=220},
@@ -617,7 +617,7 @@ sealed class AudioSettingsPage : OptionsPage
                         {
                             Gone=!AppEnvironment.IsFormatEnabled(FeatureFlag.SampleRateConversion),
                             Gravity = Gravity.CenterV,
-                            Height = -2,
+                            Height = AutoSize.WrapContent,
                             Spacing = 5,
                             InitSubViews = new View[] {
                                 new Label(Localizer.Translate("General.SrcQuality", null)) { Width=220},
@@ -635,7 +635,7 @@ sealed class AudioSettingsPage : OptionsPage
                         new LinearLayout(Orientation.Horizontal)
                         {
                             Gravity = Gravity.CenterV,
-                            Height = -2,
+                            Height = AutoSize.WrapContent,
                             Spacing = 5,
                             InitSubViews = new View[] {
                                 new Label(Localizer.Translate(StringDecoder.GetString(1409948403), null)) { Width=220},
@@ -650,7 +650,7 @@ sealed class AudioSettingsPage : OptionsPage
                         new LinearLayout(Orientation.Horizontal)
                         {
                             Gravity = Gravity.CenterV,
-                            Height = -2,
+                            Height = AutoSize.WrapContent,
                             Spacing = 5,
                             InitSubViews = new View[] {
                                 _checkFadeOutStop = new CheckBox(Localizer.Translate("General.FadeOutStop", null)) {
@@ -669,7 +669,7 @@ sealed class AudioSettingsPage : OptionsPage
                         new LinearLayout(Orientation.Vertical)
                         {
                             Gone=!AppEnvironment.IsFormatEnabled(FeatureFlag.AutoResample),
-                            Height=-2,
+                            Height=AutoSize.WrapContent,
                             Spacing=4,
                             InitSubViews = new View[] {
                                 _checkAutoResample = new CheckBox(Localizer.Translate("General.AutoResampleExternalSongs", null))

@@ -7,8 +7,8 @@ public sealed class AutoSizedTextView : TextView
     {
         // Sizes to fit the text height while filling the parent's width.
         Gravity = Gravity.Fill;
-        Width = -1;
-        Height = -2;
+        Width = AutoSize.FillParent;
+        Height = AutoSize.WrapContent;
         MarginTop = 20;
     }
 }

@@ -10,16 +10,16 @@ public sealed class BoundTextFieldRow : LinearLayout, IOptionBound
 {
     public BoundTextFieldRow(object obj, PropertyInfo pi) : base(Orientation.Horizontal)
     {
-        Width = -1;
-        Height = -2;
+        Width = AutoSize.FillParent;
+        Height = AutoSize.WrapContent;
         Spacing = 5;
         InitSubViews = new View[]
         {
-            (_textField = new TextField() { Width = -1, TextChanged = OnTextChanged }),
+            (_textField = new TextField() { Width = AutoSize.FillParent, TextChanged = OnTextChanged }),
             (_menuButton = new Button(StringDecoder.GetString(1410011404))
             {
                 MinHeight = 22,
-                Height = -1,
+                Height = AutoSize.FillParent,
                 PopupMenuAlignment = Gravity.Right,
                 Gone = true
             })

@@ -39,7 +39,7 @@ public sealed class ButtonEditDialog : Dialog
 					Columns = GridMetrics.Repeat(2, -2),
 					ColumnSpacing = 5,
 					RowSpacing = 5,
-					Height = -2,
+					Height = AutoSize.WrapContent,
 					InitSubViews = new View[]
 					{
 						new Label(Localizer.Translate("Tip Text", null)),

@@ -56,7 +56,7 @@ public sealed class ChannelMappingPage : ViewUpdater
                         new Label(Localizer.Translate(StringDecoder.GetString(1410021348), null)),
                         (_transpose = new NumericField()
                         {
-                            Width = -1,
+                            Width = AutoSize.FillParent,
                             TextChanged = () => SafeApply(),
                             ColumnSpan = 3,
                         }),

@@ -15,8 +15,8 @@ sealed class ChannelMaskPicker : LinearLayout
 	public ChannelMaskPicker()
 		: base(Orientation.Horizontal)
 	{
-		Width = -2;
-		Height = -2;
+		Width = AutoSize.WrapContent;
+		Height = AutoSize.WrapContent;
 		Padding = new EdgeInsets(2);
 		Spacing = 1;
 
@@ -54,7 +54,7 @@ sealed class ChannelMaskPicker : LinearLayout
 			SubViews.Add(new ChannelButton((i + 1).ToString())
 			{
 				Width = 22,
-				Height = -1,
+				Height = AutoSize.FillParent,
 				Font = font,
 				DrawPadding = EdgeInsets.Zero,
 				Padding = new EdgeInsets(-3, -3, -3, -3),

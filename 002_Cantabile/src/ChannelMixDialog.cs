@@ -43,29 +43,29 @@ sealed class ChannelMixDialog : Dialog
         Content = new LinearLayout(Orientation.Horizontal)
         {
             Padding = new EdgeInsets(10),
-            Width = -1,
+            Width = AutoSize.FillParent,
             Spacing = 10,
             InitSubViews =
             [
                 new LinearLayout(Orientation.Vertical)
                 {
                     Spacing = 5,
-                    Width = -1,
-                    Height = -1,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.FillParent,
                     MinWidth = 450,           // Enough room for default name (longest)
                     InitSubViews =
                     [
                         // Configuration name
                         new Label(Localizer.Translate("Mapping Name:", null)),
-                        _txMappingName = new TextField { Width = -1 },
+                        _txMappingName = new TextField { Width = AutoSize.FillParent },
 
                         // Mix channels
                         new Label(Localizer.Translate("Mix Channels:", null)),
                         _lbMixChannels = new ListBox<AssignmentRecord>
                         {
-                            Width = -1,
+                            Width = AutoSize.FillParent,
                             MinHeight = 120,
-                            Height = -1,
+                            Height = AutoSize.FillParent,
                             Weight = 1,
                             Columns = [
                                         new Column(Localizer.Translate("Audio Channel", null), 260),
@@ -79,8 +79,8 @@ sealed class ChannelMixDialog : Dialog
                         // Mix channel details
                         new GroupBox(Localizer.Translate("Selected Mix Channel:", null))
                         {
-                            Width=-1,
-                            Height = -2,
+                            Width=AutoSize.FillParent,
+                            Height = AutoSize.WrapContent,
                             ContentView = new LinearLayout(Orientation.Vertical)
                             {
                                 Spacing = 5.0,
@@ -98,13 +98,13 @@ sealed class ChannelMixDialog : Dialog
                                         },
                                         ColumnSpacing = 10,
                                         RowSpacing = 10,
-                                        Height = -2,
+                                        Height = AutoSize.WrapContent,
                                         InitSubViews = [
                                             // Channel
                                             new Label(Localizer.Translate("Channel:", null)),
                                             _cbAudioChannel = new ComboBox<StringPair?>
                                             {
-                                                Width = -1,
+                                                Width = AutoSize.FillParent,
                                                 SelectionChanged = EditDetails,
                                                 ColumnSpan = 6,
                                                 FormatItem= x => x?.SecondValue ?? string.Format(Localizer.Translate("<Unknown ({0})>", null), _mix!.AssignedChannel),
@@ -131,7 +131,7 @@ sealed class ChannelMixDialog : Dialog
                 new LinearLayout(Orientation.Vertical)
                 {
                     Spacing=5,
-                    Width=-2,
+                    Width=AutoSize.WrapContent,
                     InitSubViews=[
                         new Button(Localizer.Translate("_OK", null)) {IsDefault=true },
                         new Button(Localizer.Translate("_Cancel", null)) {IsCancel = true},

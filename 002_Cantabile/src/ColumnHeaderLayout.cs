@@ -24,7 +24,7 @@ sealed class ColumnHeaderLayout : FrameLayout, ICounterSource, IColumnIndexed
 
 	public ColumnHeaderLayout()
 	{
-		Width = -1;
+		Width = AutoSize.FillParent;
 		Height = 30;
 		UpdateColumns();
 	}

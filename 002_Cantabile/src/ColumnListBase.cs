@@ -18,8 +18,8 @@ public abstract class ColumnListBase : LinearLayout, ICounterSource, IColumnInde
     public ColumnListBase(ColumnHeaders.Column[] columns) : base(Orientation.Vertical)
     {
         ThemeClass = StringDecoder.GetString(1409900494);
-        Width = -1;
-        Height = -1;
+        Width = AutoSize.FillParent;
+        Height = AutoSize.FillParent;
         // In the vertical layout the panel sits on top, then the headers, then the scrolling list.
         InitSubViews = [
             m_linkPanel = new(),
@@ -29,8 +29,8 @@ public abstract class ColumnListBase : LinearLayout, ICounterSource, IColumnInde
                 ContentView = m_virtualList = new()
                 {
                     Id = StringDecoder.GetString(1409900530),
-                    Width = -1,
-                    Height = -1,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.FillParent,
                     MultiSelect = true,
                     IsLocalFocusContainer = true,
                 }

@@ -18,7 +18,7 @@ class CommandRow : Cantabile.ButtonFrame
 
         TooltipInfo = tooltipInfo;
 
-        _infoField = new BoundTextView(null) { ThemeClass = StringDecoder.GetString(1410052082), Width = -1 };
+        _infoField = new BoundTextView(null) { ThemeClass = StringDecoder.GetString(1410052082), Width = AutoSize.FillParent };
         _infoField.SetText(StringDecoder.GetString(1410068699));
 
         InitSubViews = new View[]        
@@ -27,8 +27,8 @@ class CommandRow : Cantabile.ButtonFrame
             (_button = new Button(string.Empty)
             {
                ThemeClass = theme,
-               Width = -1,
-               Height = -1,
+               Width = AutoSize.FillParent,
+               Height = AutoSize.FillParent,
                TakesFocus = false,
                Click = ()=>
                {

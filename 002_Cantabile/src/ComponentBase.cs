@@ -7,7 +7,7 @@ public class ComponentBase : GridLayout
 {
     public ComponentBase()
     {
-        Width = -1;
+        Width = AutoSize.FillParent;
         ColumnWidths = new double[] { -2, -1 };
         RowSpacing = 5;
         ColumnSpacing =5;
@@ -15,14 +15,14 @@ public class ComponentBase : GridLayout
 
     public void AddRow(string name, View ctrl)
     {
-        ctrl.Width = -1;
+        ctrl.Width = AutoSize.FillParent;
         SubViews.Add(new Label(name));
         SubViews.Add(ctrl);
     }
 
     public void InsertRow(int index, string name, View ctrl)
     {
-        ctrl.Width = -1;
+        ctrl.Width = AutoSize.FillParent;
         // A non-empty name gets a trailing ':', whereas AddRow uses the name as given.
         SubViews.Insert(index * 2, new Label(string.IsNullOrEmpty(name) ? string.Empty : name + ":"));
         SubViews.Insert(index * 2 + 1, ctrl);

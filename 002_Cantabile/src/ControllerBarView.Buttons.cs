@@ -103,13 +103,13 @@ public sealed partial class ControllerBarView : LockableSplitter
             InitSubViews = [
                 (_tipLabel = new BoundTextView(null) {
                     ThemeClass = StringDecoder.GetString(1410052082),
-                    Width = -1
+                    Width = AutoSize.FillParent
                 }),
                 (_button = new HoldableButton()
                 {
                     ThemeClass = StringDecoder.GetString(1410052093),
-                    Width = -1,
-                    Height = -1,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.FillParent,
                     TakesFocus = false,
                     InitSubViews = [
                         (_slider = new GainSlider() {
@@ -452,7 +452,7 @@ public sealed partial class ControllerBarView : LockableSplitter
             set
             {
                 _parent._buttonContainer.InitSubViews = value.ToArray<View>();
-                _parent._buttonContainer.SubViews.Add(new View() { Width = -1 });
+                _parent._buttonContainer.SubViews.Add(new View() { Width = AutoSize.FillParent });
                 _parent._buttonContainer.InvalidateLayout();
                 _parent.ChangeNotifier.Invoke();
             }

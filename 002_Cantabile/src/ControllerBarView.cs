@@ -45,7 +45,7 @@ public sealed partial class ControllerBarView : LockableSplitter
         Name = Localizer.Translate("Controller Bar", null);
         ThemeClass = StringDecoder.GetString(1410051617);
         Gone = true;
-        Width = -1;
+        Width = AutoSize.FillParent;
         Height = 72;
         MinHeight = 46;
         MaxHeight = 240;
@@ -102,8 +102,8 @@ public sealed partial class ControllerBarView : LockableSplitter
                             _buttonTranspose = new DynamicButton(null)
                             {
                                 ThemeClass = StringDecoder.GetString(1410052093),
-                                Width = -1,
-                                Height = -1,
+                                Width = AutoSize.FillParent,
+                                Height = AutoSize.FillParent,
                                 FormatString = "$(Transpose)",
                                 TakesFocus = false,
                                 TrackPopup = ShowTransposeMenu,
@@ -126,8 +126,8 @@ public sealed partial class ControllerBarView : LockableSplitter
                     _buttonFlash = new Button(string.Empty)
                     {
                         ThemeClass = ".TempoButton",
-                        Width = -1,
-                        Height = -1,
+                        Width = AutoSize.FillParent,
+                        Height = AutoSize.FillParent,
                         TakesFocus = false,
                         Click = SyncFlash,
                     },
@@ -151,8 +151,8 @@ public sealed partial class ControllerBarView : LockableSplitter
                             _buttonMarker = new DynamicButton(null)
                             {
                                 ThemeClass = StringDecoder.GetString(1410052093),
-                                Width = -1,
-                                Height = -1,
+                                Width = AutoSize.FillParent,
+                                Height = AutoSize.FillParent,
                                 FormatString = "$(Song)",
                                 TakesFocus = false,
                                 TrackPopup = ShowMarkerMenu,
@@ -180,8 +180,8 @@ public sealed partial class ControllerBarView : LockableSplitter
                             _buttonTrack = new DynamicButton(null)
                             {
                                 ThemeClass = StringDecoder.GetString(1410052093),
-                                Width = -1,
-                                Height = -1,
+                                Width = AutoSize.FillParent,
+                                Height = AutoSize.FillParent,
                                 FormatString = "$(State)",
                                 TakesFocus = false,
                                 TrackPopup = ShowTrackMenu,
@@ -203,8 +203,8 @@ public sealed partial class ControllerBarView : LockableSplitter
                     new Button(string.Empty)
                     {
                         ThemeClass = ".ContinueButton",
-                        Width = -1,
-                        Height = -1,
+                        Width = AutoSize.FillParent,
+                        Height = AutoSize.FillParent,
                         TakesFocus = false,
                         Click = () => MainWindow2.Instance.GetMainCommandTarget().ExecuteCommand("control.nextSongOrPartInstant", null),
                     },
@@ -214,7 +214,7 @@ public sealed partial class ControllerBarView : LockableSplitter
 
         InitOriginalSetup();
         InitControllerSetup();
-        _buttonContainer.SubViews.Add(new View() { Width = -1 });
+        _buttonContainer.SubViews.Add(new View() { Width = AutoSize.FillParent });
 
         _flashController = MainWindow2.Instance.TempoIndicator;
         _flashController.AddStateChanged(RefreshFlash);
@@ -232,7 +232,7 @@ public sealed partial class ControllerBarView : LockableSplitter
         return new BoundTextView(text)
         {
             ThemeClass = StringDecoder.GetString(1410052082),
-            Width = -1,
+            Width = AutoSize.FillParent,
         };
     }
 
@@ -242,7 +242,7 @@ public sealed partial class ControllerBarView : LockableSplitter
         {
             ThemeClass = themeClass,
             Width = 44,
-            Height = -1,
+            Height = AutoSize.FillParent,
             TakesFocus = false,
             Click = () => MainWindow2.Instance.GetMainCommandTarget().ExecuteCommand(command, null),
         };
@@ -813,7 +813,7 @@ public sealed partial class ControllerBarView : LockableSplitter
                 }
 
                 // Finish up
-                _buttonContainer.SubViews.Add(new View() { Width = -1 });
+                _buttonContainer.SubViews.Add(new View() { Width = AutoSize.FillParent });
                 _buttonContainer.InvalidateLayout();
                 ChangeNotifier?.Invoke();
             }

@@ -94,7 +94,7 @@ public sealed class ControllerMappingEditor : ViewUpdater
                 new LinearLayout(Orientation.Horizontal)
                 {
                     Gravity = Gravity.Top,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     Spacing = 10,
                     InitSubViews = new View[]
                     {

@@ -81,7 +81,7 @@ public sealed class ControllerMappingEditor2 : ViewUpdater
 				new LinearLayout(Orientation.Horizontal)
 				{
 					Gravity = Gravity.Left | Gravity.CenterVertical,
-					Height = -2,
+					Height = AutoSize.WrapContent,
 					Spacing = 10,
 					InitSubViews = new View[]
 					{

@@ -39,7 +39,7 @@ public sealed class ControllerTriggerEditor : ViewUpdater
 					MarginTop = 5,
 					Gravity = Gravity.Baseline,
 					Spacing = 10,
-					Height = -2,
+					Height = AutoSize.WrapContent,
 					InitSubViews = new View[]
 					{
 						new Label(Localizer.Translate(StringDecoder.GetString(1410019870), null)),

@@ -23,8 +23,8 @@ public sealed class CurveEditorView : LinearLayout, IOptionBound
 			{
 				ContentView = new LinearLayout(Orientation.Vertical)
 				{
-					Width = -2.0,
-					Height = -2.0,
+					Width = AutoSize.WrapContent,
+					Height = AutoSize.WrapContent,
 					Spacing = 5.0,
 					Padding = new EdgeInsets(5.0),
 					InitSubViews = new View[1]
@@ -104,8 +104,8 @@ public sealed class CurveEditorView : LinearLayout, IOptionBound
 		_mapping.InputMax = 1.0;
 		_mapping.OutputMin = 0.0;
 		_mapping.OutputMax = 1.0;
-		base.Width = -1.0;
-		base.Height = -2.0;
+		base.Width = AutoSize.FillParent;
+		base.Height = AutoSize.WrapContent;
 		base.Spacing = 5.0;
 		base.Gravity = Gravity.CenterVertical;
 		View[] initSubViews = new View[2]
@@ -114,7 +114,7 @@ public sealed class CurveEditorView : LinearLayout, IOptionBound
 			{
 				TrackInPopup = false,
 				ColumnSpan = 3,
-				Width = -1.0,
+				Width = AutoSize.FillParent,
 				ValueChanged = OnSliderChanged,
 				ShowValueOnChange = false,
 				StartTracking = OnStartTracking,

@@ -13,7 +13,7 @@ public sealed class DropdownRow : LinearLayout
 	public DropdownRow() : base(Orientation.Horizontal)
 	{
 		ThemeClass = "cantabile-webview-titlebar";
-		Height = -2;
+		Height = AutoSize.WrapContent;
 		MinHeight = 22;
 
 		InitSubViews = new View[]
@@ -21,8 +21,8 @@ public sealed class DropdownRow : LinearLayout
 			_TitleBarText = new Button(string.Empty)
 			{
 				ThemeClass = "cantabile-webview-title",
-				Width = -1,
-				Height = -1,
+				Width = AutoSize.FillParent,
+				Height = AutoSize.FillParent,
 				MaxLines = 1,
 				TakesFocus = false
 			},

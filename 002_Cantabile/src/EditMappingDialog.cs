@@ -29,11 +29,11 @@ public sealed class EditMappingDialog : Dialog
         m_numberEditor.SetWideRange(false);
         // -1 and -2 are GuiKit sizing codes for width, height and columns; they are not pixel
         // sizes.
-        m_numberEditor.Width = -1;
+        m_numberEditor.Width = AutoSize.FillParent;
 
         m_colorComboBox = new ColorComboBox()
         {
-            Width = -1,
+            Width = AutoSize.FillParent,
         };
 
         // Two columns of label-and-field pairs; the order of InitSubViews fixes which label sits
@@ -43,7 +43,7 @@ public sealed class EditMappingDialog : Dialog
             Columns = GridMetrics.Repeat(2, -2),
             ColumnSpacing = 5,
             RowSpacing = 5,
-            Height = -2,
+            Height = AutoSize.WrapContent,
             InitSubViews = new View[]
             {
                 new Label(Localizer.Translate(StringDecoder.GetString(1410012568), null)),

@@ -22,19 +22,19 @@ class ExtraOptionsPageTwo : OptionsPage
                 new OffsetLabel(Localizer.Translate("External Tools", null)),
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height=-1, Weight=1, Spacing=10,
+                    Height=AutoSize.FillParent, Weight=1, Spacing=10,
                     InitSubViews = 
                     {
                         (_toolsList=new ListBox<ToolMenuEntry>()
                         {
-                            Width = -1, Height = -1, Weight = 1,
+                            Width = AutoSize.FillParent, Height = AutoSize.FillParent, Weight = 1,
                             FormatItem = (t) => t.MenuText,
                             SelectionChanged = onListBoxSelectionChanged,
                         }),
                         new LinearLayout(Orientation.Vertical)
                         {
                             Gravity = Gravity.Top | Gravity.Left,
-                            Width = -2,
+                            Width = AutoSize.WrapContent,
                             Spacing = 5,
                             InitSubViews = 
                             {
@@ -44,8 +44,8 @@ class ExtraOptionsPageTwo : OptionsPage
                                 {
                                     Spacing = 5,
                                     InitSubViews = new View[] {
-                                        (_buttonMoveUp=new Button("Move Up") { Width=-1, Click = OnMoveUp }),
-                                        (_buttonMoveDown=new Button("Move Down") { Width=-1, Click = OnMoveDown }),
+                                        (_buttonMoveUp=new Button("Move Up") { Width=AutoSize.FillParent, Click = OnMoveUp }),
+                                        (_buttonMoveDown=new Button("Move Down") { Width=AutoSize.FillParent, Click = OnMoveDown }),
                                     }
                                 }
                             }
@@ -54,29 +54,29 @@ class ExtraOptionsPageTwo : OptionsPage
                 },
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height=-2, Spacing=5, MarginTop = 10,
+                    Height=AutoSize.WrapContent, Spacing=5, MarginTop = 10,
                     InitSubViews =
                     {
                         new Label(Localizer.Translate("Menu Text", null))
                         {
                             Width=90, 
                         },
-                        (_editMenutext=new TextField() { Width = -1, TextChanged = MenuTextChanged}),
+                        (_editMenutext=new TextField() { Width = AutoSize.FillParent, TextChanged = MenuTextChanged}),
                     }
                 },
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height=-2, Spacing=5, 
+                    Height=AutoSize.WrapContent, Spacing=5, 
                     InitSubViews =
                     {
                         new Label(Localizer.Translate("Command", null))
                         {
                             Width=90, 
                         },
-                        (_editCommand=new TextField() { Width = -1 }),
+                        (_editCommand=new TextField() { Width = AutoSize.FillParent }),
                         new Button("Browse...")
                         {
-                            MinHeight = 22, Height=-1,
+                            MinHeight = 22, Height=AutoSize.FillParent,
                             PopupMenu = EditorMenu2.CreateInsertFileMenu(true, GetCommand),
                             PopupMenuAlignment = Gravity.Bottom,
                         },
@@ -85,17 +85,17 @@ class ExtraOptionsPageTwo : OptionsPage
 
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height=-2, Spacing=5, 
+                    Height=AutoSize.WrapContent, Spacing=5, 
                     InitSubViews =
                     {
                         new Label(Localizer.Translate("Arguments", null))
                         {
                             Width=90, 
                         },
-                        (_editArguments=new TextField() { Width = -1 }),
+                        (_editArguments=new TextField() { Width = AutoSize.FillParent }),
                         new Button("Browse...")
                         {
-                            MinHeight = 22, Height=-1,
+                            MinHeight = 22, Height=AutoSize.FillParent,
                             PopupMenu = EditorMenu2.CreateInsertFolderMenu(GetArguments),
                             PopupMenuAlignment = Gravity.Bottom,
                         },
@@ -104,12 +104,12 @@ class ExtraOptionsPageTwo : OptionsPage
 
                 new LinearLayout(Orientation.Vertical)
                 {
-                    Height=-2,
+                    Height=AutoSize.WrapContent,
                     InitSubViews =
                     {
                         new LinearLayout(Orientation.Horizontal)
                         {
-                            Height = -2, Spacing = 5,
+                            Height = AutoSize.WrapContent, Spacing = 5,
                             InitSubViews =
                             {
                                 new TextView(Localizer.Translate("Visible when", null))

@@ -28,7 +28,7 @@ sealed class FileInfoPanel : LinearLayout, IVirtualListProvider
             {
                 ContentView = _list = new VirtualList()
                 {
-                    Width = -1, Height = -1,
+                    Width = AutoSize.FillParent, Height = AutoSize.FillParent,
                     MultiSelect = true,
                 },
             },
@@ -271,14 +271,14 @@ sealed class FileInfoPanel : LinearLayout, IVirtualListProvider
                     ThemeClass = StringDecoder.GetString(1410007798),
                     Text = string.Empty,
                     Width = 150,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     MaxLines = 1,
                     MarginLeft = 5,
                 },
                 _value = new TextView()
                 {
                     ThemeClass = StringDecoder.GetString(1409979106),
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     Gravity = Gravity.Right | Gravity.CenterVertical,
                     MarginRight = 5,
                     MaxLines = 1,

@@ -28,8 +28,8 @@ internal sealed class FileRemapDialog : Dialog
             [
                 m_lb = new ListBox<int>()
                 {
-                    Width = -1,
-                    Height = -1,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.FillParent,
                     MinHeight = 120,
                     MinWidth = 510,
                     Columns =

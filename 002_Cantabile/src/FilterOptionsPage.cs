@@ -20,7 +20,7 @@ sealed class FilterOptionsPage : OptionsPage
 				new TextField()
 				{
 					MarginTop = 5,
-					Width = -1,
+					Width = AutoSize.FillParent,
 				},
 
 				// Quit button
@@ -37,7 +37,7 @@ sealed class FilterOptionsPage : OptionsPage
 
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     MarginTop = 15,
                     InitSubViews =
                     [
@@ -55,7 +55,7 @@ sealed class FilterOptionsPage : OptionsPage
 
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     MarginTop = 5,
                     InitSubViews =
                     [
@@ -77,7 +77,7 @@ sealed class FilterOptionsPage : OptionsPage
 	{
 		return new LinearLayout(Orientation.Horizontal)
 		{
-			Height = -2,
+			Height = AutoSize.WrapContent,
 			MarginTop = 5,
 			MarginBottom = 5,
 			Spacing = 10,

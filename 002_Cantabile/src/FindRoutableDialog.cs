@@ -112,7 +112,7 @@ public sealed class FindRoutableDialog : Dialog
                 searchTextField=new TextField()
                 {
                     Id="searchText",
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     MarginTop = -3,
                     PlaceholderText = Labels.Global.SPR.GlobalFindPlaceholder,
                     TextChanged=() => { UpdateSearch(); },
@@ -120,8 +120,8 @@ public sealed class FindRoutableDialog : Dialog
                 results =  new ListBox<SearchResultItem>()
                 {
                     Id="results",
-                    Width = -1,
-                    Height = -1,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.FillParent,
 
                     Columns = new ColumnHeaders.Column[]
                     {

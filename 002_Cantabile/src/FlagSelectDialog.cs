@@ -24,7 +24,7 @@ internal sealed class FlagSelectDialog : Dialog
         // side.
         ListExtensions.InsertItems(buttons.SubViews, 0, new View[] {
                 new Button(Localizer.Translate(StringDecoder.GetString(1409992895), null)) { Click = ClearAll },
-                new View() { Width=-1 },
+                new View() { Width=AutoSize.FillParent },
             });
 
         var layout = new LinearLayout(Orientation.Vertical)

@@ -63,25 +63,25 @@ public sealed class FolderChooserDialog : Dialog
 			Spacing = 5,
 			InitSubViews = new View[]
 			{
-				_textLabel = new Label() { Width = -1 },
+				_textLabel = new Label() { Width = AutoSize.FillParent },
 				_filterEditor = new TextField
 				{
 					PlaceholderText = ResourceString.Placeholder("FolderChooserDialog.Filter"),
 					TextChanged = OnFilterChanged,
-					Width = -1,
+					Width = AutoSize.FillParent,
 				},
 				_list = new FileListBox
 				{
-					Width = -1,
-					Height = -1,
+					Width = AutoSize.FillParent,
+					Height = AutoSize.FillParent,
 					MinHeight = 220,
 					DoubleClick = InvokeOK,
 					SelectionChanged = OnListSelChange,
 				},
 				new LinearLayout(Orientation.Horizontal)
 				{
-					Width = -1,
-					Height = -2,
+					Width = AutoSize.FillParent,
+					Height = AutoSize.WrapContent,
 					Spacing = 5,
 					InitSubViews = new View[]
 					{
@@ -98,7 +98,7 @@ public sealed class FolderChooserDialog : Dialog
 								}
 							}
 						},
-						buttons = new OKCancelButtons(Orientation.Horizontal) { Width = -1 },
+						buttons = new OKCancelButtons(Orientation.Horizontal) { Width = AutoSize.FillParent },
 					}
 				},
 			},

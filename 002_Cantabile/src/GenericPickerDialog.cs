@@ -23,7 +23,7 @@ public sealed class GenericPickerDialog<T> : Dialog where T : class, INamedItem
         {
             _listBox = new ListBox<T>()
             {
-                Width = -1,
+                Width = AutoSize.FillParent,
                 Height = 80,
                 MinWidth = 300,
                 FormatItem = x => x.GetName(),

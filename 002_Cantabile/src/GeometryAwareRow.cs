@@ -9,7 +9,7 @@ internal sealed class GeometryAwareRow : LinearLayout
         : base(Orientation.Horizontal)
     {
         ThemeClass = StringDecoder.GetString(1409972581);
-        Width = -1;
+        Width = AutoSize.FillParent;
         Height = 28;
         Padding = new EdgeInsets(3, 0, 3, 0);
     }

@@ -38,7 +38,7 @@ internal sealed class GridSettingsDialog : Dialog
                     Columns = GridMetrics.Repeat(3, -2.0),
                     ColumnSpacing = 5.0,
                     RowSpacing = 5.0,
-                    Height = -2.0,
+                    Height = AutoSize.WrapContent,
                     InitSubViews = new View[]
                     {
                         new Label(Localizer.Translate("beatsperbar", null)),

@@ -34,7 +34,7 @@ internal sealed class HelpView : ThemedLinearLayout
             },
             new Topten.GuiKit.FrameLayout()
             {
-                Height = -1,
+                Height = Topten.GuiKit.AutoSize.FillParent,
             },
 
             new ThemedTextView(Localizer.Translate(StringDecoder.GetString(1410000486), null)),
@@ -44,7 +44,7 @@ internal sealed class HelpView : ThemedLinearLayout
                 Padding = new Topten.GuiKit.EdgeInsets(10),
                 Height = 48,
                 Spacing = 10,
-                Width = -2,
+                Width = Topten.GuiKit.AutoSize.WrapContent,
                 InitSubViews = new Topten.GuiKit.View[]
                 {
                     new Topten.GuiKit.Button(Localizer.Translate(StringDecoder.GetString(1409978449), null))

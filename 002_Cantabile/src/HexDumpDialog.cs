@@ -23,17 +23,17 @@ public sealed class HexDumpDialog : Dialog
                     MarginBottom = -7,
                 },
 
-                dumpTextArea = new TextArea { ThemeClass = StringDecoder.GetString(1409995328), ReadOnly = true, Width=-1, Height=-1},
+                dumpTextArea = new TextArea { ThemeClass = StringDecoder.GetString(1409995328), ReadOnly = true, Width=AutoSize.FillParent, Height=AutoSize.FillParent},
                 
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = -2, 
+                    Height = AutoSize.WrapContent, 
                     Spacing = 5,
                     InitSubViews = new View[]
                     {
                         firstOptionCheckBox = new CheckBox(StringDecoder.GetString(1409995359)){ Checked = true, Click = () => FormatHash()},
                         secondOptionCheckBox = new CheckBox(StringDecoder.GetString(1409995379)){ Checked = true, Click = () => FormatHash()},
-                        new View { Width = -1 },
+                        new View { Width = AutoSize.FillParent },
                         new Button(Localizer.Translate(StringDecoder.GetString(1409995393), null))
                         {
                             Click = () => Save(),

@@ -31,8 +31,8 @@ public sealed class HexEditDialog : Dialog
                 _inputEditor = new TextArea()
                 {
                     ThemeClass = ThemeClasses.FixedPitchTextEditor,
-                    Width = -1,
-                    Height = -1,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.FillParent,
                     TextChanged = BuildOutput,
                 },
                 new Label(ResourceString.Placeholder("HexEditDialog.OutputLabel")) { MarginBottom = -7 },
@@ -40,12 +40,12 @@ public sealed class HexEditDialog : Dialog
                 {
                     ThemeClass = ThemeClasses.FixedPitchTextEditor,
                     ReadOnly = true,
-                    Width = -1,
-                    Height = -1,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.FillParent,
                 },
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     Spacing = 5,
                     InitSubViews = new View[]
                     {

@@ -6,8 +6,8 @@ internal class HorizontalSelectionList : Topten.GuiKit.ScrollView
 {
 	public HorizontalSelectionList()
 	{
-		Height = -2;
-		Width = -1;
+		Height = Topten.GuiKit.AutoSize.WrapContent;
+		Width = Topten.GuiKit.AutoSize.FillParent;
 		TakesFocus = true;
 		ThemeClass = "interstitialgallery";
 		HorizontalScrollBarStyle = Topten.GuiKit.ScrollBarStyle.None;

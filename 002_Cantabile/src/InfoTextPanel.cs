@@ -9,6 +9,6 @@ public sealed class InfoTextPanel : PagedDialog.DialogPage
 	{
 		SetName(Localizer.Translate("Error Message Title", null));
 		// A width and height of -1 let the text area fill the page.
-		SetView(new Topten.GuiKit.TextArea() { ReadOnly = true, Text = host.GetLoadError(), Width = -1, Height = -1 });
+		SetView(new Topten.GuiKit.TextArea() { ReadOnly = true, Text = host.GetLoadError(), Width = AutoSize.FillParent, Height = AutoSize.FillParent });
 	}
 }

@@ -46,7 +46,7 @@ public sealed class InputFilterPage : ViewUpdater
                         new Label(Localizer.Translate("Note Range:", null)),
                         new LinearLayout(Orientation.Horizontal)
                         {
-                            Width = -2,
+                            Width = AutoSize.WrapContent,
                             Spacing = 10,
                             InitSubViews = new View[]
                             {
@@ -77,7 +77,7 @@ public sealed class InputFilterPage : ViewUpdater
                         new Label(Localizer.Translate("Banked Program Change:", null)),
                         new LinearLayout(Orientation.Horizontal)
                         {
-                            Width = -2,
+                            Width = AutoSize.WrapContent,
                             Spacing = 10,
                             InitSubViews = new View[]
                             {

@@ -25,7 +25,7 @@ sealed class IntegerInputDialog : Dialog
             InitSubViews = [
                 new Label(string.Format(Localizer.Translate("Assign command to {0}:", null), Title)),
                 _numberField,
-                new TextView(Localizer.Translate("(to specify the command manually, close this dialog and use the command editor)", null)){ Width=-1},
+                new TextView(Localizer.Translate("(to specify the command manually, close this dialog and use the command editor)", null)){ Width=AutoSize.FillParent},
                 new OKCancelButtons(Orientation.Horizontal),
                 ],
         };

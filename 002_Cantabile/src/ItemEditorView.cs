@@ -74,8 +74,8 @@ public sealed class ItemEditorView : ThemedControl, IBooleanState, IProvideComma
                     },
                     _indicator = new TriStateIndicatorView()
                     {
-                        Width = -2,
-                        Height = -2,
+                        Width = AutoSize.WrapContent,
+                        Height = AutoSize.WrapContent,
                         TooltipInfo = new ValueTooltipInfo(
                             Localizer.Translate(StringDecoder.GetString(1409963254), null),
                             Localizer.Translate(StringDecoder.GetString(1409955764), null)),

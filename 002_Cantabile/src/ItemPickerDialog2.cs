@@ -23,7 +23,7 @@ public sealed class ItemPickerDialog2 : Dialog
         {
             _listBox = new ListBox<RoutableObject2>()
             {
-                Width = -1,
+                Width = AutoSize.FillParent,
                 Height = 80,
                 MinWidth = 350,
                 FormatItem = x => x.GetName(),

@@ -60,7 +60,7 @@ public sealed class ItemPickerDialog3 : Dialog
 				// Header label
 				headerLabel = new Label(string.Format(StringDecoder.GetString(1410052408)))
 				{
-					Width = -1,
+					Width = AutoSize.FillParent,
 				},
 				
 				// Buttons
@@ -82,15 +82,15 @@ public sealed class ItemPickerDialog3 : Dialog
 								{
 									PlaceholderText = Localizer.Translate(StringDecoder.GetString(1410052416), null),
 									TextChanged = OnFilterChanged,
-									Width = -1,
+									Width = AutoSize.FillParent,
 								},
 								
 								// Lists
 								fileList = new FileListBox
 								{
 									// Layout
-									Width = -1,
-									Height = -1,
+									Width = AutoSize.FillParent,
+									Height = AutoSize.FillParent,
 									MinHeight = 220,
 									MultiSelect = true,
 									DoubleClick = OnOk,
@@ -108,7 +108,7 @@ public sealed class ItemPickerDialog3 : Dialog
 						// Right column
 						new LinearLayout(Orientation.Vertical)
 						{
-							Width = -2,
+							Width = AutoSize.WrapContent,
 							
 							// Layout
 							Spacing = 5,
@@ -117,7 +117,7 @@ public sealed class ItemPickerDialog3 : Dialog
 								// Ok
 								okButton = new Button(Localizer.Translate(StringDecoder.GetString(1410012182), null))
 								{
-									Width = -1,
+									Width = AutoSize.FillParent,
 									Click = OnOk,
 									IsDefault = true,
 								},
@@ -128,14 +128,14 @@ public sealed class ItemPickerDialog3 : Dialog
 								// Edit
 								new Button(Localizer.Translate(StringDecoder.GetString(1410049848), null))
 								{
-									Width = -1,
+									Width = AutoSize.FillParent,
 									Click = OnEdit,
 								},
 								
 								// Refresh
 								refreshButton = new Button(Localizer.Translate(StringDecoder.GetString(1409957910), null))
 								{
-									Width = -1,
+									Width = AutoSize.FillParent,
 									MarginTop = 10,
 									Click = OnRefresh,
 								},
@@ -143,7 +143,7 @@ public sealed class ItemPickerDialog3 : Dialog
 								// Help
 								new Button(Localizer.Translate(StringDecoder.GetString(1410052484), null))
 								{
-									Width = -1,
+									Width = AutoSize.FillParent,
 									MarginTop = 10,
 									Click = OnHelp,
 								},
@@ -151,7 +151,7 @@ public sealed class ItemPickerDialog3 : Dialog
 								// Select folder
 								new Button(Localizer.Translate(StringDecoder.GetString(1410052507), null))
 								{
-									Width = -1,
+									Width = AutoSize.FillParent,
 									HasDropArrow = true,
 									PopupMenu = new Menu
 									{

@@ -35,8 +35,8 @@ public sealed class ItemSelectionDialog : Dialog
 				new Label(Localizer.Translate("Check the box next to any presets you would like to Remove.  Removed presets will no longer appear in the 'Choose Preset' menu, however the preset file themselves will remain untouched.  Once removed, presets can be added again by reconfiguring your Setlist Automation source folders.", null)),
 				listBox = new ListBox<IDocumentRef>()
 				{
-					Width = -1,
-					Height = -1,
+					Width = AutoSize.FillParent,
+					Height = AutoSize.FillParent,
 					MinHeight = 180,
 					MinWidth = 380,
 					MultiSelect = true,

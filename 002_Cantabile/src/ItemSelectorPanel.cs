@@ -16,8 +16,8 @@ public sealed class ItemSelectorPanel : BarLayout
     public ItemSelectorPanel()
     {
         ThemeClass = "toolbar";
-        Width = -1;
-        Height = -2;
+        Width = AutoSize.FillParent;
+        Height = AutoSize.WrapContent;
         Gravity = Gravity.Expand;
     }
 
@@ -145,7 +145,7 @@ public sealed class ItemSelectorPanel : BarLayout
         public TabButtonBase(string text) : base(text)
         {
             DrawPadding = new EdgeInsets(1, 0, 1, 0);
-            Height = -1;
+            Height = AutoSize.FillParent;
             Gravity = Gravity.Expand;
             TakesFocus = false;
             MinWidth = 10;
@@ -159,7 +159,7 @@ public sealed class ItemSelectorPanel : BarLayout
         {
             ThemeClass = "toolbar_empty_entry";
             DrawPadding = default;
-            Width = -2;
+            Width = AutoSize.WrapContent;
         }
 
         protected override void OnTextChanged()

@@ -12,7 +12,7 @@ public sealed partial class KeyboardView : LinearLayout, IBooleanState
 {
     public KeyboardView() : base(Orientation.Vertical)
     {
-        Width = -1;
+        Width = AutoSize.FillParent;
         Height = 70;
         MinHeight = GetExpandedMinHeight();
         MaxHeight = 350;

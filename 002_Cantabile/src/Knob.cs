@@ -35,8 +35,8 @@ class KnobControl : View, IPathChecker
     public KnobControl()
     {
         ThemeClass = "knob";
-        Width = -2;
-        Height = -2;
+        Width = AutoSize.WrapContent;
+        Height = AutoSize.WrapContent;
         TakesFocus = true;
         TabStop = true;
         // Arrow keys move by the fine step and Ctrl or Page keys by the coarse step. Both are in
@@ -327,8 +327,8 @@ class KnobControl : View, IPathChecker
                 {
                     Padding = new EdgeInsets(3, 3, 3, 3),
                     Spacing = string.IsNullOrEmpty(_knob.GetLabel()) ? 0 : 5,
-                    Width = -2,
-                    Height = -2,
+                    Width = AutoSize.WrapContent,
+                    Height = AutoSize.WrapContent,
 
                     InitSubViews = new View[]
                     {

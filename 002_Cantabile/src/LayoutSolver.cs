@@ -541,20 +541,20 @@ public sealed class OptionPicker : LinearLayout, IOptionBound
 		// The choices are looked up on the target under the property's key; they also give the
 		// field its value type (index or program number).
 		choices = JsonPropertyReader.ReadJsonObject<ChoiceItemBase>(target, property, sourceLine);
-		base.Width = -1;
-		base.Height = -2;
+		base.Width = AutoSize.FillParent;
+		base.Height = AutoSize.WrapContent;
 		base.Spacing = 5;
 		base.InitSubViews = new View[2]
 		{
 			valueField = new NumericSpinTextField
 			{
-				Width = -1,
+				Width = AutoSize.FillParent,
 				TextChanged = StoreValue
 			},
 			menuButton = new Button(StringDecoder.GetString(1410011404))
 			{
 				MinHeight = 22,
-				Height = -1,
+				Height = AutoSize.FillParent,
 				PopupMenuAlignment = Gravity.Right,
 				ProvidePopupMenu = BuildMenu
 			}

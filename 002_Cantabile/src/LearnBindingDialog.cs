@@ -29,8 +29,8 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
         var label1 = new Topten.GuiKit.Label(Localizer.Translate(StringDecoder.GetString(1410008468), null));
 
         var bindingsList = new Topten.GuiKit.ListBox<LearnBindingDialog.BindingEntry>() {
-            Width = -1d,
-            Height = -1d,
+            Width = Topten.GuiKit.AutoSize.FillParent,
+            Height = Topten.GuiKit.AutoSize.FillParent,
             FormatItem = LearnBindingDialog.Formatters.Instance.FormatEntry,
             DoubleClick = () => OnOK()
         };
@@ -38,8 +38,8 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
 
         var objectLayout = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Horizontal) {
             Spacing = 5d,
-            Height = -2d,
-            Width = -1d,
+            Height = Topten.GuiKit.AutoSize.WrapContent,
+            Width = Topten.GuiKit.AutoSize.FillParent,
             Gravity = Topten.GuiKit.Gravity.CenterVertical
         };
         Topten.GuiKit.View[] objectRowViews = new Topten.GuiKit.View[2] {
@@ -49,7 +49,7 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
             null
         };
         var objectComboBox = new Topten.GuiKit.ComboBox<IAliasable>() {
-            Width = -1d
+            Width = Topten.GuiKit.AutoSize.FillParent
         };
         objectComboBox.FormatItem = new System.Func<IAliasable, string>((IAliasable a) => {
             if (a != null) {
@@ -63,8 +63,8 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
 
         var propertyLayout = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Horizontal) {
             Spacing = 5d,
-            Height = -2d,
-            Width = -1d,
+            Height = Topten.GuiKit.AutoSize.WrapContent,
+            Width = Topten.GuiKit.AutoSize.FillParent,
             Gravity = Topten.GuiKit.Gravity.CenterVertical
         };
         Topten.GuiKit.View[] propertyRowViews = new Topten.GuiKit.View[2] {
@@ -74,7 +74,7 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
             null
         };
         var propertyComboBox = (propertyCombo = new Topten.GuiKit.ComboBox<LearnBindingDialog.PropertyChoice>() {
-            Width = -1d,
+            Width = Topten.GuiKit.AutoSize.FillParent,
             FormatItem = FormatProperty
         });
         propertyRowViews[1] = propertyComboBox;
@@ -83,8 +83,8 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
 
         var sourceLayout = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Horizontal) {
             Spacing = 5d,
-            Height = -2d,
-            Width = -1d,
+            Height = Topten.GuiKit.AutoSize.WrapContent,
+            Width = Topten.GuiKit.AutoSize.FillParent,
             Gravity = Topten.GuiKit.Gravity.CenterVertical
         };
         Topten.GuiKit.View[] sourceRowViews = new Topten.GuiKit.View[2] {
@@ -94,7 +94,7 @@ public sealed class LearnBindingDialog : Topten.GuiKit.Dialog {
             null
         };
         var sourceComboBox = new Topten.GuiKit.ComboBox<RackDocument>() {
-            Width = -1d,
+            Width = Topten.GuiKit.AutoSize.FillParent,
             FormatItem = LearnBindingDialog.Formatters.formatSourceCache ?? (LearnBindingDialog.Formatters.formatSourceCache = new System.Func<RackDocument, string>(LearnBindingDialog.Formatters.Instance.FormatSource)),
             SelectionChanged = () => SelectSource(sourceCombo.SelectedItem)
         };

@@ -27,7 +27,7 @@ sealed class LevelInputDialog : Dialog
                 _edInstrument,
                 new TextView(Localizer.Translate("A warning will be displayed if the processing load is greater than 98% and the driver reports a latency lower than this before compensation.\n\nThis is because a latency multiplication factor greater than 1 (used by XO and similar plugins) can result in audible dropouts when the processing load is high.", null))
                 {
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                 },
                 new OKCancelButtons(Orientation.Horizontal)
             ]

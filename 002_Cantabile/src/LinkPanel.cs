@@ -9,8 +9,8 @@ public sealed class LinkPanel : LinearLayout
     public LinkPanel() 
         : base(Orientation.Vertical)
     {
-        Width = -1;
-        Height = -2;
+        Width = AutoSize.FillParent;
+        Height = AutoSize.WrapContent;
         ThemeClass = "settings-view";            
         Padding = new EdgeInsets(10);
         Spacing = 10;
@@ -20,8 +20,8 @@ public sealed class LinkPanel : LinearLayout
             {
                 ThemeClass="outdated-settings-tip",
                 Gravity=Gravity.Left | Gravity.Top,
-                Width = -1,
-                Height=-2,
+                Width = AutoSize.FillParent,
+                Height=AutoSize.WrapContent,
             },
             new LinearLayout(Orientation.Horizontal)
             {

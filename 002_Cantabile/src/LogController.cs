@@ -504,17 +504,17 @@ sealed class ItemPropertiesDialog : Dialog
             Spacing = 5,
             InitSubViews = new View[] {
                 new Label(Localizer.Translate(StringDecoder.GetString(1410012568), null)),
-                _aliasName = new TextField() { Width = -1 },
+                _aliasName = new TextField() { Width = AutoSize.FillParent },
                 new Label(Localizer.Translate(StringDecoder.GetString(1410012936), null)) { Gone = !_devicePath.HasExtraOption() },
-                _aliasMaxOccurs = new TextField() { Width = -1, Gone = !_devicePath.HasExtraOption() },
+                _aliasMaxOccurs = new TextField() { Width = AutoSize.FillParent, Gone = !_devicePath.HasExtraOption() },
                 _chkEnabled = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410012977), null)) { MarginTop = -3, Gone = !_devicePath.HasSecondaryOption() },
                 _chkDefault = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410012994), null)) { MarginTop = -3, Gone = !_devicePath.IsDefaultAllowed(_alias.IsInput()) },
-                _chkRespondsToMasterGain = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410013056), null)) { Width = -1, MarginTop = -3, Gone = !(_alias is AudioPort) },
-                _chkRespondsToSongGain = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410013089), null)) { Width = -1, MarginTop = -3, Gone = !(_alias is AudioPort) },
-                _chkShowInMonitor = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410013134), null)) { Width = -1, MarginTop = -3, Gone = !(_alias is AudioPort) },
-                _chkIncludeInMasterIndicator = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410013161), null)) { Width = -1, MarginTop = -3, Gone = !(_alias is AudioPort) },
-                _chkEnableLoopback = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410012686), null)) { Width = -1, Gone = !(devicePath.ShowsHints() && _alias.IsInput()), MarginTop = -3, },
-                _chkConnectToMetronome = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410012711), null)) { Width = -1, Gone = !devicePath.AllowsCopy(), MarginTop = -3, },
+                _chkRespondsToMasterGain = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410013056), null)) { Width = AutoSize.FillParent, MarginTop = -3, Gone = !(_alias is AudioPort) },
+                _chkRespondsToSongGain = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410013089), null)) { Width = AutoSize.FillParent, MarginTop = -3, Gone = !(_alias is AudioPort) },
+                _chkShowInMonitor = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410013134), null)) { Width = AutoSize.FillParent, MarginTop = -3, Gone = !(_alias is AudioPort) },
+                _chkIncludeInMasterIndicator = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410013161), null)) { Width = AutoSize.FillParent, MarginTop = -3, Gone = !(_alias is AudioPort) },
+                _chkEnableLoopback = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410012686), null)) { Width = AutoSize.FillParent, Gone = !(devicePath.ShowsHints() && _alias.IsInput()), MarginTop = -3, },
+                _chkConnectToMetronome = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410012711), null)) { Width = AutoSize.FillParent, Gone = !devicePath.AllowsCopy(), MarginTop = -3, },
                 new OKCancelButtons()
             }
         };
@@ -640,7 +640,7 @@ public sealed class MetronomeDialog : Dialog
                 {
                     MarginLeft = 10,
                     Spacing = 4,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     InitSubViews = new View[] {
                         _modeRadio = new RadioButton(Localizer.Translate(StringDecoder.GetString(1409998642), null)),
                         new TextView(Localizer.Translate(StringDecoder.GetString(1409998669), null)) { MarginLeft = 18, MarginTop = -6 },
@@ -653,7 +653,7 @@ public sealed class MetronomeDialog : Dialog
                 new GridLayout()
                 {
                     MarginTop = 10,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     RowSpacing = 5,
                     ColumnSpacing = 8,
                     Columns = new GridMetrics[] {

@@ -45,7 +45,7 @@ public sealed class MainPanel : ThemedControl, IProvideCommandTarget, IBooleanSt
             _nameButton = new DropDownButton(string.Empty)
             {
                 Id = StringDecoder.GetString(1410057692),
-                Width = -1,
+                Width = AutoSize.FillParent,
                 InternalId = 8,
                 ContextMenu = NameMenuGenerator,
             },

@@ -27,8 +27,8 @@ public sealed class MessagePopup : Topten.GuiKit.PopupWindow
             ContentView = new LinearLayout(Orientation.Vertical)
             {
                 ThemeClass = "popuppanel",
-                Width = -2,
-                Height = -2,
+                Width = AutoSize.WrapContent,
+                Height = AutoSize.WrapContent,
 
                 InitSubViews = new View[]
                 {
@@ -37,8 +37,8 @@ public sealed class MessagePopup : Topten.GuiKit.PopupWindow
                     {
                         ThemeClass = "popuppanel_content",
                         Text = Resources.Strings.WaitWindow_DefaultText,
-                        Width = -2,
-                        Height = -2,
+                        Width = AutoSize.WrapContent,
+                        Height = AutoSize.WrapContent,
                         MinWidth = 180,
                     }
                 }

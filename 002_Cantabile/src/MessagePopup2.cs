@@ -20,8 +20,8 @@ public abstract class MessagePopup2 : PopupWindow
         popupBackground.ContentView = new LinearLayout(Orientation.Vertical)
         {
             ThemeClass = "tooltipdialog",
-            Width = -2,
-            Height = -2,
+            Width = AutoSize.WrapContent,
+            Height = AutoSize.WrapContent,
             InitSubViews = new[]
             {
                 (_message = new TextView()
@@ -29,8 +29,8 @@ public abstract class MessagePopup2 : PopupWindow
                     ThemeClass = "tooltipdialog.message",
                     Text = "TEST",
                     Padding = new EdgeInsets(5),
-                    Width = -2,
-                    Height = -2,
+                    Width = AutoSize.WrapContent,
+                    Height = AutoSize.WrapContent,
                     Gravity = Gravity.Top | Gravity.Left,
                     MinWidth = 180,
                 }),

@@ -16,7 +16,7 @@ sealed class MeterView : View
 	ThemeClass = "Cantabile.VuMeter2";
 	RenderMode = RenderMode.Direct;
 	WantsAnimationTimer = true;
-	Height = -2;
+	Height = AutoSize.WrapContent;
     instances.Add(this);
 	ApplyScale(sharedScale);
     }

@@ -28,8 +28,8 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
         IsNavigationRoot = true;
         IsLocalFocusContainer = true;
 
-        Width = -1;
-        Height = -2;
+        Width = AutoSize.FillParent;
+        Height = AutoSize.WrapContent;
         Padding = new EdgeInsets(0, 3, 0, 4);
         ThemeClass = "MetronomeToolBar";
 
@@ -79,8 +79,8 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
             {
                 Gravity = Gravity.VCenter | Gravity.HCenter,
                 Spacing = 10,
-                Width = -2,
-                Height = -1,
+                Width = AutoSize.WrapContent,
+                Height = AutoSize.FillParent,
                 RenderMode = RenderMode.Rasterized,
                 InitSubViews = new View[]
                 {
@@ -110,8 +110,8 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
                     // Tempo
                     new LinearLayout(Orientation.Horizontal)
                     {
-                        Width = -2,
-                        Height = -2,
+                        Width = AutoSize.WrapContent,
+                        Height = AutoSize.WrapContent,
                         InitSubViews = new View[]
                         {
                             // Down arrow
@@ -399,8 +399,8 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
         popup.SelectItem(_metronome.Metronome.TimeSignature);
         popup.SetTopView(new LinearLayout(Orientation.Horizontal)
         {
-            Width = -1,
-            Height = -2,
+            Width = AutoSize.FillParent,
+            Height = AutoSize.WrapContent,
             Spacing = 5,
             InitSubViews = new View[]{
                 new Button(Localizer.Localize("Add Current...", null))
@@ -409,7 +409,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
                     ThemeClass = "Button.none",
                     TakesFocus = false,
                     TabStop = false,
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     Click = () =>
                     {
                         // The popup is closed before the modal dialog opens.
@@ -424,7 +424,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
                     ThemeClass = "Button.none",
                     TakesFocus = false,
                     TabStop = false,
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     Click = () =>
                     {
                         // The selection is read before the popup is closed. Remove deletes only
@@ -454,8 +454,8 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
         popup.SelectItem(_metronome.Metronome.GetTempo());
         popup.SetTopView(new LinearLayout(Orientation.Horizontal)
         {
-            Width = -1,
-            Height = -2,
+            Width = AutoSize.FillParent,
+            Height = AutoSize.WrapContent,
             Spacing = 5,
             InitSubViews = new View[]{
                 new Button(string.Format(Localizer.Localize("Add Current...", null), _metronome.Metronome.GetTempo()))
@@ -464,7 +464,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
                     ThemeClass = "Button.none",
                     TakesFocus = false,
                     TabStop = false,
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     Click = () =>
                     {
                         PopupWindow.EndTrackAll();
@@ -477,7 +477,7 @@ public sealed class MetronomeControls : LinearLayout, IBooleanState
                     ThemeClass = "Button.none",
                     TakesFocus = false,
                     TabStop = false,
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     Click = () =>
                     {
                         // Doubles are compared exactly, so only the same stored value is removed.

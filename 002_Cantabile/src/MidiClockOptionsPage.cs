@@ -63,8 +63,8 @@ internal sealed class MidiClockOptionsPage : OptionsPage
             new Label(Localizer.Translate(StringDecoder.GetString(1409942219), null)),
             _inputsPortList = new ListBox<PortItem>()
             {
-                Width = -1,
-                Height = -1,
+                Width = AutoSize.FillParent,
+                Height = AutoSize.FillParent,
                 FormatItem = a => string.Format(StringDecoder.GetString(1410009128),
                     a.isInput ? Localizer.Translate(StringDecoder.GetString(1410047746), null) : Localizer.Translate(StringDecoder.GetString(1410047787), null),
                     a.name,
@@ -75,8 +75,8 @@ internal sealed class MidiClockOptionsPage : OptionsPage
             new LinearLayout(Orientation.Horizontal)
             {
                 Spacing = 5,
-                Width = -1,
-                Height = -2,
+                Width = AutoSize.FillParent,
+                Height = AutoSize.WrapContent,
                 MarginTop = 3,
                 Gravity = Gravity.Top,
                 InitSubViews = new View[]
@@ -122,8 +122,8 @@ internal sealed class MidiClockOptionsPage : OptionsPage
             new Label(Localizer.Translate(StringDecoder.GetString(1409942952), null)),
             _outputsPortList = new ListBox<PortItem>()
             {
-                Width = -1,
-                Height = -1,
+                Width = AutoSize.FillParent,
+                Height = AutoSize.FillParent,
                 FormatItem = a => string.Format(StringDecoder.GetString(1410009128),
                     a.isInput ? Localizer.Translate(StringDecoder.GetString(1410047746), null) : Localizer.Translate(StringDecoder.GetString(1410047787), null),
                     a.name,
@@ -134,8 +134,8 @@ internal sealed class MidiClockOptionsPage : OptionsPage
             new LinearLayout(Orientation.Horizontal)
             {
                 Spacing = 5,
-                Width = -1,
-                Height = -2,
+                Width = AutoSize.FillParent,
+                Height = AutoSize.WrapContent,
                 MarginTop = 3,
                 Gravity = Gravity.Top,
                 InitSubViews = new View[]

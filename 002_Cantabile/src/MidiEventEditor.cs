@@ -40,7 +40,7 @@ public sealed class MidiEventEditor : ViewUpdater
                         {
                             new Label(Localizer.Translate(StringDecoder.GetString(1410020727), null)),
 
-                            _txtControllers = new TextField() { TextChanged = SafeApply, Width = -1 },
+                            _txtControllers = new TextField() { TextChanged = SafeApply, Width = AutoSize.FillParent },
 
                             new Label(Localizer.Translate(StringDecoder.GetString(1410020747), null)),
 
@@ -48,7 +48,7 @@ public sealed class MidiEventEditor : ViewUpdater
 
                             new Label(Localizer.Translate(StringDecoder.GetString(1410020757), null)),
 
-                            _txtVelocity = new VelocityField() { TextChanged = SafeApply, Width = -1 },
+                            _txtVelocity = new VelocityField() { TextChanged = SafeApply, Width = AutoSize.FillParent },
 
                             new Label(Localizer.Translate(StringDecoder.GetString(1410020772), null)),
 

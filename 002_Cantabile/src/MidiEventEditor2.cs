@@ -10,15 +10,15 @@ public sealed class MidiEventEditor2 : LinearLayout, IOptionBound
 	public MidiEventEditor2(object target, PropertyInfo prop)
 		: base(Orientation.Horizontal)
 	{
-		Width = -1;
-		Height = -2;
+		Width = AutoSize.FillParent;
+		Height = AutoSize.WrapContent;
 		Spacing = 5;
 		Gravity = Gravity.CenterVertical;
 
 		textField = new SelectorView()
 		{
 			TextChanged = OnEditorChanged,
-			Width = -1
+			Width = AutoSize.FillParent
 		};
 		dataTypeLabel = new Label("Type:");
 		dataType = new ChannelComboBox()
@@ -29,14 +29,14 @@ public sealed class MidiEventEditor2 : LinearLayout, IOptionBound
 		dataType.SetIncludeNone(true);
 		sysEx = new TextField()
 		{
-			Width = -1,
+			Width = AutoSize.FillParent,
 			Gone = true,
 			ReadOnly = true
 		};
 		sysExBtn = new Button("...")
 		{
 			MinHeight = 22,
-			Height = -1,
+			Height = AutoSize.FillParent,
 			Gone = true,
 			Click = OnEditSysEx
 		};

@@ -47,8 +47,8 @@ public sealed class MidiEventMapEditor : ViewUpdater
 						new LinearLayout(Orientation.Vertical)
 						{
 							Spacing = 5,
-							Height = -2,
-							Width = -2,
+							Height = AutoSize.WrapContent,
+							Width = AutoSize.WrapContent,
 							InitSubViews = new View[]
 							{
 								new LinearLayout(Orientation.Horizontal)

@@ -51,7 +51,7 @@ public sealed class MidiEventPage : ViewUpdater
                         m_eventTypeCombo = new ComboBox<ButtonBankFilterItem.MidiEventType>
                         { 
                             ColumnSpan=3,
-                            Width = -1, 
+                            Width = AutoSize.FillParent, 
                             FormatItem = x => ButtonBankFilterItem.DescribeEventType(x),
                             LoadItems = Enum.GetValues(typeof(ButtonBankFilterItem.MidiEventType)).Cast<ButtonBankFilterItem.MidiEventType>(), 
                             SelectionChanged = () =>

@@ -92,8 +92,8 @@ public sealed class MidiFilterDialog : Dialog
                 (_listBox = new ListBox<FilterItemBase>()
                 {
                     Id = StringDecoder.GetString(1409961589),
-                    Width = -1,
-                    Height = -1,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.FillParent,
                     MinHeight = 130,
                     SelectionChanged = OnSelectionChanged,
                     MultiSelect = true,
@@ -108,12 +108,12 @@ public sealed class MidiFilterDialog : Dialog
                 {
                     Id = StringDecoder.GetString(1409961634),
                     Height = 250,
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                 }),
                 new LinearLayout(Orientation.Horizontal)
                 {
                     Gravity = Gravity.Right | Gravity.FillVertical,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     Spacing = 5,
                     InitSubViews = new View[]
                     {
@@ -126,7 +126,7 @@ public sealed class MidiFilterDialog : Dialog
                         }),
                         new View()
                         {
-                            Width = -1,
+                            Width = AutoSize.FillParent,
                         },
                         new Button(Localizer.Translate(StringDecoder.GetString(1409980367), null))
                         {
@@ -462,8 +462,8 @@ public sealed class MidiFilterDialog : Dialog
 
             var layout = new LinearLayout(Orientation.Vertical)
             {
-                Width = -1,
-                Height = -1,
+                Width = AutoSize.FillParent,
+                Height = AutoSize.FillParent,
             };
             layout.SubViews.Add(editorView);
 
@@ -472,7 +472,7 @@ public sealed class MidiFilterDialog : Dialog
             var filterItem = _selectedItem;
             TextArea descriptionBox = new TextArea()
             {
-                Width = -1,
+                Width = AutoSize.FillParent,
                 Height = 40,
                 MarginTop = 5,
                 MarginBottom = 10,
@@ -1190,7 +1190,7 @@ public sealed class MidiRemapView : ViewUpdater
 				new LinearLayout(Orientation.Horizontal)
 				{
 					Spacing = 8,
-					Height = -2,
+					Height = AutoSize.WrapContent,
 					InitSubViews = new View[]
 					{
 						_notesOnly = new CheckBox(Localizer.Translate(ResourceString.Placeholder("MidiRemapView.NotesOnly"), null)) { Click = SafeApply },

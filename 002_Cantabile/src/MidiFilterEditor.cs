@@ -154,7 +154,7 @@ public sealed class MidiFilterEditor : ViewUpdater
                 Columns = GridMetrics.Repeat(3, -2),
                 ColumnSpacing = 5,
                 RowSpacing = 5,
-                Height = -2,
+                Height = AutoSize.WrapContent,
                 MarginTop = 5,
                 InitSubViews = new View[] {
                     notesModeCombo = new ComboBox<NoteModeChoice>() {
@@ -384,8 +384,8 @@ public sealed class ProgressDialog2 : Dialog
             Spacing = 10,
             InitSubViews = new View[] {
                 messageText = new TextView(StringDecoder.GetString(1410068699)) { Width = 400 },
-                progressBar = new ProgressBar() { Width = -1 },
-                detailText = new TextView(StringDecoder.GetString(1410068699)) { Width = -1 },
+                progressBar = new ProgressBar() { Width = AutoSize.FillParent },
+                detailText = new TextView(StringDecoder.GetString(1410068699)) { Width = AutoSize.FillParent },
                 cancelButton = new Button(Localizer.Translate(StringDecoder.GetString(1410052473), null))
                 {
                     GravityOverride =  Gravity.Right,
@@ -437,12 +437,12 @@ public sealed class ChannelMaskSelector : LinearLayout
     public ChannelMaskSelector( BindingSlot midiChannels ) : base( Orientation.Horizontal )
     {
         binding = midiChannels;
-        this.Width = -1;
-        this.Height = -2;
+        this.Width = AutoSize.FillParent;
+        this.Height = AutoSize.WrapContent;
         Spacing = 5;
         Gravity = Gravity.CenterVertical;
         this.InitSubViews = new View[] {
-            textField = new TextField() { Width = -1, ReadOnly = true },
+            textField = new TextField() { Width = AutoSize.FillParent, ReadOnly = true },
             dropButton = new Button(string.Empty)
             {
                 MinHeight = 22,

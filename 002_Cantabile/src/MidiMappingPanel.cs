@@ -29,7 +29,7 @@ public sealed class MidiMappingPanel : ViewUpdater
 					Columns = Topten.GuiKit.GridMetrics.Repeat(6, -2),
 					ColumnSpacing = 5,
 					RowSpacing = 5,
-					Height = -2,
+					Height = Topten.GuiKit.AutoSize.WrapContent,
 					InitSubViews = 
 					[
 						new Topten.GuiKit.Label(Localizer.Translate(StringDecoder.GetString(1410020194), null)),
@@ -53,7 +53,7 @@ public sealed class MidiMappingPanel : ViewUpdater
 										throw new ArgumentException();
 								}
 							},
-							Width = -1,
+							Width = Topten.GuiKit.AutoSize.FillParent,
 							LoadItems = Enum.GetValues(typeof(AfterTouchFilterItem.SourceKindType)).Cast<AfterTouchFilterItem.SourceKindType>(),
 							SelectionChanged = OnSourceKindChanged
 						},

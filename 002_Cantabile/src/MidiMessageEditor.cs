@@ -51,7 +51,7 @@ public sealed class MidiMessageEditor : ViewUpdater
 
                 new GridLayout()
                 {
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     Columns = GridMetrics.Repeat(5, -2),
                     ColumnSpacing = 10,
                     RowSpacing = 5,
@@ -78,18 +78,18 @@ public sealed class MidiMessageEditor : ViewUpdater
                     }
                 },
 
-                (_currentValue = new Label() { Width = -1 } ),
+                (_currentValue = new Label() { Width = AutoSize.FillParent } ),
 
                 new LinearLayout(Orientation.Horizontal)
                 {
                     Gravity = Gravity.Top | Gravity.Left,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     Spacing = 5,
                     InitSubViews = new View[]
                     {
                         _sysexPattern = new TextField()
                             {
-                                Width = -1,
+                                Width = AutoSize.FillParent,
                                 TextChanged = SafeApply
                             },
 

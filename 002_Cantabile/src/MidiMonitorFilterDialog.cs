@@ -60,15 +60,15 @@ sealed class MidiMonitorFilterDialog : Dialog
 				m_ChannelFilter,
 				new LinearLayout(Orientation.Horizontal)
 				{
-					Width = -2,
-					Height = -2,
+					Width = AutoSize.WrapContent,
+					Height = AutoSize.WrapContent,
 					Spacing = 15,
 					InitSubViews = new View[]
 					{
 						new LinearLayout(Orientation.Vertical)
 						{
-							Width = -2,
-							Height = -2,
+							Width = AutoSize.WrapContent,
+							Height = AutoSize.WrapContent,
 							InitSubViews = new View[]
 							{
 								new TextView(Localizer.Translate(StringDecoder.GetString(1409959062), null))
@@ -98,8 +98,8 @@ sealed class MidiMonitorFilterDialog : Dialog
 						},
 						new LinearLayout(Orientation.Vertical)
 						{
-							Width = -2,
-							Height = -2,
+							Width = AutoSize.WrapContent,
+							Height = AutoSize.WrapContent,
 							InitSubViews = new View[]
 							{
 								new TextView(Localizer.Translate(StringDecoder.GetString(1409959136), null))
@@ -130,8 +130,8 @@ sealed class MidiMonitorFilterDialog : Dialog
 				},
 				new LinearLayout(Orientation.Vertical)
 				{
-					Width = -2,
-					Height = -2,
+					Width = AutoSize.WrapContent,
+					Height = AutoSize.WrapContent,
 					InitSubViews = new View[]
 					{
 						new TextView(Localizer.Translate(StringDecoder.GetString(1409959400), null))

@@ -28,8 +28,8 @@ public sealed class MidiMonitorView : VirtualListHost, IProvideCommandTarget
     public MidiMonitorView() : base(MakeColumns())
     {
         Id = StringDecoder.GetString(1409958706);
-        Width = -1;
-        Height = -1;
+        Width = AutoSize.FillParent;
+        Height = AutoSize.FillParent;
 
         _lastMessageTimestamp = Clock.GetTickCount();
         _commandDispatcher = new CommandDispatcher(this);
@@ -483,7 +483,7 @@ public sealed class MidiMonitorView : VirtualListHost, IProvideCommandTarget
     {
         public MidiMonitorCell() : base(StringDecoder.GetString(1410052408))
         {
-            Width = -1;
+            Width = AutoSize.FillParent;
             Height = 24;
             MaxLines = 1;
         }

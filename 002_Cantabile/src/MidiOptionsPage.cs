@@ -99,7 +99,7 @@ internal sealed class MidiOptionsPage : OptionsPage, RoutingListPanel.IRoutingHo
 
         var buttonBar = layout.FindViewById(StringDecoder.GetString(1410015475));
         buttonBar.SubViews.Insert(0, new Button(StringDecoder.GetString(1409942290)) { Click = OnEditSearchPaths });
-        buttonBar.SubViews.Insert(1, new View() { Width = -1d });
+        buttonBar.SubViews.Insert(1, new View() { Width = AutoSize.FillParent });
 
         // Recorded on layout so the confirmation prompt in ApplyChanges only appears when a
         // matching device is newly added.

@@ -31,8 +31,8 @@ public sealed class MidiPanel : LinearLayout, IVirtualListProvider, IProvideComm
     {
         Id = "MonitorView";
         ThemeClass = "MonitorView";
-        Width = -1;
-        Height = -1;
+        Width = AutoSize.FillParent;
+        Height = AutoSize.FillParent;
 
         var header = new DropdownRow()
         {
@@ -46,8 +46,8 @@ public sealed class MidiPanel : LinearLayout, IVirtualListProvider, IProvideComm
                 new ScrollView() {
                     ThemeClass = null,
                     ContentView = Monitor = new VirtualList() {
-                            Width = -1,
-                            Height = -1,
+                            Width = AutoSize.FillParent,
+                            Height = AutoSize.FillParent,
                             MultiSelect = false,
                         }
                 }
@@ -232,7 +232,7 @@ public sealed class MidiPanel : LinearLayout, IVirtualListProvider, IProvideComm
             Slider.SetContentIndex(10000);
             Slider.MinWidth = 100;
             Slider.MaxWidth = 150;
-            Slider.Width = -1;
+            Slider.Width = AutoSize.FillParent;
             Slider.OnValueChanged = SliderValueChanged;
             Slider.SetPointerLock(() => MainWindow2.Instance.TryReleasePointerLock());
 
@@ -240,8 +240,8 @@ public sealed class MidiPanel : LinearLayout, IVirtualListProvider, IProvideComm
             {
                 Label=new TextView() { ThemeClass="MonitoringDeviceLabel",
                                         Text = string.Empty,
-                                        Width = -1,
-                                        Height = -2,
+                                        Width = AutoSize.FillParent,
+                                        Height = AutoSize.WrapContent,
                                         MinWidth=100,
                                         MaxLines=1,
                                         MarginLeft=5,
@@ -338,8 +338,8 @@ public sealed class MidiPanel : LinearLayout, IVirtualListProvider, IProvideComm
             {
                 Label=new TextView() { ThemeClass="MonitoringDeviceLabel",
                                         Text = string.Empty,
-                                        Width = -1,
-                                        Height = -2,
+                                        Width = AutoSize.FillParent,
+                                        Height = AutoSize.WrapContent,
                                         MaxLines=1,
                                         MarginLeft=5,
                     },

@@ -164,7 +164,7 @@ public sealed class MidiRouteDialog : Dialog
 
                                     _replaceBankSelect = new TextField()
                                     {
-                                        Width = -1,
+                                        Width = AutoSize.FillParent,
                                         TextChanged = MakeGuardedAction(OnChangeReplaceBankSelect),
                                     },
                                 }
@@ -345,7 +345,7 @@ public sealed class MidiRouteDialog : Dialog
                 new LinearLayout(Orientation.Horizontal)
                 {
                     MarginTop = 8,
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     Height=AutoSize.WrapContent,
                     Gravity= Gravity.Left|Gravity.Middle,
                     Spacing=5,
@@ -362,7 +362,7 @@ public sealed class MidiRouteDialog : Dialog
                             }
                         },
 
-                        new View { Width=-1 },
+                        new View { Width=AutoSize.FillParent },
 
                         new Button(Localizer.Translate("OK", null)) { IsDefault=true },
                         new Button(Localizer.Translate("Cancel", null)) { IsCancel=true },

@@ -18,11 +18,11 @@ public sealed class ModifiedBehaviourOptions : PagedDialog.DialogPage
         SetName("CL_SHELL_ACTION_PROPERTIES".Translate());
 
         var panel = new FrameLayout();
-        var panel_content = new LinearLayout(Orientation.Vertical) { Width = -1, Height = -2, Spacing = 8 };
+        var panel_content = new LinearLayout(Orientation.Vertical) { Width = AutoSize.FillParent, Height = AutoSize.WrapContent, Spacing = 8 };
 
         panel_content.InitSubViews = new View[] {
             new Label("CL_SHELL_TO_RUN".Translate()),
-            new TextField() { ReadOnly=true, Width=-1, MinWidth=450, Text = String.IsNullOrEmpty(_document.GetFilePath()) ? "(none)".Translate() : _document.GetFilePath() },
+            new TextField() { ReadOnly=true, Width=AutoSize.FillParent, MinWidth=450, Text = String.IsNullOrEmpty(_document.GetFilePath()) ? "(none)".Translate() : _document.GetFilePath() },
             new Button(Platform.IsWindows ? "CL_OPEN_BUTTON".Translate() : "CL_SHOW_BUTTON".Translate()) { GravityOverride = Gravity.Right, Enabled = !String.IsNullOrEmpty(_document.GetFilePath()), Click=() => Platform.SelectFileInShell(_document.GetFilePath())},
             new LinearLayout(Orientation.Horizontal)
                 {

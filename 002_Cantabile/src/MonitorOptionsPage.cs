@@ -26,16 +26,16 @@ sealed class MonitorOptionsPage : OptionsPage
                 new OffsetLabel(StringDecoder.GetString(1409941863)),
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     InitSubViews =
                     [
                         new Label(StringDecoder.GetString(1409941873)) { Width = 70 },
-                        new ComboBox<string>() { Width = -1 }
+                        new ComboBox<string>() { Width = AutoSize.FillParent }
                     ]
                 },
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     MarginTop = 5,
                     InitSubViews =
                     [
@@ -51,16 +51,16 @@ sealed class MonitorOptionsPage : OptionsPage
                 new OffsetLabel(StringDecoder.GetString(1409941900)),
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     InitSubViews =
                     [
                         new Label(StringDecoder.GetString(1409941913)){ Width = 70 },
-                        new ComboBox<string>() { Width = -1 }
+                        new ComboBox<string>() { Width = AutoSize.FillParent }
                     ]
                 },
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     MarginTop = 5,
                     InitSubViews =
                     [
@@ -81,7 +81,7 @@ sealed class MonitorOptionsPage : OptionsPage
                 new OffsetLabel(StringDecoder.GetString(1409959343)),
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     InitSubViews =
                     [
                         new Label(StringDecoder.GetString(1409941992)){ Width = 70 },

@@ -30,22 +30,22 @@ public sealed class NewRackDialog : Dialog
             {
                 templateList = new ListBox<string>()
                 {
-                    Width = -1,
-                    Height = -1,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.FillParent,
                     MinHeight = 180,
                     MinWidth = 300,
                     FormatSubItem = GetBaseName,
                 },
                 descriptionText = new TextView(ResourceString.Placeholder("NewRackDialog.Name")),
-                nameField = new TextField() { Width = -1 },
+                nameField = new TextField() { Width = AutoSize.FillParent },
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Width = -1,
-                    Height = -2,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.WrapContent,
                     InitSubViews = new View[]
                     {
                         new Button(ResourceString.Placeholder("NewRackDialog.OpenFolder")) { Click = OpenFolder },
-                        new OKCancelButtons(Orientation.Horizontal) { Width = -1 },
+                        new OKCancelButtons(Orientation.Horizontal) { Width = AutoSize.FillParent },
                     }
                 },
             }

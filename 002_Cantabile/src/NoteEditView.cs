@@ -43,7 +43,7 @@ public sealed class NoteEditView : ViewUpdater
                         new Label(Localizer.Translate(StringDecoder.GetString(1410021084), null)),
                         (_mode = new ComboBox<NoteToControllerFilter.NoteMode>()
                         {
-                            Width = -1,
+                            Width = AutoSize.FillParent,
                             FormatItem = (mode) => mode == NoteToControllerFilter.NoteMode.Variable
                                 ? Localizer.Translate(StringDecoder.GetString(1410021023), null)
                                 : Localizer.Translate(StringDecoder.GetString(1410021054), null),

@@ -34,14 +34,14 @@ internal sealed class NoteEditorWindow : Dialog
             Spacing = 8,
             InitSubViews = new View[]
             {
-                new Label(Localizer.Translate(Strings.Para_NoteText, null)) { Width = -1 },
+                new Label(Localizer.Translate(Strings.Para_NoteText, null)) { Width = AutoSize.FillParent },
                 new LinearLayout(Orientation.Horizontal)
                 {
                     Spacing = 5,
-                    Width = -1, Height = -1,
+                    Width = AutoSize.FillParent, Height = AutoSize.FillParent,
                     InitSubViews = new View[] 
                     {
-                        textArea = new TextArea { Width = -1, Height = -1, Text = container.GetText() },
+                        textArea = new TextArea { Width = AutoSize.FillParent, Height = AutoSize.FillParent, Text = container.GetText() },
                         new Button(Strings.Button_Format)
                         {
                             GravityOverride = Gravity.CenterVertical,
@@ -55,7 +55,7 @@ internal sealed class NoteEditorWindow : Dialog
                 {
                     Gravity = Gravity.Left | Gravity.Top,
                     Spacing = 8,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     InitSubViews = new View[] 
                     {
                         new Label(Localizer.Translate(Strings.Para_TextAlignment, null)),
@@ -105,11 +105,11 @@ internal sealed class NoteEditorWindow : Dialog
                 new Label(Localizer.Translate(Strings.Para_AutoHideConditionExpression, null)),
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     Spacing = 8,
                     InitSubViews = new View[]
                     {
-                        txtFilename = new TextField { Width = -1, Text = container.GetImageFile() },
+                        txtFilename = new TextField { Width = AutoSize.FillParent, Text = container.GetImageFile() },
                         new Button(Localizer.Translate(Strings.Button_Browse, null))
                         {
                             GravityOverride = Gravity.Right,

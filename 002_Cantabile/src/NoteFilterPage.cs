@@ -63,7 +63,7 @@ public sealed class NoteFilterPage
                 new LinearLayout(Orientation.Horizontal)
                 {
                     Spacing = 8,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     InitSubViews = new View[]
                     {
                         _NotesOnly = new CheckBox(Localizer.Translate("Note Events Only", null))

@@ -59,8 +59,8 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
                 VerticalScrollBarStyle = ScrollBarStyle.Automatic,
                 ContentView = new VirtualList()
                 {
-                    Width = -1,
-                    Height = -1,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.FillParent,
                     MultiSelect = true,
                     ClearSelectionOnTap = true,
                     Provider = this,

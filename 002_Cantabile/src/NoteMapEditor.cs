@@ -92,7 +92,7 @@ public sealed class NoteMapEditor : ViewUpdater
                     InitSubViews = new View[] {
                         (NoteMapSource = new ListBox<int>() {
                             Width = 250,
-                            Height = -1,
+                            Height = AutoSize.FillParent,
                             MarginBottom = 10,
                             MultiSelect=true,
                             Columns=new[] {
@@ -107,11 +107,11 @@ public sealed class NoteMapEditor : ViewUpdater
 
                         new LinearLayout(Orientation.Vertical) {
                             Spacing = 5,
-                            Width = -1,
+                            Width = AutoSize.FillParent,
                             InitSubViews = new View[] {
 
                                 (NoteInLabel = new Label(Localizer.Translate("", null)) {
-                                    Width = -1
+                                    Width = AutoSize.FillParent
                                 }),
 
                                 (Target = new IntegerListTextField() {

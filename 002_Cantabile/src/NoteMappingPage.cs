@@ -37,7 +37,7 @@ public sealed class NoteMappingPage : ViewUpdater
             {
                 (_list = new ListBox<NoteMapFilter2.NoteMapEntry>()
                 {
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     Height = 110,
                     FormatItem = (a) => FormatEntry(a),
                     LoadItems = new SingleItemList<NoteMapFilter2.NoteMapEntry>(null),
@@ -55,7 +55,7 @@ public sealed class NoteMappingPage : ViewUpdater
                         new Label(Localizer.Translate(StringDecoder.GetString(1410018171), null)),
                         (_notes = new TextField()
                         {
-                            Width = -1,
+                            Width = AutoSize.FillParent,
                             TextChanged = () => OnNotesChanged(),
                             PlaceholderText = Localizer.Translate(StringDecoder.GetString(1410018182), null),
                         }),

@@ -62,7 +62,7 @@ public sealed class NoteTriggerEditor : ViewUpdater
 				new LinearLayout(Orientation.Horizontal)
 				{
 					Spacing = 8,
-					Height = -2,
+					Height = AutoSize.WrapContent,
 					InitSubViews = new View[]
 					{
 						this.retriggerableCheck = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410020996), null))

@@ -34,7 +34,7 @@ public sealed partial class ObjectPropertiesDialog : PagedDialog.DialogPage
             Columns = GridMetrics.Repeat(2, -2),
             ColumnSpacing = 5,
             RowSpacing = 5,
-            Height = -2,
+            Height = AutoSize.WrapContent,
         };
         grid.InitSubViews = new View[]
         {
@@ -47,7 +47,7 @@ public sealed partial class ObjectPropertiesDialog : PagedDialog.DialogPage
             new Label(Localizer.Translate(StringDecoder.GetString(1409997531), null)),
             _modeComboBox = new ComboBox<MetronomeMode>()
             {
-                Width = -1,
+                Width = AutoSize.FillParent,
                 FormatItem = PluginInstance.GetProcessPrecisionName,
                 LoadItems = new MetronomeMode[] { MetronomeMode.Default, MetronomeMode.Fixed, MetronomeMode.Custom },
                 SelectedItem = _plugin.GetPluginInstance()?.GetProcessPrecision() ?? (MetronomeMode)(-1),
@@ -58,7 +58,7 @@ public sealed partial class ObjectPropertiesDialog : PagedDialog.DialogPage
             _sizeField = new IntegerField()
             {
                 MinValue = 1,
-                Width = -1,
+                Width = AutoSize.FillParent,
                 Value = _plugin.GetPluginInstance() == null ? 0 : _plugin.GetPluginInstance().GetProcessPrecision() == MetronomeMode.Default ? 128 : _plugin.GetPluginInstance().GetEditorWidth(),
                 HideValueWhenDisabled = true,
                 Enabled = _plugin.GetPluginInstance() != null,
@@ -66,7 +66,7 @@ public sealed partial class ObjectPropertiesDialog : PagedDialog.DialogPage
             new Label(Localizer.Translate(StringDecoder.GetString(1409998088), null)),
             _switchPresetComboBox = new ComboBox<bool>()
             {
-                Width = -1,
+                Width = AutoSize.FillParent,
                 FormatItem = x => x ? Localizer.Translate(StringDecoder.GetString(1409997504), null) : Localizer.Translate(StringDecoder.GetString(1409997476), null),
                 LoadItems = new bool[] { true, false },
                 SelectedItem = _plugin.IsSwitchPresetOnProgramChange(),
@@ -75,7 +75,7 @@ public sealed partial class ObjectPropertiesDialog : PagedDialog.DialogPage
             _colorComboBox = new ColorComboBox()
             {
                 SelectedItem = _plugin.Color,
-                Width = -1,
+                Width = AutoSize.FillParent,
             },
         };
 

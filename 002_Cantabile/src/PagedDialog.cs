@@ -138,7 +138,7 @@ public class PagedDialog : Dialog {
 		{
 			CenterContainer = new LinearLayout(0)
 			{
-				Height = -2.0,
+				Height = AutoSize.WrapContent,
 				Weight = 3.0
 			},
 			SelectionChanged = OnSelectedPageChanged
@@ -146,8 +146,8 @@ public class PagedDialog : Dialog {
 		subViews[0] = selector;
 		pageContainer = new FrameLayout
 		{
-			Width = -2.0,
-			Height = -2.0
+			Width = AutoSize.WrapContent,
+			Height = AutoSize.WrapContent
 		};
 		subViews[1] = pageContainer;
 		subViews[2] = new OKCancelButtons(0);
@@ -161,8 +161,8 @@ public class PagedDialog : Dialog {
 	/// </summary>
 	public void AddPage(DialogPage category)
 	{
-		category.GetView().Width = -1.0;
-		category.GetView().Height = -1.0;
+		category.GetView().Width = AutoSize.FillParent;
+		category.GetView().Height = AutoSize.FillParent;
 		pages.Add(category);
 		category.SetPageItem(new ItemSelectorPanel.PageSelectorItem(category.Name(), category.GetView()));
 		selector.CenterContainer.SubViews.Add(category.GetPageItem());

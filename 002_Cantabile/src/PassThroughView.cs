@@ -10,7 +10,7 @@ sealed class PassThroughView : View
         ThemeClass = "DragBar";
         Width = 28;
         // -1 height is passed to the layout rather than a fixed size.
-        Height = -1;
+        Height = AutoSize.FillParent;
     }
 
     /// <summary>

@@ -10,16 +10,16 @@ public sealed class PathPicker : LinearLayout, IOptionBound
     {
         // The store of keys is looked up on the target under the property's key.
         _store = JsonPropertyReader.ReadJsonObject<IKeyValueStore>(target, property, attribute);
-        Width = -1;
-        Height = -2;
+        Width = AutoSize.FillParent;
+        Height = AutoSize.WrapContent;
         Spacing = 5;
         InitSubViews = new View[]
         {
-            _text = new TextField() { Width = -1, TextChanged = PushText },
+            _text = new TextField() { Width = AutoSize.FillParent, TextChanged = PushText },
             _button = new Button(StringDecoder.GetString(1410011404))
             {
                 MinHeight = 22,
-                Height = -1,
+                Height = AutoSize.FillParent,
                 PopupMenuAlignment = Gravity.Right,
                 ProvidePopupMenu = GetMenu,
             },

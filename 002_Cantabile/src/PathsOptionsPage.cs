@@ -50,10 +50,10 @@ sealed class PathsOptionsPage : OptionsPage
                 new OffsetLabel(Localizer.Translate(StringDecoder.GetString(1409946120), null)),
 
                 new Label(Localizer.Translate(StringDecoder.GetString(1409946147), null)),
-                resourcePathField = new TextField { Width=-1, MarginTop = 5, Text = AppHost.GetOptions().GetResourceFolder() },
+                resourcePathField = new TextField { Width=AutoSize.FillParent, MarginTop = 5, Text = AppHost.GetOptions().GetResourceFolder() },
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Width = -2, Height = -2, Spacing = 5, GravityOverride = Gravity.Right, MarginTop = 5,
+                    Width = AutoSize.WrapContent, Height = AutoSize.WrapContent, Spacing = 5, GravityOverride = Gravity.Right, MarginTop = 5,
                     InitSubViews = new View[]
                     {
                         new Button(Localizer.Translate(StringDecoder.GetString(1409946160), null))
@@ -87,8 +87,8 @@ sealed class PathsOptionsPage : OptionsPage
                 wpfResourcePathField = new TextField { Gone = !AppEnvironment.IsFormatEnabled(FeatureFlag.WpfDesigner), Width=-1, MarginTop = 5, Text = AppHost.GetOptions().GetWpfResourcePath() },
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Width = -2,
-                    Height = -2,
+                    Width = AutoSize.WrapContent,
+                    Height = AutoSize.WrapContent,
                     Spacing = 5,
                     GravityOverride = Gravity.Right,
                     MarginTop = 5,
@@ -122,8 +122,8 @@ sealed class PathsOptionsPage : OptionsPage
                 winFormsResourcePathField = new TextField { Gone = !AppEnvironment.IsFormatEnabled(FeatureFlag.WinFormsDesigner), Width=-1, MarginTop = 5, Text = AppHost.GetOptions().GetWinFormsResourcePath() },
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Width = -2,
-                    Height = -2,
+                    Width = AutoSize.WrapContent,
+                    Height = AutoSize.WrapContent,
                     Spacing = 5,
                     GravityOverride = Gravity.Right,
                     MarginTop = 5,
@@ -149,10 +149,10 @@ sealed class PathsOptionsPage : OptionsPage
 
 
                 new Label(Localizer.Translate(StringDecoder.GetString(1409946217), null)),
-                defaultResourcePathField = new TextField { Width=-1, MarginTop = 5, Text = AppHost.GetOptions().GetDefaultResourcePath() },
+                defaultResourcePathField = new TextField { Width=AutoSize.FillParent, MarginTop = 5, Text = AppHost.GetOptions().GetDefaultResourcePath() },
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Width = -2, Height = -2, Spacing = 5, GravityOverride = Gravity.Right, MarginTop = 5,
+                    Width = AutoSize.WrapContent, Height = AutoSize.WrapContent, Spacing = 5, GravityOverride = Gravity.Right, MarginTop = 5,
                     InitSubViews = new View[]
                     {
                         new Button(Localizer.Translate(StringDecoder.GetString(1409946160), null))
@@ -174,10 +174,10 @@ sealed class PathsOptionsPage : OptionsPage
 
 
                 new Label(Localizer.Translate(StringDecoder.GetString(1409946243), null)),
-                libraryPathField = new TextField { Width=-1, MarginTop = 5, Text = AppHost.GetOptions().GetLibraryPath() },
+                libraryPathField = new TextField { Width=AutoSize.FillParent, MarginTop = 5, Text = AppHost.GetOptions().GetLibraryPath() },
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Width = -2, Height = -2, Spacing = 5, GravityOverride = Gravity.Right, MarginTop = 5,
+                    Width = AutoSize.WrapContent, Height = AutoSize.WrapContent, Spacing = 5, GravityOverride = Gravity.Right, MarginTop = 5,
                     InitSubViews = new View[]
                     {
                         new Button(Localizer.Translate(StringDecoder.GetString(1409946160), null))
@@ -209,7 +209,7 @@ sealed class PathsOptionsPage : OptionsPage
                 vst2IndexPathField = new TextField { Gone = !AppEnvironment.IsFormatEnabled(FeatureFlag.PluginIndex), Width=-1, MarginTop = 5, Text = AppHost.GetOptions().GetVst2IndexPath() },
                  new LinearLayout(Orientation.Horizontal)
                 {
-                    Width = -2, Height = -2, Spacing = 5, GravityOverride = Gravity.Right, MarginTop = 5,
+                    Width = AutoSize.WrapContent, Height = AutoSize.WrapContent, Spacing = 5, GravityOverride = Gravity.Right, MarginTop = 5,
                     Gone = !AppEnvironment.IsFormatEnabled(FeatureFlag.PluginIndex),
                     InitSubViews = new View[] {
                         new Button(Localizer.Translate(StringDecoder.GetString(1409946343), null))
@@ -278,7 +278,7 @@ sealed class PathsOptionsPage : OptionsPage
                 new LinearLayout(Orientation.Horizontal)
                 {
                     Gone = !AppEnvironment.IsFormatEnabled(FeatureFlag.PluginIndex),
-                    Width = -2, Height = -2, Spacing = 5, GravityOverride = Gravity.Right, MarginTop = 5,
+                    Width = AutoSize.WrapContent, Height = AutoSize.WrapContent, Spacing = 5, GravityOverride = Gravity.Right, MarginTop = 5,
                     InitSubViews = new View[] {
                         new Button(Localizer.Translate(StringDecoder.GetString(1409946927), null))
                         {

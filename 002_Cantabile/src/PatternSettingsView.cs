@@ -25,19 +25,19 @@ public sealed class PatternSettingsView : ViewUpdater
             {
                 _decodeLabel = new Label(StringDecoder.GetString(1410052408))
                 {
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     MarginTop = 10,
                 },
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     Gravity = Gravity.LeftOrFill,
                     Spacing = 5,
                     InitSubViews = new View[]
                     {
                         _decodeField = new TextField()
                         {
-                            Width = -1,
+                            Width = AutoSize.FillParent,
                             TextChanged = SafeApply,
                         },
                         new Button(StringDecoder.GetString(1410011404))
@@ -50,19 +50,19 @@ public sealed class PatternSettingsView : ViewUpdater
                 },
                 _encodeLabel = new Label(StringDecoder.GetString(1410052408))
                 {
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     MarginTop = 10,
                 },
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     Gravity = Gravity.LeftOrFill,
                     Spacing = 5,
                     InitSubViews = new View[]
                     {
                         _encodeField = new TextField()
                         {
-                            Width = -1,
+                            Width = AutoSize.FillParent,
                             TextChanged = SafeApply,
                         },
                         new Button(StringDecoder.GetString(1410011404))

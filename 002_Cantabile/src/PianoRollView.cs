@@ -15,8 +15,8 @@ public sealed class PianoRollView : View
         ThemeClass = "KeyboardView";
         TakesFocus = true;
         TabStop = true;
-        Width = -1;
-        Height = -1;
+        Width = AutoSize.FillParent;
+        Height = AutoSize.FillParent;
 
         _rangeStart = 4;
         _rangeEnd = 5;

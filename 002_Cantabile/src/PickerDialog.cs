@@ -28,8 +28,8 @@ public sealed class PickerDialog : Dialog
             {
                 (_list = new ListBox<int>()
                 {
-                    Width = -1,
-                    Height = -1,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.FillParent,
                     MinHeight = 180,
                     MinWidth = 300,
                     FormatItem = (a) => string.Format("{0}: {1}", a + 1, preset.GetChannelLayout(a)),

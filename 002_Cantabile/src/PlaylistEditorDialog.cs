@@ -40,7 +40,7 @@ internal sealed class PlaylistEditorDialog : Dialog
                     (_itemList = new ListBox<MediaTrack>()
                     {
                         Id = "ItemList",
-                        Width = -1, Height = -1,
+                        Width = AutoSize.FillParent, Height = AutoSize.FillParent,
                         MinHeight = 200,
                         MultiSelect = true,
                         Columns = new Column[]
@@ -78,8 +78,8 @@ internal sealed class PlaylistEditorDialog : Dialog
                     new LinearLayout(Orientation.Horizontal)
                     {
                         Spacing = 8,
-                        Width = -1,
-                        Height = -2,
+                        Width = AutoSize.FillParent,
+                        Height = AutoSize.WrapContent,
                         Gravity = Gravity.Right,
                         InitSubViews = new View[]
                         {

@@ -137,8 +137,8 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 		// Subscribed in both modes; Unbind removes it in both modes.
 		this.host.GetPluginInstance().AddParameterChanged(OnParameterChanged);
 
-		Width = -1;
-		Height = -1;
+		Width = AutoSize.FillParent;
+		Height = AutoSize.FillParent;
 		ThemeClass = StringDecoder.GetString(1409950991);
 
 		if (listMode)
@@ -154,8 +154,8 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 					MinHeight = 0,
 					ContentView = parameterList = new VirtualList()
 					{
-						Width = -1,
-						Height = -1,
+						Width = AutoSize.FillParent,
+						Height = AutoSize.FillParent,
 						ListLayout = new VirtualListVerticalLayout() { FixedItemHeight = 25 },
 						ContentInsets = new EdgeInsets(5),
 						MaxMeasuredHeight = 320,
@@ -189,8 +189,8 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 				{
 					MinWidth = 0,
 					MinHeight = 0,
-					Width = -1,
-					Height = -1,
+					Width = AutoSize.FillParent,
+					Height = AutoSize.FillParent,
 					UseMinSizeAsContentSize = true,
 					KeepFocusVisible = false,
 					ContentView = contentHost,
@@ -532,7 +532,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 			{
 				Id = StringDecoder.GetString(1409950952),
 				ThemeClass = StringDecoder.GetString(1409951489),
-				Width = -1,
+				Width = AutoSize.FillParent,
 				Height = 24,
 				MinWidth = 50,
 				TrackPopup = ShowProgramList,
@@ -674,7 +674,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 			Id = StringDecoder.GetString(1409931599),
 			ThemeClass = StringDecoder.GetString(1409931627),
 			Gone = !host!.HasMorphSet(),
-			Width = -1,
+			Width = AutoSize.FillParent,
 			Height = 28,
 			Gravity = Gravity.CenterY | Gravity.Right,
 			Padding = new(3, 0, 3, 0),
@@ -751,7 +751,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 					ThemeClass = StringDecoder.GetString(1409932116),
 					Text = Localizer.Translate(StringDecoder.GetString(1409932141), null),
 					Gravity = Gravity.Center,
-					Width = -2,
+					Width = AutoSize.WrapContent,
 					Height = 24,
 					Click = () =>
 					{
@@ -1049,15 +1049,15 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 
 		dlg.SetTopView(new LinearLayout(Orientation.Horizontal)
 			{
-				Width = -1,
-				Height = -2,
+				Width = AutoSize.FillParent,
+				Height = AutoSize.WrapContent,
 				Spacing = 5,
 				InitSubViews =
 				[
 					new TextView(string.Format(Localizer.Translate(StringDecoder.GetString(1409932563), null), PluginInstance.GetProcessPrecisionName(host.GetPluginInstance().GetProcessPrecision())))
 					{
 						Padding = new EdgeInsets(0, 2, 0, 0),
-						Width = -1,
+						Width = AutoSize.FillParent,
 					},
 
 					new Button(Localizer.Translate(StringDecoder.GetString(1409932587), null))
@@ -1086,7 +1086,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 		var dlg = new ListPopup<int>(Localizer.Translate(StringDecoder.GetString(1409932629), null));
 		var clearNameCheckBox = new CheckBox(Localizer.Translate(StringDecoder.GetString(1409932659), null))
 		{
-			Width = -1,
+			Width = AutoSize.FillParent,
 			Checked = !host.GetPluginInstance().IsInstrument(),
 		};
 		dlg.SetTopView(clearNameCheckBox);
@@ -1774,7 +1774,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 				{
 					ThemeClass = StringDecoder.GetString(1409953334),
 					MeasurementText = StringDecoder.GetString(1409953344),
-					Width = -2,
+					Width = AutoSize.WrapContent,
 					MaxLines = 1,
 				},
 				nameLabel = new TextView(Localizer.Translate(StringDecoder.GetString(1409953366), null))
@@ -1782,7 +1782,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 					ThemeClass = StringDecoder.GetString(1409953387),
 					MinWidth = null,
 					Weight = 2,
-					Width = -1,
+					Width = AutoSize.FillParent,
 					MaxLines = 1,
 					MeasurementText = StringDecoder.GetString(1409953399),
 				},
@@ -1790,14 +1790,14 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 				{
 					ThemeClass = StringDecoder.GetString(1409953411),
 					Width = 24,
-					Height = -1,
+					Height = AutoSize.FillParent,
 					TakesFocus = false,
 					Click = ToggleMorphEnabled,
 				},
 				valueSlider = new GainSlider()
 				{
 					MarginTop = 5,
-					Width = -1,
+					Width = AutoSize.FillParent,
 					Weight = 2,
 					MaxWidth = 180,
 					TrackInPopup = false,
@@ -1808,7 +1808,7 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 				valueLabel = new TextView(Localizer.Translate(StringDecoder.GetString(1409953435), null))
 				{
 					ThemeClass = StringDecoder.GetString(1409979106),
-					Width = -1,
+					Width = AutoSize.FillParent,
 					MaxWidth = 120,
 					MaxLines = 1,
 					MeasurementText = StringDecoder.GetString(1409953399),

@@ -74,7 +74,7 @@ public sealed class PluginSelectorDialog : Dialog
                 new LinearLayout(Orientation.Horizontal)
                 {
                     Spacing = 10,
-                    Height = -1,
+                    Height = AutoSize.FillParent,
                     InitSubViews = new View[]
                     {
                         // Left - Groups list
@@ -82,7 +82,7 @@ public sealed class PluginSelectorDialog : Dialog
                         {
                             Id = "TabsList",
                             ThemeClass = StringDecoder.GetString(1409930679),
-                            Height = -1,
+                            Height = AutoSize.FillParent,
                             Width = 140,
                             FormatItem = x => x.GetLabel(),
                             SelectionChanged = OnGroupListSelectionChanged,
@@ -97,7 +97,7 @@ public sealed class PluginSelectorDialog : Dialog
                                 (_ctlSearchTextField = new TextField()
                                 {
                                     Id = "SearchTextField",
-                                    Width = -1,
+                                    Width = AutoSize.FillParent,
                                     PlaceholderText = Localizer.Translate(StringDecoder.GetString(1409930692), null),
                                     TextChanged = OnSearchChanged,
                                 }),
@@ -105,8 +105,8 @@ public sealed class PluginSelectorDialog : Dialog
                                 (_ctlList = new ListBox<PluginInfo2>()
                                 {
                                     Id = "PluginsList",
-                                    Width = -1,
-                                    Height = -1,
+                                    Width = AutoSize.FillParent,
+                                    Height = AutoSize.FillParent,
                                     ImageSize = new Size(16, 16),
                                     MultiSelect = true,
                                     Columns = new Column[]
@@ -130,7 +130,7 @@ public sealed class PluginSelectorDialog : Dialog
                 (_ctlDetailsGroup = new GroupBox(Localizer.Translate(StringDecoder.GetString(1409961615), null))
                 {
                     Id = "PluginDetails",
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     ContentView = new LinearLayout(Orientation.Vertical)
                     {
                         InitSubViews = new View[]
@@ -143,7 +143,7 @@ public sealed class PluginSelectorDialog : Dialog
                                     (_lblPath = new TextView(StringDecoder.GetString(1410057326))
                                     {
                                         Id = StringDecoder.GetString(1409930291),
-                                        Width = -1,
+                                        Width = AutoSize.FillParent,
                                     }),
                                 }
                             },
@@ -156,7 +156,7 @@ public sealed class PluginSelectorDialog : Dialog
                                     (_lblDescription = new TextView(StringDecoder.GetString(1410057326))
                                     {
                                         Id = StringDecoder.GetString(1409930324),
-                                        Width = -1,
+                                        Width = AutoSize.FillParent,
                                     }),
                                 }
                             },
@@ -169,7 +169,7 @@ public sealed class PluginSelectorDialog : Dialog
                                     (_lblVendor = new TextView(StringDecoder.GetString(1410057326))
                                     {
                                         Id = StringDecoder.GetString(1409930367),
-                                        Width = -1,
+                                        Width = AutoSize.FillParent,
                                     }),
                                     (_chkFavourite = new CheckBox(Localizer.Translate(StringDecoder.GetString(1409930382), null))
                                     {

@@ -48,7 +48,7 @@ public sealed class PolyphonyPage : ViewUpdater
                     Columns = GridMetrics.Repeat(3, -2),
                     ColumnSpacing = 5,
                     RowSpacing = 5,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     InitSubViews = {
                         new Label(Localizer.Translate(StringDecoder.GetString(1410018804), null)),
                         (maxPolyField = new IntegerField

@@ -39,14 +39,14 @@ public sealed class PortEditorDialog : Dialog
         _deviceMap = new ChannelSelector
         {
             Id = "DeviceMap",
-            Width = -1,
+            Width = AutoSize.FillParent,
         };
         _deviceMap.WriteValue(docInfo.GetGain());
 
         _dynamicPort = new PercentSpinnerField
         {
             Id = "DynamicPort",
-            Width = -1,
+            Width = AutoSize.FillParent,
         };
         // Speed is limited to 0.1–5, and OK writes it back as a float.
         _dynamicPort.SetMinimum(0.1f);
@@ -56,7 +56,7 @@ public sealed class PortEditorDialog : Dialog
         _transpose = new NumericField
         {
             Id = StringDecoder.GetString(1410021623),
-            Width = -1,
+            Width = AutoSize.FillParent,
             ColumnSpan = 2,
         };
         // Both lists are cloned from the track so that edits stay local until OK. A null
@@ -86,7 +86,7 @@ public sealed class PortEditorDialog : Dialog
                         {
                             Id = "DocumentName",
                             MinWidth = 280,
-                            Width = -1,
+                            Width = AutoSize.FillParent,
                             Text = docInfo.GetName(),
                         },
                         new Label(LocalisedString("File:")),
@@ -94,7 +94,7 @@ public sealed class PortEditorDialog : Dialog
                         {
                             Id = "FileName",
                             MinWidth = 400,
-                            Width = -1,
+                            Width = AutoSize.FillParent,
                             Text = docInfo.GetFileName(),
                             TextChanged = UpdateContent,
                         },
@@ -112,7 +112,7 @@ public sealed class PortEditorDialog : Dialog
 
                 new GridLayout
                 {
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     Columns = GridMetrics.Repeat(5, -2),
                     ColumnSpacing = 8,
                     RowSpacing = 8,
@@ -159,8 +159,8 @@ public sealed class PortEditorDialog : Dialog
                         _midiPortMaps = new ListBox<MidiPortSettings>
                         {
                             Id = "MidiPortMaps",
-                            Width = -1,
-                            Height = -1,
+                            Width = AutoSize.FillParent,
+                            Height = AutoSize.FillParent,
                             Columns = new Column[]
                             {
                                 new Column(LocalisedString("Cantabile Input"), 120),
@@ -205,8 +205,8 @@ public sealed class PortEditorDialog : Dialog
                         _audioPortMaps = new ListBox<ChannelRoute>
                         {
                             Id = "AudioPortMaps",
-                            Width = -1,
-                            Height = -1,
+                            Width = AutoSize.FillParent,
+                            Height = AutoSize.FillParent,
                             Columns = new Column[]
                             {
                                 new Column(LocalisedString("Asio Output"), 120),
@@ -230,8 +230,8 @@ public sealed class PortEditorDialog : Dialog
                         },
                         new LinearLayout(Orientation.Vertical)
                         {
-                            Width = -2,
-                            Height = -2,
+                            Width = AutoSize.WrapContent,
+                            Height = AutoSize.WrapContent,
                             Spacing = 5,
                             InitSubViews = new View[]
                             {
@@ -252,20 +252,20 @@ public sealed class PortEditorDialog : Dialog
                                 },
                                 new LinearLayout(Orientation.Horizontal)
                                 {
-                                    Height = -2,
+                                    Height = AutoSize.WrapContent,
                                     Spacing = 5,
                                     InitSubViews= new View[]
                                     {
                                         _moveUp = new Button("▲"){
                                             Name = LocalisedString("Move map up"),
                                             Id = "MoveUp",
-                                            Width = -1,
+                                            Width = AutoSize.FillParent,
                                             Click = OnMoveMapUp,
                                         },
                                         _moveDown = new Button("▼"){
                                             Name = LocalisedString("Move map down"),
                                             Id = "MoveDown",
-                                            Width = -1,
+                                            Width = AutoSize.FillParent,
                                             Click = OnMoveMapDown,
                                         },
                                     }

@@ -821,8 +821,8 @@ public sealed class PresetPanel
             _uiControlList = new ListBox<ListRow>
             {
                 Id = "Controls",
-                Width = -1,
-                Height = -1,
+                Width = AutoSize.FillParent,
+                Height = AutoSize.FillParent,
                 MultiSelect = true,
                 Columns = new[]
                 {
@@ -838,7 +838,7 @@ public sealed class PresetPanel
             },
             _uiControlListEmptyMessage = new TextView(Localizer.Translate("Things that need to be controllable appear in the list above.  Use the buttons below to connect things to a midi control or to another parameter in the active performance.", null))
             {
-                Width = -1,
+                Width = AutoSize.FillParent,
                 Gravity = Gravity.FillHorizontal | Gravity.FillVertical,
                 MarginBottom = 10,
                 Gone = true,
@@ -846,7 +846,7 @@ public sealed class PresetPanel
             new LinearLayout(Orientation.Horizontal)
             {
                 Gravity = Gravity.Left | Gravity.FillVertical,
-                Height = -2,
+                Height = AutoSize.WrapContent,
                 Spacing = 5,
                 InitSubViews = new View[]{
                     _uiButtonImport = new Button(Localizer.Translate("Import...", null))
@@ -855,7 +855,7 @@ public sealed class PresetPanel
                         HasDropArrow = true,
                         ProvidePopupMenu = () => GetAddMenu(),
                     },
-                    new View { Width = -1},
+                    new View { Width = AutoSize.FillParent},
                     new Button(Localizer.Translate("Add...", null))
                     {
                         Id = "Add",

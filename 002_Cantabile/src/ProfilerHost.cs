@@ -35,15 +35,15 @@ public sealed class ProfilerHost : Dialog
         Content = new LinearLayout(Orientation.Vertical)
         {
             ThemeClass = "profiler.body",
-            Width = -1,
-            Height = -1,
+            Width = AutoSize.FillParent,
+            Height = AutoSize.FillParent,
 
             InitSubViews =
             [
                 _buttonBar = new LinearLayout(Orientation.Horizontal)
                 {
                     ThemeClass = "profiler.buttonbar",
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     Height = 28,
                     Gravity = Gravity.Middle|Gravity.Left,
 
@@ -53,7 +53,7 @@ public sealed class ProfilerHost : Dialog
                         {
                             ThemeClass = "profiler.pause",
                             Width = 28,
-                            Height = -1,
+                            Height = AutoSize.FillParent,
                             Click = TogglePaused,
                             TakesFocus = false,
                             TooltipInfo = new ValueTooltipInfo(Localizer.Localize("Pause", null), Localizer.Localize("Pause the sampling process", null))
@@ -65,7 +65,7 @@ public sealed class ProfilerHost : Dialog
                         {
                             ThemeClass = "profiler.firstinterval",
                             Width = 28,
-                            Height = -1,
+                            Height = AutoSize.FillParent,
                             Click = OnPreviousIntervalClick,
                             TakesFocus = false,
                             TooltipInfo = new ValueTooltipInfo(Localizer.Localize("Previous Interval", null), Localizer.Localize("Display the previous 1024 sample intervals", null))
@@ -75,7 +75,7 @@ public sealed class ProfilerHost : Dialog
                         {
                             ThemeClass = "profiler.lastinterval",
                             Width = 28,
-                            Height = -1,
+                            Height = AutoSize.FillParent,
                             Click = OnNextIntervalClick,
                             TakesFocus = false,
                             TooltipInfo = new ValueTooltipInfo(Localizer.Localize("Latest Interval", null), Localizer.Localize("Display the latest 1024 sample intervals", null))
@@ -94,7 +94,7 @@ public sealed class ProfilerHost : Dialog
                         _intervalText = new TextView()
                         {
                             ThemeClass = "profiler.intervaltext",
-                            Width = -1,
+                            Width = AutoSize.FillParent,
                             Gravity = Gravity.Middle|Gravity.Right,
                         },
 
@@ -102,7 +102,7 @@ public sealed class ProfilerHost : Dialog
                         {
                             ThemeClass = "profiler.more",
                             Width = 28,
-                            Height = -1,
+                            Height = AutoSize.FillParent,
                             TakesFocus=false,
                             TrackPopup = OnMore,
                         },

@@ -11,8 +11,8 @@ public sealed class ProgramNumberOptionsView : LinearLayout
         this.Id = StringDecoder.GetString(1409905578);
         this.ThemeClass = StringDecoder.GetString(1409905578);
         IsLocalFocusContainer = true;
-        Width = -1;
-        Height = -2;
+        Width = AutoSize.FillParent;
+        Height = AutoSize.WrapContent;
 
         Gone = true;
         Padding = new EdgeInsets(0, 8, 0, 8);

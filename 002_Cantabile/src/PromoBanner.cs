@@ -17,8 +17,8 @@ public sealed class PromoBanner : LinearLayout
     {
         Id = StringDecoder.GetString(1409939829);
         ThemeClass = StringDecoder.GetString(1409939829);
-        Width = -1;
-        Height = -2;
+        Width = AutoSize.FillParent;
+        Height = AutoSize.WrapContent;
         Gravity = Topten.GuiKit.Gravity.Fill;
         Padding = new EdgeInsets(0, 7, 0, 7);
         Spacing = 5;
@@ -31,12 +31,12 @@ public sealed class PromoBanner : LinearLayout
             _titleText = new TextView(string.Empty)
             {
                 ThemeClass = StringDecoder.GetString(1409994707),
-                Width = -2,
+                Width = AutoSize.WrapContent,
             },
             _subTitleText = new TextView(string.Empty)
             {
                 ThemeClass = StringDecoder.GetString(1409939860),
-                Width = -2,
+                Width = AutoSize.WrapContent,
             },
             _ctaButton = new Button(string.Empty)
             {

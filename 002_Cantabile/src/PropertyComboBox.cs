@@ -29,7 +29,7 @@ public sealed class PropertyComboBox : LinearLayout, IOptionBound
             },
             valueField = new NumericSpinTextField()
             {
-                Width = -1,
+                Width = AutoSize.FillParent,
                 TextChanged = PushValueToProperty,
             },
         };

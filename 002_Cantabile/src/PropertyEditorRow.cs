@@ -19,11 +19,11 @@ public sealed class PropertyEditorRow : LinearLayout, IOptionBound
         _target = target;
         _property = property;
         _attribute = attribute;
-        Width = -1;
-        Height = -2;
+        Width = AutoSize.FillParent;
+        Height = AutoSize.WrapContent;
         InitSubViews = new View[]
         {
-            _valueField = new NumericSpinTextField() { Width = -1, TextChanged = PushValue },
+            _valueField = new NumericSpinTextField() { Width = AutoSize.FillParent, TextChanged = PushValue },
         };
         _valueField.SetMultiValued(property.PropertyType == typeof(double[]));
         // The value type and limits are looked up on the target under the property's key (a plain

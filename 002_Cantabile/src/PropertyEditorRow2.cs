@@ -33,11 +33,11 @@ public sealed class PropertyEditorRow2 : LinearLayout, IOptionBound
 				updating = false;
 			}
 		};
-		textField.Width = -1.0;
+		textField.Width = AutoSize.FillParent;
 		valueField = textField;
 		Button button = new Button(StringDecoder.GetString(1409939918));
 		button.MinHeight = 22.0;
-		button.Height = -1.0;
+		button.Height = AutoSize.FillParent;
 		button.Click = delegate
 		{
 			ValueEntryDialog dialog = new ValueEntryDialog(valueField.GetParsedValue());

@@ -19,12 +19,12 @@ public sealed partial class PropertyPairEditor : LinearLayout, IOptionBound
         InitSubViews = [
             _first = new NumericSpinTextField
             {
-                Width = -1,
+                Width = AutoSize.FillParent,
                 TextChanged = PushValue
             },
             _second = new NumericSpinTextField
             {
-                Width = -1,
+                Width = AutoSize.FillParent,
                 TextChanged = PushValue
             }
         ];

@@ -33,7 +33,7 @@ public sealed class QuickControlBar : View, ICounterRange
     public QuickControlBar()
     {
         Height = 50;
-        Width = -1;
+        Width = AutoSize.FillParent;
         RenderMode = RenderMode.Rasterized;
 
         SubViews.Add(m_lblIncompleteCommand = new BoundTextView(ResourceString.Placeholder("QuickControlBar.IncompleteCommand")));
@@ -445,7 +445,7 @@ public sealed class QuickControlBar : View, ICounterRange
                 {
                     ThemeClass = StringDecoder.GetString(1409920865),
                     Width = 22,
-                    Height = -1,
+                    Height = AutoSize.FillParent,
                     Text = StringDecoder.GetString(1410052408),
                     GravityOverride = Gravity.Center,
                     Padding = new EdgeInsets(0, 0, 0, 0),
@@ -454,8 +454,8 @@ public sealed class QuickControlBar : View, ICounterRange
                 (m_label = new TextView
                 {
                     ThemeClass = StringDecoder.GetString(1410007798),
-                    Width = -1,
-                    Height = -1,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.FillParent,
                     Text = StringDecoder.GetString(1410052408),
                     Padding = new EdgeInsets(10, 0, 0, 0),
                     MaxLines = 1,
@@ -465,7 +465,7 @@ public sealed class QuickControlBar : View, ICounterRange
                     ThemeClass = StringDecoder.GetString(1409979106),
 
                     Width = 30,
-                    Height = -1,
+                    Height = AutoSize.FillParent,
                     GravityOverride = Gravity.Center,
                     Padding = new EdgeInsets(0, 0, 10, 0),
                     MaxLines = 1,

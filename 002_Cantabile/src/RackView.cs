@@ -8,8 +8,8 @@ public sealed class RackView : Topten.GuiKit.View
 	{
 		base.DebugFlag = true;
 		base.ThemeClass = StringDecoder.GetString(1409889020);
-		Width = -1.0;
-		Height = -1.0;
+		Width = AutoSize.FillParent;
+		Height = AutoSize.FillParent;
 		base.RenderMode = Topten.GuiKit.RenderMode.Rasterized;
 		base.Background = Color.White;
 		base.TakesFocus = true;

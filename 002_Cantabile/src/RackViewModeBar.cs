@@ -23,7 +23,7 @@ public sealed class RackViewModeBar : LinearLayout
             {
                 FireOnInitialClick = true,
                 Width = 30,
-                Height = -1,
+                Height = AutoSize.FillParent,
                 StateChecked = true,
                 Click = () => SetMode(RackViewMode.Table),
                 TakesFocus = false,
@@ -32,7 +32,7 @@ public sealed class RackViewModeBar : LinearLayout
             {
                 FireOnInitialClick = true,
                 Width = 30,
-                Height = -1,
+                Height = AutoSize.FillParent,
                 Click = () => SetMode(RackViewMode.Wiring),
                 TakesFocus = false,
             },
@@ -40,14 +40,14 @@ public sealed class RackViewModeBar : LinearLayout
             {
                 FireOnInitialClick = true,
                 Width = 30,
-                Height = -1,
+                Height = AutoSize.FillParent,
                 Gone = !AppEnvironment.IsFormatEnabled(FeatureFlag.Bindings),
                 Click = () => SetMode(RackViewMode.Bindings),
                 TakesFocus = false,
             },
         ];
 
-        Width = -2;
+        Width = AutoSize.WrapContent;
     }
 
     void SetMode(RackViewMode mode)

@@ -26,7 +26,7 @@ public sealed class RadioChoiceDialog : Dialog
                     {
                         new TextView("Insert At:"),
                         bottomRadioButton = new RadioButton("Bottom") { Width = 50 },
-                        new RadioButton("Position:") { Width = -2, Enabled = enableInsertAt}
+                        new RadioButton("Position:") { Width = AutoSize.WrapContent, Enabled = enableInsertAt}
                     }
                 },
                 new LinearLayout(Orientation.Horizontal)

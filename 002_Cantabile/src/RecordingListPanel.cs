@@ -17,8 +17,8 @@ public sealed partial class RecordingListPanel : LinearLayout, IVirtualListProvi
         Id = "Recordings";
         ThemeClass = "Recordings";
 
-        Width = -1;
-        Height = -1;
+        Width = AutoSize.FillParent;
+        Height = AutoSize.FillParent;
 
         dispatcher = new CommandDispatcher(this);
 
@@ -43,8 +43,8 @@ public sealed partial class RecordingListPanel : LinearLayout, IVirtualListProvi
                 ThemeClass = null,
                 ContentView = list = new VirtualList()
                 {
-                    Width = -1,
-                    Height = -1,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.FillParent,
                     MultiSelect = true,
                     ListLayout = new VirtualListVerticalLayout()
                     {
@@ -507,7 +507,7 @@ public sealed partial class RecordingListPanel : LinearLayout, IVirtualListProvi
                 {
                     ThemeClass = "Pin",
                     Width = 24,
-                    Height = -1,
+                    Height = AutoSize.FillParent,
                     TakesFocus = false,
                     Click = () =>
                     {
@@ -518,16 +518,16 @@ public sealed partial class RecordingListPanel : LinearLayout, IVirtualListProvi
                 {
                     ThemeClass = "RecordingsEntryName",
                     Text = "",
-                    Width = -1,
-                    Height = -2,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.WrapContent,
                     MaxLines = 1
                 },
                 time = new TextView()
                 {
                     ThemeClass = "RecordingsEntryLength",
                     Text = "",
-                    Width = -2,
-                    Height = -2,
+                    Width = AutoSize.WrapContent,
+                    Height = AutoSize.WrapContent,
                     MaxLines = 1,
                     MarginRight = 10,
                 },

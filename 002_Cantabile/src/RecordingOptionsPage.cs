@@ -59,11 +59,11 @@ internal sealed class RecordingOptionsPage : OptionsPage
                             new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -2 }},
                         ColumnSpacing = 10,
                         RowSpacing = 8,
-                        Height = -2,
+                        Height = AutoSize.WrapContent,
                         InitSubViews =
                         {
                             new Label(Localizer.Translate("Folder:", null)),
-                            (m_recordingFolder = new TextField() { Width = -1, Text = settings.DefaultRecordingSet.GetRecordingFolder() }),
+                            (m_recordingFolder = new TextField() { Width = AutoSize.FillParent, Text = settings.DefaultRecordingSet.GetRecordingFolder() }),
                             new Button(Localizer.Translate("Browse...", null))
                             {
                                 Width = 90,
@@ -89,7 +89,7 @@ internal sealed class RecordingOptionsPage : OptionsPage
                                 }
                             },
                             new Label(Localizer.Translate("File name:", null)),
-                            (m_recordingFileNameTemplate = new TextField() { Width = -1, Text = settings.DefaultRecordingSet.RecordingFileNameFormat}),
+                            (m_recordingFileNameTemplate = new TextField() { Width = AutoSize.FillParent, Text = settings.DefaultRecordingSet.RecordingFileNameFormat}),
                             new Button("Tokens...")
                             {
                                 PopupMenu = EditorMenu2.CreateTextFieldMenu(() => m_recordingFileNameTemplate),
@@ -103,7 +103,7 @@ internal sealed class RecordingOptionsPage : OptionsPage
                 {
                     MarginTop = 20,
                     Gravity = Gravity.CenterY | Gravity.Left,
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                 },
 
                 // Formats
@@ -115,7 +115,7 @@ internal sealed class RecordingOptionsPage : OptionsPage
                             new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -1}, }, 
                         ColumnSpacing = 10,
                         RowSpacing = 8,
-                        Height = -2,
+                        Height = AutoSize.WrapContent,
                         InitSubViews =
                         {
                             new Label(Localizer.Translate("MIDI time format:", null)),
@@ -237,7 +237,7 @@ internal sealed class RecordingOptionsPage : OptionsPage
                         }, 
                         ColumnSpacing = 10,
                         RowSpacing = 3,
-                        Height = -2,
+                        Height = AutoSize.WrapContent,
                         InitSubViews =
                         {
                             new Label(Localizer.Translate("Automatically stop after:", null)),
@@ -290,7 +290,7 @@ internal sealed class RecordingOptionsPage : OptionsPage
                         }, 
                         ColumnSpacing = 10,
                         RowSpacing = 3,
-                        Height = -2,
+                        Height = AutoSize.WrapContent,
                         MarginTop = 5,
                         InitSubViews =
                         {

@@ -29,7 +29,7 @@ public sealed class RecordingSettingsDialog : Dialog
                     },
                     ColumnSpacing = 10,
                     RowSpacing = 8,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     InitSubViews = new View[]
                     {
                         new Label(Localizer.Localize(StringDecoder.GetString2(1409996150), null)),

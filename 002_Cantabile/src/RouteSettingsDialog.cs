@@ -38,7 +38,7 @@ public sealed class RouteSettingsDialog : Topten.GuiKit.Dialog
                     },
                     ColumnSpacing = 10,
                     RowSpacing = 10,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     InitSubViews = new View[]
                     {
                         new Label(Localizer.Translate("main_window.audio_sends_section.field_source", null)),

@@ -109,8 +109,8 @@ public sealed class RoutingListPanel
             {
             (ItemList = new ListBox<IAliasedChannel>()
             {
-                Width = -1,
-                Height = -1,
+                Width = AutoSize.FillParent,
+                Height = AutoSize.FillParent,
                 MultiSelect = true,
                 Columns = [new(Localizer.Translate("Name", null), 170), new(Localizer.Translate("Description", null), 330)],
                 FormatSubItem = FormatSubItem,
@@ -465,7 +465,7 @@ public sealed class RoutingListPanel
                 new Label(Localizer.Translate("Name:", null)),
                 (_name = new TextField
                 {
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                 }),
                 new Label(Localizer.Translate("Alias:", null))
                 {
@@ -474,7 +474,7 @@ public sealed class RoutingListPanel
                 },
                 (_aliases = new TextField
                 {
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     Gone = !_context.ShowAliases()
                 }),
                 new Label(Localizer.Translate("Pads:", null))
@@ -485,7 +485,7 @@ public sealed class RoutingListPanel
                 (_padsList = new ListBox<string>
                 {
                     Gone=!_context.SupportsMultiValue(),
-                    Width=-1,
+                    Width=AutoSize.FillParent,
                     Height=120,
                     FormatSubItem = FormatAssignedPad,
                     GetItemCheck = isAssigned,
@@ -519,37 +519,37 @@ public sealed class RoutingListPanel
 
                 (_isEnabled = new CheckBox(Localizer.Translate("Initial Visibility", null))
                 {
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     Gone = !_context.ShowEnabled(),
                     MarginTop=10,
                 }),
                 (_isDefault = new CheckBox(Localizer.Translate("Default (catch-all) Route", null))
                 {
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     Gone = !_context.SupportsDefault(item.IsInput()),
                     MarginTop=-2,
                 }),
                 (_showInMonitor = new CheckBox(Localizer.Translate("Show in Peak Meters", null))
                 {
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     Gone = item is not MidiDeviceBase,
                     MarginTop=-2,
                 }),
                 (_includeInMasterIndicator = new CheckBox(Localizer.Translate("Include in Master Peak Meter", null))
                 {
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     Gone = item is not MidiDeviceBase,
                     MarginTop=-2,
                 }),
                 (_enableLoopback = new CheckBox(Localizer.Translate("Allow Loopback", null))
                 {
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     MarginTop=-3,
                     Gone = !_context.SupportsLoopback() || !item.IsInput()
                 }),
                 (_routeMidiClock = new CheckBox(Localizer.Translate("Route MIDI Clock", null))
                 {
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     Gone = item is not MidiRoute,
                     MarginTop=-2,
                 }),

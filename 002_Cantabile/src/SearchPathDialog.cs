@@ -24,7 +24,7 @@ internal class SearchPathDialog : Dialog
 			[
 				new Label(Localizer.Translate(StringDecoder.GetString(1410019432), null)),
 				_list = new ListBox<PathEntry>() { Width = 400, Height=200 },
-				new TextView(StringDecoder.GetString(1410019480)) { Width = -1 },
+				new TextView(StringDecoder.GetString(1410019480)) { Width = AutoSize.FillParent },
 				new OKCancelButtons(Orientation.Horizontal)
 			]
 		};

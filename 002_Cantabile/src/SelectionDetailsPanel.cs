@@ -15,20 +15,20 @@ public sealed class SelectionDetailsPanel : LinearLayout
         {
             new GroupBox(Localizer.Translate("Tracks", null))
             {
-                Width=-1,
-                Height=-1,
+                Width=AutoSize.FillParent,
+                Height=AutoSize.FillParent,
                 ContentView=(trackList=new MenuBuilder()),
             },
             (connectionsGroup=new GroupBox(Localizer.Translate("Connections", null))
             {
-                Width=-1,
-                Height=-1,
+                Width=AutoSize.FillParent,
+                Height=AutoSize.FillParent,
                 ContentView=(routing=new ChannelRouting())
             }),
             new GroupBox(Localizer.Translate("Layout", null))
             {
-                Width=-1,
-                Height=-1,
+                Width=AutoSize.FillParent,
+                Height=AutoSize.FillParent,
                 ContentView=(controllerPanel=new ControllerPanel()),
             },
         };

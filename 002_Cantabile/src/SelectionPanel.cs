@@ -19,7 +19,7 @@ public class SelectionPanel : LinearLayout
             _EmptyListFiller = new LinearLayout(Orientation.Horizontal)
             {
                 ThemeClass = "arrangelist-listbox",
-                Width = -1,
+                Width = AutoSize.FillParent,
                 Height = 30,
                 InitSubViews = new View[]
                 {
@@ -33,8 +33,8 @@ public class SelectionPanel : LinearLayout
                         ShouldClip = true,
                         ContentView = _Panel = new LinearLayout(Orientation.Horizontal)
                         {
-                            Width = -1,
-                            Height = -1,
+                            Width = AutoSize.FillParent,
+                            Height = AutoSize.FillParent,
                             UseFrameForContentSize = false,
                         },
                     },
@@ -42,7 +42,7 @@ public class SelectionPanel : LinearLayout
                     {
                         Id = "addbutton",
                         ThemeClass = "toolbutton",
-                        Height = -1,
+                        Height = AutoSize.FillParent,
                         Click = Button_Click,
                     },
                 },
@@ -99,7 +99,7 @@ public class SelectionPanel : LinearLayout
 
         // Create the button
         var item_button = item.GetActionButton();
-        item_button.Height = -1;
+        item_button.Height = AutoSize.FillParent;
         item_button.TakesFocus = false;
         item_button.TakesFocusOnClick = false;
         // Selecting on the initial press makes a click switch the item immediately rather than on
@@ -208,7 +208,7 @@ public class SelectionPanel : LinearLayout
             _TransportWidget = _Selection.GetHeaderView();
             if (_TransportWidget != null)
             {
-                _TransportWidget.Height = -1;
+                _TransportWidget.Height = AutoSize.FillParent;
                 // Inserted before the last child so the add button stays at the end of the header
                 // row.
                 _EmptyListFiller.SubViews.Insert(_EmptyListFiller.SubViews.Count - 1, _TransportWidget);
@@ -351,7 +351,7 @@ public class SelectionPanel : LinearLayout
             ThemeClass = "arrangelist-pillbutton";
             InvalidateLayoutOnTextChange = true;
 
-            Width = -2;
+            Width = AutoSize.WrapContent;
             MinWidth = null;
 
             InvalidateLayoutOnTextChange = true;

@@ -9,7 +9,7 @@ internal sealed class SeparatorView : View
     {
         ThemeClass = StringDecoder.GetString(1409904245);
         Width = 1;
-        Height = -1;
+        Height = AutoSize.FillParent;
         Margins = new EdgeInsets(3, 3);
     }
 

@@ -27,8 +27,8 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
     {
         Id = StringDecoder.GetString(1409910483);
         ThemeClass = StringDecoder.GetString(1409910483);
-        Width = -1;
-        Height = -1;
+        Width = AutoSize.FillParent;
+        Height = AutoSize.FillParent;
         DropHandler = this;
 
         _commandTarget = new CommandDispatcher(this);
@@ -59,8 +59,8 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
                     ThemeClass = null,
                     ContentView = _songList = new VirtualList()
                     {
-                        Width = -1,
-                        Height = -1,
+                        Width = AutoSize.FillParent,
+                        Height = AutoSize.FillParent,
                         MultiSelect = true,
                     }
                 },
@@ -657,14 +657,14 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
 
         picker.SetTopView(new LinearLayout(Orientation.Horizontal)
         {
-            Width = -1,
-            Height = -2,
+            Width = AutoSize.FillParent,
+            Height = AutoSize.WrapContent,
             InitSubViews =
             [
                 recentButton = new Button(Localizer.Translate(StringDecoder.GetString(1409923577), null))
                 {
                     ThemeClass = StringDecoder.GetString(1409961816),
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     TakesFocus = false,
                     Click = ShowAll,
                     StateChecked = !MainWindow2.Instance.SetListPickerRecentMode
@@ -672,7 +672,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
                 allButton = new Button(Localizer.Translate(StringDecoder.GetString(1409930787), null))
                 {
                     ThemeClass = StringDecoder.GetString(1409961816),
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                     TakesFocus = false,
                     Click = ShowRecent,
                     StateChecked = MainWindow2.Instance.SetListPickerRecentMode
@@ -924,7 +924,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
                     {
                         ThemeClass = StringDecoder.GetString(1410052093),
                         Width = 24,
-                        Height = -1,
+                        Height = AutoSize.FillParent,
                         TakesFocus = false,
                         Click = PlaySong,
                     },
@@ -932,7 +932,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
                     {
                         ThemeClass = StringDecoder.GetString(1410007798),
                         Text = StringDecoder.GetString(1409928352),
-                        Width = -1,
+                        Width = AutoSize.FillParent,
                         MaxLines = 1,
                     },
                 ];
@@ -1040,7 +1040,7 @@ public sealed partial class SetListView : LinearLayout, IVirtualListProvider, IV
                         ThemeClass = StringDecoder.GetString(1410007798),
                         MarginLeft = 5,
                         Text = StringDecoder.GetString(1409928352),
-                        Width = -1,
+                        Width = AutoSize.FillParent,
                         MaxLines = 1,
                     },
                 ];

@@ -19,15 +19,15 @@ public sealed class SettingsEditPage : PagedDialog.DialogPage
         {
             ContentView = new LinearLayout(Orientation.Vertical)
             {
-                Width = -1,
-                Height = -1,
+                Width = AutoSize.FillParent,
+                Height = AutoSize.FillParent,
                 MinHeight = 300,
                 Spacing = 8,
                 InitSubViews = new View[] {
                     (m_TextArea = new TextArea()
                     { 
-                        Width = -1,
-                        Height = -1,
+                        Width = AutoSize.FillParent,
+                        Height = AutoSize.FillParent,
                         Text = m_Document.GetComments(),
                     }),
                     (m_CheckBox = new CheckBox(Localizer.Translate(StringDecoder.GetString(1409994794), null))

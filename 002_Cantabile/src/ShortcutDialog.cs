@@ -65,7 +65,7 @@ class ShortcutDialog : Dialog
                 new LinearLayout(Orientation.Horizontal)
                 {
                     Gravity = Gravity.Center,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     Spacing = 5,
 
                     InitSubViews =

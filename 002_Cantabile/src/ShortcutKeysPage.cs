@@ -201,8 +201,8 @@ internal sealed class ShortcutKeysPage : OptionsPage
 				new OffsetLabel(Localizer.Translate("Shortcuts", null)),
 				ShortcutKeysList = new ListBox<ShortcutKey>()
 				{
-					Width = -1,
-					Height = -1,
+					Width = AutoSize.FillParent,
+					Height = AutoSize.FillParent,
 					Weight = 1,
 					Columns = new Column[]
 					{
@@ -228,8 +228,8 @@ internal sealed class ShortcutKeysPage : OptionsPage
 				new LinearLayout(Orientation.Horizontal)
 				{
 					Gravity = Gravity.Right,
-					Width = -1,
-					Height = -2,
+					Width = AutoSize.FillParent,
+					Height = AutoSize.WrapContent,
 					Spacing = 5,
 					InitSubViews = new []
 					{
@@ -281,7 +281,7 @@ internal sealed class ShortcutKeysPage : OptionsPage
 					CommandsCombo = new ComboBox<string>()
 					{
 						FormatItem = FormatName,
-						Width = -1,
+						Width = AutoSize.FillParent,
 						LoadItems = _parent._commandNames.GetCommandIds(),
 						SelectedItem = _key.id,
 						MinWidth = 300,
@@ -289,7 +289,7 @@ internal sealed class ShortcutKeysPage : OptionsPage
 					new Label(Localizer.Translate("Shortcut Key", null)),
 					ShortcutKeyField = new HotKeyField()
 					{
-						Width = -1,
+						Width = AutoSize.FillParent,
 						Key = _key.Key,
 						MaxSequenceLength = 3,
 						Changed = Changed,
@@ -304,7 +304,7 @@ internal sealed class ShortcutKeysPage : OptionsPage
 					},
 					KeyMeaning = new TextView("")
 					{
-						Width = -1,
+						Width = AutoSize.FillParent,
 						MeasurementText = "Script (Management) / Insert Blank Line"
 					},
 					new OKCancelButtons(Orientation.Horizontal),

@@ -26,12 +26,12 @@ class SlotEditDialog : Dialog
             InitSubViews = new View[]
             {
                 new Label(TextIDs.T0G_PRESET_NAME.ManagedText()),
-                nameField = new TextField() { Width = -1, MarginTop = -2, Text = preset.Name },
+                nameField = new TextField() { Width = AutoSize.FillParent, MarginTop = -2, Text = preset.Name },
 
                 new Label(TextIDs.T0G_PRESET_PROGRAM_CHANGE.ManagedText()),
                 indexField = new ComboBox<int>
                 {
-                    Width=-1,
+                    Width=AutoSize.FillParent,
                     MarginTop = -2,
                     FormatItem = (i) =>
                     {

@@ -28,14 +28,14 @@ internal sealed class SlotEditDialog2 : Dialog
       new Label(Localizer.Translate(StringDecoder.GetString(1410012568), null)),
       _nameField = new TextField
       {
-        Width = -1,
+        Width = AutoSize.FillParent,
         MarginTop = -2,
         Text = state.Name,
       },
       new Label(Localizer.Translate(StringDecoder.GetString(1409996007), null)),
       _slotCombo = new ComboBox<int>
       {
-        Width = -1,
+        Width = AutoSize.FillParent,
         MarginTop = -2,
         FormatItem = slot =>
         {

@@ -53,14 +53,14 @@ public sealed class SongFileDialog : Dialog
 
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Width = -1,
-                    Height = -2,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.WrapContent,
                     Spacing = 10,
                     InitSubViews = new View[]
                     {
                         (_filename = new ComboBox<string>()
                         {
-                            Width = -1,
+                            Width = AutoSize.FillParent,
                             FormatItem = (s) => s == null ? Localizer.Translate("title_playlist/file_format_new_item", null) : string.Format("{0} in {1}", Path.GetFileNameWithoutExtension(s), Path.GetDirectoryName(s)),
                             LoadItems = LoadSongFilenames(),
                             SelectedItem = _song.GetSongFilePath(),
@@ -96,7 +96,7 @@ public sealed class SongFileDialog : Dialog
                     Columns = GridMetrics.Repeat(2, -2),
                     ColumnSpacing = 5,
                     RowSpacing = 10,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
 
                     InitSubViews = new View[]
                     {

@@ -37,8 +37,8 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
         ThemeClass = StringDecoder.GetString(1409909807);
         // -1 for width and height is used here as the fill setting, as it is for the list and
         // header views below.
-        Width = -1;
-        Height = -1;
+        Width = AutoSize.FillParent;
+        Height = AutoSize.FillParent;
         TakesFocus = true;
         _commandDispatcher = new CommandDispatcher(this);
         _contextMenuRightPart = new SetListEditor(this);
@@ -47,7 +47,7 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
         {
             FireOnInitialClick = true,
             Width = 30,
-            Height = -1,
+            Height = AutoSize.FillParent,
             StateChecked = false,
             TooltipInfo = new ValueTooltipInfo(
                 Localizer.Translate(StringDecoder.GetString(1409909851), null),
@@ -75,8 +75,8 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
                             {
                                 RowHeight = 72,
                             },
-                            Width = -1,
-                            Height = -1,
+                            Width = AutoSize.FillParent,
+                            Height = AutoSize.FillParent,
                             MultiSelect = true,
                         }
                     })
@@ -951,8 +951,8 @@ public sealed class SongListPanel : ItemSlotLayout, IVirtualListProvider, IProvi
         public SectionHeaderView()
         {
             ThemeClass = StringDecoder.GetString(1410052082);
-            Width = -1;
-            Height = -1;
+            Width = AutoSize.FillParent;
+            Height = AutoSize.FillParent;
         }
 
         public void Bind(SongListPanel owner, TitleModel title)

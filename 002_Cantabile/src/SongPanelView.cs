@@ -171,14 +171,14 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
                         },
                         inputIndicator=new TriStateIndicatorView()
                         {
-                            Width=-2,
-                            Height=-2,
+                            Width=AutoSize.WrapContent,
+                            Height=AutoSize.WrapContent,
                             TooltipInfo = new ValueTooltipInfo(Localizer.Translate("Song Level Meter", null), Localizer.Translate("Meter showing the full level of incoming midi and audio. Click to reset.", null)),
                         },
                         outputIndicator=new TriStateIndicatorView()
                         {
-                            Width=-2,
-                            Height=-2,
+                            Width=AutoSize.WrapContent,
+                            Height=AutoSize.WrapContent,
                             TooltipInfo = new ValueTooltipInfo(Localizer.Translate("Song Gain", null), Localizer.Translate("Adjust gain for the selected song. Hold Ctrl to disable gain. Double click to reset.", null)),
                         },
                     }
@@ -538,14 +538,14 @@ public sealed class SongPanelView : ThemedControl, IProvideCommandTarget, IBoole
             CheckBox songControlCheckbox = null;
             popup.SetTopView(new LinearLayout(Orientation.Horizontal)
             {
-                Width = -1,
-                Height = -2,
+                Width = AutoSize.FillParent,
+                Height = AutoSize.WrapContent,
                 Spacing = 5,
                 InitSubViews = new View[]
                 {
                     songControlCheckbox = new CheckBox(Localizer.Translate("EnableSongControlled", null))
                     {
-                        Width=-1,
+                        Width=AutoSize.FillParent,
                         StateChecked = host.IsSongController(),
                         Click=delegate {
                             host.SetSongController(songControlCheckbox.Checked);

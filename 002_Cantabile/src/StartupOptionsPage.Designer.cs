@@ -13,10 +13,10 @@ partial class StartupOptionsPage
                 new Label(Localizer.Translate("At Startup:", null)) { MarginBottom = 10 },
                 new LinearLayout(Orientation.Horizontal)
                 {
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     MarginBottom = 15,
                     InitSubViews = new View[] {
-                        new LinearLayout(Orientation.Vertical) { Width = -2, Height = -2 , IsRadioGroup = true, InitSubViews = new View[] {
+                        new LinearLayout(Orientation.Vertical) { Width = AutoSize.WrapContent, Height = AutoSize.WrapContent , IsRadioGroup = true, InitSubViews = new View[] {
                             StartupSong = new RadioButton(Localizer.Translate("_Do Nothing", null)) { Click = () => { PromptReloadSetList.Enabled = ReloadSetListOnEmpty.Enabled = StartupSong.SelectedIndex<4; if (ReloadSetListOnEmpty.Enabled) ReloadSetListOnEmpty.Checked=true;  } },
                             new RadioButton(Localizer.Translate("_Reload Set List", null)) { Click = () => { PromptReloadSetList.Enabled = ReloadSetListOnEmpty.Enabled = StartupSong.SelectedIndex<4; if (ReloadSetListOnEmpty.Enabled) ReloadSetListOnEmpty.Checked = true; } },
                             new RadioButton(Localizer.Translate("Play First _Song in Set List", null)) { Click = () => { PromptReloadSetList.Enabled = ReloadSetListOnEmpty.Enabled = StartupSong.SelectedIndex<4; if (ReloadSetListOnEmpty.Enabled) ReloadSetListOnEmpty.Checked = true; } },
@@ -26,9 +26,9 @@ partial class StartupOptionsPage
                             ReloadSetListOnEmpty = new CheckBox(Localizer.Translate("Load Set List, do not start playback", null)) { Gone = !AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists) },
                             PromptReloadSetList = new CheckBox(Localizer.Translate("Prompt if Set List contains unsaved modifications", null)) { Gone = !AppEnvironment.IsFormatEnabled(FeatureFlag.SetLists), MarginLeft=20 }
                             } },
-                        new LinearLayout(Orientation.Vertical) { Width = -1, Spacing = 5, InitSubViews = new View[] {
-                            StartupSongFilePath = new TextField { Width = -1, MarginLeft=-50, TextChanged = () => { StartupSong.SelectedIndex = 0; } },
-                            new LinearLayout(Orientation.Horizontal) { Width = -2, Height = -2, Spacing = 5, GravityOverride = Gravity.Right, InitSubViews = new View[] {
+                        new LinearLayout(Orientation.Vertical) { Width = AutoSize.FillParent, Spacing = 5, InitSubViews = new View[] {
+                            StartupSongFilePath = new TextField { Width = AutoSize.FillParent, MarginLeft=-50, TextChanged = () => { StartupSong.SelectedIndex = 0; } },
+                            new LinearLayout(Orientation.Horizontal) { Width = AutoSize.WrapContent, Height = AutoSize.WrapContent, Spacing = 5, GravityOverride = Gravity.Right, InitSubViews = new View[] {
                                 new Button(Localizer.Translate("Set to _Current Song", null)) { Click = () => { StartupSongFilePath.Text = AppHost.GetInstance().GetCurrentSong().GetFilePath(); StartupSong.SelectedIndex = 0; }, Enabled = AppHost.GetInstance().GetCurrentSong() != null && !string.IsNullOrEmpty(AppHost.GetInstance().GetCurrentSong().GetFilePath()) },
                                 new Button(Localizer.Translate("_Browse", null)) { 
                                     Click = () => {

@@ -28,7 +28,7 @@ public sealed class StateFlagsPanel : LinearLayout, IVirtualListProvider, IProvi
     {
         Id = "InspectorView";
         ThemeClass = "InspectorView";
-        Width = -1;
+        Width = AutoSize.FillParent;
         Height = 220;
         MinHeight = 20;
         MaxHeight = 400;
@@ -48,8 +48,8 @@ public sealed class StateFlagsPanel : LinearLayout, IVirtualListProvider, IProvi
 			{
 				ThemeClass = null, 
 				ContentView = _list = new VirtualList { 
-					Width = -1,
-					Height = -1,
+					Width = AutoSize.FillParent,
+					Height = AutoSize.FillParent,
                     MultiSelect = true,
                 }
 			}
@@ -531,7 +531,7 @@ public sealed class StateFlagsPanel : LinearLayout, IVirtualListProvider, IProvi
 			    {
 				    ThemeClass = "Inspector_Button_ExcludeFromLink", 
 				    Width = 24,
-				    Height = -1,
+				    Height = AutoSize.FillParent,
 				    TakesFocus = false,
 				    Click = () =>
 				    {
@@ -549,7 +549,7 @@ public sealed class StateFlagsPanel : LinearLayout, IVirtualListProvider, IProvi
 			    {
 				    ThemeClass = "Inspector_Button_Capture",
 				    Width = 24,
-				    Height = -1,
+				    Height = AutoSize.FillParent,
 				    TakesFocus = false,
 				    Click = () =>
 				    {
@@ -565,7 +565,7 @@ public sealed class StateFlagsPanel : LinearLayout, IVirtualListProvider, IProvi
 			    {
 				    ThemeClass = "Inspector_Button_Reset",
 				    Width = 24,
-				    Height = -1,
+				    Height = AutoSize.FillParent,
 				    TakesFocus = false,
 				    TooltipInfo = new ValueTooltipInfo(Localizer.Translate("Reset Capture", null), Localizer.Translate("When enabled, the current state will be saved when the transport is reset.", null)),
                     PointerLock = MainWindow2.Instance.TryReleasePointerLock,
@@ -575,8 +575,8 @@ public sealed class StateFlagsPanel : LinearLayout, IVirtualListProvider, IProvi
 			    {
 				    ThemeClass = "Inspector_Name",
 				    Text = string.Empty,
-				    Width = -1,
-				    Height = -2,
+				    Width = AutoSize.FillParent,
+				    Height = AutoSize.WrapContent,
 				    MaxLines = 1,
 			    },
 
@@ -584,7 +584,7 @@ public sealed class StateFlagsPanel : LinearLayout, IVirtualListProvider, IProvi
 			    {
 				    ThemeClass = "Inspector_Button_ExcludeFromLinkLive",
 				    Width = 20,
-				    Height = -1,
+				    Height = AutoSize.FillParent,
 				    TakesFocus = false,
                     StateChecked = true,
                     TooltipInfo = new ValueTooltipInfo(Localizer.Translate("Is In Linked Clone Set", null), Localizer.Translate("This icon indicates that changing patches won't update the state of the plugin because another plugin is already using the patch.", null)),

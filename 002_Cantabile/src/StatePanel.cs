@@ -1254,7 +1254,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
                     ThemeClass = StringDecoder.GetString(1410007798),
                     Text = string.Empty,
                     Width = AutoSize.FillParent,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     MinWidth = 0,
                     MaxLines = 1,
                 },

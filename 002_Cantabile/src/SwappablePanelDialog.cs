@@ -22,8 +22,8 @@ internal sealed class SwappablePanelDialog : Dialog
             {
                 (_wrap = new FrameLayout()
                 {
-                    Width = -1,
-                    Height = -1,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.FillParent,
                 })
             }
         };

@@ -318,8 +318,8 @@ public sealed class SystemInfoPanel : LinearLayout, IVirtualListProvider {
     this.ThemeClass = StringDecoder.GetString(1409979117);
     // A negative size lets the panel fill its parent across; the fixed height below then replaces
     // the fill height, and the panel stays between 20 and 400.
-    this.Width = -1.0;
-    this.Height = -1.0;
+    this.Width = AutoSize.FillParent;
+    this.Height = AutoSize.FillParent;
     this.Height = 242.0;
     this.MinHeight = new double?(20.0);
     this.MaxHeight = new double?(400.0);
@@ -331,8 +331,8 @@ public sealed class SystemInfoPanel : LinearLayout, IVirtualListProvider {
     this.InitSubViews = new View[2]{ this.header, new ScrollView() {
         ThemeClass =  null,
         ContentView = (this.list = new VirtualList() {
-          Width = -1.0,
-          Height = -1.0,
+          Width = AutoSize.FillParent,
+          Height = AutoSize.FillParent,
           MultiSelect = true
         })
       }
@@ -428,13 +428,13 @@ public sealed class SystemInfoPanel : LinearLayout, IVirtualListProvider {
       this.InitSubViews = new View[2]{ (this.labelView = new BoundTextView(null) {
         ThemeClass = StringDecoder.GetString(1410007798),
         MinWidth = new double?(0.0),
-        Width = -1.0,
-        Height = -2.0,
+        Width = AutoSize.FillParent,
+        Height = AutoSize.WrapContent,
         MaxLines = 1,
         MarginLeft = 5.0
       }), (this.valueView = new BoundTextView(null) {
         ThemeClass = StringDecoder.GetString(1409979106),
-        Width = -1.0,
+        Width = AutoSize.FillParent,
         MaxWidth = new double?(100.0),
         Gravity = Gravity.VCenter | Gravity.Right,
         MarginRight = 5.0,
@@ -482,18 +482,18 @@ public sealed class PluginChooserDialog : Dialog {
       Padding = new EdgeInsets(10.0),
       Spacing = 5.0,
       InitSubViews = new View[3]{ (this.list = new ListBox<string>() {
-          Width = -1.0,
-          Height = -1.0,
+          Width = AutoSize.FillParent,
+          Height = AutoSize.FillParent,
           MinHeight = new double?(180.0),
           MinWidth = new double?(300.0),
           FormatSubItem = new Func<string, int, string>(PluginChooserDialog.GetDisplayName)
         }), (this.keepChoiceCheckBox = new CheckBox(Localizer.Translate("Open file for editing", null))), new LinearLayout(Orientation.Horizontal) {
-          Width = -1.0,
-          Height = -2.0,
+          Width = AutoSize.FillParent,
+          Height = AutoSize.WrapContent,
           InitSubViews = new View[2]{ new Button(Localizer.Translate("Open Folder", null)) {
               Click = new Action(PluginChooserDialog.OpenFolder)
             }, new OKCancelButtons(Orientation.Horizontal) {
-              Width = -1.0
+              Width = AutoSize.FillParent
             }
           }
         }

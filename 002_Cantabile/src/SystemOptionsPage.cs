@@ -83,7 +83,7 @@ internal sealed class SystemOptionsPage : OptionsPage
 				new LinearLayout(Orientation.Horizontal)
 				{
 					Gravity = Gravity.Left | Gravity.CenterY,
-					Height = -2,
+					Height = AutoSize.WrapContent,
 					Spacing = 5,
 					MarginTop = 10,
 					InitSubViews = [
@@ -100,17 +100,17 @@ internal sealed class SystemOptionsPage : OptionsPage
 				new LinearLayout(Orientation.Horizontal)
 				{
 					Gone = !isExtensionsSupported,
-					Width = -1,
-					Height = -2,
+					Width = AutoSize.FillParent,
+					Height = AutoSize.WrapContent,
 					InitSubViews = [
 						_includePersonal = new CheckBox(Localizer.Localize("Include personal data in search path", null))
 						{
 							Checked = AppHost.GetInstance().GetNetworkServer().Enabled
 						},
-						new View() { Width = -1 },
+						new View() { Width = AutoSize.FillParent },
 						new Hyperlink(Localizer.Localize("Extension API Reference", null), null)
 						{
-							Width = -2,
+							Width = AutoSize.WrapContent,
 							Gravity = Gravity.Right | Gravity.CenterY,
 							URL = "https://docs.vendor.example/extension-api"
 						}
@@ -119,7 +119,7 @@ internal sealed class SystemOptionsPage : OptionsPage
 				new Label(Localizer.Localize("Additional custom extension folders (semi-colon separated):", null))
 				{
 					Gone = !isExtensionsSupported,
-					Width = -1,
+					Width = AutoSize.FillParent,
 					MarginTop = 10,
 					MarginBottom = 5
 				},
@@ -127,12 +127,12 @@ internal sealed class SystemOptionsPage : OptionsPage
 				{
 					Gone = !isExtensionsSupported,
 					Text = String.Join(";", AppHost.GetInstance().GetNetworkServer().Prefixes ?? new string[0]),
-					Width = -1
+					Width = AutoSize.FillParent
 				},
 				new Label(Localizer.Localize("Add new extensions to:", null))
 				{
 					Gone = !isExtensionsSupported,
-					Width = -1,
+					Width = AutoSize.FillParent,
 					MarginTop = 10,
 					MarginBottom = 5
 				},
@@ -140,7 +140,7 @@ internal sealed class SystemOptionsPage : OptionsPage
 				{
 					Gone = !isExtensionsSupported,
 					Text = String.Join(";", AppHost.GetInstance().GetNetworkServer().GetAssetPaths() ?? new string[0]),
-					Width = -1
+					Width = AutoSize.FillParent
 				},
 				new Button(Localizer.Localize("&Browse...", null))
 				{
@@ -171,7 +171,7 @@ internal sealed class SystemOptionsPage : OptionsPage
 	{
 		return new LinearLayout(Orientation.Horizontal)
 		{
-			Height = -2,
+			Height = AutoSize.WrapContent,
 			MarginTop = 5,
 			MarginBottom = 5,
 			Spacing = 10,

@@ -31,7 +31,7 @@ public sealed class TempoSettingsDialog : Dialog
 					Columns = GridMetrics.Repeat(2, -2.0),
 					ColumnSpacing = 5.0,
 					RowSpacing = 5.0,
-					Height = -2.0,
+					Height = AutoSize.WrapContent,
 					InitSubViews = new View[6]
 					{
 						new Label(Localizer.Translate(StringDecoder.GetString(1409993435), null)),

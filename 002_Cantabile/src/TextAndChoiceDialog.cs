@@ -37,7 +37,7 @@ class TextAndChoiceDialog : Dialog
                         new Label(TextIDs.T0G_NOTE_OR_CC.ManagedText()),
                         typeCombo = new ComboBox<bool>()
                         {
-                            Width=-1,
+                            Width=AutoSize.FillParent,
                             FormatItem = (a) =>
                             {
                                 return a ? TextIDs.T0G_NOTE.ManagedText() : TextIDs.T0G_CC.ManagedText();
@@ -48,7 +48,7 @@ class TextAndChoiceDialog : Dialog
                         new Label(TextIDs.T0G_MIDI_CHANNEL.ManagedText()),
                         channelCombo = new ComboBox<ChannelArrangement>()
                         {
-                            Width=-1,
+                            Width=AutoSize.FillParent,
                             FormatItem = BitmaskDescriber.DescribeFlags,
                             LoadItems = BitmaskDescriber.GetKnownFlagValues(),
                             SelectedItem = ChannelArrangement.Stereo,

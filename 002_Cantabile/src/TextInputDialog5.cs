@@ -29,7 +29,7 @@ internal sealed class TextInputDialog5 : Dialog
                     Columns = GridMetrics.Repeat(2, -2),
                     ColumnSpacing = 5,
                     RowSpacing = 5,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     InitSubViews = new View[]
                     {
                         new Label(Localizer.Translate(StringDecoder.GetString(1410007718), null)),

@@ -200,15 +200,15 @@ internal sealed class CommandPanel : ToolbarPanel
         var label = new BoundTextView(null)
         {
             ThemeClass = StringDecoder.GetString(1410052082),
-            Width = -1d,
+            Width = AutoSize.FillParent,
         };
         label.SetText(StringDecoder.GetString(1410068699));
 
         actionButton = new Button(string.Empty)
         {
             ThemeClass = StringDecoder.GetString(1409989065),
-            Width = -1d,
-            Height = -1d,
+            Width = AutoSize.FillParent,
+            Height = AutoSize.FillParent,
             TakesFocus = false,
         };
         actionButton.Click = () => MainWindow2.Instance.GetMainCommandTarget().ExecuteCommand(StringDecoder.GetString(1410054799), null);

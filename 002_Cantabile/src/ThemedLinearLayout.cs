@@ -18,8 +18,8 @@ internal abstract class ThemedLinearLayout : LinearLayout
         public ThemedImageView() : base(null, Gravity.Center)
         {
             // Fills the width and sizes the height to the image.
-            this.Width = -1d;
-            this.Height = -2d;
+            this.Width = AutoSize.FillParent;
+            this.Height = AutoSize.WrapContent;
             base.MarginTop = 20d;
             base.MarginBottom = 20d;
             base.Image = LoadThemeImage();

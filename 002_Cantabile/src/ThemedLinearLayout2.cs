@@ -12,7 +12,7 @@ public class ThemedLinearLayout2 : LinearLayout
 	{
 		ThemeClass = StringDecoder.GetString(1410044572);
 		RenderMode = RenderMode.Rasterized;
-		Height = -1.0;
+		Height = AutoSize.FillParent;
 		Padding = new EdgeInsets(3.0);
 		Spacing = 3.0;
 	}

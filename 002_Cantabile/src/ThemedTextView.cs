@@ -6,7 +6,7 @@ internal class ThemedTextView : TextView
     {
         // Fills the available width with a gap below each text block.
         ThemeClass = StringDecoder.GetString(1409904226);
-        Width = -1;
+        Width = AutoSize.FillParent;
         MarginBottom = 10;
     }
 }

@@ -49,7 +49,7 @@ sealed class ThumbnailTreeView : VirtualListHost
     {
         public CellText() : base(StringDecoder.GetString(1410052408))
         {
-            Width = -1;
+            Width = AutoSize.FillParent;
             Height = 24;
             MaxLines = 1;
         }

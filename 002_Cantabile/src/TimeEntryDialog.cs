@@ -32,7 +32,7 @@ public sealed class TimeEntryDialog : Dialog
                     Columns = GridMetrics.Repeat(2, -2.0),
                     ColumnSpacing = 5.0,
                     RowSpacing = 5.0,
-                    Height = -2.0,
+                    Height = AutoSize.WrapContent,
                     InitSubViews = new View[]
                     {
                         new Label(Localizer.Translate("name", null)),
@@ -43,7 +43,7 @@ public sealed class TimeEntryDialog : Dialog
                         new Label(Localizer.Translate("minlength", null)),
                         m_NumberField = new IntegerField
                         {
-                            Width = -1.0,
+                            Width = AutoSize.FillParent,
                             MinValue = 0,
                             Value = source.GetNumber()
                         },
@@ -51,7 +51,7 @@ public sealed class TimeEntryDialog : Dialog
                         m_ColorCombo = new ColorComboBox
                         {
                             SelectedItem = source.Color,
-                            Width = -1.0
+                            Width = AutoSize.FillParent
                         },
                         new Label(Localizer.Translate("duration", null)),
                         m_DurationField = new ParsedTextField(),

@@ -26,14 +26,14 @@ public sealed class TimeRangeDialog : Dialog
                     Columns = GridMetrics.Repeat(2, -2),
                     ColumnSpacing = 5,
                     RowSpacing = 5,
-                    Height = -2,
+                    Height = AutoSize.WrapContent,
                     InitSubViews = new View[]
                     {
                         new Label(Localizer.Translate(StringDecoder.GetString(1410012568), null)),
                         _NameField = new TextField() { Text = _Region.GetRegionName() },
 
                         new Label(Localizer.Translate(StringDecoder.GetString(1410023208), null)),
-                        _ColorCombo = new ColorComboBox() { SelectedItem = _Region.Color, Width = -1 },
+                        _ColorCombo = new ColorComboBox() { SelectedItem = _Region.Color, Width = AutoSize.FillParent },
 
                         new Label(Localizer.Translate(StringDecoder.GetString(1410023226), null)),
                         _StartField = new ParsedTextField(),
@@ -50,7 +50,7 @@ public sealed class TimeRangeDialog : Dialog
                             {
                                 _LoopCountField = new OptionalIntegerField()
                                 {
-                                    Width = -1,
+                                    Width = AutoSize.FillParent,
                                     MinValue = 0,
                                     Value = _Region.GetLoopCount(),
                                 },

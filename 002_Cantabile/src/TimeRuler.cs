@@ -37,7 +37,7 @@ internal sealed class TimeRuler : View {
         _timeline = timeline;
         ThemeClass = "LabelTicks";
         Height = 45;
-        Width = -1;
+        Width = AutoSize.FillParent;
         TakesFocus = false;
         RenderMode = RenderMode.Rasterized;
     }

@@ -76,8 +76,8 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
         // Timeline view
         _Timeline = new TimelineView2()
         {
-            Width = -1,
-            Height = -1,
+            Width = AutoSize.FillParent,
+            Height = AutoSize.FillParent,
         };
         _Timeline.SetListener(this);
 
@@ -91,7 +91,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                 Id = StringDecoder.GetString(1409906101),
                 Name = Localizer.Translate(StringDecoder.GetString(1409906127), null),
                 RenderMode = RenderMode.Composited,
-                Width = -1,
+                Width = AutoSize.FillParent,
                 Height = 28,
                 Gravity = Gravity.Left | Gravity.CenterVertical,
                 Spacing = 8,
@@ -109,7 +109,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                     {
                         Id = StringDecoder.GetString(1409906163),
                         Name = StringDecoder.GetString(1409905669),
-                        Width = -2,
+                        Width = AutoSize.WrapContent,
                         MinWidth = 150,
                         TrackPopup = showPlayRangeMenu,
                         TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409905669), null), Localizer.Translate(StringDecoder.GetString(1409905684), null)),
@@ -120,7 +120,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                         Id = StringDecoder.GetString(1409905835),
                         Name = StringDecoder.GetString(1410008935),
                         MarginLeft = 20,
-                        Width = -2,
+                        Width = AutoSize.WrapContent,
                         MeasurementText = Localizer.Translate(StringDecoder.GetString(1409905853), null),
                         Gravity = Gravity.CenterHorizontal | Gravity.CenterVertical,
                         TrackPopup = showLoopModeMenu,
@@ -130,7 +130,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                     {
                         Id = StringDecoder.GetString(1409906442),
                         MarginLeft = 20,
-                        Width = -2,
+                        Width = AutoSize.WrapContent,
                         MeasurementText = Localizer.Translate(StringDecoder.GetString(1409906471), null),
                         Gravity = Gravity.CenterHorizontal | Gravity.CenterVertical,
                         TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409906494), null), Localizer.Translate(StringDecoder.GetString(1409906519), null)),
@@ -218,7 +218,7 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
                     },
                     new View()
                     {
-                        Width = -1,
+                        Width = AutoSize.FillParent,
                     },
                     _MenuCommands = new Button(string.Empty)
                     {
@@ -237,8 +237,8 @@ public sealed class TimelinePanel : LinearLayout, IProvideCommandTarget, IProvid
             // Scrollable timeline
             new ScrollView()
             {
-                Width = -1,
-                Height = -1,
+                Width = AutoSize.FillParent,
+                Height = AutoSize.FillParent,
                 MousePanKey = VK_CONTROL,
                 HorizontalMouseWheel = true,
                 EnableZoom = true,

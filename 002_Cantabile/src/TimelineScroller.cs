@@ -8,7 +8,7 @@ internal sealed class TimelineScroller : Topten.GuiKit.ScrollView
 {
     public TimelineScroller()
     {
-        Width = -1;
+        Width = AutoSize.FillParent;
         Height = 140;
         ContentView = _timingBar = new BarView();
     }

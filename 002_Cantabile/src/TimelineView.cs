@@ -113,8 +113,8 @@ internal sealed class TimelineView : View
 	{
 		host = hostView;
 		base.ThemeClass = StringDecoder.GetString(1409906007);
-		Height = -1.0;
-		Width = -1.0;
+		Height = AutoSize.FillParent;
+		Width = AutoSize.FillParent;
 		base.TakesFocus = true;
 		base.RenderMode = RenderMode.Rasterized;
 	}

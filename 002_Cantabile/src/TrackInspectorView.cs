@@ -214,14 +214,14 @@ public sealed class TrackInspectorView : ThemedControl, IProvideCommandTarget, I
                     },
                     _indicator = new TriStateIndicatorView()
                     {
-                        Width = -2,
-                        Height = -2,
+                        Width = AutoSize.WrapContent,
+                        Height = AutoSize.WrapContent,
                         TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409963254), null), Localizer.Translate(StringDecoder.GetString(1409963794), null)),
                     },
                     _positionText = new TextView()
                     {
-                        Width = -1,
-                        Height = -2,
+                        Width = AutoSize.FillParent,
+                        Height = AutoSize.WrapContent,
                         Text = StringDecoder.GetString(1409963847),
                         MeasurementText = StringDecoder.GetString(1409963847),
                         Gravity = Gravity.Right,

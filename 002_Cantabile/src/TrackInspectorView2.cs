@@ -111,7 +111,7 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 					(_detailsButton = new DropDownButton(Localizer.Translate(StringDecoder.GetString(1410056619), null))
 					{
 						InternalId = 9,
-						Width = -1,
+						Width = AutoSize.FillParent,
 						Click = _commands.EditMidiRouteSettings,
 						TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409990705), null), Localizer.Translate(StringDecoder.GetString(1409911804), null)),
 						PointerLock = MainWindow2.Instance.TryReleasePointerLock,
@@ -136,8 +136,8 @@ public sealed class TrackInspectorView2 : ThemedControl, IBooleanState, IProvide
 						TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409911408), null), Localizer.Translate(StringDecoder.GetString(1409911438), null)),
 					}),
 
-					(_targetIndicator = new TriStateIndicatorView() { Width=-2, Height=-2, TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409927817), null), Localizer.Translate(StringDecoder.GetString(1409911499), null)) }),
-					(_filterIndicator = new TriStateIndicatorView() { Width=-2, Height=-2, TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409963254), null), Localizer.Translate(StringDecoder.GetString(1409911549), null)) }),
+					(_targetIndicator = new TriStateIndicatorView() { Width=AutoSize.WrapContent, Height=AutoSize.WrapContent, TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409927817), null), Localizer.Translate(StringDecoder.GetString(1409911499), null)) }),
+					(_filterIndicator = new TriStateIndicatorView() { Width=AutoSize.WrapContent, Height=AutoSize.WrapContent, TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409963254), null), Localizer.Translate(StringDecoder.GetString(1409911549), null)) }),
 				}
 			},
 

@@ -227,16 +227,16 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
                     m_InputLevelIndicator = new TriStateIndicatorView()
                     {
                         Id = StringDecoder.GetString(1409927799),
-                        Width = -2,
-                        Height = -2,
+                        Width = AutoSize.WrapContent,
+                        Height = AutoSize.WrapContent,
                         TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409927817), null), Localizer.Translate(StringDecoder.GetString(1409927846), null)),
                     },
 
                     m_OutputLevelIndicator = new TriStateIndicatorView()
                     {
                         Id = StringDecoder.GetString(1409927903),
-                        Width = -2,
-                        Height = -2,
+                        Width = AutoSize.WrapContent,
+                        Height = AutoSize.WrapContent,
                         TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409963254), null), Localizer.Translate(StringDecoder.GetString(1409927920), null)),
                     },
                 ],
@@ -412,15 +412,15 @@ public sealed class TrackView : ThemedControl, IProvideCommandTarget, IBooleanSt
 
         popup.SetTopView(new LinearLayout(Orientation.Horizontal)
         {
-            Width = -1,
-            Height = -2,
+            Width = AutoSize.FillParent,
+            Height = AutoSize.WrapContent,
             Spacing = 5,
             InitSubViews =
             [
                 new TextView(string.Format(Localizer.Translate(StringDecoder.GetString(1409932563), null), PluginInstance.GetProcessPrecisionName(m_Model.GetPluginInstance().GetProcessPrecision())))
                 {
                     Padding = new EdgeInsets(0, 2, 0, 0),
-                    Width = -1,
+                    Width = AutoSize.FillParent,
                 },
                 new Button(Localizer.Translate(StringDecoder.GetString(1409932587), null))
                 {

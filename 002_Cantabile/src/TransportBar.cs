@@ -19,8 +19,8 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 		Name = Localizer.Translate(StringDecoder.GetString(1409988834), null);
 		ThemeClass = StringDecoder.GetString(1409988855);
 
-		Width = -1;
-		Height = -2;
+		Width = AutoSize.FillParent;
+		Height = AutoSize.WrapContent;
 		Gravity = Topten.GuiKit.Gravity.VCenter;
 		Padding = new Topten.GuiKit.EdgeInsets(0, 7, 0, 7);
 
@@ -97,7 +97,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 					},
 					m_SongButton = new SingleLineButton(StringDecoder.GetString(1410057326)) {
 						Id = StringDecoder.GetString(1409989366),
-						Width = -1,
+						Width = AutoSize.FillParent,
 						TrackPopup = ShowSongMenu,
 						Gone = !AppEnvironment.IsFormatEnabled(FeatureFlag.SongSelection),
 						TooltipInfo = new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409989906), null), Localizer.Translate(StringDecoder.GetString(1409989931), null))
@@ -107,7 +107,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 			m_QuickControlBar = new QuickControlBar()
 			{
 				Name = Localizer.Translate(StringDecoder.GetString(1409990131), null),
-				Width = -1
+				Width = AutoSize.FillParent
 			},
 			m_RightPane = new SecondaryRow()
 			{
@@ -133,8 +133,8 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 					new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Vertical)
 					{
 						Id = StringDecoder.GetString(1409989828),
-						Width = -2,
-						Height = -1,
+						Width = AutoSize.WrapContent,
+						Height = AutoSize.FillParent,
 						Spacing = -10,
 						InitSubViews = new Topten.GuiKit.View[]
 						{
@@ -144,7 +144,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 								TrackPopup = ShowCountdownPopup
 							},
 							m_CountdownText = new BoundTextView(StringDecoder.GetString(1410014489)) {
-								Width = -1,
+								Width = AutoSize.FillParent,
 								Gravity = Topten.GuiKit.Gravity.Center,
 								ThemeClass = StringDecoder.GetString(1409990455),
 								Hidden = true
@@ -153,16 +153,16 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 					},
 					new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Horizontal)
 					{
-						Width = -1,
-						Height = -1,
+						Width = AutoSize.FillParent,
+						Height = AutoSize.FillParent,
 						Gravity = Topten.GuiKit.Gravity.Center,
 						InitSubViews = new Topten.GuiKit.View[]
 						{
 							m_SliderPane = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Vertical)
 							{
 								Id = StringDecoder.GetString(1409990468),
-								Width = -2,
-								Height = -2,
+								Width = AutoSize.WrapContent,
+								Height = AutoSize.WrapContent,
 								Spacing = 4,
 								InitSubViews = new Topten.GuiKit.View[]
 								{
@@ -191,8 +191,8 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 							m_MeterPane = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Vertical)
 							{
 								Id = StringDecoder.GetString(1409990213),
-								Width = -2,
-								Height = -2,
+								Width = AutoSize.WrapContent,
+								Height = AutoSize.WrapContent,
 								Spacing = 5,
 								InitSubViews = new Topten.GuiKit.View[]
 								{
@@ -211,8 +211,8 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 							m_IndicatorPane = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Vertical)
 							{
 								Id = StringDecoder.GetString(1409990290),
-								Width = -2,
-								Height = -2,
+								Width = AutoSize.WrapContent,
+								Height = AutoSize.WrapContent,
 								Spacing = 1,
 								MarginLeft = 3,
 								InitSubViews = new Topten.GuiKit.View[]
@@ -231,7 +231,7 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 					},
 					m_StatusPane = new Topten.GuiKit.LinearLayout(Topten.GuiKit.Orientation.Horizontal)
 					{
-						Width = -2,
+						Width = AutoSize.WrapContent,
 						Gravity = Topten.GuiKit.Gravity.Right,
 						InitSubViews = new Topten.GuiKit.View[]
 						{

@@ -48,11 +48,11 @@ public sealed class UpdateDialog
                         {
                             new TextView(Localizer.Translate(StringDecoder.GetString(1409994651), null)) { ThemeClass = StringDecoder.GetString(1409994707) },
                             new TextView(string.Format(Localizer.Translate(StringDecoder.GetString(1409994720), null), AppEnvironment.GetBuildNumber(), version.Build)),
-                            _uiText = new TextView("**Checking for updates...**") { ThemeClass = StringDecoder.GetString(1409994707), Visible = false, Width = -1 },
+                            _uiText = new TextView("**Checking for updates...**") { ThemeClass = StringDecoder.GetString(1409994707), Visible = false, Width = AutoSize.FillParent },
                             new LinearLayout(Orientation.Horizontal)
                             {
-                                Width = -1,
-                                Height = -2,
+                                Width = AutoSize.FillParent,
+                                Height = AutoSize.WrapContent,
                                 Gravity = Gravity.Right | Gravity.Top,
                                 Spacing = 5,
                                 InitSubViews = new View[]

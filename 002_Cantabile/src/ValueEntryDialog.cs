@@ -15,7 +15,7 @@ internal sealed partial class ValueEntryDialog : Dialog
         {
             Click = OnExtraButtonClicked,
         });
-        buttons.SubViews.Insert(1, new View() { Width = -1 });
+        buttons.SubViews.Insert(1, new View() { Width = AutoSize.FillParent });
 
         var layout = new LinearLayout(Orientation.Vertical);
         layout.Padding = new EdgeInsets(10);
@@ -35,7 +35,7 @@ internal sealed partial class ValueEntryDialog : Dialog
             valueField,
             new TextView(Localizer.Translate(StringDecoder.GetString(1409994124), null))
             {
-                Width = -1,
+                Width = AutoSize.FillParent,
             },
             buttons,
         ];

@@ -27,8 +27,8 @@ public sealed class VirtualListPanel : LinearLayout, IVirtualListProvider
     {
         _eventList = new VirtualList
         {
-            Width = -1,
-            Height = -1,
+            Width = AutoSize.FillParent,
+            Height = AutoSize.FillParent,
             MultiSelect = false
         };
 
@@ -535,8 +535,8 @@ public sealed class VirtualListPanel : LinearLayout, IVirtualListProvider
         public HeaderView()
         {
             ThemeClass = "msgFilter";
-            Width = -1;
-            Height = -2;
+            Width = AutoSize.FillParent;
+            Height = AutoSize.WrapContent;
             MaxLines = 1;
         }
 
@@ -569,8 +569,8 @@ public sealed class VirtualListPanel : LinearLayout, IVirtualListProvider
                 {
                     ThemeClass = "msgEvent",
                     Text = "",
-                    Width = -1,
-                    Height = -2,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.WrapContent,
                     MaxLines = 1,
                     MinWidth = 0,
                 },

@@ -17,7 +17,7 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
     {
         Id = StringDecoder.GetString(1409916489);
         ThemeClass = StringDecoder.GetString(1409916489);
-        this.Width = -1; this.Height = 220;
+        this.Width = AutoSize.FillParent; this.Height = 220;
         // The panel's height is held between 20 and 400, starting at 220.
         MinHeight = 20; MaxHeight = 400;
         presetsRow = new DropdownRow
@@ -35,7 +35,7 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
             {
                 ThemeClass=null,
                 ContentView=list=new Topten.GuiKit.
-                    VirtualList{Width=-1,Height=-1,
+                    VirtualList{Width=AutoSize.FillParent,Height=AutoSize.FillParent,
                     MultiSelect=true,
                     ListLayout=new Topten.GuiKit.VirtualListVerticalLayout{FixedItemHeight=28},
                 },
@@ -334,7 +334,7 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
                 {
                     ThemeClass=StringDecoder.GetString(1409916752),
                     Width=24,
-                    Height=-1,
+                    Height=AutoSize.FillParent,
                     TakesFocus=false,
                     Click=() =>
                     {
@@ -351,7 +351,7 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
                 {
                     ThemeClass=StringDecoder.GetString(1409916883),
                     Width=24,
-                    Height=-1,
+                    Height=AutoSize.FillParent,
                     TakesFocus=false,
                     Click=OnEnableClicked,
                     TooltipInfo=new ValueTooltipInfo(Localizer.Translate(StringDecoder.GetString(1409916903), null), Localizer.Translate(StringDecoder.GetString(1409916917), null)),
@@ -360,7 +360,7 @@ public sealed class VisualizerPanel : LinearLayout, IVirtualListProvider, Topten
                 {
                     ThemeClass=StringDecoder.GetString(1410007798),
                     Text=string.Empty,
-                    Width=-1,Height=-2,
+                    Width=AutoSize.FillParent,Height=AutoSize.WrapContent,
                     MaxLines=1,
                 },
             };

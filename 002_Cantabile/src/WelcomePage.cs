@@ -57,7 +57,7 @@ internal sealed class WelcomePage : ThemedLinearLayout
 			},
 			new FrameLayout()
 			{
-				Height = -1d,
+				Height = AutoSize.FillParent,
 			},
 			new ThemedTextView(Localizer.Translate(StringDecoder.GetString(1410000486), null)),
 			new LinearLayout(Orientation.Horizontal)
@@ -65,7 +65,7 @@ internal sealed class WelcomePage : ThemedLinearLayout
 				Padding = new EdgeInsets(10d),
 				Height = 48d,
 				Spacing = 10d,
-				Width = -2d,
+				Width = AutoSize.WrapContent,
 				InitSubViews = new View[]
 				{
 					new Button(Localizer.Translate(StringDecoder.GetString(1409982434), null))

@@ -18,8 +18,8 @@ public sealed class WelcomePage2 : PagedDialog.DialogPage
                 {
                     // Width and height of -1 let the text take the layout's full size, so Center
                     // places it in the middle of the page.
-                    Width = -1,
-                    Height = -1,
+                    Width = AutoSize.FillParent,
+                    Height = AutoSize.FillParent,
                     Gravity = Gravity.Center,
                 },
             },

@@ -19,7 +19,7 @@ namespace Cantabile
         {
             ThemeClass = ".ButtonFrame";
             RenderMode = RenderMode.Rasterized;
-            Height = -1;
+            Height = AutoSize.FillParent;
             Padding = new EdgeInsets(3);
             Spacing = 3;
         }

@@ -26,12 +26,12 @@ namespace Cantabile
 
                     _progressBar = new ProgressBar()
                     {
-                        Width = -1,
+                        Width = AutoSize.FillParent,
                     },
 
                     _counter = new TextView(" ")
                     {
-                        Width = -1,
+                        Width = AutoSize.FillParent,
                     },
 
                     _cancelButton = new Button(Translation.T("Cancel"))

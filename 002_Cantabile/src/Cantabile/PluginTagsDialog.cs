@@ -42,14 +42,14 @@ namespace Cantabile
                 InitSubViews = new View[]
                 {
                     new Label(Translation.T("Add tags: (separate multiple tags with ',')")),
-                    _createTagsField = new TextField() { Width = -1 },
+                    _createTagsField = new TextField() { Width = AutoSize.FillParent },
 
                     new Label(Translation.T("Or, choose Tags:")),
 
                     new ListBox<string>
                     {
-                        Width = -1,
-                        Height = -1,
+                        Width = AutoSize.FillParent,
+                        Height = AutoSize.FillParent,
                         MinWidth = 300,
                         MinHeight = 200,
                         GetItemCheck = tag => _tags[tag] ?? false,

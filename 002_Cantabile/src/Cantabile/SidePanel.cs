@@ -15,7 +15,7 @@ namespace Cantabile
 
 			Width = 220;
 			MinWidth = 220;
-			Height = -1;
+			Height = AutoSize.FillParent;
 
 			CenterContainer = new LinearLayout(Orientation.Horizontal)
 			{

@@ -20,20 +20,20 @@ namespace Cantabile.Dialogs
                     new Label{Text=Translation.T("&Command Line:"), MarginBottom=-7},
                     new LinearLayout(Orientation.Horizontal)
                     {
-                        Height = -2,
+                        Height = AutoSize.WrapContent,
                         Spacing=5,
                         InitSubViews = new View[]
                         {
                             _commandLine = new TextField
                             {
-                                Width=-1,
+                                Width=AutoSize.FillParent,
                                 Text=program,
                             },
                             new Button
                             {
                                 Text = "▶",
                                 MinHeight = 22,
-                                Height = -1,
+                                Height = AutoSize.FillParent,
                                 PopupMenu = VariableMenu.CreateWithBrowseFile(true, ()=>_commandLine),
                                 PopupMenuAlignment = Gravity.BottomRight,
                             }
@@ -44,20 +44,20 @@ namespace Cantabile.Dialogs
                     new Label{Text=Translation.T("&Working Directory:"), MarginBottom=-7},
                     new LinearLayout(Orientation.Horizontal)
                     {
-                        Height = -2,
+                        Height = AutoSize.WrapContent,
                         Spacing=5,
                         InitSubViews = new View[]
                         {
                             _workingDirectory = new TextField
                             {
-                                Width = -1,
+                                Width = AutoSize.FillParent,
                                 Text = directory,
                             },
                             new Button
                             {
                                 Text = "▶",
                                 MinHeight = 22,
-                                Height = -1,
+                                Height = AutoSize.FillParent,
                                 PopupMenu = VariableMenu.CreateWithBrowseFolder(()=>_workingDirectory),
                                 PopupMenuAlignment = Gravity.BottomRight,
                             }

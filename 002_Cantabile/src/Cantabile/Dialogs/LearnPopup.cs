@@ -27,8 +27,8 @@ namespace Cantabile.Dialogs
                 ContentView = new LinearLayout(Orientation.Vertical)
                 {
                     ThemeClass = "InfoPopup",
-                    Width = -2,
-                    Height = -2,
+                    Width = AutoSize.WrapContent,
+                    Height = AutoSize.WrapContent,
                     InitSubViews = new View[] 
                 {
                     (_textLabel = new TextView()
@@ -36,8 +36,8 @@ namespace Cantabile.Dialogs
                         ThemeClass = ".Text",
                         Text="X",
                         Padding = new EdgeInsets(5),
-                        Width = -2,
-                        Height = -2,
+                        Width = AutoSize.WrapContent,
+                        Height = AutoSize.WrapContent,
                         Gravity = Gravity.Center,
                         MinWidth = 180,
                     }),

@@ -14,8 +14,8 @@ namespace Cantabile.Gui.Controls
         {
             InitSubViews = new View[]
             {
-                _tabBar = new TabBar() { Width = -1 },
-                _content = new FrameLayout() { Width = -1, Height = -1 },
+                _tabBar = new TabBar() { Width = AutoSize.FillParent },
+                _content = new FrameLayout() { Width = AutoSize.FillParent, Height = AutoSize.FillParent },
             };
             _tabBar.SelectedTabChanged += OnSelectedTabChanged;
         }

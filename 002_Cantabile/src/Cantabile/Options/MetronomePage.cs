@@ -30,17 +30,17 @@ namespace Cantabile.Options
                     new OutsetTitleLabel("Measure"),
                     new LinearLayout(Orientation.Horizontal)
                     {
-                        Height = -2,
+                        Height = AutoSize.WrapContent,
 
                         InitSubViews =
                         {
                             new Label("&Sound:") { Width = 70 },
-                            new ComboBox<string>() { Width = -1 },
+                            new ComboBox<string>() { Width = AutoSize.FillParent },
                         },
                     },
                     new LinearLayout(Orientation.Horizontal)
                     {
-                        Height = -2,
+                        Height = AutoSize.WrapContent,
                         MarginTop = 5,
 
                         InitSubViews =
@@ -52,17 +52,17 @@ namespace Cantabile.Options
                     new OutsetTitleLabel("Beat"),
                     new LinearLayout(Orientation.Horizontal)
                     {
-                        Height = -2,
+                        Height = AutoSize.WrapContent,
 
                         InitSubViews =
                         {
                             new Label("S&ound:") { Width = 70 },
-                            new ComboBox<string>() { Width = -1 },
+                            new ComboBox<string>() { Width = AutoSize.FillParent },
                         },
                     },
                     new LinearLayout(Orientation.Horizontal)
                     {
-                        Height = -2,
+                        Height = AutoSize.WrapContent,
                         MarginTop = 5,
 
                         InitSubViews =
@@ -75,7 +75,7 @@ namespace Cantabile.Options
                     new OutsetTitleLabel("MIDI Clock"),
                     new LinearLayout(Orientation.Horizontal)
                     {
-                        Height = -2,
+                        Height = AutoSize.WrapContent,
 
                         InitSubViews =
                         {

@@ -161,7 +161,7 @@ namespace Cantabile.Options
                     new Label(T("&VST Plugin Folders:")),
                     _pluginPaths = new ListBox<PluginPathEntry>
                     {
-                        Width = -1,
+                        Width = AutoSize.FillParent,
                         Height = 120,
                         MarginTop = 5,
                         FormatItem = (item) => item.Path,
@@ -171,8 +171,8 @@ namespace Cantabile.Options
                     },
                     new LinearLayout(Orientation.Horizontal)
                     {
-                        Width = -1,
-                        Height = -2,
+                        Width = AutoSize.FillParent,
+                        Height = AutoSize.WrapContent,
                         Spacing = 5,
                         GravityOverride = Gravity.Left,
                         MarginTop = 5,
@@ -182,7 +182,7 @@ namespace Cantabile.Options
                             {
                                 Spacing = 0,
                                 Weight = 1,
-                                Width = -1,
+                                Width = AutoSize.FillParent,
                                 InitSubViews = new View[]
                                 {
                                     _scanOnStartup = new CheckBox(T("Re&scan plugin folders on startup"))
@@ -298,14 +298,14 @@ namespace Cantabile.Options
                     new Label(T("&Presets and banks folder:")),
                     _presetsFolder = new TextField
                     {
-                        Width = -1,
+                        Width = AutoSize.FillParent,
                         MarginTop = 5,
                         Text = CantabileApp.Instance.GetPluginCache().GetPresetsFolder(),
                     },
                     new LinearLayout(Orientation.Horizontal)
                     {
-                        Width = -2,
-                        Height = -2,
+                        Width = AutoSize.WrapContent,
+                        Height = AutoSize.WrapContent,
                         Spacing = 5,
                         GravityOverride = Gravity.Left,
                         MarginTop = 5,

@@ -11,8 +11,8 @@ namespace Cantabile.Options
         public WizardTipLabel(string text) : base(text)
         {
             Gravity = Gravity.BottomLeft;
-            Width = -1;
-            Height = -2;
+            Width = AutoSize.FillParent;
+            Height = AutoSize.WrapContent;
             MarginTop = 20;
         }
     }
