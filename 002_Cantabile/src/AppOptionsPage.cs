@@ -35,7 +35,7 @@ sealed class AppOptionsPage : OptionsPage
 
                 new GridLayout
                 {
-                    Columns = GridMetrics.Repeat(2, -2),
+                    Columns = GridMetrics.Repeat(2, AutoSize.WrapContent),
                     ColumnSpacing = 5,
                     RowSpacing = 5,
                     MarginBottom = 5,
@@ -120,8 +120,8 @@ sealed class AppOptionsPage : OptionsPage
                 {
                     Columns =
                     [
-                        new GridMetrics(-2, Gravity.Centre, 1) { size=-2 },
-                        new GridMetrics(-2, Gravity.Centre, 1) { size=-1 },
+                        new GridMetrics(AutoSize.WrapContent, Gravity.Centre, 1) { size=AutoSize.WrapContent },
+                        new GridMetrics(AutoSize.WrapContent, Gravity.Centre, 1) { size=AutoSize.FillParent },
                     ],
                     ColumnSpacing = 5,
                     RowSpacing = 5,
@@ -203,15 +203,15 @@ sealed class AppOptionsPage : OptionsPage
                     Gone = !AppEnvironment.IsFormatEnabled(FeatureFlag.Editor),
                     Columns = 
                     [
-                        new GridMetrics(-2, Gravity.Centre, 1) { size=-2 },
-                        new GridMetrics(-2, Gravity.Centre, 1) { size=-1 },
+                        new GridMetrics(AutoSize.WrapContent, Gravity.Centre, 1) { size=AutoSize.WrapContent },
+                        new GridMetrics(AutoSize.WrapContent, Gravity.Centre, 1) { size=AutoSize.FillParent },
                     ],
                     Rows =
                     [
-                        new GridMetrics(-2, Gravity.Centre, 1) { size=-2, alignment = Gravity.CentreVertical },
-                        new GridMetrics(-2, Gravity.Centre, 1) { size=-2, alignment = Gravity.CentreVertical },
-                        new GridMetrics(-2, Gravity.Centre, 1) { size=-2, alignment = Gravity.CentreVertical },
-                        new GridMetrics(-2, Gravity.Centre, 1) { size=-2, alignment = Gravity.CentreVertical },
+                        new GridMetrics(AutoSize.WrapContent, Gravity.Centre, 1) { size=AutoSize.WrapContent, alignment = Gravity.CentreVertical },
+                        new GridMetrics(AutoSize.WrapContent, Gravity.Centre, 1) { size=AutoSize.WrapContent, alignment = Gravity.CentreVertical },
+                        new GridMetrics(AutoSize.WrapContent, Gravity.Centre, 1) { size=AutoSize.WrapContent, alignment = Gravity.CentreVertical },
+                        new GridMetrics(AutoSize.WrapContent, Gravity.Centre, 1) { size=AutoSize.WrapContent, alignment = Gravity.CentreVertical },
                     ],
                     ColumnSpacing = 5,
                     RowSpacing = 5,
@@ -244,15 +244,15 @@ sealed class AppOptionsPage : OptionsPage
                 {
                     Columns =
                     [
-                        new GridMetrics(-2, Gravity.Centre, 1) { size=-2 },
-                        new GridMetrics(-2, Gravity.Centre, 1) { size=-1 },
-                        new GridMetrics(-2, Gravity.Centre, 1) { size=-2 },
+                        new GridMetrics(AutoSize.WrapContent, Gravity.Centre, 1) { size=AutoSize.WrapContent },
+                        new GridMetrics(AutoSize.WrapContent, Gravity.Centre, 1) { size=AutoSize.FillParent },
+                        new GridMetrics(AutoSize.WrapContent, Gravity.Centre, 1) { size=AutoSize.WrapContent },
                     ],
                     Rows =
                     [
-                        new GridMetrics(-2, Gravity.Centre, 1) { size=-2, alignment = Gravity.CentreVertical },
-                        new GridMetrics(-2, Gravity.Centre, 1) { size=-2, alignment = Gravity.CentreVertical },
-                        new GridMetrics(-2, Gravity.Centre, 1) { size=-2, alignment = Gravity.CentreVertical },
+                        new GridMetrics(AutoSize.WrapContent, Gravity.Centre, 1) { size=AutoSize.WrapContent, alignment = Gravity.CentreVertical },
+                        new GridMetrics(AutoSize.WrapContent, Gravity.Centre, 1) { size=AutoSize.WrapContent, alignment = Gravity.CentreVertical },
+                        new GridMetrics(AutoSize.WrapContent, Gravity.Centre, 1) { size=AutoSize.WrapContent, alignment = Gravity.CentreVertical },
                     ],
                     ColumnSpacing = 5,
                     RowSpacing = 5,

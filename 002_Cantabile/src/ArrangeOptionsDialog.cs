@@ -25,7 +25,7 @@ internal class ArrangeOptionsDialog : Dialog
 			{
 				new GridLayout()
 				{
-					Columns = GridMetrics.Repeat(2, -2),
+					Columns = GridMetrics.Repeat(2, AutoSize.WrapContent),
 					ColumnSpacing = 5,
 					RowSpacing = 5,
 					Height = AutoSize.WrapContent,

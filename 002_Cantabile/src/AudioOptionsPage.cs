@@ -69,7 +69,7 @@ sealed partial class AudioOptionsPage : OptionsPage
                 new GridLayout
                 {
                     Height = AutoSize.WrapContent,
-                    Columns = GridMetrics.Repeat(2, -2),
+                    Columns = GridMetrics.Repeat(2, AutoSize.WrapContent),
                     ColumnSpacing = 10,
                     RowSpacing = 5,
                     InitSubViews = new View[]

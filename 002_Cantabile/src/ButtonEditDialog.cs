@@ -36,7 +36,7 @@ public sealed class ButtonEditDialog : Dialog
 			{
 				new GridLayout()
 				{
-					Columns = GridMetrics.Repeat(2, -2),
+					Columns = GridMetrics.Repeat(2, AutoSize.WrapContent),
 					ColumnSpacing = 5,
 					RowSpacing = 5,
 					Height = AutoSize.WrapContent,

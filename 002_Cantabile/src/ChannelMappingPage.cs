@@ -36,7 +36,7 @@ public sealed class ChannelMappingPage : ViewUpdater
                 new GridLayout()
                 {
                     MarginTop = 10,
-                    Columns = GridMetrics.Repeat(4, -2),
+                    Columns = GridMetrics.Repeat(4, AutoSize.WrapContent),
                     ColumnSpacing = 10,
                     RowSpacing = 5,
                     InitSubViews = new View[]

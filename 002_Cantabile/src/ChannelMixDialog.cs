@@ -88,13 +88,13 @@ sealed class ChannelMixDialog : Dialog
                                     grid = new GridLayout
                                     {
                                         Columns = new[] {
-                                            new GridMetrics { size = -2 },
-                                            new GridMetrics { size = -2 },
-                                            new GridMetrics { size = -2 },
-                                            new GridMetrics { size = -2 },
-                                            new GridMetrics { size = -2 },
-                                            new GridMetrics { size = -2 },
-                                            new GridMetrics { size = -1 },
+                                            new GridMetrics { size = AutoSize.WrapContent },
+                                            new GridMetrics { size = AutoSize.WrapContent },
+                                            new GridMetrics { size = AutoSize.WrapContent },
+                                            new GridMetrics { size = AutoSize.WrapContent },
+                                            new GridMetrics { size = AutoSize.WrapContent },
+                                            new GridMetrics { size = AutoSize.WrapContent },
+                                            new GridMetrics { size = AutoSize.FillParent },
                                         },
                                         ColumnSpacing = 10,
                                         RowSpacing = 10,

@@ -32,7 +32,7 @@ public sealed class ChannelSettingsView : ViewUpdater
 
                 new GridLayout()
                 {
-                    Columns = GridMetrics.Repeat(4, -2),
+                    Columns = GridMetrics.Repeat(4, AutoSize.WrapContent),
                     ColumnSpacing = 10,
                     RowSpacing = 5,
 

@@ -32,7 +32,7 @@ public sealed class ChannelSplitPage : ViewUpdater
             InitSubViews = [
                 new Label(Localizer.Translate("Channel Filter:", null)),
                 channelMask = new ChannelMaskPicker() { ChangedCallback = SafeApply },
-                new GridLayout{ Columns=GridMetrics.Repeat(4,-2), ColumnSpacing = 5, RowSpacing = 5, Height = AutoSize.WrapContent, InitSubViews=[
+                new GridLayout{ Columns=GridMetrics.Repeat(4,AutoSize.WrapContent), ColumnSpacing = 5, RowSpacing = 5, Height = AutoSize.WrapContent, InitSubViews=[
                     new Label(Localizer.Translate("Split Point", null)),
                     splitPoint = new IntegerSpinnerField2() { TextChanged = SafeApply },
                     new TextView(Localizer.Translate("(specified in Hz or as a note name, eg: E3 or C#4 or Bb2 ...)", null)){ ColumnSpan=2, MaxLines=1 },

@@ -8,7 +8,7 @@ public class ComponentBase : GridLayout
     public ComponentBase()
     {
         Width = AutoSize.FillParent;
-        ColumnWidths = new double[] { -2, -1 };
+        ColumnWidths = new double[] { AutoSize.WrapContent, AutoSize.FillParent };
         RowSpacing = 5;
         ColumnSpacing =5;
     }

@@ -50,7 +50,7 @@ public sealed class ControllerMappingEditor : ViewUpdater
 
                 new GridLayout()
                 {
-                    Columns = GridMetrics.Repeat(6, -2),
+                    Columns = GridMetrics.Repeat(6, AutoSize.WrapContent),
                     ColumnSpacing = 10,
                     RowSpacing = 5,
                     InitSubViews = new View[]

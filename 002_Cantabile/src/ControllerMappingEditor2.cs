@@ -42,7 +42,7 @@ public sealed class ControllerMappingEditor2 : ViewUpdater
 				_channelMask = new ChannelMaskPicker() { ChangedCallback = SafeApply },
 				new GridLayout()
 				{
-					Columns = GridMetrics.Repeat(5, -2),
+					Columns = GridMetrics.Repeat(5, AutoSize.WrapContent),
 					ColumnSpacing = 10,
 					RowSpacing = 5,
 					InitSubViews = new View[]

@@ -40,7 +40,7 @@ public sealed class EditMappingDialog : Dialog
         // beside which field.
         var grid = new GridLayout()
         {
-            Columns = GridMetrics.Repeat(2, -2),
+            Columns = GridMetrics.Repeat(2, AutoSize.WrapContent),
             ColumnSpacing = 5,
             RowSpacing = 5,
             Height = AutoSize.WrapContent,

@@ -35,7 +35,7 @@ internal sealed class GridSettingsDialog : Dialog
                 {
                     // Three columns per row, so filler views keep the next label at the start of a
                     // new row.
-                    Columns = GridMetrics.Repeat(3, -2.0),
+                    Columns = GridMetrics.Repeat(3, AutoSize.WrapContent),
                     ColumnSpacing = 5.0,
                     RowSpacing = 5.0,
                     Height = AutoSize.WrapContent,

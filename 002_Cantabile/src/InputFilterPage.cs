@@ -38,7 +38,7 @@ public sealed class InputFilterPage : ViewUpdater
 
                 new GridLayout()
                 {
-                    Columns = GridMetrics.Repeat(2, -2),
+                    Columns = GridMetrics.Repeat(2, AutoSize.WrapContent),
                     ColumnSpacing = 10,
                     RowSpacing = 5,
                     InitSubViews = new View[]

@@ -657,8 +657,8 @@ public sealed class MetronomeDialog : Dialog
                     RowSpacing = 5,
                     ColumnSpacing = 8,
                     Columns = new GridMetrics[] {
-                        new GridMetrics() { size = -2 },
-                        new GridMetrics() { size = -2 },
+                        new GridMetrics() { size = AutoSize.WrapContent },
+                        new GridMetrics() { size = AutoSize.WrapContent },
                     },
                     InitSubViews = new View[] {
                         _valueLabel = new Label(StringDecoder.GetString(1409998509)),

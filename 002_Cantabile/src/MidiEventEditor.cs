@@ -33,7 +33,7 @@ public sealed class MidiEventEditor : ViewUpdater
                     new GridLayout
                     {
                         MarginTop = 10,
-                        Columns = GridMetrics.Repeat(4, -2),
+                        Columns = GridMetrics.Repeat(4, AutoSize.WrapContent),
                         ColumnSpacing = 5,
                         RowSpacing = 5,
                         InitSubViews = new View[]

@@ -116,7 +116,7 @@ public sealed class MidiEventMapEditor : ViewUpdater
 								},
 								new GridLayout()
 								{
-									Columns = GridMetrics.Repeat(4, -2),
+									Columns = GridMetrics.Repeat(4, AutoSize.WrapContent),
 									ColumnSpacing = 10,
 									RowSpacing = 5,
 									InitSubViews = new View[]

@@ -26,7 +26,7 @@ public sealed class MidiEventPage : ViewUpdater
                 m_channelsField = new ChannelMaskPicker { ChangedCallback = () => SafeApply() },
                 new GridLayout
                 {
-                    Columns = GridMetrics.Repeat(6, -2),
+                    Columns = GridMetrics.Repeat(6, AutoSize.WrapContent),
                     ColumnSpacing = 5,
                     RowSpacing = 5,
                     InitSubViews = new View[]

@@ -1171,7 +1171,7 @@ public sealed class MidiRemapView : ViewUpdater
 				new GridLayout()
 				{
 					MarginTop = 10,
-					Columns = GridMetrics.Repeat(4, -2),
+					Columns = GridMetrics.Repeat(4, AutoSize.WrapContent),
 					ColumnSpacing = 10,
 					RowSpacing = 5,
 					InitSubViews = new View[]
@@ -1264,7 +1264,7 @@ public sealed class ParamMappingView : ViewUpdater
 				_channelMask = new ChannelMaskPicker() { ChangedCallback = SafeApply },
 				new GridLayout()
 				{
-					Columns = GridMetrics.Repeat(6, -2),
+					Columns = GridMetrics.Repeat(6, AutoSize.WrapContent),
 					ColumnSpacing = 5,
 					RowSpacing = 5,
 					InitSubViews = new View[]

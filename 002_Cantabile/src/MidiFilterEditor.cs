@@ -151,7 +151,7 @@ public sealed class MidiFilterEditor : ViewUpdater
             new Label(Localizer.Translate(StringDecoder.GetString(1410020171), null)),
             channelMaskPicker = new ChannelMaskPicker() { ChangedCallback = new Action(SafeApply) },
             new GridLayout() {
-                Columns = GridMetrics.Repeat(3, -2),
+                Columns = GridMetrics.Repeat(3, AutoSize.WrapContent),
                 ColumnSpacing = 5,
                 RowSpacing = 5,
                 Height = AutoSize.WrapContent,
@@ -215,7 +215,7 @@ public sealed class MidiFilterEditor : ViewUpdater
                 }
             },
             new GridLayout() {
-                Rows = GridMetrics.Repeat(2, -2),
+                Rows = GridMetrics.Repeat(2, AutoSize.WrapContent),
                 ColumnSpacing = 10,
                 LayoutDirection = GridLayoutDirection.DownThenAcross,
                 InitSubViews = new View[]

@@ -26,7 +26,7 @@ public sealed class MidiMappingPanel : ViewUpdater
 
 				new Topten.GuiKit.GridLayout()
 				{
-					Columns = Topten.GuiKit.GridMetrics.Repeat(6, -2),
+					Columns = Topten.GuiKit.GridMetrics.Repeat(6, Topten.GuiKit.AutoSize.WrapContent),
 					ColumnSpacing = 5,
 					RowSpacing = 5,
 					Height = Topten.GuiKit.AutoSize.WrapContent,

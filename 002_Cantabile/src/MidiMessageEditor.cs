@@ -52,7 +52,7 @@ public sealed class MidiMessageEditor : ViewUpdater
                 new GridLayout()
                 {
                     Height = AutoSize.WrapContent,
-                    Columns = GridMetrics.Repeat(5, -2),
+                    Columns = GridMetrics.Repeat(5, AutoSize.WrapContent),
                     ColumnSpacing = 10,
                     RowSpacing = 5,
                     InitSubViews = new View[]

@@ -196,7 +196,7 @@ public sealed class MidiRouteDialog : Dialog
                                 {
                                     new GridLayout()
                                     {
-                                        Columns = GridMetrics.Repeat(4, -2),
+                                        Columns = GridMetrics.Repeat(4, AutoSize.WrapContent),
                                         ColumnSpacing=10,
                                         RowSpacing=5,
                                         InitSubViews = new View[]

@@ -33,7 +33,7 @@ public sealed class NoteEditView : ViewUpdater
 
                 new GridLayout()
                 {
-                    Columns = GridMetrics.Repeat(6, -2),
+                    Columns = GridMetrics.Repeat(6, AutoSize.WrapContent),
                     ColumnSpacing = 5,
                     RowSpacing = 5,
                     MarginTop = 10,

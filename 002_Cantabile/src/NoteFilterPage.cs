@@ -35,7 +35,7 @@ public sealed class NoteFilterPage
                 },
                 new GridLayout
                 {
-                    Columns = GridMetrics.Repeat(4, -2),
+                    Columns = GridMetrics.Repeat(4, AutoSize.WrapContent),
                     ColumnSpacing = 10.0,
                     RowSpacing = 5,
                     MarginTop = 10,

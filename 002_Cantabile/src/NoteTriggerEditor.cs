@@ -33,7 +33,7 @@ public sealed class NoteTriggerEditor : ViewUpdater
 				new GridLayout
 				{
 					MarginTop = 10,
-					Columns = GridMetrics.Repeat(6, -2),
+					Columns = GridMetrics.Repeat(6, AutoSize.WrapContent),
 					ColumnSpacing = 10,
 					RowSpacing = 5,
 					InitSubViews = new View[]

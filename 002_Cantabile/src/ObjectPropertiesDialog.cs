@@ -31,7 +31,7 @@ public sealed partial class ObjectPropertiesDialog : PagedDialog.DialogPage
 
         var grid = new GridLayout()
         {
-            Columns = GridMetrics.Repeat(2, -2),
+            Columns = GridMetrics.Repeat(2, AutoSize.WrapContent),
             ColumnSpacing = 5,
             RowSpacing = 5,
             Height = AutoSize.WrapContent,

@@ -45,7 +45,7 @@ public sealed class PolyphonyPage : ViewUpdater
                     ChangedCallback = () => SafeApply()
                 }),
                 new GridLayout() {
-                    Columns = GridMetrics.Repeat(3, -2),
+                    Columns = GridMetrics.Repeat(3, AutoSize.WrapContent),
                     ColumnSpacing = 5,
                     RowSpacing = 5,
                     Height = AutoSize.WrapContent,

@@ -75,7 +75,7 @@ public sealed class PortEditorDialog : Dialog
 
                 new GridLayout
                 {
-                    Columns = GridMetrics.FromSizes(-2, -1),
+                    Columns = GridMetrics.FromSizes(AutoSize.WrapContent, AutoSize.FillParent),
                     ColumnSpacing = 8,
                     RowSpacing = 8,
                     MarginLeft = 10,
@@ -113,7 +113,7 @@ public sealed class PortEditorDialog : Dialog
                 new GridLayout
                 {
                     Height = AutoSize.WrapContent,
-                    Columns = GridMetrics.Repeat(5, -2),
+                    Columns = GridMetrics.Repeat(5, AutoSize.WrapContent),
                     ColumnSpacing = 8,
                     RowSpacing = 8,
                     MarginLeft = 10,

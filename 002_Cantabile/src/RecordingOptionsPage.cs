@@ -54,9 +54,9 @@ internal sealed class RecordingOptionsPage : OptionsPage
                 new GridLayout()
                     {
                         Columns = new GridMetrics[] { 
-                            new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -2 },
-                            new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -1}, 
-                            new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -2 }},
+                            new GridMetrics(AutoSize.WrapContent, Gravity.CenterY, 1, 0, double.MaxValue) { size = AutoSize.WrapContent },
+                            new GridMetrics(AutoSize.WrapContent, Gravity.CenterY, 1, 0, double.MaxValue) { size = AutoSize.FillParent}, 
+                            new GridMetrics(AutoSize.WrapContent, Gravity.CenterY, 1, 0, double.MaxValue) { size = AutoSize.WrapContent }},
                         ColumnSpacing = 10,
                         RowSpacing = 8,
                         Height = AutoSize.WrapContent,
@@ -111,8 +111,8 @@ internal sealed class RecordingOptionsPage : OptionsPage
                 new GridLayout()
                     {
                         Columns = new GridMetrics[] { 
-                            new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -2 },
-                            new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -1}, }, 
+                            new GridMetrics(AutoSize.WrapContent, Gravity.CenterY, 1, 0, double.MaxValue) { size = AutoSize.WrapContent },
+                            new GridMetrics(AutoSize.WrapContent, Gravity.CenterY, 1, 0, double.MaxValue) { size = AutoSize.FillParent}, }, 
                         ColumnSpacing = 10,
                         RowSpacing = 8,
                         Height = AutoSize.WrapContent,
@@ -231,9 +231,9 @@ internal sealed class RecordingOptionsPage : OptionsPage
                 new GridLayout()
                 {
                         Columns = new GridMetrics[] {
-                            new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -2 },
-                            new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -2 },
-                            new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -2},
+                            new GridMetrics(AutoSize.WrapContent, Gravity.CenterY, 1, 0, double.MaxValue) { size = AutoSize.WrapContent },
+                            new GridMetrics(AutoSize.WrapContent, Gravity.CenterY, 1, 0, double.MaxValue) { size = AutoSize.WrapContent },
+                            new GridMetrics(AutoSize.WrapContent, Gravity.CenterY, 1, 0, double.MaxValue) { size = AutoSize.WrapContent},
                         }, 
                         ColumnSpacing = 10,
                         RowSpacing = 3,
@@ -284,9 +284,9 @@ internal sealed class RecordingOptionsPage : OptionsPage
                 new GridLayout
                 { 
                         Columns = new GridMetrics[] {
-                            new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -2 },
-                            new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -2 },
-                            new GridMetrics(-2, Gravity.CenterY, 1, 0, double.MaxValue) { size = -2},
+                            new GridMetrics(AutoSize.WrapContent, Gravity.CenterY, 1, 0, double.MaxValue) { size = AutoSize.WrapContent },
+                            new GridMetrics(AutoSize.WrapContent, Gravity.CenterY, 1, 0, double.MaxValue) { size = AutoSize.WrapContent },
+                            new GridMetrics(AutoSize.WrapContent, Gravity.CenterY, 1, 0, double.MaxValue) { size = AutoSize.WrapContent},
                         }, 
                         ColumnSpacing = 10,
                         RowSpacing = 3,

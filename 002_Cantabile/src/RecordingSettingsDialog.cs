@@ -23,9 +23,9 @@ public sealed class RecordingSettingsDialog : Dialog
                     // exactly three views.
                     Columns = new GridMetrics[]
                     {
-                        new GridMetrics(-2, Gravity.TopLeft, 1, 0, double.MaxValue) { size = -2 },
-                        new GridMetrics(-2, Gravity.TopLeft, 1, 0, double.MaxValue) { size = -2 },
-                        new GridMetrics(-2, Gravity.TopLeft, 1, 0, double.MaxValue) { size = -2 },
+                        new GridMetrics(AutoSize.WrapContent, Gravity.TopLeft, 1, 0, double.MaxValue) { size = AutoSize.WrapContent },
+                        new GridMetrics(AutoSize.WrapContent, Gravity.TopLeft, 1, 0, double.MaxValue) { size = AutoSize.WrapContent },
+                        new GridMetrics(AutoSize.WrapContent, Gravity.TopLeft, 1, 0, double.MaxValue) { size = AutoSize.WrapContent },
                     },
                     ColumnSpacing = 10,
                     RowSpacing = 8,

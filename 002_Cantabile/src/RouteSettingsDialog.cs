@@ -29,11 +29,11 @@ public sealed class RouteSettingsDialog : Topten.GuiKit.Dialog
                     {
                         new GridMetrics()
                         {
-                            size = -2,
+                            size = AutoSize.WrapContent,
                         },
                         new GridMetrics()
                         {
-                            size = -2,
+                            size = AutoSize.WrapContent,
                         },
                     },
                     ColumnSpacing = 10,

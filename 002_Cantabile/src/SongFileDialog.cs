@@ -93,7 +93,7 @@ public sealed class SongFileDialog : Dialog
 
                 new GridLayout()
                 {
-                    Columns = GridMetrics.Repeat(2, -2),
+                    Columns = GridMetrics.Repeat(2, AutoSize.WrapContent),
                     ColumnSpacing = 5,
                     RowSpacing = 10,
                     Height = AutoSize.WrapContent,

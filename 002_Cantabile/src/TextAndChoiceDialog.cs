@@ -26,7 +26,7 @@ class TextAndChoiceDialog : Dialog
             {
                 new GridLayout()
                 {
-                    Columns = GridMetrics.Repeat(2, -2),
+                    Columns = GridMetrics.Repeat(2, AutoSize.WrapContent),
                     RowSpacing = 5,
                     ColumnSpacing = 5,
                     InitSubViews = new View[]

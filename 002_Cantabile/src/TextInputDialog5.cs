@@ -26,7 +26,7 @@ internal sealed class TextInputDialog5 : Dialog
                 new GridLayout
                 {
                     // Two columns, label then field, sized from content.
-                    Columns = GridMetrics.Repeat(2, -2),
+                    Columns = GridMetrics.Repeat(2, AutoSize.WrapContent),
                     ColumnSpacing = 5,
                     RowSpacing = 5,
                     Height = AutoSize.WrapContent,

@@ -29,7 +29,7 @@ public sealed class TimeEntryDialog : Dialog
             {
                 new GridLayout
                 {
-                    Columns = GridMetrics.Repeat(2, -2.0),
+                    Columns = GridMetrics.Repeat(2, AutoSize.WrapContent),
                     ColumnSpacing = 5.0,
                     RowSpacing = 5.0,
                     Height = AutoSize.WrapContent,

@@ -23,7 +23,7 @@ public sealed class TimeRangeDialog : Dialog
             {
                 new GridLayout()
                 {
-                    Columns = GridMetrics.Repeat(2, -2),
+                    Columns = GridMetrics.Repeat(2, AutoSize.WrapContent),
                     ColumnSpacing = 5,
                     RowSpacing = 5,
                     Height = AutoSize.WrapContent,

@@ -33,7 +33,7 @@ public sealed class VelocityScaleEditor : ViewUpdater
                 },
                 new GridLayout()
                 {
-                    Columns = GridMetrics.Repeat(4, -2),
+                    Columns = GridMetrics.Repeat(4, AutoSize.WrapContent),
                     ColumnSpacing = 10,
                     RowSpacing = 5,
                     MarginTop = 10,
