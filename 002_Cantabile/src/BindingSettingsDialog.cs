@@ -41,7 +41,7 @@ sealed class BindingSettingsDialog : Dialog
 									new Label(Localizer.Translate("Update Scheduler", null)) { MarginBottom = -7 },
 									new LinearLayout(Orientation.Horizontal)
 									{
-										Gravity = (Gravity)33,
+										Gravity = Gravity.LeftOrFill,
 										Spacing = 10,
 										InitSubViews =
 										[
@@ -52,7 +52,7 @@ sealed class BindingSettingsDialog : Dialog
 									_eventSoftIntervalText = new Label(Localizer.Translate("Event Scheduler Interval", null)) { MarginBottom = -7 },
 									new LinearLayout(Orientation.Horizontal)
 									{
-										Gravity = (Gravity)33,
+										Gravity = Gravity.LeftOrFill,
 										Spacing = 10,
 										InitSubViews =
 										[

@@ -15,7 +15,7 @@ internal sealed class SelectionMenuSection : ThemedControl
 		{
 			new LinearLayout(Orientation.Horizontal)
 			{
-				Gravity = (Topten.GuiKit.Gravity)33,
+				Gravity = Topten.GuiKit.Gravity.LeftOrFill,
 				InitSubViews = new View[]
 				{
 					new PassThroughView(),

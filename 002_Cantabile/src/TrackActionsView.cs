@@ -73,7 +73,7 @@ public sealed class TrackActionsView : ThemedControl, IProvideCommandTarget, IBo
             new LinearLayout(Orientation.Horizontal) {
                 // Gravity is given as a raw flag combination; keep the value as it is when editing
                 // the layout.
-                Gravity = (Gravity)33,
+                Gravity = Gravity.LeftOrFill,
                 InitSubViews = new View[] {
                     new PassThroughView(),
                     _activityIndicator = new TriStateIndicatorView() {

@@ -71,7 +71,7 @@ public sealed class VelocityScaleEditor : ViewUpdater
                         {
                             ColumnSpan = 3,
                             Spacing = 8,
-                            GravityOverride = (Gravity)33,
+                            GravityOverride = Gravity.LeftOrFill,
                             InitSubViews = new View[]
                             {
                                 _adjustBelowCheckBox = new CheckBox(Localizer.Translate(StringDecoder.GetString(1410018571), null))
