@@ -200,8 +200,8 @@ public sealed class ApplicationView : Window, IProvideCommandTarget
 
     protected override bool OnPreviewKeyEvent(Key key)
     {
-        // Key code 27 is Escape. It closes the window before any child view sees the key.
-        if (key.EventKind == KeyEventKind.KeyDown && key.KeyCode == 27)
+        // Escape closes the window before any child view sees the key.
+        if (key.EventKind == KeyEventKind.KeyDown && key.KeyCode == KeyCode.Escape)
         {
             OnClose();
             return true;

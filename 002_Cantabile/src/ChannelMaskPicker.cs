@@ -246,7 +246,7 @@ sealed class ChannelMaskPicker : LinearLayout
 			else
 			{
 				// Toggle if ctrl kpressed
-				if (Keyboard.IsKeyPressed(17))
+				if (Keyboard.IsKeyPressed(KeyCode.Control))
 				{
 					// Ctrl-click flips one bit, e.g. mask 0b101 with channel 2 clicked gives
 					// 0b111.

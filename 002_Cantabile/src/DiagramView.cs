@@ -54,7 +54,7 @@ public sealed partial class DiagramView
         scrollView.Width = AutoSize.FillParent;
         scrollView.Height = AutoSize.FillParent;
         scrollView.EnableZoom = true;
-        scrollView.MousePanKey = 16;
+        scrollView.MousePanKey = KeyCode.Shift;
         // Zoom is limited to between 20% and 200%.
         scrollView.MinZoom = 0.2;
         scrollView.MaxZoom = 2;

@@ -299,8 +299,7 @@ sealed class EditCommands2 : MenuCommandDispatcher
     /// </summary>
     public override void RefreshMenu()
     {
-        // 18 = Alt key
-        if (Keyboard.IsKeyPressed(18))
+        if (Keyboard.IsKeyPressed(KeyCode.Alt))
             ExecuteCommand(StringDecoder.GetString(1409991127), null);
         else
             ExecuteCommand(StringDecoder.GetString(1409991087), null);

@@ -311,7 +311,7 @@ public sealed class PluginEditorWindow : Dialog, IPanelController
     protected override bool OnUnhandledPreviewKeyEvent(Key evt)
     {
         // Ignore alt+f4
-        if (evt.EventKind == KeyEventKind.KeyDown && evt.KeyCode == 115 && Keyboard.IsKeyPressed(18))
+        if (evt.EventKind == KeyEventKind.KeyDown && evt.KeyCode == KeyCode.F4 && Keyboard.IsKeyPressed(KeyCode.Alt))
         {
             return false;
         }

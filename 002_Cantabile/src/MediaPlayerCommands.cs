@@ -276,8 +276,8 @@ sealed class MediaPlayerCommands : MenuCommandDispatcher
 
     public override void RefreshMenu()
     {
-        // Executes a different command while the key with code 18 is held down.
-        if (Keyboard.IsKeyPressed(18))
+        // Executes a different command while Alt is held down.
+        if (Keyboard.IsKeyPressed(KeyCode.Alt))
         {
             ExecuteCommand(StringDecoder.GetString(1409991127), null);
             return;

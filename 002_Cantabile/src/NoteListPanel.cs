@@ -99,26 +99,26 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
         {
             switch (key.KeyCode)
             {
-                case 0x1b /* VK_ESCAPE= */:
+                case KeyCode.Escape:
                     {
                         // Clear selection
                         _virtualList.ClearSelection();
                         return;
                     }
 
-                case 0x0d /* VK_RETURN= */:
+                case KeyCode.Return:
                     {
                         // Show editors
                         ShowEditors();
                         return;
                     }
 
-                case 0x21 /*VK_PRIOR=*/:
-                case 0x22 /*VK_NEXT=*/:
+                case KeyCode.PageUp:
+                case KeyCode.PageDown:
                     {
                         // Ctrl+PageUp/PageDown zooms the image of a single selected note; without
                         // Ctrl the keys fall through to normal scrolling.
-                        if (Keyboard.IsKeyPressed(0x11 /* VK_CONTROL= */))
+                        if (Keyboard.IsKeyPressed(KeyCode.Control))
                         {
                             if (GetSingleSelectedNote() != null)
                             {
@@ -127,7 +127,7 @@ public sealed partial class NoteListPanel : LinearLayout, IVirtualListProvider, 
                                 // PageDown shrinks in 0.05 steps and stops once the scale is 0.1
                                 // or less, so it never goes below roughly 0.05. PageUp grows with
                                 // no upper limit.
-                                if (key.KeyCode == 0x22)
+                                if (key.KeyCode == KeyCode.PageDown)
                                 {
                                     if (GetSingleSelectedNote().GetImageScale() > 0.1f)
                                     {

@@ -261,8 +261,8 @@ public sealed class NoteMappingPage : ViewUpdater
 
     bool OnKey(Key key)
     {
-        // Returns false for keys this handler acted on and true otherwise. Ctrl with either char
-        // code moves the selected entry; key code 46 with no modifiers deletes it.
+        // Returns false for keys this handler acted on and true otherwise. Ctrl with Up or Down
+        // moves the selected entry; Delete with no modifiers deletes it.
         if (!key.IsPress)
             return true;
 
@@ -270,17 +270,17 @@ public sealed class NoteMappingPage : ViewUpdater
         {
             switch (key.CharCode)
             {
-                case '\uF726':
+                case CharCode.Up:
                     MoveUp();
                     return false;
 
-                case '\uF728':
+                case CharCode.Down:
                     MoveDown();
                     return false;
             }
         }
 
-        if (key.KeyCode == 46 && Keyboard.CurrentModifiers == KeyModifier.None)
+        if (key.KeyCode == KeyCode.Delete && Keyboard.CurrentModifiers == KeyModifier.None)
         {
             DeleteSelected();
             return false;

@@ -324,17 +324,17 @@ public class PagedDialog : Dialog {
 	{
 		// Ctrl+Tab moves forward, Ctrl+Shift+Tab moves back, and Ctrl+PageUp/PageDown also switch
 		// pages; these keys are handled here so child views never see them.
-		if (e.IsPress && Keyboard.IsKeyPressed(17))
+		if (e.IsPress && Keyboard.IsKeyPressed(KeyCode.Control))
 		{
 			switch (e.KeyCode)
 			{
-			case 9:
-				SelectAdjacentPage(Keyboard.IsKeyPressed(16) ? (-1) : 1);
+			case KeyCode.Tab:
+				SelectAdjacentPage(Keyboard.IsKeyPressed(KeyCode.Shift) ? (-1) : 1);
 				return true;
-			case 33:
+			case KeyCode.PageUp:
 				SelectAdjacentPage(1);
 				return true;
-			case 34:
+			case KeyCode.PageDown:
 				SelectAdjacentPage(-1);
 				return true;
 			}

@@ -377,17 +377,17 @@ internal sealed class PlaylistEditorDialog : Dialog
             {
                 switch (key.CharCode)
                 {
-                    case '\uF726':
+                    case CharCode.Up:
                         MoveItem(-1);
                         return false;
-                    case '\uF728':
+                    case CharCode.Down:
                         MoveItem(1);
                         return false;
                 }
             }
 
             // Only the plain key deletes, with no modifiers held.
-            if (key.KeyCode == 46 && Keyboard.CurrentModifiers == KeyModifier.None)
+            if (key.KeyCode == KeyCode.Delete && Keyboard.CurrentModifiers == KeyModifier.None)
             {
                 DeleteSelection();
                 return false;

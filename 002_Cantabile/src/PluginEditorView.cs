@@ -590,9 +590,9 @@ public sealed class PluginEditorView : LinearLayout, PluginInstance.IEditorObser
 				Id = StringDecoder.GetString(1409951743),
 				Click = () =>
 				{
-					// With key 17 held, only this host's selection flips; otherwise the rack sets
+					// With Ctrl held, only this host's selection flips; otherwise the rack sets
 					// the selection for this object.
-					if (Keyboard.IsKeyPressed(17))
+					if (Keyboard.IsKeyPressed(KeyCode.Control))
 					{
 						host!.SetSelected(!host.IsSelected());
 						return;

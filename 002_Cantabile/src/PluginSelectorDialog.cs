@@ -254,10 +254,10 @@ public sealed class PluginSelectorDialog : Dialog
             {
                 switch (k.KeyCode)
                 {
-                    case 33:    // Page Up
-                    case 34:    // Page Down
-                    case 38:    // Up
-                    case 40:    // Down
+                    case KeyCode.PageUp:
+                    case KeyCode.PageDown:
+                    case KeyCode.Up:
+                    case KeyCode.Down:
                         // Cancelled so the text field does not also act on the key.
                         _ctlList.SendKey(k);
                         k.Cancel();

@@ -995,13 +995,13 @@ public sealed class PresetPanel
                 case 'V':
                     PasteFromClipboard();
                     return false;
-                case '\uF726':
+                case CharCode.Up:
                     if (IsEnabled_MoveSelectedUp())
                     {
                         MoveSelectedUp();
                     }
                     return false;
-                case '\uF728':
+                case CharCode.Down:
                     if (IsEnabled_MoveSelectedDown())
                     {
                         MoveSelectedDown();
@@ -1010,7 +1010,7 @@ public sealed class PresetPanel
             }
         }
 
-        if (key.KeyCode == 46 && Keyboard.CurrentModifiers == KeyModifier.None)	// 46 = Delete key
+        if (key.KeyCode == KeyCode.Delete && Keyboard.CurrentModifiers == KeyModifier.None)
         {
             DeleteSelected();
             return false;

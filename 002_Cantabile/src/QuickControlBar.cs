@@ -567,7 +567,7 @@ public sealed class QuickControlBar : View, ICounterRange
                 {
                     // Key-up of Enter is not forwarded; every other key event, including Enter
                     // key-down, reaches the controller.
-                    if (k.EventKind == KeyEventKind.Release && k.KeyCode==13)
+                    if (k.EventKind == KeyEventKind.Release && k.KeyCode==KeyCode.Return)
                         return;
                     m_owner.m_quickController.HandleKey(k);
                 },

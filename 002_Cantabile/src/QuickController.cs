@@ -68,20 +68,20 @@ public sealed partial class QuickController
         {
             switch (k.KeyCode)
             {
-                case 27: // Escape
+                case KeyCode.Escape:
                     SetMode(InputMode.Inactive); return true;
-                case 8: // Backspace
+                case KeyCode.Backspace:
                     // The threshold is more than one character, not zero, because entering Active
                     // mode seeds empty entry text with a placeholder string. Deleting the last
                     // real character therefore leaves the mode instead of leaving an empty entry.
                     if (GetEntryText().Length > 1) SetEntryText(GetEntryText().Substring(0, GetEntryText().Length - 1));
                     else SetMode(InputMode.Inactive);
                     return true;
-                case 13: // Enter
+                case KeyCode.Return:
                     Execute(EnterKeyCommand); return true;
-                case 32: // Space
+                case KeyCode.Space:
                     Execute(SpaceKeyCommand); return true;
-                case 9: // Tab
+                case KeyCode.Tab:
                     Execute(TabKeyCommand); return true;
             }
         }
@@ -92,7 +92,7 @@ public sealed partial class QuickController
             {
                 // Chords with Alt or Ctrl are not consumed, so application shortcuts still reach
                 // their handlers while a number is being typed.
-                if (Keyboard.IsKeyPressed(18) || Keyboard.IsKeyPressed(17)) return false; // Alt or Ctrl
+                if (Keyboard.IsKeyPressed(KeyCode.Alt) || Keyboard.IsKeyPressed(KeyCode.Control)) return false;
                 char c = char.ToUpperInvariant(k.Characters[0]);
                 // Number input: continue argument
                 if (c >= '0' && c <= '9')
@@ -132,7 +132,7 @@ public sealed partial class QuickController
     {
         if (!string.IsNullOrEmpty(k.Characters))
         {
-            if (Keyboard.IsKeyPressed(18) || Keyboard.IsKeyPressed(17)) return false; // Alt or Ctrl
+            if (Keyboard.IsKeyPressed(KeyCode.Alt) || Keyboard.IsKeyPressed(KeyCode.Control)) return false;
             // Keys typed into a focused text field belong to that field and must not start an
             // entry.
             if (Application.IsTextFieldFocused) return false;
@@ -163,21 +163,21 @@ public sealed partial class QuickController
         {
             switch (k.KeyCode)
             {
-                case 17: case 18: // Ctrl, Alt
-                case 27: // Escape
+                case KeyCode.Control: case KeyCode.Alt:
+                case KeyCode.Escape:
                     // SetMode(Inactive) runs first and reports an empty text and then null to the
                     // callback. The extra callback call below comes after those.
                     var callback = _textEntryCallback;
                     SetMode(InputMode.Inactive);
                     callback?.Invoke(StringDecoder.GetString(1409939974));
                     return true;
-                case 8: // Backspace
+                case KeyCode.Backspace:
                     // In this mode the entry has no placeholder, so removing the very last
                     // character is allowed. Backspace on an empty entry leaves the mode.
                     if (GetEntryText().Length > 0) SetEntryText(GetEntryText().Substring(0, GetEntryText().Length - 1));
                     else SetMode(InputMode.Inactive);
                     return true;
-                case 13: // Enter
+                case KeyCode.Return:
                     // Enter is not consumed here, so it reaches other handlers.
                     return false;
             }
@@ -189,7 +189,7 @@ public sealed partial class QuickController
             if (k.Characters.Length > 0 && k.Characters[0] < ' ') return false;
             if (!string.IsNullOrEmpty(k.Characters))
             {
-                if (Keyboard.IsKeyPressed(18) || Keyboard.IsKeyPressed(17)) return false; // Alt or Ctrl
+                if (Keyboard.IsKeyPressed(KeyCode.Alt) || Keyboard.IsKeyPressed(KeyCode.Control)) return false;
                 SetEntryText(GetEntryText() + k.Characters);
                 return true;
             }

@@ -204,8 +204,8 @@ public sealed class RackStatusDialog : Dialog
 
     protected override bool OnPreviewKeyEvent(Key key)
     {
-        // Key code 27 is Escape, which hides the dialog instead of passing the key on.
-        if (key.EventKind == KeyEventKind.Press && key.KeyCode == 27)
+        // Escape hides the dialog instead of passing the key on.
+        if (key.EventKind == KeyEventKind.Press && key.KeyCode == KeyCode.Escape)
         {
             OnClose();
             return true;

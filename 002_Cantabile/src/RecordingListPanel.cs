@@ -132,7 +132,7 @@ public sealed partial class RecordingListPanel : LinearLayout, IVirtualListProvi
         if (key.IsPress)
         {
             // Enter toggles the pinned state of the selection
-            if (key.KeyCode == 13)
+            if (key.KeyCode == KeyCode.Return)
             {
                 // The first selected row decides the direction for all, so a mixed selection ends
                 // up all pinned or all unpinned instead of each row flipping.
@@ -148,7 +148,7 @@ public sealed partial class RecordingListPanel : LinearLayout, IVirtualListProvi
             }
 
             // Ctrl+A selects all
-            if (key.CharCode == 'A' && Keyboard.IsKeyPressed(17) && recordingSet != null && recordingSet.GetRecordings().Count > 0)
+            if (key.CharCode == 'A' && Keyboard.IsKeyPressed(KeyCode.Control) && recordingSet != null && recordingSet.GetRecordings().Count > 0)
             {
                 // Selecting row 0 and then extending to the last row selects the whole range, e.g.
                 // rows 0 to 4 for five takes.

@@ -526,9 +526,9 @@ public sealed class RoutableObjectView : ItemSource
                     break;
 
                 case 1:
-                    // If key code 18 is held, the plugin is unloaded instead of toggling between
+                    // If Alt is held, the plugin is unloaded instead of toggling between
                     // running and suspended.
-                    if (Keyboard.IsKeyPressed(18))
+                    if (Keyboard.IsKeyPressed(KeyCode.Alt))
                     {
                         ProcessRunModeChange(pluginHost, RunMode.Unloaded);
                     }

@@ -246,7 +246,7 @@ public sealed class SplitRackView : LinearLayout, IProvideCommandTarget
         // Escape is caught in preview, before child views see it. Inside the keyboard pane, the
         // first press closes the key ranges and a later press goes back to the rack panel. Escape
         // with modifiers is not handled here.
-        if (key.IsPress && key.KeyCode == 27 && key.Modifiers == KeyModifier.None)
+        if (key.IsPress && key.KeyCode == KeyCode.Escape && key.Modifiers == KeyModifier.None)
         {
             var pane = FindOwningPanelView(key.TargetView);
             if (pane!=null)

@@ -123,7 +123,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
     {
         if (ev.IsPress)
         {
-            if (ev.KeyCode == 13)
+            if (ev.KeyCode == KeyCode.Return)
             {
                 int index = SingleSelectedItemIndex();
                 if (index >= 0)
@@ -139,7 +139,7 @@ public class StatePanel : LinearLayout, IVirtualListProvider, IVirtualListProvid
 
             // The guard against an empty list keeps MoveCurrentItem from getting -1 as the range
             // end. Only real states are selected; the trailing row is left out.
-            if (ev.CharCode == 'A' && Keyboard.IsKeyPressed(17) && Rack.GetStateList().Count > 0)
+            if (ev.CharCode == 'A' && Keyboard.IsKeyPressed(KeyCode.Control) && Rack.GetStateList().Count > 0)
             {
                 // Select all
                 StatesListView.MoveCurrentItem(0, SelectMode.Select, true, true);

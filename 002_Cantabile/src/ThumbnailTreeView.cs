@@ -517,7 +517,7 @@ sealed class ThumbnailTreeView : VirtualListHost
                     var i = _allitems[item];
                     switch(e.KeyCode)
                     {
-                        case 37: // 光标向左
+                        case KeyCode.Left:
                             // Left on a leaf or a collapsed node collapses its parent and moves
                             // the cursor there. On an expanded node it only collapses that node.
                             if ( i.children == null || i.children.Count == 0 || i.expanded == false )
@@ -538,7 +538,7 @@ sealed class ThumbnailTreeView : VirtualListHost
                             return;
 
 
-                        case 39: // 光标向右
+                        case KeyCode.Right:
                             SetItemExpansion(i, true);
                             return;
                     }

@@ -177,8 +177,8 @@ internal sealed class TimelineView : View
 		{
 			switch (key.KeyCode)
 			{
-			case 37:
-				if (Topten.GuiKit.Keyboard.IsKeyPressed(16))
+			case KeyCode.Left:
+				if (Topten.GuiKit.Keyboard.IsKeyPressed(KeyCode.Shift))
 				{
 					// Shift scrolls a fiftieth of the visible width, a plain arrow a tenth.
 					ScrollBy((0.0 - base.VisibleBounds.Width) / 50.0);
@@ -188,8 +188,8 @@ internal sealed class TimelineView : View
 					ScrollBy((0.0 - base.VisibleBounds.Width) / 10.0);
 				}
 				break;
-			case 39:
-				if (Topten.GuiKit.Keyboard.IsKeyPressed(16))
+			case KeyCode.Right:
+				if (Topten.GuiKit.Keyboard.IsKeyPressed(KeyCode.Shift))
 				{
 					ScrollBy(base.VisibleBounds.Width / 50.0);
 				}
@@ -198,16 +198,16 @@ internal sealed class TimelineView : View
 					ScrollBy(base.VisibleBounds.Width / 10.0);
 				}
 				break;
-			case 33:
+			case KeyCode.PageUp:
 				ScrollBy(0.0 - base.VisibleBounds.Width);
 				break;
-			case 34:
+			case KeyCode.PageDown:
 				ScrollBy(base.VisibleBounds.Width);
 				break;
-			case 36:
+			case KeyCode.Home:
 				ScrollTo(0.0);
 				break;
-			case 35:
+			case KeyCode.End:
 				// Scrolls so the right edge of the content lines up with the right edge of the
 				// view.
 				ScrollTo(base.ContentSize.Width + base.ContentInsets.Width - base.VisibleBounds.Width);
@@ -241,7 +241,7 @@ internal sealed class TimelineView : View
 				// loop and with Z set the zoom.
 				gesture = CreateDragGesture(context.touch, context.HandleLongTap);
 			}
-			else if (Topten.GuiKit.Keyboard.IsKeyPressed(18))
+			else if (Topten.GuiKit.Keyboard.IsKeyPressed(KeyCode.Alt))
 			{
 				gesture = CreateDragGesture(context.touch, context.HandleAltDrag);
 			}

@@ -461,15 +461,15 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 		{
 			switch (key.KeyCode)
 			{
-				case 38: // Up
+				case KeyCode.Up:
 					m_UpperSlider.TakeFocus(false);
 					return;
 
-				case 40: // Down
+				case KeyCode.Down:
 					m_LowerSlider.TakeFocus(false);
 					return;
 
-				case 9: // Tab
+				case KeyCode.Tab:
 					if (m_UpperSlider.HasInactiveFocus)
 					{
 						m_LowerSlider.TakeFocus(false);

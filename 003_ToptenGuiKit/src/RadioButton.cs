@@ -165,7 +165,7 @@ namespace Topten.GuiKit
         protected override void OnKey(Key key)
         {
             // Press key
-            if (key.IsPress && key.Modifiers==0)
+            if (key.IsPress && key.Modifiers==KeyModifier.None)
             {
                 switch (key.KeyCode)
                 {

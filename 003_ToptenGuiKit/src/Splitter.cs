@@ -462,7 +462,6 @@ public class Splitter : View
     {
         int i = SubViews.IndexOf(view);
         int previous = i;
-        // Key code 16 is tested here as the Shift key.
         bool shift = Keyboard.IsKeyPressed(KeyCode.Shift);
 
         if (beforeFillContent)
