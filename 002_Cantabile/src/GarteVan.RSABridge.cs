@@ -24,7 +24,7 @@ internal static class RSABridge
         // Zero is the only success status; any other code is thrown with its decimal value as the
         // message.
         if (status != 0)
-            throw new System.InvalidOperationException(status.ToString());
+            throw new System.InvalidOperationException(((System.UInt32)status).ToString());
     }
     [SecurityCritical]
     public sealed class SafeKeyHandle : SafeHandleZeroOrMinusOneIsInvalid
