@@ -292,6 +292,9 @@ namespace Cantabile
                 case ID.Metronome:
                     return MainWindow.Instance.MetronomeVisible ? 1.0f : 0.0f;
 
+                case ID.TickerBar:
+                    return MainWindow.Instance.TickerBarVisible ? 1.0f : 0.0f;
+
                 case ID.ZoomRackEditor:
                     return MainWindow.Instance.RacksContainer.RacksZoomed ? 1.0f : 0.0f;
 
@@ -420,6 +423,10 @@ namespace Cantabile
 
                 case ID.Metronome:
                     MainWindow.Instance.MetronomeVisible = Binding.ResolveSwitch(value);
+                    break;
+
+                case ID.TickerBar:
+                    MainWindow.Instance.TickerBarVisible = Binding.ResolveSwitch(value);
                     break;
 
                 case ID.CloseRackEditor:
