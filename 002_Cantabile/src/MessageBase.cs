@@ -83,10 +83,10 @@ internal abstract class MessageBase : BindingPanelBase
 
 		if (name.StartsWith(StringDecoder.GetString(1410070343)))
 		{
-			// This works without a host. The path is then null, and the lookup yields null until a
-			// host exists.
-			string path = _host?.ResolveMidiFolderName(name.Substring(8));
-			return new MidiEventTrigger(null, () => _host?.GetWiringPath()?.ResolveValue(NodeKind.MidiOutput, path) as MidiOutputNode);
+			// This works without a host. The port name is resolved on every lookup, so the lookup
+			// yields null until a host exists and finds the node once one is set.
+			string port = name.Substring(8);
+			return new MidiEventTrigger(null, () => _host?.GetWiringPath()?.ResolveValue(NodeKind.MidiOutput, _host?.ResolveMidiFolderName(port)) as MidiOutputNode);
 		}
 
 		return base.FindTarget(name);
