@@ -129,12 +129,14 @@ public partial class Playlist
         AppHost.GetInstance().LoadWithMode(mode, StateLoadTarget.Song, prefix + track.GetSongName(), loaded =>
         {
             // If the load fails or another set list became active meanwhile, the track is not
-            // played and _pendingTrack is left as it was.
+            // played and is no longer pending, unless a newer load has made another track pending.
             if (loaded && AppHost.GetInstance().GetCurrentRack() == this)
             {
                 _pendingTrack = null;
                 PlayTrack(target, track, label);
             }
+            else if (_pendingTrack == track)
+                _pendingTrack = null;
             // The completion callback runs whether or not the load succeeded.
             completed?.Invoke();
         });

@@ -1,6 +1,7 @@
 using System;
 using System.IO;
 using System.Linq;
+using Cantabile;
 using Cantabile.Racks;
 using Xunit;
 
@@ -96,6 +97,24 @@ namespace Tests.Documents
             Assert.Null(back.GetAdjacentTrack(tracks[2], 1, false));
             Assert.Same(tracks[0], back.GetAdjacentTrack(tracks[2], 1, true));
             Assert.Same(tracks[2], back.GetAdjacentTrack(tracks[0], -1, true));
+        }
+
+        // A delayed song load that a later load request cancels leaves no pending song behind:
+        // steps count from the current song again.
+        [Fact]
+        public void ACancelledDelayedSongLoadLeavesNoPendingSong()
+        {
+            var setList = new Playlist();
+            var entry = new SongPerformance();
+            entry.SetSongFile(WriteSong("One"));
+            setList.InsertSong(0, entry);
+            _host.loadRequested = message => { };
+
+            setList.LoadTrack(LoadTarget.SetList, entry, LoadMode.Delayed, "Next", null);
+            Assert.Same(entry, setList.GetTargetTrack());
+            _host.LoadWithMode(LoadMode.Instant, StateLoadTarget.Song, "State", loaded => { });
+
+            Assert.Null(setList.GetTargetTrack());
         }
     }
 }
