@@ -84,10 +84,9 @@ namespace Cantabile.Dialogs
 
             public override bool OnTrackPopup(PointerKind pointerKind = PointerKind.Default)
             {
-                // The menu is built lazily on first open so its candidates reflect the values of
+                // The menu is built afresh on each open so its candidates reflect the values of
                 // the other indices at that moment.
-                if (this.PopupMenu == null)
-                    this.PopupMenu = CreatePopupMenu();
+                this.PopupMenu = CreatePopupMenu();
 
                 return base.OnTrackPopup(pointerKind);
             }
