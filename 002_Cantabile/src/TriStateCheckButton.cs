@@ -7,7 +7,7 @@ internal sealed class TriStateCheckButton : Button
 {
     /// <summary>
     /// Button that shows one of four filterState values; Unset can optionally hide the button
-    /// instead of showing a check mark.
+    /// instead of showing it without a mark.
     /// </summary>
     private bool m_hideWhenUnset;
     private filterState m_state = filterState.Unchecked;
@@ -34,9 +34,10 @@ internal sealed class TriStateCheckButton : Button
         switch (m_state)
         {
             case filterState.Unset:
-                // Unset leaves StateChecked and StateIndeterminate as they were and only changes
-                // visibility, so a later return to a visible state must set both flags again.
+                // Unset shows no mark while the button stays visible.
                 Visibility = GetHideWhenUnset() ? Visibility.Invisible : Visibility.Visible;
+                StateChecked = false;
+                StateIndeterminate = false;
                 break;
 
             case filterState.Unchecked:
