@@ -43,6 +43,22 @@ internal sealed class MidiClockOptionsPage : OptionsPage
         }
     }
 
+    /// <summary>
+    /// Fills the page from the host, so applying it unchanged keeps the saved clock and MTC ports
+    /// checked and the other settings as they were.
+    /// </summary>
+    public override void OnDidLoad()
+    {
+        var host = AppHost.GetInstance();
+        _inputsPortList.Items.AddRange(host.GetMidiInputClockDevices().Select(a => new PortItem(true, a, true))
+            .Concat(host.GetMidiOutputClockDevices().Select(a => new PortItem(false, a, true))));
+        _outputsPortList.Items.AddRange(host.GetMidiOutputMtcDevices().Select(a => new PortItem(false, a, true)));
+        _clockSensitivity.SelectedItem = host.GetMidiClockSensitivity();
+        _sequencerClockForDrums.Checked = host.GetMidiClockIgnoreStartIfAlreadyPlaying();
+        _sendDrumClockToAllOutputs.Checked = host.GetMidiClockWhileStopped();
+        _portRefreshInterval.SelectedItem = host.GetMidiMtcFrameRateFormat();
+    }
+
     public override void OnDidAppear()
     {
         base.OnDidAppear();

@@ -145,6 +145,47 @@ namespace Tests.Ui
             }
         }
 
+        // The MIDI clock page built and applied with nothing changed on it: the clock and MTC ports,
+        // the sensitivity, the two switches and the MTC format stay as the settings had them.
+        // Its lists are Win32 views: runs under Wine with the options tests, skipped here.
+        [Fact, Trait("Win32", "WineAlone")]
+        public void TheMidiClockPageAppliedUnchangedKeepsItsSettings()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            Assert.SkipWhen(NativeHost.Current != null, "another test's program holds this thread's engine host");
+            Toolkit.EnsureRun();
+            var host = new AppHost(new SessionOptions { DeviceHandle = new Documents.SongFileTests.DeviceHandle() });
+            AppHost.SetCurrent(host);
+            try
+            {
+                host.GetMidiInputClockDevices().Add("Keys In");
+                host.GetMidiOutputClockDevices().Add("Drums Out");
+                host.GetMidiOutputMtcDevices().Add("Recorder Out");
+                host.SetMidiClockSensitivity(MidiClockSensitivity.Slow);
+                host.SetMidiClockIgnoreStartIfAlreadyPlaying(true);
+                host.SetMidiClockWhileStopped(true);
+                host.SetMidiMtcFrameRateFormat(3);
+
+                var page = new MidiClockOptionsPage();
+                page.CreateLayout();
+                page.OnDidLoad();
+                page.ApplyChanges();
+
+                Assert.Equal(new[] { "Keys In" }, host.GetMidiInputClockDevices());
+                Assert.Equal(new[] { "Drums Out" }, host.GetMidiOutputClockDevices());
+                Assert.Equal(new[] { "Recorder Out" }, host.GetMidiOutputMtcDevices());
+                Assert.Equal(MidiClockSensitivity.Slow, host.GetMidiClockSensitivity());
+                Assert.True(host.GetMidiClockIgnoreStartIfAlreadyPlaying());
+                Assert.True(host.GetMidiClockWhileStopped());
+                Assert.Equal(3, host.GetMidiMtcFrameRateFormat());
+            }
+            finally
+            {
+                AppHost.SetCurrent(null);
+                host.Dispose();
+            }
+        }
+
         // Until done, waits for message boxes, notes their texts and closes them: the question
         // whether to restart now is answered No, any other message is closed with OK.
         static string ReadAndCloseMessageBoxes(Func<bool> done)
