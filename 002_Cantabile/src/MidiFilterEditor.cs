@@ -92,9 +92,8 @@ class MoveTrackAction : UndoableAction<RackDocument>
         // binding.
         if (patch.CountStatesWithId(oldId) == 1)
         {
-            // This looks up the peer with the state's current id, which by now is the new id, not
-            // the old one.
-            var peer = patch.GetStateList().FirstOrDefault(x => x.GetId() == state.GetId());
+            // The peer is looked up by the old id; the state itself now carries the new id.
+            var peer = patch.GetStateList().FirstOrDefault(x => x.GetId() == oldId);
             peerSnapshot = patch.CaptureBindingSnapshot(peer.GetIdNonLinked());
             patch.ClearStateIds(peer);
         }
@@ -106,7 +105,7 @@ class MoveTrackAction : UndoableAction<RackDocument>
         // only when Redo captured one.
         if (patch.CountStatesWithId(oldId) == 1)
         {
-            var peer = patch.GetStateList().FirstOrDefault(x => x.GetId() == state.GetId());
+            var peer = patch.GetStateList().FirstOrDefault(x => x.GetId() == oldId);
             peer.SetIdNonLinked(patch.RestoreBindingSnapshot(peerSnapshot));
         }
         // The old id is put back before the clones are removed, so the state never points at an id

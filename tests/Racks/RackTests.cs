@@ -95,5 +95,27 @@ namespace Tests.Racks
             back.LoadFile(songPath, null);
             Assert.Equal("Strings", back.GetObjects().OfType<RackHost2>().Single().GetRack().GetName());
         }
+
+        // A state linked to one other state, unlinked: the state takes a new id of its own, and
+        // the other, no longer linked, loses its own unlinked id; undo links them again.
+        [Fact]
+        public void UnlinkingOneOfTwoLinkedStatesClearsTheOthersOwnIdAndUndoRestoresIt()
+        {
+            var rack = new AudioMidiRack();
+            var soft = rack.InsertState("Soft", 1, null, false, false);
+            var linked = rack.InsertState("Soft linked", 2, soft, false, false);
+            long ownId = soft.GetIdNonLinked();
+            Assert.NotEqual(0L, ownId);
+
+            rack.DeleteState(linked);
+
+            Assert.NotEqual(soft.GetId(), linked.GetId());
+            Assert.Equal(0L, soft.GetIdNonLinked());
+
+            rack.GetUndoStack().Undo();
+
+            Assert.Equal(soft.GetId(), linked.GetId());
+            Assert.Equal(ownId, soft.GetIdNonLinked());
+        }
     }
 }
