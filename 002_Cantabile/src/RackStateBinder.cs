@@ -270,8 +270,8 @@ internal abstract class RackStateBinder : ValueBinding
 
 	/// <summary>
 	/// Being an iterator, this body first runs when the choices are enumerated, so host() throws at
-	/// that point and not when ProgramChoices is assigned. Each item is keyed by list index, while
-	/// ProgramSelected looks the state up by id.
+	/// that point and not when ProgramChoices is assigned. Each item is keyed by the state's program
+	/// number, which ProgramSelected looks the state up by.
 	/// </summary>
 	private IEnumerable<(object, string)> EnumerateStatePrograms()
 	{
@@ -279,7 +279,7 @@ internal abstract class RackStateBinder : ValueBinding
 		for (int i = 0; i < host().GetStateList().Count; i++)
 		{
 			var state = rack.GetStateList()[i];
-			yield return (i, string.Format(StringDecoder.GetString(1410047190), ProgramNumbers.Format(state.GetBankedProgramNumber()), state.GetName()));
+			yield return (state.GetBankedProgramNumber(), string.Format(StringDecoder.GetString(1410047190), ProgramNumbers.Format(state.GetBankedProgramNumber()), state.GetName()));
 		}
 	}
 

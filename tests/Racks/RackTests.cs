@@ -117,5 +117,25 @@ namespace Tests.Racks
             Assert.Equal(soft.GetId(), linked.GetId());
             Assert.Equal(ownId, soft.GetIdNonLinked());
         }
+
+        // The song's Load State with Program binding: the state picked from its choice list is
+        // the one queued for loading when the binding fires.
+        [Fact]
+        public void TheStatePickedForLoadStateWithProgramIsTheOneQueuedToLoad()
+        {
+            _host.CreateNewSong(null);
+            _host.loadRequested = message => { };
+            var song = _host.GetCurrentSong();
+            var soft = song.InsertState("Soft", 5, null, false, false);
+            song.InsertState("Loud", 3, null, false, false);
+            var command = (ProgramCommand)new TransposeViewModel(_host).FindTarget("loadStateWithProgram");
+            command.Mode = Cantabile.LoadMode.Delayed;
+
+            var choices = ((ChoiceItemBase)command.LookupValue("name")).GetChoices().ToList();
+            command.Program = (int)choices[0].Item1;
+            command.SetValue(1);
+
+            Assert.Same(soft, song.GetPendingOrCurrentState());
+        }
     }
 }
