@@ -49,10 +49,11 @@ internal sealed class MidiClockOptionsPage : OptionsPage
     /// </summary>
     public override void OnDidLoad()
     {
+        base.OnDidLoad();
         var host = AppHost.GetInstance();
-        _inputsPortList.Items.AddRange(host.GetMidiInputClockDevices().Select(a => new PortItem(true, a, true))
-            .Concat(host.GetMidiOutputClockDevices().Select(a => new PortItem(false, a, true))));
-        _outputsPortList.Items.AddRange(host.GetMidiOutputMtcDevices().Select(a => new PortItem(false, a, true)));
+        _inputsPortList.Items.AddRange(LoadPorts(true, host.GetMidiInputPorts(), host.GetMidiInputClockDevices())
+            .Concat(LoadPorts(false, host.GetMidiOutputPorts(), host.GetMidiOutputClockDevices())));
+        _outputsPortList.Items.AddRange(LoadPorts(false, host.GetMidiOutputPorts(), host.GetMidiOutputMtcDevices()));
         _clockSensitivity.SelectedItem = host.GetMidiClockSensitivity();
         _sequencerClockForDrums.Checked = host.GetMidiClockIgnoreStartIfAlreadyPlaying();
         _sendDrumClockToAllOutputs.Checked = host.GetMidiClockWhileStopped();
@@ -189,6 +190,17 @@ internal sealed class MidiClockOptionsPage : OptionsPage
         };
 
         return panel;
+    }
+
+    /// <summary>
+    /// A row for each name and alias of the ports, reserved names left out, checked when the saved
+    /// set holds it; a saved name that no port has follows as a custom row.
+    /// </summary>
+    List<PortItem> LoadPorts(bool isInput, IEnumerable<MidiDeviceBase> ports, List<string> saved)
+    {
+        var names = ports.SelectMany(x => GetDeviceNames(x)).Where(x => !IsReservedName(x)).Distinct().ToList();
+        return names.Select(x => new PortItem(isInput, x, saved.Contains(x)))
+            .Concat(saved.Except(names).Select(x => new PortItem(isInput, x, true) { isCustom = true })).ToList();
     }
 
     /// <summary>
