@@ -108,13 +108,10 @@ public sealed class Expression2
 			return null;
 		}
 		StringBuilder stringBuilder = new StringBuilder();
-		// Only literal text is emitted; expression segments are left out.
+		// Expression segments are evaluated with the busy tracker as the script runner.
 		foreach (Segment item in segmentList)
 		{
-			if (item is TextSegment)
-			{
-				stringBuilder.Append(item.GetText(busyTracker));
-			}
+			stringBuilder.Append(item.GetText(busyTracker));
 		}
 		return stringBuilder.ToString();
 	}

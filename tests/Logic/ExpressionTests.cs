@@ -30,6 +30,14 @@ namespace Tests.Logic
         }
 
         [Fact]
+        public void RenderEvaluatesTheEmbeddedExpressions()
+        {
+            // The marker that opens an embedded expression is a hidden string; ')' closes it.
+            var marker = StringDecoder.GetString(1410051610);
+            Assert.Equal("a 3 b", new Expression2(new BusyTracker()).Render("a " + marker + "1 + 2) b"));
+        }
+
+        [Fact]
         public void MidivarlenOfANegativeValueEnds()
         {
             var expression = new ExpressionEvaluator("midivarlen(-1)");
