@@ -183,6 +183,7 @@ public sealed class ProfilerReader : IEventSequence, IDisposable
         }
 
         tracker = new NodeTracker(this);
+        tracker.SetFrame(_currentFrame);
         _trackers.Add(id, tracker);
         return tracker;
     }
@@ -324,7 +325,8 @@ public sealed class ProfilerReader : IEventSequence, IDisposable
                     _lastFrameTime = events->Time;
                     foreach (var tracker in _trackers.Values)
                     {
-                        // Every tracker is repointed at the current frame on each Frame event.
+                        // Every tracker is repointed at the current frame on each Frame event;
+                        // one moved to a new frame drops what it had open in the posted one.
                         tracker.SetFrame(_currentFrame);
                     }
                     break;
@@ -469,8 +471,9 @@ public sealed class ProfilerReader : IEventSequence, IDisposable
     }
 
     /// <summary>
-    /// Rebuilds the call and scope nesting for one native thread. Any mismatched leave event resets
-    /// it, and it stays inactive until the next call with an empty stack.
+    /// Rebuilds the call and scope nesting for one native thread. Any mismatched leave event, or a
+    /// move to a new frame, resets it, and it stays inactive until the next call with an empty
+    /// stack.
     /// </summary>
     sealed class NodeTracker
     {
@@ -487,6 +490,10 @@ public sealed class ProfilerReader : IEventSequence, IDisposable
 
         public void SetFrame(ItemTree frame)
         {
+            // Calls and scopes left open hold nodes of the posted frame, which the context thread
+            // now reads, so they are dropped rather than recorded into it.
+            if (_frame != frame)
+                Reset();
             _frame = frame;
         }
 

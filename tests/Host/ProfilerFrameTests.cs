@@ -1,4 +1,6 @@
 using System.Collections.Generic;
+using System.Reflection;
+using System.Threading;
 using Xunit;
 
 namespace Tests.Host
@@ -36,6 +38,42 @@ namespace Tests.Host
             Assert.Equal(20u, x.MaxTime);
             // The frame itself keeps its own children.
             Assert.Equal(3, frame.Children.Count);
+        }
+
+        sealed class PostedFrames : SynchronizationContext
+        {
+            public readonly List<ItemTree> Frames = new List<ItemTree>();
+            public override void Post(SendOrPostCallback d, object state) => Frames.Add((ItemTree)state);
+        }
+
+        [Fact]
+        public unsafe void ACallStillOpenWhenAFrameIsPostedIsNotRecordedIntoThePostedFrame()
+        {
+            var reader = new ProfilerReader(new CounterHost());
+            var posted = new PostedFrames();
+            typeof(ProfilerReader).GetField("_context", BindingFlags.NonPublic | BindingFlags.Instance).SetValue(reader, posted);
+            var events = new[]
+            {
+                new NativeEvent { Kind = EventKind.Thread, Param = 1 },
+                new NativeEvent { Kind = EventKind.Frame, Time = 0, Param = 0 },
+                new NativeEvent { Kind = EventKind.CallEnter, Time = 10, Param = 7 },
+                // More than 1000 ticks on: the first frame is posted while the call is open.
+                new NativeEvent { Kind = EventKind.Frame, Time = 20, Param = 2000 },
+                new NativeEvent { Kind = EventKind.CallLeave, Time = 50, Param = 7 },
+                new NativeEvent { Kind = EventKind.CallEnter, Time = 60, Param = 7 },
+                new NativeEvent { Kind = EventKind.CallLeave, Time = 70, Param = 7 },
+                new NativeEvent { Kind = EventKind.Frame, Time = 80, Param = 4000 },
+            };
+            fixed (NativeEvent* p = events)
+            {
+                typeof(ProfilerReader).GetMethod("ProcessEvents", BindingFlags.NonPublic | BindingFlags.Instance).Invoke(reader, new object[] { Pointer.Box(p, typeof(NativeEvent*)), events.Length });
+            }
+
+            Assert.Equal(2, posted.Frames.Count);
+            Assert.Equal(0u, posted.Frames[0].Children[0].CallCount);
+            // The thread's next call is recorded in the frame it runs in.
+            Assert.Equal(1u, posted.Frames[1].Children[0].CallCount);
+            Assert.Equal(10u, posted.Frames[1].Children[0].TotalTime);
         }
     }
 }
