@@ -414,9 +414,9 @@ internal sealed class MidiHookBinding : BindingPoint, IValueLookup, INameHolder,
         m_learnForwarder = forwarder;
         m_learnForwarder.Register();
 
-        // A zero-delay post cancels learning on the next GUI sync-context pass. CancelLearn
-        // removes that post if learning ends first.
-        AppHost.GetInstance().GuiSyncContext.PostDelayed(CancelLearn, 0);
+        // A delayed post cancels learning five seconds on, the time a learn popup waits for a
+        // note. CancelLearn removes that post if learning ends first.
+        AppHost.GetInstance().GuiSyncContext.PostDelayed(CancelLearn, 5000);
     }
 
     public void Refresh3()
