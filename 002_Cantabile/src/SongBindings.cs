@@ -311,6 +311,7 @@ internal sealed class SongBindings : ValueBinding
     void OnSetListChanged(Playlist oldSetList)
     {
         SwitchPlaylist(service.GetCurrentRack(), oldSetList);
+        songListChanged.Invoke();
     }
 
     void OnSongListChanged()
