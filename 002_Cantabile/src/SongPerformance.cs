@@ -115,14 +115,14 @@ public sealed class SongPerformance : ColoredItem, IDoubleValue, IIntegerHolder
     }
 
     /// <summary>
-    /// Detaching drops the reference and the subscription but does not release the song to the
-    /// cache, unlike OnValidate.
+    /// Detaching drops the subscription and releases the song to the cache, as OnValidate does.
     /// </summary>
     internal override void OnDetached()
     {
         if (m_activeSong != null)
         {
             m_activeSong.modifiedChanged.RemoveAction(OnSongModifiedChanged);
+            AppHost.GetInstance().GetSession().ReleaseItem(m_activeSong, null);
             m_activeSong = null;
             SetSelected(false);
         }
