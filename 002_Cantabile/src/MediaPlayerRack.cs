@@ -629,11 +629,11 @@ public sealed class MediaPlayerRack :
     /// <param name="adding">The new files to add</param>
     public void AddFiles(IEnumerable<MediaTrack> adding)
     {
-        // Existing files are re-pointed at this player. The new selection is the first added file,
-        // and nothing happens if nothing was added.
-        _files.ForEach(x => x.SetProject(this));
+        // Every file, the added ones too, is pointed at this player. The new selection is the
+        // first added file, and nothing happens if nothing was added.
         int i = _files.Count;
         _files.AddRange(adding);
+        _files.ForEach(x => x.SetProject(this));
         if (_files.Count > i)
         {
             SetSelectedFileIndex(i);

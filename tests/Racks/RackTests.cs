@@ -118,6 +118,25 @@ namespace Tests.Racks
             Assert.Equal(ownId, soft.GetIdNonLinked());
         }
 
+        // A media file added to a song's player belongs to that player: editing it afterwards marks
+        // the song modified.
+        [Fact]
+        public void EditingAFileAddedToAMediaPlayerMarksTheSongModified()
+        {
+            _host.CreateNewSong(null);
+            var song = _host.GetCurrentSong();
+            var player = new MediaPlayerRack();
+            song.InsertObject(-1, player);
+            var track = new MediaTrack();
+            track.SetFileName(Path.Combine(_folder, "take.wav"));
+            player.AddFiles(new[] { track });
+            song.SaveFile(Path.Combine(_folder, "a.song"), true);
+
+            track.SetLoopCount(2);
+
+            Assert.True(song.IsModified());
+        }
+
         // The song's Load State with Program binding: the state picked from its choice list is
         // the one queued for loading when the binding fires.
         [Fact]
