@@ -248,9 +248,9 @@ public partial class Playlist
         if (AppHost.GetInstance().GetCurrentRack() == null)
             return;
 
-        // Steps are ignored while a load is still pending, so a second one cannot start before the
-        // first completes.
-        if (AppHost.GetInstance().GetCurrentRack()._pendingTrack != null)
+        // Outside delayed mode, steps are ignored while a load is still pending, so a second one
+        // cannot start before the first completes; a delayed step counts on from the pending song.
+        if (mode != LoadMode.Delayed && AppHost.GetInstance().GetCurrentRack()._pendingTrack != null)
             return;
 
         AppHost.GetInstance().GetCurrentRack().LoadAdjacentTrack(target, delta, mode, wrap,
