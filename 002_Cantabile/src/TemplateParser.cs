@@ -68,9 +68,8 @@ sealed class TemplateParser
                         cmd.trueBody = ParseBlock();
                         if ( _t.Accept( TokenKind.Else ) )
                         {
-                            // Unlike the if branch, the else of a foreach needs its own directive
-                            // end skipped before the empty-branch block.
-                            _t.ExpectCloseBrace();
+                            // As with if, {else} is one whole token, so the empty-branch block
+                            // follows it directly.
                             cmd.falseBody = ParseBlock();
                         }
                         _t.ExpectAndAdvance( TokenKind.closeForEach );

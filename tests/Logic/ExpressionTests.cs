@@ -23,6 +23,26 @@ namespace Tests.Logic
         }
 
         [Fact]
+        public void AForEachElseBranchParses()
+        {
+            // The lexer's keyword prefix is a hidden string, so the keywords used here are added
+            // the way its static constructor adds them: the enum name less "kw_".
+            var words = new[] { TokenKind.kw_foreach, TokenKind.kw_else };
+            foreach (var kind in words)
+                TemplateLexer.KeywordMap[kind.ToString().Substring(3)] = kind;
+            try
+            {
+                var report = new ScopeStack(TemplateParser.ParseTemplate("t", "a{foreach x}yes{else}no{/foreach}b"), new { x = false });
+                Assert.Equal("anob", report.RenderToString());
+            }
+            finally
+            {
+                foreach (var kind in words)
+                    TemplateLexer.KeywordMap.Remove(kind.ToString().Substring(3));
+            }
+        }
+
+        [Fact]
         public void TheFunctionLibraryIsCalledFromAnExpression()
         {
             var expression = new ExpressionEvaluator("hi7(1000) * 1000 + lo7(1000)");
