@@ -105,12 +105,14 @@ internal static class ValueHelpers
 		for (int i = 0; i < len; i++)
 		{
 			c = s[i];
-			// The '>' is escaped too, so output can sit inside markup.
-			if (c == '\\' || c == '\"' || c == '>')
+			if (c == '\\' || c == '\"')
 			{
 				b.Append('\\');
 				b.Append(c);
 			}
+			// The '>' is escaped too, in the \u form JSON allows, so output can sit inside markup.
+			else if (c == '>')
+				b.Append("\\u003e");
 			else if (c == '\b')
 				b.Append("\\b");
 			else if (c == '\t')

@@ -113,5 +113,13 @@ namespace Tests.JsonFiles
             Array.Sort(files, StringComparer.Ordinal);
             Assert.Equal(new[] { "layout.json", "layout.json.bak" }, files);
         }
+
+        [Fact]
+        public void AQuotedStringWithAGreaterThanParsesAsJson()
+        {
+            var quoted = ValueHelpers.QuoteString("a > \"b\"");
+            Assert.Equal("a > \"b\"", System.Text.Json.JsonSerializer.Deserialize<string>(quoted));
+            Assert.DoesNotContain(">", quoted);
+        }
     }
 }
