@@ -91,17 +91,17 @@ public struct CellPosition
 
     private string FormatJson()
     {
-        return string.Format("{0}:{1}", Row + 1, Column + 1.0);
+        return string.Format(CultureInfo.InvariantCulture, "{0}:{1}", Row + 1, Column + 1.0);
     }
 
-    public static TileSize ParseJson(string literal)
+    public static CellPosition ParseJson(string literal)
     {
-        // Expects "bar:beat" with two 1-based integers; any split or parse failure is reported as
-        // InvalidDataException.
+        // Expects "bar:beat", both 1-based, as FormatJson writes it, so the beat may have a
+        // fraction; any split or parse failure is reported as InvalidDataException.
         try
         {
             var p = literal.Split(':');
-            return new TileSize(int.Parse(p[0]) - 1, int.Parse(p[1]) - 1);
+            return new CellPosition(int.Parse(p[0]) - 1, double.Parse(p[1], CultureInfo.InvariantCulture) - 1);
         }
         catch
         {

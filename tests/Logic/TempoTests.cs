@@ -28,5 +28,22 @@ namespace Tests.Logic
             detector.AddBeat(0.1);
             Assert.Equal(300, detector.GetRoundedTempo());
         }
+
+        [Fact]
+        public void APositionWithAFractionalBeatReadsBackFromItsJsonText()
+        {
+            var culture = System.Globalization.CultureInfo.CurrentCulture;
+            System.Globalization.CultureInfo.CurrentCulture = new System.Globalization.CultureInfo("de-DE");
+            try
+            {
+                var text = (string)typeof(CellPosition).GetMethod("FormatJson", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).Invoke(new CellPosition(3, 1.5), null);
+                var position = CellPosition.ParseJson(text);
+                Assert.Equal((3, 1.5), (position.Row, position.Column));
+            }
+            finally
+            {
+                System.Globalization.CultureInfo.CurrentCulture = culture;
+            }
+        }
     }
 }
