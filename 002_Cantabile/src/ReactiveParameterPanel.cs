@@ -193,7 +193,7 @@ sealed partial class ReactiveParameterPanel : ValueBinding, IValueLookup
 		var binding = new ParameterBinding(this);
 		binding.SetPointKind(BindingPointKind.Value);
 		binding.SetParameterKind(ParameterValueType.Float);
-		binding.RangeProvider = () => new Range2(-0.1, 5);
+		binding.RangeProvider = () => new Range2(0.1, 5);
 		binding.ValueGetter = GetSpeed;
 		binding.ValueSetter = SetSpeed;
 		return binding;
