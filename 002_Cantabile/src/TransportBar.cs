@@ -524,12 +524,12 @@ public sealed class TransportBar: Topten.GuiKit.LinearLayout
 
 	/// <summary>
 	/// Play and Pause are checked from the transport state, while all three transport buttons are
-	/// enabled only when IsPlaying returns true.
+	/// enabled only with a transport whose IsPlaying (an item to control) returns true.
 	/// </summary>
 	private void UpdateTransportState()
 	{
 		TransportController transport = AppHost.GetInstance().GetTransport();
-		bool enabled = transport.IsPlaying();
+		bool enabled = transport != null && transport.IsPlaying();
 		m_PlayButton.StateChecked = transport != null && transport.GetTransportState() == TransportState.Playing;
 		m_PauseButton.StateChecked = transport != null && transport.GetTransportState() == TransportState.Paused;
 		m_PlayButton.StateDisabled = !enabled;
