@@ -14,8 +14,8 @@ internal sealed class TransportService : HttpRouter
         // Subscriptions made here must be removed by the matching call in OnLeave.
         host.GetTransport().stateChanged.AddAction(HandlePollTransportStateChanged, 0);
         host.GetTransport().loopChanged.AddAction(HandlePollRunningChanged, 0);
-        host.GetTransport().tempoChanged.AddAction(HandlePollPositionChanged, 0);
-        host.GetTransport().beatChanged.AddAction(HandlePollTempoChanged, 0);
+        host.GetTransport().tempoChanged.AddAction(HandlePollTempoChanged, 0);
+        host.GetTransport().beatChanged.AddAction(HandlePollPositionChanged, 0);
     }
 
     public override void OnClose()
@@ -23,8 +23,8 @@ internal sealed class TransportService : HttpRouter
         var host = AppHost.GetInstance();
         host.GetTransport().stateChanged.RemoveAction(HandlePollTransportStateChanged);
         host.GetTransport().loopChanged.RemoveAction(HandlePollRunningChanged);
-        host.GetTransport().tempoChanged.RemoveAction(HandlePollPositionChanged);
-        host.GetTransport().beatChanged.RemoveAction(HandlePollTempoChanged);
+        host.GetTransport().tempoChanged.RemoveAction(HandlePollTempoChanged);
+        host.GetTransport().beatChanged.RemoveAction(HandlePollPositionChanged);
     }
 
     TransportState _state;

@@ -2,6 +2,10 @@ using System;
 using System.Collections.Concurrent;
 using System.IO;
 using System.Linq;
+using System.Net;
+using System.Net.Sockets;
+using System.Net.WebSockets;
+using System.Text;
 using System.Threading;
 using Xunit;
 
@@ -177,6 +181,57 @@ namespace Tests.Transport
             Assert.All(rack.GetMidiPorts(), x => Assert.NotNull(x.GetState()));
             _host.StopEngine();
             File.Delete(path);
+        }
+
+        // The web page host the transport's route runs in, on a port of this machine.
+        sealed class Page : HttpPageHost
+        {
+            public void Start(string prefix)
+            {
+                var menu = new MenuContainer();
+                menu.Add(CreateSessionFactory());
+                StartListening(new[] { prefix }, menu);
+            }
+
+            public ObjectFactoryBase Sessions => GetSessionFactory();
+            public void End() => Stop();
+        }
+
+        // A web client listening to the transport's events is sent the tempo when the
+        // transport reports a tempo change.
+        [Fact]
+        public void AWebClientOfTheTransportIsSentTheTempoWhenItChanges()
+        {
+            _host.SetAudioDriver(AudioDevice.GetAvailableDrivers().Single(d => d.GetDeviceType() == AudioBackendKind.WASAPIOut));
+            _host.StartEngine();
+            _host.CreateNewSong(null);
+            CommandQueue.Instance.WaitForFlush();
+            _host.GetCurrentSong().Metronome.SetTempo(121);
+            var probe = new TcpListener(IPAddress.Loopback, 0);
+            probe.Start();
+            int port = ((IPEndPoint)probe.LocalEndpoint).Port;
+            probe.Stop();
+            var page = new Page();
+            page.Start($"http://127.0.0.1:{port}/");
+            using var client = new ClientWebSocket();
+            client.ConnectAsync(new Uri($"ws://127.0.0.1:{port}/"), TestContext.Current.CancellationToken).GetAwaiter().GetResult();
+            Assert.True(SpinWait.SpinUntil(() => page.Sessions.GetConnections().Count == 1, 10000));
+            var service = new TransportService();
+            service.Initialize(page, (SessionHub)page.Sessions.GetConnections()[0], null);
+            service.messageId = 1;
+            service.OnEnter();
+
+            _host.GetTransport().tempoChanged.Invoke();
+
+            var buffer = new byte[1024];
+            var got = client.ReceiveAsync(buffer, TestContext.Current.CancellationToken).WaitAsync(TimeSpan.FromSeconds(10)).GetAwaiter().GetResult();
+            var text = Encoding.UTF8.GetString(buffer, 0, got.Count);
+            Assert.Contains("\"Tempo\"", text);
+            Assert.Contains("121", text);
+            service.OnClose();
+            client.CloseAsync(WebSocketCloseStatus.NormalClosure, "", TestContext.Current.CancellationToken).GetAwaiter().GetResult();
+            page.End();
+            _host.StopEngine();
         }
 }
 }
