@@ -307,13 +307,13 @@ internal sealed class AudioRouteObject : RoutableObject2, ISourceBundle, IObject
         {
             _sourceHandle = (IIndexedHandle)_sourceModule.ResolveValue(NodeKind.AudioOutput, _resolved.SourceName);
             _targetGroup = (VolumeGroup)_targetModule.ResolveValue(NodeKind.AudioInput, _resolved.TargetName);
-            // Multiplier is read once, so every fader built in this pass gets the same balance
-            // scaling.
+            // Multiplier is read once, so the sink and every fader built in this pass get the
+            // same balance scaling, as ApplyGain gives them later.
             float multiplier = _owner.GetVolumeLevelMultiplier();
 
             var sink = new MainSink();
             sink.SetTarget(_sourceHandle);
-            sink.SetScale(_owner._gainLevel * _targetGroup.GetMasterLevel());
+            sink.SetScale(_owner._gainLevel * multiplier);
             sink.SetName(StringDecoder.GetString(1410003680));
             _sink = sink;
 
