@@ -258,14 +258,16 @@ namespace Topten.GuiKit
             _wc.Dispose();
             _wc = null;
 
-            if (e.Cancelled || e.Error != null)
+            // As in CrashReport.Upload, the server must reply with the body "OK"; any other reply
+            // is a failure.
+            if (e.Cancelled || e.Error != null || System.Text.Encoding.UTF8.GetString(e.Result).Trim() != "OK")
             {
                 UpdateUI(false);
 
                 // Show any error message
-                if (!e.Cancelled && e.Error != null)
+                if (!e.Cancelled)
                 {
-                    MessageBox.Error(e.Error.Message);
+                    MessageBox.Error(e.Error != null ? e.Error.Message : "Unexpected response from server");
                 }
             }
             else
