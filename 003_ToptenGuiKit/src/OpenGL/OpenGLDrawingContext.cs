@@ -228,18 +228,18 @@ namespace Topten.GuiKit.OpenGL
 			{
 				var tris = new List<Point>();
 				// Concave polygons are split into separate triangles. Three vertices are appended
-				// per triangle, and capacity is checked once for 3.
+				// per triangle, and capacity is checked for each triangle.
 				if (Tesselate.Process(finalPoly.Points.ToList(), tris))
 				{
-					// Flush vertex buffer?
-					if (!_vertexBuffer.CanAppend(3))
-					{
-						Flush();
-					}
-
 					// Output triangles
 					for (int i = 0; i < tris.Count; i += 3)
 					{
+						// Flush vertex buffer?
+						if (!_vertexBuffer.CanAppend(3))
+						{
+							Flush();
+						}
+
 						_vertexBuffer.Append(
 							new BasicShader.Vertex((float)tris[i + 0].X, (float)tris[i + 0].Y, (float)(_rcNullTexture.Left), (float)(_rcNullTexture.Top), color.Value),
 							new BasicShader.Vertex((float)tris[i + 1].X, (float)tris[i + 1].Y, (float)(_rcNullTexture.Left), (float)(_rcNullTexture.Top), color.Value),
