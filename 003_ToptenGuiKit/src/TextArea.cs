@@ -91,10 +91,10 @@ public class TextArea : TextEditor
             ConfigureEditorView();
             ConfigureEditorStyle();
             _editorView.Document.SetMargins((float)_themeData.Padding.Left, (float)_themeData.Padding.Top, (float)_themeData.Padding.Right, (float)_themeData.Padding.Bottom);
-        }
 
-        // Undo history is cleared on every theme load, changed or not.
-        _editorView.Document.UndoManager.Clear();
+            // Undo history is cleared only after a restyle; an unchanged reload keeps it.
+            _editorView.Document.UndoManager.Clear();
+        }
     }
 
     protected override View FindViewToTakeFocus()

@@ -458,11 +458,11 @@ namespace Topten.GuiKit
                 _themeData = themeData;
                 ConfigureEditorView();
                 ConfigureEditorStyle();
-            }
 
-            // Undo history is cleared after any theme load, so restyling cannot be undone as an
-            // edit.
-            _editorView.Document.UndoManager.Clear();
+                // Undo history is cleared after a restyle, so it cannot be undone as an edit; an
+                // unchanged reload keeps it.
+                _editorView.Document.UndoManager.Clear();
+            }
         }
 
 

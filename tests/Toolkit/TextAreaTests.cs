@@ -23,5 +23,21 @@ namespace Tests.Toolkit
             area.LayoutSubviews();
             Assert.True(editor.FramePixels.Width > 0 && editor.FramePixels.Height > empty.Height, $"{empty} -> {editor.FramePixels}");
         }
+
+        [Fact, Trait("Win32", "Wine")]
+        public void ReloadingAnUnchangedThemeKeepsTheUndoHistory()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            var theme = new Theme();
+            theme.LoadPackage(null);
+            var area = new TextArea();
+            area.LoadTheme(theme);
+            area.ReplaceSelection("Hello");
+
+            area.ReloadTheme();
+            var editor = (TextEditorView)((ScrollView)area.SubViews[0]).ContentView;
+            editor.Document.UndoManager.Undo();
+            Assert.Equal("", area.Text);
+        }
     }
 }
