@@ -294,9 +294,6 @@ namespace Topten.GuiKit
 				// Detach client
 				DetachClient();
 
-				// Ensure client freed
-				DisposeClient();
-
 				// Platform close
 				impl_Close();
 
@@ -304,6 +301,9 @@ namespace Topten.GuiKit
 				OnDidClose();
 				if (_client!=null)
 					_client.WindowDidClose();
+
+				// Ensure client freed, once it has had its did-close callout
+				DisposeClient();
 
 				// Unhook theme
 				if (_theme!=null)
