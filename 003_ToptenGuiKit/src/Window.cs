@@ -736,7 +736,8 @@ namespace Topten.GuiKit
                 SizeToContent();
             }
 
-            // SizeToContent does not set _sizeSet, so 640x480 is still applied after it.
+            // SizeToContent sets _sizeSet (through Size) when the content has a bounded size, so
+            // 640x480 is applied only when it had none.
             if (!_sizeSet)
             {
                 Size = new Size(640, 480);
