@@ -2039,7 +2039,7 @@ public abstract partial class RackDocument : IPlaybackTarget, IJsonWriting, IJso
 	{
 		foreach (var host in GetObjects().OfType<RackHost2>())
 		{
-			if (NameMatcher.NameEquals(GetFilePath(), rack.GetRackFile()))
+			if (host.GetRackFile() != null && NameMatcher.NameEquals(host.GetRackFile(), rack.GetRackFile()))
 				return true;
 			if (host.ContainsRack(rack))
 				return true;

@@ -61,6 +61,21 @@ namespace Tests.Racks
             Assert.Equal(new[] { "Soft", "Loud" }, back.GetStateList().Select(s => s.GetName()));
         }
 
+        // A song holding a host linked to a rack file contains any other host linked to that
+        // same file.
+        [Fact]
+        public void ASongLinkingARackFileContainsAnotherHostLinkedToThatFile()
+        {
+            var rackPath = Path.Combine(_folder, "Piano" + AppEnvironment.RackDefExt);
+            new AudioMidiRack().SaveFile(rackPath, true);
+            var song = new Song();
+            song.CreateEmbeddedRack(rackPath, null);
+            var other = new RackHost2();
+            other.SetRackFile(rackPath);
+
+            Assert.True(song.ContainsRack(other));
+        }
+
         // A rack added to a rack is wired in from the outer rack's MIDI input to the added rack's
         // MIDI input, and out from its audio output to the outer rack's audio output.
         [Fact]
