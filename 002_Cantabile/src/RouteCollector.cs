@@ -133,10 +133,10 @@ internal sealed class RouteCollector
         }
 
         var result = new List<IDocumentRef>();
-        // Only the audio sets go into the result; the MIDI sets are filled and pruned but never
-        // returned, so callers get the unused audio ports of the chosen hosts and no MIDI ports.
         result.AddRange(removableAudioPorts);
         result.AddRange(hiddenAudioPorts);
+        result.AddRange(removableEventPorts);
+        result.AddRange(hiddenEventPorts);
         return result;
     }
 

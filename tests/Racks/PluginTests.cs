@@ -82,6 +82,34 @@ namespace Tests.Racks
             Assert.Equal(0.25, back.GetPluginInstance().GetParameterAt(1).GetDouble());
         }
 
+        // Trim Unused Plugin Ports on a plugin no route reaches but by its audio output: its
+        // audio input and its MIDI ports are listed as unused.
+        [Fact]
+        public void APluginsUnusedPortsListedForTrimmingIncludeItsMidiPorts()
+        {
+            var plugins = Path.Combine(_folder, "Plugins");
+            Directory.CreateDirectory(plugins);
+            File.WriteAllBytes(Path.Combine(plugins, "Echo.vst3"), new byte[0]);
+            var catalog = _host.GetPluginCache();
+            catalog.SetVstPluginPath(plugins);
+            Assert.True(catalog.ScanPlugins(true));
+            _host.CreateDefaultPorts();
+            var song = new Song();
+            var slot = new PluginHost();
+            slot.SetPluginPath(catalog.GetVisiblePlugins().Single().GetStoredPath());
+            slot.SetName("Echo");
+            slot.LoadPlugin();
+            var data = new ProjectData();
+            data.objects.Add(slot);
+            song.PasteConnections(data, slot, false, true);
+            song.PasteObjects(data, -1);
+
+            var unused = RouteCollector.CollectFilteredRoutes(song, x => x == slot);
+
+            Assert.Equal(2, unused.OfType<PluginItemBase>().Count());
+            Assert.Equal(slot.GetAudioPorts().Where(p => p.IsInput()), unused.OfType<ChannelGroup>());
+        }
+
         // A plugin hidden as the selector's Hidden box hides it (PluginCatalog.SetHidden) leaves
         // the selector's Effects, Instruments and Other lists too.
         [Fact]
