@@ -198,9 +198,8 @@ internal static class ValueHelpers
 		{
 			IEnumerable col = (IEnumerable)v;
 			IEnumerator iter = col.GetEnumerator();
-			// Reset may throw for some enumerators, such as iterator blocks.
-			iter.Reset();
-			return (iter.MoveNext()); 
+			using (iter as IDisposable)
+				return (iter.MoveNext()); 
 		}
 
 		Type t = v.GetType();

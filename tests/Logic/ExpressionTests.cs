@@ -1,5 +1,6 @@
 using System;
 using System.IO;
+using System.Linq;
 using Xunit;
 
 namespace Tests.Logic
@@ -34,6 +35,24 @@ namespace Tests.Logic
             {
                 var report = new ScopeStack(TemplateParser.ParseTemplate("t", "a{foreach x}yes{else}no{/foreach}b"), new { x = false });
                 Assert.Equal("anob", report.RenderToString());
+            }
+            finally
+            {
+                foreach (var kind in words)
+                    TemplateLexer.KeywordMap.Remove(kind.ToString().Substring(3));
+            }
+        }
+
+        [Fact]
+        public void AnIfOnAGeneratedSequenceTestsForElements()
+        {
+            var words = new[] { TokenKind.kw_if, TokenKind.kw_else };
+            foreach (var kind in words)
+                TemplateLexer.KeywordMap[kind.ToString().Substring(3)] = kind;
+            try
+            {
+                var report = new ScopeStack(TemplateParser.ParseTemplate("t", "a{if x}yes{else}no{/if}b"), new { x = new[] { 1 }.Select(i => i) });
+                Assert.Equal("ayesb", report.RenderToString());
             }
             finally
             {
