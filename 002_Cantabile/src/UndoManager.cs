@@ -119,8 +119,14 @@ public sealed class UndoManager<T0>
         // reversed.
         bool wasModified = m_performedChanges[m_currentIndex - 1].IsPersistant();
 
-        m_performedChanges[m_currentIndex - 1].Undo(m_current);
-        Resume();
+        try
+        {
+            m_performedChanges[m_currentIndex - 1].Undo(m_current);
+        }
+        finally
+        {
+            Resume();
+        }
 
         m_currentIndex--;
 
@@ -152,9 +158,14 @@ public sealed class UndoManager<T0>
 
         bool wasModified = m_performedChanges[m_currentIndex].IsPersistant();
 
-        m_performedChanges[m_currentIndex].Redo(m_current);
-
-        Resume();
+        try
+        {
+            m_performedChanges[m_currentIndex].Redo(m_current);
+        }
+        finally
+        {
+            Resume();
+        }
 
         m_currentIndex++;
 

@@ -14,6 +14,12 @@ namespace Tests.Documents
             public override void Undo(List<string> doc) => doc.Remove(_text);
         }
 
+        sealed class FailingUndoEdit : UndoableAction<List<string>>
+        {
+            public override void Redo(List<string> doc) => doc.Add("x");
+            public override void Undo(List<string> doc) => throw new System.IO.IOException();
+        }
+
         [Fact]
         public void AGroupOfEditsUndoesAndRedoesAsOneNamedStep()
         {
@@ -57,6 +63,20 @@ namespace Tests.Documents
             undo.Undo();
             Assert.Empty(doc);
             Assert.False(undo.CanUndo());
+        }
+
+        [Fact]
+        public void AnUndoThatThrowsLeavesRecordingOn()
+        {
+            var doc = new List<string>();
+            var undo = new UndoManager<List<string>>(doc);
+            undo.Execute(new FailingUndoEdit());
+            Assert.Throws<System.IO.IOException>(() => undo.Undo());
+
+            undo.Execute(new AppendEdit("a"));
+            undo.Undo();
+
+            Assert.Equal(new[] { "x" }, doc);
         }
     }
 }
