@@ -61,10 +61,6 @@ namespace Topten.GuiKit
 			if (State != AnimationState.Finished)
 			{
 				StopTimer();
-				// Clearing the accumulated time after StopTimer means AnimationTime reads zero
-				// once finished.
-				_elapsedTime = 0;
-				_previousAnimationTime = 0;
 				State = AnimationState.Finished;
 				
 				// Subscribers get one last update after the state is Finished, so they can apply
