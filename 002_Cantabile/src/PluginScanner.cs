@@ -515,9 +515,9 @@ public class PluginScanner
             // Gives each sub-plugin its own stored path, so the cache tracks them separately.
             sub.SetStoredPath(string.Concat(fi.FullName, StringDecoder.GetString(1410029034), info.Uid.ToString()));
             sub.Id = info.Uid.ToString();
-            sub.Name = info.Vendor;
-            sub.Vendor = info.Name;
-            sub.Version = info.Path;
+            sub.Name = info.Name;
+            sub.Vendor = info.Vendor;
+            sub.Version = info.Version;
             sub.ModifiedTime = fi.LastWriteTimeUtc;
             sub.Capabilities = string.Join("|", categories);
             sub.SetCategories(types.ToArray());
