@@ -35,7 +35,7 @@ internal sealed partial class ModuleHandle
     public int MidiInputs => (int)InvokeNative(9);
     public int MidiOutputs => (int)InvokeNative(10);
     public bool HasAudioInputs => InvokeNative(11) != System.IntPtr.Zero;
-    public bool SendsMidi => InvokeNative(12) != System.IntPtr.Zero;
+    public bool HasAudioOutputs => InvokeNative(12) != System.IntPtr.Zero;
     public bool IsBridged => InvokeNative(13) != System.IntPtr.Zero;
 
     /// <summary>

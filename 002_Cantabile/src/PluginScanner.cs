@@ -365,7 +365,7 @@ public class PluginScanner
                 {
                     capabilities.Add("Audio Inputs");
                 }
-                if (probe.SendsMidi)
+                if (probe.HasAudioOutputs)
                 {
                     capabilities.Add("Audio Outputs");
                 }

@@ -1101,7 +1101,7 @@ static intptr_t moduleLoad(Object *o, const char *path)
     keepInt(o, 9, 1);                                                   /* MIDI inputs */
     keepInt(o, 10, 1);                                                  /* MIDI outputs */
     keepInt(o, 11, 1);                                                  /* audio inputs */
-    keepInt(o, 12, 1);                                                  /* sends MIDI */
+    keepInt(o, 12, 1);                                                  /* audio outputs */
     return 0;
 }
 
