@@ -311,10 +311,11 @@ public class PluginScanner
                 // Shell entries are always probed again, so their sub-plugins are listed afresh.
                 if (!p.GetCategories().Contains(PluginCategory.Shell))
                 {
+                    if (p.GetCategories().Any(x => x != PluginCategory.NotAPlugin))
                     {
                         newPlugins.Add(p);
-                        return true;
                     }
+                    return true;
                 }
             }
         }
@@ -435,8 +436,8 @@ public class PluginScanner
         {
             if (Math.Abs(fi.LastWriteTimeUtc.Subtract(p.ModifiedTime).TotalSeconds) < 3)
             {
-                // Adds every cached non-shell sub-entry from this file whose timestamp also
-                // matches.
+                // Adds every cached plugin entry (neither shell nor not-a-plugin) from this file
+                // whose timestamp also matches.
                 newPlugins.AddRange(cleanPlugins.Where(MatchesCachedEntry));
                 return true;
             }
@@ -479,7 +480,7 @@ public class PluginScanner
         {
             if (ChannelNaming.GetBasePath(cached.GetStoredPath()) == fi.FullName)
             {
-                if (cached.GetCategories().Any(x => x != PluginCategory.Shell))
+                if (cached.GetCategories().Any(x => x != PluginCategory.Shell && x != PluginCategory.NotAPlugin))
                 {
                     return Math.Abs(fi.LastWriteTimeUtc.Subtract(cached.ModifiedTime).TotalSeconds) < 3;
                 }

@@ -82,6 +82,35 @@ namespace Tests.Racks
             Assert.Equal(0.25, back.GetPluginInstance().GetParameterAt(1).GetDouble());
         }
 
+        // A partial rescan (ScanPlugins(true), as at the start) keeps files that an earlier scan's
+        // state file marks as not plugins (a .clap and a .dll the engine does not load), unchanged
+        // since, out of the plugin list, as a fresh probe of them does.
+        [Fact]
+        public void ARescanLeavesCachedNonPluginsOutOfTheList()
+        {
+            var plugins = Path.Combine(_folder, "Plugins");
+            Directory.CreateDirectory(plugins);
+            File.WriteAllBytes(Path.Combine(plugins, "Echo.vst3"), new byte[0]);
+            var state = new[] { "Notes.clap", "Notes.dll" }.Select(name =>
+            {
+                var path = Path.Combine(plugins, name);
+                File.WriteAllBytes(path, new byte[0]);
+                var info = new PluginInfo2 { Name = "Notes", ModifiedTime = File.GetLastWriteTimeUtc(path) };
+                info.SetStoredPath(path);
+                info.SetCategories([PluginCategory.NotAPlugin]);
+                return info;
+            }).ToList();
+            var stateFile = Path.ChangeExtension(_host.GetCommonPluginFolder(), ".state");
+            Directory.CreateDirectory(Path.GetDirectoryName(stateFile));
+            Topten.JsonKit.Json.WriteFileAtomic(stateFile, state);
+            var catalog = _host.GetPluginCache();
+            catalog.SetVstPluginPath(plugins);
+
+            Assert.True(catalog.ScanPlugins(true));
+
+            Assert.Equal(new[] { "Echo" }, catalog.GetPlugins().Select(p => p.Name));
+        }
+
         // Trim Unused Plugin Ports on a plugin no route reaches but by its audio output: its
         // audio input and its MIDI ports are listed as unused.
         [Fact]
