@@ -121,7 +121,7 @@ abstract partial class FileCommandHandler : CommandDispatcher
         if (song != null)
         {
             // Songs are saved through a separate path and never reach the rack save below.
-            SafeOperations.TryDetach(song, false);
+            SafeOperations.TryDetach(song, true);
             return;
         }
 
@@ -141,7 +141,7 @@ abstract partial class FileCommandHandler : CommandDispatcher
         var song = GetDocument() as Song;
         if (song != null)
         {
-            SafeOperations.ExportAs(song, false, false);
+            SafeOperations.ExportAs(song, false, true);
             return;
         }
 
@@ -239,7 +239,7 @@ abstract partial class FileCommandHandler : CommandDispatcher
         var song = GetDocument() as Song;
         if (song != null)
         {
-            SafeOperations.ExportAs(song, true, false);
+            SafeOperations.ExportAs(song, true, true);
             return;
         }
 

@@ -75,6 +75,37 @@ namespace Tests.Documents
             Assert.Equal("Main Output", backRoute.GetTargetName());
         }
 
+        // The file commands on a song's tab, as its rack view's handler gives them the song.
+        sealed class SongFileCommands : FileCommandHandler
+        {
+            public SongFileCommands() : base(new object()) { }
+            protected override RackDocument GetDocument() => AppHost.GetInstance().GetCurrentSong();
+            protected override void SetDocument(RackDocument document) { }
+            protected override SplitRackView GetWorkspace() => null;
+        }
+
+        // File > Save on the current song, with the engine running, writes the song and leaves its
+        // racks processing (the save stopped them, as before the song's close).
+        [Fact]
+        public void SavingTheCurrentSongWritesItAndKeepsItsRacksProcessing()
+        {
+            _host.SetAudioDriver(AudioDevice.GetAvailableDrivers().Single(d => d.GetDeviceType() == AudioBackendKind.WASAPIOut));
+            _host.StartEngine();
+            var song = new Song();
+            song.AddEmbeddedRack(new AudioMidiRack(), null);
+            var path = Path.Combine(_folder, "a.song");
+            song.SaveFile(path, true);
+            Assert.True(_host.OpenSong(path, null));
+            var rack = _host.GetCurrentSong().GetObjects().OfType<RackHost2>().Single().GetRack();
+            File.Delete(path);
+
+            Assert.True(new SongFileCommands().ExecuteCommand("file.save", null));
+
+            Assert.True(File.Exists(path));
+            Assert.True(rack.IsProcessing());
+            _host.StopEngine();
+        }
+
         [Fact]
         public void ASetListOfThreeSongsGivesTheNextAndPreviousSong()
         {
