@@ -778,7 +778,7 @@ public sealed partial class MainWindow2 : Window, IDropHandler, IJsonWriting, IP
         }
 
         // Commands with this prefix go to the inspector, which is shown and focused first.
-        if (command.StartsWith(StringDecoder.GetString(1409987308)))
+        if (command != null && command.StartsWith(StringDecoder.GetString(1409987308)))
         {
             ViewTimeline();
             return ((IProvideCommandTarget)m_View.GetInspectorView()).GetCommandTarget(command);

@@ -224,6 +224,17 @@ namespace Tests.Ui
             Assert.True(File.Exists(song.GetFilePath()));
         }
 
+        // Asked for the target of no command, the window gives its central dispatcher, as for a
+        // command no panel claims (a null command threw).
+        [Fact, Trait("Win32", "Wine")]
+        public void TheTargetOfNoCommandIsTheCentralDispatcher()
+        {
+            Assert.SkipUnless(OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            var window = (IProvideCommandTarget)StartOnASongWithThreeStates();
+
+            Assert.Same(window.GetCommandTarget("tools.allSoundsOff"), window.GetCommandTarget(null));
+        }
+
         // A rack's routing diagram, with no zoom saved in the settings, is at full scale (it was
         // at the settings' unset 0, which drew nothing).
         [Fact, Trait("Win32", "Wine")]
