@@ -82,6 +82,18 @@ namespace Tests.Racks
             Assert.Equal(0.25, back.GetPluginInstance().GetParameterAt(1).GetDouble());
         }
 
+        // The catalogue after a scan of a folder holding the engine's plugin, Echo.vst3.
+        PluginCatalog ScanEcho()
+        {
+            var plugins = Path.Combine(_folder, "Plugins");
+            Directory.CreateDirectory(plugins);
+            File.WriteAllBytes(Path.Combine(plugins, "Echo.vst3"), new byte[0]);
+            var catalog = _host.GetPluginCache();
+            catalog.SetVstPluginPath(plugins);
+            Assert.True(catalog.ScanPlugins(true));
+            return catalog;
+        }
+
         // A partial rescan (ScanPlugins(true), as at the start) keeps files that an earlier scan's
         // state file marks as not plugins (a .clap and a .dll the engine does not load), unchanged
         // since, out of the plugin list, as a fresh probe of them does.
@@ -116,12 +128,7 @@ namespace Tests.Racks
         [Fact]
         public void APluginsUnusedPortsListedForTrimmingIncludeItsMidiPorts()
         {
-            var plugins = Path.Combine(_folder, "Plugins");
-            Directory.CreateDirectory(plugins);
-            File.WriteAllBytes(Path.Combine(plugins, "Echo.vst3"), new byte[0]);
-            var catalog = _host.GetPluginCache();
-            catalog.SetVstPluginPath(plugins);
-            Assert.True(catalog.ScanPlugins(true));
+            var catalog = ScanEcho();
             _host.CreateDefaultPorts();
             var song = new Song();
             var slot = new PluginHost();
@@ -144,12 +151,7 @@ namespace Tests.Racks
         [Fact]
         public void AHiddenPluginLeavesTheCategoryLists()
         {
-            var plugins = Path.Combine(_folder, "Plugins");
-            Directory.CreateDirectory(plugins);
-            File.WriteAllBytes(Path.Combine(plugins, "Echo.vst3"), new byte[0]);
-            var catalog = _host.GetPluginCache();
-            catalog.SetVstPluginPath(plugins);
-            Assert.True(catalog.ScanPlugins(true));
+            var catalog = ScanEcho();
             var info = catalog.GetVisiblePlugins().Single();
             Assert.Contains(info, catalog.GetEffectPlugins().Concat(catalog.GetSynthPlugins()).Concat(catalog.GetInstrumentPlugins()));
 
