@@ -132,7 +132,7 @@ public sealed class ProfilerHost : Dialog
                 new MenuItem(Localizer.Localize("_Open", null), "profilerWindow.open"),
                 new MenuSeparator(),
                 new MenuItem(Localizer.Localize("_Live Profiler", null), "profilerWindow.paused"),
-                new MenuItem(Localizer.Localize("_Untitled", null), "profiler.untitled"),
+                new MenuItem(Localizer.Localize("_Untitled", null), "profilerWindow.untitled"),
                 new MenuSeparator(),
                 new MenuItem(Localizer.Localize("Show _Top Nodes Only", null), "profilerWindow.topNodes"),
                 new MenuSeparator(),
@@ -152,7 +152,7 @@ public sealed class ProfilerHost : Dialog
             new ShortcutKey("CmdOrCtrl+Right", "profilerWindow.nextInterval"),
             new ShortcutKey("CmdOrCtrl+Left", "profilerWindow.previousInterval"),
             new ShortcutKey("CmdOrCtrl+L", "profilerWindow.paused"),
-            new ShortcutKey("CmdOrCtrl+U", "profiler.untitled"),
+            new ShortcutKey("CmdOrCtrl+U", "profilerWindow.untitled"),
             new ShortcutKey("CmdOrCtrl+O", "profilerWindow.open"),
             new ShortcutKey("CmdOrCtrl+T", "profilerWindow.topNodes"),
         ];
@@ -398,6 +398,7 @@ public sealed class ProfilerHost : Dialog
     /// <summary>
     /// The path is cleared after the new live collection is in place, so the title reads Untitled.
     /// </summary>
+    [Command("profilerWindow.untitled")]
     public void ResetProfile()
     {
         SetProfileData(new SnapshotCollection(AppHost.GetInstance().GetProfiler()));

@@ -33,5 +33,29 @@ namespace Tests.Ui
                 ProfilerHost.CloseWindow();
             }
         }
+
+        // Each item of the profiler's more menu names a command its window handles (Untitled, a
+        // new live profile, named a command nothing handled)
+        [Fact, Trait("Win32", "Wine")]
+        public void EveryItemOfTheProfilersMoreMenuNamesACommandOfItsWindow()
+        {
+            Assert.SkipUnless(System.OperatingSystem.IsWindows(), "Win32: runs under Wine in .ci/run");
+            MainWindowCommandTests.StartOnASongWithThreeStates();
+            ProfilerHost.ShowWindow();
+            var profiler = Window.AllWindows.OfType<ProfilerHost>().Single();
+            var more = ((View)profiler.Content).SubViews[0].SubViews.OfType<Button>().Last();
+            try
+            {
+                more.OnTrackPopup();
+                var popup = (PopupWindow)PopupTracking.Instance.ActivePopup;
+                var ids = ((ScrollView)popup.Content).ContentView.SubViews.OfType<MenuItemView>().Select(v => v.MenuItem.Id).ToList();
+                PopupWindow.EndTrackAll();
+                Assert.All(ids, id => Assert.True(((CommandDispatcher)profiler.GetCommandTarget()).IsKnownCommand(id), id));
+            }
+            finally
+            {
+                ProfilerHost.CloseWindow();
+            }
+        }
     }
 }
