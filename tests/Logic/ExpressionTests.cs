@@ -23,18 +23,15 @@ namespace Tests.Logic
             Assert.Equal((1.5f).ToString(), report.RenderToString());
         }
 
-        [Fact]
-        public void AForEachElseBranchParses()
+        // The lexer's keyword prefix is a hidden string, so the keywords a template uses are added
+        // the way its static constructor adds them (the enum name less "kw_") while it renders.
+        static string RenderWithKeywords(string template, object model, params TokenKind[] words)
         {
-            // The lexer's keyword prefix is a hidden string, so the keywords used here are added
-            // the way its static constructor adds them: the enum name less "kw_".
-            var words = new[] { TokenKind.kw_foreach, TokenKind.kw_else };
             foreach (var kind in words)
                 TemplateLexer.KeywordMap[kind.ToString().Substring(3)] = kind;
             try
             {
-                var report = new ScopeStack(TemplateParser.ParseTemplate("t", "a{foreach x}yes{else}no{/foreach}b"), new { x = false });
-                Assert.Equal("anob", report.RenderToString());
+                return new ScopeStack(TemplateParser.ParseTemplate("t", template), model).RenderToString();
             }
             finally
             {
@@ -44,21 +41,15 @@ namespace Tests.Logic
         }
 
         [Fact]
+        public void AForEachElseBranchParses()
+        {
+            Assert.Equal("anob", RenderWithKeywords("a{foreach x}yes{else}no{/foreach}b", new { x = false }, TokenKind.kw_foreach, TokenKind.kw_else));
+        }
+
+        [Fact]
         public void AnIfOnAGeneratedSequenceTestsForElements()
         {
-            var words = new[] { TokenKind.kw_if, TokenKind.kw_else };
-            foreach (var kind in words)
-                TemplateLexer.KeywordMap[kind.ToString().Substring(3)] = kind;
-            try
-            {
-                var report = new ScopeStack(TemplateParser.ParseTemplate("t", "a{if x}yes{else}no{/if}b"), new { x = new[] { 1 }.Select(i => i) });
-                Assert.Equal("ayesb", report.RenderToString());
-            }
-            finally
-            {
-                foreach (var kind in words)
-                    TemplateLexer.KeywordMap.Remove(kind.ToString().Substring(3));
-            }
+            Assert.Equal("ayesb", RenderWithKeywords("a{if x}yes{else}no{/if}b", new { x = new[] { 1 }.Select(i => i) }, TokenKind.kw_if, TokenKind.kw_else));
         }
 
         [Fact]
